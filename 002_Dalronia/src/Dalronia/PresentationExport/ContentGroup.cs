@@ -12,6 +12,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.PresentationExport
 {
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
@@ -187,28 +188,28 @@ namespace Dalronia.PresentationExport
         public override void Process(IRenderContext context, int pageNumber)
         {
             string name = GetName();
-            int savedState = context.Dest.Save();
+            int savedState = context.Source.SaveState();
 
             // Each group becomes a named layer that is visible by default and listed in the
             // default order.
-            OptionalContentGroup group = context.Target.OptionalContent.Add(name, name);
-            context.Target.OptionalContent.Default.BaseState = true;
-            context.Target.OptionalContent.Default.Order.Add(group, name);
+            OptionalContentGroup group = context.Factory.Selections.Add(name, name);
+            context.Factory.Selections.Default.BaseState = true;
+            context.Factory.Selections.Default.Order.Add(group, name);
 
-            int shapevis = context.Dest.BeginOptionalContent(group);
+            int shapevis = context.Source.AddClip(group);
             // The transform is concatenated inside the saved graphics state, so it does not leak
             // to later siblings after the restore.
-            context.Dest.ConcatTransform(Transform);
+            context.Source.ConcatMatrix(Transform);
 
             foreach (ShapeElement child in children)
             {
                 child.Process(context, pageNumber);
             }
 
-            context.Dest.RestoreDepth(shapevis);
+            context.Source.RestoreDepth(shapevis);
             // Must restore the state saved at the start so the caller's matrix and layers are
             // unchanged.
-            context.Dest.RestoreTo(savedState);
+            context.Source.RestoreTo(savedState);
 
         }
     }

@@ -8,8 +8,9 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.PresentationExport
 {
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
-    using ResourceTable = System.Collections.Generic.Dictionary<string, Dalronia.IO.Resource>;
+    using ResourceTable = System.Collections.Generic.Dictionary<string, Dalronia.IO.DataSource>;
     /// <summary>
     /// Slide document that builds one page processor per slide layout relationship, then
     /// initialises its own shapes against the shapes those layouts collected.

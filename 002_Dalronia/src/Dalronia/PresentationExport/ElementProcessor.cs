@@ -11,13 +11,15 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.PresentationExport
 {
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+    using PageSet = Dalronia.Publisher.Layout.PageBuilder;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
     using StitchingFunction = Dalronia.Drawing.Colors.GradientBrush;
     using ColorValue2 = Dalronia.Drawing.Colors.ColorGradient;
-    using Resource = Dalronia.IO.Resource;
+    using Resource = Dalronia.IO.DataSource;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;
     using Dalronia.Diagrams.Shapes;
@@ -98,13 +100,13 @@ namespace Dalronia.PresentationExport
                 {
                     // The fill colour and path are set inside a saved graphics state, so they do
                     // not leak into the child content drawn afterwards.
-                    Int32 state = context.Dest.Save();
+                    Int32 state = context.Source.SaveState();
                     // An embedded image takes priority over a solid or gradient fill.
                     Resource image = LoadImage(properties);
                     if (image != null)
                     {
-                        PageSet pages = context.Target.Resources.LoadDocument(image, context.Log, null);
-                        context.Dest.DrawCanvasLayers(pages.Pages[0].Dest, RenderContext.SlideBounds);
+                        PageSet pages = context.Factory.Resources.GetOrAppend(image, context.Log, null);
+                        context.Source.DrawSubContext(pages.Blocks[0].Source, RenderContext.SlideBounds);
                     }
                     else
                     {
@@ -116,12 +118,12 @@ namespace Dalronia.PresentationExport
                         ApplyGradient(ref paint, properties, RenderContext.SlideBounds);
                         if (paint != null)
                         {
-                            context.Dest.SetFillColor(paint);
-                            context.Dest.Rect(RenderContext.SlideBounds);
-                            context.Dest.FillPath();
+                            context.Source.SetFillColor(paint);
+                            context.Source.AddRectangle(RenderContext.SlideBounds);
+                            context.Source.FillPath();
                         }
                     }
-                    context.Dest.RestoreTo(state);
+                    context.Source.RestoreTo(state);
                 }
             }
             if (processChildren)
@@ -254,7 +256,7 @@ namespace Dalronia.PresentationExport
                 RenderContext.logger.Warning(LogLevel.Element2, "Wrong image link", this);
                 return null;
             }
-            return Resource.Create(imagePart.CompressedStream, relationship.TargetPath, imagePart.Type.Name, RenderContext.Source, relationship.TargetPath, true, RenderContext.Source.Owner);
+            return Resource.Create(imagePart.CompressedStream, relationship.TargetPath, imagePart.Type.Name, RenderContext.Stream, relationship.TargetPath, true, RenderContext.Stream.Cache);
         }
     }
 }

@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.PresentationExport
 {
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using Dalronia.Charting;
     using Dalronia.Publisher.Rendering;

@@ -4,6 +4,9 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.PresentationExport
 {
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+    using PageSet = Dalronia.Publisher.Layout.PageBuilder;
+    using PageContext = Dalronia.Publisher.Layout.PropertyBinding;
     internal class PageItem : PageContext
     {
         private Document2 document;
@@ -31,7 +34,7 @@ namespace Dalronia.PresentationExport
         /// </summary>
         public void Process(IRenderContext context, Int32 pageIndex)
         {
-            document.Process(context, BBox, pageIndex);
+            document.Process(context, DefaultValue, pageIndex);
         }
     }
 }

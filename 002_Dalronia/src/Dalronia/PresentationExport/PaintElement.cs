@@ -17,6 +17,7 @@ using System.Diagnostics;
 
 namespace Dalronia.PresentationExport
 {
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     using XmlElement = Dalronia.Numbering.StyledElement;
     internal class PaintElement : ShapeElement
     {
@@ -25,16 +26,16 @@ namespace Dalronia.PresentationExport
         {
         }
 
-        public override void Process(Dalronia.Publisher.Rendering.IRenderContext context, int pageIndex)
+        public override void Process(IRenderContext context, int pageIndex)
         {
             if (lineNode != null)
             {
                 // The diagram is laid out in a box from the origin to the shape size, moved to the
                 // shape's lower-left corner; the previous box is put back afterwards.
-                int saved = context.Dest.Save();
-                BoundingBox previousBox = new BoundingBox(context.Dest.BBox.Left, context.Dest.BBox.Bottom, context.Dest.BBox.Right, context.Dest.BBox.Top);
-                context.Dest.BBox = new BoundingBox(0, 0, Bounds.Width, Bounds.Height);
-                context.Dest.ConcatTransform(Dalronia.Drawing.Matrix2.Translation(Bounds.Left, Bounds.Bottom));
+                int saved = context.Source.SaveState();
+                BoundingBox previousBox = new BoundingBox(context.Source.Bounds.Left, context.Source.Bounds.Bottom, context.Source.Bounds.Right, context.Source.Bounds.Top);
+                context.Source.Bounds = new BoundingBox(0, 0, Bounds.Width, Bounds.Height);
+                context.Source.ConcatMatrix(Dalronia.Drawing.Matrix2.Translation(Bounds.Left, Bounds.Bottom));
                 XmlTree tree = lineNode.Tree;
                 string relationId = lineNode.Attributes.Get(285215287).ToString();
                 if (relationId != null)
@@ -46,11 +47,11 @@ namespace Dalronia.PresentationExport
                     Dalronia.Layout.Formatting.ContentFormatter formatter = document.RenderContext.Formatter;
                     if (content != null && formatter != null)
                     {
-                        Dalronia.Charting.Radial.LayoutBuilder.Process(content, formatter.Template, colors, context.Dest);
+                        Dalronia.Charting.Radial.LayoutBuilder.Process(content, formatter.Template, colors, context.Source);
                     }
                 }
-                context.Dest.BBox = previousBox;
-                context.Dest.RestoreTo(saved);
+                context.Source.Bounds = previousBox;
+                context.Source.RestoreTo(saved);
             }
             // The label is emitted even when the shape has no diagram to draw.
             document.RenderContext.EmitLabel(bounds, pageIndex, Id);

@@ -18,12 +18,14 @@ using Dalronia.Drawing;
 using System.Reflection;
 
 namespace Dalronia.PresentationExport{
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+    using PageSet = Dalronia.Publisher.Layout.PageBuilder;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
-    using Resource = Dalronia.IO.Resource;
+    using Resource = Dalronia.IO.DataSource;
     internal class PresentationDocument : PageSet {
         private PublisherContext publisher;
         private ThemeProcessor rootSlide;
@@ -50,7 +52,7 @@ namespace Dalronia.PresentationExport{
         /// and minor fonts, the slide size before the formatter is initialised, and the master
         /// before slides that draw on it.
         /// </summary>
-        public PresentationDocument(Dalronia.IO.Resource source, PackagePart mainPart, PackagePart propertiesPart, IRenderContext renderContext, PublisherContext publisher, DocumentFormat docFormat, Log logger)
+        public PresentationDocument(Resource source, PackagePart mainPart, PackagePart propertiesPart, IRenderContext renderContext, PublisherContext publisher, DocumentFormat docFormat, Log logger)
             : base(source) {
             this.mainPart = mainPart;
             this.docFormat = docFormat;
@@ -275,7 +277,7 @@ namespace Dalronia.PresentationExport{
                 var slide = new Document2(mainPart.Relationships[relationId].GetTargetPart(), this);
                 var page = new PageItem(this, slideBounds, slide);
                 slidePages.Add(page);
-                this.Pages.Add(page);
+                this.Blocks.Add(page);
                 slides.Add(slide);
                 ProcessSlide(slide);
                 AdvanceFormatter();
@@ -386,13 +388,13 @@ namespace Dalronia.PresentationExport{
             LayoutPages();
             // Every page's item is closed with SkipItem, including when there is no destination to
             // draw to.
-            foreach (PageItem page in Pages) {
-                var index = renderContext.BeginItem(slideBounds, page);
-                if (renderContext.Dest != null) {
+            foreach (PageItem page in Blocks) {
+                var index = renderContext.Open(slideBounds, page);
+                if (renderContext.Source != null) {
                     IndexPageContainers(index);
                     page.Process(renderContext, index);
                 }
-                renderContext.SkipItem(index);
+                renderContext.Close(index);
             }
         }
 

@@ -11,6 +11,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.PresentationExport
 {
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+    using PageSet = Dalronia.Publisher.Layout.PageBuilder;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
@@ -289,14 +291,14 @@ namespace Dalronia.PresentationExport
         {
             // Only the first loaded page is drawn, scaled into the bounds. The graphics state is
             // saved and restored around the shape transform so it does not leak to later shapes.
-            PageSet pages = renderContext.Target.Resources.LoadPages(document.LoadImage(Element), renderContext.Log, null);
+            PageSet pages = renderContext.Factory.Resources.GetOrAppend(document.LoadImage(Element), renderContext.Log, null);
 
-            int oldv = renderContext.Dest.Save(); // save
-            renderContext.Dest.ConcatTransform(Transform);
+            int oldv = renderContext.Source.SaveState(); // save
+            renderContext.Source.ConcatMatrix(Transform);
 
-            renderContext.Dest.DrawCanvasLayers(pages.Pages[0].Dest, bounds);
+            renderContext.Source.DrawSubContext(pages.Blocks[0].Source, bounds);
 
-            renderContext.Dest.RestoreTo(oldv);
+            renderContext.Source.RestoreTo(oldv);
         }
 
     }

@@ -18,6 +18,8 @@ using System.Diagnostics;
 
 namespace Dalronia.PresentationExport
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     internal class StrokedShape : ShapeElement
@@ -55,7 +57,7 @@ namespace Dalronia.PresentationExport
             }
         }
 
-        internal void WalkShapes(Dalronia.Xml.IXmlNode parent, Dictionary<string, double> guides, Dalronia.Publisher.Rendering.StateTrackingCanvas canvas, Dalronia.Drawing.PaintMode mode)
+        internal void WalkShapes(Dalronia.Xml.IXmlNode parent, Dictionary<string, double> guides, StateTrackingCanvas canvas, Dalronia.Drawing.PaintMode mode)
         {
             foreach (IXmlNode node in parent.Children)
             {
@@ -66,7 +68,7 @@ namespace Dalronia.PresentationExport
             }
         }
 
-        private void DrawPath(Dalronia.Xml.IXmlNode path, Dictionary<string, double> guides, Dalronia.Publisher.Rendering.StateTrackingCanvas canvas, Dalronia.Drawing.PaintMode mode)
+        private void DrawPath(Dalronia.Xml.IXmlNode path, Dictionary<string, double> guides, StateTrackingCanvas canvas, Dalronia.Drawing.PaintMode mode)
         {
             IXmlNode point = null;
             Dalronia.Xml.Attributes.LengthAttribute xAttr, yAttr;
@@ -84,8 +86,8 @@ namespace Dalronia.PresentationExport
                 h = guides["h"] / yAttr.GetLength(AttributeKind.None, null, null);
             }
 
-            int saved = canvas.Save();
-            canvas.ConcatTransform(new Dalronia.Drawing.Matrix2(w, 0, 0, h, 0, 0));
+            int saved = canvas.SaveState();
+            canvas.ConcatMatrix(new Dalronia.Drawing.Matrix2(w, 0, 0, h, 0, 0));
             // The pen width is divided by the diagonal of the scale so the stroke keeps roughly
             // its page width after the non-uniform scale above; with w = h = 1 it shrinks by
             // sqrt(2).
@@ -103,13 +105,13 @@ namespace Dalronia.PresentationExport
                         point = (n as XmlElement).FindChild(620761204);
                         xAttr = point.Attributes[6057] as LengthAttribute;
                         yAttr = point.Attributes[6091] as LengthAttribute;
-                        canvas.MoveTo(w = xAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, h = yAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale);
+                        canvas.SetOrigin(w = xAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, h = yAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale);
                         break;
                     case 3144: // lineTo
                         point = (n as XmlElement).FindChild(620761204);
                         xAttr = point.Attributes[6057] as LengthAttribute;
                         yAttr = point.Attributes[6091] as LengthAttribute;
-                        canvas.LineTo(w = xAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, h = yAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale);
+                        canvas.MoveTo(w = xAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, h = yAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale);
                         break;
                     case 256: // arcTo
                         double wr = DrawingMlConverter.AngleScale * (n.Attributes[6028] as LengthAttribute).GetLength(AttributeKind.None, null, guides);
@@ -140,9 +142,9 @@ namespace Dalronia.PresentationExport
                             // sweep, including negative ones, draws an arc whose direction follows
                             // the sign.
                             if (2 * Math.PI == swang)
-                                canvas.Ellipse(c1, c2, wr, hr);
+                                canvas.AddRectangle(c1, c2, wr, hr);
                             else
-                                canvas.EllipticArc(c1, c2, wr, hr, -stang, -e1, swang < 0);
+                                canvas.AddRoundedRectangle(c1, c2, wr, hr, -stang, -e1, swang < 0);
 
                             // pen position at the end of the arc
                             e1 = e2;
@@ -161,14 +163,14 @@ namespace Dalronia.PresentationExport
                         cy2 = (n.Children[1].Attributes[6091] as LengthAttribute).GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale;
                         w = (n.Children[2].Attributes[6057] as LengthAttribute).GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale;
                         h = (n.Children[2].Attributes[6091] as LengthAttribute).GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale;
-                        canvas.CurveTo(xAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, yAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, cx2, cy2, w, h);
+                        canvas.SetLastPoint(xAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, yAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, cx2, cy2, w, h);
                         break;
                     case 4235:  // quadBezTo
                         xAttr = n.Children[0].Attributes[6057] as LengthAttribute;
                         yAttr = n.Children[0].Attributes[6091] as LengthAttribute;
                         w = (n.Children[1].Attributes[6057] as LengthAttribute).GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale;
                         h = (n.Children[1].Attributes[6091] as LengthAttribute).GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale;
-                        canvas.QuadTo(xAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, yAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, w, h);
+                        canvas.QuadraticCurveTo(xAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, yAttr.GetLength(AttributeKind.None, null, guides) * DrawingMlConverter.AngleScale, w, h);
                         break;
                     case 880:   // Close
                         canvas.ClosePath();
@@ -187,7 +189,7 @@ namespace Dalronia.PresentationExport
                 mode &= Dalronia.Drawing.PaintMode.Stroke;
             }
 
-            canvas.PaintPath(mode);
+            canvas.SetFillMode(PresentationHelpers.ToPenStyle(mode));
 
             // Restoring here undoes the per-path scale and line width so the next path starts from
             // the shape's own state.
@@ -207,7 +209,7 @@ namespace Dalronia.PresentationExport
             }
         }
 
-        private void DrawGeometry(XmlElement textNode, Dalronia.Publisher.Rendering.StateTrackingCanvas canvas, Dalronia.Drawing.PaintMode mode)
+        private void DrawGeometry(XmlElement textNode, StateTrackingCanvas canvas, Dalronia.Drawing.PaintMode mode)
         {
             Dictionary<string, double> f = new Dictionary<string, double>();
             // The shape's size is stored in path units as the built-in guides w and h, which every
@@ -234,9 +236,9 @@ namespace Dalronia.PresentationExport
             WalkShapes(geometry, f, canvas, mode);
         }
 
-        private void DrawLineEnd(Dalronia.Publisher.Rendering.StateTrackingCanvas canvas, double x, double y, XmlElement end, bool isHead, bool ignoreAngle)
+        private void DrawLineEnd(StateTrackingCanvas canvas, double x, double y, XmlElement end, bool isHead, bool ignoreAngle)
         {
-            int saved = canvas.Save();
+            int saved = canvas.SaveState();
             // Arrowheads are drawn without the path scale, so the width is reduced by the same
             // sqrt(2) factor a unit-square path would get.
             canvas.SetLineWidth(canvas.State.StrokeWidth / Math.Sqrt(2.0));
@@ -286,32 +288,32 @@ namespace Dalronia.PresentationExport
             {
                 case "arrow":
                     canvas.SetLineJoin(Dalronia.Drawing.LineCap2.Round);
-                    canvas.MoveTo(x + upper.X, y + upper.Y);
-                    canvas.LineTo(x, y);
-                    canvas.LineTo(x + lower.X, y + lower.Y);
+                    canvas.SetOrigin(x + upper.X, y + upper.Y);
+                    canvas.MoveTo(x, y);
+                    canvas.MoveTo(x + lower.X, y + lower.Y);
                     canvas.StrokePath();
                     break;
                 case "diamond":
-                    canvas.ConcatTransform(Dalronia.Drawing.Matrix2.CreateRotation(-angle, x, y));
-                    canvas.MoveTo(x - tw / 1.5, y);
-                    canvas.LineTo(x, th / 1.2 + y);
-                    canvas.LineTo(x + tw / 1.5, y);
-                    canvas.LineTo(x, -th / 1.2 + y);
+                    canvas.ConcatMatrix(Dalronia.Drawing.Matrix2.CreateRotation(-angle, x, y));
+                    canvas.SetOrigin(x - tw / 1.5, y);
+                    canvas.MoveTo(x, th / 1.2 + y);
+                    canvas.MoveTo(x + tw / 1.5, y);
+                    canvas.MoveTo(x, -th / 1.2 + y);
                     canvas.FillPath();
                     break;
                 case "oval":
-                    canvas.ConcatTransform(Dalronia.Drawing.Matrix2.CreateRotation(-angle, x, y));
-                    canvas.Ellipse(x, y, tw / 1.7, th / 1.2);
+                    canvas.ConcatMatrix(Dalronia.Drawing.Matrix2.CreateRotation(-angle, x, y));
+                    canvas.AddRectangle(x, y, tw / 1.7, th / 1.2);
                     canvas.FillPath();
                     break;
                 case "stealth":
                 case "triangle":
+                    canvas.SetOrigin(x + upper.X, y + upper.Y);
+                    canvas.MoveTo(x, y);
+                    canvas.MoveTo(x + lower.X, y + lower.Y);
                     canvas.MoveTo(x + upper.X, y + upper.Y);
-                    canvas.LineTo(x, y);
-                    canvas.LineTo(x + lower.X, y + lower.Y);
-                    canvas.LineTo(x + upper.X, y + upper.Y);
-                    canvas.LineTo(x, y);
-                    canvas.FillAndStrokePath();
+                    canvas.MoveTo(x, y);
+                    canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                     break;
                 case "none":
                 default:
@@ -360,7 +362,7 @@ namespace Dalronia.PresentationExport
             return result;
         }
 
-        private void ResolveLineReference(XmlElement lineRef, Dalronia.Publisher.Rendering.IRenderContext context, ref Dalronia.Drawing.Colors.ColorValue color)
+        private void ResolveLineReference(XmlElement lineRef, IRenderContext context, ref Dalronia.Drawing.Colors.ColorValue color)
         {
             int index;
 
@@ -380,7 +382,7 @@ namespace Dalronia.PresentationExport
             XmlElement lineStyle = theme.BackgroundFillStyles[index - 1];
             document.RenderContext.RootSlide.Colors["phClr"] = color.Clone();
 
-            ApplyLineStyle(lineStyle, context.Dest);
+            ApplyLineStyle(lineStyle, context.Source);
 
             XmlElement lineFill = lineStyle != null ? lineStyle.FindChild(620761939) : null;
             if (lineFill != null)
@@ -389,7 +391,7 @@ namespace Dalronia.PresentationExport
             }
         }
 
-        public static void ApplyLineStyle(XmlElement line, Dalronia.Publisher.Rendering.StateTrackingCanvas canvas)
+        public static void ApplyLineStyle(XmlElement line, StateTrackingCanvas canvas)
         {
             double w;
 
@@ -451,25 +453,25 @@ namespace Dalronia.PresentationExport
             }
         }
 
-        public override void Process(Dalronia.Publisher.Rendering.IRenderContext context, int pageIndex)
+        public override void Process(IRenderContext context, int pageIndex)
         {
             Dalronia.Drawing.Colors.ColorValue fill = null, stroke = null;
             string name = GetName();
-            int saved = context.Dest.Save();
+            int saved = context.Source.SaveState();
 
             // Each shape gets its own named, default-visible layer, and all its drawing is wrapped
             // in it.
-            OptionalContentGroup group = context.Target.OptionalContent.Add(name, name);
-            context.Target.OptionalContent.Default.BaseState = (new System.Nullable<bool>(true));
-            context.Target.OptionalContent.Default.Order.Add(group, name);
+            OptionalContentGroup group = context.Factory.Selections.Add(name, name);
+            context.Factory.Selections.Default.BaseState = (new System.Nullable<bool>(true));
+            context.Factory.Selections.Default.Order.Add(group, name);
 
-            int depth = context.Dest.BeginOptionalContent(group);
-            context.Dest.ConcatTransform(Transform);
+            int depth = context.Source.AddClip(group);
+            context.Source.ConcatMatrix(Transform);
 
             if (textNode != null)
             {
                 // Establish a +Y-up coordinate system (xfrm offset/extent define the top-left of the shape)
-                context.Dest.ConcatTransform(Dalronia.Drawing.Matrix2.FromRectangles(new BoundingBox(0, 0, bounds.Width, bounds.Height), bounds).Multiply(new Dalronia.Drawing.Matrix2(1, 0, 0, -1, 0, bounds.Height)));
+                context.Source.ConcatMatrix(Dalronia.Drawing.Matrix2.FromRectangles(new BoundingBox(0, 0, bounds.Width, bounds.Height), bounds).Multiply(new Dalronia.Drawing.Matrix2(1, 0, 0, -1, 0, bounds.Height)));
 
                 XmlElement style = Element.FindChild(536876115);
                 if (style != null)
@@ -491,7 +493,7 @@ namespace Dalronia.PresentationExport
                 }
 
                 XmlElement line = propertiesNode.FindChild(620760123);
-                ApplyLineStyle(line, context.Dest);
+                ApplyLineStyle(line, context.Source);
                 XmlElement lineFill = line != null ? line.FindChild(620761939) : null;
                 if (lineFill != null)
                 {
@@ -501,12 +503,12 @@ namespace Dalronia.PresentationExport
                 PaintMode mode = PaintMode.None;
                 if (fill != null)
                 {
-                    context.Dest.SetFillColor(fill);
+                    context.Source.SetFillColor(fill);
                     mode = PaintMode.Fill;
                 }
                 if (stroke != null)
                 {
-                    context.Dest.SetStrokeColor(stroke);
+                    context.Source.SetStrokeColor(stroke);
                     if (mode == PaintMode.None)
                     {
                         mode = PaintMode.Stroke;
@@ -519,11 +521,11 @@ namespace Dalronia.PresentationExport
 
                 // Arrowheads are filled in the stroke colour, so the fill colour is swapped in and
                 // restored afterwards.
-                Dalronia.Drawing.Colors.ColorValue previousFill = context.Dest.State.FillColor;
+                Dalronia.Drawing.Colors.ColorValue previousFill = context.Source.State.FillColor;
 
                 if (stroke != null)
                 {
-                    context.Dest.SetFillColor(stroke);
+                    context.Source.SetFillColor(stroke);
                 }
                 if (line != null)
                 {
@@ -532,24 +534,24 @@ namespace Dalronia.PresentationExport
 
                     if ((head = line.FindChild(620759460)) != null)
                     {
-                        DrawLineEnd(context.Dest, 0, 0, head, true, ignoreAngle);
+                        DrawLineEnd(context.Source, 0, 0, head, true, ignoreAngle);
                     }
 
                     XmlElement tail;
                     if ((tail = line.FindChild(620762378)) != null)
                     {
-                        DrawLineEnd(context.Dest, Bounds.Width, Bounds.Height, tail, false, ignoreAngle);
+                        DrawLineEnd(context.Source, Bounds.Width, Bounds.Height, tail, false, ignoreAngle);
                     }
                 }
-                context.Dest.SetFillColor(previousFill);
+                context.Source.SetFillColor(previousFill);
 
                 // The geometry is drawn after the arrowheads and with the restored fill colour.
-                DrawGeometry(textNode, context.Dest, mode);
+                DrawGeometry(textNode, context.Source, mode);
             }
             // The layer is closed before the saved state is restored, so the nesting stays
             // balanced.
-            context.Dest.RestoreDepth(depth);
-            context.Dest.RestoreTo(saved);
+            context.Source.RestoreDepth(depth);
+            context.Source.RestoreTo(saved);
 
             if (document != null)
             {

@@ -9,6 +9,7 @@ using Dalronia.Text;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Charting.Radial {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
 
@@ -401,7 +402,7 @@ namespace Dalronia.Charting.Radial {
         /// runs over half the height, hence the factor of 2.
         /// </summary>
         private void DrawPolarGrid(StateTrackingCanvas output) {
-            int tmp = output.Save();
+            int tmp = output.SaveState();
             output.SetLineWidth(0.7);
             output.SetStrokeColor(mutGridColor ?? this.mutGridDefColor);
 
@@ -431,16 +432,16 @@ namespace Dalronia.Charting.Radial {
                     double yy = (-j * step * Math.Cos(angle)) + (Owner.Bounds.Bottom) + Owner.Height / 2;
 
                     if (i == 0) {
-                        output.MoveTo(x, yy);
+                        output.SetOrigin(x, yy);
                         positionX = x;
                         positionY = yy;
                     } else {
-                        output.LineTo(x, yy);
+                        output.MoveTo(x, yy);
                     }
                     angle -= angle2;
                 }
                 // Closes each ring back to its first corner.
-                output.LineTo(positionX, positionY);
+                output.MoveTo(positionX, positionY);
                 output.StrokePath();
             }
             // diagonal lines
@@ -449,8 +450,8 @@ namespace Dalronia.Charting.Radial {
                 // back at the same direction, so the spokes meet the ring corners.
                 double x = (y * step * Math.Sin(angle)) + Owner.Bounds.Left + Owner.Width / 2;
                 double yy = (-y * step * Math.Cos(angle)) + Owner.Bounds.Bottom + Owner.Height / 2;
-                output.MoveTo(Owner.Width / 2 + Owner.Bounds.Left, Owner.Height / 2 + Owner.Bounds.Bottom);
-                output.LineTo(x, yy);
+                output.SetOrigin(Owner.Width / 2 + Owner.Bounds.Left, Owner.Height / 2 + Owner.Bounds.Bottom);
+                output.MoveTo(x, yy);
                 angle -= angle2;
                 output.StrokePath();
 
@@ -464,7 +465,7 @@ namespace Dalronia.Charting.Radial {
         /// vertical ones over the width. Grid lines appear only when the grid child exists.
         /// </summary>
         private void DrawGrid(StateTrackingCanvas output, bool direction) {
-            int state = output.Save();
+            int state = output.SaveState();
             output.SetLineWidth(0.7);
             if (mutAxisNode.FindChild(318770326) != null) {
                 output.SetStrokeColor(mutGridColor ?? this.mutGridDefColor);
@@ -474,11 +475,11 @@ namespace Dalronia.Charting.Radial {
                 int y = (int)((mutMaxRange - mutMinRange) / mutStep);
                 for (int i = 0; i <= y; ++i) {
                     if (direction == true) {
-                        output.MoveTo(Owner.Bounds.Left, Owner.Bounds.Bottom + i * step);
-                        output.LineTo(Owner.Bounds.Right, Owner.Bounds.Bottom + i * step);
+                        output.SetOrigin(Owner.Bounds.Left, Owner.Bounds.Bottom + i * step);
+                        output.MoveTo(Owner.Bounds.Right, Owner.Bounds.Bottom + i * step);
                     } else {
-                        output.MoveTo(Owner.Bounds.Left + i * step, Owner.Bounds.Bottom);
-                        output.LineTo(Owner.Bounds.Left + i * step, Owner.Bounds.Top);
+                        output.SetOrigin(Owner.Bounds.Left + i * step, Owner.Bounds.Bottom);
+                        output.MoveTo(Owner.Bounds.Left + i * step, Owner.Bounds.Top);
                     }
                     output.StrokePath();
                 }
@@ -491,23 +492,23 @@ namespace Dalronia.Charting.Radial {
                 //Вдоль...
                 switch (startAxisPosition) {
                     case "t":
-                        output.MoveTo(Owner.Bounds.Left, Owner.Bounds.Top);
-                        output.LineTo(Owner.Bounds.Right, Owner.Bounds.Top);
+                        output.SetOrigin(Owner.Bounds.Left, Owner.Bounds.Top);
+                        output.MoveTo(Owner.Bounds.Right, Owner.Bounds.Top);
                         break;
                     case "b":
-                        output.MoveTo(Owner.Bounds.Left, Owner.Bounds.Bottom);
-                        output.LineTo(Owner.Bounds.Right, Owner.Bounds.Bottom);
+                        output.SetOrigin(Owner.Bounds.Left, Owner.Bounds.Bottom);
+                        output.MoveTo(Owner.Bounds.Right, Owner.Bounds.Bottom);
                         break;
                     case "l":
-                        output.MoveTo(Owner.Bounds.Left, Owner.Bounds.Top);
-                        output.LineTo(Owner.Bounds.Left, Owner.Bounds.Bottom);
+                        output.SetOrigin(Owner.Bounds.Left, Owner.Bounds.Top);
+                        output.MoveTo(Owner.Bounds.Left, Owner.Bounds.Bottom);
                         break;
                     case "r":
-                        output.MoveTo(Owner.Bounds.Right, Owner.Bounds.Top);
-                        output.LineTo(Owner.Bounds.Right, Owner.Bounds.Bottom);
+                        output.SetOrigin(Owner.Bounds.Right, Owner.Bounds.Top);
+                        output.MoveTo(Owner.Bounds.Right, Owner.Bounds.Bottom);
                         break;
                 }
-                output.FillAndStrokePath();
+                output.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
             }
             output.RestoreTo(state);
         }
@@ -542,13 +543,13 @@ namespace Dalronia.Charting.Radial {
             double ypos = direction ? offsety + i * positionStep - size.Height / 2 : Owner.Bounds.Bottom - size.Height - 2;
             output.DrawText(new TextRange(header_cursor, footer_cursor), xpos, ypos, (Dalronia.PathCommandKind)Justification.Unspecified);
 
-            metrics.Build(0, false, output.Resources.Fonts);
+            metrics.Build(0, false, output.Resources.Resolver);
 
         }
 
 
         private void DrawHorStandardAxis(StateTrackingCanvas output, ElementRenderer chartTextAttributes) {
-            int state = output.Save();
+            int state = output.SaveState();
             // This draws floor(range / step) + 1 labels, the same tick count as the grid.
             for (int i = (int)((mutMaxRange - mutMinRange) / mutStep), j = 0; j <= i; ++j) {
                 switch (startAxisPosition) {
@@ -573,7 +574,7 @@ namespace Dalronia.Charting.Radial {
             output.RestoreTo(state);
         }
         private void DrawPolarStandardAxis(StateTrackingCanvas output, ElementRenderer chartTextAttributes) {
-            int state = output.Save();
+            int state = output.SaveState();
             for (int i = (int)((mutMaxRange - mutMinRange) / mutStep), j = 0; j <= i; ++j) {
                 // Radar labels start at the chart centre and climb one step per ring.
                 DrawValues(output, chartTextAttributes, j, Owner.Bounds.Left + Owner.Bounds.Width / 2, Owner.Bounds.Bottom + Owner.Height / 2, true, true);

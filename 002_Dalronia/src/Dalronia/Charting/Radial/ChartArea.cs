@@ -1,5 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
@@ -91,10 +92,10 @@ namespace Dalronia.Charting.Radial
             // Negative offsets are clamped to zero before scaling fractions to points.
             this.offsetX = Math.Max(this.offsetX, 0.0);
             this.offsetY = Math.Max(this.offsetY, 0.0);
-            this.width *= this.canvas.BBox.Width;
-            this.height *= this.canvas.BBox.Height;
-            this.offsetX *= this.canvas.BBox.Width;
-            this.offsetY *= this.canvas.BBox.Height;
+            this.width *= this.canvas.Bounds.Width;
+            this.height *= this.canvas.Bounds.Height;
+            this.offsetX *= this.canvas.Bounds.Width;
+            this.offsetY *= this.canvas.Bounds.Height;
         }
 
         private void ComputeDefaultLayout(LegendPainter legend)
@@ -132,28 +133,28 @@ namespace Dalronia.Charting.Radial
                 switch (legend.Position)
                 {
                     case Edge.TopRight:
-                        this.defaultTop = legend.Height / this.canvas.BBox.Height;
-                        this.defaultHeight -= legend.Height / this.canvas.BBox.Height;
-                        this.defaultWidth -= legend.Width / this.canvas.BBox.Width;
+                        this.defaultTop = legend.Height / this.canvas.Bounds.Height;
+                        this.defaultHeight -= legend.Height / this.canvas.Bounds.Height;
+                        this.defaultWidth -= legend.Width / this.canvas.Bounds.Width;
                         break;
 
                     case Edge.Bottom:
-                        this.defaultHeight -= legend.Height / this.canvas.BBox.Height;
+                        this.defaultHeight -= legend.Height / this.canvas.Bounds.Height;
                         break;
 
                     case Edge.Left:
-                        this.defaultLeft = legend.Width / this.canvas.BBox.Width;
-                        this.defaultWidth -= legend.Width / this.canvas.BBox.Width;
+                        this.defaultLeft = legend.Width / this.canvas.Bounds.Width;
+                        this.defaultWidth -= legend.Width / this.canvas.Bounds.Width;
                         break;
 
                     case Edge.Top:
-                        this.defaultTop = legend.Height / this.canvas.BBox.Height;
-                        this.defaultHeight -= legend.Height / this.canvas.BBox.Height;
+                        this.defaultTop = legend.Height / this.canvas.Bounds.Height;
+                        this.defaultHeight -= legend.Height / this.canvas.Bounds.Height;
                         break;
 
                     case Edge.Right:
                     default:
-                        this.defaultWidth -= legend.Width / this.canvas.BBox.Width;
+                        this.defaultWidth -= legend.Width / this.canvas.Bounds.Width;
                         break;
                 }
             }
@@ -201,7 +202,7 @@ namespace Dalronia.Charting.Radial
 
         public void DrawContent()
         {
-            int state = this.canvas.Save();
+            int state = this.canvas.SaveState();
             NodeHelper.DrawFillAndStroke(this.canvas, this.Bounds, this.node, this.host, new ColorValue(SRgbColorSpace.Instance, new double[] { 1.0, 1.0, 1.0 }), null);
             foreach (KeyValuePair<string, ChartPart> pair in this.parts)
             {
@@ -212,7 +213,7 @@ namespace Dalronia.Charting.Radial
 
         public void DrawOverlay()
         {
-            int state = this.canvas.Save();
+            int state = this.canvas.SaveState();
             foreach (KeyValuePair<string, ChartPart> pair in this.parts)
             {
                 pair.Value.PaintLabels(this.canvas);
@@ -252,7 +253,7 @@ namespace Dalronia.Charting.Radial
             {
                 // Offsets are measured from the top, but the canvas origin is at the bottom, so y
                 // is flipped.
-                return new PlotPoint(this.offsetX, (this.canvas.BBox.Height - this.offsetY) - this.height);
+                return new PlotPoint(this.offsetX, (this.canvas.Bounds.Height - this.offsetY) - this.height);
             }
         }
 
@@ -260,7 +261,7 @@ namespace Dalronia.Charting.Radial
         {
             get
             {
-                return new Bounds(this.offsetX, (this.canvas.BBox.Height - this.offsetY) - this.height, this.offsetX + this.width, this.canvas.BBox.Height - this.offsetY);
+                return new Bounds(this.offsetX, (this.canvas.Bounds.Height - this.offsetY) - this.height, this.offsetX + this.width, this.canvas.Bounds.Height - this.offsetY);
             }
         }
 

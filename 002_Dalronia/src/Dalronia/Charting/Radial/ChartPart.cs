@@ -6,6 +6,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
 
     /// <summary>

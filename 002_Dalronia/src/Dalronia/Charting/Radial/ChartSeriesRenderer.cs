@@ -1,4 +1,5 @@
 namespace Dalronia.Charting.Radial {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using System;
@@ -20,7 +21,7 @@ namespace Dalronia.Charting.Radial {
         
         private FillMode2 fillMode;
         
-        public ChartSeriesRenderer(System.Collections.Generic.List<Series> rows, ChartArea owner, Dalronia.Publisher.Rendering.StateTrackingCanvas canvas, ConfigNode config, ElementStyle style) : 
+        public ChartSeriesRenderer(System.Collections.Generic.List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, ConfigNode config, ElementStyle style) : 
                 base(rows, owner, canvas, config, style) {
             fillMode = style.Fill;
             floatingBars = new FloatingBarRenderer(config, Spec);
@@ -63,7 +64,7 @@ namespace Dalronia.Charting.Radial {
             for (int row = 0; (row < RowCount); row = (row + 1)) {
                 for (int column = 0; (column < ColumnCount); column = (column + 1)) {
                     int state;
-                    state = Canvas.Save();
+                    state = Canvas.SaveState();
                     PlotPoint point;
                     System.Collections.Generic.KeyValuePair<int, int> key;
                     key = new System.Collections.Generic.KeyValuePair<int, int>(row, column);
@@ -120,15 +121,15 @@ namespace Dalronia.Charting.Radial {
                             ApplyLineColor(row, column, out stroked);
                             if ((stroked == true)) {
                                 if ((column == 0)) {
-                                    Canvas.MoveTo(x, y);
+                                    Canvas.SetOrigin(x, y);
                                 }
                                 else {
                                     // Each segment is stroked on its own, so a colour per column
                                     // can apply. The pen is then moved back to keep the line
                                     // continuous.
-                                    Canvas.LineTo(x, y);
-                                    Canvas.StrokePath();
                                     Canvas.MoveTo(x, y);
+                                    Canvas.StrokePath();
+                                    Canvas.SetOrigin(x, y);
                                 }
                             }
                         }
@@ -146,36 +147,36 @@ namespace Dalronia.Charting.Radial {
                     if (((filled == true) 
                                 || (stroked == true))) {
                         if ((lower == -1)) {
-                            Canvas.MoveTo(0, Scale.ToCoordinate(0));
+                            Canvas.SetOrigin(0, Scale.ToCoordinate(0));
                             for (int i = 0; (i < ColumnCount); i = (i + 1)) {
                                 // Filled bands stretch from edge to edge, so the points are spaced
                                 // by ColumnCount - 1. Example: with a width of 300 and 3 columns,
                                 // x is 0, 150 and 300.
-                                Canvas.LineTo(((Owner.Width / (ColumnCount - 1)) * i), 
+                                Canvas.MoveTo(((Owner.Width / (ColumnCount - 1)) * i), 
                                     Scale.ToCoordinate(totals[0, i]));
                             }
-                            Canvas.LineTo(Owner.Width, Scale.ToCoordinate(0));
-                            Canvas.LineTo(0, Scale.ToCoordinate(0));
+                            Canvas.MoveTo(Owner.Width, Scale.ToCoordinate(0));
+                            Canvas.MoveTo(0, Scale.ToCoordinate(0));
                         }
                         else {
-                            Canvas.MoveTo(0, Scale.ToCoordinate(totals[lower, 0]));
+                            Canvas.SetOrigin(0, Scale.ToCoordinate(totals[lower, 0]));
                             for (int i = 0; (i < ColumnCount); i = (i + 1)) {
-                                Canvas.LineTo(((Owner.Width / (ColumnCount - 1)) * i), 
+                                Canvas.MoveTo(((Owner.Width / (ColumnCount - 1)) * i), 
                                     Scale.ToCoordinate(totals[lower, i]));
                             }
-                            Canvas.LineTo(Owner.Width, Scale.ToCoordinate(totals[(lower + 1), 
+                            Canvas.MoveTo(Owner.Width, Scale.ToCoordinate(totals[(lower + 1), 
                                     (ColumnCount - 1)]));
                             // Goes back along the upper row from right to left, so the band closes
                             // into a single polygon.
                             for (int i = (ColumnCount - 1); (i >= 0); i = (i - 1)) {
-                                Canvas.LineTo(((Owner.Width / (ColumnCount - 1)) * i), 
+                                Canvas.MoveTo(((Owner.Width / (ColumnCount - 1)) * i), 
                                     Scale.ToCoordinate(totals[(lower + 1), i]));
                             }
-                            Canvas.LineTo(0, Scale.ToCoordinate(totals[lower, 0]));
+                            Canvas.MoveTo(0, Scale.ToCoordinate(totals[lower, 0]));
                         }
                         if ((((filled == true) 
                                     && (stroked != false)) == true)) {
-                            Canvas.FillAndStrokePath();
+                            Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                         }
                         else if ((filled == true)) {
                             Canvas.FillPath();
@@ -190,7 +191,7 @@ namespace Dalronia.Charting.Radial {
                 for (row = 0; (row < RowCount); row = (row + 1)) {
                     for (column = 0; (column < ColumnCount); column = (column + 1)) {
                         int state;
-                        state = Canvas.Save();
+                        state = Canvas.SaveState();
                         Rows[row].Marker.Draw(((Owner.Width / ColumnCount) 
                                         * (0.5 + column)), Scale.ToCoordinate(totals[row, column]), column, row, Canvas, RowCount);
                         Canvas.RestoreTo(state);
@@ -279,16 +280,16 @@ namespace Dalronia.Charting.Radial {
                         if ((column == 0)) {
                             // For unfilled lines, the first column only moves the pen. Every later
                             // column draws its segment with that column's line colour.
-                            Canvas.MoveTo(x, 
+                            Canvas.SetOrigin(x, 
                                 value);
                         }
                         else {
                             bool stroked;
                             ApplyLineColor(row, column, out stroked);
                             if ((stroked == true)) {
-                                Canvas.LineTo(x, value);
-                                Canvas.StrokePath();
                                 Canvas.MoveTo(x, value);
+                                Canvas.StrokePath();
+                                Canvas.SetOrigin(x, value);
                             }
                         }
                     }
@@ -305,16 +306,16 @@ namespace Dalronia.Charting.Radial {
                         System.Collections.Generic.KeyValuePair<int, int> key;
                         PlotPoint point;
                         if ((lower == -1)) {
-                            Canvas.MoveTo(0, Scale.ToCoordinate(0));
+                            Canvas.SetOrigin(0, Scale.ToCoordinate(0));
                             for (int i = 0; (i < ColumnCount); i = (i + 1)) {
                                 key = new System.Collections.Generic.KeyValuePair<int, int>((lower + 1), i);
                                 if (points.TryGetValue(key, out point)) {
                                     Canvas.LineTo(point);
                                 }
                             }
-                            Canvas.LineTo(Owner.Width, 
+                            Canvas.MoveTo(Owner.Width, 
                                 Scale.ToCoordinate(0));
-                            Canvas.LineTo(0, Scale.ToCoordinate(0));
+                            Canvas.MoveTo(0, Scale.ToCoordinate(0));
                         }
                         else {
                             key = new System.Collections.Generic.KeyValuePair<int, int>(lower, 0);
@@ -344,7 +345,7 @@ namespace Dalronia.Charting.Radial {
                         }
                         if ((((filled == true) 
                                     && (stroked != false)) == true)) {
-                            Canvas.FillAndStrokePath();
+                            Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                         }
                         else if ((filled == true)) {
                             Canvas.FillPath();
@@ -407,14 +408,14 @@ namespace Dalronia.Charting.Radial {
                         if (((column == 0) 
                                     || ((double.IsNaN(values[(column - 1)]) 
                                     || (Rows[row].IsBreak(column) == true)) == true))) {
-                            Canvas.MoveTo(x, y);
+                            Canvas.SetOrigin(x, y);
                         }
                         else if ((fillMode == Dalronia.Charting.Radial.FillMode2.None)) {
                             ApplyLineColor(row, column, out stroked);
                             if ((stroked == true)) {
-                                Canvas.LineTo(x, y);
-                                Canvas.StrokePath();
                                 Canvas.MoveTo(x, y);
+                                Canvas.StrokePath();
+                                Canvas.SetOrigin(x, y);
                             }
                         }
                     }
@@ -453,13 +454,13 @@ namespace Dalronia.Charting.Radial {
                                 // When there is no next point, the current run ends here, so it is
                                 // closed down to the zero line and painted.
                                 if ((points.TryGetValue(next, out following) != true)) {
-                                    Canvas.LineTo(point.X, 
+                                    Canvas.MoveTo(point.X, 
                                         Scale.ToCoordinate(0));
-                                    Canvas.LineTo(first.X, Scale.ToCoordinate(0));
+                                    Canvas.MoveTo(first.X, Scale.ToCoordinate(0));
                                     Canvas.LineTo(first);
                                     if ((((filled == true) 
                                                 && (stroked != false)) == true)) {
-                                        Canvas.FillAndStrokePath();
+                                        Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                                     }
                                     else if ((filled == true)) {
                                         Canvas.FillPath();
@@ -501,7 +502,7 @@ namespace Dalronia.Charting.Radial {
         /// </summary>
         public override void Render() {
             int state;
-            state = Canvas.Save();
+            state = Canvas.SaveState();
             switch (Spec.Shading) {
                 case Dalronia.Charting.Radial.DefaultMode.Default:
                 case Dalronia.Charting.Radial.DefaultMode.Lines:

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Column chart form that handles a simple column chart.
@@ -119,13 +120,13 @@ namespace Dalronia.Charting.Radial
                         // is left on the canvas.
                         if ( filled || stroked )
                         {
-                            this.Canvas.Rect(
+                            this.Canvas.LineTo(
                                 topLeft[key].X, topLeft[key].Y,
                                 bottomRight[key].X, bottomRight[key].Y );
                         }
 
                         if ( filled && stroked )
-                            this.Canvas.FillAndStrokePath();
+                            this.Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                         else if ( filled )
                             this.Canvas.FillPath();
                         else if ( stroked )
@@ -171,8 +172,8 @@ namespace Dalronia.Charting.Radial
                             double y1 = this.Rows[previous.Key][previous.Value] < 0.0 ? topLeft[previous].Y : bottomRight[previous].Y;
                             double y2 = this.Rows[key.Key][key.Value] < 0.0 ? topLeft[key].Y : bottomRight[key].Y;
 
-                            Canvas.MoveTo( x1, y1 );
-                            Canvas.LineTo( x2, y2 );
+                            Canvas.SetOrigin( x1, y1 );
+                            Canvas.MoveTo( x2, y2 );
                         }
 
                         // Stroked once per point; when there is no previous point the path is
@@ -222,10 +223,10 @@ namespace Dalronia.Charting.Radial
                         double right = Math.Max( position, position + this.barWidth );
 
                         if ( filled || stroked )
-                            this.Canvas.Rect( X, zero, right, top );
+                            this.Canvas.LineTo( X, zero, right, top );
 
                         if ( filled && stroked )
-                            this.Canvas.FillAndStrokePath();
+                            this.Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                         else if ( filled )
                             this.Canvas.FillPath();
                         else if ( stroked )
@@ -433,7 +434,7 @@ namespace Dalronia.Charting.Radial
         /// </summary>
         public override void Render()
         {
-            int state = Canvas.Save();
+            int state = Canvas.SaveState();
 
             // calculate step between values
             categoryWidth = Owner.Width / ColumnCount;

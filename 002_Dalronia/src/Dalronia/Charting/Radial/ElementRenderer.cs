@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Abstract form class that serves as base class for charts
@@ -88,7 +89,7 @@ namespace Dalronia.Charting.Radial
             if ( fill )
             {
                 if ( stroke != false )
-                    Canvas.FillAndStrokePath();
+                    Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                 else
                     Canvas.FillPath();
             }
@@ -127,13 +128,13 @@ namespace Dalronia.Charting.Radial
         /// Gets the chart width
         /// </summary>
         public double Width
-        { get { return Canvas.BBox.Width; } }
+        { get { return Canvas.Bounds.Width; } }
 
         /// <summary>
         /// Gets the chart height
         /// </summary>
         public double Height
-        { get { return Canvas.BBox.Height; } }
+        { get { return Canvas.Bounds.Height; } }
 
         public ChartPart First
         { get { return FirstSeries; } }

@@ -1,5 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using Dalronia.Charting;
     using Dalronia.Publisher.Rendering;

@@ -4,6 +4,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Настройки для Higher-Lower графика.
@@ -87,7 +88,7 @@ namespace Dalronia.Charting.Radial {
 		public void Draw(List<double> highs,
 			List<double> lows,
 			StateTrackingCanvas canvas, int columnCount) {
-			var w = canvas.BBox.Width / columnCount;
+			var w = canvas.Bounds.Width / columnCount;
 			// The half-width of a bar: a 60-point slot with a gap of 1.5 gives 60 / (2·2.5) = 12,
 			// so the bar is 24 points wide.
 			var bodyWidth = w / (2 * (1 + gapWidth));
@@ -107,7 +108,7 @@ namespace Dalronia.Charting.Radial {
 							risingFill ??
 								spec.Style.
 									UpColor);
-						canvas.Rect(x - bodyWidth,
+						canvas.LineTo(x - bodyWidth,
 							high,
 							x + bodyWidth,
 							low);
@@ -119,14 +120,14 @@ namespace Dalronia.Charting.Radial {
 							fallingFill ??
 								spec.Style.
 									DownColor);
-						canvas.Rect(x - bodyWidth,
+						canvas.LineTo(x - bodyWidth,
 							low,
 							x + bodyWidth,
 							high);
 					}
 				}
 				// This runs for every column, even when NaN skipped adding a rectangle.
-				canvas.FillAndStrokePath();
+				canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
 			}
 		}
 		#endregion

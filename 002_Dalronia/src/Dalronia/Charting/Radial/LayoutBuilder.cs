@@ -9,6 +9,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Provides methods to process chart metamarks from the 'setting' XML.
@@ -42,7 +43,7 @@ namespace Dalronia.Charting.Radial
             ChartHost host = new ChartHost( decimals, theme, colors );
 
             // create chart background
-            PresentationHelpers.DrawFillAndStroke( target, target.BBox, settings, host, new Dalronia.Drawing.Colors.ColorValue( Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1.0, 1.0, 1.0 } ),
+            PresentationHelpers.DrawFillAndStroke( target, target.Bounds, settings, host, new Dalronia.Drawing.Colors.ColorValue( Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1.0, 1.0, 1.0 } ),
                          new Dalronia.Drawing.Colors.ColorValue( Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 0.5, 0.5, 0.5 } ) );
 
             // get metamark for the values
@@ -87,24 +88,24 @@ namespace Dalronia.Charting.Radial
 
                         // Each renderer gets its own canvas over the plot area and a clone of the
                         // target state, so settings do not leak between chart groups.
-                        var canvas = new StateTrackingCanvas( target.Context, bounds, target.State.Clone() );
+                        var canvas = new StateTrackingCanvas( target.Host, bounds, target.State.Clone() );
 
                         // if the chart is rotated, rotate it's content prior to output
                         if ( style.Flow == AxisOrientation.Rotated )
                         {
                             // rotate by 90 degrees
-                            canvas.ConcatTransform( Dalronia.Drawing.Matrix2.CreateRotation( Math.PI / 2, 0, 0 ) );
+                            canvas.ConcatMatrix( Dalronia.Drawing.Matrix2.CreateRotation( Math.PI / 2, 0, 0 ) );
 
                             // center chart content
-                            canvas.ConcatTransform( Dalronia.Drawing.Matrix2.FromRectangles( new BoundingBox( 0, 0, area.Width, area.Height ),
+                            canvas.ConcatMatrix( Dalronia.Drawing.Matrix2.FromRectangles( new BoundingBox( 0, 0, area.Width, area.Height ),
                                                                                new BoundingBox( 0, 0, area.Height, area.Width ) ) );
 
                             // flip chart content horizontally
-                            canvas.ConcatTransform(
-                                new Dalronia.Drawing.Matrix2( -1, 0, 0, 1, canvas.BBox.Left + canvas.BBox.Right, 0 ) );
+                            canvas.ConcatMatrix(
+                                new Dalronia.Drawing.Matrix2( -1, 0, 0, 1, canvas.Bounds.Left + canvas.Bounds.Right, 0 ) );
 
                             // move chart content by the chart width
-                            canvas.ConcatTransform( Dalronia.Drawing.Matrix2.Translation( canvas.BBox.Width, 0 ) );
+                            canvas.ConcatMatrix( Dalronia.Drawing.Matrix2.Translation( canvas.Bounds.Width, 0 ) );
                         }
 
                         ElementRenderer renderer = ElementRenderer.Create( style, rows, area, canvas, item as ConfigNode );
@@ -131,9 +132,9 @@ namespace Dalronia.Charting.Radial
 
                     // Stretches each layer's box to the whole target, offset by the area origin,
                     // before it is drawn into the target.
-                    renderer.Form.BBox.Include( new Vector( -area.Bounds.Left, -area.Bounds.Bottom ) );
-                    renderer.Form.BBox.Include( new Vector( target.BBox.Width - area.Bounds.Left, target.BBox.Height - area.Bounds.Bottom ) );
-                    target.DrawCanvasLayers( renderer.Form, target.BBox );
+                    renderer.Form.Bounds.Include( new Vector( -area.Bounds.Left, -area.Bounds.Bottom ) );
+                    renderer.Form.Bounds.Include( new Vector( target.Bounds.Width - area.Bounds.Left, target.Bounds.Height - area.Bounds.Bottom ) );
+                    target.DrawSubContext( renderer.Form, target.Bounds );
                 }
 
                 // The overlay and legend are drawn last, on top of every series layer.

@@ -1,4 +1,5 @@
 namespace Dalronia.Charting.Radial {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
     using Bounds = Dalronia.BoundingBox;
@@ -15,7 +16,7 @@ namespace Dalronia.Charting.Radial {
     
     internal class LegendPainter {
         
-        private Dalronia.Publisher.Rendering.StateTrackingCanvas canvas;
+        private StateTrackingCanvas canvas;
 
         private System.Collections.Generic.List<Series> series;
 
@@ -66,7 +67,7 @@ namespace Dalronia.Charting.Radial {
         /// calculation. A null node still gets a measured layout, but it leaves the legend marked
         /// visible and disabled, so Draw paints nothing.
         /// </summary>
-        public LegendPainter(ConfigNode node, Dalronia.Publisher.Rendering.StateTrackingCanvas canvas, System.Collections.Generic.List<Series> series) {
+        public LegendPainter(ConfigNode node, StateTrackingCanvas canvas, System.Collections.Generic.List<Series> series) {
             this.canvas = canvas;
             this.series = series;
             this.node = node;
@@ -244,10 +245,10 @@ namespace Dalronia.Charting.Radial {
         private void ScaleToCanvas() {
             left = Math.Max(left, 0);
             top = Math.Max(top, 0);
-            width = (width * canvas.BBox.Width);
-            height = (height * canvas.BBox.Height);
-            left = (left * canvas.BBox.Width);
-            top = (top * canvas.BBox.Height);
+            width = (width * canvas.Bounds.Width);
+            height = (height * canvas.Bounds.Height);
+            left = (left * canvas.Bounds.Width);
+            top = (top * canvas.Bounds.Height);
         }
         
         /// <summary>
@@ -276,7 +277,7 @@ namespace Dalronia.Charting.Radial {
                 // Example: a label 100 wide with a 22 indent on a 500-wide canvas gives a ratio of
                 // 0.244, which is under 0.25, so it widens the box.
                 ratio = ((labelWidth + LabelIndent) 
-                            / canvas.BBox.Width);
+                            / canvas.Bounds.Width);
                 if ((ratio < 0.25)) {
                     defaultWidth = Math.Max(defaultWidth, ratio);
                 }
@@ -290,7 +291,7 @@ namespace Dalronia.Charting.Radial {
                     // A single word cannot be wrapped, so the box has to be at least as wide as
                     // the longest word plus the indent.
                     defaultWidth = Math.Max(defaultWidth, ((wordWidth + LabelIndent) 
-                                    / canvas.BBox.Width));
+                                    / canvas.Bounds.Width));
                 }
             }
             defaultWidth = Math.Min(defaultWidth, 0.3);
@@ -315,7 +316,7 @@ namespace Dalronia.Charting.Radial {
                         size = NodeHelper.MeasureText((line + text[index]), series[0].Appearance.FontFamily, series[0].Appearance.FontSize);
                         lineSize = size;
                         if ((((size.Width + LabelIndent) 
-                                    / canvas.BBox.Width) > defaultWidth)) {
+                                    / canvas.Bounds.Width) > defaultWidth)) {
                             break;
                         }
                         line = (line + text[index]);
@@ -326,11 +327,11 @@ namespace Dalronia.Charting.Radial {
                     if ((line == "")) {
                         break;
                     }
-                    labelHeight = (labelHeight + (lineSize.Height / canvas.BBox.Height));
+                    labelHeight = (labelHeight + (lineSize.Height / canvas.Bounds.Height));
                 }
                 // Every entry takes at least one line height, measured with "z", even if its label
                 // is empty.
-                defaultHeight = (defaultHeight + Math.Max(labelHeight, (NodeHelper.MeasureText("z", series[0].Appearance.FontFamily, series[0].Appearance.FontSize).Height / canvas.BBox.Height)));
+                defaultHeight = (defaultHeight + Math.Max(labelHeight, (NodeHelper.MeasureText("z", series[0].Appearance.FontFamily, series[0].Appearance.FontSize).Height / canvas.Bounds.Height)));
             }
             defaultHeight = Math.Min(defaultHeight, 0.5);
             // These offsets are top-left fractions with a 0.03 gap from the edge. Example: at the
@@ -435,12 +436,12 @@ namespace Dalronia.Charting.Radial {
             double entryCount;
             entryCount = labels.Count;
             int state;
-            state = canvas.Save();
+            state = canvas.SaveState();
             Bounds area;
             // Example: on a canvas 600 high, with top 50 and height 100, the box spans y 450 to
             // 550.
-            area = new Bounds(left, ((canvas.BBox.Height - top) 
-                            - height), (left + width), (canvas.BBox.Height - top));
+            area = new Bounds(left, ((canvas.Bounds.Height - top) 
+                            - height), (left + width), (canvas.Bounds.Height - top));
             double y;
             y = area.Top;
             double x;
@@ -476,7 +477,7 @@ namespace Dalronia.Charting.Radial {
                     case AxisKind.Line:
                     case AxisKind.LineMarked:
                         if ((style.Fill == FillMode2.Stacked)) {
-                            canvas.Rect(x, y, (x + SymbolWidth), (y + SymbolSize));
+                            canvas.LineTo(x, y, (x + SymbolWidth), (y + SymbolSize));
                             canvas.SetFillColor(series[index].Style.GetColor(series[index].Index, series.Count));
                             if ((series[index].Color != null)) {
                                 canvas.SetFillColor(series[index].Color);
@@ -485,8 +486,8 @@ namespace Dalronia.Charting.Radial {
                             break;
                         }
                         if ((series[index].LineHidden == false)) {
-                            canvas.MoveTo(x, (y + 2.5));
-                            canvas.LineTo((x + SymbolWidth), (y + 2.5));
+                            canvas.SetOrigin(x, (y + 2.5));
+                            canvas.MoveTo((x + SymbolWidth), (y + 2.5));
                             canvas.SetLineWidth(1.5);
                             canvas.SetLineJoin(Dalronia.Drawing.LineCap2.Round);
                             canvas.SetStrokeColor(series[index].Style.GetColor(series[index].Index, series.Count));
@@ -500,7 +501,7 @@ namespace Dalronia.Charting.Radial {
                         series[index].Marker.Draw((x + (SymbolWidth / 2)), (y + 2.5), 0, index, canvas, series.Count, 5);
                         break;
                     case AxisKind.Area:
-                        canvas.Rect(x, y, (x + SymbolWidth), (y + SymbolSize));
+                        canvas.LineTo(x, y, (x + SymbolWidth), (y + SymbolSize));
                         if ((this.perPointEntries == true)) {
                             // In point mode, the palette is indexed by point. A per-point colour
                             // wins over the series colour.
@@ -521,7 +522,7 @@ namespace Dalronia.Charting.Radial {
                         canvas.FillPath();
                         break;
                     case AxisKind.Marker:
-                        canvas.Circle((x + 2.5), (y + 2.5), 2.5);
+                        canvas.AddCircle((x + 2.5), (y + 2.5), 2.5);
                         canvas.SetFillColor(series[index].Style.GetColor(series[index].Index, series.Count));
                         if ((series[index].Color != null)) {
                             canvas.SetFillColor(series[index].Color);
@@ -531,7 +532,7 @@ namespace Dalronia.Charting.Radial {
                     case AxisKind.None2:
                         break;
                     default:
-                        canvas.Rect(x, y, (x + SymbolWidth), (y + SymbolSize));
+                        canvas.LineTo(x, y, (x + SymbolWidth), (y + SymbolSize));
                         canvas.SetFillColor(series[index].Style.GetColor(series[index].Index, series.Count));
                         if ((series[index].Color != null)) {
                             canvas.SetFillColor(series[index].Color);
@@ -587,7 +588,7 @@ namespace Dalronia.Charting.Radial {
                     System.Drawing.SizeF lineSize;
                     lineSize = NodeHelper.MeasureText(line, style.FontFamily, style.FontSize);
                     canvas.DrawText(new TextRange(start, end), (x + (SymbolWidth + SymbolSize)), y, (Dalronia.PathCommandKind)Dalronia.Justification.Unspecified);
-                    builder.Build(0, false, this.canvas.Resources.Fonts);
+                    builder.Build(0, false, this.canvas.Resources.Resolver);
                     y = (y - lineSize.Height);
                 }
                 // Moves y down to at least this entry's equal share of the box height, so short

@@ -4,6 +4,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Radar chart form (AxisKind.Line; its axis draws the polar grid): each series is a closed
@@ -32,7 +33,7 @@ namespace Dalronia.Charting.Radial
         {
             if ( this.ColumnCount == 0 )
                 return;
-            int state = this.Canvas.Save();
+            int state = this.Canvas.SaveState();
             this.Canvas.SetLineWidth( 1.5 );
             for ( int row = 0; row < this.RowCount; row++ )
             {
@@ -51,14 +52,14 @@ namespace Dalronia.Charting.Radial
                     {
                         if ( column == 0 ) { firstX = x; firstY = y; }
                         else closed = false;
-                        this.Canvas.MoveTo( x, y );
+                        this.Canvas.SetOrigin( x, y );
                         open = true;
                     }
                     else
-                        this.Canvas.LineTo( x, y );
+                        this.Canvas.MoveTo( x, y );
                 }
                 if ( closed && this.ColumnCount > 1 && !this.Rows[row].IsBreak( 0 ) )
-                    this.Canvas.LineTo( firstX, firstY );
+                    this.Canvas.MoveTo( firstX, firstY );
                 Dalronia.Drawing.Colors.ColorValue color = this.Rows[row].GetLineColor( 0 );
                 if ( color != null )
                 {
@@ -66,7 +67,7 @@ namespace Dalronia.Charting.Radial
                     this.Canvas.StrokePath();
                 }
                 else
-                    this.Canvas.EndPath();
+                    this.Canvas.SetFillMode( Dalronia.Drawing.PenStyle.None );
             }
             for ( int row = 0; row < this.RowCount; row++ )
                 for ( int column = 0; column < this.ColumnCount; column++ )
@@ -74,7 +75,7 @@ namespace Dalronia.Charting.Radial
                     double x, y;
                     if ( !GetCorner( row, column, out x, out y ) )
                         continue;
-                    int marker = this.Canvas.Save();
+                    int marker = this.Canvas.SaveState();
                     this.Rows[row].Marker.Draw( x, y, column, row, this.Canvas, this.RowCount );
                     this.Canvas.RestoreTo( marker );
                 }

@@ -1,5 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using Dalronia.Drawing.Colors;
@@ -59,11 +60,11 @@ namespace Dalronia.Charting.Radial
                             // instead of joining.
                             if (((j == 0) || Rows[i].StartsNewSegment(j)) || double.IsNaN(Rows[i][j - 1]))
                             {
-                                base.Canvas.MoveTo(x, y);
+                                base.Canvas.SetOrigin(x, y);
                             }
                             else
                             {
-                                base.Canvas.LineTo(x, y);
+                                base.Canvas.MoveTo(x, y);
                             }
                             x += step;
                         }
@@ -91,8 +92,8 @@ namespace Dalronia.Charting.Radial
                         {
                             double previousY = base.Scale.ValueToY(this.Rows[i][j - 1]);
                             double currentY = base.Scale.ValueToY(this.Rows[i][j]);
-                            this.Canvas.MoveTo(step * (j - 0.5), previousY);
-                            this.Canvas.LineTo(step * (j + 0.5), currentY);
+                            this.Canvas.SetOrigin(step * (j - 0.5), previousY);
+                            this.Canvas.MoveTo(step * (j + 0.5), currentY);
                             this.Canvas.StrokePath();
                         }
                     }
@@ -114,8 +115,8 @@ namespace Dalronia.Charting.Radial
                 }
                 if (!double.IsNaN(low) && !double.IsNaN(high))
                 {
-                    this.Canvas.MoveTo(x, base.Scale.ValueToY(low));
-                    this.Canvas.LineTo(x, base.Scale.ValueToY(high));
+                    this.Canvas.SetOrigin(x, base.Scale.ValueToY(low));
+                    this.Canvas.MoveTo(x, base.Scale.ValueToY(high));
                     this.Canvas.StrokePath();
                 }
                 x += step;
@@ -162,7 +163,7 @@ namespace Dalronia.Charting.Radial
 
         public override void Render()
         {
-            int state = this.Canvas.Save();
+            int state = this.Canvas.SaveState();
             this.DrawChart();
             this.Canvas.RestoreTo(state);
         }

@@ -4,6 +4,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Scatter chart form (AxisKind.LineMarked; its axes read the X and Y values): each point is
@@ -33,7 +34,7 @@ namespace Dalronia.Charting.Radial
         {
             if ( this.horizontalAxis == null || this.verticalAxis == null )
                 return;
-            int state = this.Canvas.Save();
+            int state = this.Canvas.SaveState();
             this.Canvas.SetLineWidth( 1.5 );
             for ( int row = 0; row < this.RowCount; row++ )
             {
@@ -49,9 +50,9 @@ namespace Dalronia.Charting.Radial
                         continue;
                     }
                     if ( !open || this.Rows[row].StartsNewSegment( column ) )
-                        this.Canvas.MoveTo( x, y );
+                        this.Canvas.SetOrigin( x, y );
                     else
-                        this.Canvas.LineTo( x, y );
+                        this.Canvas.MoveTo( x, y );
                     open = true;
                 }
                 Dalronia.Drawing.Colors.ColorValue color = this.Rows[row].GetLineColor( 0 );
@@ -61,7 +62,7 @@ namespace Dalronia.Charting.Radial
                     this.Canvas.StrokePath();
                 }
                 else
-                    this.Canvas.EndPath();
+                    this.Canvas.SetFillMode( Dalronia.Drawing.PenStyle.None );
             }
             for ( int row = 0; row < this.RowCount; row++ )
                 for ( int column = 0; column < this.ColumnCount; column++ )
@@ -69,7 +70,7 @@ namespace Dalronia.Charting.Radial
                     double x, y;
                     if ( !GetPoint( row, column, out x, out y ) )
                         continue;
-                    int marker = this.Canvas.Save();
+                    int marker = this.Canvas.SaveState();
                     this.Rows[row].Marker.Draw( x, y, column, row, this.Canvas, this.RowCount );
                     this.Canvas.RestoreTo( marker );
                 }

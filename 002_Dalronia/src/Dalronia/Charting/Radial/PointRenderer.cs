@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Bubble chart form that handles a simple bubble chart.
@@ -65,7 +66,7 @@ namespace Dalronia.Charting.Radial
         /// </summary>
         public override void Render()
         {
-            int state = Canvas.Save();
+            int state = Canvas.SaveState();
 
             for ( int r = 0; r < this.RowCount; r++ )
             {
@@ -89,10 +90,10 @@ namespace Dalronia.Charting.Radial
 
                         // Size is passed to Circle as it is, with no axis scaling.
                         if ( filled || stroked )
-                            Canvas.Circle( x, y, size );
+                            Canvas.AddCircle( x, y, size );
 
                         if ( filled && stroked )
-                            Canvas.FillAndStrokePath();
+                            Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                         else if ( filled )
                             Canvas.FillPath();
                         else if ( stroked )

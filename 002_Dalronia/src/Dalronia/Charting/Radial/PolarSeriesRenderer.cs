@@ -1,5 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using Dalronia.Drawing.Colors;
     using Dalronia.Publisher.Rendering;
@@ -161,11 +162,11 @@ namespace Dalronia.Charting.Radial
                 this.Canvas.StrokePath();
                 if (hasFill || hasStroke)
                 {
+                    this.Canvas.SetOrigin(x + (Math.Cos(this.angle) * radius), y + (Math.Sin(this.angle) * radius));
+                    this.Canvas.AddArc(x, y, radius, this.angle, this.angle - sweep, true);
+                    this.Canvas.MoveTo(x + (Math.Cos(this.angle - sweep) * innerRadius), y + (Math.Sin(this.angle - sweep) * innerRadius));
+                    this.Canvas.AddArc(x, y, innerRadius, this.angle - sweep, this.angle, false);
                     this.Canvas.MoveTo(x + (Math.Cos(this.angle) * radius), y + (Math.Sin(this.angle) * radius));
-                    this.Canvas.Arc(x, y, radius, this.angle, this.angle - sweep, true);
-                    this.Canvas.LineTo(x + (Math.Cos(this.angle - sweep) * innerRadius), y + (Math.Sin(this.angle - sweep) * innerRadius));
-                    this.Canvas.Arc(x, y, innerRadius, this.angle - sweep, this.angle, false);
-                    this.Canvas.LineTo(x + (Math.Cos(this.angle) * radius), y + (Math.Sin(this.angle) * radius));
                 }
                 // The angle advances even when neither fill nor stroke is set, so invisible slices
                 // still take their space.
@@ -174,7 +175,7 @@ namespace Dalronia.Charting.Radial
                 {
                     if (hasStroke)
                     {
-                        this.Canvas.FillAndStrokePath();
+                        this.Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                     }
                     else
                     {
@@ -293,10 +294,10 @@ namespace Dalronia.Charting.Radial
             // Index ColumnCount stands for the combined secondary slice, which has its own
             // explosion.
             this.UpdateExplosion(0, base.ColumnCount);
-            this.Canvas.MoveTo(barLeft, barTop);
-            this.Canvas.LineTo(centerX + (radius * (this.explosion + Math.Cos(connectorAngle))), centerY - (radius * Math.Sin(connectorAngle)));
-            this.Canvas.MoveTo(barLeft, barTop + barHeight);
-            this.Canvas.LineTo(centerX + ((radius * (this.explosion + Math.Cos(connectorAngle)))), (centerY + (radius * Math.Sin(connectorAngle))));
+            this.Canvas.SetOrigin(barLeft, barTop);
+            this.Canvas.MoveTo(centerX + (radius * (this.explosion + Math.Cos(connectorAngle))), centerY - (radius * Math.Sin(connectorAngle)));
+            this.Canvas.SetOrigin(barLeft, barTop + barHeight);
+            this.Canvas.MoveTo(centerX + ((radius * (this.explosion + Math.Cos(connectorAngle)))), (centerY + (radius * Math.Sin(connectorAngle))));
             this.Canvas.StrokePath();
             // Runs one step past the primary points; that extra step draws the combined slice
             // holding secondaryTotal.
@@ -324,11 +325,11 @@ namespace Dalronia.Charting.Radial
                     this.ApplyFill(j, 0, out hasFill);
                     double share = Math.Abs(value) / this.secondaryTotal;
                     double segmentHeight = share * barHeight;
-                    this.Canvas.Rect(barLeft, barTop, barRight, barTop + segmentHeight);
+                    this.Canvas.LineTo(barLeft, barTop, barRight, barTop + segmentHeight);
                     barTop += segmentHeight;
                     if (hasFill && hasStroke)
                     {
-                        this.Canvas.FillAndStrokePath();
+                        this.Canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
                     }
                     else if (hasFill)
                     {
@@ -369,7 +370,7 @@ namespace Dalronia.Charting.Radial
 
         public override void Render()
         {
-            int state = this.Canvas.Save();
+            int state = this.Canvas.SaveState();
             // The outer row's explosion sets the starting shrink for all layouts.
             this.explosion = Rows[base.RowCount - 1].Explosion / 100.0;
             switch (this.layout)
@@ -461,13 +462,13 @@ namespace Dalronia.Charting.Radial
                 startAngle = endAngle;
             }
             this.UpdateExplosion(0, base.ColumnCount);
-            this.Canvas.MoveTo(centerX + (radius * (this.explosion + Math.Cos(connectorAngle))), centerY - (radius * Math.Sin(connectorAngle)));
+            this.Canvas.SetOrigin(centerX + (radius * (this.explosion + Math.Cos(connectorAngle))), centerY - (radius * Math.Sin(connectorAngle)));
             this.UpdateExplosion(0, topIndex);
-            this.Canvas.LineTo(secondCenterX + ((secondRadius * this.explosion) * Math.Cos(topAngle)), (secondCenterY + ((secondRadius * this.explosion) * Math.Sin(topAngle))) - secondRadius);
+            this.Canvas.MoveTo(secondCenterX + ((secondRadius * this.explosion) * Math.Cos(topAngle)), (secondCenterY + ((secondRadius * this.explosion) * Math.Sin(topAngle))) - secondRadius);
             this.UpdateExplosion(0, base.ColumnCount);
-            this.Canvas.MoveTo(centerX + (radius * (this.explosion + Math.Cos(connectorAngle))), centerY + (radius * Math.Sin(connectorAngle)));
+            this.Canvas.SetOrigin(centerX + (radius * (this.explosion + Math.Cos(connectorAngle))), centerY + (radius * Math.Sin(connectorAngle)));
             this.UpdateExplosion(0, bottomIndex);
-            this.Canvas.LineTo(secondCenterX + ((secondRadius * this.explosion) * Math.Cos(bottomAngle)), (secondCenterY + ((secondRadius * this.explosion) * Math.Sin(bottomAngle))) + secondRadius);
+            this.Canvas.MoveTo(secondCenterX + ((secondRadius * this.explosion) * Math.Cos(bottomAngle)), (secondCenterY + ((secondRadius * this.explosion) * Math.Sin(bottomAngle))) + secondRadius);
             this.Canvas.StrokePath();
             for (int j = 0; j <= (base.ColumnCount - secondaryCount); j++)
             {

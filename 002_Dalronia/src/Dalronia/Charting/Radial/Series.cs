@@ -9,6 +9,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Charting.Radial
 {
+    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     using ConfigNode = Dalronia.Numbering.StyledElement;
 
     /// <summary>
@@ -586,60 +587,60 @@ namespace Dalronia.Charting.Radial
             switch ( kind )
             {
                 case "circle":
-                    canvas.Circle( x, y, h );
+                    canvas.AddCircle( x, y, h );
                     break;
                 case "dot":
-                    canvas.Circle( x, y, h / 2 );
+                    canvas.AddCircle( x, y, h / 2 );
                     break;
                 case "diamond":
-                    canvas.MoveTo( x, y - h );
-                    canvas.LineTo( x + h, y );
-                    canvas.LineTo( x, y + h );
-                    canvas.LineTo( x - h, y );
+                    canvas.SetOrigin( x, y - h );
+                    canvas.MoveTo( x + h, y );
+                    canvas.MoveTo( x, y + h );
+                    canvas.MoveTo( x - h, y );
                     canvas.ClosePath();
                     break;
                 case "triangle":
-                    canvas.MoveTo( x, y - h );
-                    canvas.LineTo( x + h, y + h );
-                    canvas.LineTo( x - h, y + h );
+                    canvas.SetOrigin( x, y - h );
+                    canvas.MoveTo( x + h, y + h );
+                    canvas.MoveTo( x - h, y + h );
                     canvas.ClosePath();
                     break;
                 case "dash":
-                    canvas.Rect( x - h, y - h / 4, x + h, y + h / 4 );
+                    canvas.LineTo( x - h, y - h / 4, x + h, y + h / 4 );
                     break;
                 case "x":
                 case "star":
-                    canvas.MoveTo( x - h, y - h );
-                    canvas.LineTo( x + h, y + h );
-                    canvas.MoveTo( x - h, y + h );
-                    canvas.LineTo( x + h, y - h );
+                    canvas.SetOrigin( x - h, y - h );
+                    canvas.MoveTo( x + h, y + h );
+                    canvas.SetOrigin( x - h, y + h );
+                    canvas.MoveTo( x + h, y - h );
                     if ( kind == "star" )
                     {
-                        canvas.MoveTo( x, y - h );
-                        canvas.LineTo( x, y + h );
+                        canvas.SetOrigin( x, y - h );
+                        canvas.MoveTo( x, y + h );
                     }
                     filled = false;
                     break;
                 case "plus":
-                    canvas.MoveTo( x, y - h );
-                    canvas.LineTo( x, y + h );
-                    canvas.MoveTo( x - h, y );
-                    canvas.LineTo( x + h, y );
+                    canvas.SetOrigin( x, y - h );
+                    canvas.MoveTo( x, y + h );
+                    canvas.SetOrigin( x - h, y );
+                    canvas.MoveTo( x + h, y );
                     filled = false;
                     break;
                 default:
-                    canvas.Rect( x - h, y - h, x + h, y + h );
+                    canvas.LineTo( x - h, y - h, x + h, y + h );
                     break;
             }
 
             if ( filled && stroked )
-                canvas.FillAndStrokePath();
+                canvas.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
             else if ( filled )
                 canvas.FillPath();
             else if ( stroked )
                 canvas.StrokePath();
             else
-                canvas.EndPath();
+                canvas.SetFillMode( Dalronia.Drawing.PenStyle.None );
         }
     }
 }

@@ -4,6 +4,7 @@ using Dalronia.PresentationExport;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial {
+	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
 	using ConfigNode = Dalronia.Numbering.StyledElement;
 	using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
 	using TextElement = Dalronia.Charting.XmlText;
@@ -91,7 +92,7 @@ namespace Dalronia.Charting.Radial {
 					}
 					break;
 			}
-			var state = canvas.Save();
+			var state = canvas.SaveState();
 			ApplyStroke(renderer, canvas);
 
 			switch (Shape) {
@@ -124,9 +125,9 @@ namespace Dalronia.Charting.Radial {
 									intercept;
 								yAtMax = slope * maxX + intercept;
 								canvas.
-									MoveTo(hor.ValueToX(minX),
+									SetOrigin(hor.ValueToX(minX),
 										vert.ValueToY(yAtMin));
-								canvas.LineTo(
+								canvas.MoveTo(
 									hor.ValueToX(maxX),
 									vert.ValueToY(yAtMax));
 								canvas.StrokePath();
@@ -139,11 +140,11 @@ namespace Dalronia.Charting.Radial {
 							// Each category slot is Width/n wide and its centre lies half a slot
 							// in, so the line runs from the centre of the first slot to the centre
 							// of the last one.
-							left = canvas.BBox.Left +
-								canvas.BBox.Width /
+							left = canvas.Bounds.Left +
+								canvas.Bounds.Width /
 								(series.LastIndex + 1) / 2;
-							right = canvas.BBox.Right -
-								canvas.BBox.Width /
+							right = canvas.Bounds.Right -
+								canvas.Bounds.Width /
 								(series.LastIndex + 1) / 2;
 
 							// Category x values start at 1, so the fitted line is evaluated at 1
@@ -152,9 +153,9 @@ namespace Dalronia.Charting.Radial {
 
 							yLast = slope *
 								(series.LastIndex + 1) + intercept;
-							canvas.MoveTo(left,
+							canvas.SetOrigin(left,
 								renderer.Scale.ValueToY(yFirst));
-							canvas.LineTo(right,
+							canvas.MoveTo(right,
 								renderer.Scale.ValueToY(yLast));
 							canvas.StrokePath();
 							break;
@@ -208,10 +209,10 @@ namespace Dalronia.Charting.Radial {
 												a *
 												Math.Exp(b1 *
 													tn);
-											canvas.MoveTo(
+											canvas.SetOrigin(
 												hor.ValueToX(t),
 												vert.ValueToY(yn));
-											canvas.LineTo(
+											canvas.MoveTo(
 												hor.ValueToX(tn),
 												vert.ValueToY(yt));
 										}
@@ -240,16 +241,16 @@ namespace Dalronia.Charting.Radial {
 										// Category t maps to the slot centre Left +
 										// (Width/n)/2·(2t - 1); for example, t = 1 gives the
 										// middle of the first slot.
-										canvas.MoveTo(
-											canvas.BBox.Left +
-												canvas.BBox.Width /
+										canvas.SetOrigin(
+											canvas.Bounds.Left +
+												canvas.Bounds.Width /
 												(series.LastIndex + 1) /
 												2 *
 												(2 * t - 1),
 											renderer.Scale.ValueToY(yn));
-										canvas.LineTo(
-											canvas.BBox.Left +
-												canvas.BBox.Width /
+										canvas.MoveTo(
+											canvas.Bounds.Left +
+												canvas.Bounds.Width /
 												(series.LastIndex + 1) /
 												2 *
 												(2 * tn - 1),
@@ -308,10 +309,10 @@ namespace Dalronia.Charting.Radial {
 												Math.Log(
 													tn) +
 												b2;
-											canvas.MoveTo(
+											canvas.SetOrigin(
 												hor.ValueToX(t),
 												vert.ValueToY(yn));
-											canvas.LineTo(
+											canvas.MoveTo(
 												hor.ValueToX(tn),
 												vert.ValueToY(yt));
 										}
@@ -338,16 +339,16 @@ namespace Dalronia.Charting.Radial {
 											a2 *
 											Math.Log(tn) +
 											b2;
-										canvas.MoveTo(
-											canvas.BBox.Left +
-												canvas.BBox.Width /
+										canvas.SetOrigin(
+											canvas.Bounds.Left +
+												canvas.Bounds.Width /
 												(series.LastIndex + 1) /
 												2 *
 												(2 * t - 1),
 											renderer.Scale.ValueToY(yn));
-										canvas.LineTo(
-											canvas.BBox.Left +
-												canvas.BBox.Width /
+										canvas.MoveTo(
+											canvas.Bounds.Left +
+												canvas.Bounds.Width /
 												(series.LastIndex + 1) /
 												2 *
 												(2 * tn - 1),
@@ -406,10 +407,10 @@ namespace Dalronia.Charting.Radial {
 												Math.Pow(
 													tn,
 													b3);
-											canvas.MoveTo(
+											canvas.SetOrigin(
 												hor.ValueToX(t),
 												vert.ValueToY(yn));
-											canvas.LineTo(
+											canvas.MoveTo(
 												hor.ValueToX(tn),
 												vert.ValueToY(yt));
 										}
@@ -436,16 +437,16 @@ namespace Dalronia.Charting.Radial {
 											a3 *
 											Math.Pow(tn,
 												b3);
-										canvas.MoveTo(
-											canvas.BBox.Left +
-												canvas.BBox.Width /
+										canvas.SetOrigin(
+											canvas.Bounds.Left +
+												canvas.Bounds.Width /
 												(series.LastIndex + 1) /
 												2 *
 												(2 * t - 1),
 											renderer.Scale.ValueToY(yn));
-										canvas.LineTo(
-											canvas.BBox.Left +
-												canvas.BBox.Width /
+										canvas.MoveTo(
+											canvas.Bounds.Left +
+												canvas.Bounds.Width /
 												(series.LastIndex + 1) /
 												2 *
 												(2 * tn - 1),
@@ -488,10 +489,10 @@ namespace Dalronia.Charting.Radial {
 											y[i + 1])
 											/
 											2;
-									canvas.MoveTo(
+									canvas.SetOrigin(
 										horizontal.ValueToX(x1),
 										vertical.ValueToY(y1));
-									canvas.LineTo(
+									canvas.MoveTo(
 										horizontal.ValueToX(x2),
 										vertical.ValueToY(y2));
 								}
@@ -518,17 +519,17 @@ namespace Dalronia.Charting.Radial {
 										2;
 								// Index i is zero-based here, so (2i + 1) gives the centre of slot
 								// i, and the segment ends at the centre of slot i + 1.
-								canvas.MoveTo(
-									canvas.BBox.Left +
-										canvas.BBox.Width /
+								canvas.SetOrigin(
+									canvas.Bounds.Left +
+										canvas.Bounds.Width /
 										(series.LastIndex + 1) /
 										2 *
 										(2 * i + 1),
 									renderer.Scale.ValueToY(
 										y1));
-								canvas.LineTo(
-									canvas.BBox.Left +
-										canvas.BBox.Width /
+								canvas.MoveTo(
+									canvas.Bounds.Left +
+										canvas.Bounds.Width /
 										(series.LastIndex + 1) /
 										2 *
 										(2 * i + 3),

@@ -97,8 +97,8 @@ namespace Dalronia.Diagrams.Shapes
 
             // The saved state must be restored after the children are processed, so that the arrow
             // transform does not leak into later drawing.
-            int state = convertor.Destination.Save();
-            convertor.Destination.ConcatTransform(
+            int state = convertor.Destination.SaveState();
+            convertor.Destination.ConcatMatrix(
                 new AffineMatrix(
                     1, 0, 0, 1,
                     (ox + (yAxisOffset / 2) * (fry - oy)) * DrawingMlConverter.AngleScale,

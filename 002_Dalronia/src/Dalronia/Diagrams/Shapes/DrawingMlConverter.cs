@@ -18,6 +18,9 @@ using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Diagrams.Shapes {
+	using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
+	using PageContext = Dalronia.Publisher.Layout.PropertyBinding;
 	using StyledElement = Dalronia.Numbering.StyledElement;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using ConverterContext = Dalronia.Components.ComponentGroup;
@@ -93,15 +96,15 @@ namespace Dalronia.Diagrams.Shapes {
 			var dest = new PageSet(node.Content.Source);
 
 			var page = new PageContext(dest, bounds);
-			dest.Pages.Add(page);
+			dest.Blocks.Add(page);
 
-			var id = renderContext.BeginItem(bounds, page);
+			var id = renderContext.Open(bounds, page);
 
 			var sourceXML = (StyledElement)node;
 
 			// Without a destination nothing is drawn, but the item is still opened and skipped so
 			// the render context stays balanced.
-			if (renderContext.Dest != null) {
+			if (renderContext.Source != null) {
 
 				var drawingElement = sourceXML.n759C(268438181) ?? sourceXML.n759C(268435618);
 
@@ -118,7 +121,7 @@ namespace Dalronia.Diagrams.Shapes {
 					h *= AngleScale;
 
 					var bbox = new BoundingBox(0, 0, w, h);
-					renderContext.Dest.BBox = bbox;
+					renderContext.Source.Bounds = bbox;
 
 					var graphicEl = drawingElement.n759C(620759355);
 
@@ -148,7 +151,7 @@ namespace Dalronia.Diagrams.Shapes {
 						var height = ((NumberAttribute)sourceXML.Attributes[486541687]).Number;
 
 						var bbox = new BoundingBox(0,0,width,height);
-						renderContext.Dest.BBox = bbox;
+						renderContext.Source.Bounds = bbox;
 
 						var drawingML = new ShapeRenderer(renderContext, log, resolver, node.Content.Source, context) {NodeMap = presetShapeNodes };
 						drawingML.CurrentNode = sourceXML;
@@ -158,14 +161,14 @@ namespace Dalronia.Diagrams.Shapes {
 
 				// Only the first page's box is checked; when it is still unset, the page takes the
 				// box set by the drawing.
-				if (dest.Pages[0].BBox == null) {
-					page.BBox = renderContext.Dest.BBox;
+				if (dest.Blocks[0].DefaultValue == null) {
+					page.DefaultValue = renderContext.Source.Bounds;
 				}
 			}
 
-			renderContext.SkipItem(id);
+			renderContext.Close(id);
 			// The same page object is added a second time, so Pages holds it twice on return.
-			dest.Pages.Add(page);
+			dest.Blocks.Add(page);
 			return dest;
 		}
 

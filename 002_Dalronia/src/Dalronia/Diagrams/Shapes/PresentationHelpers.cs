@@ -10,6 +10,7 @@ using Dalronia.Charting.Radial;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Diagrams.Shapes {
+	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
 	using DocNode = Dalronia.Numbering.StyledElement;
 	using Alignment2 = Dalronia.Charting.Radial.Alignment2;
 	using NodeAttribute = Dalronia.Xml.IAttribute;
@@ -24,6 +25,21 @@ namespace Dalronia.Diagrams.Shapes {
 			size.Width *= 0.65f;
 			size.Height *= 0.65f;
 			return size;
+		}
+
+		/// <summary>
+		/// The engine canvas paints by PenStyle (Fill = 1, Stroke = 2); the shape readers choose by
+		/// PaintMode (Stroke = 1, Fill = 2): the same two bits, swapped.
+		/// </summary>
+		public static Dalronia.Drawing.PenStyle ToPenStyle(Dalronia.Drawing.PaintMode mode) {
+			Dalronia.Drawing.PenStyle style = Dalronia.Drawing.PenStyle.None;
+			if((mode & Dalronia.Drawing.PaintMode.Fill) != 0) {
+				style |= Dalronia.Drawing.PenStyle.Fill;
+			}
+			if((mode & Dalronia.Drawing.PaintMode.Stroke) != 0) {
+				style |= Dalronia.Drawing.PenStyle.Stroke;
+			}
+			return style;
 		}
 
 		public static bool ReadToggle(DocNode node) {
@@ -260,7 +276,7 @@ namespace Dalronia.Diagrams.Shapes {
 			ColorValue effectiveLine;
 
 			// State is saved so line width and colours set here do not leak to later drawing.
-			savedState = pdfDoc.Save();
+			savedState = pdfDoc.SaveState();
 			fillNode = node.SelectSingleNode(new int[] { 318772163, 620761939 });
 			lineNode = node.SelectSingleNode(new int[] { 318772163, 620760123, 620761939 });
 			// Colours in the node override the fill and outline passed in.
@@ -271,7 +287,7 @@ namespace Dalronia.Diagrams.Shapes {
 			if(effectiveFill != null || effectiveLine != null) {
 				// The path is built only when something will paint it.
 				pdfDoc.SetLineWidth(0.5);
-				pdfDoc.Rect(rect);
+				pdfDoc.AddRectangle(rect);
 			}
 			if(effectiveFill != null) {
 				pdfDoc.SetFillColor(effectiveFill);
@@ -280,7 +296,7 @@ namespace Dalronia.Diagrams.Shapes {
 				pdfDoc.SetStrokeColor(effectiveLine);
 			}
 			if(effectiveFill != null && effectiveLine != null) {
-				pdfDoc.FillAndStrokePath();
+				pdfDoc.SetFillMode(Dalronia.Drawing.PenStyle.FillStroke);
 			} else if(effectiveFill != null) {
 				pdfDoc.FillPath();
 			} else if(effectiveLine != null) {

@@ -28,7 +28,7 @@ namespace Dalronia.Diagrams.Shapes
             if ( count == 0 )
                 return;
 
-            BoundingBox box = convertor.Destination.BBox;
+            BoundingBox box = convertor.Destination.Bounds;
             double width = box.Width / DrawingMlConverter.AngleScale;
             double height = box.Height / DrawingMlConverter.AngleScale;
             double centerX = width / 2;

@@ -75,14 +75,14 @@ namespace Dalronia.Diagrams.Shapes {
 			}
 
 			//draw shape and move to the center
-			var oldMatrix = drawingML.Destination.Save();
+			var oldMatrix = drawingML.Destination.SaveState();
 			{
 				// Translates to the box's lower-left corner, then flips the y axis and shifts by
 				// the height so that shape coordinates grow downward, e.g. centre 100 with width
 				// 40 starts the shape at 80.
 				var xMatrix = new AffineMatrix(1, 0, 0, 1, (centerX - layoutW / 2) * DrawingMlConverter.AngleScale, (centerY - layoutH / 2) * DrawingMlConverter.AngleScale);
 
-				drawingML.Destination.ConcatTransform(xMatrix.Multiply(new AffineMatrix(1, 0, 0, -1, 0, layoutH * DrawingMlConverter.AngleScale)));
+				drawingML.Destination.ConcatMatrix(xMatrix.Multiply(new AffineMatrix(1, 0, 0, -1, 0, layoutH * DrawingMlConverter.AngleScale)));
 				drawingML.ApplyStrokeColor(dataElement, element, Number, ShapeRenderer.ScalePhase.Outer);
 				drawingML.ApplyStrokeWidth(dataElement, element, Number, ShapeRenderer.ScalePhase.Outer);
 				drawingML.ProcessChildren(shapeType, ShapeRenderer.ScalePhase.Outer);

@@ -8,6 +8,9 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Diagrams.Shapes
 {
+	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+	using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
 	using DocNode = Dalronia.Numbering.StyledElement;
 	using ConversionContext = Dalronia.Components.ComponentGroup;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
@@ -22,8 +25,8 @@ namespace Dalronia.Diagrams.Shapes
         private Log m_log;
         private Dalronia.IO.FileProvider mp_readerHolder;
         private Dalronia.IO.DataSource mp_currentReader;
-        private Dalronia.Publisher.Rendering.IRenderContext m_drawingTemplate;
-        private Dalronia.Publisher.Rendering.StateTrackingCanvas mp_container;
+        private IRenderContext m_drawingTemplate;
+        private StateTrackingCanvas mp_container;
         internal DocNode CurrentNode;
         private Dictionary<string, DocNode> m_slideLayout;
         private ShapeContext m_shared;
@@ -40,12 +43,12 @@ namespace Dalronia.Diagrams.Shapes
         /// <param name="theReaderHolder"></param>
         /// <param name="theCurrentReader"></param>
         /// <param name="theVariables"></param>
-        public ShapeRenderer(Dalronia.Publisher.Rendering.IRenderContext theDrawingTemplate, 
+        public ShapeRenderer(IRenderContext theDrawingTemplate, 
             Log theLog, Dalronia.IO.FileProvider theReaderHolder, 
             Dalronia.IO.DataSource theCurrentReader,ConversionContext theVariables)
         {
             m_drawingTemplate = theDrawingTemplate;
-            mp_container = theDrawingTemplate.Dest;
+            mp_container = theDrawingTemplate.Source;
             m_log = theLog;
             mp_readerHolder = theReaderHolder;
             mp_currentReader = theCurrentReader;
@@ -63,7 +66,7 @@ namespace Dalronia.Diagrams.Shapes
         /// <summary>
         /// The target for drawing elements.
         /// </summary>
-        public Dalronia.Publisher.Rendering.StateTrackingCanvas Destination
+        public StateTrackingCanvas Destination
         {
             get { return mp_container; }
         }
@@ -110,7 +113,7 @@ namespace Dalronia.Diagrams.Shapes
                 extViewBounds = new BoundingBox(x, y, x + cx, y + cy);
                 // The fit to the container comes first. Rotation and flips are multiplied onto it
                 // afterwards, all expressed in the box's own coordinates.
-                firstTransform = FitMatrix(extViewBounds, mp_container.BBox);
+                firstTransform = FitMatrix(extViewBounds, mp_container.Bounds);
 
                 if (transformNode.Attributes[4470] != null)
                 {
@@ -300,28 +303,28 @@ namespace Dalronia.Diagrams.Shapes
                                 var context = m_drawingTemplate.Parent as Dalronia.Layout.Formatting.ContentFormatter;
 
                                 #region copy
-                                Dalronia.Publisher.Rendering.ImageLayout layout = new Dalronia.Publisher.Rendering.ImageLayout(m_drawingTemplate.Dest.BBox,
-                                    m_drawingTemplate.Target, m_drawingTemplate.Log);
-                                Dalronia.PresentationExport.PresentationDocument layout2 = new Dalronia.PresentationExport.PresentationDocument(context.Source, context.Document2,
+                                Dalronia.Publisher.Rendering.ImageLayout layout = new Dalronia.Publisher.Rendering.ImageLayout(m_drawingTemplate.Source.Bounds,
+                                    m_drawingTemplate.Factory, m_drawingTemplate.Log);
+                                Dalronia.PresentationExport.PresentationDocument layout2 = new Dalronia.PresentationExport.PresentationDocument(context.Stream, context.Document2,
                                     null, layout, context.Options, context.Settings, null);
                                 // The slide, the formatter and the page all take the same bounds
                                 // as the destination, so the slide fills the canvas one to one.
-                                layout2.SlideBounds = new BoundingBox(m_drawingTemplate.Dest.BBox.Left, m_drawingTemplate.Dest.BBox.Bottom,
-                                    m_drawingTemplate.Dest.BBox.Right, m_drawingTemplate.Dest.BBox.Top);
+                                layout2.SlideBounds = new BoundingBox(m_drawingTemplate.Source.Bounds.Left, m_drawingTemplate.Source.Bounds.Bottom,
+                                    m_drawingTemplate.Source.Bounds.Right, m_drawingTemplate.Source.Bounds.Top);
                                 Dalronia.PresentationExport.ThemeProcessor data = new Dalronia.PresentationExport.ThemeProcessor
                                 {
                                     Colors = context.Template.colors
                                 };
                                 layout2.RootSlide = data;
-                                layout2.Formatter.SetBounds(new BoundingBox(m_drawingTemplate.Dest.BBox.Left, m_drawingTemplate.Dest.BBox.Bottom,
-                                    m_drawingTemplate.Dest.BBox.Right, m_drawingTemplate.Dest.BBox.Top));
+                                layout2.Formatter.SetBounds(new BoundingBox(m_drawingTemplate.Source.Bounds.Left, m_drawingTemplate.Source.Bounds.Bottom,
+                                    m_drawingTemplate.Source.Bounds.Right, m_drawingTemplate.Source.Bounds.Top));
                                 Dalronia.PresentationExport.Document2 slide = new Dalronia.PresentationExport.Document2(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[r].GetTargetPart(), layout2);
 
                                 Dalronia.PresentationExport.PageItem gt = new Dalronia.PresentationExport.PageItem(layout2,
-                                    new BoundingBox(m_drawingTemplate.Dest.BBox.Left, m_drawingTemplate.Dest.BBox.Bottom,
-                                    m_drawingTemplate.Dest.BBox.Right, m_drawingTemplate.Dest.BBox.Top), slide);
+                                    new BoundingBox(m_drawingTemplate.Source.Bounds.Left, m_drawingTemplate.Source.Bounds.Bottom,
+                                    m_drawingTemplate.Source.Bounds.Right, m_drawingTemplate.Source.Bounds.Top), slide);
                                 layout2.SlidePages.Add(gt);
-                                layout2.Pages.Add(gt);
+                                layout2.Blocks.Add(gt);
                                 // The page and slide are registered before ProcessSlide and
                                 // Process run, since those run over the registered lists.
                                 layout2.Slides.Add(slide);
@@ -330,7 +333,7 @@ namespace Dalronia.Diagrams.Shapes
                                 layout2.Process();
                                 #endregion
 
-                                m_drawingTemplate.Dest.DrawCanvasLayers(((Dalronia.Publisher.Rendering.IRenderContext)layout).Dest, m_drawingTemplate.Dest.BBox);
+                                m_drawingTemplate.Source.DrawSubContext(((IRenderContext)layout).Source, m_drawingTemplate.Source.Bounds);
                             }
                         }
                     }
@@ -694,7 +697,7 @@ namespace Dalronia.Diagrams.Shapes
             // The width is scaled by its own transformed length so it keeps the intended width
             // after the canvas transform. Example: weight 2 mapped to length 4 gives 2 / 4 * 2 =
             // 1, which is drawn as 2.
-            Destination.SetLineWidth(weight/mp_container.State.Matrix.TransformDistance(weight)*weight);
+            Destination.SetLineWidth(weight/mp_container.State.StartArrow2.TransformDistance(weight)*weight);
         }
 
         /// <summary>
@@ -779,11 +782,11 @@ namespace Dalronia.Diagrams.Shapes
                     hisReader.Tag = new Dalronia.IO.DataSource.DataSourceCallback(picturesRel.Process);
                     hisReader.ValidationResult = new bool?(picturesRel.IsPassThrough);
 
-                    Dalronia.Publisher.Paging.PageSet doc = mp_container.Context.
-                                                        Resources.LoadImage(hisReader, m_log, null);
-                    BoundingBox firstBBox = new BoundingBox(mp_container.BBox.Left, mp_container.BBox.Bottom,
-                        mp_container.BBox.Right, mp_container.BBox.Top);
-                    BoundingBox secondBBox = doc.Pages[0].BBox;
+                    PageSet doc = mp_container.Host.
+                                                        Resources.GetOrAppend(hisReader, m_log, null);
+                    BoundingBox firstBBox = new BoundingBox(mp_container.Bounds.Left, mp_container.Bounds.Bottom,
+                        mp_container.Bounds.Right, mp_container.Bounds.Top);
+                    BoundingBox secondBBox = doc.Blocks[0].DefaultValue;
                     Dalronia.Drawing.Matrix2 mmatrix;
 
                     // Paths with this prefix are fitted with FitMatrix; all others use FitRect
@@ -799,26 +802,26 @@ namespace Dalronia.Diagrams.Shapes
 
                     // Save and RestoreTo bracket the transform and clip so they do not leak into
                     // later drawing.
-                    int mode = mp_container.Save();
+                    int mode = mp_container.SaveState();
                     Dalronia.Drawing.Graphics.ClipPath<double> maskPath = new Dalronia.Drawing.Graphics.ClipPath<double>();
                     maskPath.Rect(firstBBox.Left, firstBBox.Bottom, firstBBox.Right, firstBBox.Top);
 
                     if (thePosition != null)
                     {
-                        mp_container.ConcatTransform(thePosition);
+                        mp_container.ConcatMatrix(thePosition);
                     }
 
                     // The four container corners are recorded after the position transform, so the
                     // bounds follow a rotated or flipped placement.
-                    mp_container.Extend(firstBBox.Left, firstBBox.Top, 0);
-                    mp_container.Extend(firstBBox.Right, firstBBox.Bottom, 0);
-                    mp_container.Extend(firstBBox.Left, firstBBox.Bottom, 0);
-                    mp_container.Extend(firstBBox.Right, firstBBox.Top, 0);
+                    mp_container.DrawCircle(firstBBox.Left, firstBBox.Top, 0);
+                    mp_container.DrawCircle(firstBBox.Right, firstBBox.Bottom, 0);
+                    mp_container.DrawCircle(firstBBox.Left, firstBBox.Bottom, 0);
+                    mp_container.DrawCircle(firstBBox.Right, firstBBox.Top, 0);
                     // The clip is set before the image transform, so cropping happens to the
                     // container box rather than the image's own box.
                     mp_container.IntersectClip(maskPath);
-                    mp_container.ConcatTransform(mmatrix);
-                    mp_container.DrawCanvasLayers(doc.Pages[0].Dest, doc.Pages[0].BBox);
+                    mp_container.ConcatMatrix(mmatrix);
+                    mp_container.DrawSubContext(doc.Blocks[0].Source, doc.Blocks[0].DefaultValue);
                     mp_container.RestoreTo(mode);
                 }
             }
@@ -904,8 +907,8 @@ namespace Dalronia.Diagrams.Shapes
             }
             // Every transform and width change made here is undone by RestoreTo at the end, so one
             // path never affects the next.
-            int mode = mp_container.Save();
-            mp_container.ConcatTransform(new Dalronia.Drawing.Matrix2(px, 0, 0, py, 0, 0));
+            int mode = mp_container.SaveState();
+            mp_container.ConcatMatrix(new Dalronia.Drawing.Matrix2(px, 0, 0, py, 0, 0));
             // The stroke width is divided by the combined scale so the stretch applied above does
             // not thicken outlines. With px = py = 3 the width is divided by about 4.24.
             mp_container.SetLineWidth(mp_container.State.StrokeWidth / System.Math.Sqrt(px * px + py * py));
@@ -920,7 +923,7 @@ namespace Dalronia.Diagrams.Shapes
                     Dalronia.Xml.IXmlNode settings = ((DocNode)sett).FindChild(620761204);
                     referenceLength1 = settings.Attributes[6057] as Dalronia.Xml.Attributes.LengthAttribute;
                     referenceLength2 = settings.Attributes[6091] as Dalronia.Xml.Attributes.LengthAttribute;
-                    mp_container.MoveTo(px = referenceLength1.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) *
+                    mp_container.SetOrigin(px = referenceLength1.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) *
                         DrawingMlConverter.AngleScale, py = referenceLength2.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale);
                 }
                 else if (sett.Name.LocalName.Id == 3144)
@@ -928,7 +931,7 @@ namespace Dalronia.Diagrams.Shapes
                     Dalronia.Xml.IXmlNode settings = ((DocNode)sett).FindChild(620761204);
                     referenceLength1 = settings.Attributes[6057] as Dalronia.Xml.Attributes.LengthAttribute;
                     referenceLength2 = settings.Attributes[6091] as Dalronia.Xml.Attributes.LengthAttribute;
-                    mp_container.LineTo(px = referenceLength1.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale,
+                    mp_container.MoveTo(px = referenceLength1.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale,
                         py = referenceLength2.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale);
                 }
                 else if (sett.Name.LocalName.Id == 256)
@@ -952,7 +955,7 @@ namespace Dalronia.Diagrams.Shapes
                     double c = px - a * System.Math.Cos(lambda1);
                     double d = py + b * System.Math.Sin(lambda1);
                     // A negative sweep selects the opposite arc direction.
-                    mp_container.EllipticArc(c, d, a, b, -lambda1, -lambda3, (lambda2 >= 0 ? 0 : 1) == 1 ? true : false);
+                    mp_container.AddRoundedRectangle(c, d, a, b, -lambda1, -lambda3, (lambda2 >= 0 ? 0 : 1) == 1 ? true : false);
                     // The pen moves to the arc's end point so the next segment continues from
                     // there.
                     px = c + a * System.Math.Cos(lambda3);
@@ -972,7 +975,7 @@ namespace Dalronia.Diagrams.Shapes
                         .GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale;
                     py = ((LengthAttribute) sett.Children[2].Attributes[6091] )
                         .GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale;
-                    mp_container.CurveTo(referenceLength1.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * 
+                    mp_container.SetLastPoint(referenceLength1.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * 
                         DrawingMlConverter.AngleScale, referenceLength2.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale, cX2, cY2,
                         px, py);
                 }
@@ -984,7 +987,7 @@ namespace Dalronia.Diagrams.Shapes
                         .GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale;
                     py = ((LengthAttribute) sett.Children[1].Attributes[6091] )
                         .GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale;
-                    mp_container.QuadTo(referenceLength1.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale,
+                    mp_container.QuadraticCurveTo(referenceLength1.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale,
                         referenceLength2.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, this, singleFill) * DrawingMlConverter.AngleScale, px, py);
                 }
                 else if (sett.Name.LocalName.Id == 880)
@@ -1005,7 +1008,7 @@ namespace Dalronia.Diagrams.Shapes
             {
                 paintMode &= Dalronia.Drawing.PaintMode.Stroke;
             }
-            Destination.PaintPath(paintMode);
+            Destination.SetFillMode(PresentationHelpers.ToPenStyle(paintMode));
             mp_container.RestoreTo(mode);
         }
 #pragma warning disable 1591
