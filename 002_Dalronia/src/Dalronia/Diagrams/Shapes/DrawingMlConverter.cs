@@ -19,6 +19,8 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Diagrams.Shapes {
 	using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+	using IProcessor = Dalronia.Publisher.ITransformStep;
+	using INamedItem = Dalronia.Publisher.INamed;
 	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
 	using PageContext = Dalronia.Publisher.Layout.PropertyBinding;
 	using StyledElement = Dalronia.Numbering.StyledElement;
@@ -75,7 +77,7 @@ namespace Dalronia.Diagrams.Shapes {
 			get { return "DrawingML"; }
 		}
 
-		public bool IsEnabled {
+		public bool CanExport {
 			// Returns false, so this processor reports itself as disabled.
 			get { return false; }
 		}
@@ -84,11 +86,11 @@ namespace Dalronia.Diagrams.Shapes {
 			get { return null; }
 		}
 
-		public TagMap<Tag, Tag> Mappings {
+		public ChainedDictionary<Tag, Tag> TagMap2 {
 			get { return mappings; }
 		}
 
-		public ElementDefinition[] Attachments {
+		public ElementDefinition[] Handlers {
 			get { return attachments; }
 		}
 
