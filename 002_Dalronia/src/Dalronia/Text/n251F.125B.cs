@@ -1145,6 +1145,8 @@ namespace Dalronia.Text {
 		IgnoreAroundSeparator = 5,
 		// The name StyleBuilder gives the treatment of white-space "normal" and "nowrap".
 		Wrap = IgnoreAroundSeparator,
+		// The Word default text format's treatment (ReportFormatter): a value of its own.
+		Auto = 6,
 	}
 
 	/// <summary>
@@ -1159,6 +1161,8 @@ namespace Dalronia.Text {
 		TreatAsZeroWidthSpace = 4,
 		// The name StyleBuilder gives the treatment of white-space "normal" and "nowrap".
 		Collapse = TreatAsSpace,
+		// The Word default text format's treatment (ReportFormatter): a value of its own.
+		Auto = 5,
 	}
 
 	/// <summary>
@@ -1174,6 +1178,8 @@ namespace Dalronia.Text {
 		Auto = Capitalize,
 		InterWord = Uppercase,
 		Distribute = Lowercase,
+		// The Word default text format's value (ReportFormatter): a value of its own.
+		Distributed = 4,
 	}
 
 	/// <summary>

@@ -15,7 +15,7 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// <![CDATA[Префикс пространства имён XML документа.]]>
 		/// </summary>
-		private readonly Tag prefix;
+		private Tag prefix;
 
 		/// <summary>
 		/// <![CDATA[Имя XML элемента.]]>
@@ -60,6 +60,7 @@ namespace Dalronia.Xml
 		public Tag Namespace
 		{
 			get { return this.prefix; }
+			set { this.prefix = value; }
 		}
 
 		/// <summary>

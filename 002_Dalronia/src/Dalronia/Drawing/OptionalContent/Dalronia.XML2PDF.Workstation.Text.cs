@@ -67,7 +67,7 @@ namespace Dalronia.Text
 		Collapsed = 1 << 22,
 		ShowHyphen = 1 << 23,
 		LineStart = 1 << 24,
-		Hyphenate = 1 << 25,
+		Hyphenate = HyphenBreak,
 		// The character type of a run as the text span's length rules switch on it (LayoutBox.CellStyle; twin
 		// TextFlags.Choice/TypeMask): a choice point (nothing sets it yet) and the type mask (Space or choice).
 		n4E51 = 1 << 26,
