@@ -56,55 +56,55 @@ namespace Dalronia.Formatting
 
                     switch (attribute.Key.Id)
                     {
-                        case 3887:
+                        case 576:
                             ReadLength(attribute, owner.Edges.Left, 5);
                             break;
-                        case 3883:
+                        case 572:
                             ReadLength(attribute, owner.Edges.Bottom, 5);
                             break;
-                        case 3888:
+                        case 577:
                             ReadLength(attribute, currentOwner.Edges.Right, 5);
                             break;
-                        case 3892:
+                        case 581:
                             ReadLength(attribute, currentOwner.Edges.Top, 5);
                             break;
-                        case 3880:
+                        case 569:
                             ReadLength(attribute, currentOwner.Edges.Before, 4);
                             break;
-                        case 3882:
+                        case 571:
                             ReadLength(attribute, currentOwner.Edges.Before, 6);
                             break;
-                        case 3881:
+                        case 570:
                             ReadConditionality(attribute, currentOwner.Edges.Before, 6);
                             break;
-                        case 3877:
+                        case 566:
                             ReadLength(attribute, currentOwner.Edges.After, 4);
                             break;
-                        case 3879:
+                        case 568:
                             ReadLength(attribute, currentOwner.Edges.After, 6);
                             break;
-                        case 3878:
+                        case 567:
                             ReadConditionality(attribute, currentOwner.Edges.After, 6);
                             break;
-                        case 3889:
+                        case 578:
                             ReadLength(attribute, currentOwner.Edges.Start, 4);
                             break;
-                        case 3891:
+                        case 580:
                             ReadLength(attribute, currentOwner.Edges.Start, 6);
                             break;
-                        case 3890:
+                        case 579:
                             ReadConditionality(attribute, currentOwner.Edges.Start, 6);
                             break;
-                        case 3884:
+                        case 573:
                             ReadLength(attribute, currentOwner.Edges.End, 4);
                             break;
-                        case 3886:
+                        case 575:
                             ReadLength(attribute, currentOwner.Edges.End, 6);
                             break;
-                        case 3885:
+                        case 574:
                             ReadConditionality(attribute, currentOwner.Edges.End, 6);
                             break;
-                        case 3876:
+                        case 565:
                             ReadShorthand(attribute, 1);
                             break;
                     }
@@ -178,7 +178,7 @@ namespace Dalronia.Formatting
                     switch (value.Type)
                     {
                         case -6:
-                            var items = (ArrayAttribute)value;
+                            var items = (Dalronia.Xml.Attributes.ListValue)value;
                             int i;
                             // The loop has an empty body; it only counts items until the first
                             // null.

@@ -70,103 +70,103 @@ namespace Dalronia.Formatting
                 {
                     switch (kv.Key.Id)
                     {
-                        case 1425:
+                        case 5055:
                             ApplyEdge(kv, which.Bottom, which, 0);
                             break;
-                        case 1426:
+                        case 5056:
                             ApplyEdge(kv, which.Top, which, 0);
                             break;
-                        case 1822:
+                        case 235:
                             ApplyIndent(kv, node.Edges.End, vertical, 5);
                             break;
-                        case 4997:
+                        case 713:
                             ApplyLength(kv, which.Before, vertical, 3);
                             break;
-                        case 5000:
+                        case 716:
                             ApplyMinimum(kv, which.Before, vertical, 4);
                             break;
-                        case 5001:
+                        case 717:
                             ApplyMaximum(kv, which.Before, vertical, 4);
                             break;
-                        case 4999:
+                        case 715:
                             ApplyStretch(kv, which.Before, vertical, 4);
                             break;
-                        case 5002:
+                        case 718:
                             ApplyCount(kv, which.Before, vertical, 4);
                             break;
-                        case 4998:
+                        case 714:
                             ApplyFlag(kv, which.Before, vertical, 4);
                             break;
-                        case 4991:
+                        case 707:
                             ApplyLength(kv, which.After, vertical, 3);
                             break;
-                        case 4994:
+                        case 710:
                             ApplyMinimum(kv, which.After, vertical, 4);
                             break;
-                        case 4995:
+                        case 711:
                             ApplyMaximum(kv, which.After, vertical, 4);
                             break;
-                        case 4993:
+                        case 709:
                             ApplyStretch(kv, which.After, vertical, 4);
                             break;
-                        case 4996:
+                        case 712:
                             ApplyCount(kv, which.After, vertical, 4);
                             break;
-                        case 4992:
+                        case 708:
                             ApplyFlag(kv, which.After, vertical, 4);
                             break;
-                        case 5010:
+                        case 725:
                             ApplyLength(kv, which.Start, stackable, 3);
                             break;
-                        case 5013:
+                        case 728:
                             ApplyMinimum(kv, which.Start, stackable, 4);
                             break;
-                        case 5014:
+                        case 729:
                             ApplyMaximum(kv, which.Start, stackable, 4);
                             break;
-                        case 5012:
+                        case 727:
                             ApplyStretch(kv, which.Start, stackable, 4);
                             break;
-                        case 5015:
+                        case 730:
                             ApplyCount(kv, which.Start, stackable, 4);
                             break;
-                        case 5011:
+                        case 726:
                             ApplyFlag(kv, which.Start, stackable, 4);
                             break;
-                        case 5003:
+                        case 719:
                             ApplyLength(kv, which.End, stackable, 3);
                             break;
-                        case 5006:
+                        case 722:
                             ApplyMinimum(kv, which.End, stackable, 4);
                             break;
-                        case 5007:
+                        case 723:
                             ApplyMaximum(kv, which.End, stackable, 4);
                             break;
-                        case 5005:
+                        case 721:
                             ApplyStretch(kv, which.End, stackable, 4);
                             break;
-                        case 5008:
+                        case 724:
                             ApplyCount(kv, which.End, stackable, 4);
                             break;
-                        case 5004:
+                        case 720:
                             ApplyFlag(kv, which.End, stackable, 4);
                             break;
-                        case 3248:
+                        case 465:
                             ApplyEdge(kv, which.Top, which, 6);
                             break;
-                        case 3247:
+                        case 464:
                             ApplyEdge(kv, which.Right, which, 6);
                             break;
-                        case 3244:
+                        case 462:
                             ApplyEdge(kv, which.Bottom, which, 6);
                             break;
-                        case 3246:
+                        case 463:
                             ApplyEdge(kv, which.Left, which, 6);
                             break;
-                        case 3243:
+                        case 461:
                             ApplyShorthand(kv, which, 2);
                             break;
-                        case 5101:
+                        case 744:
                             ApplyIndent(kv, node.Edges.Start, vertical, 5);
                             break;
                     }
@@ -220,7 +220,7 @@ namespace Dalronia.Formatting
                 {
                     if (v.Type == -6)
                     {
-                        Dalronia.Xml.Attributes.ArrayAttribute list = (Dalronia.Xml.Attributes.ArrayAttribute)v;
+                        Dalronia.Xml.Attributes.ListValue list = (Dalronia.Xml.Attributes.ListValue)v;
                         int count = 0;
                         // Counts the leading non-null items, up to four, to expand the shorthand:
                         // one value goes to every side, two give top/bottom and right/left, three

@@ -236,53 +236,53 @@ namespace Dalronia.Text
 					{
 						switch (pair.Key.Id)
 						{
-							case 2164:
+							case 289:
 								ApplyFontGroup(pair.Value, ref minimum, ref optimum, ref maximum);
 								continue;
-							case 2181:
+							case 296:
 								ApplyFontFamilies(pair.Value);
 								continue;
-							case 2203:
+							case 298:
 								ApplyFontSize(pair.Value);
 								continue;
-							case 2204:
+							case 299:
 								ApplyExplicitLength(pair.Value);
 								continue;
-							case 2213:
+							case 301:
 								ApplyFontStyle(pair.Value);
 								continue;
-							case 2220:
+							case 302:
 								ApplyFontVariant(pair.Value);
 								continue;
-							case 2222:
+							case 303:
 								ApplyFontWeight(pair.Value);
 								continue;
-							case 5478:
+							case 806:
 								ApplyFlags(pair.Value);
 								continue;
-							case 3054:
+							case 443:
 								minimum = optimum = maximum = pair.Value;
 								lineHeightName = pair.Key;
 								continue;
-							case 3057:
+							case 446:
 								minimum = pair.Value;
 								lineHeightName = pair.Key;
 								continue;
-							case 3058:
+							case 447:
 								optimum = pair.Value;
 								lineHeightName = pair.Key;
 								continue;
-							case 3056:
+							case 445:
 								maximum = pair.Value;
 								lineHeightName = pair.Key;
 								continue;
-							case 5989:
+							case 864:
 								ApplyTextMode(pair.Value);
 								continue;
-							case 5527:
+							case 811:
 								ApplyDecoration(pair.Value);
 								continue;
-							case 4990:
+							case 706:
 								// This id is ignored entirely. Like every id handled above, it
 								// never reaches a registered handler, because continue skips the
 								// mapping lookup.

@@ -1,0 +1,45 @@
+using System.IO;
+using System.Text;
+using Dalronia.Core;
+using Dalronia.Fonts.Callbacks;
+using Dalronia.Publisher;
+using Dalronia.Publisher.Xml.Alt;
+using Dalronia.Xml.Fo;
+using Xunit;
+
+namespace Dalronia.Tests
+{
+    // The XSL-FO input format: the engine's XSL-FO processor registered as an XML format, a .fo file laid out by the
+    // box layout on its page master, whose page the ALT and PDF writers then record.
+    public class FoTests
+    {
+        [Fact]
+        public void FoBlockIsLaidOutOnItsPageMaster()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "fo-fonts");
+            Directory.CreateDirectory(folder);
+            File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(folder, "DejaVuSans.ttf"), true);
+            string path = Path.Combine(Path.GetTempPath(), "fo-test.fo");
+            File.WriteAllText(path, "<fo:root xmlns:fo=\"http://www.w3.org/1999/XSL/Format\"><fo:layout-master-set>"
+                + "<fo:simple-page-master master-name=\"A4\" page-width=\"210mm\" page-height=\"297mm\" margin=\"20mm\"><fo:region-body/></fo:simple-page-master>"
+                + "</fo:layout-master-set><fo:page-sequence master-reference=\"A4\"><fo:flow flow-name=\"xsl-region-body\">"
+                + "<fo:block font-family=\"DejaVu Sans\" font-size=\"12pt\">Hello world</fo:block></fo:flow></fo:page-sequence></fo:root>");
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            engine.Processor.RegisterXmlFormat(new XslFoProcessor(engine.Processor));
+            engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.XslFo));
+                Assert.Equal(1, document.PageCount);
+                MemoryStream alt = new MemoryStream();
+                new AltWriter(document.Document).Save(alt, new Log(), 72);
+                string page = Encoding.UTF8.GetString(alt.ToArray());
+                // At the page margin (20 mm = 56.69 pt), the baseline one ascent (0.928 em of DejaVu Sans) below it, in 12 pt,
+                // with the font's glyphs (H 43, e 72, l 79 twice, o 82, w 90, o 82, r 85, l 79, d 71).
+                Assert.Contains("transform=\"1 0 0 1 56.69291 -67.83159\" unicodes=\"Helloworld\" glyphs=\"43;72;79:2;82;90;82;85;79;71\"", page);
+                Assert.Contains("em=\"12\"", page);
+            }
+        }
+    }
+}
