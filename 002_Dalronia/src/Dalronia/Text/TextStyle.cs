@@ -124,10 +124,13 @@ namespace Dalronia.Text
 		}
 
 		/// <summary>
-		/// True when the text of a positioned box is laid out at a fixed place, so the box may still
-		/// break (the FO box's Prepare); nothing sets it yet, so positioned boxes do not break.
+		/// True when the text may wrap (HasOutline: wrap-option="wrap", white-space normal), so an
+		/// inline (positioned) box may break into lines (the FO box's Prepare: spec.Disabled = !IsFixed).
 		/// </summary>
-		public bool IsFixed { get; set; }
+		public bool IsFixed
+		{
+			get { return hasOutline; }
+		}
 
 		public bool Equals(TextStyle other)
 		{
