@@ -30,6 +30,13 @@ namespace Dalronia.Layout.Formatting
     using System.Reflection;
     using System.Text;
     using HtmlElementNode = Dalronia.Xml.Html.Elements.ElementNode;
+    using ValueAttribute = Dalronia.Xml.IAttribute;
+    // DECISION 4: gen A's resolver is the engine's FileProvider.
+    using ResourceResolver = Dalronia.IO.FileProvider;
+    // DECISION 1: gen A's resource is the engine's DataSource.
+    using Resource = Dalronia.IO.DataSource;
+    // The list label node that carries its own text (ReportFormatter's twin GetSourceText reads its LiteralNode first).
+    using TextElement = Dalronia.Numbering.ParagraphContent;
 
     internal partial class SectionFormatter : ContentFormatter
     {
@@ -115,9 +122,9 @@ namespace Dalronia.Layout.Formatting
                 PackagePart part = ((PackagePart) node.Content.UserData).Relationships[attribute.ToString()].GetTargetPart();
                 switch (part.Type)
                 {
-                    case RelationshipType.HtmlChunk:
+                    case Dalronia.Packaging.ContentType.Html:
                     {
-                        Resource resource = Resource.Create(part.CompressedStream, part.Name, (string) null, this.Source, attribute.ToString(), false, new ResourceResolver(false));
+                        Resource resource = Resource.Create(part.CompressedStream, part.Name, (string) null, this.Stream, attribute.ToString(), false, new ResourceResolver(false));
                         HtmlReader reader = new HtmlReader(this.Settings.Styles.Context.DefaultFont, this.Options.Fonts, this.Settings.Styles.Context.DefaultFontSize, this.Options.NameTable.Table);
                         if (resource.GetContentStream() == null)
                         {
@@ -165,7 +172,7 @@ namespace Dalronia.Layout.Formatting
                         this.fieldCache.Add(attribute.ToString(), (IXmlNode) this.BuildRenderedNode(document.Element, node));
                         return;
                     }
-                    case RelationshipType.PackageChunk:
+                    case Dalronia.Packaging.ContentType.Package:
                     {
                         Stream stream = EnsureSeekableStream(part.CompressedStream);
                         if (stream == null)
@@ -400,7 +407,7 @@ namespace Dalronia.Layout.Formatting
                 if (field != null)
                 {
                     string page;
-                    int offset = this.ReadPageOffset(((ContentElement) this.CurrentPage.Region.FirstElement).SourceNode);
+                    int offset = this.ReadPageOffset(((ContentElement) this.CurrentPage.Page.PageElement).SourceNode);
                     // Leaving preliminary layout for the final pass clears the remembered restart,
                     // so numbering from the preliminary pass does not carry over.
                     if (this.lastPreviewState && !this.IsPreliminary)
@@ -647,7 +654,7 @@ namespace Dalronia.Layout.Formatting
                 case 4737:
                 {
                     AttributeNameTable table = this.Options.DocumentReader;
-                    if ((table.Display.GetValue(element.SourceNode) != null) && (table.Display.GetValue(element.SourceNode).Type == 3))
+                    if ((table.Display.GetEffectiveValue(element.SourceNode) != null) && (table.Display.GetEffectiveValue(element.SourceNode).Type == 3))
                     {
                         return false;
                     }
@@ -802,11 +809,11 @@ namespace Dalronia.Layout.Formatting
                     {
                         ElementNode node = (ElementNode) element.SourceNode.Parent;
                         AttributeNameTable table = this.Options.DocumentReader;
-                        // Vertical writing mode rotates one way, or the other when text direction
-                        // type is 2.
-                        if (((node.Name.LocalName.Id == 5468) && (table.WritingMode.GetValue(node) != null)) && (table.WritingMode.GetValue(node).Type == 1))
+                        // A vertical layout flow rotates one way, or the other when the alternate
+                        // flow type is 2.
+                        if (((node.Name.LocalName.Id == 5468) && (table.LayoutFlow.GetEffectiveValue(node) != null)) && (table.LayoutFlow.GetEffectiveValue(node).Type == 1))
                         {
-                            if ((table.TextDirection.GetValue(node) != null) && (table.TextDirection.GetValue(node).Type == 2))
+                            if ((table.MsoLayoutFlowAlt.GetEffectiveValue(node) != null) && (table.MsoLayoutFlowAlt.GetEffectiveValue(node).Type == 2))
                             {
                                 return LayoutContext.Create(context.Orientation + 90, alignment);
                             }

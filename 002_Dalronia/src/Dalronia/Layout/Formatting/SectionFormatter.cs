@@ -25,6 +25,7 @@ namespace Dalronia.Layout.Formatting
     using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Resource = Dalronia.IO.DataSource;
     using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+    using ElementNode = Dalronia.Numbering.StyledElement;
     [SuppressMessage("Microsoft.Maintainability", "CA1506")]
     internal partial class SectionFormatter : ContentFormatter
     {
@@ -144,6 +145,27 @@ namespace Dalronia.Layout.Formatting
 
                 return fieldContext;
             }
+        }
+
+        /// <summary>
+        /// The format's element and attribute names (its ComponentGroup), under the names the
+        /// default section, field and caption builders read them by.
+        /// </summary>
+        internal DocumentFormat StructureNames
+        {
+            get { return Context3; }
+        }
+
+        /// <summary>The format's names, as StructureNames.</summary>
+        internal DocumentFormat AttributeNames
+        {
+            get { return Context3; }
+        }
+
+        /// <summary>The format's names, as StructureNames.</summary>
+        internal DocumentFormat DocumentSchema
+        {
+            get { return Context3; }
         }
 
         /// <summary>
