@@ -841,6 +841,8 @@ namespace Dalronia.Formatting.Layout
             if (!element.HasTop)
                 return false;
 
+            // An empty range (a flush at the line's end) has nothing to hyphenate, as TrackLines and the twin's Unicode.Prepare skip it.
+            if ((element.Label ?? element.Origin).Index != element.Anchor.Index)
             Unicode.HyphenateRun(new TextRange(element.Label ?? element.Origin, element.Anchor), GetTextLayout(), Content2.Context.lineBreaker,
                                  Publisher.Factory, Content2.Layout);
 

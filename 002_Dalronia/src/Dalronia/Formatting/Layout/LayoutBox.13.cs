@@ -510,55 +510,11 @@ namespace Dalronia.Formatting.Layout
                     TextCursor.ClearCharSpacing(first, last);
                 }
                 TextCursor.SetHorizontalScale(this.GetData<double>(DataKeys.HorizontalScale, 1d), first, last);
-                Dalronia.Publisher.Graphics.TextGraphic text = Options.Renderer.Source.DrawText(CreateDrawnText(first, last), position.X, position.Y, Edges.Progression);
+                Dalronia.Publisher.Graphics.TextGraphic text = Options.Renderer.Source.DrawText(Dalronia.Text.TextLine.ToBufferRange(first, last), position.X, position.Y, Edges.Progression);
                 // A negative width can arise from the adjustments above, so it is clamped to zero.
                 text.Width = Math.Max(width, 0d);
                 Notify();
             }
-        }
-
-        /// <summary>
-        /// The runs of the line after first up to and including last as the engine's text (a TextBuffer range, what
-        /// GraphicsContext.DrawText and the writers read; the twin CellLayout.7 FlushLine draws its buffer's range):
-        /// each run becomes an element with its glyph, and each of the line's change lists (font size, kerning,
-        /// baseline shift, word and letter spacing, horizontal scale, bidi level) an entry per element.
-        /// </summary>
-        private TextRange CreateDrawnText(TextEnumerator first, TextEnumerator last)
-        {
-            GrowableList<TextBuffer.TextElement> elements = new GrowableList<TextBuffer.TextElement>();
-            GrowableList<double> sizes = new GrowableList<double>();
-            GrowableList<double> baselines = new GrowableList<double>();
-            GrowableList<double> kernings = new GrowableList<double>();
-            GrowableList<double> wordSpacings = new GrowableList<double>();
-            GrowableList<double> charSpacings = new GrowableList<double>();
-            GrowableList<int> levels = new GrowableList<int>();
-            GrowableList<Direction> directions = new GrowableList<Direction>();
-            GrowableList<double> scales = new GrowableList<double>();
-            TextEnumerator cursor = new TextEnumerator(first);
-            while (cursor.MoveNext(last, 65535))
-            {
-                TextLine.TextRun run = cursor.Run;
-                TextFlags flags = TextFlags.None;
-                if ((run.Flags & TextOptions.Hidden) != 0)
-                    flags |= TextFlags.Hidden;
-                if ((run.Flags & TextOptions.Collapsed) != 0)
-                    flags |= TextFlags.Skipped;
-                if ((run.Flags & TextOptions.ShowHyphen) != 0)
-                    flags |= TextFlags.HyphenShown;
-                // Every element starts an entry of every list (GrowFlags 255), so the buffer's cursors step
-                // the lists with the elements.
-                elements.Add(new TextBuffer.TextElement(run.CodePoint, run.Glyph, flags, 255));
-                sizes.Add(cursor.FontSize);
-                baselines.Add(cursor.BaselineShift);
-                kernings.Add(cursor.Kerning);
-                wordSpacings.Add(cursor.WordSpacing);
-                charSpacings.Add(cursor.CharSpacing);
-                levels.Add(cursor.Level);
-                directions.Add(Direction.Create(0, Edges.Mode));
-                scales.Add(cursor.HorizontalScale);
-            }
-            TextBuffer buffer = new TextBuffer(elements, sizes, baselines, kernings, wordSpacings, charSpacings, levels, directions, scales);
-            return new TextRange(buffer.CreateStartCursor(), buffer.CreateEndCursor());
         }
 
         /// <summary>

@@ -255,8 +255,6 @@ namespace Dalronia.Formatting.Layout
                     {
                         var stage = this.Content2.Context.LayoutBox(null, this, context, start, NodeKind.Inline);
                         var childContext = context.Clone(false);
-                        // The row is arranged as a block (the ContentPosition overload, which dispatches an
-                        // Inline row to Layout), as the twin CellLayout.9 arranges its row with ArrangeBlock.
                         var result = stage.Arrange(childContext, (Dalronia.Formatting.Contents.Positions.Fo.ContentPosition)start, end);
                         // The parent keeps the widest offset any row reached, because each row
                         // works on its own clone of the context.
@@ -550,7 +548,7 @@ namespace Dalronia.Formatting.Layout
                                                    lastCursor.Scale;
                                 TextCursor.SetCharSpacing(cellSize - charRight, firstCursor, lastCursor);
                                 Dalronia.Publisher.Graphics.TextGraphic g = this.Options.Renderer.Source.DrawText(
-                                    new TextRange(firstCursor, lastCursor), p.X, p.Y, this.Edges.Progression);
+                                    Dalronia.Text.TextLine.ToBufferRange(firstCursor, lastCursor), p.X, p.Y, this.Edges.Progression);
                                 // The width is set to the number of cells times the cell size, not
                                 // the measured text width.
                                 g.Width = cellSize * csFill.Length;
