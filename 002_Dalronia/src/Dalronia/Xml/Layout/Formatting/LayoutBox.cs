@@ -132,7 +132,7 @@ namespace Dalronia.Xml.Layout.Formatting
 		protected override AlignmentInfo CreateAlignmentInfo(ContextState state)
 		{
 			FoElement element = this.ContentElement;
-			if (element != null && element.Name.Id == 2974)
+			if (element != null && element.Name.Id == 421) // leader
 			{
 				XslFoFormatter formatter = (XslFoFormatter)this.Options;
 				AlignmentInfo info = new AlignmentInfo()
@@ -969,13 +969,13 @@ namespace Dalronia.Xml.Layout.Formatting
 		{
 			// Floats are cleared only for non-inline boxes that have content, while a document
 			// position exists.
-			if (this.Content2 == null || state.document.Current == null || this.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Inline)
+			if (this.Content2 == null || state.document.currentStage == null || this.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Inline)
 			{
 				return 0;
 			}
 
 			double max = 0;
-			Dalronia.Formatting.Layout.LayoutBox box = state.document.Current.owner as Dalronia.Formatting.Layout.LayoutBox;
+			Dalronia.Formatting.Layout.LayoutBox box = state.document.currentStage.Owner as Dalronia.Formatting.Layout.LayoutBox;
 			if (box != null && box.Boxes != null)
 			{
 				int type = this.Vocabulary.Clear.GetEffectiveValue(this.Content2).Type;
@@ -1122,9 +1122,9 @@ namespace Dalronia.Xml.Layout.Formatting
 				switch (this.Content2.SourceNode.Name.Code)
 				{
 					// These element codes never break across a column or page.
-					case 3912:
-					case 3913:
-					case 3914:
+					case 587: // page-number
+					case 588: // page-number-citation
+					case 589: // page-number-citation-last
 					case 4589:
 						spec.ComputedColumn = float.PositiveInfinity;
 						spec.ComputedPage = float.PositiveInfinity;
@@ -1308,7 +1308,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 		protected override void OnArrangeContent(EdgeValues bounds)
 		{
-			if (this.Content2.SourceNode.Name.LocalName.Code == 3091)
+			if (this.Content2.SourceNode.Name.LocalName.Code == 454) // list-block
 			{
 				this.ArrangeListItem();
 				return;
@@ -1404,7 +1404,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				switch (child.Name.LocalName.Code)
 				{
-					case 5319:
+					case 785: // table-column
 						IMutableSideValues<Dalronia.Formatting.Border> columnBorders = borders.Parse(child, this, false);
 						AttributeValue value;
 						int span, repeat;
@@ -1480,17 +1480,17 @@ namespace Dalronia.Xml.Layout.Formatting
 							}
 						}
 						break;
-					case 5334:
+					case 787: // table-header
 						this.AssignRowGroup(borders, child, table, group, row);
 						row += table.GroupRowCounts[group];
 						group++;
 						break;
-					case 5313:
+					case 782: // table-body
 						this.AssignRowGroup(borders, child, table, group, row);
 						row += table.GroupRowCounts[group];
 						group++;
 						break;
-					case 5332:
+					case 786: // table-footer
 						trailingGroup = child;
 						break;
 					case 5333:
@@ -1716,8 +1716,8 @@ namespace Dalronia.Xml.Layout.Formatting
 			IXmlNode node = this.Source;
 			switch (this.Content2.SourceNode.Name.Code)
 			{
-				case 3103:
-				case 3102:
+				case 457: // list-item-label
+				case 456: // list-item-body
 					// These element codes take their style from the source's parent node.
 					node = this.Source.Parent;
 					break;
@@ -2291,10 +2291,10 @@ namespace Dalronia.Xml.Layout.Formatting
 				{
 					switch (element.Name.Id)
 					{
-						case 497:
-						case 498:
+						case 67: // block
+						case 68: // block-container
 						case 2726:
-						case 5316:
+						case 784: // table-cell
 							break;
 						default:
 							element = null;
@@ -2370,7 +2370,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				case 416:
 				case 462:
-				case 810:
+				case 151: // character
 				case 2725:
 				case 6038:
 					break;
@@ -2393,10 +2393,10 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			bool changed = false;
 
-			if (element != null && element.Name.Id == 5316)
+			if (element != null && element.Name.Id == 784) // table-cell
 			{
 				FoElement parent = (FoElement)element.Parent;
-				if (parent.Name.Id == 5356)
+				if (parent.Name.Id == 791) // table-row
 				{
 					// Flag 4096 on the parent row decides whether its height attributes size this
 					// cell.
@@ -2440,7 +2440,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				}
 			}
 
-			if (element != null && element.Name.Id == 3103)
+			if (element != null && element.Name.Id == 457) // list-item-label
 			{
 				foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 				{
@@ -2460,17 +2460,17 @@ namespace Dalronia.Xml.Layout.Formatting
 				int typeCode = element.Name.Id;
 				switch (typeCode)
 				{
-					case 497:
+					case 67:
 						sized = ((XslFoFormatter)this.Options).StrictMode;
 						break;
-					case 498:
-					case 1924:
+					case 68:
+					case 241:
 					case 2725:
 					case 2726:
-					case 2755:
-					case 5310:
+					case 385:
+					case 780:
 					case 5315:
-					case 5316:
+					case 784:
 						sized = true;
 						break;
 				}
@@ -2730,5 +2730,38 @@ namespace Dalronia.Xml.Layout.Formatting
 		}
 
 		private static readonly TableContent.CellBorder EmptyCellBorder = new TableContent.CellBorder(new SingleValue<Dalronia.Formatting.Border>(Dalronia.Formatting.Border.Empty));
+	}
+
+	/// <summary>
+	/// text-align reduced to the side an external graphic is anchored to (the FO block's
+	/// ApplyHorizontalAnchor): its gen-B twin is ParagraphAlignAttribute.GetEffectiveAlignment, on the
+	/// box layout's names (inside and outside follow whether the container breaks, as CountRows reads them).
+	/// </summary>
+	internal static class TextAlignConverter
+	{
+		public static int Resolve(AttributeValue attribute, Dalronia.Formatting.Layout.LayoutBox box)
+		{
+			switch (attribute.Type)
+			{
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Start:
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Left:
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Start;
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.End:
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Right:
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.End;
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Center:
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Center;
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Inside:
+					if (!box.Container.CanBreak)
+						return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.End;
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Start;
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Outside:
+					if (!box.Container.CanBreak)
+						return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Start;
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.End;
+			}
+			// Inherit, Justify and any other value give -1.
+			return -1;
+		}
 	}
 }
