@@ -126,7 +126,7 @@ namespace Dalronia.Layout.Formatting
                     {
                         Resource resource = Resource.Create(part.CompressedStream, part.Name, (string) null, this.Stream, attribute.ToString(), false, new ResourceResolver(false));
                         HtmlReader reader = new HtmlReader(this.Settings.Styles.Context.DefaultFont, this.Options.Fonts, this.Settings.Styles.Context.DefaultFontSize, this.Options.NameTable.Table);
-                        if (resource.GetContentStream() == null)
+                        if (resource.GetStream() == null)
                         {
                             return;
                         }

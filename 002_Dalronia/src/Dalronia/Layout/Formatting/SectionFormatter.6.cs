@@ -779,7 +779,7 @@ namespace Dalronia.Layout.Formatting
             double bottomGutter = 0.0;
             // With mirrored margins the gutter moves to the bottom margin, and the side margins
             // get no gutter.
-            if ((Tracker != null) && Tracker.MirrorMargins)
+            if ((Tracker != null) && Tracker.RestartNumbering.GetValueOrDefault())
             {
                 bottomGutter = gutter;
                 gutter = 0.0;

@@ -75,7 +75,7 @@ namespace Dalronia.Layout.Formatting
                     if (style.Get<bool>(Keys.Enabled))
                         textBuilder.FontDescriptor.Smoothing = FontSmoothing.Antialiased;
                     
-                    if (Tracker.HighlightEnabled && !style.Get<bool>(Keys.IsReadOnly))
+                    if (Tracker.HasTitlePage && !style.Get<bool>(Keys.IsReadOnly))
                     {
                         // content.Data, when set, picks which child text run decides the script.
                         // When it is null, the first child is used.
