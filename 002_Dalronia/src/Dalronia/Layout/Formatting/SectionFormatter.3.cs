@@ -496,7 +496,7 @@ namespace Dalronia.Layout.Formatting
                         text = "VAL " + (this.IsPreliminary ? "0" : this.Pages.Count.ToString()) + " " + topic;
                         pageCount = Field.Create(text, this.Context3, this.Fields, null, field);
                         result = pageCount.Evaluate();
-                        return result.Text;
+                        return result.Value;
                     }
                     if (field.IsFieldCode("AUTONUM"))
                     {
@@ -536,7 +536,7 @@ namespace Dalronia.Layout.Formatting
                         }
                         pageReference = Field.Create(target, this.Context3, this.Fields, null, field);
                         result = pageReference.Evaluate();
-                        return result.Text;
+                        return result.Value;
                     }
                     return field.Text;
                 }
