@@ -126,7 +126,7 @@ namespace Dalronia.Layout.Formatting
                     {
                         Resource resource = Resource.Create(part.CompressedStream, part.Name, (string) null, this.Stream, attribute.ToString(), false, new ResourceResolver(false));
                         HtmlReader reader = new HtmlReader(this.Settings.Styles.Context.DefaultFont, this.Options.Fonts, this.Settings.Styles.Context.DefaultFontSize, this.Options.NameTable.Table);
-                        if (resource.GetContentStream() == null)
+                        if (resource.GetStream() == null)
                         {
                             return;
                         }
@@ -496,7 +496,7 @@ namespace Dalronia.Layout.Formatting
                         text = "VAL " + (this.IsPreliminary ? "0" : this.Pages.Count.ToString()) + " " + topic;
                         pageCount = Field.Create(text, this.Context3, this.Fields, null, field);
                         result = pageCount.Evaluate();
-                        return result.Text;
+                        return result.Value;
                     }
                     if (field.IsFieldCode("AUTONUM"))
                     {
@@ -536,7 +536,7 @@ namespace Dalronia.Layout.Formatting
                         }
                         pageReference = Field.Create(target, this.Context3, this.Fields, null, field);
                         result = pageReference.Evaluate();
-                        return result.Text;
+                        return result.Value;
                     }
                     return field.Text;
                 }
