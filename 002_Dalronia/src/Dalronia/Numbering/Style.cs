@@ -4,7 +4,7 @@ using System.Text;
 using Dalronia.Xml;
 using Dalronia.Packaging;
 using Collection=Dalronia.Collections;
-using OpcPackage = Dalronia.Packaging.Flat.Package;
+using OpcPackage = Dalronia.Packaging.OpcPackage;
 
 namespace Dalronia.Numbering
 {

@@ -117,6 +117,25 @@ namespace Dalronia.Numbering
 		}
 
 		/// <summary>
+		/// The package part the element was read from (twin Components.ElementNode.ResolveStylesheet, which the Word block
+		/// calls at the same step): the tree's context when one is set, else the part named by the package part element
+		/// above it. This tree's codes are the package reader's own (PackagePart.ResolveReference climbs to 3957 and reads
+		/// the part name 0x8000DD1; the gen-B twin writes the gen-B codes 4575 and Names.MasterName).
+		/// </summary>
+		internal Dalronia.Packaging.PackagePart GetPackagePart(Dalronia.Packaging.OpcPackage package)
+		{
+			if (Content.Context != null)
+				return (Dalronia.Packaging.PackagePart)Content.Context;
+
+			IXmlNode node = this;
+			while (node.Name.LocalName.Id != 3957)
+			{
+				node = node.Parent;
+			}
+			return package[node.Attributes[0x8000DD1].ToString()];
+		}
+
+		/// <summary>
 		/// The first descendant (depth first, the element itself not counted) whose local name has the given code, or null
 		/// (older twin FormatElement.FindDescendant, BorderResolver.cs:121 -- the run's text at the seam of two runs).
 		/// </summary>
