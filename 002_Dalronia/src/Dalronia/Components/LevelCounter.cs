@@ -55,6 +55,12 @@ namespace Dalronia.Components
             }
         }
 
+        /// <summary>The coded advance of a level (PageFormatter.GetNumberLabel reads the count, then advances it): Increment.</summary>
+        public void n7AD7(int level)
+        {
+            Increment(level);
+        }
+
         public int this[int level]
         {
             get

@@ -1,0 +1,21 @@
+// STAND-IN (session 10 decision): the binary Word (.doc) converter that Word2003DocHandler calls stands in no source file
+// (its gen-A twin Word2003DocPublisher calls Charting.Doc.Binary.DocReader.DocConverter, which stands nowhere either), and
+// no binary Word reader is built. This stand-in converts nothing: it throws WordDocWriteException, so the handler returns
+// null as its catch says and PublishDocument reads the source again as Office 2003 XML.
+using System.Collections.Generic;
+using System.IO;
+using Dalronia.Publisher;
+
+namespace Dalronia.Formatting.Presets
+{
+	internal static class ConvertHelper
+	{
+		/// <summary>
+		/// Would fill parts with the named OPC part streams of the binary document; the reader is not available.
+		/// </summary>
+		public static void Convert(Stream source, ref List<KeyValuePair<string, Stream>> parts)
+		{
+			throw new WordDocWriteException("The binary Word (.doc) reader is not available.");
+		}
+	}
+}
