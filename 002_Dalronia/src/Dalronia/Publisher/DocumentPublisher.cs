@@ -176,7 +176,7 @@ namespace Dalronia.Publisher {
                 // this method does not check for duplicate roots itself.
                 xmlFormatsByRoot.Add(root, format);
                 rootNames.Add(root);
-                rootIndex.Set(root.LocalNameId, root);
+                rootIndex.Set(root.HashKey, root);
             }
 
             // Tag mappings from all XML formats go into one shared table used by every parser.

@@ -36,7 +36,7 @@ namespace Dalronia.Formatting.Layout
 			var pt = Origin;
 			pt.X += data.Segments[Edges.Left].ComputeOffset(rect, Offsets.content, Edges.Left);
 			pt.Y -= data.Segments[Edges.Top].ComputeOffset(rect, Offsets.content, Edges.Top);
-			var bounds = AffineMatrix.FromRectangles(data.Outline.Target, rect.GetRect(pt, Edges));
+			var bounds = AffineMatrix.FromRectangles(data.Outline.Value, rect.GetRect(pt, Edges));
 
 			// A degenerate outline gives a NaN matrix. It is logged and skipped rather than
 			// producing an invalid destination.
