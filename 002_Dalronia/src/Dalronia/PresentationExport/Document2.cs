@@ -10,7 +10,7 @@ namespace Dalronia.PresentationExport
 {
     using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
-    using ResourceTable = System.Collections.Generic.Dictionary<string, Dalronia.IO.DataSource>;
+    using ResourceTable = Dalronia.Components.LevelCounter;
     /// <summary>
     /// Slide document that builds one page processor per slide layout relationship, then
     /// initialises its own shapes against the shapes those layouts collected.
