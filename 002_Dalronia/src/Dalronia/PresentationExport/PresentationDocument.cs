@@ -26,7 +26,7 @@ namespace Dalronia.PresentationExport{
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Resource = Dalronia.IO.DataSource;
-    internal class PresentationDocument : PageSet {
+    internal partial class PresentationDocument : PageSet {
         private PublisherContext publisher;
         private ThemeProcessor rootSlide;
         private IRenderContext renderContext;
@@ -409,7 +409,6 @@ namespace Dalronia.PresentationExport{
                 return namedStyles;
             }
         }
-        public static int EmuPerPoint = 12700;
         public List<PageItem> SlidePages {
             get {
                 return slidePages;

@@ -14,7 +14,7 @@ namespace Dalronia.Charting.Radial
     /// <summary>
     /// Provides methods to process chart metamarks from the 'setting' XML.
     /// </summary>
-    internal static class LayoutBuilder
+    internal static partial class LayoutBuilder
     {
         /// <summary>
         /// Processes the setting XML of a chart
@@ -143,17 +143,6 @@ namespace Dalronia.Charting.Radial
                 // draw the legend
                 legend.Draw();
             }
-        }
-
-        /// <summary>
-        /// Process the setting XML of a data-bind chart.
-        /// </summary>
-        /// <param name="settings">Setting XML of the chart.</param>
-        /// <param name="formatter">A formatter whose template is associated with <paramref name="canvas"/>.</param>
-        /// <param name="canvas">Contains the form context to process the form.</param>
-        public static void Process( ConfigNode settings, Dalronia.Layout.Formatting.ContentFormatter formatter, StateTrackingCanvas canvas )
-        {
-            Process( settings, formatter.Template, formatter.Template.colors, canvas );
         }
 
         /// <summary>
