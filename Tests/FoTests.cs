@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Dalronia.Core;
 using Dalronia.Fonts.Callbacks;
 using Dalronia.Publisher;
@@ -16,14 +18,33 @@ namespace Dalronia.Tests
         [Fact]
         public void FoBlockIsLaidOutOnItsPageMaster()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "fo-fonts");
+            string page = Render("<fo:block font-family=\"DejaVu Sans\" font-size=\"12pt\">Hello world</fo:block>");
+            // At the page margin (20 mm = 56.69 pt), the baseline one ascent (0.928 em of DejaVu Sans) below it, in 12 pt,
+            // with the font's glyphs (H 43, e 72, l 79 twice, o 82, w 90, o 82, r 85, l 79, d 71).
+            Assert.Contains("transform=\"1 0 0 1 56.69291 -67.83159\" unicodes=\"Helloworld\" glyphs=\"43;72;79:2;82;90;82;85;79;71\"", page);
+            Assert.Contains("em=\"12\"", page);
+        }
+
+        [Fact]
+        public void LongFoBlockWrapsIntoLines()
+        {
+            string page = Render("<fo:block font-family=\"DejaVu Sans\">" + string.Concat(Enumerable.Repeat("wrapping words ", 80)) + "</fo:block>");
+            // Each line is a text run of its own, one below the other.
+            Assert.True(Regex.Matches(page, "<text transform=\"1 0 0 1 [^ ]+ ([^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count() > 1);
+        }
+
+        private static string Render(string blocks)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "fo-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(folder);
-            File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(folder, "DejaVuSans.ttf"), true);
-            string path = Path.Combine(Path.GetTempPath(), "fo-test.fo");
+            // An engine of an earlier test may still hold the font file open.
+            if (!File.Exists(Path.Combine(folder, "DejaVuSans.ttf")))
+                File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(folder, "DejaVuSans.ttf"));
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".fo");
             File.WriteAllText(path, "<fo:root xmlns:fo=\"http://www.w3.org/1999/XSL/Format\"><fo:layout-master-set>"
                 + "<fo:simple-page-master master-name=\"A4\" page-width=\"210mm\" page-height=\"297mm\" margin=\"20mm\"><fo:region-body/></fo:simple-page-master>"
                 + "</fo:layout-master-set><fo:page-sequence master-reference=\"A4\"><fo:flow flow-name=\"xsl-region-body\">"
-                + "<fo:block font-family=\"DejaVu Sans\" font-size=\"12pt\">Hello world</fo:block></fo:flow></fo:page-sequence></fo:root>");
+                + blocks + "</fo:flow></fo:page-sequence></fo:root>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
             engine.Processor.RegisterXmlFormat(new XslFoProcessor(engine.Processor));
@@ -34,11 +55,7 @@ namespace Dalronia.Tests
                 Assert.Equal(1, document.PageCount);
                 MemoryStream alt = new MemoryStream();
                 new AltWriter(document.Document).Save(alt, new Log(), 72);
-                string page = Encoding.UTF8.GetString(alt.ToArray());
-                // At the page margin (20 mm = 56.69 pt), the baseline one ascent (0.928 em of DejaVu Sans) below it, in 12 pt,
-                // with the font's glyphs (H 43, e 72, l 79 twice, o 82, w 90, o 82, r 85, l 79, d 71).
-                Assert.Contains("transform=\"1 0 0 1 56.69291 -67.83159\" unicodes=\"Helloworld\" glyphs=\"43;72;79:2;82;90;82;85;79;71\"", page);
-                Assert.Contains("em=\"12\"", page);
+                return Encoding.UTF8.GetString(alt.ToArray());
             }
         }
     }

@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Dalronia.Core;
 using Dalronia.Fonts.Callbacks;
 using Dalronia.Publisher;
@@ -16,11 +18,29 @@ namespace Dalronia.Tests
         [Fact]
         public void HtmlParagraphsAreLaidOutOnOnePage()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "html-fonts");
+            string page = Render("<p>Hello world</p><p>Second</p>", 1);
+            // The font's glyphs (DejaVu Sans: S 54, e 72, c 70, o 82, n 81, d 71), not the characters.
+            Assert.Contains("unicodes=\"Second\" glyphs=\"54;72;70;82;81;71\"", page);
+            Assert.Contains("<font id=\"Font1\">", page);
+        }
+
+        [Fact]
+        public void LongHtmlParagraphWrapsIntoLines()
+        {
+            string page = Render("<p>" + string.Concat(System.Linq.Enumerable.Repeat("wrapping words ", 80)) + "</p>", 1);
+            // Each line is a text run of its own, one below the other.
+            Assert.True(Regex.Matches(page, "<text transform=\"1 0 0 1 [^ ]+ ([^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count() > 1);
+        }
+
+        private static string Render(string body, int pages)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "html-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(folder);
-            File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(folder, "DejaVuSans.ttf"), true);
-            string path = Path.Combine(Path.GetTempPath(), "html-test.html");
-            File.WriteAllText(path, "<html><body style=\"font-family: 'DejaVu Sans'\"><p>Hello world</p><p>Second</p></body></html>");
+            // An engine of an earlier test may still hold the font file open.
+            if (!File.Exists(Path.Combine(folder, "DejaVuSans.ttf")))
+                File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(folder, "DejaVuSans.ttf"));
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".html");
+            File.WriteAllText(path, "<html><body style=\"font-family: 'DejaVu Sans'\">" + body + "</body></html>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
             // Only the XSL-FO schema registers this tag, which the HTML schema's list items name.
@@ -32,13 +52,10 @@ namespace Dalronia.Tests
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
                 document.Append(engine.Load(path, TransformSourceKind.Html));
-                Assert.Equal(1, document.PageCount);
+                Assert.Equal(pages, document.PageCount);
                 MemoryStream alt = new MemoryStream();
                 new AltWriter(document.Document).Save(alt, new Log(), 72);
-                string page = Encoding.UTF8.GetString(alt.ToArray());
-                // The font's glyphs (DejaVu Sans: S 54, e 72, c 70, o 82, n 81, d 71), not the characters.
-                Assert.Contains("unicodes=\"Second\" glyphs=\"54;72;70;82;81;71\"", page);
-                Assert.Contains("<font id=\"Font1\">", page);
+                return Encoding.UTF8.GetString(alt.ToArray());
             }
         }
     }

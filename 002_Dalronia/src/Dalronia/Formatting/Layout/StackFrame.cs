@@ -809,7 +809,7 @@ namespace Dalronia.Formatting.Layout
     /// </summary>
     internal Track n0BBF { get { return RootStage; } }
     internal Track Area { get { return RootStage; } }
-    internal bool CanBreak { get { return Flagged; } }
+    internal bool CanBreak { get { return Overflows; } }
     internal bool ForcedBreak { get { return StopRequested; } set { StopRequested = value; } }
     public double n608D(double offset) { return MeasureLength(offset); }
     public CellLayout n8FE5(StageRecord r) { return ExpandSegment(r); }
