@@ -7,6 +7,7 @@ using Dalronia.Fonts.Callbacks;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Xml.Alt;
 using Dalronia.Xml.Fo;
+using Dalronia.Xml.Svg;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -33,6 +34,17 @@ namespace Dalronia.Tests
             Assert.True(Regex.Matches(page, "<text transform=\"1 0 0 1 [^ ]+ ([^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count() > 1);
         }
 
+        [Fact]
+        public void InstreamSvgIsDrawnInItsBlock()
+        {
+            string page = Render("<fo:block font-family=\"DejaVu Sans\" font-size=\"12pt\">Hello</fo:block><fo:block><fo:instream-foreign-object>"
+                + "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"100\" height=\"50\"><rect x=\"10\" y=\"10\" width=\"80\" height=\"30\" fill=\"blue\"/></svg>"
+                + "</fo:instream-foreign-object></fo:block>");
+            // The drawing (100 x 50 px = 75 x 37.5 pt) under the Hello line, its rectangle in blue.
+            Assert.Contains("bbox=\"56.693 -108.162 75 37.5\"", page);
+            Assert.Contains("<path path-data=\"M 7.5,30 L 67.5,30 L 67.5,7.5 L 7.5,7.5 Z\" fill=\"(0,0,1)\" />", page);
+        }
+
         private static string Render(string blocks)
         {
             string folder = Path.Combine(Path.GetTempPath(), "fo-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);
@@ -48,6 +60,7 @@ namespace Dalronia.Tests
             Security.Load(null);
             APEngine engine = new APEngine(false);
             engine.Processor.RegisterXmlFormat(new XslFoProcessor(engine.Processor));
+            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
             engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
