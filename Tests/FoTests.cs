@@ -27,10 +27,11 @@ namespace Dalronia.Tests
         }
 
         [Fact]
-        public void LongFoBlockWrapsIntoLines()
+        public void LongFoBlockWrapsIntoLinesAndPages()
         {
-            string page = Render("<fo:block font-family=\"DejaVu Sans\">" + string.Concat(Enumerable.Repeat("wrapping words ", 80)) + "</fo:block>");
-            // Each line is a text run of its own, one below the other.
+            string page = Render("<fo:block font-family=\"DejaVu Sans\">" + string.Concat(Enumerable.Repeat("wrapping words ", 700)) + "</fo:block>", 2);
+            // Each page is written as a page element of its own; each line is a text run of its own, one below the other.
+            Assert.Equal(2, Regex.Matches(page, "<page bbox=").Count);
             Assert.True(Regex.Matches(page, "<text transform=\"1 0 0 1 [^ ]+ ([^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count() > 1);
         }
 
@@ -45,7 +46,7 @@ namespace Dalronia.Tests
             Assert.Contains("<path path-data=\"M 7.5,30 L 67.5,30 L 67.5,7.5 L 7.5,7.5 Z\" fill=\"(0,0,1)\" />", page);
         }
 
-        private static string Render(string blocks)
+        private static string Render(string blocks, int pages = 1)
         {
             string folder = Path.Combine(Path.GetTempPath(), "fo-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(folder);
@@ -65,7 +66,7 @@ namespace Dalronia.Tests
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
                 document.Append(engine.Load(path, TransformSourceKind.XslFo));
-                Assert.Equal(1, document.PageCount);
+                Assert.Equal(pages, document.PageCount);
                 MemoryStream alt = new MemoryStream();
                 new AltWriter(document.Document).Save(alt, new Log(), 72);
                 return Encoding.UTF8.GetString(alt.ToArray());

@@ -873,7 +873,7 @@ namespace Dalronia.Publisher.Xml.Alt
             ElementNames[DrawingCommand.Layer] = "layer";
             ElementNames[DrawingCommand.GroupId] = "layers";
             ElementNames[DrawingCommand.OptionalContentGroup] = "ocg";
-            ElementNames[DrawingCommand.Page] = "page";
+            ElementNames[DrawingCommand.Document] = "page";
             ElementNames[DrawingCommand.PathData] = "path-data";
             ElementNames[DrawingCommand.Transform] = "transform";
             ElementNames[DrawingCommand.ZIndex] = "z-index";
