@@ -175,8 +175,10 @@ namespace Dalronia.Formatting.Layout
 
 		/// <summary>
 		/// A range resolved for its two edge flags: Exact holds the spaces of a range without fixed
-		/// length (Leading and Trailing are null then); else Leading and Trailing hold the spaces
-		/// before and after the fixed length. Callers resolve the spaces against their neighbours
+		/// length (Leading and Trailing are null then); else Leading holds the spaces after the fixed
+		/// length (met by what follows, as Track.Propagate resolves a preceding range's Leading against
+		/// the next margin) and Trailing the spaces before it. Callers that move Exact into Leading or
+		/// Trailing leave it set, so it counts only while both are null. Callers resolve the spaces against their neighbours
 		/// (TextData.Data.Normalize) and then add the parts up.
 		/// </summary>
 		public class Data
@@ -190,19 +192,19 @@ namespace Dalronia.Formatting.Layout
 
 			internal Data(SpaceSequence range, bool atStart, bool atEnd)
 			{
-				range.Resolve(atStart, atEnd, out Leading, out Exact, out Trailing, out low, out mid, out high);
+				range.Resolve(atStart, atEnd, out Trailing, out Exact, out Leading, out low, out mid, out high);
 			}
 
-			/// <summary>The spaces before the fixed length, by the cell layout's margin name.</summary>
+			/// <summary>The spaces before the fixed length (Trailing), by the cell layout's margin name.</summary>
 			public RangeUtil.Data OppositeInner
 			{
-				get { return Leading; }
+				get { return Trailing; }
 			}
 
-			/// <summary>The spaces after the fixed length.</summary>
+			/// <summary>The spaces after the fixed length (Leading).</summary>
 			public RangeUtil.Data OwnInner
 			{
-				get { return Trailing; }
+				get { return Leading; }
 			}
 
 			/// <summary>
@@ -253,7 +255,7 @@ namespace Dalronia.Formatting.Layout
 
 			public double GetLength(double position)
 			{
-				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(Leading, position) + SpaceSequence.LengthAt(Exact, position) + SpaceSequence.LengthAt(Trailing, position);
+				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(Leading, position) + (Leading == null && Trailing == null ? SpaceSequence.LengthAt(Exact, position) : 0) + SpaceSequence.LengthAt(Trailing, position);
 			}
 
 			public double GetLength()

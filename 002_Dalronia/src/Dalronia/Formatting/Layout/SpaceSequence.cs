@@ -156,6 +156,10 @@ namespace Dalronia.Formatting.Layout
 			Sentinels pending = hasLength ? trailing : leading;
 			if (pending == null || ReferenceEquals(pending, Sentinels.Empty))
 			{
+				// A zero conditional length with no space pending adds nothing: as a forced space it
+				// would outrank the margins it meets (a field's Extend(0, true)).
+				if (length == 0)
+					return;
 				AppendSpace(Sentinels.Create(length, Sentinels.ForcedPriority, true));
 			}
 			else if (hasLength)
