@@ -20,7 +20,7 @@ namespace Dalronia.Tests
     // The jobs of the engine as APEngine.Append and APDestination.Save run them: the format
     // registered the way the licence module registers it (ActionDispatcher), the source placed
     // into the writer for the output with a PageWriter and no configuration, and saved.
-    public class JobTests
+    public partial class JobTests
     {
         // The settings root the writers and formats read (Xml2PdfOptions' sections).
         private class Settings : ConfigNode
