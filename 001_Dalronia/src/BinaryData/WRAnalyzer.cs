@@ -59,6 +59,8 @@ namespace Dalronia.BinaryData
 				namespaceManager.AddNamespace("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
 			if (!namespaceManager.HasNamespace("wx"))
 				namespaceManager.AddNamespace("wx", "http://schemas.microsoft.com/office/word/2003/auxHint");
+			if (!namespaceManager.HasNamespace("v"))
+				namespaceManager.AddNamespace("v", "urn:schemas-microsoft-com:vml");
 		}
 
 

@@ -258,7 +258,7 @@ namespace Dalronia.Drawing.Fonts
                 output.ConcatMatrix(new AffineMatrix(1, 0, skew, 1, x, y));
             }
             else
-                output.MoveTo(x, y);
+                output.MoveTextPosition(x, y);
 
             double horizontalScaling = output.State.Text.HorizontalScale;
             if (Math.Abs(1 - widthScale) >= 0.01)
@@ -329,7 +329,7 @@ namespace Dalronia.Drawing.Fonts
                 output.ConcatMatrix(new AffineMatrix(1, 0, skew, 1, x, y));
             }
             else
-                output.MoveTo(x, y);
+                output.MoveTextPosition(x, y);
 
             double horizontalScaling = output.State.Text.HorizontalScale;
             if (Math.Abs(1 - widthScale) >= 0.01)

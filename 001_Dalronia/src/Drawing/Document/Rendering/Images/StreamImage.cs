@@ -27,6 +27,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                         // from it again after FromStream returns.
                         stream = source.OpenStream(document.Tracker);
                         image = System.Drawing.Image.FromStream(stream);
+                        // An image that stores no resolution is taken at the screen's 96 dpi, as
+                        // Windows' GDI+ reports it (Mono's reports 0).
+                        if (image.HorizontalResolution == 0 && image is Bitmap) ((Bitmap)image).SetResolution(96, 96);
 
                         // Only the first frame is offered as a page, even when the file holds
                         // several frames.
