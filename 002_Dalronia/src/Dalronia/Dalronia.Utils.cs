@@ -172,7 +172,7 @@ namespace Dalronia
             // which is also the fallback used in TryParseScriptCode.
             ScriptCodes = new StringKeyDictionary<GlyphCode>(false, initialValues);
             UriRegex = new Regex(@"^(([a-zA-Z][0-9a-zA-Z+\\\-\.]*:)?/{0,2}[0-9a-zA-Z;/?:@&=+$#\.\\\-_!~*'()% ]+)?(#[0-9a-zA-Z;/?:@&=+$\\\.\-_!~*'()%]+)?$");
-            FilePathRegex = new Regex(@"^((([a-zA-Z]\:)|([\\/]))[\\/])?([^/:*?<>""|]+[\\/])*[^/:*?<>""|]+$");
+            FilePathRegex = new Regex(@"^((([a-zA-Z]\:)|([\\/]))?[\\/])?([^/:*?<>""|]+[\\/])*[^/:*?<>""|]+$");
             RegisterColorSpace(NamedColor.CalGray, "CalGray");
             RegisterColorSpace(NamedColor.CalRGB, "CalRGB");
             RegisterColorSpace(NamedColor.CMYK, "CMYK");

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 
 namespace Dalronia.Workstation {
     using LogGroup = Dalronia.LogStage;
+    using LogError = Dalronia.ExceptionEntry;
     /// <summary>
     /// Shows a formatting log as a tree; every node draws its icon from one image list, looked up
     /// by file-name key.

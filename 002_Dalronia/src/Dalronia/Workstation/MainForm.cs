@@ -139,6 +139,7 @@ namespace Dalronia.Workstation
 			// Capture the tool box height while the panel is still expanded. Every later collapse
 			// and expand moves the window height by exactly this amount.
 			this.height = this.groupBoxToolBox.Height;
+			bool collapsed = AppSettings.Default.PanelCollapsed;
 			// The split panel starts expanded, so this call collapses it without touching the
 			// limits. The next two lines then pin the minimum and maximum height to the collapsed
 			// height, which stops the window growing vertically while collapsed.
@@ -148,7 +149,7 @@ namespace Dalronia.Workstation
 			// Reopen the panel if it was open last session. This time the limits are adjusted: the
 			// minimum grows by the configuration control's minimum height and the maximum is
 			// lifted.
-			if (!AppSettings.Default.PanelCollapsed)
+			if (!collapsed)
 			{
 				this.ToggleExpanded(true);
 			}

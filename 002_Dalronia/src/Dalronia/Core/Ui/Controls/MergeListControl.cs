@@ -378,7 +378,7 @@ namespace Dalronia.Core.Ui.Controls
             item.Tag = path;
 
             //add icon of the document to the image list
-            imageList.Images.Add(path, ShellIconProvider.GetFileIcon(path, ShellIconProvider.IconSize.Large) as Icon);
+            imageList.Images.Add(path, Icon.ExtractAssociatedIcon(path));
 
             //use full file path as icon image key
             item.ImageKey = path;

@@ -3,14 +3,7 @@ using System.Text;
 using System.Security.Principal;
 
 using Dalronia.Collections;
-using Dalronia.Data;
-using Dalronia.ComparisonDataTypes;
 using Dalronia.Xml;
-using Dalronia.Xml2PDF.Parser;
-using Dalronia.Xml2PDF.WorkstationCommon;
-using Dalronia.Xml2PDF.DataSet;
-using Dalronia.Xml2PDF.DataSet.Exceptions;
-using Dalronia.DalroniaData;
 
 namespace Dalronia.Xml2PDF.Workstation2009.Hardware
 {
