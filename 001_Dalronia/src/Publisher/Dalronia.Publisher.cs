@@ -218,7 +218,9 @@ namespace Dalronia.Publisher
 			{
 				int index = 0;
 				for (int i = fromPage; i <= toPage; i++) {
+					document.Pages[i].Writer.Begin();
 					document.Pages[i].AddPosition(pages[index] as Page2, document.Pages[i].Bounds, new OutlineLevel(level));
+					document.Pages[i].Writer.End();
 					if (!useOnlyFirstPage) {
 						index++;
 						if (index == pages.Count) index = 0;
@@ -311,9 +313,9 @@ namespace Dalronia.Publisher
 				Dalronia.Drawing.AffineMatrix matrix = Dalronia.Drawing.AffineMatrix.FromRectangles(page.Bounds,
 					new Dalronia.Core.Rectangle2(
 					e.PageBounds.Left,
-					e.PageBounds.Bottom,
+					e.PageBounds.Top,
 					e.PageBounds.Right,
-					e.PageBounds.Top));
+					e.PageBounds.Bottom));
 				Dalronia.Drawing.Document.VisibilityOptions info =
 					new Dalronia.Drawing.Document.VisibilityOptions();
 				info.Print2 = true;

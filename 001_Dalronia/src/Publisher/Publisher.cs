@@ -361,9 +361,9 @@ namespace Dalronia.Publisher {
                     // Every item of the document is expected to be a PoweredByBadge. Any other
                     // item type throws InvalidCastException.
                     PoweredByBadge page = (PoweredByBadge) document.Pages[pageNr];
-                    // The target rectangle is built as left, bottom, right, top, so the page is
-                    // mapped with its y axis flipped into the GDI+ rectangle.
-                    g.Transform = (System.Drawing.Drawing2D.Matrix) AffineMatrix.FromRectangles(page.Bounds, new Rectangle2(position.Left, position.Bottom, position.Right, position.Top));
+                    // The target rectangle is built as left, top, right, bottom, as for the bitmap
+                    // of the file overload: Render turns the bottom-up page into top-down pixels.
+                    g.Transform = (System.Drawing.Drawing2D.Matrix) AffineMatrix.FromRectangles(page.Bounds, new Rectangle2(position.Left, position.Top, position.Right, position.Bottom));
                     g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                     g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
 
@@ -382,7 +382,7 @@ namespace Dalronia.Publisher {
                 PoweredByBadge page = (PoweredByBadge) document.Pages[pageNr];
                 // This overwrites the caller's Transform, SmoothingMode and TextRenderingHint on
                 // dest, and they are not restored afterwards.
-                dest.Transform = (System.Drawing.Drawing2D.Matrix) AffineMatrix.FromRectangles(page.Bounds, new Rectangle2(position.Left, position.Bottom, position.Right, position.Top));
+                dest.Transform = (System.Drawing.Drawing2D.Matrix) AffineMatrix.FromRectangles(page.Bounds, new Rectangle2(position.Left, position.Top, position.Right, position.Bottom));
                 dest.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 dest.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
 
