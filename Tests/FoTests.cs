@@ -6,8 +6,6 @@ using Dalronia.Core;
 using Dalronia.Fonts.Callbacks;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Xml.Alt;
-using Dalronia.Xml.Fo;
-using Dalronia.Xml.Svg;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -60,8 +58,7 @@ namespace Dalronia.Tests
                 + blocks + "</fo:flow></fo:page-sequence></fo:root>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            engine.Processor.RegisterXmlFormat(new XslFoProcessor(engine.Processor));
-            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            PipelineConfigurator.Configure(engine, 0x0002 | 0x0004);
             engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {

@@ -6,7 +6,6 @@ using Dalronia.Core;
 using Dalronia.Fonts.Callbacks;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Xml.Alt;
-using Dalronia.Xml.Dom;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -45,11 +44,8 @@ namespace Dalronia.Tests
             File.WriteAllText(path, "<html><body style=\"font-family: 'DejaVu Sans'\">" + body + "</body></html>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            // Only the XSL-FO schema registers this tag, which the HTML schema's list items name.
-            engine.Processor.NodeCache.Register("list-item-label", 457);
-            HtmlProcessor html = new HtmlProcessor(engine.Processor);
-            engine.Processor.RegisterFormat(html);
-            engine.Processor.RegisterXmlFormat(html);
+            // The XSL-FO schema (bit 0x0002) registers the list-item-label tag that the HTML schema's list items name.
+            PipelineConfigurator.Configure(engine, 0x0002 | 0x0008);
             engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Dalronia.Core;
 using Dalronia.Publisher;
-using Dalronia.Xml.MathMl;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -18,7 +17,7 @@ namespace Dalronia.Tests
             File.WriteAllText(path, "<math xmlns=\"http://www.w3.org/1998/Math/MathML\"><mi>x</mi><mo>+</mo><mn>1</mn></math>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            engine.Processor.RegisterXmlFormat(new MathMlProcessor(engine.Processor));
+            PipelineConfigurator.Configure(engine, 0x8000);
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
                 // The root element picks the registered MathML format, which draws a formula only as a

@@ -6,7 +6,6 @@ using Dalronia.Core;
 using Dalronia.Drawing.Gradients;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Xml.Alt;
-using Dalronia.Xml.Svg;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -23,7 +22,7 @@ namespace Dalronia.Tests
             File.WriteAllText(path, Svg + svg + "</svg>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            PipelineConfigurator.Configure(engine, 0x0004);
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
                 document.Append(engine.Load(path, TransformSourceKind.Xml));
@@ -82,7 +81,7 @@ namespace Dalronia.Tests
                 + "</linearGradient></defs><rect x=\"10\" y=\"10\" width=\"80\" height=\"40\" fill=\"url(#g)\"/></svg>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            PipelineConfigurator.Configure(engine, 0x0004);
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
                 document.Append(engine.Load(path, TransformSourceKind.Xml));

@@ -4,7 +4,6 @@ using Dalronia.Core;
 using Dalronia.Fonts.Callbacks;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Xml.Alt;
-using Dalronia.Xml.Svg;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -22,7 +21,7 @@ namespace Dalronia.Tests
                 + "<circle cx=\"150\" cy=\"50\" r=\"30\" stroke=\"blue\" fill=\"none\"/></svg>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            PipelineConfigurator.Configure(engine, 0x0004);
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
                 document.Append(engine.Load(path, TransformSourceKind.Xml));
@@ -49,7 +48,7 @@ namespace Dalronia.Tests
                 + "<text x=\"10\" y=\"50\" font-family=\"DejaVu Sans\" font-size=\"20\">Hello</text></svg>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            PipelineConfigurator.Configure(engine, 0x0004);
             // The standard fonts may not be embedded, and the default font filter takes only fonts that may.
             engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))

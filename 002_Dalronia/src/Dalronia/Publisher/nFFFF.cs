@@ -8,88 +8,56 @@ using Dalronia.Publisher.Paging;
 using Dalronia.Publisher.Events;
 namespace Dalronia.Publisher
 {
+	using IProcessor = Dalronia.Publisher.ITransformStep;
+	using IStreamProcessor = Dalronia.Publisher.IDataStep;
+	using XslFoPublisher = Dalronia.Xml.Fo.XslFoProcessor;
+	using SvgImporter = Dalronia.Xml.Svg.SvgProcessor;
+	using SvgzProcessor = Dalronia.Xml.Svg.SvgzProcessor;
+	using MathMLProcessor = Dalronia.Xml.MathMl.MathMlProcessor;
+	using HtmlProcessor = Dalronia.Xml.Dom.HtmlProcessor;
+	using GdiFormat = Dalronia.Publisher.Layout.GdiImageFilter;
+	using WmfImageProcessor = Dalronia.Publisher.Wmf.WmfFilter;
 	/// <summary>
-	/// Registers the engine's input processors on w.renderer according to the bits set in options;
+	/// Registers the engine's input processors on w.Processor according to the bits set in options;
 	/// bits that are not set leave their processors unregistered.
 	/// </summary>
 	internal class PipelineConfigurator
 	{
 		public static void Configure( global::Dalronia.Publisher.APEngine w, int options )
 		{
-			global::Dalronia.Xml.Embedding.XslFoPublisher xquery = null;
-			// Bit 0x0002 creates the XslFoPublisher; it is kept in xquery so that bit 0x4000 can
-			// register its Options further down.
+			XslFoPublisher xquery = null;
+			// Bit 0x0002 creates the XslFoPublisher.
 			if( ( options & 0x0002 ) != 0 )
 			{
-				xquery = new global::Dalronia.Xml.Embedding.XslFoPublisher( w.renderer );
-				w.renderer.Register( (IProcessor) xquery );
+				xquery = new XslFoPublisher( w.Processor );
+				w.Processor.RegisterXmlFormat( (IProcessor) xquery );
 			}
 			if( ( options & 0x0004 ) != 0 )
 			{
-				w.renderer.Register( (IProcessor) new global::Dalronia.Xml.Layout.SvgImporter( w.renderer ) );
-				w.renderer.Register( (IStreamProcessor) new global::Dalronia.Xml.Layout.SvgzProcessor() );
+				w.Processor.RegisterXmlFormat( (IProcessor) new SvgImporter( w.Processor ) );
+				w.Processor.RegisterFormat( (IStreamProcessor) new SvgzProcessor() );
 			}
 			// This if has no braces, so it guards only the MathML registration; the block that
 			// follows always runs, whatever bit 0x8000 is.
 			if( ( options & 0x8000 ) != 0 )
-				w.renderer.Register( (IProcessor) new global::Dalronia.Xml.MathML.MathMLProcessor( w.renderer ) );
+				w.Processor.RegisterXmlFormat( (IProcessor) new MathMLProcessor( w.Processor ) );
 			{
-				global::Dalronia.Xml.Html.HtmlProcessor xpath = null;
+				HtmlProcessor xpath = null;
 				// Bit 0x0008 creates the HtmlProcessor. It is registered both as an IProcessor and
-				// as an IStreamProcessor, and the HTML transform processor wraps it.
+				// as an IStreamProcessor.
 				if( ( options & 0x0008 ) != 0 )
 				{
-					xpath = new global::Dalronia.Xml.Html.HtmlProcessor( w.renderer );
-					w.renderer.Register( (IProcessor) xpath );
-					w.renderer.Register( (IStreamProcessor) xpath );
-					global::Dalronia.Xml.Html.HtmlTransformProcessor xslt = new global::Dalronia.Xml.Html.HtmlTransformProcessor( w.renderer, xpath );
-					w.renderer.Register( (IStreamProcessor) xslt );
-				}
-				// Runs when either 0x0010 or 0x1000 is set. If 0x0008 is clear, xpath is still
-				// null when it is passed to the formatter.
-				if( ( options & ( 0x0010 | 0x1000 ) ) != 0 )
-				{
-					global::Dalronia.Layout.Formatting.OfficeXmlFormatter math = new global::Dalronia.Layout.Formatting.OfficeXmlFormatter( w.renderer, xpath );
-					bool calcPlugin = false;
-					// The formatter and its part, package and relationship processors are
-					// registered only when 0x0008 is set, not on 0x0010 alone.
-					if( ( options & 0x0008 ) != 0 )
-					{
-						w.renderer.Register( (IProcessor) math );
-						w.renderer.Register( (IStreamProcessor) math.PartProcessor );
-						w.renderer.Register( (IProcessor) math.PackageWriter );
-						w.renderer.Register( (IProcessor) math.RelationshipResolver );
-						w.renderer.Register( (IProcessor) new global::Dalronia.Charting2.VmlPublisher( math.Loader, w.renderer ) );
-						// Records that the VmlPublisher is already registered, so the 0x1000
-						// branch does not register a second one.
-						calcPlugin = true;
-					}
-					if( ( options & 0x1000 ) != 0 )
-					{
-						w.renderer.Register( (IStreamProcessor) math.PackageReader );
-						if( !calcPlugin )
-							w.renderer.Register( (IProcessor) new global::Dalronia.Charting2.VmlPublisher( math.Loader, w.renderer ) );
-						w.renderer.Register( (IStreamProcessor) math.ContentSerializer );
-						w.renderer.Register( (IStreamProcessor) math.MarkupSerializer );
-					}
+					xpath = new HtmlProcessor( w.Processor );
+					w.Processor.RegisterXmlFormat( (IProcessor) xpath );
+					w.Processor.RegisterFormat( (IStreamProcessor) xpath );
 				}
 			}
-			// The image and PDF stream processors are registered whatever the options are. The WMF
+			// The image stream processors are registered whatever the options are. The WMF
 			// processor and the renderer share one GdiFormat instance.
-			global::Dalronia.Publisher.Paging.GdiFormat gdiFormat = new global::Dalronia.Publisher.Paging.GdiFormat();
-			w.renderer.Register( (IStreamProcessor) new global::Dalronia.Publisher.Paging.ZImageProcessor() );
-			w.renderer.Register( (IStreamProcessor) new global::Dalronia.Publisher.Wmf.WmfImageProcessor( gdiFormat ) );
-			w.renderer.Register( (IStreamProcessor) gdiFormat );
-			w.renderer.Register( (IStreamProcessor) new global::Dalronia.PDF.n3390.PDFInputFormat() );
-			// Bit 0x4000 reuses the options object of the XslFoPublisher when bit 0x0002 created
-			// one; otherwise it registers a standalone AltOptions.
-			if( ( options & 0x4000 ) != 0 )
-			{
-				if( xquery != null )
-					w.renderer.Register( (IProcessor) xquery.Options );
-				else
-					w.renderer.Register( (IProcessor) new global::Dalronia.Publisher.Reading.Alt.AltOptions( w.renderer ) );
-			}
+			GdiFormat gdiFormat = new GdiFormat();
+			w.Processor.RegisterFormat( (IStreamProcessor) new global::Dalronia.Publisher.Paging.ZImageProcessor() );
+			w.Processor.RegisterFormat( (IStreamProcessor) new WmfImageProcessor( gdiFormat ) );
+			w.Processor.RegisterFormat( (IStreamProcessor) gdiFormat );
 		}
 	}
 	/// <summary>
@@ -119,7 +87,7 @@ namespace Dalronia.Publisher
 		{
 			ArgumentValidator.ValidateStage( stage );
 			ArgumentValidator.ValidateWeight( weight );
-			return this.innerLog.AddStage( stage, weight );
+			return this.innerLog.BeginTask( stage, weight );
 		}
 
 		/// <summary>
@@ -128,7 +96,7 @@ namespace Dalronia.Publisher
 		/// <param name="itemIndex">Item index.</param>
 		public void EndStage( int itemIndex )
 		{
-			this.innerLog.EndStage( itemIndex );
+			this.innerLog.EndTask( itemIndex );
 		}
 
 		/// <summary>
@@ -138,7 +106,7 @@ namespace Dalronia.Publisher
 		/// <param name="itemIndex">Item index.</param>
 		public void LogException( Exception exception, int itemIndex )
 		{
-			this.innerLog.Error( exception, itemIndex );
+			this.innerLog.FailTask( exception, itemIndex );
 		}
 
 		/// <summary>
@@ -156,7 +124,8 @@ namespace Dalronia.Publisher
 		/// <param name="log">Log that is appended.</param>
 		public void Add( ConversionLog log )
 		{
-			ArgumentValidator.ValidateLog( log );
+			if( log == null )
+				throw new ArgumentNullException( "log" );
 			foreach( IXmlPersistable item in log.innerLog.Root.Items )
 				this.innerLog.Root.Items.Add( item );
 			this.innerLog.Root.End = log.innerLog.Root.End;
@@ -167,7 +136,7 @@ namespace Dalronia.Publisher
 		/// </summary>
 		public System.TimeSpan TotalTime
 		{
-			get { return this.innerLog.Root.TotalTime; }
+			get { return this.innerLog.Root.Elapsed; }
 		}
 
 		/// <summary>
@@ -215,32 +184,32 @@ namespace Dalronia.Publisher
 					stream.Close();
 			}
 		}
-		public event ProgressHandler StageStarted
+		public event Events.ProgressHandler StageStarted
 		{
 			// Each accessor wraps the handler in a new delegate. Remove therefore builds a
 			// different delegate instance from the one that add subscribed.
-			add { this.innerLog.StageStarted += new PairedValueHandler( value.Invoke ); }
-			remove { this.innerLog.StageStarted -= new PairedValueHandler( value.Invoke ); }
+			add { this.innerLog.ProgressChanged += new PairedValueHandler( value.Invoke ); }
+			remove { this.innerLog.ProgressChanged -= new PairedValueHandler( value.Invoke ); }
 		}
 		public event LevelLogHandler StageFinished
 		{
-			add { this.innerLog.StageFinished += new PublisherEventHandler( value.Invoke ); }
-			remove { this.innerLog.StageFinished -= new PublisherEventHandler( value.Invoke ); }
+			add { this.innerLog.WarningRaised += new PublisherEventHandler( value.Invoke ); }
+			remove { this.innerLog.WarningRaised -= new PublisherEventHandler( value.Invoke ); }
 		}
 		public event SeverityLogHandler MessageLogged
 		{
-			add { this.innerLog.MessageLogged += new PublisherCallback( value.Invoke ); }
-			remove { this.innerLog.MessageLogged -= new PublisherCallback( value.Invoke ); }
+			add { this.innerLog.MessageRaised += new PublisherCallback( value.Invoke ); }
+			remove { this.innerLog.MessageRaised -= new PublisherCallback( value.Invoke ); }
 		}
 		public event NamedValueHandler WarningRaised
 		{
-			add { this.innerLog.WarningRaised += new StyleSetHandler( value.Invoke ); }
-			remove { this.innerLog.WarningRaised -= new StyleSetHandler( value.Invoke ); }
+			add { this.innerLog.StageCompleted += new StyleSetHandler( value.Invoke ); }
+			remove { this.innerLog.StageCompleted -= new StyleSetHandler( value.Invoke ); }
 		}
 		public event NamedValueHandler ErrorRaised
 		{
-			add { this.innerLog.ErrorRaised += new StyleSetHandler( value.Invoke ); }
-			remove { this.innerLog.ErrorRaised -= new StyleSetHandler( value.Invoke ); }
+			add { this.innerLog.StageStarted += new StyleSetHandler( value.Invoke ); }
+			remove { this.innerLog.StageStarted -= new StyleSetHandler( value.Invoke ); }
 		}
 		/// <summary>
 		/// Returning null from GetSchema is the usual value for IXmlSerializable implementations.
@@ -269,13 +238,13 @@ namespace Dalronia.Publisher
 	{
 		private readonly APEngine engine;
 		private LegacyFormat format;
-		internal Dalronia.IO.Resource source;
+		internal Dalronia.IO.DataSource source;
 		internal bool disposed;
 
 		/// <summary>
 		/// The resource is owned by this instance and is released by Dispose.
 		/// </summary>
-		internal ApSource( APEngine engine, Dalronia.IO.Resource source, LegacyFormat format )
+		internal ApSource( APEngine engine, Dalronia.IO.DataSource source, LegacyFormat format )
 		{
 			this.engine = engine;
 			this.source = source;
@@ -285,7 +254,7 @@ namespace Dalronia.Publisher
 		/// <summary>
 		/// Gets resource associated with this instance.
 		/// </summary>
-		public Dalronia.IO.Resource Source
+		public Dalronia.IO.DataSource Source
 		{
 			get { return this.source; }
 		}
@@ -304,7 +273,7 @@ namespace Dalronia.Publisher
 		{
 			// The format is cast straight to SourceFormat, so the two enums must share the same
 			// underlying values.
-			return this.engine.renderer.Process( this.source, (SourceFormat) this.format, log.innerLog );
+			return this.engine.Processor.Process( this.source, (Layout.TransformKind) this.format, log.innerLog );
 		}
 
 		/// <summary>
@@ -326,8 +295,8 @@ namespace Dalronia.Publisher
 				throw new ArgumentNullException( "log" );
 			// The stylesheet resource is disposed once the transform has been applied. The
 			// transform changes this.source in place.
-			using( Dalronia.IO.Resource xslt = this.engine.OpenSource( xsltUri ) )
-				this.source.ApplyTransform( xslt, log.innerLog );
+			using( Dalronia.IO.DataSource xslt = this.engine.OpenSource( xsltUri ) )
+				this.source.ApplyStylesheet( xslt, log.innerLog );
 		}
 
 		/// <summary>
@@ -362,8 +331,8 @@ namespace Dalronia.Publisher
 				throw new ArgumentException( "Xslt is not valid path or URI." );
 			if( log == null )
 				throw new ArgumentNullException( "log" );
-			using( Dalronia.IO.Resource input = this.engine.OpenSource( xslt, baseURI, close ) )
-				this.source.ApplyTransform( input, log.innerLog );
+			using( Dalronia.IO.DataSource input = this.engine.OpenSource( xslt, baseURI, close ) )
+				this.source.ApplyStylesheet( input, log.innerLog );
 		}
 
 		/// <summary>
@@ -375,7 +344,7 @@ namespace Dalronia.Publisher
 			// ArgumentValidator.ValidateSource also reads this flag.
 			if( !this.disposed )
 			{
-				Utils.Dispose<Dalronia.IO.Resource>( ref this.source );
+				Utils.Dispose<Dalronia.IO.DataSource>( ref this.source );
 				this.disposed = true;
 			}
 		}

@@ -4,18 +4,17 @@ using Dalronia.IO;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Configuration;
 using System.IO;
-using Dalronia.Publisher.Paging.Compression.Zip.Streams;
 
 namespace Dalronia.Publisher.Paging
 {
-	internal class ZImageProcessor : IStreamProcessor, INamedItem
+	internal class ZImageProcessor : IDataStep, INamed
 	{
 		public string Name
 		{
 			get { return "ZImage"; }
 		}
 
-		public bool IsEnabled
+		public bool CanExport
 		{
 			get { return false; }
 		}
@@ -25,7 +24,7 @@ namespace Dalronia.Publisher.Paging
 			get { return _extensions; }
 		}
 
-		public string[] Aliases
+		public string[] MimeTypes
 		{
 			get { return _mimeTypes; }
 		}
@@ -39,7 +38,7 @@ namespace Dalronia.Publisher.Paging
 		{
 			System.IO.Stream d = new MemoryStream();
 
-			System.IO.Stream gz = new DecompressionStream(s) { OwnsBaseStream = false };
+			System.IO.Stream gz = new System.IO.Compression.GZipStream(s, System.IO.Compression.CompressionMode.Decompress, true);
 
 			try
 			{
@@ -54,13 +53,13 @@ namespace Dalronia.Publisher.Paging
 			return d;
 		}
 		
-		public PageSet Process(Resource file, IRenderContext context, Log log, FormatterScope matrix)
+		public Layout.PageBuilder Process(DataSource file, IProcessingContext context, Log log, FormatterScope matrix)
 		{
-			Resource f = null;
+			DataSource f = null;
 			System.IO.Stream s = null;
 			try
 			{
-				s = Decompress(file.GetContentStream());
+				s = Decompress(file.GetStream());
 				
 			    string contentType = null;
 			    string ext = null;
@@ -94,14 +93,14 @@ namespace Dalronia.Publisher.Paging
 
                 // The unpacked resource's id is the original with "+z" added, so "img1" becomes
                 // "img1+z".
-                f = new Resource(s, new Uri(file.Location), contentType, file.Parent, file.Id + "+z", true, false, file.Owner);
+                f = DataSource.Create(s, file.Location, contentType, file.Parent, file.Id + "+z", true, file.Cache);
 			    
                 if (!string.IsNullOrEmpty(ext))
                     f.Extension = ext;
 
 			    // The target's resource list handles the unpacked WMF or EMF data as a new
 			    // resource.
-			    return context.Target.Resources.Append(f, context, log, matrix);
+			    return context.Factory.Resources.Append(f, context, log, matrix);
 			}
 			catch
 			{

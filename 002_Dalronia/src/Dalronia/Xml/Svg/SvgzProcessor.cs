@@ -33,10 +33,7 @@ namespace Dalronia.Xml.Svg
 		private static Stream Decompress(Stream input)
 		{
 			Stream stream = new MemoryStream();
-			Stream stream2 = new Dalronia.Compression.GZip.GZipInputStream(input)
-			{
-				IsStreamOwner = false
-			};
+			Stream stream2 = new System.IO.Compression.GZipStream(input, System.IO.Compression.CompressionMode.Decompress, true);
 			try
 			{
 				Utils.WriteTo(stream2, stream);
