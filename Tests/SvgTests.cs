@@ -38,6 +38,27 @@ namespace Dalronia.Tests
         }
 
         [Fact]
+        public void SvgzIsUnpackedAndLaidOutAsSvg()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "svgz-test.svgz");
+            using (Stream gzip = new System.IO.Compression.GZipStream(File.Create(path), System.IO.Compression.CompressionMode.Compress))
+            {
+                byte[] svg = Encoding.UTF8.GetBytes("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200\" height=\"100\"><rect width=\"80\" height=\"40\"/></svg>");
+                gzip.Write(svg, 0, svg.Length);
+            }
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            PipelineConfigurator.Configure(engine, 0x0004);
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                // The SVGZ format (bit 0x0004 with SVG) unpacks the file and hands it on to the SVG format.
+                document.Append(engine.Load(path, TransformSourceKind.SVGZ));
+                Assert.Equal(1, document.PageCount);
+                Assert.Equal(150f, document.GetPageBounds(0).Width);
+            }
+        }
+
+        [Fact]
         public void SvgTextIsLaidOutInAFontOfThePublishersFontFolder()
         {
             string folder = Path.Combine(Path.GetTempPath(), "svg-fonts");

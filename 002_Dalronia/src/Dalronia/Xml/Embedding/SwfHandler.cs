@@ -8,6 +8,8 @@ using Dalronia.n35D0;
 namespace Dalronia.Xml.Embedding
 {
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+	using Resource = Dalronia.IO.Resource;
 	/// <summary>
 	/// Handles SWF files by placing the stream contents on a single page.
 	/// </summary>
@@ -51,7 +53,7 @@ namespace Dalronia.Xml.Embedding
 
 			// The source is made seekable before the content stream is read.
 			source.EnsureSeekable();
-			System.String scope = source.Scope;
+			ImageReader scope = source.Scope;
 		    System.IO.Stream stream = null;
 
             // Read stream contents
@@ -87,7 +89,7 @@ namespace Dalronia.Xml.Embedding
 			int pages = context.BeginItem(bounds, nach);
 			if (context.Dest != null)
 			{
-				context.Dest.WriteContent(stream, bounds);
+				context.Dest.DrawImageStream(stream, bounds);
 			}
 
 			context.SkipItem(pages);
