@@ -4,7 +4,6 @@ using Dalronia.Core;
 using Dalronia.Fonts.Callbacks;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Xml.Alt;
-using Dalronia.Xml.Svg;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -22,7 +21,7 @@ namespace Dalronia.Tests
                 + "<circle cx=\"150\" cy=\"50\" r=\"30\" stroke=\"blue\" fill=\"none\"/></svg>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            PipelineConfigurator.Configure(engine, 0x0004);
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
                 document.Append(engine.Load(path, TransformSourceKind.Xml));
@@ -39,6 +38,27 @@ namespace Dalronia.Tests
         }
 
         [Fact]
+        public void SvgzIsUnpackedAndLaidOutAsSvg()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "svgz-test.svgz");
+            using (Stream gzip = new System.IO.Compression.GZipStream(File.Create(path), System.IO.Compression.CompressionMode.Compress))
+            {
+                byte[] svg = Encoding.UTF8.GetBytes("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200\" height=\"100\"><rect width=\"80\" height=\"40\"/></svg>");
+                gzip.Write(svg, 0, svg.Length);
+            }
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            PipelineConfigurator.Configure(engine, 0x0004);
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                // The SVGZ format (bit 0x0004 with SVG) unpacks the file and hands it on to the SVG format.
+                document.Append(engine.Load(path, TransformSourceKind.SVGZ));
+                Assert.Equal(1, document.PageCount);
+                Assert.Equal(150f, document.GetPageBounds(0).Width);
+            }
+        }
+
+        [Fact]
         public void SvgTextIsLaidOutInAFontOfThePublishersFontFolder()
         {
             string folder = Path.Combine(Path.GetTempPath(), "svg-fonts");
@@ -49,7 +69,7 @@ namespace Dalronia.Tests
                 + "<text x=\"10\" y=\"50\" font-family=\"DejaVu Sans\" font-size=\"20\">Hello</text></svg>");
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            PipelineConfigurator.Configure(engine, 0x0004);
             // The standard fonts may not be embedded, and the default font filter takes only fonts that may.
             engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
