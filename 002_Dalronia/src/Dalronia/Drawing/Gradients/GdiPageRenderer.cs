@@ -98,23 +98,29 @@ namespace Dalronia.Drawing.Gradients
 
         private void DrawText(AffineMatrix ctm, TextRunRenderer.RunState decor)
         {
-            Font font = this.fontCache.GetFont(decor);
 			// Applies the run's matrix onto the canvas; the returned matrix is the earlier canvas
 			// transform, put back once the run is drawn.
 			Matrix backward = this.GetConvertForward(ctm, this.CurrentMatrix, this.CurrentMatrix);
-            Point2D zero = this.CurrentMatrix.Transform(0, 0);
-            // Converts the font height into its ascent (height times cell ascent over line
-            // spacing), so drawing at y minus this value puts the baseline on the origin.
-            float height = font.GetHeight(this.Canvas) * font.FontFamily.GetCellAscent(font.Style) / font.FontFamily.GetLineSpacing(font.Style);
-            if (this.isOutlining)
+            // The glyphs are drawn from the engine's own outlines (font units, y up, the baseline
+            // on the run's origin), each one its advance after the last.
+            AffineMatrix runMatrix = this.CurrentMatrix;
+            GraphicsPath runPath = this.path;
+            this.path = new GraphicsPath(FillMode.Winding);
+            double advance = 0;
+            foreach (var glyph in decor.Glyphs)
             {
-                GraphicsPath path = new GraphicsPath();
-                path.AddString(decor.Text.ToString(), font.FontFamily, (int)font.Style, (float)decor.Sizes[0], new PointF((float)zero.X, (float)zero.Y - height), StringFormat.GenericTypographic);
-                if (fillBrush != null) this.Canvas.FillPath(this.fillBrush, path);
-                this.Canvas.DrawPath(this.outlinePen, path);
+                double scale = decor.Sizes[0] / glyph.Font.UnitsPerEm;
+                this.CurrentMatrix = runMatrix.Multiply(scale, 0, 0, scale, advance, 0);
+                glyph.Font.DrawGlyph(glyph.GlyphIndex, this);
+                advance += decor.Sizes[0] * glyph.Width(Dalronia.Formatting.Layout.Direction.Default);
             }
-            else if (this.fillBrush != null)
-                this.Canvas.DrawString(decor.Text.ToString(), font, this.fillBrush, (float)zero.X, (float)zero.Y - height, StringFormat.GenericTypographic);
+            if (this.fillBrush != null)
+                this.Canvas.FillPath(this.fillBrush, this.path);
+            if (this.isOutlining)
+                this.Canvas.DrawPath(this.outlinePen, this.path);
+            this.path.Dispose();
+            this.path = runPath;
+            this.CurrentMatrix = runMatrix;
             if (backward != null)
                 this.Canvas.Transform = backward;
         }

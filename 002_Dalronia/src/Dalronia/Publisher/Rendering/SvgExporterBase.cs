@@ -746,7 +746,7 @@ namespace Dalronia.Publisher.Rendering
 			}
 			if (stroke.Width != 1)
 			{
-				WriteAttribute(writer, DrawingCommand.StrokeThickness, Utils.FormatDouble(stroke.Width, Precision));
+				WriteAttribute(writer, DrawingCommand.StrokeThickness, Utils.FormatDouble(stroke.Width * CurrentMatrix.M11, Precision));
 			}
 			var dashes = stroke.DashStyle.Dashes;
 			// A dash array needs at least two entries and a positive width; otherwise the stroke

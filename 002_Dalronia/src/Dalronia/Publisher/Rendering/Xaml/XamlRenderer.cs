@@ -205,6 +205,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 				builder.Append(',');
 				Utils.AppendDoubleArray(color.Components, builder, ",", 4);
 				break;
+			case NamedColor.Rgb:
 			case NamedColor.Srgb:
 				builder.Append("#");
 				// The #AARRGGBB form puts alpha before the colour components.
@@ -266,7 +267,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 			}
 			writer.WriteAttributeString("TileMode", TileMode);
 
-			var clip0 = base.CurrentMatrix.Transform(background.Bounds) as ProcessOptions;
+			var clip0 = base.CurrentMatrix.Transform(background.Bounds).BBox;
 			writer.WriteAttributeString("Viewbox", FormatRect(clip0));
 			writer.WriteAttributeString("Viewport", FormatRect(clip0));
 			writer.WriteAttributeString("ViewboxUnits", "Absolute");
@@ -381,7 +382,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 			// 96/72 converts points to device-independent pixels, and the negative Y scale flips
 			// the Y axis to point downward. For a 72 pt height this gives 96 px.
 			base.CurrentMatrix = new Matrix2(96d / 72, 0, 0.0, -96d / 72, -reflectObj.parent.Bounds.Left * 96d / 72, reflectObj.parent.Bounds.Top * 96d / 72);
-			var rect = base.CurrentMatrix.Transform(reflectObj.parent.Bounds) as ProcessOptions;
+			var rect = base.CurrentMatrix.Transform(reflectObj.parent.Bounds).BBox;
 			writer.WriteStartElement("VisualBrush");
 			writer.WriteAttributeString("TileMode", "None");
 			writer.WriteAttributeString("Viewbox", Utils.FormatDoubleArray(new Double[] { 0, 0, rect.Width, rect.Height }, ",", Precision));
@@ -556,7 +557,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 		/// </summary>
 		protected override void WriteImage(XmlWriter writer, BitmapDrawOp image)
 		{
-			var clip0 = base.CurrentMatrix.Transform(image.Position) as ProcessOptions;
+			var clip0 = base.CurrentMatrix.Transform(image.Position).BBox;
 			writer.WriteStartElement("Path");
 			writer.WriteAttributeString("Data", BuildPathData(clip0));
 
@@ -587,13 +588,13 @@ namespace Dalronia.Publisher.Rendering.Xaml
 		/// </summary>
 		protected override String FormatFormPosition(ProcessOptions clip)
 		{
-			var clip0 = base.CurrentMatrix.Transform(clip) as ProcessOptions;
+			var clip0 = base.CurrentMatrix.Transform(clip).BBox;
 			return BuildPathData(new ProcessOptions(0, 0, clip0.Width, clip0.Height));
 		}
 
 		protected override String GetFormExtra(ProcessOptions position)
 		{
-			var position0 = base.CurrentMatrix.Transform(position) as ProcessOptions;
+			var position0 = base.CurrentMatrix.Transform(position).BBox;
 			return this.FormatMatrix(new Double[] { 1, 0, 0, 1, position0.Left, position0.Bottom });
 		}
 

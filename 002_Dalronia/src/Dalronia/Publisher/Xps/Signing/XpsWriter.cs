@@ -664,7 +664,7 @@ namespace Dalronia.Publisher.Xps.Signing
 
             // This is the only name that differs from the base mapping. The root element of an XPS
             // page is FixedPage.
-            xpsElementNames[DrawingCommand.Page] = "FixedPage";
+            xpsElementNames[DrawingCommand.Document] = "FixedPage";
         }
 
         private class PathWriter : Page.IPageVisitor
