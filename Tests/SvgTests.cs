@@ -70,7 +70,6 @@ namespace Dalronia.Tests
             Security.Load(null);
             APEngine engine = new APEngine(false);
             PipelineConfigurator.Configure(engine, 0x0004);
-            // The standard fonts may not be embedded, and the default font filter takes only fonts that may.
             engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
             using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
             {
