@@ -44,7 +44,7 @@ namespace Dalronia.Fonts
             size = 100;
             // The default is 315 glyphs. Symbol and ZapfDingbats replace it with their own counts.
             charCount = 0x013B;
-            selection = new FontEmbeddingPermissions(false, false);
+            selection = new FontEmbeddingPermissions(true, true);
             collectionIndex = 150;
             generic = new FontMatchWeights();
 

@@ -226,6 +226,7 @@ namespace Dalronia.Publisher
                     altDocument.Append(source.XMLSource, "Office2007Xml", log.OutputLog, weight, null);
                     break;
                 case TransformSourceKind.HTML:
+                case TransformSourceKind.Xhtml:
                     altDocument.Append(source.XMLSource, "HTML", log.OutputLog, weight, null);
                     break;
                 case TransformSourceKind.ALT:

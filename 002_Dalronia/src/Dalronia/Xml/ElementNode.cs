@@ -33,7 +33,7 @@ namespace Dalronia.Xml
 		{
 			get { return elementName; }
 		}
-		public int Flags { get; set; }
+		public int Flags { get { return depth; } set { depth = value; } }
 
 		public int Depth
 		{

@@ -225,7 +225,7 @@ namespace Dalronia.Formatting.Contents.Fo
             }
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public int Flags { get; set; }
+        public int Flags { get { return Depth; } set { Depth = value; } }
 
         public int Depth
         {

@@ -25,6 +25,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public PageBreakAttribute(Tag name, Tag parentName) : base(name, parentName)
         {
+            defaultValue = keywords["auto"];
         }
 
         public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errors)

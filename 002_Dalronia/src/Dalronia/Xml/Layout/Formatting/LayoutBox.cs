@@ -1278,7 +1278,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			return false;
 		}
 
-		public override void ApplyFixedSize(ref LengthSpec spec)
+		public override void Finish(ref LengthSpec spec)
 		{
 			if (this.Content2 != null)
 			{
@@ -1287,7 +1287,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			}
 		}
 
-		public override void Finish(ref LengthSpec spec)
+		public override void ApplyFixedSize(ref LengthSpec spec)
 		{
 			if (this.Content2 != null)
 			{
