@@ -15,6 +15,7 @@ namespace Dalronia.Formatting
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using ArrayAttribute = Dalronia.Xml.Attributes.ListValue;
 	// Gen A (XSL-FO path) half of Border: the border parser over a gen A AttributeNode box. It stays out of the
 	// build with gen A; the XHTML path reads borders through Border.BorderCollection (BorderCollection.cs).
 	public partial class Border

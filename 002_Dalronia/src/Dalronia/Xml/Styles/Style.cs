@@ -323,43 +323,43 @@ namespace Dalronia.Xml.Styles
 					this.attributeKey = key = pair.Key;
 					switch (key.Id)
 					{
-					case 369:
+					case 46:
 						this.ParseColor(this.attributeKey.GetValue(node, pair.Value), 3);
 						break;
-					case 370:
+					case 47:
 						this.ParseImage(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
 					case 378:
 						this.ParseAlignment(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
-					case 366:
+					case 45:
 						this.ParseAttachment(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
-					case 373:
+					case 48:
 						this.ParsePosition(this.attributeKey.GetValue(node, pair.Value), -1, 2);
 						break;
-					case 374:
+					case 49:
 						this.ParsePositionX(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
-					case 375:
+					case 50:
 						this.ParsePositionY(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
-					case 368:
+					case 892:
 						this.ParseClip(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
-					case 372:
+					case 893:
 						this.ParseLayerOrigin(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
-					case 379:
+					case 894:
 						this.ParseSize(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
-					case 367:
+					case 51:
 						this.ParseRepeat(this.attributeKey.GetValue(node, pair.Value), 3);
 						break;
 					// The combined attribute uses priority 1 and the position pair uses 2, while
 					// the single-property attributes use 3. A specific attribute therefore beats a
 					// combined one whatever their order on the node.
-					case 365:
+					case 44:
 						this.ParseComposite(this.attributeKey.GetValue(node, pair.Value), -1, 1);
 						break;
 					}

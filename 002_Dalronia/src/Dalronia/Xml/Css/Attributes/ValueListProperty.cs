@@ -401,7 +401,9 @@ namespace Dalronia.Xml.Css.Attributes
     /// <summary>
     /// The kind of value a list property reads. Parse ORs it into the node's Depth flags when a
     /// value (or inherit) is read. The margin and padding readers also set the Depth bit that the
-    /// layout's margin (8) and padding (16) collections test before they read the attributes.
+    /// layout's margin (8) and padding (16) collections test before they read the attributes; the
+    /// background readers (Keywords) the bit 1 the background style builder tests, the border
+    /// readers (Delegating) the bit 2 the border parsers test.
     /// </summary>
     [Flags]
     public enum KeywordMode
@@ -409,11 +411,11 @@ namespace Dalronia.Xml.Css.Attributes
         Default = 0,
         Margins = 8,
         Paddings = 16,
-        Keywords = 0x20000,
+        Keywords = 1,
         Length = 0x40000,
         KeywordOrLength = Keywords | Length,
         KeywordsOrNumber = Keywords | 0x80000,
-        Delegating = 0x100000,
+        Delegating = 2,
         Shorthand = 0x200000,
         Enumerated = 0x400000,
         AlignmentBaseline = 0x800000,
