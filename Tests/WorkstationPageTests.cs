@@ -52,6 +52,15 @@ namespace Dalronia.Tests
             Assert.Equal(html, xhtml);
         }
 
+        [Fact]
+        public void SvgViewBoxIsMappedOntoItsPage()
+        {
+            string alt = Alt(".svg", "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200pt\" height=\"120pt\" viewBox=\"0 0 200 120\"><rect x=\"10\" y=\"10\" width=\"180\" height=\"100\" fill=\"red\"/></svg>", TransformSourceKind.Svg, 1);
+            // User units are read as pixels (0.75 pt); the viewBox group scales that 150x90 onto the 200x120 pt page,
+            // so the rect stands at 10..190 x 10..110 pt.
+            Assert.Matches("<page bbox=\"0 0 200 120\" label=\"1\">\\s*<group transform=\"1.33333 0 0 1.33333 0 -40\">\\s*<path path-data=\"M 7.5,112.5 L 142.5,112.5 L 142.5,37.5 L 7.5,37.5 Z\"", alt);
+        }
+
         private static string Fo(string blocks)
         {
             return "<fo:root xmlns:fo=\"http://www.w3.org/1999/XSL/Format\"><fo:layout-master-set>"
