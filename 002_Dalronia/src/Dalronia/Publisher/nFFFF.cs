@@ -17,6 +17,8 @@ namespace Dalronia.Publisher
 	using HtmlProcessor = Dalronia.Xml.Dom.HtmlProcessor;
 	using GdiFormat = Dalronia.Publisher.Layout.GdiImageFilter;
 	using WmfImageProcessor = Dalronia.Publisher.Wmf.WmfFilter;
+	using DocumentFormat = Dalronia.Components.ComponentGroup;
+	using Office2003XmlPublisher = Dalronia.Formatting.Presets.WordMlFormatter;
 	/// <summary>
 	/// Registers the engine's input processors on w.Processor according to the bits set in options;
 	/// bits that are not set leave their processors unregistered.
@@ -50,6 +52,14 @@ namespace Dalronia.Publisher
 					xpath = new HtmlProcessor( w.Processor );
 					w.Processor.RegisterXmlFormat( (IProcessor) xpath );
 					w.Processor.RegisterFormat( (IStreamProcessor) xpath );
+				}
+				// Runs when either 0x0010 or 0x1000 is set: the WordprocessingML schema, and the Word 2003 XML format
+				// read through it, registered only when 0x0008 is set, not on 0x0010 alone.
+				if( ( options & ( 0x0010 | 0x1000 ) ) != 0 )
+				{
+					DocumentFormat math = new DocumentFormat( w.Processor.NodeCache );
+					if( ( options & 0x0008 ) != 0 )
+						w.Processor.RegisterXmlFormat( (IProcessor) new Office2003XmlPublisher( w.Processor, math, new global::Dalronia.Components2.ComponentSet( w.Processor.NodeCache, math ) ) );
 				}
 			}
 			// The image stream processors are registered whatever the options are. The WMF

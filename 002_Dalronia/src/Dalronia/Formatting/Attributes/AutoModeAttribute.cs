@@ -6,9 +6,9 @@ using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes
 {
 	using ParseContext = Dalronia.Xml.ParseContext;
-	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumAttributeBase = Dalronia.Components.AttributeNode;
 	/// <summary>
-	/// Accepts the keyword auto, or a colour name from the CSS colour table.
+	/// Accepts the keyword auto, or a colour: a name from the CSS colour table or hexadecimal digits, with or without #.
 	/// </summary>
 	public class AutoModeAttribute : EnumAttributeBase
 	{
@@ -25,7 +25,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			// The auto keyword is tried before colour names; only when both lookups fail does the
 			// shared fallback run.
-			if (!TryReadKeyword(context, node, values) && !n3DEF(context, node, Dalronia.Xml.Styles.CssColorTable.Colors)) ReportInvalidValue(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, values) && !TryReadColorComplete(context, node, Dalronia.Xml.Styles.CssColorTable.Colors)) ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 }

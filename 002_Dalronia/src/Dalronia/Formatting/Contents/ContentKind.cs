@@ -49,7 +49,10 @@ namespace Dalronia.Formatting.Contents
         internal bool IsBlock { get { return IsRoot; } }
         internal bool IsBlockBreak { get { return IsRoot; } }
         internal bool IsInline { get { return IsLeaf; } }
-        internal bool IsFloating { get { return IsPlaceholder; } }
+        // The Word formatter's name for the inline flag: an inline run is laid out by an inline preset
+        // (ReportFormatter.BuildLayout) and an empty paragraph has no such child (NormalizeParagraph).
+        internal bool IsFloating { get { return IsLeaf; } }
+        internal bool IsOutOfFlow { get { return IsPlaceholder; } }
         internal bool Transparent { get { return IsResolved; } set { IsResolved = value; } }
         internal IXmlNode Label { get { return Node; } set { Node = value; } }
         internal IXmlNode FloatSource { get { return Node; } }

@@ -40,7 +40,7 @@ namespace Dalronia.Formatting.Contents
 
         // The names the Word layout reads the state by, as its gen B twin ContentKind(node, isRoot, isLeaf,
         // isPlaceholder) is read: the anchor is the node (ContentKind.Anchor), a positioned (floating)
-        // element is the skipped one (ContentKind.IsFloating = IsPlaceholder).
+        // element is the skipped one (ContentKind.IsOutOfFlow = IsPlaceholder).
         internal IXmlNode Anchor { get { return Node; } }
         internal bool Positioned { get { return IsSkipped; } }
         // The gen A Word layout's names (FormatElement.FinishProcessing/Prepare), twins of gen B ContentKind.IsFloating/Anchor that

@@ -16,7 +16,6 @@ namespace Dalronia.Formatting.Layout
         Margin,
         Container,
         Wrapper,
-        Frame,
         Fixed,
         Table,
         Row,
@@ -49,6 +48,8 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         Split,
         n221B = PageGroup,
-        Region = PageGroup
+        Region = PageGroup,
+        /// <summary>The page context of the Word presets (MarginPreset.FramePreset), whose regions go in its PageElement.</summary>
+        Frame = PageGroup
     }
 }

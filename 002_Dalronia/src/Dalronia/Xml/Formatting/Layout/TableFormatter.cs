@@ -886,7 +886,7 @@ namespace Dalronia.Xml.Formatting.Layout
             {
                 foreach (Dalronia.Formatting.Contents.ContentElement child in children)
                 {
-                    if (child.Options.IsFloating == false)
+                    if (child.Options.IsOutOfFlow == false)
                     {
                         return;
                     }

@@ -1,0 +1,191 @@
+using Dalronia.Collections;
+using Dalronia.Formatting.Attributes;
+using Dalronia.Xml;
+using BooleanAttribute = Dalronia.Formatting.Attributes.BooleanAttribute;
+
+namespace Dalronia.Components
+{
+    public partial class ComponentGroup
+    {
+        private readonly TagTable tags;
+        private readonly Tag w;
+        // Word-only names that no reader switches on take codes from here, above every fixed code of the name table.
+        private int nextCode = 5100;
+
+        /// <summary>
+        /// Builds the WordprocessingML schema in the engine's name table. The names the readers switch on keep the codes
+        /// of their case labels (p 564, r 628, t 1378, pPr 1288, rPr 1315, sectPr 1331 ...); names shared with the HTML
+        /// and SVG schemas keep theirs. The Word 2003 namespace and the Word 2007 main namespace share one code, so both
+        /// forms of an element compare equal. Elements that are not declared (wx:sect, w:hlink, w:proofErr ...) become
+        /// forwarding elements, which the formatter reads through.
+        /// </summary>
+        internal ComponentGroup(TagTable tags)
+        {
+            this.tags = tags;
+            w = tags.Register("http://schemas.openxmlformats.org/wordprocessingml/2006/main", 29 << 24);
+            marker = w;
+            // Elements whose names are also attribute names take their fixed codes first.
+            tags.Register("w", 1462);
+            tags.Register("sz", 1377);
+
+            AttributeFactory val = new LaxAttributeParser(w, Name("val"));
+            Val = StringValue = Target = DescriptionValue = DecorationType = Pattern = val;
+            OnOff = new BooleanAttribute(w, Name("val"));
+            Justification = new JustificationAttribute(w, Name("val"));
+            RatioValue = WeightValue = PositionValue = PercentValue = Number = Value = new StrictAttributeParser(w, Name("val"));
+            BorderColor = new AutoModeAttribute(w, Name("val"));
+            BorderType = new ParagraphBorderStyle(w, Name("val"));
+            VerticalAlignment = new VerticalJustifyAttribute(w, Name("val"));
+            SectionTypeValueAttribute = new SectionTypeAttribute(w, Name("val"));
+            TitlePageAttribute = new BooleanAttribute(w, Name("val"));
+            Color = new AutoModeAttribute(w, Name("color"));
+            Fill = new AutoModeAttribute(w, Name("fill"));
+            WidthAttribute = Measure = new StrictAttributeParser(w, Name("w"));
+            HeightAttribute = new StrictAttributeParser(w, Name("h"));
+            TopAttribute = new StrictAttributeParser(w, Name("top"));
+            RightAttribute = GapValue = new StrictAttributeParser(w, Name("right"));
+            BottomAttribute = new StrictAttributeParser(w, Name("bottom"));
+            LeftAttribute = OpacityValue = new StrictAttributeParser(w, Name("left"));
+            HeaderAttribute = new StrictAttributeParser(w, Name("header"));
+            FooterAttribute = new StrictAttributeParser(w, Name("footer"));
+            n7D14 = new StrictAttributeParser(w, Name("gutter"));
+            CountAttribute = new StrictAttributeParser(w, Name("num"));
+            SpaceAttribute = BorderSpace = new StrictAttributeParser(w, Name("space"));
+            BorderSize = new StrictAttributeParser(w, Name("sz"));
+            BorderShadow = new BooleanAttribute(w, Name("shadow"));
+            EqualWidthAttribute = new BooleanAttribute(w, Name("equalWidth"));
+            TypeAttribute = new LaxAttributeParser(w, Name("type"));
+            MeasureType = new WidthType(w, Name("type"));
+            StyleType = new Dalronia.Formatting.Attributes.StyleType(w, Name("type"));
+            BreakTypeAttribute = new Dalronia.Formatting.Attributes.BreakTypeAttribute(w, Name("type"));
+            SizeUnit = new LineSpacingRule(w, Name("hRule"));
+            StyleId = new LaxAttributeParser(w, Name("styleId"));
+            StyleName = new LaxAttributeParser(w, Name("name"));
+            IsDefault = new BooleanAttribute(w, Name("default"));
+            FontAscii = Ascii = new LaxAttributeParser(w, Name("ascii"));
+            FontLanguage = HAnsi = new LaxAttributeParser(w, Name("hAnsi"));
+            EastAsia = new LaxAttributeParser(w, Name("eastAsia"));
+            FontCulture = Cs = new LaxAttributeParser(w, Name("cs"));
+            FontTheme = new LaxAttributeParser(w, Name("asciiTheme"));
+            WidthValue = new StrictAttributeParser(w, Name("before"));
+            MinWidthValue = new StrictAttributeParser(w, Name("after"));
+            MaxHeightValue = new StrictAttributeParser(w, Name("beforeLines"));
+            MaxWidthValue = new StrictAttributeParser(w, Name("afterLines"));
+            LineValue = new StrictAttributeParser(w, Name("line"));
+            LineRule = new LineSpacingRule(w, Name("lineRule"));
+            SpacingValue = new StrictAttributeParser(w, Name("hanging"));
+            ScaleValue = new StrictAttributeParser(w, Name("firstLine"));
+            Id = new LaxAttributeParser(w, Name("name"));
+            CssData = new Dalronia.Xml.Styles.StyleAttribute(null, tags.Register("style", 769));
+
+            // Text-holding elements are the only ones that read character data.
+            TextRunContainer t = Element("t", 1378, new TextRunContainer(null, tags.Register("#PCDATA", 1), null));
+            TextElementName = Text = T = t;
+            TextRunContainer tab = Element("tab", 1381);
+            Tab = tab;
+            TextRunContainer binData = Element("binData", 4592, Id, new TextRunContainer(null, tags.Register("#PCDATA", 1), null));
+
+            TextRunContainer shd = Element("shd", 1341, Color, Fill);
+            TextRunContainer[] sides = new TextRunContainer[] { Border("top", 820), Border("left", 429), Border("bottom", 127), Border("right", 669), Border("insideH", 1179), Border("insideV", 1180) };
+
+            TextRunContainer rFonts = Element("rFonts", 3870, FontAscii, FontLanguage, EastAsia, FontCulture, FontTheme);
+            RFonts = rFonts;
+            TextRunContainer rPr = Element("rPr", 1315,
+                Element("b", 43, OnOff), Element("i", 356, OnOff), Element("strike", 757, OnOff), Element("dstrike", 3601, OnOff),
+                Element("caps", 3497, OnOff), Element("smallCaps", 3926, OnOff), Element("vanish", 4012, OnOff),
+                Element("u", 828, Color), Element("sz", 1377, RatioValue), Element("color", 170, BorderColor),
+                Element("rStyle", 3882, Val), Element("spacing", 731, WeightValue), Element("position", 617, PositionValue),
+                Element("w", 1462, PercentValue), Element("kern", 2175, RatioValue), rFonts, shd);
+            RunPropertiesName = RunProperties = RPr = rPr;
+
+            TextRunContainer pgSz = Element("pgSz", 3834, WidthAttribute, HeightAttribute);
+            TextRunContainer pgMar = Element("pgMar", 3831, TopAttribute, RightAttribute, BottomAttribute, LeftAttribute, HeaderAttribute, FooterAttribute, n7D14);
+            TextRunContainer cols = Element("cols", 0, EqualWidthAttribute, CountAttribute, SpaceAttribute, Element("col", 0, WidthAttribute, SpaceAttribute));
+            TextRunContainer type = Element("type", 0, SectionTypeValueAttribute);
+            TextRunContainer sectPr = Element("sectPr", 1331, pgSz, pgMar, cols, type, Element("titlePg", 3991, TitlePageAttribute));
+            SectionPropertiesName = sectPr;
+            n7D0C = pgSz;
+            n7D0D = pgMar;
+            ColumnsName = cols;
+            SectionTypeName = type;
+
+            TextRunContainer pPr = Element("pPr", 1288,
+                Element("jc", 1186, Justification), Element("spacing", 731, WidthValue, MinWidthValue, MaxHeightValue, MaxWidthValue, LineValue, LineRule),
+                Element("ind", 1176, OpacityValue, GapValue, SpacingValue, ScaleValue), Element("pStyle", 1299, Val),
+                Element("keepLines", 1187), Element("keepNext", 1188), Element("pageBreakBefore", 1275), Element("widowControl", 1464),
+                Element("pBdr", 1277, sides), shd, rPr, sectPr);
+            ParagraphPropertiesName = Properties = pPr;
+
+            TextRunContainer r = Element("r", 628, rPr, t, tab, Element("br", 128, BreakTypeAttribute), binData);
+            RunName = R = Run = r;
+            TextRunContainer p = Element("p", 564, pPr, r);
+            ParagraphName = Paragraph = P = p;
+
+            // Tables: the cell, row and table properties, with the widths the readers take in twips (type dxa).
+            TextRunContainer tcPr = Element("tcPr", 1405, Element("tcW", 1407, Measure, MeasureType), Element("gridSpan", 0, Number),
+                Element("vMerge", 0, Val), Element("tcBorders", 1402, sides), Element("vAlign", 1455, VerticalAlignment), shd);
+            TextRunContainer tc = Element("tc", 2880, tcPr, p);
+            CellName = tc;
+            TextRunContainer trPr = Element("trPr", 1428, Element("trHeight", 3384, Number, SizeUnit));
+            TextRunContainer tr = Element("tr", 821, trPr, tc);
+            RowName = tr;
+            TextRunContainer tblW = Element("tblW", 1401, Measure, MeasureType);
+            TextRunContainer tblInd = Element("tblInd", 0, Measure, MeasureType);
+            TextRunContainer tblPr = Element("tblPr", 1392, tblW, tblInd, Element("tblBorders", 1384, sides), Element("jc", 1186, Justification),
+                Element("tblStyle", 1397, Val), Element("tblCellMar", 1385, Element("top", 820, Measure, MeasureType),
+                    Element("left", 429, Measure, MeasureType), Element("bottom", 127, Measure, MeasureType), Element("right", 669, Measure, MeasureType)));
+            FrameName = tblPr;
+            FrameWidthName = tblW;
+            FrameOffsetName = tblInd;
+            FrameTextName = Element("tblpPr", 0);
+            TextRunContainer tbl = Element("tbl", 2876, tblPr, Element("tblGrid", 0, Element("gridCol", 0, WidthAttribute)), tr);
+            tc.AddChild(tbl);
+
+            TextRunContainer hdr = Element("hdr", 1156, TypeAttribute, p, tbl);
+            TextRunContainer ftr = Element("ftr", 1144, TypeAttribute, p, tbl);
+            sectPr.AddChildren(hdr, ftr);
+
+            TextRunContainer styles = Element("styles", 1364, Element("style", 769, StyleId, StyleName, StyleType, IsDefault,
+                Element("basedOn", 991, Val), pPr, rPr, tblPr, trPr, tcPr));
+            // The main part's root; a Word 2003 XML document's root (ComponentSet.Target) reads its children through it.
+            Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles);
+            ElementDefinitions = new QualifiedName[] { Component01, styles };
+            Name("wordDocument");
+
+            // The nodes DocxTransformer builds under each style, and the break ReportFormatter puts between sections.
+            Div = Element("div", 0);
+            SectionBreakName = Element("sectionBreak", 0);
+        }
+
+        private Tag Name(string name)
+        {
+            Tag tag;
+            // A name another schema holds keeps its code; a new one takes the next free code.
+            if (tags.TryGetValue(name, out tag) && tag.Code != 0)
+                return tag;
+            return tags.Register(name, ++nextCode);
+        }
+
+        /// <summary>
+        /// Declares an element in the Word namespace with the attributes and child elements given (in any order); code 0
+        /// gives it a free code.
+        /// </summary>
+        private TextRunContainer Element(string name, int code, params object[] content)
+        {
+            TextRunContainer element = new TextRunContainer(w, code == 0 ? Name(name) : tags.Register(name, code), null);
+            foreach (object item in content)
+            {
+                if (item is AttributeFactory)
+                    element.AddAnnotation((AttributeFactory)item);
+                else
+                    element.AddChild((QualifiedName)item);
+            }
+            return element;
+        }
+
+        private TextRunContainer Border(string name, int code)
+        {
+            return Element(name, code, BorderType, BorderSize, BorderSpace, BorderShadow, Color);
+        }
+    }
+}

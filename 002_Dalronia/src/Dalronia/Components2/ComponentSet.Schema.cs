@@ -1,0 +1,14 @@
+using Dalronia.Collections;
+
+namespace Dalronia.Components2 {
+  public partial class ComponentSet {
+    /// <summary>
+    /// The Word 2003 XML document's root, w:wordDocument. Its namespace shares the code of the Word 2007 main
+    /// namespace, so its children (w:body, w:styles ...) are the main part's, found through that root.
+    /// </summary>
+    internal ComponentSet(TagTable tags, Dalronia.Components.ComponentGroup names) {
+      marker = tags.Register("http://schemas.microsoft.com/office/word/2003/wordml", 29 << 24);
+      Target = new Dalronia.Components.ForwardingElement(marker, tags.Intern("wordDocument"), names.Component01, null);
+    }
+  }
+}

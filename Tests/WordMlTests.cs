@@ -1,0 +1,59 @@
+using System.IO;
+using System.Text;
+using Dalronia.Core;
+using Dalronia.Fonts.Callbacks;
+using Dalronia.Publisher;
+using Dalronia.Publisher.Xml.Alt;
+using Xunit;
+
+namespace Dalronia.Tests
+{
+    // The Word 2003 XML input format of the Workstation's engine: registered by PipelineConfigurator (bits 0x0008 | 0x0010)
+    // over the WordprocessingML schema, a document laid out by the Word formatter, whose page the ALT writer records.
+    public class WordMlTests
+    {
+        private const string Start = "<?xml version=\"1.0\"?><w:wordDocument xmlns:w=\"http://schemas.microsoft.com/office/word/2003/wordml\" "
+            + "xmlns:wx=\"http://schemas.microsoft.com/office/word/2003/auxHint\"><w:body><wx:sect>";
+        private const string End = "<w:sectPr><w:pgSz w:w=\"12240\" w:h=\"15840\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" w:bottom=\"1440\" "
+            + "w:left=\"1440\" w:header=\"720\" w:footer=\"720\" w:gutter=\"0\"/><w:cols w:space=\"720\"/></w:sectPr></wx:sect></w:body></w:wordDocument>";
+
+        [Fact]
+        public void WordMlParagraphsAreLaidOutOnTheirSectionsPage()
+        {
+            string page = Render("<w:p><w:pPr><w:jc w:val=\"center\"/></w:pPr><w:r><w:rPr><w:rFonts w:ascii=\"DejaVu Sans\"/><w:b/><w:sz w:val=\"28\"/></w:rPr>"
+                + "<w:t>Hello</w:t></w:r></w:p><w:p><w:r><w:rPr><w:rFonts w:ascii=\"DejaVu Sans\"/></w:rPr><w:t>Second</w:t></w:r></w:p>", 1);
+            // The section's w:pgSz (12240 x 15840 twips) is a Letter page.
+            Assert.Contains("<page bbox=\"0 0 612 792\"", page);
+            // w:sz 28 half-points is 14 pt; w:jc center puts the 35.5 pt wide word in the middle of the 468 pt between the
+            // 1440-twip margins: 72 + (468 - 35.49) / 2.
+            Assert.Contains("<text transform=\"1 0 0 1 288.25732 ", page);
+            Assert.Contains("unicodes=\"Hello\" glyphs=\"43;72;79:2;82\" font=\"{Font1}\" em=\"14\"", page);
+            // The second paragraph starts at the left margin.
+            Assert.Contains("<text transform=\"1 0 0 1 72 ", page);
+            Assert.Contains("unicodes=\"Second\"", page);
+        }
+
+        private static string Render(string body, int pages)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "wordml-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(folder);
+            if (!File.Exists(Path.Combine(folder, "DejaVuSans.ttf")))
+                File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(folder, "DejaVuSans.ttf"));
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
+            File.WriteAllText(path, Start + body + End);
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            // All the input bits at once, as a licence with every format registers them: the schemas share one name table.
+            PipelineConfigurator.Configure(engine, 0x0002 | 0x0004 | 0x0008 | 0x0010 | 0x1000 | 0x8000);
+            engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.Office2003Xml));
+                Assert.Equal(pages, document.PageCount);
+                MemoryStream alt = new MemoryStream();
+                new AltWriter(document.Document).Save(alt, new Log(), 72);
+                return Encoding.UTF8.GetString(alt.ToArray());
+            }
+        }
+    }
+}
