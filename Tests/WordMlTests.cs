@@ -25,12 +25,12 @@ namespace Dalronia.Tests
             // The section's w:pgSz (12240 x 15840 twips) is a Letter page.
             Assert.Contains("<page bbox=\"0 0 612 792\"", page);
             // w:sz 28 half-points is 14 pt; w:jc center puts the 35.5 pt wide word in the middle of the 468 pt between the
-            // 1440-twip margins: 72 + (468 - 35.49) / 2.
-            Assert.Contains("<text transform=\"1 0 0 1 288.25732 ", page);
-            Assert.Contains("unicodes=\"Hello\" glyphs=\"43;72;79:2;82\" font=\"{Font1}\" em=\"14\"", page);
-            // The second paragraph starts at the left margin.
-            Assert.Contains("<text transform=\"1 0 0 1 72 ", page);
-            Assert.Contains("unicodes=\"Second\"", page);
+            // 1440-twip margins: 72 + (468 - 35.49) / 2. Its line begins at the top margin (792 - 72), the baseline one ascent
+            // (14 x 0.928) below.
+            Assert.Contains("<text transform=\"1 0 0 1 288.25732 707.00488\" unicodes=\"Hello\" glyphs=\"43;72;79:2;82\" font=\"{Font1}\" em=\"14\"", page);
+            // The second paragraph starts at the left margin, on the line below the first one's (14 x 1.164 lower).
+            Assert.Contains("<group clip-region=\"M -928,692.10906 L 1540,692.10906 L 1540,703.70312 L -928,703.70312 Z\">", page);
+            Assert.Contains("<text transform=\"1 0 0 1 72 694.45803\" unicodes=\"Second\"", page);
         }
 
         private static string Render(string body, int pages)

@@ -725,9 +725,8 @@ namespace Dalronia.Formatting.Presets
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
                         {
-                            // Only children whose definition has the IsPositioned flag take part in row
-                            // alignment.
-                            if (child.Definition.IsPositioned)
+                            // Only inline children (the definition's second flag) take part in row alignment.
+                            if (child.Definition.n6006)
                             {
                                 child.OnAlignmentApplied(state, textBuffer);
                             }
@@ -891,7 +890,7 @@ namespace Dalronia.Formatting.Presets
                     {
                         foreach (ContentBlock child in ChildSegments)
                         {
-                            if (child.Definition.IsPositioned)
+                            if (child.Definition.n6006)
                             {
                                 child.OnAlignmentSet(state, textBuffer);
                             }
