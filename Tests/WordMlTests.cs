@@ -10,7 +10,7 @@ namespace Dalronia.Tests
 {
     // The Word 2003 XML input format of the Workstation's engine: registered by PipelineConfigurator (bits 0x0008 | 0x0010)
     // over the WordprocessingML schema, a document laid out by the Word formatter, whose page the ALT writer records.
-    public class WordMlTests
+    public partial class WordMlTests
     {
         private const string Start = "<?xml version=\"1.0\"?><w:wordDocument xmlns:w=\"http://schemas.microsoft.com/office/word/2003/wordml\" "
             + "xmlns:wx=\"http://schemas.microsoft.com/office/word/2003/auxHint\"><w:body><wx:sect>";
@@ -33,7 +33,7 @@ namespace Dalronia.Tests
             Assert.Contains("<text transform=\"1 0 0 1 72 694.45803\" unicodes=\"Second\"", page);
         }
 
-        private static string Render(string body, int pages)
+        internal static string Render(string body, int pages)
         {
             string folder = Path.Combine(Path.GetTempPath(), "wordml-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(folder);
