@@ -33,6 +33,15 @@ namespace Dalronia.Tests
             Assert.Contains("<text transform=\"1 0 0 1 72 694.45803\" unicodes=\"Second\"", page);
         }
 
+        [Fact]
+        public void PageBreakInARunStartsANewPage()
+        {
+            string run = "<w:r><w:rPr><w:rFonts w:ascii=\"DejaVu Sans\"/></w:rPr>";
+            string pages = Render("<w:p>" + run + "<w:t>Before</w:t></w:r><w:r><w:br w:type=\"page\"/></w:r>" + run + "<w:t>After</w:t></w:r></w:p>", 2);
+            // The text after the break is the first line of page 2.
+            Assert.Matches("<page [^>]*label=\"2\">\\s*<group>\\s*<group [^>]*>\\s*<text transform=\"1 0 0 1 72 [0-9.]+\" unicodes=\"After\"", pages);
+        }
+
         internal static string Render(string body, int pages)
         {
             string folder = Path.Combine(Path.GetTempPath(), "wordml-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);
