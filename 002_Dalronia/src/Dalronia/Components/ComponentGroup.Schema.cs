@@ -124,9 +124,12 @@ namespace Dalronia.Components
             // Tables: the cell, row and table properties, with the widths the readers take in twips (type dxa).
             TextRunContainer tcPr = Element("tcPr", 1405, Element("tcW", 1407, Measure, MeasureType), Element("gridSpan", 0, Number),
                 Element("vMerge", 0, Val), Element("tcBorders", 1402, sides), Element("vAlign", 1455, VerticalAlignment), shd);
+            // The spacer cells LayoutRow makes for w:gridBefore/w:gridAfter carry this attribute.
+            SpacerAttribute = new StrictAttributeParser(w, Name("spacer"));
             TextRunContainer tc = Element("tc", 2880, tcPr, p);
             CellName = tc;
-            TextRunContainer trPr = Element("trPr", 1428, Element("trHeight", 3384, Number, SizeUnit));
+            TextRunContainer trPr = Element("trPr", 1428, Element("trHeight", 3384, Number, SizeUnit), Element("gridBefore", 3225, Number),
+                Element("gridAfter", 3224, Number), Element("wBefore", 3397, Measure, MeasureType), Element("wAfter", 3396, Measure, MeasureType));
             TextRunContainer tr = Element("tr", 821, trPr, tc);
             RowName = tr;
             TextRunContainer tblW = Element("tblW", 1401, Measure, MeasureType);

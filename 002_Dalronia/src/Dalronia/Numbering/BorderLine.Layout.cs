@@ -53,8 +53,15 @@ namespace Dalronia.Numbering
 			}
 		}
 
+		/// <summary>
+		/// No line converts to no border: the table layout casts whatever a style key holds.
+		/// </summary>
 		public static explicit operator Border(BorderLine line)
 		{
+			if (ReferenceEquals(line, null))
+			{
+				return null;
+			}
 			return new Border(line.Width / 8d, line.Color, line.Style, false);
 		}
 	}

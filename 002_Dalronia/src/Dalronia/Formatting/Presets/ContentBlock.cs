@@ -2817,7 +2817,7 @@ namespace Dalronia.Formatting.Presets
                         // Cells with this attribute get a zero-width border on every side in the
                         // Nil style, with white as the color. The width then comes from a
                         // separate key, and the border lookup chain below is skipped.
-                        if (((ElementNode)cell.ContentElement.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n60E6] != null)
+                        if (((ElementNode)cell.ContentElement.SourceNode).Attributes[((ReportFormatter)style).FormatNames.SpacerAttribute] != null)
                         {
                             var hidden = new Dalronia.Formatting.Border(0, new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1, 1, 1 }), Dalronia.Formatting.BorderStyle.Nil, false);
 
@@ -3100,31 +3100,31 @@ namespace Dalronia.Formatting.Presets
                                 // alignment shifts the end edge, right alignment shifts the start
                                 // edge, and center splits the difference in half between both
                                 // edges, in both the extents and the current run.
-                                if (extent != Extents.baseValues.GetValue(direction.Start))
+                                if (extent != Extents.baseValues.GetSize(direction.Start))
                                 {
-                                    Extents[direction.End] += extent - Extents.baseValues.GetValue(direction.Start);
-                                    state.currentRun[direction.End] += extent - state.currentRun.GetValue(direction.Start);
+                                    Extents[direction.End] += extent - Extents.baseValues.GetSize(direction.Start);
+                                    state.currentRun[direction.End] += extent - state.currentRun.GetSize(direction.Start);
                                 }
 
                                 break;
 
                             case Dalronia.Document.Styling.ListStyle2.Right:
 
-                                if (extent != Extents.baseValues.GetValue(direction.Start))
+                                if (extent != Extents.baseValues.GetSize(direction.Start))
                                 {
-                                    Extents[direction.Start] += extent - Extents.baseValues.GetValue(direction.Start);
-                                    state.currentRun[direction.Start] += extent - state.currentRun.GetValue(direction.Start);
+                                    Extents[direction.Start] += extent - Extents.baseValues.GetSize(direction.Start);
+                                    state.currentRun[direction.Start] += extent - state.currentRun.GetSize(direction.Start);
                                 }
 
                                 break;
 
                             case Dalronia.Document.Styling.ListStyle2.Center:
 
-                                if (extent != Extents.baseValues.GetValue(direction.Start))
+                                if (extent != Extents.baseValues.GetSize(direction.Start))
                                 {
-                                    double extraSpace = extent - Extents.baseValues.GetValue(direction.Start);
+                                    double extraSpace = extent - Extents.baseValues.GetSize(direction.Start);
 
-                                    double extraRun = extent - state.currentRun.GetValue(direction.Start);
+                                    double extraRun = extent - state.currentRun.GetSize(direction.Start);
 
                                     Extents[direction.Start] += extraSpace / 2;
                                     state.currentRun[direction.Start] += extraRun / 2;
