@@ -3096,7 +3096,7 @@ namespace Dalronia.Formatting.Presets
                         {
                             case Dalronia.Document.Styling.ListStyle2.Left:
 
-                                // Only a change in the start extent triggers a move. Left
+                                // Only a change in the width (GetSize across the start side) moves it. Left
                                 // alignment shifts the end edge, right alignment shifts the start
                                 // edge, and center splits the difference in half between both
                                 // edges, in both the extents and the current run.
