@@ -64,9 +64,10 @@ namespace Dalronia.Formatting
 			}
 		}
 
+		/// <summary>The extent across the axis of a side, as its callers read it (the width of a run, the height of a cell).</summary>
 		public double GetValue(Side side)
 		{
-			return this[side];
+			return GetSize(side);
 		}
 
 		/// <summary>The extent across the axis of a side: the side's length plus its opposite's.</summary>

@@ -281,7 +281,7 @@ namespace Dalronia.Formatting.Layout
                             {
                                 space += FormatState.GetRowHeight(spanned);
                             }
-                            double shift = space - cell.Item.Extents.BaseValues.GetSize(Span.BlockStart);
+                            double shift = space - cell.Item.Extents.BaseValues.GetValue(Span.BlockStart);
                             if (cell.Weight > 0.0)
                             {
                                 shift -= cell.Weight;

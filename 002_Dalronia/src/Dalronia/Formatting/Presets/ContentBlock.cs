@@ -3096,35 +3096,35 @@ namespace Dalronia.Formatting.Presets
                         {
                             case Dalronia.Document.Styling.ListStyle2.Left:
 
-                                // Only a change in the width (GetSize across the start side) moves it. Left
+                                // Only a change in the start extent triggers a move. Left
                                 // alignment shifts the end edge, right alignment shifts the start
                                 // edge, and center splits the difference in half between both
                                 // edges, in both the extents and the current run.
-                                if (extent != Extents.baseValues.GetSize(direction.Start))
+                                if (extent != Extents.baseValues.GetValue(direction.Start))
                                 {
-                                    Extents[direction.End] += extent - Extents.baseValues.GetSize(direction.Start);
-                                    state.currentRun[direction.End] += extent - state.currentRun.GetSize(direction.Start);
+                                    Extents[direction.End] += extent - Extents.baseValues.GetValue(direction.Start);
+                                    state.currentRun[direction.End] += extent - state.currentRun.GetValue(direction.Start);
                                 }
 
                                 break;
 
                             case Dalronia.Document.Styling.ListStyle2.Right:
 
-                                if (extent != Extents.baseValues.GetSize(direction.Start))
+                                if (extent != Extents.baseValues.GetValue(direction.Start))
                                 {
-                                    Extents[direction.Start] += extent - Extents.baseValues.GetSize(direction.Start);
-                                    state.currentRun[direction.Start] += extent - state.currentRun.GetSize(direction.Start);
+                                    Extents[direction.Start] += extent - Extents.baseValues.GetValue(direction.Start);
+                                    state.currentRun[direction.Start] += extent - state.currentRun.GetValue(direction.Start);
                                 }
 
                                 break;
 
                             case Dalronia.Document.Styling.ListStyle2.Center:
 
-                                if (extent != Extents.baseValues.GetSize(direction.Start))
+                                if (extent != Extents.baseValues.GetValue(direction.Start))
                                 {
-                                    double extraSpace = extent - Extents.baseValues.GetSize(direction.Start);
+                                    double extraSpace = extent - Extents.baseValues.GetValue(direction.Start);
 
-                                    double extraRun = extent - state.currentRun.GetSize(direction.Start);
+                                    double extraRun = extent - state.currentRun.GetValue(direction.Start);
 
                                     Extents[direction.Start] += extraSpace / 2;
                                     state.currentRun[direction.Start] += extraRun / 2;
