@@ -33,14 +33,14 @@ namespace Dalronia.Tests
             Assert.Contains("<text transform=\"1 0 0 1 72 694.45803\" unicodes=\"Second\"", page);
         }
 
-        internal static string Render(string body, int pages)
+        internal static string Render(string body, int pages, string head = "")
         {
             string folder = Path.Combine(Path.GetTempPath(), "wordml-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(folder);
             if (!File.Exists(Path.Combine(folder, "DejaVuSans.ttf")))
                 File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(folder, "DejaVuSans.ttf"));
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
-            File.WriteAllText(path, Start + body + End);
+            File.WriteAllText(path, Start.Replace("<w:body>", head + "<w:body>") + body + End);
             Security.Load(null);
             APEngine engine = new APEngine(false);
             // All the input bits at once, as a licence with every format registers them: the schemas share one name table.

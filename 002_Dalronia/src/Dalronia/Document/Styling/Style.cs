@@ -116,14 +116,15 @@ namespace Dalronia.Document.Styling
                 inheritanceChain.AddRange(((ElementNode)element.Parent).style.inheritanceChain);
             }
 
-            // Override values are written into this style's own Values. They stay there and win
-            // from then on, even if the override style is later removed.
+            // The values of the style this one is based on (w:basedOn) are written into this style's
+            // own Values where it has none of its own, so its own settings win.
             if (overrideStyle != null)
             {
                 overrideStyle.Resolve();
 
                 foreach (KeyValuePair<int, object> kvp in overrideStyle.Values)
-                    Values.Set(kvp.Key, kvp.Value);
+                    if (!Values.ContainsKey(kvp.Key))
+                        Values.Set(kvp.Key, kvp.Value);
             }
 
             // The ancestor list is rebuilt without duplicates. Document-kind styles are moved to

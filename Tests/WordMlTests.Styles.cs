@@ -1,0 +1,24 @@
+using Xunit;
+
+namespace Dalronia.Tests
+{
+    public partial class WordMlTests
+    {
+        private const string Styles = "<w:styles><w:style w:type=\"paragraph\" w:default=\"on\" w:styleId=\"Normal\"><w:name w:val=\"Normal\"/>"
+            + "<w:rPr><w:rFonts w:ascii=\"DejaVu Sans\"/><w:sz w:val=\"20\"/></w:rPr></w:style><w:style w:type=\"paragraph\" w:styleId=\"H\">"
+            + "<w:name w:val=\"heading 1\"/><w:basedOn w:val=\"Normal\"/><w:pPr><w:jc w:val=\"center\"/></w:pPr><w:rPr><w:sz w:val=\"32\"/></w:rPr></w:style>"
+            + "<w:style w:type=\"character\" w:styleId=\"C\"><w:name w:val=\"Big\"/><w:rPr><w:sz w:val=\"24\"/></w:rPr></w:style></w:styles>";
+
+        [Fact]
+        public void WordMlStylesApplyToParagraphsAndRuns()
+        {
+            string page = Render("<w:p><w:pPr><w:pStyle w:val=\"H\"/></w:pPr><w:r><w:t>Title</w:t></w:r></w:p>"
+                + "<w:p><w:r><w:t>Body </w:t></w:r><w:r><w:rPr><w:rStyle w:val=\"C\"/></w:rPr><w:t>big</w:t></w:r></w:p>", 1, Styles);
+            // H is based on Normal: its own w:sz (16 pt) wins over Normal's, its w:jc centres the line.
+            Assert.Contains("<text transform=\"1 0 0 1 288.60938 705.14844\" unicodes=\"Title\" glyphs=\"55;76;87;79;72\" font=\"{Font1}\" em=\"16\"", page);
+            // A paragraph with no w:pStyle takes the default paragraph style (10 pt), a run its w:rStyle (12 pt).
+            Assert.Contains("<text transform=\"1 0 0 1 72 690.23633\" unicodes=\"Body\" glyphs=\"37;82;71;92\" font=\"{Font1}\" em=\"10\"", page);
+            Assert.Contains("unicodes=\"big\" glyphs=\"69;76;74\" font=\"{Font1}\" em=\"12\"", page);
+        }
+    }
+}
