@@ -49,7 +49,7 @@ namespace Dalronia.Components
             HeaderAttribute = new StrictAttributeParser(w, Name("header"));
             FooterAttribute = new StrictAttributeParser(w, Name("footer"));
             n7D14 = new StrictAttributeParser(w, Name("gutter"));
-            CountAttribute = new StrictAttributeParser(w, Name("num"));
+            CountAttribute = new StrictAttributeParser(w, tags.Register("num", 1258));
             SpaceAttribute = BorderSpace = new StrictAttributeParser(w, Name("space"));
             BorderSize = new StrictAttributeParser(w, Name("sz"));
             BorderShadow = new BooleanAttribute(w, Name("shadow"));
@@ -145,10 +145,30 @@ namespace Dalronia.Components
             TextRunContainer ftr = Element("ftr", 1144, TypeAttribute, p, tbl);
             sectPr.AddChildren(hdr, ftr);
 
+            // Word 2003 lists take the codes of their Word 2007 twins, which the list readers switch on: w:lists is
+            // w:numbering, w:listDef (w:listDefId) w:abstractNum, w:list (w:ilfo) w:num, w:ilst w:abstractNumId, w:nfc
+            // (a number) w:numFmt, w:listPr (w:ilvl, w:ilfo) w:numPr.
+            ListId = new StrictAttributeParser(w, tags.Register("listDefId", 948));
+            AbstractListId = new StrictAttributeParser(w, tags.Register("ilfo", 1262));
+            LevelIndex = new StrictAttributeParser(w, tags.Register("ilvl", 1175));
+            NumberFormat = Value;
+            // The mark InsertSectionContent puts on a list label's tab, which ContentBlock.CreateTabState tests (n6065).
+            TabWidth = n6065 = WidthAttribute;
+            // A list label is text: the formatter takes its font and size from its run (CreateOutput's w:t case).
+            ListLabel = t;
+            TextRunContainer lvl = Element("lvl", 1210, LevelIndex, Element("start", 743, Value), Element("nfc", 1261, Value),
+                Element("lvlText", 1215, Val), Element("lvlJc", 1211, Justification), pPr, rPr);
+            TextRunContainer num = Element("num", 1258, AbstractListId, Element("ilst", 948, Value));
+            // MathML holds the name "list", so a w:list is made as the w:num its reader switches on.
+            TextRunContainer list = new TextRunContainer(w, Name("list"), null, delegate(QualifiedName name, IXmlNode parent, XmlTree tree) { return new ElementNode(num, parent, tree); });
+            list.AddAnnotation(AbstractListId);
+            TextRunContainer lists = Element("lists", 1259, Element("listDef", 947, ListId, lvl), list);
+            pPr.AddChild(Element("listPr", 1266, Element("ilvl", 1175, Number), Element("ilfo", 1262, Number)));
+
             TextRunContainer styles = Element("styles", 1364, Element("style", 769, StyleId, StyleName, StyleType, IsDefault,
                 Element("basedOn", 991, Val), pPr, rPr, tblPr, trPr, tcPr));
             // The main part's root; a Word 2003 XML document's root (ComponentSet.Target) reads its children through it.
-            Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles);
+            Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles, lists);
             ElementDefinitions = new QualifiedName[] { Component01, styles };
             Name("wordDocument");
 

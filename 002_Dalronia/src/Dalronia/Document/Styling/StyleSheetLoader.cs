@@ -1186,7 +1186,8 @@ namespace Dalronia.Document.Styling
 			if (!m_Formatter.listBuilder.ListStyles.ContainsKey(listId))
 				return;
 
-			ElementNode paragraph = new ElementNode(m_Names.Paragraph, node, node.Content);
+			// The label, its tab and suffix make one inline run of the paragraph, laid out in its first line.
+			ElementNode paragraph = new ElementNode(m_Names.RunName, node, node.Content);
 			ElementNode tab = new ElementNode(m_Names.Tab, paragraph, node.Content);
 			tab.Attributes[m_Names.TabWidth] = new LengthValue(1d);
 
@@ -1217,11 +1218,11 @@ namespace Dalronia.Document.Styling
 				nodeStyle.Resolve();
 			}
 
-			ContentElement row = new ContentElement(paragraph, m_Formatter, target, new List<ContentElement>(), ElementKind.Row, ContentKind.Block);
-			ContentElement labelElement = new ContentElement(label, m_Formatter, row, new List<ContentElement>(), ElementKind.Text, ContentKind.Block);
-			ContentElement tabElement = new ContentElement(tab, m_Formatter, row, new List<ContentElement>(), ElementKind.Tab, ContentKind.Block);
+			ContentElement row = new ContentElement(paragraph, m_Formatter, target, new List<ContentElement>(), ElementKind.Row, ContentKind.Flow);
+			ContentElement labelElement = new ContentElement(label, m_Formatter, row, new List<ContentElement>(), ElementKind.Text, ContentKind.Flow);
+			ContentElement tabElement = new ContentElement(tab, m_Formatter, row, new List<ContentElement>(), ElementKind.Tab, ContentKind.Flow);
 			ContentElement suffixElement = new ContentElement(suffix, m_Formatter, row, new List<ContentElement>(),
-				suffix.Name.LocalName.Id == 1381 ? ElementKind.TabStop : ElementKind.None, ContentKind.Block);
+				suffix.Name.LocalName.Id == 1381 ? ElementKind.Tab : ElementKind.None, ContentKind.Flow);
 			tabElement.AttachTo(row);
 
 			// When a template is used, the template is built once for each character of the row's
