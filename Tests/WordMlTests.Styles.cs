@@ -7,7 +7,7 @@ namespace Dalronia.Tests
         private const string Styles = "<w:styles><w:style w:type=\"paragraph\" w:default=\"on\" w:styleId=\"Normal\"><w:name w:val=\"Normal\"/>"
             + "<w:rPr><w:rFonts w:ascii=\"DejaVu Sans\"/><w:sz w:val=\"20\"/></w:rPr></w:style><w:style w:type=\"paragraph\" w:styleId=\"H\">"
             + "<w:name w:val=\"heading 1\"/><w:basedOn w:val=\"Normal\"/><w:pPr><w:jc w:val=\"center\"/></w:pPr><w:rPr><w:sz w:val=\"32\"/></w:rPr></w:style>"
-            + "<w:style w:type=\"character\" w:styleId=\"C\"><w:name w:val=\"Big\"/><w:rPr><w:sz w:val=\"24\"/></w:rPr></w:style></w:styles>";
+            + "<w:style w:type=\"character\" w:styleId=\"C\"><w:name w:val=\"Big\"/><w:rPr><w:color w:val=\"0000FF\"/><w:sz w:val=\"24\"/></w:rPr></w:style></w:styles>";
 
         [Fact]
         public void WordMlStylesApplyToParagraphsAndRuns()
@@ -16,11 +16,11 @@ namespace Dalronia.Tests
                 + "<w:p><w:r><w:t>Body </w:t></w:r><w:r><w:rPr><w:rStyle w:val=\"C\"/></w:rPr><w:t>big</w:t></w:r></w:p>", 1, Styles);
             // H is based on Normal: its own w:sz (16 pt) wins over Normal's, its w:jc centres the line.
             Assert.Contains("<text transform=\"1 0 0 1 288.60938 705.14844\" unicodes=\"Title\" glyphs=\"55;76;87;79;72\" font=\"{Font1}\" em=\"16\"", page);
-            // A paragraph with no w:pStyle takes the default paragraph style (10 pt), a run its w:rStyle (12 pt).
-            Assert.Contains("<text transform=\"1 0 0 1 72 690.23633\" unicodes=\"Body\" glyphs=\"37;82;71;92\" font=\"{Font1}\" em=\"10\"", page);
-            Assert.Contains("unicodes=\"big\" glyphs=\"69;76;74\" font=\"{Font1}\" em=\"12\"", page);
+            // A paragraph with no w:pStyle takes the default paragraph style (10 pt, black), a run its w:rStyle (12 pt, blue).
+            Assert.Contains("<text transform=\"1 0 0 1 72 690.23633\" unicodes=\"Body\" glyphs=\"37;82;71;92\" font=\"{Font1}\" em=\"10\" fill=\"sRGB(0,0,0)\"", page);
+            Assert.Contains("unicodes=\"big\" glyphs=\"69;76;74\" font=\"{Font1}\" em=\"12\" fill=\"sRGB(0,0,1)\"", page);
         }
-    
+
         [Fact]
         public void WordMlListsNumberTheirParagraphs()
         {

@@ -1287,7 +1287,7 @@ namespace Dalronia.Formatting.Presets
         {
             base.ResetColor();
 
-            if (Definition.Type == 0 && Content2.ParentElement.SourceNode != null && ((ElementNode)Content2.ParentElement.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BorderColor) != null)
+            if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Text && Content2.ParentElement.SourceNode != null && ((ElementNode)Content2.ParentElement.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BorderColor) != null)
             {
                 if (Content2.SourceNode.Children.Count <= 0 || !(Content2.SourceNode.Children[0] is TextNode) || (((TextNode)Content2.SourceNode.Children[0]).Flags & TextNode.TextFlags.Option4) == 0)
                 {
