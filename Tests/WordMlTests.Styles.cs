@@ -34,5 +34,13 @@ namespace Dalronia.Tests
             Assert.Contains("<text transform=\"1 0 0 1 108 710.71777\" unicodes=\"One\"", page);
             Assert.Contains("<text transform=\"1 0 0 1 90 699.07715\" unicodes=\"II.\"", page);
         }
+
+        [Fact]
+        public void WordMlDocPrSetsTheDefaultTabStop()
+        {
+            string page = Render("<w:p><w:r><w:t>A</w:t><w:tab/><w:t>B</w:t></w:r></w:p>", 1, Styles + "<w:docPr><w:defaultTabStop w:val=\"1440\"/></w:docPr>");
+            // The tab goes to the first default stop, 1440 twips from the margin (720 without w:docPr).
+            Assert.Contains("<text transform=\"1 0 0 1 144 710.71777\" unicodes=\"B\"", page);
+        }
     }
 }

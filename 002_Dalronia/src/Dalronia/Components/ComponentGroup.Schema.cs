@@ -164,11 +164,14 @@ namespace Dalronia.Components
             list.AddAnnotation(AbstractListId);
             TextRunContainer lists = Element("lists", 1259, Element("listDef", 947, ListId, lvl), list);
             pPr.AddChild(Element("listPr", 1266, Element("ilvl", 1175, Number), Element("ilfo", 1262, Number)));
+            // Word 2003's document settings, w:docPr, are Word 2007's w:settings to their reader (SectionProperties).
+            Width = Value;
+            TextRunContainer docPr = Element("docPr", 1336, Element("defaultTabStop", 1041, Width));
 
             TextRunContainer styles = Element("styles", 1364, Element("style", 769, StyleId, StyleName, StyleType, IsDefault,
                 Element("basedOn", 991, Val), pPr, rPr, tblPr, trPr, tcPr));
             // The main part's root; a Word 2003 XML document's root (ComponentSet.Target) reads its children through it.
-            Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles, lists);
+            Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles, lists, docPr);
             ElementDefinitions = new QualifiedName[] { Component01, styles };
             Name("wordDocument");
 
