@@ -42,5 +42,13 @@ namespace Dalronia.Tests
             // The tab goes to the first default stop, 1440 twips from the margin (720 without w:docPr).
             Assert.Contains("<text transform=\"1 0 0 1 144 710.71777\" unicodes=\"B\"", page);
         }
+
+        [Fact]
+        public void WordMlRunFontsTakeTheWord2003AttributeNames()
+        {
+            // w:h-ansi names the font of the characters beyond ASCII (the é), as w:hAnsi does in Word 2007.
+            string page = Render("<w:p><w:r><w:rPr><w:rFonts w:ascii=\"DejaVu Sans\" w:h-ansi=\"DejaVu Sans\"/></w:rPr><w:t>caf\u00e9</w:t></w:r></w:p>", 1);
+            Assert.Contains("unicodes=\"\u00e9\" glyphs=\"171\" font=\"{Font1}\"", page);
+        }
     }
 }

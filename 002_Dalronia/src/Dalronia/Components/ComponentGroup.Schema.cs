@@ -90,6 +90,9 @@ namespace Dalronia.Components
 
             TextRunContainer rFonts = Element("rFonts", 3870, FontAscii, FontLanguage, EastAsia, FontCulture, FontTheme);
             RFonts = rFonts;
+            // Word 2003 spells w:rFonts' hAnsi and eastAsia "h-ansi" and "fareast".
+            tags.Register("h-ansi", Name("hAnsi").Code);
+            tags.Register("fareast", Name("eastAsia").Code);
             TextRunContainer rPr = Element("rPr", 1315,
                 Element("b", 43, OnOff), Element("i", 356, OnOff), Element("strike", 757, OnOff), Element("dstrike", 3601, OnOff),
                 Element("caps", 3497, OnOff), Element("smallCaps", 3926, OnOff), Element("vanish", 4012, OnOff),
