@@ -26,9 +26,9 @@ namespace Dalronia.Tests
         {
             const string item = "<w:p><w:pPr><w:listPr><w:ilvl w:val=\"0\"/><w:ilfo w:val=\"1\"/></w:listPr></w:pPr><w:r><w:t>";
             string page = Render(item + "One</w:t></w:r></w:p>" + item + "Two</w:t></w:r></w:p>", 1,
-                "<w:lists><w:listDef w:listDefId=\"0\"><w:lvl w:ilvl=\"0\"><w:start w:val=\"1\"/><w:nfc w:val=\"1\"/><w:lvlText w:val=\"%1.\"/>"
-                + "<w:pPr><w:ind w:left=\"720\" w:hanging=\"360\"/></w:pPr></w:lvl></w:listDef><w:list w:ilfo=\"1\"><w:ilst w:val=\"0\"/></w:list></w:lists>" + Styles);
-            // w:ilfo 1 is the w:list over w:listDef 0, whose level 0 counts in upper Roman (w:nfc 1) from 1: each item's label
+                "<w:lists><w:listDef w:listDefId=\"5\"><w:lvl w:ilvl=\"0\"><w:start w:val=\"1\"/><w:nfc w:val=\"1\"/><w:lvlText w:val=\"%1.\"/>"
+                + "<w:pPr><w:ind w:left=\"720\" w:hanging=\"360\"/></w:pPr></w:lvl></w:listDef><w:list w:ilfo=\"1\"><w:ilst w:val=\"5\"/></w:list></w:lists>" + Styles);
+            // w:ilfo 1 is the w:list over w:listDef 5, whose level 0 counts in upper Roman (w:nfc 1) from 1: each item's label
             // stands at the hanging indent (1440 + 720 - 360 twips), its text at the tab to the left indent.
             Assert.Contains("<text transform=\"1 0 0 1 90 710.71777\" unicodes=\"I.\" glyphs=\"44;17\" font=\"{Font1}\" em=\"10\"", page);
             Assert.Contains("<text transform=\"1 0 0 1 108 710.71777\" unicodes=\"One\"", page);

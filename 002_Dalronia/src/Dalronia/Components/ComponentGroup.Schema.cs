@@ -161,10 +161,11 @@ namespace Dalronia.Components
             ListLabel = t;
             TextRunContainer lvl = Element("lvl", 1210, LevelIndex, Element("start", 743, Value), Element("nfc", 1261, Value),
                 Element("lvlText", 1215, Val), Element("lvlJc", 1211, Justification), pPr, rPr);
-            TextRunContainer num = Element("num", 1258, AbstractListId, Element("ilst", 948, Value));
+            TextRunContainer num = Element("num", 1258);
             // MathML holds the name "list", so a w:list is made as the w:num its reader switches on.
             TextRunContainer list = new TextRunContainer(w, Name("list"), null, delegate(QualifiedName name, IXmlNode parent, XmlTree tree) { return new ElementNode(num, parent, tree); });
             list.AddAnnotation(AbstractListId);
+            list.AddChild(Element("ilst", 948, Value));
             TextRunContainer lists = Element("lists", 1259, Element("listDef", 947, ListId, lvl), list);
             pPr.AddChild(Element("listPr", 1266, Element("ilvl", 1175, Number), Element("ilfo", 1262, Number)));
             // Word 2003's document settings, w:docPr, are Word 2007's w:settings to their reader (SectionProperties).
