@@ -49,7 +49,7 @@ namespace Dalronia.Components
             HeaderAttribute = new StrictAttributeParser(w, Name("header"));
             FooterAttribute = new StrictAttributeParser(w, Name("footer"));
             n7D14 = new StrictAttributeParser(w, Name("gutter"));
-            CountAttribute = new StrictAttributeParser(w, Name("num"));
+            CountAttribute = new StrictAttributeParser(w, tags.Register("num", 1258));
             SpaceAttribute = BorderSpace = new StrictAttributeParser(w, Name("space"));
             BorderSize = new StrictAttributeParser(w, Name("sz"));
             BorderShadow = new BooleanAttribute(w, Name("shadow"));
@@ -90,6 +90,9 @@ namespace Dalronia.Components
 
             TextRunContainer rFonts = Element("rFonts", 3870, FontAscii, FontLanguage, EastAsia, FontCulture, FontTheme);
             RFonts = rFonts;
+            // Word 2003 spells w:rFonts' hAnsi and eastAsia "h-ansi" and "fareast".
+            tags.Register("h-ansi", Name("hAnsi").Code);
+            tags.Register("fareast", Name("eastAsia").Code);
             TextRunContainer rPr = Element("rPr", 1315,
                 Element("b", 43, OnOff), Element("i", 356, OnOff), Element("strike", 757, OnOff), Element("dstrike", 3601, OnOff),
                 Element("caps", 3497, OnOff), Element("smallCaps", 3926, OnOff), Element("vanish", 4012, OnOff),
@@ -148,10 +151,34 @@ namespace Dalronia.Components
             TextRunContainer ftr = Element("ftr", 1144, TypeAttribute, p, tbl);
             sectPr.AddChildren(hdr, ftr);
 
+            // Word 2003 lists take the codes of their Word 2007 twins, which the list readers switch on: w:lists is
+            // w:numbering, w:listDef (w:listDefId) w:abstractNum, w:list (w:ilfo) w:num, w:ilst w:abstractNumId, w:nfc
+            // (a number) w:numFmt, w:listPr (w:ilvl, w:ilfo) w:numPr.
+            ListId = new StrictAttributeParser(w, tags.Register("listDefId", 948));
+            AbstractListId = new StrictAttributeParser(w, tags.Register("ilfo", 1262));
+            LevelIndex = new StrictAttributeParser(w, tags.Register("ilvl", 1175));
+            NumberFormat = Value;
+            // The mark InsertSectionContent puts on a list label's tab, which ContentBlock.CreateTabState tests (n6065).
+            TabWidth = n6065 = WidthAttribute;
+            // A list label is text: the formatter takes its font and size from its run (CreateOutput's w:t case).
+            ListLabel = t;
+            TextRunContainer lvl = Element("lvl", 1210, LevelIndex, Element("start", 743, Value), Element("nfc", 1261, Value),
+                Element("lvlText", 1215, Val), Element("lvlJc", 1211, Justification), pPr, rPr);
+            TextRunContainer num = Element("num", 1258);
+            // MathML holds the name "list", so a w:list is made as the w:num its reader switches on.
+            TextRunContainer list = new TextRunContainer(w, Name("list"), null, delegate(QualifiedName name, IXmlNode parent, XmlTree tree) { return new ElementNode(num, parent, tree); });
+            list.AddAnnotation(AbstractListId);
+            list.AddChild(Element("ilst", 948, Value));
+            TextRunContainer lists = Element("lists", 1259, Element("listDef", 947, ListId, lvl), list);
+            pPr.AddChild(Element("listPr", 1266, Element("ilvl", 1175, Number), Element("ilfo", 1262, Number)));
+            // Word 2003's document settings, w:docPr, are Word 2007's w:settings to their reader (SectionProperties).
+            Width = Value;
+            TextRunContainer docPr = Element("docPr", 1336, Element("defaultTabStop", 1041, Width));
+
             TextRunContainer styles = Element("styles", 1364, Element("style", 769, StyleId, StyleName, StyleType, IsDefault,
                 Element("basedOn", 991, Val), pPr, rPr, tblPr, trPr, tcPr));
             // The main part's root; a Word 2003 XML document's root (ComponentSet.Target) reads its children through it.
-            Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles);
+            Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles, lists, docPr);
             ElementDefinitions = new QualifiedName[] { Component01, styles };
             Name("wordDocument");
 
