@@ -59,7 +59,10 @@ namespace Dalronia.Publisher
 				{
 					DocumentFormat math = new DocumentFormat( w.Processor.NodeCache );
 					if( ( options & 0x0008 ) != 0 )
+					{
 						w.Processor.RegisterXmlFormat( (IProcessor) new Office2003XmlPublisher( w.Processor, math, new global::Dalronia.Components2.ComponentSet( w.Processor.NodeCache, math ) ) );
+						w.Processor.RegisterXmlFormat( (IProcessor) new global::Dalronia.Layout.VmlProcessor( new global::Dalronia.Layout.VmlSettings( w.Processor.NodeCache, math ), w.Processor ) );
+					}
 				}
 			}
 			// The image stream processors are registered whatever the options are. The WMF

@@ -657,8 +657,10 @@ namespace Dalronia.Formatting.Presets
                     // own shift.
                     state.n6000 = parentAlignment.n6000 + state.n5FFF;
                     state.n5FE0 = parentAlignment.n5FE0;
-                    state.n6001 = state.n5FF9 = Extents[Span.n2476];
-                    state.n6002 = state.n5FFA = Extents[Span.n249C];
+                    // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
+                    // limits), so an auto-spaced line grows to hold it.
+                    state.WidthLimit = state.n6001 = state.n5FF9 = Extents[Span.n2476];
+                    state.HeightLimit = state.n6002 = state.n5FFA = Extents[Span.n249C];
 
                     state.n6003();
 

@@ -1,4 +1,6 @@
+using Dalronia.Collections;
 using Dalronia.Components;
+using Dalronia.Formatting.Attributes;
 using Dalronia.Xml;
 
 namespace Dalronia.Layout
@@ -13,6 +15,124 @@ namespace Dalronia.Layout
     /// </summary>
     public class VmlSettings
     {
+        private readonly TagTable tags;
+        // VML-only names take codes from here, above the Word schema's free codes (5100 up).
+        private int nextCode = 5600;
+
+        /// <summary>
+        /// The VML names in the engine's name table, for the Word formatter's pictures (w:pict): the shapes take the codes of
+        /// ReportFormatter's and ContentBlock's case labels (image 360, line 442, polyline 616, rect 631, shape 696, group
+        /// 2058; arc 1766, oval 2396 and roundrect 2592 by their alphabetical places) and are declared as children of w:r, as
+        /// w:pict, which is not declared, reads its children through w:r. v:shape draws its style's box with its
+        /// v:imagedata (src, a wordml: name the Word formatter serves); the other shapes draw nothing. Only the attributes
+        /// whose values a parser of the project reads as the renderer expects are declared (style, src); the others are
+        /// names, dropped when parsed.
+        /// </summary>
+        internal VmlSettings(TagTable tags, ComponentGroup names)
+        {
+            this.tags = tags;
+            Tag v = tags.Register("urn:schemas-microsoft-com:vml", 30 << 24);
+            Tag o = tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24);
+            DefaultStyles = names.CssData;
+            n795A = new LaxAttributeParser(null, Name("src"));
+            n5FB7 = new LaxAttributeParser(o, Name("href"));
+            n829E = Element(v, "imagedata", 0, null, n795A);
+            FillTag = Element(v, "fill", 0, null);
+            StrokeTag = Element(v, "stroke", 0, null);
+            PathTag = View = Element(v, "path", 0, null);
+            Shadow = Element(v, "shadow", 0, null);
+            Transform = Element(v, "textpath", 0, null);
+            n82A9 = Element(v, "textbox", 0, null);
+            n8508 = Element(names.Component01.Namespace, "txbxContent", 0, null);
+            ShapeTag = Element(v, "shape", 696, VmlShape.Create, DefaultStyles, n829E, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
+            GroupTag = Element(v, "group", 2058, LayoutBox.Create, DefaultStyles);
+            LineTag = Element(v, "line", 442, LayoutBox.Create, DefaultStyles);
+            RectTag = Element(v, "rect", 631, LayoutBox.Create, DefaultStyles);
+            RoundRectTag = Element(v, "roundrect", 2592, LayoutBox.Create, DefaultStyles);
+            ArcTag = Element(v, "arc", 1766, LayoutBox.Create, DefaultStyles);
+            PolylineTag = Element(v, "polyline", 616, LayoutBox.Create, DefaultStyles);
+            OvalTag = Element(v, "oval", 2396, LayoutBox.Create, DefaultStyles);
+            ImageTag = Element(v, "image", 360, LayoutBox.Create, DefaultStyles);
+            GroupTag.AddChildren(ShapeTag, GroupTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
+            names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
+
+            OnAttribute = On = n77BD = Flag("on");
+            n79B6 = Flag("fitshape");
+            n7600 = Flag("fitpath");
+            n7601 = Flag("trim");
+            FilledAttribute = Flag("filled");
+            FillOkAttribute = Flag("fillok");
+            FillColorAttribute = Flag("fillcolor");
+            StrokedAttribute = Flag("stroked");
+            StrokeOkAttribute = Flag("strokeok");
+            StrokeColorAttribute = Flag("strokecolor");
+            StrokeWeightAttribute = Flag("strokeweight");
+            WeightAttribute = Flag("weight");
+            MiterLimitAttribute = Flag("miterlimit");
+            JoinStyleAttribute = Flag("joinstyle");
+            EndCapAttribute = Flag("endcap");
+            TypeAttribute = Type = Flag("type");
+            OpacityAttribute = Opacity = Flag("opacity");
+            ColorAttribute = Color = Flag("color");
+            Color2Attribute = Flag("color2");
+            FocusAttribute = Flag("focus");
+            ColorsAttribute = Value("colors");
+            AngleAttribute = Value("angle");
+            DashStyleAttribute = Value("dashstyle");
+            Size = Value("coordsize");
+            Position = Value("coordorigin");
+            HeightRatios = Value("adj");
+            Viewport = Value("limo");
+            Overflow = Value("v");
+            Auxiliary = Value("textboxrect");
+            RootOverflow = Value("path");
+            Offset = Value("offset");
+            Offset2 = Value("offset2");
+            Origin = Value("origin");
+            Color2 = Value("color2");
+            Matrix = Value("matrix");
+            n7500 = Value("cropleft");
+            n7503 = Value("croptop");
+            n7502 = Value("cropright");
+            n74FF = Value("cropbottom");
+            n7891 = Value("rotation");
+            n7607 = Value("flip");
+            n7977 = Value("string");
+            n76C8 = Value("inset");
+        }
+
+        private Tag Name(string name)
+        {
+            Tag tag;
+            // A name another schema holds keeps its code; a new one takes the next free code.
+            if (tags.TryGetValue(name, out tag) && tag.Code != 0)
+                return tag;
+            return tags.Register(name, ++nextCode);
+        }
+
+        private TextRunContainer Element(Tag ns, string name, int code, LayoutCallback factory, params object[] content)
+        {
+            TextRunContainer element = new TextRunContainer(ns, code == 0 ? Name(name) : tags.Register(name, code), null, factory);
+            foreach (object item in content)
+            {
+                if (item is AttributeFactory)
+                    element.AddAnnotation((AttributeFactory)item);
+                else
+                    element.AddChild((QualifiedName)item);
+            }
+            return element;
+        }
+
+        private AttributeNode Flag(string name)
+        {
+            return new FallbackAttributeParser(null, Name(name));
+        }
+
+        private AttributeFactory Value(string name)
+        {
+            return new LaxAttributeParser(null, Name(name));
+        }
+
         // The shape elements VmlProcessor handles, in its order.
         internal readonly TextRunContainer GroupTag;
         internal readonly TextRunContainer ShapeTag;
