@@ -22,11 +22,12 @@ namespace Dalronia.Layout
         /// <summary>
         /// The VML names in the engine's name table, for the Word formatter's pictures (w:pict): the shapes take the codes of
         /// ReportFormatter's and ContentBlock's case labels (image 360, line 442, polyline 616, rect 631, shape 696, group
-        /// 2058; arc 1766, oval 2396 and roundrect 2592 by their alphabetical places) and are declared as children of w:r, as
-        /// w:pict, which is not declared, reads its children through w:r. v:shape draws its style's box with its
-        /// v:imagedata (src, a wordml: name the Word formatter serves); the other shapes draw nothing. Only the attributes
-        /// whose values a parser of the project reads as the renderer expects are declared (style, src); the others are
-        /// names, dropped when parsed.
+        /// 2058; arc 1766, oval 2396 and roundrect 2592 by their alphabetical places) and are declared as children of w:r
+        /// (w:pict, which is not declared, reads its children through w:r). Each is laid out as its style's box (VmlShape);
+        /// v:shape draws its v:imagedata in it (src, a wordml: name the Word formatter serves) and lays out its v:textbox's
+        /// w:txbxContent (1431, the code of the Word formatter's block container case). Only the attributes whose values a
+        /// parser of the project reads as the renderer expects are declared (style, src); the others (a shape's path and
+        /// coordinates, fill, stroke, shadow) have no parser here and are names, dropped when parsed.
         /// </summary>
         internal VmlSettings(TagTable tags, ComponentGroup names)
         {
@@ -42,18 +43,17 @@ namespace Dalronia.Layout
             PathTag = View = Element(v, "path", 0, null);
             Shadow = Element(v, "shadow", 0, null);
             Transform = Element(v, "textpath", 0, null);
-            n82A9 = Element(v, "textbox", 0, null);
-            n8508 = Element(names.Component01.Namespace, "txbxContent", 0, null);
+            n8508 = Element(names.Component01.Namespace, "txbxContent", 1431, null, names.P);
+            n82A9 = Element(v, "textbox", 0, null, n8508);
             ShapeTag = Element(v, "shape", 696, VmlShape.Create, DefaultStyles, n829E, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
-            GroupTag = Element(v, "group", 2058, LayoutBox.Create, DefaultStyles);
-            LineTag = Element(v, "line", 442, LayoutBox.Create, DefaultStyles);
-            RectTag = Element(v, "rect", 631, LayoutBox.Create, DefaultStyles);
-            RoundRectTag = Element(v, "roundrect", 2592, LayoutBox.Create, DefaultStyles);
-            ArcTag = Element(v, "arc", 1766, LayoutBox.Create, DefaultStyles);
-            PolylineTag = Element(v, "polyline", 616, LayoutBox.Create, DefaultStyles);
-            OvalTag = Element(v, "oval", 2396, LayoutBox.Create, DefaultStyles);
-            ImageTag = Element(v, "image", 360, LayoutBox.Create, DefaultStyles);
-            GroupTag.AddChildren(ShapeTag, GroupTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
+            GroupTag = Element(v, "group", 2058, VmlShape.Create, DefaultStyles);
+            LineTag = Element(v, "line", 442, VmlShape.Create, DefaultStyles);
+            RectTag = Element(v, "rect", 631, VmlShape.Create, DefaultStyles);
+            RoundRectTag = Element(v, "roundrect", 2592, VmlShape.Create, DefaultStyles);
+            ArcTag = Element(v, "arc", 1766, VmlShape.Create, DefaultStyles);
+            PolylineTag = Element(v, "polyline", 616, VmlShape.Create, DefaultStyles);
+            OvalTag = Element(v, "oval", 2396, VmlShape.Create, DefaultStyles);
+            ImageTag = Element(v, "image", 360, VmlShape.Create, DefaultStyles);
             names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
 
             OnAttribute = On = n77BD = Flag("on");
@@ -98,7 +98,8 @@ namespace Dalronia.Layout
             n7891 = Value("rotation");
             n7607 = Value("flip");
             n7977 = Value("string");
-            n76C8 = Value("inset");
+            // A text box's inset when it gives none: 0.1in 0.05in 0.1in 0.05in (left, top, right, bottom).
+            n76C8 = new LaxAttributeParser(null, Name("inset")) { InitialValue = new Dalronia.Xml.Attributes.ListAttribute(Inset(7.2), Inset(3.6), Inset(7.2), Inset(3.6)) };
         }
 
         private Tag Name(string name)
@@ -121,6 +122,11 @@ namespace Dalronia.Layout
                     element.AddChild((QualifiedName)item);
             }
             return element;
+        }
+
+        private static Dalronia.Xml.Attributes.NumberAttribute Inset(double points)
+        {
+            return new Dalronia.Xml.Attributes.NumberAttribute(points, Dalronia.Xml.Attributes.AttributeKind.Scale);
         }
 
         private AttributeNode Flag(string name)
