@@ -54,7 +54,7 @@ namespace Dalronia.Publisher
 					w.Processor.RegisterFormat( (IStreamProcessor) xpath );
 				}
 				// Runs when either 0x0010 or 0x1000 is set: the WordprocessingML schema, and the Word 2003 XML format
-				// read through it, registered only when 0x0008 is set, not on 0x0010 alone.
+				// read through it with the VML format of its pictures, registered only when 0x0008 is set, not on 0x0010 alone.
 				if( ( options & ( 0x0010 | 0x1000 ) ) != 0 )
 				{
 					DocumentFormat math = new DocumentFormat( w.Processor.NodeCache );

@@ -8,8 +8,8 @@ namespace Dalronia.Layout
     /// <summary>
     /// The element and attribute names of the VML drawing format, as VmlProcessor and SvgRenderer
     /// (its AttributeNames) and the shape styles read them. Like Components.ComponentGroup, the
-    /// fields are declared here and set by whoever registers the format; none has a value of its
-    /// own. The shape elements VmlProcessor handles are TextRunContainer names (each makes its
+    /// fields are set by the constructor, which the Word block of PipelineConfigurator calls over
+    /// the Word schema. The shape elements VmlProcessor handles are TextRunContainer names (each makes its
     /// element with its own factory); the child elements the shapes look up are plain names; the
     /// attributes the style readers (ShapeStyle, ShadowEffect) read are AttributeNode parsers.
     /// </summary>
@@ -56,26 +56,26 @@ namespace Dalronia.Layout
             ImageTag = Element(v, "image", 360, VmlShape.Create, DefaultStyles);
             names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
 
-            OnAttribute = On = n77BD = Flag("on");
-            n79B6 = Flag("fitshape");
-            n7600 = Flag("fitpath");
-            n7601 = Flag("trim");
-            FilledAttribute = Flag("filled");
-            FillOkAttribute = Flag("fillok");
-            FillColorAttribute = Flag("fillcolor");
-            StrokedAttribute = Flag("stroked");
-            StrokeOkAttribute = Flag("strokeok");
-            StrokeColorAttribute = Flag("strokecolor");
-            StrokeWeightAttribute = Flag("strokeweight");
-            WeightAttribute = Flag("weight");
-            MiterLimitAttribute = Flag("miterlimit");
-            JoinStyleAttribute = Flag("joinstyle");
-            EndCapAttribute = Flag("endcap");
-            TypeAttribute = Type = Flag("type");
-            OpacityAttribute = Opacity = Flag("opacity");
-            ColorAttribute = Color = Flag("color");
-            Color2Attribute = Flag("color2");
-            FocusAttribute = Flag("focus");
+            OnAttribute = On = n77BD = StyleAttribute("on");
+            n79B6 = StyleAttribute("fitshape");
+            n7600 = StyleAttribute("fitpath");
+            n7601 = StyleAttribute("trim");
+            FilledAttribute = StyleAttribute("filled");
+            FillOkAttribute = StyleAttribute("fillok");
+            FillColorAttribute = StyleAttribute("fillcolor");
+            StrokedAttribute = StyleAttribute("stroked");
+            StrokeOkAttribute = StyleAttribute("strokeok");
+            StrokeColorAttribute = StyleAttribute("strokecolor");
+            StrokeWeightAttribute = StyleAttribute("strokeweight");
+            WeightAttribute = StyleAttribute("weight");
+            MiterLimitAttribute = StyleAttribute("miterlimit");
+            JoinStyleAttribute = StyleAttribute("joinstyle");
+            EndCapAttribute = StyleAttribute("endcap");
+            TypeAttribute = Type = StyleAttribute("type");
+            OpacityAttribute = Opacity = StyleAttribute("opacity");
+            ColorAttribute = Color = StyleAttribute("color");
+            Color2Attribute = StyleAttribute("color2");
+            FocusAttribute = StyleAttribute("focus");
             ColorsAttribute = Value("colors");
             AngleAttribute = Value("angle");
             DashStyleAttribute = Value("dashstyle");
@@ -129,7 +129,7 @@ namespace Dalronia.Layout
             return new Dalronia.Xml.Attributes.NumberAttribute(points, Dalronia.Xml.Attributes.AttributeKind.Scale);
         }
 
-        private AttributeNode Flag(string name)
+        private AttributeNode StyleAttribute(string name)
         {
             return new FallbackAttributeParser(null, Name(name));
         }
