@@ -77,6 +77,12 @@ namespace Dalronia.Components
             ScaleValue = new StrictAttributeParser(w, Name("firstLine"));
             Id = new LaxAttributeParser(w, Name("name"));
             CssData = new Dalronia.Xml.Styles.StyleAttribute(null, tags.Register("style", 769));
+            // The VML attributes the formatter reads on v:rect (stroked, o:hr) and v:line (from, to); the shapes do not declare
+            // them (Layout/Vml/VmlSettings), so they read as absent.
+            StrokedAttribute = new LaxAttributeParser(null, Name("stroked"));
+            n607F = new LaxAttributeParser(tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24), Name("hr"));
+            n608F = new LaxAttributeParser(null, Name("from"));
+            n6090 = new LaxAttributeParser(null, Name("to"));
 
             // Text-holding elements are the only ones that read character data.
             TextRunContainer t = Element("t", 1378, new TextRunContainer(null, tags.Register("#PCDATA", 1), null));
