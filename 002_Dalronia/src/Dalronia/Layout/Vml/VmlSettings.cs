@@ -1,4 +1,6 @@
+using Dalronia.Collections;
 using Dalronia.Components;
+using Dalronia.Formatting.Attributes;
 using Dalronia.Xml;
 
 namespace Dalronia.Layout
@@ -6,13 +8,137 @@ namespace Dalronia.Layout
     /// <summary>
     /// The element and attribute names of the VML drawing format, as VmlProcessor and SvgRenderer
     /// (its AttributeNames) and the shape styles read them. Like Components.ComponentGroup, the
-    /// fields are declared here and set by whoever registers the format; none has a value of its
-    /// own. The shape elements VmlProcessor handles are TextRunContainer names (each makes its
+    /// fields are set by the constructor, which the Word block of PipelineConfigurator calls over
+    /// the Word schema. The shape elements VmlProcessor handles are TextRunContainer names (each makes its
     /// element with its own factory); the child elements the shapes look up are plain names; the
     /// attributes the style readers (ShapeStyle, ShadowEffect) read are AttributeNode parsers.
     /// </summary>
     public class VmlSettings
     {
+        private readonly TagTable tags;
+        // VML-only names take codes from here, above the Word schema's free codes (5100 up).
+        private int nextCode = 5600;
+
+        /// <summary>
+        /// The VML names in the engine's name table, for the Word formatter's pictures (w:pict): the shapes take the codes of
+        /// ReportFormatter's and ContentBlock's case labels (image 360, line 442, polyline 616, rect 631, shape 696, group
+        /// 2058; arc 1766, oval 2396 and roundrect 2592 by their alphabetical places) and are declared as children of w:r
+        /// (w:pict, which is not declared, reads its children through w:r). Each is laid out as its style's box (VmlShape);
+        /// v:shape draws its v:imagedata in it (src, a wordml: name the Word formatter serves) and lays out its v:textbox's
+        /// w:txbxContent (1431, the code of the Word formatter's block container case). Only the attributes whose values a
+        /// parser of the project reads as the renderer expects are declared (style, src); the others (a shape's path and
+        /// coordinates, fill, stroke, shadow) have no parser here and are names, dropped when parsed.
+        /// </summary>
+        internal VmlSettings(TagTable tags, ComponentGroup names)
+        {
+            this.tags = tags;
+            Tag v = tags.Register("urn:schemas-microsoft-com:vml", 30 << 24);
+            Tag o = tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24);
+            DefaultStyles = names.CssData;
+            n795A = new LaxAttributeParser(null, Name("src"));
+            n5FB7 = new LaxAttributeParser(o, Name("href"));
+            n829E = Element(v, "imagedata", 0, null, n795A);
+            FillTag = Element(v, "fill", 0, null);
+            StrokeTag = Element(v, "stroke", 0, null);
+            PathTag = View = Element(v, "path", 0, null);
+            Shadow = Element(v, "shadow", 0, null);
+            Transform = Element(v, "textpath", 0, null);
+            n8508 = Element(names.Component01.Namespace, "txbxContent", 1431, null, names.P);
+            n82A9 = Element(v, "textbox", 0, null, n8508);
+            ShapeTag = Element(v, "shape", 696, VmlShape.Create, DefaultStyles, n829E, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
+            GroupTag = Element(v, "group", 2058, VmlShape.Create, DefaultStyles);
+            LineTag = Element(v, "line", 442, VmlShape.Create, DefaultStyles);
+            RectTag = Element(v, "rect", 631, VmlShape.Create, DefaultStyles);
+            RoundRectTag = Element(v, "roundrect", 2592, VmlShape.Create, DefaultStyles);
+            ArcTag = Element(v, "arc", 1766, VmlShape.Create, DefaultStyles);
+            PolylineTag = Element(v, "polyline", 616, VmlShape.Create, DefaultStyles);
+            OvalTag = Element(v, "oval", 2396, VmlShape.Create, DefaultStyles);
+            ImageTag = Element(v, "image", 360, VmlShape.Create, DefaultStyles);
+            names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
+
+            OnAttribute = On = n77BD = StyleAttribute("on");
+            n79B6 = StyleAttribute("fitshape");
+            n7600 = StyleAttribute("fitpath");
+            n7601 = StyleAttribute("trim");
+            FilledAttribute = StyleAttribute("filled");
+            FillOkAttribute = StyleAttribute("fillok");
+            FillColorAttribute = StyleAttribute("fillcolor");
+            StrokedAttribute = StyleAttribute("stroked");
+            StrokeOkAttribute = StyleAttribute("strokeok");
+            StrokeColorAttribute = StyleAttribute("strokecolor");
+            StrokeWeightAttribute = StyleAttribute("strokeweight");
+            WeightAttribute = StyleAttribute("weight");
+            MiterLimitAttribute = StyleAttribute("miterlimit");
+            JoinStyleAttribute = StyleAttribute("joinstyle");
+            EndCapAttribute = StyleAttribute("endcap");
+            TypeAttribute = Type = StyleAttribute("type");
+            OpacityAttribute = Opacity = StyleAttribute("opacity");
+            ColorAttribute = Color = StyleAttribute("color");
+            Color2Attribute = StyleAttribute("color2");
+            FocusAttribute = StyleAttribute("focus");
+            ColorsAttribute = Value("colors");
+            AngleAttribute = Value("angle");
+            DashStyleAttribute = Value("dashstyle");
+            Size = Value("coordsize");
+            Position = Value("coordorigin");
+            HeightRatios = Value("adj");
+            Viewport = Value("limo");
+            Overflow = Value("v");
+            Auxiliary = Value("textboxrect");
+            RootOverflow = Value("path");
+            Offset = Value("offset");
+            Offset2 = Value("offset2");
+            Origin = Value("origin");
+            Color2 = Value("color2");
+            Matrix = Value("matrix");
+            n7500 = Value("cropleft");
+            n7503 = Value("croptop");
+            n7502 = Value("cropright");
+            n74FF = Value("cropbottom");
+            n7891 = Value("rotation");
+            n7607 = Value("flip");
+            n7977 = Value("string");
+            // A text box's inset when it gives none: 0.1in 0.05in 0.1in 0.05in (left, top, right, bottom).
+            n76C8 = new LaxAttributeParser(null, Name("inset")) { InitialValue = new Dalronia.Xml.Attributes.ListAttribute(Inset(7.2), Inset(3.6), Inset(7.2), Inset(3.6)) };
+        }
+
+        private Tag Name(string name)
+        {
+            Tag tag;
+            // A name another schema holds keeps its code; a new one takes the next free code.
+            if (tags.TryGetValue(name, out tag) && tag.Code != 0)
+                return tag;
+            return tags.Register(name, ++nextCode);
+        }
+
+        private TextRunContainer Element(Tag ns, string name, int code, LayoutCallback factory, params object[] content)
+        {
+            TextRunContainer element = new TextRunContainer(ns, code == 0 ? Name(name) : tags.Register(name, code), null, factory);
+            foreach (object item in content)
+            {
+                if (item is AttributeFactory)
+                    element.AddAnnotation((AttributeFactory)item);
+                else
+                    element.AddChild((QualifiedName)item);
+            }
+            return element;
+        }
+
+        private static Dalronia.Xml.Attributes.NumberAttribute Inset(double points)
+        {
+            return new Dalronia.Xml.Attributes.NumberAttribute(points, Dalronia.Xml.Attributes.AttributeKind.Scale);
+        }
+
+        private AttributeNode StyleAttribute(string name)
+        {
+            return new FallbackAttributeParser(null, Name(name));
+        }
+
+        private AttributeFactory Value(string name)
+        {
+            return new LaxAttributeParser(null, Name(name));
+        }
+
         // The shape elements VmlProcessor handles, in its order.
         internal readonly TextRunContainer GroupTag;
         internal readonly TextRunContainer ShapeTag;
