@@ -144,12 +144,28 @@ namespace Dalronia.Components
             TextRunContainer hdr = Element("hdr", 1156, TypeAttribute, p, tbl);
             TextRunContainer ftr = Element("ftr", 1144, TypeAttribute, p, tbl);
             sectPr.AddChildren(hdr, ftr);
+            // A DOCX section's header and footer parts, named by the relationship id (r:id) and the kind (w:type).
+            IdAttribute = new LaxAttributeParser(tags.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships", 32 << 24), Name("id"));
+            sectPr.AddChildren(Element("headerReference", 3689, IdAttribute, TypeAttribute), Element("footerReference", 3653, IdAttribute, TypeAttribute));
 
             TextRunContainer styles = Element("styles", 1364, Element("style", 769, StyleId, StyleName, StyleType, IsDefault,
                 Element("basedOn", 991, Val), pPr, rPr, tblPr, trPr, tcPr));
             // The main part's root; a Word 2003 XML document's root (ComponentSet.Target) reads its children through it.
             Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles);
-            ElementDefinitions = new QualifiedName[] { Component01, styles };
+            // The package's [Content_Types].xml and relationships parts: ContentTypesPart and RelationshipCollection read
+            // their attributes (no namespace) by the codes here (the relationship's type at 5696, which the reader passes as
+            // the type, its target at 5390), Default and Override by their case labels.
+            AttributeFactory contentType = new LaxAttributeParser(null, tags.Register("ContentType", 1089));
+            ExtensionAttribute = new LaxAttributeParser(null, Name("Extension"));
+            PartNameAttribute = new LaxAttributeParser(null, Name("PartName"));
+            Tag types = tags.Register("http://schemas.openxmlformats.org/package/2006/content-types", 30 << 24);
+            TextRunContainer typesRoot = Element(types, "Types", 0, Element(types, "Default", 1418, ExtensionAttribute, contentType),
+                Element(types, "Override", 3872, PartNameAttribute, contentType));
+            Tag rels = tags.Register("http://schemas.openxmlformats.org/package/2006/relationships", 31 << 24);
+            TextRunContainer relsRoot = Element(rels, "Relationships", 0, Element(rels, "Relationship", 0, new LaxAttributeParser(null, tags.Register("Id", 2616)),
+                new LaxAttributeParser(null, tags.Register("Type", 5696)), new LaxAttributeParser(null, tags.Register("Target", 5390)),
+                new ReferenceTypeAttribute(null, tags.Register("TargetMode", 5395))));
+            ElementDefinitions = new QualifiedName[] { Component01, styles, typesRoot, relsRoot, hdr, ftr };
             Name("wordDocument");
 
             // The nodes DocxTransformer builds under each style, and the break ReportFormatter puts between sections.
@@ -172,7 +188,12 @@ namespace Dalronia.Components
         /// </summary>
         private TextRunContainer Element(string name, int code, params object[] content)
         {
-            TextRunContainer element = new TextRunContainer(w, code == 0 ? Name(name) : tags.Register(name, code), null);
+            return Element(w, name, code, content);
+        }
+
+        private TextRunContainer Element(Tag ns, string name, int code, params object[] content)
+        {
+            TextRunContainer element = new TextRunContainer(ns, code == 0 ? Name(name) : tags.Register(name, code), null);
             foreach (object item in content)
             {
                 if (item is AttributeFactory)

@@ -19,6 +19,8 @@ namespace Dalronia.Publisher
 	using WmfImageProcessor = Dalronia.Publisher.Wmf.WmfFilter;
 	using DocumentFormat = Dalronia.Components.ComponentGroup;
 	using Office2003XmlPublisher = Dalronia.Formatting.Presets.WordMlFormatter;
+	using WordDocXPublisher = Dalronia.Formatting.Presets.WordDocxFormat;
+	using Word2003DocPublisher = Dalronia.Formatting.Presets.Word2003DocHandler;
 	/// <summary>
 	/// Registers the engine's input processors on w.Processor according to the bits set in options;
 	/// bits that are not set leave their processors unregistered.
@@ -53,13 +55,19 @@ namespace Dalronia.Publisher
 					w.Processor.RegisterXmlFormat( (IProcessor) xpath );
 					w.Processor.RegisterFormat( (IStreamProcessor) xpath );
 				}
-				// Runs when either 0x0010 or 0x1000 is set: the WordprocessingML schema, and the Word 2003 XML format
-				// read through it, registered only when 0x0008 is set, not on 0x0010 alone.
+				// Runs when either 0x0010 or 0x1000 is set: the WordprocessingML schema, and the Word 2003 XML and
+				// DOCX formats read through it, registered only when 0x0008 is set, not on 0x0010 alone; 0x1000 adds
+				// the binary Word (.doc) format.
 				if( ( options & ( 0x0010 | 0x1000 ) ) != 0 )
 				{
 					DocumentFormat math = new DocumentFormat( w.Processor.NodeCache );
 					if( ( options & 0x0008 ) != 0 )
+					{
 						w.Processor.RegisterXmlFormat( (IProcessor) new Office2003XmlPublisher( w.Processor, math, new global::Dalronia.Components2.ComponentSet( w.Processor.NodeCache, math ) ) );
+						w.Processor.RegisterFormat( (IStreamProcessor) new WordDocXPublisher( w.Processor, math ) );
+					}
+					if( ( options & 0x1000 ) != 0 )
+						w.Processor.RegisterFormat( (IStreamProcessor) new Word2003DocPublisher( w.Processor, math ) );
 				}
 			}
 			// The image stream processors are registered whatever the options are. The WMF
