@@ -165,7 +165,14 @@ namespace Dalronia.Components
             TextRunContainer relsRoot = Element(rels, "Relationships", 0, Element(rels, "Relationship", 0, new LaxAttributeParser(null, tags.Register("Id", 2616)),
                 new LaxAttributeParser(null, tags.Register("Type", 5696)), new LaxAttributeParser(null, tags.Register("Target", 5390)),
                 new ReferenceTypeAttribute(null, tags.Register("TargetMode", 5395))));
-            ElementDefinitions = new QualifiedName[] { Component01, styles, typesRoot, relsRoot, hdr, ftr };
+            // The font table part (ReportFormatter.LoadFontFaces): each w:font's alternate name and embedded faces.
+            NameAttribute = StyleName;
+            AltNameAttribute = Val;
+            FontKeyAttribute = new LaxAttributeParser(w, Name("fontKey"));
+            TextRunContainer fonts = Element("fonts", 0, Element("font", 0, NameAttribute, Element("altName", 971, AltNameAttribute),
+                Element("embedRegular", 1114, IdAttribute, FontKeyAttribute), Element("embedBold", 1111, IdAttribute, FontKeyAttribute),
+                Element("embedItalic", 1113, IdAttribute, FontKeyAttribute), Element("embedBoldItalic", 1112, IdAttribute, FontKeyAttribute)));
+            ElementDefinitions = new QualifiedName[] { Component01, styles, typesRoot, relsRoot, hdr, ftr, fonts };
             Name("wordDocument");
 
             // The nodes DocxTransformer builds under each style, and the break ReportFormatter puts between sections.
