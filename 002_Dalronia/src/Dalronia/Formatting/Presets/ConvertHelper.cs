@@ -1,7 +1,8 @@
 // STAND-IN (session 10 decision): the binary Word (.doc) converter that Word2003DocHandler calls stands in no source file
 // (its gen-A twin Word2003DocPublisher calls Charting.Doc.Binary.DocReader.DocConverter, which stands nowhere either), and
 // no binary Word reader is built. This stand-in converts nothing: it throws WordDocWriteException, so the handler returns
-// null as its catch says and PublishDocument reads the source again as Office 2003 XML.
+// null as its catch says and the append fails as an unsupported format (PublishDocument's retry as Office 2003 XML waits
+// for a WordDocWriteException, which the handler's catch keeps).
 using System.Collections.Generic;
 using System.IO;
 using Dalronia.Publisher;
