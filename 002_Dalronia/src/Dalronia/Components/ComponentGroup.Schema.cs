@@ -150,6 +150,8 @@ namespace Dalronia.Components
 
             TextRunContainer styles = Element("styles", 1364, Element("style", 769, StyleId, StyleName, StyleType, IsDefault,
                 Element("basedOn", 991, Val), pPr, rPr, tblPr, trPr, tcPr));
+            // A DOCX styles part's document defaults (StyleSheetLoader.ReadDocumentDefaults).
+            styles.AddChild(Element("docDefaults", 1064, Element("pPrDefault", 1290, pPr), Element("rPrDefault", 1317, rPr)));
             // The main part's root; a Word 2003 XML document's root (ComponentSet.Target) reads its children through it.
             Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles);
             // The package's [Content_Types].xml and relationships parts: ContentTypesPart and RelationshipCollection read
@@ -172,7 +174,20 @@ namespace Dalronia.Components
             TextRunContainer fonts = Element("fonts", 0, Element("font", 0, NameAttribute, Element("altName", 971, AltNameAttribute),
                 Element("embedRegular", 1114, IdAttribute, FontKeyAttribute), Element("embedBold", 1111, IdAttribute, FontKeyAttribute),
                 Element("embedItalic", 1113, IdAttribute, FontKeyAttribute), Element("embedBoldItalic", 1112, IdAttribute, FontKeyAttribute)));
-            ElementDefinitions = new QualifiedName[] { Component01, styles, typesRoot, relsRoot, hdr, ftr, fonts };
+            // The theme part (StyleSheetLoader.LoadStyles' ThemeReader): the major and minor fonts' Latin typefaces, which
+            // w:rFonts' theme names (w:asciiTheme) take.
+            Tag a = tags.Register("http://schemas.openxmlformats.org/drawingml/2006/main", 33 << 24);
+            Typeface = new LaxAttributeParser(null, Name("typeface"));
+            Latin = Element(a, "latin", 0, Typeface);
+            MajorFont = Element(a, "majorFont", 0, Latin);
+            MinorFont = Element(a, "minorFont", 0, Latin);
+            FontScheme = Element(a, "fontScheme", 0, MajorFont, MinorFont);
+            ThemeElements = Element(a, "themeElements", 0, FontScheme);
+            // The settings part (SectionProperties): the default tab stop; the numbering part's root (ListStyleReader).
+            Width = Value;
+            TextRunContainer settings = Element("settings", 1336, Element("defaultTabStop", 1041, Width));
+            ElementDefinitions = new QualifiedName[] { Component01, styles, typesRoot, relsRoot, hdr, ftr, fonts, Element(a, "theme", 0, ThemeElements),
+                settings, Element("numbering", 1259) };
             Name("wordDocument");
 
             // The nodes DocxTransformer builds under each style, and the break ReportFormatter puts between sections.
