@@ -24,10 +24,10 @@ namespace Dalronia.Tests
                 ZipOutputStream zip = new ZipOutputStream(file);
                 Part(zip, "[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" "
                     + "ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/>" + Override("document", "document.main") + Override("styles", "styles")
-                    + Override("header1", "header") + Override("fontTable", "fontTable") + "<Override PartName=\"/word/theme/theme1.xml\" "
+                    + Override("header1", "header") + Override("footer1", "footer") + Override("fontTable", "fontTable") + "<Override PartName=\"/word/theme/theme1.xml\" "
                     + "ContentType=\"application/vnd.openxmlformats-officedocument.theme+xml\"/></Types>");
                 Part(zip, "_rels/.rels", Rels("officeDocument", "word/document.xml"));
-                Part(zip, "word/_rels/document.xml.rels", Rels("styles", "styles.xml", "header", "header1.xml", "fontTable", "fontTable.xml", "theme", "theme/theme1.xml"));
+                Part(zip, "word/_rels/document.xml.rels", Rels("styles", "styles.xml", "header", "header1.xml", "fontTable", "fontTable.xml", "theme", "theme/theme1.xml", "footer", "footer1.xml"));
                 // The document defaults' font is the theme's minor font.
                 Part(zip, "word/theme/theme1.xml", "<a:theme xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><a:themeElements><a:fontScheme>"
                     + "<a:minorFont><a:latin typeface=\"DejaVu Sans\"/></a:minorFont></a:fontScheme></a:themeElements></a:theme>");
@@ -35,17 +35,20 @@ namespace Dalronia.Tests
                     + "</w:rPr></w:rPrDefault></w:docDefaults><w:style w:type=\"paragraph\" w:default=\"1\" w:styleId=\"Normal\"/><w:style w:type=\"paragraph\" w:styleId=\"Title\"><w:basedOn w:val=\"Normal\"/><w:pPr><w:jc w:val=\"center\"/></w:pPr></w:style></w:styles>");
                 // The font table names the body font's alternate, which stands in for it.
                 Part(zip, "word/fontTable.xml", "<w:fonts " + W + "><w:font w:name=\"Body\"><w:altName w:val=\"DejaVu Sans\"/></w:font></w:fonts>");
+                Part(zip, "word/footer1.xml", "<w:ftr " + W + "><w:p><w:r><w:t>Foot</w:t></w:r></w:p></w:ftr>");
                 Part(zip, "word/header1.xml", "<w:hdr " + W + "><w:p><w:r><w:t>Head</w:t></w:r></w:p></w:hdr>");
                 Part(zip, "word/document.xml", "<w:document " + W + " xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><w:body>"
                     + "<w:p><w:pPr><w:pStyle w:val=\"Title\"/></w:pPr><w:r><w:t>Top</w:t></w:r></w:p><w:p><w:r><w:rPr><w:rFonts w:ascii=\"Body\"/></w:rPr><w:t>Hello</w:t></w:r></w:p>"
-                    + "<w:sectPr><w:headerReference w:type=\"default\" r:id=\"rId2\"/><w:pgSz w:w=\"12240\" w:h=\"15840\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" "
-                    + "w:bottom=\"1440\" w:left=\"1440\" w:header=\"720\"/></w:sectPr></w:body></w:document>");
+                    + "<w:sectPr><w:headerReference w:type=\"default\" r:id=\"rId2\"/><w:footerReference w:type=\"default\" r:id=\"rId5\"/><w:pgSz w:w=\"12240\" w:h=\"15840\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" "
+                    + "w:bottom=\"1440\" w:left=\"1440\" w:header=\"720\" w:footer=\"720\"/></w:sectPr></w:body></w:document>");
                 zip.Finish();
             }
             string page = RenderFile(path, TransformSourceKind.Word2007DocX, 1);
             Assert.Contains("<page bbox=\"0 0 612 792\"", page);
-            // The header part, through the section's w:headerReference, stands at w:header (720 twips) from the top.
+            // The header and footer parts, through the section's references, stand at w:header and w:footer (720 twips) from
+            // the top and from the bottom (the footer's line ends at 36 pt, its baseline a descent above).
             Assert.Contains("<text transform=\"1 0 0 1 72 744.86133\" unicodes=\"Head\"", page);
+            Assert.Contains("<text transform=\"1 0 0 1 72 38.83008\" unicodes=\"Foot\"", page);
             // styles.xml: the document defaults' 12 pt in the theme's font, the Title style's centring (72 + (468 - 22.29) / 2).
             Assert.Contains("<text transform=\"1 0 0 1 294.85547 708.86133\" unicodes=\"Top\" glyphs=\"55;82;83\" font=\"{Font1}\" em=\"12\"", page);
             Assert.Contains("<text transform=\"1 0 0 1 72 694.89258\" unicodes=\"Hello\" glyphs=\"43;72;79:2;82\" font=\"{Font1}\"", page);
