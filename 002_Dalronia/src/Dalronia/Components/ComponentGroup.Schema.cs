@@ -145,7 +145,7 @@ namespace Dalronia.Components
             TextRunContainer ftr = Element("ftr", 1144, TypeAttribute, p, tbl);
             sectPr.AddChildren(hdr, ftr);
             // A DOCX section's header and footer parts, named by the relationship id (r:id) and the kind (w:type).
-            IdAttribute = new LaxAttributeParser(tags.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships", 32 << 24), Name("id"));
+            IdAttribute = new LaxAttributeParser(tags.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships", 38 << 24), Name("id"));
             sectPr.AddChildren(Element("headerReference", 3689, IdAttribute, TypeAttribute), Element("footerReference", 3653, IdAttribute, TypeAttribute));
 
             TextRunContainer styles = Element("styles", 1364, Element("style", 769, StyleId, StyleName, StyleType, IsDefault,
@@ -160,10 +160,10 @@ namespace Dalronia.Components
             AttributeFactory contentType = new LaxAttributeParser(null, tags.Register("ContentType", 1089));
             ExtensionAttribute = new LaxAttributeParser(null, Name("Extension"));
             PartNameAttribute = new LaxAttributeParser(null, Name("PartName"));
-            Tag types = tags.Register("http://schemas.openxmlformats.org/package/2006/content-types", 30 << 24);
+            Tag types = tags.Register("http://schemas.openxmlformats.org/package/2006/content-types", 36 << 24);
             TextRunContainer typesRoot = Element(types, "Types", 0, Element(types, "Default", 1418, ExtensionAttribute, contentType),
                 Element(types, "Override", 3872, PartNameAttribute, contentType));
-            Tag rels = tags.Register("http://schemas.openxmlformats.org/package/2006/relationships", 31 << 24);
+            Tag rels = tags.Register("http://schemas.openxmlformats.org/package/2006/relationships", 37 << 24);
             TextRunContainer relsRoot = Element(rels, "Relationships", 0, Element(rels, "Relationship", 0, new LaxAttributeParser(null, tags.Register("Id", 2616)),
                 new LaxAttributeParser(null, tags.Register("Type", 5696)), new LaxAttributeParser(null, tags.Register("Target", 5390)),
                 new ReferenceTypeAttribute(null, tags.Register("TargetMode", 5395))));
@@ -176,7 +176,7 @@ namespace Dalronia.Components
                 Element("embedItalic", 1113, IdAttribute, FontKeyAttribute), Element("embedBoldItalic", 1112, IdAttribute, FontKeyAttribute)));
             // The theme part (StyleSheetLoader.LoadStyles' ThemeReader): the major and minor fonts' Latin typefaces, which
             // w:rFonts' theme names (w:asciiTheme) take.
-            Tag a = tags.Register("http://schemas.openxmlformats.org/drawingml/2006/main", 33 << 24);
+            Tag a = tags.Register("http://schemas.openxmlformats.org/drawingml/2006/main", 39 << 24);
             Typeface = new LaxAttributeParser(null, Name("typeface"));
             Latin = Element(a, "latin", 0, Typeface);
             MajorFont = Element(a, "majorFont", 0, Latin);
