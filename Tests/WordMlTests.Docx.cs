@@ -9,8 +9,8 @@ using Xunit;
 
 namespace Dalronia.Tests
 {
-    // DOCX input (WordDocxFormat, bit 0x0008) and the binary Word format (Word2003DocHandler, bit 0x1000) registered by
-    // PipelineConfigurator.
+    // DOCX input: WordDocxFormat, registered by PipelineConfigurator (bit 0x0008), lays out a package's main part with the
+    // parts it relates to.
     public partial class WordMlTests
     {
         private const string W = "xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"";
