@@ -156,6 +156,9 @@ namespace Dalronia.Components
             TextRunContainer hdr = Element("hdr", 1156, TypeAttribute, p, tbl);
             TextRunContainer ftr = Element("ftr", 1144, TypeAttribute, p, tbl);
             sectPr.AddChildren(hdr, ftr);
+            // A DOCX section's header and footer parts, named by the relationship id (r:id) and the kind (w:type).
+            IdAttribute = new LaxAttributeParser(tags.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships", 38 << 24), Name("id"));
+            sectPr.AddChildren(Element("headerReference", 3689, IdAttribute, TypeAttribute), Element("footerReference", 3653, IdAttribute, TypeAttribute));
 
             // Word 2003 lists take the codes of their Word 2007 twins, which the list readers switch on: w:lists is
             // w:numbering, w:listDef (w:listDefId) w:abstractNum, w:list (w:ilfo) w:num, w:ilst w:abstractNumId, w:nfc
@@ -183,9 +186,47 @@ namespace Dalronia.Components
 
             TextRunContainer styles = Element("styles", 1364, Element("style", 769, StyleId, StyleName, StyleType, IsDefault,
                 Element("basedOn", 991, Val), pPr, rPr, tblPr, trPr, tcPr));
+            // A DOCX styles part's document defaults (StyleSheetLoader.ReadDocumentDefaults).
+            styles.AddChild(Element("docDefaults", 1064, Element("pPrDefault", 1290, pPr), Element("rPrDefault", 1317, rPr)));
             // The main part's root; a Word 2003 XML document's root (ComponentSet.Target) reads its children through it.
             Component01 = Element("document", 0, Element("body", 74, p, tbl, sectPr), styles, lists, docPr);
-            ElementDefinitions = new QualifiedName[] { Component01, styles };
+            // The package's [Content_Types].xml and relationships parts: ContentTypesPart and RelationshipCollection read
+            // their attributes (no namespace) by the codes here (the relationship's type at 5696, which the reader passes as
+            // the type, its target at 5390), Default and Override by their case labels.
+            AttributeFactory contentType = new LaxAttributeParser(null, tags.Register("ContentType", 1089));
+            ExtensionAttribute = new LaxAttributeParser(null, Name("Extension"));
+            PartNameAttribute = new LaxAttributeParser(null, Name("PartName"));
+            Tag types = tags.Register("http://schemas.openxmlformats.org/package/2006/content-types", 36 << 24);
+            TextRunContainer typesRoot = Element(types, "Types", 0, Element(types, "Default", 1418, ExtensionAttribute, contentType),
+                Element(types, "Override", 3872, PartNameAttribute, contentType));
+            Tag rels = tags.Register("http://schemas.openxmlformats.org/package/2006/relationships", 37 << 24);
+            TextRunContainer relsRoot = Element(rels, "Relationships", 0, Element(rels, "Relationship", 0, new LaxAttributeParser(null, tags.Register("Id", 2616)),
+                new LaxAttributeParser(null, tags.Register("Type", 5696)), new LaxAttributeParser(null, tags.Register("Target", 5390)),
+                new ReferenceTypeAttribute(null, tags.Register("TargetMode", 5395))));
+            // The font table part (ReportFormatter.LoadFontFaces): each w:font's alternate name and embedded faces.
+            NameAttribute = StyleName;
+            AltNameAttribute = Val;
+            FontKeyAttribute = new LaxAttributeParser(w, Name("fontKey"));
+            TextRunContainer fonts = Element("fonts", 0, Element("font", 0, NameAttribute, Element("altName", 971, AltNameAttribute),
+                Element("embedRegular", 1114, IdAttribute, FontKeyAttribute), Element("embedBold", 1111, IdAttribute, FontKeyAttribute),
+                Element("embedItalic", 1113, IdAttribute, FontKeyAttribute), Element("embedBoldItalic", 1112, IdAttribute, FontKeyAttribute)));
+            // The theme part (StyleSheetLoader.LoadStyles' ThemeReader): the major and minor fonts' Latin typefaces, which
+            // w:rFonts' theme names (w:asciiTheme) take.
+            Tag a = tags.Register("http://schemas.openxmlformats.org/drawingml/2006/main", 39 << 24);
+            Typeface = new LaxAttributeParser(null, Name("typeface"));
+            Latin = Element(a, "latin", 0, Typeface);
+            MajorFont = Element(a, "majorFont", 0, Latin);
+            MinorFont = Element(a, "minorFont", 0, Latin);
+            FontScheme = Element(a, "fontScheme", 0, MajorFont, MinorFont);
+            ThemeElements = Element(a, "themeElements", 0, FontScheme);
+            // The settings part (SectionProperties): the default tab stop; the numbering part's root (ListStyleReader).
+            TextRunContainer settings = Element("settings", 1336, Element("defaultTabStop", 1041, Width));
+            // The numbering part: w:abstractNum and w:num (w:numId, w:abstractNumId), and the paragraphs' w:numPr.
+            num.AddAnnotation(new StrictAttributeParser(w, tags.Register("numId", 1262)));
+            num.AddChild(Element("abstractNumId", 948, Value));
+            pPr.AddChild(Element("numPr", 1266, Element("ilvl", 1175, Number), Element("numId", 1262, Number)));
+            ElementDefinitions = new QualifiedName[] { Component01, styles, typesRoot, relsRoot, hdr, ftr, fonts, Element(a, "theme", 0, ThemeElements),
+                settings, Element("numbering", 1259, Element("abstractNum", 947, ListId, lvl), num) };
             Name("wordDocument");
 
             // The nodes DocxTransformer builds under each style, and the break ReportFormatter puts between sections.
@@ -208,7 +249,12 @@ namespace Dalronia.Components
         /// </summary>
         private TextRunContainer Element(string name, int code, params object[] content)
         {
-            TextRunContainer element = new TextRunContainer(w, code == 0 ? Name(name) : tags.Register(name, code), null);
+            return Element(w, name, code, content);
+        }
+
+        private TextRunContainer Element(Tag ns, string name, int code, params object[] content)
+        {
+            TextRunContainer element = new TextRunContainer(ns, code == 0 ? Name(name) : tags.Register(name, code), null);
             foreach (object item in content)
             {
                 if (item is AttributeFactory)
