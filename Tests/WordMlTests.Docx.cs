@@ -54,6 +54,33 @@ namespace Dalronia.Tests
             Assert.Contains("<text transform=\"1 0 0 1 72 694.89258\" unicodes=\"Hello\" glyphs=\"43;72;79:2;82\" font=\"{Font1}\"", page);
         }
 
+        [Fact]
+        public void DocxListsNumberTheirParagraphsInTheirFormat()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".docx");
+            using (FileStream file = File.Create(path))
+            {
+                ZipOutputStream zip = new ZipOutputStream(file);
+                Part(zip, "[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" "
+                    + "ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/>" + Override("document", "document.main") + Override("numbering", "numbering") + "</Types>");
+                Part(zip, "_rels/.rels", Rels("officeDocument", "word/document.xml"));
+                Part(zip, "word/_rels/document.xml.rels", Rels("numbering", "numbering.xml"));
+                Part(zip, "word/numbering.xml", "<w:numbering " + W + "><w:abstractNum w:abstractNumId=\"5\"><w:lvl w:ilvl=\"0\"><w:start w:val=\"1\"/><w:numFmt w:val=\"upperRoman\"/>"
+                    + "<w:lvlText w:val=\"%1.\"/><w:rPr><w:rFonts w:ascii=\"DejaVu Sans\"/></w:rPr><w:pPr><w:ind w:left=\"720\" w:hanging=\"360\"/></w:pPr></w:lvl></w:abstractNum>"
+                    + "<w:num w:numId=\"1\"><w:abstractNumId w:val=\"5\"/></w:num></w:numbering>");
+                string item = "<w:p><w:pPr><w:numPr><w:ilvl w:val=\"0\"/><w:numId w:val=\"1\"/></w:numPr></w:pPr><w:r><w:rPr><w:rFonts w:ascii=\"DejaVu Sans\"/></w:rPr><w:t>";
+                Part(zip, "word/document.xml", "<w:document " + W + "><w:body>" + item + "One</w:t></w:r></w:p>" + item + "Two</w:t></w:r></w:p><w:sectPr><w:pgSz w:w=\"12240\" "
+                    + "w:h=\"15840\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" w:bottom=\"1440\" w:left=\"1440\"/></w:sectPr></w:body></w:document>");
+                zip.Finish();
+            }
+            string page = RenderFile(path, TransformSourceKind.Word2007DocX, 1);
+            // w:num 1 is w:abstractNum 5, whose level 0 counts in upper Roman (w:numFmt's keyword): the labels stand at the
+            // hanging indent (90 pt), the text at the left indent (108 pt).
+            Assert.Matches("<text transform=\"1 0 0 1 90 [0-9.]+\" unicodes=\"I\\.\"", page);
+            Assert.Matches("<text transform=\"1 0 0 1 90 [0-9.]+\" unicodes=\"II\\.\"", page);
+            Assert.Matches("<text transform=\"1 0 0 1 108 [0-9.]+\" unicodes=\"Two\"", page);
+        }
+
         private static string Override(string name, string type)
         {
             return "<Override PartName=\"/word/" + name + ".xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml." + type + "+xml\"/>";

@@ -162,16 +162,18 @@ namespace Dalronia.Components
 
             // Word 2003 lists take the codes of their Word 2007 twins, which the list readers switch on: w:lists is
             // w:numbering, w:listDef (w:listDefId) w:abstractNum, w:list (w:ilfo) w:num, w:ilst w:abstractNumId, w:nfc
-            // (a number) w:numFmt, w:listPr (w:ilvl, w:ilfo) w:numPr.
+            // (a number where w:numFmt has a keyword) w:numFmt, w:listPr (w:ilvl, w:ilfo) w:numPr.
             ListId = new StrictAttributeParser(w, tags.Register("listDefId", 948));
             AbstractListId = new StrictAttributeParser(w, tags.Register("ilfo", 1262));
             LevelIndex = new StrictAttributeParser(w, tags.Register("ilvl", 1175));
-            NumberFormat = Value;
+            // w:numFmt (a keyword) and w:nfc (a number) are one definition: its parser reads either.
+            NumberFormat = new NumberFormatAttribute(w, Name("val"));
+            tags.Register("numFmt", 1261);
             // The mark InsertSectionContent puts on a list label's tab, which ContentBlock.CreateTabState tests (n6065).
             TabWidth = n6065 = WidthAttribute;
             // A list label is text: the formatter takes its font and size from its run (CreateOutput's w:t case).
             ListLabel = t;
-            TextRunContainer lvl = Element("lvl", 1210, LevelIndex, Element("start", 743, Value), Element("nfc", 1261, Value),
+            TextRunContainer lvl = Element("lvl", 1210, LevelIndex, Element("start", 743, Value), Element("nfc", 1261, NumberFormat),
                 Element("lvlText", 1215, Val), Element("lvlJc", 1211, Justification), pPr, rPr);
             TextRunContainer num = Element("num", 1258);
             // MathML holds the name "list", so a w:list is made as the w:num its reader switches on.

@@ -105,12 +105,12 @@ namespace Dalronia.Formatting.Attributes
 		#region Override IAttribute
 
 		/// <summary>
-		/// Keywords not present in the map, including any spelling or case variant, are reported as
-		/// invalid values.
+		/// A keyword, or the number of a Word 2003 list format (w:nfc), which ListsParser.ReadFormat reads from the same
+		/// attribute; anything else is reported as an invalid value.
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if(!TryReadKeyword(context, node, keywords))
+			if(!TryReadKeyword(context, node, keywords) && !TryReadNumberOnly(context, node))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 
