@@ -42,6 +42,18 @@ namespace Dalronia.Tests
             Assert.Matches("<page [^>]*label=\"2\">\\s*<group>\\s*<group [^>]*>\\s*<text transform=\"1 0 0 1 72 [0-9.]+\" unicodes=\"After\"", pages);
         }
 
+        [Fact]
+        public void Word2003IndentAndLineSpacingAreRead()
+        {
+            string words = string.Concat(System.Linq.Enumerable.Repeat("wrapping words ", 20));
+            string page = Render("<w:p><w:pPr><w:spacing w:line=\"480\" w:line-rule=\"auto\"/><w:ind w:first-line=\"720\"/></w:pPr>"
+                + "<w:r><w:rPr><w:rFonts w:ascii=\"DejaVu Sans\"/></w:rPr><w:t>" + words + "</w:t></w:r></w:p>", 1);
+            // w:first-line (720 twips) indents the first line only; w:line 480 with w:line-rule auto doubles the line pitch
+            // (2 x 11.59).
+            Assert.Contains("<text transform=\"1 0 0 1 108 710.7549\"", page);
+            Assert.Contains("<text transform=\"1 0 0 1 72 687.56678\"", page);
+        }
+
         internal static string Render(string body, int pages, string head = "")
         {
             string folder = Path.Combine(Path.GetTempPath(), "wordml-fonts-" + System.Diagnostics.Process.GetCurrentProcess().Id);

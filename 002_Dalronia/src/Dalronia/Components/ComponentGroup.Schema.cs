@@ -96,9 +96,12 @@ namespace Dalronia.Components
 
             TextRunContainer rFonts = Element("rFonts", 3870, FontAscii, FontLanguage, EastAsia, FontCulture, FontTheme);
             RFonts = rFonts;
-            // Word 2003 spells w:rFonts' hAnsi and eastAsia "h-ansi" and "fareast".
+            // Word 2003 spells w:rFonts' hAnsi and eastAsia "h-ansi" and "fareast", w:ind's firstLine "first-line" and
+            // w:spacing's lineRule "line-rule".
             tags.Register("h-ansi", Name("hAnsi").Code);
             tags.Register("fareast", Name("eastAsia").Code);
+            tags.Register("first-line", ScaleValue.LocalName.Code);
+            tags.Register("line-rule", LineRule.LocalName.Code);
             TextRunContainer rPr = Element("rPr", 1315,
                 Element("b", 43, OnOff), Element("i", 356, OnOff), Element("strike", 757, OnOff), Element("dstrike", 3601, OnOff),
                 Element("caps", 3497, OnOff), Element("smallCaps", 3926, OnOff), Element("vanish", 4012, OnOff),
