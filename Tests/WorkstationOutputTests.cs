@@ -16,7 +16,7 @@ namespace Dalronia.Tests
 {
     // The Workstation's outputs behind the edition check: an SVG page (a red rectangle, a blue circle, blue text in
     // DejaVu Sans) laid out by the engine, then written by the writer each output format's Save creates.
-    public class WorkstationOutputTests
+    public partial class WorkstationOutputTests
     {
         [Fact]
         public void XpsHoldsThePageAsFixedPageMarkup()

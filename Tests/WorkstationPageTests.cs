@@ -11,7 +11,7 @@ namespace Dalronia.Tests
 {
     // The Workstation's format job behind the licence: the input formats registered as the licence module registers
     // them (PipelineConfigurator.Configure), a page appended to a document and recorded by the ALT (or PDF) writer.
-    public class WorkstationPageTests
+    public partial class WorkstationPageTests
     {
         [Fact]
         public void FoPageWithNoFontFolderIsLaidOutInAStandardFont()
