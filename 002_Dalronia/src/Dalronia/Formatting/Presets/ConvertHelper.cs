@@ -1,4 +1,4 @@
-// STAND-IN (session 10 decision): the binary Word (.doc) converter that Word2003DocHandler calls stands in no source file
+// Stand-in for the binary Word (.doc) converter that Word2003DocHandler calls, which stands in no source file
 // (its gen-A twin Word2003DocPublisher calls Charting.Doc.Binary.DocReader.DocConverter, which stands nowhere either), and
 // no binary Word reader is built. This stand-in converts nothing: it throws WordDocWriteException, so the handler returns
 // null as its catch says and the append fails as an unsupported format (PublishDocument's retry as Office 2003 XML waits
