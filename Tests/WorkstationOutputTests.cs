@@ -70,7 +70,7 @@ namespace Dalronia.Tests
             Assert.Equal("B", packet.SelectSingleNode("//pdfaid:conformance", names).InnerText);
         }
 
-        private static PublishDocument Open(PublisherSection section)
+        private static PublishDocument Open(PublisherSection section, string fo = null)
         {
             string folder = Path.Combine(Path.GetTempPath(), "output-test-" + System.Diagnostics.Process.GetCurrentProcess().Id);
             string path = Path.Combine(folder, "page.svg");
@@ -85,12 +85,15 @@ namespace Dalronia.Tests
                     + "<image x=\"100\" y=\"60\" width=\"20\" height=\"20\" xlink:href=\"mark.svg\"/>"
                     + "<text x=\"10\" y=\"80\" font-family=\"DejaVu Sans\" font-size=\"20\" fill=\"blue\">Hello</text></svg>");
             }
+            // An XSL-FO page, when given, stands beside the SVG page and its files.
+            if (fo != null)
+                File.WriteAllText(path = Path.Combine(folder, "page.fo"), fo);
             Security.Load(null);
             APEngine engine = new APEngine(false);
-            PipelineConfigurator.Configure(engine, 0x0004);
+            PipelineConfigurator.Configure(engine, 0x0002 | 0x0004);
             engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
             PublishDocument document = engine.CreateDocument(section);
-            document.Append(engine.Load(path, TransformSourceKind.Xml));
+            document.Append(engine.Load(path, fo == null ? TransformSourceKind.Xml : TransformSourceKind.XslFo));
             return document;
         }
     }

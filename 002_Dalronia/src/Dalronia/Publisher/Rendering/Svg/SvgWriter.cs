@@ -29,6 +29,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 	{
 		private static Dictionary<DrawingCommand, string> attributeNames;
 		private XmlTextWriter xmlWriter;
+		private GraphicsRecorder placedForm;
 
 		/// <summary>
 		///     Инициализация статического члена класса <see cref="SvgWriter" />.
@@ -153,7 +154,19 @@ namespace Dalronia.Publisher.Rendering.Svg
 		}
 		protected override string FormatFormName(GraphicsRecorder recorder)
 		{
+			// WriteForm names the form before it places it: GetFormExtra maps this form's bounds.
+			placedForm = recorder;
 			return '#' + this[recorder];
+		}
+		protected override string GetFormExtra(PageBounds position)
+		{
+			// The form stands in defs at its bounds flipped about their top (WriteDocumentBody). As
+			// the PDF writer maps the form's bounds onto its position, this maps that box onto the
+			// position in the page's flipped space.
+			var loc = placedForm.parent.Bounds;
+			var form = new Matrix2(1, 0, 0, -1, 0, loc.Top).Transform(loc).BBox;
+			var matrix = Matrix2.FromRectangles(form, CurrentMatrix.Transform(position).BBox);
+			return FormatMatrix(new double[] { matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.OffsetX, matrix.OffsetY });
 		}
 		protected override void WriteImage(XmlWriter writer, BitmapDrawOp image)
 		{
@@ -338,6 +351,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 			attributeNames[DrawingCommand.FillRule] = "fill-rule";
 			attributeNames[DrawingCommand.Href] = "xlink:href";
 			attributeNames[DrawingCommand.Form] = "use";
+			attributeNames[DrawingCommand.FormTransform] = "transform";
 			attributeNames[DrawingCommand.Group] = "g";
 			attributeNames[DrawingCommand.ClipGroup] = "g";
 			attributeNames[DrawingCommand.Path] = "path";
