@@ -207,6 +207,13 @@ namespace Dalronia.Publisher.Xml.Alt
             {
                 writer.WriteStartElement("font");
                 writer.WriteAttributeString("id", pair.Value);
+                // A standard font has no file and no program to save: its record holds its name.
+                if (pair.Key.Source2 == null)
+                {
+                    writer.WriteAttributeString("font-name", pair.Key.FontName);
+                    writer.WriteEndElement();
+                    continue;
+                }
                 string font = pair.Key.Source2.Path;
                 // Font data is embedded as base64 for italic fonts when SkipEmptyText is set or no
                 // file path is known. Otherwise the path goes into a uri attribute, and a font
