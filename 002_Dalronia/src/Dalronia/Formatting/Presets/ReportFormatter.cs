@@ -2526,7 +2526,7 @@ namespace Dalronia.Formatting.Presets {
             switch (alignment) {
                 case ListStyle2.Center:
                     if (((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName }) != null) {
-                        Double width = styleResolver.ReadMeasure(((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName })).Value;
+                        Double width = styleResolver.ReadMeasure(((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName })).GetUnitLength(AttributeKind.Absolute2);
                         if (!Double.IsNaN(width)) {
                             // Centring moves the frame by half the free space. With a parent span
                             // of 400 and a frame width of 100, 150 is added to both dStart and
@@ -2538,7 +2538,7 @@ namespace Dalronia.Formatting.Presets {
                     break;
                 case ListStyle2.Right:
                     if (((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName }) != null) {
-                        Double width = styleResolver.ReadMeasure(((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName })).Value;
+                        Double width = styleResolver.ReadMeasure(((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName })).GetUnitLength(AttributeKind.Absolute2);
                         if (!Double.IsNaN(width)) {
                             // Right alignment moves the start by all the free space: 400 - 100 =
                             // 300.
@@ -2551,7 +2551,7 @@ namespace Dalronia.Formatting.Presets {
                         dStart += styleResolver.ReadMeasure(((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameOffsetName })).Value;
                     }
                     if (((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName }) != null) {
-                        Double width = styleResolver.ReadMeasure(((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName })).Value;
+                        Double width = styleResolver.ReadMeasure(((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { this.FormatNames.FrameName, this.FormatNames.FrameWidthName })).GetUnitLength(AttributeKind.Absolute2);
                         if (!Double.IsNaN(width)) {
                             // For other alignments, dTop receives the space left after the start
                             // offset and the width.
