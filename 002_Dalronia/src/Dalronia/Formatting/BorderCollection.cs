@@ -14,6 +14,7 @@ namespace Dalronia.Formatting
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using ArrayAttribute = Dalronia.Xml.Attributes.ListValue;
 	using CellLayout = Dalronia.Formatting.Layout.CellLayout;
 	// Gen B (XHTML path) twin of Border.BorderParser (Border.Fo.cs): the same parse of the border attributes, over a
 	// CellLayout owner (its Span maps the relative edges, and it resolves lengths as the IAttributeEvaluator).
