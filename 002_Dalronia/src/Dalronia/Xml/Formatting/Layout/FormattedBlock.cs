@@ -1129,9 +1129,9 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 		}
 
-		private double GetBorderWidth( LengthValue border )
+		private double GetBorderWidth( IntegerValue border )
 		{
-			double result = border.GetLength( border.Unit, null, null );
+			double result = border.Value;
 			return result * GetScaledValue( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
 		}
 
@@ -1140,7 +1140,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			BorderCollection collection = ( (TableFormatter) style ).borders;
 			IMutableSideValues<Border> borders = collection.Resolve( node, this, false );
 
-			LengthValue borderAttribute = node.Attributes[ NameTable.BorderAttribute ] as LengthValue;
+			IntegerValue borderAttribute = node.Attributes[ NameTable.BorderAttribute ] as IntegerValue;
 			AttributeValue frame = node.Attributes.Get( 312 );// border
 			double borderWidth = double.NaN;
 
