@@ -621,6 +621,16 @@ namespace Dalronia.Formatting.Contents {
 			CurrentPage = page;
 			page.Regions.Normalize();
 			Positions.PositionInfo info, previousInfo;
+			// A forced break pending on the body flow (a break to an even or odd page) takes the
+			// whole page, left blank; the flag is cleared so the next page lays the flow out.
+			foreach (TaggedRegion region in page.Regions.Entries) {
+				if (region.Tag.Name == "body" && position.Children.TryGetValue(region.Tag, out info) && info.ForceBreak) {
+					info.ForceBreak = false;
+					page.State = ContentFit.Resolved;
+					CurrentPage = null;
+					return;
+				}
+			}
 			foreach (TaggedRegion region in page.Regions.Entries) {
 				if (position.Children.TryGetValue(region.Tag, out info)) {
 					previousInfo = null;

@@ -1849,6 +1849,44 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 		}
 
+		public override void ValidateMode( ref LengthConstraint constraint )
+		{
+			base.ValidateMode( ref constraint );
+			if( Content2 != null )
+			{
+				ApplyBreak( Schema.PageBreakAfter, ref constraint );
+			}
+		}
+
+		public override void FinalizeMode( ref LengthConstraint constraint )
+		{
+			if( Content2 != null )
+			{
+				ApplyBreak( Schema.PageBreakBefore, ref constraint );
+			}
+		}
+
+		/// <summary>
+		/// A page-break value on the stage boundary: always (2) breaks the page, left (4) and right
+		/// (5) break to an even or an odd page.
+		/// </summary>
+		private void ApplyBreak( AttributeName key, ref LengthConstraint constraint )
+		{
+			AttributeValue value = key.GetEffectiveValue( SourceNode );
+			switch( value.Type )
+			{
+				case 2:
+					constraint.IsProportional = true;
+					break;
+				case 4:
+					constraint.IsTrailing = true;
+					break;
+				case 5:
+					constraint.IsLeading = true;
+					break;
+			}
+		}
+
 		private enum BorderTarget
 		{
 			Cell,
