@@ -1129,9 +1129,9 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 		}
 
-		private double GetBorderWidth( LengthValue border )
+		private double GetBorderWidth( IntegerValue border )
 		{
-			double result = border.GetLength( border.Unit, null, null );
+			double result = border.Value;
 			return result * GetScaledValue( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
 		}
 
@@ -1140,7 +1140,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			BorderCollection collection = ( (TableFormatter) style ).borders;
 			IMutableSideValues<Border> borders = collection.Resolve( node, this, false );
 
-			LengthValue borderAttribute = node.Attributes[ NameTable.BorderAttribute ] as LengthValue;
+			IntegerValue borderAttribute = node.Attributes[ NameTable.BorderAttribute ] as IntegerValue;
 			AttributeValue frame = node.Attributes.Get( 312 );// border
 			double borderWidth = double.NaN;
 
@@ -1846,6 +1846,44 @@ namespace Dalronia.Xml.Formatting.Layout
 				// Element codes and modes not handled above put all the free space at the end.
 				Extents[ sides.End ] += 2 * half;
 				state.currentRun[ sides.End ] += 2 * half;
+			}
+		}
+
+		public override void ValidateMode( ref LengthConstraint constraint )
+		{
+			base.ValidateMode( ref constraint );
+			if( Content2 != null )
+			{
+				ApplyBreak( Schema.PageBreakAfter, ref constraint );
+			}
+		}
+
+		public override void FinalizeMode( ref LengthConstraint constraint )
+		{
+			if( Content2 != null )
+			{
+				ApplyBreak( Schema.PageBreakBefore, ref constraint );
+			}
+		}
+
+		/// <summary>
+		/// A page-break value on the stage boundary: always (2) breaks the page, left (4) and right
+		/// (5) break to an even or an odd page.
+		/// </summary>
+		private void ApplyBreak( AttributeName key, ref LengthConstraint constraint )
+		{
+			AttributeValue value = key.GetEffectiveValue( SourceNode );
+			switch( value.Type )
+			{
+				case 2:
+					constraint.IsProportional = true;
+					break;
+				case 4:
+					constraint.IsTrailing = true;
+					break;
+				case 5:
+					constraint.IsLeading = true;
+					break;
 			}
 		}
 
