@@ -62,7 +62,7 @@ namespace Dalronia.Formatting.Layout {
 					if (grid.FrameBorders[Edge.Bottom] != null)
 						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
-				double w = p.X;			// Abscisses des colonnes
+				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 				// The first column takes the full stamp column width and inner columns take half,
 				// because an inner column shares its separating width with its neighbour.
 				if (Elem.Column == 0) {
@@ -129,7 +129,7 @@ namespace Dalronia.Formatting.Layout {
 				// This adds the row height where the single-row branch subtracts it, so the first
 				// row's lower ordinate moves the opposite way.
 				pos2 += yf.GetHeight(Elem.Row);
-				double w = p.X;			// Abscisses des colonnes
+				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 				if (Elem.Column == 0) {
 					w += grid.Rows[Elem.Row + k].DividerWidth;
 				} else {
@@ -188,7 +188,7 @@ namespace Dalronia.Formatting.Layout {
 					if (grid.FrameBorders[Edge.Bottom] != null)
 						h -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
-				double w = p.X;			// Abscisses des colonnes
+				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 				if (Elem.Column == 0) {
 					w += grid.Rows[Elem.Row + k].DividerWidth;
 				} else {
@@ -231,7 +231,7 @@ namespace Dalronia.Formatting.Layout {
 				// Each middle row is tested for its own IsDividerRow flag, so a run of rows can show gaps
 				// in its vertical lines.
 				if (grid.Rows[i + k].IsDividerRow) {
-					double w = p.X;			// Abscisses des colonnes
+					double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 					if (Elem.Column == 0) {
 						w += grid.Rows[i + k].DividerWidth;
 					} else {
