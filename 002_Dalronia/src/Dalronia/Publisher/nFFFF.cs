@@ -48,12 +48,14 @@ namespace Dalronia.Publisher
 			{
 				HtmlProcessor xpath = null;
 				// Bit 0x0008 creates the HtmlProcessor. It is registered both as an IProcessor and
-				// as an IStreamProcessor.
+				// as an IStreamProcessor, and the HTML transform processor wraps it.
 				if( ( options & 0x0008 ) != 0 )
 				{
 					xpath = new HtmlProcessor( w.Processor );
 					w.Processor.RegisterXmlFormat( (IProcessor) xpath );
 					w.Processor.RegisterFormat( (IStreamProcessor) xpath );
+					global::Dalronia.Xml.Html.HtmlTransformProcessor xslt = new global::Dalronia.Xml.Html.HtmlTransformProcessor( w.Processor, xpath );
+					w.Processor.RegisterFormat( (IStreamProcessor) xslt );
 				}
 				// Runs when either 0x0010 or 0x1000 is set: the WordprocessingML schema, and the Word 2003 XML and
 				// DOCX formats read through it, registered only when 0x0008 is set, not on 0x0010 alone; 0x1000 adds
