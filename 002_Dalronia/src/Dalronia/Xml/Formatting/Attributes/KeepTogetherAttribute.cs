@@ -81,7 +81,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         /// the maximum of its old value, the general keep strength and the specific one. Example:
         /// keep=always, keepWithinPage=auto gives Page=+infinity.
         /// </summary>
-        public static void ApplyKeepRules(FormatState state, PropertyDefinition breakBeforeProperty, PropertyDefinition breakAfterProperty, PropertyDefinition keep, PropertyDefinition keepWithinLine, PropertyDefinition keepWithinPage, PropertyDefinition keepWithinColumn,  ref LengthSpec limits)
+        public static void ApplyKeepRules(FormatState state, PropertyDefinition breakBeforeProperty, PropertyDefinition breakAfterProperty, PropertyDefinition keepWithinLine, PropertyDefinition keepWithinColumn, PropertyDefinition keepWithinPage, PropertyDefinition keep,  ref LengthSpec limits)
 		{
 			if (state != null && (state.Flags & 32) != 0)
 			{
