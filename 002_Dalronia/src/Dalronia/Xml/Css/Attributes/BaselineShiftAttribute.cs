@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Css.Attributes
 	public class BaselineShiftAttribute : ValueListProperty
 	{
 		public BaselineShiftAttribute(Tag tag, Tag relatedTag)
-			: base(tag, relatedTag, false, KeywordMode.BaselineShift)
+			: base(tag, relatedTag, false, KeywordMode.BaselineShift | KeywordMode.Margins)
 		{
 		}
 
