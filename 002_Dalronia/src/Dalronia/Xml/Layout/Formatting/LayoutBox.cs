@@ -2406,31 +2406,31 @@ namespace Dalronia.Xml.Layout.Formatting
 						{
 							switch (entry.Key.Id)
 							{
-								case 2486:
+								case 339:
 									this.ApplyExtent(entry, element, measures[edges.Top], true, true, true, 3, edges.Top);
 									changed = true;
 									break;
-								case 3399:
+								case 497:
 									this.ApplyExtent(entry, element, measures[edges.Top], true, false, false, 4, edges.Top);
 									changed = true;
 									break;
-								case 3309:
+								case 483:
 									this.ApplyExtent(entry, element, measures[edges.Top], false, false, true, 4, edges.Top);
 									changed = true;
 									break;
-								case 500:
+								case 69:
 									this.ApplyExtent(entry, element, measures[this.Edges.Before], true, true, true, 1, this.Edges.Before);
 									changed = true;
 									break;
-								case 502:
+								case 71:
 									this.ApplyExtent(entry, element, measures[this.Edges.Before], true, false, false, 2, this.Edges.Before);
 									changed = true;
 									break;
-								case 503:
+								case 72:
 									this.ApplyExtent(entry, element, measures[this.Edges.Before], false, true, false, 2, this.Edges.Before);
 									changed = true;
 									break;
-								case 501:
+								case 70:
 									this.ApplyExtent(entry, element, measures[this.Edges.Before], false, false, true, 2, this.Edges.Before);
 									changed = true;
 									break;
@@ -2483,46 +2483,46 @@ namespace Dalronia.Xml.Layout.Formatting
 					{
 						switch (entry.Key.Id)
 						{
-							case 5996:
+							case 868:
 								this.ApplyExtent(entry, element, measures[edges.Left], true, true, true, 3, edges.Left);
 								break;
-							case 3429:
+							case 498:
 								this.ApplyExtent(entry, element, measures[edges.Left], true, false, false, 4, edges.Left);
 								break;
-							case 3327:
+							case 484:
 								this.ApplyExtent(entry, element, measures[edges.Left], false, false, true, 4, edges.Left);
 								break;
-							case 2486:
+							case 339:
 								this.ApplyExtent(entry, element, measures[edges.Top], true, true, true, 3, edges.Top);
 								break;
-							case 3399:
+							case 497:
 								this.ApplyExtent(entry, element, measures[edges.Top], true, false, false, 4, edges.Top);
 								break;
-							case 3309:
+							case 483:
 								this.ApplyExtent(entry, element, measures[edges.Top], false, false, true, 4, edges.Top);
 								break;
-							case 2727:
+							case 379:
 								this.ApplyExtent(entry, element, measures[this.Edges.Start], true, true, true, 1, this.Edges.Start);
 								break;
-							case 2729:
+							case 381:
 								this.ApplyExtent(entry, element, measures[this.Edges.Start], true, false, false, 2, this.Edges.Start);
 								break;
-							case 2730:
+							case 382:
 								this.ApplyExtent(entry, element, measures[this.Edges.Start], false, true, false, 2, this.Edges.Start);
 								break;
-							case 2728:
+							case 380:
 								this.ApplyExtent(entry, element, measures[this.Edges.Start], false, false, true, 2, this.Edges.Start);
 								break;
-							case 500:
+							case 69:
 								this.ApplyExtent(entry, element, measures[this.Edges.Before], true, true, true, 1, this.Edges.Before);
 								break;
-							case 502:
+							case 71:
 								this.ApplyExtent(entry, element, measures[this.Edges.Before], true, false, false, 2, this.Edges.Before);
 								break;
-							case 503:
+							case 72:
 								this.ApplyExtent(entry, element, measures[this.Edges.Before], false, true, false, 2, this.Edges.Before);
 								break;
-							case 501:
+							case 70:
 								this.ApplyExtent(entry, element, measures[this.Edges.Before], false, false, true, 2, this.Edges.Before);
 								break;
 						}
