@@ -488,7 +488,7 @@ namespace Dalronia.Drawing.Document.PDF {
                             byte[] data = new byte[str.Length];
                             str.Read(data, 0, data.Length);
                             string metadata = Encoding.Default.GetString(data);
-                            string date = PdfDateFormatter.Format(DateTime.Now);
+                            string date = PdfWriter.FormatDate(DateTime.Now);
                             // The template is a String.Format pattern. {0} to {2} receive the same
                             // timestamp, {3} the part "1" and {4} the conformance "A". Literal
                             // braces in the XMP must be doubled, otherwise this throws
@@ -529,7 +529,7 @@ namespace Dalronia.Drawing.Document.PDF {
                             byte[] data = new byte[str.Length];
                             str.Read(data, 0, data.Length);
                             string metadata = Encoding.Default.GetString(data);
-                            string date = PdfDateFormatter.Format(DateTime.Now);
+                            string date = PdfWriter.FormatDate(DateTime.Now);
                             // This is the same as PDF/A-1a, except that the conformance letter is
                             // "B".
                             metadata = String.Format(metadata, date, date, date, "1", "B");
