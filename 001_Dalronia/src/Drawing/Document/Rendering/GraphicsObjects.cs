@@ -403,8 +403,9 @@ namespace Dalronia.Drawing.Document.Rendering
         #region void DrawSegment(string text, double width, System.Drawing.Font font, Graphics graphics, AffineMatrix matrix, double x, double y)
 
         /// <summary>
-        /// Stretches the measured string to the given width: with width 12 and measured 10, scale
-        /// is 1.2 and the position is divided by 1.2 so it lands at the right place after scaling.
+        /// Stretches the measured string to the given width along the text's direction only, so the
+        /// font keeps its size across it: with width 12 and measured 10, scale is 1.2 and the
+        /// position along the text is divided by 1.2 so it lands at the right place after scaling.
         /// </summary>
         private void DrawSegment(string text, double width, System.Drawing.Font font, Graphics graphics, AffineMatrix matrix, double x, double y)
         {
@@ -416,7 +417,8 @@ namespace Dalronia.Drawing.Document.Rendering
                 using (Brush fill = brush.CreateBrush(graphics, matrix))
                 {
                     Single scale = (float)(width / measured);
-                    AffineMatrix transform = AffineMatrix.Multiply(textState.GetScaledMatrix(scale), matrix);
+                    AffineMatrix stretch = textState.GetScaledMatrix(1);
+                    AffineMatrix transform = AffineMatrix.Multiply(textState.Font.IsFixedPitch ? stretch.Scale(1, scale) : stretch.Scale(scale, 1), matrix);
                     System.Drawing.Drawing2D.Matrix saved = graphics.Transform;
                     System.Drawing.Drawing2D.Matrix scaled = (System.Drawing.Drawing2D.Matrix)transform;
                     // Assigning Transform copies the matrix, so the temporary can be Disposed
@@ -427,12 +429,13 @@ namespace Dalronia.Drawing.Document.Rendering
                     if (!textState.Font.IsFixedPitch)
                     {
                         // y is a baseline, while DrawString expects the top of the line, so the
-                        // ascent is subtracted.
-                        graphics.DrawString(text, font, fill, (float)x / scale, (float)(y - textState.Font.Metrics.GetAscent()) / scale, stringFormat);
+                        // ascent of the drawn font (its cell ascent in the em of the 1-unit font)
+                        // is subtracted.
+                        graphics.DrawString(text, font, fill, (float)x / scale, (float)(y - font.FontFamily.GetCellAscent(font.Style) * font.Size / font.FontFamily.GetEmHeight(font.Style)), stringFormat);
                     }
                     else
                     {
-                        graphics.DrawString(text, font, fill, (float)x / scale - scale * size.Width / 2, (float)y / scale, stringFormat);
+                        graphics.DrawString(text, font, fill, (float)x - size.Width / 2, (float)y / scale, stringFormat);
                     }
                     graphics.Transform = saved;
                     saved.Dispose();
