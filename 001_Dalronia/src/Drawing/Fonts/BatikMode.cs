@@ -224,9 +224,10 @@ namespace Dalronia.Drawing.Fonts
             if (Math.Abs(weight - 1) >= 0.01)
             {
                 fontStrokeColor = output.State.Stroke;
-                // Stroke width grows with font size, Settings.Size and weight: at fontSize 12,
-                // Size 10, weight 1 it is 2*12*4*10*0.02*1/7, about 2.74.
-                float strokeWidth = (float)(2 * fontSize * 4 * Settings.Size * 0.02 * weight / 7);
+                // Stroke width grows with font size, Settings.Size (the bold thickness, a ratio of
+                // the font size) and weight: at fontSize 12, Size 0.02, weight 1.75 it is
+                // 2*12*4*0.02*1.75/7, 0.48.
+                float strokeWidth = (float)(2 * fontSize * 4 * Settings.Size * weight / 7);
                 output.SetLineWidth(strokeWidth);
 
                 output.SetTextRenderMode(PageFlags.Left | PageFlags.Right);
@@ -304,7 +305,7 @@ namespace Dalronia.Drawing.Fonts
             {
                 fontStrokeColor = output.State.Stroke;
                 output.SetStrokeColor(output.State.Fill);
-                float strokeWidth = (float)(2 * fontSize * 4 * Settings.Size * 0.02 * weight / 7);
+                float strokeWidth = (float)(2 * fontSize * 4 * Settings.Size * weight / 7);
 
                 output.SetLineWidth(strokeWidth);
                 output.SetTextRenderMode(PageFlags.Left | PageFlags.Right);
