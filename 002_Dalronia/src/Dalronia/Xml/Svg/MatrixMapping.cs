@@ -14,34 +14,35 @@ namespace Dalronia.Xml.Svg
 	{
 		public double PageHeight;
 
+		// A matrix carried (the VML renderer's: a flip and scalings, no turn) maps the values in place of the flip.
 		public double MapX(double value)
 		{
-			return value;
+			return transform == null ? value : transform.M11 * value + transform.OffsetX;
 		}
 
 		public double MapY(double value)
 		{
-			return PageHeight - value;
+			return transform == null ? PageHeight - value : transform.M22 * value + transform.OffsetY;
 		}
 
 		public double MapDeltaX(double value)
 		{
-			return value;
+			return transform == null ? value : transform.M11 * value;
 		}
 
 		public double MapDeltaY(double value)
 		{
-			return -value;
+			return transform == null ? -value : transform.M22 * value;
 		}
 
 		public double MapSize(double value)
 		{
-			return value;
+			return transform == null ? value : transform.TransformDistance(value);
 		}
 
 		public double MapNegate(double value)
 		{
-			return -value;
+			return transform == null || transform.M22 < 0 ? -value : value;
 		}
 
 		public bool MapFlag(bool value)
