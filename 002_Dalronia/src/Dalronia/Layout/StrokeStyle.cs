@@ -176,9 +176,9 @@ namespace Dalronia.Layout
 		/// <param name="pen">Перо.</param>
 		public bool Set(SvgRenderer renderer, GraphicsContext pen)
 		{
-			// In skip mode an invisible stroke is dropped; otherwise geometry is set even when the
-			// stroke is hidden.
-			if (renderer.Mode == SvgRenderer.RenderMode2.Skip && !this.IsVisible )
+			// In paint mode an invisible stroke is dropped; otherwise (the shadow's skip mode) geometry
+			// is set even when the stroke is hidden.
+			if (renderer.Mode == SvgRenderer.RenderMode2.Paint && !this.IsVisible )
 			{
 				return false;
 			}
