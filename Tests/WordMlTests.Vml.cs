@@ -1,3 +1,7 @@
+using System.IO;
+using System.Text;
+using Dalronia.Core;
+using Dalronia.Publisher;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -21,6 +25,30 @@ namespace Dalronia.Tests
             Assert.Contains("<group transform=\"66.66667 0 0 33.33333 0 0\">", page);
             // The picture's line is as tall as the picture: the next paragraph begins under it (baseline one ascent lower).
             Assert.Contains("<text transform=\"1 0 0 1 72 660.7549\" unicodes=\"Below\"", page);
+        }
+
+        [Fact]
+        public void VmlRectAndPathShapeAreFilledAndStrokedInThePdf()
+        {
+            // A v:rect with its fill and stroke colours and weight; a v:shape whose v:path (in its 200 x 100 coordsize) fills
+            // its 100 x 50 pt style box, with the colours of its v:fill and v:stroke.
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
+            File.WriteAllText(path, Start + "<w:p><w:r><w:pict xmlns:v=\"urn:schemas-microsoft-com:vml\"><v:rect style=\"width:100pt;height:50pt\" fillcolor=\"red\" "
+                + "strokecolor=\"blue\" strokeweight=\"2pt\"/><v:shape style=\"width:100pt;height:50pt\" coordsize=\"200,100\"><v:path v=\"m0,0l200,0,100,100xe\"/>"
+                + "<v:fill color=\"lime\"/><v:stroke color=\"#800080\" weight=\"3pt\"/></v:shape></w:pict></w:r></w:p>" + End);
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            PipelineConfigurator.Configure(engine, 0x0002 | 0x0004 | 0x0008 | 0x0010 | 0x1000 | 0x8000);
+            MemoryStream pdf = new MemoryStream();
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.Office2003Xml));
+                new Dalronia.Pdf.PdfDocumentWriter(document.Document).Save(pdf, new Log(), 72);
+            }
+            string text = Encoding.ASCII.GetString(pdf.ToArray());
+            // Each shape is a form: the rect filled red, stroked blue 2 pt wide; the triangle (y up) filled lime, stroked purple 3 pt wide.
+            Assert.Matches("1 0 0 rg\\s+0 0 1 RG\\s+2 w\\s[^B]*\\s0 0 100 50 re\\s+B", text);
+            Assert.Matches("0 1 0 rg\\s+0.50196 0 0.50196 RG\\s+3 w\\s[^B]*\\s0 50 m\\s+100 50 l\\s+50 0 l\\s+h\\s+B", text);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Dalronia.Layout
 	/// </summary>
 	internal class ShadowEffect
 	{
-		internal static ColorValue ReadColor(ElementNode node, AttributeNode attribute)
+		internal static ColorValue ReadColor(ElementNode node, AttributeFactory attribute)
 		{
 			if (node == null)
 			return null;
@@ -31,7 +31,7 @@ namespace Dalronia.Layout
 			return null;
 		}
 		
-		internal static bool? ReadVisible(ElementNode node, AttributeNode attribute)
+		internal static bool? ReadVisible(ElementNode node, AttributeFactory attribute)
 		{
 			// A null node gives null, meaning "not specified", so MergeFrom can fill it from
 			// another effect.

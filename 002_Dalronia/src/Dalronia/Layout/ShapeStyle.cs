@@ -138,7 +138,7 @@ namespace Dalronia.Layout
 		/// <param name="element">Тэг, от которого загружается атрибут.</param>
 		/// <param name="attribute">Атрибут.</param>
 		/// <returns>Bool атрибут.</returns>
-		internal static bool? ReadBoolAttribute(ElementNode element, AttributeNode attribute)
+		internal static bool? ReadBoolAttribute(ElementNode element, AttributeFactory attribute)
 		{
 			if (element == null)
 			{
@@ -228,7 +228,7 @@ namespace Dalronia.Layout
 		/// <param name="element">Тэг, от которого начинается поиск.</param>
 		/// <param name="attribute">Полное имя атрибута.</param>
 		/// <returns>Color атрибут.</returns>
-		internal static ColorValue ReadColorAttribute(ElementNode element, AttributeNode attribute)
+		internal static ColorValue ReadColorAttribute(ElementNode element, AttributeFactory attribute)
 		{
 			if (element == null)
 			{

@@ -1,5 +1,5 @@
 using Dalronia.Xml;
-using Dalronia.Serialization.Xml;
+using ElementNode = Dalronia.Components.ElementNode;
 using Dalronia.Layout.Attributes;
 using Dalronia.Drawing;
 using Dalronia.Xml.Attributes;
@@ -10,6 +10,10 @@ using Dalronia.Layout;
 
 namespace Dalronia.Drawing.Layout3
 {
+	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using LayoutRect = Dalronia.BoundingBox;
 	internal class RoundedRectangleShape : ShapeBase
 	{
 		double x;
@@ -27,17 +31,17 @@ namespace Dalronia.Drawing.Layout3
 			return new RoundedRectangleShape(qualifiedName, parentNode, lineInfo);
 		}
 
-		protected override void Measure(SvgRenderer renderer)
+		protected override void LoadView(SvgRenderer renderer)
 		{
 			ClipPath<n2EEEAttribute> r_dgp = new ClipPath<n2EEEAttribute>();
 			
 
 			// Each coordinate is the sum of two lengths, each 0 when absent; width and height
 			// default to 55.
-			x = renderer.GetLength(renderer.ViewBox.n05CB, 0.0d) + renderer.GetLength(renderer.ViewBox.n3EEA, 0.0d);
-			y = renderer.GetLength(renderer.ViewBox.n05CC, 0.0d) + renderer.GetLength(renderer.ViewBox.n3F4F, 0.0d);
-			width	= renderer.GetLength(renderer.ViewBox.n0556, 55.0d);
-			height = renderer.GetLength(renderer.ViewBox.n055A, 55.0d);
+			x = renderer.GetLength(renderer.ViewBox.Left, 0.0d) + renderer.GetLength(renderer.ViewBox.MarginLeft, 0.0d);
+			y = renderer.GetLength(renderer.ViewBox.Top, 0.0d) + renderer.GetLength(renderer.ViewBox.MarginTop, 0.0d);
+			width	= renderer.GetLength(renderer.ViewBox.Width, 55.0d);
+			height = renderer.GetLength(renderer.ViewBox.Height, 55.0d);
 
 
 
@@ -51,13 +55,13 @@ namespace Dalronia.Drawing.Layout3
 
 			// The corner radius is half the fraction times the smaller side, used for both radii.
 			// With the 55 by 55 defaults: 0.5 * 0.2 * 55 = 5.5.
-			u_da = 0.5d * r_g_8 * (n2EEEAttribute)new Dalronia.Xml.Attributes.ColumnWidth.Min(u_d_l.X, u_d_l.Y);
+			u_da = 0.5d * r_g_8 * (n2EEEAttribute)new Dalronia.Xml.Attributes.Functions.Min(u_d_l.X, u_d_l.Y);
 
-			r_dgp.n3259(r_d_l.X, r_d_l.Y, u_d_l.X + r_d_l.X, u_d_l.Y + r_d_l.Y, u_da, u_da);
+			r_dgp.RoundedRect(r_d_l.X, r_d_l.Y, u_d_l.X + r_d_l.X, u_d_l.Y + r_d_l.Y, u_da, u_da);
 			
 
 
-			n01FD = new n2EEFAttribute(new PathDataAttribute(r_dgp,  PenStyle.Default2));
+			overflow = new n2EEFAttribute(new PathDataAttribute(r_dgp,  PenStyle.Default2));
 		}
 
 		protected override void DefineGeometry(SvgRenderer renderer)

@@ -9,7 +9,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Layout.Attributes
 {
-	using NumericAttribute = Dalronia.Xml.Css.Attributes.NumericAttribute;
+	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Внутренний класс point2D.
 	/// </summary>
@@ -45,23 +46,23 @@ namespace Dalronia.Layout.Attributes
 			int cPos = position;
 			NumericAttribute x = ReadLength(source, ref position);
 			// A missing x before a comma takes the default value, so ",5" reads as (default, 5).
-			if (x == null && source.IsAt(',', ref position))
+			if (x == null && source.SkipSeparator(',', ref position))
 			{
 				x = this.defaultValue;
 			}
 			else
 			{
-				source.SkipChar(',', ref position);
+				source.SkipOptionalSeparator(',', ref position);
 			}
 
 			NumericAttribute y = ReadLength(source, ref position);
 			// A missing y at the end of the input takes the default; any text left after y rewinds
 			// the position and fails the pair.
-			if (y == null && !source.HasMore(ref position))
+			if (y == null && !source.SkipWhitespace(ref position))
 			{
 				y = defaultValue;
 			}
-			else if (source.HasMore(ref position))
+			else if (source.SkipWhitespace(ref position))
 			{
 				position = cPos;
 				return null;
@@ -76,7 +77,7 @@ namespace Dalronia.Layout.Attributes
 			// An unreadable pair is reported and nothing is stored on the owner.
 			if (pair == null)
 			{
-				ReportInvalid(source, owner, lineInfo, tree);
+				ReportInvalidValue(source, owner, lineInfo, tree);
 				return;
 			}
 			owner.Attributes[this] = pair;

@@ -122,7 +122,7 @@ namespace Dalronia.Layout.Attributes
           case 'm':
             if (ReadArguments(context, ref position, 2, args, ref strict, ref error))
             {
-              currentPath.MoveTo(x = startX = args[0], y = startY = args[1]);
+              currentPath.SetOrigin(x = startX = args[0], y = startY = args[1]);
             }
 
             // Starting a new subpath after more than one segment treats the previous one as closed
@@ -160,7 +160,7 @@ namespace Dalronia.Layout.Attributes
             // from there.
             x = startX;
             y = startY;
-            currentPath.ClosePath();
+            currentPath.ResetToOrigin();
             closed = true;
             break;
           case 'e':
@@ -202,7 +202,7 @@ namespace Dalronia.Layout.Attributes
             }
 
             // Relative move also resets the start point used by close.
-            currentPath.MoveTo(x = startX = x + args[0], y = startY = y + args[1]);
+            currentPath.SetOrigin(x = startX = x + args[0], y = startY = y + args[1]);
             break;
           case 'v':
             while (ReadArguments(context, ref position, 6, args, ref strict, ref error) && ++count > 0)
@@ -415,7 +415,7 @@ namespace Dalronia.Layout.Attributes
       }
       else if (first)
       {
-        path.MoveTo(0.5 * (startDx / startLength) * width + centerX, 0.5 * (startDy / startLength) * height + centerY);
+        path.SetOrigin(0.5 * (startDx / startLength) * width + centerX, 0.5 * (startDy / startLength) * height + centerY);
       }
       else
       {
@@ -455,7 +455,7 @@ namespace Dalronia.Layout.Attributes
       }
       else if (first)
       {
-        path.MoveTo(centerX + 0.5 * CssFunctions.Cos(startAngle) * width, 0.5 * CssFunctions.Sin(startAngle) * height + centerY);
+        path.SetOrigin(centerX + 0.5 * CssFunctions.Cos(startAngle) * width, 0.5 * CssFunctions.Sin(startAngle) * height + centerY);
       }
       else
       {

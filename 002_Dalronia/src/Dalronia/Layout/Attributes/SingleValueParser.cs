@@ -16,14 +16,14 @@ namespace Dalronia.Layout.Attributes {
 		public override void Parse( FormatTemplate text, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
 			int position = 0;
 			// Parses from the start of the text.
-			Dalronia.Xml.Attributes.n2EEFAttribute attribute= PathDataAttribute.Parse(text, ref position);
+			Dalronia.Xml.Attributes.ListAttribute attribute= PathDataAttribute.Parse(text, ref position);
 			// Only a successful parse is stored, keyed by this parser; otherwise the value is
-			// reported as unknown.
+			// reported as invalid.
 			if (attribute != null) {
 				node.Attributes[this]= attribute;
 				return;
 			}
-			ReportUnknownValue(text, node, lineInfo, tree);
+			ReportInvalidValue(text, node, lineInfo, tree);
 		}
 
 	}

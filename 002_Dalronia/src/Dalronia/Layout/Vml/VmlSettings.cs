@@ -1,6 +1,7 @@
 using Dalronia.Collections;
 using Dalronia.Components;
 using Dalronia.Formatting.Attributes;
+using Dalronia.Layout.Attributes;
 using Dalronia.Xml;
 
 namespace Dalronia.Layout
@@ -11,7 +12,7 @@ namespace Dalronia.Layout
     /// fields are set by the constructor, which the Word block of PipelineConfigurator calls over
     /// the Word schema. The shape elements VmlProcessor handles are TextRunContainer names (each makes its
     /// element with its own factory); the child elements the shapes look up are plain names; the
-    /// attributes the style readers (ShapeStyle, ShadowEffect) read are AttributeNode parsers.
+    /// attributes the style readers (ShapeStyle, ShadowEffect) read are the parsers of their values.
     /// </summary>
     public class VmlSettings
     {
@@ -24,10 +25,11 @@ namespace Dalronia.Layout
         /// ReportFormatter's and ContentBlock's case labels (image 360, line 442, polyline 616, rect 631, shape 696, group
         /// 2058; arc 1766, oval 2396 and roundrect 2592 by their alphabetical places) and are declared as children of w:r
         /// (w:pict, which is not declared, reads its children through w:r). Each is laid out as its style's box (VmlShape);
-        /// v:shape draws its v:imagedata in it (src, a wordml: name the Word formatter serves) and lays out its v:textbox's
-        /// w:txbxContent (1431, the code of the Word formatter's block container case). Only the attributes whose values a
-        /// parser of the project reads as the renderer expects are declared (style, src); the others (a shape's path and
-        /// coordinates, fill, stroke, shadow) have no parser here and are names, dropped when parsed.
+        /// v:shape draws its path and its v:imagedata in it (src, a wordml: name the Word formatter serves) and lays out its
+        /// v:textbox's w:txbxContent (1431, the code of the Word formatter's block container case); v:rect, v:oval and
+        /// v:roundrect draw the outline of the box. Only the attributes whose values a parser of the project reads as the
+        /// renderer expects are declared (style, src, the size, path, fill and stroke); the others (shadow, the keywords)
+        /// have no parser here and are names, dropped when parsed.
         /// </summary>
         internal VmlSettings(TagTable tags, ComponentGroup names)
         {
@@ -48,24 +50,24 @@ namespace Dalronia.Layout
             ShapeTag = Element(v, "shape", 696, VmlShape.Create, DefaultStyles, n829E, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
             GroupTag = Element(v, "group", 2058, VmlShape.Create, DefaultStyles);
             LineTag = Element(v, "line", 442, VmlShape.Create, DefaultStyles);
-            RectTag = Element(v, "rect", 631, VmlShape.Create, DefaultStyles);
-            RoundRectTag = Element(v, "roundrect", 2592, VmlShape.Create, DefaultStyles);
+            RectTag = Element(v, "rect", 631, VmlRect.Create, DefaultStyles);
+            RoundRectTag = Element(v, "roundrect", 2592, Dalronia.Drawing.Layout3.RoundedRectangleShape.Create, DefaultStyles);
             ArcTag = Element(v, "arc", 1766, VmlShape.Create, DefaultStyles);
             PolylineTag = Element(v, "polyline", 616, VmlShape.Create, DefaultStyles);
-            OvalTag = Element(v, "oval", 2396, VmlShape.Create, DefaultStyles);
+            OvalTag = Element(v, "oval", 2396, VmlOval.Create, DefaultStyles);
             ImageTag = Element(v, "image", 360, VmlShape.Create, DefaultStyles);
             names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
 
-            OnAttribute = On = n77BD = StyleAttribute("on");
+            OnAttribute = On = n77BD = Flag("on");
             n79B6 = StyleAttribute("fitshape");
             n7600 = StyleAttribute("fitpath");
             n7601 = StyleAttribute("trim");
-            FilledAttribute = StyleAttribute("filled");
-            FillOkAttribute = StyleAttribute("fillok");
-            FillColorAttribute = StyleAttribute("fillcolor");
-            StrokedAttribute = StyleAttribute("stroked");
-            StrokeOkAttribute = StyleAttribute("strokeok");
-            StrokeColorAttribute = StyleAttribute("strokecolor");
+            FilledAttribute = Flag("filled");
+            FillOkAttribute = Flag("fillok");
+            FillColorAttribute = ColorValue("fillcolor");
+            StrokedAttribute = Flag("stroked");
+            StrokeOkAttribute = Flag("strokeok");
+            StrokeColorAttribute = ColorValue("strokecolor");
             StrokeWeightAttribute = StyleAttribute("strokeweight");
             WeightAttribute = StyleAttribute("weight");
             MiterLimitAttribute = StyleAttribute("miterlimit");
@@ -73,19 +75,19 @@ namespace Dalronia.Layout
             EndCapAttribute = StyleAttribute("endcap");
             TypeAttribute = Type = StyleAttribute("type");
             OpacityAttribute = Opacity = StyleAttribute("opacity");
-            ColorAttribute = Color = StyleAttribute("color");
+            ColorAttribute = Color = ColorValue("color");
             Color2Attribute = StyleAttribute("color2");
             FocusAttribute = StyleAttribute("focus");
             ColorsAttribute = Value("colors");
             AngleAttribute = Value("angle");
             DashStyleAttribute = Value("dashstyle");
-            Size = Value("coordsize");
-            Position = Value("coordorigin");
+            Size = new LengthPairAttribute(null, Name("coordsize"));
+            Position = new LengthPairAttribute(null, Name("coordorigin"));
             HeightRatios = Value("adj");
             Viewport = Value("limo");
-            Overflow = Value("v");
+            Overflow = new SingleValueParser(null, Name("v"));
             Auxiliary = Value("textboxrect");
-            RootOverflow = Value("path");
+            RootOverflow = new SingleValueParser(null, Name("path"));
             Offset = Value("offset");
             Offset2 = Value("offset2");
             Origin = Value("origin");
@@ -98,8 +100,18 @@ namespace Dalronia.Layout
             n7891 = Value("rotation");
             n7607 = Value("flip");
             n7977 = Value("string");
+            // v:roundrect's arcsize, not declared: Word writes it in 16.16 ("10923f"), which the null evaluator
+            // RoundedRectangleShape reads it with gives as NaN.
+            n7436 = StyleAttribute("arcsize");
             // A text box's inset when it gives none: 0.1in 0.05in 0.1in 0.05in (left, top, right, bottom).
             n76C8 = new LaxAttributeParser(null, Name("inset")) { InitialValue = new Dalronia.Xml.Attributes.ListAttribute(Inset(7.2), Inset(3.6), Inset(7.2), Inset(3.6)) };
+            // The shapes' size (coordsize, coordorigin), path, fill and stroke, and those of their v:fill, v:stroke and v:path.
+            GroupTag.AddAnnotations(Size, Position);
+            foreach (QualifiedName shape in new QualifiedName[] { ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag })
+                shape.AddAnnotations(Size, Position, RootOverflow, FilledAttribute, FillColorAttribute, StrokedAttribute, StrokeColorAttribute, StrokeWeightAttribute);
+            FillTag.AddAnnotations(OnAttribute, ColorAttribute, OpacityAttribute);
+            StrokeTag.AddAnnotations(OnAttribute, ColorAttribute, WeightAttribute, OpacityAttribute);
+            PathTag.AddAnnotations(Overflow, FillOkAttribute, StrokeOkAttribute);
         }
 
         private Tag Name(string name)
@@ -139,6 +151,17 @@ namespace Dalronia.Layout
             return new LaxAttributeParser(null, Name(name));
         }
 
+        // A VML boolean: f, false, t, true (ShapeStyle.ReadBoolAttribute reads the codes 2 and 3 as true).
+        private AttributeFactory Flag(string name)
+        {
+            return new BooleanParser(null, Name(name));
+        }
+
+        private AttributeFactory ColorValue(string name)
+        {
+            return new Dalronia.Xml.Css.Attributes.ColorValueAttribute(null, Name(name), null);
+        }
+
         // The shape elements VmlProcessor handles, in its order.
         internal readonly TextRunContainer GroupTag;
         internal readonly TextRunContainer ShapeTag;
@@ -165,13 +188,13 @@ namespace Dalronia.Layout
         internal readonly QualifiedName n8508;
 
         // Attributes the style readers read.
-        internal readonly AttributeNode OnAttribute;
-        internal readonly AttributeNode FilledAttribute;
-        internal readonly AttributeNode FillOkAttribute;
-        internal readonly AttributeNode FillColorAttribute;
-        internal readonly AttributeNode StrokedAttribute;
-        internal readonly AttributeNode StrokeOkAttribute;
-        internal readonly AttributeNode StrokeColorAttribute;
+        internal readonly AttributeFactory OnAttribute;
+        internal readonly AttributeFactory FilledAttribute;
+        internal readonly AttributeFactory FillOkAttribute;
+        internal readonly AttributeFactory FillColorAttribute;
+        internal readonly AttributeFactory StrokedAttribute;
+        internal readonly AttributeFactory StrokeOkAttribute;
+        internal readonly AttributeFactory StrokeColorAttribute;
         internal readonly AttributeNode StrokeWeightAttribute;
         internal readonly AttributeNode WeightAttribute;
         internal readonly AttributeNode MiterLimitAttribute;
@@ -179,14 +202,14 @@ namespace Dalronia.Layout
         internal readonly AttributeNode EndCapAttribute;
         internal readonly AttributeNode TypeAttribute;
         internal readonly AttributeNode OpacityAttribute;
-        internal readonly AttributeNode ColorAttribute;
+        internal readonly AttributeFactory ColorAttribute;
         internal readonly AttributeNode Color2Attribute;
         internal readonly AttributeNode FocusAttribute;
-        internal readonly AttributeNode On;
+        internal readonly AttributeFactory On;
         internal readonly AttributeNode Type;
         internal readonly AttributeNode Opacity;
-        internal readonly AttributeNode Color;
-        internal readonly AttributeNode n77BD;
+        internal readonly AttributeFactory Color;
+        internal readonly AttributeFactory n77BD;
         internal readonly AttributeNode n79B6;
         internal readonly AttributeNode n7600;
         internal readonly AttributeNode n7601;
@@ -217,5 +240,6 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory n7607;
         internal readonly AttributeFactory n7977;
         internal readonly AttributeFactory n76C8;
+        internal readonly AttributeFactory n7436;
     }
 }

@@ -17,6 +17,18 @@ namespace Dalronia.Layout
             return new VmlShape(name, parent, content);
         }
 
+        /// <summary>
+        /// The path of a v:shape (in its coordsize): its v:path's v, else its own path attribute, as LayoutBox.LoadView reads
+        /// them (ShapeBase leaves the path to its subclasses).
+        /// </summary>
+        protected override void LoadView(SvgRenderer renderer)
+        {
+            Components.ElementNode view = FindChild(renderer.AttributeNames.View);
+            if (view != null)
+                overflow = view.Attributes.Get(renderer.AttributeNames.Overflow) as Dalronia.Xml.Attributes.ListAttribute;
+            overflow = overflow ?? Attributes.Get(renderer.AttributeNames.RootOverflow) as Dalronia.Xml.Attributes.ListAttribute;
+        }
+
         protected override void DefineGeometry(SvgRenderer renderer)
         {
             renderer.UpdateViewport();
