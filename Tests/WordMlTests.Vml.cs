@@ -30,12 +30,12 @@ namespace Dalronia.Tests
         [Fact]
         public void VmlRectAndPathShapeAreFilledAndStrokedInThePdf()
         {
-            // A v:rect with its fill and stroke colours and weight; a v:shape whose v:path (in its 200 x 100 coordsize) fills
+            // A v:rect with its fill and stroke colours and weight, a v:roundrect; a v:shape whose v:path (in its 200 x 100 coordsize) fills
             // its 100 x 50 pt style box, with the colours of its v:fill and v:stroke.
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
             File.WriteAllText(path, Start + "<w:p><w:r><w:pict xmlns:v=\"urn:schemas-microsoft-com:vml\"><v:rect style=\"width:100pt;height:50pt\" fillcolor=\"red\" "
                 + "strokecolor=\"blue\" strokeweight=\"2pt\"/><v:shape style=\"width:100pt;height:50pt\" coordsize=\"200,100\"><v:path v=\"m0,0l200,0,100,100xe\"/>"
-                + "<v:fill color=\"lime\"/><v:stroke color=\"#800080\" weight=\"3pt\"/></v:shape></w:pict></w:r></w:p>" + End);
+                + "<v:fill color=\"lime\"/><v:stroke color=\"#800080\" weight=\"3pt\"/></v:shape><v:roundrect style=\"width:100pt;height:50pt\"/></w:pict></w:r></w:p>" + End);
             Security.Load(null);
             APEngine engine = new APEngine(false);
             PipelineConfigurator.Configure(engine, 0x0002 | 0x0004 | 0x0008 | 0x0010 | 0x1000 | 0x8000);
@@ -48,6 +48,8 @@ namespace Dalronia.Tests
             string text = Encoding.ASCII.GetString(pdf.ToArray());
             // Each shape is a form: the rect filled red, stroked blue 2 pt wide; the triangle (y up) filled lime, stroked purple 3 pt wide.
             Assert.Matches("1 0 0 rg\\s+0 0 1 RG\\s+2 w\\s[^B]*\\s0 0 100 50 re\\s+B", text);
+            // The roundrect's corners are curves of its default arcsize (0.2 of half its shorter side).
+            Assert.Contains("95 0 l\n97.76 0 100 2.24 100 5 c\n100 45 l", text);
             Assert.Matches("0 1 0 rg\\s+0.50196 0 0.50196 RG\\s+3 w\\s[^B]*\\s0 50 m\\s+100 50 l\\s+50 0 l\\s+h\\s+B", text);
         }
     }

@@ -872,6 +872,9 @@ namespace Dalronia
             double top = Math.Min(y1, y2);
             double width = Math.Abs(x2 - x1);
             double height = Math.Abs(y2 - y1);
+            // A radius mapped into a flipped space (y up) comes negative, as the height does.
+            rx = Math.Abs(rx);
+            ry = Math.Abs(ry);
             // Radii are capped at half the width and half the height, so opposite corners can meet
             // but never overlap.
             if (rx >= width / 2.0)
