@@ -32,6 +32,16 @@ namespace Dalronia.Tests
         }
 
         [Fact]
+        public void SpaceAfterAndMarginBottomPushTheNextBlockDown()
+        {
+            string alt = Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\"><fo:block space-after=\"20pt\">One</fo:block>"
+                + "<fo:block margin-bottom=\"20pt\">Two</fo:block><fo:block>Three</fo:block></fo:block>"), TransformSourceKind.XslFo, 1);
+            // Each block's 20 pt after space stands below its line (11.64 pt), apart from the line's half-leading.
+            Assert.Contains("<text transform=\"1 0 0 1 56.69291 -97.61576\" unicodes=\"Two\"", alt);
+            Assert.Contains("<text transform=\"1 0 0 1 56.69291 -129.25639\" unicodes=\"Three\"", alt);
+        }
+
+        [Fact]
         public void TableWidthSizesTheTable()
         {
             string alt = Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\"><fo:table width=\"100pt\" background-color=\"yellow\"><fo:table-body><fo:table-row>"

@@ -535,8 +535,9 @@ namespace Dalronia.Formatting.Layout
 			{
 				case Dalronia.Formatting.Layout.ContentKind.Block2:
 					result = Offsets.GetSpacing(side, inner, true);
-					// Block2 adds a conditional zero length to its spacing extent.
-					result.ExtendEnd(0, true);
+					// Block2 ends its spacing extent with a zero length: the half-leading of its lines
+					// resolves inside it, apart from the spaces of the block around it.
+					result.ExtendEnd(0, false);
 					break;
 				case Dalronia.Formatting.Layout.ContentKind.Placeholder:
 					result = Offsets.GetSpacing(side, inner, true);
