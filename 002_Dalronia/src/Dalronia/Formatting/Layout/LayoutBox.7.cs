@@ -110,6 +110,7 @@ namespace Dalronia.Formatting.Layout
                 // The first column keeps the whole inline spacing on its start side, while inner
                 // columns share the gap with their neighbour and take half. For spacing 4: 4 in
                 // column 0, 2 elsewhere.
+                startCorner.Move(this.Edges.End, table.ColumnLayout.Sizes[cell.Column]);
                 if (cell.Column == 0)
                 {
                     startCorner.Move(this.Edges.End, table.Rows[cell.Row + rowOffset].InlineSpacing);
@@ -189,6 +190,7 @@ namespace Dalronia.Formatting.Layout
                         }
                     }
                     endCorner.Move(this.Edges.Before, grid.RowHeight(cell.Row));
+                    startCorner.Move(this.Edges.End, table.ColumnLayout.Sizes[cell.Column]);
                     if (cell.Column == 0)
                     {
                         startCorner.Move(this.Edges.End, table.Rows[cell.Row + rowOffset].InlineSpacing);
@@ -276,6 +278,7 @@ namespace Dalronia.Formatting.Layout
                             }
                         }
                     }
+                    startCorner.Move(this.Edges.End, table.ColumnLayout.Sizes[cell.Column]);
                     if (cell.Column == 0)
                     {
                         startCorner.Move(this.Edges.End, table.Rows[cell.Row + rowOffset].InlineSpacing);

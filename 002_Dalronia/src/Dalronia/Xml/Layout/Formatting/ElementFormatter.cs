@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Layout.Formatting {
                     // Frame passes a hard-coded false for the first two flags, so the instance's
                     // AcceptsChildren and Positioned never reach this call. The fifth flag depends
                     // only on the element name.
-                    return xGroup.CreateInlineBox(ctx, (LayoutBox)job, false, false, ctx.Name.LocalNameId == 4343, true, true, formattingData);
+                    return xGroup.CreateInlineBox(ctx, (LayoutBox)job, false, false, ctx.Name.LocalNameId == 642, true, true, formattingData);
                 
                 // Ancestor, Cell, Inline and Block2 all make the same call with fixed flags. A
                 // descriptor such as ContentRow that accepts children still passes true here
