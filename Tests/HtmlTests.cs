@@ -21,8 +21,8 @@ namespace Dalronia.Tests
             // The font's glyphs (DejaVu Sans: S 54, e 72, c 70, o 82, n 81, d 71), not the characters.
             Assert.Contains("unicodes=\"Second\" glyphs=\"54;72;70;82;81;71\"", page);
             Assert.Contains("<font id=\"Font1\">", page);
-            // One line (11.64) and one 1em paragraph margin (10) below "Hello world" at 816.61: the two margins collapse into one.
-            Assert.Contains("transform=\"1 0 0 1 6 794.96691\" unicodes=\"Second\"", page);
+            // One line (11.64) and one 1em paragraph margin (10) below "Hello world" at 826.61: the two margins collapse into one.
+            Assert.Contains("transform=\"1 0 0 1 6 804.96691\" unicodes=\"Second\"", page);
         }
 
         [Fact]

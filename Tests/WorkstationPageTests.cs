@@ -47,8 +47,8 @@ namespace Dalronia.Tests
             const string body = "<body style=\"font-family: 'DejaVu Sans'\"><h1>Title</h1><p>Hello world</p></body></html>";
             string html = Alt(".html", "<html>" + body, TransformSourceKind.Html, 1);
             string xhtml = Alt(".xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\">" + body, TransformSourceKind.Xhtml, 1);
-            // The default style sheet: the heading at 20 pt, the text 6 pt in from the page edge.
-            Assert.Contains("<text transform=\"1 0 0 1 6 803.92531\" unicodes=\"Title\" glyphs=\"55;76;87;79;72\" font=\"{Font1}\" em=\"20\"", xhtml);
+            // The default style sheet: the heading at 20 pt, the text 6 pt in from the page edge; the first block drops its default top margin.
+            Assert.Contains("<text transform=\"1 0 0 1 6 817.32531\" unicodes=\"Title\" glyphs=\"55;76;87;79;72\" font=\"{Font1}\" em=\"20\"", xhtml);
             Assert.Equal(html, xhtml);
         }
 
