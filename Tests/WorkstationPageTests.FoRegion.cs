@@ -20,6 +20,20 @@ namespace Dalronia.Tests
         }
 
         [Fact]
+        public void SeparateBordersOfARowSpanRunDownToItsLastRow()
+        {
+            string alt = Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\"><fo:table border-collapse=\"separate\" border-separation=\"4pt\">"
+                + "<fo:table-column column-width=\"100pt\"/><fo:table-column column-width=\"100pt\"/><fo:table-body><fo:table-row>"
+                + "<fo:table-cell border=\"1pt solid blue\" number-rows-spanned=\"2\"><fo:block>A1</fo:block></fo:table-cell><fo:table-cell border=\"1pt solid red\"><fo:block>B1</fo:block></fo:table-cell>"
+                + "</fo:table-row><fo:table-row><fo:table-cell border=\"1pt solid green\"><fo:block>B2</fo:block><fo:block>B2b</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table></fo:block>"), TransformSourceKind.XslFo, 1);
+            // A1's sides go down through its first row, then its last row, and its after side meets B2's.
+            Assert.Contains("<path path-data=\"M 61.19291,-58.69291 L 61.19291,-71.33354\" stroke=\"(0,0,1)\" />", alt);
+            Assert.Contains("<path path-data=\"M 61.19291,-71.33354 L 61.19291,-93.61479\" stroke=\"(0,0,1)\" />", alt);
+            Assert.Contains("<path path-data=\"M 61.69291,-93.11479 L 155.69291,-93.11479\" stroke=\"(0,0,1)\" />", alt);
+            Assert.Contains("<path path-data=\"M 161.69291,-93.11479 L 253.69291,-93.11479\" stroke=\"(0,0.50196,0)\" />", alt);
+        }
+
+        [Fact]
         public void RegionBodyMarginsMoveTheFlowIn()
         {
             string alt = Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\" background-color=\"yellow\">Body</fo:block>")

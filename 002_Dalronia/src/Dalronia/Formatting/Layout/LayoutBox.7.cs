@@ -189,7 +189,7 @@ namespace Dalronia.Formatting.Layout
                             startCorner.Move(this.Edges.Before, table.TableBorders[this.Edges.Before].Length / 2d);
                         }
                     }
-                    endCorner.Move(this.Edges.Before, grid.RowHeight(cell.Row));
+                    endCorner.Move(this.Edges.After, grid.RowHeight(cell.Row));
                     startCorner.Move(this.Edges.End, table.ColumnLayout.Sizes[cell.Column]);
                     if (cell.Column == 0)
                     {
@@ -249,12 +249,13 @@ namespace Dalronia.Formatting.Layout
                     {
                         startCorner.Move(this.Edges.After, grid.RowHeight(i));
                     }
-                    endCorner.Move(this.Edges.After, grid.RowHeight(cell.Row));
+                    endCorner = startCorner;
+                    endCorner.Move(this.Edges.After, grid.RowHeight(cell.Row + cell.RowSpan - 1));
                     Border afterBorder = table.Cells[cell.Row + rowOffset, cell.Column].Border[this.Edges.After];
                     BorderLines.BorderSegment afterSegment = null;
                     if (!ReferenceEquals(afterBorder, Border.Empty))
                     {
-                        if (cell.Row + rowOffset == table.ColumnLayout.ColumnIndex - 1)
+                        if (cell.Row + rowOffset + cell.RowSpan - 1 == table.ColumnLayout.ColumnIndex - 1)
                         {
                             endCorner.Move(this.Edges.Before, table.Rows[cell.Row + rowOffset].BlockSpacing);
                         }
