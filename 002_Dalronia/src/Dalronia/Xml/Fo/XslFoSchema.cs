@@ -759,11 +759,11 @@ namespace Dalronia.Xml.Fo
 			this.Add(this.KeepWithNextWithinPage);
 			this.KeepWithPrevious = new ColumnWidths(tag, tags.Register("keep-with-previous", 406));
 			this.Add(this.KeepWithPrevious);
-			this.KeepWithPreviousWithinLine = new ColumnWidths(tag, tags.Register("keep-with-previous.within-line", 406));
+			this.KeepWithPreviousWithinLine = new ColumnWidths(tag, tags.Register("keep-with-previous.within-line", 409));
 			this.Add(this.KeepWithPreviousWithinLine);
-			this.KeepWithPreviousWithinColumn = new ColumnWidths(tag, tags.Register("keep-with-previous.within-column", 406));
+			this.KeepWithPreviousWithinColumn = new ColumnWidths(tag, tags.Register("keep-with-previous.within-column", 408));
 			this.Add(this.KeepWithPreviousWithinColumn);
-			this.KeepWithPreviousWithinPage = new ColumnWidths(tag, tags.Register("keep-with-previous.within-page", 406));
+			this.KeepWithPreviousWithinPage = new ColumnWidths(tag, tags.Register("keep-with-previous.within-page", 407));
 			this.Add(this.KeepWithPreviousWithinPage);
 			this.Orphans = new InheritedDefaultAttribute(tag, tags.Register("orphans", 560));
 			this.Add(this.Orphans);

@@ -2293,7 +2293,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					{
 						case 67: // block
 						case 68: // block-container
-						case 2726:
+						case 378: // inline-container
 						case 784: // table-cell
 							break;
 						default:
@@ -2368,11 +2368,11 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			switch (element.Name.Id)
 			{
-				case 416:
-				case 462:
+				case 58: // basic-link
+				case 64: // bidi-override
 				case 151: // character
-				case 2725:
-				case 6038:
+				case 377: // inline
+				case 877: // wrapper
 					break;
 				default:
 					return -1;
@@ -2465,8 +2465,8 @@ namespace Dalronia.Xml.Layout.Formatting
 						break;
 					case 68:
 					case 241:
-					case 2725:
-					case 2726:
+					case 377:
+					case 378:
 					case 385:
 					case 780:
 					case 5315:

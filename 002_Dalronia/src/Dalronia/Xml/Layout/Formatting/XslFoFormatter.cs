@@ -974,27 +974,27 @@ namespace Dalronia.Xml.Layout.Formatting
                     {
                         switch (attribute.Key.Id)
                         {
-                            case 6009:
+                            case 870:
                                 ApplyLengthConstraint(Style, attribute, element, box, true, true, true, 1, length, min);
                                 inherit = false;
                                 break;
-                            case 6012:
+                            case 873:
                                 ApplyLengthConstraint(Style, attribute, element, box, true, false, false, 2, length, min);
                                 inherit = false;
                                 break;
-                            case 6013:
+                            case 874:
                                 ApplyLengthConstraint(Style, attribute, element, box, false, true, false, 2, length, min);
                                 inherit = false;
                                 break;
-                            case 6011:
+                            case 872:
                                 ApplyLengthConstraint(Style, attribute, element, box, false, false, true, 2, length, min);
                                 inherit = false;
                                 break;
-                            case 6014:
+                            case 875:
                                 ApplyLineLimit(Style, attribute);
                                 inherit = false;
                                 break;
-                            case 6010:
+                            case 871:
                                 ApplyBreakFlag(Style, attribute);
                                 inherit = false;
                                 break;
@@ -1023,27 +1023,27 @@ namespace Dalronia.Xml.Layout.Formatting
                     {
                         switch (attribute.Key.Id)
                         {
-                            case 3013:
+                            case 432:
                                 ApplyLengthConstraint(Style, attribute, element, box, true, true, true, 1, 0, double.NaN);
                                 inherit = false;
                                 break;
-                            case 3016:
+                            case 435:
                                 ApplyLengthConstraint(Style, attribute, element, box, true, false, false, 2, 0, double.NaN);
                                 inherit = false;
                                 break;
-                            case 3017:
+                            case 436:
                                 ApplyLengthConstraint(Style, attribute, element, box, false, true, false, 2, 0, double.NaN);
                                 inherit = false;
                                 break;
-                            case 3015:
+                            case 434:
                                 ApplyLengthConstraint(Style, attribute, element, box, false, false, true, 2, 0, double.NaN);
                                 inherit = false;
                                 break;
-                            case 3018:
+                            case 437:
                                 ApplyLineLimit(Style, attribute);
                                 inherit = false;
                                 break;
-                            case 3014:
+                            case 433:
                                 ApplyBreakFlag(Style, attribute);
                                 inherit = false;
                                 break;
@@ -2405,14 +2405,14 @@ namespace Dalronia.Xml.Layout.Formatting
                     isLeaf = true;
                     state = ContentState.Closed;
                     return;
-                case 416:
-                case 462:
-                case 2725:
+                case 58: // basic-link
+                case 64: // bidi-override
+                case 377: // inline
                     kind = ContentKind.Group;
                     isLeaf = true;
                     state = ContentState.Closed;
                     return;
-                case 2726:
+                case 378: // inline-container
                     kind = ContentKind.Container;
                     isLeaf = false;
                     state = ContentState.Closed;
@@ -2679,7 +2679,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     state = ContentState.Open;
                     isLeaf = false;
                     return;
-                case 6038:
+                case 877: // wrapper
                     kind = ContentKind.Group;
                     state = null;
                     isLeaf = false;
@@ -2699,12 +2699,12 @@ namespace Dalronia.Xml.Layout.Formatting
                                 state = ContentState.Closed;
                                 isLeaf = true;
                                 break;
-                            case 416:
-                            case 462:
+                            case 58: // basic-link
+                            case 64: // bidi-override
                             case 151: // character
                             case 241: // external-graphic
-                            case 2725:
-                            case 2726:
+                            case 377: // inline
+                            case 378: // inline-container
                             case 385: // instream-foreign-object
                             case 421: // leader
                             case 587: // page-number
