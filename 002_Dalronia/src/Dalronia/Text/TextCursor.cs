@@ -65,11 +65,12 @@ namespace Dalronia.Text
         }
 
         /// <summary>
-        /// Stores value in target (the slot of a cursor that layout keeps).
+        /// Stores a copy of value in target (the slot of a cursor that layout keeps), so the slot
+        /// stays where it is when value moves on.
         /// </summary>
         public static void Set(ref TextCursor target, TextCursor value)
         {
-            target = value;
+            target = value == null ? null : new TextCursor(value);
         }
 
         public double FontSize

@@ -178,6 +178,10 @@ namespace Dalronia.Formatting.Layout
                     data2.n116E = null;
                     Sentinels.Data.Normalize(ref data.n116E, ref data2.n13CC);
                 }
+                else
+                {
+                    Sentinels.Data.Normalize(ref data.n116E, ref data2.n116E);
+                }
                 if (data4.n35F1 != null)
                 {
                     data4.n13CC = data4.n35F1;
@@ -211,7 +215,7 @@ namespace Dalronia.Formatting.Layout
                 data.n35F2(data2, true);
                 if (box != null)
                 {
-                    if (box.Style.Kind == ContentKind.Single)
+                    if (box.Style.Kind == ContentKind.Text)
                     {
                         data.n35F2(data3.n13CC);
                         data3.n13CC = Sentinels.EmptyData;

@@ -264,6 +264,10 @@ namespace Dalronia.Formatting.Layout
 					data2.Leading = null;
 					RangeUtil.Data.Normalize(ref data.Leading, ref data2.Trailing);
 				}
+				else
+				{
+					RangeUtil.Data.Normalize(ref data.Leading, ref data2.Leading);
+				}
 				if (data4.Exact != null)
 				{
 					data4.Trailing = data4.Exact;
@@ -297,7 +301,7 @@ namespace Dalronia.Formatting.Layout
 				data.Append(data2, true);
 				if (cellLayout != null)
 				{
-					if (cellLayout.Definition.Kind == CellSplitMode.Split)
+					if (cellLayout.Definition.Kind == CellSplitMode.Text)
 					{
 						data.Append(data3.Trailing);
 						data3.Trailing = RangeUtil.EmptyData;
