@@ -27,9 +27,9 @@ namespace Dalronia.Tests
         [Fact]
         public void LongFoBlockWrapsIntoLinesAndPages()
         {
-            string page = Render("<fo:block font-family=\"DejaVu Sans\">" + string.Concat(Enumerable.Repeat("wrapping words ", 700)) + "</fo:block>", 2);
+            string page = Render("<fo:block font-family=\"DejaVu Sans\">" + string.Concat(Enumerable.Repeat("wrapping words ", 700)) + "</fo:block>", 3);
             // Each page is written as a page element of its own; each line is a text run of its own, one below the other.
-            Assert.Equal(2, Regex.Matches(page, "<page bbox=").Count);
+            Assert.Equal(3, Regex.Matches(page, "<page bbox=").Count);
             Assert.True(Regex.Matches(page, "<text transform=\"1 0 0 1 [^ ]+ ([^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count() > 1);
         }
 
