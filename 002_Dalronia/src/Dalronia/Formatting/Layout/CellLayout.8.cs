@@ -324,6 +324,11 @@ namespace Dalronia.Formatting.Layout
                 Canvas.Log.Warning(ElementEventKind.ImageZeroSize, "Image has zero width or height and will be ignored.", Content2);
                 return;
             }
+            // A drawing that drew nothing keeps its empty bounds (infinite edges) and is not placed.
+            if (PageBounds.HasInfinity(layout.Font.DefaultValue))
+            {
+                return;
+            }
             PageBounds bounds = transform.Transform((IRectangleGeometry)layout.Font.DefaultValue).BBox;
             Canvas.Source.DrawSubContext(layout.Font.Source, bounds);
         }
