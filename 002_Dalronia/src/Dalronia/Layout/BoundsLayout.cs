@@ -3,13 +3,14 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Layout.Attributes;
 
 namespace Dalronia.Layout {
+	using LayoutRect = Dalronia.BoundingBox;
 	internal class BoundsLayout : LayoutBox {
 		public BoundsLayout( Xml.QualifiedName qualifiedName, Xml.IXmlNode parentNode, Xml.XmlTree tree ) : base( qualifiedName, parentNode, tree ) {}
 
-		public static LayoutElement Create( Xml.QualifiedName qualifiedName, Xml.IXmlNode parentNode, Xml.XmlTree tree ) => new BoundsLayout( qualifiedName, parentNode, tree );
+		public static Dalronia.Components.ElementNode Create( Xml.QualifiedName qualifiedName, Xml.IXmlNode parentNode, Xml.XmlTree tree ) => new BoundsLayout( qualifiedName, parentNode, tree );
 
 		public override void Load( SvgRenderer renderer ) {
-			if ( IsLoaded == true ) {
+			if ( loaded ) {
 				return;
 			}
 			LengthPair size = Attributes.Get( renderer.AttributeNames.Size ) as LengthPair;
@@ -19,21 +20,21 @@ namespace Dalronia.Layout {
 			if ( position != null ) {
 				if ( size != null ) {
 					double x, y;
-					Bounds = new LayoutRect( x = position.GetXLength( renderer ), y = position.GetYLength( renderer ), x + size.GetWidth( renderer ), y + size.GetHeight( renderer ) );
+					bounds = new LayoutRect( x = position.GetXLength( renderer ), y = position.GetYLength( renderer ), x + size.GetWidth( renderer ), y + size.GetHeight( renderer ) );
 				} else {
 					double x, y;
-					Bounds = new LayoutRect( x = position.GetXLength( renderer ), y = position.GetYLength( renderer ), x + 1000.0, y + 1000.0 );
+					bounds = new LayoutRect( x = position.GetXLength( renderer ), y = position.GetYLength( renderer ), x + 1000.0, y + 1000.0 );
 				}
 			} else {
 				// With only a size, the box is anchored at the origin; with neither, Bounds keeps
 				// its previous value.
 				if ( size != null ) {
-					Bounds = new LayoutRect( 0.0, 0.0, size.GetWidth( renderer ), size.GetHeight( renderer ) );
+					bounds = new LayoutRect( 0.0, 0.0, size.GetWidth( renderer ), size.GetHeight( renderer ) );
 				}
 			}
 		}
 
-		public override LayoutRect Measure( SvgRenderer renderer ) {
+		public virtual LayoutRect GetBounds( SvgRenderer renderer ) {
 			renderer.Begin( this );
 			Load( renderer );
 			renderer.UpdateViewport();
@@ -42,7 +43,7 @@ namespace Dalronia.Layout {
 			return viewport;
 		}
 
-		public override void Apply( SvgRenderer renderer ) {
+		public override void Render( SvgRenderer renderer ) {
 			renderer.Begin( this );
 			renderer.UpdateViewport();
 			Load( renderer );
@@ -50,7 +51,7 @@ namespace Dalronia.Layout {
 			renderer.ScaleToViewport();
 			renderer.ProcessChildren();
 			renderer.End( this );
-			CompleteRender( renderer );
+			WarnPixelScale( renderer );
 		}
 	}
 }

@@ -1,5 +1,5 @@
 using Dalronia.Xml;
-using Dalronia.Serialization.Xml;
+using ElementNode = Dalronia.Components.ElementNode;
 using Dalronia.Layout.Attributes;
 using Dalronia.Drawing;
 using Dalronia.Xml.Attributes;
@@ -9,6 +9,10 @@ using Dalronia.Layout;
 
 namespace Dalronia.Drawing.Layout3
 {
+	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using LayoutRect = Dalronia.BoundingBox;
 	internal class EllipseShape : ShapeBase
 	{
 		LengthPair position;
@@ -24,15 +28,15 @@ namespace Dalronia.Drawing.Layout3
 			return new EllipseShape(qualifiedName, parentNode, lineInfo);
 		}
 
-		protected override void Measure(SvgRenderer renderer)
+		protected override void LoadView(SvgRenderer renderer)
 		{
 			ClipPath<n2EEEAttribute> r_dgp = new ClipPath<n2EEEAttribute>();
 			
 
-			double r_d_l = renderer.GetLength(renderer.ViewBox.n05CB, 0.0d) + renderer.GetLength(renderer.ViewBox.n3EEA, 0.0d);
-			double r_d_m = renderer.GetLength(renderer.ViewBox.n05CC, 0.0d) + renderer.GetLength(renderer.ViewBox.n3F4F, 0.0d);
-			double u_d_l = renderer.GetLength(renderer.ViewBox.n0556, 55.0d);
-			double u_d_m = renderer.GetLength(renderer.ViewBox.n055A, 55.0d);
+			double r_d_l = renderer.GetLength(renderer.ViewBox.Left, 0.0d) + renderer.GetLength(renderer.ViewBox.MarginLeft, 0.0d);
+			double r_d_m = renderer.GetLength(renderer.ViewBox.Top, 0.0d) + renderer.GetLength(renderer.ViewBox.MarginTop, 0.0d);
+			double u_d_l = renderer.GetLength(renderer.ViewBox.Width, 55.0d);
+			double u_d_m = renderer.GetLength(renderer.ViewBox.Height, 55.0d);
 
 			// Kept as absolute lengths so DefineGeometry can resolve them through the renderer
 			// later.
@@ -41,13 +45,18 @@ namespace Dalronia.Drawing.Layout3
 
 			// The centre is the position plus half the size, and the radii are half the size. At
 			// the origin with defaults, the centre is (27.5, 27.5) and both radii are 27.5. When
-			// the attribute is absent the angles fall back to 0 and 90 degrees.
-			r_dgp.n22F1(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, Attributes.Get(renderer.AttributeNames.n7964) as n2EEEAttribute ?? new LengthValue(0.0d, AttributeKind.Degree), Attributes.Get(renderer.AttributeNames.n7964) as n2EEEAttribute ?? new LengthValue(90.0d, AttributeKind.Degree), true);
+			// the attribute is absent the angles fall back to 0 and 90 degrees. The arc starts at the
+			// point of its start angle, as the renderer maps the arc into the flipped page space (the
+			// angle and the vertical radius both negated).
+			n2EEEAttribute start = Attributes.Get(renderer.AttributeNames.StartAngle) as n2EEEAttribute ?? new LengthValue(0.0d, AttributeKind.Degree);
+			double a = start.GetLength(AttributeKind.Radian, renderer, UnitResolverBase.LengthProperty.Auto);
+			r_dgp.SetOrigin(new LengthValue(r_d_l + 0.5d * u_d_l * (1.0d + System.Math.Cos(a)), AttributeKind.Absolute2), new LengthValue(r_d_m + 0.5d * u_d_m * (1.0d - System.Math.Sin(a)), AttributeKind.Absolute2));
+			r_dgp.EllipticArc(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, start, Attributes.Get(renderer.AttributeNames.EndAngle) as n2EEEAttribute ?? new LengthValue(90.0d, AttributeKind.Degree), true);
 
 			
 
 
-			n01FD = new n2EEFAttribute(new PathDataAttribute(r_dgp, PenStyle.Default2));
+			overflow = new n2EEFAttribute(new PathDataAttribute(r_dgp, PenStyle.Default2));
 		}
 
 		protected override void DefineGeometry(SvgRenderer renderer)

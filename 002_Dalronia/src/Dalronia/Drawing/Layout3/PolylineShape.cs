@@ -1,24 +1,11 @@
-using System.Xml;
-
-using Dalronia.VectorGraphics;
-using Dalronia.Xml;
-using Dalronia.Xml.CompoundPath;
-using Dalronia.Xml.DataValues;
-using Dalronia.Xml.Intf;
-using Dalronia.Xml.Names;
-using Dalronia.Xml.Attributes;
-using Dalronia.Numbers;
-using Dalronia.Pdf;
-using Dalronia.Drawing.Internal;
-using Dalronia.Drawing.Text;
-using Dalronia.Drawing.Color;
+using Dalronia.Layout;
 
 namespace Dalronia.Drawing.Layout3
 {
     /// <summary>
     /// Open polyline through the listed points, with no closing segment.
     /// </summary>
-    internal class PolylineShape: LayoutBase
+    internal class PolylineShape: ShapeBase
     {
       private Dalronia.Xml.Attributes.ListAttribute points;
 
@@ -27,19 +14,25 @@ namespace Dalronia.Drawing.Layout3
       {
       }
 
-      public static LayoutResult Create(Dalronia.Xml.QualifiedName qualifiedName, Dalronia.Xml.IXmlNode parentNode, Dalronia.Xml.XmlTree lineInfo)
+      public static Dalronia.Components.ElementNode Create(Dalronia.Xml.QualifiedName qualifiedName, Dalronia.Xml.IXmlNode parentNode, Dalronia.Xml.XmlTree lineInfo)
       {
         return new PolylineShape(qualifiedName, parentNode, lineInfo);
       }
 
       # region Methods
 
-      protected override void Configure(LayoutContext context)
+      protected override void LoadView(SvgRenderer context)
       {
         Dalronia.Drawing.Graphics.ClipPath<Dalronia.Xml.Attributes.LengthAttribute> path = new Dalronia.Drawing.Graphics.ClipPath<Dalronia.Xml.Attributes.LengthAttribute>();
         // The cast gives null when the attribute is absent or not a list, so both cases get the
-        // default line from (0,0) to (10,10).
-        points = this.Attributes.Get(context.AttributeNames.Points) as Dalronia.Xml.Attributes.ListAttribute;
+        // default line from (0,0) to (10,10). The attribute is a list of numbers (x1, y1, x2, y2, ...):
+        // each two make a point.
+        Dalronia.Xml.Attributes.ListAttribute numbers = this.Attributes.Get(context.AttributeNames.Points) as Dalronia.Xml.Attributes.ListAttribute;
+        points = numbers == null ? null : new Dalronia.Xml.Attributes.ListAttribute();
+        for (int i = 1; numbers != null && i < numbers.Items.Count; i += 2)
+        {
+          points.Items.Add(new Dalronia.Layout.Attributes.LengthPair(numbers[i - 1], numbers[i]));
+        }
         if (points == null)
         {
           points = new Dalronia.Xml.Attributes.ListAttribute();
@@ -47,26 +40,26 @@ namespace Dalronia.Drawing.Layout3
           points.Items.Add(new Dalronia.Layout.Attributes.LengthPair(10, 10));
         }
         // Every item must be a LengthPair or the cast throws; the first item starts the path.
-        path.MoveTo(((Dalronia.Layout.Attributes.LengthPair)points.Items[0]).X, ((Dalronia.Layout.Attributes.LengthPair)points.Items[0]).Y);
+        path.SetOrigin(((Dalronia.Layout.Attributes.LengthPair)points.Items[0]).X, ((Dalronia.Layout.Attributes.LengthPair)points.Items[0]).Y);
         for (int i = 1; i < points.Items.Count; i++)
         {
           path.LineTo(((Dalronia.Layout.Attributes.LengthPair)points.Items[i]).X, ((Dalronia.Layout.Attributes.LengthPair)points.Items[i]).Y);
         }
 
-        GeometryAttributes = new Dalronia.Xml.Attributes.ListAttribute(new Dalronia.Xml.ValueAttribute[] { new Dalronia.Layout.Attributes.PathDataAttribute(path, Dalronia.Drawing.PenStyle.Default2) });
+        overflow = new Dalronia.Xml.Attributes.ListAttribute(new Dalronia.Layout.Attributes.PathDataAttribute(path, Dalronia.Drawing.PenStyle.Default2));
       }
 
       /// <summary>
-      /// Reads the points set in Configure, so Configure must run first.
+      /// Reads the points set in LoadView, so LoadView must run first.
       /// </summary>
-      protected override void ApplyBounds(LayoutContext context)
+      protected override void DefineGeometry(SvgRenderer context)
       {
         // Starts empty and grows to cover each point.
-        Rectangle2 bounds = Rectangle2.Empty();
+        Dalronia.BoundingBox bounds = Dalronia.BoundingBox.Empty();
         foreach (Dalronia.Layout.Attributes.LengthPair point in points.Items)
         {
           // Uses the context-resolved lengths rather than the raw pair values.
-          bounds.Include(new Point2(point.GetXLength(context), point.GetYLength(context)));
+          bounds.Include(new Dalronia.Vector(point.GetXLength(context), point.GetYLength(context)));
         }
 
         context.SetViewport(bounds.Left, bounds.Bottom, bounds.Width, bounds.Height);

@@ -3,14 +3,17 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Layout.Attributes;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Graphics;
+using Dalronia.Layout;
 
 namespace Dalronia.Drawing.Layout3
 {
+	using CoordinateAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
-	/// Clip shape given by two corner points, StartPoint and EndPoint. Measure stores the corner
-	/// and size in fields that Arrange reads later, so Measure must run first.
+	/// Clip shape given by two corner points, StartPoint and EndPoint. LoadView stores the corner
+	/// and size in fields that DefineGeometry reads later, so LoadView must run first.
 	/// </summary>
-	internal class RectangleLayout : LayoutBase
+	internal class RectangleLayout : ShapeBase
 	{
 		#region variables
 		private double x1 = 0;
@@ -39,7 +42,7 @@ namespace Dalronia.Drawing.Layout3
 		/// <param name="parentNode">Parent node.</param>
 		/// <param name="lineInfo">Line info.</param>
 		/// <returns>New object Element.</returns>
-		public static LayoutResult Create(QualifiedName qualifiedName, IXmlNode parentNode, XmlTree lineInfo)
+		public static Dalronia.Components.ElementNode Create(QualifiedName qualifiedName, IXmlNode parentNode, XmlTree lineInfo)
 		{
 			return new RectangleLayout(qualifiedName, parentNode, lineInfo);
 		}
@@ -49,7 +52,7 @@ namespace Dalronia.Drawing.Layout3
 		/// <summary>
 		/// Calculate points position.
 		/// </summary>
-		protected override void Measure(LayoutContext context)
+		protected override void LoadView(SvgRenderer context)
 		{
 			ClipPath<CoordinateAttribute> path = new ClipPath<CoordinateAttribute>();
 
@@ -61,8 +64,8 @@ namespace Dalronia.Drawing.Layout3
 			// box offset is added to the position.
 			if (locationAttribute == null || sizeAttribute == null)
 			{
-				x1 = context.GetLength(context.ViewBox.X, locationAttribute != null ? locationAttribute.GetXLength(context) : 0d) + context.GetLength(context.ViewBox.OffsetX, 0d);
-				y1 = context.GetLength(context.ViewBox.Y, locationAttribute != null ? locationAttribute.GetYLength(context) : 0d) + context.GetLength(context.ViewBox.OffsetY, 0d);
+				x1 = context.GetLength(context.ViewBox.Left, locationAttribute != null ? locationAttribute.GetXLength(context) : 0d) + context.GetLength(context.ViewBox.MarginLeft, 0d);
+				y1 = context.GetLength(context.ViewBox.Top, locationAttribute != null ? locationAttribute.GetYLength(context) : 0d) + context.GetLength(context.ViewBox.MarginTop, 0d);
 				w = context.GetLength(context.ViewBox.Width, sizeAttribute != null ? sizeAttribute.GetWidth(context) - x1 : 0d);
 				h = context.GetLength(context.ViewBox.Height, sizeAttribute != null ? sizeAttribute.GetHeight(context) - y1 : 0d);
 			}
@@ -77,19 +80,19 @@ namespace Dalronia.Drawing.Layout3
 				h = sizeAttribute.GetYLength(context) - y1;
 			}
 
-			path.MoveTo(new LengthValue(x1, AttributeKind.Absolute2), new LengthValue(y1, AttributeKind.Absolute2));
+			path.SetOrigin(new LengthValue(x1, AttributeKind.Absolute2), new LengthValue(y1, AttributeKind.Absolute2));
 			path.LineTo(new LengthValue(x1 + w, AttributeKind.Absolute2), new LengthValue(y1 + h, AttributeKind.Absolute2));
 
-			this.AttributeHeader = new GeometryListAttribute(new GeometryAttribute[] { new PathDataAttribute(path, PenStyle.Default2) });
+			this.overflow = new Dalronia.Xml.Attributes.ListAttribute(new PathDataAttribute(path, PenStyle.Default2));
 		}
 
 		/// <summary>
 		/// Calculate rectangle of this element.
 		/// </summary>
-		protected override void Arrange(LayoutContext context)
+		protected override void DefineGeometry(SvgRenderer context)
 		{
-			// These fields are only valid after Measure has run for this element.
-			Rectangle2 path = new Rectangle2(x1, y1, x1+w, y1+h);
+			// These fields are only valid after LoadView has run for this element.
+			BoundingBox path = new BoundingBox(x1, y1, x1+w, y1+h);
 			context.SetViewport(path.Left, path.Bottom, path.Width, path.Height);
 		}
 		#endregion

@@ -16,25 +16,25 @@ namespace Dalronia.Layout.Attributes
         public override void Parse(FormatTemplate value, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             int pos = 0;
-            n2EEFAttribute numbers = new n2EEFAttribute();
-            while (value.n22CB(ref pos))
+            Dalronia.Xml.Attributes.ListAttribute numbers = new Dalronia.Xml.Attributes.ListAttribute();
+            while (value.SkipWhitespace(ref pos))
             {
-                LengthValue _val;
-                if ((_val = n3E28(value, ref pos)) == null)
+                Dalronia.Xml.Attributes.LengthAttribute _val;
+                if ((_val = ReadNumberOrLength(value, ref pos)) == null)
                 {
-                    if (!value.n22D6(',', ref pos))
+                    if (!value.SkipSeparator(',', ref pos))
                     {
                         break;
                     }
                     else
                     {
                         // An empty entry before a comma counts as zero, so "1,,3" gives 1, 0, 3.
-                        _val = new LengthValue(0d);
+                        _val = new Dalronia.Xml.Attributes.NumberAttribute(0d);
                     }
                 }
                 else
                 {
-                    value.n2B4E(',', ref pos);
+                    value.SkipOptionalSeparator(',', ref pos);
                 }
 
                 numbers.Items.Add(_val);
@@ -48,7 +48,7 @@ namespace Dalronia.Layout.Attributes
             }
             else
             {
-                base.n2F0C(value, node, lineInfo, tree);
+                ReportInvalidValue(value, node, lineInfo, tree);
             }
         }
     }

@@ -48,15 +48,16 @@ namespace Dalronia.Layout
             n8508 = Element(names.Component01.Namespace, "txbxContent", 1431, null, names.P);
             n82A9 = Element(v, "textbox", 0, null, n8508);
             ShapeTag = Element(v, "shape", 696, VmlShape.Create, DefaultStyles, n829E, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
-            GroupTag = Element(v, "group", 2058, VmlShape.Create, DefaultStyles);
-            LineTag = Element(v, "line", 442, VmlShape.Create, DefaultStyles);
+            GroupTag = Element(v, "group", 2058, BoundsLayout.Create, DefaultStyles);
+            LineTag = Element(v, "line", 442, Dalronia.Drawing.Layout3.RectangleLayout.Create, DefaultStyles);
             RectTag = Element(v, "rect", 631, VmlRect.Create, DefaultStyles);
             RoundRectTag = Element(v, "roundrect", 2592, Dalronia.Drawing.Layout3.RoundedRectangleShape.Create, DefaultStyles);
-            ArcTag = Element(v, "arc", 1766, VmlShape.Create, DefaultStyles);
-            PolylineTag = Element(v, "polyline", 616, VmlShape.Create, DefaultStyles);
+            ArcTag = Element(v, "arc", 1766, Dalronia.Drawing.Layout3.EllipseShape.Create, DefaultStyles);
+            PolylineTag = Element(v, "polyline", 616, Dalronia.Drawing.Layout3.PolylineShape.Create, DefaultStyles);
             OvalTag = Element(v, "oval", 2396, VmlOval.Create, DefaultStyles);
             ImageTag = Element(v, "image", 360, VmlShape.Create, DefaultStyles);
             names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
+            GroupTag.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
 
             OnAttribute = On = n77BD = Flag("on");
             n79B6 = StyleAttribute("fitshape");
@@ -103,6 +104,15 @@ namespace Dalronia.Layout
             // v:roundrect's arcsize, not declared: Word writes it in 16.16 ("10923f"), which the null evaluator
             // RoundedRectangleShape reads it with gives as NaN.
             n7436 = StyleAttribute("arcsize");
+            // v:line's ends, v:polyline's points (numbers, two a point), v:arc's angles.
+            StartPoint = new LengthPairAttribute(null, Name("from"));
+            EndPoint = new LengthPairAttribute(null, Name("to"));
+            Points = new NumberListAttributeParser(null, Name("points"));
+            StartAngle = StyleAttribute("startangle");
+            EndAngle = StyleAttribute("endangle");
+            LineTag.AddAnnotations(StartPoint, EndPoint);
+            PolylineTag.AddAnnotation(Points);
+            ArcTag.AddAnnotations(StartAngle, EndAngle);
             // A text box's inset when it gives none: 0.1in 0.05in 0.1in 0.05in (left, top, right, bottom).
             n76C8 = new LaxAttributeParser(null, Name("inset")) { InitialValue = new Dalronia.Xml.Attributes.ListAttribute(Inset(7.2), Inset(3.6), Inset(7.2), Inset(3.6)) };
             // The shapes' size (coordsize, coordorigin), path, fill and stroke, and those of their v:fill, v:stroke and v:path.
@@ -241,5 +251,10 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory n7977;
         internal readonly AttributeFactory n76C8;
         internal readonly AttributeFactory n7436;
+        internal readonly AttributeFactory StartPoint;
+        internal readonly AttributeFactory EndPoint;
+        internal readonly AttributeFactory Points;
+        internal readonly AttributeFactory StartAngle;
+        internal readonly AttributeFactory EndAngle;
     }
 }
