@@ -47,7 +47,7 @@ namespace Dalronia.Layout
             Transform = Element(v, "textpath", 0, null);
             n8508 = Element(names.Component01.Namespace, "txbxContent", 1431, null, names.P);
             n82A9 = Element(v, "textbox", 0, null, n8508);
-            ShapeTag = Element(v, "shape", 696, VmlShape.Create, DefaultStyles, n829E, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
+            ShapeTag = Element(v, "shape", 696, Dalronia.Layout.TextPaths.ReferencedShape.Create, DefaultStyles, n829E, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
             GroupTag = Element(v, "group", 2058, BoundsLayout.Create, DefaultStyles);
             LineTag = Element(v, "line", 442, Dalronia.Drawing.Layout3.RectangleLayout.Create, DefaultStyles);
             RectTag = Element(v, "rect", 631, VmlRect.Create, DefaultStyles);
@@ -56,7 +56,9 @@ namespace Dalronia.Layout
             PolylineTag = Element(v, "polyline", 616, Dalronia.Drawing.Layout3.PolylineShape.Create, DefaultStyles);
             OvalTag = Element(v, "oval", 2396, VmlOval.Create, DefaultStyles);
             ImageTag = Element(v, "image", 360, VmlShape.Create, DefaultStyles);
-            names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
+            // v:shapetype: the path, size, fill and stroke a v:shape names by its type ("#" and the shapetype's id); it draws nothing itself.
+            ShapeTypeTag = Element(v, "shapetype", 0, VmlShape.Create, FillTag, StrokeTag, PathTag, Shadow, Transform);
+            names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag, ShapeTypeTag);
             GroupTag.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
 
             OnAttribute = On = n77BD = Flag("on");
@@ -111,6 +113,9 @@ namespace Dalronia.Layout
             StartAngle = StyleAttribute("startangle");
             EndAngle = StyleAttribute("endangle");
             LineTag.AddAnnotations(StartPoint, EndPoint);
+            ShapeType = Value("type");
+            ShapeTag.AddAnnotation(ShapeType);
+            ShapeTypeTag.AddAnnotations(new Dalronia.Xml.Layout.Attributes.IdAttribute(null, Name("id")), Size, Position, RootOverflow, FilledAttribute, FillColorAttribute, StrokedAttribute, StrokeColorAttribute, StrokeWeightAttribute);
             PolylineTag.AddAnnotation(Points);
             ArcTag.AddAnnotations(StartAngle, EndAngle);
             // A text box's inset when it gives none: 0.1in 0.05in 0.1in 0.05in (left, top, right, bottom).
@@ -182,6 +187,7 @@ namespace Dalronia.Layout
         internal readonly TextRunContainer PolylineTag;
         internal readonly TextRunContainer OvalTag;
         internal readonly TextRunContainer ImageTag;
+        internal readonly TextRunContainer ShapeTypeTag;
 
         /// <summary>The style attribute VmlProcessor resolves the CSS styles through.</summary>
         internal readonly AttributeFactory DefaultStyles;
@@ -256,5 +262,6 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory Points;
         internal readonly AttributeFactory StartAngle;
         internal readonly AttributeFactory EndAngle;
+        internal readonly AttributeFactory ShapeType;
     }
 }
