@@ -43,8 +43,8 @@ namespace Dalronia.Formatting.Layout
 		Root,
 
 		/// <summary>
-		/// The kind FormatNode tests to put a box's trailing content space before it (gen B's twin
-		/// Track.Propagate tests ElementKind.Split). No descriptor builds it yet.
+		/// A kind no descriptor builds (FormatNode.Place puts the leading content space of a Text
+		/// box before it).
 		/// </summary>
 		Single,
 	}

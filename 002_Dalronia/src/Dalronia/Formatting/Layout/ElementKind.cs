@@ -42,9 +42,8 @@ namespace Dalronia.Formatting.Layout
         /// <summary>A word run (the Word layout reads its text and direction: WorkbookLayout).</summary>
         Word,
         /// <summary>
-        /// The kind Track.Propagate tests (as CellSplitMode.Split) to put a cell's trailing content
-        /// space before it; its gen-A twin (FormatNode) tests a coded kind too. No formatter builds
-        /// an element of this kind yet.
+        /// A kind no formatter builds (Track.Propagate puts the leading content space of a Text
+        /// cell before its box).
         /// </summary>
         Split,
         n221B = PageGroup,
