@@ -39,7 +39,7 @@ namespace Dalronia.Tests
             // The line from the top left to the bottom right, the polyline stroked only, the arc's top right quarter.
             Assert.Matches("0 0 1 RG\\s[^B]*\\s0 50 m\\s+100 0 l\\s+B", pdf);
             Assert.Matches("0 40 m\\s+50 0 l\\s+100 40 l\\s+S", pdf);
-            Assert.Matches("100 25 m\\s+100 38.80712 77.61424 50 50 50 c\\s+B", pdf);
+            Assert.Matches("50 50 m\\s+77.61424 50 100 38.80712 100 25 c\\s+B", pdf);
             // The group's rect: 50 x 25 of its 100 x 50 coordinates, at its top left.
             Assert.Matches("0 1 0 rg\\s[^B]*\\s0 25 50 25 re\\s+B", pdf);
         }

@@ -783,7 +783,9 @@ namespace Dalronia.Layout
 
 		public override Double MapNegate(n2EEEAttribute value)
 		{
-			var returnValue = converter.MapNegate(value.GetLength(AttributeKind.Radian, this, LengthProperty.Auto));
+			// The angles a VML path maps are an elliptic arc's, whose vertical radius takes the flip
+			// (MapDeltaY): they pass unchanged.
+			var returnValue = value.GetLength(AttributeKind.Radian, this, LengthProperty.Auto);
 			// Values beyond 65536 are treated as 16.16 fixed point and divided back; 131072
 			// becomes 2.0.
 			if (Math.Abs(returnValue) > 65536)

@@ -214,14 +214,16 @@ namespace Dalronia.Xml
 		}
 
 		#region Функции
+		// The operand of sin and cos is an angle, read in the renderers' angle context (the VML renderer's
+		// LengthProperty.Auto, the drawing context's CoordinateType.Angle).
 		public static Dalronia.Xml.Attributes.LengthAttribute Sin(Dalronia.Xml.Attributes.LengthAttribute a)
         {
-            return new UnaryFunction(a, Math.Sin, AttributeKind.Radian, AttributeKind.None, ViewportBase.UnitContext.Default, "sin");
+            return new UnaryFunction(a, Math.Sin, AttributeKind.Radian, AttributeKind.None, UnitResolverBase.LengthProperty.Auto, "sin");
         }
 
 		public static Dalronia.Xml.Attributes.LengthAttribute Cos(Dalronia.Xml.Attributes.LengthAttribute a)
         {
-            return new UnaryFunction(a, Math.Cos, AttributeKind.Radian, AttributeKind.None, ViewportBase.UnitContext.Default, "cos");
+            return new UnaryFunction(a, Math.Cos, AttributeKind.Radian, AttributeKind.None, UnitResolverBase.LengthProperty.Auto, "cos");
         }
 
         public static Dalronia.Xml.Attributes.LengthAttribute Angle(Dalronia.Xml.Attributes.LengthAttribute x, Dalronia.Xml.Attributes.LengthAttribute y)

@@ -45,13 +45,15 @@ namespace Dalronia.Drawing.Layout3
 
 			// The centre is the position plus half the size, and the radii are half the size. At
 			// the origin with defaults, the centre is (27.5, 27.5) and both radii are 27.5. When
-			// the attribute is absent the angles fall back to 0 and 90 degrees. The arc starts at the
-			// point of its start angle, as the renderer maps the arc into the flipped page space (the
-			// angle and the vertical radius both negated).
+			// the attribute is absent the angles fall back to 0 and 90 degrees. VML measures them
+			// clockwise from the top, the arc from the right (y down): each is turned back by 90
+			// degrees, and the arc, started at the point of its start angle, runs clockwise.
 			n2EEEAttribute start = Attributes.Get(renderer.AttributeNames.StartAngle) as n2EEEAttribute ?? new LengthValue(0.0d, AttributeKind.Degree);
-			double a = start.GetLength(AttributeKind.Radian, renderer, UnitResolverBase.LengthProperty.Auto);
-			r_dgp.SetOrigin(new LengthValue(r_d_l + 0.5d * u_d_l * (1.0d + System.Math.Cos(a)), AttributeKind.Absolute2), new LengthValue(r_d_m + 0.5d * u_d_m * (1.0d - System.Math.Sin(a)), AttributeKind.Absolute2));
-			r_dgp.EllipticArc(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, start, Attributes.Get(renderer.AttributeNames.EndAngle) as n2EEEAttribute ?? new LengthValue(90.0d, AttributeKind.Degree), true);
+			n2EEEAttribute end = Attributes.Get(renderer.AttributeNames.EndAngle) as n2EEEAttribute ?? new LengthValue(90.0d, AttributeKind.Degree);
+			double a = start.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
+			double b = end.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
+			r_dgp.SetOrigin(new LengthValue(r_d_l + 0.5d * u_d_l * (1.0d + System.Math.Cos(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2), new LengthValue(r_d_m + 0.5d * u_d_m * (1.0d + System.Math.Sin(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2));
+			r_dgp.EllipticArc(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, new LengthValue(a, AttributeKind.Degree), new LengthValue(b, AttributeKind.Degree), false);
 
 			
 

@@ -379,8 +379,9 @@ namespace Dalronia.Layout.Attributes
     /// Draws an elliptical arc inside the box args[0..3], from the direction of point
     /// (args[4],args[5]) to that of (args[6],args[7]). Start and end points are projected onto the
     /// ellipse, so they need not lie on it. With connect, a line always joins from the current
-    /// point; otherwise only the first arc of a command moves there. Returns the end point in x and
-    /// y.
+    /// point; otherwise only the first arc of a command moves there. Drawn clockwise (wa, wr) or
+    /// counter-clockwise (at, ar): EllipticArc takes the opposite, anticlockwise. Returns the end
+    /// point in x and y.
     /// </summary>
     static void AddEllipseArc(
       NumericValue[] args,
@@ -422,7 +423,7 @@ namespace Dalronia.Layout.Attributes
         path.LineTo(0.5 * (startDx / startLength) * width + centerX, 0.5 * (startDy / startLength) * height + centerY);
       }
 
-      path.EllipticArc(centerX, centerY, 0.5 * width, 0.5 * height, CssFunctions.Angle(startDx, startDy), CssFunctions.Angle(endDx, endDy), clockwise);
+      path.EllipticArc(centerX, centerY, 0.5 * width, 0.5 * height, CssFunctions.Angle(startDx, startDy), CssFunctions.Angle(endDx, endDy), !clockwise);
 
       x = 0.5 * (endDx / endLength) * width + centerX;
       y = 0.5 * (endDy / endLength) * height + centerY;
@@ -432,7 +433,7 @@ namespace Dalronia.Layout.Attributes
 
     /// <summary>
     /// Like AddEllipseArc, but args hold the centre, full width and height, and start and end
-    /// angles directly. Always drawn with clockwise false.
+    /// angles directly. Always drawn clockwise (anticlockwise false).
     /// </summary>
     static void AddAngleArc(
       NumericValue[] args,
@@ -446,8 +447,9 @@ namespace Dalronia.Layout.Attributes
       NumericValue height = args[3];
       NumericValue centerX = args[0];
       NumericValue centerY = args[1];
-      NumericValue startAngle = args[4];
-      NumericValue endAngle = args[5];
+      // The angles are in 1/65536 degree (VML's fd), e.g. 5898240 is 90 degrees.
+      NumericValue startAngle = 0.0000152587890625 * args[4];
+      NumericValue endAngle = 0.0000152587890625 * args[5];
 
       if (connect)
       {
