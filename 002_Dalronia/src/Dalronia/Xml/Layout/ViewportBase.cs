@@ -8,8 +8,8 @@ namespace Dalronia.Drawing
 	public abstract partial class ViewportBase
 	{
 		/// <summary>
-		/// What a length is measured against when it is evaluated. UnitMath's functions (sin, cos,
-		/// angle, length) evaluate their operands with Default: no axis of the viewport in particular.
+		/// What a length is measured against when it is evaluated. UnitMath's angle and length
+		/// functions evaluate their operands with Default: no axis of the viewport in particular.
 		/// </summary>
 		public enum UnitContext
 		{
