@@ -346,20 +346,15 @@ namespace Dalronia.Pdf
                 writer.Content.SetHorizontalScaling((run.Scales[0] * 100));
                 states.Peek().Text.HorizontalScale = run.Scales[0];
             }
-            if (states.Peek().Text.CharacterSpacing != run.Kerning[0])
+            if (states.Peek().Text.CharacterSpacing != run.LetterSpacings[0])
             {
-                writer.Content.SetCharacterSpacing(run.Kerning[0]);
-                states.Peek().Text.CharacterSpacing = run.Kerning[0];
+                writer.Content.SetCharacterSpacing(run.LetterSpacings[0]);
+                states.Peek().Text.CharacterSpacing = run.LetterSpacings[0];
             }
-            if (states.Peek().Text.Leading != run.WordSpacings[0])
+            if (states.Peek().Text.WordSpacing != run.WordSpacings[0])
             {
-                writer.Content.SetLeading(run.WordSpacings[0]);
-                states.Peek().Text.Leading = run.WordSpacings[0];
-            }
-            if (states.Peek().Text.WordSpacing != run.LetterSpacings[0])
-            {
-                writer.Content.SetWordSpacing(run.LetterSpacings[0]);
-                states.Peek().Text.WordSpacing = run.LetterSpacings[0];
+                writer.Content.SetWordSpacing(run.WordSpacings[0]);
+                states.Peek().Text.WordSpacing = run.WordSpacings[0];
             }
             if (states.Peek().Text.FontName != resources.GetName(run.CurrentFont) ||
                 states.Peek().Text.TextRise != run.Sizes[0])

@@ -491,23 +491,22 @@ namespace Dalronia.Formatting.Layout
                 ApplyColorStyle();
                 if (TrailingBorder != null)
                 {
-                    // The word spacing is set to twice the trailing border length, one for each
-                    // side of the space.
-                    TextCursor.SetWordSpacing(2d * TrailingBorder.GetLength(false, false, Scale), first, last);
-                }
-                else
-                {
-                    TextCursor.ClearWordSpacing(first, last);
-                }
-                if (LeadingBorder != null)
-                {
-                    // The character spacing is the leading border minus the adjustment that is
-                    // already applied.
-                    TextCursor.SetCharSpacing(LeadingBorder.GetLength(false, false, Scale) - ScratchValueC, first, last);
+                    // The character spacing is set to twice the trailing border length, one for
+                    // each side of the glyph.
+                    TextCursor.SetCharSpacing(2d * TrailingBorder.GetLength(false, false, Scale), first, last);
                 }
                 else
                 {
                     TextCursor.ClearCharSpacing(first, last);
+                }
+                if (LeadingBorder != null)
+                {
+                    // The word spacing is the leading border minus the space glyph's own width.
+                    TextCursor.SetWordSpacing(LeadingBorder.GetLength(false, false, Scale) - ScratchValueC, first, last);
+                }
+                else
+                {
+                    TextCursor.ClearWordSpacing(first, last);
                 }
                 TextCursor.SetHorizontalScale(this.GetData<double>(DataKeys.HorizontalScale, 1d), first, last);
                 Dalronia.Publisher.Graphics.TextGraphic text = Options.Renderer.Source.DrawText(Dalronia.Text.TextLine.ToBufferRange(first, last), position.X, position.Y, Edges.Progression);

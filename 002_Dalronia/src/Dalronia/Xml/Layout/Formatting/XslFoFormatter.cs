@@ -1058,6 +1058,8 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 return Geometry.Empty;
             }
+            // Each glyph takes this spacing on both sides, so it is half the letter spacing.
+            Style.UpdateFrom(Style.Create(), 0, 0d, 0.5d);
             return Style.Create();
         }
 
