@@ -290,6 +290,9 @@ namespace Dalronia.Formatting.Layout
 			if (context.Top != null && context.Left != null) return false;
 			if (context.Top == null)
 			{
+				// Nothing of this run is committed: the line breaks at a point before the run when
+				// the stack holds one, and the run's first word is split between letters only when not.
+				if (context.Placement.Kind.Stop) return false;
 				context.Position.SetTo(context.Text ?? context.Origin);
 				context.Left = null;
 			}
@@ -450,8 +453,7 @@ namespace Dalronia.Formatting.Layout
 				this.ProcessChar(context);
 				if (context.Position.Index == context.Limit.Index)
 				{
-					if (!this.TryHandleBreak(context) && !this.TryFlushSegment(context) && !this.TryAdvanceSegment(context))
-						return this.FinishSegment(context);
+					if (!this.TryHandleBreak(context)) return this.FinishSegment(context);
 				}
 				else
 				{

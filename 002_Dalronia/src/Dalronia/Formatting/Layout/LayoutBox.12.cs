@@ -867,6 +867,10 @@ namespace Dalronia.Formatting.Layout
 
             if (element.Extent == null)
             {
+                // Nothing of this run is committed: the line breaks at a point before the run when
+                // the solver holds one, and the run's first word is split between letters only when not.
+                if (element.Style.Solver.Stop)
+                    return false;
                 element.Anchor.SetPosition(element.Label ?? element.Origin);
                 element.Offset = null;
             }
