@@ -15,8 +15,8 @@ namespace Dalronia.Tests
                 + "</fo:table-row></fo:table-body></fo:table></fo:block>"), TransformSourceKind.XslFo, 1);
             // B1's start side stands just before its text (161.69), 4 pt past A1's end side (156.19), not at the table's start.
             Assert.Contains("<text transform=\"1 0 0 1 161.69291 -68.97514\" unicodes=\"B1\"", alt);
-            Assert.Contains("<path path-data=\"M 161.19291,-58.69291 L 161.19291,-67.33354\" stroke=\"(1,0,0)\" />", alt);
-            Assert.Contains("<path path-data=\"M 156.19291,-58.69291 L 156.19291,-67.33354\" stroke=\"(0,0,1)\" />", alt);
+            Assert.Contains("<path path-data=\"M 161.19291,-58.69291 L 161.19291,-72.33354\" stroke=\"(1,0,0)\" />", alt);
+            Assert.Contains("<path path-data=\"M 156.19291,-58.69291 L 156.19291,-72.33354\" stroke=\"(0,0,1)\" />", alt);
         }
 
         [Fact]
@@ -27,10 +27,10 @@ namespace Dalronia.Tests
                 + "<fo:table-cell border=\"1pt solid blue\" number-rows-spanned=\"2\"><fo:block>A1</fo:block></fo:table-cell><fo:table-cell border=\"1pt solid red\"><fo:block>B1</fo:block></fo:table-cell>"
                 + "</fo:table-row><fo:table-row><fo:table-cell border=\"1pt solid green\"><fo:block>B2</fo:block><fo:block>B2b</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table></fo:block>"), TransformSourceKind.XslFo, 1);
             // A1's sides go down through its first row, then its last row, and its after side meets B2's.
-            Assert.Contains("<path path-data=\"M 61.19291,-58.69291 L 61.19291,-71.33354\" stroke=\"(0,0,1)\" />", alt);
-            Assert.Contains("<path path-data=\"M 61.19291,-71.33354 L 61.19291,-93.61479\" stroke=\"(0,0,1)\" />", alt);
-            Assert.Contains("<path path-data=\"M 61.69291,-93.11479 L 155.69291,-93.11479\" stroke=\"(0,0,1)\" />", alt);
-            Assert.Contains("<path path-data=\"M 161.69291,-93.11479 L 253.69291,-93.11479\" stroke=\"(0,0.50196,0)\" />", alt);
+            Assert.Contains("<path path-data=\"M 61.19291,-58.69291 L 61.19291,-74.33354\" stroke=\"(0,0,1)\" />", alt);
+            Assert.Contains("<path path-data=\"M 61.19291,-74.33354 L 61.19291,-101.61479\" stroke=\"(0,0,1)\" />", alt);
+            Assert.Contains("<path path-data=\"M 61.69291,-101.11479 L 155.69291,-101.11479\" stroke=\"(0,0,1)\" />", alt);
+            Assert.Contains("<path path-data=\"M 161.69291,-101.11479 L 253.69291,-101.11479\" stroke=\"(0,0.50196,0)\" />", alt);
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace Dalronia.Tests
             Assert.Equal(4, Regex.Matches(alt, "stroke=\"\\(1,0,0\\)\" stroke-line-width=\"2\"").Count);
             Assert.Equal(4, Regex.Matches(alt, "fill=\"sRGB\\(0.5,0.5,0.5\\)\"").Count);
             // The second cell's inset frame starts at its own column, past the first cell's red box (7.5 to 20.2).
-            Assert.Contains("<path path-data=\"M 22.43732,806.76054 L 21.68732,807.51054 L 21.68732,800.60281 L 22.43732,801.35281 Z\" fill=\"sRGB(0,0,0)\" />", alt);
+            Assert.Contains("<path path-data=\"M 22.43732,806.76054 L 21.68732,807.51054 L 21.68732,794.36991 L 22.43732,795.11991 Z\" fill=\"sRGB(0,0,0)\" />", alt);
         }
 
         [Fact]

@@ -47,13 +47,7 @@ namespace Dalronia.Formatting.Layout {
 				b0 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
-					// The row just before SelectedIndex adds the full stamp border width instead
-					// of half, since no neighbour row shares that border.
-					if (Elem.Row + k == grid.Metrics.SelectedIndex - 1) {
-						pos2 += grid.Rows[Elem.Row + k].DividerHeight;
-					} else {
-						pos2 += grid.Rows[Elem.Row + k].DividerHeight / 2;
-					}
+					pos2 += grid.Rows[Elem.Row + k].DividerHeight / 2;
 					pos2 += grid.Metrics.Stops[Elem.Row + k].Second;
 					pos2 -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge(b0, 0, Edge.Bottom, Span, Edge.Bottom);
@@ -175,11 +169,7 @@ namespace Dalronia.Formatting.Layout {
 				Border b0 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
-					if (Elem.Row + k == grid.Metrics.SelectedIndex - 1) {
-						h += grid.Rows[Elem.Row + k].DividerHeight;
-					} else {
-						h += grid.Rows[Elem.Row + k].DividerHeight / 2;
-					}
+					h += grid.Rows[Elem.Row + k].DividerHeight / 2;
 					h += grid.Metrics.Stops[Elem.Row + k].Second;
 					h -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge (b0, 0, Edge.Bottom, Span, Edge.Bottom);

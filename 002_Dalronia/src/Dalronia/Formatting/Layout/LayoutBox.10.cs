@@ -271,12 +271,12 @@ namespace Dalronia.Formatting.Layout {
       parentElement=Cells[entryItem.Row,entryItem.Column].Item.Content2.Parent3;
       double height;
       if(entryItem.RowSpan==1) {
-       height=entryItem.Item.Height+Cells[entryItem.Row,entryItem.Column].Item.Offsets.Outer.Get(Edges.Before)-Cells[entryItem.Row,entryItem.Column].Item.Offsets.Inner.Get(Edges.Before);
+       height=entryItem.Item.Height+Cells[entryItem.Row,entryItem.Column].Item.Offsets.Outer.GetExtent(Edges.Before)-Cells[entryItem.Row,entryItem.Column].Item.Offsets.Inner.GetExtent(Edges.Before);
        if(shift>0) {
         height+=shift;
        }
       } else {
-       height=entryItem.Item.Height+Cells[entryItem.Row,entryItem.Column].Item.Offsets.Outer.Get(Edges.Before)-Cells[entryItem.Row,entryItem.Column].Item.Offsets.Inner.Get(Edges.Before);
+       height=entryItem.Item.Height+Cells[entryItem.Row,entryItem.Column].Item.Offsets.Outer.GetExtent(Edges.Before)-Cells[entryItem.Row,entryItem.Column].Item.Offsets.Inner.GetExtent(Edges.Before);
        if(shift>0) {
         height+=shift;
        }

@@ -78,17 +78,8 @@ namespace Dalronia.Formatting.Layout
                 afterSegment = null;
                 if (!ReferenceEquals(afterBorder, Border.Empty))
                 {
-                    // ColumnIndex is compared against the row index here; when the row is the last
-                    // one counted by it, the full block spacing is taken instead of half, because
-                    // no following row shares that spacing.
-                    if (cell.Row + rowOffset == table.ColumnLayout.ColumnIndex - 1)
-                    {
-                        endCorner.Move(this.Edges.Before, table.Rows[cell.Row + rowOffset].BlockSpacing);
-                    }
-                    else
-                    {
-                        endCorner.Move(this.Edges.Before, table.Rows[cell.Row + rowOffset].BlockSpacing / 2d);
-                    }
+                    // Every row, the last one too, holds half the block spacing below its cells.
+                    endCorner.Move(this.Edges.Before, table.Rows[cell.Row + rowOffset].BlockSpacing / 2d);
                     endCorner.Move(this.Edges.Before, table.ColumnLayout.InsetList[cell.Row + rowOffset].Top);
                     endCorner.Move(this.Edges.After, afterBorder.Length / 2d);
                     afterSegment = new BorderLines.BorderSegment(afterBorder, 0, this.Edges.After, this.Edges, this.Edges.After);
@@ -255,14 +246,7 @@ namespace Dalronia.Formatting.Layout
                     BorderLines.BorderSegment afterSegment = null;
                     if (!ReferenceEquals(afterBorder, Border.Empty))
                     {
-                        if (cell.Row + rowOffset + cell.RowSpan - 1 == table.ColumnLayout.ColumnIndex - 1)
-                        {
-                            endCorner.Move(this.Edges.Before, table.Rows[cell.Row + rowOffset].BlockSpacing);
-                        }
-                        else
-                        {
-                            endCorner.Move(this.Edges.Before, table.Rows[cell.Row + rowOffset].BlockSpacing / 2d);
-                        }
+                        endCorner.Move(this.Edges.Before, table.Rows[cell.Row + rowOffset].BlockSpacing / 2d);
                         endCorner.Move(this.Edges.Before, table.ColumnLayout.InsetList[cell.Row + rowOffset].Top);
                         endCorner.Move(this.Edges.After, afterBorder.Length / 2d);
                         afterSegment = new BorderLines.BorderSegment(afterBorder, 0, this.Edges.After, this.Edges, this.Edges.After);

@@ -198,17 +198,17 @@ namespace Dalronia.Xml.Formatting.Layout
 
             IMutableSideValues<Dalronia.Formatting.Border> border;
             // A container placed directly inside a Fixed parent while a left run is active gets
-            // dotted start and end borders. Their width is the gap between the left run and the
+            // dotted before and after borders. Their width is the gap between the left run and the
             // current run on each side.
             if (block.Definition.Kind == Dalronia.Formatting.Layout.ElementKind.Container &&
                 block.Parent.Definition.Kind == Dalronia.Formatting.Layout.ElementKind.Fixed &&
                 state.leftRun != null)
             {
                 SideNames sides = block.Parent.Span;
-                borders.Sides[sides.Start].SetLength(state.leftRun[sides.Start] - state.currentRun[sides.Start], 1);
-                borders.Sides[sides.Start].SetStyle(Dalronia.Formatting.BorderStyle.Dotted, 1);
-                borders.Sides[sides.End].SetLength(state.leftRun[sides.End] - state.currentRun[sides.End], 1);
-                borders.Sides[sides.End].SetStyle(Dalronia.Formatting.BorderStyle.Dotted, 1);
+                borders.Sides[sides.Before].SetLength(state.leftRun[sides.Before] - state.currentRun[sides.Before], 1);
+                borders.Sides[sides.Before].SetStyle(Dalronia.Formatting.BorderStyle.Dotted, 1);
+                borders.Sides[sides.After].SetLength(state.leftRun[sides.After] - state.currentRun[sides.After], 1);
+                borders.Sides[sides.After].SetStyle(Dalronia.Formatting.BorderStyle.Dotted, 1);
                 border = borders.Build(null, block, true);
             }
             else if (hasBorders)
