@@ -34,10 +34,10 @@ namespace Dalronia.Tests
             string alt = Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\"><fo:block>" + line + "<fo:block letter-spacing=\"5pt\">" + line
                 + "<fo:block word-spacing=\"20pt\">" + line + "</fo:block>"), TransformSourceKind.XslFo, 1);
             double[] x = Regex.Matches(alt, "1 0 0 1 ([0-9.]+) -[0-9.]+\" unicodes=\"E\"").Cast<Match>().Select(m => double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
-            // The red E follows the line: 5 pt letter spacing after each of A, B, space, C and D, less the half before A that the line start drops,
-            // moves it on by 22.5 pt; a 20 pt word space (not 3.18 pt) by 16.82 pt.
-            Assert.Equal(22.5, x[1] - x[0], 4);
-            Assert.Equal(16.82129, x[2] - x[0], 4);
+            // The red E follows the line: 5 pt letter spacing after each of A, B, space, C and D (half after a letter, half before the next;
+            // the half before A drops at the line start) moves it on by 25 pt; 20 pt of word spacing added to the space by 20 pt.
+            Assert.Equal(25, x[1] - x[0], 4);
+            Assert.Equal(20, x[2] - x[0], 4);
         }
 
         [Fact]

@@ -18,11 +18,11 @@ namespace Dalronia.Tests
                 new Dalronia.Pdf.PdfDocumentWriter(document.Document).Save(pdf, new Log(), 1);
             Dalronia.Pdf.Document read = PdfFactory.Load(new MemoryStream(pdf.ToArray()));
             string page = new StreamReader(read.Writer[0].Contents.GetStream(0).GetDecodedStream(), Encoding.ASCII).ReadToEnd();
-            // 5 pt of character spacing after each letter; the 20 pt word space is 16.82 pt of word spacing over the space's own width.
+            // 5 pt of character spacing after each letter; the 20 pt word spacing is added to the space's own width.
             Assert.Matches("5 Tc\\s+(/F0 10 Tf\\s+)?\\[\\(AB\\)17\\(CD\\)\\] TJ", page);
-            Assert.Contains("16.82129 Tw\n(AB ) Tj", page);
-            // The inline's B and C spread, and D placed 5 pt after C: 6.86 + 6.98 + 2 x 5 on from B.
-            Assert.Contains("5 Tc\n[(B)17(C)] TJ\n23.84277 0 Td\n0 Tc\n(D) Tj", page);
+            Assert.Contains("20 Tw\n(AB ) Tj", page);
+            // The inline's B and C spread, 2.5 pt (half the spacing) after A and before D: B 6.84 + 2.5 on from A, D 6.86 + 6.98 + 5 + 2.5 on from B.
+            Assert.Contains("9.34082 0 Td\n5 Tc\n[(B)17(C)] TJ\n21.34277 0 Td\n0 Tc\n(D) Tj", page);
         }
     }
 }

@@ -419,13 +419,16 @@ namespace Dalronia.Formatting.Layout
             }
             CellOffset position = Origin + Measure.FromSide(side, Offsets[Edges.Start]);
             double width = Offsets.content.GetSide(Edges.End);
+            // The leading extent less the first glyph's own half of the letter spacing, which the
+            // character spacing draws after each glyph.
+            double leading = (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale) - (TrailingBorder == null ? 0d : TrailingBorder.GetLength(false, false, Scale));
             // Once the destination already holds text, the leading extent is added to the position
             // and width; before that, leading spaces are skipped instead, unless a space border is
             // set.
             if (Options.Renderer.Source.enabled)
             {
-                position += Measure.FromSide(side, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
-                width += (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale);
+                position += Measure.FromSide(side, leading);
+                width += leading;
             }
             else
             {
@@ -442,8 +445,8 @@ namespace Dalronia.Formatting.Layout
                     if (spaceBorder != null && !object.ReferenceEquals(spaceBorder[true, false], Sentinels.EmptyData))
                     {
                         first.MovePrevious(null, 65535);
-                        position += Measure.FromSide(Direction.Create(0, Edges.Mode).Start, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
-                        width += (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale);
+                        position += Measure.FromSide(Direction.Create(0, Edges.Mode).Start, leading);
+                        width += leading;
                         break;
                     }
                 }

@@ -934,12 +934,13 @@ namespace Dalronia.Xml.Layout.Formatting
                     break;
                 case LengthType:
                     {
-                        // Lengths are resolved with this resolution flag against the box.
-                        // Unreadable values are reported and leave the builder unchanged.
+                        // Lengths are resolved with this resolution flag against the box and
+                        // added to the default (a word space's own width). Unreadable values are
+                        // reported and leave the builder unchanged.
                         double length = ((LengthAttribute)attribute.Value).GetLength(AttributeKind.Scale, box, 1536);
                         if (!double.IsNaN(length))
                         {
-                            builder.Data.Set(length, min, optimum, max, priority);
+                            builder.Data.Set(defaultLength + length, min, optimum, max, priority);
                             break;
                         }
                         ReportInvalidAttribute(element, attribute);
