@@ -30,7 +30,7 @@ namespace Dalronia.Tests
             Assert.Contains("<path path-data=\"M 61.19291,-58.69291 L 61.19291,-74.33354\" stroke=\"(0,0,1)\" />", alt);
             Assert.Contains("<path path-data=\"M 61.19291,-74.33354 L 61.19291,-101.61479\" stroke=\"(0,0,1)\" />", alt);
             Assert.Contains("<path path-data=\"M 61.69291,-101.11479 L 155.69291,-101.11479\" stroke=\"(0,0,1)\" />", alt);
-            Assert.Contains("<path path-data=\"M 161.69291,-101.11479 L 253.69291,-101.11479\" stroke=\"(0,0.50196,0)\" />", alt);
+            Assert.Contains("<path path-data=\"M 161.69291,-101.11479 L 255.69291,-101.11479\" stroke=\"(0,0.50196,0)\" />", alt);
         }
 
         [Fact]

@@ -57,10 +57,13 @@ namespace Dalronia.Formatting.Layout {
 						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
 				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
-				// The first column takes the full stamp column width and inner columns take half,
-				// because an inner column shares its separating width with its neighbour.
+				// The first column takes the full stamp column width and the frame's left border,
+				// inner columns half the width, because an inner column shares its separating
+				// width with its neighbour.
 				if (Elem.Column == 0) {
 					w += grid.Rows[Elem.Row + k].DividerWidth;
+					if (grid.FrameBorders[Edge.Left] != null)
+						w += grid.FrameBorders[Edge.Left].Length;
 				} else {
 					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
@@ -73,13 +76,9 @@ namespace Dalronia.Formatting.Layout {
 				// Samples holds cumulative column abscissas, so Samples[Column + Width] is the
 				// right edge of the span; for Column 1 and Width 2 it reads Samples[3].
 				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
-				// This test looks at the span's last column, while the matching tests in the
-				// multi-row branches look only at Elem.Column == grid.Columns - 1.
-				if (Elem.Column + Elem.ColSpan == grid.Columns) {
-					wf -= grid.Rows[Elem.Row + k].DividerWidth;
-				} else {
-					wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
-				}
+				// Every column, the last one too, ends half the divider before its sample: the
+				// table's width holds the other half past the last column.
+				wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
 				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
@@ -126,6 +125,8 @@ namespace Dalronia.Formatting.Layout {
 				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 				if (Elem.Column == 0) {
 					w += grid.Rows[Elem.Row + k].DividerWidth;
+					if (grid.FrameBorders[Edge.Left] != null)
+						w += grid.FrameBorders[Edge.Left].Length;
 				} else {
 					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
@@ -136,11 +137,7 @@ namespace Dalronia.Formatting.Layout {
 					pl = new BorderDrawing.BorderEdge (b1, 0, Edge.Left, Span, Edge.Left);
 				}
 				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
-				if (Elem.Column == grid.Columns - 1) {
-					wf -= grid.Rows[Elem.Row + k].DividerWidth;
-				} else {
-					wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
-				}
+				wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
 				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
@@ -181,6 +178,8 @@ namespace Dalronia.Formatting.Layout {
 				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 				if (Elem.Column == 0) {
 					w += grid.Rows[Elem.Row + k].DividerWidth;
+					if (grid.FrameBorders[Edge.Left] != null)
+						w += grid.FrameBorders[Edge.Left].Length;
 				} else {
 					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
@@ -191,11 +190,7 @@ namespace Dalronia.Formatting.Layout {
 					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 				}
 				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
-				if (Elem.Column == grid.Columns - 1) {
-					wf -= grid.Rows[Elem.Row + k].DividerWidth;
-				} else {
-					wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
-				}
+				wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
 				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
@@ -224,6 +219,8 @@ namespace Dalronia.Formatting.Layout {
 					double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 					if (Elem.Column == 0) {
 						w += grid.Rows[i + k].DividerWidth;
+						if (grid.FrameBorders[Edge.Left] != null)
+							w += grid.FrameBorders[Edge.Left].Length;
 					} else {
 						w += grid.Rows[i + k].DividerWidth / 2;
 					}
@@ -234,11 +231,7 @@ namespace Dalronia.Formatting.Layout {
 						pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 					}
 					double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
-					if (Elem.Column == grid.Columns - 1) {
-						wf -= grid.Rows[i + k].DividerWidth;
-					} else {
-						wf -= grid.Rows[i + k].DividerWidth / 2;
-					}
+					wf -= grid.Rows[i + k].DividerWidth / 2;
 					Border b2 = grid.CellBorders[i + k, Elem.Column].Sides[Edge.Right];
 					BorderDrawing.BorderEdge pr3 = null;
 					if (!object.ReferenceEquals(b2, Border.Empty)) {

@@ -98,13 +98,17 @@ namespace Dalronia.Formatting.Layout
                         }
                     }
                 }
-                // The first column keeps the whole inline spacing on its start side, while inner
-                // columns share the gap with their neighbour and take half. For spacing 4: 4 in
-                // column 0, 2 elsewhere.
+                // The first column keeps the whole inline spacing and the table's start border on
+                // its start side, while inner columns share the gap with their neighbour and take
+                // half. For spacing 4: 4 in column 0, 2 elsewhere.
                 startCorner.Move(this.Edges.End, table.ColumnLayout.Sizes[cell.Column]);
                 if (cell.Column == 0)
                 {
                     startCorner.Move(this.Edges.End, table.Rows[cell.Row + rowOffset].InlineSpacing);
+                    if (table.TableBorders[this.Edges.Start] != null)
+                    {
+                        startCorner.Move(this.Edges.End, table.TableBorders[this.Edges.Start].Length);
+                    }
                 }
                 else
                 {
@@ -120,17 +124,9 @@ namespace Dalronia.Formatting.Layout
                 // Sizes is indexed at Column + ColumnSpan, so it must hold one more entry than
                 // there are columns.
                 endCorner.Move(this.Edges.End, table.ColumnLayout.Sizes[cell.Column + cell.ColumnSpan]);
-                // The last column likewise takes the full inline spacing on its end side, since no
-                // neighbour shares it.
-                if (cell.Column + cell.ColumnSpan == table.Columns)
-                {
-                    // This is rightmost cell.
-                    endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing);
-                }
-                else
-                {
-                    endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing / 2d);
-                }
+                // Every column, the last one too, ends half the inline spacing before its Sizes
+                // entry: the table's width holds the other half past the last column.
+                endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing / 2d);
                 endBorder = table.Cells[cell.Row + rowOffset, cell.Column].Border[this.Edges.End];
                 endSegment = null;
                 if (!ReferenceEquals(endBorder, Border.Empty))
@@ -185,6 +181,10 @@ namespace Dalronia.Formatting.Layout
                     if (cell.Column == 0)
                     {
                         startCorner.Move(this.Edges.End, table.Rows[cell.Row + rowOffset].InlineSpacing);
+                        if (table.TableBorders[this.Edges.Start] != null)
+                        {
+                            startCorner.Move(this.Edges.End, table.TableBorders[this.Edges.Start].Length);
+                        }
                     }
                     else
                     {
@@ -198,15 +198,7 @@ namespace Dalronia.Formatting.Layout
                         startSegment = new BorderLines.BorderSegment(startBorder, 0, this.Edges.Start, this.Edges, this.Edges.Start);
                     }
                     endCorner.Move(this.Edges.End, table.ColumnLayout.Sizes[cell.Column + cell.ColumnSpan]);
-                    if (cell.Column + cell.ColumnSpan == table.Columns)
-                    {
-                        // This is rightmost cell.
-                        endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing);
-                    }
-                    else
-                    {
-                        endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing / 2d);
-                    }
+                    endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing / 2d);
                     Border endBorder = table.Cells[cell.Row + rowOffset, cell.Column].Border[this.Edges.End];
                     BorderLines.BorderSegment endSegment = null;
                     if (!ReferenceEquals(endBorder, Border.Empty))
@@ -267,6 +259,10 @@ namespace Dalronia.Formatting.Layout
                     if (cell.Column == 0)
                     {
                         startCorner.Move(this.Edges.End, table.Rows[cell.Row + rowOffset].InlineSpacing);
+                        if (table.TableBorders[this.Edges.Start] != null)
+                        {
+                            startCorner.Move(this.Edges.End, table.TableBorders[this.Edges.Start].Length);
+                        }
                     }
                     else
                     {
@@ -280,15 +276,7 @@ namespace Dalronia.Formatting.Layout
                         startSegment = new BorderLines.BorderSegment(startBorder, 0, this.Edges.Start, this.Edges, this.Edges.Start);
                     }
                     endCorner.Move(this.Edges.End, table.ColumnLayout.Sizes[cell.Column + cell.ColumnSpan]);
-                    if (cell.Column + cell.ColumnSpan == table.Columns)
-                    {
-                        // This is rightmost cell.
-                        endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing);
-                    }
-                    else
-                    {
-                        endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing / 2d);
-                    }
+                    endCorner.Move(this.Edges.Start, table.Rows[cell.Row + rowOffset].InlineSpacing / 2d);
                     Border endBorder = table.Cells[cell.Row + rowOffset, cell.Column].Border[this.Edges.End];
                     BorderLines.BorderSegment endSegment = null;
                     if (!ReferenceEquals(endBorder, Border.Empty))

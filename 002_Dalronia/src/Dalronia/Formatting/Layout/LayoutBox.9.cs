@@ -182,9 +182,9 @@ namespace Dalronia.Formatting.Layout
 					)
 				{
 					// When the cell box shares its parent's edges and has no end offset yet, the
-					// end offset becomes the solver's measured extent minus the begin offset.
+					// end offset becomes the length of the solver's content minus the begin offset.
 					cellBox.Offsets[cellBox.Edges.EndSide] =
-						cellContext.Solver.RootStage.Extent[false, false].GetLength() - cellBox.Offsets[cellBox.Edges.BeginSide];
+						cellContext.Solver.RootStage.Content[false, false].GetLength() - cellBox.Offsets[cellBox.Edges.BeginSide];
 				}
 				double firstCellTopSpace;
 				// Only cells with vertical alignment 0 report a top space for baseline alignment.
@@ -276,8 +276,8 @@ namespace Dalronia.Formatting.Layout
 					CellItem<LayoutBox> layoutCell = layout[partCell.Row, partCell.Column];
 					double shift = layoutCell.BaselineOffset;
 					double cellHeight = partCell.Item.Height
-						+ layoutCell.Item.Offsets.BorderBox[Edges.BeginSide]
-						- layoutCell.Item.Offsets.PaddingBox[Edges.BeginSide];
+						+ layoutCell.Item.Offsets.BorderBox.GetExtent(Edges.BeginSide)
+						- layoutCell.Item.Offsets.PaddingBox.GetExtent(Edges.BeginSide);
 					// A positive baseline shift pushes the content down and adds to the cell's
 					// height.
 					if (shift > 0)
