@@ -1386,6 +1386,12 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			table.Borders = borders.Parse(node, this, false);
 
+			table.TableWidth = node.Attributes[names.Width] as LengthAttribute;
+			if (table.TableWidth != null)
+			{
+				table.TableWidth = table.TableWidth.DistributeLength(this, null, false);
+			}
+
 			table.LayoutMode = names.TableLayout.GetEffectiveValue(node).Type == 2 ? TableLayoutMode.Fixed : TableLayoutMode.Auto;
 
 			table.Spacing = node.Attributes[names.BorderSeparation] as LengthAttribute;

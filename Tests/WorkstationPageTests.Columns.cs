@@ -1,0 +1,24 @@
+using Dalronia.Publisher;
+using Xunit;
+
+namespace Dalronia.Tests
+{
+    // XSL-FO table and column widths through the Workstation's format job (the helpers of WorkstationPageTests).
+    public partial class WorkstationPageTests
+    {
+        [Fact]
+        public void FixedTableSpreadsItsColumnsOverItsWidth()
+        {
+            System.Func<string, string, string> table = (width, columns) => Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\"><fo:table table-layout=\"fixed\" width=\""
+                + width + "\" border=\"1pt solid black\">" + columns + "<fo:table-body><fo:table-row><fo:table-cell><fo:block>P1</fo:block></fo:table-cell>"
+                + "<fo:table-cell border=\"1pt solid red\"><fo:block>P3</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table></fo:block>"), TransformSourceKind.XslFo, 1);
+            const string proportional = "<fo:table-column column-width=\"proportional-column-width(";
+            // 1:3 of the region's 481.89 pt: the second column starts 120.47 pt on, past its 0.5 pt border half.
+            Assert.Contains("<text transform=\"1 0 0 1 178.16535 -66.47514\" unicodes=\"P3\"", table("100%", proportional + "1)\"/>" + proportional + "3)\"/>"));
+            // 100 pt fixed, the proportional column takes the rest of 400 pt: the table's end border stands at 456.69 pt.
+            string fixedFirst = table("400pt", "<fo:table-column column-width=\"100pt\"/>" + proportional + "1)\"/>");
+            Assert.Contains("<text transform=\"1 0 0 1 157.69291 -66.47514\" unicodes=\"P3\"", fixedFirst);
+            Assert.Contains("<path path-data=\"M 457.19291,-56.19291 L 457.19291,-69.83354\"", fixedFirst);
+        }
+    }
+}
