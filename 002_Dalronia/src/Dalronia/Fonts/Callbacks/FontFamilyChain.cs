@@ -12,8 +12,8 @@ namespace Dalronia.Fonts.Callbacks {
 
         /// <summary>
         /// Shared word-to-token table. Style words hold fixed negative tokens, and every other new
-        /// word gets the table size at insertion. With the 27 preset entries, the first new word
-        /// gets 27, so a new token never clashes with 1, 2 or a negative.
+        /// word gets the table size at insertion. With the 28 preset entries, the first new word
+        /// gets 28, so a new token never clashes with 1, 2 or a negative.
         /// </summary>
         private static Dictionary<StringSlice, int> _names2i = new Dictionary<StringSlice, int>();
         /// <summary>
@@ -52,6 +52,8 @@ namespace Dalronia.Fonts.Callbacks {
             AddValueSecure("ultraexpanded", -21);
             AddValueSecure("semi", -22);
             AddValueSecure("narrow", -23);
+            // "Roman" sets no style (ApplyTokens has no case for it), so "Times-Roman" is indexed under "times" alone.
+            AddValueSecure("roman", -24);
         }
 
 

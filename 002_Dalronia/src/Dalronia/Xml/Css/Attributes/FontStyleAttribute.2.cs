@@ -62,11 +62,11 @@ namespace Dalronia.Xml.Css.Attributes
 		}
 
 		/// <summary>
-		/// Sets bit 4 on the element whenever a slant keyword is stored through Parse.
+		/// Sets bit 4 of the element's Depth whenever a slant keyword is stored through Parse.
 		/// </summary>
 		public override void ApplyFlags( ElementNode element )
 		{
-			element.Flags |= 4;
+			element.Depth |= 4;
 		}
 	}
 }
