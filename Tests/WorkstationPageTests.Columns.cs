@@ -20,5 +20,20 @@ namespace Dalronia.Tests
             Assert.Contains("<text transform=\"1 0 0 1 157.69291 -66.47514\" unicodes=\"P3\"", fixedFirst);
             Assert.Contains("<path path-data=\"M 457.19291,-56.19291 L 457.19291,-69.83354\"", fixedFirst);
         }
+
+        [Fact]
+        public void SeparateTableKeepsItsWidthForEveryColumnSetUp()
+        {
+            const string column = "<fo:table-column column-width=\"";
+            // 300 pt = 1 pt border + 4 + a 143 pt cell + 4 + a 143 pt cell + 4 + 1 pt border: P3 153 pt on, the end border drawn 299 pt on.
+            foreach (string columns in new[] { "", column + "50%\"/>" + column + "50%\"/>", column + "proportional-column-width(1)\"/>" + column + "proportional-column-width(1)\"/>" })
+            {
+                string alt = Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\"><fo:table table-layout=\"fixed\" width=\"300pt\" border-collapse=\"separate\" border-separation=\"4pt\" border=\"1pt solid black\">"
+                    + columns + "<fo:table-body><fo:table-row><fo:table-cell border=\"1pt solid blue\"><fo:block>P1</fo:block></fo:table-cell><fo:table-cell border=\"1pt solid red\">"
+                    + "<fo:block>P3</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table></fo:block>"), TransformSourceKind.XslFo, 1);
+                Assert.Contains("<text transform=\"1 0 0 1 209.69291 -68.97514\" unicodes=\"P3\"", alt);
+                Assert.Contains("<path path-data=\"M 355.69291,-56.19291 L 355.69291,-77.33354\" stroke=\"(0,0,0)\"", alt);
+            }
+        }
     }
 }

@@ -578,6 +578,9 @@ namespace Dalronia.Formatting.Layout
                     }
                 }
 
+                if (!Double.IsNaN(fixedWidth) && !Double.IsInfinity(fixedWidth))
+                    fixedWidth -= fixedOffset;
+
                 double[] definedValues = new double[table.Columns];
 
                 // In auto layout or Shrinkable mode only plain single-span absolute widths count
@@ -624,7 +627,6 @@ namespace Dalronia.Formatting.Layout
                     // and two 1* columns, each star column gets (500-100-100)/2 = 150.
                     double sum = 0;
                     double maxwidth = fixedWidth;
-                    fixedWidth -= fixedOffset;
                     double fixedLen, percent, star;
 
                     for (int k = 0; k < table.Columns; k++)
@@ -683,8 +685,6 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 MeasureColumns(table, false, ref width);
-                if (!Double.IsNaN(fixedWidth) && !Double.IsInfinity(fixedWidth))
-                    fixedWidth -= fixedOffset;
                 List<TableContent.TableCell> cells =
                     new List<TableContent.TableCell>();
 
