@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		private readonly ValueListProperty itemReader;
 
 		public DelegatingReaderAttribute(Tag tag, Tag parentTag, PropertyRegistry registry)
-			: base(tag, parentTag, false, ReaderKind.Delegating | ReaderKind.Paddings) {
+			: base(tag, parentTag, false, ReaderKind.Shorthand | ReaderKind.Paddings) {
 			// The reader is taken once from the registry, so the registry must already hold
 			// PaddingLeft when this is built.
 			itemReader = (ValueListProperty) registry.PaddingLeft;
