@@ -805,7 +805,7 @@ namespace Dalronia.Xml.Fo
 			this.Add(this.CaseTitle);
 			this.DestinationPlacementOffset = new ZeroLengthAttribute(tag, tags.Register("destination-placement-offset", 211));
 			this.Add(this.DestinationPlacementOffset);
-			this.ExternalDestination = new ReferenceAttribute(tag, tags.Register("external-destination", 240));
+			this.ExternalDestination = new SourceAttribute(tag, tags.Register("external-destination", 240));
 			this.Add(this.ExternalDestination);
 			this.IndicateDestination = new FlagAttribute(tag, tags.Register("indicate-destination", 374), false, false);
 			this.Add(this.IndicateDestination);

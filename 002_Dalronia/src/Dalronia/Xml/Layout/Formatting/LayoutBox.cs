@@ -777,10 +777,10 @@ namespace Dalronia.Xml.Layout.Formatting
 						if (!run.IsBreak && !run.IsRemoved)
 						{
 							// Font ratios are looked up again only when the font changes, while
-							// the extents are updated whenever the font or the scale changes.
-							if (font != run.Format.Font || scale != enumerator.Scale)
+							// the extents are updated whenever the font or its size changes.
+							if (font != run.Format.Font || scale != enumerator.FontSize)
 							{
-								scale = enumerator.Scale;
+								scale = enumerator.FontSize;
 								if (font != run.Format.Font)
 								{
 									font = run.Format.Font;
@@ -1213,7 +1213,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				}
 			}
 
-			if (!this.Options.IsPreliminary && this.Content2 != null && this.Content2.SourceNode != null && this.Content2.SourceNode.Name.Code == 416)
+			if (!this.Options.IsPreliminary && this.Content2 != null && this.Content2.SourceNode != null && this.Content2.SourceNode.Name.Code == 58) // basic-link
 			{
 				PublishedPage page = this.Options.Renderer.Source as PublishedPage;
 				if (page != null)
