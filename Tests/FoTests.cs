@@ -41,7 +41,7 @@ namespace Dalronia.Tests
                 + "</fo:instream-foreign-object></fo:block>");
             // The drawing (100 x 50 px = 75 x 37.5 pt) under the Hello line, its rectangle in blue.
             Assert.Contains("bbox=\"56.693 -108.162 75 37.5\"", page);
-            Assert.Contains("<path path-data=\"M 7.5,30 L 67.5,30 L 67.5,7.5 L 7.5,7.5 Z\" fill=\"(0,0,1)\" />", page);
+            Assert.Contains("<path path-data=\"M 7.5,30 L 67.5,30 L 67.5,7.5 L 7.5,7.5 Z\" fill=\"sRGB(0,0,1)\" />", page);
         }
 
         private static string Render(string blocks, int pages = 1)

@@ -43,7 +43,7 @@ namespace Dalronia.Tests
                 + "</linearGradient></defs><rect x=\"10\" y=\"10\" width=\"80\" height=\"40\" fill=\"url(#g)\"/>", out bitmap);
             // The gradient is a colour-space resource; its end stops' missing outer colours take the stop's own colour.
             Assert.Contains("fill=\"{CS1}\"", page);
-            Assert.Matches("<gradient id=\"CS1\" [^>]*stops=\"0 \\(1,0,0\\) \\(1,0,0\\);.*\\(0,0,1\\) \\(0,0,1\\)\"", page);
+            Assert.Matches("<gradient id=\"CS1\" [^>]*stops=\"0 sRGB\\(1,0,0\\) sRGB\\(1,0,0\\);.*sRGB\\(0,0,1\\) sRGB\\(0,0,1\\)\"", page);
             // An opaque gradient is painted opaque: red at the rectangle's left edge (outside it the page stays white).
             Color left = bitmap.GetPixel(12, 30);
             Assert.True(left.R > 200 && left.G < 30 && left.B < 80, left.ToString());
@@ -70,7 +70,7 @@ namespace Dalronia.Tests
                 + "</pattern></defs><rect x=\"10\" y=\"10\" width=\"80\" height=\"40\" fill=\"url(#p)\"/>", out bitmap);
             Assert.Contains("fill=\"{CS1}\"", page);
             Assert.Contains("<pattern id=\"CS1\" ", page);
-            Assert.Contains("<path path-data=\"M 0,75 L 3.75,75 L 3.75,71.25 L 0,71.25 Z\" fill=\"(0,0.50196,0)\" />", page);
+            Assert.Contains("<path path-data=\"M 0,75 L 3.75,75 L 3.75,71.25 L 0,71.25 Z\" fill=\"sRGB(0,0.50196,0)\" />", page);
         }
 
         [Fact]

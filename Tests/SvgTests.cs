@@ -32,8 +32,8 @@ namespace Dalronia.Tests
                 MemoryStream alt = new MemoryStream();
                 new AltWriter(document.Document).Save(alt, new Log(), 72);
                 string page = Encoding.UTF8.GetString(alt.ToArray());
-                Assert.Contains("<path path-data=\"M 7.5,67.5 L 67.5,67.5 L 67.5,37.5 L 7.5,37.5 Z\" fill=\"(1,0,0)\" />", page);
-                Assert.Contains("<path path-data=\"R 112.5,37.5 22.5\" stroke=\"(0,0,1)\"", page);
+                Assert.Contains("<path path-data=\"M 7.5,67.5 L 67.5,67.5 L 67.5,37.5 L 7.5,37.5 Z\" fill=\"sRGB(1,0,0)\" />", page);
+                Assert.Contains("<path path-data=\"R 112.5,37.5 22.5\" stroke=\"sRGB(0,0,1)\"", page);
             }
         }
 

@@ -32,7 +32,7 @@ namespace Dalronia.Tests
                     + columns + "<fo:table-body><fo:table-row><fo:table-cell border=\"1pt solid blue\"><fo:block>P1</fo:block></fo:table-cell><fo:table-cell border=\"1pt solid red\">"
                     + "<fo:block>P3</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table></fo:block>"), TransformSourceKind.XslFo, 1);
                 Assert.Contains("<text transform=\"1 0 0 1 209.69291 -68.97514\" unicodes=\"P3\"", alt);
-                Assert.Contains("<path path-data=\"M 355.69291,-56.19291 L 355.69291,-77.33354\" stroke=\"(0,0,0)\"", alt);
+                Assert.Contains("<path path-data=\"M 355.69291,-56.19291 L 355.69291,-77.33354\" stroke=\"sRGB(0,0,0)\"", alt);
             }
         }
     }

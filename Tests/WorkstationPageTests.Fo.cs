@@ -47,7 +47,7 @@ namespace Dalronia.Tests
             string alt = Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\"><fo:table width=\"100pt\" background-color=\"yellow\"><fo:table-body><fo:table-row>"
                 + "<fo:table-cell><fo:block>A</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table></fo:block>"), TransformSourceKind.XslFo, 1);
             // The table's background spans 100 pt from the region's start edge, not just the cell's text.
-            Assert.Contains("<path path-data=\"M 56.69291,-68.33354 L 156.69291,-68.33354 L 156.69291,-56.69291 L 56.69291,-56.69291 Z\" fill=\"(1,1,0)\" />", alt);
+            Assert.Contains("<path path-data=\"M 56.69291,-68.33354 L 156.69291,-68.33354 L 156.69291,-56.69291 L 56.69291,-56.69291 Z\" fill=\"sRGB(1,1,0)\" />", alt);
         }
     }
 }

@@ -14,8 +14,8 @@ namespace Dalronia.Tests
                 + "<table border=\"1\"><tr><td style=\"border-width: 2pt; border-style: solid; border-color: red\">A</td><td>B</td></tr></table></body></html>", TransformSourceKind.Xhtml, 1);
             // The paragraph's four sides in blue, the first cell's in red 2 pt; border="1" gives the table an outset
             // frame and the other cell an inset one, each two grey and two black sides.
-            Assert.Equal(4, Regex.Matches(alt, "stroke=\"\\(0,0,1\\)\" />").Count);
-            Assert.Equal(4, Regex.Matches(alt, "stroke=\"\\(1,0,0\\)\" stroke-line-width=\"2\"").Count);
+            Assert.Equal(4, Regex.Matches(alt, "stroke=\"sRGB\\(0,0,1\\)\" />").Count);
+            Assert.Equal(4, Regex.Matches(alt, "stroke=\"sRGB\\(1,0,0\\)\" stroke-line-width=\"2\"").Count);
             Assert.Equal(4, Regex.Matches(alt, "fill=\"sRGB\\(0.5,0.5,0.5\\)\"").Count);
             // The second cell's inset frame starts at its own column, past the first cell's red box (7.5 to 20.2).
             Assert.Contains("<path path-data=\"M 22.43732,806.76054 L 21.68732,807.51054 L 21.68732,794.36991 L 22.43732,795.11991 Z\" fill=\"sRGB(0,0,0)\" />", alt);

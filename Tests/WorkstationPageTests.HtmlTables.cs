@@ -17,7 +17,7 @@ namespace Dalronia.Tests
             Assert.Contains("<path path-data=\"M 8.9886,832.40116 L 8.2386,833.15116 L 8.2386,814.51054 L 8.9886,815.26054 Z\" fill=\"sRGB(0,0,0)\" />", html);
             Assert.Contains("<text transform=\"1 0 0 1 11.9886 820.36894\" unicodes=\"A\"", html);
             Assert.Equal(4, Regex.Matches(html, "fill=\"sRGB\\(0.5,0.5,0.5\\)\"").Count);
-            Assert.Equal(4, Regex.Matches(html, "stroke=\"\\(1,0,0\\)\" />").Count);
+            Assert.Equal(4, Regex.Matches(html, "stroke=\"sRGB\\(1,0,0\\)\" />").Count);
             Assert.Equal(html, Alt(".xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\">" + body, TransformSourceKind.Xhtml, 1));
         }
     }

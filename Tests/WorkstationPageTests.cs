@@ -37,8 +37,8 @@ namespace Dalronia.Tests
             string alt = Alt(".fo", Fo("<fo:block font-family=\"DejaVu Sans\"><fo:block background-color=\"red\">Red</fo:block><fo:table><fo:table-column column-width=\"50mm\"/>"
                 + "<fo:table-body><fo:table-row><fo:table-cell border=\"1pt solid blue\"><fo:block>A</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table></fo:block>"), TransformSourceKind.XslFo, 1);
             // The block's line (11.64 pt) filled in red across the region; the cell's four sides in blue.
-            Assert.Contains("<path path-data=\"M 56.69291,-68.33354 L 538.58268,-68.33354 L 538.58268,-56.69291 L 56.69291,-56.69291 Z\" fill=\"(1,0,0)\" />", alt);
-            Assert.Equal(4, Regex.Matches(alt, "stroke=\"\\(0,0,1\\)\"").Count);
+            Assert.Contains("<path path-data=\"M 56.69291,-68.33354 L 538.58268,-68.33354 L 538.58268,-56.69291 L 56.69291,-56.69291 Z\" fill=\"sRGB(1,0,0)\" />", alt);
+            Assert.Equal(4, Regex.Matches(alt, "stroke=\"sRGB\\(0,0,1\\)\"").Count);
         }
 
         [Fact]

@@ -7,7 +7,6 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Xml.Styles
 {
-	using SRgbColorSpace = Dalronia.Drawing.Colors.RgbColorSpace;
 	/// <summary>
 	/// Named CSS colours loaded once, in the static constructor, from every embedded resource whose
 	/// name ends with "CssColors.xml".

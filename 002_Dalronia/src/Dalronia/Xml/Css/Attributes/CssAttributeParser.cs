@@ -522,11 +522,11 @@ namespace Dalronia.Xml.Css.Attributes
                     // Short form #abc: three hex digits, each scaled by 15, so #f80 gives 1.0,
                     // 0.533 and 0.0; index is reset to just after the third digit and the source
                     // text kept is the four characters "#f80".
-                    return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.RgbColorSpace.Instance, new double[] { ((double) digit1) / 15.0, ((double) digit2) / 15.0, ((double) digit3) / 15.0 }), text.ToString(index - 4, 4));
+                    return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { ((double) digit1) / 15.0, ((double) digit2) / 15.0, ((double) digit3) / 15.0 }), text.ToString(index - 4, 4));
                 }
                 // Long form #rrggbb: each pair forms one byte scaled by 255, so #ff8000 gives 1.0,
                 // 0.502 and 0.0; the kept source text is the seven characters including '#'.
-                return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.RgbColorSpace.Instance, new double[] { ((double) ((digit1 << 4) + digit2)) / 255.0, ((double) ((digit3 << 4) + digit4)) / 255.0, ((double) ((digit5 << 4) + digit6)) / 255.0 }), text.ToString(index - 7, 7));
+                return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { ((double) ((digit1 << 4) + digit2)) / 255.0, ((double) ((digit3 << 4) + digit4)) / 255.0, ((double) ((digit5 << 4) + digit6)) / 255.0 }), text.ToString(index - 7, 7));
             }
             if (text.StartsWith("rgb(", index))
             {
@@ -546,7 +546,7 @@ namespace Dalronia.Xml.Css.Attributes
                         blue = (int) blueValue.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, 255.0);
                         index++;
                         length = -1;
-                        return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.RgbColorSpace.Instance, new double[] { ((double) red) / 255.0, ((double) green) / 255.0, ((double) blue) / 255.0 }), text.ToString(start, index - start));
+                        return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { ((double) red) / 255.0, ((double) green) / 255.0, ((double) blue) / 255.0 }), text.ToString(start, index - start));
                     }
                 }
             }
@@ -573,7 +573,7 @@ namespace Dalronia.Xml.Css.Attributes
                         // and closing ')' are checked further on.
                         index++;
                         length = -1;
-                        Dalronia.Drawing.Colors.ColorValue rgbColor = new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.RgbColorSpace.Instance, new double[] { ((double) red) / 255.0, ((double) green) / 255.0, ((double) blue) / 255.0 });
+                        Dalronia.Drawing.Colors.ColorValue rgbColor = new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { ((double) red) / 255.0, ((double) green) / 255.0, ((double) blue) / 255.0 });
                         if (text.SkipOptionalSeparator(',', ref index))
                         {
                             double tint = 0.0;
