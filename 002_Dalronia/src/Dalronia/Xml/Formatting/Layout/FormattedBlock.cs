@@ -331,8 +331,8 @@ namespace Dalronia.Xml.Formatting.Layout
 						TextBuffer.TextElement element = cursor.Buffer.Elements[ cursor.Index ];
 						if( !element.IsHidden && !element.IsSkipped && element.Style != null )
 						{
-							descent = System.Math.Max( descent, element.Style.GetEndValue( cursor.Offset ) * cursor.Scale );
-							ascent = System.Math.Max( ascent, element.Style.GetStartValue( cursor.Offset ) * cursor.Scale );
+							descent = System.Math.Max( descent, element.Style.GetEndValue( cursor.Offset ) * cursor.FontSize );
+							ascent = System.Math.Max( ascent, element.Style.GetStartValue( cursor.Offset ) * cursor.FontSize );
 						}
 					}
 
@@ -418,7 +418,7 @@ namespace Dalronia.Xml.Formatting.Layout
 							break;
 						case ContentAlignment2.Baseline:
 
-							parent.Place( align, align.Ascent, align.Descent );
+							parent.Place( align, align.MaxAscent, align.MaxDescent );
 							break;
 						case ContentAlignment2.Central:
 
