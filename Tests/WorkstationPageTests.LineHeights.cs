@@ -15,7 +15,7 @@ namespace Dalronia.Tests
             Assert.Contains("<text transform=\"1 0 0 1 6 791.98351\" unicodes=\"small\"", html);
             Assert.Contains("<text transform=\"1 0 0 1 6 770.34289\" unicodes=\"nextline\"", html);
             // The 20 pt inline's background runs from its glyphs' descent (4.16 pt below the baseline) to their ascent (15.2 pt above).
-            Assert.Contains("<path path-data=\"M 15.09668,738.62902 L 40.4873,738.62902 L 40.4873,757.98449 L 15.09668,757.98449 Z\" fill=\"(1,1,0)\" />", html);
+            Assert.Contains("<path path-data=\"M 15.09668,738.62902 L 40.4873,738.62902 L 40.4873,757.98449 L 15.09668,757.98449 Z\" fill=\"sRGB(1,1,0)\" />", html);
             Assert.Contains("<text transform=\"1 0 0 1 15.09668 742.78918\" unicodes=\"bg\"", html);
         }
     }
