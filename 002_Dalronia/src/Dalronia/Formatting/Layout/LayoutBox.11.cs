@@ -577,6 +577,11 @@ namespace Dalronia.Formatting.Layout
                         fixedOffset += (double)table.ColumnLayout.TotalHeight/2;
                     }
                 }
+                else if (table.BorderMode == TableBorderMode.Separate)
+                {
+                    fixedOffset += (double)table.ColumnLayout.TotalWidth/2;
+                    fixedOffset += (double)table.ColumnLayout.TotalHeight/2;
+                }
 
                 if (!Double.IsNaN(fixedWidth) && !Double.IsInfinity(fixedWidth))
                     fixedWidth -= fixedOffset;
