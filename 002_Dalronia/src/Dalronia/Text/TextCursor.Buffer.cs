@@ -60,7 +60,7 @@ namespace Dalronia.Text
 
         public GlyphLayout Style
         {
-            get { return Element.Style; }
+            get { return line != null ? line.Runs.Items[index].Glyph : Element.Style; }
         }
 
         public int Unicode

@@ -34,10 +34,10 @@ namespace Dalronia.Xml.Layout.Attributes
 			}
 		}
 		
-		public override PropertyValue GetEffectiveValue(IXmlNode node)
+		protected override PropertyValue GetDefaultAttribute(IXmlNode node)
 		{
-			// Derives the value from the element's local-name id rather than from any attribute
-			// text. Ids not listed give null.
+			// With no region-name given, the value is derived from the element's local-name id.
+			// Ids not listed give null.
 			switch (node.Name.LocalName.Id)
 			{
 				case 642: return values["xsl-region-body"];

@@ -196,8 +196,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private void GetPageConditions(FoElement element, out bool? isBlank, out bool? isOdd, out bool? isEven, out bool? isFirst)
         {
-            // Conditions left null mean "any". The type-1 odd-or-even value sets both odd and even
-            // to true, while type 4 sets both to false.
+            // Conditions left null mean "any" (the codes are OddOrEvenAttribute's and ScopeAttribute's).
             isBlank = isOdd = isEven = isFirst = null;
             switch (Names2.BlankOrNotBlank.GetEffectiveValue(element).Type)
             {
@@ -210,17 +209,11 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             switch (Names2.OddOrEven.GetEffectiveValue(element).Type)
             {
-                case 2:
+                case 1:
                     isOdd = true;
                     break;
-                case 3:
+                case 2:
                     isEven = true;
-                    break;
-                case 1:
-                    isOdd = isEven = true;
-                    break;
-                case 4:
-                    isEven = isOdd = false;
                     break;
             }
             switch (Names2.PagePosition.GetEffectiveValue(element).Type)
@@ -228,7 +221,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 case 2:
                     isFirst = true;
                     break;
-                case 1:
+                case 4:
                     isFirst = false;
                     break;
             }
