@@ -1104,7 +1104,8 @@ public class PendingEntry
 
 	            /// <summary>
 	            /// Picks the last candidate that lies within the limits, and falls back to the
-	            /// lower limit when none does or when there are no candidates.
+	            /// lower limit when none does or when there are no candidates, or to the optimum
+	            /// when no lower limit is set (an image with no width or height, or only a maximum).
 	            /// </summary>
 	            public double ResolveLimit()
 	            {
@@ -1122,7 +1123,7 @@ public class PendingEntry
 
 	                if (double.IsNaN(tmp))
 	                {
-	                    tmp = Limits.Minimum;
+	                    tmp = double.IsNaN(Limits.Minimum) ? Limits.Optimum : Limits.Minimum;
 	                }
 
 	                return tmp;

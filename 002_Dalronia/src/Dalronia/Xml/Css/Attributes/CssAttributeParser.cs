@@ -983,9 +983,8 @@ namespace Dalronia.Xml.Css.Attributes
         {
             int index = 0;
             AttributeBase attribute = this.ReadColorValue(text, ref index, node, map);
-            // The color must end exactly at the end of the text; trailing white space makes this
-            // fail.
-            if ((index == text.Length) && (attribute != null))
+            // Only white space may follow the color.
+            if ((attribute != null) && !text.SkipWhitespace(ref index))
             {
                 node.Attributes[this] = attribute;
                 return true;
