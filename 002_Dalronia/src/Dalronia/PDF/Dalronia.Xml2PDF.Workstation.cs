@@ -422,8 +422,9 @@ namespace Dalronia.Pdf
                         writer.Buffer.Append('(');
                         for (int i = start; i < end; i++)
                         {
-                            char c;
-                            switch (c = run.Text.Buffer[i])
+                            // A standard font's glyph holds the character's code in the font's encoding; each is written as one byte.
+                            char c = (char)(byte)(run.Glyphs[0].Font.Kind2 == FontTableTag.Named ? run.Glyphs[i].GlyphIndex : run.Text.Buffer[i]);
+                            switch (c)
                             {
                                 case '(':
                                 case ')':
