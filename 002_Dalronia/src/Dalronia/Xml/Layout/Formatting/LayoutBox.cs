@@ -1651,7 +1651,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			table.LayoutMode = TableLayoutMode.Auto;
 			table.HorizontalMode = TableContent.ColumnWidthMode.Default;
 			table.VerticalMode = TableContent.ColumnWidthMode.Default;
-			table.Spacing = new NumberAttribute(100, AttributeKind.Percent);
+			table.TableWidth = new NumberAttribute(100, AttributeKind.Percent);
 
 			XslFoFormatter formatter = (XslFoFormatter)this.Options;
 			formatter.PrepareText();
