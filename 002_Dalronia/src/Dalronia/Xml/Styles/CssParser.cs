@@ -669,7 +669,7 @@ namespace Dalronia.Xml.Styles
 					}
 				}
 				else if (char.IsLetter(styleInput[position]) || (styleInput[position] == '_') || (styleInput[position] == '*') ||
-						 (styleInput[position] == '#') || (styleInput[position] == ':') || (styleInput[position] == '.') || (styleInput[position] == '$'))
+						 (styleInput[position] == '#') || (styleInput[position] == ':') || (styleInput[position] == '.') || (styleInput[position] == '$') || (styleInput[position] == '['))
 				{
 					// These leading characters start a selector; '$' starts the $alt-link
 					// extension selector.
