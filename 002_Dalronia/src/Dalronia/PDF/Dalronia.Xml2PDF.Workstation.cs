@@ -409,6 +409,9 @@ namespace Dalronia.Pdf
             }
         }
 
+        /// <summary>WinAnsiEncoding, the encoding of the simple TrueType fonts (FontEmbedder).</summary>
+        private static readonly StandardFontEncoding winAnsi = new StandardFontEncoding(FontNameId.Helvetica);
+
         private void WriteGlyphs(TextRunRenderer.RunState run, int start, int end)
         {
             if (end > start)
@@ -422,8 +425,10 @@ namespace Dalronia.Pdf
                         writer.Buffer.Append('(');
                         for (int i = start; i < end; i++)
                         {
-                            // A standard font's glyph holds the character's code in the font's encoding; each is written as one byte.
-                            char c = (char)(byte)(run.Glyphs[0].Font.Kind2 == FontTableTag.Named ? run.Glyphs[i].GlyphIndex : run.Text.Buffer[i]);
+                            // A standard font's glyph holds the character's code in the font's encoding, a TrueType font's
+                            // character is written in its WinAnsi code; each is written as one byte.
+                            char c = (char)(byte)(run.Glyphs[0].Font.Kind2 == FontTableTag.Named ? run.Glyphs[i].GlyphIndex
+                                : run.Glyphs[0].Font.Kind2 == FontTableTag.TrueType ? winAnsi.GetCodeByUnicode(run.Text.Buffer[i]) : run.Text.Buffer[i]);
                             switch (c)
                             {
                                 case '(':

@@ -49,8 +49,8 @@ namespace Dalronia.Pdf
 		#region Simple fonts
 
 		/// <summary>
-		/// Codes 32 to 255, each the character of that code; its width is the width of the glyph
-		/// the encoding gives the character.
+		/// Codes 32 to 255, each the character of that code (a TrueType face's in WinAnsiEncoding); its
+		/// width is the width of the glyph the encoding gives the character.
 		/// </summary>
 		private static void WriteSimpleFont(Dalronia.Fonts.Font font, PdfWriter writer)
 		{
@@ -70,7 +70,8 @@ namespace Dalronia.Pdf
 			double totalWidth = 0;
 			for (int code = firstChar; code <= lastChar; code++)
 			{
-				int width = Scale(font, font.Width(font.Encoding.GetCodeByUnicode(code)));
+				int width = Scale(font, font.Width(font.Encoding.GetCodeByUnicode(font.Kind2 == FontTableTag.TrueType
+					? Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes[code] : code)));
 				maxWidth = Math.Max(maxWidth, width);
 				totalWidth += width;
 				writer.CurrentArray.AddNumber(width);
