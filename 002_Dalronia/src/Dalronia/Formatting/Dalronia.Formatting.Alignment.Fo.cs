@@ -40,13 +40,13 @@ namespace Dalronia.Formatting
 		}
 
 		/// <summary>
-		/// Adds the vertical-align keyword's shift to alignment.Offset, so it runs after
+		/// Adds the alignment-adjust keyword's shift to alignment.Offset, so it runs after
 		/// CreateFromContent has set the base offset. A NaN baselineOffset makes type 2 fall back
 		/// to the anchor rule. A length that resolves to NaN leaves Offset unchanged.
 		/// </summary>
 		internal static void ApplyAttributeOffset(AttributeNode node, ContentElement content, Alignment alignment, Alignment parent, double startExtent, double endExtent, double baselineOffset, bool isFinal, AttributeNameTable names)
 		{
-			KeywordAttribute attribute = content[names.VerticalAlign];
+			KeywordAttribute attribute = content[names.AlignmentAdjust];
 
 			switch (attribute.Type)
 			{

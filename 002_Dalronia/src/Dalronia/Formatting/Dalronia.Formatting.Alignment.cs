@@ -225,13 +225,13 @@ namespace Dalronia.Formatting
 		}
 
 		/// <summary>
-		/// The cell layout's twin of ApplyAttributeOffset: adds the vertical-align keyword's shift to
+		/// The cell layout's twin of ApplyAttributeOffset: adds the alignment-adjust keyword's shift to
 		/// alignment.Offset after ForRow has set the base offset. A NaN baselineOffset makes type 2 fall back
 		/// to the anchor rule; a length that resolves to NaN leaves Offset unchanged.
 		/// </summary>
 		internal static void Complete(CellLayout cell, Dalronia.Formatting.Contents.ContentElement content, Alignment alignment, Alignment parent, double startExtent, double endExtent, double baselineOffset, bool isFinal, AttributeNameTable names)
 		{
-			KeywordAttribute attribute = content[names.VerticalAlign];
+			KeywordAttribute attribute = content[names.AlignmentAdjust];
 
 			switch (attribute.Type)
 			{

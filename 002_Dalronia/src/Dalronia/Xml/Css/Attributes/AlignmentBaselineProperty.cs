@@ -208,9 +208,9 @@ namespace Dalronia.Xml.Css.Attributes
 		        }
 		        return value;
 		    }
-		    // If there is no explicit value, a 5908 Type of 3 maps to sub and a Type of 4 maps to
-		    // super. Other types give baseline.
-		    ValueAttribute reference = node.Attributes.Get(5908);
+		    // If there is no explicit value, a vertical-align (854) Type of 3 maps to sub and a Type
+		    // of 4 maps to super. Other types give baseline.
+		    ValueAttribute reference = node.Attributes.Get(854);
 		    if (reference == null) return fallback;
 
 		    switch (reference.Type)

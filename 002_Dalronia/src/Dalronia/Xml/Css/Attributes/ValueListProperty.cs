@@ -403,7 +403,8 @@ namespace Dalronia.Xml.Css.Attributes
     /// value (or inherit) is read. The margin and padding readers also set the Depth bit that the
     /// layout's margin (8) and padding (16) collections test before they read the attributes; the
     /// background readers (Keywords) the bit 1 the background style builder tests, the border
-    /// readers (Delegating) the bit 2 the border parsers test.
+    /// readers (Delegating) the bit 2 the border parsers test, the baseline and vertical-align
+    /// readers (AlignmentBaseline, BaselineShift) the bit 128 the baseline properties test.
     /// </summary>
     [Flags]
     public enum KeywordMode
@@ -418,8 +419,8 @@ namespace Dalronia.Xml.Css.Attributes
         Delegating = 2,
         Shorthand = 0x200000,
         Enumerated = 0x400000,
-        AlignmentBaseline = 0x800000,
-        BaselineShift = 0x1000000,
+        AlignmentBaseline = 0x80,
+        BaselineShift = 0x80,
         Space = 0x2000000
     }
 }

@@ -72,7 +72,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         /// <param name="tag">name of tag to associate with atribute.</param>
         /// <param name="element">element for which attribute is defined.</param>
-        public VerticalAlignAttribute(Tag tag, Tag element) : base(tag, element, false, KeywordMode.Default) {
+        public VerticalAlignAttribute(Tag tag, Tag element) : base(tag, element, false, KeywordMode.AlignmentBaseline) {
             DefaultValue = keywords.Add("baseline", 1);
             // Only the middle, top and bottom entries are kept as fields, so callers can compare a
             // parsed value against them.
