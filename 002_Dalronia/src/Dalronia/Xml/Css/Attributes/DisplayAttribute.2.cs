@@ -50,7 +50,7 @@ namespace Dalronia.Xml.Css.Attributes
 			// Setting flag 0x10000 on the node happens only after a successful parse; an invalid
 			// value leaves the node's flags as they were.
 			if(TryReadKeyword(context, node, keywords))
-				node.Flags |= 0x10000;
+				node.Depth |= 0x10000;
 			else
 				ReportInvalidValue(context, node, lineInfo, errorHandler);
 		}
