@@ -649,7 +649,7 @@ namespace Dalronia.Formatting.Contents
             {
                 case ElementKind.Image:
                 case ElementKind.Container:
-                    layout.AppendText(" A ", Run);
+                    layout.AppendText("A", Run);
                     break;
                 case ElementKind.Inline:
                 case ElementKind.Tab:

@@ -1496,6 +1496,7 @@ namespace Dalronia.Xml.Dom
 									m_bCleanText = true;
 								}
 								// the tag has no place in the structure at this point
+								m_NodeType = Reader_NodeType.Element;
 								return Read();
 							}
 						}
@@ -1512,6 +1513,7 @@ namespace Dalronia.Xml.Dom
 						string _sTagA = m_sb.ToString(_keepStartAttrInfoA.LocalNameStart,
 							_keepStartAttrInfoA.LocalNameLength).ToLower();
 						m_Ref = m_Tags.Intern(_sTagA);
+						m_NodeType = Reader_NodeType.EndElement;
 
 						if(m_Ref.Code == 0) {
 							m_XmlLineInfoList.Add(m_Node);

@@ -617,7 +617,7 @@ namespace Dalronia.Xml.Dom
             BidiOverrideElement.AddContent( new object[] { TextContent, fontStyleElements, phraseElements, specialElements, formControlElements, NoScriptElement } );
             BigElement.AddContent( new object[] { TextContent, fontStyleElements, phraseElements, specialElements, formControlElements, NoScriptElement } );
             BlockquoteElement.AddContent( new object[] { ScriptElement, blockElements } );
-            BodyElement.AddContent( new object[] { InsElement, DelElement, blockElements, phraseElements, specialElements } );
+            BodyElement.AddContent( new object[] { InsElement, DelElement, blockElements, phraseElements, specialElements, TextContent } );
             ButtonElement.AddContent( new object[] { TextContent, blockElements, fontStyleElements, phraseElements, specialElements, formControlElements } );
             CaptionElement.AddContent( new object[] { TextContent, fontStyleElements, phraseElements, specialElements, formControlElements, NoScriptElement } );
             CenterElement.AddContent( new object[] { TextContent, blockElements, fontStyleElements, phraseElements, specialElements, formControlElements } );
