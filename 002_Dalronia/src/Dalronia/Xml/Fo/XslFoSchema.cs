@@ -11,7 +11,7 @@ using Dalronia.Xml.Document.Elements;
 namespace Dalronia.Xml.Fo
 {
 	using IStyleReader = Dalronia.Xml.Css.CompoundReader;
-	using TextDecorationAttribute = Dalronia.Xml.Formatting.Attributes.TextDecorationAttribute;
+	using TextDecorationAttribute = Dalronia.Xml.Css.Attributes.TextDecorationProperty;
 	using ContentModel = Dalronia.Xml.QualifiedName;
 	using BorderStyle2 = Dalronia.Xml.Layout.Attributes.BorderStyle2;
 	using WhiteSpaceProperty = Dalronia.Xml.Layout.Attributes.WhiteSpaceProperty;

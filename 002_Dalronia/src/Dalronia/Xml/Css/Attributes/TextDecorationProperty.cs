@@ -13,8 +13,9 @@ namespace Dalronia.Xml.Css.Attributes
 
         private readonly Xml.Collections.KeywordValueCollection keywords = new Xml.Collections.KeywordValueCollection();
 
+        // Depth bit 4 is the bit the text style builders test before they read the text properties.
         public TextDecorationProperty(Tag tag, Tag alternateTag)
-            : base(tag, alternateTag, false, KeywordMode.Keywords)
+            : base(tag, alternateTag, false, (KeywordMode)4)
         {
             // The table entry for none becomes the fallback, so none is the default both on the
             // table side and through defaultValue.
