@@ -849,7 +849,7 @@ namespace Dalronia.Xml.Fo
 			this.Add(this.RetrieveBoundary);
 			this.RetrievePositionWithinTable = new RetrieveBoundary(tag, tags.Register("retrieve-position-within-table", 665));
 			this.Add(this.RetrievePositionWithinTable);
-			this.Format = new ScaleAttribute(tag, tags.Register("format", 311));
+			this.Format = new ReferenceAttribute(tag, tags.Register("format", 311));
 			this.Add(this.Format);
 			this.GroupingSeparator = new CharacterAttribute(tag, tags.Register("grouping-separator", 328));
 			this.Add(this.GroupingSeparator);

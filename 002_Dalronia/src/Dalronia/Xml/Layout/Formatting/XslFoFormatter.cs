@@ -2072,7 +2072,7 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 switch (attribute.Key.Id)
                 {
-                    case 2253:
+                    case 311:
                         format = attribute.Key.GetEffectiveValue(sequence, attribute.Value).ToString();
                         break;
                     case 2394:
