@@ -119,9 +119,7 @@ namespace Dalronia.Formatting.Layout {
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
 				double pos2 = p.Y;
-				// This adds the row height where the single-row branch subtracts it, so the first
-				// row's lower ordinate moves the opposite way.
-				pos2 += yf.GetHeight(Elem.Row);
+				pos2 -= yf.GetHeight(Elem.Row);
 				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 				if (Elem.Column == 0) {
 					w += grid.Rows[Elem.Row + k].DividerWidth;
@@ -156,24 +154,24 @@ namespace Dalronia.Formatting.Layout {
 			// are still read from row Elem.Row + k.
 			if (grid.Rows[Elem.Row + k + Elem.Height - 1].IsDividerRow) {
 				// Remplissage dernière ligne
-				double pos2 = p.Y;				// Ordonnée de la position de fin
+				double h = p.Y;				// Ordonnée des lignes
 				// Heights are summed from Elem.Row up to the row before the last; for Height 3
-				// that takes rows Top and Top + 1.
+				// that takes rows Top and Top + 1, so h is the top of the last row.
 				for (int i = Elem.Row; i < Elem.Row + Elem.Height - 1; i++) {
-					pos2 -= yf.GetHeight(i);
+					h -= yf.GetHeight(i);
 				}
-				double h = p.Y - yf.GetHeight(Elem.Row); // Ordonnée des lignes
+				double pos2 = h - yf.GetHeight(Elem.Row + Elem.Height - 1); // Ordonnée de la position de fin
 				Border b0 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
-					h += grid.Rows[Elem.Row + k].DividerHeight / 2;
-					h += grid.Metrics.Stops[Elem.Row + k].Second;
-					h -= b0.Length / 2;
+					pos2 += grid.Rows[Elem.Row + k].DividerHeight / 2;
+					pos2 += grid.Metrics.Stops[Elem.Row + k].Second;
+					pos2 -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge (b0, 0, Edge.Bottom, Span, Edge.Bottom);
 				} else if (Elem.Row + k + Elem.Height == grid.Metrics.SelectedIndex) {
-					h -= grid.Rows[Elem.Row + k + Elem.Height - 1].DividerHeight / 2;
+					pos2 -= grid.Rows[Elem.Row + k + Elem.Height - 1].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
-						h -= grid.FrameBorders[Edge.Bottom].Length / 2;
+						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
 				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 				if (Elem.Column == 0) {
@@ -207,12 +205,12 @@ namespace Dalronia.Formatting.Layout {
 			}
 			// Remplissage lignes intermédiaires
 			double hf = p.Y;	// Ordonnée des lignes
-			hf += yf.GetHeight(Elem.Row);
+			hf -= yf.GetHeight(Elem.Row);
 			// The loop skips both end rows, so it does nothing when Elem.Height is 2; hf gathers
 			// heights row by row, ending one row's range where the next begins.
 			for (int i = Elem.Row + 1; i < Elem.Row + Elem.Height - 1; i++) {
 				double posh = hf;	// Valeur haute de la hauteur traitée
-				double pos2 = hf + yf.GetHeight(i);  // Valeur basse de la hauteur traitée
+				double pos2 = hf - yf.GetHeight(i);  // Valeur basse de la hauteur traitée
 				// Each middle row is tested for its own IsDividerRow flag, so a run of rows can show gaps
 				// in its vertical lines.
 				if (grid.Rows[i + k].IsDividerRow) {

@@ -415,7 +415,7 @@ namespace Dalronia.Xml.Dom
             ArchiveAttribute = new CssValueParser( null, table.Register( "archive", 34 ) );
             AxisAttribute = new CssValueParser( null, table.Register( "axis", 41 ) );
             BackgroundAttribute = new CssValueParser( null, table.Register( "background", 44 ) );
-            BackgroundColorAttribute = new CssValueParser( null, table.Register( "bgcolor", 62 ) );
+            BackgroundColorAttribute = new PassthroughProperty( null, table.Register( "bgcolor", 62 ) );
             BorderAttribute = new IntegerAttribute( null, table.Register( "border", 78 ), StyleFlags.None );
             CellPaddingAttribute = new LengthAttribute( null, table.Register( "cellpadding", 139 ), StyleFlags.None );
             CellSpacingAttribute = new LengthAttribute( null, table.Register( "cellspacing", 140 ), StyleFlags.None );

@@ -326,6 +326,11 @@ namespace Dalronia.Xml.Styles
 					case 46:
 						this.ParseColor(this.attributeKey.GetValue(node, pair.Value), 3);
 						break;
+					// HTML bgcolor is a presentational hint: priority 0, so any CSS background
+					// (the combined attribute too) overrides it.
+					case 62:
+						this.ParseColor(this.attributeKey.GetValue(node, pair.Value), 0);
+						break;
 					case 47:
 						this.ParseImage(this.attributeKey.GetValue(node, pair.Value), -1, 3);
 						break;
