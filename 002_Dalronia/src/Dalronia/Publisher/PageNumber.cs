@@ -232,9 +232,9 @@ namespace Dalronia.Publisher {
 
 			private string BuildFormat(int digitCount) {
 				// One digit or fewer needs no padding, so the default "#" is kept and plainFlag is
-				// left unchanged.
+				// left unchanged; with a group size, "#,0" groups the digits without padding.
 				if (digitCount <= 1) {
-					return "#";
+					return numberFormat.NumberGroupSizes[0] > 0 ? "#,0" : "#";
 				}
 				
         plainFlag = false;
@@ -263,7 +263,10 @@ namespace Dalronia.Publisher {
 						formatString.Append('0');
 					}
 				}
-				return Utils.Invert(formatString).ToString();
+				// Padding no wider than one group gets no separator from the loop, so "#," is put
+				// in front to group the digits beyond the padding.
+				string pattern = Utils.Invert(formatString).ToString();
+				return numberFormat.NumberGroupSizes[0] > 0 && pattern.IndexOf(',') < 0 ? "#," + pattern : pattern;
 			}
 
 			/// <summary>

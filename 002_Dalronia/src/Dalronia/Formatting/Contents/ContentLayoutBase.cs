@@ -847,7 +847,9 @@ namespace Dalronia.Formatting.Contents
 				{
 					if (templateChanged)
 					{
+						// The last-page template takes the index of the page it replaces.
 						cursor = saved;
+						pageIndex--;
 						page = GetNextPage(cursor, pageNumber, out templateChanged, true);
 						hasMore = ResolveFlows(cursor, null, page, out forced);
 					}
@@ -1250,17 +1252,12 @@ namespace Dalronia.Formatting.Contents
 					template = GetResolvedPage(pageNumber, pageIndex, isLast, cursor.IsBlank, cursor.Section);
 
 					// Templates are compared for "this is the last page" against "it is not". When
-					// they differ, pageIndex is stepped back so the second GetNextPage call in
-					// LayoutSection receives the same index.
+					// they differ and the content ends on this page, LayoutSection steps pageIndex
+					// back so the second GetNextPage call receives the same index.
 					if (!isLast)
 					{
 						lastTemplate = GetResolvedPage(pageNumber, pageIndex, true, cursor.IsBlank, cursor.Section);
 						templateChanged = template != lastTemplate;
-
-						if (templateChanged)
-						{
-							pageIndex--;
-						}
 					}
 
 					page = new FlowDirection2(this, template.Region.ToBounds(new CellOffset(0, 0), Dimension.Default),

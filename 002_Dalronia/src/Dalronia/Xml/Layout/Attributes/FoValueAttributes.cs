@@ -58,7 +58,7 @@ namespace Dalronia.Xml.Layout.Attributes
 	}
 
 	/// <summary>
-	/// grouping-size: a number, or inherit (the digits between grouping separators of a page number).
+	/// grouping-size: an integer, or inherit (the digits between grouping separators of a page number).
 	/// </summary>
 	public class GroupingSizeAttribute : AttributeBase
 	{
@@ -69,7 +69,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadInherit(text, node) && !TryReadNumberOnly(text, node))
+			if (!TryReadInherit(text, node) && !TryReadInteger(text, node))
 			{
 				ReportInvalidValue(text, node, lineInfo, tree);
 			}

@@ -200,9 +200,9 @@ namespace Dalronia.Formatting.Contents
 			}
 
 			/// <summary>
-			/// A null condition matches any page. The order is the one XslFoFormatter passes
-			/// (isFirst, -, isOdd, -, isEven, isBlank); the second is taken as the last-page and the
-			/// fourth as the rest-page condition, the other page positions of XSL-FO.
+			/// A null condition matches any page. isFirst, isLast and isRest are the page positions of
+			/// XSL-FO (page-position "only" sets both isFirst and isLast), isOdd and isEven its
+			/// odd-or-even, isBlank its blank-or-not-blank.
 			/// </summary>
 			public void Add(bool? isFirst, bool? isLast, bool? isOdd, bool? isRest, bool? isEven, bool? isBlank, ContentPage page)
 			{

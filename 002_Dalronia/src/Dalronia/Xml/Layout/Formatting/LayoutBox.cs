@@ -228,7 +228,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					double length;
 					switch (item.Key.Id)
 					{
-						case 2978:
+						case 423: // leader-length
 							value = item.Key.GetEffectiveValue(this.Content2, item.Value);
 							if (value != null)
 							{
@@ -237,7 +237,7 @@ namespace Dalronia.Xml.Layout.Formatting
 								// leaves the default range in place.
 								if (length == length)
 								{
-									// The type 2978 length fixes min, optimum and max together,
+									// leader-length fixes min, optimum and max together,
 									// while the other three codes each set a single bound.
 									// Attributes apply in enumeration order, so a later entry
 									// overrides an earlier one.
@@ -248,7 +248,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							}
 
 							break;
-						case 2980:
+						case 425: // leader-length.minimum
 							value = item.Key.GetEffectiveValue(this.Content2, item.Value);
 							if (value != null)
 							{
@@ -260,7 +260,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							}
 
 							break;
-						case 2981:
+						case 426: // leader-length.optimum
 							value = item.Key.GetEffectiveValue(this.Content2, item.Value);
 							if (value != null)
 							{
@@ -272,7 +272,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							}
 
 							break;
-						case 2979:
+						case 424: // leader-length.maximum
 							value = item.Key.GetEffectiveValue(this.Content2, item.Value);
 							if (value != null)
 							{
@@ -2663,16 +2663,16 @@ namespace Dalronia.Xml.Layout.Formatting
 				{
 					switch (entry.Key.Id)
 					{
-						case 2990:
+						case 429: // left
 							ApplyPosition(element, content, entry, offsets, edges.Left);
 							break;
-						case 4455:
+						case 669: // right
 							ApplyPosition(element, content, entry, offsets, edges.Right);
 							break;
-						case 5613:
+						case 820: // top
 							ApplyPosition(element, content, entry, offsets, edges.Top);
 							break;
-						case 618:
+						case 127: // bottom
 							ApplyPosition(element, content, entry, offsets, edges.Bottom);
 							break;
 						default:

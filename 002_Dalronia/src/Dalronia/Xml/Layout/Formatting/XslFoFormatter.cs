@@ -194,10 +194,10 @@ namespace Dalronia.Xml.Layout.Formatting
             return int.MaxValue;
         }
 
-        private void GetPageConditions(FoElement element, out bool? isBlank, out bool? isOdd, out bool? isEven, out bool? isFirst)
+        private void GetPageConditions(FoElement element, out bool? isBlank, out bool? isOdd, out bool? isEven, out bool? isFirst, out bool? isLast, out bool? isRest)
         {
             // Conditions left null mean "any" (the codes are OddOrEvenAttribute's and ScopeAttribute's).
-            isBlank = isOdd = isEven = isFirst = null;
+            isBlank = isOdd = isEven = isFirst = isLast = isRest = null;
             switch (Names2.BlankOrNotBlank.GetEffectiveValue(element).Type)
             {
                 case 2:
@@ -218,11 +218,17 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             switch (Names2.PagePosition.GetEffectiveValue(element).Type)
             {
+                case 1:
+                    isFirst = isLast = true;
+                    break;
                 case 2:
                     isFirst = true;
                     break;
+                case 3:
+                    isLast = true;
+                    break;
                 case 4:
-                    isFirst = false;
+                    isRest = true;
                     break;
             }
         }
@@ -1092,7 +1098,7 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             // Absolute and fixed position take priority over float. For example, a position type
             // of 2 gives 3 whatever the float value.
-            switch (Names2.Position.GetEffectiveValue(node).Type)
+            switch (Names2.AbsolutePosition.GetEffectiveValue(node).Type)
             {
                 case 3:
                     return 4;
@@ -1474,9 +1480,9 @@ namespace Dalronia.Xml.Layout.Formatting
                             {
                                 if (alternative.Name.Id == 183 && TryGetMasterReference(alternative, pageMasters, out page)) // conditional-page-master-reference
                                 {
-                                    bool? isBlank, isOdd, isEven, isFirst;
-                                    GetPageConditions(alternative, out isBlank, out isOdd, out isEven, out isFirst);
-                                    alternatives.Add(isFirst, null, isOdd, null, isEven, isBlank, page);
+                                    bool? isBlank, isOdd, isEven, isFirst, isLast, isRest;
+                                    GetPageConditions(alternative, out isBlank, out isOdd, out isEven, out isFirst, out isLast, out isRest);
+                                    alternatives.Add(isFirst, isLast, isOdd, isRest, isEven, isBlank, page);
                                     count++;
                                 }
                             }
@@ -2075,13 +2081,13 @@ namespace Dalronia.Xml.Layout.Formatting
                     case 311:
                         format = attribute.Key.GetEffectiveValue(sequence, attribute.Value).ToString();
                         break;
-                    case 2394:
+                    case 328: // grouping-separator
                         groupingSeparator = attribute.Key.GetEffectiveValue(sequence, attribute.Value).ToString();
                         break;
-                    case 2395:
+                    case 329: // grouping-size
                         groupingSize = ((IntegerAttribute)attribute.Key.GetEffectiveValue(sequence, attribute.Value)).Value;
                         break;
-                    case 3019:
+                    case 438: // letter-value
                         // The value is read only so that it gets evaluated. It does not affect the
                         // generator.
                         _ = attribute.Key.GetEffectiveValue(sequence, attribute.Value).Type;
