@@ -150,6 +150,10 @@ namespace Dalronia.Formatting.Contents {
 				TableContent table = new TableContent();
 				ContentElement tableElement = new ContentElement(source, this, parent, table, kind, options);
 				LayoutTable(tableElement, table);
+				// A caption is laid out as a block just above its table.
+				if (table.Caption != null) {
+					nodes.Add(table.Caption);
+				}
 				// A table with no header, body or footer rows is left out of the tree entirely.
 				if (table.HeadEnd + table.BodyEnd + table.FootEnd == 0) {
 					return;
