@@ -604,7 +604,7 @@ namespace Dalronia.Xml.Dom
 
             fontStyleElements = new ElementBuilder[] { TeletypeElement, ItalicElement, BoldElement, BigElement, SmallElement, StrikeElement, StrikeThroughElement, UnderlineElement };
             phraseElements = new ElementBuilder[] { EmElement, StrongElement, DfnElement, CodeElement, SampleElement, KeyboardElement, VariableElement, CiteElement, AbbrElement, AcronymElement };
-            specialElements = new ElementBuilder[] { AnchorElement, ImageElement, AppletElement, ObjectElement, FontElement, BaseFontElement, BreakElement, ScriptElement, MapElement, QuoteElement, SubscriptElement, SuperscriptElement, SpanElement, BidiOverrideElement, InlineFrameElement };
+            specialElements = new ElementBuilder[] { AnchorElement, ImageElement, AppletElement, ObjectElement, FontElement, BaseFontElement, BreakElement, ScriptElement, MapElement, QuoteElement, SubscriptElement, SuperscriptElement, SpanElement, BidiOverrideElement, InlineFrameElement, InsElement, DelElement };
             formControlElements = new ElementBuilder[] { InputElement, SelectElement, TextAreaElement, LabelElement, ButtonElement };
             blockElements = new ElementBuilder[] { ParagraphElement, Heading1Element, Heading2Element, Heading3Element, Heading4Element, Heading5Element, Heading6Element, UnorderedListElement, OrderedListElement, DirElement, MenuElement, PreElement, DefinitionListElement, DivElement, CenterElement, NoScriptElement, NoFramesElement, BlockquoteElement, FormElement, IndexElement, RuleElement, TableElement, FieldsetElement, AddressElement };
 
@@ -616,7 +616,7 @@ namespace Dalronia.Xml.Dom
             BoldElement.AddContent( new object[] { TextContent, fontStyleElements, phraseElements, specialElements, formControlElements, NoScriptElement } );
             BidiOverrideElement.AddContent( new object[] { TextContent, fontStyleElements, phraseElements, specialElements, formControlElements, NoScriptElement } );
             BigElement.AddContent( new object[] { TextContent, fontStyleElements, phraseElements, specialElements, formControlElements, NoScriptElement } );
-            BlockquoteElement.AddContent( new object[] { ScriptElement, blockElements } );
+            BlockquoteElement.AddContent( new object[] { TextContent, ScriptElement, blockElements, fontStyleElements, phraseElements, specialElements, formControlElements } );
             BodyElement.AddContent( new object[] { InsElement, DelElement, blockElements, phraseElements, specialElements, TextContent } );
             ButtonElement.AddContent( new object[] { TextContent, blockElements, fontStyleElements, phraseElements, specialElements, formControlElements } );
             CaptionElement.AddContent( new object[] { TextContent, fontStyleElements, phraseElements, specialElements, formControlElements, NoScriptElement } );

@@ -239,7 +239,9 @@ namespace Dalronia.Xml.Formatting.Layout
 			alignment.Ascent = alignment.MaxAscent = alignment.TextAscent = font.Ascent2 * content.Width / font.UnitsPerEm;
 			alignment.LineSpacing  = content.Run.Element;
 
-			alignment.BaselineMode = ContentAlignment2.Baseline;
+			// A line-height other than normal stacks the line by its line spacing (half-leading above and below).
+			AttributeValue lineHeight = Schema.LineHeight.GetEffectiveValue( content.NearestSourceNode, null );
+			alignment.BaselineMode = lineHeight != null && lineHeight.Type != Dalronia.Xml.Css.Attributes.DisplayModeAttribute.Normal ? ContentAlignment2.Central : ContentAlignment2.Baseline;
 			alignment.Kind = ScaleMode.Block;
 			alignment.Direction = ContentDirection.LeftToRight;
 			alignment.BaselineOffset = alignment.Shift = -alignment.Metrics[ FontLocale.Baseline ];
@@ -422,8 +424,8 @@ namespace Dalronia.Xml.Formatting.Layout
 							break;
 						case ContentAlignment2.Central:
 
-							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Mode;
-							parent.Place( align, align.Ascent + offset, align.Descent + offset );
+							offset = ScaleCentered( align.LineSpacing, align.MaxAscent + align.MaxDescent ).Data.Mode;
+							parent.Place( align, align.MaxAscent + offset, align.MaxDescent + offset );
 							break;
 					}
 					break;

@@ -403,10 +403,10 @@ namespace Dalronia.Xml.Formatting.Layout
                         }
                         break;
                     case 128:
-                        Builder.Script = Dalronia.Text.HyphenKind.None;
+                        Builder.Script = Dalronia.Text.HyphenKind.Preserve;
                         break;
                     case 618:
-                        Builder.Script = Dalronia.Text.HyphenKind.None;
+                        Builder.Script = Dalronia.Text.HyphenKind.Preserve;
                         Builder.IsDecorationActive = false;
                         Builder.IsScriptActive = false;
                         Builder.Decoration = Dalronia.Text.LineBreakKind.None;
