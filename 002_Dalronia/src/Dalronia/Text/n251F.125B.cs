@@ -627,6 +627,9 @@ namespace Dalronia.Text {
 				CopyFont(other);
 				CopyWhiteSpace(other);
 				Capitalization = other.Capitalization;
+				// The text-decoration lines reach the text of descendants that set text properties
+				// of their own, as the box layout's TextStyle builder copies its flags (CopyStyle).
+				flags = other.flags;
 				// The pen is shared by reference, which matches Equals comparing pens by
 				// reference.
 				pen = other.pen;

@@ -886,10 +886,10 @@ public class PendingEntry
 
 			/// <summary>
 			/// Computes each enabled line's style, width, offset and colour. Lines that join are
-			/// added once across the whole margin, and the rest are added per segment through
-			/// PaintSegment.
+			/// added once across the whole margin and the spaces drawn before and after it (leading,
+			/// trailing), and the rest are added per segment through PaintSegment.
 			/// </summary>
-			public void PaintBorders(Dalronia.Text.TextBuffer buffer)
+			public void PaintBorders(Dalronia.Text.TextBuffer buffer, double leading, double trailing)
 			{
 				baseline = layout.Parent.Align.Baseline;
 
@@ -927,9 +927,9 @@ public class PendingEntry
 					if (style.TopJoins)
 					{
 						painter.AddTopLine(
-							start,
+							start - leading,
 							start + layout.Extents.ComputedMargins.GetSize(
-								layout.Span.Start),
+								layout.Span.Start) + trailing,
 							baseline+topOffset,
 							topStyle,
 							topWidth,
@@ -958,9 +958,9 @@ public class PendingEntry
 					if (style.LeftJoins)
 					{
 						painter.AddBottomLine(
-							start,
+							start - leading,
 							start + layout.Extents.ComputedMargins.GetSize(
-								layout.Span.End),
+								layout.Span.End) + trailing,
 							baseline+leftOffset,
 							leftStyle,
 							leftWidth,
@@ -986,9 +986,9 @@ public class PendingEntry
 					if (style.SuppressBottom)
 					{
 						painter.AddRightLine(
-							start,
+							start - leading,
 							start + layout.Extents.ComputedMargins.GetSize(
-								layout.Span.End),
+								layout.Span.End) + trailing,
 							baseline+bottomOffset,
 							bottomStyle,
 							bottomWidth,

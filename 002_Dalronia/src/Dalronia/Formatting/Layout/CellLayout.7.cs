@@ -617,10 +617,13 @@ namespace Dalronia.Formatting.Layout
 			FilteredCursor leadingWhitespaces = new FilteredCursor(content.End3.Clone());
 			Position point = this.Origin + Axes.ToPoint(this.Span.Start, this.Extents[this.Span.Start]);
 			double width = this.Extents.baseValues.GetSize(this.Span.End);
+			// The spaces before and after the text within the line, which its decoration lines run under.
+			double leading = 0d, trailing = 0d;
 			if (this.style.Host.Source.enabled)
 			{
-				point += Axes.ToPoint(this.Span.Start, (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset));
-				width += (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset);
+				leading = (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset);
+				point += Axes.ToPoint(this.Span.Start, leading);
+				width += leading;
 			}
 			else
 			{
@@ -669,7 +672,8 @@ namespace Dalronia.Formatting.Layout
 			}
 			else
 			{
-				width += (content.Extent[false, false].OwnInner ?? RangeUtil.EmptyData).GetLength(this.offset);
+				trailing = (content.Extent[false, false].OwnInner ?? RangeUtil.EmptyData).GetLength(this.offset);
+				width += trailing;
 			}
 			bool allHidden = true;
 			var index = position.Index;
@@ -697,7 +701,7 @@ namespace Dalronia.Formatting.Layout
 			TextCursor.SetHorizontalScale(this.GetData<double>(DataKey.HorizontalScale, 1d), position, leadingWhitespaces);
 			var graphic = this.style.Host.Source.DrawText(new TextRange(position, leadingWhitespaces), point.X, point.Y, this.Span.Progression);
 			graphic.Width = Math.Max(width, 0d);
-			this.PaintDecoration();
+			this.PaintDecoration(leading, trailing);
 		}
 
 		/// <summary>
@@ -778,12 +782,12 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		private void PaintDecoration()
+		private void PaintDecoration(double leading, double trailing)
 		{
 			BorderOptions paint = this.GetBorder();
 			if (paint == null) return;
 			if (!paint.HasAnyBorder()) return;
-			new BorderPainter(this, paint).PaintBorders(this.CurrentLine.Start4.Buffer);
+			new BorderPainter(this, paint).PaintBorders(this.CurrentLine.Start4.Buffer, leading, trailing);
 		}
 
 		public CellPlacement CellSpec

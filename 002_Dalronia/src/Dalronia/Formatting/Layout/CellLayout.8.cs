@@ -345,9 +345,24 @@ namespace Dalronia.Formatting.Layout
             }
         }
 
+        /// <summary>
+        /// The text-decoration lines of the content's text format: underline (Top), line-through
+        /// (Left) and overline (Bottom), as BorderPainter draws them; null when it has none.
+        /// </summary>
         public virtual BorderOptions GetBorder()
         {
-            return null;
+            if (Content2 == null)
+                return null;
+            TextMarkers lines = Content2.Run.Flags;
+            if ((lines & (TextMarkers.Underline | TextMarkers.LineThrough | TextMarkers.Overline)) == 0)
+                return null;
+            BorderOptions options = new BorderOptions();
+            options.TopEnabled = (lines & TextMarkers.Underline) != 0;
+            options.LeftEnabled = (lines & TextMarkers.LineThrough) != 0;
+            options.BottomEnabled = (lines & TextMarkers.Overline) != 0;
+            // The overline runs on under the spaces between words, as the other two lines do.
+            options.SuppressBottom = true;
+            return options;
         }
 
         /// <summary>

@@ -70,25 +70,36 @@ namespace Dalronia.Xml.Css.Attributes
 
 		/// <summary>
 		/// Without the 0x80 Depth bit the node is not considered, and the default is returned.
-		/// Otherwise an explicit value wins. Failing that, attribute 5908 is used only when its
-		/// Type is -1.
+		/// Otherwise an explicit value wins. Failing that, a vertical-align (854) keyword maps to
+		/// the edge or baseline it aligns to (top to before-edge, text-top to text-before-edge,
+		/// bottom to after-edge, text-bottom to text-after-edge, middle, central); a length is
+		/// returned as it is.
 		/// </summary>
 		public override ValueAttribute GetEffectiveValue(IXmlNode node)
 		{
 			if (node == null || (node.Depth & 0x80) == 0) return fallback;
 			ValueAttribute value = node.Attributes.Get(this);
 			if (value != null) return value;
-			ValueAttribute reference = node.Attributes.Get(5908);
+			ValueAttribute reference = node.Attributes.Get(854);
 			if (reference == null) return fallback;
 
-			if (reference.Type == -1) return reference;
+			switch (reference.Type)
+			{
+				case -1: return reference;
+				case 7: return keywords["before-edge"];
+				case 5: return keywords["text-before-edge"];
+				case 9: return keywords["central"];
+				case 2: return keywords["middle"];
+				case 8: return keywords["after-edge"];
+				case 6: return keywords["text-after-edge"];
+			}
 			return fallback;
 		}
 	}
 
 	/// <summary>
-	/// Dominant baseline, read from keywords only. Its effective value can come from attribute
-	/// 5908.
+	/// Dominant baseline, read from keywords only. Its effective value can come from
+	/// vertical-align (854).
 	/// </summary>
 	internal class DominantBaselineProperty : ValueListProperty
 	{
@@ -139,7 +150,7 @@ namespace Dalronia.Xml.Css.Attributes
 		}
 
 		/// <summary>
-		/// If there is no explicit value, the Type of attribute 5908 is mapped to a baseline
+		/// If there is no explicit value, the Type of vertical-align (854) is mapped to a baseline
 		/// keyword. For example, Type 9 gives central. Unlisted types fall to baseline.
 		/// </summary>
 		public override ValueAttribute GetEffectiveValue(IXmlNode node)
@@ -147,7 +158,7 @@ namespace Dalronia.Xml.Css.Attributes
 			if (node == null || (node.Depth & 0x80) == 0) return fallback;
 			ValueAttribute value = node.Attributes.Get(this);
 			if (value != null) return value;
-			ValueAttribute reference = node.Attributes.Get(5908);
+			ValueAttribute reference = node.Attributes.Get(854);
 			if (reference == null) return fallback;
 			
 			switch(reference.Type)
@@ -158,7 +169,7 @@ namespace Dalronia.Xml.Css.Attributes
 				case 2: return keywords["middle"];
 				case 8: return keywords["after-edge"];
 				case 6: return keywords["text-after-edge"];
-				case 10: return keywords["use-script"];
+				case 10: return keywords["baseline"];
 			}
 
 			return keywords["baseline"];
@@ -217,7 +228,7 @@ namespace Dalronia.Xml.Css.Attributes
 		    {
 		        case 3: return keywords["sub"];
 		        case 4: return keywords["super"];
-		        case 10: return keywords["auto"];
+		        case 10: return keywords["baseline"];
 		    }
 
 		    return keywords["baseline"];
