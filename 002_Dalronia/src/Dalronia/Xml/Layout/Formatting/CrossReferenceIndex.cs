@@ -30,12 +30,12 @@ namespace Dalronia.Xml.Layout.Formatting
         Dalronia.Collections.BoundsMap<Dalronia.Collections.BoundsMap<CrossReference>> referencesByContent = new Dalronia.Collections.BoundsMap<Dalronia.Collections.BoundsMap<CrossReference>>();
 
         /// <summary>
-        /// Registers the element's ID for the current page and for every enclosing placeholder content.
+        /// Registers the marker's class name for the current page and for every enclosing placeholder content.
         /// </summary>
         public void RegisterReference(FoElement element, XslFoFormatter formatter, Dalronia.Xml.Fo.XslFoSchema names, LayoutBox box, bool skipPrimary, bool skipFallback)
         {
-            // Elements without an effective ID are never registered.
-            IAttributeValue id = names.Id.GetEffectiveValue(element);
+            // Markers without a marker-class-name are never registered.
+            IAttributeValue id = names.MarkerClassName.GetEffectiveValue(element);
             if (id != null)
             {
                 Publisher.PageNumber pageNumber = formatter.CurrentPage.PageNumber;
@@ -82,22 +82,22 @@ namespace Dalronia.Xml.Layout.Formatting
         /// <param name="contentIndex">index of the current content</param>
 		public CrossReference Resolve(IXmlNode node, Dalronia.Xml.Fo.XslFoSchema names, int pageIndex, int contentIndex)
         {
-            // Node name codes pick the lookup: 4427 searches by page and 4430 searches by content;
-            // any other node yields null.
+            // Node name codes pick the lookup: retrieve-marker searches by page and
+            // retrieve-table-marker searches by content; any other node yields null.
             switch (node.Name.LocalName.Code)
             {
-                case 4427:
+                case 663: // retrieve-marker
                     return GetIDBackLink(node, names, pageIndex);
-                case 4430:
+                case 666: // retrieve-table-marker
                     return GetGoogleBackLink(node, names, pageIndex, contentIndex);
             }
             return null;
         }
 
-        // Finds a reference by ID among the registered pages
+        // Finds a marker by class name among the registered pages
 		private CrossReference GetIDBackLink(IXmlNode node, Dalronia.Xml.Fo.XslFoSchema names, int pageIndex)
 		{
-            IAttributeValue id = names.RefId.GetEffectiveValue(node);
+            IAttributeValue id = names.RetrieveClassName.GetEffectiveValue(node);
             if (id == null)
             {
                 return null;
@@ -108,29 +108,18 @@ namespace Dalronia.Xml.Layout.Formatting
 
             List<CrossReference> candidates = new List<CrossReference>();
 
-            // Type 1 limits the search to the current page, while types 2 and 3 search all pages
-            // in map order. Any other type finds no candidates, and a null scope value throws
-            // here.
+            // Every boundary (page 1, page-sequence 2, document 3) searches the current page
+            // first; types 2 and 3 go back to earlier pages below. Any other type finds no
+            // candidates, and a null scope value throws here.
             switch (match.Type)
             {
                 case 1:
+                case 2:
+                case 3:
                     Dalronia.Collections.BoundsMap<CrossReference> pageReferences = referencesByPage.Get(pageIndex);
                     if (pageReferences != null)
                     {
                         foreach (CrossReference reference in pageReferences.Values)
-                        {
-                            if (string.Equals(reference.Value, name))
-                            {
-                                candidates.Add(reference);
-                            }
-                        }
-                    }
-                    break;
-                case 2:
-                case 3:
-                    foreach (Dalronia.Collections.BoundsMap<CrossReference> references in referencesByPage.Values)
-                    {
-                        foreach (CrossReference reference in references.Values)
                         {
                             if (string.Equals(reference.Value, name))
                             {
@@ -182,13 +171,33 @@ namespace Dalronia.Xml.Layout.Formatting
                     }
                     break;
             }
+            // With no qualifying marker on the current page, a page-sequence or document boundary
+            // takes the last marker of the nearest earlier page that holds one.
+            if (relative == null && (match.Type == 2 || match.Type == 3))
+            {
+                int nearest = int.MinValue;
+                foreach (KeyValuePair<int, Dalronia.Collections.BoundsMap<CrossReference>> page in referencesByPage)
+                {
+                    if (page.Key < pageIndex && page.Key > nearest)
+                    {
+                        foreach (CrossReference reference in page.Value.Values)
+                        {
+                            if (string.Equals(reference.Value, name))
+                            {
+                                nearest = page.Key;
+                                relative = reference;
+                            }
+                        }
+                    }
+                }
+            }
             return relative;
 		}
 
-        // Finds a reference by ID among the registered contents
+        // Finds a marker by class name among the registered contents
         private CrossReference GetGoogleBackLink(IXmlNode node, Dalronia.Xml.Fo.XslFoSchema names, int pageIndex, int contentIndex)
         {
-            IAttributeValue id = names.RefId.GetEffectiveValue(node);
+            IAttributeValue id = names.RetrieveClassName.GetEffectiveValue(node);
             // Only plain string IDs are matched; other value kinds return null.
             if (id == null || !(id is StringAttribute))
             {
@@ -319,14 +328,14 @@ namespace Dalronia.Xml.Layout.Formatting
             return list;
         }
 		/// <summary>
-		/// Returns the Id of the nearest element, counting itself, whose source name key is 5310,
+		/// Returns the Id of the nearest element, counting itself, whose source is a table,
 		/// or -1 when there is none.
 		/// </summary>
 		public static System.Int32 FindAncestorIndex(ContentElement element)
 		{
 			for (ContentElement contextonak = element; contextonak != null; contextonak = contextonak.Parent3)
 			{
-				if (contextonak.SourceNode.Name.Key == 5310)
+				if (contextonak.SourceNode.Name.Key == 780) // table
 				{
 					return contextonak.Id;
 				}

@@ -2611,7 +2611,9 @@ namespace Dalronia.Xml.Layout.Formatting
 				origin.X = 0;
 				origin.Y = 0;
 
-				offsets[Side.Top] = (verticalFrame.Offsets.content.GetSize(Side.Top) - this.Offsets.MarginBox.GetSize(this.Edges.Top));
+				// The body stands on the frame's bottom: with only its bottom offset fixed,
+				// ArrangeContent keeps that edge in place once the body's height is known.
+				offsets[Side.Bottom] = 0;
 				offsets[Side.Left] = 0;
 
 				BoundsMap<EdgeValues> shifts = this.GetParent(Dalronia.Formatting.Layout.ContentKind.Ancestor).GetData<BoundsMap<EdgeValues>>(DataKeys.Shifts, null);
@@ -2619,10 +2621,10 @@ namespace Dalronia.Xml.Layout.Formatting
 				{
 					foreach (KeyValuePair<int, EdgeValues> entry in shifts)
 					{
-						// Shifts recorded for content with a higher id reduce the top offset.
+						// Shifts recorded for content with a higher id raise the bottom offset.
 						if (entry.Key > this.Content2.Id)
 						{
-							offsets[Side.Top] -= entry.Value.GetSize(Side.Top);
+							offsets[Side.Bottom] += entry.Value.GetSize(Side.Top);
 						}
 					}
 				}

@@ -2577,13 +2577,13 @@ namespace Dalronia.Xml.Layout.Formatting
                         state = new ContentState(node, false, false, true);
                         return;
                     }
-                case 2230:
+                case 304: // footnote
                     kind = ContentKind.Group;
                     isLeaf = true;
                     state = ContentState.Closed;
                     IsPreliminary = true;
                     return;
-                case 2231:
+                case 305: // footnote-body
                     if (ReferenceEquals(parent.SourceNode, node))
                     {
                         isLeaf = false;
@@ -2597,7 +2597,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     kind = ContentKind.Group;
                     state = new ContentState(node, false, false, true);
                     return;
-                case 3252:
+                case 468: // marker
                     {
                         kind = ContentKind.Group;
                         isDeferred = true;
@@ -2605,13 +2605,13 @@ namespace Dalronia.Xml.Layout.Formatting
                         state = ContentState.Skipped;
 
                         var isFirstOpen = true;
-                        // The nearest open ancestor owns the footnote, and every ancestor is
-                        // flagged as having one.
+                        // The nearest open ancestor owns the marker (its box registers it when
+                        // placed), and every ancestor is flagged as having one.
                         for (var ancestor = parent; ancestor != null; ancestor = ancestor.Parent3)
                         {
                             if (ancestor.SourceNode != null)
                             {
-                                ((FoElement)ancestor.SourceNode).Flags |= FoElementFlags.HasFootnote;
+                                ((FoElement)ancestor.SourceNode).Flags |= FoElementFlags.HasMarker;
                             }
 
                             if (isFirstOpen && ancestor.Style.IsOpen)
@@ -2620,18 +2620,18 @@ namespace Dalronia.Xml.Layout.Formatting
                                 if (ancestor.SourceNode != null)
                                 {
                                     var owner = (Dalronia.Xml.Document.Elements.FoElement)ancestor.SourceNode;
-                                    if (owner.Footnotes == null)
+                                    if (owner.LinkedElements == null)
                                     {
-                                        owner.Footnotes = new List<FoElement>();
+                                        owner.LinkedElements = new List<FoElement>();
                                     }
-                                    owner.Footnotes.Add((FoElement)node);
+                                    owner.LinkedElements.Add((FoElement)node);
                                 }
                             }
                         }
                         return;
                     }
-                case 4427:
-                case 4430:
+                case 663: // retrieve-marker
+                case 666: // retrieve-table-marker
                     {
                         kind = ContentKind.Group;
                         // Before any page exists, retrieve-marker elements are deferred and force
@@ -3121,7 +3121,7 @@ namespace Dalronia.Xml.Layout.Formatting
         public override bool IsSpecial(ContentElement element)
         {
             // This identifies the elements that LayoutBox lays out as floating containers.
-            return element != null && element.SourceNode != null && element.SourceNode.Name.LocalName.Code == 2231;
+            return element != null && element.SourceNode != null && element.SourceNode.Name.LocalName.Code == 305; // footnote-body
         }
 
         #region Log
