@@ -531,7 +531,8 @@ namespace Dalronia {
 				if (IsEmpty) { Set(other); return; }
 				if (IsNegated) {
 					TrueTrue = other.TrueTrue;
-					TrueFalse = other.TrueFalse;
+					// A value dropped only at the second edge still counts at the first.
+					TrueFalse = Data.Merge(TrueFalse, other.TrueFalse);
 					if (other.FalseTrue == other.FalseFalse) {
 						FalseTrue = FalseFalse = Data.Merge(FalseFalse, other.FalseFalse);
 					} else {

@@ -142,16 +142,17 @@ namespace Dalronia.Formatting.Layout
 		[Dalronia.n35D0.Tracked]
 		protected internal virtual RangeUtil CreateSpacing(double size)
 		{
-			// Start and center alignment allow stretch only on the low side and end alignment only on
-			// the high side; any other alignment allows both. The flags are swapped when this area does
-			// not end on the page's end edge.
+			// The run's white-space treatment decides at which line edge a word space drops out: a
+			// preserved space and one ignored before a line feed only at the end, one ignored after a
+			// line feed only at the start, any other at both. The flags are swapped when this area
+			// does not end on the page's end edge.
 			bool highDepth, lowDepth;
-			switch (this.Content2.Run.Variant)
+			switch (this.Content2.Run.Decoration)
 			{
-				case (TextAlignment2.Start2):
-				case (TextAlignment2.Center2): highDepth = false; lowDepth = true; break;
+				case (LineBreakKind.Preserve):
+				case (LineBreakKind.IgnoreBeforeSeparator): highDepth = false; lowDepth = true; break;
 
-				case (TextAlignment2.End2): highDepth = true; lowDepth = false; break;
+				case (LineBreakKind.IgnoreAfterSeparator): highDepth = true; lowDepth = false; break;
 				default: highDepth = lowDepth = true; break;
 			}
 			if (this.Span.End != this.GetPage().Span.End)

@@ -409,7 +409,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         Builder.Script = Dalronia.Text.HyphenKind.Preserve;
                         Builder.IsDecorationActive = false;
                         Builder.IsScriptActive = false;
-                        Builder.Decoration = Dalronia.Text.LineBreakKind.None;
+                        Builder.Decoration = Dalronia.Text.LineBreakKind.Preserve;
                         break;
                 }
             }
