@@ -18,7 +18,6 @@ namespace Dalronia.Text {
 		private TextMarkers flags;
 		private double spacing = double.NaN;
 		private bool isAutoLeading = true;
-		private TextAlignment2 variant;
 	
 		private TextFormat(Layout2.SimpleFuzzy element, Dalronia.Fonts.FontSpec font) {
 			this.element = element;
@@ -48,19 +47,8 @@ namespace Dalronia.Text {
 			this.element = element;
 			pen = val.pen;
 			flags = val.flags;
-			variant = val.variant;
 		}
 	
-		/// <summary>
-		/// The text alignment of the run (the twin of TextStyle.Variant), which decides on which side
-		/// a word space may stretch. No builder of this format sets it yet, so it stays None.
-		/// </summary>
-		internal TextAlignment2 Variant {
-			get {
-				return variant;
-			}
-		}
-
 		public CharacterGroup Paint {
 			get {
 				return pen;
