@@ -137,10 +137,6 @@ namespace Dalronia.Xml.Fo
 		// score-spaces under the name the FO block's text decoration reads it by (its gen-B twin, Xml/Formatting/LayoutBox.cs
 		// GetBorder, clears the same three flags on score-spaces="true").
 		internal CssValueParser BorderConditionality { get { return ScoreSpaces; } }
-		// page-number-treatment under the name XslFoFormatter.Flags reads for its deferred element 2120 (a judgement: the
-		// schema's only "-treatment" property of the deferred index elements; no twin names it). Its initial no-link keeps
-		// the element deferred; link (1) builds it at once.
-		internal CssValueParser Treatment { get { return PageNumberTreatment; } }
 		internal readonly CssValueParser Character;
 		internal readonly CssValueParser LetterSpacing;
 		internal readonly CssValueParser LetterSpacingMinimum;

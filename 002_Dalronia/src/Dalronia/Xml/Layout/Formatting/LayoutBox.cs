@@ -1125,7 +1125,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					case 587: // page-number
 					case 588: // page-number-citation
 					case 589: // page-number-citation-last
-					case 4589:
+					case 686: // scaling-value-citation
 						spec.ComputedColumn = float.PositiveInfinity;
 						spec.ComputedPage = float.PositiveInfinity;
 						break;

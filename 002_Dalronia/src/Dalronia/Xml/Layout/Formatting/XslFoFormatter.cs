@@ -2521,8 +2521,8 @@ namespace Dalronia.Xml.Layout.Formatting
                     state = ContentState.Closed;
                     FillPageNumber(node, FindReferencedElement(node));
                     return;
-                case 2160:
-                case 2161:
+                case 287: // folio-prefix
+                case 288: // folio-suffix
                     if (allowClosed)
                     {
                         kind = ContentKind.Group;
@@ -2554,7 +2554,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     isLeaf = false;
                     state = ContentState.Open;
                     return;
-                case 2120:
+                case 295: // float
                     {
                         // The element is first deferred with itself as the state's node. When it
                         // is built again under that state, the parent's source node is cleared so
@@ -2567,10 +2567,10 @@ namespace Dalronia.Xml.Layout.Formatting
                             parent.SourceNode = null;
                             return;
                         }
-                        var treatment = Names2.Treatment.GetEffectiveValue(node).Type;
-                        // Treatment types 1 and 8 inline the content at once. Every other
-                        // treatment defers it.
-                        if (treatment == 1 || treatment == 8)
+                        var side = Names2.Float.GetEffectiveValue(node).Type;
+                        // float="before" (1) and "none" (8) build the content at once. Every
+                        // other side defers it.
+                        if (side == 1 || side == 8)
                         {
                             isLeaf = false;
                             kind = ContentKind.Group;
@@ -2712,7 +2712,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             case 587: // page-number
                             case 588: // page-number-citation
                             case 589: // page-number-citation-last
-                            case 4589:
+                            case 686: // scaling-value-citation
                                 state = ContentState.Closed;
                                 isLeaf = true;
                                 break;
@@ -2738,7 +2738,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     state = ContentState.Closed;
                     isLeaf = true;
                     return;
-                case 4589:
+                case 686: // scaling-value-citation
                     if (!isDirty)
                     {
                         IsPreliminary = true;
@@ -2796,14 +2796,14 @@ namespace Dalronia.Xml.Layout.Formatting
 
                 foreach (var child in sequence.Children)
                 {
-                    if (child.Name.Id == 2160)
+                    if (child.Name.Id == 287) // folio-prefix
                     {
                         if (prefix == null)
                         {
                             prefix = child;
                         }
                     }
-                    else if (child.Name.Id == 2161)
+                    else if (child.Name.Id == 288) // folio-suffix
                     {
                         if (suffix == null)
                         {
