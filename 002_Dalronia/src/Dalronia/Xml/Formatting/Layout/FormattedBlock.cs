@@ -93,11 +93,16 @@ namespace Dalronia.Xml.Formatting.Layout
 		internal override DecorationNode BuildStyleBox()
 		{
 			TableFormatter formatter = (TableFormatter) this.style;
-			if( formatter.decorationBuilder.Apply( xmlSource ) )
+			DecorationNode box = formatter.decorationBuilder.Apply( xmlSource ) ? formatter.decorationBuilder.Create() : null;
+			// A cell that paints no background of its own shows its row's: the cell's content
+			// parent is the row's element (TableFormatter.AddRow).
+			ContentElement row = Content2 != null ? Content2.ParentElement : null;
+			if( ( box == null || ( box.Color == null || box.Color.Alpha == 0d ) && box.LayerCount == 0 ) && row != null && row.SourceNode != null
+				&& row.SourceNode.Name.LocalName.Id == 821/* tr */ && formatter.decorationBuilder.Apply( row.SourceNode ) )
 			{
 				return formatter.decorationBuilder.Create();
 			}
-			return null;
+			return box;
 		}
 
 		protected internal override void ResetColor()
