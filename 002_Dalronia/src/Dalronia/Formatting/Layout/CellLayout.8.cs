@@ -634,6 +634,28 @@ namespace Dalronia.Formatting.Layout
                     {
                         ResolveImageAxes(values, state);
                     }
+                    else if (Content2 != null && Content2.SourceNode != null && Content2.ParentElement != null && Content2.SourceNode.Parent != Content2.ParentElement.SourceNode)
+                    {
+                        // A table caption stands in the list just before its table
+                        // (ContentFormatter.BuildNodes) and is as wide as the table: an area of the
+                        // table works the width out, and the table content keeps it for the table.
+                        List<Dalronia.Formatting.Contents.ContentElement> siblings = Content2.ParentElement.Children2 as List<Dalronia.Formatting.Contents.ContentElement>;
+                        int next = siblings == null ? -1 : siblings.IndexOf(Content2) + 1;
+                        if (next > 0 && next < siblings.Count && siblings[next].Children2 is Dalronia.Formatting.Contents.TableContent && ((Dalronia.Formatting.Contents.TableContent)siblings[next].Children2).Caption == Content2)
+                        {
+                            Dalronia.Formatting.Contents.TableContent content = (Dalronia.Formatting.Contents.TableContent)siblings[next].Children2;
+                            CellLayout table = siblings[next].Tree.BuildLayout(siblings[next], Parent, state, siblings[next].CreatePosition(null, state), ElementKind.Fixed);
+                            table.ResolveEndPosition(values, state);
+                            // A caption word wider than the table widens the table to it.
+                            double minimum = MeasureExtent(LayoutAction.Measure, true, double.PositiveInfinity);
+                            if (minimum > values[Span.End].Value)
+                            {
+                                content.Width = new Dalronia.Xml.Attributes.NumberAttribute(minimum, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+                                content.TableLayoutContentData.Samples = null;
+                                table.ResolveEndPosition(values, state);
+                            }
+                        }
+                    }
                 }
             }
 

@@ -1745,6 +1745,12 @@ namespace Dalronia.Xml.Formatting.Layout
 				return;
 			}
 
+			// A table caption, as wide as its table (CellLayout.RefreshLayout), stands where its
+			// table does.
+			if( node.Name.Code == 135 && node.Parent != null && node.Parent.Name.Code == 780 )
+			{
+				node = node.Parent;
+			}
 			AttributeValue textAlign = Schema.TextAlign.GetEffectiveValue( node.Parent );
 			AttributeValue align = node.Attributes.Get( 16 ); // "align"
 			AttributeValue floatValue = Schema.Float.GetEffectiveValue( node );

@@ -1461,6 +1461,15 @@ namespace Dalronia.Xml.Formatting.Layout
                         BuildNodes(child, table, builtNodes, false);
                         content.Caption = builtNodes[builtNodes.Count - 1];
                         builtNodes.RemoveAt(builtNodes.Count - 1);
+                        // The table's top margin stands above its caption.
+                        foreach (Dalronia.Xml.AttributeFactory margin in new Dalronia.Xml.AttributeFactory[] { registry.DefaultMarginTop, registry.MarginTop })
+                        {
+                            if (table.Attributes.Get(margin) != null)
+                            {
+                                child.Attributes[margin] = table.Attributes.Get(margin);
+                                table.Attributes.Remove(margin);
+                            }
+                        }
                         break;
                     case 815/* tbody */:
                         body = child;
