@@ -889,9 +889,19 @@ namespace Dalronia.Text {
 			private void ApplyLineMetrics(Dalronia.Xml.IAttribute top, Dalronia.Xml.IAttribute middle, Dalronia.Xml.IAttribute bottom, Dalronia.Xml.IXmlNode node, Dalronia.Xml.AttributeFactory factory) {
 				Layout2.Data.TriangularBuilder metrics = Element.Data;
 				if (top == null && middle == null && bottom == null) {
-					// With no line metric given, all three parts get lineHeight times Size, for
-					// example 1.2 × 10 = 12 for a 10-unit font.
-					metrics.Set(lineHeight * Size, true, true, true, 1);
+					// With no line metric given the nearest ancestor's line-height is inherited: a
+					// number times Size, a length as the parent computed it. With none, or normal,
+					// all three parts get lineHeight times Size, for example 1.2 × 10 = 12.
+					Dalronia.Xml.IAttribute ancestor = null;
+					for (Dalronia.Xml.IXmlNode parent = node.Parent; parent != null && ancestor == null; parent = parent.Parent)
+						ancestor = parent.Attributes == null ? null : parent.Attributes.Get(443);
+					Dalronia.Xml.Attributes.NumberAttribute number = ancestor as Dalronia.Xml.Attributes.NumberAttribute;
+					if (number != null && number.Unit == Dalronia.Xml.Attributes.AttributeKind.None)
+						metrics.Set(number.Number * Size, true, true, true, 1);
+					else if (ancestor != null && ancestor.Type == -1)
+						Element.Set(ParentFormat.element, 0);
+					else
+						metrics.Set(lineHeight * Size, true, true, true, 1);
 					return;
 				}
 				bool replan = false;

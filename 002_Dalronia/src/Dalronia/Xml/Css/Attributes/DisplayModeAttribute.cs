@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Accepts a single number or the keyword inherit or normal. Any accepted value then sets flag
-  /// bit 4 on the node.
+  /// bit 4 on the node. A node without a value takes its parent's.
   /// </summary>
   public class DisplayModeAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
@@ -19,6 +19,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public DisplayModeAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag) {
 		}
+
+		public override bool Inherited => true;
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
       // The number is tried first, so the keywords are read only when it fails.
