@@ -20,7 +20,9 @@ namespace Dalronia.Xml.Css.Attributes
 			: base(tag, parentTag) {
 		}
 
-		public override bool Inherited => true;
+		public override bool Inherited {
+			get { return true; }
+		}
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
       // The number is tried first, so the keywords are read only when it fails.
