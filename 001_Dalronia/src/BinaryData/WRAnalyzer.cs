@@ -232,7 +232,7 @@ namespace Dalronia.BinaryData
 
 					for (int j = i + 1; j < children.Count; j++)
 					{
-						if (AreEquivalent(children[i], children[j]))
+						if (AreEquivalent(children[i], children[j]) && children[j].SelectSingleNode("w:instrText", namespaceManager) == null)
 						{
 							mergedText.Append(GetRunText(children[j]));
 							children[j].ParentNode.RemoveChild(children[j]);
@@ -264,8 +264,8 @@ namespace Dalronia.BinaryData
 		}
 
 		/// <summary>
-		/// Joins all w:t text of the run with the given text into the first w:t; the elements
-		/// holding the other w:t nodes are removed.
+		/// Joins all w:t text of the run with the given text into the first w:t; the other w:t
+		/// nodes are removed from the run.
 		/// </summary>
 		private void AppendText(XmlNode run, string text)
 		{
@@ -283,7 +283,7 @@ namespace Dalronia.BinaryData
 					builder.Append(textNode.InnerText);
 					if (!isFirst)
 					{
-						textNode.ParentNode.ParentNode.RemoveChild(textNode.ParentNode);
+						textNode.ParentNode.RemoveChild(textNode);
 					}
 					else
 					{
