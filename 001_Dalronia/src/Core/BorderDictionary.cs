@@ -46,7 +46,7 @@ namespace Dalronia.Core
      
                 double[] d=new double[a.Count];         // create the dash field
                 for(int i=0;i<a.Count;i++)
-                d[i]=(a[i] as PdfReal).n02AE;
+                d[i]=(a[i] as PdfNumber).n02AE;
                 return d;
             }
 			set
