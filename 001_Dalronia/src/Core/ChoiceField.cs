@@ -7,8 +7,8 @@ namespace Dalronia.Core
         public static ChoiceField Create(PdfDictionary dictionary)
         {
             dictionary["FT"] = PdfObjectFactory.n0336("Ch");
-            // 0x40000 is the multi-select bit in Ff. Existing flags are replaced.
-            dictionary["Ff"] = PdfObjectFactory.n033B((long) 0x40000L);
+            // 0x200000 is the multi-select bit in Ff. Existing flags are replaced.
+            dictionary["Ff"] = PdfObjectFactory.n033B((long) 0x200000L);
             return new ChoiceField(dictionary);
         }
 
@@ -75,14 +75,13 @@ namespace Dalronia.Core
                 {
                     return this.selectedItems;
                 }
-                // The view is built only when V is a dictionary. String or array values read as
-                // null.
-                PdfDictionary n = this.n0318["V"] as PdfDictionary;
-                if (n == null)
+                // The view is built over the field dictionary when V is present. A missing value
+                // reads as null.
+                if (this.n0318["V"] == null)
                 {
                     return null;
                 }
-                this.selectedItems = new ArrayView(n, "V", true);
+                this.selectedItems = new ArrayView(this.n0318, "V", true);
                 return this.selectedItems;
             }
             set
