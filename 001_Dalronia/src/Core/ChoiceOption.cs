@@ -7,7 +7,11 @@ namespace Dalronia.Core
     {
         public static PdfWrapper Factory(PdfDirectObject obj)
         {
-            return new ChoiceOption(obj as PdfArray);
+            return new ChoiceOption(obj);
+        }
+
+        private ChoiceOption(PdfDirectObject obj) : base(obj)
+        {
         }
 
         /// <summary>
@@ -48,8 +52,11 @@ namespace Dalronia.Core
         {
             get
             {
-                // ExportValue and Text assume a two-element array of strings. A plain-string
-                // option throws here.
+                // A plain-string option is both the export value and the text.
+                if ((this.n02A4 as PdfString) != null)
+                {
+                    return (this.n02A4 as PdfString).Value;
+                }
                 return (((this.n02A4 as PdfArray)[0] as PdfString).Value);
             }
             set
@@ -62,6 +69,10 @@ namespace Dalronia.Core
         {
             get
             {
+                if ((this.n02A4 as PdfString) != null)
+                {
+                    return (this.n02A4 as PdfString).Value;
+                }
                 return (((this.n02A4 as PdfArray)[1] as PdfString).Value);
             }
             set
