@@ -111,6 +111,7 @@ namespace Dalronia.Core
 		    {
                 // The value must not be null, because its dictionary is stored directly.
                 n0318["BE"]=value.Dictionary;
+                borderEffect=value;
             }
         }
 
