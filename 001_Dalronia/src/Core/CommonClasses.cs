@@ -397,7 +397,7 @@ namespace Dalronia.Core
 				{
 					return Slot.Inherited;
 				}
-				else if((poster as Dalronia.Core.PdfBoolean).Value == true)
+				else if(poster is Dalronia.Core.PdfStream || (poster as Dalronia.Core.PdfBoolean).Value == true)
 				{
 					return Slot.Shown;
 				}
