@@ -114,6 +114,7 @@ namespace Dalronia.Core
                 // count.
                 int currentRead = (int)(this.streams[this.streamIndex].Length - (this.globalPos - this.localPos));
                 if (totalRead + currentRead > count) currentRead = count - totalRead;
+                this.streams[this.streamIndex].Position = this.globalPos - this.localPos;
                 // A short read from an inner stream throws instead of returning fewer bytes.
                 if (this.streams[this.streamIndex].Read(buffer, bufferPos, currentRead) != currentRead)
                 {
@@ -121,8 +122,12 @@ namespace Dalronia.Core
                 }
                 totalRead += currentRead;
                 bufferPos += currentRead;
-                this.localPos += this.streams[this.streamIndex].Length;
-                this.streamIndex++;
+                this.globalPos += currentRead;
+                if (this.globalPos - this.localPos == this.streams[this.streamIndex].Length)
+                {
+                    this.localPos += this.streams[this.streamIndex].Length;
+                    this.streamIndex++;
+                }
             }
             return totalRead;
         }
