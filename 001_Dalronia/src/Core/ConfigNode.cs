@@ -307,7 +307,7 @@ namespace Dalronia.Core
                     if(kind == 0 || kind == readKind)
                     {
                         kind = readKind;
-                        elementName = reader.GetAttribute("name");
+                        elementName = reader.GetAttribute("name") ?? string.Empty;
                         elementValue = reader.GetAttribute("value");
                         // The name and value attributes are stored in their own fields. Every
                         // other attribute is kept by its registered id so that it can be written
