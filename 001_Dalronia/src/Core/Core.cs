@@ -316,7 +316,7 @@ namespace Dalronia.Core {
 		}
 		public static SoftwareIdentifier Create( bool register, string identifier ) {
 			PdfDictionary dict = PdfObjectFactory.CreateDictionary();
-			dict[ "U" ] = PdfObjectFactory.CreateName(identifier);
+			dict[ "U" ] = PdfObjectFactory.CreateString(identifier);
 			if ( register ) PdfObjectFactory.AddToCache( dict );
 			return new SoftwareIdentifier( dict );
 		}
