@@ -91,6 +91,8 @@ namespace Dalronia.Core
                 // Setting width or height before the other creates the array, and the array is
                 // stored again on every write.
                 if (this.dimensions == null)
+                    this.dimensions = this.Dictionary["IncludedImageDimensions"] as PdfArray;
+                if (this.dimensions == null)
                     this.dimensions = PdfObjectFactory.CreateArray(2);
                 this.dimensions[0] = (PdfBaseObject)PdfObjectFactory.CreateReal(value);
                 this.Dictionary["IncludedImageDimensions"] = (PdfBaseObject)this.dimensions;
@@ -110,6 +112,8 @@ namespace Dalronia.Core
             }
             set
             {
+                if (this.dimensions == null)
+                    this.dimensions = this.Dictionary["IncludedImageDimensions"] as PdfArray;
                 if (this.dimensions == null)
                     this.dimensions = PdfObjectFactory.CreateArray(2);
                 this.dimensions[1] = (PdfBaseObject)PdfObjectFactory.CreateReal(value);
