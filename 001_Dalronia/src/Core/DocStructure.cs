@@ -174,11 +174,11 @@ namespace Dalronia.Core
 		{
 			private ResourceListBase owner;
 
-			private int position;
+			private int position = -1;
 
 			internal ResourceEnumerator(ResourceListBase list){ owner = list; }
 
-			public void Reset(){ position = 0;}
+			public void Reset(){ position = -1;}
 
 			public object Current
 			{
@@ -235,7 +235,12 @@ namespace Dalronia.Core
 		public PdfQuadrilateral this[int index]
 		{
 			get{return Dalronia.Core.Resources.Get(elements[index], typeof(PdfQuadrilateral)) as PdfQuadrilateral;}
-			set{elements[index] = value.DirectObject;}
+			set
+			{
+				elements[index] = value.DirectObject;
+				for (int j = 0; j < 8; ++j)
+					items[index * 8 + j] = ((PdfArray)value.DirectObject)[j];
+			}
 		}
 
 		public void Add(PdfQuadrilateral value) { AddItem(value); }
@@ -814,7 +819,7 @@ namespace Dalronia.Core
 				// A cached function is returned only while the dictionary has no entry for the
 				// name. Whenever an entry is present, it is loaded again, through the document's
 				// resources if the dictionary belongs to one.
-				if (cache[index] == null || functions[index] != null)
+				if (functions[index] != null)
 					if (functions.Document == null) cache[index] = PdfFunctionFactory.Factory(functions[index].DirectObject);
 					else cache[index] = functions.Document.Resources[functions[index], typeof(global::PdfFunction)];
 				return (global::PdfFunction)cache[index];
@@ -846,6 +851,8 @@ namespace Dalronia.Core
 
 		public System.Collections.IEnumerator GetEnumerator()
 		{
+			if (functions == null)
+				return new System.Collections.ArrayList().GetEnumerator();
 			return functions.GetEnumerator();
 		}
 
