@@ -744,7 +744,7 @@ namespace Dalronia.Core
 											newDest[parts] = m_doc.n0369(oldDest[parts, false], new Document.n3F7E(MapObject));
 
 										// Redo the link.
-										annDict["Dest"] = newDest;
+										annDict[key] = newDest;
 									}
 								}
 							}
