@@ -31,7 +31,7 @@ namespace Dalronia.Core {
 		/// <param name="type">Error type.</param>
 		/// <param name="reader">Reader positioned at the error source.</param>
 		/// <param name="lineInfo">Line information of the error source.</param>
-		public Error(string message, string type, XmlReader reader, IXmlLineInfo lineInfo) {
+		public Error(string message, string type, XmlReader reader, IXmlLineInfo lineInfo) : base(message) {
 			messageText = message;
 			errorType = type;
 			// Line information is looked for first on the reader itself, then on the reader
