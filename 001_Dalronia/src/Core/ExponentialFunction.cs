@@ -80,7 +80,7 @@ namespace Dalronia.Core
 					PdfDictionary dictionary = Dictionary;
 					string key = "C0";
 					double[] array = new double[1];
-					array[0] = 1.0;
+					array[0] = 0.0;
 					function.c0Array = new PdfGamma(dictionary, key, false, array);
 				}
 				return c0Array;
