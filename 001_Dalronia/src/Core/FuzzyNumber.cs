@@ -318,6 +318,9 @@ namespace Dalronia.Core {
 			/// not checked here.
 			/// </summary>
 			protected override FuzzyNumber Merge(FuzzyNumber other, bool skipNormal) {
+				if (other == None) {
+					return this;
+				}
 				if (other.IsNormal) {
 					if (this.Level > other.Level) {
 						// on top
@@ -484,7 +487,7 @@ namespace Dalronia.Core {
 					if (position <=-1.0) {
 						return minimum;
 					}
-					return (minimum + peak) * position + peak;
+					return (peak - minimum) * position + peak;
 				} 
 					
 				if (position >= 1.0) {
