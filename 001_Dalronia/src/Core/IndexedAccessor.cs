@@ -60,7 +60,7 @@ internal class IndexedAccessor {
 	protected int ComputeIndex(params int[] idx) {
 		int Offset = idx[idx.Length-1];
 		for(int i=idx.Length-2;i>=0;i--) {
-			Offset*=idx[i];
+			Offset*=indices[i];
 			Offset+=idx[i];
 		}
 		Offset+=offset;
