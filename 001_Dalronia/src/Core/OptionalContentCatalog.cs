@@ -51,7 +51,7 @@ namespace Dalronia.Core
                 {
                     if (!Dictionary.ContainsKey("OCGs"))
                     {
-                        Dictionary["OCGs"] = (PdfBaseObject)PdfObjectFactory.CreateDictionary();
+                        Dictionary["OCGs"] = (PdfBaseObject)PdfObjectFactory.CreateArray();
                     }
                     optionalContentGroups = new OptionalContentGroupList(Dictionary, "OCGs", false);
                 }
