@@ -112,9 +112,10 @@ namespace Dalronia.Core
             //Последовательно выполним операции промежуточного кода.
             Execute(tokens, 0, tokens.Count - 1, stack);
 
-            // Stack.ToArray lists the items from the top down, so results[0] is the last value
-            // pushed.
+            // Stack.ToArray lists the items from the top down, so it is reversed to make
+            // results[0] the bottom of the stack, matching the order in which inputs are pushed.
             var items = stack.ToArray();
+            Array.Reverse(items);
 
             //Скопируем содержимое стека в выходной массив.
             double[] results = new double[items.Length];
@@ -357,9 +358,10 @@ namespace Dalronia.Core
                                     }
 
                                     // Math.Atan2 gives a result in (-180, 180] degrees. Negative
-                                    // results are left as they are and are not mapped into 0 to
-                                    // 360.
+                                    // results are mapped into 0 to 360.
                                     double result = Math.Atan2(left, right) * 180 / Math.PI;
+                                    if (result < 0)
+                                        result += 360;
 
                                     if (double.IsInfinity(result) || double.IsNaN(result))
                                     {
@@ -840,7 +842,7 @@ namespace Dalronia.Core
                                     for (int j = 0; j < count; j++)
                                         stack.Pop();
                                     for (int j = count - 1; j >= 0; j--)
-                                        stack.Push(items[(count + j - shift % count) % count]);
+                                        stack.Push(items[(count + j + shift % count) % count]);
                                     break;
                                 }
                             default:
