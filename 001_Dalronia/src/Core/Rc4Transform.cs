@@ -245,6 +245,7 @@ internal class Rc4Transform: ICryptoTransform
 			// stream by l.
 			int l = baseStream.Read(buffer, offset, count);
 			transform.TransformBlock(buffer, offset, l, buffer, offset);
+			position += l;
 
 			return l;
 		}
