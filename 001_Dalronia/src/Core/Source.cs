@@ -1045,7 +1045,16 @@ namespace Dalronia.Core
 						builder.Append("base64 : ");
 						// Without a parent the decoded bytes are encoded again as base64 for the
 						// description.
-						builder.Append(Convert.ToBase64String(((MemoryStream)stream).GetBuffer(), 0, (int)stream.Length));
+						long position = stream.Position;
+						stream.Position = 0;
+						byte[] data = new byte[stream.Length];
+						int total = 0, read;
+						while (total < data.Length && (read = stream.Read(data, total, data.Length - total)) > 0)
+						{
+							total += read;
+						}
+						stream.Position = position;
+						builder.Append(Convert.ToBase64String(data, 0, total));
 					}
 				}
 			}
