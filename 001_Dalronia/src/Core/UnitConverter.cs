@@ -89,15 +89,15 @@ internal class UnitConverter {
 		} //while pos<len
 		// A quote still open at the end of the text throws.
 		if(brackets.Count==0) {
-			if(text[start]=='\'') {
+			if(start<pos && text[start]=='\'') {
 				start++;
-			} else if(text[start]=='"') {
+			} else if(start<pos && text[start]=='"') {
 				start++;
 			} 
 			int end = pos;
-			if(text[end-1]=='\'') {
+			if(end>start && text[end-1]=='\'') {
 				end--;
-			} else if(text[end-1]=='"') {
+			} else if(end>start && text[end-1]=='"') {
 				end--;
 			}
 			if(pos<text.Length)
@@ -271,6 +271,8 @@ internal class UnitConverter {
 			dest.Append('-');
 			value = -value;
 		}
+		if (digits > 0)
+			value = System.Math.Round(value, System.Math.Min(digits, 15));
 		int sn = 0;		// number of symbols numbers integer part
 		int ni = (int)value;	// string integer part
 		value -= ni;                         
