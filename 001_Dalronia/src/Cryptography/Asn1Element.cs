@@ -69,7 +69,7 @@ namespace Dalronia.Cryptography
 			if ((this.tag & 32) == 32)
 			{
 				int position = 2 + num;
-				this.ReadChildren(encoded, ref position, encoded.Length);
+				this.ReadChildren(encoded, ref position, position + num2);
 			}
 		}
 
@@ -116,6 +116,10 @@ namespace Dalronia.Cryptography
 				if (this.contentBytes == null)
 				{
 					this.GetBytes();
+				}
+				if (this.contentBytes == null)
+				{
+					return new byte[0];
 				}
 				return (byte[])this.contentBytes.Clone();
 			}
