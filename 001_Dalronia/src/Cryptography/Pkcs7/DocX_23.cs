@@ -20,9 +20,9 @@ namespace Dalronia.Cryptography.Pkcs7
 		public SignedData(Asn1Element data)
 		{
 			this.asn = data;
-			// Reserves one empty slot per child of data, so SignerCount equals the element's child
-			// count.
-			while (this.signerInfos.Count < data.Count)
+			// Reserves one empty slot per child of data's last child (the signer set), so SignerCount
+			// equals that set's child count.
+			while (this.signerInfos.Count < data[data.Count - 1].Count)
 			{
 				this.signerInfos.Add(null);
 			}
@@ -56,7 +56,7 @@ namespace Dalronia.Cryptography.Pkcs7
 		{
 			if (this.signerInfos[index] == null)
 			{
-				this.signerInfos[index] = new SignerInfo(this.asn[index]);
+				this.signerInfos[index] = new SignerInfo(this.asn[this.asn.Count - 1][index]);
 			}
 			return this.signerInfos[index] as SignerInfo;
 		}
