@@ -62,9 +62,8 @@ namespace Dalronia.Css {
             //Обрабатываем правило			
 			string[] splited = ruleText.Split(new char[]{ ';' });
 			foreach(string split in splited) {
-				string [] s = split.Split(new char[] {':'});
-                // Declarations containing more than one colon are dropped, unlike the
-                // single-argument constructor.
+				string [] s = split.Split(new char[] {':'}, 2);
+                // Only the first colon splits, as in the single-argument constructor.
                 if (2 == s.GetLength(0))
                 {
                     if (s[1].IndexOf("url(") == -1)
@@ -158,14 +157,15 @@ namespace Dalronia.Css {
 						}
 					}
 					text = text.Remove(0, ( levels * 3 ));
-					text = "/" + text;
+					if (!result.EndsWith("/"))
+						text = "/" + text;
 
 					result += text;
 				} else {
-					result = host + text;
+					result = url.GetLeftPart(UriPartial.Authority) + text;
 				}
 
-				if (result.IndexOf("http://") == -1 && result.IndexOf("http:\\") == -1)
+				if (result.IndexOf("://") == -1 && result.IndexOf(":\\") == -1)
 				{
 					result = "http://" + result;
 				}
