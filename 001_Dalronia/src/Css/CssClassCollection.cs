@@ -491,7 +491,7 @@ namespace Dalronia.Css
 					{
 						string[] parts = import.Split(' ');
 						string importMedia = import.Replace(parts[0], "");
-						if(importMedia.IndexOf("print") != -1 || importMedia.IndexOf("all") != -1)
+						if(importMedia.IndexOf(mediaType) != -1 || importMedia.IndexOf("all") != -1)
 						{
 							import = parts[0];
 						}
@@ -586,6 +586,7 @@ namespace Dalronia.Css
 								if (!this.ContainsKey(selector))
 								{
 									this.complexSelectors.Add(selector);
+									simpleSelectors.Add(selector);
 								}
 								// If we already added it, don't care...
 							}
@@ -913,7 +914,7 @@ namespace Dalronia.Css
 									int classEnd = classPos + 1 + className.Length;
 									if(classEnd == rest.Length)
 										rest = rest.Replace("." + className, "");
-									else if(rest.Length > classEnd+1 && rest[classEnd+1] == ' ')
+									else if(rest.Length > classEnd && ".#[:".IndexOf(rest[classEnd]) != -1)
 										rest = rest.Replace("." + className, "");
 								}
 							}
@@ -1267,7 +1268,7 @@ namespace Dalronia.Css
 					}
 
 					// in file form?  Should actually search out - http after a http:\\ or a https://
-					if (result.IndexOf("http://") == -1 && result.IndexOf(@"http:\") == -1)
+					if (result.IndexOf("http://") == -1 && result.IndexOf(@"http:\") == -1 && result.IndexOf("https://") == -1)
 					{
 						result = "http://" + result;
 					}
