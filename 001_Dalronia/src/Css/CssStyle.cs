@@ -86,7 +86,7 @@ namespace Dalronia.Css
                         // for the resolved address in place.
                         int indStart = subentries[1].IndexOf("url(");
                         int indEnd = subentries[1].IndexOf(")", indStart);
-                        String href = subentries[1].Substring(indStart + 4, indEnd - indStart - 4);
+                        String href = subentries[1].Substring(indStart + 4, indEnd - indStart - 4).Trim().Trim('"', '\'');
                         subentries[1] = subentries[1].Remove(indStart + 4, indEnd - indStart - 4);
                         string resolved = ResolveUrl(baseUrl, href);
 
@@ -169,7 +169,7 @@ namespace Dalronia.Css
 
                     for (int i = 0; i < relativeCount; i++)
                     {
-                        if (uri.Segments.Length > 1)
+                        if (uri.Segments.Length - 1 - i - deleteCount > 0)
                         {
                             absoluteUri = absoluteUri.Remove(absoluteUri.Length - uri.Segments[uri.Segments.Length - 1 - i - deleteCount].Length, uri.Segments[uri.Segments.Length - 1 - i - deleteCount].Length);
                         }
@@ -182,11 +182,11 @@ namespace Dalronia.Css
                 }
                 else
                 {
-                    // A root-relative href is joined to the host alone; the scheme is added below.
-                    absoluteUri = host + href;
+                    // A root-relative href is joined to the scheme, host and port of the base.
+                    absoluteUri = uri.GetLeftPart(UriPartial.Authority) + href;
                 }
 
-                if (absoluteUri.IndexOf("http://") == -1 && absoluteUri.IndexOf(@"http:\") == -1)
+                if (absoluteUri.IndexOf("://") == -1 && absoluteUri.IndexOf(@"http:\") == -1)
                 {
                     absoluteUri = "http://" + absoluteUri;
                 }
