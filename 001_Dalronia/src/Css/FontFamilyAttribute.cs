@@ -101,8 +101,11 @@ namespace Dalronia.Css {
 							}
 							if (!arList.Contains(str)) {
 								str = str.ToLower();
+								again = true;
+							} else {
+								isDefault = false;
+								families.Add(new FontFamily(str));
 							}
-							again = true;
 							break;
 						// Any other name, with single quotes stripped, becomes a named family.
 						default:
