@@ -625,7 +625,7 @@ namespace Dalronia.Dom.Nodes
 			}
 			for (int count = Count, i = 0; i < count; i++)
 			{
-				if (item == (object)this[i])
+				if (item == (object)this[i, false])
 				{
 					RemoveAt(i);
 					return;
@@ -743,13 +743,16 @@ namespace Dalronia.Dom.Nodes
 			{
 				return this.number;
 			}
-			// This bypasses the events and the modified flag. Only a boxed int is taken; a boxed
-			// long is ignored.
+			// This bypasses the events and the modified flag. A boxed int or a boxed long is taken.
 			set
 			{
 				if (value is int)
 				{
 					this.number = (int)value;  
+				}
+				else if (value is long)
+				{
+					this.number = (long)value;
 				}
 			}
 		}
@@ -837,7 +840,7 @@ namespace Dalronia.Dom.Nodes
 
 		public override bool Equals(object obj)
 		{
-			INameKey other = obj as INameKey;
+			StringNode other = obj as StringNode;
 			if (other == null) return false;
 			return (this.Value.Equals(other.Value));
 		}
