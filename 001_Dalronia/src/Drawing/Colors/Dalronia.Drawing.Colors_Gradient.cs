@@ -202,9 +202,9 @@ using AffineTransform = Dalronia.Drawing.AffineMatrix;
         public IColor Opposite {
             get {
                 // Only the outer stops' Color values are inverted and passed to the two-colour
-                // constructor, which places them at 0 and 1. Inner stops keep their positions. The
-                // outer stops must have a non-null Color, and any Out on them is dropped.
-                GradientFill.GradientGeometry opposite = new GradientFill.GradientGeometry(geometry.Start, ((GradientFill.GradientStop)geometry.Stops[0]).Color.Opposite, geometry.End, ((GradientFill.GradientStop)geometry.Stops[geometry.Stops.Count - 1]).Color.Opposite, geometry.Kind, geometry.Transform);
+                // constructor, which places them at 0 and 1. Inner stops keep their positions. A
+                // first stop without a Color uses its Out, and the last stop must have a Color.
+                GradientFill.GradientGeometry opposite = new GradientFill.GradientGeometry(geometry.Start, (((GradientFill.GradientStop)geometry.Stops[0]).Color ?? ((GradientFill.GradientStop)geometry.Stops[0]).Out).Opposite, geometry.End, ((GradientFill.GradientStop)geometry.Stops[geometry.Stops.Count - 1]).Color.Opposite, geometry.Kind, geometry.Transform);
                 for (int i = 1; i < geometry.Stops.Count - 1; i++) {
                     GradientFill.GradientStop stop = (GradientFill.GradientStop)geometry.Stops[i];
                     opposite.AddStop(stop.Position, (stop.Color == null) ? null : stop.Color.Opposite, (stop.Out == null) ? null : stop.Out.Opposite);
@@ -215,7 +215,7 @@ using AffineTransform = Dalronia.Drawing.AffineMatrix;
 
         public IColor Complement {
             get {
-                GradientFill.GradientGeometry complement = new GradientFill.GradientGeometry(geometry.Start, ((GradientFill.GradientStop)geometry.Stops[0]).Color.Complement, geometry.End, ((GradientFill.GradientStop)geometry.Stops[geometry.Stops.Count - 1]).Color.Complement, geometry.Kind, geometry.Transform);
+                GradientFill.GradientGeometry complement = new GradientFill.GradientGeometry(geometry.Start, (((GradientFill.GradientStop)geometry.Stops[0]).Color ?? ((GradientFill.GradientStop)geometry.Stops[0]).Out).Complement, geometry.End, ((GradientFill.GradientStop)geometry.Stops[geometry.Stops.Count - 1]).Color.Complement, geometry.Kind, geometry.Transform);
                 for (int i = 1; i < geometry.Stops.Count - 1; i++) {
                     GradientFill.GradientStop stop = (GradientFill.GradientStop)geometry.Stops[i];
                     complement.AddStop(stop.Position, (stop.Color == null) ? null : stop.Color.Complement, (stop.Out == null) ? null : stop.Out.Complement);
@@ -537,7 +537,7 @@ using AffineTransform = Dalronia.Drawing.AffineMatrix;
                                                     arrayList.Add(added);
                                                 }
                                                 if (added != null && added.Position == position) {
-                                                    added.Out = stop.Out;
+                                                    added.Out = mapper(stop.Color);
                                                 } else {
                                                     // When running backward, a stop's Out is the colour
                                                     // on the side reached first, so it becomes the
