@@ -697,9 +697,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             foreach (PageLocation item in locations)
             {
                 StartElement(ElementNames.position);
-                // The page reference comes from the same page id table that VisitPage uses for
-                // pages without a label.
-                AddAttribute(AttributeNames.PageAttr, GetReference(ResourceKinds.Page, item.Page, @"page_"));
+                // A labeled page is referenced by its label. Other pages use the same page id
+                // table that VisitPage uses for pages without a label.
+                AltPage labeled = item.Page as AltPage;
+                AddAttribute(AttributeNames.PageAttr, labeled != null && labeled.pageLabel != null && labeled.pageLabel.Length > 0 ? '{' + labeled.pageLabel + '}' : GetReference(ResourceKinds.Page, item.Page, @"page_"));
                 AddAttribute(AttributeNames.position, this.ToString(item.Position));
                 EndElement(ElementNames.position);
             }
@@ -728,7 +729,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 AddAttribute(AttributeNames.TitleAttr, bookmark.Title);
                 AddAttribute(AttributeNames.TitleStyleAttr, ToString(bookmark.Style2));
                 AddAttribute(AttributeNames.TitleColorAttr, this.ToString(context.resources[bookmark.Color]));
-                AddAttribute(AttributeNames.CollapsedAttr, ToString(bookmark.IsOpen, false));
+                AddAttribute(AttributeNames.CollapsedAttr, ToString(!bookmark.IsOpen, false));
                 if (bookmark.Target != null)
                 {
                     // The target attributes are looked up by the keys "ID" and "URI". A value that
