@@ -202,12 +202,10 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
                         }
                         hasCustomEntries = true;
                         more = ReadCustomEntries(reader, document);
-                        break;
+                        continue;
                     default:
-                        if (!reader.IsEmptyElement) {
-                            reader.Skip();
-                        }
-                        break;
+                        more = SkipElement(reader);
+                        continue;
                     }
                     more = reader.Read();
                     break;
@@ -326,6 +324,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
         private bool SkipElement(System.Xml.XmlReader reader) {
             if (!reader.IsEmptyElement) {
                 reader.Skip();
+                return !reader.EOF;
             }
             return reader.Read();
         }
@@ -604,7 +603,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
             while (more) {
                 switch (reader.NodeType) {
                 case System.Xml.XmlNodeType.Element:
-                    if (reader.LocalName == "font") {
+                    if (reader.LocalName == "icc-profile") {
                         more = ReadIccProfile(reader, document);
                     } else {
                         more = SkipElement(reader);
@@ -645,6 +644,10 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
                 source = Core.Source.Parse(path, document.Source);
             }
             RegisterResource(1, id, source);
+            if (path == null) {
+                // ReadElementString has already moved past the element's end tag.
+                return !reader.EOF;
+            }
             return SkipElement(reader);
         }
         private bool ReadFonts(System.Xml.XmlReader reader, AltDocument document) {
@@ -1390,9 +1393,13 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
             int count = 0;
             double number;
             while (!text.SkipWhitespace(ref position)) {
-                if (text.TryReadDouble(ref position, out number)) {
-                    numbers[count++] = number;
+                if (!text.TryReadDouble(ref position, out number)) {
+                    break;
                 }
+                if (count == numbers.Length) {
+                    System.Array.Resize(ref numbers, count * 2);
+                }
+                numbers[count++] = number;
             }
             if (count == 0) {
                 return null;
@@ -1407,9 +1414,13 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
             int count = 0;
             double number;
             while (!value.SkipWhitespace(ref position)) {
-                if (value.TryReadDouble(ref position, out number)) {
-                    numbers[count++] = number;
+                if (!value.TryReadDouble(ref position, out number)) {
+                    break;
                 }
+                if (count == numbers.Length) {
+                    System.Array.Resize(ref numbers, count * 2);
+                }
+                numbers[count++] = number;
             }
             if (count == 0) {
                 return null;
@@ -1428,6 +1439,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
                 return result;
             }
             if (value[position] == ':') {
+                position++;
                 value.TryReadInt(ref position, out repeat);
             } else {
                 repeat = 1;
@@ -1445,6 +1457,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
                 return result;
             }
             if (value[position] == ':') {
+                position++;
                 value.TryReadInt(ref position, out repeat);
             } else {
                 repeat = 1;
@@ -1465,6 +1478,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
                 return result;
             }
             if (value[position] == ':') {
+                position++;
                 value.TryReadInt(ref position, out repeat);
             } else {
                 repeat = 1;
