@@ -478,14 +478,15 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		/// <summary>
 		/// An identity matrix adds no group and leaves base state alone. A bare SaveState group
-		/// with no matrix takes the matrix directly; any other group gets a new child group
-		/// instead, so a matrix or flag already set is never replaced.
+		/// with no matrix and no items yet takes the matrix directly; any other group gets a new
+		/// child group instead, so a matrix or flag already set is never replaced and content
+		/// drawn before is not transformed.
 		/// </summary>
 		public override ContentWriter ConcatMatrix( AffineMatrix matrix )
 		{
 			if( matrix.IsIdentity ) return this;
 			if( currentGroup.matrix != null ||
-				currentGroup.flags != FlagGroup )
+				currentGroup.flags != FlagGroup || currentGroup.items.Count > 0 )
 			{
 				ShapeGroup cg = new ShapeGroup();
 				currentGroup.items.Add( cg );
@@ -530,12 +531,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		}
 
 		/// <summary>
-		/// Same reuse rule as SetTransform: only a bare SaveState group with no pattern takes the
-		/// pattern directly.
+		/// Same reuse rule as SetTransform: only a bare SaveState group with no pattern and no
+		/// items yet takes the pattern directly.
 		/// </summary>
 		public override ContentWriter SetImage( ImagePlacement placement )
 		{
-			if( currentGroup.pattern != null || currentGroup.flags != FlagGroup )
+			if( currentGroup.pattern != null || currentGroup.flags != FlagGroup || currentGroup.items.Count > 0 )
 			{
 				ShapeGroup cg = new ShapeGroup();
 				currentGroup.items.Add( cg );
