@@ -34,6 +34,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			int   i  = 0;
 			int   j  = 0;
 			Rectangle2 bounds = new Rectangle2(0, 0, 0, 0);
+			bounds.MinX = double.PositiveInfinity;
+			bounds.MinY = double.PositiveInfinity;
+			bounds.MaxX = double.NegativeInfinity;
+			bounds.MaxY = double.NegativeInfinity;
 			for (i = 0; i < path.OpCount; ++i)
 			{
 				double x, y;
@@ -58,9 +62,18 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						Extend(bounds, path.Coords[j++], path.Coords[j++]);
 						break;
 					}
-					// Both operations store four coordinates, and both pairs are fed to the bounds
-					// as points.
+					// A rectangle stores its corner, width and height, so the opposite corner is
+					// the first corner plus the size.
 					case PathOperation.RectTo:
+					{
+						x = path.Coords[j++];
+						y = path.Coords[j++];
+						Extend(bounds, x, y);
+						Extend(bounds, x + path.Coords[j++], y + path.Coords[j++]);
+						break;
+					}
+					// An arc stores four coordinates, and both pairs are fed to the bounds as
+					// points.
 					case PathOperation.ArcTo:
 						Extend(bounds, path.Coords[j++], path.Coords[j++]);
 						Extend(bounds, path.Coords[j++], path.Coords[j++]);
@@ -97,6 +110,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						break;
 				}
 			}
+			if (bounds.MinX > bounds.MaxX || bounds.MinY > bounds.MaxY)
+				bounds = new Rectangle2(0, 0, 0, 0);
 			// The Horizontal flag selects a fill and the Left flag selects a stroke. Either, both
 			// or neither may be set.
 			if ((flags & PageFlags.Horizontal) != 0)
