@@ -196,7 +196,7 @@ namespace Dalronia.Drawing.Document.AltXml.Graphics
                     Unicodes[i] = text[i];
                     // Characters missing from the font get 0.
                     if (fontInfo.HasGlyph(text[i], true))
-                        GlyphIndices[i] = fontInfo.GetGlyphWidth((int)fontInfo.Glyphs[(int)text[i]]);
+                        GlyphIndices[i] = (int)fontInfo.Glyphs[(int)text[i]];
                     else
                         GlyphIndices[i] = 0;
                     // The first character takes all flags, so the single font, size, advance,
