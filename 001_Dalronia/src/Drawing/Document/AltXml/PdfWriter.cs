@@ -534,6 +534,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			objects = new Hashtable();
 			objectsByNumber = new Hashtable();
+			nextObjectNumber = 1;
 			catalog = new Hashtable();
 
 			VisitResources();
@@ -814,6 +815,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		protected internal override void VisitImageElement(ImageElement image)
 		{
+			writer.Write("q\n");
 			if (image.matrix != null)
 			{
 				writer.Write(image.matrix);
@@ -837,6 +839,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			writer.WriteSpace();
 			writer.Write(GraphicsOperators.InvokeXObject);
+			writer.Write("Q\n");
 		}
 
 		/// <summary>
@@ -889,6 +892,15 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				Stream content = (item[1] as Source).OpenStream(new ProgressTracker());
 				if (content != null)
 				{
+					if (!content.CanSeek)
+					{
+						MemoryStream buffered = new MemoryStream();
+						byte[] chunk = new byte[4096];
+						int read;
+						while ((read = content.Read(chunk, 0, chunk.Length)) > 0) buffered.Write(chunk, 0, read);
+						buffered.Position = 0;
+						content = buffered;
+					}
 					BeginObject(GetObjectNumber(item[1]));
 					BeginDictionary();
 					WriteKey(PdfNames.Params);
@@ -941,7 +953,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		protected override void VisitItems(Bookmark outlines)
 		{
-			BeginObject(GetObjectNumber(PdfNames.Outlines));
+			BeginObject(GetObjectNumber(outlines));
 			BeginDictionary();
 			WriteKey(PdfNames.type, PdfNames.Outlines);
 			WriteKey(PdfNames.First);
@@ -951,7 +963,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			EndDictionary();
 			EndObject();
 
-			catalog.Add(PdfNames.Outlines, PdfNames.Outlines);
+			catalog.Add(PdfNames.Outlines, outlines);
 			WriteBookmarks(outlines);
 		}
 
@@ -1227,7 +1239,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					FileStream fileStream = new FileStream(colorSpace.Path, FileMode.Open, FileAccess.Read);
 
-					BeginObject(GetObjectNumber(entry));
+					BeginObject(GetObjectNumber(fileStream));
 					BeginDictionary();
 					WriteKey(PdfNames.Length, fileStream.Length);
 					WriteKey(PdfNames.ComponentCount, color.Components2.Length);
@@ -1239,7 +1251,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 					fileStream.Close();
 
-					BeginObject(GetObjectNumber(color));
+					BeginObject(GetObjectNumber(entry));
 					BeginArray();
 					writer.Write(PdfNames.IccBased);
 					WriteReference(GetObjectNumber(fileStream));
@@ -1764,8 +1776,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					case PathShape.PathOperation.PolyStart:
 					{
 						WriteOperation(GraphicsOperators.LineTo, ref j, 2, path.Coords);
-						while (i < path.OpCount && path.Operations[i] == PathShape.PathOperation.PolyContinue)
+						while (i + 1 < path.OpCount && path.Operations[i + 1] == PathShape.PathOperation.PolyContinue)
 						{
+							i++;
 							WriteOperation(GraphicsOperators.LineTo, ref j, 2, path.Coords);
 						}
 						break;
@@ -1950,6 +1963,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			for (int i = 0; i < stroke.DashPattern.Length - 1; i++)
 			{
 				writer.Write(stroke.DashPattern[i]);
+				writer.WriteSpace();
 			}
 			writer.Write("] ");
 			writer.Write(stroke.DashPattern[stroke.DashPattern.Length - 1]);
@@ -2107,6 +2121,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					if (cursor.OriginX != 0)
 					{
+						FlushText(buffer, text);
 						adjustment = cursor.OriginX;
 						operation = TextOperators.ShowTextArray;
 					}
@@ -2265,6 +2280,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			writer.Write(string.Format("{0:D5}", 65535));
 			writer.WriteSpace();
 			writer.Write('f');
+			writer.WriteSpace();
 			writer.WriteNewLine();
 
 			for (int number = 1; number <= objectsByNumber.Count; number++)
@@ -2275,6 +2291,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				writer.Write(string.Format("{0:D5}", 0));
 				writer.WriteSpace();
 				writer.Write('n');
+				writer.WriteSpace();
 				writer.WriteNewLine();
 			}
 			WriteTrailer();
