@@ -556,7 +556,7 @@ namespace Dalronia.Drawing.Document {
                     return new PageSetup() {
                         width = 612,
                         widthUnits = "in",
-                        height = 792,
+                        height = 1008,
                         heightUnits = "in",
                         cropTop = 0,
                         cropTopUnits = "px",
