@@ -146,7 +146,26 @@ namespace Dalronia.Drawing.Document.PDF
 
             SkipBytes(stream, offset);
 
-            if (!string.Equals("desc", ReadString(stream, 4)))
+            string descType = ReadString(stream, 4);
+
+            if (string.Equals("mluc", descType))
+            {
+                // Skips reserved bytes, record count, record size and the first record's language
+                // and country codes; the first record's string length and offset follow.
+                SkipBytes(stream, 16);
+                length = ReadInt32(stream);
+                // The string offset is measured from the tag start, of which 28 bytes are consumed.
+                SkipBytes(stream, ReadInt32(stream) - 28);
+                byte[] text = new byte[length];
+                for (int j = 0; j < length; ++j)
+                {
+                    text[j] = (byte)ReadByte(stream);
+                }
+                description = System.Text.Encoding.BigEndianUnicode.GetString(text);
+                return;
+            }
+
+            if (!string.Equals("desc", descType))
             {
                 throw new Exception("Invalid ICC profile - can not find profile description.");
             }
