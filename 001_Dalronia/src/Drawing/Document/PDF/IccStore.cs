@@ -139,20 +139,23 @@ namespace Dalronia.Drawing.Document.PDF
                                     registries.Add(registryByName[registryName] = registry = new IccRegistry(registryName, this));
                                 }
 
-                                more = registry.ReadXml(reader, overwrite);
+                                more = reader.IsEmptyElement ? reader.Read() : registry.ReadXml(reader, overwrite);
                                 break;
                             }
                         }
 
                         // Unknown or unnamed elements are skipped whole so their children are not
-                        // read as entries. Skip already lands on the next node, yet the Read that
-                        // follows moves one node further and can pass over a following sibling.
+                        // read as entries. Skip already lands on the next node, so no Read follows
+                        // it.
                         if (!reader.IsEmptyElement)
                         {
                             reader.Skip();
+                            more = !reader.EOF;
                         }
-
-                        more = reader.Read();
+                        else
+                        {
+                            more = reader.Read();
+                        }
                         break;
                     case XmlNodeType.EndElement:
                         // The root end element closes the store; the value tells the caller
@@ -276,7 +279,7 @@ namespace Dalronia.Drawing.Document.PDF
                                         profiles.Add(profileById[profileId] = entry = new IccProfileEntry(profileId, this));
                                     }
 
-                                    more = entry.ReadXml(reader, overwrite);
+                                    more = reader.IsEmptyElement ? reader.Read() : entry.ReadXml(reader, overwrite);
                                     break;
                                 }
                             }
@@ -284,9 +287,12 @@ namespace Dalronia.Drawing.Document.PDF
                             if (!reader.IsEmptyElement)
                             {
                                 reader.Skip();
+                                more = !reader.EOF;
                             }
-
-                            more = reader.Read();
+                            else
+                            {
+                                more = reader.Read();
+                            }
                             break;
                         case XmlNodeType.EndElement:
                             return reader.Read();
@@ -457,9 +463,12 @@ namespace Dalronia.Drawing.Document.PDF
                             if (!handled && !reader.IsEmptyElement)
                             {
                                 reader.Skip();
+                                more = !reader.EOF;
                             }
-
-                            more = reader.Read();
+                            else
+                            {
+                                more = reader.Read();
+                            }
                             break;
                         case XmlNodeType.EndElement:
                             return reader.Read();
