@@ -48,7 +48,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		private static void ReadAlpha1555(System.Drawing.Imaging.BitmapData data, ref int offset, out byte alpha)
 		{
-			alpha = (byte)((System.Runtime.InteropServices.Marshal.ReadByte(data.Scan0, offset) & 128) == 0 ? 0 : 255);
+			alpha = (byte)((System.Runtime.InteropServices.Marshal.ReadByte(data.Scan0, offset + 1) & 128) == 0 ? 0 : 255);
 			offset += 2;
 		}
 
@@ -60,7 +60,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		private static void ReadAlpha64(System.Drawing.Imaging.BitmapData data, ref int offset, out byte alpha)
 		{
-			alpha = System.Runtime.InteropServices.Marshal.ReadByte(data.Scan0, offset);
+			// The alpha word is the last of the four; GDI+ keeps 64bpp channels in 0..8192.
+			int value = System.Runtime.InteropServices.Marshal.ReadInt16(data.Scan0, offset + 6) & 0xFFFF;
+			alpha = (byte)(value >= 8192 ? 255 : value * 255 / 8192);
 			offset += 8;
 		}
 
@@ -220,6 +222,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public PdfIndirectObject ToFormXObject()
 		{
+			hidden = false;
 			EndText();
 			while (StateStack.Count > 0) RestoreState();
 			Output.Position = 0;
@@ -587,12 +590,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				case PageFlags.Left | PageFlags.Center | PageFlags.Hidden: Write("b*\n"); break;
 				default:
 					// Clip flags are written as "W" or "W*" before the painting operator. The flag
-					// bits are then flipped away to pick the paint operator, and any combination
+					// bits are then masked away to pick the paint operator, and any combination
 					// left unmatched ends the path with "n".
 					if ((mode & PageFlags.Hidden) != 0) Write("h\n");
 					if ((mode & PageFlags.Bordered) != 0) Write("W\n");
 					if ((mode & PageFlags.Shaded) != 0) Write("W*\n");
-					switch (mode ^ (PageFlags.Bordered | PageFlags.Shaded | PageFlags.Hidden))
+					switch (mode & ~(PageFlags.Bordered | PageFlags.Shaded | PageFlags.Hidden))
 					{
 						case PageFlags.None: Write("n\n"); break;
 						case PageFlags.Left: Write("S\n"); break;
@@ -1114,11 +1117,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					if (!ReferenceEquals(image, bitmap)) bitmap.Dispose();
 				}
 				// The "cm" maps the unit image square onto the target rectangle: it scales by the
-				// width and height and moves to the bottom-left corner. It is not enclosed in q/Q,
-				// so it stays in effect for whatever is drawn next.
+				// width and height and moves to the bottom-left corner. It is enclosed in q/Q,
+				// so it does not stay in effect for whatever is drawn next.
+				EndText();
 				Write(
-					rect.Width, "0 0 ", rect.Height, rect.Left, rect.Bottom, "cm ",
-					"/", Context.RegisterXObject(imageObject), " Do\n"
+					"q ", rect.Width, "0 0 ", rect.Height, rect.Left, rect.Bottom, "cm ",
+					"/", Context.RegisterXObject(imageObject), " Do Q\n"
 				);
 			}
 			return this;
