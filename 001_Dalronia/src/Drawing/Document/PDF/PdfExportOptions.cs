@@ -550,7 +550,7 @@ namespace Dalronia.Drawing.Document.PDF
                         using (Stream stream = source.OpenStream(new ProgressTracker()))
                         {
                             IccProfile ne = new IccProfile(stream);
-                            if (((this.outputCondition != null) && (this.outputCondition.Length > 0)) && (this.outputCondition != "(custom)"))
+                            if ((((this.outputCondition != null) && (this.outputCondition.Length > 0)) && (this.outputCondition != "(custom)")) && this.iccStore.profilesByName.ContainsKey(this.outputCondition))
                             {
                                 // With a named condition, the profile's color space must equal
                                 // that condition's model exactly. Without one, it only has to pass
