@@ -297,12 +297,29 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					if ((uint)offsets[j2 - 1] == currentPos)
 						++j2;
 
-					// A single span longer than chunkSize cannot be cut, so the position moves
-					// past it without writing those bytes.
+					// A single span longer than chunkSize cannot be cut, so it is written whole
+					// as one string.
 					if ((uint)offsets[j2 - 1] - currentPos > chunkSize)
 					{
+						int spanLen = (int)((uint)offsets[j2 - 1] - currentPos);
+						if (spanLen > buf.Length)
+							buf = new byte[spanLen];
+						readLen = ttf.Read(buf, 0, spanLen);
 						currentPos = (uint)offsets[j2 - 1];
 						++j2;
+						writer.Write('<');
+						for (int k = 0; k < readLen; k++)
+						{
+							byte b = buf[k];
+							if (b < 16)
+								writer.Write('0');
+							writer.Write(Convert.ToString(b, 16));
+							if ((k + 1) % 32 == 0)
+								writer.WriteLine();
+						}
+						if (readLen % 2 == 0)
+							writer.WriteLine("00>");
+						else writer.WriteLine(">");
 					}
 					else
 					{
