@@ -107,8 +107,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
                                 bitmapGraphics.Dispose();
 
-                                // The whole tile gets the fill's alpha; this sets each pixel's
-                                // alpha outright, so alpha 0.5 gives 127 even on pixels that were
+                                // The whole tile gets the fill's alpha; each pixel's alpha is
+                                // scaled by it, so pixels that were clear stay
                                 // clear.
                                 if (alpha != 1)
                                 {
@@ -116,7 +116,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                         {
                                                 for (int x = 0; x < bitmap.Width; ++x)
                                                 {
-                                                        bitmap.SetPixel(x, y, Color.FromArgb((int)(255d * alpha), bitmap.GetPixel(x, y)));
+                                                        bitmap.SetPixel(x, y, Color.FromArgb((int)(bitmap.GetPixel(x, y).A * alpha), bitmap.GetPixel(x, y)));
                                                 }
                                         }
                                 }
@@ -363,22 +363,22 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                 }
                                 else
                                 {
-                                        Point2D start = brushTransform.Transform(new Dalronia.Core.Point2D(geometry.Start.n0170, geometry.Start.n0171));
-                                        Point2D end = brushTransform.Transform(new Dalronia.Core.Point2D(geometry.End.n0170, geometry.End.n0171));
-                                        // Start plus the start-to-end vector turned a quarter
-                                        // turn; after transform it gives the gradient's cross
-                                        // direction even under skew.
-                                        Point2D normal = brushTransform.Transform(new Dalronia.Core.Point2D(geometry.Start.n0170 + (geometry.End.n0171 - geometry.Start.n0171), geometry.Start.n0171 - (geometry.End.n0170 - geometry.Start.n0170)));
-
                                         ColorBlend colorBlend = BuildColorBlend(geometry.MergeStops(), false);
 
-                                        LinearGradientBrush brush = new LinearGradientBrush(new PointF((float)start.n0170, (float)start.n0171), new PointF((float)end.n0170, (float)end.n0171), colorBlend.Colors[0], colorBlend.Colors[colorBlend.Colors.Length - 1]);
+                                        // The brush runs from start to end in gradient space and
+                                        // the whole transform carries it to the device, so a
+                                        // rotation turns the colour bands with the gradient and a
+                                        // skew slants them with the shape.
+                                        LinearGradientBrush brush = new LinearGradientBrush(new PointF((float)geometry.Start.n0170, (float)geometry.Start.n0171), new PointF((float)geometry.End.n0170, (float)geometry.End.n0171), colorBlend.Colors[0], colorBlend.Colors[colorBlend.Colors.Length - 1]);
 
-                                        // GetAngle gives radians, while RotateTransform takes
-                                        // degrees.
-                                        brush.RotateTransform(GetAngle(normal - start) - ((float)Math.PI / 2f), System.Drawing.Drawing2D.MatrixOrder.Append);
+                                        brush.MultiplyTransform((System.Drawing.Drawing2D.Matrix)brushTransform, System.Drawing.Drawing2D.MatrixOrder.Append);
 
-                                        if (colorBlend.Colors.Length > 2)
+                                        if (blend == null)
+                                        {
+                                                if (colorBlend.Colors.Length > 2)
+                                                        brush.InterpolationColors = colorBlend;
+                                        }
+                                        else if (colorBlend.Colors.Length > 2)
                                         {
                                                 // Each Blend factor is matched to a colour: an exact
                                                 // stop position takes that stop's colour, otherwise
@@ -423,8 +423,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                                 // above every stop position leave no entry.
                                                 colorBlend = new ColorBlend(count);
 
-                                                blendColors.CopyTo(colorBlend.Colors, 0);
-                                                blendPositions.CopyTo(colorBlend.Positions, 0);
+                                                Array.Copy(blendColors, colorBlend.Colors, count);
+                                                Array.Copy(blendPositions, colorBlend.Positions, count);
 
                                                 brush.InterpolationColors = colorBlend;
                                         }
@@ -435,22 +435,6 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
                                         return brush;
                                 }
-                        }
-
-                        /// <summary>
-                        /// Angle of the vector from the x axis, from 0 up to 2π; a zero-length
-                        /// vector gives NaN.
-                        /// </summary>
-                        private float GetAngle(Point2D vector)
-                        {
-                                double angle = Math.Acos(vector.n0170 / Math.Sqrt(vector.n0170 * vector.n0170 + vector.n0171 * vector.n0171));
-
-                                if (vector.n0171 < 0)
-                                {
-                                        angle = (Math.PI * 2) - angle;
-                                }
-
-                                return (float)angle;
                         }
 
                         public override Paint Clone()
