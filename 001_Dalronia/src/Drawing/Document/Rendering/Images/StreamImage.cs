@@ -26,7 +26,15 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                         // The stream stays open for the life of the image, because GDI+ may read
                         // from it again after FromStream returns.
                         stream = source.OpenStream(document.Tracker);
-                        image = System.Drawing.Image.FromStream(stream);
+                        try
+                        {
+                                image = System.Drawing.Image.FromStream(stream);
+                        }
+                        catch
+                        {
+                                stream.Close();
+                                throw;
+                        }
                         // An image that stores no resolution is taken at the screen's 96 dpi, as
                         // Windows' GDI+ reports it (Mono's reports 0).
                         if (image.HorizontalResolution == 0 && image is Bitmap) ((Bitmap)image).SetResolution(96, 96);
@@ -84,7 +92,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
                         // The frame must be chosen before Width and Height are read, since they
                         // belong to the active frame.
-                        this.image.SelectActiveFrame(System.Drawing.Imaging.FrameDimension.Page, page.ZOrder);
+                        this.image.SelectActiveFrame(this.image.FrameDimensionsList.Contains(System.Drawing.Imaging.FrameDimension.Time.Guid) ? System.Drawing.Imaging.FrameDimension.Time : System.Drawing.Imaging.FrameDimension.Page, page.ZOrder);
 
                         // Pixel counts are turned into points at 72 per inch; a 300 pixel wide
                         // image at 150 dpi gives 144 points.
