@@ -160,7 +160,7 @@ namespace Dalronia.Drawing.Document.Rendering
 				}
 				else
 				{
-					equal = ( pen.DashOffset == (float)value[ value.Length-1 ] ) && ( dashArray != null );
+					equal = ( pen.DashOffset == (float)value[ value.Length-1 ] ) && ( dashArray != null ) && ( dashArray.Length > 1 ) && ( value.Length > 1 );
 					if( equal )
 						for( int i=0; i<dashArray.Length-1 || i<value.Length-1; i++ )
 							if( (float)value[ i % (value.Length-1) ] != dashArray[ i % pen.DashPattern.Length ] )
@@ -189,9 +189,12 @@ namespace Dalronia.Drawing.Document.Rendering
 						for( int i=0; i<value.Length-1; i++ )
 							pattern[ i ] = Math.Max( (float)value[ i ], 0.001f ); // 0 -> solid line
 					
-						// An array holding only an offset gives an empty pattern, which is stored
-						// as null.
-						pen.DashPattern = pattern.Length == 0 ? null : pattern;
+						// An array holding only an offset gives an empty pattern, which is drawn
+						// as a solid line.
+						if( pattern.Length == 0 )
+							pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
+						else
+							pen.DashPattern = pattern;
 					}
 				}
 				
