@@ -55,6 +55,7 @@ namespace Dalronia.Drawing.Document.Rendering.Preview
             // 
             AutoScaleBaseSize = new Size(5, 13);
             AutoScroll = true;
+            KeyPreview = true;
             ClientSize = new Size(648, 453);
             this.Controls.Add(preview);
             MaximizeBox = false;
@@ -68,8 +69,8 @@ namespace Dalronia.Drawing.Document.Rendering.Preview
         #region void PreviewForm_KeyDown(object sender, KeyEventArgs e)
 
         /// <summary>
-        /// Keyboard shortcuts for the preview; the form receives these only while it has the key
-        /// event.
+        /// Keyboard shortcuts for the preview; the form receives these before the focused control
+        /// does.
         /// </summary>
         private void PreviewForm_KeyDown(object sender, KeyEventArgs e)
         {
