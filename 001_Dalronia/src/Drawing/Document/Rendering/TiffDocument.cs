@@ -429,17 +429,23 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 				graphics.FillRectangle( Brushes.White, 0, 0, bitmap.Width, bitmap.Height );
 
-				graphics.Transform = (System.Drawing.Drawing2D.Matrix)AffineMatrix.FromRectangles( first.Bounds, new Rectangle2( 0, 0, (double)bitmap.Width, (double)bitmap.Height ) );
+				System.Drawing.Drawing2D.Matrix m = (System.Drawing.Drawing2D.Matrix)AffineMatrix.FromRectangles( first.Bounds, new Rectangle2( 0, 0, (double)bitmap.Width, (double)bitmap.Height ) );
+				graphics.Transform = m;
+				m.Dispose();
 			
 				graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 				graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
 			
-				first.Render( graphics, (AffineMatrix)graphics.Transform, ops );
+				System.Drawing.Drawing2D.Matrix original = graphics.Transform;
+				first.Render( graphics, (AffineMatrix)original, ops );
+				original.Dispose();
 				
 				graphics.Flush();
 				bitmap.SetResolution( (float)dpiX, (float)dpiY );
 			
 				bitmap.Save( output, outputFormat );
+				graphics.Dispose();
+				bitmap.Dispose();
 			}						
 		}
 				
@@ -465,17 +471,23 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 				graphics.FillRectangle( Brushes.White, 0, 0, bitmap.Width, bitmap.Height );
 
-				graphics.Transform = (System.Drawing.Drawing2D.Matrix)AffineMatrix.FromRectangles( first.Bounds, new Rectangle2( 0, 0, (double)bitmap.Width, (double)bitmap.Height ) );
+				System.Drawing.Drawing2D.Matrix m = (System.Drawing.Drawing2D.Matrix)AffineMatrix.FromRectangles( first.Bounds, new Rectangle2( 0, 0, (double)bitmap.Width, (double)bitmap.Height ) );
+				graphics.Transform = m;
+				m.Dispose();
 			
 				graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 				graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
 			
-				first.Render( graphics, (AffineMatrix)graphics.Transform, ops );
+				System.Drawing.Drawing2D.Matrix original = graphics.Transform;
+				first.Render( graphics, (AffineMatrix)original, ops );
+				original.Dispose();
 
 				graphics.Flush();
 				bitmap.SetResolution( (float)dpiX, (float)dpiY );
 				
 				bitmap.Save( fileName, outputFormat );
+				graphics.Dispose();
+				bitmap.Dispose();
 			}
 		}
 		
@@ -502,19 +514,27 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 				graphics.FillRectangle( Brushes.White, 0, 0, bitmap.Width, bitmap.Height );
 
-				graphics.Transform = (System.Drawing.Drawing2D.Matrix)AffineMatrix.FromRectangles( first.Bounds, new Rectangle2( 0, 0, (double)bitmap.Width, (double)bitmap.Height ) );
+				System.Drawing.Drawing2D.Matrix m = (System.Drawing.Drawing2D.Matrix)AffineMatrix.FromRectangles( first.Bounds, new Rectangle2( 0, 0, (double)bitmap.Width, (double)bitmap.Height ) );
+				graphics.Transform = m;
+				m.Dispose();
 			
 				graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 				graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
 			
 				// Receives a clone of the transform, so the renderer can change it without
 				// touching graphics.
-				first.Render( graphics, (AffineMatrix)graphics.Transform.Clone(), ops );
+				System.Drawing.Drawing2D.Matrix original = graphics.Transform;
+				System.Drawing.Drawing2D.Matrix copy = original.Clone();
+				first.Render( graphics, (AffineMatrix)copy, ops );
+				copy.Dispose();
+				original.Dispose();
 
 				graphics.Flush();
 				bitmap.SetResolution( (float)dpiX, (float)dpiY );
 				
 				bitmap.Save( fileName );
+				graphics.Dispose();
+				bitmap.Dispose();
 			}
 		}
 		
