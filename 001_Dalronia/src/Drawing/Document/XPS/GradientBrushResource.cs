@@ -98,10 +98,11 @@ namespace Dalronia.Drawing.Document.XPS {
           output.WriteAttributeString( "GradientOrigin", NumberWriter.ToString( new double[ ] { Start.X, Start.Y }, this.decimals, "," ) );
           Point End = this.transform.Transform( axial.End );
           output.WriteAttributeString( "Center", NumberWriter.ToString( new double[ ] { End.X, End.Y }, this.decimals, "," ) );
-          // End must be a Circle here. Its one radius is used for both axes, so the radial brush
-          // is always circular.
-          output.WriteAttributeString( "RadiusX", NumberWriter.ToString( ( (Circle)axial.End ).Radius, this.decimals ) );
-          output.WriteAttributeString( "RadiusY", NumberWriter.ToString( ( (Circle)axial.End ).Radius, this.decimals ) );
+          // End, or else Start, is a Circle here. Its one radius is used for both axes, so the
+          // radial brush is always circular.
+          Circle ring = ( axial.End is Circle ) ? (Circle)axial.End : (Circle)axial.Start;
+          output.WriteAttributeString( "RadiusX", NumberWriter.ToString( ring.Radius, this.decimals ) );
+          output.WriteAttributeString( "RadiusY", NumberWriter.ToString( ring.Radius, this.decimals ) );
         }
         output.WriteAttributeString( "x:Key", partUri );
         // Absolute mapping means the points are in user coordinates, not fractions of the bounding
