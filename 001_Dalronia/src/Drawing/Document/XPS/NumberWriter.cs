@@ -24,6 +24,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 
 			int digitCount = 0;
+			int start = dest.Length;
 			// The whole part goes through an int cast, which drops the fraction and leaves it in
 			// value for the decimal digits.
 			int intPart = (int)value;
@@ -59,7 +60,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			{
 				dest.Append('.');
 
-				// The first decimals-1 digits are cut off, not rounded. Only the last digit is
+				// The first decimals-1 digits are cut off, not rounded, unless the last digit carries
+				// into them. Only the last digit is
 				// rounded. For example, 3.75 with decimals 2 gives 7.5, written as 7, then 75,
 				// rounded and written as 5, so the result is "3.75".
 				for (int i = 1; i < decimals; i++)
@@ -71,6 +73,20 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				value *= 10;
 				intPart = (int)Math.Round(value);
 				dest.Append((char)('0' + intPart % 10));
+				if (intPart % 10 == 0 && (int)value % 10 == 9)
+				{
+					int p = dest.Length - 2;
+					while (p >= start && (dest[p] == '9' || dest[p] == '.'))
+					{
+						if (dest[p] == '9')
+							dest[p] = '0';
+						p--;
+					}
+					if (p >= start)
+						dest[p] = (char)(dest[p] + 1);
+					else
+						dest.Insert(start, '1');
+				}
 				#region remove tail zeros
 				int pos = dest.Length - 1;
 				while (pos >= 0)
