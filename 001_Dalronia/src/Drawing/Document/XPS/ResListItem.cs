@@ -227,9 +227,11 @@ namespace Dalronia.Drawing.Document.XPS {
       page.Stream.Position = 0;
       StringBuilder buffer = new StringBuilder();
       byte[ ] buf = new byte[ 2048 ];
+      System.Text.Decoder decoder = System.Text.Encoding.UTF8.GetDecoder();
+      char[ ] chars = new char[ System.Text.Encoding.UTF8.GetMaxCharCount( buf.Length ) ];
       int len;
       while ( ( len = page.Stream.Read( buf, 0, buf.Length ) ) != 0 ) {
-        buffer.Append( System.Text.Encoding.UTF8.GetString( buf, 0, len ) );
+        buffer.Append( chars, 0, decoder.GetChars( buf, 0, len, chars, 0 ) );
       }
       // Written raw because the buffered text is already XPS markup.
       output.WriteRaw( buffer.ToString() );
