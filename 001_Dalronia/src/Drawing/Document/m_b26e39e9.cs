@@ -678,6 +678,10 @@ namespace Dalronia.Drawing.Document {
                     AddPositions(child, position, newReference);
                 }
             }
+            // An anchor with no positions gives no location.
+            if ((newReference.Positions.Count == 0)) {
+                return new Dalronia.Drawing.Document.PageLocation[0];
+            }
             Dalronia.Drawing.Document.PageLocation result = new Dalronia.Drawing.Document.PageLocation();
             result.Name = newReference.Name;
             result.Page = (newReference.Positions.First.Context.Renderer as Dalronia.Drawing.Document.PageBase);
@@ -887,9 +891,9 @@ namespace Dalronia.Drawing.Document {
                 current = new Dalronia.Drawing.Document.PageVisit.VisitState();
                 current.Page = state.Page;
                 current.Visit = t;
-                current.Current = t.TargetPage;
-                current.Transform = state.Transform;
                 current.Current = state.Current;
+                current.Transform = state.Transform.Clone();
+                current.Current = t.TargetPage;
                 // The clone keeps sibling visits from sharing one ancestor stack.
                 current.Items = (state.Items.Clone() as System.Collections.Stack);
                 // Enumerating a Stack yields its top first. Pushing into tmp reverses the order,
