@@ -50,9 +50,14 @@ namespace Dalronia.Drawing.Document.n0054.n0F92.n0FD1
         #region ConvertTo
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            // Enum.GetName returns null for values that match no single member, which makes
-            // GetField fail.
-            FieldInfo field = enumType.GetField(Enum.GetName(enumType, value));
+            // Enum.GetName returns null for values that match no single member; those are
+            // shown by their plain text.
+            string name = Enum.GetName(enumType, value);
+            if (name == null)
+            {
+                return value.ToString();
+            }
+            FieldInfo field = enumType.GetField(name);
             DisplayNameAttribute attribute = (DisplayNameAttribute)Attribute.GetCustomAttribute(field, typeof(DisplayNameAttribute));
             if (attribute != null)
             {
