@@ -297,7 +297,8 @@ namespace Dalronia.Drawing
                     // Здесь освобождение управляемых ресурсов.
                     foreach (Dalronia.Drawing.Document.Image img in images.Values)
                     {
-                        img.Dispose();
+                        if (img != null)
+                            img.Dispose();
                     }
                     images.Clear();
 
