@@ -428,9 +428,9 @@ namespace Dalronia.Drawing.Fonts
 				while (position < text.Length)
 				{
 					string name = UnitConverter.ReadListItem(text, ref position);
-					// A null item is skipped. An empty name would make Create return null and add
-					// a null entry.
-					if (name != null)
+					// A null or empty item is skipped, since Create returns null for an empty
+					// name.
+					if (!string.IsNullOrEmpty(name))
 					{
 						families.Add(FontFamily.Create(name));
 					}
