@@ -106,10 +106,9 @@ namespace Dalronia.Drawing.Fonts
 
 			if(childStyle.HasBitmaps)
 			{
-				// The null check comes after parentStyle has already been dereferenced above, so
-				// the 100 fallback is never reached with a null parent.
+				// With a null parent the size falls back to 100 and is not marked as inherited.
 				size = parentStyle != null ? parentStyle.Size2 : 100;
-				sizeInherited = parentStyle.sizeInherited;
+				sizeInherited = parentStyle != null && parentStyle.sizeInherited;
 			}
 			else
 			{
@@ -326,10 +325,10 @@ namespace Dalronia.Drawing.Fonts
 							n++;
 						}
 					}
-					else
+					else if(fb != null)
 					{
-						// A request with null families sorts before any other, even before another
-						// request with null families, so two such requests never compare as equal.
+						// A request with null families sorts before any request with families; two
+						// requests with null families go on to compare their other fields.
 						return -1;
 					}
 					if((r = P(a).CompareTo(P(b)))!=0) return r;
