@@ -311,7 +311,7 @@ namespace Dalronia.Drawing.Fonts2
                             {
 
 								IFont metrics = best.Entry.CreateFont(fixedPitch);
-                                if (this.IsCharAvailable(metrics, charCode, best.score > 900, best.score > 900, provider, true))
+                                if (metrics != null && this.IsCharAvailable(metrics, charCode, best.score > 900, best.score > 900, provider, true))
                                 {
                                     exact = true;
                                     PseudoFontSettings settings = best.Entry.Settings;
@@ -337,7 +337,7 @@ namespace Dalronia.Drawing.Fonts2
                             break;
                         }
                         IFont font = candidate.Entry.CreateFont(fixedPitch);
-                        if (this.IsCharAvailable(font, charCode, candidate.score > 900, candidate.score > 900, provider, true))
+                        if (font != null && this.IsCharAvailable(font, charCode, candidate.score > 900, candidate.score > 900, provider, true))
                         {
                             // The result counts as exact only if this candidate is within 0.1 of
                             // the best quality seen.
@@ -401,7 +401,7 @@ namespace Dalronia.Drawing.Fonts2
                     if ((singleFamily && (candidate.Quality > -0.1)))
                     {
                         IFont font = candidate.Entry.CreateFont(fixedPitch);
-                        if (this.IsCharAvailable(font, charCode, candidate.score > 900, candidate.score > 900, provider, true))
+                        if (font != null && this.IsCharAvailable(font, charCode, candidate.score > 900, candidate.score > 900, provider, true))
                         {
                             exact = best.Entry == null;
                             PseudoFontSettings ptfConfiguration = candidate.Entry.Settings;
@@ -453,7 +453,7 @@ namespace Dalronia.Drawing.Fonts2
                     if ((candidate.Quality >= 990f))
                     {
                         IFont font = info.CreateFont(fixedPitch);
-                        if (this.IsCharAvailable(font, charCode, false, false, provider, true))
+                        if (font != null && this.IsCharAvailable(font, charCode, false, false, provider, true))
                         {
                             exact = true;
 
