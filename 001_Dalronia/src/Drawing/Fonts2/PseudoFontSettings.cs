@@ -578,6 +578,7 @@ namespace Dalronia.Drawing.Fonts2
 					
 					if(loadCustom)
 					{
+						SelectionMode = "(Custom)";
 						value = selection["weight-bolder"];
 						if(value != null && value.Length>0)
 						{
@@ -636,7 +637,7 @@ namespace Dalronia.Drawing.Fonts2
 						{
 							try
 							{
-								PenaltyStretchOther = UnitConverter.ToInt32(value, PenaltyStretchOther);
+								_penaltyStretchOther = UnitConverter.ToInt32(value, _penaltyStretchOther);
 							}
 							catch{}
 						}
