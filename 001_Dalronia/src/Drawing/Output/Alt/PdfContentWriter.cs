@@ -107,13 +107,16 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						// PDF literal strings treat backslash and parentheses as special, so each
 						// one is written with a backslash in front. The escape is written as two
 						// Write(char) calls.
-						Write("\\\\");
+						Write('\\');
+						Write('\\');
 						break;
 					case '(':
-						Write("\\(");
+						Write('\\');
+						Write('(');
 						break;
 					case ')':
-						Write("\\)");
+						Write('\\');
+						Write(')');
 						break;
 					default:
 						Write(s[i]);
@@ -172,16 +175,19 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				Write('-');
 			}
 
-			// Writes the integer part, then the fraction times 10000 without zero padding. For
-			// example, 2.5 is written as "2.5000", while a fraction under 0.1 such as in 3.05 is
-			// dropped and gives "3".
+			// Writes the integer part, then the fraction times 10000 padded to four digits. For
+			// example, 2.5 is written as "2.5000", and a fraction under 0.1 gets leading zeros.
 			this.Write((int)Math.Floor(d));
 			d -= (int)Math.Floor(d);
-			if (d >= 0.1)
+			if (d > 0)
 			{
 				this.Write('.');
 				d *= 10000;
-				this.Write((int)Math.Floor(d));
+				int f = (int)Math.Floor(d);
+				if (f < 1000) this.Write('0');
+				if (f < 100) this.Write('0');
+				if (f < 10) this.Write('0');
+				this.Write(f);
 			}
 		}
 
