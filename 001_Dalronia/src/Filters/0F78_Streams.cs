@@ -160,14 +160,15 @@ namespace Dalronia.Filters {
 		public Ascii85Encoder(System.IO.Stream output) : base(output) {
 		}
 		public override void Flush() {
-			OutputBuffer = new byte[tupleCount + 3];
-			for(int i = 0; i < tupleCount + 1; i++) {
+			int n = tupleCount > 0 ? tupleCount + 1 : 0;
+			OutputBuffer = new byte[n + 2];
+			for(int i = 0; i < n; i++) {
 				byte digit = (byte)(tuple / Pow85[i]);
 				tuple -= (long)digit * Pow85[i];
 				OutputBuffer[i] = (byte)(digit + 33);
 			}
-			OutputBuffer[tupleCount + 1] = (byte)'~';
-			OutputBuffer[tupleCount + 2] = (byte)'>';
+			OutputBuffer[n] = (byte)'~';
+			OutputBuffer[n + 1] = (byte)'>';
 			OutputStream.Write(OutputBuffer, 0, OutputBuffer.Length);
 			OutputStream.Flush();
 		}
@@ -351,7 +352,7 @@ namespace Dalronia.Filters {
 			p.BlackIs1 = false;
 			p.K = 0;
 			if(decodeParams != null) {
-				if((t = decodeParams["EncodeByteAlign"]) != null) p.EncodedByteAlign = ((PdfBoolean)t).Value;
+				if((t = decodeParams["EncodedByteAlign"]) != null) p.EncodedByteAlign = ((PdfBoolean)t).Value;
 				if((t = decodeParams["K"]) != null) p.K = (int)((PdfNumber2)t).Value;
 				if((t = decodeParams["BlackIs1"]) != null) p.BlackIs1 = ((PdfBoolean)t).Value;
 				if((t = decodeParams["Columns"]) != null) p.Columns = (int)((PdfNumber2)t).Value;
