@@ -36,7 +36,7 @@ namespace Dalronia.Filters {
 			p.Rows = 200000;
 			if(decodeParams != null) {
 				PdfObject t;
-				if((t = decodeParams["EncodeByteAlign"]) != null) p.EncodedByteAlign = ((PdfBoolean)t).Value;
+				if((t = decodeParams["EncodedByteAlign"]) != null) p.EncodedByteAlign = ((PdfBoolean)t).Value;
 				if((t = decodeParams["K"]) != null) p.K = (int)((PdfNumber2)t).Value;
 				if((t = decodeParams["BlackIs1"]) != null) p.BlackIs1 = ((PdfBoolean)t).Value;
 				if((t = decodeParams["Columns"]) != null) p.Columns = (int)((PdfNumber2)t).Value;
