@@ -17,7 +17,7 @@ namespace Dalronia.Filters {
 		private bool hasHighNibble;
 		public override int Decode(byte[] input, int length) {
 			int inputPos = 0;
-			OutputBuffer = new byte[length / 2];
+			OutputBuffer = new byte[(length + 1) / 2];
 			int tout = 0;
 			int c;
 			for(int i = 0; i < length; i++) {
