@@ -126,6 +126,7 @@ namespace Dalronia.Filters
 		{
 			int read = innerStream.Read(buffer, offset, count);
 			cipher.TransformBlock(buffer, offset, read, buffer, offset);
+			position += read;
 			return read;
 		}
 
