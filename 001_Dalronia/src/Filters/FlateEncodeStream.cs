@@ -24,15 +24,23 @@ namespace Dalronia.Filters
 				int length = (count - position > ChunkSize) ? ChunkSize : (count - position);
 				this.compressor.SetInput(buffer, offset + position, length);
 				this.compressor.Flush();
-				int written = this.compressor.Deflate(this.outputBuffer, 0, length);
-				this.OutputStream.Write(this.outputBuffer, 0, written);
+				int written = this.compressor.Deflate(this.outputBuffer, 0, this.outputBuffer.Length);
+				while (written > 0)
+				{
+					this.OutputStream.Write(this.outputBuffer, 0, written);
+					written = this.compressor.Deflate(this.outputBuffer, 0, this.outputBuffer.Length);
+				}
 			}
 		}
 		public override void Flush()
 		{
 			this.compressor.Finish();
 			int written = this.compressor.Deflate(this.outputBuffer, 0, this.outputBuffer.Length);
-			this.OutputStream.Write(this.outputBuffer, 0, written);
+			while (written > 0)
+			{
+				this.OutputStream.Write(this.outputBuffer, 0, written);
+				written = this.compressor.Deflate(this.outputBuffer, 0, this.outputBuffer.Length);
+			}
 			base.Flush();
 		}
 		public override void Close()
