@@ -35,7 +35,7 @@ namespace Dalronia.Filters
 	
 		[DllImport(LibraryName, CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
 			public static extern int jpx_decoder_create_instance(
-					[Out, MarshalAs(UnmanagedType.FunctionPtr)] ReadCallback callback);
+					[In, MarshalAs(UnmanagedType.FunctionPtr)] ReadCallback callback);
 	
 		[DllImport(LibraryName, CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
 			public static extern void jpx_decoder_free(
