@@ -52,8 +52,6 @@ namespace Dalronia.Filters
 
 		public LzwDecodeFilter(Stream source, bool earlyChange):base(source, true)
 		{
-			earlyChange=true;
-
 
 			readCallback = new ReadCallback(this.ReadSource);
 
