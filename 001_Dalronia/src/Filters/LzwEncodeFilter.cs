@@ -98,6 +98,8 @@ namespace Dalronia.Filters
 
 		public override void Close() 
 		{
+			Flush();
+			base.Close();
 			lzw_encoder_free(encoderHandle);
 		}
 
