@@ -62,6 +62,10 @@ namespace Dalronia.Filters {
 			this.swapRow = new byte[this.bytesPerPixel + this.rowLength];
 			this.rowStart = this.bytesPerPixel;
 			this.predictorType = parameters.Predictor;
+			if (this.predictorType != PredictorType.PngNone && this.predictorType != PredictorType.PngSub && this.predictorType != PredictorType.PngUp && this.predictorType != PredictorType.PngAverage && this.predictorType != PredictorType.PngPaeth)
+			{
+				this.predictorType = PredictorType.PngPaeth;
+			}
 		}
 		public override int Encode(byte[] output, byte[] input, int length)
 		{
