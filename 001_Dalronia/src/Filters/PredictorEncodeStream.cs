@@ -54,7 +54,7 @@ namespace Dalronia.Filters {
 		}
 		public override void Flush()
 		{
-			int written = this.encoder.Encode(this.outputBuffer, this.inputBuffer, this.inputLength);
+			int written = this.inputLength != 0 ? this.encoder.Encode(this.outputBuffer, this.inputBuffer, this.inputLength) : 0;
 			this.outputStream.Write(this.outputBuffer, 0, written);
 			this.inputLength = 0;
 			this.outputStream.Flush();
