@@ -146,8 +146,11 @@ namespace Dalronia.Fonts
                     // older scan cannot survive. Values are written only when they differ from
                     // their defaults, so a leftover attribute would otherwise override a default
                     // on the next read.
-                    element = cache[FontKey, fileName, true];
-                    element.Clear();
+                    if (cache != null)
+                    {
+                        element = cache[FontKey, fileName, true];
+                        element.Clear();
+                    }
                     CachedFontInfo loaded = new CachedFontInfo(settings, false);
                     loaded.path = fileName;
                     // This is set before the file is opened, so the cache counts as changed even
@@ -168,52 +171,55 @@ namespace Dalronia.Fonts
                     loaded.defaultFont = font;
                     loaded.subsettable = font.IsSubset;
                     loaded.embeddable = font.IsEmbedded;
-                    element.SetAttribute(FamilyKey, loaded.familyName);
+                    if (element != null)
+                    {
+                        element.SetAttribute(FamilyKey, loaded.familyName);
+                    }
                     // Weight 400, Normal style and stretch 100 are not stored. The read path below
                     // falls back to these same defaults when an attribute is absent, so both sides
                     // must keep the same defaults.
-                    if (loaded.weight != 400)
+                    if ((loaded.weight != 400) && (element != null))
                     {
                         element.SetAttribute(WeightKey, FontValueConverter.FormatWeight(loaded.weight));
                     }
-                    if (loaded.style != Dalronia.Drawing.Fonts.FontStyle.Normal)
+                    if ((loaded.style != Dalronia.Drawing.Fonts.FontStyle.Normal) && (element != null))
                     {
                         element.SetAttribute(StyleKey, FontValueConverter.FormatFontStyle(loaded.style));
                     }
-                    if (loaded.stretch != 100f)
+                    if ((loaded.stretch != 100f) && (element != null))
                     {
                         element.SetAttribute(StretchKey, FontValueConverter.FormatStretch(loaded.stretch));
                     }
                     // The score slots are byte keys 1 serif, 2 sans-serif, 5 monospace, 3 cursive
                     // and 4 fantasy. The read path fills the same keys. A missing slot makes the
                     // cast throw, and the catch below then returns false.
-                    if ((num = (int)loaded.properties[(byte)1]) != 0)
+                    if (((num = (int)loaded.properties[(byte)1]) != 0) && (element != null))
                     {
                         element.SetAttribute(SerifScoreKey, num.ToString());
                     }
-                    if ((num = (int)loaded.properties[(byte)2]) != 0)
+                    if (((num = (int)loaded.properties[(byte)2]) != 0) && (element != null))
                     {
                         element.SetAttribute(SansSerifScoreKey, num.ToString());
                     }
-                    if ((num = (int)loaded.properties[(byte)5]) != 0)
+                    if (((num = (int)loaded.properties[(byte)5]) != 0) && (element != null))
                     {
                         element.SetAttribute(MonospaceScoreKey, num.ToString());
                     }
-                    if ((num = (int)loaded.properties[(byte)3]) != 0)
+                    if (((num = (int)loaded.properties[(byte)3]) != 0) && (element != null))
                     {
                         element.SetAttribute(CursiveScoreKey, num.ToString());
                     }
-                    if ((num = (int)loaded.properties[(byte)4]) != 0)
+                    if (((num = (int)loaded.properties[(byte)4]) != 0) && (element != null))
                     {
                         element.SetAttribute(FantasyScoreKey, num.ToString());
                     }
                     // Only "false" is ever written for these flags. On read, an absent attribute
                     // parses as true.
-                    if (!loaded.IsValid)
+                    if (!loaded.IsValid && (element != null))
                     {
                         element.SetAttribute(EmbedKey, "false");
                     }
-                    if (!loaded.Subsettable)
+                    if (!loaded.Subsettable && (element != null))
                     {
                         element.SetAttribute(SubsetKey, "false");
                     }
