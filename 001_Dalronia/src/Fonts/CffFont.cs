@@ -65,7 +65,14 @@ namespace Dalronia.Fonts
             {
                 DictionaryValue topDict = (DictionaryValue) this.topDicts[index];
                 int glyphCount = 0;
-                CffValue value = topDict[PostScriptKeywords.EncodingKey];
+                CffValue value = topDict[PostScriptKeywords.CharStrings];
+                if ((value != null) && (value.Type == CffValueType.Array))
+                {
+                    this.fontStream.Seek((long) ((NumericBase) ((ArrayValue) value)[0]).AsInt, System.IO.SeekOrigin.Begin);
+                    this.fontStream.Read(buffer, 0, 2);
+                    glyphCount = this.ToInt(buffer, 2);
+                }
+                value = topDict[PostScriptKeywords.EncodingKey];
                 if ((value != null) && (value.Type == CffValueType.Array))
                 {
                     topDict.Remove(PostScriptKeywords.EncodingKey);
@@ -301,9 +308,12 @@ namespace Dalronia.Fonts
                 if (value != null)
                 {
                     itemStream = new MemoryStream();
-                    buffered = new Dalronia.Core.StreamBuffer((Stream) value);
-                    itemStream.Write(buffered.Data, 0, (int) buffered.Length);
-                    offsets.Add(position);
+                    if (!(value is NumericBase))
+                    {
+                        buffered = new Dalronia.Core.StreamBuffer((Stream) value);
+                        itemStream.Write(buffered.Data, 0, (int) buffered.Length);
+                    }
+                    offsets.Add((value is NumericBase) ? (long) ((NumericBase) value).AsInt : position);
                     dataStreams.Add(itemStream);
                     position += itemStream.Position;
                 }
@@ -311,9 +321,12 @@ namespace Dalronia.Fonts
                 if (value != null)
                 {
                     itemStream = new MemoryStream();
-                    buffered = new Dalronia.Core.StreamBuffer((Stream) value);
-                    itemStream.Write(buffered.Data, 0, (int) buffered.Length);
-                    offsets.Add(position);
+                    if (!(value is NumericBase))
+                    {
+                        buffered = new Dalronia.Core.StreamBuffer((Stream) value);
+                        itemStream.Write(buffered.Data, 0, (int) buffered.Length);
+                    }
+                    offsets.Add((value is NumericBase) ? (long) ((NumericBase) value).AsInt : position);
                     dataStreams.Add(itemStream);
                     position += itemStream.Position;
                 }
@@ -341,7 +354,6 @@ namespace Dalronia.Fonts
                         buffer[3] = 0x13;
                         itemStream.Write(buffer, 0, 4);
                         length += 4L;
-                        privateSizes.Add(itemStream.Position);
                         this.WriteIndex(itemStream, (ArrayValue) subrs);
                     }
                     privateSizes.Add(length);
