@@ -319,6 +319,9 @@ internal class CffFont2 : Programs.Font
         fontCount--;
         fontIndex = 0;
 
+        if (fontCount == 0)
+            return;
+
         DictionaryValue dict = CurrentDict;
 
         charStringCount = ((ArrayValue)dict[PostScriptKeywords.CharStrings]).Count;
@@ -793,7 +796,7 @@ internal class CffFont2 : Programs.Font
            this[PostScriptKeywords.CharStrings] = Cr_dict;
         }
 
-        Cr_dict.Insert(glyph, (object)charString as CffValue);
+        Cr_dict.Insert(glyph, new SubStream2(charString.Value));
         Cr_dict.RemoveAt(glyph+1);
 
         return true;
@@ -1213,6 +1216,13 @@ internal class CffFont2 : Programs.Font
 
     public void SaveToStream(Stream stream)
     {
+        if (encoding.IsDirty)
+        {
+            Stream charsetBuffer = new MemoryStream();
+            encoding.Save(charsetBuffer);
+            this[PostScriptKeywords.Charset] = new SubStream2(charsetBuffer);
+        }
+
         if (glyphMap.IsModified)
         {
             Stream buffer = new MemoryStream();
