@@ -1125,7 +1125,7 @@ namespace Dalronia.Fonts
 			{
 				for ( int count = strings.Count, j = 0; j < count; ++j )
 				{
-					if ( ( strings[j] as StringValue ).Value == glyphName )
+					if ( strings[j].ToString() == glyphName )
 					{
 						stringId = j + 391;
 						found = true;
@@ -1235,7 +1235,7 @@ namespace Dalronia.Fonts
 			{
 				for ( int count = strings.Count, j = 0; j < count; ++j )
 				{
-					if ( ( strings[j] as StringValue ).Value == glyphName )
+					if ( strings[j].ToString() == glyphName )
 					{
 						stringId = j + 391;
 						found = true;
@@ -2009,6 +2009,7 @@ namespace Dalronia.Fonts
 
 		private void LoadEncoding()
 		{
+			charset = null;
 			CffValue encodingValue = this[ PostScriptKeywords.EncodingKey ];
 
 			if ( encodingValue != null )
