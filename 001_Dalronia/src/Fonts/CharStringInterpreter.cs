@@ -1394,7 +1394,7 @@ namespace Dalronia.Fonts
             --m_AccentLevel;
 
             if (bits == 0)
-                m_Flags[0] &= 0xD0;
+                m_Flags[0] &= 0xDF;
 
             m_Flags[1] = savedHstems;
 
@@ -1421,8 +1421,8 @@ namespace Dalronia.Fonts
             double widthx = (double)m_Stack.Pop();
             if (m_AccentLevel == 0)
             {
-                m_XLast = (int)heighty;
-                m_YLast = (int)widthx;
+                m_XLast = (int)widthx;
+                m_YLast = (int)heighty;
                 MoveTo(m_XLast, m_YLast);
             }
             m_Stack.Clear();
