@@ -307,10 +307,20 @@ namespace Dalronia.Fonts {
 			if (firstCodes.Count == 0)
 				encodingStream.WriteByte((byte)0x00);// Number of encoding entries.
 			else {
-				encodingStream.WriteByte((byte)(firstCodes.Count-1));
+				encodingStream.WriteByte((byte)firstCodes.Count);
 				IEnumerator enumerator = firstCodes.GetEnumerator();
 				while (enumerator.MoveNext()) {
 					encodingStream.WriteByte((byte)(int)((DictionaryEntry)enumerator.Current).Value);		// Code
+				}
+			}
+
+			if (supplements.Count != 0) {
+				encodingStream.WriteByte((byte)supplements.Count);
+				foreach (DictionaryEntry entry in supplements) {
+					int gid = (int)entry.Value;
+					if (reordered) gid = (int)gidOrder[gid];
+					encodingStream.WriteByte((byte)(int)entry.Key);
+					StreamWriter.WriteUInt16(encodingStream, (uint)table.GetGlyph(gid));
 				}
 			}
 
@@ -495,7 +505,7 @@ namespace Dalronia.Fonts {
 			EnsureLoaded();
 			output.WriteByte(0);
 			bool em = false;
-			if (gidOrder.Count == glyphs.Count + 1) em = true;
+			if (gidOrder.Count == Length) em = true;
 			for (int i = 1; i < Length; i++) {
 				if (em) {
 					StreamWriter.WriteUInt16(output, (uint)(int)glyphs[(int)gidOrder[i]]);
@@ -895,8 +905,8 @@ namespace Dalronia.Fonts {
 			font = renderFont;
 
 			int[] bounds = glyphRenderer.MeasureText(config.Text);
-			if (config.Width == -1) config.Width = (int)((bounds[2]-bounds[0])*scale + 0.999);
-			if (config.Height == -1) config.Height = (int)((bounds[3]-bounds[1])*scale + 0.999);
+			if (config.Width == -1) config.Width = Math.Max(1, (int)((bounds[2]-bounds[0])*scale + 0.999));
+			if (config.Height == -1) config.Height = Math.Max(1, (int)((bounds[3]-bounds[1])*scale + 0.999));
 			
 			bitmap = new Bitmap(config.Width,config.Height);
 			Graphics graphics = Graphics.FromImage(bitmap);
