@@ -86,7 +86,7 @@ namespace Dalronia.Fonts
             }
             // Encodes 26.6 fixed point by truncating value * 64, so 1.5 becomes 96; 1.999 becomes
             // 127 rather than 128.
-            items[top] = (uint)(value * 64);
+            items[top] = unchecked((uint)(int)(value * 64));
             top++;
         }
         #endregion
@@ -138,9 +138,9 @@ namespace Dalronia.Fonts
             top--;
             uint raw = items[top];
 
-            // Reads the cell as unsigned, so 96 gives 1.5 and a sign-extended negative cell gives
-            // a large positive number.
-            return raw / 64d;
+            // Reads the cell as a signed Int32, so 96 gives 1.5 and a sign-extended negative cell
+            // gives a negative number.
+            return unchecked((int)raw) / 64d;
         }
         #endregion
 
