@@ -883,7 +883,15 @@ namespace Dalronia.Fonts
 			if (!loaded) {
 				stream.Seek(this.offset + 2, SeekOrigin.Begin);
 
-				int length = (int)StreamReader.ReadUInt16(stream);
+				int length;
+				if (Format == 8 || Format == 10 || Format == 12) {
+					stream.Seek(2, SeekOrigin.Current);
+					uint high = (uint)StreamReader.ReadUInt16(stream);
+					uint low = (uint)StreamReader.ReadUInt16(stream);
+					length = (int)((high << 16) | low);
+				} else {
+					length = (int)StreamReader.ReadUInt16(stream);
+				}
 				stream.Seek(offset, SeekOrigin.Begin);
 
 				byte[] data = new byte[length];
