@@ -169,14 +169,14 @@ namespace Dalronia.Fonts
 						records[j] = records[j + 1];
 						records[j + 1] = temp;
 					}
-					else if ((records[j] as NameRecord).PlatformId == (records[j + 1] as NameRecord).PlatformId && (records[j] as NameRecord).EncodingId == (records[j + 1] as NameRecord).EncodingId && (records[j] as NameRecord).NameIdentifier > (records[j + 1] as NameRecord).NameIdentifier)
+					else if ((records[j] as NameRecord).PlatformId == (records[j + 1] as NameRecord).PlatformId && (records[j] as NameRecord).EncodingId == (records[j + 1] as NameRecord).EncodingId && (records[j] as NameRecord).LanguageId > (records[j + 1] as NameRecord).LanguageId)
 					{
 						object temp = records[j];
 						records[j] = records[j + 1];
 						records[j + 1] = temp;
 					}
-					else if ((records[j] as NameRecord).PlatformId == (records[j + 1] as NameRecord).PlatformId && (records[j] as NameRecord).EncodingId == (records[j + 1] as NameRecord).EncodingId && (records[j] as NameRecord).NameIdentifier == (records[j + 1] as NameRecord).NameIdentifier
-						&& (records[j] as NameRecord).LanguageId > (records[j + 1] as NameRecord).LanguageId)
+					else if ((records[j] as NameRecord).PlatformId == (records[j + 1] as NameRecord).PlatformId && (records[j] as NameRecord).EncodingId == (records[j + 1] as NameRecord).EncodingId && (records[j] as NameRecord).LanguageId == (records[j + 1] as NameRecord).LanguageId
+						&& (records[j] as NameRecord).NameIdentifier > (records[j + 1] as NameRecord).NameIdentifier)
 					{
 						object temp = records[j];
 						records[j] = records[j + 1];
@@ -446,15 +446,15 @@ namespace Dalronia.Fonts
 		/// <returns></returns>
 		public int Convert(int sourcePlatformId, int sourceEncodingId, int languageId, int platformId, int encodingId)
 		{
-			// Mode 1 puts a zero character before each character of the value, and mode 2 strips
-			// leading zero characters. Example in mode 1: "Ab" becomes "\0A\0b".
+			// Mode 1 keeps the value as is, since values are held decoded, and mode 2 strips
+			// leading zero characters. Example in mode 1: "Ab" stays "Ab".
 			int count = 0;
 			int mode = 0;
 			if (sourcePlatformId == 0 || sourcePlatformId == 1)
 			{
 				if (platformId == 3)
 				{
-					//0,0,*->3,x,0 заменить символом 0 в начале слова значения записей
+					//0,0,*->3,x,0 значения записей уже декодированы и не изменяются
 					mode = 1;
 				}
 			}
@@ -494,7 +494,7 @@ namespace Dalronia.Fonts
 
 							for (int j = 0; j < record.value.Length; j++)
 							{
-								converted = converted + "\x0000" + record.value.Substring(j, 1);
+								converted = converted + record.value.Substring(j, 1);
 							}
 							record.value = converted;
 						}
