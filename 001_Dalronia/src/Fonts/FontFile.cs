@@ -892,10 +892,10 @@ namespace Dalronia.Fonts
 				glyph = (int)Glyphs[code];
 			}
 			int fallback = 0;
-			for (; !Glyphs.ContainsKey(fallback); fallback++)
+			for (; Glyphs.Count > 0 && !Glyphs.ContainsKey(fallback); fallback++)
 			{
 			}
-			int fallbackGlyph = (int)Glyphs[fallback];
+			int fallbackGlyph = Glyphs.ContainsKey(fallback) ? (int)Glyphs[fallback] : 0;
 			if (translated != 0 && glyph != 0)
 			{
 				MapCode(glyph, translated);
