@@ -230,6 +230,10 @@ namespace Dalronia.Fonts
             // These run after both format branches because they rely on unitsPerEm, the hhea
             // values and smallLetterHeight. Glyph 0 is then cached so glyphBoxes is never null
             // when the indexer runs.
+            if (FormatName == null)
+            {
+                throw new Exception("Font file format is not recognized.");
+            }
             InitScriptBaselines();
             InitMetrics();
             LoadGlyph(0);
