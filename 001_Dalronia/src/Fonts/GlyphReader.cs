@@ -289,8 +289,8 @@ namespace Dalronia.Fonts
 						int ax, ay;
 						if ((bool)OnCurveFlags[j - 1])
 						{
-							ax = ((int)XCoords[j] - sink.GetCurrentX()) / 2;
-							ay = ((int)YCoords[j] - sink.GetCurrentY()) / 2;
+							ax = (int)XCoords[j] - sink.GetCurrentX();
+							ay = (int)YCoords[j] - sink.GetCurrentY();
 						}
 						else
 						{
