@@ -522,7 +522,7 @@ namespace Dalronia.Fonts
                 else
                 {
                     ArrayValue mmOps = (ArrayValue)this[PostScriptKeywords.MultipleMaster];
-                    int count = (int)Math.Sqrt((double)((NumericBase)this[PostScriptKeywords.MultipleMaster]).AsInt);
+                    int count = (int)Math.Sqrt((double)((NumericBase)mmOps[0]).AsInt);
                     names = new string[count];
                     for (int i = 1; i <= count; i++)
                     {
@@ -622,10 +622,10 @@ namespace Dalronia.Fonts
                 {
                     BlendMatrix[2, j] = ((NumericBase)master[1 + j]).AsDouble;
                 }
-                string restore = GetString(((NumericBase)master[design.Length + 2]).AsInt);
+                string restore = GetString(((NumericBase)master[master.Count - 4 + 2]).AsInt);
                 GlyphPathBuffer restoreStack = new GlyphPathBuffer();
                 new Type1CharString(restore).ExecuteOperators(restoreStack, this);
-                restore = GetString(((NumericBase)master[design.Length + 3]).AsInt);
+                restore = GetString(((NumericBase)master[master.Count - 4 + 3]).AsInt);
                 new Type1CharString(restore).ExecuteOperators(restoreStack, this);
             }
             return result;
