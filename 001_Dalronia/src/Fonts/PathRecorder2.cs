@@ -11,10 +11,10 @@ namespace Dalronia.Fonts
         public PathCommandList Commands;
 
         /// <summary>
-        /// First starts false and nothing here sets it, so the starting bounds are all zero and the
-        /// origin is always inside them.
+        /// First is set at the start of each glyph, so the bounds are seeded from the first
+        /// recorded point.
         /// </summary>
-        private bool First = false;
+        private bool First = true;
         private int Width = 0;
         private int[] bounds;
 
@@ -156,6 +156,7 @@ namespace Dalronia.Fonts
         /// </summary>
         public override void Begin(int width, int[] bounds)
         {
+            First = true;
             CurrentX = 0;
             CurrentY = 0;
 
@@ -166,6 +167,7 @@ namespace Dalronia.Fonts
 
         public override void Begin(int width)
         {
+            First = true;
             CurrentX = 0;
             CurrentY = 0;
 
@@ -176,6 +178,7 @@ namespace Dalronia.Fonts
 
         public override void Begin()
         {
+            First = true;
             CurrentX = 0;
             CurrentY = 0;
 
