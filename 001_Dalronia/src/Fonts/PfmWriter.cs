@@ -26,8 +26,8 @@ namespace Dalronia.Fonts
       {
         object value = new object();
         reader.NextToken( ref value );
-        // A non-string token leaves menuName null, which then fails the empty checks in WriteTo.
-        menuName = value as string;
+        // A non-string token leaves menuName empty, so WriteTo falls back to the other names.
+        menuName = (value as string) ?? "";
       }
     }
 
@@ -54,8 +54,8 @@ namespace Dalronia.Fonts
       int fontAscent = (int)metrics.Ascent;
       if (fontAscent == 0)
         fontAscent = (int)metrics.FontBBox[3];
-      // Descent is derived from ascent minus the metrics' descent minus 100, clamped at zero.
-      int fontDescent = Math.Max(0, (int)(fontAscent - metrics.Descent - 100.0));
+      // Descent is derived from ascent minus the metrics' descent minus 1000, clamped at zero.
+      int fontDescent = Math.Max(0, (int)(fontAscent - metrics.Descent - 1000.0));
       int weight = metrics.Weight.ToLower().IndexOf("bold") == -1 ? 400 : 700;
       int italic = 0;
       int capHeight = 0x41;
