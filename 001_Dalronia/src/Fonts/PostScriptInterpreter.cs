@@ -106,6 +106,14 @@ namespace Dalronia.Fonts.Programs
 			RecursionDepth = 0;
 			LoopToken = 0;
 			DefaultFont = font;
+			while (DictionaryStack.Count > 0)
+			{
+				DictionaryStack.Pop();
+			}
+			while (OperandStack.Count > 0)
+			{
+				OperandStack.Pop();
+			}
 			DictionaryValue systemDict = new DictionaryValue();
 			DictionaryValue userDict = new DictionaryValue();
 			DictionaryValue globalDictionary = new DictionaryValue();
@@ -122,6 +130,14 @@ namespace Dalronia.Fonts.Programs
 			BraceDepth = 0;
 			RecursionDepth = 0;
 			LoopToken = 0;
+			while (DictionaryStack.Count > 0)
+			{
+				DictionaryStack.Pop();
+			}
+			while (OperandStack.Count > 0)
+			{
+				OperandStack.Pop();
+			}
 			DictionaryValue systemDict = new DictionaryValue();
 			DictionaryValue userDict = new DictionaryValue();
 			DictionaryValue globalDictionary = new DictionaryValue();
@@ -190,6 +206,11 @@ namespace Dalronia.Fonts.Programs
 				}
 				if (found != null)
 				{
+					if (found.Type == CffValueType.Array && ((ArrayValue)found).Indirect)
+					{
+						ExecuteProcedure((ArrayValue)found);
+						return;
+					}
 					ExecuteObject(found);
 					return;
 				}
@@ -462,7 +483,7 @@ namespace Dalronia.Fonts.Programs
 		}
 		private void OpCeiling()
 		{
-			OperandStack.Push(new IntegerValue(((NumericBase)OperandStack.Pop()).AsLong + 1L));
+			OperandStack.Push(new IntegerValue((long)System.Math.Ceiling(((NumericBase)OperandStack.Pop()).AsDouble)));
 		}
 		private void OpFloor()
 		{
@@ -1004,7 +1025,7 @@ namespace Dalronia.Fonts.Programs
 			int limit = ((IntegerValue)limitValue).AsInt;
 			LoopToken++;
 			int token = LoopToken;
-			if (initial <= limit)
+			if (step >= 0)
 			{
 				int counter = initial;
 				while (counter <= limit && token == LoopToken)
@@ -1346,8 +1367,10 @@ namespace Dalronia.Fonts.Programs
 				}
 				else
 				{
-					CffValue code = (CffValue)OperandStack.Pop();
-					entries.Add(code);
+					CffValue high = (CffValue)OperandStack.Pop();
+					CffValue low = (CffValue)OperandStack.Pop();
+					entries.Add(low);
+					entries.Add(high);
 					entries.Add(target);
 				}
 			}
@@ -1532,15 +1555,16 @@ namespace Dalronia.Fonts.Programs
 			string seekText = seek.Value;
 			string text = source.Value;
 			int position = text.IndexOf(seekText, 0);
-			if (position <= 0)
+			if (position < 0)
 			{
 				OperandStack.Push(source);
 				PushBool(false);
 				return;
 			}
-			PushString(text.Substring(0, position - 1));
+			PushString(text.Substring(position + seekText.Length));
 			OperandStack.Push(seek);
-			PushString(text.Substring(position + seekText.Length - 1, text.Length - position - seekText.Length + 1));
+			PushString(text.Substring(0, position));
+			PushBool(true);
 		}
 		private void OpLoad()
 		{
