@@ -69,9 +69,9 @@ internal class PostScriptWriter {
     buf[0] = (byte)'(';
     int j=1;
     for (int i = 0; i < c; i++) {
-      if(value[i] == '(' || value[i] == ')') {
-        // Parentheses are escaped with a backslash so they don't end the string; each character is
-        // written as one byte.
+      if(value[i] == '(' || value[i] == ')' || value[i] == '\\') {
+        // Parentheses and backslashes are escaped with a backslash so they are read literally; each
+        // character is written as one byte.
         buf[j++] = (byte)'\\';
       }
       buf[j++] = (byte)(value[i]);
