@@ -194,15 +194,6 @@ namespace Dalronia.Fonts
 			{
 				if (!(nested))
 				{
-					if (hasWidth)
-					{
-						sink.Begin(width);
-					}
-					else
-					{
-						sink.Begin();
-					}
-
 					sink.EndChar();
 				}
 
@@ -256,15 +247,6 @@ namespace Dalronia.Fonts
 			{
 				if (!(nested))
 				{
-					if (hasWidth)
-					{
-						sink.Begin(width);
-					}
-					else
-					{
-						sink.Begin();
-					}
-
 					sink.EndChar();
 				}
 
@@ -734,12 +716,21 @@ namespace Dalronia.Fonts
 
 				while (count < (int) endPoints[contourCount - 1] + 1)
 				{
-					flags.Add(data.ReadByte());
+					int flag = data.ReadByte();
+					if (flag < 0)
+					{
+						return null;
+					}
+					flags.Add(flag);
 					count++;
 
 					if (((int) flags[count - 1] & 0x08) > 0)
 					{
 						int repeat = data.ReadByte();
+						if (repeat < 0)
+						{
+							return null;
+						}
 
 						for (int k = 0; k < repeat; k++)
 						{
@@ -883,8 +874,8 @@ namespace Dalronia.Fonts
 						}
 						else
 						{
-							contourXs.Add((x + (int) xs[p - 1]) / 2);
-							contourYs.Add((y + (int) ys[p - 1]) / 2);
+							contourXs.Add((x + (int) contourXs[contourXs.Count - 1]) / 2);
+							contourYs.Add((y + (int) contourYs[contourYs.Count - 1]) / 2);
 							onCurve.Add(true);
 							onCurve.Add(false);
 						}
