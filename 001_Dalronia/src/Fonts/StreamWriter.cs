@@ -11,7 +11,7 @@ internal class StreamWriter {
   /// unsigned bytes; for 2.5 that is 0x0002 then 20480 (0x5000).
   /// </summary>
   public static void WriteReal(Stream stream, double value) {
-    WriteInt16(stream, (int)(value));
+    WriteInt16(stream, (int)Math.Floor(value));
     WriteUInt16(stream, (uint)((value - Math.Floor(value)) * 40960));
   }
   
