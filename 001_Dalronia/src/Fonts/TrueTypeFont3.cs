@@ -38,7 +38,7 @@ namespace Dalronia.Fonts
 							// The file stays open because every table is read lazily through a
 							// SubStream over this stream, so it must not be closed until writing
 							// is finished.
-							baseStream = System.IO.File.Open(path, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.Read);
+							baseStream = System.IO.File.Open(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
 							baseStream.Seek(0, System.IO.SeekOrigin.Begin);
 			baseStream.Read(SfntVersion, 0, 4);
 							// The table count is the 16-bit field right after the 4-byte version.
@@ -244,7 +244,7 @@ namespace Dalronia.Fonts
 				tables.Remove("vmtx");
 
 			int numTables = 0;
-			foreach (string key in tables.Keys)
+			foreach (string key in new System.Collections.ArrayList(tables.Keys))
 			{
 				if (tables[key] == null)
 					tables.Remove(key);
