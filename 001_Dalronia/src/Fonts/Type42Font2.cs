@@ -125,8 +125,8 @@ namespace Dalronia.Fonts
 					int[] result = new int[4];
 					for(int i=0; i<4; i++)
 					{
-						// Each FontBBox value is truncated to an int.
-						result[i] = (int)((NumericBase)bbox[i]).AsDouble;
+						// Each FontBBox value is scaled to font units and rounded to an int.
+						result[i] = (int)System.Math.Round(((NumericBase)bbox[i]).AsDouble*fontProgram.DefaultUnits);
 					}
 					return result;
 
@@ -735,7 +735,7 @@ namespace Dalronia.Fonts
 			}
 			// italic flag (bit 1)
 			DictionaryValue fontInfo = (DictionaryValue)this[PostScriptKeywords.FontInfo];
-			if(fontInfo[PostScriptKeywords.ItalicAngle] != null)
+			if(fontInfo != null && fontInfo[PostScriptKeywords.ItalicAngle] != null)
 			{
 				// Only a RealValue italic angle sets bit 1, so an integer angle clears it.
 				RealValue italic = fontInfo[PostScriptKeywords.ItalicAngle] as RealValue;
@@ -816,7 +816,11 @@ namespace Dalronia.Fonts
 			
 			foreach(CffValue key in charStrings.Keys)
 			{
-				sortedlist.Add(((NumericBase)charStrings[key.ToString()]).AsInt, key.ToString());
+				int keyGlyphId = ((NumericBase)charStrings[key.ToString()]).AsInt;
+				if(!sortedlist.ContainsKey(keyGlyphId))
+				{
+					sortedlist.Add(keyGlyphId, key.ToString());
+				}
 			}
 			// Setting ".notdef"
 			sortedlist[0] = ".notdef";
@@ -887,9 +891,8 @@ namespace Dalronia.Fonts
 			ArrayValue newArray = new ArrayValue();
 			for(int i=0; i<4; i++)
 			{
-				// The bbox value is truncated to a whole number before it is multiplied by
-				// newFactor.
-				newArray.Add(new IntegerValue((long)((NumericBase)array[i]).AsDouble*newFactor));
+				// The bbox value is multiplied by newFactor and then rounded to a whole number.
+				newArray.Add(new IntegerValue((long)System.Math.Round(((NumericBase)array[i]).AsDouble*newFactor)));
 			}
 			newDict[PostScriptKeywords.FontBBox] = (CffValue)newArray;
 			// FontMatrix
