@@ -17,18 +17,22 @@ namespace Dalronia.Fonts
     internal class WarningHandler
     {
         private static WarningHandler instance;
+        private static readonly object instanceLock = new object();
         public static WarningHandler Instance()
         {
-            if (instance != null)
+            lock (instanceLock)
             {
-                return instance;
+                if (instance != null)
+                {
+                    return instance;
+                }
+                return instance = new WarningHandler();
             }
-            return instance = new WarningHandler();
         }
         public void RegisterHandler(WarningCallback callback)
         {
             int threadId = AppDomain.GetCurrentThreadId();
-            lock (Instance().handlers)
+            lock (instanceLock)
             {
                 Instance().handlers[threadId] = callback;
             }
@@ -40,7 +44,7 @@ namespace Dalronia.Fonts
                 return;
             }
             int threadId = AppDomain.GetCurrentThreadId();
-            lock (Instance().handlers)
+            lock (instanceLock)
             {
                 Instance().handlers.Remove(threadId);
                 if (Instance().handlers.Count == 0)
@@ -52,9 +56,19 @@ namespace Dalronia.Fonts
         public void RaiseWarning(WarningEvent warning)
         {
             int threadId = AppDomain.GetCurrentThreadId();
-            if (handlers.ContainsKey(threadId))
+            bool found;
+            WarningCallback callback = null;
+            lock (instanceLock)
             {
-                if ((handlers[threadId] as WarningCallback).Invoke(warning))
+                found = handlers.ContainsKey(threadId);
+                if (found)
+                {
+                    callback = handlers[threadId] as WarningCallback;
+                }
+            }
+            if (found)
+            {
+                if (callback.Invoke(warning))
                 {
                     throw new Exception(warning.Message);
                 }
