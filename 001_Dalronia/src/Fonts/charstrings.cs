@@ -591,7 +591,7 @@ namespace Dalronia.Fonts
 				}
 			}
 
-			if( (flags[0] & CharStringFlags.FlagClosed) != 0  &&  (flags[0] & CharStringFlags.FlagEnded) != 0  &&  sink != null )
+			if( (flags[0] & CharStringFlags.FlagClosed) == 0  &&  (flags[0] & CharStringFlags.FlagEnded) == 0  &&  sink != null )
 				sink.EndChar();
 		}
 
@@ -825,9 +825,9 @@ namespace Dalronia.Fonts
 						case 0x1300:	//HINTMASK
 						case 0x1400:	//CNTRMASK
 						{
-							// Only HINTMASK takes leftover stack values as implicit stems;
-							// CNTRMASK does not add to the count.
-							if( op == 0x1300  &&  stack.Count != 0 )
+							// Both masks take leftover stack values as implicit stems, which
+							// add to the count.
+							if( stack.Count != 0 )
 								hintCount += stack.Count/2;
 
 							break;
