@@ -80,7 +80,7 @@ namespace Dalronia.HtmlToFo
 				}
 				
 				HtmlElementHelpers.CopyCssAttributes(xmlr, xslfowr);
-				xslfowr.WriteAttributeString("font-family", "italic");
+				xslfowr.WriteAttributeString("font-style", "italic");
 			} 
 				
 			else if (display != "none")
@@ -141,7 +141,7 @@ namespace Dalronia.HtmlToFo
 				}
 				
 				HtmlElementHelpers.CopyCssAttributes(xmlr, xslfowr);
-				xslfowr.WriteAttributeString("font-family", "italic");
+				xslfowr.WriteAttributeString("font-style", "italic");
                 
 				// This inner fo:block is closed first at the end of the method, then the
 				// container, which keeps the nesting order block-container > block.
@@ -686,6 +686,10 @@ namespace Dalronia.HtmlToFo
 								default:
 									break;
 							}
+						}
+						else
+						{
+							break;
 						}
 					}
 					else
