@@ -16,8 +16,8 @@ namespace Dalronia.HtmlToFo {
 
 			if (value==null)
 				isDefault=true;
-
-			isAuto=value.Equals("auto");
+			else
+				isAuto=value.Equals("auto");
 
 			if (isAuto) {
 			}
@@ -43,7 +43,7 @@ namespace Dalronia.HtmlToFo {
 			locked=false;
 			isDefault=false;
 
-			isAuto=value.Equals("auto");
+			isAuto=value!=null && value.Equals("auto");
 
 			if (isAuto) {
 				return;
