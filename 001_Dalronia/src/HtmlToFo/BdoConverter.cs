@@ -93,7 +93,11 @@ namespace Dalronia.HtmlToFo {
                 // The bidi-override is nested inside the wrapper and holds the converted content;
                 // it is the first of the two elements closed at the end.
                 writer.WriteStartElement("fo:bidi-override");
-                writer.WriteAttributeString("unicode-bidi", "unicode-bidi");
+                writer.WriteAttributeString("unicode-bidi", "bidi-override");
+                blockAttribute = reader.GetAttribute("dir");
+                if (blockAttribute != null) {
+                    writer.WriteAttributeString("direction", blockAttribute);
+                }
             } else {
                 // With display none nothing is opened, which matches the guarded pair of end calls
                 // at the end of the method.
@@ -127,7 +131,11 @@ namespace Dalronia.HtmlToFo {
                     // Opened inside the fo:inline so both wrappers are closed together by the two
                     // end calls at the end of the method.
                     writer.WriteStartElement("fo:bidi-override");
-                    writer.WriteAttributeString("unicode-bidi", "unicode-bidi");
+                    writer.WriteAttributeString("unicode-bidi", "bidi-override");
+                    inlineAttribute = reader.GetAttribute("dir");
+                    if (inlineAttribute != null) {
+                        writer.WriteAttributeString("direction", inlineAttribute);
+                    }
                 }
             }
             // Hidden content is still fully converted so the reader advances past it, but it lands
