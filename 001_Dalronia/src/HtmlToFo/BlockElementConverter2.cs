@@ -70,9 +70,9 @@ namespace Dalronia.HtmlToFo {
 
 				HtmlElementHelpers.CopyCssAttributes(xmlReader, xslfoWriter);
 
-				// This is written after the style and CSS attributes, so any font-family those
+				// This is written after the style and CSS attributes, so any font-style those
 				// wrote comes before it.
-				xslfoWriter.WriteAttributeString("font-family", "italic");
+				xslfoWriter.WriteAttributeString("font-style", "italic");
 
 				if (hasContainer) {
 					xslfoWriter.WriteAttributeString("overflow", "visible");
@@ -113,7 +113,7 @@ namespace Dalronia.HtmlToFo {
 
 				HtmlElementHelpers.CopyCssAttributes(xmlReader, xslfoWriter);
 
-				xslfoWriter.WriteAttributeString("font-family", "italic");
+				xslfoWriter.WriteAttributeString("font-style", "italic");
 			}
 
 			//read all contents till the i tag ends; hidden content goes to a discarded buffer
