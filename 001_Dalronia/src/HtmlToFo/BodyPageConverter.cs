@@ -128,6 +128,7 @@ namespace Dalronia.HtmlToFo
                         // tag or an element start. The checks below handle that node in the same
                         // pass.
                         childWriter.WriteString(reader.ReadString());
+                        hasContent = true;
                         elements.Add("text");
                     }
                     //   handle entity references
@@ -137,6 +138,7 @@ namespace Dalronia.HtmlToFo
                         childWriter.WriteAttributeString("linefeed-treatment", "preserve");
                         childWriter.WriteString(HtmlEntityDecoder.DecodeEntities(reader.Name));
                         childWriter.WriteEndElement();
+                        hasContent = true;
                         elements.Add("text");
                     }
 
@@ -469,8 +471,8 @@ namespace Dalronia.HtmlToFo
                     writer.WriteAttributeString("text-align", attributes["text-align"] as string);
                     attributes.Remove("text-align");
                 }
-                // The buffer is written only when hasContent is set. Text, entity references and
-                // li set no flag, so a body holding only those yields an empty block.
+                // The buffer is written only when hasContent is set. li sets no flag, so a body
+                // holding only li elements yields an empty block.
                 if (hasContent)
                 {
                     writer.WriteRaw(buffer.ToString());
