@@ -377,6 +377,8 @@ namespace Dalronia.HtmlToFo
 				if ( pos != -1)
 				{
 					int p = aux.IndexOf ( " ", pos + 1 );
+					if ( p == -1 )
+						p = aux.Length;
 					res [2] = aux.Substring ( pos, p - pos );
 					aux = aux.Remove ( pos, p - pos );
 					break;
@@ -409,7 +411,8 @@ namespace Dalronia.HtmlToFo
 				pos = aux.IndexOf ( "rgb" );
 				if ( pos != -1)
 				{
-					int p = aux.IndexOf ( " ", pos + 1 );
+					int p = aux.IndexOf ( ")", pos );
+					p = p != -1 ? p + 1 : aux.IndexOf ( " ", pos + 1 );
 					res [2] = aux.Substring ( pos, p - pos );
 					aux = aux.Remove ( pos, p - pos );
 					break;
