@@ -78,7 +78,8 @@ namespace Dalronia.HtmlToFo
 				{
 					sourceKind = SourceMerged;
 					value = InheritResolver.ResolveValue ( Loader.GetResult (), value, attributeName );
-					sourceKind = SourceTableColumn;
+					if ( mode == SourceTableColumn )
+						sourceKind = SourceTableColumn;
 					base.Parse ( value );
 				}
 			}
