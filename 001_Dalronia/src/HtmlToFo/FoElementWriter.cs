@@ -106,7 +106,7 @@ namespace Dalronia.HtmlToFo
 
 				HtmlElementHelpers.CopyCssAttributes(reader, writer);
 
-				writer.WriteAttributeString("font-family", "italic");
+				writer.WriteAttributeString("font-style", "italic");
 
                 // These are written only while the block-container is still the open element,
                 // before the inner fo:block is started, so they go on the container and not on the
@@ -165,7 +165,7 @@ namespace Dalronia.HtmlToFo
 
 				HtmlElementHelpers.CopyCssAttributes(reader, writer);
 
-				writer.WriteAttributeString("font-family", "italic");
+				writer.WriteAttributeString("font-style", "italic");
 			}
 
             // Hidden content is still read through this throwaway writer, so the reader keeps
@@ -818,6 +818,10 @@ namespace Dalronia.HtmlToFo
 			}
 
             if (!isBlockInline)
+            {
+				writer.WriteEndElement();
+            }
+            else
             {
 				writer.WriteEndElement();
             }
