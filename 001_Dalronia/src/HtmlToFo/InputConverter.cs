@@ -88,7 +88,7 @@ namespace Dalronia.HtmlToFo {
 					} else if (attributeValue == "reset") {
 						xslfoWriter.WriteString("Reset");
 					} else if (attributeValue == "button") {
-						xslfoWriter.WriteString("&#160; ");
+						xslfoWriter.WriteRaw("&#160; ");
 					} 
 					break;
 				case "file":
