@@ -78,9 +78,10 @@ namespace Dalronia.HtmlToFo
 									Uri doc_uri = writer.BaseUri;
 
 									int end = style_text.IndexOf(";", index);
+									if (end == -1) end = style_text.Length;
 									string src = style_text.Substring(index + 7, end - index - 7);
 
-									style_text = style_text.Remove(index, end - index + 1);
+									style_text = style_text.Remove(index, Math.Min(end - index + 1, style_text.Length - index));
 
 									src = src.Replace("\"", "");
 									src = src.Trim();
