@@ -686,9 +686,10 @@ namespace Dalronia.HtmlToFo
   						}
   						else
   						{
-  							// This call goes to the real writer even when hidden, and without a
-  							// wrapping fo:list-block, so a hidden li still writes to the output.
-  							ListItemWriter.WriteListItem(reader, writer, true, 0, children);
+  							// A hidden li goes to the discarded writer, wrapped like the visible one.
+  							hiddenWriter.WriteStartElement("fo:list-block");
+  							ListItemWriter.WriteListItem(reader, hiddenWriter, true, 0, children);
+  							hiddenWriter.WriteEndElement();
   						}
   						break;
   					case "script":
