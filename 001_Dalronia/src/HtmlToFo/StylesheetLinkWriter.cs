@@ -30,6 +30,7 @@ namespace Dalronia.HtmlToFo
 					media.IndexOf("all") == -1)
 				{
 					reader.MoveToElement();
+					writer.PopElement();
 					return;
 				}
 			}
