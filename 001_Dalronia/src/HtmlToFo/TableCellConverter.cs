@@ -164,6 +164,7 @@ namespace Dalronia.HtmlToFo
                 {
                     // ReadString moves the reader past the text, so the switch below then looks at
                     // whatever node follows it.
+                    imgBlockNotEmpty = false;
                     writer.WriteString(reader.ReadString());
                     aList2.Add("text");
                 }
@@ -172,6 +173,7 @@ namespace Dalronia.HtmlToFo
                 {
                     // Entities are decoded and wrapped in an inline that keeps line feeds, so a
                     // decoded line break survives layout.
+                    imgBlockNotEmpty = false;
                     writer.WriteStartElement("fo:inline");
                     writer.WriteAttributeString("linefeed-treatment", "preserve");
                     writer.WriteString(HtmlEntityDecoder.DecodeEntities(reader.Name));
@@ -500,6 +502,12 @@ namespace Dalronia.HtmlToFo
                         // Images skip the flush and the flag reset that every other element does;
                         // they go only into the buffer and stay there until a non-image child or
                         // the end of the cell writes them out.
+                        if (!containsImg)
+                        {
+                            document = new FoXmlWriter(imgWriter, writer.ConversionContext, writer.RenderContext);
+                            document.CopyStateFrom(writer);
+                            document.Formatting = System.Xml.Formatting.Indented;
+                        }
                         containsImg = true;
                         // The image is written through the buffer writer rather than the cell
                         // writer; that is what lets the whole run be held back and placed later.
