@@ -96,7 +96,11 @@ namespace Dalronia.HtmlToFo
 
 					if (XmlNodeType.CDATA == r.NodeType || XmlNodeType.Text == r.NodeType)
 					{
+						w.WriteStartElement("fo:table-cell");
+						w.WriteStartElement("fo:block");
 						w.WriteString(r.ReadString());
+						w.WriteEndElement();
+						w.WriteEndElement();
 						tr_stack.Add("text");
 					}
 
