@@ -736,7 +736,9 @@ namespace Dalronia.HtmlToFo
 							}
 							else 
 							{
-								ListItemWriter.WriteListItem( reader, xDoc, true, 0, al );
+								xDocNEW.WriteStartElement( "fo:list-block" );
+								ListItemWriter.WriteListItem( reader, xDocNEW, true, 0, al );
+								xDocNEW.WriteEndElement();
 							}
 							break;						
 
