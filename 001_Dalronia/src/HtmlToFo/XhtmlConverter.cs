@@ -31,12 +31,19 @@ namespace Dalronia.HtmlToFo
 				// fetched while reading.
 				reader.XmlResolver = null;
 				FoXmlWriter writer=new FoXmlWriter(outputFilePath, tracker, this);
-				writer.Formatting=System.Xml.Formatting.Indented;
-                writer.config = config;
-                // The Uri constructor does not accept a relative path. Such a path fails here,
-                // ends up in the general catch, and no output is written.
-                writer.BaseUri = new Uri(inputFilePath);
-				WriteDocument(reader,writer);
+				try
+				{
+					writer.Formatting=System.Xml.Formatting.Indented;
+					writer.config = config;
+					// The Uri constructor does not accept a relative path. Such a path fails here,
+					// ends up in the general catch, and no output is written.
+					writer.BaseUri = new Uri(inputFilePath);
+					WriteDocument(reader,writer);
+				}
+				finally
+				{
+					writer.Close();
+				}
 			}
 			catch (XmlException e)
 			{
@@ -176,9 +183,16 @@ namespace Dalronia.HtmlToFo
 				ms.Position=0;
 				XmlTextReader reader=new XmlTextReader(ms);
 				FoXmlWriter writer=new FoXmlWriter(outputFilePath, tracker, this);
-				writer.Formatting=System.Xml.Formatting.Indented;
-                writer.config = config;
-				WriteDocument(reader,writer);
+				try
+				{
+					writer.Formatting=System.Xml.Formatting.Indented;
+					writer.config = config;
+					WriteDocument(reader,writer);
+				}
+				finally
+				{
+					writer.Close();
+				}
 				ms.Close();
 			}
 			catch (XsltCompileException e)
