@@ -24,7 +24,7 @@ namespace Dalronia.HtmlToFo
             Stream FOO = new FileStream(FO, FileMode.Create, FileAccess.Write);
             // The file path becomes the base Uri, so relative references in the document resolve
             // against the file.
-            Convert(XHTM, ref FOO, new Uri(XHTML), config, tracker);
+            Convert(XHTM, ref FOO, new Uri(Path.GetFullPath(XHTML)), config, tracker);
 
 
             // Streams are closed only if Convert returns; an exception leaves both files open.
@@ -186,6 +186,7 @@ namespace Dalronia.HtmlToFo
             catch
             {
             }
+            FO.Position = 0;
             return FO;
         }
 
