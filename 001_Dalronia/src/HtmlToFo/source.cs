@@ -207,9 +207,9 @@ while (rest.IndexOf("../")!=-1) {
 rest=rest.Remove(0,3);levelsUp++;
 }
 for (int i=0;i<levelsUp;i++) {
-// Each level drops one more base segment, working leftward from the end. With fewer than two
-// segments nothing is dropped, so extra "../" levels stay at the root.
-if (baseUri.Segments.Length>1) result=result.Remove(result.Length-baseUri.Segments[baseUri.Segments.Length-1-i-segmentOffset].Length,baseUri.Segments[baseUri.Segments.Length-1-i-segmentOffset].Length);
+// Each level drops one more base segment, working leftward from the end. The root segment is
+// never dropped, so extra "../" levels stay at the root.
+if (baseUri.Segments.Length>1 && baseUri.Segments.Length-1-i-segmentOffset>0) result=result.Remove(result.Length-baseUri.Segments[baseUri.Segments.Length-1-i-segmentOffset].Length,baseUri.Segments[baseUri.Segments.Length-1-i-segmentOffset].Length);
 }
 url=url.Remove(0,levelsUp*3);
 url="/"+url;
@@ -217,7 +217,7 @@ result+=url;
 } else result=host+url;
 // The "http:\\" form is also accepted as already carrying a scheme, so no second prefix is added
 // to it.
-if (result.IndexOf("http://")==-1 && result.IndexOf("http:\\")==-1) {
+if (result.IndexOf("://")==-1 && result.IndexOf("http:\\")==-1) {
 result="http://"+result;
 }
 return result;
@@ -242,7 +242,7 @@ while (rest.IndexOf("../")!=-1) {
 rest=rest.Remove(0,3);levelsUp++;
 }
 for (int i=0;i<levelsUp;i++) {
-if (baseUri.Segments.Length>1) path=path.Remove(path.Length-baseUri.Segments[baseUri.Segments.Length-1-i-segmentOffset].Length,baseUri.Segments[baseUri.Segments.Length-1-i-segmentOffset].Length);
+if (baseUri.Segments.Length>1 && baseUri.Segments.Length-1-i-segmentOffset>0) path=path.Remove(path.Length-baseUri.Segments[baseUri.Segments.Length-1-i-segmentOffset].Length,baseUri.Segments[baseUri.Segments.Length-1-i-segmentOffset].Length);
 }
 url=url.Remove(0,levelsUp*3);url="/"+url;
 path+=url;
