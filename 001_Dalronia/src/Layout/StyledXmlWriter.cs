@@ -177,7 +177,7 @@ namespace Dalronia.Layout
 		{
 			if (name == "width" || name == "content-width")
 			{
-				if ((value[value.Length-1] >= '0' && value[value.Length-1] <= '9') && value.IndexOf("*") == -1 && value.IndexOf("/") == -1)
+				if (value.Length > 0 && (value[value.Length-1] >= '0' && value[value.Length-1] <= '9') && value.IndexOf("*") == -1 && value.IndexOf("/") == -1)
 				{
 					value = value + "px";
 				}
@@ -185,7 +185,7 @@ namespace Dalronia.Layout
 			}
 			else if (name == "height" || name == "content-height")
 			{
-				if ((value[value.Length-1] >= '0' && value[value.Length-1] <= '9') && value.IndexOf("*") == -1 && value.IndexOf("/") == -1)
+				if (value.Length > 0 && (value[value.Length-1] >= '0' && value[value.Length-1] <= '9') && value.IndexOf("*") == -1 && value.IndexOf("/") == -1)
 				{
 					value = value + "px";
 				}
@@ -246,7 +246,7 @@ namespace Dalronia.Layout
 								type = parts[i].ToLower();
 								break;
 							default:
-								image = parts[i].ToLower();
+								image = parts[i];
 								break;
 						}
 					}
@@ -264,7 +264,7 @@ namespace Dalronia.Layout
 
 				if (name == "list-style-image")
 				{
-					image = value.ToLower();
+					image = value;
 				}
 
 				if (type != null && type != "")
@@ -285,7 +285,7 @@ namespace Dalronia.Layout
 					int end = value.IndexOf(")", start);
 					if (end != -1)
 					{
-						String url = value.Substring(start, (end) - (start) + 1);
+						String url = StripQuotes(value.Substring(start + 4, (end) - (start) - 4));
 						value = value.Remove(start, (end) - (start) + 1);
 						String resolved = ResourceResolver.n293C(this, (url));
 						value = value.Insert(start, "url(" + resolved + ")");
@@ -406,7 +406,7 @@ namespace Dalronia.Layout
 						 name == "padding" || name == "padding-left" || name == "padding-right" || name == "padding-top" || name == "padding-bottom" ||
 						 name == "top" || name == "bottom" || name == "left" || name == "right" || name == "width" || name == "height")
 			{
-				if ((value[value.Length-1] >= '0' && value[value.Length-1] <= '9') && value.IndexOf("*") == -1 && value.IndexOf("/") == -1)
+				if (value.Length > 0 && (value[value.Length-1] >= '0' && value[value.Length-1] <= '9') && value.IndexOf("*") == -1 && value.IndexOf("/") == -1)
 				{
 					value = value + "px";
 				}
