@@ -58,7 +58,7 @@ namespace Dalronia.MathML {
 						if (Ascent < _ret.Ascent) {
 							Ascent = _ret.Ascent; 
 							maxBelow = _ret;
-							if (maxAbove is SequenceBox) {
+							if (maxBelow is SequenceBox) {
 								while ((maxBelow is SequenceBox || maxBelow is AlignedRowBox) &&
 									maxBelow != null) {
 									double maxx = double.NegativeInfinity;
