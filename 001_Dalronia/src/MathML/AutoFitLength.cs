@@ -60,7 +60,7 @@ namespace Dalronia.MathML{
 		public double ToDouble(double relativeSize, double fontSize, double baseFontSize, double defaultValue, double fitValue)
 		{
 			if (AutoSet) return defaultValue;
-			if (FitSet) return defaultValue;
+			if (FitSet) return fitValue;
 			return ToDouble(relativeSize, fontSize, baseFontSize);
 		}
 		
