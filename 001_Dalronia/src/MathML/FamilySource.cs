@@ -138,8 +138,13 @@ namespace Dalronia.MathML
 							if(!installed.Contains(familyName))
 							{
 								familyName = familyName.ToLower();
+								IsString = true;
 							}
-							IsString = true;
+							else
+							{
+								UnknownFlag=false;
+								families.Add(new Drawing.Fonts.FontFamily(familyName));
+							}
 							break;
 						case "'serif'":
 						case "serif":
