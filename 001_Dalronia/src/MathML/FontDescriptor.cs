@@ -25,8 +25,7 @@ namespace Dalronia.MathML
 		public FontDescriptor(ColorSpec variant, DirectionValue fontWeight, FontStyleAttribute fontStyle, FamilySource families, MathMLFontSettings config)
 			: base()
 		{
-			// A null variant leaves every field at its default and the family list null, so Equals
-			// and GetHashCode would then throw on this instance.
+			// A null variant leaves every field at its default and the family list null.
 			if (variant == null)
 				return;
 			bool complete = false;
@@ -161,9 +160,10 @@ namespace Dalronia.MathML
 			// The Underlined, Struck, Italic and Outlined flags take no part in equality, so
 			// descriptors that differ only in them compare equal.
 			if (EmSize != other.EmSize || this.StyleFlags != other.StyleFlags || Variation != other.Variation ||
-				Weight != other.Weight || (this.fontFamilies.Length != other.Families.Length))
+				Weight != other.Weight || ((this.fontFamilies == null) != (other.Families == null)) ||
+				(this.fontFamilies != null && this.fontFamilies.Length != other.Families.Length))
 				return false;
-			for (int i = 0; i < fontFamilies.Length; i++)
+			for (int i = 0; fontFamilies != null && i < fontFamilies.Length; i++)
 			{
 				if (!fontFamilies[i].Equals(other.Families[i]))
 					return false;
@@ -173,10 +173,10 @@ namespace Dalronia.MathML
 
 		public override int GetHashCode()
 		{
-			// Throws when the family list is null or empty, because the first element is read
+			// Throws when the family list is empty, because the first element is read
 			// unconditionally.
-			int hashcode = fontFamilies[0].GetHashCode();
-			for (int i = 1; i < fontFamilies.Length; i++)
+			int hashcode = fontFamilies == null ? 0 : fontFamilies[0].GetHashCode();
+			for (int i = 1; fontFamilies != null && i < fontFamilies.Length; i++)
 				hashcode = hashcode ^ fontFamilies[i].GetHashCode();
 			return hashcode ^ EmSize.GetHashCode() ^ StyleFlags.GetHashCode() ^ Variation.GetHashCode() ^ Weight.GetHashCode();
 		}
