@@ -777,8 +777,8 @@ CellSpanReference reference=row.Contents[i] as CellSpanReference;
 if(reference!=null) {
 if(reference.Cell.Height>Height) {
 if(double.IsNegativeInfinity(Height)) {
-Ascent+=reference.Cell.Height/2.0d;
-Descent+=reference.Cell.Height/2.0d;
+Ascent=reference.Cell.Height/2.0d;
+Descent=reference.Cell.Height/2.0d;
 }
 else {
 Ascent+=(reference.Cell.Height-Height)/2.0d;
