@@ -75,8 +75,8 @@ namespace Dalronia.MathML
 
 		protected override void InitDefaults()
 		{
-			rightSpace=new Length2(context as MathMlParser,"0.4em");
-			leftSpace=new Length2(context as MathMlParser,"0.5ex");
+			rightSpace=new Length2(context as MathMlParser,"0.5ex");
+			leftSpace=new Length2(context as MathMlParser,"0.4em");
 		}
 	}
 }
