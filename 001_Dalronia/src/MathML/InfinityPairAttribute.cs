@@ -59,8 +59,8 @@ namespace Dalronia.MathML
 				string strFirst = DefaultValue.Substring(0, index);
 				string strSecond = DefaultValue.Remove(0, index + 1);
 			
-				leadingValue = new SpaceLengthAttribute(context as MathRoot, strSecond);
-				trailingValue = new SpaceLengthAttribute(context as MathRoot, strFirst);
+				leadingValue = new SpaceLengthAttribute(context as MathRoot, strFirst);
+				trailingValue = new SpaceLengthAttribute(context as MathRoot, strSecond);
 			}//if there are two arguments
 		}
 		
