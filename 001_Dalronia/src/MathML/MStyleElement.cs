@@ -1372,13 +1372,12 @@ namespace Dalronia.MathML
 					case "scriptminsize":
 						context.Style.MinSpacing = ( value as Dalronia.Xml.LengthAttribute ); break;
 					case "open":
-						// The fence and separator cases assign this element's own fields rather
-						// than context.Style.
-						OpenAttr = ( value as Dalronia.Xml.StringAttribute ); break;
+						// The fence and separator cases restore context.Style like the others.
+						context.Style.Open = ( value as Dalronia.Xml.StringAttribute ); break;
 					case "close":
-						CloseAttr = ( value as Dalronia.Xml.StringAttribute ); break;
+						context.Style.Close = ( value as Dalronia.Xml.StringAttribute ); break;
 					case "separators":
-						SeparatorsAttr = ( value as Dalronia.Xml.StringAttribute ); break;
+						context.Style.Separators = ( value as Dalronia.Xml.StringAttribute ); break;
 					case "veryverythinmathspace":
 						context.Style.VeryVeryThinMathSpace = ( value as Dalronia.Xml.LengthAttribute ); break;
 					case "verythinmathspace":
