@@ -88,6 +88,11 @@ internal class MathSubSup: MathElement {
 
 					++i;
 				}
+
+				if (i == 2) {
+					owner.Style.Stretchy = savedStretchy;
+					owner.Style.Alignment = savedAlignment;
+				}
 			}
 
 			if ((BaseNode == null) || (SubscriptNode == null) || (SuperscriptNode == null)) {
