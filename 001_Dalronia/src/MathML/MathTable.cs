@@ -488,11 +488,25 @@ internal class MathTable: MathElement {
 				if (hasLabeledRow) {
 					columnCount += 2;
 
+					ReferenceListAttribute widths = new ReferenceListAttribute (owner);
+					widths.Values.Clear ();
+					foreach (object v in ColumnWidthValue.Values) {
+						widths.Values.Add (v);
+					}
+					ColumnWidthValue = widths;
+
 					ColumnWidthValue.Values.Insert (0, new ReferenceValue (owner, "fit"));
 					ColumnWidthValue.Values.Add (new ReferenceValue (owner, "fit"));
 					while (ColumnWidthValue.Values.Count < columnCount) {
 						ColumnWidthValue.Values.Insert (ColumnWidthValue.Values.Count-1, ColumnWidthValue.Values[ColumnWidthValue.Values.Count - 2]);
 					}
+
+					ColumnAlignAttribute aligns = new ColumnAlignAttribute (owner);
+					aligns.Values.Clear ();
+					foreach (object v in ColumnAlign.Values) {
+						aligns.Values.Add (v);
+					}
+					ColumnAlignValue = aligns;
 
 					ColumnAlign.Values.Insert (0, 0);
 					ColumnAlign.Values.Add (2);
