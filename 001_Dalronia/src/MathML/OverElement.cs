@@ -90,7 +90,7 @@ namespace Dalronia.MathML
 										accentAttribute = sub.Accent;
 										if (accentAttribute.Value) 
 										{
-											sub.Color = new Dalronia.Xml.IntegerAttribute((Xml.XmlLoader)context, (Color.Value + 1).ToString());
+											sub.Color = new Dalronia.Xml.IntegerAttribute((Xml.XmlLoader)context, level.Value.ToString());
 										}
 									}
 								}
