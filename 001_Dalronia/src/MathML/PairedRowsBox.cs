@@ -62,7 +62,7 @@ namespace Dalronia.MathML
 
 			double trailingWidth = 0;
 
-			for(i=0; i<scripts.PreScripts2.Count; i++, i++)
+			for(i=0; i<scripts.PreScripts2.Count-1; i++, i++)
 			{
 				LayoutBox lower=CreateChild(scripts.PreScripts2[i] as MathElement, fonts);
 				LayoutBox upper=CreateChild(scripts.PreScripts2[i+1] as MathElement, fonts);
