@@ -54,8 +54,8 @@ namespace Dalronia.MathML
 				string strFirst = defValue.Substring(0, ind);
 				string strSecond = defValue.Remove(0, ind + 1);
 			
-				leadingSpace = new SpaceLengthAttribute(context as MathRoot, strSecond);
-				trailingSpace = new SpaceLengthAttribute(context as MathRoot, strFirst);
+				leadingSpace = new SpaceLengthAttribute(context as MathRoot, strFirst);
+				trailingSpace = new SpaceLengthAttribute(context as MathRoot, strSecond);
 			}//if there are two arguments
 		}
 		
