@@ -137,8 +137,8 @@ namespace Dalronia.MathML
 					}
 					else
 					{
-						Descent = MinHeight*Descent/Height;
-						Ascent = MinHeight*Ascent/Height;
+						Descent = MinHeight*_d/(_d + _a);
+						Ascent = MinHeight*_a/(_d + _a);
 					}
 					// Here Height already equals MinHeight, so _k is the growth ratio over the old
 					// extent; for example an old extent of 10 and a MinHeight of 15 give _k = 1.5.
