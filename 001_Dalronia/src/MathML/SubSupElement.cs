@@ -92,6 +92,11 @@ namespace Dalronia.MathML
 						}
 					}
 				}
+				if (i == 2)
+				{
+					this.context.Style.Background = savedBackground;
+					this.context.Style.Color = savedColor;
+				}
 			}
 
 			if (BaseChild == null || SubChild == null || SupChild == null)
