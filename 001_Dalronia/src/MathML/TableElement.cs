@@ -111,6 +111,8 @@ namespace Dalronia.MathML
 					if (reader.NodeType != System.Xml.XmlNodeType.Whitespace)
 					{
 						MathElement element = MathElement.CreateElement(reader, context);
+						if (element == null)
+							continue;
 						if (element != null)
 						{
 							if (element.Type == 21 || element.Type == 24)
