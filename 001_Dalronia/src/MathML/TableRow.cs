@@ -52,6 +52,7 @@ using Dalronia.PDF;
 
                     // Read and store
                     MathElement node = MathElement.CreateElement (xmlReader, this.context);
+                    if (node == null) continue;
                     // Type 22 children are kept as they are, and every other child is wrapped in a
                     // new TableCell, so each entry is one or the other.
                     if (node != null && node.Type == 22) {
