@@ -87,9 +87,9 @@ namespace Dalronia.MathML
           if ((callout.Text[0] == '¯') || (callout.Text[0] == '\u0332'))
           {
             lineThickness = scale * this.Font.n0212.n03EC() / 15.0;
-            // Only the ascent is adjusted here, for the under script too, replacing the script's
+            // Only the descent is adjusted here, for the under script, replacing the script's
             // height with the line thickness.
-            n0BE3 += lineThickness - underBox.Height;
+            n0BE2 += lineThickness - underBox.Height;
             drawUnderLine = true;
             callout.Text.Remove(0, callout.Text.Length);
           }
