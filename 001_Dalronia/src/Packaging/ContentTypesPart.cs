@@ -126,10 +126,12 @@ namespace Dalronia.Packaging.Flat {
 
 								// Skip leaves the reader on the next node, so Read after it would
 								// pass over a sibling; only used for elements with content.
-								if(!rd.IsEmptyElement)
+								if(!rd.IsEmptyElement) {
 									rd.Skip();
-
-								flag = rd.Read();
+									flag = !rd.EOF;
+								}
+								else
+									flag = rd.Read();
 								break;
 							// The end of Types stops the loop.
 							case XmlNodeType.EndElement:
