@@ -166,7 +166,9 @@ namespace Dalronia.Packaging.Flat {
 
 			}
 			catch
-			{}
+			{
+				throw;
+			}
 
 			{ // Пройти по всем элементам
 				PackagePart[] parts = new PackagePart[this.parts.Values.Count];
