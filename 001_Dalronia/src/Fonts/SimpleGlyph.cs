@@ -261,12 +261,32 @@ namespace Dalronia.Fonts
 				int count = 0;
 				while (count < (int) endPoints[contourCount - 1] + 1)
 				{
-					flags.Add(data.ReadByte());
+					int flag = data.ReadByte();
+					if (flag < 0)
+					{
+						if (!(nested))
+						{
+							sink.EndChar();
+						}
+
+						return;
+					}
+					flags.Add(flag);
 					count++;
 
 					if (((int) flags[count - 1] & 0x08) > 0)
 					{
 						int repeat = data.ReadByte();
+						if (repeat < 0)
+						{
+							if (!(nested))
+							{
+								sink.EndChar();
+							}
+
+							return;
+						}
+
 						for (int k = 0; k < repeat; k++)
 						{
 							flags.Add(flags[count - 1]);
