@@ -1189,7 +1189,7 @@ namespace Dalronia.Fonts
 			int level = loopLevel;
 
 			INumericObject control;
-			if (initial <= limit)
+			if (increment >= 0)
 			{
 				for (double i = initial; i <= limit && level == loopLevel; i += increment)
 				{
