@@ -66,11 +66,14 @@ namespace Dalronia.Fonts
          int m = 0;
          while (m <= endPoints[contourCount - 1])
          {
-            flags.Add((byte)stream.ReadByte());
+            int flag = stream.ReadByte();
+            if (flag < 0) throw new System.IO.EndOfStreamException("Glyph data ends inside its flags.");
+            flags.Add((byte)flag);
             m++;
             if ((flags[m - 1] & 8) != 0)
             {
                int rep = stream.ReadByte();
+               if (rep < 0) throw new System.IO.EndOfStreamException("Glyph data ends inside its flags.");
                for (int i1 = 0; i1 < rep; i1++)
                {
                   flags.Add(flags[m - 1]);
