@@ -245,7 +245,7 @@ namespace Dalronia.Fonts
          int pass;
          int index;
 
-         // Bubble sort by platform, then encoding, then name ID, then language. Records are
+         // Bubble sort by platform, then encoding, then language, then name ID. Records are
          // written in this order, and the sort also reorders the Records list itself.
          for ( pass = 0; pass < count - 1; pass++)
          {
@@ -269,7 +269,7 @@ namespace Dalronia.Fonts
                    this.Records[ index + 1] = swap;
 
                }
-               else if ( this.Records[ index].PlatformId ==  this.Records[ index + 1].PlatformId &&  this.Records[ index].EncodingId ==  this.Records[ index + 1].EncodingId && (int) this.Records[ index].Kind > (int) this.Records[ index + 1].Kind)
+               else if ( this.Records[ index].PlatformId ==  this.Records[ index + 1].PlatformId &&  this.Records[ index].EncodingId ==  this.Records[ index + 1].EncodingId &&  this.Records[ index].LanguageId >  this.Records[ index + 1].LanguageId)
                {
                   swap =  this.Records[ index];
 
@@ -278,7 +278,7 @@ namespace Dalronia.Fonts
                    this.Records[ index + 1] = swap;
 
                }
-               else if ( this.Records[ index].PlatformId ==  this.Records[ index + 1].PlatformId &&  this.Records[ index].EncodingId ==  this.Records[ index + 1].EncodingId &&  this.Records[ index].Kind ==  this.Records[ index + 1].Kind &&  this.Records[ index].LanguageId >  this.Records[ index + 1].LanguageId)
+               else if ( this.Records[ index].PlatformId ==  this.Records[ index + 1].PlatformId &&  this.Records[ index].EncodingId ==  this.Records[ index + 1].EncodingId &&  this.Records[ index].LanguageId ==  this.Records[ index + 1].LanguageId && (int) this.Records[ index].Kind > (int) this.Records[ index + 1].Kind)
                {
                   swap =  this.Records[ index];
 
