@@ -1169,7 +1169,7 @@ namespace Dalronia.Css
 				{
 					url = url.Replace("url(", "");			
 					url = url.Replace(")", "");
-					url = url.Replace("\"", "");
+					url = url.Replace("\"", "").Trim().Trim('\'');
 					string resolved;
 					
 					resolved = ResolveUrl(baseUri, url);
@@ -1255,16 +1255,17 @@ namespace Dalronia.Css
 						}
 						for(int i = 0; i < parentCount; i ++)
 						{
-							if (documentUri.Segments.Length > 1)
+							if (documentUri.Segments.Length - 1 - i - lastSegment > 0)
 								result = result.Remove(result.Length - documentUri.Segments[documentUri.Segments.Length - 1 - i - lastSegment].Length, documentUri.Segments[documentUri.Segments.Length - 1 - i - lastSegment].Length);
 						}
 						url = url.Remove(0, parentCount * 3);
-						url = "/" + url;
+						if (!result.EndsWith("/"))
+							url = "/" + url;
 						result = result + url;
 					}
 					else 
 					{
-						result = host + url;
+						result = documentUri.GetLeftPart(UriPartial.Authority) + url;
 					}
 
 					// in file form?  Should actually search out - http after a http:\\ or a https://
@@ -1314,7 +1315,7 @@ namespace Dalronia.Css
 						}
 						for(int i = 0; i < parentCount; i ++)
 						{
-							if (documentUri.Segments.Length > 1)
+							if (documentUri.Segments.Length - 1 - i - lastSegment > 0)
 								path = path.Remove(path.Length - documentUri.Segments[documentUri.Segments.Length - 1 - i - lastSegment].Length, documentUri.Segments[documentUri.Segments.Length - 1 - i - lastSegment].Length);
 						}
 						url = url.Remove(0, parentCount * 3);
