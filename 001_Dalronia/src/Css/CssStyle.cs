@@ -71,9 +71,9 @@ namespace Dalronia.Css
 
             foreach (string entry in entries)
             {
-                // This overload needs exactly one colon per entry, so values containing more
-                // colons are skipped, and "!important" is kept.
-                string[] subentries = entry.Split(':');
+                // Only the first colon splits, so values may contain colons; "!important" is
+                // kept.
+                string[] subentries = entry.Split(new char[] { ':' }, 2);
                 if (2 == subentries.GetLength(0))
                 {
                     if (subentries[1].IndexOf("url(") == -1)
@@ -177,7 +177,8 @@ namespace Dalronia.Css
 
                     href = href.Remove(0, relativeCount * 3);
 
-                    href = "/" + href;
+                    if (!absoluteUri.EndsWith("/"))
+                        href = "/" + href;
                     absoluteUri = absoluteUri + href;
                 }
                 else
