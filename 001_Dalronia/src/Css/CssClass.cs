@@ -76,7 +76,7 @@ namespace Dalronia.Css {
                         // Substring throw.
                         int index1 = s[1].IndexOf("url(");
                         int index2 = s[1].IndexOf(")", index1);
-                        string sURL = s[1].Substring(index1 + 4, index2 - index1 - 4);
+                        string sURL = s[1].Substring(index1 + 4, index2 - index1 - 4).Trim().Trim('"', '\'');
                         s[1] = s[1].Remove(index1 + 4, index2 - index1 - 4);
                         string newURI = ToAbsoluteUrl(baseURI, sURL);
                         s[1] = s[1].Insert(index1 + 4, newURI);
@@ -152,7 +152,7 @@ namespace Dalronia.Css {
 						levels++;
 					}
 					for(int level = 0; level < levels; level++) {
-						if (url.Segments.Length > 1) {
+						if (url.Segments.Length - 1 - level - trimmed > 0) {
 							result = result.Remove(result.Length - url.Segments[url.Segments.Length - 1 - level - trimmed].Length, url.Segments[url.Segments.Length - 1 - level - trimmed].Length);
 						}
 					}
