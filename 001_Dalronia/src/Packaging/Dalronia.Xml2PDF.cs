@@ -441,10 +441,14 @@ namespace Dalronia.Packaging.Flat {
                                     break;
                                 }
                             }
+                            // Skip already moves to the node after the element, so only an
+                            // empty element needs a Read.
                             if (!reader.IsEmptyElement) {
                                 reader.Skip();
+                                more = !reader.EOF;
+                            } else {
+                                more = reader.Read();
                             }
-                            more = reader.Read();
                             break;
                         }
 
