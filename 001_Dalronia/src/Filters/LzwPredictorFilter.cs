@@ -34,7 +34,7 @@ namespace Dalronia.Filters
 			{
 				if((value = decodeParms["EarlyChange"]) != null)
 				{
-					earlyChange = ((Dalronia.Pdf.PdfBoolean) value).Value;
+					earlyChange = value is Dalronia.Pdf.PdfNumber2 ? ((Dalronia.Pdf.PdfNumber2) value).Value != 0 : ((Dalronia.Pdf.PdfBoolean) value).Value;
 				}
 
 				if((value = decodeParms["Predictor"]) != null)
