@@ -186,7 +186,7 @@ namespace Dalronia.HtmlToFo
 								type = tokens[i].ToLower();
 								break;
 							default:
-								image = tokens[i].ToLower();
+								image = tokens[i];
 								break;
 						}
 					}
@@ -194,7 +194,7 @@ namespace Dalronia.HtmlToFo
 				if (name == "list-style-type")
 					type = value.ToLower();
 				if (name == "list-style-image")
-					image = value.ToLower();
+					image = value;
 				if (type != null && type != "")
 					listStyleType = type;
 				if (image != null && image != "")
