@@ -24,6 +24,17 @@ namespace Dalronia.Tests
             Assert.Contains("1 0 0 rg", page);
         }
 
+        // An XHTML style sheet url() with more ../ steps than the page's folders resolves at the
+        // root, and the other rules of the sheet apply.
+        [Fact]
+        public void XhtmlStyleUrlAboveTheRootKeepsTheSheet()
+        {
+            string page = SaveAsPdf(Place("e", "PDF", "<html xmlns='http://www.w3.org/1999/xhtml'><head><style>div { background-image: url("
+                + new System.Text.StringBuilder().Insert(0, "../", 10) + "a.png) } p { color: red } h1 { color: blue } h2 { color: green }</style></head>"
+                + "<body><p>Red</p></body></html>", "up.html"));
+            Assert.Contains("1 0 0 rg", page);
+        }
+
         // A DOCX content-type table whose Override is written with an end tag, the Default of the
         // relationship parts right after it, is read whole.
         [Fact]
