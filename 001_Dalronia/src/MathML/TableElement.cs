@@ -475,6 +475,10 @@ namespace Dalronia.MathML
 			{
 				columnCount += 2;
 				// columnwidth
+				SpaceSeparatedAttribute widths = new SpaceSeparatedAttribute(context);
+				widths.Values.Clear();
+				widths.Values.AddRange(ColumnWidth.Values);
+				ColumnWidthValue = widths;
 				ColumnWidthValue.Values.Insert(0, new AutoFitLength(context, "fit"));
 				ColumnWidthValue.Values.Add(new AutoFitLength(context, "fit"));
 				while(ColumnWidthValue.Values.Count < columnCount)
@@ -482,6 +486,10 @@ namespace Dalronia.MathML
 					ColumnWidthValue.Values.Insert(ColumnWidthValue.Values.Count-1, ColumnWidthValue.Values[ColumnWidthValue.Values.Count-2]);
 				}
 				// columnalign
+				ColumnAlignList aligns = new ColumnAlignList(context);
+				aligns.Values.Clear();
+				aligns.Values.AddRange(ColumnAlign.Values);
+				ColumnAlignValue = aligns;
 				ColumnAlign.Values.Insert(0, 0);
 				ColumnAlign.Values.Add(2);
 				while (ColumnAlign.Values.Count < columnCount)
