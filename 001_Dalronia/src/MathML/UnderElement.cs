@@ -60,7 +60,7 @@ namespace Dalronia.MathML
 									{
 										accentUnderAttribute = token1.Accent;
 										if (accentUnderAttribute.Value == true)
-											token1.Color = new Dalronia.Xml.IntegerAttribute(this.context, (Color.Value+1).ToString());
+											token1.Color = new Dalronia.Xml.IntegerAttribute(this.context, savedColor.Value.ToString());
 									}
 									this.context.Style.Background = savedBackground;
 									this.context.Style.Color = savedColor;

@@ -127,7 +127,7 @@ namespace Dalronia.MathML
 											accentUnderAttribute = script.Accent;
 											if (accentUnderAttribute.Value) 
 											{
-												script.Color = new Dalronia.Xml.IntegerAttribute((Xml.XmlLoader)context, (Color.Value+1).ToString());
+												script.Color = new Dalronia.Xml.IntegerAttribute((Xml.XmlLoader)context, levelBackup.Value.ToString());
 											}
 										}
 									}
@@ -154,7 +154,7 @@ namespace Dalronia.MathML
 											accentAttribute = script.Accent;
 											if (accentAttribute.Value)
 											{
-												script.Color = new Dalronia.Xml.IntegerAttribute((Xml.XmlLoader)context, (Color.Value + 1).ToString());
+												script.Color = new Dalronia.Xml.IntegerAttribute((Xml.XmlLoader)context, levelBackup.Value.ToString());
 											}
 										}
 									}
