@@ -509,7 +509,7 @@ using AffineTransform = Dalronia.Drawing.AffineMatrix;
                                                 // folded into one stop with a hard edge. The later
                                                 // Out replaces the earlier one.
                                                 if (added != null && added.Position == position) {
-                                                    added.Out = stop.Out;
+                                                    added.Out = mapper(stop.Out);
                                                 } else {
                                                     added = new GradientFill.GradientStop(position, mapper(stop.Color), mapper(stop.Out));
                                                     arrayList.Add(added);
@@ -575,7 +575,7 @@ using AffineTransform = Dalronia.Drawing.AffineMatrix;
                                                 arrayList.Add(added);
                                             }
                                             if (added != null && added.Position == position) {
-                                                added.Out = stop.Out;
+                                                added.Out = mapper(stop.Out);
                                             } else {
                                                 added = new GradientFill.GradientStop(position, mapper(stop.Color), mapper(stop.Out));
                                                 arrayList.Add(added);
