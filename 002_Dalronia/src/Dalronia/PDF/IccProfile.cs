@@ -89,7 +89,21 @@ using FilterKind = Dalronia.PDF.RenderingIntent;
 				throw new Exception("Invalid ICC profile - can not find profile description.");
 			}
 			Skip(stream, descriptionOffset);
-			if(!string.Equals("desc", ReadString(stream, 4))){
+			string descriptionType = ReadString(stream, 4);
+			if(string.Equals("mluc", descriptionType)){
+				// Reserved bytes, record count, record size and the first record's language and
+				// country codes; its string length and offset (from the tag start, 28 bytes read) follow.
+				Skip(stream, 16);
+				descriptionLength = ReadUInt32(stream);
+				Skip(stream, ReadUInt32(stream) - 28);
+				byte[] text = new byte[descriptionLength];
+				for(int i = 0; i < descriptionLength; i++){
+					text[i] = (byte)ReadByte(stream);
+				}
+				description = Encoding.BigEndianUnicode.GetString(text);
+				return;
+			}
+			if(!string.Equals("desc", descriptionType)){
 				throw new Exception("Invalid ICC profile - can not find profile description.");
 			}
 			Skip(stream, 4);
