@@ -97,17 +97,21 @@ namespace Dalronia.Pdf
                                 }
                                 // The child reader consumes through the registry's end tag, so no
                                 // further Read is needed here.
-                                more = registry.ReadXml(reader, overwrite);
+                                more = reader.IsEmptyElement ? reader.Read() : registry.ReadXml(reader, overwrite);
                                 break;
                             }
                         }
-                        // An empty element has no end tag, and Skip would move past the next
-                        // sibling, so only a non-empty element is skipped.
+                        // Skip already lands on the node after a non-empty element; an empty
+                        // element is passed with Read.
                         if (!reader.IsEmptyElement)
                         {
                             reader.Skip();
+                            more = !reader.EOF;
                         }
-                        more = reader.Read();
+                        else
+                        {
+                            more = reader.Read();
+                        }
                         break;
                     case XmlNodeType.EndElement:
                         // Hitting the store's own end tag ends this level; the reader moves past
@@ -191,15 +195,19 @@ namespace Dalronia.Pdf
                                         profilesById[id] = profile = new IccProfile(id, this);
                                         profiles.Add(profile);
                                     }
-                                    more = profile.ReadXml(reader, overwrite);
+                                    more = reader.IsEmptyElement ? reader.Read() : profile.ReadXml(reader, overwrite);
                                     break;
                                 }
                             }
                             if (!reader.IsEmptyElement)
                             {
                                 reader.Skip();
+                                more = !reader.EOF;
                             }
-                            more = reader.Read();
+                            else
+                            {
+                                more = reader.Read();
+                            }
                             break;
                         case XmlNodeType.EndElement:
                             return reader.Read();
@@ -313,8 +321,12 @@ namespace Dalronia.Pdf
                             if (!handled && !reader.IsEmptyElement)
                             {
                                 reader.Skip();
+                                more = !reader.EOF;
                             }
-                            more = reader.Read();
+                            else
+                            {
+                                more = reader.Read();
+                            }
                             break;
                         case XmlNodeType.EndElement:
                             return reader.Read();
