@@ -21,7 +21,7 @@ namespace Dalronia.Tests
     // GDI+ writer, which turns SVG's top-down y axis into the page's bottom-up space and back. The
     // stroke is drawn with a pen whose brush must outlive it under libgdiplus; a shape without a
     // stroke attribute gets no outline; dashes keep their length in page units.
-    public class DrawingTests
+    public partial class DrawingTests
     {
         // The settings root the writers read: the font, svg and page sections.
         private class Settings : ConfigNode

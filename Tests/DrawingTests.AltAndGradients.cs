@@ -1,0 +1,93 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using Dalronia.Core;
+using Dalronia.Drawing;
+using Dalronia.Drawing.Document;
+using Dalronia.Drawing.Document.Rendering;
+using Dalronia.SVG;
+using Xunit;
+using Rectangle2 = Dalronia.Core.Rectangle2;
+
+namespace Dalronia.Tests
+{
+    public partial class DrawingTests
+    {
+        // An SVG gradient running from top to bottom on the GDI+ page: the colour changes down the
+        // shape and stays the same across it.
+        [Fact]
+        public void SvgVerticalLinearGradientRunsFromTopToBottom()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'><defs><linearGradient id='g' x2='0' y2='1'>"
+                + "<stop offset='0' stop-color='#ff0000'/><stop offset='1' stop-color='#0000ff'/></linearGradient></defs>"
+                + "<rect x='0' y='0' width='100' height='100' fill='url(#g)'/></svg>";
+            Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(svg)), "file:///gradient.svg");
+
+            using (Bitmap bitmap = PaintOnTiffPage(document, new SvgFormat().CreateThumbnail(source, document), tracker))
+            {
+                Color top = bitmap.GetPixel(50, 2), bottom = bitmap.GetPixel(50, 97), left = bitmap.GetPixel(2, 50), right = bitmap.GetPixel(97, 50);
+                Assert.True(top.R > 240 && top.B < 15, top.ToString());
+                Assert.True(bottom.B > 240 && bottom.R < 15, bottom.ToString());
+                Assert.True(Math.Abs(left.R - right.R) <= 2 && Math.Abs(left.B - right.B) <= 2, left + " " + right);
+            }
+        }
+
+        // Draws on one page of an ALT document and saves it in the given output format.
+        private static string SaveAltPage(string format, Action<ContentWriter> draw)
+        {
+            Dalronia.Drawing.Document.AltXml.AltDocument document = new Dalronia.Drawing.Document.AltXml.AltDocument(new FontProvider(null, new ProgressTracker(), new Settings()), new DocumentMerger());
+            document.SetOutput(format);
+            PageBase page = document.AddPage(new Rectangle2(0, 0, 100, 100));
+            ContentWriter writer = page[new OutlineLevel()];
+            writer.Begin();
+            writer.SetFillColor(new Dalronia.Drawing.Colors.RgbColor(1, 0, 0));
+            writer.SetStrokeColor(new Dalronia.Drawing.Colors.RgbColor(0, 0, 1));
+            draw(writer);
+            writer.End();
+            MemoryStream output = new MemoryStream();
+            document.Save(output, "page." + format, null, false);
+            return Encoding.UTF8.GetString(output.ToArray());
+        }
+
+        // A transform set after a path was drawn in the same saved state applies to what follows
+        // only: the earlier path stays outside the group that carries the matrix.
+        [Fact]
+        public void AltOutputLeavesAPathDrawnBeforeATransformUntransformed()
+        {
+            string xml = SaveAltPage("alt", writer =>
+            {
+                writer.SaveState();
+                writer.AddRectangle(10, 20, 30, 40);
+                writer.PaintPath(PageFlags.Fill);
+                writer.ConcatMatrix(new AffineMatrix(2, 0, 0, 2, 0, 0));
+                writer.AddRectangle(1, 2, 3, 4);
+                writer.PaintPath(PageFlags.Fill);
+                writer.RestoreState();
+            });
+            int group = xml.IndexOf("<group transform=\"2 0 0 2 0 0\">");
+            Assert.True(group > 0, xml);
+            Assert.True(xml.IndexOf("path=\"r 10 20 30 40\"") < group, xml);
+            Assert.True(xml.IndexOf("path=\"r 1 2 3 4\"") > group, xml);
+        }
+
+        // The PDF output of an ALT document writes every point of a polyline, and the shapes after
+        // it keep their own coordinates.
+        [Fact]
+        public void AltPdfOutputWritesEveryPointOfAPolyline()
+        {
+            string pdf = SaveAltPage("pdf", writer =>
+            {
+                writer.MoveTo(5, 5);
+                writer.PolyLine(10, 10, 20, 5, 30, 10);
+                writer.PaintPath(PageFlags.Stroke);
+                writer.AddRectangle(40, 50, 6, 7);
+                writer.PaintPath(PageFlags.Fill);
+            });
+            Assert.Contains("5 5 m\n10 10 l\n20 5 l\n30 10 l\nS\n", pdf);
+            Assert.Contains("40 50 6 7 re\nf\n", pdf);
+        }
+    }
+}
