@@ -745,11 +745,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                         Write("W\n");
                     if ((flags & PageFlags.Shaded) != 0)
                         Write("W*\n");
-                    // The clip, close and hide bits are XORed out of the flags so the remaining
-                    // paint bits can be matched as in the outer switch. This only clears them when
-                    // all three were set; otherwise the leftover bits fall through to the default
-                    // and just end the path.
-                    switch (flags ^ (PageFlags.Bordered | PageFlags.Shaded | PageFlags.Hidden))
+                    // The clip and close bits are masked out of the flags so the remaining paint
+                    // bits can be matched as in the outer switch.
+                    switch (flags & ~(PageFlags.Bordered | PageFlags.Shaded | PageFlags.Hidden))
                     {
                         case PageFlags.None: Write("h\n"); break;
                         case PageFlags.Left: ApplyStrokeColor(); if (State.Fill.Alpha != 0) Write("S\n"); SetFillColor(State.Stroke); break;
