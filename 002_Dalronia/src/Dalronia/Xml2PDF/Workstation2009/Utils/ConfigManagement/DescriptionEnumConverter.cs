@@ -25,9 +25,14 @@ namespace Dalronia.Xml2PDF.Workstation2009.Utils.ConfigManagement
 		public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture,
 			Object value, Type destinationType)
 		{
-			// Enum.GetName returns null for a value with no named member, so GetField would throw
-			// here for an undefined or combined value.
-			FieldInfo enumMember = enumType.GetField(Enum.GetName(enumType, value));
+			// Enum.GetName returns null for a value with no named member; such a value, undefined
+			// or combined, is shown by its plain text.
+			string name = Enum.GetName(enumType, value);
+			if (name == null)
+			{
+				return value.ToString();
+			}
+			FieldInfo enumMember = enumType.GetField(name);
 			DescriptionAttribute attribute = (DescriptionAttribute)System.Attribute.GetCustomAttribute(enumMember, 
 				typeof(DescriptionAttribute));
 			
