@@ -209,7 +209,7 @@ namespace Dalronia.Xml
 						}
 						for(int j = 0; j < _i; j++)
 						{
-							if(baseUri.Segments.Length > 1)
+							if(baseUri.Segments.Length - 1 - j - _changedSegments > 0)
 								_path = _path.Remove(_path.Length - baseUri.Segments[baseUri.Segments.Length - 1 - j - _changedSegments].Length, baseUri.Segments[baseUri.Segments.Length - 1 - j - _changedSegments].Length);
 						}
 						value = value.Remove(0, _i*3);
@@ -219,7 +219,7 @@ namespace Dalronia.Xml
 					else
 						_path = _topPath + value;
 
-					if(_path.IndexOf("http://") == -1 && _path.IndexOf("http:\\") == -1)
+					if(_path.IndexOf("://") == -1 && _path.IndexOf("http:\\") == -1)
 						_path = "http://"+_path;
 
 					return _path;
@@ -258,7 +258,7 @@ namespace Dalronia.Xml
 						}
 						for(int j=0; j<_i; j++)
 						{
-							if(baseUri.Segments.Length>1)
+							if(baseUri.Segments.Length-1-j-_cs > 0)
 								_path = _path.Remove(_path.Length-baseUri.Segments[baseUri.Segments.Length-1-j-_cs].Length,baseUri.Segments[baseUri.Segments.Length-1-j-_cs].Length);
 						}
 						value = value.Remove(0, _i*3);
