@@ -10,7 +10,7 @@ namespace Dalronia.Tests
 {
     // The start path: the two command lines up to the licence check, and the sources that become
     // XSL-FO before the FO formatter lays them out.
-    public class StartPathTests
+    public partial class StartPathTests
     {
         // Runs a command line's Main in this process and returns what it printed; an exception it
         // lets out is rethrown as it is. The solution builds each command line into its own
