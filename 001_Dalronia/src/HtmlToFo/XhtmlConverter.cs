@@ -35,9 +35,9 @@ namespace Dalronia.HtmlToFo
 				{
 					writer.Formatting=System.Xml.Formatting.Indented;
 					writer.config = config;
-					// The Uri constructor does not accept a relative path. Such a path fails here,
-					// ends up in the general catch, and no output is written.
-					writer.BaseUri = new Uri(inputFilePath);
+					// A relative path is made absolute first, since the Uri constructor does not
+					// accept one.
+					writer.BaseUri = new Uri(Path.GetFullPath(inputFilePath));
 					WriteDocument(reader,writer);
 				}
 				finally
