@@ -34,7 +34,7 @@ namespace Dalronia.Packaging.Flat
 			// directly: "word/document.xml" becomes "/word/document.xml".
 			if (sourcePart == null)
 			{
-				this.target = "/" + target;
+				this.target = target.StartsWith("/") ? target : "/" + target;
 				return;
 			}
 			Uri uri;
