@@ -137,7 +137,7 @@ namespace Dalronia.Packaging.Flat
 			PackageRelationshipType.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/frame", 114);
 			PackageRelationshipType.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/subDocument", 115);
 			PackageRelationshipType.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/mailMergeSource", 116);
-			PackageRelationshipType.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/mailMergeHeaderS", 117);
+			PackageRelationshipType.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/mailMergeHeaderSource", 117);
 			PackageRelationshipType.Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/transform", 118);
 			// This URI was registered at 21 above. Because the name table keeps the last entry,
 			// Create on the hyperlink URI returns 119, while 21 is reachable only by number.
