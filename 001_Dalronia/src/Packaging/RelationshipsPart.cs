@@ -139,13 +139,17 @@ namespace Dalronia.Packaging.Flat
 									this.items[id] = new PackageRelationship(this, type, target, external, oXml);
 								}
 							}
-							// Skips any child content so the next Read lands on the following
+							// Skips any child content so the reader lands on the following
 							// sibling.
 							if (!xtr.IsEmptyElement)
 							{
 								xtr.Skip();
+								ok = !xtr.EOF;
 							}
-							ok = xtr.Read();
+							else
+							{
+								ok = xtr.Read();
+							}
 							break;
 						// The end tag of Relationships stops the loop.
 						case System.Xml.XmlNodeType.EndElement:
