@@ -2,6 +2,7 @@
 
 namespace Dalronia.Pdf
 {
+	using System;
 	using System.IO;
 
 	using Dalronia.Core;
@@ -41,7 +42,10 @@ namespace Dalronia.Pdf
 			// Gets the directory where the specified PDF file is located.
 			string dir = Path.GetDirectoryName(doc.Path);
 			// Creates the file with relative path
-			string s = dir + Path.DirectorySeparatorChar + sd.Path;
+			string baseDir = Path.GetFullPath(dir + Path.DirectorySeparatorChar);
+			string s = Path.GetFullPath(dir + Path.DirectorySeparatorChar + sd.Path);
+			if (!s.StartsWith(baseDir, StringComparison.Ordinal))
+				throw new IOException("Resource path is outside the document folder.");
 			Stream output = File.Open(s, FileMode.Create,
 				FileAccess.Write, FileShare.Read);
 			byte[] databytes = new byte[4096];
