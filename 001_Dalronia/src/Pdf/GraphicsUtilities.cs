@@ -24,12 +24,13 @@ namespace Dalronia.Pdf
 		public static string ToOctal( long number )
 		{
 			string result = "";
-			while (number != 0L)
+			do
 			{
-				result +=
-					(char) (48L + number % 8L);
+				result =
+					(char) (48L + number % 8L) + result;
 				number /= 8L;
 			}
+			while (number != 0L);
 			return result;
 		}
     }
