@@ -164,6 +164,7 @@ namespace Dalronia.Pdf
 		public virtual void Clear()
 		{
 			_items.Clear();
+			_count = 0;
 		}
 
 		/// <summary>
@@ -201,7 +202,7 @@ namespace Dalronia.Pdf
 		{
 			foreach (DictionaryEntry de in this)
 			{
-				if ((de.Value as ActionBase).Content.Size == rci.Content.Size)
+				if (object.Equals(de.Value, rci))
 					return true;
 			}
 			return false;
