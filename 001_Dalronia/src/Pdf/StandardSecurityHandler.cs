@@ -367,9 +367,10 @@ namespace Dalronia.Pdf
 
 			byte[] hashCode1 = UValue;
 			byte[] hashCode2 = eh.UValue;
+			int count = _r >= 3 ? 16 : hashCode1.Length;
 			if (hashCode2.Length != hashCode1.Length)
 				return false;
-			for (int i = 0; i < hashCode1.Length; i++)
+			for (int i = 0; i < count; i++)
 			{
 				if (hashCode1[i] != hashCode2[i])
 					return false;
