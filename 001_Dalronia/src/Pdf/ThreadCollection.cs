@@ -10,9 +10,9 @@ namespace Dalronia.Pdf
 
     public static ThreadCollection Create(Document document)
     {
-      // Reads the catalog's Dests entry; if it is missing or not a direct object, the cast passes
+      // Reads the catalog's Threads entry; if it is missing or not a direct object, the cast passes
       // null.
-      return new ThreadCollection(document.Catalog["Dests"] as PdfDirectObject);
+      return new ThreadCollection(document.Catalog["Threads"] as PdfDirectObject);
     }
 
     internal override object CreateItem(PdfDirectObject obj)
