@@ -68,12 +68,13 @@ namespace Dalronia.SVG
 			if(text == null || text.Length == 0) 
 				return;
 			
-			// Despite its name, this is the index of the first comma. A '#' that comes earlier
-			// replaces it. If neither character is present, the index is -1 and Substring throws.
+			// Despite its name, this is the index of the first comma. A '#' that comes earlier,
+			// or any '#' when there is no comma, replaces it. If neither character is present,
+			// the index is -1 and Substring throws.
 			int	firstSpaceIndex	= text.IndexOf(',');
 			int	firstHashIndex	= text.IndexOf('#');
 			
-			if (firstSpaceIndex > firstHashIndex && firstHashIndex != -1)
+			if (firstHashIndex != -1 && (firstSpaceIndex == -1 || firstSpaceIndex > firstHashIndex))
 				firstSpaceIndex = firstHashIndex;
 
 			firstValue = new NumberAttribute(context, text.Substring(0, firstSpaceIndex).Trim());
