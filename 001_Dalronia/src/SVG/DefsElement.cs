@@ -35,7 +35,8 @@ namespace Dalronia.SVG
 			Document.renderer.ReadOpacityAttributes(resources);
 			Document.renderer.ReadMaskAttribute(extras);
 
-			if (reader.HasAttributes)
+			bool hasContext = reader.HasAttributes;
+			if (hasContext)
 			{
 				// A context is opened only for an element with attributes.
 				Document.BeginContext(reader);
@@ -130,7 +131,7 @@ namespace Dalronia.SVG
 				}
 			}
 
-			if(reader.HasAttributes)
+			if(hasContext)
 				Document.EndContext();
 		}
 
