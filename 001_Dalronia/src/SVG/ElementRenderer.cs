@@ -9,7 +9,6 @@ namespace Dalronia.SVG
 		private SvgRenderer img;
 		private SvgElement parser;
 		private SvgElementBase node;
-		private Dalronia.Drawing.AffineMatrix pendingMatrix;
 
 		public ElementRenderer(SvgElement parser, SvgElementBase node, Dalronia.Drawing.Document.DocumentContext doc,
 			Dalronia.Core.Rectangle2 pos, Dalronia.Drawing.AffineMatrix matrix, Uri baseUri)
@@ -26,17 +25,11 @@ namespace Dalronia.SVG
 				img = new SvgRenderer(parser, doc.Tracker, doc.Resources);
 				img.BaseURI = baseUri;
 
-				if(node is PatternElement)
-				{
-					// pendingMatrix is set only through PendingMatrix after construction, so here
-					// it is still null and no matrix is applied.
-					if(pendingMatrix != null)
-						image.Writer.ConcatMatrix(pendingMatrix);
-				}
-				else if(node is MarkerElement ||
+				if(node is PatternElement ||
+					node is MarkerElement ||
 					node is MaskElement)
 				{
-					// Markers and masks take the caller's matrix ahead of the page transform.
+					// Patterns, markers and masks take the caller's matrix ahead of the page transform.
 					image.Writer.ConcatMatrix(matrix);
 				}
 
@@ -47,14 +40,6 @@ namespace Dalronia.SVG
 				// On failure parser is cleared and the exception does not propagate.
 				if(err != null)
 					this.parser = null;
-			}
-		}
-
-		public Dalronia.Drawing.AffineMatrix PendingMatrix
-		{
-			set
-			{
-				pendingMatrix = value;
 			}
 		}
 

@@ -190,7 +190,7 @@ namespace Dalronia.SVG {
             foreach (Dalronia.Drawing.AffineMatrix m in this.matrixStack)
                 transform.Multiply(m);
             if (null != pattern.ViewBox) {
-                matrix = new Dalronia.Drawing.AffineMatrix(Width / (pattern.ViewBox.Width - pattern.ViewBox.Left), 0, 0, Height / (pattern.ViewBox.Height - pattern.ViewBox.Bottom), 0, 0);
+                matrix = new Dalronia.Drawing.AffineMatrix(Width / pattern.ViewBox.Width, 0, 0, Height / pattern.ViewBox.Height, 0, 0);
                 transform.Multiply(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, -pattern.ViewBox.Left, -pattern.ViewBox.Bottom));
             }
             else {
@@ -200,8 +200,7 @@ namespace Dalronia.SVG {
             }
             if (patternTransform != null) transform.Multiply(patternTransform.combined);
             bounds = new Dalronia.Core.Rectangle2(X, Y, X + Width, Y + Height);
-            ElementRenderer renderer = new ElementRenderer(this.element, pattern, output.CurrentDocument.Parent.Document, bounds, transform, this.baseURI);
-            renderer.PendingMatrix = matrix;
+            ElementRenderer renderer = new ElementRenderer(this.element, pattern, output.CurrentDocument.Parent.Document, bounds, matrix, this.baseURI);
             return (IColor)new PatternColor(new PatternColor.PatternColorSpace(renderer.DocumentPage, transform), opacity);
         }
 
