@@ -318,7 +318,9 @@ namespace Dalronia.SVG
 			if (isLarge) return lvl.n0007.n0002.FontSize * 1.2;
 			if (isXLarge) return lvl.n0007.n0002.FontSize * 1.44;
 			if (isXxLarge) return lvl.n0007.n0002.FontSize * 1.728;
-			// "larger" and "smaller" are not scaled here and fall through to the base length.
+			// "larger" and "smaller" scale the context font size by one keyword step.
+			if (isLarger) return lvl.n0007.n0002.FontSize * 1.2;
+			if (isSmaller) return lvl.n0007.n0002.FontSize / 1.2;
 			return base.ToPoints();
 		}
 
