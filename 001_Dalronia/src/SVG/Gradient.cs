@@ -323,7 +323,10 @@ namespace Dalronia.SVG
 		protected override void Parse(string value)
 		{
 			if(value == null)
+			{
 				this.n274A.n1C1C("");
+				return;
+			}
 
 			// Commas and CRLF become spaces, so "1,2 3,4" splits into four tokens. The empty
 			// tokens left by repeated spaces are skipped by the inner loops.
