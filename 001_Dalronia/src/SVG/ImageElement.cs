@@ -97,9 +97,10 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 				Document.renderer.ReadPaintAttributes(ColorValue);
 				string value = "";
 				bool hasWidth; bool hasHeight; bool aspectRatioSupported;
-				// aspectRatioSupported is never set to false in the loop, because the
-				// preserveAspectRatio case does nothing. The unsupported-feature throw below is
-				// therefore never reached, and the attribute keeps its "xMidYMid meet" default.
+				// aspectRatioSupported is set to false in the loop when preserveAspectRatio is
+				// neither "none" nor "xMidYMid meet" (the image is drawn stretched onto its box), so
+				// the unsupported-feature throw below is reached. Without the attribute, it keeps its
+				// "xMidYMid meet" default.
 				hasWidth = hasHeight = false; aspectRatioSupported = true;
                 while (reader.MoveToNextAttribute())
 				{
@@ -152,6 +153,9 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 							hasHeight = true;
 							break;
 						case "preserveAspectRatio":
+							preserveAspectRatio = PreserveAspectRatioAttribute.Create(Document, value);
+							aspectRatioSupported = preserveAspectRatio.Value == PreserveAspectRatioAttribute.None ||
+								(preserveAspectRatio.Value == PreserveAspectRatioAttribute.XMidYMid && !preserveAspectRatio.Slice);
 							break;
 						case "transform":
 							transform = new GradientTransform(Document, value);
