@@ -75,10 +75,10 @@ namespace Dalronia.SVG
 					this.NumericValue = 1;
 				this.isSpecified = true;
 			}
-			// When the presentation value is not 1, the two values combine as (1 - presentation) *
-			// (1 - own). For example, 0.5 and 0.8 give 0.5 * 0.2 = 0.1.
+			// When the presentation value is not 1, the two values combine as presentation *
+			// own. For example, 0.5 and 0.8 give 0.5 * 0.8 = 0.4.
 			if (enb != 1)
-				this.NumericValue = (1 - enb) * (1 - this.NumericValue);
+				this.NumericValue = enb * this.NumericValue;
 			// With no own value, the result is the presentation value alone, or 1 when neither is
 			// given.
 			if (flg)
