@@ -139,18 +139,17 @@ namespace Dalronia.SVG
                                 attributes.Add("color", reader.Value);
                             break;
 
-                        // Expects four numbers separated by spaces; both '.' and ',' are turned
-                        // into the current culture's decimal separator before parsing, so commas
-                        // cannot act as separators. With fewer than four values, IndexOf returns
-                        // -1 and Substring throws. Width and height are taken as the third minus
-                        // the first value and the fourth minus the second. For example, "10 20 110
-                        // 70" gives width 100, height 50, x 10 and y 20.
+                        // Expects four numbers separated by spaces or commas; commas are turned
+                        // into spaces and '.' into the current culture's decimal separator before
+                        // parsing. With fewer than four values, IndexOf returns -1 and Substring
+                        // throws. Width and height are taken as the third and the fourth value.
+                        // For example, "10 20 110 70" gives width 110, height 70, x 10 and y 20.
                         case "viewBox":
                             double[] values = new double[4];
                             string text = reader.Value;
                             System.Globalization.NumberFormatInfo format = System.Globalization.NumberFormatInfo.CurrentInfo;
+                            text = text.Replace(",", " ");
                             text = text.Replace(".", format.NumberDecimalSeparator);
-                            text = text.Replace(",", format.NumberDecimalSeparator);
                             CoordinateAttribute coordinate = null;
                             for (int k = 0; k < 3; k++)
                             {
@@ -160,8 +159,8 @@ namespace Dalronia.SVG
                             }
                             coordinate = new CoordinateAttribute(this.document, text);
                             values[3] = coordinate.Value;
-                            attributes.Add("viewBoxHeight", (values[3] - values[1]).ToString());
-                            attributes.Add("viewBoxWidth", (values[2] - values[0]).ToString());
+                            attributes.Add("viewBoxHeight", values[3].ToString());
+                            attributes.Add("viewBoxWidth", values[2].ToString());
                             attributes.Add("viewBoxX", values[0].ToString());
                             attributes.Add("viewBoxY", values[1].ToString());
                             break;
