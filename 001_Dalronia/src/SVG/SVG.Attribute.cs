@@ -765,13 +765,14 @@ namespace Dalronia.SVG
             if (s == null)
             {
                 context.AddWarning("*null*");
+                return;
             }
 
             // Commas become spaces first, so "10,20" and "10 20" split the same way.
             s = s.Replace(',', ' ');
-            // Only comma, space and CRLF separate tokens. A lone newline or tab stays inside a
-            // token.
+            // Comma, space, CR, LF and tab all separate tokens.
             s = s.Replace("\r\n", " ");
+            s = s.Replace('\r', ' ').Replace('\n', ' ').Replace('\t', ' ');
 
             string[] mArray = s.Split(' ');
             int i = 0;
