@@ -376,14 +376,14 @@ namespace Dalronia.SVG {
 			attributeValue = reader.GetAttribute("x");
 			if(attributeValue != null && attributeValue.Length != 0) {
 				if(attributeValue.IndexOf('%') != -1) {
-					ResolveDiagonalPercent(ref attributeValue);
+					ResolveWidthPercent(ref attributeValue);
 				}
 				x = new CoordinateAttribute(this, attributeValue);
 			}
 			attributeValue = reader.GetAttribute("y");
 			if(attributeValue != null && attributeValue.Length != 0) {
 				if(attributeValue.IndexOf('%') != -1) {
-					ResolveDiagonalPercent(ref attributeValue);
+					ResolveHeightPercent(ref attributeValue);
 				}
 				y = new CoordinateAttribute(this, attributeValue);
 			}
