@@ -146,7 +146,9 @@ namespace Dalronia.SVG
       result += "\n";
 
       result += "Obj: Text";
-      result += this.CDATA.ToString();
+      if (this.CDATA != null) {
+        result += this.CDATA.ToString();
+      }
 
       return result;
     }
