@@ -132,6 +132,7 @@ namespace Dalronia.SVG {
                             }
                     }//end switch
                 }//end attributes reading
+                reader.MoveToElement();
             }//end hasAttribitus
 
             // The conditions list grows in step with childElements, so an index into one matches
