@@ -154,7 +154,8 @@ namespace Dalronia.SVG {
 
 		public string Text {
 			get {
-				return (this.children[0] as TextNode).CDATA;
+				TextNode node = this.children.Count > 0 ? this.children[0] as TextNode : null;
+				return node != null ? node.CDATA : "";
 			}
 		}
 
