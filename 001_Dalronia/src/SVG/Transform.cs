@@ -40,6 +40,8 @@ namespace Dalronia.SVG
 						skewY(ref st);
 					else if(strType.IndexOf("rotate") != -1)
 						rotate(ref st);
+					else
+						st = st.Remove(0, 1);
 				}
 			}
 			catch
@@ -142,10 +144,11 @@ namespace Dalronia.SVG
 		{
 			double x = nextNumber(ref st);
 
-			// A single argument means uniform scale; a comma past ')' belongs to the next
+			// A single argument means uniform scale; a digit past ')' belongs to the next
 			// function.
-			if(st.IndexOf(',') > st.IndexOf(')') ||
-				st.IndexOf(',') == -1)
+			int pos = st.IndexOfAny(new char[]{'0','1','2','3','4','5','6','7','8','9'});
+			if(pos > st.IndexOf(')') ||
+				pos == -1)
 			{
 				arList.Add(new Dalronia.Drawing.AffineMatrix(x, 0, 0, x, 0, 0));
 				return;
