@@ -46,7 +46,7 @@ internal class TransformTypeAttribute: XmlEnumAttribute {
 				n274A.n1C1C ("Unknown 'type' value", value);
 			}
 
-        protected override void SetDefault() {
+        protected override void SetDefaults() {
 				n28BF = 0;
 			}
 
