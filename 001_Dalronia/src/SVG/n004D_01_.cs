@@ -69,8 +69,7 @@ namespace Dalronia.SVG
 			bool result = false;
 			string mimeType;
 			// Each kind of source is checked its own way. Unknown sources go by media type, then
-			// by file extension; Xml sources go by their root element; any other kind is accepted
-			// without a check.
+			// by file extension; Xml sources and any other kind go by their root element.
 			switch(kind)
 			{
 				case SourceKind.Unknown:
@@ -130,11 +129,10 @@ namespace Dalronia.SVG
 					}catch {result = false;}
 					break;
 
-				// Sources of any other kind are accepted with no check at all, so this format
-				// claims them.
+				// Sources of any other kind are loaded as XML and checked by their root element,
+				// as Xml sources are.
 				default:
-					result = true;
-					break;
+					goto case SourceKind.Xml;
 			}
 			return result;
 		}
@@ -590,16 +588,23 @@ namespace Dalronia.SVG
 			// consume its siblings.
 			if (!reader.IsEmptyElement)
 			{
-				// Stops at the first end tag with this local name, so a nested element with the
-				// same name ends the skip early. Stops at end of input too.
+				// Stops at the end tag with this local name that closes the element, counting
+				// nested elements with the same name. Stops at end of input too.
+				int depth = 0;
 				while( reader.Read() 
 					&& 
 					!(reader.NodeType == XmlNodeType.EndElement
 					&&
-					reader.LocalName.Equals(elementName))
+					reader.LocalName.Equals(elementName)
+					&&
+					depth-- == 0)
 					)
 				{
 					string name = reader.LocalName;
+					if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement && name.Equals(elementName))
+					{
+						depth++;
+					}
 				}
 			}
 		}
