@@ -1535,7 +1535,7 @@ namespace Dalronia.Text
 
 								// Keeps children up to and including the split child on the left
 								// copy; the right copy loses those same leading children.
-								for (int k = 0; k < ((ITextNode)parent.Runs[i]).Runs.Count - index_to_break - 1; ++k) {
+								for (int k = 0, n = ((ITextNode)parent.Runs[i]).Runs.Count - index_to_break - 1; k < n; ++k) {
 									((ITextNode)parent.Runs[i]).Runs.RemoveAt(index_to_break + 1);
 								}
 
@@ -2254,6 +2254,7 @@ namespace Dalronia.Text
 				current = node;
 				position = 0;
 				inside = true;
+				stack = new Stack();
 			}
 			public void MoveNext(ref int index)
 			{
