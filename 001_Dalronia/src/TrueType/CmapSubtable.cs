@@ -102,7 +102,8 @@ namespace Dalronia.TrueType
             byte[] buffer = new byte[2];
             stream.Seek(16 + 6 * SegmentCount + 2 * segment + 2 * (code - StartCodes[segment]) + IdRangeOffsets[segment], SeekOrigin.Begin);
             stream.Read(buffer, 0, 2);
-            return (ushort)(buffer[0] << 8 | buffer[1]) + IdDeltas[segment];
+            int glyph = buffer[0] << 8 | buffer[1];
+            return glyph == 0 ? 0 : (glyph + IdDeltas[segment]) & 0xFFFF;
         }
         public void FillGlyphMap(Hashtable map)
         {
@@ -116,14 +117,15 @@ namespace Dalronia.TrueType
                 {
                     if (rangeOffset == 0)
                     {
-                        map[code] = code + delta;
+                        map[code] = (code + delta) & 0xFFFF;
                     }
                     else
                     {
                         byte[] buffer = new byte[2];
                         stream.Seek(16 + 6 * SegmentCount + 2 * segment + 2 * (code - start) + rangeOffset, SeekOrigin.Begin);
                         stream.Read(buffer, 0, 2);
-                        map[code] = (buffer[0] << 8 | buffer[1]) + delta;
+                        int glyph = buffer[0] << 8 | buffer[1];
+                        map[code] = glyph == 0 ? 0 : (glyph + delta) & 0xFFFF;
                     }
                 }
             }
