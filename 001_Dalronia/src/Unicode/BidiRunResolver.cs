@@ -599,7 +599,7 @@ namespace Dalronia.Unicode
 							int trailingStart = j;
 							int next = j + 1;
 
-							bool reachedEnd = false;
+							bool reachedEnd = (j == Text.Count - 1);
 
 							for (; next <= end; next++)
 							{
@@ -705,7 +705,7 @@ namespace Dalronia.Unicode
 									// mirror offset to its code point; if the current font lacks
 									// the new character, FontProvider picks one that has it, and
 									// glyph 0 is used when that font lacks it as well.
-									for (int g = Text[m].StartIndex; g <= Text[m].EndIndex; g++)
+									for (int g = Text[m].StartIndex; g >= 0 && g <= Text[m].EndIndex; g++)
 									{
 										if (glyphs[g].Category.MirrorOffset != 0)
 										{
@@ -799,7 +799,7 @@ namespace Dalronia.Unicode
 					{
 						if (Text[j].Level % 2 == 1)
 						{
-							for (int g = Text[j].StartIndex; g <= Text[j].EndIndex; g++)
+							for (int g = Text[j].StartIndex; g >= 0 && g <= Text[j].EndIndex; g++)
 							{
 								if (glyphs[g].Category.MirrorOffset != 0)
 								{
