@@ -1084,13 +1084,13 @@ namespace Dalronia.Unicode
                 return; 
 
             // Only elements that end at or after the changed element's start can be affected.
-            // Their end always moves, and their start moves only when it also lies at or after the
-            // change. Children are visited only under an affected parent, so an untouched subtree
-            // is skipped as a whole.
+            // Their end always moves, and their start moves only when it lies after the changed
+            // element's start. Children are visited only under an affected parent, so an untouched
+            // subtree is skipped as a whole.
             if (unit.EndIndex >= changed.StartIndex)
             {
                 unit.EndIndex += delta;
-                if (unit.StartIndex >= changed.StartIndex)
+                if (unit.StartIndex > changed.StartIndex)
                 {
                     unit.StartIndex += delta;
                 }
@@ -1344,9 +1344,9 @@ namespace Dalronia.Unicode
             hyphen.CodePoint = code;
             hyphen.FontSize = source.FontSize;
 
-            // This overload reads source.Font without a null check. The index overload at 1262
-            // checks for a null font first.
-            if (source.Font.HasGlyph(code, true))
+            // A source glyph without a font, such as prefix or suffix text, leaves the choice of
+            // the hyphen's font to the provider.
+            if ((source.Font != null) && source.Font.HasGlyph(code, true))
             {
                 hyphen.Font = source.Font;
             }
