@@ -161,12 +161,12 @@ namespace Dalronia.WordML
 
                 if ((runProperties.GetStrike() != null) && (runProperties.GetStrike().GetValue() == "on"))
                 {
-                    textDecoration += "line-through";
+                    textDecoration += (textDecoration != null ? " " : "") + "line-through";
                 }
 
                 if ((runProperties.GetDoubleStrike() != null) && (runProperties.GetDoubleStrike().GetValue() == "on"))
                 {
-                    textDecoration += "line-through-double";
+                    textDecoration += (textDecoration != null ? " " : "") + "line-through-double";
                 }
 
                 if ((runProperties.GetShadow() != null) && (runProperties.GetShadow().GetValue() == "on"))
@@ -303,6 +303,7 @@ namespace Dalronia.WordML
                     //switch
                 }// loop end
             }
+            reader.headXml.WriteEndElement();
         }
 
 
@@ -529,12 +530,12 @@ namespace Dalronia.WordML
 
                 if ((runProperties.GetStrike() != null) && (runProperties.GetStrike().GetValue() == "on"))
                 {
-                    textDecoration += "line-through";
+                    textDecoration += (textDecoration != null ? " " : "") + "line-through";
                 }
 
                 if ((runProperties.GetDoubleStrike() != null) && (runProperties.GetDoubleStrike().GetValue() == "on"))
                 {
-                    textDecoration += "line-through-double";
+                    textDecoration += (textDecoration != null ? " " : "") + "line-through-double";
                 }
 
                 if ((runProperties.GetShadow() != null) && (runProperties.GetShadow().GetValue() == "on"))
@@ -1083,12 +1084,12 @@ namespace Dalronia.WordML
 
                 if ((runProperties.GetStrike() != null) && (runProperties.GetStrike().GetValue() == "on"))
                 {
-                    textDecoration += "line-through";
+                    textDecoration += (textDecoration != null ? " " : "") + "line-through";
                 }
 
                 if ((runProperties.GetDoubleStrike() != null) && (runProperties.GetDoubleStrike().GetValue() == "on"))
                 {
-                    textDecoration += "line-through-double";
+                    textDecoration += (textDecoration != null ? " " : "") + "line-through-double";
                 }
 
                 if ((runProperties.GetShadow() != null) && (runProperties.GetShadow().GetValue() == "on"))
