@@ -50,7 +50,7 @@ namespace Dalronia.WordML
                         // spacing count.
                         if (Orientation.Rotate(layout.BlockProgression, -layout.ChildCount).IsHorizontal == area.BlockProgression.IsHorizontal)
                         {
-                            if ((area != null) && (area.Children != null))
+                            if ((area != null) && (layout.Children != null))
                             {
                                 foreach (AlignmentContext child in layout.Children)
                                 {
