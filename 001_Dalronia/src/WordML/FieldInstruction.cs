@@ -754,16 +754,19 @@ namespace Dalronia.WordML
 
 				//PAGEREF _Toc501686153 \h 
 				int pos = instruction.ToLower().IndexOf("_toc");
-				// The bookmark runs from "_Toc" to the next space, so a trailing space or switch
-				// must follow it, e.g. "PAGEREF _Toc501686153 \h ".
+				// The bookmark runs from "_Toc" to the next space or to the end of the
+				// instruction, e.g. "PAGEREF _Toc501686153 \h ".
 				int end = instruction.IndexOf(" ", (pos+1));
+				if( end == -1 ){
+					end = instruction.Length;
+				}
 
 				tocBookmark = instruction.Substring(pos, (end-pos));
 
 				return;
 			}
 
-			if( instruction.ToUpper().StartsWith("PAGE") ){
+			if( instruction.ToUpper().StartsWith("PAGE") && !instruction.ToUpper().StartsWith("PAGES") ){
 				type = 3; 
 				return;
 			}
@@ -798,9 +801,10 @@ namespace Dalronia.WordML
 				return;
 			}
 
-			// Once destination is set, every later instruction that reaches this point is appended
-			// to it. This lets a hyperlink target be split across several instruction texts.
-			if( instruction.ToUpper().StartsWith("HYPERLINK") || destination!=null ){
+			// Once destination is set, every later instruction of the same hyperlink field that
+			// reaches this point is appended to it. This lets a hyperlink target be split across
+			// several instruction texts.
+			if( instruction.ToUpper().StartsWith("HYPERLINK") || (destination!=null && type==Hyperlink) ){
 				if (instruction.StartsWith("HYPERLINK")){
 					type = 5;
 					destination = instruction.Remove(0,9).Trim().Replace("\"", "");
