@@ -251,6 +251,16 @@ namespace Dalronia.WordML
                     bool isPxW = false;
                     bool isPxH = false;
 
+                    if (width.EndsWith("in"))
+                    {
+                        width = Convert.ToString(Convert.ToDouble(width.Replace("in", "")) * 72) + "pt";
+                    }
+
+                    if (height.EndsWith("in"))
+                    {
+                        height = Convert.ToString(Convert.ToDouble(height.Replace("in", "")) * 72) + "pt";
+                    }
+
                     // Records each unit before the suffix is stripped, so the rotated size is
                     // written back in the same unit. Anything without "pt" is treated as px.
                     if (width.IndexOf("pt") == -1)
@@ -330,7 +340,7 @@ namespace Dalronia.WordML
                     marginRight = null;
                 }
 
-                if (vertical == "right" || vertical == "center" || vertical == "left")
+                if (vertical == "top" || vertical == "center" || vertical == "bottom")
                 {
                     marginTop = null;
                     marginBottom = null;
@@ -392,7 +402,7 @@ namespace Dalronia.WordML
 
                 if (horizontal == "right")
                 {
-                    writer.WriteAttributeString("right", "100%");
+                    writer.WriteAttributeString("right", "0%");
                 }
 
                 if (vertical == "center")
@@ -422,7 +432,7 @@ namespace Dalronia.WordML
 
                 if (vertical == "bottom")
                 {
-                    writer.WriteAttributeString("bottom", "100%");
+                    writer.WriteAttributeString("bottom", "0%");
                 }
 
                 if (position != null)
@@ -605,7 +615,10 @@ namespace Dalronia.WordML
                 if (flag)
                 {
                     writer.WriteAttributeString("start-indent", "0pt");
-                    writer.WriteAttributeString("text-indent", "0pt");
+                    if (textIndent == null)
+                    {
+                        writer.WriteAttributeString("text-indent", "0pt");
+                    }
                 }
             }
 
@@ -770,8 +783,8 @@ namespace Dalronia.WordML
             if (hasStyle)
             {
                 writer.WriteEndElement();                
+                writer.WriteEndElement();
             }
-            writer.WriteEndElement();
     }
         protected void Initialize()
         {
