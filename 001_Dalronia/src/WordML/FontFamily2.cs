@@ -27,6 +27,7 @@ namespace Dalronia.WordML
 			}
 
 			ascii = other.GetAscii();
+			complexScript = other.GetComplexScript();
 		}
 
 		public FontFamily2(string value)
