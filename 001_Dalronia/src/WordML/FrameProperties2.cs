@@ -102,6 +102,7 @@ namespace Dalronia.WordML {
 			yAlign=frmPr.GetYAlign();
 			hRule=frmPr.GetHRule();
 			anchorLock=frmPr.GetAnchorLock();
+			anchorsToPage=frmPr.anchorsToPage;
 		}
 
 		public FrameProperties2(WordMlReader xmlr) { InitializeDefaults(); Load(xmlr); }
