@@ -136,7 +136,7 @@ namespace Dalronia.WordML
 					if (runProperties.GetUnderline().GetValue() == "single")
 					{
 						// textDecoration starts as null, and null += "underline" gives
-						// "underline". Later values are appended straight onto it.
+						// "underline". Later values are appended after a space.
 						textDecoration +=	"underline";
 					}
 					if (runProperties.GetUnderline().GetValue() == "words")
@@ -192,7 +192,7 @@ namespace Dalronia.WordML
 				{
 					if (runProperties.GetStrike().GetValue() == "on")
 					{
-						textDecoration +=	"line-through";
+						textDecoration +=	(textDecoration != null ? " " : "") + "line-through";
 					}
 
 				}
@@ -200,7 +200,7 @@ namespace Dalronia.WordML
 				{
 					if (runProperties.GetDoubleStrike().GetValue() == "on")
 					{
-						textDecoration +=	"line-through-double";
+						textDecoration +=	(textDecoration != null ? " " : "") + "line-through-double";
 
 					}
 				}
@@ -785,7 +785,7 @@ namespace Dalronia.WordML
 				{
 					if (runProperties.GetStrike().GetValue() == "on")
 					{
-						textDecoration +=	"line-through";
+						textDecoration +=	(textDecoration != null ? " " : "") + "line-through";
 					}
 
 				}
@@ -793,7 +793,7 @@ namespace Dalronia.WordML
 				{
 					if (runProperties.GetDoubleStrike().GetValue() == "on")
 					{
-						textDecoration +=	"line-through-double";
+						textDecoration +=	(textDecoration != null ? " " : "") + "line-through-double";
 
 					}
 				}
