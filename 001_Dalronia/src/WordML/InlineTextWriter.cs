@@ -417,9 +417,9 @@ namespace Dalronia.WordML
 											_noTabFound = false;
 										}
 									}
-									// Text is written here only when no tab was found, so the part
-									// after the last tab, such as "b" in "a\tb", is not written.
-									if(_noTabFound)
+									// Text is written here when no tab was found, and also the part
+									// after the last tab, such as "b" in "a\tb".
+									if(_noTabFound || text.Length!=0)
 									
 										nW_FO.WriteString(text);
 								}
