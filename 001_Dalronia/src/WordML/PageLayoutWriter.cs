@@ -1073,8 +1073,8 @@ namespace Dalronia.WordML
             reader.SetTextAlign(section.GetPageMargins().GetHeader());
             reader.SetHeight(section.GetPageSize().GetHeight());
             reader.SetWidth(section.GetPageSize().GetWidth());
-            reader.SetColumnSpan(section.GetColumns().GetCount());
-            reader.SetIndentTwips(section.GetColumns().GetSpace());
+            reader.SetColumnSpan(section.GetColumns() != null ? section.GetColumns().GetCount() : null);
+            reader.SetIndentTwips(section.GetColumns() != null ? section.GetColumns().GetSpace() : null);
             // The flow text is written raw after all the editing, so it must already be
             // well-formed XML.
             writer.WriteRaw(stHelper);
@@ -1833,9 +1833,6 @@ namespace Dalronia.WordML
                 layoutWriter.WriteStartAttribute("extent", null);
                 layoutWriter.WriteEntityRef("footer-odd-" + reader.GetImageCounter().ToString());
                 layoutWriter.WriteEndAttribute();
-                // A second extent attribute is written on the same element after the entity-based
-                // one.
-                layoutWriter.WriteAttributeString("extent", section.GetPageMargins().GetBottom());
                 layoutWriter.WriteEndElement();
             }
 
