@@ -1116,13 +1116,11 @@ namespace Dalronia.WordML
 						"*.05pt-" + section.GetPageBorders().GetLeft().GetSize() +
 						" - " + section.GetPageBorders().GetLeft().GetSpace() + "pt");
 				}
-				// The extent is first written as the footer entity and then written again from the
-				// raw bottom margin.
+				// The extent is written as the footer entity.
 				writer1.WriteAttributeString("display-align", "after");
 				writer1.WriteStartAttribute("extent", null);
 				writer1.WriteEntityRef("footer-odd-" + reader.GetImageCounter().ToString());
 				writer1.WriteEndAttribute();
-				writer1.WriteAttributeString("extent", section.GetPageMargins().GetBottom());
 				writer1.WriteEndElement();
 			}
 
@@ -1838,14 +1836,13 @@ namespace Dalronia.WordML
 						writer.WriteAttributeString("border-width", fontFormat.GetBorder().GetSize());
 					}
 				}
+				// When both are set, only the highlight is written as the background-color
+				// attribute.
 				if (fontFormat.GetHighlight() != null && fontFormat.GetHighlight().GetValue() != null)
 				{
 					writer.WriteAttributeString("background-color", fontFormat.GetHighlight().GetValue());
 				}
-
-				// When both are set, shading is written after highlight for the same
-				// background-color attribute.
-				if (fontFormat.GetShading() != null && fontFormat.GetShading().GetFill() != null)
+				else if (fontFormat.GetShading() != null && fontFormat.GetShading().GetFill() != null)
 				{
 					writer.WriteAttributeString("background-color", fontFormat.GetShading().GetFill());
 				}
@@ -1898,7 +1895,8 @@ namespace Dalronia.WordML
 					writer.WriteEndElement();
 				}
 
-				if (numbering.GetFormat() == "decimal")
+				// Any other format writes a plain page number.
+				if (numbering.GetFormat() != "number-in-dash" && numbering.GetFormat() != "decimal-zero")
 				{
 					writer.WriteStartElement("fo:page-number");
 					writer.WriteEndElement();
@@ -3122,12 +3120,12 @@ namespace Dalronia.WordML
 
 						writer.WriteStartElement("fo:block");
 
-						// "as string" gives null for cell values that are not strings, such as
-						// numbers or DBNull.
-						string text = dataRow[j] as string;
+						// Convert.ToString gives the text of any cell value, and an empty string
+						// for DBNull.
+						string text = Convert.ToString(dataRow[j]);
 
-						// Cell text is written raw, so the data must already be valid FO text.
-						writer.WriteRaw(text);
+						// Cell text is written escaped.
+						writer.WriteString(text);
 
 						if (preset != 0)
 						{
