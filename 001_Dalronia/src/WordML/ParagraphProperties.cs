@@ -359,8 +359,9 @@ namespace Dalronia.WordML
 				if( listDefintion != null )
 				{
 					// Override levels from the instance replace the definition's levels with the
-					// same id, and the definition is rewritten with the combined table, so later
-					// lookups on this shared definition see the overrides as well.
+					// same id; the combined table goes into a definition of this list alone, so the
+					// shared definition keeps its own levels.
+					System.Collections.Hashtable definitionLevels = listDefintion.GetLevels();
 					ListInstance previousListDefintion = (ListInstance)docStyles.GetListInstances()[listProperties.GetListInstance().GetValue()];
 					if( previousListDefintion.GetLevelOverride().GetLevelIndex() != null )
 					{
@@ -381,7 +382,10 @@ namespace Dalronia.WordML
 							}
 						}
 
-						listDefintion.SetLevels( resultLevels );	
+						definitionLevels = resultLevels;
+						ListDefinition instanceDefinition = new ListDefinition( listDefintion );
+						instanceDefinition.SetLevels( resultLevels );
+						docStyles.GetResolvedListDefinitions()[listProperties.GetListInstance().GetValue()] = instanceDefinition;
 					}
 
 					ListLevel listLevelDefintion = new ListLevel();
@@ -389,11 +393,11 @@ namespace Dalronia.WordML
                     // "0", whatever the level index says.
                     if (listDefintion.GetTemplateCode() != null && listDefintion.GetTemplateCode().GetValue() == "SingleLevel" && !listProperties.isEnabled)
                     {
-                        listLevelDefintion = listDefintion.GetLevels()["0"] as ListLevel;
+                        listLevelDefintion = definitionLevels["0"] as ListLevel;
                     }
                     else
                     {
-                        listLevelDefintion = listDefintion.GetLevels()[listProperties.GetLevelIndex().GetValue()] as ListLevel;
+                        listLevelDefintion = definitionLevels[listProperties.GetLevelIndex().GetValue()] as ListLevel;
                     }
 
                     if (listLevelDefintion != null)
