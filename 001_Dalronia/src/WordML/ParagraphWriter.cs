@@ -892,7 +892,7 @@ namespace Dalronia.WordML
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
                                         string pathText = reader.config.n02E4;
-                                        if (reader.GetNestingTracker().GetFullPath())
+                                        if (reader.GetNestingTracker().GetFullPath() && pathText != null)
                                         {
                                             pathText = Path.GetFullPath(pathText);
                                         }
@@ -1603,11 +1603,11 @@ namespace Dalronia.WordML
                                     }
                                     else if (previousSpacing.GetAfter() != null)
                                     {
-                                        writer.WriteAttributeString("margin-top", "300*0.05pt + " + spacing.GetAfter() + "*0.05pt");
+                                        writer.WriteAttributeString("margin-top", "300*0.05pt + " + previousSpacing.GetAfter() + "*0.05pt");
                                     }
                                     else
                                     {
-                                        writer.WriteAttributeString("margin-top", "300*0.05pt + " + spacing.GetAfter() + "*0.05pt");
+                                        writer.WriteAttributeString("margin-top", "300*0.05pt");
                                     }
                                 }
                                 else if (spacing.GetBefore() != null)
@@ -1618,9 +1618,13 @@ namespace Dalronia.WordML
                                         // 120*0.05pt + 300*0.05pt, which is 6pt + 15pt = 21pt.
                                         writer.WriteAttributeString("margin-top", spacing.GetBefore() + "*0.05pt + 300*0.05pt");
                                     }
-                                    else if (spacing.GetAfter() != null)
+                                    else if (previousSpacing.GetAfter() != null)
                                     {
-                                        writer.WriteAttributeString("margin-top", spacing.GetBefore() + "*0.05pt + " + spacing.GetAfter() + "*0.05pt");
+                                        writer.WriteAttributeString("margin-top", spacing.GetBefore() + "*0.05pt + " + previousSpacing.GetAfter() + "*0.05pt");
+                                    }
+                                    else
+                                    {
+                                        writer.WriteAttributeString("margin-top", spacing.GetBefore());
                                     }
                                 }
                             }
@@ -1966,11 +1970,11 @@ namespace Dalronia.WordML
                                     // defaultTwips 720, a hanging of 900 gives 720 and a hanging
                                     // of 360 stays 360. A missing hanging converts to 0 and keeps
                                     // the null hanging value, so no width attribute is written.
-                                    if (System.Convert.ToInt32(paragraphIndentation.GetHanging()) > reader.defaultTwips)
+                                    if (paragraphIndentation != null && System.Convert.ToInt32(paragraphIndentation.GetHanging()) > reader.defaultTwips)
                                     {
                                         labelWidthValue = reader.defaultTwips.ToString();
                                     }
-                                    else
+                                    else if (paragraphIndentation != null)
                                     {
                                         labelWidthValue = paragraphIndentation.GetHanging();
                                     }
@@ -2000,7 +2004,10 @@ namespace Dalronia.WordML
                                     {
                                         writer.WriteAttributeString("width", labelWidthValue);
                                     }
-                                    writer.WriteAttributeString("start-indent", "0pt");
+                                    if (!(labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties() != null))
+                                    {
+                                        writer.WriteAttributeString("start-indent", "0pt");
+                                    }
                                     writer.WriteAttributeString("end-indent", "0pt");
                                     writer.WriteAttributeString("text-indent", "0pt");
                                     // Picture bullets are centred on the line, while text labels
@@ -2104,11 +2111,11 @@ namespace Dalronia.WordML
 
                                     if (labelRunProperties.GetStrike() != null && labelRunProperties.GetStrike().n33C8() == "on")
                                     {
-                                        textDecoration = textDecoration + "line-through";
+                                        textDecoration = textDecoration + (textDecoration != null ? " " : "") + "line-through";
                                     }
                                     if (labelRunProperties.GetDoubleStrike() != null && labelRunProperties.GetDoubleStrike().n33C8() == "on")
                                     {
-                                        textDecoration = textDecoration + "line-through-double";
+                                        textDecoration = textDecoration + (textDecoration != null ? " " : "") + "line-through-double";
                                     }
 
                                     if (textDecoration != null)
@@ -2201,9 +2208,11 @@ namespace Dalronia.WordML
                                                         break;
 
                                                     case "9":
-                                                        // This one is written raw, not escaped, unlike the
+                                                        // The number is written raw, not escaped, unlike the
                                                         // other formats.
-                                                        writer.WriteRaw(prefix + NumberFormatter.GetString(reader.GetOccurrenceIndex(numberingId, numberingLevelKey), "c") + suffix);
+                                                        writer.WriteString(prefix);
+                                                        writer.WriteRaw(NumberFormatter.GetString(reader.GetOccurrenceIndex(numberingId, numberingLevelKey), "c"));
+                                                        writer.WriteString(suffix);
                                                         break;
 
                                                     case "22":
@@ -2682,7 +2691,7 @@ namespace Dalronia.WordML
 		}
 
         /// <summary>
-        /// Follows style links until IsListResolved holds. Each pass merges the linked style's list
+        /// Follows style links until IsListResolved holds or a link cannot be followed. Each pass merges the linked style's list
         /// properties into both objects: properties drives the loop test, and targetProperties
         /// receives the result for the paragraph. A chain of linked definitions takes one pass per
         /// link.
@@ -2719,6 +2728,10 @@ namespace Dalronia.WordML
                             {
                                 targetProperties.MergeListProperties(linkedStyle.GetParagraphProperties().GetListProperties());
                                 properties.MergeListProperties(linkedStyle.GetParagraphProperties().GetListProperties());
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                     }
