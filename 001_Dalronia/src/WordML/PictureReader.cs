@@ -20,7 +20,7 @@ namespace Dalronia.WordML {
 							new VmlShapeCollector(reader, auxWriter, writer);
 							break;
 						case "v:shape":
-							new VmlShapeConverter2(reader, auxWriter, writer, paragraphProperties);
+							shape = new VmlShapeConverter2(reader, auxWriter, writer, paragraphProperties);
 							break;
 						case "w:binData":
 							binaryData = new BinaryData2(reader);
