@@ -93,6 +93,8 @@ namespace Dalronia.WordML {
                 verticalAlignment=new VerticalAlignValue(source.GetVerticalAlignment()); 
             if (source.GetFontSize() != null)
                 fontSize=new HalfPointSize(source.GetFontSize()); 
+            if (source.GetFontSizeComplexScript() != null)
+                fontSizeComplexScript=new HalfPointSize(source.GetFontSizeComplexScript()); 
             if (source.GetRtl() != null)
                 rtl=new OnOffProperty(source.GetRtl()); 
             if (source.GetPosition() != null)
