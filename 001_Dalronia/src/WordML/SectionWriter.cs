@@ -787,12 +787,12 @@ namespace Dalronia.WordML
 				// process width and height attributes
 				if( group_next_para != null )
 				{
-					if( group_next_para.GetFrameProperties() != null )
+					if( ( group_next_para.GetFrameProperties() != null ) && ( blockFrame != null ) )
 					{
 						if( group_next_para.GetFrameProperties().GetWidth() != null )
 						{
-							// blockFrame is set only by a wx:apo child element, and here it is
-							// dereferenced whenever the next paragraph has a frame size.
+							// blockFrame is set only by a wx:apo child element, and here its
+							// size is updated only when it was set.
 							blockFrame.SetWidth( group_next_para.GetFrameProperties().GetWidth() );
 						}
 
@@ -837,8 +837,10 @@ namespace Dalronia.WordML
 					// emit top and bottom padding
 					if( blockFrame.GetVertFromText() != null )
 					{
-						writer.WriteAttributeString( "padding-top", blockFrame.GetVertFromText().GetValue() );
-						writer.WriteAttributeString( "padding-bottom", blockFrame.GetVertFromText().GetValue() );
+						if( open_vertic_frame || ( borders == null ) || ( borders.GetTop() == null ) || ( borders.GetTop().GetSpace() == null ) )
+							writer.WriteAttributeString( "padding-top", blockFrame.GetVertFromText().GetValue() );
+						if( open_vertic_frame || ( borders == null ) || ( borders.GetBottom() == null ) || ( borders.GetBottom().GetSpace() == null ) )
+							writer.WriteAttributeString( "padding-bottom", blockFrame.GetVertFromText().GetValue() );
 					}
 
 					// emit left and right paddings
@@ -857,12 +859,12 @@ namespace Dalronia.WordML
 					if( spacing_it != null )
 					{
 						// space before the paragraph
-						if( spacing_it.GetBeforeAutospacing() == "on" )
+						if( ( ( marginTop == null ) || ( marginTop.GetValue() == null ) ) && ( spacing_it.GetBeforeAutospacing() == "on" ) )
 						{
 							// automatic light spacing
 							writer.WriteAttributeString( "margin-top", "300*0.05pt" );
 						}
-						else if( spacing_it.GetBefore() != null )
+						else if( ( ( marginTop == null ) || ( marginTop.GetValue() == null ) ) && ( spacing_it.GetBefore() != null ) )
 						{
 							// unit writing is weird, but required by the XSL:FO
 							// spec
@@ -870,12 +872,12 @@ namespace Dalronia.WordML
 						}
 
 						// space after the paragraph
-						if( spacing_it.GetAfterAutospacing() == "on" )
+						if( ( ( marginBottom == null ) || ( marginBottom.GetValue() == null ) ) && ( spacing_it.GetAfterAutospacing() == "on" ) )
 						{
 							// automatic light spacing
 							writer.WriteAttributeString( "margin-bottom", "300*0.05pt" );
 						}
-						else if( spacing_it.GetAfter() != null )
+						else if( ( ( marginBottom == null ) || ( marginBottom.GetValue() == null ) ) && ( spacing_it.GetAfter() != null ) )
 						{
 							// unit writing is weird, but required by the XSL:FO
 							// spec
@@ -1076,6 +1078,8 @@ namespace Dalronia.WordML
 							next_sect_it.GetSectionType().SetValue("next-page");
 							reader.SetSuppressNumbering( false );
 						}
+
+						sectionProperties = next_sect_it;
 
 						// store this section and emit section transition
 						if (sectionProperties.GetSectionType().GetValue() != "continuous" || (
