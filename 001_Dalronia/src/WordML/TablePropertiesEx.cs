@@ -33,6 +33,8 @@ namespace Dalronia.WordML
             {
                 return;
             }
+
+            this.tableBorders = tableBorders;
         }
 
         public TablePropertiesEx(WordMlReader reader)
