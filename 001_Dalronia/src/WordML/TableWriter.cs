@@ -289,7 +289,7 @@ namespace Dalronia.WordML
                         }
                         else
                         {
-                            writer.WriteAttributeString("start", "0pt" + horizontalOffset);
+                            writer.WriteAttributeString("start", horizontalOffset);
                             if (gridWidth != null)
                             {
                                 writer.WriteAttributeString("end", "100%-(" + gridWidth + ")-" + horizontalOffset);
