@@ -84,11 +84,11 @@ namespace Dalronia.WordML
                         {
                             width = value;
 
-                            // A value with a decimal point is cut at the point and always given
-                            // "pt", so "72.5pt" becomes "72pt"; a bare number such as "100"
+                            // A value with a decimal point, unless in inches, is cut at the point
+                            // and given "pt", so "72.5pt" becomes "72pt"; a bare number such as "100"
                             // becomes "100px", while values already in "pt" or "in" stay as they
                             // are.
-                            if (width.IndexOf(".") != -1)
+                            if (width.IndexOf(".") != -1 && width.IndexOf("in") == -1)
                             {
                                 width = width.Substring(0, width.IndexOf(".")) + "pt";
                             }
@@ -406,7 +406,7 @@ namespace Dalronia.WordML
 
             if (horizontal == "right")
             {
-                writer.WriteAttributeString("right", "100%");
+                writer.WriteAttributeString("right", "0%");
             }
 
             if (vertical == "center")
@@ -421,17 +421,16 @@ namespace Dalronia.WordML
                 }
             }
 
-            // The top and bottom keywords are tested on the horizontal value, not the vertical
-            // one.
-            if (horizontal == "top")
+            // The top and bottom keywords are tested on the vertical value.
+            if (vertical == "top")
             {
                 writer.WriteAttributeString("top", "0%");
             }
 
-            if (horizontal == "bottom")
+            if (vertical == "bottom")
             {
 
-                writer.WriteAttributeString("bottom", "100%");
+                writer.WriteAttributeString("bottom", "0%");
             }
 
 
