@@ -47,10 +47,10 @@ namespace Dalronia.WordML
 				
 				string attrValue=null;
 
-				// allowincell is set whenever the element has any attributes, so the outer
-				// block-container is closed even when no style was read.
+				// allowincell is set only when a style is present, since only then are the
+				// containers opened.
 				allowInCellValue=reader.GetAttribute("o:allowincell");
-				allowincell=true;
+				allowincell=reader.GetAttribute("style")!=null;
 
 				attrValue =reader.GetAttribute("style"); //Read attribute "style"	
 				styl = attrValue;
@@ -94,15 +94,15 @@ namespace Dalronia.WordML
 							if (styleName=="width")
 							{
 								width=styleValue;
-								if (width.IndexOf(".")!=-1)
+								if (width.IndexOf(".")!=-1 && width.IndexOf("in")==-1 && width.IndexOf("px")==-1)
 								{
 									// A decimal width is truncated and forced to points, so
-									// "12.75pt" becomes "12pt" and "3.5in" becomes "3pt".
+									// "12.75pt" becomes "12pt"; "3.5in" and "3.5px" stay as they are.
 									width = width.Substring(0,width.IndexOf("."))+"pt";
 								}
-								else if (width.IndexOf("pt")==-1 && width.IndexOf("in")==-1) 
+								else if (width.IndexOf("pt")==-1 && width.IndexOf("in")==-1 && width.IndexOf("px")==-1) 
 								{
-									// Values with neither "pt" nor "in" are taken as pixels, so
+									// Values with no "pt", "in" or "px" are taken as pixels, so
 									// "100" becomes "100px".
 									width+="px";
 								}
@@ -111,11 +111,11 @@ namespace Dalronia.WordML
 							if (styleName=="height")
 							{
 								height=styleValue;
-								if (height.IndexOf(".")!=-1)
+								if (height.IndexOf(".")!=-1 && height.IndexOf("in")==-1 && height.IndexOf("px")==-1)
 								{
 									height = height.Substring(0,height.IndexOf("."))+"pt";
 								}
-								else if (height.IndexOf("pt")==-1 && height.IndexOf("in")==-1) 
+								else if (height.IndexOf("pt")==-1 && height.IndexOf("in")==-1 && height.IndexOf("px")==-1) 
 								{
 									height+="px";
 								}
@@ -368,7 +368,7 @@ namespace Dalronia.WordML
 						marginRight=null;
 					}
 
-					if (posVert=="right" || posVert =="center"|| posVert == "left")
+					if (posVert=="top" || posVert =="center"|| posVert == "bottom")
 					{
 						marginTop=null;
 						marginBottom=null;
@@ -428,7 +428,7 @@ namespace Dalronia.WordML
 					}
 					if (posHorz =="right")
 					{
-						writer.WriteAttributeString("right","100%");
+						writer.WriteAttributeString("right","0%");
 					}
 					if (posVert=="center")
 					{
@@ -449,14 +449,13 @@ namespace Dalronia.WordML
 							writer.WriteEndAttribute();
 						}
 					}
-					// The top and bottom checks read posHorz, not posVert.
-					if (posHorz =="top")
+					if (posVert =="top")
 					{
 						writer.WriteAttributeString("top", "0%");
 					}
-					if (posHorz =="bottom")
+					if (posVert =="bottom")
 					{
-						writer.WriteAttributeString("bottom","100%");
+						writer.WriteAttributeString("bottom","0%");
 					}
 					if (position!=null)
 					{
@@ -797,13 +796,13 @@ namespace Dalronia.WordML
 			writer.WriteEndElement();		//close v:group #1
 			writer.WriteEndElement(); //close fo:instream-foreign-object #1
 			writer.WriteEndElement(); //close fo:block #1
-			// The inline or block container opened after the style loop is closed unconditionally
-			// below, even when no style was read.
+			// The inline or block container opened after the style loop is closed below only
+			// when a style was read.
 			if (allowincell)
 			{
 				writer.WriteEndElement();	//close fo:block-container #1
+				writer.WriteEndElement();		//close fo:inline-container #1
 			}
-			writer.WriteEndElement();		//close fo:inline-container #1
 		}
 
 		protected void Initialize()
