@@ -385,13 +385,13 @@ namespace Dalronia.WordML
 					try
 					{
 						// Values with the fd suffix are 16.16 fixed-point. The integer division
-						// truncates, so 5898240fd gives 90. Plain values are degrees converted to
-						// radians.
+						// truncates, so 5898240fd gives 90 degrees. Both forms are converted from
+						// degrees to radians.
 						if (rotation.EndsWith("fd"))
 						{
 							rotation = rotation.Replace("fd", "");
 							long fixedAngle = Convert.ToInt64(rotation);
-							angle = fixedAngle / 65536;
+							angle = (fixedAngle / 65536) * Math.PI / 180;
 						}
 						else
 						{
@@ -489,7 +489,7 @@ namespace Dalronia.WordML
 					marginRight = null;
 				}
 
-				if (verticalPosition == "right" || verticalPosition == "center" || verticalPosition == "left")
+				if (verticalPosition == "top" || verticalPosition == "center" || verticalPosition == "bottom")
 				{
 					marginTop = null;
 					marginBottom = null;
@@ -564,7 +564,7 @@ namespace Dalronia.WordML
 					}
 					if (horizontalPosition == "right")
 					{
-						writer.WriteAttributeString("end", "100%");
+						writer.WriteAttributeString("end", "0%");
 					}
 					if (verticalPosition == "center")
 					{
@@ -586,13 +586,13 @@ namespace Dalronia.WordML
 						}
 
 					}
-					if (horizontalPosition == "top")
+					if (verticalPosition == "top")
 					{
 						writer.WriteAttributeString("before", "0%");
 					}
-					if (horizontalPosition == "bottom")
+					if (verticalPosition == "bottom")
 					{
-						writer.WriteAttributeString("before", "100%");
+						writer.WriteAttributeString("after", "0%");
 					}
 
 					if (width != null)
@@ -757,7 +757,7 @@ namespace Dalronia.WordML
 								writer.WriteEntityRef("width-page_" + (reader.tableTotal));
 								writer.WriteString("-");
 								writer.WriteString("(");
-								writer.WriteString(marginLeft);
+								writer.WriteString(marginLeft != null ? marginLeft : "0pt");
 								writer.WriteString(")");
 								writer.WriteString("-");
 								writer.WriteString(width);
@@ -822,7 +822,7 @@ namespace Dalronia.WordML
 				}
 				if (horizontalPosition == "right")
 				{
-					writer.WriteAttributeString("right", "100%");
+					writer.WriteAttributeString("right", "0%");
 				}
 				if (verticalPosition == "center")
 				{
@@ -844,13 +844,13 @@ namespace Dalronia.WordML
 					}
 
 				}
-				if (horizontalPosition == "top")
+				if (verticalPosition == "top")
 				{
 					writer.WriteAttributeString("top", "0%");
 				}
-				if (horizontalPosition == "bottom")
+				if (verticalPosition == "bottom")
 				{
-					writer.WriteAttributeString("bottom", "100%");
+					writer.WriteAttributeString("bottom", "0%");
 				}
 				if (positionMode != null)
 				{
@@ -1102,8 +1102,8 @@ namespace Dalronia.WordML
 
 		#region size
 		/// <summary>
-		/// Inches become whole points, rounded: for example, 1.5in gives 108pt. The dot is swapped
-		/// for a comma before parsing, so this depends on the current culture. Any other value with
+		/// Inches become whole points, rounded: for example, 1.5in gives 108pt. The value is parsed
+		/// with a dot as the decimal separator, whatever the current culture. Any other value with
 		/// a decimal point is cut to its integer part and labeled pt: 12.7 gives 12pt. A value with
 		/// no unit gets px.
 		/// </summary>
@@ -1112,8 +1112,8 @@ namespace Dalronia.WordML
 			if (length.IndexOf("in") != -1)
 			{
 				length = length.Replace("in", "");
-				length = length.Replace(".", ",");
-				length = Convert.ToInt32(Convert.ToDouble(length) * 72).ToString() + "pt";
+				length = length.Replace(",", ".");
+				length = Convert.ToInt32(Convert.ToDouble(length, System.Globalization.CultureInfo.InvariantCulture) * 72).ToString() + "pt";
 			}
 			else
 			{
