@@ -48,20 +48,20 @@ namespace Dalronia.WordML {
 							propertyName = propertyName.Trim();
 							if(propertyName == "width") {
 								width = propertyValue;
-								// A decimal width is truncated to whole points, so "72.5pt"
+								// A decimal width in points is truncated to whole points, so "72.5pt"
 								// becomes "72pt"; a unitless value without "pt" or "in" is taken
 								// as pixels, so "120" becomes "120px".
-								if(width.IndexOf(".") != -1) {
+								if(width.IndexOf(".") != -1 && width.IndexOf("pt") != -1) {
 									width = width.Substring(0,width.IndexOf(".")) + "pt";
-								} else if(width.IndexOf("pt") == -1 && width.IndexOf("in") == -1) {
+								} else if(width.IndexOf("pt") == -1 && width.IndexOf("in") == -1 && width.IndexOf("px") == -1) {
 									width += "px";
 								}																
 							}
 							if(propertyName == "height") {
 								height = propertyValue;
-								if(height.IndexOf(".") != -1) {
+								if(height.IndexOf(".") != -1 && height.IndexOf("pt") != -1) {
 									height = height.Substring(0,height.IndexOf(".")) + "pt";
-								} else if(height.IndexOf("pt") == -1 && height.IndexOf("in") == -1) {
+								} else if(height.IndexOf("pt") == -1 && height.IndexOf("in") == -1 && height.IndexOf("px") == -1) {
 									height += "px";
 								}
 							}
@@ -156,7 +156,7 @@ namespace Dalronia.WordML {
 				marginLeft = null;
 				marginRight = null;
 			}
-			if(verticalPosition == "right" || verticalPosition == "center" || verticalPosition == "left") {
+			if(verticalPosition == "top" || verticalPosition == "center" || verticalPosition == "bottom") {
 				marginTop = null;
 				marginBottom = null;
 			}
@@ -188,7 +188,7 @@ namespace Dalronia.WordML {
 				writer.WriteAttributeString("left","0%");
 			}
 			if(horizontalPosition == "right") {
-				writer.WriteAttributeString("right","100%");
+				writer.WriteAttributeString("right","0%");
 			}
 
 			if(verticalPosition == "center") {
@@ -198,7 +198,7 @@ namespace Dalronia.WordML {
 				writer.WriteAttributeString("top","0%");
 			}
 			if(verticalPosition == "bottom") {
-				writer.WriteAttributeString("bottom","100%");
+				writer.WriteAttributeString("bottom","0%");
 			}
 
 			if(position != null) {
