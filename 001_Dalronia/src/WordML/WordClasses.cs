@@ -22,11 +22,10 @@ namespace Dalronia.WordML {
 			xmlr.MoveToElement();
 
 			if (!(xmlr.IsEmptyElement)) {
-				// The loop ends on the end tag whose name is exactly "r", so a prefixed name such
-				// as "w:r" never matches this test; reading then runs until the reader has no more
-				// input.
-				while (xmlr.Read() && (XmlNodeType.EndElement != xmlr.NodeType || !xmlr.Name.Equals("r"))) { 
-					switch (xmlr.Name) { 
+				// The loop ends on the end tag whose local name is "r", so a prefixed name such
+				// as "w:r" matches this test as well.
+				while (xmlr.Read() && (XmlNodeType.EndElement != xmlr.NodeType || !xmlr.LocalName.Equals("r"))) { 
+					switch (xmlr.LocalName) { 
 						case "t":
 							TextContentCopier copier=new TextContentCopier(xmlr,bodyWriter, copyWriter);
 							break;
@@ -53,7 +52,7 @@ namespace Dalronia.WordML {
 			if (!(xmlr.IsEmptyElement)) {
 				// Stops at the first end tag named "t", so the reader is left on the closing tag
 				// for RunParser to continue from.
-				while (xmlr.Read() && (XmlNodeType.EndElement != xmlr.NodeType || !xmlr.Name.Equals("t"))) {
+				while (xmlr.Read() && (XmlNodeType.EndElement != xmlr.NodeType || !xmlr.LocalName.Equals("t"))) {
 					if (	XmlNodeType.CDATA==xmlr.NodeType || 
 						XmlNodeType.Entity==xmlr.NodeType ||
 						XmlNodeType.EntityReference==xmlr.NodeType ||
@@ -69,7 +68,7 @@ namespace Dalronia.WordML {
 					}
 					// Needed because ReadString has already moved the reader onto the closing tag;
 					// without this return the loop would read on into the rest of the run.
-					if (XmlNodeType.EndElement==xmlr.NodeType && xmlr.Name.Equals("t")) {
+					if (XmlNodeType.EndElement==xmlr.NodeType && xmlr.LocalName.Equals("t")) {
 						return;
 					}
 				}
