@@ -22,15 +22,17 @@ namespace Dalronia.WordML {
 			Stream FO = new FileStream(targetPath, FileMode.Create, FileAccess.Write);
 			config.sourceName = sourcePath;
 			config.sourceLength = WordML.Length;
-			// The streams are closed only when the conversion returns; if it throws, both file
-			// handles stay open and the target file may be left partly written.
-			ConvertStream(WordML, ref FO, config, progress);
+			// The streams are closed when the conversion returns and also when it throws.
 			try {
-				if(WordML != null) WordML.Close();
-				if(FO != null) FO.Close();
-				WordML = null;
-				FO = null;
-			} catch {
+				ConvertStream(WordML, ref FO, config, progress);
+			} finally {
+				try {
+					if(WordML != null) WordML.Close();
+					if(FO != null) FO.Close();
+					WordML = null;
+					FO = null;
+				} catch {
+				}
 			}
 		}
 
