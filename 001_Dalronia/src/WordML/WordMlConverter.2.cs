@@ -57,7 +57,14 @@ namespace Dalronia.WordML
 				reader.colorIndex = colorIndex;				
 
 				FoWriter foWriter = new FoWriter(output);
-				WriteFoDocument( reader, foWriter);
+				try
+				{
+					WriteFoDocument( reader, foWriter);
+				}
+				finally
+				{
+					foWriter.Close();
+				}
 			}
 			catch (XmlException e)
 			{
@@ -170,7 +177,14 @@ namespace Dalronia.WordML
 				reader.Resources = progress;
 				reader.config = options;
 				FoWriter foWriter = new FoWriter(output);
-				WriteFoDocument( reader, foWriter);
+				try
+				{
+					WriteFoDocument( reader, foWriter);
+				}
+				finally
+				{
+					foWriter.Close();
+				}
 				transformed.Close();
 			}
 			catch (XmlException e)
