@@ -236,16 +236,16 @@ namespace Dalronia.WordML
                     textTransform = "uppercase";
                 }
 
-                // Strike and double strike are appended straight after any underline text, with no
-                // separator.
+                // Strike and double strike are appended after any underline text, separated by a
+                // space.
                 if (element.GetStrike() != null && element.GetStrike().GetValue() == "on")
                 {
-                    textDecoration += "line-through";
+                    textDecoration = textDecoration == null ? "line-through" : textDecoration + " line-through";
                 }
 
                 if (element.GetDoubleStrike() != null && element.GetDoubleStrike().GetValue() == "on")
                 {
-                    textDecoration += "line-through-double";
+                    textDecoration = textDecoration == null ? "line-through-double" : textDecoration + " line-through-double";
                 }
 
                 // Shadow, emboss and imprint parts are joined by commas in that order, with a
