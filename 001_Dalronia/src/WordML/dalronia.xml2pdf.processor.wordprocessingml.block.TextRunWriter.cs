@@ -116,16 +116,16 @@ namespace Dalronia.WordML
                     textTransform = "uppercase";
                 }
 
-                // Strike marks append to any underline text already gathered, with no space
-                // between them, so underline plus strike gives "underlineline-through".
+                // Strike marks append to any underline text already gathered, with a space
+                // between them, so underline plus strike gives "underline line-through".
                 if (element.GetStrike() != null && element.GetStrike().GetValue() == "on")
                 {
-                    textDecoration += "line-through";
+                    textDecoration += (textDecoration != null ? " " : "") + "line-through";
                 }
 
                 if (element.GetDoubleStrike() != null && element.GetDoubleStrike().GetValue() == "on")
                 {
-                    textDecoration += "line-through-double";
+                    textDecoration += (textDecoration != null ? " " : "") + "line-through-double";
                 }
 
                 // Shadow, emboss and imprint add up in that order; emboss and imprint put a comma
