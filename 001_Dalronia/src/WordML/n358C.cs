@@ -179,7 +179,7 @@ namespace Dalronia.WordML
 				{
                     if (child.Attributes["w:fldCharType"] != null)
                     {
-                        if (child.Attributes["w:fldCharType"].Value == "separate")
+                        if (child.Attributes["w:fldCharType"].Value == "separate" && resultLevel == -1)
                         {
                             inResult = true;
                             resultLevel = level;
@@ -236,9 +236,9 @@ namespace Dalronia.WordML
 				}
 				else 
 				{
-					XmlNode text = document.CreateNode(XmlNodeType.Element, "w", "t", "");
+					XmlNode text = document.CreateNode(XmlNodeType.Element, "w", "t", namespaceManager.LookupNamespace("w"));
 					text.PrependChild(document.CreateTextNode(value));
-					XmlNode run = document.CreateNode(XmlNodeType.Element, "w","r", "");
+					XmlNode run = document.CreateNode(XmlNodeType.Element, "w","r", namespaceManager.LookupNamespace("w"));
 					run.PrependChild(text);
 					field.PrependChild(run);
 				}
@@ -267,7 +267,7 @@ namespace Dalronia.WordML
 						case "INFO":
 							// Empty tokens come from repeated separators and are stepped over to
 							// reach the property name.
-							while(tokens[i+1] == "")
+							while(i + 1 < tokens.Length && tokens[i+1] == "")
 							{
 								i++;
 								if (i == tokens.Length)
