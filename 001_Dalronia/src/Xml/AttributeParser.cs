@@ -210,7 +210,7 @@ namespace Dalronia.Xml
         {
             bool negative = false;
             byte state = ES_IDLE;
-            int end = 0;
+            int end = pos;
             double value = 0;
             double fraction = 0;
             bool done = false;
