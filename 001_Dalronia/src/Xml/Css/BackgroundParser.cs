@@ -400,8 +400,12 @@ namespace Dalronia.XML.Css
 				// Position is tried last and consumes up to two tokens, so "center center" fills
 				// one slot.
 				if (position == null) {//position is not defined yet
-					position = ParsePosition(text, ref start, ref end);
+					if ((position = ParsePosition(text, ref start, ref end)) != null) {
+						continue;
+					}
 				}
+				// No slot accepted this token, so parsing stops here.
+				break;
 			}
 			//insert other values
 			if (image == null) {
