@@ -119,6 +119,8 @@ namespace Dalronia.XML.Css
 			if ((result = TryLookupKeyword(AutoValue.Keywords, value, ref index, ref length)) != null)
 				return result;
 
+			length = -1;
+
 			return Dalronia.XML.CssValueParser.ParseExpression(value, ref index);
 		}
 
@@ -313,6 +315,8 @@ namespace Dalronia.XML.Css
 			if ((result = TryLookupKeyword(LineWidth.Keywords, value, ref index, ref length)) != null)
 				return result;
 
+			length = -1;
+
 			return Dalronia.XML.CssValueParser.ParseExpression(value, ref index);
 		}
 
@@ -362,7 +366,8 @@ namespace Dalronia.XML.Css
 			System.Collections.ArrayList arrlist = new System.Collections.ArrayList();
 
 			// A shared length carries a pending token measure into the next iteration;
-			// TryLookupKeyword resets it to -1 only when a keyword matches.
+			// TryLookupKeyword resets it to -1 when a keyword matches, and ParseLineWidth resets it
+			// before trying a length expression.
 			while (str.SkipWhitespace(ref index))
 			{
 				IXmlValue width;
@@ -427,6 +432,8 @@ namespace Dalronia.XML.Css
 			IXmlValue result;
 			if ((result = TryLookupKeyword(TransparentColor.Keywords, value, ref index, ref length)) != null)
 				return result;
+
+			length = -1;
 
 			return Dalronia.XML.CssValueParser.ParseColor(value, ref index);
 		}
