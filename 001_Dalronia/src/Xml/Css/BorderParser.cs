@@ -223,9 +223,8 @@ namespace Dalronia.XML.Css
 
 			while (text.SkipWhitespace(ref start)) {
 				if (count < 4) {
-					// Positions come from the trimmed text but parsing reads the untrimmed value;
-					// both line up only when there is no leading whitespace.
-					RgbColorValue color = Dalronia.XML.CssValueParser.ParseColor(source.AttributeValue, ref start);
+					// Positions come from the trimmed text and parsing reads the same trimmed text.
+					RgbColorValue color = Dalronia.XML.CssValueParser.ParseColor(text, ref start);
 					IXmlValue value = color;
 
 					if (color != null) {
@@ -275,7 +274,8 @@ namespace Dalronia.XML.Css
 
 			while (text.SkipWhitespace(ref start)) {
 				if (count < 4) {
-					if ((result = CssValueParser.TryLookupKeyword(BorderParser.Style.keywords, source.AttributeValue, ref start, ref end)) != null) {
+					CssValueParser.MeasureToken(text, start, ref end);
+					if ((result = CssValueParser.TryLookupKeyword(BorderParser.Style.keywords, text, ref start, ref end)) != null) {
 						values[count++] = result;
 						continue;
 					}
@@ -325,20 +325,24 @@ namespace Dalronia.XML.Css
 					}
 				}
 				if (style == null) {
-					if ((style = CssValueParser.TryLookupKeyword(BorderParser.Style.keywords, source.AttributeValue, ref start, ref end)) != null) {
+					if ((style = CssValueParser.TryLookupKeyword(BorderParser.Style.keywords, text, ref start, ref end)) != null) {
 						continue;
 					}
 				}
 				if (color == null) {
-					RgbColorValue parsedColor = Dalronia.XML.CssValueParser.ParseColor(source.AttributeValue, ref start);
+					RgbColorValue parsedColor = Dalronia.XML.CssValueParser.ParseColor(text, ref start);
 
 					color = parsedColor;
 					if (parsedColor != null) {
 						// Colour parsing moves start but not end, so end is reset to force a fresh
 						// measurement.
 						end = -1;
+						continue;
 					}
 				}
+
+				ElementInfo.ValidateAttribute(source, element, node);
+				break;
 			}
 			if (width == null) {
 				width = BorderParser.Width.Default;
