@@ -165,7 +165,7 @@ namespace Dalronia.XML.Css
 					// entries are found by key and not by position.
 					properties.Add(44, Azimuth = new QualifiedName(names.Add("azimuth",44), null));
 					properties.Add(46, Background = new QualifiedName(names.Add("background",46), null));
-					properties.Add(47, BackgroundAttachment = new QualifiedName(names.Add("background_attachment",47), null));
+					properties.Add(47, BackgroundAttachment = new QualifiedName(names.Add("background-attachment",47), null));
 					properties.Add(48, BackgroundColor = new QualifiedName(names.Add("background-color",48), null));
 					properties.Add(49, BackgroundImage = new QualifiedName(names.Add("background-image",49), null));
 					properties.Add(50, BackgroundPosition = new QualifiedName(names.Add("background-position",50), null));
@@ -187,7 +187,7 @@ namespace Dalronia.XML.Css
 					properties.Add(81, BorderRightWidth = new QualifiedName(names.Add("border-right-width",81), null));
 					properties.Add(82, BorderSpacing = new QualifiedName(names.Add("border-spacing",82), null));
 					properties.Add(83, BorderStyle = new QualifiedName(names.Add("border-style",83), null));
-					properties.Add(84, BorderTop = new QualifiedName(names.Add("border_top",84), null));
+					properties.Add(84, BorderTop = new QualifiedName(names.Add("border-top",84), null));
 					properties.Add(85, BorderTopColor = new QualifiedName(names.Add("border-top-color",85), null));
 					properties.Add(86, BorderTopStyle = new QualifiedName(names.Add("border-top-style",86), null));
 					properties.Add(87, BorderTopWidth = new QualifiedName(names.Add("border-top-width",87), null));
