@@ -16,8 +16,7 @@ namespace Dalronia.XML.Css
 		private Hashtable inlineValues;
 
 		/// <summary>
-		/// Becomes false on the first SetValue call, whatever the flags. StyleResolver reads it to
-		/// decide whether to copy a style before adding inline values.
+		/// Becomes false on the first SetValue call, whatever the flags.
 		/// </summary>
 		private bool isEmpty = true;
 
