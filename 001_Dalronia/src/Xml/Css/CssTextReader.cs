@@ -62,11 +62,12 @@ namespace Dalronia.XML.Css
                         {
                             namespaces = new System.Collections.Hashtable();
                         }
-                        // ParseNamespace receives href, not text, and index is the keyword length
-                        // used as a position within href, so the result depends on whatever Href
-                        // last held.
-                        if (ParseNamespace(href, ref index))
+                        // ParseNamespace reads the rule from just after the keyword; the reader
+                        // then moves past the rule's ';'.
+                        position += index;
+                        if (ParseNamespace(text, ref position))
                         {
+                            position = text.IndexOfOrEnd(';', position) + 1;
                             continue;
                         }
                         // When the namespace cannot be parsed, the reader skips to just past the
@@ -147,7 +148,7 @@ namespace Dalronia.XML.Css
                             index = text.IndexOfOrEnd('{', position); // detect position of block
                             // ParseMedia gets everything between the keyword and '{'; an empty
                             // list becomes MediaTypes.All.
-                            media = ParseMedia(text.Substring(position, index - 1));
+                            media = ParseMedia(text.Substring(position, index - position));
                             position = index + 1;
                             // Only one nesting level is tracked: the next '}' seen in state None
                             // closes the media block.
@@ -179,7 +180,8 @@ namespace Dalronia.XML.Css
 
                 // something that looks like a selection
                 if (char.IsLetter(text[position]) || text[position] == '_' || text[position] == '*'
-                    || text[position] == '#')
+                    || text[position] == '#' || text[position] == '.' || text[position] == '['
+                    || text[position] == ':')
                 {
                     // A true result leaves position just before '{'; the next Read call then sees
                     // '{' with state Selector and moves into Declarations.
@@ -494,9 +496,8 @@ namespace Dalronia.XML.Css
             int length;
             while ((length = value.ReadIdentifier(index)) > 0)
             {
-                // Substring receives index + length as its second argument while other calls pass
-                // a length; for the first word, with index 0, both give the same result.
-                int id = mediaNames[value.Substring(index, index + length).ToString()].Id;
+                // Substring receives the start and length of the current word.
+                int id = mediaNames[value.Substring(index, length).ToString()].Id;
                 switch (id)
                 {
                     case 2:
@@ -531,7 +532,8 @@ namespace Dalronia.XML.Css
                         break;
                 }
                 index += length;
-                value.SkipWhitespace(ref index);
+                // Names are separated by a comma, with or without whitespace around it.
+                value.ExpectChar(',', ref index);
             }
 
             // to guarantee
@@ -557,9 +559,8 @@ namespace Dalronia.XML.Css
                 length = source.ReadIdentifier(pos);
                 prefix = source.Capture(Names, pos, length);
                 pos = pos + length;
-                // This returns false when whitespace does follow the prefix; after a prefix, the
-                // URI is only accepted if SkipWhitespace reports the end.
-                if (source.SkipWhitespace(ref pos)) // misplaced namespace
+                // After a prefix, the URI is only accepted if text follows it.
+                if (!source.SkipWhitespace(ref pos)) // misplaced namespace
                 {
                     return false;
                 }
@@ -610,9 +611,8 @@ namespace Dalronia.XML.Css
             bool result = true;
             while (pos < source.Length && more != false)
             {
-                // This returns false when whitespace is skipped successfully, so the loop body
-                // only runs when SkipWhitespace reports nothing left.
-                if (source.SkipWhitespace(ref pos)) // misplaced selection
+                // This returns false when SkipWhitespace reports nothing left.
+                if (!source.SkipWhitespace(ref pos)) // misplaced selection
                 {
                     return false;
                 }
@@ -674,9 +674,8 @@ namespace Dalronia.XML.Css
                         continue;
                     case '{':
                         more = false;
-                        // result is set to false at '{', yet Read only enters Selector state on
-                        // true, so a rule ending at '{' lands in the skip path.
-                        result = false;
+                        // result is set to true at '{', so Read enters Selector state.
+                        result = true;
                         continue;
                     case '~':
                         pos++;
@@ -761,9 +760,8 @@ namespace Dalronia.XML.Css
                 else
                 {
                     length = text.ReadIdentifier(pos);
-                    // Capture here gets pos + length, while the namespaced branches below pass
-                    // length.
-                    name = source.Capture(Names, pos, pos + length);
+                    // Capture here gets the start and length of the name.
+                    name = source.Capture(Names, pos, length);
                     pos = pos + length;
                 }
                 // Failing here on the end of the text means a selector that ends the text returns
@@ -1183,9 +1181,8 @@ namespace Dalronia.XML.Css
                 {
                     return null; // a corrupt string
                 }
-                // The value length is close - 1 - pos, which leaves out the character before the
-                // closing quote as well as the quote.
-                value = source.Substring(pos, close - 1 - pos).ToString();
+                // The value length is close - pos, which leaves out the closing quote.
+                value = source.Substring(pos, close - pos).ToString();
                 pos = close + 1; // step over the "
                 if (!source.SkipWhitespace(ref pos))
                 {
@@ -1238,6 +1235,7 @@ namespace Dalronia.XML.Css
             }
             int length = source.ReadIdentifier(pos);
             string name = source.Substring(pos, length).ToString();
+            pos = pos + length;
 
             // The lookup table is rebuilt on every call; the names are fixed by FillPseudoNames.
             Dalronia.Collections.NameTable pseudoNames = new Dalronia.Collections.NameTable(28);
@@ -1336,10 +1334,12 @@ namespace Dalronia.XML.Css
                     {
                         return null;
                     }
+                    pos++;
 
                     // extracting the language detail of language pseudo class
                     length = source.ReadIdentifier(pos);
                     language = source.Substring(pos, length).ToString();
+                    pos = pos + length;
                     if (!source.SkipWhitespace(ref pos))
                     {
                         return null;
@@ -1412,12 +1412,13 @@ namespace Dalronia.XML.Css
                     {
                         return null;
                     }
-                    // Only one simple selector is accepted inside not(); the ')' is not consumed
+                    // Only one simple selector is accepted inside not(); the ')' is consumed
                     // here.
                     if (source[pos] != ')') // add at least a simple syntax
                     {
                         return null;
                     }
+                    pos++;
                     if (!object.ReferenceEquals(inner, null))
                     {
                         return new NotSelector(inner);
@@ -1518,7 +1519,7 @@ namespace Dalronia.XML.Css
             table.Add("first-of-type", 10);
             table.Add("focus", 11);
             table.Add("hover", 12);
-            table.Add("indetrminate", 13);
+            table.Add("indeterminate", 13);
             table.Add("lang", 14);
             table.Add("last-child", 15);
             table.Add("last-of-type", 16);
@@ -1537,14 +1538,24 @@ namespace Dalronia.XML.Css
             table.IsReadOnly = true;
         }
         /// <summary>
-        /// Reads "an+b" into step and offset, for example "2n+1" gives step 2 and offset 1, and
-        /// "odd" gives the same. "even" gives step 2 and offset 0.
+        /// Reads "(an+b)" into step and offset, for example "(2n+1)" gives step 2 and offset 1, and
+        /// "(odd)" gives the same. "(even)" gives step 2 and offset 0. pos ends after the ')'.
         /// </summary>
         private static bool ParseNth(Dalronia.Core.TextSlice source, ref int pos, out int step,
             out int offset)
         {
             step = 0;
             offset = 0;
+
+            if (source[pos] != '(')
+            {
+                return false;
+            }
+            pos++;
+            if (!source.SkipWhitespace(ref pos))
+            {
+                return false;
+            }
 
             // a number before n
             if (char.IsDigit(source[pos]) || source[pos] == '-' || source[pos] == '+')
@@ -1565,13 +1576,13 @@ namespace Dalronia.XML.Css
                 {
                     step = 2;
                     offset = 1;
-                    return true;
+                    return SkipClosingParenthesis(source, ref pos);
                 }
                 if (word == "even")
                 {
                     step = 2;
                     offset = 0;
-                    return true;
+                    return SkipClosingParenthesis(source, ref pos);
                 }
                 return false;
             }
@@ -1587,8 +1598,8 @@ namespace Dalronia.XML.Css
                 offset = 0;
                 return false;
             }
-            // pos is not moved past 'n' before this point, so the checks below start at 'n'
-            // itself.
+            // pos is moved past 'n' here, so the checks below start after it.
+            pos++;
             if (!source.SkipWhitespace(ref pos))
             {
                 return false;
@@ -1609,10 +1620,23 @@ namespace Dalronia.XML.Css
                 {
                     return false;
                 }
-                return true;
+                return SkipClosingParenthesis(source, ref pos);
             }
             // The form "an" with no offset returns false.
             return false;
+        }
+
+        /// <summary>
+        /// Steps over the ')' that ends an argument, after any whitespace.
+        /// </summary>
+        private static bool SkipClosingParenthesis(Dalronia.Core.TextSlice source, ref int pos)
+        {
+            if (!source.SkipWhitespace(ref pos) || source[pos] != ')')
+            {
+                return false;
+            }
+            pos++;
+            return true;
         }
 
         /// <summary>
