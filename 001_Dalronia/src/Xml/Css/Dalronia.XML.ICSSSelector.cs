@@ -151,13 +151,16 @@ namespace Dalronia.XML.Css
 						if (!item.Matches(element))
 							return false;
 					}
-					// An index of 0 means the leftmost compound has matched. If the item at 0 is
+					// An index of 0 or less means the leftmost compound has matched. If the item at 0 is
 					// itself a combinator, the match succeeds with nothing to its left.
-					if (index == 0)
+					if (index <= 0)
 						return true;
 
 					CombinatorSelector combinator = items[index] as CombinatorSelector;
 					if (combinator == null)
+						return false;
+
+					if (element.Parent == null)
 						return false;
 
 					switch(combinator.Kind)
@@ -305,7 +308,7 @@ namespace Dalronia.XML.Css
 				// besides Tag do not check the namespace.
 				case NodeKind.None:
 				{
-					if (element.Name.NamespaceURI.ToString()!=null && element.Name.NamespaceURI.ToString().Length > 0)
+					if (!object.ReferenceEquals(element.Name.NamespaceURI, null) && element.Name.NamespaceURI.ToString().Length > 0)
 						return false;
 					break;
 				}
@@ -378,9 +381,9 @@ namespace Dalronia.XML.Css
 					switch (matchType)
 					{
 						case Dalronia.XML.Css.AttributeMatchType.DashMatch:
-							// DashMatch here needs the value to begin with the match value and a
-							// hyphen. A value equal to the match value alone does not match.
-							if (valueAsString.StartsWith(String.Format("{0}-", matchValue)))
+							// DashMatch here needs the value to equal the match value or to begin
+							// with the match value and a hyphen.
+							if (valueAsString == matchValue || valueAsString.StartsWith(String.Format("{0}-", matchValue)))
 								return true;
 							else
 								return false;
@@ -397,9 +400,8 @@ namespace Dalronia.XML.Css
 						case Dalronia.XML.Css.AttributeMatchType.Includes:
 						{
 							// Includes matches the word only where it is bounded by spaces or the
-							// string ends. A value that is exactly the word has no space, so it
-							// does not match.
-							System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(String.Format(@"(^{0} )|( {0} )|( {0}$)", System.Text.RegularExpressions.Regex.Escape(matchValue))); 
+							// string ends. A value that is exactly the word also matches.
+							System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(String.Format(@"(^{0}$)|(^{0} )|( {0} )|( {0}$)", System.Text.RegularExpressions.Regex.Escape(matchValue))); 
 							if (r.IsMatch(valueAsString))
 								return true;
 							else
@@ -431,7 +433,7 @@ namespace Dalronia.XML.Css
 						switch (matchType)
 						{
 							case Dalronia.XML.Css.AttributeMatchType.DashMatch:
-								if (valueAsString.StartsWith(String.Format("{0}-", matchValue)))
+								if (valueAsString == matchValue || valueAsString.StartsWith(String.Format("{0}-", matchValue)))
 									return true;
 								break;
 							case Dalronia.XML.Css.AttributeMatchType.StartsWith:
@@ -444,7 +446,7 @@ namespace Dalronia.XML.Css
 								break;
 							case Dalronia.XML.Css.AttributeMatchType.Includes:
 							{
-								System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(String.Format(@"(^{0} )|( {0} )|( {0}$)", System.Text.RegularExpressions.Regex.Escape(matchValue))); 
+								System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(String.Format(@"(^{0}$)|(^{0} )|( {0} )|( {0}$)", System.Text.RegularExpressions.Regex.Escape(matchValue))); 
 								if (r.IsMatch(valueAsString))
 									return true;
 								break;
@@ -683,10 +685,12 @@ namespace Dalronia.XML.Css
 					if (element.Parent == null)
 						return false;
 
-					// IndexOf counts all child nodes, so text before the element keeps it from
-					// being the first child.
-					if (element.Parent.Children.IndexOf(element)==0)
-						return true;
+					// Only element siblings count, so text before the element is ignored.
+					foreach(IXmlNode sibling in element.Parent.Children)
+					{
+						if (sibling is XmlTreeElement)
+							return object.ReferenceEquals(sibling, element);
+					}
 					return false;
 
 				case PseudoKind2.FirstOfType:
@@ -721,8 +725,11 @@ namespace Dalronia.XML.Css
 					if (element.Parent == null)
 						return false;
 
-					if (element.Parent.Children.IndexOf(element) == element.Parent.Children.Count-1)
-						return true;
+					for(int i=element.Parent.Children.Count-1; i >= 0; i-- )
+					{
+						if (element.Parent.Children[i] is XmlTreeElement)
+							return object.ReferenceEquals(element.Parent.Children[i], element);
+					}
 					return false;
 
 				case PseudoKind2.LastOfType:
@@ -750,9 +757,12 @@ namespace Dalronia.XML.Css
 					if (element.Parent == null)
 						return false;
 
-					if (element.Parent.Children.Count == 1)
-						return true;
-					return false;
+					foreach(IXmlNode sibling in element.Parent.Children)
+					{
+						if (sibling is XmlTreeElement && !object.ReferenceEquals(sibling, element))
+							return false;
+					}
+					return true;
 
 				case PseudoKind2.OnlyOfType:
 					if (element.Parent == null)
@@ -834,15 +844,17 @@ namespace Dalronia.XML.Css
 		}
 
 		/// <summary>
-		/// Tests whether (position - offset) is a multiple of step. For example, step 2 with offset
-		/// 1 matches positions 1, 3 and 5. A step of 0 throws DivideByZeroException.
+		/// Tests whether (position - offset) is a non-negative multiple of step. For example, step 2 with offset
+		/// 1 matches positions 1, 3 and 5. A step of 0 matches only the offset itself.
 		/// </summary>
 		public bool MatchesIndex(int position)
 		{
+			if (step == 0)
+				return position == offset;
 			if ((position-offset)%step != 0)
 				return false;
 			else
-				return true;
+				return (position-offset)/step >= 0;
 		}
 
 		public bool Matches(XmlTreeElement element)
@@ -858,7 +870,15 @@ namespace Dalronia.XML.Css
 					if (object.ReferenceEquals(element.Parent, null))
 						return false;
 
-					ind = element.Parent.Children.IndexOf(element);
+					// Only element siblings count, so text before the element is ignored.
+					ind = 0;
+					foreach(IXmlNode sibling in element.Parent.Children)
+					{
+						if (object.ReferenceEquals(sibling, element))
+							break;
+						if (sibling is XmlTreeElement)
+							ind++;
+					}
 					// Positions are 1-based, so the 0-based index is shifted by one.
 					if (this.MatchesIndex(ind+1))
 						return true;
@@ -871,9 +891,15 @@ namespace Dalronia.XML.Css
 					if (object.ReferenceEquals(element.Parent, null))
 						return false;
 
-					// For example, with 5 children and the element at index 4, this gives 5 - 4 +
-					// 2 = 3.
-					ind = element.Parent.Children.Count - element.Parent.Children.IndexOf(element) + 2; // IndexOf + 2, protoe¾e ty ponì pasují tu v¹echny aspoò o jedno. Vidím to tak, ¾e selhávají v poslední pozici v poøadí. Proto je potøeba je pix.
+					// Only element siblings after the element count, so the last element is 1.
+					ind = 1;
+					for(int i=element.Parent.Children.Count-1; i >= 0; i-- )
+					{
+						if (object.ReferenceEquals(element.Parent.Children[i], element))
+							break;
+						if (element.Parent.Children[i] is XmlTreeElement)
+							ind++;
+					}
 					if (this.MatchesIndex(ind))
 						return true;
 					else
@@ -1105,18 +1131,12 @@ namespace Dalronia.XML.Css
 				// is compared.
 				if (qualifiedName != null && qualifiedName.LocalName.Id==335)
 				{
-					// Every hyphen-separated part of the attribute value must appear as a
-					// hyphen-bounded part of the selector's language. Otherwise the match fails.
-					string[] strnear = entry.Value.ToString().Split('-');
-					if (strnear == null || strnear.Length==0)
+					// The attribute value must equal the selector's language or begin with it
+					// followed by a hyphen. Otherwise the match fails.
+					string strvalue = entry.Value.ToString();
+					if (strvalue != language && !strvalue.StartsWith(language + "-"))
 						return false;
 					
-					foreach(string item in strnear)
-					{
-						System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(String.Format(@"(^{0}-)|(-{0}-)|(-{0}$)", System.Text.RegularExpressions.Regex.Escape(item))); 
-						if (!r.IsMatch(language))
-							return false;
-					}
 					return true;
 				}
 			}
