@@ -68,6 +68,7 @@ namespace Dalronia.XML.Css
 						if (tmp.Attributes.Count==0)
 						{
 							result.RemoveRange(currentPos, childCount-currentPos);
+							childCount = currentPos;
 						}
 						else
 						{
@@ -97,7 +98,11 @@ namespace Dalronia.XML.Css
 						if (incParse!=null)
 						{
 							foreach(SelectorEntry item in incParse.RuleList)
+							{
 								result.Add(item);
+								childCount++;
+							}
+							currentPos = childCount;
 						}
 					}
 						break;
@@ -154,6 +159,7 @@ namespace Dalronia.XML.Css
 							if (tmp.Attributes.Count==0)
 							{
 								result.RemoveRange(currentPos, childCount-currentPos);
+								childCount = currentPos;
 							}
 							else
 							{
