@@ -606,6 +606,7 @@ namespace Dalronia.XML.Css
 						ElementInfo.ValidateAttribute(source, context, node);
 					return;
 				}
+				break;
 			}
 
             // Reached when no part matched or the text ran out before a family was found. The raw
