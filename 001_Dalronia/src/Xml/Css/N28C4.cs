@@ -61,7 +61,10 @@ namespace Dalronia.XML.Css {
           ValueList shape = Dalronia.XML.CssValueParser.ParseList(value, ref i, ',');
           
           if (value[i] == ')')
+          {
             node.Attributes.Add(source.CurrentAttributeTag, new ClipValue(ClipRect, shape));
+            return;
+          }
         }
       }
 
@@ -155,8 +158,8 @@ namespace Dalronia.XML.Css {
     {
       ColorParseHandler = ParseColor;
 
-      WidthHandler = BorderParser.StyleParser;
-      StyleHandler = BorderParser.WidthParser;
+      WidthHandler = BorderParser.WidthParser;
+      StyleHandler = BorderParser.StyleParser;
 
       ParseHandler = Parse;
 
@@ -245,8 +248,11 @@ namespace Dalronia.XML.Css {
         }
         if (color == null)
         {
-          color = ParseColor(text, ref index, ref length);
+          if ((color = ParseColor(text, ref index, ref length)) != null)
+            continue;
         }
+        ElementInfo.ValidateAttribute(source, element, node);
+        return;
       }
 
       // Parts not given take their defaults. The color defaults to invert.
