@@ -89,19 +89,29 @@ namespace Dalronia.XML.Css
 							{
 								if (!object.ReferenceEquals(entry.Declarations, null))
 								{
-									// Within each rule the important declarations are applied
-									// after the normal ones, so they win for the same name and
-									// table.
+									// Normal declarations are applied here. Important declarations
+									// of all matched rules are applied in a second pass, so they win
+									// for the same name and table.
 									foreach (System.Collections.DictionaryEntry declaration in entry.Declarations)
 									{
 										style.SetValue(declaration.Key as QualifiedName, declaration.Value as IXmlValue, entry.Selector.Flags);
 									}
-									if (!object.ReferenceEquals(entry.ImportantDeclarations, null))
+								}
+							}
+						}
+					}
+					for(int k = 0; k < rules.RuleList.Count; k++)
+					{
+						if(ruleMask[k])
+						{
+							entry = rules.RuleList[k] as SelectorEntry;
+							if(!object.ReferenceEquals(entry, null) && !object.ReferenceEquals(entry.Declarations, null))
+							{
+								if (!object.ReferenceEquals(entry.ImportantDeclarations, null))
+								{
+									foreach (System.Collections.DictionaryEntry importantDeclaration in entry.ImportantDeclarations)
 									{
-										foreach (System.Collections.DictionaryEntry importantDeclaration in entry.ImportantDeclarations)
-										{
-											style.SetValue(importantDeclaration.Key as QualifiedName, importantDeclaration.Value as IXmlValue, entry.Selector.Flags);
-										}
+										style.SetValue(importantDeclaration.Key as QualifiedName, importantDeclaration.Value as IXmlValue, entry.Selector.Flags);
 									}
 								}
 							}
@@ -133,8 +143,8 @@ namespace Dalronia.XML.Css
 				if(!object.ReferenceEquals(inlineRules, null))
 				{
 					// Copy first so the cached instance shared with other elements is not changed.
-					// A style with no values set is not copied.
-					if(!style.IsEmpty)
+					// A style created for this call only is not copied.
+					if(ruleMask.Length != 0)
 					{
 						style = style.Clone();
 					}
