@@ -807,6 +807,7 @@ namespace Dalronia.XML {
         }
       }
       if (sb.Length == 0) {
+        position = init;
         return null;
       }
       return sb;
