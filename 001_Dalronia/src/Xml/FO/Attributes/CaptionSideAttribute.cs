@@ -8,8 +8,8 @@ using Dalronia.Xml.n00D4;
 namespace Dalronia.Xml.FO.Attributes
 {
 	/// <summary>
-	/// Maps the whitespace keywords to enum values; "normal" and "non-blank" both give 2, so they
-	/// cannot be told apart after parsing.
+	/// Maps the whitespace keywords to enum values; "normal" gives 2 and "non-blank" gives 3, so they
+	/// can be told apart after parsing.
 	/// </summary>
 	internal class WhitespaceParser
 	{
@@ -31,7 +31,7 @@ namespace Dalronia.Xml.FO.Attributes
 			case "normal":
 				return new XmlEnum(2);
 			case "non-blank":
-				return new XmlEnum(2);
+				return new XmlEnum(3);
 			default:
 				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
 					"Unknown value : " + value);
