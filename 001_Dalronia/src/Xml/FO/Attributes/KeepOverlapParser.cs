@@ -63,8 +63,10 @@ namespace Dalronia.Xml.FO.Attributes
 			case "first-including-carryover":
 				return new XmlEnum(2);
 			case "last-starting-within-table":
+			case "last-starting":
 				return new XmlEnum(3);
 			case "last-ending-within-table":
+			case "last-ending":
 				return new XmlEnum(4);
 			case "first-starting-within-page":
 				return new XmlEnum(1);
