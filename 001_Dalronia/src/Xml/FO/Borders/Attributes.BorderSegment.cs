@@ -666,7 +666,7 @@ namespace Dalronia.Xml.FO.Borders
 				{
 					return true;
 				}
-				return this >= (BorderSegment)line;
+				return this >= (LineBorder)line;
 			}
 			#endregion
 
