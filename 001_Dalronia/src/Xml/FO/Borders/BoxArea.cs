@@ -286,9 +286,9 @@ namespace Dalronia.Xml.FO.Borders
             switch (deg % 360)
             {
                 case 90:
-                    return new BoxArea(Top, Bottom, Right, Left, Mode);
+                    return new BoxArea(Top, Bottom, Left, Right, Mode);
                 case 180:
-                    return new BoxArea(Right, Left, Bottom, Top, Mode);
+                    return new BoxArea(Right, Left, Top, Bottom, Mode);
                 case 270:
                     return new BoxArea(Bottom, Top, Right, Left, Mode);
                 default:
