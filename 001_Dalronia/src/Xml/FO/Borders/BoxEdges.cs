@@ -226,8 +226,8 @@ namespace Dalronia.Xml.FO.Borders
             {
                 FoAttribute rsAttrib;
 
-                // The individual margin-* attributes are read only when the margin shorthand is
-                // also present.
+                // The margin entry is set by the margin shorthand and also whenever a single
+                // margin-* attribute is parsed, so every element with a margin side passes here.
                 if (element.Attributes[XslFoSchema.MarginAttribute] != null)
                 {
                     rsAttrib = element.Attributes[XslFoSchema.MarginLeftAttribute];
