@@ -1162,8 +1162,8 @@ namespace Dalronia.Xml.FO.Borders {
 				copy.Start = StartSide.Clone();
 				copy.End = EndSide.Clone();
 				ExtendedBox extended = (ExtendedBox)copy;
-				extended.ExtraBefore = ExtraBeforeSide.Clone();
-				extended.ExtraAfter = ExtraAfterSide.Clone();
+				extended.ExtraBeforeSide = ExtraBeforeSide.Clone();
+				extended.ExtraAfterSide = ExtraAfterSide.Clone();
 				return copy;
 			}
 
