@@ -528,22 +528,21 @@ using Dalronia.Xml.FO.Formatting.Elements;
         {
             /// <summary>
             /// Padding widens the span only when IsUnbounded. Those changes go to the local start
-            /// and end after Start and End have already been stored, so the stored edges never
-            /// include padding.
+            /// and end before Start and End are stored, so the stored edges include padding.
             /// </summary>
             public DecorationSpan(double start, FuzzyNumber startPadding, double end, FuzzyNumber endPadding, double referenceSize, bool active, FoElement owner, bool solid, double offset, bool isolated)
             {
-                Start = start;
                 Inherited = !isolated;
                 if (startPadding.IsUnbounded)
                 {
                     start -= startPadding.ToDouble(referenceSize);
                 }
-                End = end;
+                Start = start;
                 if (endPadding.IsUnbounded)
                 {
                     end += endPadding.ToDouble(referenceSize);
                 }
+                End = end;
                 Active = active;
                 Owner = owner;
                 Children = new ArrayList();
@@ -640,6 +639,8 @@ using Dalronia.Xml.FO.Formatting.Elements;
                                 runs.Add(new Span(current.End, previous.Start, Offset, Owner));
                                 coveredStart = current.Start;
                             }
+                            coveredStart = Math.Min(coveredStart, current.Start);
+                            coveredEnd = Math.Max(coveredEnd, current.End);
                         }
                         current.CollectRuns(runs);
                         previous = current;
