@@ -345,11 +345,13 @@ namespace Dalronia.Xml.FO.Borders {
                 }
                 protected override double ExpandStart(double value, int level, ExpandableSpan origin)
                 {
-                    return base.ExpandStart(Math.Min(value, limit - this.MainExtent), level, origin);
+                    double capped = Math.Min(value, limit - this.MainExtent);
+                    return base.ExpandStart(capped, level, origin) + (value - capped);
                 }
                 protected override double ExpandEnd(double value, int level, ExpandableSpan origin)
                 {
-                    return base.ExpandEnd(Math.Min(value, limit - this.MainExtent), level, origin);
+                    double capped = Math.Min(value, limit - this.MainExtent);
+                    return base.ExpandEnd(capped, level, origin) + (value - capped);
                 }
                 public override double ComputeOffset()
                 {
