@@ -172,8 +172,8 @@ namespace Dalronia.Xml.FO.Borders
 			this.Far -= offset;
 			this.Shift = offset;
 			// For angles from 180 up to 360 the shift also subtracts the rebased Leading and
-			// Trailing. A negative angle gives a negative remainder and skips this branch.
-			if ( ( this.Orientation.Angle % 360 ) >= 180 )
+			// Trailing. A negative angle is first mapped into the range 0 to 360.
+			if ( ( ( this.Orientation.Angle % 360 + 360 ) % 360 ) >= 180 )
 				this.Shift = -this.Leading - this.Trailing + this.Shift;
 		}
 
@@ -295,7 +295,7 @@ namespace Dalronia.Xml.FO.Borders
 						if ( color != null )
 							clr = color.Create(context);
 					}
-					else
+					else if ( color != null )
 						clr = color.Create(context);
 	
 					
