@@ -132,8 +132,9 @@ namespace Dalronia.Xml.FO.Borders {
 			if (alphabet.Length==0 || alphabet.Length<=1) return ToGroupedDecimal(number);
 			string aAS="";
 			while (number>0) {
-				// Plain base-N digits with index 0 as the first letter, not bijective numbering:
-				// for a 26-letter alphabet, 26 gives the second letter followed by the first.
+				// Bijective base-N numbering with index 0 as the first letter: for a 26-letter
+				// alphabet, 1 gives the first letter, 26 the last and 27 two first letters.
+				number--;
 				aAS=alphabet[number%alphabet.Length]+aAS;
 				number/=alphabet.Length;
 			}
