@@ -119,7 +119,11 @@ namespace Dalronia.Xml.FO.Borders
 						}
 					}
 
-					return new ScaledLength(inherited, scale);
+					if (textDirection.Angle == inherited.Context.Angle && textDirection.Direction == inherited.Context.Direction)
+					{
+						return new ScaledLength(inherited, scale);
+					}
+					return new ScaledLength(textDirection, inherited.Source, inherited.Direction, scale);
 				}
 				if (attribute.Type == 17)
 				{
