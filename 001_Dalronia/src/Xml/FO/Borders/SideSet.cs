@@ -201,12 +201,12 @@ namespace Dalronia.Xml.FO.Borders
 				padding = (element.Attributes[Dalronia.Xml.FO.Formatting.XslFoSchema.PaddingBeforeAttribute] as ConditionalLength);
 				if (padding != null)
 				{
-					(area.Width as ConditionalLength).MergeFrom(padding);
+					SideSet.BlockEdge(orientation, true, left, right, top, bottom).MergeFrom(padding);
 				}
 				padding = (element.Attributes[Dalronia.Xml.FO.Formatting.XslFoSchema.PaddingAfterAttribute] as ConditionalLength);
 				if (padding != null)
 				{
-					(area.Height as ConditionalLength).MergeFrom(padding);
+					SideSet.BlockEdge(orientation, false, left, right, top, bottom).MergeFrom(padding);
 				}
 				padding = (element.Attributes[Dalronia.Xml.FO.Formatting.XslFoSchema.PaddingStartAttribute] as ConditionalLength);
 				if (padding != null)
@@ -255,6 +255,22 @@ namespace Dalronia.Xml.FO.Borders
 		public static SideSet CreateUniform(Spacing spacing)
 		{
 			return new SideSet.UniformSideSet(spacing);
+		}
+		private static ConditionalLength BlockEdge(Dalronia.Core.Orientation orientation, bool before, ConditionalLength left, ConditionalLength right, ConditionalLength top, ConditionalLength bottom)
+		{
+			if (orientation == Dalronia.Core.Orientation.RightUp || orientation.EndDirection == Dalronia.Core.FlowDirection.Up)
+			{
+				return before ? top : bottom;
+			}
+			if (orientation.EndDirection == Dalronia.Core.FlowDirection.Down)
+			{
+				return before ? bottom : top;
+			}
+			if (orientation.EndDirection == Dalronia.Core.FlowDirection.Right2)
+			{
+				return before ? left : right;
+			}
+			return before ? right : left;
 		}
 		protected SideSet()
 		{
