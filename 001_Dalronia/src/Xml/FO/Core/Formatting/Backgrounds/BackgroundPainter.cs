@@ -225,10 +225,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					break;
 				case "repeat":
 					// Tile counts for both directions, each with one spare, computed before the
-					// width check.
+					// size check.
 					nx = (int)(area.Width / iw) + 1;
 					ny = (int)(area.Height / ih) + 1;
-					if(iw < area.Width)
+					if(iw < area.Width || ih < area.Height)
 						{
 						pattern = output.CurrentPage.Document.CreatePage(image.Bounds);
 						image.Paint(pattern, pattern.Bounds, pattern.Writer, output.CurrentDocument.Parent.Document.Tracker);
