@@ -1120,8 +1120,11 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			box.Start -= border.Length / 2;
 			box.End -= border.Length / 2;
 
-			// When the style has no frame painter, true is still returned. The outline is then not
-			// drawn by either path.
+			// When the style has no frame painter, false is returned and the segment passes draw
+			// the outline.
+			if (!CornerPainters.ContainsKey((byte)border.Style))
+				return false;
+
 			if (CornerPainters.ContainsKey((byte)border.Style))
 			{
 
@@ -1663,6 +1666,9 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 			box.Start -= border.Length / 2;
 			box.End -= border.Length / 2;
+
+			if (!CornerPainters.ContainsKey((byte)border.Style))
+				return false;
 
 			if (CornerPainters.ContainsKey((byte)border.Style))
 			{
