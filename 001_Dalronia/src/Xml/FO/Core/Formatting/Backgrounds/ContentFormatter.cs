@@ -252,7 +252,8 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 					{
 						line.Target = this.output.CreateUriElement( null, ((FoTextAttribute)bookmark[XslFoSchema.ExternalDestinationAttribute]).Value );
 					}
-					parent.Items.Add(line);
+					if( parent != null )
+						parent.Items.Add(line);
 			
 					if( line != null )
 					{
