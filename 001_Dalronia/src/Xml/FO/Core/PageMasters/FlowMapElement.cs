@@ -20,7 +20,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 		/// </summary>
         public class ImplicitFlowMapElement : FlowMapElement
         {
-			public ImplicitFlowMapElement() : base(XslFoSchema.FlowElement, null, null, null)
+			public ImplicitFlowMapElement() : base(XslFoSchema.FlowMapElement, null, null, null)
 			{
 			}
 
