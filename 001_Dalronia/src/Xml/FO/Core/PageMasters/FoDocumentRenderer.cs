@@ -397,11 +397,12 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
           StartPageSequence(rootChild, box);
   
+          blankPageCount = 0;
           do
           {
             NewPage(box, flowMap.IsSatisfied(this, flowAssignments), false);
           }
-          while (flowMap.HasContent(this));
+          while (flowMap.HasContent(this) && blankPageCount <= 10);
         }
   
       }
@@ -722,8 +723,8 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
           if (skip)
           {
             blankPageCount++;
-            // Once 10 blank pages occur in a row, an error is added on every further blank page,
-            // but layout keeps going.
+            // Once 10 blank pages occur in a row, an error is added and the sequence stops
+            // producing further pages.
             if (blankPageCount > 10)
             {
               Progress.Warnings.Add(new Error("Invalid flow assignment (10 blank pages were generated)", "FO"));
