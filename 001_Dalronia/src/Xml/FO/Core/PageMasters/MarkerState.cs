@@ -100,6 +100,10 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				MarkerState.ContentMarkerState copy = new MarkerState.ContentMarkerState(this.element);
 				copy.state = this.state;
+				if (this.position != null)
+				{
+					copy.position = this.position.Clone(null);
+				}
 				if (this.leadingContent != null)
 				{
 					copy.leadingContent = new ArrayList(this.leadingContent);
