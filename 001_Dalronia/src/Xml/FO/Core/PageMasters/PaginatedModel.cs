@@ -70,15 +70,15 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			report = tracker;
 			contents = children;
 
-			// This loop reads contents without a null check, so it throws on a null child list
-			// before the guarded loop below is reached.
-			foreach( FoElement attr in contents )
-				if( attr.Name == XslFoSchema.FlowMapElement )
-				{
-					FlowMapElement layout = attr as FlowMapElement;
-					if( layout != null )
-						flowMaps[layout.TargetFlowName] = layout;
-				}
+			// This loop reads contents only when a child list was given.
+			if( contents != null )
+				foreach( FoElement attr in contents )
+					if( attr.Name == XslFoSchema.FlowMapElement )
+					{
+						FlowMapElement layout = attr as FlowMapElement;
+						if( layout != null )
+							flowMaps[layout.TargetFlowName] = layout;
+					}
 
 			if( children != null )
 				foreach( FoElement ns in children )
