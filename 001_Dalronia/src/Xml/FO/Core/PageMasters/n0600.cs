@@ -30,7 +30,7 @@ internal class ConditionalPageMasterSet
 			// maximum-repeats.
 			int count = 1;
 			FoAttribute max = null;
-			if(element.Name == XslFoSchema.RepeatablePageMasterReferenceElement)
+			if(element.Name == XslFoSchema.RepeatablePageMasterAlternativesElement)
 				{
 				max = element[XslFoSchema.MaximumRepeatsAttribute];
 				// Attribute type 1 maps to no limit, stored as -1 so the zero test in MoveNext is
@@ -76,9 +76,9 @@ internal class ConditionalPageMasterSet
 		// Zero means the allowed repeats are used up, so the sequence moves on to its next entry.
 		if(remainingRepeats==0)
 			return false;
-		// The counter goes up here while RepeatablePageMaster counts down, so a positive limit
-		// never reaches zero by this path and only a starting count of zero stops it.
-		remainingRepeats++;
+		// Each page uses one repeat, as in RepeatablePageMaster; a count of -1 goes down without
+		// ever reaching zero.
+		remainingRepeats--;
 		// Cleared first so that when no alternative matches, Current returns null instead of the
 		// last page's layout.
 		currentChild = null;
