@@ -49,7 +49,6 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						// produces no element.
 						default:
 							reader.Skip();
-							reader.Read();
 							return null;
 					}
 				// Text, whitespace and comments are stepped over one node at a time.
