@@ -255,7 +255,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					Children.RemoveAt(Children.Count - 1);
 					// A best on the appended last node, or no move past the start, means nothing
 					// is split.
-					if(best < Children.Count - 1) {
+					if(best > 0 && best < Children.Count) {
 						MultiWidthChain.Point splitPoint = Children[best] as MultiWidthChain.Point;
 						return Split.Create(splitPoint);
 					}
@@ -468,7 +468,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 							points.Add(MergeNode(current, previous, next == null || double.IsNaN(previous.ResolvedLength) || next.ResolvedLength > previous.ResolvedLength));
 						}
 						else {
-							points.Add(next.Clone(false));
+							points.Add(current.Clone(false));
 						}
 						if(matched && current.Constraint.Flags > 1) {
 							(((index <= 1) ? points[0] : points[points.Count - 1]) as ColumnChain.Point).Constraint.Flags = current.Constraint.Flags;
