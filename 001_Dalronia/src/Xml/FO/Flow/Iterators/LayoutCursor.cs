@@ -84,8 +84,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		public virtual ContentCursor Clone(ContentCursor parent)
 		{
-			// The copy starts unconsumed, whatever the state of the source.
+			// The copy keeps the consumed state of the source.
 			LayoutCursor copy = new LayoutCursor(element);
+			copy.consumed = consumed;
 			return copy;
 		}
 
