@@ -184,8 +184,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
       /// <summary>
       /// Advances past the current cell. At the end of a row it moves to the next row with fresh
-      /// empty slots; after the last row SequenceIndex goes past RowCount - 1. SlotIndex is
-      /// incremented again at the end, so a move onto a new row starts at slot 1.
+      /// empty slots, starting at slot 0; after the last row SequenceIndex goes past
+      /// RowCount - 1.
       /// </summary>
       void ContentCursor.Skip()
       {
@@ -200,8 +200,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			if (SlotList[SlotIndex] != null)
 			{
 				SlotList[SlotIndex] = null;
-				SlotIndex++;
 			}
+			SlotIndex++;
         }
 
         if (SlotIndex >= SlotList.Count)
@@ -219,8 +219,6 @@ namespace Dalronia.Xml.FO.Flow.Iterators
             SequenceIndex++;
           }
         }
-
-        SlotIndex++;
       }
 
       public bool HasRemainingEntries
@@ -340,6 +338,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			SlotIndex = 0;
 			SequenceIndex = -1;
 			PhaseState = -1;
+			if (SlotList != null && SequenceModel != null && SequenceModel.RowCount > 0)
+			{
+				SlotList.Clear();
+				for (int i = 0; i < SequenceModel.Rows3[SequenceModel.HeaderRowIndex + 1].Count; i++)
+					SlotList.Add(null);
+			}
 		}
 
 		/// <summary>
@@ -658,17 +662,20 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       }
 
       /// <summary>
-      /// Unlike the base Clone, this assumes SlotList is not null.
+      /// Like the base Clone, a null SlotList stays null in the clone.
       /// </summary>
       public override ContentCursor Clone(ContentCursor parent)
       {
         ArrayList copies = new ArrayList();
-        foreach (ContentCursor slot in SlotList)
+        if (SlotList != null)
         {
-          copies.Add(slot == null ? null : slot.Clone(this));
+          foreach (ContentCursor slot in SlotList)
+          {
+            copies.Add(slot == null ? null : slot.Clone(this));
+          }
         }
 
-        return new SubtreeIterator(OwnerElement, SequenceModel, SequenceIndex, SlotIndex, copies);
+        return new SubtreeIterator(OwnerElement, SequenceModel, SequenceIndex, SlotIndex, SlotList == null ? null : copies);
       }
 		}
 
