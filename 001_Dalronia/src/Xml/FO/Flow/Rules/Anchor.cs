@@ -311,9 +311,9 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             if (this.element != null) {
                 switch (this.element.Name.Name) {
                     case "footnote": {
-                            // The footnote body is looked up as a child of the anchor element's
-                            // parent. If none is found, nothing is queued.
-                            FoElement footnote = (this.element.Parent as FoElement)[0, XslFoSchema.FootnoteBodyElement] as FoElement;
+                            // The footnote body is looked up as a child of the anchor element.
+                            // If none is found, nothing is queued.
+                            FoElement footnote = this.element[0, XslFoSchema.FootnoteBodyElement] as FoElement;
                             if (footnote != null) {
                                 if (chain != null) {
                                     chain.AppendItemPositioned(new ElementItem(footnote));
