@@ -87,7 +87,7 @@ namespace Dalronia.Xml.FO.Formatting {
 			/// </summary>
 			public static readonly Area Footnote = registry["footnote", Inline, Temp];
 			public static readonly Area Leader = registry["leader", InlineArea, Temp];
-		public static readonly Area Text = registry["text", Text, Temp];
+		public static readonly Area Text = registry["text", InlineArea, Temp];
 		private AreaClasses() {}
 		public static AreaRegistry Registry { get { return registry; } }
 	}
