@@ -160,7 +160,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 		
 		/// <summary>
 		/// When there is no font attribute, the font comes from the parent. On a root element
-		/// without one, the cast yields null and this throws.
+		/// without one, the property default is used.
 		/// </summary>
 		public virtual IFontQuery Font
 		{
@@ -172,10 +172,13 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 					FontAttributeSet fa = null;
                     if (attributeSet != null)
 						fa = attributeSet[XslFoSchema.Font] as FontAttributeSet;
+					FoElement p = parent as FoElement;
+					if(fa == null && p == null)
+						fa = this[XslFoSchema.Font] as FontAttributeSet;
 					if(fa != null)
                         r = styleState.Font = fa.ResolveDefault(this);
-					else
-						r = styleState.Font = (parent as FoElement).Font;
+					else if(p != null)
+						r = styleState.Font = p.Font;
 				}
 				return r;
 			}
