@@ -773,12 +773,12 @@ namespace Dalronia.Xml.FO.Formatting
                         // Example: with base C:\App\ and file C:\App\debug\x.xml the result is
                         // "debug\x.xml".
                         var relUri = new Uri(Application.StartupPath + "\\");
-                        var isoPath = relUri.MakeRelative(new Uri(dlg.FileName));
+                        var isoPath = Uri.UnescapeDataString(relUri.MakeRelative(new Uri(dlg.FileName)));
                         return isoPath.Replace("/", "\\"); // return back slashes. Uri.MakeRelative replaces back slashes with forward slashes.
                     }
 
-                    // A cancelled dialog returns null.
-                    return null;
+                    // A cancelled dialog returns the previous value.
+                    return value;
                 }
             }
         }
@@ -802,13 +802,13 @@ namespace Dalronia.Xml.FO.Formatting
                     // As in DebugFileEditor, the base needs the trailing backslash for
                     // MakeRelative to resolve the path against the folder itself.
                     var relUri = new Uri(Application.StartupPath + "\\");
-                    var isoPath = relUri.MakeRelative(new Uri(dlg.SelectedPath));
+                    var isoPath = Uri.UnescapeDataString(relUri.MakeRelative(new Uri(dlg.SelectedPath)));
                     // A backslash is appended so that file names can be joined directly after the
                     // folder.
                     return isoPath.Replace("/", "\\") + "\\"; // return back slashes. Uri.MakeRelative replaces back slashes with forward slashes.
                 }
 
-                return null;
+                return value;
             }
         }
 
