@@ -906,7 +906,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             box.CrossStart -= d1;
             box.CrossEnd += d1;
             box.Start -= Shift;
-            box.End -= Shift;
+            box.End += Shift;
 
             return box;
         }
