@@ -292,11 +292,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		public bool TryLayout (FoDocumentRenderer renderer, bool isFinal)
 		{
-			// Outstanding names block only the final pass; a non-final pass still lays out so a
-			// later pass can retry once the names resolve.
+			// Outstanding names block every non-final pass so a later pass can retry once the
+			// names resolve; the final pass lays out regardless.
 			if (nameCounts.Count > 0)
 			{
-				if (isFinal)
+				if (!isFinal)
 				{
 					return false;
 				}
