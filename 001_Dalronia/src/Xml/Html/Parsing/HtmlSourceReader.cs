@@ -53,7 +53,7 @@ namespace Dalronia.Xml.Html.Parsing
                 decoder = encoding.GetDecoder();
             }
 
-            charBuffer = new char[1];
+            charBuffer = new char[2];
             byteBuffer = new byte[1];
         }
 
@@ -194,6 +194,10 @@ namespace Dalronia.Xml.Html.Parsing
                     break;
                 }
                 sb.Append(ch);
+            }
+            if (ch == 0 && sb.Length == 0)
+            {
+                return null;
             }
             return sb.ToString();
         }
