@@ -134,6 +134,7 @@ namespace Dalronia.Xml.Html.Parsing
             entities["Chi"] = 'Χ';
             entities["Psi"] = 'Ψ';
             entities["Omega"] = 'Ω';
+            entities["alpha"] = 'α';
             entities["beta"] = 'β';
             entities["gamma"] = 'γ';
             entities["delta"] = 'δ';
