@@ -403,7 +403,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 case 16:
                     // val, abs and sqrt take one operand.
                     FormulaOperation single = new FormulaOperation(GuideReference.ParseGuideValue(input, ref first), null, null, kind);
-                    this.Formulas.Add(single);
+                    this.formulas.Add(single);
                     break;
                 case 5:
                 case 7:
@@ -414,7 +414,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 case 19:
                     // mid, min, max, atan2, sin, cos and tan take two operands.
                     FormulaOperation pair = new FormulaOperation(GuideReference.ParseGuideValue(input, ref first), GuideReference.ParseGuideValue(input, ref first), null, kind);
-                    this.Formulas.Add(pair);
+                    this.formulas.Add(pair);
                     break;
                 case 3:
                 case 4:
@@ -427,7 +427,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     // sum, product, if, mod, cosatan2, sinatan2, sumangle and ellipse take three
                     // operands.
                     FormulaOperation triple = new FormulaOperation(GuideReference.ParseGuideValue(input, ref first), GuideReference.ParseGuideValue(input, ref first), GuideReference.ParseGuideValue(input, ref first), kind);
-                    this.Formulas.Add(triple);
+                    this.formulas.Add(triple);
                     break;
                 default:
                     break;
