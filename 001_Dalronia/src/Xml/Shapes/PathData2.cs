@@ -38,7 +38,7 @@ internal class PathData2 : IXmlValue {
 		/// </summary>
 		public double GetValue(int index, ILengthContext context)
 		 {
-			if (segments[index] == null) {
+			if (segments[index] == null || ((PathSegment2)(segments[index])).Value == null) {
 				return double.NaN;
 			}
 			return ((PathSegment2)(segments[index])).Value.GetLength(LengthUnit.None, context);
@@ -139,7 +139,7 @@ internal class PathData2 : IXmlValue {
 					// the same command.
 					while (position < text.Length) {
 						if ((value = GuideReference.ParseGuideOperand(text, ref position)) != null) {
-							list.Add(new PathSegment2(value, command));
+							list.Add(new PathSegment2(value, PathCommand.None));
 						} else if (text[position] == ',') {
 							list.Add(new PathSegment2(new UnitLength(0.0, LengthUnit.None), PathCommand.None));
 						} else {
