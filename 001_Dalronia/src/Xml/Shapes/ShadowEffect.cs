@@ -167,12 +167,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             double top = Math.Min(y, y1);
             double bottom = Math.Max(y, y1);
 
-            // Only negative offsets grow Left, Right and Bottom, while Top grows by the largest
-            // positive y. For offsets (2, 2) and (0, 0), only Top changes, by 2.
+            // Negative x offsets grow Left and positive ones grow Right. The shadow is drawn with y
+            // subtracted, so positive y offsets lower Bottom and negative ones raise Top. For
+            // offsets (2, 2) and (0, 0), Right grows by 2 and Bottom drops by 2.
             bounds.Left += Math.Min(0, left);
-            bounds.Right += Math.Min(0, right);            
-            bounds.Top += Math.Max(0, bottom);
-            bounds.Bottom += Math.Min(0, top);
+            bounds.Right += Math.Max(0, right);            
+            bounds.Top += Math.Max(0, -top);
+            bounds.Bottom += Math.Min(0, -bottom);
         }
 	}
 }
