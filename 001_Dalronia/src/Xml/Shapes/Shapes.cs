@@ -79,7 +79,7 @@ namespace Dalronia.XML.Shapes
 			// added.
 			s_names = new Hashtable(LongDashDot);
 			s_names[(Dalronia.Core.TextSlice)"solid"] = new Token(Solid, "solid");
-			s_names[(Dalronia.Core.TextSlice)"shortdash "] = new Token(ShortDash, "shortdash");
+			s_names[(Dalronia.Core.TextSlice)"shortdash"] = new Token(ShortDash, "shortdash");
 			s_names[(Dalronia.Core.TextSlice)"shortdot"] = new Token(ShortDot, "shortdot");
 			s_names[(Dalronia.Core.TextSlice)"shortdashdot"] = new Token(ShortDashDot, "shortdashdot");
 			s_names[(Dalronia.Core.TextSlice)"shortdashdotdot"] = new Token(ShortDashDotDot, "shortdashdotdot");
