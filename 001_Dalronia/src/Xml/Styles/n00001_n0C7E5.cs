@@ -130,7 +130,7 @@ namespace Dalronia.XML.Geometry
             // plus pi, and each half is added by a recursive call. The inner call runs first and
             // appends the first piece, so pieces enter the path in order.
             if (startAngle < 0 && endAngle > startAngle && endAngle < startAngle + Math.PI)
-                return AddArc(centerX, centerY, width, height, startAngle / 2 + endAngle / 2, endAngle + Math.PI,
+                return AddArc(centerX, centerY, width, height, startAngle / 2 + endAngle / 2 + Math.PI, endAngle,
                     AddArc(centerX, centerY, width, height, startAngle, startAngle / 2 + endAngle / 2 + Math.PI, path));
             // A positive start whose end is a half turn or more behind, or at or past the start,
             // is split the same way. Each half then falls outside both tests and is drawn as one
@@ -163,7 +163,7 @@ namespace Dalronia.XML.Geometry
             // Atan2 already returns angles in (-pi, pi], so no wrapping is needed before these
             // splitting tests. The recursive calls pass angles, so they reach the angle overload.
             if (startAngle < 0 && endAngle > startAngle && endAngle < startAngle + Math.PI)
-                return AddArc(centerX, centerY, width, height, startAngle / 2 + endAngle / 2, endAngle + Math.PI,
+                return AddArc(centerX, centerY, width, height, startAngle / 2 + endAngle / 2 + Math.PI, endAngle,
                     AddArc(centerX, centerY, width, height, startAngle, startAngle / 2 + endAngle / 2 + Math.PI, path));
             if (startAngle > 0 && (endAngle <= startAngle - Math.PI || endAngle >= startAngle))
                 return AddArc(centerX, centerY, width, height, startAngle / 2 + endAngle / 2 + Math.PI, endAngle,
