@@ -35,7 +35,7 @@ namespace Dalronia.XML
 				ConversionTable[(int)LengthUnit.Ratio, (int)LengthUnit.Pica] = System.Double.NaN;
 				ConversionTable[(int)LengthUnit.Ex, (int)LengthUnit.Percent] = 57.29577951308232;
 				ConversionTable[(int)LengthUnit.Percent, (int)LengthUnit.Ex] = 0.017453292519943295;
-				ConversionTable[(int)LengthUnit.Ratio, (int)LengthUnit.Percent] = 0.9;
+				ConversionTable[(int)LengthUnit.Ratio, (int)LengthUnit.Ex] = 0.9 * ConversionTable[(int)LengthUnit.Percent, (int)LengthUnit.Ex];
 				ConversionTable[(int)LengthUnit.Degree, (int)LengthUnit.Percent] = System.Double.NaN;
 				ConversionTable[(int)LengthUnit.Radian, (int)LengthUnit.Percent] = System.Double.NaN;
 				// Fills rows and columns 0 to 10. For each pair, the forward factor is derived
