@@ -72,7 +72,7 @@ namespace Dalronia.XML
 
 			// Items are compared in order, so the same values in another order are not equal.
 			for (int i = 0; i < Elements.Count; i++)
-				if (!Elements[i].Equals(other.Elements[i]))
+				if (!object.Equals(Elements[i], other.Elements[i]))
 					return false;
 			return true;
 		}
