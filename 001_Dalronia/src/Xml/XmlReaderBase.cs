@@ -336,19 +336,19 @@ namespace Dalronia.XML
             attributeTag = GetTag(Buffer.Capture(Names, attributeIndex, length), BaseTag.NamespaceURI, BaseTag.Prefix);
             attributeIndex += length;
 
-            // The expected shape is "name : value;" with a colon right after the name; a true
+            // The expected shape is "name : value;" with a colon right after the name; a false
             // result from SkipWhitespace here means the text ran out before the colon.
-            if (Buffer.SkipWhitespace(ref attributeIndex) || Buffer[attributeIndex] != ':')
+            if (!Buffer.SkipWhitespace(ref attributeIndex) || Buffer[attributeIndex] != ':')
             {
                 return InvalidAttribute();
             }
             attributeIndex++;
-            // The length is measured from the character after the colon up to one short of the
-            // semicolon or end, and the index then moves past the value, the semicolon and one
-            // more character; for "a:bc;" the index moves from 2 to 2+2+2=6.
-            length = Buffer.IndexOfOrEnd(';', attributeIndex) - attributeIndex - 1;
+            // The length is measured from the character after the colon up to the
+            // semicolon or end, and the index then moves past the value and the semicolon;
+            // for "a:bc;" the index moves from 2 to 2+2+1=5.
+            length = Buffer.IndexOfOrEnd(';', attributeIndex) - attributeIndex;
             attributeValue = Buffer.Substring(attributeIndex, length);
-            attributeIndex += length + 2;
+            attributeIndex += length + 1;
 
             return true;
         }
