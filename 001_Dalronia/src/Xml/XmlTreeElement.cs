@@ -119,7 +119,7 @@ namespace Dalronia.XML
     {
       writer.WriteStartElement(this.name.Prefix, 
 	       this.name.LocalName.ToString(),
-	       this.name.NamespaceURI.ToString());
+	       this.name.NamespaceURI == null ? null : this.name.NamespaceURI.ToString());
 
       QualifiedName attributeName;
 
@@ -128,7 +128,7 @@ namespace Dalronia.XML
 	  attributeName = (QualifiedName)entry.Key;
 	  writer.WriteAttributeString(attributeName.Prefix,
 	    attributeName.LocalName.ToString(), 
-	    attributeName.NamespaceURI.ToString(),
+	    attributeName.NamespaceURI == null ? null : attributeName.NamespaceURI.ToString(),
 	    entry.Value.ToString());
 	}
       
