@@ -180,6 +180,7 @@ namespace Dalronia.Xml.n00D4
 						case System.Xml.XmlNodeType.Text :
 						case System.Xml.XmlNodeType.CDATA :
 						case System.Xml.XmlNodeType.Whitespace :
+						case System.Xml.XmlNodeType.SignificantWhitespace :
 							IXmlElement text = CreateTextNode(element, state);
 							if (text != null) 
 							{	
@@ -200,11 +201,14 @@ namespace Dalronia.Xml.n00D4
 				try
 				{
 					// This moves past this element's end tag. Exceptions from this read are
-					// ignored, so a read that fails at the end of the input does not discard the
-					// parsed element.
+					// ignored for the root element, so a read that fails at the end of the input
+					// does not discard the parsed element.
 					xmlReader.Read();
 				}
-				catch{}
+				catch
+				{
+					if (parent != null) throw;
+				}
 			}
 			else
 			{
