@@ -563,9 +563,9 @@ namespace Dalronia.Xml
 			if (arguments.Length >= 5 && arguments[0]is LengthValue && arguments[1] is LengthValue && arguments[2] is LengthValue && arguments[3] is ImageMarker)
 			{
 				// validation
-				var r = ToDouble((LengthValue)arguments[0]);
-				var g = ToDouble((LengthValue)arguments[1]);
-				var b = ToDouble((LengthValue)arguments[2]);
+				var r = ToChannel((LengthValue)arguments[0]);
+				var g = ToChannel((LengthValue)arguments[1]);
+				var b = ToChannel((LengthValue)arguments[2]);
 
 				if (r == -1 || g == -1 || b == -1)
 				{
@@ -907,6 +907,17 @@ namespace Dalronia.Xml
 				return value.Value / 100;
 			}
 			return -1;
+		}
+
+		private static double ToChannel(LengthValue value)
+		{
+			// An rgb channel stays on the 0..255 scale, so a percent is scaled up to it.
+			double d = ToDouble(value);
+			if (d != -1 && value.Unit == LengthValue.LengthUnit.Percent)
+			{
+				return d * 255;
+			}
+			return d;
 		}
 	}
 }
