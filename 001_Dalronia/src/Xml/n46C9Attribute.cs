@@ -84,8 +84,10 @@ namespace Dalronia.Xml
 		{
 		  if( HasMarkers )
 		  {
-				rawValue = rawValue.Replace( "label-end()", labelEnd.ToString() + "pt" );		    
-				rawValue = rawValue.Replace( "body-start()", bodyStart.ToString() + "pt" );		    		    
+				string value = rawValue.Replace( "label-end()", labelEnd.ToString() + "pt" );		    
+				value = value.Replace( "body-start()", bodyStart.ToString() + "pt" );		    		    
+				Reset();
+				base.Parse( value );
 		  }
 		  
 		  return ToDouble( percentBase, fontSize, resolution );
