@@ -419,9 +419,9 @@ namespace Dalronia.Xml2PDF {
 				CONF = new Xml2PDFConfig();
 			APLog log = new APLog();
 			using (APDestination dst = APDestination.CreatePDF(PDF, new APConfig(CONF))) {
-				// Unlike the other string paths, the stylesheet is built with APSource.Create
-				// instead of APSource.CreateXSLT, so its format is left to detection.
-				using (APSource src = APSource.CreateXHTML(XML).ApplyXSLT(APSource.Create(XSLT))) {
+				// As on the other string paths, the stylesheet is built with
+				// APSource.CreateXSLT, which handles an empty stylesheet string.
+				using (APSource src = APSource.CreateXHTML(XML).ApplyXSLT(APSource.CreateXSLT(XSLT))) {
 					log.Add(APEngine.Append(src, dst));	
 				}
 				if (log.Succeed)
