@@ -37,9 +37,9 @@ namespace Dalronia
                 {
                     // Each call loads and compiles the stylesheet again.
                     XslTransform style = new XslTransform();
-                    // Without evidence, this assembly's own evidence decides what the stylesheet
+                    // Without evidence, an empty evidence set decides what the stylesheet
                     // may do.
-                    if (evidence == null) evidence = typeof(XmlTools).Assembly.Evidence;
+                    if (evidence == null) evidence = new Evidence();
                     style.Load(xslt, resolver, evidence);
                     MemoryStream stream = new MemoryStream();
                     style.Transform(new XPathDocument(xml, space), new XsltArgumentList(), stream, resolver);
