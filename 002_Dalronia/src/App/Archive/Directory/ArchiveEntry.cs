@@ -24,7 +24,7 @@ namespace App.Archive.Directory
 
 	internal class ArchiveEntryList : List<ArchiveEntry>
 	{
-		private const int EntrySize = 16;
+		private const int EntrySize = 18;
 
 		public ArchiveEntryList(ArchiveHeader header, SeekableSource source)
 		{
