@@ -767,8 +767,8 @@ namespace App.Archive.Directory
             else if (data.Length == 2)
             {
                 short num = BitConverter.ToInt16(data, 0);
-                this.ForegroundIndex = (ColorIndexes.n866A) ((num << 11) >> 11);
-                this.BackgroundIndex = (ColorIndexes.n866A) ((num << 2) >> 7);
+                this.ForegroundIndex = (ColorIndexes.n866A) (num & 0x1F);
+                this.BackgroundIndex = (ColorIndexes.n866A) ((num >> 5) & 0x1F);
                 this.Pattern = (ShadingPattern) (num >> 10);
             }
             else
