@@ -33,7 +33,7 @@ namespace App.Docking
 			int height = IndicatorHeight;
 			if (bounds.Height < height + ButtonSize)
 			{
-				height = bounds.Height - ButtonSize * 3;
+				height = bounds.Height - ButtonSize;
 			}
 			indicatorBounds = new Rectangle(bounds.X + IndicatorOffset, bounds.Bottom - height - ButtonSize, IndicatorWidth, height + ButtonSize);
 			// Width is clipped so the indicator never extends past the right edge of the bounds.
