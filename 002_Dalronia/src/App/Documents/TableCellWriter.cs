@@ -288,7 +288,7 @@ namespace App.Documents
             if (data.Length % 10 == 0)
                 size = 10;
             byte[] item = new byte[size];
-            if (iAddress * size >= data.Length)
+            if (iAddress < 0 || iAddress * size >= data.Length)
                 iAddress = 0;
             Array.Copy(data, iAddress * item.Length, item, 0, item.Length);
             PaddingRecord fitTextData = new PaddingRecord(item);
