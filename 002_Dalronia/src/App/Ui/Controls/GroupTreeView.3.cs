@@ -167,8 +167,8 @@
 				if (ScrollGranularity == ScrollUnit.Node) {
 					// In view coordinates, r.Top is measured from the current offset, so this
 					// comparison is only a guard against a redundant update.
-					if (_offset.Y != r.Top) {
-						_offset.Y = r.Top;
+					if (r.Top != _viewRectangle.Top) {
+						_offset.Y -= _viewRectangle.Top - r.Top;
 						update = true;
 					}
 				} else {
