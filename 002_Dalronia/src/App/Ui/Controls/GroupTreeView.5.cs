@@ -953,9 +953,9 @@ namespace App.Ui.Controls
         }
         protected virtual void RaiseNodeEvent063()
         {
-            if (NodeEvent062 != null)
+            if (NodeEvent063 != null)
             {
-                NodeEvent062(this, EventArgs.Empty);
+                NodeEvent063(this, EventArgs.Empty);
             }
         }
         protected virtual void RaiseNodeEvent064()
