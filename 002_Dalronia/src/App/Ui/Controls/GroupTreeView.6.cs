@@ -1258,6 +1258,7 @@ namespace App.Ui.Controls
                 NodeCollection nodes = Nodes;
                 foreach (System.Int32 index in path)
                 {
+                    if (index == -1) break;
                     TreeViewNode child = nodes[index];
                     if (child.Visible && !child.IsDirty)
                     {
