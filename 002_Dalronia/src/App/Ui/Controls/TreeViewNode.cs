@@ -1415,7 +1415,7 @@ namespace App.Ui.Controls
 			// The derived font is built lazily and cached. Assigning NodeFont clears the cache. It
 			// is null while the node has no own font.
 			if (this.boldFont == null && this.font != null)
-				this.boldFont = new Font(this.font, FontStyle.Italic | FontStyle.Bold);
+				this.boldFont = new Font(this.font, FontStyle.Bold);
 			return this.boldFont;
 		}
 
