@@ -399,7 +399,7 @@ namespace App.Ui.Controls
         /// <summary>
         /// Gets and sets the configure behavior of the buttons on the control.
         /// </summary>
-        [Category("Wizard"), Description("Determine default operation of buttons"), DefaultValue(typeof(WizardMode), "Configure")]
+        [Category("Wizard"), Description("Determine default operation of buttons"), DefaultValue(typeof(WizardMode), "Standard")]
         public WizardMode Mode
         {
             get { return mode; }
@@ -500,7 +500,7 @@ namespace App.Ui.Controls
         {
             // Equals compares against the shared default image, so only another picture is
             // serialized.
-            return !picture.Equals(defaultPicture);
+            return !object.Equals(picture, defaultPicture);
         }
 
         public void ResetPicture()
