@@ -129,6 +129,9 @@ namespace App.Ui.Styling {
                 System.Windows.Forms.ControlPaint.DrawImageDisabled(graphics, this.image, 0, 0, backColor);
                 graphics.Dispose();
                 this.disabledBackColor = backColor;
+                if ((this.disabledImage != null)) {
+                    this.disabledImage.Dispose();
+                }
                 this.disabledImage = bitmap;
             }
             return this.disabledImage;
