@@ -117,16 +117,18 @@ namespace BitmapConversion {
                 int nextBlock = aSourceImage.Height / m_BlockHeight;
 
                 for (int block = 0; block < nextBlock + 1; block++) {
-                    // Locks a single row, but then copies up to Width*m_BlockHeight elements
+                    if (block * m_BlockHeight == aSourceImage.Height) break;
+                    // Locks the rows of one band and copies them whole, stride included,
                     // starting from its Scan0.
-                    Rectangle blockBounds = new Rectangle(0, (block * m_BlockHeight), aSourceImage.Width, 1);
+                    Rectangle blockBounds = new Rectangle(0, (block * m_BlockHeight), aSourceImage.Width,
+                        Math.Min(m_BlockHeight, aSourceImage.Height - block * m_BlockHeight));
                     BitmapData bmData = aSourceImage.LockBits(blockBounds, System.Drawing.Imaging.ImageLockMode.ReadOnly, aSourceImage.PixelFormat);
                     IntPtr src = bmData.Scan0;
-                    int lenToProcess = aSourceImage.Width * m_BlockHeight;
+                    int lenToProcess = bmData.Stride / 4 * m_BlockHeight;
 
                     if (block == nextBlock) {
                         lenToProcess =
-                            Math.Min(lenToProcess, aSourceImage.Width * (aSourceImage.Height - block * m_BlockHeight));
+                            Math.Min(lenToProcess, bmData.Stride / 4 * (aSourceImage.Height - block * m_BlockHeight));
                     }
 
                     CopyToManagedFromPtrToPixelArray(src, m_Source, 0, lenToProcess);
