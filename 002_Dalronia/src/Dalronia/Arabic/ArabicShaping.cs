@@ -16,7 +16,10 @@ namespace Dalronia.Arabic {
 			// Arguments after the character are the medial, initial and final forms, then the
 			// joining type; a 0 form means the letter has none.
 			table.Add(0x621, new GlyphForms(0x621, 0, 0, 0, -1));
+			table.Add(0x622, new GlyphForms(0x622, 0xFE82, 0, 0xFE82, 0));
+			table.Add(0x623, new GlyphForms(0x623, 0xFE84, 0, 0xFE84, 0));
 			table.Add(0x624, new GlyphForms(0x624, 65158, 0, 65158, 0));
+			table.Add(0x625, new GlyphForms(0x625, 0xFE88, 0, 0xFE88, 0));
 			table.Add(0x626, new GlyphForms(0x626, 0xFE8C, 0xFE8B, 0xFE8A, 1));
 			table.Add(0x627, new GlyphForms(0x627, 0xfe8e, 0, 0xfe8e, 0));
 			table.Add(0x628, new GlyphForms(0x628, 0xFE92, 0xFE91, 0xFE90, 1));
@@ -27,6 +30,7 @@ namespace Dalronia.Arabic {
 			table.Add(0x62D, new GlyphForms(0x62d, 0xfea4, 0xfea3, 0xfea2, 1));
 			table.Add(0x62E, new GlyphForms(0x62E, 0xFEA8, 0xFEA7, 0xFEA6, 1));
 			table.Add(0x62F, new GlyphForms(0x62F, 0xFEAA, 0, 0xFEAA, 0));
+			table.Add(0x630, new GlyphForms(0x630, 0xFEAC, 0, 0xFEAC, 0));
 			table.Add(0x631, new GlyphForms(0x631, 0xFEAE, 0, 0xFEAE, 0));
 			table.Add(0x632, new GlyphForms(0x632, 0xFEB0, 0, 0xFEB0, 0));
 			table.Add(0x633, new GlyphForms(0x633, 0xFEB4, 0xFEB3, 0xFEB2, 1));
