@@ -18,6 +18,10 @@ namespace Dalronia.Arabic.Controls
 		[DllImport( "Shell32.dll", EntryPoint = "SHGetFileInfo" )]
 		private static extern IntPtr SHGetFileInfo( string pszPath, uint dwFileAttributes, ref NativeItemData psfi, uint cbFileInfo, uint uFlags );
 
+		[DllImport( "User32.dll", EntryPoint = "DestroyIcon" )]
+		[return: MarshalAs( UnmanagedType.Bool )]
+		private static extern bool DestroyIcon( IntPtr hIcon );
+
 		/// <summary>
 		/// Retrieves the icon or the type name of the specified file.
 		/// </summary>
@@ -41,14 +45,22 @@ namespace Dalronia.Arabic.Controls
 					try
 					{
 						// If FromHandle throws, the generic application icon is returned instead.
-						result = Icon.FromHandle( info.Handle );
+						using( Icon shellIcon = Icon.FromHandle( info.Handle ) )
+							result = (Icon) shellIcon.Clone();
 					}
 					catch
 					{
 						result = SystemIcons.Application;
 					}
+					finally
+					{
+						if( info.Handle != IntPtr.Zero )
+							DestroyIcon( info.Handle );
+					}
 					break;
 				case ShellIconType.TypeName:
+					if( info.Handle != IntPtr.Zero )
+						DestroyIcon( info.Handle );
 					return info.ShortName;
 				default:
 					return SystemIcons.Warning;
