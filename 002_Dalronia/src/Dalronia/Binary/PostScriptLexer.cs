@@ -300,7 +300,7 @@ namespace Dalronia.Binary
                         switch (ch)
                         {
                             case '\n':
-                                throw new Exception("no CR character before LF caracter");
+                                continue;
 
                             case '\r':
                                 expectLineFeed = true;
@@ -371,7 +371,7 @@ namespace Dalronia.Binary
         }
 
         /// <summary>
-        /// Returns raw bytes (such as binary charstring data) after skipping whitespace, first
+        /// Returns raw bytes (such as binary charstring data) after skipping one whitespace byte, first
         /// rewinding a pushed-back character so no byte is lost.
         /// </summary>
         public byte[] GetBytes(int count)
@@ -381,12 +381,11 @@ namespace Dalronia.Binary
                 this.hasPushedBack = false;
                 this.stream.Seek(-1L, SeekOrigin.Current);
             }
-            do
+            if (this.GetCharClass((char) this.stream.ReadByte()) != CharClass.Whitespace)
             {
+                // Steps back over the first non-whitespace byte so it is part of the returned block.
+                this.stream.Seek(-1L, SeekOrigin.Current);
             }
-            while (this.GetCharClass((char) this.stream.ReadByte()) == CharClass.Whitespace);
-            // Steps back over the first non-whitespace byte so it is part of the returned block.
-            this.stream.Seek(-1L, SeekOrigin.Current);
             byte[] buffer = new byte[count];
             this.stream.Read(buffer, 0, count);
             return buffer;
