@@ -818,9 +818,10 @@ namespace Dalronia
                             {
                                 foreach (ContentNode p3 in p2.Children)
                                 {
+                                    if (p3.Children == null) continue;
                                     foreach (ContentNode p4 in p3.Children)
                                     {
-                                        if (p4.Node.Name.Id == 1454)
+                                        if (p4.Node != null && p4.Node.Name.Id == 1454)
                                         {
                                             // Note-side 1454 nodes are mapped to the same bookmark
                                             // id as their 1455 reference, which pairs the note
@@ -858,13 +859,15 @@ namespace Dalronia
 
                         foreach (ContentNode p2 in Layout.Notes[i].Children)
                         {
-                            // Unlike the overload that walks all sections, this one does not skip
+                            // Like the overload that walks all sections, this one skips
                             // null child lists.
+                            if (p2.Children == null) continue;
                             foreach (ContentNode p3 in p2.Children)
                             {
+                                if (p3.Children == null) continue;
                                 foreach (ContentNode p4 in p3.Children)
                                 {
-                                    if (p4.Node.Name.Id == 1454)
+                                    if (p4.Node != null && p4.Node.Name.Id == 1454)
                                     {
                                         annotationMap.Add(p4, bookmarkIds[i]);
                                     }
