@@ -113,13 +113,13 @@ namespace Dalronia.Charting.Attributes
 					return Math.Floor(Math.Atan2(second.GetLength(kind, evaluator, context), first.GetLength(kind, evaluator, context))/
 					                  fixedDegreeUnit + 0.5);
 				// The angle operand is evaluated with the default kind and origin, not the
-				// caller's. Its value is divided by 65536 before Math.Sin.
+				// caller's. Its value is converted from 1/65536-degree units to radians before Math.Sin.
 				case 12:
 					return Math.Floor(first.GetLength(kind, evaluator, context)*
-					                  Math.Sin(second.GetLength(AttributeKind.Default, evaluator, ViewportBase.Origin.Default)/65536.0) + 0.5);
+					                  Math.Sin(second.GetLength(AttributeKind.Default, evaluator, ViewportBase.Origin.Default)*fixedDegreeUnit) + 0.5);
 				case 13:
 					return Math.Floor(first.GetLength(kind, evaluator, context)*
-					                  Math.Cos(second.GetLength(AttributeKind.Default, evaluator, ViewportBase.Origin.Default)/65536.0) + 0.5);
+					                  Math.Cos(second.GetLength(AttributeKind.Default, evaluator, ViewportBase.Origin.Default)*fixedDegreeUnit) + 0.5);
 				// Scales first by the cosine of the direction (second, third). Third is the y
 				// argument to Math.Atan2.
 				case 14:
@@ -147,10 +147,10 @@ namespace Dalronia.Charting.Attributes
 						           Math.Sqrt(1.0 -
 						                     Math.Pow(
 							                     first.GetLength(kind, evaluator, context)/second.GetLength(kind, evaluator, context), 2.0)) + 0.5);
-				// The angle is evaluated in the default context and passed to Math.Tan unscaled.
+				// The angle is evaluated in the default context and converted to radians before Math.Tan.
 				case 19:
 					return Math.Floor(first.GetLength(kind, evaluator, context)*
-					                  Math.Tan(second.GetLength(AttributeKind.Default, evaluator, ViewportBase.Origin.Default)) + 0.5);
+					                  Math.Tan(second.GetLength(AttributeKind.Default, evaluator, ViewportBase.Origin.Default)*fixedDegreeUnit) + 0.5);
 				default:
 					return double.NaN;
 			}
