@@ -33,11 +33,12 @@ namespace Dalronia.Charting.Attributes
 				first = defaultLength;
 			value.SkipChar(',', ref index);
 			LengthAttribute second = ReadLength(value, ref index);
-			if (second == null && !value.SkipWhitespace(ref index))
+			bool trailing = value.SkipWhitespace(ref index);
+			if (second == null && !trailing)
 			{
 				second = defaultLength;
 			}
-			else if (value.SkipWhitespace(ref index))
+			else if (trailing)
 			{
 				index = start;
 				return null;
