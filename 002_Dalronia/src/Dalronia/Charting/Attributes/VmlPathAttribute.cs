@@ -144,6 +144,7 @@ namespace Dalronia.Charting.Attributes {
 						// subpath they appear in.
 						result.Items.Add(new VmlPathAttribute(pointList, command));
 						pointList = new ClipPath<n4087Attribute>();
+						exact15AbsPointCount = 0;
 						command = PaintMode.StrokeAndFill;
 						break;
 					case 't': // rmoveto
