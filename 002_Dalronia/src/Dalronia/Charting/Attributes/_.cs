@@ -230,10 +230,12 @@ namespace Dalronia.Charting2
                     // gives 60.
                     return (Bounds.Right + Bounds.Height * 0.5) * unit;
                 case ShapeValueAttribute.n9339.n4499:
-                    // Offset comes from the style node and stays null when none was found, so this
-                    // case depends on LoadStyles having set it.
+                    // Offset comes from the style node and stays null when none was found, in
+                    // which case the offset counts as zero.
+                    if (Offset == null) return 0;
                     return Offset.X.GetLength(kind, context, dimension);
                 case ShapeValueAttribute.n9339.n44A4:
+                    if (Offset == null) return 0;
                     return Offset.Y.GetLength(kind, context, dimension);
                 case ShapeValueAttribute.n9339.n40B8:
                     return Axis == null || !Axis.IsRendered ? 0 : 1;
