@@ -216,7 +216,7 @@ namespace Dalronia.Charting.Radial {
         /// <summary>
         /// Plots each row as its cumulative share of the column's total of absolute values, scaled
         /// between the screen positions of 0 and 100. Example: the column values 1 and 3 give
-        /// shares of 0.25 and 1.0. A column whose values are all 0 or NaN divides by zero.
+        /// shares of 0.25 and 1.0. A column whose values are all 0 or NaN stays at the baseline.
         /// </summary>
         private void RenderPercent() {
             Canvas.SetLineWidth(1.5);
@@ -265,7 +265,7 @@ namespace Dalronia.Charting.Radial {
                         share = 0;
                     }
                     runningShares[column] = (runningShares[column] 
-                                + (share / columnTotals[column]));
+                                + ((columnTotals[column] == 0) ? 0 : (share / columnTotals[column])));
                     value = (runningShares[column] * span);
                     value = (value + baseline);
                     levels[row, column] = value;
