@@ -103,10 +103,9 @@ namespace Dalronia.Charting.Radial
             for ( int a = 0; a < this.ColumnCount; a++ )
                 for ( int r = 0; r < this.RowCount; r++ )
                 {
-                    // The dictionaries hold entries only for points the layout pass stored. NaN
-                    // values are skipped here to match, but a point that is hidden and not NaN has
-                    // no entry and would fail the lookup.
-                    if ( Double.IsNaN( this.Rows[r][a] ) == false )
+                    // The dictionaries hold entries only for points the layout pass stored. Points
+                    // without an entry are skipped here.
+                    if ( topLeft.ContainsKey( new KeyValuePair<int, int>( r, a ) ) )
                     {
                         bool filled;
                         this.ApplyFill( r, a, out filled );
@@ -157,7 +156,7 @@ namespace Dalronia.Charting.Radial
                 // each column
                 for ( int column = 0; column >= 0 && column < this.ColumnCount; column++ )
                 {
-                    if ( Double.IsNaN( this.Rows[r][column] ) == false )
+                    if ( topLeft.ContainsKey( new KeyValuePair<int, int>( r, column ) ) )
                     {
                         var key = new KeyValuePair<int, int>( r, column );
 
@@ -367,6 +366,7 @@ namespace Dalronia.Charting.Radial
                 // slots are skipped so later categories keep their x positions.
                 if ( total == 0.0 )
                 {
+                    position += this.RowCount * ( 1.0 - this.overlap ) * this.barWidth;
                     position += this.barWidth * ( this.gapWidth + this.overlap );
                 }
                 else
