@@ -448,6 +448,8 @@ namespace Dalronia.Charting.Radial {
             x = (area.Left + SymbolSize);
             int last;
             last = (this.perPointEntries ? series[0].LastIndex : (series.Count - 1));
+            int drawn;
+            drawn = 0;
             for (int i = 0; (i <= last); i = (i + 1)) {
                 ElementStyle style;
                 style = (this.perPointEntries ? series[0].Appearance : series[i].Appearance);
@@ -456,13 +458,13 @@ namespace Dalronia.Charting.Radial {
                 if ((this.IsReversed() == true)) {
                     index = (last - i);
                 }
-                // An area style means point mode, where hidden entries are matched by point index.
-                // Other styles are matched by the series Index.
-                if (((style.Kind != AxisKind.Area) 
+                // In point mode, hidden entries are matched by point index.
+                // Otherwise they are matched by the series Index.
+                if (((this.perPointEntries == false) 
                             && hiddenEntries.Contains(series[index].Index))) {
                     continue;
                 }
-                if (((style.Kind == AxisKind.Area) 
+                if (((this.perPointEntries == true) 
                             && (hiddenEntries.Contains(index) 
                                 || (series[0].GetPointLabel(index) == null)))) {
                     continue;
@@ -594,7 +596,8 @@ namespace Dalronia.Charting.Radial {
                 // Moves y down to at least this entry's equal share of the box height, so short
                 // labels still take up their row. Example: with a height of 100 and 4 entries, the
                 // second entry starts 25 below the top.
-                y = Math.Min(y, (area.Top - (((i + 1) 
+                drawn = (drawn + 1);
+                y = Math.Min(y, (area.Top - ((drawn 
                                 * (height / entryCount)))));
             }
             canvas.RestoreTo(state);
