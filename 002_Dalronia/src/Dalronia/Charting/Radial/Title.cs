@@ -43,9 +43,9 @@ namespace Dalronia.Charting.Radial {
 		private void Init() {
 			InitText(node);
 			InitTextSize();
-			var visibilityNode = node.GetChild(318770972);
+			var visibilityNode = node != null ? node.GetChild(318770972) : null;
 			InitVisibilityState(visibilityNode);
-			var layoutNode = node.GetChild(318770049);
+			var layoutNode = node != null ? node.GetChild(318770049) : null;
 			InitTitleDimensions(layoutNode);
 			AdjustTitleDimensions();
 			// Every path leaves suppressed false, so Draw always renders.
@@ -62,7 +62,7 @@ namespace Dalronia.Charting.Radial {
 		/// </summary>
 		private void InitText(ConfigNode node) {
 			text = null;
-			var textNode = node.GetChild(318772781);
+			var textNode = node != null ? node.GetChild(318772781) : null;
 			if (textNode != null) {
 				var valueNode = textNode.GetChild(318772406) ??
 					textNode.SelectSingleNode(
