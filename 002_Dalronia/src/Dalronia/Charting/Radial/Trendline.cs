@@ -112,6 +112,7 @@ namespace Dalronia.Charting.Radial {
 					intercept = Intercept(y, x);
 					switch (renderer.Style.Kind) {
 						case AxisKind.LineMarked:
+						case AxisKind.Marker:
 							var hor =
 								renderer.First as AxisRenderer;
 							var vert =
@@ -179,6 +180,7 @@ namespace Dalronia.Charting.Radial {
 							switch (
 								renderer.Style.Kind) {
 								case AxisKind.LineMarked:
+								case AxisKind.Marker:
 									var hor =
 										renderer.First as
 											AxisRenderer;
@@ -196,7 +198,7 @@ namespace Dalronia.Charting.Radial {
 										var step =
 											(to - from) / 100;
 										for (var t = from;
-											t + step <= to;
+											step > 0 && t + step <= to;
 											t += step) {
 											var tn =
 												t +
@@ -227,7 +229,7 @@ namespace Dalronia.Charting.Radial {
 									double to1 = series.LastIndex + 1;
 									var step1 = (to1 - from1) / 100;
 									for (var t = from1;
-										t + step1 <= to1;
+										step1 > 0 && t + step1 <= to1;
 										t += step1) {
 										var tn =
 											t + step1;
@@ -273,6 +275,7 @@ namespace Dalronia.Charting.Radial {
 							switch (
 								renderer.Style.Kind) {
 								case AxisKind.LineMarked:
+								case AxisKind.Marker:
 									var from2 =
 										series.MinX;
 									var to2 =
@@ -291,6 +294,7 @@ namespace Dalronia.Charting.Radial {
 									if (hor != null && vert != null) {
 										for (var t =
 												from2;
+											step2 > 0 &&
 											t + step2
 												<=
 												to2;
@@ -327,7 +331,7 @@ namespace Dalronia.Charting.Radial {
 									double to3 = series.LastIndex + 1;
 									var step3 = (to3 - from3) / 100;
 									for (var t = from3;
-										t + step3 <= to3;
+										step3 > 0 && t + step3 <= to3;
 										t += step3) {
 										var tn =
 											t + step3;
@@ -371,6 +375,7 @@ namespace Dalronia.Charting.Radial {
 							switch (
 								renderer.Style.Kind) {
 								case AxisKind.LineMarked:
+								case AxisKind.Marker:
 									var from4 =
 										series.MinX;
 									var to4 =
@@ -389,6 +394,7 @@ namespace Dalronia.Charting.Radial {
 									if (hor != null && vert != null) {
 										for (var t =
 												from4;
+											step4 > 0 &&
 											t + step4
 												<=
 												to4;
@@ -425,7 +431,7 @@ namespace Dalronia.Charting.Radial {
 									double to5 = series.LastIndex + 1;
 									var step5 = (to5 - from5) / 100;
 									for (var t = from5;
-										t + step5 <= to5;
+										step5 > 0 && t + step5 <= to5;
 										t += step5) {
 										var tn =
 											t + step5;
@@ -463,6 +469,7 @@ namespace Dalronia.Charting.Radial {
 				case ShapeKind.MovingAverage:
 					switch (renderer.Style.Kind) {
 						case AxisKind.LineMarked:
+						case AxisKind.Marker:
 							var horizontal =
 								renderer.First as AxisRenderer;
 							var vertical =
