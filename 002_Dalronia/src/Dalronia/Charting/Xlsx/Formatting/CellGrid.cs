@@ -425,6 +425,8 @@ namespace Dalronia.Charting.Xlsx.Formatting
 			int fromColumn, toColumn, fromRow, toRow;
 
 			GetBounds(out fromColumn, out toColumn, out fromRow, out toRow);
+			toColumn = Math.Min(toColumn, columnWidths.Count - 1);
+			toRow = Math.Min(toRow, rowHeights.Count - 1);
 
 			columnBreaks.Add(fromColumn - 1);
 			for (int column = fromColumn; column <= toColumn; column++)
@@ -835,11 +837,11 @@ namespace Dalronia.Charting.Xlsx.Formatting
 							right = left + width.Number / 12700;
 							bottom = top + height.Number / 12700;
 
-							var startColumn = FindIndex(columnWidths, left, FallbackColumnWidth);
-							var endColumn = FindIndex(columnWidths, right, FallbackColumnWidth);
+							var startColumn = FindIndex(columnWidths, left, ScaleSize(FallbackColumnWidth));
+							var endColumn = FindIndex(columnWidths, right, ScaleSize(FallbackColumnWidth));
 
-							var startRow = FindIndex(rowHeights, top, ScaleSize(FallbackRowHeight));
-							var endRow = FindIndex(rowHeights, bottom, ScaleSize(FallbackRowHeight));
+							var startRow = FindIndex(rowHeights, top, FallbackRowHeight);
+							var endRow = FindIndex(rowHeights, bottom, FallbackRowHeight);
 
 							if (!HasDataRange())
 							{
@@ -875,11 +877,11 @@ namespace Dalronia.Charting.Xlsx.Formatting
 							right = left + width.Number / 12700;
 							bottom = top + height.Number / 12700;
 
-							var startColumn = FindIndex(columnWidths, left, FallbackColumnWidth);
-							var endColumn = FindIndex(columnWidths, right, FallbackColumnWidth);
+							var startColumn = FindIndex(columnWidths, left, ScaleSize(FallbackColumnWidth));
+							var endColumn = FindIndex(columnWidths, right, ScaleSize(FallbackColumnWidth));
 
-							var startRow = FindIndex(rowHeights, top, ScaleSize(FallbackRowHeight));
-							var endRow = FindIndex(rowHeights, bottom, ScaleSize(FallbackRowHeight));
+							var startRow = FindIndex(rowHeights, top, FallbackRowHeight);
+							var endRow = FindIndex(rowHeights, bottom, FallbackRowHeight);
 
 							if (!HasDataRange())
 							{
@@ -908,11 +910,11 @@ namespace Dalronia.Charting.Xlsx.Formatting
 							var picture = anchor.FindChild(637538231);
 							var shape = anchor.FindChild(637536574);
 
-							var startColumn = FindIndex(columnWidths, left, FallbackColumnWidth);
-							var endColumn = FindIndex(columnWidths, right, FallbackColumnWidth);
+							var startColumn = FindIndex(columnWidths, left, ScaleSize(FallbackColumnWidth));
+							var endColumn = FindIndex(columnWidths, right, ScaleSize(FallbackColumnWidth));
 
-							var startRow = FindIndex(rowHeights, top, ScaleSize(FallbackRowHeight));
-							var endRow = FindIndex(rowHeights, bottom, ScaleSize(FallbackRowHeight));
+							var startRow = FindIndex(rowHeights, top, FallbackRowHeight);
+							var endRow = FindIndex(rowHeights, bottom, FallbackRowHeight);
 
 							if (!HasDataRange())
 							{
