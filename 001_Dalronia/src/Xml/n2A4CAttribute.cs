@@ -114,7 +114,7 @@ namespace Dalronia.Xml
 			if (hrefUri != null)
 			{
 				hrefUri = new System.Uri(hrefUri, resolved);
-				localPath = hrefUri.AbsolutePath;
+				localPath = hrefUri.LocalPath;
 			}
 
 			int nameStart, dotIndex;
@@ -217,7 +217,7 @@ namespace Dalronia.Xml
 						_path = _path + value;
 					}
 					else
-						_path = _topPath + value;
+						_path = baseUri.GetLeftPart(UriPartial.Authority) + value;
 
 					if(_path.IndexOf("://") == -1 && _path.IndexOf("http:\\") == -1)
 						_path = "http://"+_path;
