@@ -671,7 +671,7 @@ namespace Dalronia.Fonts
 							if (idRangeOffsetArray[i] != 0) {
 								int glyphPos = idRangeOffsetArray[i] - segCount + i + j;
 								if (glyphPos >= 0 && glyphPos < glyphIndexArray.Length) {
-									glyphIndex = (ushort)(glyphIndexArray[glyphPos] + idDeltaArray[i]);
+									glyphIndex = glyphIndexArray[glyphPos] == 0 ? (ushort)0 : (ushort)(glyphIndexArray[glyphPos] + idDeltaArray[i]);
 								}
 							} else {
 								glyphIndex = (ushort)(startCountArray[i] + j + idDeltaArray[i]);

@@ -77,7 +77,7 @@ namespace Dalronia.Fonts
 						int glyphIndex = idRangeOffsets[segment] - segCount + segment + offset;
 						if (glyphIndex >= 0 && glyphIndex < glyphIdArray.Length)
 						{
-							glyph = (ushort)(glyphIdArray[glyphIndex] + idDeltas[segment]);
+							glyph = glyphIdArray[glyphIndex] == 0 ? (ushort)0 : (ushort)(glyphIdArray[glyphIndex] + idDeltas[segment]);
 						}
 					}
 					else
