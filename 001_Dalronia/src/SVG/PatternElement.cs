@@ -79,15 +79,15 @@ namespace Dalronia.SVG {
                             patternTransform = new GradientTransform(Document, value);
                             patternTransformIsDefault = false;
                             continue;
-                        // The viewBox is four numbers separated by single spaces. Both '.' and ','
-                        // become the current culture's decimal separator before parsing, so a
-                        // comma is taken as a decimal point and not as a list separator.
+                        // The viewBox is four numbers separated by single spaces or commas. Commas
+                        // become spaces and '.' the current culture's decimal separator before
+                        // parsing.
                         case "viewBox":
                             double[] values = new double[4];
                             string text = value;
                             System.Globalization.NumberFormatInfo format = System.Globalization.NumberFormatInfo.CurrentInfo;
+                            text = text.Replace(","," ");
                             text = text.Replace(".",format.NumberDecimalSeparator);
-                            text = text.Replace(",",format.NumberDecimalSeparator);
                             CoordinateAttribute number;
                             // The first three numbers are each cut off at the next space. Whatever
                             // remains after the third space becomes the fourth value. The code
