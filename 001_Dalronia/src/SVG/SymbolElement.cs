@@ -72,6 +72,7 @@ namespace Dalronia.SVG {
                             }
                     }//end switch
                 }//end attributes reading
+                reader.MoveToElement();
             }//end hasAttribitus
 
             //processing of nested elements
