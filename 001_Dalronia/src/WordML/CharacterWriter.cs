@@ -20,8 +20,8 @@ namespace Dalronia.WordML {
 						fontStyle = "italic";
 					}
 				}
-				// Decoration values are appended with no separator. For example, single underline
-				// plus strike yields "underlineline-through".
+				// Strike values are appended after a space. For example, single underline plus
+				// strike yields "underline line-through".
 				if (runProperties.GetUnderline() != null) {
 					if (runProperties.GetUnderline().GetValue() == "single") {
 						textDecoration += "underline";
@@ -57,12 +57,12 @@ namespace Dalronia.WordML {
 				}
 				if (runProperties.GetStrike() != null) {
 					if (runProperties.GetStrike().GetValue() == "on") {
-						textDecoration += "line-through";
+						textDecoration += (textDecoration != null ? " " : "") + "line-through";
 					}
 				}
 				if (runProperties.GetDoubleStrike() != null) {
 					if (runProperties.GetDoubleStrike().GetValue() == "on") {
-						textDecoration += "line-through-double";
+						textDecoration += (textDecoration != null ? " " : "") + "line-through-double";
 					}
 				}
 				if (runProperties.GetShadow() != null) {

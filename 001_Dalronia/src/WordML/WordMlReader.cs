@@ -705,7 +705,7 @@ namespace Dalronia.WordML {
 				if (props.GetUnderline() != null) {
 					if (props.GetUnderline().GetState() == "single") {
 						// textDecoration starts as null, and appending to null in C# gives just
-						// the appended text. Several decorations are joined with no separator.
+						// the appended text. Strike values are appended after a space.
 						textDecoration += "underline";
 					}
 					if (props.GetUnderline().GetState() == "words") {
@@ -727,10 +727,10 @@ namespace Dalronia.WordML {
 					textTransform = "uppercase";
 				}
 				if (props.GetStrike() != null && props.GetStrike().GetState() == "on") {
-					textDecoration += "line-through";
+					textDecoration += (textDecoration != null ? " " : "") + "line-through";
 				}
 				if (props.GetDoubleStrike() != null && props.GetDoubleStrike().GetState() == "on") {
-					textDecoration += "line-through-double";
+					textDecoration += (textDecoration != null ? " " : "") + "line-through-double";
 				}
 				if (props.GetShadow() != null && props.GetShadow().GetState() == "on") {
 					// Shadow, emboss and imprint build one comma-separated text-shadow list.
