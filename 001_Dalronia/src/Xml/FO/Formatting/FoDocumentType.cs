@@ -85,7 +85,7 @@ namespace Dalronia.Xml.FO.Formatting
 						{
 							// The root is inspected through a resolver that blocks DTDs. Any
 							// failure to read the source means the source is not FO.
-							source.ReadHeader(new Dalronia.Core.DtdBlockingResolver(),this.GetType().Assembly.Evidence,new Dalronia.Core.ProgressTracker());
+							source.ReadHeader(new Dalronia.Core.DtdBlockingResolver(),new System.Security.Policy.Evidence(),new Dalronia.Core.ProgressTracker());
 							// Either the "fo" value or the XSL-FO namespace on the source
 							// identifies an FO document.
 							if ("fo".Equals(source.Prefix) || "http://www.w3.org/1999/XSL/Format".Equals(source.NamespaceURI)) 
