@@ -207,7 +207,7 @@ throw new Exception( "Unexpected EOF found while reading string" );
 switch( c )
 {
 case '\n':
-throw new Exception( "no CR character before LF caracter" );
+continue;
 case '\r':
 pendingCarriageReturn = true;
 continue;
@@ -570,12 +570,12 @@ if( this.hasPushedChar )
 this.hasPushedChar = false;
 this.stream.Seek( -1L, SeekOrigin.Current );
 }
-// Leading whitespace is skipped, and the loop then rewinds to the first byte that is not
-// whitespace. A -1 at end of stream maps to char 0xFFFF and indexes past the table.
-while( this.GetClass( (char)this.stream.ReadByte() ) == CharClass.Whitespace )
+// One whitespace byte is skipped; any other byte is stepped back over so it starts the block.
+// A -1 at end of stream maps to char 0xFFFF and indexes past the table.
+if( this.GetClass( (char)this.stream.ReadByte() ) != CharClass.Whitespace )
 {
-}
 this.stream.Seek( -1L, SeekOrigin.Current );
+}
 byte[] buffer = new byte[count];
 this.stream.Read( buffer, 0, count );
 return buffer;
