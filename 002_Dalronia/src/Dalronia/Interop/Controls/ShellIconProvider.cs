@@ -21,6 +21,9 @@ namespace Dalronia.Interop.Controls
         [DllImport("Shell32.dll")]
         static extern IntPtr SHGetFileInfo(string path, uint fileAttributes, ref NativeFileInfo fileInfo, uint fileInfoSize, uint flags);
 
+        [DllImport("User32.dll")]
+        static extern bool DestroyIcon(IntPtr icon);
+
         public enum IconSize: int
         {
             Large = 0,
@@ -54,7 +57,8 @@ namespace Dalronia.Interop.Controls
                     case ShellIconProvider.IconSize.Small:
                         try
                         {
-                            result = Icon.FromHandle(info.IconHandle);
+                            using (Icon icon = Icon.FromHandle(info.IconHandle))
+                                result = (Icon)icon.Clone();
                         }
                         catch
                         {
@@ -62,9 +66,16 @@ namespace Dalronia.Interop.Controls
                             // application icon is returned instead.
                             result = SystemIcons.Application;
                         }
+                        finally
+                        {
+                            if (info.IconHandle != IntPtr.Zero)
+                                DestroyIcon(info.IconHandle);
+                        }
                         break;
 
                     case ShellIconProvider.IconSize.Open:
+                        if (info.IconHandle != IntPtr.Zero)
+                            DestroyIcon(info.IconHandle);
                         return info.TypeName;
 
                     default:
