@@ -122,7 +122,7 @@ namespace Dalronia.Packaging
             Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/frame", WordTypes.Frame);
             Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/subDocument", WordTypes.SubDocument);
             Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/mailMergeSource", WordTypes.MailMergeSource);
-            Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/mailMergeHeaderS", WordTypes.MailMergeHeaderSource);
+            Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/mailMergeHeaderSource", WordTypes.MailMergeHeaderSource);
             Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/transform", WordTypes.Transform);
             Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/sharedStrings", SpreadsheetTypes.SharedStrings);
             Register("http://schemas.openxmlformats.org/officeDocument/2006/relationships/slideLayout", SlideTypes.SlideLayout);
