@@ -505,7 +505,7 @@ namespace Ui.Controls
         protected bool ShouldSerializeHeaderImage() 
 		{
             // The designer persists the image only when it differs from the shared default.
-            return (_picture.Equals(_standardPicture) == false);
+            return (object.Equals(_picture, _standardPicture) == false);
         }
         /// <summary>
         /// Remove persisted value and restore to default
