@@ -124,6 +124,8 @@ namespace Ui.Rendering
                 ControlPaint.DrawImageDisabled(g, baseImage, 0, 0, backColor);
                 g.Dispose();
                 disabledColor = backColor;
+                if (disabledImage != null)
+                    disabledImage.Dispose();
                 disabledImage = bitmap;
             }
             return disabledImage;
