@@ -12,7 +12,7 @@ namespace Dalronia.Tests
 {
     // The XSL-FO input format: the engine's XSL-FO processor registered as an XML format, a .fo file laid out by the
     // box layout on its page master, whose page the ALT and PDF writers then record.
-    public class FoTests
+    public partial class FoTests
     {
         [Fact]
         public void FoBlockIsLaidOutOnItsPageMaster()
