@@ -40,9 +40,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 						space.MergeLengths(new FuzzyNumber[] { box.Edges.Start.Space, box.Edges.End.Space });
 						box.IsDirty = true;
 					} else {
-						// Width is the kept box's offset plus its end padding plus the smallest
+						// Width is the kept box's offset plus its content's after edge plus the smallest
 						// combined end space; 0.0 is returned when every box was discarded.
-						result = box.Offset + box.ContentArea.End + FuzzyNumber.Combine(box.Edges.End.Space, space.Value, true).Minimum;
+						result = box.Offset + box.ContentArea.CrossEnd + FuzzyNumber.Combine(box.Edges.End.Space, space.Value, true).Minimum;
 						break;
 					}
 				}
