@@ -283,7 +283,8 @@ namespace Dalronia.Xml.Css.Attributes
                             return false;
                         }
                     }
-                    break;
+                    // Any other value that starts with 'u' is read as an unquoted value.
+                    goto default;
                 default:
                     // A nested read takes the rest of the input. A top-level read stops at white
                     // space, a comma or ')'.
