@@ -12,8 +12,8 @@ namespace Dalronia.Tests
         [Fact]
         public void HtmlImageWithNoSizeTakesItsOwnSize()
         {
-            // A 16x12 pixel PNG beside the page.
-            string png = Path.GetRandomFileName() + ".png";
+            // A 16x12 pixel PNG beside the page, named with a leading 'u' that is no url(.
+            string png = "u" + Path.GetRandomFileName() + ".png";
             File.WriteAllBytes(Path.Combine(Path.GetTempPath(), png), Convert.FromBase64String(
                 "iVBORw0KGgoAAAANSUhEUgAAABAAAAAMCAIAAADkharWAAAAHElEQVR4nGP4/78BK2LAiUakBoYGrIgBFxqJGgBglx9QfVR6NQAAAABJRU5ErkJggg=="));
             string body = "<body style=\"font-family: 'DejaVu Sans'\"><p><img src=\"" + png + "\"/></p><p>after</p></body></html>";
