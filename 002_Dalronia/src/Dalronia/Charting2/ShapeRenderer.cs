@@ -227,7 +227,9 @@ namespace Dalronia.Charting2 {
             // Only the first page of the referenced document is drawn.
             BoundingBox pageBox = pageSet.Pages[0].BBox;
             if (target == null) {
-                target = new BoundingBox(GetLength(FrameAttributes.n05BD, 0d) + GetLength(FrameAttributes.n50BE, 0d), GetLength(FrameAttributes.n05BE, 0d) + GetLength(FrameAttributes.n5124, 0d), GetLength(FrameAttributes.n0549, 55d), GetLength(FrameAttributes.n054D, 55d));
+                double targetLeft = GetLength(FrameAttributes.n05BD, 0d) + GetLength(FrameAttributes.n50BE, 0d);
+                double targetTop = GetLength(FrameAttributes.n05BE, 0d) + GetLength(FrameAttributes.n5124, 0d);
+                target = new BoundingBox(targetLeft, targetTop, targetLeft + GetLength(FrameAttributes.n0549, 55d), targetTop + GetLength(FrameAttributes.n054D, 55d));
             }
             Xml.Attributes.n4087Attribute cropLeftAttribute = current.element.Attributes.Get(1162) as Xml.Attributes.n4087Attribute;
             double cropLeft = cropLeftAttribute == null ? 0d : cropLeftAttribute.GetLength(Xml.Attributes.AttributeKind.None, null, 1d);
@@ -571,11 +573,11 @@ namespace Dalronia.Charting2 {
                     canvas.n1CFE(x, y, strokeWidth);
                     break;
                 case RenderMode2.Path:
-                    // The start point is read before the end is transformed, because currentX and
-                    // currentY still hold the previous, untransformed point.
+                    // The start point is transformed from currentX and currentY, which hold the
+                    // previous, untransformed point.
                     Point2 start = current.matrix.Transform(currentX, currentY);
-                    current.matrix.Transform(ref x, ref y);
-                    currentPath.AddLine(start.X, start.Y, x, y);
+                    Point2 end = current.matrix.Transform(x, y);
+                    currentPath.AddLine(start.X, start.Y, end.X, end.Y);
                     break;
             }
             base.LineTo(x, y);
@@ -597,13 +599,13 @@ namespace Dalronia.Charting2 {
                     canvas.n1CFE(x2, y2, 0d);
                     break;
                 case RenderMode2.Path:
-                    // The points are transformed in place before the base call, so the base stores
-                    // transformed coordinates as the current point. LineTo works the same way.
-                    current.matrix.Transform(ref x1, ref y1);
-                    current.matrix.Transform(ref x2, ref y2);
-                    current.matrix.Transform(ref x3, ref y3);
+                    // The points are transformed into copies, so the base stores untransformed
+                    // coordinates as the current point. LineTo works the same way.
+                    Point2 c1 = current.matrix.Transform(x1, y1);
+                    Point2 c2 = current.matrix.Transform(x2, y2);
+                    Point2 end = current.matrix.Transform(x3, y3);
                     Point2 start = current.matrix.Transform(currentX, currentY);
-                    currentPath.n1D20(start.X, start.Y, x1, y1, x2, y2, x3, y3);
+                    currentPath.n1D20(start.X, start.Y, c1.X, c1.Y, c2.X, c2.Y, end.X, end.Y);
                     break;
             }
             base.CurveTo(x1, y1, x2, y2, x3, y3);
