@@ -41,9 +41,13 @@ namespace Dalronia.Collections
 		}
 
 		public StringKeyDictionary(IDictionary<string, T> d)
-			: base(d)
+			: base(d.Count)
 		{
 			_caseSensitive = true;
+			foreach (KeyValuePair<string, T> pair in d)
+			{
+				Add(pair.Key, pair.Value);
+			}
 		}
 
 		/// <summary>
@@ -701,6 +705,9 @@ namespace Dalronia.Collections
 
 		bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item)
 		{
+			TValue value;
+			if (!this.TryGetValue(item.Key, out value) || !object.Equals(value, item.Value))
+				return false;
 			return this.Remove(item.Key);
 		}
 
@@ -994,7 +1001,7 @@ namespace Dalronia.Collections
 			{
 				for (int cnt = 0; cnt < collection.UsedEntries; cnt++)
 				{
-					if (collection.Entries[cnt].HashCode >= 0 && collection.Entries[cnt].value.Equals(item))
+					if (collection.Entries[cnt].HashCode >= 0 && EqualityComparer<TValue>.Default.Equals(collection.Entries[cnt].value, item))
 					{
 						return true;
 					}
