@@ -206,9 +206,9 @@ namespace Dalronia.Collections
                 {
                     // Each dimension at or past its bound grows to twice the requested index. For
                     // example, writing [5, 0] into a 2x2 array gives 10 rows and 2 columns. Index
-                    // 0 doubles to 0, so it cannot grow a dimension whose size is 0.
-                    Grow(rowValid ? RowCount : row << 1,
-                        columnValid ? Columns : column << 1);
+                    // 0 grows to one more than the index, so a dimension of size 0 can still grow.
+                    Grow(rowValid ? RowCount : Math.Max(row << 1, row + 1),
+                        columnValid ? Columns : Math.Max(column << 1, column + 1));
                 }
                 array[row, column] = value;
             }
