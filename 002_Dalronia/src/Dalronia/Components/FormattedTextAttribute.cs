@@ -36,9 +36,9 @@ namespace Dalronia.Components
 			string[] array = new string[this.level + 1];
 			for (int i = 0; i < this.level + 1; i++)
 			{
-				// Counters are zero-based, hence the + 1. Every level is rendered with the current
-				// level's n311E, and a null n311E leaves all entries empty.
-				array[i] = ((this.listStyle[this.level].n311E != null) ? this.listStyle[this.level].n311E.GetString(this.counters[i] + 1) : "");
+				// Counters are zero-based, hence the + 1. Every level is rendered with its own
+				// n311E, and a missing level or null n311E leaves that entry empty.
+				array[i] = ((this.listStyle[i] != null && this.listStyle[i].n311E != null) ? this.listStyle[i].n311E.GetString(this.counters[i] + 1) : "");
 			}
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			int j = 0;
