@@ -176,13 +176,14 @@ namespace Dalronia.Controls.Configuration
                 }
                 catch (Exception ex)
                 {
-                    // On a failed load the error is shown, but the combo box and grid are still
-                    // switched to the chosen path.
+                    // On a failed load the error is shown and the combo box and grid keep their
+                    // previous path and values.
                     MessageBox.Show(
                         ex.Message,
                         "Error",
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
+                    return;
                 }
 
                 // Update file path in combo box.
