@@ -332,7 +332,7 @@ namespace Dalronia.Core.Formatting.Fields
             {
                 if (child.Name.LocalName.Id == 1378)
                 {
-                    TextNode textNode = child.Children[0] as TextNode;
+                    TextNode textNode = child.Children.Count > 0 ? child.Children[0] as TextNode : null;
                     if (textNode != null)
                     {
                         textNode.Flags |= flags;
