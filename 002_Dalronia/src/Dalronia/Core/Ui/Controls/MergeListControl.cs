@@ -790,9 +790,9 @@ namespace Dalronia.Core.Ui.Controls
 
             foreach (ListViewItem lstViewSelectedItem in listViewMergeList.SelectedItems)
             {
-                // Only the Text is cleared. Tag keeps the old stylesheet path, and MergeItems
-                // reads Tag.
+                // Both the Text and the Tag are cleared, because MergeItems reads Tag.
                 lstViewSelectedItem.SubItems[listViewMergeList.Columns.Count - 1].Text = string.Empty;
+                lstViewSelectedItem.SubItems[listViewMergeList.Columns.Count - 1].Tag = null;
             }
 
             UpdateControls();
@@ -807,6 +807,8 @@ namespace Dalronia.Core.Ui.Controls
 
         void ChangeDocumentFormat_Click(object sender, EventArgs e)
         {
+            if (sender == menuItemChangeDocumentFormat) return;
+
             ClearSortIcons();
 
             UncheckFormatMenus();
@@ -931,7 +933,8 @@ namespace Dalronia.Core.Ui.Controls
                 // scroll down when dragging over:
                 if ((rect.Bottom - point.Y < listViewMergeList.Items[0].Bounds.Height * 1))
                 {
-                    listViewMergeList.TopItem = listViewMergeList.Items[listViewMergeList.TopItem.Index + 1];
+                    if (listViewMergeList.TopItem.Index + 1 < listViewMergeList.Items.Count)
+                        listViewMergeList.TopItem = listViewMergeList.Items[listViewMergeList.TopItem.Index + 1];
 
                     // scroll up when dragging over:
                 }
