@@ -22,7 +22,7 @@ namespace Dalronia
         private const char HighSurrogateStart = '\ud800';
         private const char PrivateHighSurrogateStart = '\udb80';
         private const char HighSurrogateEnd = '\udbff';
-        private const int SurrogateOffset = 0x360dc00;
+        private const int SurrogateOffset = 0x35fdc00;
         private const int LeadOffset = 0xd7c0;
         public const double BezierCircleFactor = 0.552;
         private static readonly Dictionary<NamedColor, string> ColorSpaceNames;
