@@ -274,13 +274,14 @@ namespace Dalronia.Diagrams.Shapes.Attributes
         }
 
         /// <summary>
-        /// Only Named values write text; preset codes write nothing.
+        /// Named values and preset codes both write their key text.
         /// </summary>
         public override void ToString(TextBuilder sb)
         {
             switch (code)
             {
                 case (Named):
+                default:
                     sb.Append(lookupKey);
                     break;
             }
