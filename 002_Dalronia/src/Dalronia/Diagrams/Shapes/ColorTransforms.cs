@@ -64,9 +64,9 @@ namespace Dalronia.Diagrams.Shapes {
 										new Pixel[] { y }, 0, Format32bppArgb.Instance,
 										new Pixel[] { yHsb }, 0, HslFormat.Instance, 1
 									);
-									// The offset is cast to uint before the add, so a negative
-									// offset wraps to a large value and then clamps to RedBits.
-									yHsb.Component1 = (uint)Math.Max(0, Math.Min(yHsb.Component1 + (uint)angle, HslFormat.Instance.RedBits));
+									// The offset is added as a signed value, and the sum is then
+									// clamped to 0..RedBits.
+									yHsb.Component1 = (uint)Math.Max(0, Math.Min(yHsb.Component1 + (long)angle, HslFormat.Instance.RedBits));
 									HslConverter.Instance.DecodeToArgb(
 										new Pixel[] { yHsb }, 0, HslFormat.Instance,
 										new Pixel[] { y }, 0, Format32bppArgb.Instance, 1
@@ -104,7 +104,7 @@ namespace Dalronia.Diagrams.Shapes {
 										new Pixel[] { y }, 0, Format32bppArgb.Instance,
 										new Pixel[] { yHsb }, 0, HslFormat.Instance, 1
 									);
-									yHsb.Component3 = (uint)Math.Max(0, Math.Min(yHsb.Component3 + (uint)angle, HslFormat.Instance.BlueBits));
+									yHsb.Component3 = (uint)Math.Max(0, Math.Min(yHsb.Component3 + (long)angle, HslFormat.Instance.BlueBits));
 									HslConverter.Instance.DecodeToArgb(
 										new Pixel[] { yHsb }, 0, HslFormat.Instance,
 										new Pixel[] { y }, 0, Format32bppArgb.Instance, 1
@@ -140,7 +140,7 @@ namespace Dalronia.Diagrams.Shapes {
 										new Pixel[] { y }, 0, Format32bppArgb.Instance,
 										new Pixel[] { yHsb }, 0, HslFormat.Instance, 1
 									);
-									yHsb.Component2 = (uint)Math.Max(0, Math.Min(yHsb.Component2 + (uint)angle, HslFormat.Instance.GreenBits));
+									yHsb.Component2 = (uint)Math.Max(0, Math.Min(yHsb.Component2 + (long)angle, HslFormat.Instance.GreenBits));
 									HslConverter.Instance.DecodeToArgb(
 										new Pixel[] { yHsb }, 0, HslFormat.Instance,
 										new Pixel[] { y }, 0, Format32bppArgb.Instance, 1
