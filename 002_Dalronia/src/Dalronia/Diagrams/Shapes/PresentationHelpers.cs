@@ -17,10 +17,13 @@ namespace Dalronia.Diagrams.Shapes {
 	internal class PresentationHelpers {
 		public static SizeF MeasureText(string text, string fontName, float fontSize) {
 			// Measuring needs a Graphics object, so a 1x1 bitmap provides one.
-			Bitmap b = new Bitmap(1, 1);
-			Graphics g = Graphics.FromImage(b);
-			g.TextRenderingHint = TextRenderingHint.AntiAlias;
-			SizeF size = g.MeasureString(text, new Font(fontName, fontSize));
+			SizeF size;
+			using(Bitmap b = new Bitmap(1, 1))
+			using(Graphics g = Graphics.FromImage(b))
+			using(Font font = new Font(fontName, fontSize)) {
+				g.TextRenderingHint = TextRenderingHint.AntiAlias;
+				size = g.MeasureString(text, font);
+			}
 			// Measured sizes are scaled to 65 percent.
 			size.Width *= 0.65f;
 			size.Height *= 0.65f;
