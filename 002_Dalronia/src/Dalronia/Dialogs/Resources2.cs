@@ -228,6 +228,7 @@ namespace Dalronia.Dialogs
             // Prunes first, so a file deleted since the last run never shows in the menu.
             RemoveNonExistingRecents(listType);
             toolStripMenuItem.DropDownItems.Clear();
+            toolStripMenuItem.Enabled = true;
 
 
             var list = GetRecentList(listType);
