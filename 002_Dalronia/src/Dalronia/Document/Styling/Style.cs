@@ -29,6 +29,7 @@ namespace Dalronia.Document.Styling
         List<Style> ancestors;
         Dictionary<int, Style> variants;
         bool resolved = false;
+        bool resolving = false;
         List<Style> inheritanceChain;
         #endregion
 
@@ -56,6 +57,9 @@ namespace Dalronia.Document.Styling
         /// </summary>
         public void Resolve()
         {
+            if (resolving)
+                return;
+            resolving = true;
             ancestors = new List<Style>();
             inheritanceChain = new List<Style>();
             resolved = true;
@@ -153,6 +157,7 @@ namespace Dalronia.Document.Styling
             ancestors.Clear();
             ancestors.AddRange(sortStyles1);
             ancestors.AddRange(noInherEls);
+            resolving = false;
         }
 
         public override string ToString()
