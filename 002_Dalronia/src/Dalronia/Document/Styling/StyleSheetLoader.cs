@@ -411,7 +411,7 @@ namespace Dalronia.Document.Styling
 						ReadBorderSet(child, style, resetNone);
 						break;
 					case 1386:
-						style.Set<double>(Keys.Ascent, child.GetLength(m_Names.Measure) / 144d);
+						style.Set<double>(Keys.Ascent, child.GetLength(m_Names.Measure) / 20d);
 						break;
 					case 1401:
 						style.Set<MeasureAttribute>(Keys.SourceAttribute, ReadMeasure(child));
@@ -1078,7 +1078,7 @@ namespace Dalronia.Document.Styling
 				case 8:
 					return new ColorValue(SRgbColorSpace.Instance, new double[] { 0.5, 0, 0 });
 				case 11:
-					return new ColorValue(SRgbColorSpace.Instance, new double[] { 0.25, 0.25, 0.25 });
+					return new ColorValue(SRgbColorSpace.Instance, new double[] { 0.75, 0.75, 0.75 });
 				case 5:
 					return new ColorValue(SRgbColorSpace.Instance, new double[] { 0.5, 0.5, 0.5 });
 				case 6:
