@@ -387,7 +387,7 @@ namespace Dalronia.Drawing.Codes
             Reader.ReadInt16();
             Reader.ReadInt16();
 
-            Reader.ReadBytes((int)(recordSize * 2 - Reader.BaseStream.Length));
+            Reader.ReadBytes(recordEnd - Reader.Position);
         }
 
         private void OnChord()
@@ -456,12 +456,7 @@ namespace Dalronia.Drawing.Codes
 
         private void OnSetLayout()
         {
-            Reader.ReadInt16();
-            Reader.ReadInt16();
-            Reader.ReadInt16();
-
-            Reader.ReadInt16();
-            objects.Add(new object());
+            Reader.ReadUInt32(); // Layout
         }
 
         private void OnCreateRegion()
@@ -496,13 +491,13 @@ namespace Dalronia.Drawing.Codes
             if (blnInMetaFileFormat)
                 return;
 
-            Reader.ReadBytes((int)(recordSize * 2 - Reader.BaseStream.Length));
+            Reader.ReadBytes(recordEnd - Reader.Position);
         }
 
         private void OnDibCreatePatternBrush()
         {
             Reader.ReadInt32();
-            Reader.ReadBytes((int)(recordSize * 2 - Reader.BaseStream.Length));
+            Reader.ReadBytes(recordEnd - Reader.Position);
             objects.Add(new object());
         }
 
@@ -517,7 +512,7 @@ namespace Dalronia.Drawing.Codes
             Reader.ReadInt16();
             Reader.ReadInt16();
             Reader.ReadInt16();
-            Reader.ReadBytes((int)(recordSize * 2 - Reader.BaseStream.Length));
+            Reader.ReadBytes(recordEnd - Reader.Position);
         }
 
         private void OnEllipse()
@@ -527,7 +522,7 @@ namespace Dalronia.Drawing.Codes
             int bottom = Reader.ReadInt16();
             int right = Reader.ReadInt16();
             Canvas.Ellipse(ToScreenX((right + left) / 2), ToScreenY((top + bottom) / 2),
-                ToScreenX(Math.Abs(right - left) / 2), ToScreenY(Math.Abs(top - bottom) / 2));
+                ToLength(Math.Abs(right - left) / 2), ToLength(Math.Abs(top - bottom) / 2));
             Canvas.FillAndStrokePath();
         }
 
@@ -822,7 +817,9 @@ namespace Dalronia.Drawing.Codes
         private void OnSelectObject()
         {
             int nIndex = (int)Reader.ReadUInt16() & 0xFFFF;
-            (objects[nIndex] as Selectable).Activate();
+            Selectable selectable = objects[nIndex] as Selectable;
+            if (selectable != null)
+                selectable.Activate();
         }
 
         private void OnSelectPalette()
@@ -856,7 +853,7 @@ namespace Dalronia.Drawing.Codes
             Reader.ReadInt16();
             Reader.ReadInt16();
             Reader.ReadInt16();
-            Reader.ReadBytes((int)(recordSize * 2 - Reader.BaseStream.Length));
+            Reader.ReadBytes(recordEnd - Reader.Position);
         }
 
         private void OnSetMapMode()
@@ -982,7 +979,7 @@ namespace Dalronia.Drawing.Codes
             Reader.ReadInt16();
             Reader.ReadInt16();
             Reader.ReadInt16();
-            Reader.ReadBytes((int)(recordSize * 2 - Reader.BaseStream.Length));
+            Reader.ReadBytes(recordEnd - Reader.Position);
         }
 
         private void OnStretchDib()
@@ -997,7 +994,7 @@ namespace Dalronia.Drawing.Codes
             Reader.ReadInt16();
             Reader.ReadInt16();
             Reader.ReadInt16();
-            Reader.ReadBytes((int)(recordSize * 2 - Reader.BaseStream.Length));
+            Reader.ReadBytes(recordEnd - Reader.Position);
         }
 
         private void OnTextOut()
@@ -1024,7 +1021,7 @@ namespace Dalronia.Drawing.Codes
 
             tt.Build(0, false, Canvas.Context.Resources.n1F6F);
 
-            Canvas.DrawText(new TextRange(start, end), ToLength(nX), ToLength(nY) - font.FontSize, Justification.Justified);
+            Canvas.DrawText(new TextRange(start, end), ToScreenX(nX), ToScreenY(nY) - font.FontSize, Justification.Justified);
             Canvas.RestoreTo(brush);
         }
 
