@@ -130,9 +130,8 @@ namespace Dalronia.Drawing.Colors
         public override bool Equals(ColorSpace other)
         {
             TileBrushColor otherTile = other as TileBrushColor;
-            // The visual is compared by reference and the transform is ignored, so tiles that
-            // differ only in transform are treated as equal.
-            return otherTile != null && (ReferenceEquals(visual, otherTile.visual) && bounds.Equals(otherTile.bounds) && mode == otherTile.mode);
+            // The visual is compared by reference and the transform by value.
+            return otherTile != null && (ReferenceEquals(visual, otherTile.visual) && bounds.Equals(otherTile.bounds) && mode == otherTile.mode && object.Equals(transform, otherTile.transform));
         }
 
         public override int GetHashCode()
