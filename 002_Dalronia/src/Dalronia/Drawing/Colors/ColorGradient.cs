@@ -559,7 +559,7 @@ namespace Dalronia.Drawing.Colors
                 // Two stops landing on the same offset, as at a period boundary, merge into a
                 // single stop with a hard edge.
                 if (current != null && current.Offset == offset) {
-                  current.EndColor = stop.EndColor;
+                  current.EndColor = _mapper(stop.EndColor);
                 } else {
                   current = new ColorStop(offset, _mapper(stop.StartColor), _mapper(stop.EndColor));
                   _stops.Add(current);
@@ -601,7 +601,7 @@ namespace Dalronia.Drawing.Colors
                     _stops.Add(current);
                   }
                   if (current != null && current.Offset == offset) {
-                    current.EndColor = stop.EndColor;
+                    current.EndColor = _mapper(stop.EndColor);
                   } else {
                     current = new ColorStop(offset, _mapper(stop.StartColor), _mapper(stop.EndColor));
                     _stops.Add(current);
@@ -628,7 +628,7 @@ namespace Dalronia.Drawing.Colors
                     _stops.Add(current);
                   }
                   if (current != null && current.Offset == offset) {
-                    current.EndColor = stop.EndColor;
+                    current.EndColor = _mapper(stop.StartColor);
                   } else {
                     current = new ColorStop(offset, _mapper(stop.EndColor), _mapper(stop.StartColor));
                     _stops.Add(current);
