@@ -513,7 +513,7 @@ namespace Dalronia.Drawing.Commands
         {
             Reader.ReadInt32();
             Reader.ReadBytes((int)(recordEnd - Reader.BaseStream.Position));
-            objects.Add(new object());
+            objects.Add(new Selectable());
         }
 
 
