@@ -18,6 +18,7 @@ namespace Dalronia.Drawing.Fonts
     internal class FontCache : IDisposable
     {
         readonly PrivateFontCollection fontCollection = new PrivateFontCollection();
+        private readonly List<IntPtr> fontMemory = new List<IntPtr>();
         private readonly Dictionary<Dalronia.Fonts.Font, FontFamily> families = new Dictionary<Dalronia.Fonts.Font, FontFamily>();
 
         private FontFamily this[Dalronia.Fonts.Font font]
@@ -44,8 +45,8 @@ namespace Dalronia.Drawing.Fonts
                             IntPtr memory = Marshal.AllocHGlobal(length);
                             Marshal.Copy(buffer.GetBuffer(), 0, memory, length);
                             fontCollection.AddMemoryFont(memory, length);
-                            // The memory is freed right after AddMemoryFont returns.
-                            Marshal.FreeHGlobal(memory);
+                            // The memory is kept until Dispose, since the collection still uses it.
+                            fontMemory.Add(memory);
                             if (font.Source.CloseAfterRead)
                                 stream.Close();
                         }
@@ -59,7 +60,7 @@ namespace Dalronia.Drawing.Fonts
                         IntPtr convertedMemory = Marshal.AllocHGlobal(convertedLength);
                         Marshal.Copy(converted.GetBuffer(), 0, convertedMemory, convertedLength);
                         fontCollection.AddMemoryFont(convertedMemory, convertedLength);
-                        Marshal.FreeHGlobal(convertedMemory);
+                        fontMemory.Add(convertedMemory);
                         break;
                     }
 
@@ -101,9 +102,9 @@ namespace Dalronia.Drawing.Fonts
                 System.Drawing.FontStyle fontStyle = System.Drawing.FontStyle.Regular;
                 if ((style.Font.Style & FontStyle.Italic) != 0)
                     fontStyle = System.Drawing.FontStyle.Italic;
-                // Bold replaces italic, so a bold italic font is created as bold only.
+                // Bold is combined with italic, so a bold italic font keeps both styles.
                 if (style.Font.Weight >= 600)
-                    fontStyle = System.Drawing.FontStyle.Bold;
+                    fontStyle |= System.Drawing.FontStyle.Bold;
                 FontFamily family = this[style.Font];
 
                 {
@@ -135,6 +136,9 @@ namespace Dalronia.Drawing.Fonts
             foreach (FontFamily value in families.Values)
                 value.Dispose();
             fontCollection.Dispose();
+            foreach (IntPtr memory in fontMemory)
+                Marshal.FreeHGlobal(memory);
+            fontMemory.Clear();
         }
     }
 }
