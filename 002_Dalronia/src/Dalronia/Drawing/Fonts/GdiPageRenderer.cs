@@ -83,7 +83,7 @@ namespace Dalronia.Drawing.Fonts
 				tempPen.Dispose();
 				tempPenInPathGraphics = false;
 			}
-			if (text.Fill != null)
+			if (text.Fill != null && blackBrush != Brushes.Black)
 				blackBrush.Dispose();
 		}
 
@@ -115,7 +115,7 @@ namespace Dalronia.Drawing.Fonts
 					Canvas.FillPath(blackBrush, gp);
 				Canvas.DrawPath(tempPen, gp);
 			}
-			else
+			else if (blackBrush != null)
 				Canvas.DrawString(style.Text.ToString(), font, blackBrush, (float)leftBottom.X, (float)leftBottom.Y - height, StringFormat.GenericTypographic);
 
 			if (state != null)
@@ -214,13 +214,13 @@ namespace Dalronia.Drawing.Fonts
 			switch (stroke.LineCap)
 			{
 				case LineCap2.Butt:
-					pen.EndCap = pen.StartCap = LineCap.Custom;
+					pen.EndCap = pen.StartCap = LineCap.Flat;
 					break;
 				case LineCap2.Round:
 					pen.EndCap = pen.StartCap = LineCap.Round;
 					break;
 				case LineCap2.Square:
-					pen.EndCap = pen.StartCap = LineCap.Round;
+					pen.EndCap = pen.StartCap = LineCap.Square;
 					break;
 			}
 
@@ -457,7 +457,7 @@ namespace Dalronia.Drawing.Fonts
 					dpi = 72;
 				// Pixel size is points times dpi over 72. A 612 point page at 144 dpi is 1224
 				// pixels. GIF is always rendered at 72 dpi.
-				bitmap = new System.Drawing.Bitmap((int)(page.BBox.Width * dpi / 72 * Scale), (int)(page.BBox.Height * dpi / 72));
+				bitmap = new System.Drawing.Bitmap((int)(page.BBox.Width * dpi / 72 * Scale), (int)(page.BBox.Height * dpi / 72 * Scale));
 				bitmap.SetResolution((float)dpi, (float)dpi);
 				using (Canvas = System.Drawing.Graphics.FromImage(bitmap))
 				{
