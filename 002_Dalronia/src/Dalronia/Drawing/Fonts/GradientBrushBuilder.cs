@@ -122,7 +122,7 @@ namespace Dalronia.Drawing.Fonts {
 				System.Drawing.Drawing2D.PathData data = path.PathData;
 				for (int i = 0; i < path.PathPoints.Length; i++) {
 					Point2D point = new Point2D(data.Points[i].X, data.Points[i].Y);
-					combined.Transform(point);
+					point = combined.Transform(point);
 					data.Points[i] = new System.Drawing.PointF((float) point.X, (float) point.Y);
 				}
 
@@ -136,7 +136,9 @@ namespace Dalronia.Drawing.Fonts {
 				combined.Transform(new Point2D(function.LowerBound.X + function.UpperBound.Y - function.LowerBound.Y, function.LowerBound.Y - (function.UpperBound.X - function.LowerBound.X)));
 				ColorBlend colorBlend = BuildColorBlend(function.MergeStops(), false);
 				System.Drawing.Drawing2D.LinearGradientBrush brush = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.PointF((float) start.X, (float) start.Y), new System.Drawing.PointF((float) end.X, (float) end.Y), colorBlend.Colors[0], colorBlend.Colors[colorBlend.Colors.Length - 1]);
-				if (colorBlend.Colors.Length > 2) {
+				if (colorBlend.Colors.Length > 2 && blend == null) {
+					brush.InterpolationColors = colorBlend;
+				} else if (colorBlend.Colors.Length > 2) {
 					System.Drawing.Color[] resampledColors = new System.Drawing.Color[blend.Factors.Length];
 					int count = 0;
 					float[] resampledPositions = new float[blend.Factors.Length];
