@@ -202,7 +202,7 @@ namespace Dalronia.Drawing.Fonts
 		}
 
 		/// <summary>
-		/// Thresholds each pixel on the sum of three bytes after the first in each 4-byte pixel.
+		/// Thresholds each pixel on the sum of the first three bytes (blue, green, red) in each 4-byte pixel.
 		/// Sums above 500 (out of 765) become set bits. For example, 200+180+150=530 gives a set
 		/// bit.
 		/// </summary>
@@ -263,7 +263,7 @@ namespace Dalronia.Drawing.Fonts
 				bit = 128;
 				for (int x = 0; x < width; x++) 
 				{					
-					tmpColor = pixelsImage[position_source + 1] + pixelsImage[position_source + 2] + pixelsImage[position_source + 3];
+					tmpColor = pixelsImage[position_source] + pixelsImage[position_source + 1] + pixelsImage[position_source + 2];
 
 					if (tmpColor > thresh) 
 					{
