@@ -12,12 +12,13 @@ namespace Dalronia.Drawing.Gradients
 {
     /// <summary>
     /// Turns embedded font data into GDI+ families and sized fonts, and caches both. Dispose
-    /// releases the fonts, then the families, then the collection.
+    /// releases the fonts, then the families, then the collection, then the font memory.
     /// </summary>
     internal class FontCache
        : IDisposable
     {
         private readonly PrivateFontCollection fontCache = new PrivateFontCollection();
+        private readonly List<IntPtr> fontMemory = new List<IntPtr>();
         private readonly Dictionary<Dalronia.Fonts.Font,
             FontFamily> families = new Dictionary<Dalronia.Fonts.Font,
                 FontFamily>();
@@ -83,7 +84,7 @@ namespace Dalronia.Drawing.Gradients
                                     // array.
                                     System.Runtime.InteropServices.Marshal.Copy(buffer.GetBuffer(), 0, memory, read);
                                     fontCache.AddMemoryFont(memory, read);
-                                    System.Runtime.InteropServices.Marshal.FreeHGlobal(memory);
+                                    this.fontMemory.Add(memory);
                                     // The source stream is closed only when the font source owns
                                     // it.
                                     if (font.Source2.OwnsStream)
@@ -101,7 +102,7 @@ namespace Dalronia.Drawing.Gradients
                                 System.IntPtr convertedMemory = System.Runtime.InteropServices.Marshal.AllocHGlobal(length);
                                 System.Runtime.InteropServices.Marshal.Copy(converted.GetBuffer(), 0, convertedMemory, length);
                                 fontCache.AddMemoryFont(convertedMemory, length);
-                                System.Runtime.InteropServices.Marshal.FreeHGlobal(convertedMemory);
+                                this.fontMemory.Add(convertedMemory);
                                 break;
                             }
                     }
@@ -158,6 +159,9 @@ namespace Dalronia.Drawing.Gradients
             foreach (var family in this.families.Values)
             { family.Dispose(); }
             this.fontCache.Dispose();
+            foreach (var memory in this.fontMemory)
+            { System.Runtime.InteropServices.Marshal.FreeHGlobal(memory); }
+            this.fontMemory.Clear();
         }
     }
 }
