@@ -64,11 +64,13 @@ namespace Dalronia.Drawing.Gradients {
 			// and image are disposed.
 			saveFlag = new EncoderParameter(saveEncoder, (long)EncoderValue.Flush);
 			encoderParams.Param[0] = saveFlag;
-			image.SaveAdd( encoderParams );
+			if ( image != null )
+				image.SaveAdd( encoderParams );
 
 			saveFlag.Dispose();
 			encoderParams.Dispose();
-			image.Dispose();
+			if ( image != null )
+				image.Dispose();
 		}
 
 		public void	Save(Stream stream, Log log, double weight) {
