@@ -19,7 +19,7 @@ namespace Dalronia.Drawing.Graphics
 		/// TIFF is matched in both byte orders, so two patterns are needed.
 		/// </summary>
 		public static readonly byte[] TiffLittleEndianSignature = { 73, 73, 42 };
-		public static readonly byte[] TiffBigEndianSignature = { 77, 77, 42 };
+		public static readonly byte[] TiffBigEndianSignature = { 77, 77, 0, 42 };
 		
 		public static readonly byte[] JpegSignature = { 255, 216, 255 };
 
