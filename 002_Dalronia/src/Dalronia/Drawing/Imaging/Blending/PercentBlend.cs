@@ -46,7 +46,7 @@ namespace Dalronia.Drawing.Imaging.Blending {
 
             if (targetFormat == argb) {
                 EnsureBuffers(1, length, ref buffers);
-                sourceFormat.Converter.DecodeToArgb(source, sourceIndex, argb, buffers[0], 0, argb, length);
+                sourceFormat.Converter.DecodeToArgb(source, sourceIndex, sourceFormat, buffers[0], 0, argb, length);
                 ArgbConverter.Instance.Threshold(buffers[0], 0, argb, target, targetIndex, length, m_Percent);
                 return;
             }
