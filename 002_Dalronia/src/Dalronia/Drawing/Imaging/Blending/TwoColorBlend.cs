@@ -38,7 +38,7 @@ namespace Dalronia.Drawing.Imaging.Blending {
 
             if (targetFormat == argb) {
                 EnsureBuffers(1, length, ref buffers);
-                sourceFormat.Converter.DecodeToArgb(source, sourceIndex, argb, buffers[0], 0, argb, length);
+                sourceFormat.Converter.DecodeToArgb(source, sourceIndex, sourceFormat, buffers[0], 0, argb, length);
                 ArgbConverter.Instance.ReplaceColor(buffers[0], 0, argb, target, targetIndex, length, m_FirstColor, m_SecondColor);
                 return;
             }
