@@ -23,11 +23,11 @@ namespace Dalronia.Drawing.Imaging.ColorSpaces
 			uint word = data[bitOffset >> 5];
 			if (bitOffset % 32 != 0)
 			{
-				pixel.Component1 = (word & LowWordMask);
+				pixel.Component1 = (word & HighWordMask) >> 16;
 			}
 			else
 			{
-				pixel.Component1 = (word & HighWordMask);
+				pixel.Component1 = (word & LowWordMask);
 			}
 			bitOffset += BitsPerPixel;
 		}
