@@ -39,9 +39,8 @@ namespace Dalronia.Drawing.Imaging.ColorSpaces
 				}
 				return;
 			}
-			// The divisor is the source RedBits times 100, so the scaled component is also divided
-			// by 100.
-			uint sourceMax = sourceFormat.RedBits * 100;
+			// The divisor is the source RedBits.
+			uint sourceMax = sourceFormat.RedBits;
 			int scaledIndex;
 			for (scaledIndex = sourceOffset; scaledIndex < end; scaledIndex++)
 			{
@@ -59,9 +58,8 @@ namespace Dalronia.Drawing.Imaging.ColorSpaces
 			bool sameRange = max == destinationFormat.MaxBitsPerChannel();
 			uint destinationAlphaMax = destinationFormat.ColorMask;
 			uint sourceAlphaMax = sourceFormat.ColorMask;
-			// end is measured from destinationOffset while the loop walks from sourceOffset. The
-			// two only line up when the offsets are equal.
-			int end = count + destinationOffset;
+			// end is measured from sourceOffset, where the loop starts.
+			int end = count + sourceOffset;
 			if (sameRange)
 			{
 				int index;
