@@ -33,7 +33,7 @@ namespace Dalronia.Drawing.Imaging.Effects
             else if (destinationFormat == fmt)
             {
                 EnsureBuffer(1, pixelCount, ref pixelbuffer);
-                sourceFormat.Transfer.ConvertScaled(source, off, fmt, pixelbuffer[0], 0, fmt, pixelCount);
+                sourceFormat.Transfer.ConvertScaled(source, off, sourceFormat, pixelbuffer[0], 0, fmt, pixelCount);
                 Dalronia.Drawing.Imaging.Formats.PixelTransformer.Instance.Sepia(pixelbuffer[0], 0, fmt, destination, destinationOffset, pixelCount);
             }
             else
