@@ -50,7 +50,7 @@ namespace Dalronia.Drawing.Imaging.Formats
                     Pixel inPx = inPixels[inIndex];
                     Pixel outPx = outPixels[outIndex];
                     // gray = (0.30 * R + 0.59 * G + 0.11 * B) * AlphaMax / Alpha
-                    outPx.Red = (uint)(
+                    outPx.Red = inPx.Alpha == 0 ? 0 : (uint)(
                         (
                             30 * inPx.Red +
                             59 * inPx.Green +
@@ -72,7 +72,7 @@ namespace Dalronia.Drawing.Imaging.Formats
                     {
                         Pixel inPx = inPixels[inIndex];
                         Pixel outPx = outPixels[outIndex];
-                        outPx.Red = (uint)(
+                        outPx.Red = inPx.Alpha == 0 ? 0 : (uint)(
                             (
                                 30 * inPx.Red +
                                 59 * inPx.Green +
@@ -91,7 +91,7 @@ namespace Dalronia.Drawing.Imaging.Formats
                         Pixel outPx = outPixels[outIndex];
                         // The channel maxima differ, so each channel is rescaled to outMax before
                         // it is weighted. The /100 comes before the alpha factor.
-                        outPx.Red =
+                        outPx.Red = inPx.Alpha == 0 ? 0 :
                             (uint)((
                                 30 * (inPx.Red * outMax / inCd.RedMax) +
                                 59 * (inPx.Green * outMax / inCd.GreenMax) +
@@ -131,7 +131,7 @@ namespace Dalronia.Drawing.Imaging.Formats
                     outPx.Red =
                         outPx.Green =
                         outPx.Blue =
-                            (uint)(inPx.Red * outPx.Alpha / outAlphaMax);
+                            outAlphaMax == 0 ? inPx.Red : (uint)(inPx.Red * outPx.Alpha / outAlphaMax);
                 }
             }
             else
@@ -195,9 +195,9 @@ namespace Dalronia.Drawing.Imaging.Formats
                     // Alpha must be computed first, since the three channel divisions below use
                     // the rescaled outPx.Alpha.
                     outPx.Alpha = inPx.Alpha * outAlphaMax / inAlphaMax;
-                    outPx.Red = inPx.Red * inAlphaMax / outPx.Alpha;
-                    outPx.Green = inPx.Green * inAlphaMax / outPx.Alpha;
-                    outPx.Blue = inPx.Blue * inAlphaMax / outPx.Alpha;
+                    outPx.Red = outPx.Alpha == 0 ? 0 : inPx.Red * inAlphaMax / outPx.Alpha;
+                    outPx.Green = outPx.Alpha == 0 ? 0 : inPx.Green * inAlphaMax / outPx.Alpha;
+                    outPx.Blue = outPx.Alpha == 0 ? 0 : inPx.Blue * inAlphaMax / outPx.Alpha;
                 }
             }
             else
@@ -210,12 +210,12 @@ namespace Dalronia.Drawing.Imaging.Formats
                     outPx.Alpha = inPx.Alpha * outAlphaMax / inAlphaMax;
                     // Numerator and denominator are each multiplied out before the one integer
                     // division, to limit rounding loss.
-                    outPx.Red = inPx.Red * inCd.RedMax * inAlphaMax /
-                        (outCd.RedMax * outPx.Alpha);
-                    outPx.Green = inPx.Green * inCd.GreenMax * inAlphaMax /
-                        (outCd.GreenMax * outPx.Alpha);
-                    outPx.Blue = inPx.Blue * inCd.BlueMax * inAlphaMax /
-                        (outCd.BlueMax * outPx.Alpha);
+                    outPx.Red = outPx.Alpha == 0 ? 0 : inPx.Red * outCd.RedMax * inAlphaMax /
+                        (inCd.RedMax * outPx.Alpha);
+                    outPx.Green = outPx.Alpha == 0 ? 0 : inPx.Green * outCd.GreenMax * inAlphaMax /
+                        (inCd.GreenMax * outPx.Alpha);
+                    outPx.Blue = outPx.Alpha == 0 ? 0 : inPx.Blue * outCd.BlueMax * inAlphaMax /
+                        (inCd.BlueMax * outPx.Alpha);
                 }
             }
         }
