@@ -332,7 +332,9 @@ namespace Dalronia.Drawing.Imaging.Formats
 				Pixel from = source[i];
 				Pixel to = target[j];
 
-				UInt32 luminance = Luminance(from.Red, from.Green, from.Blue);
+				UInt32 luminance = Luminance(from.Red * format.MaxComponent() / redMax,
+					from.Green * format.MaxComponent() / greenMax,
+					from.Blue * format.MaxComponent() / blueMax);
 
 				Boolean above = luminance > level;
 
@@ -344,8 +346,8 @@ namespace Dalronia.Drawing.Imaging.Formats
 		}
 
 		/// <summary>
-		/// Luminance is computed on raw channel values, then scaled from max into each channel's
-		/// range when ranges differ.
+		/// When ranges differ, channels are scaled to max before luminance is computed, and the
+		/// result is scaled from max into each channel's range.
 		/// </summary>
 		public void Grayscale(Pixel[] source, int sourceOffset, PixelConverter format, Pixel[] target, int targetOffset, int count)
 		{
@@ -376,7 +378,7 @@ namespace Dalronia.Drawing.Imaging.Formats
 			{
 				Pixel from = source[i];
 				Pixel to = target[j];
-				UInt32 gray = Luminance(from.Red, from.Green, from.Blue);
+				UInt32 gray = Luminance(from.Red * max / redMax, from.Green * max / greenMax, from.Blue * max / blueMax);
 				to.Red = gray * redMax / max;
 				to.Green = gray * greenMax / max;
 				to.Blue = gray * blueMax / max;
