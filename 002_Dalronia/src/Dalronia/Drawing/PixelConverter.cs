@@ -180,10 +180,12 @@ namespace Dalronia.Drawing
                     return System.Drawing.Imaging.PixelFormat.Format16bppRgb565;
                 if (format == Formats.Format24bppRgb.Instance)
                     return System.Drawing.Imaging.PixelFormat.Format24bppRgb;
+                if (format == Formats.Format32bppRgb.Instance)
+                    return System.Drawing.Imaging.PixelFormat.Format32bppRgb;
                 // This test matches Format32bppArgb before the check below it and maps it to
-                // Format32bppPArgb. The later Format32bppArgb branch is therefore never reached.
+                // Format32bppArgb. The later Format32bppArgb branch is therefore never reached.
                 if (format == Formats.Format32bppArgb.Instance)
-                    return System.Drawing.Imaging.PixelFormat.Format32bppPArgb;
+                    return System.Drawing.Imaging.PixelFormat.Format32bppArgb;
                 if (format == Formats.Format32bppPArgb.Instance)
                     return System.Drawing.Imaging.PixelFormat.Format32bppPArgb;
                 if (format == Formats.Format32bppArgb.Instance)
