@@ -16,8 +16,8 @@ namespace Dalronia.Drawing.PixelFormats.Conversion {
             // With the same transfer on both sides, the component values are copied unchanged.
             if (dstFormat.Transfer == srcFormat.Transfer) {
             	for (int i = 0; i < count; i++) {
-                	dstPixel = dst[i];
-		            srcPixel = src[i];
+                	dstPixel = dst[dstOffset + i];
+		            srcPixel = src[srcOffset + i];
 
 					dstPixel.Alpha = srcPixel.Alpha;
 					dstPixel.Red = srcPixel.Red;
@@ -32,8 +32,8 @@ namespace Dalronia.Drawing.PixelFormats.Conversion {
 			if (srcFormat.Transfer == ArgbPixelConverter.Instance || srcFormat.Transfer == PixelTransformer.Instance) {
 				if (dstFormat.Transfer == ArgbPixelConverter.Instance || dstFormat.Transfer == PixelTransformer.Instance) {
 					for (int i = 0; i < count; i++) {
-	                	dstPixel = dst[i];
-			            srcPixel = src[i];
+	                	dstPixel = dst[dstOffset + i];
+			            srcPixel = src[srcOffset + i];
 
 						// Each channel is rescaled by the ratio of the maxima, with integer
 						// truncation: Red 128 with a source max of 255 and a destination max of 31
