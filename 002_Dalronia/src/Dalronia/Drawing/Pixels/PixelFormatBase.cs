@@ -45,14 +45,13 @@ namespace Dalronia.Drawing.Pixels {
         /// Reads a block of scanlines from the buffer.
         /// </summary>
         /// <param name="source">Source buffer.</param>
-        /// <param name="start">Not used; every block is read from the beginning of the buffer.</param>
+        /// <param name="start">Reads values from buffer starting with the given index.</param>
         /// <param name="target">Target pixels.</param>
         public void ReadScanlines(uint[] source, int start, Pixel[] target, int targetIndex, int width, int height, int stride) {
-            // Row offsets go up by stride*8 each row, and position starts at 0 no matter what the
-            // start argument is.
+            // Row offsets go up by stride*8 each row, and position starts at the start argument.
             int rowLength = stride * 8;
             int pixelIndex = targetIndex;
-            int position = 0;
+            int position = start;
             for (int row = 0; row < height; row++) {
                 Read(source, position, target, pixelIndex, width);
                 position += rowLength;
@@ -64,12 +63,12 @@ namespace Dalronia.Drawing.Pixels {
         /// Writes a block of scanlines to the buffer.
         /// </summary>
         /// <param name="target">The buffer to be written.</param>
-        /// <param name="start">Not used; every block is written from the beginning of the buffer.</param>
+        /// <param name="start">The buffer is written starting with the given index.</param>
         /// <param name="source">Source pixels.</param>
         public void WriteScanlines(uint[] target, int start, Pixel[] source, int sourceIndex, int width, int height, int stride) {
             int rowLength = stride * 8;
             int pixelIndex = sourceIndex;
-            int position = 0;
+            int position = start;
             for (int row = 0; row < height; row++) {
                 Write(target, position, source, pixelIndex, width);
                 position += rowLength;
