@@ -20,12 +20,12 @@ namespace Dalronia.Drawing.Pixels.Processing
             // rescaling.
             if (dstFormat.Converter == srcFormat.Converter)
             {
-                // This path indexes from zero and ignores srcOffset and dstOffset, so it only
-                // matches callers that pass zero offsets.
+                // This path copies count pixels starting at srcOffset into the span starting at
+                // dstOffset.
                 for (int i = 0; i < count; i++)
                 {
-                    var d = dst[i];
-                    var s = src[i];
+                    var d = dst[dstOffset + i];
+                    var s = src[srcOffset + i];
                     d.Alpha = s.Alpha;
                     d.Component1 = s.Component1;
                     d.Component2 = s.Component2;
@@ -44,8 +44,8 @@ namespace Dalronia.Drawing.Pixels.Processing
                     {
                         for (int i = 0; i < count; i++)
                         {
-                            var d = dst[i];
-                            var s = src[i];
+                            var d = dst[dstOffset + i];
+                            var s = src[srcOffset + i];
                             // A source with no alpha (ColorMask 0) becomes fully opaque in the
                             // destination. For example, Rgb555 to Argb32 gives alpha 255.
                             d.Alpha = srcFormat.ColorMask == 0 ? dstFormat.ColorMask : s.Alpha * dstFormat.ColorMask / srcFormat.ColorMask;
