@@ -40,8 +40,8 @@ namespace Dalronia.Drawing.Shapes
 			ClipPath<ExpressionAttribute> a = new ClipPath<ExpressionAttribute>();
 
 			points = Attributes.Get(Dalronia.Xml.AttributeName.PolylinePoints) as Dalronia.Xml.Attributes.ListAttribute;
-            // With no points attribute, a single segment from (0, 0) to (10, 10) is drawn.
-            if (points == null)
+            // With no points attribute, or one with no items, a single segment from (0, 0) to (10, 10) is drawn.
+            if (points == null || points.Items.Count == 0)
             {
                 points = new Dalronia.Xml.Attributes.ListAttribute();
                 points.Items.Add(new PointAttribute(0, 0));
@@ -49,8 +49,7 @@ namespace Dalronia.Drawing.Shapes
             }
 
 			ClipPath<ExpressionAttribute> path = a;
-			// Every item must be a PointAttribute or the cast throws. A present but empty list has
-			// no first item to move to.
+			// Every item must be a PointAttribute or the cast throws.
 			PointAttribute point = (PointAttribute)points.Items[0];
 			path.MoveTo(point.X, point.Y);
 			// The path is not closed back to the first point.
