@@ -223,7 +223,7 @@ namespace Dalronia.Drawing.Text
 					currentRun.Glyphs.Add(character.n140D);
 					// Example: size 10, glyph width 0.5, advance 0.1, offsetX 2, tracking 1 gives
 					// (10*(0.5+0.1)+2)*1 = 8.
-					currentRun.RunWidth += (currentRun.FontSizes[0] * (character.n140D.Width(LayoutFrame.Default) + ((currentRun.Advances.Count > 0) ? currentRun.Advances[currentRun.Advances.Count - 1] : 0.0)) + properties.n22B8) * properties.n22BE;
+					currentRun.RunWidth += (currentRun.FontSizes[currentRun.FontSizes.Count - 1] * (character.n140D.Width(LayoutFrame.Default) + ((currentRun.Advances.Count > 0) ? currentRun.Advances[currentRun.Advances.Count - 1] : 0.0)) + properties.n22B8) * properties.n22BE;
 					if (character.n20BE == 32)
 					{
 						currentRun.RunWidth += properties.n22B5 * properties.n22BE;
@@ -240,7 +240,7 @@ namespace Dalronia.Drawing.Text
 							hyphenGlyph.n2416 = character.n140D.n04DB.GetSubsetIndex(hyphenCode);
 						}
 						currentRun.Glyphs.Add(hyphenGlyph);
-						currentRun.RunWidth += (currentRun.FontSizes[0] * hyphenGlyph.Width(LayoutFrame.Default) + properties.n22B8) * properties.n22BE;
+						currentRun.RunWidth += (currentRun.FontSizes[currentRun.FontSizes.Count - 1] * hyphenGlyph.Width(LayoutFrame.Default) + properties.n22B8) * properties.n22BE;
 					}
 				}
 			}
