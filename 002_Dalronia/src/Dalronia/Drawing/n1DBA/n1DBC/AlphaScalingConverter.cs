@@ -106,8 +106,8 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
 				{
 					Pixel pixel = pixels[i];
 					Pixel gray = grayPixels[j];
-					pixel.Component1 = pixel.Component2 = pixel.Component3 = gray.Component1 * scale / grayMax;
 					pixel.Alpha = gray.Alpha * pixelMask / grayMask;
+					pixel.Component1 = pixel.Component2 = pixel.Component3 = gray.Component1 * scale / grayMax * pixel.Alpha / pixelMask;
 				}
 
 				return;
@@ -117,10 +117,10 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
 			{
 				Pixel pixel = pixels[i];
 				Pixel gray = grayPixels[j];
-				pixel.Component1 = gray.Component1 * format.RedBits / grayMax;
-				pixel.Component2 = gray.Component1 * format.GreenBits / grayMax;
-				pixel.Component3 = gray.Component1 * format.BlueBits / grayMax;
 				pixel.Alpha = gray.Alpha * pixelMask / grayMask;
+				pixel.Component1 = gray.Component1 * format.RedBits / grayMax * pixel.Alpha / pixelMask;
+				pixel.Component2 = gray.Component1 * format.GreenBits / grayMax * pixel.Alpha / pixelMask;
+				pixel.Component3 = gray.Component1 * format.BlueBits / grayMax * pixel.Alpha / pixelMask;
 			}
 		}
 
@@ -191,9 +191,9 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
 					Pixel pixel = pixels[i];
 					Pixel argb = argbPixels[j];
 					pixel.Alpha = argb.Alpha * pixelMask / argbMask;
-					pixel.Component1 = argb.Component1 * format.RedBits * pixelMask / (argbFormat.RedBits * argbMask);
-					pixel.Component2 = argb.Component2 * format.GreenBits * pixelMask / (argbFormat.GreenBits * argbMask);
-					pixel.Component3 = argb.Component3 * format.BlueBits * pixelMask / (argbFormat.BlueBits * argbMask);
+					pixel.Component1 = argb.Component1 * format.RedBits * argb.Alpha / (argbFormat.RedBits * argbMask);
+					pixel.Component2 = argb.Component2 * format.GreenBits * argb.Alpha / (argbFormat.GreenBits * argbMask);
+					pixel.Component3 = argb.Component3 * format.BlueBits * argb.Alpha / (argbFormat.BlueBits * argbMask);
 				}
 			}
 		}
