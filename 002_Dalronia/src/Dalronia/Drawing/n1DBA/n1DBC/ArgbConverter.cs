@@ -301,7 +301,8 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
             var end = count + srcOffset;
             // percent is a share of the largest channel maximum. For example, 50 on 8 bits gives a
             // limit of 127.
-            var limit = (uint)(format.MaxBitsPerChannel() * percent / 100);
+            var base0 = format.MaxBitsPerChannel();
+            var limit = (uint)(base0 * percent / 100);
             var red = format.RedBits;
             var green = format.GreenBits;
             var blue = format.BlueBits;
@@ -330,7 +331,7 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
                     psr = src[i];
                     pdt = dst[j];
 
-                    var gray = GetLuminance(psr.Component1, psr.Component2, psr.Component3);
+                    var gray = GetLuminance(psr.Component1 * base0 / red, psr.Component2 * base0 / green, psr.Component3 * base0 / blue);
                     if (gray > limit)
                     {
                         pdt.Component1 = red;
@@ -377,7 +378,7 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
                     psr = src[i];
                     pdt = dst[j];
 
-                    var gray = GetLuminance(psr.Component1, psr.Component2, psr.Component3);
+                    var gray = GetLuminance(psr.Component1 * base0 / r, psr.Component2 * base0 / g, psr.Component3 * base0 / b);
                     // For 565, base0 is 63, so green keeps the full gray value while red and blue
                     // are scaled to 31.
                     pdt.Component1 = gray * r / base0;
@@ -497,7 +498,7 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
                 Pixel psr = src[i];
                 Pixel pdt = dst[j];
 
-                var gray = GetLuminance(psr.Component1, psr.Component2, psr.Component3);
+                var gray = GetLuminance(psr.Component1 * base0 / format.RedBits, psr.Component2 * base0 / format.GreenBits, psr.Component3 * base0 / format.BlueBits);
                 // Example on 8 bits: gray 255 gives the highlight and gray 0 gives the shadow.
                 pdt.Component1 = (gray * sr + (base0 - gray) * br) / base0;
                 pdt.Component2 = (gray * sg + (base0 - gray) * bg) / base0;
