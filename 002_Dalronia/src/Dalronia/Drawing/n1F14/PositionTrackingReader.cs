@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 using Dalronia.Fonts;
 using Dalronia.Fonts.n2154;
 
@@ -35,10 +36,10 @@ namespace Dalronia.Drawing.n1F14
 
         public override int Read(char[] buffer, int index, int count)
         {
-            // Each requested char is counted as two bytes whatever the reader's encoding, so with
-            // a single-byte encoding Position runs ahead of the stream.
-            position += count * 2;
-            return base.Read(buffer, index, count);
+            // The chars actually read are counted by their size in the reader's UTF-8 encoding.
+            int read = base.Read(buffer, index, count);
+            position += Encoding.UTF8.GetByteCount(buffer, index, read);
+            return read;
         }
 
         public override bool ReadBoolean()
