@@ -16,8 +16,8 @@ namespace Dalronia.Expressions
 
         /// <summary>
         /// A reference containing "!" is looked up in the named sheet of grid.Document. An unknown
-        /// sheet throws ArgumentException. Cells from another sheet are still parsed with the
-        /// calling grid.
+        /// sheet throws ArgumentException. Cells from another sheet are read and parsed with that
+        /// sheet.
         /// </summary>
         public ReferenceFormula(String reference,TableGrid grid,TableGrid.RangeShift shift, EvaluationContext context) {
             this.context = context;
@@ -29,7 +29,7 @@ namespace Dalronia.Expressions
                 TableGrid sheet = FindSheet(grid.Document, sheetName);
                 if (sheet != null)
                 {
-                    AddCells(sheet.GetRange(cellReference, shift), grid);
+                    AddCells(sheet.GetRange(cellReference, shift), sheet);
                     return;
                 }
                 throw new ArgumentException("Sheet " + sheetName + " is not found in the document.");
