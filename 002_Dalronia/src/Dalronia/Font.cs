@@ -315,8 +315,11 @@ namespace Dalronia
                             // Generic info for table-based fonts is built from the descriptor info
                             // in the OS/2 table. Other fonts keep an empty instance.
                             FontMetricsTable table = ((IFontContainer)this).Tables.GetTable(TableTag.OS2) as FontMetricsTable;
-                            FontDescriptorInfo info = table.DescriptorInfo;
-                            genericInfo = FontGenericInfo.Create(info, FontName, ItalicAngle);
+                            if (table != null)
+                            {
+                                FontDescriptorInfo info = table.DescriptorInfo;
+                                genericInfo = FontGenericInfo.Create(info, FontName, ItalicAngle);
+                            }
                         }
                     }
                     return genericInfo;
@@ -546,13 +549,14 @@ namespace Dalronia
 
             public static Font Create(URI source)
             {
+                Stream stream = null;
                 try
                 {
                     // A missing source yields null rather than an exception, and so does any
                     // failure during detection or construction.
                     if (!URI.Exists(source)) return null;
 
-                    Stream stream = source.OpenRead();
+                    stream = source.OpenRead();
                     byte[] what = new byte[17];
                     stream.Read(what, 0, 17);
                     // Rewind the 17 probed bytes so each font constructor reads the file from its
@@ -606,10 +610,14 @@ namespace Dalronia
                     // A leading '!' or '/' is taken as a plain-text Type 1 font.
                     if (what[0] == 33 || what[0] == 47)
                         return new Type1Font(stream, source);
+                    if (source.CloseStream)
+                        stream.Close();
                     return null;
                 }
                 catch (Exception)
                 {
+                    if (stream != null && source.CloseStream)
+                        stream.Close();
                 }
                 return null;
             }
