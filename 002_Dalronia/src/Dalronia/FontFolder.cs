@@ -74,13 +74,23 @@ namespace Dalronia
 					}
 				}
 
+				private void CopyEntries(String path, FontFolder target)
+				{
+					// Copies the entry stored under the plain path and every font of a collection file.
+					foreach (var entry in this.fonts)
+						if (entry.Key == path || entry.Key.StartsWith(path + CollectionIndexSeparator, StringComparison.Ordinal))
+							target.fonts.Add(entry.Key, entry.Value);
+				}
+
 				private static void SkipElement(XmlReader reader)
 				{
-					// An empty element has no children to skip, and Skip on it would also pass the
-					// following sibling.
-					if (!reader.IsEmptyElement)
-						reader.Skip();
-					reader.Read();
+					// An empty element has no children to skip, so the reader stays on the last node
+					// of what is skipped and the caller's next Read moves to the following sibling.
+					if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
+					{
+						var depth = reader.Depth;
+						while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth)) { }
+					}
 				}
 				#endregion
 
@@ -157,7 +167,6 @@ namespace Dalronia
 								ff.path = reader.Value;
 						} while (reader.MoveToNextAttribute());
 						reader.MoveToElement();
-						reader.Read();
 					}
 
 					if (ff.path == null || !Directory.Exists(ff.path))
@@ -175,7 +184,11 @@ namespace Dalronia
 								if (reader.LocalName == "font")
 								{
 									var font = FontKey.Create(reader, fileProvider, options);
-									if (font != null)
+									// The fonts of one collection file share its path, so their
+									// index keeps their keys apart, as in AddCollection.
+									if (font != null && font.sourceKind == 1)
+										ff.fonts.Add(font.n20F1.Path + CollectionIndexSeparator + font.FaceIndex.ToString(), font);
+									else if (font != null)
 										ff.AddFont(font);
 								} else SkipElement(reader);
 								break;
@@ -238,14 +251,29 @@ namespace Dalronia
 					if (this.path == SystemFontsPath)
 					{
 						var keys = InstalledFontFinder.GetInstalledFontFiles().Keys;
-						var fonts = new Dictionary<string, FontKey>();
+						var fonts = new FontFolder();
 						foreach (var key in keys)
 						{
 							if (File.GetLastWriteTime(key) < this.lastUpdate)
-								fonts.Add(key, this.fonts[key]);
+								CopyEntries(key, fonts);
 							else
 							{
-								fonts.Add(key, FontKey.Create(fileProvider.Create(key), options));
+								var file = fileProvider.Create(key);
+								if (FontSource.IsReadable(file))
+								{
+									if (Font.IsFontFile(file))
+									{
+										var fontDir = FontKey.Create(file, options);
+										if (fontDir != null)
+											fonts.AddFont(fontDir);
+									}
+									else if (Font.IsPfbFile(file))
+									{
+										var fontDirs = Font.ReadCollection(file, options);
+										if (fontDirs != null && fontDirs.Count != 0)
+											fonts.AddCollection(fontDirs);
+									}
+								}
 								changed = true;
 							}
 						}
@@ -253,7 +281,7 @@ namespace Dalronia
 						// was rewritten.
 						if (this.fonts.Count != fonts.Count) 
 							changed = true;
-						this.fonts = fonts;
+						this.fonts = fonts.fonts;
 						this.lastUpdate = DateTime.Now;
 						return;
 					}
@@ -278,26 +306,40 @@ namespace Dalronia
 						return;
 					}
 
-					var fts = new Dictionary<string, FontKey>();
+					var fts = new FontFolder();
 					foreach (var file in fileProvider.GetFiles(this.path))
 					{
 						if (String.IsNullOrEmpty(file.Path)) continue;
 
-						// Files older than the last scan keep their loaded entry, which must
-						// already be in the list or the lookup throws.
+						// Files older than the last scan keep their loaded entries, including every
+						// font of a collection file; files that held no font keep none.
 						if (file.LastWriteTime < lastUpdate)
 						{
-							fts.Add(file.Path, fonts[file.Path]);
+							CopyEntries(file.Path, fts);
 						}
 						else
 						{
-							fts.Add(file.Path, FontKey.Create(file, options));
+							if (FontSource.IsReadable(file))
+							{
+								if (Font.IsFontFile(file))
+								{
+									var fontDir = FontKey.Create(file, options);
+									if (fontDir != null)
+										fts.AddFont(fontDir);
+								}
+								else if (Font.IsPfbFile(file))
+								{
+									var fontDirs = Font.ReadCollection(file, options);
+									if (fontDirs != null && fontDirs.Count != 0)
+										fts.AddCollection(fontDirs);
+								}
+							}
 							changed = true;
 						}
 					}
 					if (this.fonts.Count != fts.Count) 
 						changed = true;
-					this.fonts = fts;
+					this.fonts = fts.fonts;
 					this.lastUpdate = DateTime.Now;
 				}
 
