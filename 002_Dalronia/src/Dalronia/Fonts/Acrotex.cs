@@ -334,7 +334,7 @@ namespace Dalronia.Fonts {
             stream.Seek(0, SeekOrigin.Begin);
             long streamLength = stream.Length;
             int position = 0;
-            int bufferSize = 0x10000;
+            int bufferSize = 0xFFFE;
             byte[] data = new byte[bufferSize];
             PsArray sfnts = new PsArray(false);
             while (position < streamLength) {
