@@ -40,15 +40,15 @@ c = this.stream.ReadByte();
 }
 if( toLineEnd )
 {
-// A whole-line token stops at CR only, so LF-only files keep reading past line ends.
-while( c != -1 && c != '\r' )
+// A whole-line token stops at CR or LF.
+while( c != -1 && c != '\r' && c != '\n' )
 {
 this.buffer.Append( (char)c );
 c = this.stream.ReadByte();
 }
 }
 else
-while( c != -1 && c != '\r' && (c != ' ' && c != '\t') )
+while( c != -1 && c != '\r' && c != '\n' && (c != ' ' && c != '\t') )
 {
 this.buffer.Append( (char)c );
 c = this.stream.ReadByte();
@@ -78,8 +78,8 @@ else
 c = this.stream.ReadByte();
 }
 // atLineEnd is set when an LF is crossed, which lets callers detect the end of a key's values.
-// Tabs are not skipped here.
-while( c != -1 && (c == ' ' || c == '\r' || c == '\n') )
+// Tabs are skipped as well.
+while( c != -1 && (c == ' ' || c == '\t' || c == '\r' || c == '\n') )
 {
 if( c == '\n' )
 {
@@ -174,9 +174,10 @@ if( c != '[' )
 {
 throw new Exception( "Incorrect Array" );
 }
+this.SkipWhitespace();
 string item;
 // The items are words separated by spaces. The array ends only at a standalone "]" token.
-while( ( item = this.ReadToken( false ) ) != "]" )
+while( !this.endOfFile && ( item = this.ReadToken( false ) ) != "]" )
 {
 items.Add( item );
 }
@@ -188,8 +189,8 @@ List<double> values = new List<double>();
 List<string> items = this.ReadStringArray();
 for( int i = 0; i < items.Count; i++ )
 {
-// This uses the current culture, unlike ReadDouble.
-values.Add( double.Parse( items[i] ) );
+// This uses the same number format as ReadDouble.
+values.Add( double.Parse( items[i], numberFormat ) );
 }
 return values;
 }
