@@ -23,7 +23,7 @@ namespace Dalronia.Fonts
             {
                 case 0:
                     for (int i = 0; i < 32; i++)
-                        deltas[i] = (int)BigEndianReader.ReadUInt16(stream);
+                        deltas[i] = (int)(short)BigEndianReader.ReadUInt16(stream);
                     break;
                 case 1:
                 case 2:
@@ -68,7 +68,7 @@ namespace Dalronia.Fonts
                     BigEndianWriter.WriteUInt16(stream, (uint)Format); // Format 0: Use lookup table with 32 deltas
                     BigEndianWriter.WriteUInt16(stream, (uint)DefaultBaseline); // Default baseline	
                     for (int i = 0; i < 32; i++) // Delta entry	
-                        BigEndianWriter.WriteUInt16(stream, (uint)deltas[i]);
+                        BigEndianWriter.WriteUInt16(stream, (uint)(ushort)deltas[i]);
                     break;
                 case 1:
                 case 2:
