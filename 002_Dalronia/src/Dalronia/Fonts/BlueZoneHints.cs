@@ -63,14 +63,14 @@ namespace Dalronia.Fonts
         void ExtractAscentDecsent()
         {
             if (blueValues != null && blueValues.Length >= 3)
-                capHeight = blueValues[2];
-            else
-                capHeight = 700;
-
-            if (blueValues != null && blueValues.Length >= 5)
-                xHeight = blueValues[4];
+                xHeight = blueValues[2];
             else
                 xHeight = 450;
+
+            if (blueValues != null && blueValues.Length >= 5)
+                capHeight = blueValues[4];
+            else
+                capHeight = 700;
 
             // Both edges are shifted by BlueShift; bbox Bottom feeds ascent and Top feeds descent.
             ascent = bbox.Bottom - BlueShift;
