@@ -56,6 +56,25 @@ namespace Dalronia.Fonts.Cache {
     private
         void RemoveFaceEntries(FontFace face) {
       NameKey nameKey = new NameKey(face.Name);
+      // Part values 1 and 2 also indexed the face under the other value's key; those entries
+      // are removed here as well.
+      if (!string.IsNullOrEmpty(face.Name)) {
+        NameKey crossKey = new NameKey(face.Name, false);
+        NameKey.StyleResolver normalizer = new NameKey.StyleResolver(crossKey);
+        if (!object.ReferenceEquals(crossKey.Parts, normalizer.Parts)) {
+          crossKey.Set(normalizer.Parts);
+        }
+        foreach (int part in crossKey.Parts) {
+          switch (part) {
+            case 1:
+              RemoveEntry(new NameKey(2), face);
+              break;
+            case 2:
+              RemoveEntry(new NameKey(1), face);
+              break;
+          }
+        }
+      }
       // Each nonzero bit mask picks a subset of the name parts, so a name of n parts was indexed
       // under 2^n - 1 keys; all of them are visited here.
       for (int count = 1 << nameKey.Count, mask = 1; mask < count;
@@ -74,6 +93,21 @@ namespace Dalronia.Fonts.Cache {
           if (found != -1) {
             list.RemoveAt(found);
           }
+        }
+      }
+    }
+
+    private void RemoveEntry(NameKey key, FontFace face) {
+      List < FontCandidate > list;
+      if (entries.TryGetValue(key, out list)) {
+        int found = -1;
+        for (int i = 0; i < list.Count; i++) {
+          if (list[i].Record.Equals(face)) {
+            found = i;
+          }
+        }
+        if (found != -1) {
+          list.RemoveAt(found);
         }
       }
     }
