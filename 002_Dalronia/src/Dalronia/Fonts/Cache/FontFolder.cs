@@ -56,17 +56,42 @@ namespace Dalronia.Fonts.Cache
             }
         }
 
+        private bool KeepCollection(string path, Dictionary<string, FontFace> target)
+        {
+            FontFace cached;
+            int index = 0;
+            while (fonts.TryGetValue(path + CollectionIndexPrefix + index, out cached))
+            {
+                target.Add(path + CollectionIndexPrefix + index, cached);
+                index++;
+            }
+            return index != 0;
+        }
+
+        private static bool LoadCollectionInto(URI uri, FontCache cache, Dictionary<string, FontFace> target)
+        {
+            List<FontFace> collection = FontFace.LoadCollection(uri, cache);
+            if (collection == null)
+            {
+                return false;
+            }
+            for (int index = 0; index < collection.Count; index++)
+            {
+                target.Add(collection[index].Location.Path + CollectionIndexPrefix + index, collection[index]);
+            }
+            return collection.Count != 0;
+        }
+
         /// <summary>
-        /// Skip moves past the whole element. The extra Read then steps one more node, so the
-        /// caller's next Read starts after that.
+        /// The reader is left on the last node of the skipped item, so the caller's next Read
+        /// moves to the node after it.
         /// </summary>
         private static void SkipNode(XmlReader reader)
         {
-            if (!reader.IsEmptyElement)
+            if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
             {
-                reader.Skip();
+                reader.ReadSubtree().Close();
             }
-            reader.Read();
         }
 
     
@@ -141,7 +166,7 @@ namespace Dalronia.Fonts.Cache
             ResourceResolver resolver, FontCache cache)
         {
             FontFolder holder = new FontFolder();
-            // Read advances past the start tag only when the element has attributes;
+            // The attributes are read and the reader returns to the start tag;
             // IsEmptyElement is checked after this point.
             if (reader.MoveToFirstAttribute())
             {
@@ -159,7 +184,6 @@ namespace Dalronia.Fonts.Cache
                 }
                 while (reader.MoveToNextAttribute());
                 reader.MoveToElement();
-                reader.Read();
             }
 
             // A folder with no path, or whose directory no longer exists, is dropped from the
@@ -174,6 +198,7 @@ namespace Dalronia.Fonts.Cache
             {
                 return holder;
             }
+            List<FontFace> saved = new List<FontFace>();
             while (reader.Read())
             {
                 switch (reader.NodeType)
@@ -181,10 +206,19 @@ namespace Dalronia.Fonts.Cache
                     case XmlNodeType.Element:
                         if (reader.LocalName == FontNameMap.Font)
                         {
-                            FontFace font = FontFace.Create(reader, resolver, cache);
+                            // FontFace.Create reads past the element when it has attributes and
+                            // stays on it otherwise; reading it through a subtree leaves the
+                            // reader on the element's last node in both cases, so the next Read
+                            // moves to its sibling.
+                            FontFace font;
+                            using (XmlReader element = reader.ReadSubtree())
+                            {
+                                element.Read();
+                                font = FontFace.Create(element, resolver, cache);
+                            }
                             if (font != null)
                             {
-                                holder.AddFont(font);
+                                saved.Add(font);
                             }
                         }
                         else
@@ -194,13 +228,44 @@ namespace Dalronia.Fonts.Cache
                         break;
                     case XmlNodeType.EndElement:
                         // The end tag of the folder ends parsing, and the reader is left on it.
+                        holder.AddSaved(saved);
                         return holder;
                     default:
                         SkipNode(reader);
                         break;
                 }
             }
+            holder.AddSaved(saved);
             return holder;
+        }
+
+        /// <summary>
+        /// Adds the faces read from a saved folder. The faces of one collection file share its
+        /// path, so they are keyed as AddCollection keys them, by their order in the file.
+        /// </summary>
+        private void AddSaved(List<FontFace> saved)
+        {
+            Dictionary<string, int> counts = new Dictionary<string, int>();
+            foreach (FontFace font in saved)
+            {
+                int count;
+                counts.TryGetValue(font.Location.Path ?? string.Empty, out count);
+                counts[font.Location.Path ?? string.Empty] = count + 1;
+            }
+            Dictionary<string, int> next = new Dictionary<string, int>();
+            foreach (FontFace font in saved)
+            {
+                string path = font.Location.Path ?? string.Empty;
+                if (counts[path] == 1 || path.Length == 0)
+                {
+                    AddFont(font);
+                    continue;
+                }
+                int index;
+                next.TryGetValue(path, out index);
+                next[path] = index + 1;
+                fonts.Add(path + CollectionIndexPrefix + index, font);
+            }
         }
 
 
@@ -261,16 +326,32 @@ namespace Dalronia.Fonts.Cache
                     new Dictionary<string, FontFace>();
                 foreach (string path in keys)
                 {
-                    // A cached face is kept when its file is older than the last refresh.
-                    // Otherwise the face is reloaded and marked as changed. Files that are gone
-                    // vanish, and the change in count flags this.
-                    if (File.GetLastWriteTime(path) < lastUpdate &&
-                        fonts.TryGetValue(path, out cached))
+                    // Cached faces, all faces of a collection file included, are kept when
+                    // their file is older than the last refresh. Otherwise the file is reloaded
+                    // and marked as changed. Files that are gone vanish, and the change in count
+                    // flags this.
+                    if (File.GetLastWriteTime(path) < lastUpdate)
                     {
-                        updated.Add(path, cached);
+                        if (fonts.TryGetValue(path, out cached))
+                        {
+                            updated.Add(path, cached);
+                            continue;
+                        }
+                        if (KeepCollection(path, updated))
+                        {
+                            continue;
+                        }
+                    }
+                    URI uri = resolver.Create(path);
+                    if (FontFace.IsFontCollection(uri))
+                    {
+                        if (LoadCollectionInto(uri, cache, updated))
+                        {
+                            changed = true;
+                        }
                         continue;
                     }
-                    FontFace face = FontFace.Create(resolver.Create(path), cache);
+                    FontFace face = FontFace.Create(uri, cache);
                     if (face != null)
                     {
                         updated.Add(path, face);
@@ -312,10 +393,24 @@ namespace Dalronia.Fonts.Cache
                 {
                     continue;
                 }
-                if (path.LastWriteTime < lastUpdate &&
-                    fonts.TryGetValue(path.Path, out cached))
+                if (path.LastWriteTime < lastUpdate)
                 {
-                    refreshed.Add(path.Path, cached);
+                    if (fonts.TryGetValue(path.Path, out cached))
+                    {
+                        refreshed.Add(path.Path, cached);
+                        continue;
+                    }
+                    if (KeepCollection(path.Path, refreshed))
+                    {
+                        continue;
+                    }
+                }
+                if (FontFace.IsFontCollection(path))
+                {
+                    if (LoadCollectionInto(path, cache, refreshed))
+                    {
+                        changed = true;
+                    }
                     continue;
                 }
                 FontFace face = FontFace.Create(path, cache);
