@@ -30,13 +30,12 @@ namespace Dalronia.Fonts.Callbacks
 
         bool Accepts(Font font, bool skipGlyphCheck, int codePoint)
         {
-            if (this.Filter != null && !this.Filter(font))
+            // A null font is rejected before the filter runs, so no filter is given one.
+            if (font == null)
             {
                 return false;
             }
-            // The filter runs before this null check, so a filter given a null font must not
-            // dereference it.
-            if (font == null)
+            if (this.Filter != null && !this.Filter(font))
             {
                 return false;
             }
@@ -89,8 +88,9 @@ namespace Dalronia.Fonts.Callbacks
             {
                 FontFamilyChain chain = new FontFamilyChain(family.FamilyName);
                 FontFamilyChain.ApplyTokens(chain, ref weight, ref style, ref size);
-                // Each extra link in the family chain doubles the divisor, so a match score of
-                // 1000 on a two-link chain is scaled to 500 (1000 * 1000 / 2000).
+                // Each extra link in the family chain doubles the divisor, so match scores are
+                // scaled to 0..1000: the best score of a two-link chain is 200, and 150 on it
+                // becomes 750 (1000 * 150 / 200).
                 double scale = 100 * (float)Math.Pow(2d, chain.Count - 1);
                 int index = 0;
                 List<FontRunScore> matches = options.GetScores(chain);
@@ -223,7 +223,7 @@ namespace Dalronia.Fonts.Callbacks
 
         static bool DefaultFilter(Font font)
         {
-            return font.IsItalic;
+            return font != null && font.IsItalic;
         }
 
         public static bool AcceptAll(Font font)
