@@ -25,11 +25,11 @@ namespace Dalronia.Fonts.Callbacks
         {
             familyNames = new Dictionary<GenericFamilyKind, string>();
             families = new Dictionary<string, GenericFamilyKind>();
-            Register(GenericFamilyKind.Serif, "cursive");
+            Register(GenericFamilyKind.Roman, "cursive");
             Register(GenericFamilyKind.Fantasy, "fantasy");
             Register(GenericFamilyKind.Monospace, "monospace");
             Register(GenericFamilyKind.SansSerif, "sansserif");
-            Register(GenericFamilyKind.Roman, "serif");
+            Register(GenericFamilyKind.Serif, "serif");
         }
         /// <summary>
         /// This keeps both maps in step, so each lookup is the inverse of the other.
