@@ -227,6 +227,7 @@ namespace Dalronia.Fonts {
 
             if (encodingOffset > 1) {
                 stream.Seek(encodingOffset, System.IO.SeekOrigin.Begin);
+                data = new byte[2];
                 stream.Read(data, 0, 2);
                 int encodingSize = 2 + data[1] * ((1 + data[0]) & 15);
                 int supplementSize = 0;
