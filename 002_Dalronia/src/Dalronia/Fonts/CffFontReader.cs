@@ -941,6 +941,7 @@ namespace Dalronia.Fonts {
         }
 
         public CharStringDecoder GetLocalSubr(int index) {
+            LoadLocalSubrs();
             return CharStringDecoder.Create(kind, ReadLocalSubr(index, 0), 0, this);
         }
 
