@@ -41,7 +41,7 @@ namespace Dalronia.Fonts
             }
             else if (b == 28)
             {
-                return data.ReadByte() << 8 | data.ReadByte();
+                return (short)(data.ReadByte() << 8 | data.ReadByte());
             }
             else if (b == 29)
             {
@@ -120,7 +120,7 @@ namespace Dalronia.Fonts
                     }
                 }
                 // For "1.5" intPart 1, fracPart 5, divider 1 give 1.5.
-                return sign * (intPart + fracPart / Math.Pow(10, divider) * Math.Pow(10, expPart - power));
+                return sign * (intPart + fracPart / Math.Pow(10, divider)) * Math.Pow(10, expPart - power);
             }
             else
                 throw new Exception("Unknown CFF operand");
