@@ -159,11 +159,11 @@ namespace Dalronia.Fonts {
                     }
                 }
                 // The terminator must fill a whole byte: with an even nibble count it takes a full
-                // byte (F0), and with an odd count it pads the last byte (xF).
+                // byte (FF), and with an odd count it pads the last byte (xF).
                 if ((num % 2) == 0)
                 {
                     buffer[num] = 15;
-                    buffer[num + 1] = 0;
+                    buffer[num + 1] = 15;
                     num += 2;
                 }
                 else
