@@ -1033,7 +1033,7 @@ namespace Dalronia.Fonts
 		{
 			get
 			{
-				if (sideBearing == new Point(0, 0))
+				if (sideBearing == new Point(-1, 0))
 					Execute(null);
 				return sideBearing;
 			}
