@@ -196,11 +196,11 @@ namespace Dalronia.Fonts
 					{
 						glyphIndex = symbolSubtable.GetCodeForGlyph(code);
 						if (glyphIndex == 0)
-							glyphIndex = symbolSubtable.GetCodeForGlyph(code + (3 << 12));		// 0xf000
+							glyphIndex = symbolSubtable.GetCodeForGlyph(code + (15 << 12));		// 0xf000
 						if (glyphIndex == 0)
-							glyphIndex = symbolSubtable.GetCodeForGlyph(code + (3 << 12) + (1 << 8)); // 0xf100
+							glyphIndex = symbolSubtable.GetCodeForGlyph(code + (15 << 12) + (1 << 8)); // 0xf100
 						if (glyphIndex == 0)
-							glyphIndex = symbolSubtable.GetCodeForGlyph(code + (3 << 12) + (2 << 8));	// 0xf200
+							glyphIndex = symbolSubtable.GetCodeForGlyph(code + (15 << 12) + (2 << 8));	// 0xf200
 					}
 					if (glyphIndex != 0)
 					{
