@@ -160,6 +160,7 @@ namespace Dalronia.Fonts
 
 		public override void Save(Stream stream)
 		{
+			Load();
 			FontWriter.n21BD(stream, -1);
 			FontWriter.n21BD(stream, bounds.Left);
 			FontWriter.n21BD(stream, bounds.Top);
