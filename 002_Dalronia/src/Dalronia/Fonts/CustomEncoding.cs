@@ -117,6 +117,7 @@ namespace Dalronia.Fonts {
                     int glyph = charset.GetIndex((int) FontReader.ReadUInt16(data1, i * 3 + 1));
                     int newCode = b;
                     Add(glyph, newCode);
+                    if (glyph >= 0 && glyph < hasGlyph.Length) unicodeToGlyph[newCode] = glyph;
                 }
             }
         }
@@ -176,8 +177,9 @@ namespace Dalronia.Fonts {
         public void Save(Stream stream) {
             Load();
             stream.WriteByte(0);
-            stream.WriteByte((byte)(glyphCount - 1));
-            for (int code = 1; code < glyphCount; code++) {
+            int nCodes = Math.Min(glyphCount - 1, 255);
+            stream.WriteByte((byte)nCodes);
+            for (int code = 1; code <= nCodes; code++) {
                 stream.WriteByte((byte)glyphs[code]);
             }
         }
