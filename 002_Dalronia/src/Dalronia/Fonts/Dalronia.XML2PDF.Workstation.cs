@@ -240,8 +240,17 @@ namespace Dalronia.Fonts
             }
             double start = (Math.Atan2((double) (startY - y), (double) (startX - x)) * 180.0) / 3.1415926535897931;
             double end = (Math.Atan2((double) (endY - y), (double) (endX - x)) * 180.0) / 3.1415926535897931;
-            // The fourth argument here is the end angle from atan2 in degrees, not a sweep.
-            this.Segments.Add(new PointShape(new Point((int) x, (int) y), r, start, end));
+            // The fourth argument here is the sweep, taken as the shorter turn from start to end.
+            double sweep = end - start;
+            if (sweep > 180.0)
+            {
+                sweep -= 360.0;
+            }
+            else if (sweep < -180.0)
+            {
+                sweep += 360.0;
+            }
+            this.Segments.Add(new PointShape(new Point((int) x, (int) y), r, start, sweep));
             this.CurrentPoint = new Point(endX, endY);
         }
 
