@@ -193,10 +193,10 @@ namespace Dalronia.Fonts {
 		/// of 402 but not 403. Italic and Oblique are treated as the same style.
 		/// </summary>
 		internal bool MatchesDescriptor(FontSpec spec) {
-			if (Math.Abs(weight - spec.Weight) > 2) {
+			if (Math.Abs(Weight - spec.Weight) > 2) {
 				return false;
 			}
-			if (Math.Abs(size - spec.ItalicAngle) > 2) {
+			if (Math.Abs(Size - spec.ItalicAngle) > 2) {
 				return false;
 			}
 			if (Style == spec.Style) {
