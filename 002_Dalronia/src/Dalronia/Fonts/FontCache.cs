@@ -32,19 +32,21 @@ namespace Dalronia.Fonts
             }
         }
         /// <summary>
-        /// Advances past the current node, including the content of non-empty elements.
+        /// Moves to the last node of the current node, past the content of non-empty elements.
         /// </summary>
         private static void SkipNode(XmlReader reader)
         {
-            if(!reader.IsEmptyElement)
+            if(reader.NodeType==XmlNodeType.Element && !reader.IsEmptyElement)
             {
-                reader.Skip();
+                int depth=reader.Depth;
+                while(reader.Read() && reader.Depth>depth)
+                {
+                }
             }
-            reader.Read();
         }
         /// <summary>
-        /// Must split the name the same way IndexFont did to find the same keys. IndexFont also
-        /// strips style words, so keys built from the full name may not match every entry. Find
+        /// Must split the name the same way IndexFont did to find the same keys. Style words are
+        /// stripped and the Arial and Helvetica entries removed as IndexFont added them. Find
         /// results already cached in lookups are left untouched.
         /// </summary>
         private void RemoveFromIndex(CachedFont font)
@@ -53,7 +55,24 @@ namespace Dalronia.Fonts
             {
                 return;
             }
-            StyleKey name=new StyleKey(font.Name);
+            StyleKey name=new StyleKey(font.Name,false);
+            StyleKey.StyleResolver resolver=new StyleKey.StyleResolver(name);
+            if(!object.ReferenceEquals(name.Parts,resolver.Parts))
+            {
+                name.Set(resolver.Parts);
+            }
+            foreach (int part in name.Parts)
+            {
+                switch (part)
+                {
+                    case 1:
+                        RemoveFromKey(new StyleKey(2), font);
+                        break;
+                    case 2:
+                        RemoveFromKey(new StyleKey(1), font);
+                        break;
+                }
+            }
             // Tries every non-empty subset of name words; a name with n words gives 2^n - 1 keys.
             for (int limit = 1 << name.Count, mask = 1; mask < limit; mask++)
             {
@@ -72,6 +91,21 @@ namespace Dalronia.Fonts
                     if (found != -1)
                     {
                         list.RemoveAt(found);
+                    }
+                }
+            }
+        }
+        private void RemoveFromKey(StyleKey key, CachedFont font)
+        {
+            List<WeightedFont> list;
+            if (index.TryGetValue(key, out list))
+            {
+                for (int j = list.Count - 1; j >= 0; j--)
+                {
+                    if (list[j].Equals(font))
+                    {
+                        list.RemoveAt(j);
+                        break;
                     }
                 }
             }
@@ -195,8 +229,7 @@ namespace Dalronia.Fonts
                     }
                 }
                 list.Sort();
-                // Nothing here clears the cache, so results found before Add, Remove or Refresh
-                // can be out of date.
+                // Add, Remove and Refresh clear the cache when folders change.
                 lookups.Add(key, list);
             }
             return list;
@@ -251,7 +284,7 @@ namespace Dalronia.Fonts
                             ResolverFactory folder=ResolverFactory.Create(reader,stream,inst);
                             if (folder != null)
                             {
-                                inst.folders.Add(folder);
+                                inst.Add(folder);
                             }
                         }
                         else
@@ -279,9 +312,10 @@ namespace Dalronia.Fonts
                 return;
             }
             folders.Add(folder);
-            // The index is updated in place here, but Find results already cached in lookups are
-            // kept.
+            // The index is updated in place here, and Find results already cached in lookups are
+            // dropped.
             fontsValid = false;
+            lookups.Clear();
             foreach (CachedFont font in folder.Fonts)
             {
                 IndexFont(font);
@@ -309,6 +343,7 @@ namespace Dalronia.Fonts
                 }
                 folders.RemoveAt(found);
                 fontsValid = false;
+                lookups.Clear();
             }
         }
         public void Save( string fileName)
@@ -375,6 +410,7 @@ namespace Dalronia.Fonts
                 // Rebuilt from scratch because changed fonts may no longer match their old
                 // entries.
                 index.Clear();
+                lookups.Clear();
                 foreach (ResolverFactory folder in folders)
                 {
                     foreach (CachedFont font in folder.Fonts)
