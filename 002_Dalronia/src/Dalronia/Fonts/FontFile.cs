@@ -124,7 +124,12 @@ namespace Dalronia.Fonts
 			for (int i = 0; i < numTables; ++i)
 			{
 				this.stream.Read(record, 0, 16);
-				GlyphOperator type = StringToType(System.Text.Encoding.ASCII.GetString(record, 0, 4));
+				string tag = System.Text.Encoding.ASCII.GetString(record, 0, 4);
+				if (!typeSelector.ContainsKey(tag))
+				{
+					continue;
+				}
+				GlyphOperator type = StringToType(tag);
 				tables[type] = new TableRecord(BigEndianReader.ReadUInt32(record, 4), BigEndianReader.ReadUInt32(record, 8), BigEndianReader.ReadUInt32(record, 12), type);
 				tableDictionary[type] = null;
 			}
