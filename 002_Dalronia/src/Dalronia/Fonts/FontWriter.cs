@@ -277,6 +277,7 @@ namespace Dalronia.Fonts {
                     ((TrueTypeCollectionFont)font).TrueTypeTables.Save(stm, writer.EmbeddingOptions);
                 else
                     font.Save(stm, writer.EmbeddingOptions);
+                stm.Seek(0, SeekOrigin.Begin);
 
                 switch (font.Kind) {
                     case FontKind.Type1:
@@ -348,14 +349,18 @@ namespace Dalronia.Fonts {
                 int count = font.Encoding.GlyphCount;
                 List<int> u = font.Encoding.UnicodeCodes;
 
-                // Glyph 0 is left out. The array holds one Unicode value per glyph from 1 upward,
-                // so u must have at least count entries.
-                wr.Write(" 1 beginbfrange <0001> <" + (font.GlyphCount - 1).ToString("X4") + "> [");
-                for (int i = 1; i < count; i++)
+                // Glyph 0 is left out. The arrays hold one Unicode value per glyph from 1 upward,
+                // one range per high byte, so u must have at least count entries.
+                for (int lo = 1; lo < font.GlyphCount; lo = (lo | 0xFF) + 1)
                 {
-                    wr.Write("<" + u[i].ToString("X4") + "> ");
+                    int hi = Math.Min(lo | 0xFF, font.GlyphCount - 1);
+                    wr.Write(" 1 beginbfrange <" + lo.ToString("X4") + "> <" + hi.ToString("X4") + "> [");
+                    for (int i = lo; i <= hi && i < count; i++)
+                    {
+                        wr.Write("<" + u[i].ToString("X4") + "> ");
+                    }
+                    wr.Write("] endbfrange ");
                 }
-                wr.Write("] endbfrange ");
 
                 wr.Write("endcmap CMapName currentdict /CMap defineresource pop end end ");
                 // Flush and rewind so that WriteStream reads the whole text from the start.
