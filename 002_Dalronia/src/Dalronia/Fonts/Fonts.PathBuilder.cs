@@ -118,8 +118,8 @@ namespace Dalronia.Fonts {
 		public override void MoveTo(double x, double y) {
 			Commands.Add(1);
 
-			X.Add((int)x - glyphData.first.X);
-			Y.Add((int)y - glyphData.first.Y);
+			X.Add((int)x - (int)lastX);
+			Y.Add((int)y - (int)lastY);
 
 			lastX = x;
 			lastY = y;
