@@ -435,7 +435,7 @@ namespace Dalronia.Fonts
 		/// <summary>
 		/// A single character of lookahead is kept in lastChar/hasLastChar. Every read takes that
 		/// character first, and SkipWhitespace leaves the next non-space character there. wholeLine
-		/// reads up to CR only, so a trailing LF of CRLF is eaten by SkipWhitespace.
+		/// reads up to CR or LF, and the line end is eaten by SkipWhitespace.
 		/// </summary>
 		private string ReadToken(bool wholeLine) {
 			buffer = new System.Text.StringBuilder();
@@ -447,12 +447,12 @@ namespace Dalronia.Fonts
 				c = stream.ReadByte();
 			}
 			if( wholeLine ) {
-				while( c != -1 && c != 13) {
+				while( c != -1 && c != 13 && c != 10) {
 					buffer.Append((char)c);
 					c = stream.ReadByte();
 				}
 			} else {
-				while( c != -1 && c != 13 && c != 0x20 && c != 0x09) {
+				while( c != -1 && c != 13 && c != 10 && c != 0x20 && c != 0x09) {
 					buffer.Append((char)c);
 					c = stream.ReadByte();
 				}
@@ -476,9 +476,9 @@ namespace Dalronia.Fonts
 			} else {
 				c = stream.ReadByte();
 			}
-			// Tabs are not skipped here even though ReadToken treats them as separators. LineEnded
+			// Tabs are skipped here as well, matching ReadToken's separators. LineEnded
 			// becomes true only when an LF was crossed.
-			while( c != -1 && (c == 0x20 || c == 13 || c == 10)) {
+			while( c != -1 && (c == 0x20 || c == 0x09 || c == 13 || c == 10)) {
 				if( c == 10 ) { lineEnded = true; }
 				c = stream.ReadByte();
 			}
@@ -544,10 +544,15 @@ namespace Dalronia.Fonts
 				c = stream.ReadByte();
 			}
 			if( (char)c != '[' ) throw new Exception("Incorrect Array");
+			SkipWhitespace();
 			string token;
-			// Array items must be separated by whitespace, including the closing bracket; a ']'
-			// stuck to the last item is never matched.
-			while( ( token = ReadToken(false) ) != "]") {
+			// Array items must be separated by whitespace; a ']' stuck to the last item also
+			// ends the array, as does the end of the file.
+			while( !eof && ( token = ReadToken(false) ) != "]") {
+				if( token.EndsWith("]") ) {
+					result.Add( token.Substring(0, token.Length-1) );
+					break;
+				}
 				result.Add( token );
 			}
 			return result;
