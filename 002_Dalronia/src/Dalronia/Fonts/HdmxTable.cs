@@ -29,6 +29,10 @@ namespace Dalronia.Fonts
                 record.MaxWidth = (byte)s.ReadByte();
                 record.Widths = new byte[this.glyphCount];
                 s.Read(record.Widths, 0, this.glyphCount);
+                for (int p = this.glyphCount + 2; p < this.recordSize; p++)
+                {
+                    s.ReadByte();
+                }
                 this.records.Add(record);
             }
         }
@@ -106,12 +110,17 @@ namespace Dalronia.Fonts
         {
             BigEndianWriter.WriteInt16(s, version);
             BigEndianWriter.WriteUInt16(s, (uint)recordCount);
-            BigEndianWriter.WriteUInt32(s, (uint)(glyphCount + 2));
+            int paddedSize = (glyphCount + 2 + 3) & ~3;
+            BigEndianWriter.WriteUInt32(s, (uint)paddedSize);
             foreach (HdmxRecord dr in Records)
             {
                 s.WriteByte(dr.PixelSize);
                 s.WriteByte(dr.MaxWidth);
                 s.Write(dr.Widths, 0, glyphCount);
+                for (int p = glyphCount + 2; p < paddedSize; p++)
+                {
+                    s.WriteByte(0);
+                }
             }
         }
         #endregion
