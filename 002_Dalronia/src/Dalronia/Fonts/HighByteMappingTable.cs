@@ -51,7 +51,7 @@ namespace Dalronia.Fonts
                         else
                             max = half + minN;
                     }
-                    for (; half < max; half++)
+                    for (half = Math.Max(half, 1); half <= max; half++)
                         if ((int)BigEndianReader.ReadUInt16(data, 4 + (half - 1) * 2) == ucs)
                             return half - 1;
                     return -1;
@@ -70,7 +70,7 @@ namespace Dalronia.Fonts
                     for (; half1 < max1; half1++)
                         if ((int)BigEndianReader.ReadUInt16(data, 4 + half1 * 3 * 2) > ucs) break;
                     if (half1 <= 0) return -1;
-                    if ((int)BigEndianReader.ReadUInt16(data, 4 + 2 + (half1 - 1) * 3 * 2) <= ucs) return -1;
+                    if ((int)BigEndianReader.ReadUInt16(data, 4 + 2 + (half1 - 1) * 3 * 2) < ucs) return -1;
                     return ucs
                         - (int)BigEndianReader.ReadUInt16(data, 4 + (half1 - 1) * 3 * 2)
                         + (int)BigEndianReader.ReadUInt16(data, 4 + 4 + (half1 - 1) * 3 * 2);
