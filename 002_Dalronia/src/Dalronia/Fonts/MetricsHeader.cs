@@ -16,10 +16,11 @@ namespace Dalronia.Fonts
         int xMaxExtent;
         int caretSlopeRise;
         int caretSlopeRun;
+        byte[] trailing = new byte[14];
         public MetricsHeader(Stream s)
         {
-            byte[] buffer = new byte[22];
-            s.Read(buffer, 0, 22);
+            byte[] buffer = new byte[36];
+            s.Read(buffer, 0, 36);
             version = BigEndianReader.ReadFixed(buffer);
             ascender = BigEndianReader.ReadInt16(buffer, 4);
             descender = BigEndianReader.ReadInt16(buffer, 6);
@@ -30,6 +31,7 @@ namespace Dalronia.Fonts
             xMaxExtent = BigEndianReader.ReadInt16(buffer, 16);
             caretSlopeRise = BigEndianReader.ReadInt16(buffer, 18);
             caretSlopeRun = BigEndianReader.ReadInt16(buffer, 20);
+            Array.Copy(buffer, 22, trailing, 0, 14);
         }
         #region Имп. IFont
 
@@ -97,6 +99,7 @@ namespace Dalronia.Fonts
             BigEndianWriter.WriteInt16(s, xMaxExtent);
             BigEndianWriter.WriteInt16(s, caretSlopeRise);
             BigEndianWriter.WriteInt16(s, caretSlopeRun);
+            s.Write(trailing, 0, trailing.Length);
         }
 
         public double Version
