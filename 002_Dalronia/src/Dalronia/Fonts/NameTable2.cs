@@ -427,7 +427,14 @@ namespace Dalronia.Fonts
                 FontWriter.n21BD(stream, nameRecord.encodingId);
                 FontWriter.n21BD(stream, nameRecord.languageId);
                 FontWriter.n21BD(stream, (int)nameRecord.nameId);
-                if (nameRecord.platformId == 3 || nameRecord.platformId == 0)
+                if (nameRecord.platformId == 3 && nameRecord.encodingId == 4 && nameRecord.languageId == 0x404)
+                {
+                    byte[] big5 = System.Text.Encoding.GetEncoding(950).GetBytes(nameRecord.value);
+                    buffer = new byte[big5.Length * 2];
+                    for (int j = 0; j < big5.Length; j++)
+                        buffer[2*j + 1] = big5[j];
+                }
+                else if (nameRecord.platformId == 3 || nameRecord.platformId == 0)
                 {
                     buffer = encoding.GetBytes(nameRecord.value);
                     for (int j = 0; j < nameRecord.value.Length; j++)
@@ -450,6 +457,7 @@ namespace Dalronia.Fonts
                     {
                         if (Records[i].value == Records[j].value &&
                             Records[i].platformId == Records[j].platformId &&
+                            Records[i].encodingId == Records[j].encodingId &&
                             Records[i].languageId == Records[j].languageId)
                             offsets[j] = offsets[i];
                     }
