@@ -74,6 +74,8 @@ namespace Dalronia.Fonts
 			aBytes = new byte[34];
 			stream.Read(aBytes, 0, 34);
 
+			// The first three words are unsigned: fsSelection, first and last char index (see
+			// FontConverter.CreateOS2Table); the signed typographic metrics follow from offset 6.
 			typoAscender = (int)FontReader.ReadUInt16(aBytes);
 			typoDescender = (int)FontReader.ReadUInt16(aBytes, 2);
 			typoLineGap = (int)FontReader.ReadUInt16(aBytes, 4);
@@ -345,7 +347,7 @@ namespace Dalronia.Fonts
 		{
 			get
 			{
-				if (version != 2)
+				if (version < 2)
 					return -1;
 				return xHeight;
 			}
@@ -358,7 +360,7 @@ namespace Dalronia.Fonts
 		{
 			get
 			{
-				if (version != 2)
+				if (version < 2)
 					return -1;
 				return capHeight;
 			}
@@ -371,7 +373,7 @@ namespace Dalronia.Fonts
 		{
 			get
 			{
-				if (version != 2)
+				if (version < 2)
 					return -1;
 				return defaultChar;
 			}
@@ -384,7 +386,7 @@ namespace Dalronia.Fonts
 		{
 			get
 			{
-				if (version != 2)
+				if (version < 2)
 					return -1;
 				return breakChar;
 			}
@@ -397,7 +399,7 @@ namespace Dalronia.Fonts
 		{
 			get
 			{
-				if (version != 2)
+				if (version < 2)
 					return -1;
 				return maxContext;
 			}
