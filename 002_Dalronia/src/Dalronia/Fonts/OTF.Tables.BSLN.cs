@@ -10,6 +10,7 @@ namespace Dalronia.Fonts {
     double version;
 
     int[] baseElements = new int[32];
+    byte[] body = new byte[0];
     
     [CffMember]
     public int Format { get { return format; } }
@@ -42,6 +43,9 @@ namespace Dalronia.Fonts {
         case 2:
         case 3:
         case 4:
+          // The deltas, control points and lookup table of these formats are kept as read.
+          body = new byte[source.Length - source.Position];
+          source.Read(body, 0, body.Length);
         break;
         default:
           throw new Exception("Unknown BSLN table format");
@@ -70,6 +74,10 @@ namespace Dalronia.Fonts {
         case 2:
         case 3:
         case 4:
+          BigEndianWriter.WriteFixed(stream, Version);
+          BigEndianWriter.WriteUInt16(stream, (uint)format);
+          BigEndianWriter.WriteUInt16(stream, (uint)DefaultBaseline);
+          stream.Write(body, 0, body.Length);
         break;
 
       }
