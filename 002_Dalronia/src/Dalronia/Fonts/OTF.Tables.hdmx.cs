@@ -72,6 +72,7 @@ namespace Dalronia.Fonts
         r.MaximumWidth = (byte)source.ReadByte();
         r.Widths = new byte[size];
         source.Read(r.Widths, 0, size);
+        if (recordLength > size + 2) source.Seek(recordLength - (size + 2), SeekOrigin.Current);
         records.Add(r);
       }
     }
