@@ -26,7 +26,7 @@ namespace Dalronia.Fonts
       for (int i = 0; i < length; i++)
       {
         source.Read(buffer, 0, 2);
-        offsets.Add(BigEndianReader.ReadInt16(buffer));
+        offsets.Add(BigEndianReader.ReadInt16(buffer) & 0xFFFF);
       }
     }
     #endregion
