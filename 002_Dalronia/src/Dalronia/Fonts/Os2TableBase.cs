@@ -59,9 +59,10 @@ namespace Dalronia.Fonts
             BigEndianWriter.WriteInt16(stream, superscriptXSize);                  // FWORD 2
             BigEndianWriter.WriteInt16(stream, superscriptYSize);                  // FWORD 2
             byte[] buffer;
-            byte[] reck = new byte[10];
+            byte[] reck = new byte[8];
             buffer = reck;
-            stream.Write(buffer, 0, 10);
+            stream.Write(buffer, 0, 8);
+            BigEndianWriter.WriteInt16(stream, familyClass);
             BigEndianWriter.WriteUInt16(stream, (uint)firstCharIndex);
         }
 
