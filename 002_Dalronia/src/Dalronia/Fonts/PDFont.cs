@@ -265,13 +265,14 @@ namespace Dalronia.Fonts
 			/// </summary>
 			public void Reset()
 			{
-				// Oblique is not cleared here, so it keeps its last value after Reset.
+				// Every setting, oblique included, returns to its constructor default.
 				Families.Reset();
 				weight = 400;
 				style = FontStyle.Normal;
 				size = 100;
 				stretch = FontWidth.Normal;
 				kind = FontQuality.Normal;
+				oblique = false;
 			}
 			/// <summary>Gets or sets list of the families names.</summary>
 			/// <returns><see cref="FontStack.Builder"/> instance.</returns>
