@@ -302,6 +302,7 @@ namespace Dalronia.Fonts
 				// is known only once WriteStream returns. /Length1 instead gives the unfiltered
 				// size held in ms.
 				object l = new object();
+				ms.Seek(0, SeekOrigin.Begin);
 				writer.CurrentDictionary.AddReference("/Length", l);
 				writer.SetStreamKind(PDF.ObjectKind.File);
 				writer.WriteFilter();
