@@ -151,7 +151,7 @@ namespace Dalronia.Fonts
 		}
 
 		private static double tolerance = 0.00001;
-		private static PointShape empty = new PointShape(PathSegmentType.Empty, null);
+		private static PointShape empty = new PointShape(PathSegmentType.Empty, new System.Drawing.Point[0]);
 
 		/// <summary>
 		/// проверка равенства объектов графического пути
