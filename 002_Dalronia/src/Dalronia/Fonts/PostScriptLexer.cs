@@ -385,6 +385,11 @@ else
 if( Char.ToLower( current ) == 'e' )
 {
 hasExponent = true;
+isInteger = false;
+if( previous == 0 )
+{
+isRadix = ( isReal = false );
+}
 }
 else
 {
