@@ -138,6 +138,10 @@ namespace Dalronia.Fonts
 			}
 		}
 
+		/// <summary>
+		/// True for a forward (italic) shear: ComputeSkew gives an upright source drawn italic a
+		/// negative skew, and GetSkewMatrix turns it into a positive x-shear.
+		/// </summary>
 		public bool IsLeaningBack
 		{
 			get
@@ -170,10 +174,15 @@ namespace Dalronia.Fonts
 			canvas.ConcatTransform(skewMatrix);
 			// The stroke width equals boldLevel, so a weight gain of 300 adds a 0.3 outline around
 			// each filled glyph.
-			canvas.SetLineWidth(boldLevel);
+			Dalronia.Drawing.PaintMode paintMode = Dalronia.Drawing.PaintMode.Fill;
+			if (boldLevel > 0)
+			{
+				canvas.SetLineWidth(boldLevel);
+				paintMode = Dalronia.Drawing.PaintMode.StrokeAndFill;
+			}
 
 			Dalronia.Drawing.AffineMatrix matrix = new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, x, y);
-			canvas.DrawText(text, matrix, Justification.Unspecified, Dalronia.Drawing.PaintMode.StrokeAndFill);
+			canvas.DrawText(text, matrix, Justification.Unspecified, paintMode);
 
 			canvas.RestoreTo(savedState);
 		}
