@@ -169,6 +169,7 @@ namespace Dalronia.Fonts
                     case UnicodeCategory.UppercaseLetter:
                     case UnicodeCategory.LowercaseLetter:
                     case UnicodeCategory.TitlecaseLetter:
+                    case UnicodeCategory.OtherLetter:
                     case UnicodeCategory.DecimalDigitNumber:
                     case UnicodeCategory.LetterNumber:
                         if (start < i)
