@@ -169,6 +169,10 @@ namespace Dalronia.Fonts
                     int emap = (int)BigEndianReader.ReadUInt16(code, i * 3 + 1);
                     int Nedx = charset.GetIndex(emap);
                     Add(Nedx, sid);
+                    if (Nedx >= 0 && Nedx < encoding.Length)
+                    {
+                        inverse[sid] = Nedx;
+                    }
                 }
             }
         }
