@@ -248,9 +248,9 @@ namespace Dalronia
         public virtual void Append(double value, int decimals)
         {
             EnsureCapacity(14 + decimals);
-            // Rounds to one decimal more than requested. That extra digit is written last and then
-            // removed by the trailing-zero trim if it is zero.
-            value = System.Math.Round(value, decimals + 1);
+            // Rounds to the requested number of decimals, so that the digits written below need no
+            // further carry.
+            value = System.Math.Round(value, decimals);
             if (value < 0)
             {
                 chars[charCount++] = '-';
@@ -283,19 +283,19 @@ namespace Dalronia
             if (value > 0 && decimals > 0)
             {
                 chars[charCount++] = '.';
-                for (int d = 0; d < decimals; d++)
+                for (int d = 0; d < decimals - 1; d++)
                 {
                     value *= 10;
                     integerPart = (int)value;
                     chars[charCount++] = (char)('0' + integerPart % 10);
                 }
                 // The last digit is rounded instead of truncated. For example, 1.25 with 2
-                // decimals yields "1.250", which the trim turns into "1.25".
+                // decimals yields "1.25".
                 value *= 10;
                 integerPart = (int)System.Math.Round(value);
                 chars[charCount++] = (char)('0' + integerPart % 10);
                 // Removes trailing zeros, and the point too if nothing follows it. For example,
-                // 2.0 becomes "2.000" and then "2".
+                // 2.0 becomes "2.00" and then "2".
                 for (int i = charCount - 1; i >= 0; i--)
                 {
                     switch (chars[i])
