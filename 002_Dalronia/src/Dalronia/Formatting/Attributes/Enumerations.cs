@@ -131,8 +131,8 @@ namespace Dalronia.Formatting.Attributes
 		public const int LeftRightRibbon = 116;
 		public const int LeftRightUpArrow = 117;
 		public const int LeftUpArrow = 118;
-		public const int Line = 119;
-		public const int LightningBolt = 120;
+		public const int Line = 120;
+		public const int LightningBolt = 119;
 		public const int LineInv = 121;
 		public const int MathDivide = 122;
 		public const int MathEqual = 123;
