@@ -175,10 +175,9 @@ namespace Dalronia.Formatting
 				{
 					return num;
 				}
-				// Both weights use this border's length, so other.length takes no part in this
-				// comparison.
+				// Each weight uses its own border's length.
 				double num2 = style.GetWeight(length) * style.Priority;
-				num = num2.CompareTo(other.style.GetWeight(length) * other.style.Priority);
+				num = num2.CompareTo(other.style.GetWeight(other.length) * other.style.Priority);
 				if (num != 0)
 				{
 					return num;
@@ -482,7 +481,7 @@ namespace Dalronia.Formatting
 							ApplyStyle(attribute, context.SideMapping.Before, 4);
 							break;
 						case 5002:
-							ApplyBorder(attribute, context.SideMapping.Before, 5);
+							ApplyBorder(attribute, context.SideMapping.Before, 4);
 							break;
 						case 82:
 							ApplyWidth(attribute, context.SideMapping.After, 4);
