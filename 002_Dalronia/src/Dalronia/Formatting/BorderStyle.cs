@@ -1774,7 +1774,7 @@ namespace Dalronia.Formatting
 
 			public override bool Equals(object obj)
 			{
-				return (obj != null && obj.GetType() == typeof(BorderStyle.SingleStyle));
+				return (obj != null && obj.GetType() == typeof(BorderStyle.NilStyle));
 			}
 		}
 
@@ -1807,7 +1807,7 @@ namespace Dalronia.Formatting
 
 			public override bool Equals(object obj)
 			{
-				return (obj != null && obj.GetType() == typeof(BorderStyle.SingleStyle));
+				return (obj != null && obj.GetType() == typeof(BorderStyle.EmptyStyle));
 			}
 		}
 
