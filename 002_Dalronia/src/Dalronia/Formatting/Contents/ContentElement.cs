@@ -572,6 +572,10 @@ namespace Dalronia.Formatting.Contents.Fo
                         line.StartCursors.Set(wrapper.Id, start);
                         line.EndCursors.Set(wrapper.Id, end);
                         (wrapper.Children3 as List<ContentElement>).AddRange(target.Children3);
+                        foreach (var child in target.Children3)
+                        {
+                            child.Parent3 = wrapper;
+                        }
                         target.Children3.Clear();
                         target.Children3.Add(wrapper);
                         Context.Items.Set(wrapper.Id, direction);
