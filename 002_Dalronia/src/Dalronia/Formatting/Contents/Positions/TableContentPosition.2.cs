@@ -141,6 +141,7 @@ namespace Dalronia.Formatting.Contents.Positions
 			table = other.table;
 			rowIndex = other.rowIndex;
 			rowGroupIndex = other.rowGroupIndex;
+			finished = other.finished;
 			// Each cell position is cloned, so advancing the copy leaves the original unchanged.
 			if (other.cellPositions != null)
 			{
@@ -246,6 +247,8 @@ namespace Dalronia.Formatting.Contents.Positions
 				// positions are cloned rather than shared.
 				TableContentPosition other = (TableContentPosition)source;
 				rowIndex = other.rowIndex;
+				rowGroupIndex = other.rowGroupIndex;
+				finished = other.finished;
 				table = other.table;
 				for (int column = 0; column < cellPositions.Length; column++)
 					cellPositions[column] = other.cellPositions[column] != null ? other.cellPositions[column].Clone() : null;
@@ -381,7 +384,7 @@ namespace Dalronia.Formatting.Contents.Positions
 							CellPlacement placement = null;
 							// A cell whose span reaches the limit's row gets its position from the
 							// limit, which marks where the cell stops on this page.
-							if (position != null && position.RowIndex <= cell.Row + cell.RowSpan)
+							if (position != null && position.RowIndex < cell.Row + cell.RowSpan)
 							{
 								Position overlapPosition = FindPosition(column, position.CellPositions);
 								placement = new CellPlacement(cell, cellPosition, overlapPosition);
@@ -404,7 +407,9 @@ namespace Dalronia.Formatting.Contents.Positions
 					for (int column = 0; column < table.Columns; column++)
 					{
 						TableContent.Cell cell = table[rowIndex, column];
-						if (cell.Row == rowIndex && cell.Column == column)
+						if (cell == null)
+							cellPositions[column] = null;
+						else if (cell.Row == rowIndex && cell.Column == column)
 							cellPositions[column] = new CellPosition(cell, cell.ContentElement.CreatePosition(null, null));
 						else
 							cellPositions[column] = new CellPosition(cell, FindPosition(column, cellPositions));
