@@ -989,7 +989,8 @@ namespace Dalronia.Formatting.Contents
         "InitFormatting have already called.");
 
       // Sizes come from the counts SwitchPart recorded, so call this after Flush. The per-row
-      // arrays cover all parts, head first.
+      // arrays cover all parts, head first; the columns and the column groups (rowDefs) have one
+      // slot per column.
       columnDefs = new Column[columnCount];
       rowDefs = new RowInfo[columnCount];
 
@@ -1139,11 +1140,28 @@ namespace Dalronia.Formatting.Contents
 
     public void CopyTo(ContentElement[] array, int index)
     {
-      foreach (var item in this)
+      // Copies every part, head first, taking each cell once at its starting slot.
+      index = CopyPart(headCells, headRows, array, index);
+      index = CopyPart(bodyCells, bodyRows, array, index);
+      CopyPart(footCells, footRows, array, index);
+    }
+
+    private int CopyPart(Dalronia.Collections.DynamicArray2D<Cell> cells, int rowCount, ContentElement[] array, int index)
+    {
+      if (cells == null) return index;
+      for (int row = 0; row < rowCount; row++)
       {
-        array[index] = item;
-        index++;
+        for (int column = 0; column < columnCount; column++)
+        {
+          Cell cell = cells[row, column];
+          if (cell != null && cell.Row == row && cell.Column == column)
+          {
+            array[index] = cell.Content;
+            index++;
+          }
+        }
       }
+      return index;
     }
 
     public int Count
