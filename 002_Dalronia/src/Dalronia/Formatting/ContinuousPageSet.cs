@@ -497,7 +497,7 @@ if (other == null
 || other.color == null
 || other.style == BorderStyle.None || other.style == BorderStyle.Hidden)
 return 1;
-if (style == BorderStyle.None || style == BorderStyle.Hidden)
+if (color == null || style == BorderStyle.None || style == BorderStyle.Hidden)
 return -1;
 int result;
 double weightedWidth = style.DeflateWidth(width) * style.SortOrder;
