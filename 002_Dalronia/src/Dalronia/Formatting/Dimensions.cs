@@ -57,10 +57,10 @@ namespace Dalronia.Formatting {
         }
 
         /// <summary>
-        /// Returns the same instance, so changing Length on a clone also changes the original.
+        /// Returns a new instance, so changing Length on a clone does not change the original.
         /// </summary>
         public override Margin Clone() {
-            return this;
+            return new LengthMargin(length, isStar, isAuto);
         }
 
         /// <summary>
