@@ -122,7 +122,7 @@ namespace Dalronia.Formatting.DrawingML
 								{
 									if ((current = current.FindChild(components.BlipName)) != null)
 									{
-										var relationshipId = current.Attributes.Get(components.EmbedAttribute).ToString();
+										var relationshipId = current.Attributes.Get(components.EmbedAttribute) != null ? current.Attributes.Get(components.EmbedAttribute).ToString() : null;
 										if (relationshipId != null)
 										{
 											PackagePart part = null;
@@ -184,8 +184,6 @@ namespace Dalronia.Formatting.DrawingML
 					binding.DefaultValue = context.Source.DefaultValue;
 			}
 			context.EndBlock(state);
-
-			result.Blocks.Add(binding);
 
 			return result;
 		}
