@@ -141,8 +141,6 @@ namespace Dalronia.Formatting.DrawingShapes
 				}
 			}
 			canvas.EndPage(state);
-			// The same page object is added a second time, so Pages ends up holding two entries.
-			result.Pages.Add(page);
 			return result;
 		}
 		
