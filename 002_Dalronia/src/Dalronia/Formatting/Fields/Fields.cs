@@ -402,22 +402,22 @@ namespace Dalronia.Formatting.Fields
 				switch(comp)
 				{
 					case "=":
-						rem = par1.CompareTo(par2) == 0 ? res1 : res2;
+						rem = CompareOperands(par1, par2) == 0 ? res1 : res2;
 						break;
 					case "<>":
-						rem = par1.CompareTo(par2) != 0 ? res1 : res2;
+						rem = CompareOperands(par1, par2) != 0 ? res1 : res2;
 						break;
 					case "<=":
-						rem = par1.CompareTo(par2) <= 0 ? res1 : res2;
+						rem = CompareOperands(par1, par2) <= 0 ? res1 : res2;
 						break;
 					case "<":
-						rem = par1.CompareTo(par2) < 0 ? res1 : res2;
+						rem = CompareOperands(par1, par2) < 0 ? res1 : res2;
 						break;
 					case ">=":
-						rem = par1.CompareTo(par2) >= 0 ? res1 : res2;
+						rem = CompareOperands(par1, par2) >= 0 ? res1 : res2;
 						break;
 					case ">":
-						rem = par1.CompareTo(par2) > 0 ? res1 : res2;
+						rem = CompareOperands(par1, par2) > 0 ? res1 : res2;
 						break;
 				}
 				this.parts.Arguments.Clear();
@@ -428,6 +428,17 @@ namespace Dalronia.Formatting.Fields
 				return CreateResult(this.parts);
 			}
 			return new FieldResult("IF");
+		}
+
+		private static int CompareOperands(string a, string b)
+		{
+			double x, y;
+			if(double.TryParse(a, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+				&& double.TryParse(b, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y))
+			{
+				return x.CompareTo(y);
+			}
+			return a.CompareTo(b);
 		}
 	}
 	//---
