@@ -9,7 +9,10 @@ namespace Dalronia.Formatting.Fields
         {
             base.CollectParts();
             _ = parts.Items[0];
-            _ = parts.Items[1];
+            if (parts.Items.Count > 1)
+            {
+                _ = parts.Items[1];
+            }
             StringBuilder sb = new StringBuilder();
             // Starts at 1 so the first part is left out; parts [x, a, b] give "a b".
             for (int i = 1; i < parts.Items.Count; i++)
