@@ -57,6 +57,8 @@ namespace Dalronia.Formatting {
 
             paddings = source.paddings.Clone(false);
             borders = source.borders.Clone(false);
+            nextBorders = source.nextBorders;
+            nextPaddings = source.nextPaddings;
 
             // When a track shares the content instance rather than wrapping it, the clone keeps
             // that sharing instead of casting to OffsetBox.
