@@ -236,7 +236,7 @@ namespace Dalronia.Formatting.Layout {
             }
             // A missing key or a stored null gives null. Any other stored value must be a boxed T,
             // or the cast throws.
-            return (T)cellMap.Entries[index].value;
+            return (T?)cellMap.Entries[index].value;
         }
 
         public void SetData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key, [Dalronia.n35D0.Untracked] T value) {
