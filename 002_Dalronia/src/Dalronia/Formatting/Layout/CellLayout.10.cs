@@ -104,7 +104,8 @@ namespace Dalronia.Formatting.Layout
                     
                 	// Each run needs its own clone. If they shared one instance, changing one run
                 	// would move the others.
-                	state.rightRun = state.leftRun = r.Clone();
+                	state.rightRun = r.Clone();
+                	state.leftRun = r.Clone();
 
                     state.currentRun = r.Clone();
                     
