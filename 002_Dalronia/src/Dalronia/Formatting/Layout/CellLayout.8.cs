@@ -491,6 +491,10 @@ namespace Dalronia.Formatting.Layout
                     var leading = new Track(null, track, Span.End);
                     leading.Content.n2487(before);
                     leading.Extent.n2487(before);
+                    if (track.Children == null)
+                    {
+                        track.Children = new List<Track>();
+                    }
                     track.Children.Insert(0, leading);
                     track.Content.n2483(before);
                     for (int j = 1; j < track.Children.Count; j++)
@@ -509,9 +513,10 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 state.Kind.Locked = locked;
-                // On Stop this returns before state.Kind.End(this) is called.
+                // On Stop this ends the track and returns early.
                 if (state.Kind.Stop)
                 {
+                    state.Kind.End(this);
                     return LayoutResult.Stopped | LayoutResult.Handled;
                 }
             }
