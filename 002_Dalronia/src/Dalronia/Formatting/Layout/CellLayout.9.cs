@@ -247,7 +247,7 @@ namespace Dalronia.Formatting.Layout {
     /// </summary>
     protected double GetChildEdge(Edge edge) {
       // if this is not our edge or we don't rely on this edge
-      if (Span.n2476 != edge) return double.NaN;
+      if (Span.n2476 != edge && Span.n249C != edge) return double.NaN;
       // if this is a leaf, simply return the position of the element
       if (Definition.n015D == ElementKind.Page) return Extents[edge];
       // if this is a cell container
@@ -695,6 +695,7 @@ namespace Dalronia.Formatting.Layout {
           var one = behavior.Measure.RootStage.Content[false,false].GetLength(0d);
           if (!double.IsNaN(behavior.Spacing))
             one = behavior.Spacing;
+          if (!(one > 0d)) break;
           var two = 0d;
           if (behavior.Parent != null) {
             two = behavior.Parent.Origin[Span.Start] + behavior.Parent.Extents[Span.Start] - this.Origin[Span.Start] - Extents[Span.Start];
