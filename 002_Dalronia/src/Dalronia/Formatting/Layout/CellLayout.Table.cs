@@ -190,11 +190,10 @@ namespace Dalronia.Formatting.Layout {
                                 openCount++;
                             }
                         }
-                        // This break leaves the whole foreach loop, not just the span loop. Every
-                        // cell sorted after a spanning cell that covers a percentage column is
-                        // skipped in this pass, and that cell's own column is not marked Filled.
+                        // A spanning cell that covers a percentage column gives out no width, but
+                        // its first column is still marked Filled and later cells are still used.
                         if (hasPercent) {
-                            break;
+                            width1 = 0;
                         }
                         if (width1 > 0) {
                             if (openCount > 0) {
