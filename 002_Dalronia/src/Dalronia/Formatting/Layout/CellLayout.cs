@@ -447,7 +447,7 @@ namespace Dalronia.Formatting.Layout
                     double tableYEnd;
                     if (context.Table.n60E0[element.Cell.n4C81 + element.Cell.n610F - 1 + partStart].n90BD)
                         tableYEnd = context.Table.n60E0[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].n90BF/2 +
-                                    context.Table.n9009.Stops[element.Cell.n4C81 + partStart].Second;
+                                    context.Table.n9009.Stops[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].Second;
                     else
                         tableYEnd = 0;
 
