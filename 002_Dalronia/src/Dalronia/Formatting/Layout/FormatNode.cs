@@ -65,9 +65,13 @@ namespace Dalronia.Formatting.Layout
                 for (int i = 0; i < this.Children.Count; i++)
                 {
                     // Every child except the last is told it does not end at the edge.
-                    if ((i != (this.Children.Count - 1)) && !atEnd)
+                    if (i != (this.Children.Count - 1))
                     {
-                        atEnd = true;
+                        atEnd = false;
+                    }
+                    else
+                    {
+                        atEnd = flag2;
                     }
                     this.Children[i].SetScale(scale, atStart, atEnd);
                     if (i == 1)
@@ -76,7 +80,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     this.Children[i].Preceding.n35F7(scale, atStart, atEnd);
                     // After the first child, following children are not at the start.
-                    atStart = true;
+                    atStart = false;
                 }
             }
             this.Total.n35F7(scale, flag, flag2);
@@ -289,7 +293,7 @@ namespace Dalronia.Formatting.Layout
                 for (int i = 0; i < this.Children.Count; i++)
                 {
                     this.Children[i].Preceding = new MetricNode(this.Content, false);
-                    this.Content.n35F2(this.Children[i].Total, false);
+                    this.Content.n35F2(this.Children[i].Total, this.Children[i].FlowSide != this.FlowSide);
                 }
                 this.Total = new MetricNode();
                 // The root uses its own flow side because it has no parent.
