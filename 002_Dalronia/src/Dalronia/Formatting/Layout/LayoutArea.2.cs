@@ -915,7 +915,7 @@ namespace Dalronia.Formatting.Layout
                             // Zoom by d about the content rectangle's top-left corner; the
                             // translation terms keep that point fixed. The matching restore uses
                             // rc.
-                            Options.Output.Dest.Transform(new AffineTransform(d, 0, 0, d, x * d - x, y - y * d));
+                            Options.Output.Dest.Transform(new AffineTransform(d, 0, 0, d, x - x * d, y - y * d));
                         }
                     }
                  PaintGraphic();
