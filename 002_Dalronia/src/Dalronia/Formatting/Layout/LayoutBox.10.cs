@@ -127,11 +127,11 @@ namespace Dalronia.Formatting.Layout {
        spillStart=needStart;
       }
      }
-     if(entry.Cell.Column+1==start.Table.Columns && needEnd>0) {
+     if(entry.Cell.Column+entry.Cell.ColumnSpan==start.Table.Columns && needEnd>0) {
       spillEnd=entry.Cell.MinWidth-width;
      } else {
       bool blockedEnd=false;
-      for(int i=entry.Cell.Column+1;i<start.Table.Columns;++i) {
+      for(int i=entry.Cell.Column+entry.Cell.ColumnSpan;i<start.Table.Columns;++i) {
        if(spillEnd>=needEnd) {
         break;
        }
@@ -194,17 +194,19 @@ namespace Dalronia.Formatting.Layout {
     } else if(start.Table.Rows[entry.Cell.Row+rowOffset].SeparateBorders) {
      var vspacing=start.Table.Rows[entry.Cell.Row+rowOffset].VerticalSpacing;
      beforeInset=vspacing/2;
-     beforeInset+=start.Table.CellBorders[entry.Cell.Row+rowOffset,entry.Cell.Column].Border[Edges.Before].Length;
      afterInset=vspacing/2;
-     afterInset+=start.Table.CellBorders[entry.Cell.Row+rowOffset,entry.Cell.Column].Border[Edges.After].Length;
+     if(start.Table.CellBorders[entry.Cell.Row+rowOffset,entry.Cell.Column]!=null) {
+      beforeInset+=start.Table.CellBorders[entry.Cell.Row+rowOffset,entry.Cell.Column].Border[Edges.Before].Length;
+      afterInset+=start.Table.CellBorders[entry.Cell.Row+rowOffset,entry.Cell.Column].Border[Edges.After].Length;
+     }
     } else {
      var padding=start.Table.ColumnLayout.PaddingGrid[entry.Cell.Row+rowOffset,entry.Cell.Column];
      beforeInset=0;
      if(padding!=null) {
       beforeInset=padding.Border.Length/2;
      }
-     if(start.Table.ColumnLayout.PaddingGrid[entry.Cell.Row+rowOffset+1,entry.Cell.Column]!=null) {
-      afterInset=start.Table.ColumnLayout.PaddingGrid[entry.Cell.Row+rowOffset+1,entry.Cell.Column].Border.Length/2;
+     if(start.Table.ColumnLayout.PaddingGrid[entry.Cell.Row+rowOffset+entry.Cell.RowSpan,entry.Cell.Column]!=null) {
+      afterInset=start.Table.ColumnLayout.PaddingGrid[entry.Cell.Row+rowOffset+entry.Cell.RowSpan,entry.Cell.Column].Border.Length/2;
      } else {
       afterInset=0;
      }
@@ -473,7 +475,6 @@ namespace Dalronia.Formatting.Layout {
       var rowPlan=new SplitPlan(i+top,pending.Length,-1,bottom,true,relative,start.Table.Rows[i+top+rowOffset].KeepWithNext,start.Table.Rows[i+top+rowOffset].KeepWithPrevious,start.Table.Rows[i+top+rowOffset].KeepTogether);
       for(int j=0;j<pending.Length;++j) {
        if(pending[j].Stream!=null) {
-        pending[j].Width-=Cells.GetRowHeight(i+top);
         rowPlan.Streams[j]=pending[j].Stream;
         rowPlan.Indices[j]=pending[j].Stages.Row;
        }
