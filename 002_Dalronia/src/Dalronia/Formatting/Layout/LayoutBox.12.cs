@@ -135,7 +135,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         // A spanning absolute width subtracts the maxima already assigned to the
                         // spanned columns. Only the excess is spread out, and any percent column
-                        // in the span stops the processing.
+                        // in the span ends the processing of this cell; later cells still apply.
                         int directCount = 0;
                         bool exists = false;
                         for (int col = item.Column; col < item.Column + item.ColSpan; col++)
@@ -153,7 +153,10 @@ namespace Dalronia.Formatting.Layout
                         }
 
                         if (exists)
-                            break;
+                        {
+                            cellDatas[item.Column].IsStar = true;
+                            continue;
+                        }
 
                         if (rowWidth > 0)
                         {
