@@ -462,7 +462,7 @@ namespace Dalronia.Formatting.Layout
 						var inheritedRowSpans = new Dalronia.Collections.BoundsMap<EdgeValues>();
 						if(data.Columns[j-1].Footers!=null) foreach(int idx in data.Columns[j-1].Footers.Keys) inheritedRowSpans.Add(idx, data.Columns[j-1].Footers[idx]);
 						if(inheritedRowSpans.Count!=0) {
-							if(data.Columns[j].Extents!=null) {
+							if(data.Columns[j].Footers!=null) {
 								foreach(int key in inheritedRowSpans.Keys) data.Columns[j].Footers.n1CB6(key, inheritedRowSpans[key]);
 							} else {
 								data.Columns[j].Footers = inheritedRowSpans;
@@ -615,11 +615,13 @@ namespace Dalronia.Formatting.Layout
 
 			double al = 0.05*ar;
 			PositionInfo restart = data.Start2;
-			// Balancing only runs when the averaged height plus its 5% step is still below the
-			// widest column; otherwise the first layout is kept. Example: columns Right 100 and
-			// 300 with stream heights 40 and 20 give r = 100*40 + 300*20 = 10000, n = 400, ar =
-			// 25, al = 1.25, so balancing runs only if data.Width exceeds 26.25.
-			if(ar+al<data.Width) {
+			// Balancing only runs when the 5% step is positive and the averaged height plus that
+			// step is still below the widest column; otherwise the first layout is kept (a zero
+			// step would never raise the height, so the loop below would not end). Example:
+			// columns Right 100 and 300 with stream heights 40 and 20 give r = 100*40 + 300*20 =
+			// 10000, n = 400, ar = 25, al = 1.25, so balancing runs only if data.Width exceeds
+			// 26.25.
+			if(al>0d && ar+al<data.Width) {
 				// Each pass starts at ar-al as the explicit height and raises ar by al after an
 				// overflow, so heights go 23.75, 25, 26.25 and so on. There is no pass limit; the
 				// loop ends only when a pass lays out without Overflow.
