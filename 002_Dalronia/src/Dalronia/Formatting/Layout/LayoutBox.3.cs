@@ -445,7 +445,7 @@ namespace Dalronia.Formatting.Layout
 			int r = attachedData.GetHashCode(key);
 			int v = attachedData.FindEntry(key, r);
 			// A stored null gives a null result rather than an exception.
-			if (v == -1)
+			if (v == -1 || attachedData.Entries[v].value == null)
 				return null;
 			else
 				return (T)attachedData.Entries[v].value;
