@@ -243,9 +243,9 @@ namespace Dalronia.Formatting.Layout
 				}
 			}
 			// Reached when there is no layout-box owner or nothing to avoid, and then the whole
-			// width is one interval. Note that parent is dereferenced here even on the path where
-			// it is null.
-			result.Add(ArrangeRequest.Create(parent.Edges, 0.0, 0.0, limits[parent.Edges.Start], limits[parent.Edges.End]));
+			// width is one interval. Without a layout-box owner, this box's own edges are used.
+			var fallbackEdges = parent != null ? parent.Edges : Edges;
+			result.Add(ArrangeRequest.Create(fallbackEdges, 0.0, 0.0, limits[fallbackEdges.Start], limits[fallbackEdges.End]));
 			fillsPage = true;
 			return result;
 		}
