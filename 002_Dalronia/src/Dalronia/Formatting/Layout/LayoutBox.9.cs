@@ -146,18 +146,20 @@ namespace Dalronia.Formatting.Layout
 						double rowSpacing = position.Table.Rows[entry.Cell.Row + Y].VerticalSpacing;
 						before = rowSpacing / 2;
 						TableContent.CellBorder beforeStyle = position.Table.FallbackStyles[entry.Cell.Row + Y, entry.Cell.Column];
-						before += beforeStyle.Border[Edges.BeginSide].Length;
+						if (beforeStyle != null)
+							before += beforeStyle.Border[Edges.BeginSide].Length;
 						after = rowSpacing / 2;
 						TableContent.CellBorder afterStyle = position.Table.FallbackStyles[entry.Cell.Row + Y, entry.Cell.Column];
-						after += afterStyle.Border[Edges.EndSide].Length;
+						if (afterStyle != null)
+							after += afterStyle.Border[Edges.EndSide].Length;
 					}
 					else
 					{
                         Border paddingBorder = position.Table.ColumnLayout.PaddingGrid[entry.Cell.Row + Y, entry.Cell.Column].Border;
 						before = paddingBorder.Length / 2;
-						if (position.Table.ColumnLayout.PaddingGrid[entry.Cell.Row + Y + 1, entry.Cell.Column] != null)
+						if (position.Table.ColumnLayout.PaddingGrid[entry.Cell.Row + Y + entry.Cell.RowSpan, entry.Cell.Column] != null)
 						{
-							after = position.Table.ColumnLayout.PaddingGrid[entry.Cell.Row + Y + 1, entry.Cell.Column].Border.Length / 2;
+							after = position.Table.ColumnLayout.PaddingGrid[entry.Cell.Row + Y + entry.Cell.RowSpan, entry.Cell.Column].Border.Length / 2;
 						}
 						else
 						{
