@@ -611,7 +611,7 @@ namespace Dalronia.Formatting.Layout
 						nextMinCross = Math.Min(height, nextMinCross);
 					}
 
-					if (iLeader > 0) break;
+					if (iLeader > 0 || points.Count <= 1) break;
 
 					iLeader = points.Count - 1;
 
