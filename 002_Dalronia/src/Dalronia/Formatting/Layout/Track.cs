@@ -336,12 +336,12 @@ namespace Dalronia.Formatting.Layout
 			if (this.Children != null && this.Children.Count > 0 && this.Owner is CellLayout)
 			{
 				// Only children from index num onward are told that their own-side end is fixed;
-				// num is the last child whose extent is not fixed, or -1 when the own side is not
-				// fixed.
+				// num is the last child whose extent is not fixed, 0 when every child's extent is
+				// fixed, or -1 when the own side is not fixed.
 				int num = -1;
 				if (flags[this.OwnSide] && this.Get(this.OwnSide, false).IsFixed)
 				{
-					num = this.Children.Count - 1;
+					num = 0;
 					for (int i = this.Children.Count - 1; i >= 0; i--)
 					{
 						if (!this.Children[i].Extent.IsFixed)
