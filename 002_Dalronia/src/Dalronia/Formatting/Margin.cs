@@ -172,9 +172,9 @@ namespace Dalronia.Formatting
         /// <returns></returns>
         public override Margin Clone() 
         {
-            // This returns the same instance, so changing Length on a "clone" also changes the
+            // This returns a new instance, so changing Length on a clone does not change the
             // original.
-            return this;
+            return new LengthMargin( length, isStar, isAuto, isVisible );
         }
     }
 }
