@@ -27,12 +27,13 @@ namespace Dalronia.Formatting
 		{
 			get
 			{
-				Side opposite = SideHelper.Opposite(side);
+				// The neighbouring side on the other axis, so the two components name a corner.
+				Side adjacent = SideHelper.n2B0F(side);
 
 				// The factors scale the offsets separately: 0 takes the bare base coordinate, 1
 				// the full offset. With base 10, offset 4 and factor 0.5 the side is at 12.
 				Dalronia.Vector point = SideHelper.ToPoint(side, baseCoordinates[side] + startFactor * offsets[side]) +
-					SideHelper.ToPoint(opposite, baseCoordinates[opposite] + endFactor * offsets[opposite]);
+					SideHelper.ToPoint(adjacent, baseCoordinates[adjacent] + endFactor * offsets[adjacent]);
 				return new PointD(point.X, point.Y);
 			}
 		}
