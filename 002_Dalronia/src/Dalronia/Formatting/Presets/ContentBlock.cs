@@ -776,7 +776,7 @@ namespace Dalronia.Formatting.Presets
                                 state.n5FFF = size * font.CharMap.n2036 * scale / font.UnitsPerEm;
                             }
                         }
-                        state.n6000 += state.n5FFF;
+                        state.n6000 = parentAlignment.n6000 + state.n5FFF;
                         var ascent = state.WidthLimit;
                         // The descent is never smaller than the parent's n6000 value.
                         var descent = System.Math.Max(state.HeightLimit, parentAlignment.n6000);
