@@ -165,9 +165,9 @@ namespace Dalronia.Formatting.Tables
 								if (!slots[column].n9B6C) openCount++;
 							}
 						}
-						// A fixed-width span that meets a percent column ends the whole cell loop,
-						// not just this cell, so later cells are not applied.
-						if (hasPercent) break;
+						// A fixed-width span that meets a percent column gives out no width; later
+						// cells are still applied.
+						if (hasPercent) width = 0;
 						if (width > 0)
 						{
 							if (openCount > 0)
@@ -674,7 +674,8 @@ namespace Dalronia.Formatting.Tables
 				}
 			}
 			// The hyphen commands are built once per context from the '-' glyph width and then
-			// reused. The list is cleared when the flag is not set or the run is already rendered.
+			// reused. They are added only once hyphenation has been prepared (n9C7F, set by
+			// TryFlushPending); otherwise the list is cleared.
 			if ((context.n3DB9.n0AD5 & Dalronia.Text.n3490.n4E3C) != 0 && context.n9C7F)
 			{
 				if (context.n35EB == null)
