@@ -22,9 +22,10 @@ namespace Dalronia.Formatting.XmlImages
 
             foreach (KeyValuePair<string, RelationshipTarget> relationship in part.Relationships)
             {
-                // Targets not starting with "/customxml" (case-insensitive) lose their first path
-                // segment, so "/abc/item1.xml" becomes "/item1.xml".
+                // Targets not starting with "/customxml" (case-insensitive) that hold a second slash
+                // lose their first path segment, so "/abc/item1.xml" becomes "/item1.xml".
                 var relationshipType = !relationship.Value.TargetUri.ToLower().StartsWith("/customxml")
+                    && relationship.Value.TargetUri.LastIndexOf('/') > 0
                     ? relationship.Value.TargetUri.Substring(relationship.Value.TargetUri.IndexOf("/", 1))
                     : relationship.Value.TargetUri;
                 if (!string.IsNullOrEmpty(relationshipType))
