@@ -672,8 +672,8 @@ namespace Dalronia.Formatting2
                             ProcessParts(resolvedModule.Relationships, xmlParent, MAIN_NUMBERING, w, writeContent);
                             ProcessNumbering(resolvedModule, w, writeContent);
                             // The relationship keeps its original unprefixed id. It is written
-                            // only while IsContentWrittenStyles is still true.
-                            if (!IsContentWrittenStyles)
+                            // only while IsContentWrittenNumbering is still true.
+                            if (!IsContentWrittenNumbering)
                             {
                                 continue;
                             }
@@ -711,8 +711,8 @@ namespace Dalronia.Formatting2
                 }
 
                 // This runs after the numbering pass, because styles remap numIds through
-                // numReferences. Each package adds another styles relationship under its original
-                // id.
+                // numReferences. Only the first package adds the styles relationship, under its
+                // original id.
                 foreach (KeyValuePair<string, PackageRelationship> part in parts)
                 {
                     PackagePart resolvedModule = part.Value.ResolveModule();
@@ -720,8 +720,11 @@ namespace Dalronia.Formatting2
                     {
                         case RelationshipType.Styles:
                             ProcessStyles(resolvedModule, w, writeContent);
-                            Relationship(xmlRelationships, part.Key, part.Value.Type.Name, MAIN_STYLES);
-                            IsContentWrittenNumbering = false;
+                            if (IsContentWrittenStyles)
+                            {
+                                Relationship(xmlRelationships, part.Key, part.Value.Type.Name, MAIN_STYLES);
+                            }
+                            IsContentWrittenStyles = false;
                             break;
                     }
                 }
@@ -908,6 +911,7 @@ namespace Dalronia.Formatting2
                 XmlTextReader reader = new XmlTextReader(module.PartStream);
                 reader.XmlResolver = null;
                 PrefixedXmlWriter xmlWriter = new PrefixedXmlWriter(createPart(partPath));
+                overridenTypes[partPath] = module.Type.Name;
                 xmlWriter.WriteStartDocument();
 
                 while (reader.Read())
@@ -970,7 +974,7 @@ namespace Dalronia.Formatting2
                             OpcPackage doc = OpcPackage.Process(CopyMem(chunk.PartStream), false, xmlWorker, pub.CodePageId, pub.Encoding, pub, xmlWorker.SecureMode);
                             ProcessPart(doc, xmlParent, false);
                         }
-                        else if (reader.NamespaceURI == xsd_main && !writeContent && (reader.LocalName == "tblStyle" || reader.LocalName == "pStyle"))
+                        else if (reader.NamespaceURI == xsd_main && !writeContent && (reader.LocalName == "tblStyle" || reader.LocalName == "pStyle" || reader.LocalName == "rStyle"))
                         {
                             xmlParent.WriteStartElement(reader.Prefix, reader.LocalName, reader.NamespaceURI);
                             if (reader.HasAttributes)
