@@ -39,18 +39,24 @@ namespace Dalronia.IO
             
             if (bufferedLength == 0)
             {
-                bufferedLength = index + 1;
-                buffer = new byte[bufferedLength];
-                baseStream.Read(buffer, 0, (int)bufferedLength);
+                buffer = new byte[index + 1];
+                bufferedLength = ReadFully(buffer, 0, (int)(index + 1));
             }
             else
 			{
-                bufferedLength = index + 1;
-				byte[] temp = new byte[bufferedLength];
-				Array.Copy(buffer, 0, temp, 0, buffer.Length);
-                baseStream.Read(temp, buffer.Length, (int)bufferedLength - buffer.Length);
+				byte[] temp = new byte[index + 1];
+				Array.Copy(buffer, 0, temp, 0, bufferedLength);
+                bufferedLength += ReadFully(temp, (int)bufferedLength, (int)(index + 1 - bufferedLength));
 				buffer = temp;
 			}
+		}
+
+		int ReadFully(byte[] array, int offset, int count)
+		{
+			int total = 0, read;
+			while (total < count && (read = baseStream.Read(array, offset + total, count - total)) > 0)
+				total += read;
+			return total;
 		}
 
 		/// <summary>
@@ -87,6 +93,11 @@ namespace Dalronia.IO
             if (isBuffering)
             {
                 EnsureBuffered(position - 1);
+                if (position - 1 >= bufferedLength)
+                {
+                    position--;
+                    return -1;
+                }
                 return buffer[position - 1];
             }
             // After StopBuffering, bytes still in the buffer are served first, then reads go
@@ -162,12 +173,13 @@ namespace Dalronia.IO
         /// <param name="count">The maximum number of bytes to be read from the original stream.</param>
         public override int Read(byte[] byteArray, int offset, int count)
         {
-            long last = offset + count - 1;
-            count = (int)(last - offset + 1);
+            long last = position + count - 1;
+            count = (int)(last - position + 1);
 
             if (isBuffering)
             {
                 EnsureBuffered(last);
+                count = (int)Math.Max(Math.Min(count, bufferedLength - position), 0);
                 Array.Copy(buffer, position, byteArray, offset, count);
             }
             else
@@ -184,7 +196,7 @@ namespace Dalronia.IO
 
             }
 
-            position = last + 1;
+            position += count;
             return count;
         }
 
