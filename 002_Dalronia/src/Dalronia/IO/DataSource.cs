@@ -428,7 +428,7 @@ namespace Dalronia.IO
                 settings1.ProhibitDtd = false;
                 settings1.CloseInput = stylesheet.OwnsStream;
                 settings1.XmlResolver = null;
-                reader = XmlReader.Create(stylesheet.stream, settings1, stylesheet.baseUri.OriginalString);
+                reader = XmlReader.Create(stylesheet.GetStream(), settings1, stylesheet.baseUri.OriginalString);
                 transform.Load(reader, xsltSettings, resolver);
             }
             finally
@@ -447,7 +447,7 @@ namespace Dalronia.IO
                 settings2.ProhibitDtd = false;
                 settings2.CloseInput = this.OwnsStream;
                 settings2.XmlResolver = null;
-                reader = XmlReader.Create(stream, settings2, baseUri.OriginalString);
+                reader = XmlReader.Create(GetStream(), settings2, baseUri.OriginalString);
                 output = new MemoryStream();
                 XmlWriterSettings settings3 = new XmlWriterSettings();
                 settings3.CloseOutput = false;
