@@ -326,9 +326,17 @@ namespace Dalronia.IO
 
                 // Signals only after the state change, so a thread that created the handle earlier
                 // is released.
-                if (waitHandle != null)
+                System.Threading.ManualResetEvent handle = waitHandle;
+                if (handle != null)
                 {
-                    waitHandle.Set();
+                    try
+                    {
+                        handle.Set();
+                    }
+                    catch (System.ObjectDisposedException)
+                    {
+                        // A closed handle means the waiter was already released.
+                    }
                 }
 
                 if (callback != null)
