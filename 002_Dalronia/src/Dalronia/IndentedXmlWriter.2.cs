@@ -53,9 +53,10 @@ namespace Dalronia
 			
 			while (true)
 			{
-				// With line breaks off every group is encoded at once, so padding '=' may appear
-				// in the middle of the output when a partial group is flushed before the end.
+				// With line breaks off a non-final flush encodes only whole 3-byte groups, so
+				// padding '=' appears only at the end of the output.
 				int chunk = System.Math.Min(57, count - offset);
+				if (!final && !lineBreaks) chunk -= chunk % 3;
 				
 				if ((!final && lineBreaks) && (chunk < 57) || chunk == 0)
 					break;
@@ -367,7 +368,15 @@ namespace Dalronia
 		public void WriteAttribute(string name, string value)
 		{
 			WriteStartAttribute(name);
-			Append(value);
+			int start = 0;
+			for (int i = 0; i < value.Length; i++)
+			{
+				if (value[i] != '"') continue;
+				AppendSubstring(value, start, i - start);
+				AppendUnescapedString("&quot;");
+				start = i + 1;
+			}
+			AppendSubstring(value, start, value.Length - start);
 			WriteEndAttribute();
 		}
 		
