@@ -82,7 +82,7 @@ namespace Dalronia {
                 // chunk waits for more input unless this is the final flush.
                 int l = Math.Min(57, length - ii);
 
-                if (!final && separated && l < 57 || l == 0)
+                if (!final && (separated ? l < 57 : l % 3 != 0) || l == 0)
                     break;
                 
                 // 76 encoded characters plus the two line-break characters.
@@ -446,10 +446,10 @@ namespace Dalronia {
         }
 
         public void WriteRaw(string value) {
-            // Capacity is reserved before PrepareToStart, which may still add '>' or a line of its
+            // Capacity is reserved after PrepareToStart, which may add '>' or a line of its
             // own through ReserveCapacity.
-            ReserveCapacity(value.Length);
             PrepareToStart();
+            ReserveCapacity(value.Length);
             AppendRaw(value);
         }
 
