@@ -226,8 +226,8 @@ namespace Dalronia.Layout.Attributes
 					//tan
 				case Tan:
 					{
-						// The angle reaches Math.Tan as evaluated, with no division by 65536.
-						return Math.Floor(first.GetLength(x, doc, context)*Math.Tan(second.GetLength(AttributeKind.n2F10, doc, UnitResolverBase.LengthProperty.Auto)) + 0.5);
+						// The angle is divided by 65536 before Math.Tan, as for sin and cos.
+						return Math.Floor(first.GetLength(x, doc, context)*Math.Tan(second.GetLength(AttributeKind.n2F10, doc, UnitResolverBase.LengthProperty.Auto) / 65536) + 0.5);
 					}
 				default:
 					// Unknown function codes return NaN rather than throwing.
