@@ -110,6 +110,8 @@ namespace Dalronia.Layout.Attributes
       int count = 0;
       bool closed = false;
       bool xFirst;
+      // Set once any command follows the last end, so a trailing subpath is still stored.
+      bool pending = false;
 
       while (context.SkipWhitespace(ref position))
       {
@@ -117,6 +119,7 @@ namespace Dalronia.Layout.Attributes
         bool strict = true;
         // Reset per command, so each arc command starts with a move unless it connects.
         bool first = true;
+        pending = true;
         switch (context[position++])
         {
           case 'm':
@@ -183,6 +186,7 @@ namespace Dalronia.Layout.Attributes
             values.Items.Add(new PathDataAttribute(currentPath, mode));
             currentPath = new ClipPath<NumericValue>();
             mode = PenStyle.FillStroke;
+            pending = false;
             break;
           case 'r':
             while (ReadArguments(context, ref position, 2, args, ref strict, ref error) && ++count > 0)
@@ -370,6 +374,17 @@ namespace Dalronia.Layout.Attributes
           position = start;
           return null;
         }
+      }
+
+      // A final subpath without an explicit end is stored as if e followed it.
+      if (pending)
+      {
+        if (count <= 1 && !closed)
+        {
+          mode &= PenStyle.Stroke;
+        }
+
+        values.Items.Add(new PathDataAttribute(currentPath, mode));
       }
 
       return values;
