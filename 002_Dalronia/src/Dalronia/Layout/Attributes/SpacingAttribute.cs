@@ -34,8 +34,10 @@ namespace Dalronia.Layout.Attributes {
           border.Items.Add(borderEntry);
           context.TrySkip(',', ref cur);
         }
-        else if (context.TrySkip(',', ref cur))
-          border.Items.Add(defaults[border.Items.Count]);
+        else if (context.TrySkip(',', ref cur)) {
+          if (border.Items.Count < 4)
+            border.Items.Add(defaults[border.Items.Count]);
+        }
         else break;
       }
 
