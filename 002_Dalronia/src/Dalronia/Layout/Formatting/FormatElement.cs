@@ -371,7 +371,7 @@ namespace Dalronia.Layout.Formatting
                         if (Parent.Style.Type == ElementKind.Group && ParentMarkupNode == null && Offsets is FramedCellLayout)
                         {
                             // корректируем положение текстовой строки в таблице
-                            var next = (FormatElement)Children.GetNext(this);
+                            var next = (FormatElement)Parent.Children.GetNext(this);
                             if (next != null)
                             {
                                 var offset = ((OffsetBox)Offsets.PaddingBox).Offset;
