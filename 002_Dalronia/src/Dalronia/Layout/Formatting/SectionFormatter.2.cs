@@ -419,9 +419,9 @@ namespace Dalronia.Layout.Formatting
 						{
 							ElementNode item = options.GetChild( 268439544 );
 							// Inside those containers, an option item whose attribute 4371 has
-							// type 6 cancels the options. GetChild's result and the attribute are
-							// used without a null check.
-							if ( item.Attributes[4371].Type == 6 )
+							// type 6 cancels the options. A missing item or attribute leaves
+							// them as they are.
+							if ( item != null && item.Attributes[4371] != null && item.Attributes[4371].Type == 6 )
 								hasOption = false;
 						}
 					}
