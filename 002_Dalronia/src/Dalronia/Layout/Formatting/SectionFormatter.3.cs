@@ -110,9 +110,12 @@ namespace Dalronia.Layout.Formatting
             ValueAttribute attribute = node.Attributes[285215287];
             // Rendered chunk content is cached by relationship id and attached once per node; a
             // cached node already among the children is not added again.
-            if (((attribute != null) && this.fieldCache.ContainsKey(attribute.ToString())) && !node.Children.Contains(this.fieldCache[attribute.ToString()]))
+            if ((attribute != null) && this.fieldCache.ContainsKey(attribute.ToString()))
             {
-                node.Children.Add(this.fieldCache[attribute.ToString()]);
+                if (!node.Children.Contains(this.fieldCache[attribute.ToString()]))
+                {
+                    node.Children.Add(this.fieldCache[attribute.ToString()]);
+                }
                 return;
             }
             if ((attribute != null) && (this.Settings.Styles != null))
@@ -268,7 +271,7 @@ namespace Dalronia.Layout.Formatting
         private void BuildFieldRuns(IXmlNode source, ElementNode target, ref bool newParagraph)
         {
             XmlTree document = target.Tree;
-            ElementNode paragraph = null;
+            ElementNode paragraph = newParagraph ? null : (ElementNode) target.Children[target.Children.Count - 1];
             ElementNode run = null;
             ElementNode textNode = null;
             foreach (IXmlNode node in source.Children)
@@ -306,6 +309,10 @@ namespace Dalronia.Layout.Formatting
 
                     case 1593:
                         this.BuildFieldRuns(node, target, ref newParagraph);
+                        if (!newParagraph)
+                        {
+                            paragraph = (ElementNode) target.Children[target.Children.Count - 1];
+                        }
                         break;
 
                     case 3874:
