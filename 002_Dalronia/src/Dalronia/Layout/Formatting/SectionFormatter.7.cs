@@ -223,7 +223,9 @@ namespace Dalronia.Layout.Formatting
                     if (content.SourceNode.Name.LocalName.Id == SymbolElement)
                     {
                         textBuilder.FontDescriptor.Families.Reset();
-                        textBuilder.FontDescriptor.Families.Add(((object)content.SourceNode.Attributes[0x1D000874]).ToString());
+                        object symbolFont = content.SourceNode.Attributes[0x1D000874];
+                        if (symbolFont != null)
+                            textBuilder.FontDescriptor.Families.Add(symbolFont.ToString());
                         if (textBuilder.FontDescriptor.Families.Count == 0)
                             textBuilder.FontDescriptor.Families.Add("Wingdings");
                     }
