@@ -632,7 +632,7 @@ namespace Dalronia.Layout.Formatting
 
             ElementNode sectionNode = ((ElementNode)element.SourceNode).SelectSingleNode(new int[] { 486543359, 486543918 });
             ElementNode section = sectionNode;
-            if (sectionNode != null && (section.SelectSingleNode(new int[] { 486544959 }) == null || section.SelectSingleNode(new int[] { 486544959 }).Attributes[486545120].Type == 5))
+            if (sectionNode != null && (section.SelectSingleNode(new int[] { 486544959 }) == null || (section.SelectSingleNode(new int[] { 486544959 }).Attributes[486545120] != null && section.SelectSingleNode(new int[] { 486544959 }).Attributes[486545120].Type == 5)))
             {
                 fill = false;
             }
