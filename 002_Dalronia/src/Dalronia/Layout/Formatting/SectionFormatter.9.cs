@@ -116,9 +116,9 @@ namespace Dalronia.Layout.Formatting {
 		}
 
 		internal IMutableSideValues<Padding> GetInlinePadding(ContentElement context, FormatElement box, bool refresh) {
-			// This returns null unless a refresh was requested and the grandparent is a group or
-			// has no source node.
-			if (!refresh || (context.Parent3.Kind != ContentKind.Group &&
+			// This returns null unless a refresh was requested and the grandparent is a group
+			// with no source node.
+			if (!refresh || (context.Parent3.Kind != ContentKind.Group ||
 				context.Parent3.SourceNode != null)) {
 
 				return null;
@@ -429,7 +429,7 @@ namespace Dalronia.Layout.Formatting {
 		}
 
 		internal IMutableSideValues<Border> GetFirstGroupBorders(ContentElement context, FormatElement box, bool refresh) {
-			// Unlike GetInlinePadding, this requires both conditions: the grandparent must be a
+			// Like GetInlinePadding, this requires both conditions: the grandparent must be a
 			// group and must have no source node.
 			if (!refresh || (context.Parent3.Kind != ContentKind.Group ||
 				context.Parent3.SourceNode != null)) {
