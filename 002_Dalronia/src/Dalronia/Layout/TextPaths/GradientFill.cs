@@ -109,15 +109,20 @@ namespace Dalronia.Layout.TextPaths
             {
                 this.Colors = new ListAttribute();
             }
-            // Each call inserts fixed end stops, so Colors grows by four items on every gradient
-            // built from the same fill.
-            this.Colors.Items.Insert(0, new LengthValue(0.0));
+            // Each call inserts fixed end stops into a copy, so the stored Colors keeps only the
+            // user stops.
+            ListAttribute colors = new ListAttribute();
+            foreach (var item in this.Colors.Items)
+            {
+                colors.Items.Add(item);
+            }
+            colors.Items.Insert(0, new LengthValue(0.0));
             // Position 0 takes the fill color and position 1 the second color, bracketing any user
             // stops.
-            this.Colors.Items.Insert(1, new ColorAttribute(this.DefaultFillColor, null));
-            this.Colors.Items.Add(new LengthValue(1.0));
-            this.Colors.Items.Add(new ColorAttribute(this.ResolvedColor, null));
-            this.AddStops(gradient, focus, reverse, this.Colors, context);
+            colors.Items.Insert(1, new ColorAttribute(this.DefaultFillColor, null));
+            colors.Items.Add(new LengthValue(1.0));
+            colors.Items.Add(new ColorAttribute(this.ResolvedColor, null));
+            this.AddStops(gradient, focus, reverse, colors, context);
             brush = new Brush(gradient, 1.0);
             return brush.ToColor(context.Target.State.Matrix.Transform(bounds), new Brush.ColorFilter(this.KeepColor));
         }
