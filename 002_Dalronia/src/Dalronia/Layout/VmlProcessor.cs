@@ -55,7 +55,7 @@ namespace Dalronia.Layout
 			this.fileProvider = publisher.InputOptions;
 			// The handled tags are fixed here from the settings, in this order, and exposed
 			// unchanged through Handlers.
-			this.handlers = new TextRunContainer[]{
+			this.handlers = new QualifiedName[]{
 					settings.GroupTag,
 					settings.ShapeTag,
 					settings.LineTag,
