@@ -112,7 +112,7 @@ namespace Dalronia
 			// Consumes nodes until the first end element; the last text node seen becomes the
 			// message, and any element or other unexpected node type is treated as a corrupted
 			// file.
-			while (reader.Read() && hasMoreData != false)
+			while (hasMoreData != false && reader.Read())
 			{
 				switch (reader.NodeType)
 				{
@@ -120,9 +120,8 @@ namespace Dalronia
 						tempValue = reader.Value;
 						break;
 					case XmlNodeType.EndElement:
-						// Moves past the closing tag so the caller's reader is left on the node
-						// after this entry.
-						reader.Read();
+						// The reader stays on the closing tag; the stage's next Read moves past
+						// it.
 						hasMoreData = false;
 						break;
 					case XmlNodeType.Whitespace:
