@@ -93,13 +93,19 @@ namespace Dalronia
             writer.WriteAttributeString("message-type", TypeToString());
             writer.WriteAttributeString("count", Count.ToString());
 
-            writer.WriteStartElement("message");
-            writer.WriteString(message);
-            writer.WriteEndElement();
+            if (!string.IsNullOrEmpty(message))
+            {
+                writer.WriteStartElement("message");
+                writer.WriteString(message);
+                writer.WriteEndElement();
+            }
 
-            writer.WriteStartElement("source");
-            writer.WriteString(source);
-            writer.WriteEndElement();
+            if (!string.IsNullOrEmpty(source))
+            {
+                writer.WriteStartElement("source");
+                writer.WriteString(source);
+                writer.WriteEndElement();
+            }
 
             writer.WriteEndElement();
         }
@@ -127,10 +133,9 @@ namespace Dalronia
                             throw new SerializationException("Corrupted file.");
                         break;
                     // Only the closing log-message tag reaches this case, because child elements
-                    // are read to their own end. Reading past it leaves the reader on the next
-                    // node for the caller.
+                    // are read to their own end. The reader stays on it; the stage's next Read
+                    // moves past it.
                     case XmlNodeType.EndElement:
-                        reader.Read();
                         return;
                     case XmlNodeType.Comment:
                     case XmlNodeType.Whitespace:
@@ -158,8 +163,6 @@ namespace Dalronia
                         value = reader.Value;
                         break;
                     case XmlNodeType.EndElement:
-                        reader.Read();
-
                         // An element with no text, or only empty text, is treated as corrupted.
                         if (!string.IsNullOrEmpty(value))
                             return value;
