@@ -124,14 +124,16 @@ namespace Dalronia
 
 		/// <summary>
 		/// The reader must be on the "log-message" start element, because the attributes are read
-		/// from the current node. On return the reader is past the matching end element.
+		/// from the current node. On return the reader is on the matching end element.
 		/// </summary>
 		public void ReadXml(XmlReader reader)
 		{
 			this.type = ParseType(reader.GetAttribute("message-type"));
 			if (!int.TryParse(reader.GetAttribute("count"), out this.Count)) this.Count = 1;
-			while (reader.Read())
+			bool advance = true;
+			while (!advance || reader.Read())
 			{
+				advance = true;
 				switch (reader.NodeType)
 				{
 					case XmlNodeType.Element:
@@ -140,10 +142,12 @@ namespace Dalronia
 							// ReadText consumes the child's end element, so the loop continues at
 							// the next sibling.
 							message = ReadText(reader);
+							advance = false;
 						}
 						else if (reader.Name == "source")
 						{
 							source = ReadText(reader);
+							advance = false;
 						}
 						else
 						{
@@ -154,9 +158,8 @@ namespace Dalronia
 						}
 						break;
 					case XmlNodeType.EndElement:
-						// The first end element reached closes the entry, so the reader is moved
-						// past it before returning.
-						reader.Read();
+						// The first end element reached closes the entry. The reader stays on it;
+						// the stage's next Read moves past it.
 						return;
 					case XmlNodeType.Comment:
 					case XmlNodeType.Whitespace:
@@ -170,12 +173,16 @@ namespace Dalronia
 
 		/// <summary>
 		/// This returns the text of the current element and leaves the reader after its end
-		/// element. It throws if the text is empty or missing, so an entry saved with an empty
-		/// message or source cannot be read back.
+		/// element. An empty or missing text is returned as an empty string.
 		/// </summary>
 		private string ReadText(XmlReader reader)
 		{
 			string result = string.Empty;
+			if (reader.IsEmptyElement)
+			{
+				reader.Read();
+				return result;
+			}
 
 			while (reader.Read())
 			{
@@ -186,14 +193,7 @@ namespace Dalronia
 						result = reader.Value; break;
 					case XmlNodeType.EndElement:
 						reader.Read();
-						if (!string.IsNullOrEmpty(result))
-						{
-							return result;
-						}
-						else
-						{
-							throw new System.Runtime.Serialization.SerializationException("Corrupted file.");
-						}
+						return result;
 					case XmlNodeType.Comment:
 					case XmlNodeType.Whitespace:
 					case XmlNodeType.SignificantWhitespace:
