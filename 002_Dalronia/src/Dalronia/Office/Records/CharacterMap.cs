@@ -76,6 +76,11 @@ namespace Dalronia.Office.Records
                     if (marker == 1)
                     {
                         short blockLength = System.BitConverter.ToInt16(buffer, position + 1);
+                        if (blockLength < 0)
+                        {
+                            reading = false;
+                            continue;
+                        }
                         position = position + 1 + 2 + (int)blockLength;
                         continue;
                     }
