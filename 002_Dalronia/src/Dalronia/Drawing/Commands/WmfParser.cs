@@ -454,9 +454,6 @@ namespace Dalronia.Drawing.Commands
         {
             Reader.ReadInt16();
             Reader.ReadInt16();
-            Reader.ReadInt16();
-            Reader.ReadInt16();
-            objects.Add(new object());
         }
 
 
