@@ -703,11 +703,10 @@ namespace Dalronia.Layout
 
 				case RenderMode2.Collect:
 					// The previous point is transformed fresh from lastX/lastY, so the base state
-					// stores untransformed coordinates. x and y are transformed in place before
-					// being passed to base.MoveTo.
+					// stores untransformed coordinates: x and y are transformed into a copy.
 					var point = state.Matrix.Transform(lastX, lastY);
-					state.Matrix.Transform(ref x, ref y);
-					currentPath.AddLine(point.X, point.Y, x, y);
+					var end = state.Matrix.Transform(x, y);
+					currentPath.AddLine(point.X, point.Y, end.X, end.Y);
 					break;
 			}
 			base.MoveTo(x, y);
@@ -743,11 +742,11 @@ namespace Dalronia.Layout
 					break;
 
 				case RenderMode2.Collect:
-					state.Matrix.Transform(ref x1, ref y1);
-					state.Matrix.Transform(ref x2, ref y2);
-					state.Matrix.Transform(ref x3, ref y3);
+					var c1 = state.Matrix.Transform(x1, y1);
+					var c2 = state.Matrix.Transform(x2, y2);
+					var end = state.Matrix.Transform(x3, y3);
 					var point = state.Matrix.Transform(lastX, lastY);
-					currentPath.AddCurve(point.X, point.Y, x1, y1, x2, y2, x3, y3);
+					currentPath.AddCurve(point.X, point.Y, c1.X, c1.Y, c2.X, c2.Y, end.X, end.Y);
 					break;
 			}
 			base.SetLastPoint(x1, y1, x2, y2, x3, y3);
