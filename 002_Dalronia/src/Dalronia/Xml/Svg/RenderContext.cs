@@ -1422,11 +1422,12 @@ namespace Dalronia.Xml.Svg
                     clipPath.MoveTo(x, y);
                     break;
                 case RenderMode2.Geometry:
-                    state.Transform.Transform(ref x, ref y);
                     // In Geometry mode each segment is recorded from the previous point, lastX and
-                    // lastY, which the base call then updates. The base call has to stay last.
+                    // lastY, which the base call then updates. The base call has to stay last, and
+                    // gets x and y untransformed, as SetOrigin passes them.
+                    Vector end = state.Transform.Transform(x, y);
                     Vector last = state.Transform.Transform(lastX, lastY);
-                    geometry.AddLine(last.X, last.Y, x, y);
+                    geometry.AddLine(last.X, last.Y, end.X, end.Y);
                     break;
             }
             base.MoveTo(x, y);
@@ -1475,11 +1476,11 @@ namespace Dalronia.Xml.Svg
                     clipPath.SetLastPoint(x1, y1, x2, y2, x3, y3);
                     break;
                 case RenderMode2.Geometry:
-                    state.Transform.Transform(ref x1, ref y1);
-                    state.Transform.Transform(ref x2, ref y2);
-                    state.Transform.Transform(ref x3, ref y3);
+                    Vector c1 = state.Transform.Transform(x1, y1);
+                    Vector c2 = state.Transform.Transform(x2, y2);
+                    Vector end = state.Transform.Transform(x3, y3);
                     Vector last = state.Transform.Transform(lastX, lastY);
-                    geometry.AddCurve(last.X, last.Y, x1, y1, x2, y2, x3, y3);
+                    geometry.AddCurve(last.X, last.Y, c1.X, c1.Y, c2.X, c2.Y, end.X, end.Y);
                     break;
             }
             base.SetLastPoint(x1, y1, x2, y2, x3, y3);
