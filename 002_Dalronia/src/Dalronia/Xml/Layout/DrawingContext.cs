@@ -1354,11 +1354,11 @@ namespace Dalronia.Xml.Layout {
                     this.clipPath.LineTo(x, y);
                     break;
                 case RenderMode2.CollectPath:
-                    this.frame.matrix.Transform(ref x, ref y);
                     // Collected segments start at the current point taken through the frame
-                    // matrix, so each piece joins the previous one.
+                    // matrix, so each piece joins the previous one; the base keeps it untransformed.
+                    Vector end = this.frame.matrix.Transform(x, y);
                     Vector current = this.frame.matrix.Transform(this.currentX, this.currentY);
-                    this.collectedPath.AddLine(current.X, current.Y, x, y);
+                    this.collectedPath.AddLine(current.X, current.Y, end.X, end.Y);
                     break;
             }
             base.LineTo(x, y);
@@ -1393,11 +1393,11 @@ namespace Dalronia.Xml.Layout {
                     this.clipPath.CurveTo(x1, y1, x2, y2, x3, y3);
                     break;
                 case RenderMode2.CollectPath:
-                    this.frame.matrix.Transform(ref x1, ref y1);
-                    this.frame.matrix.Transform(ref x2, ref y2);
-                    this.frame.matrix.Transform(ref x3, ref y3);
+                    Vector c1 = this.frame.matrix.Transform(x1, y1);
+                    Vector c2 = this.frame.matrix.Transform(x2, y2);
+                    Vector end = this.frame.matrix.Transform(x3, y3);
                     Vector current = this.frame.matrix.Transform(this.currentX, this.currentY);
-                    this.collectedPath.AddCurve(current.X, current.Y, x1, y1, x2, y2, x3, y3);
+                    this.collectedPath.AddCurve(current.X, current.Y, c1.X, c1.Y, c2.X, c2.Y, end.X, end.Y);
                     break;
             }
             base.CurveTo(x1, y1, x2, y2, x3, y3);
