@@ -23,6 +23,7 @@ namespace Dalronia.Styling
 		private Dictionary<Int32, Style> stateStyles;
 
 		protected bool ResolvedFlag;
+		private bool resolving;
 		internal Boolean IsVisited;
 		protected StyleType Kind;
 		private List<Style> inheritedStyles;
@@ -202,12 +203,14 @@ namespace Dalronia.Styling
 		/// </summary>
 		public virtual void Resolve()
 		{
+			// A style reached again through a cycle, while its own Resolve runs, returns at once.
+			if (resolving)
+				return;
+			resolving = true;
 
 			ResolvedList = new List<Style>();
 			inheritedStyles = new List<Style>();
 
-			// The flag is set before recursing, so a style reached again through a cycle is not
-			// resolved a second time inside this call.
 			ResolvedFlag = true;
 
 			ResolvedList.Add(this);
@@ -369,6 +372,7 @@ namespace Dalronia.Styling
 					ResolvedList.Add(style);
 				}
 			}
+			resolving = false;
 		}
 
 		public override String ToString()
