@@ -493,9 +493,8 @@ namespace Dalronia.Numbering
                         ReadBorderLines(item, style, conditional);
                         break;
                     case 5411:
-                        // Here the value is divided by 144, not by 20 as in the other width
-                        // readers.
-                        style.Set<double>(Keys.MarginBottom, item.GetLength(WidthAttr) / 144.0);
+                        // Divided by 20, as in the other width readers.
+                        style.Set<double>(Keys.MarginBottom, item.GetLength(WidthAttr) / 20.0);
                         break;
                     case 5434:
                         style.Set<LengthAttribute>(Keys.Decorator, ReadMeasure(item));
@@ -1174,8 +1173,8 @@ namespace Dalronia.Numbering
                     return new ColorValue(SRgbColorSpace.Instance, new double[] { 0, 0, 0.5 });
                 case 8: // dark red
                     return new ColorValue(SRgbColorSpace.Instance, new double[] { 0.5, 0, 0 });
-                case 11: // dark gray
-                    return new ColorValue(SRgbColorSpace.Instance, new double[] { 0.25, 0.25, 0.25 });
+                case 11: // light gray
+                    return new ColorValue(SRgbColorSpace.Instance, new double[] { 0.75, 0.75, 0.75 });
                 case 5: // gray
                     return new ColorValue(SRgbColorSpace.Instance, new double[] { 0.5, 0.5, 0.5 });
                 case 6: // dark green
