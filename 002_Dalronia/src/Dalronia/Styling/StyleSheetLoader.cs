@@ -444,9 +444,8 @@ namespace Dalronia.Styling
                         }
                         break;
                     case 4270:
-                        // The width is divided by 144 here, so 1440 becomes 10. Other size readers
-                        // in this class divide by 20.
-                        style.Set<double>(Keys.Size,  child.GetLength(AttrWidth)/144.0);
+                        // The width is divided by 20, as in the other size readers, so 1440 becomes 72.
+                        style.Set<double>(Keys.Size,  child.GetLength(AttrWidth)/20.0);
                         break;
                     case 4293:
                         style.Set<LengthAttribute>(Keys.TableIndent,  ReadLength(child));
