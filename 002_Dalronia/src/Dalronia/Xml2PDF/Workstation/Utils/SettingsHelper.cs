@@ -322,6 +322,7 @@ namespace Dalronia.Xml2PDF.Workstation.Utils
         {
             ValidateList(listType);
             item.DropDownItems.Clear();
+            item.Enabled = true;
             StringCollection list = GetRecentlyUsedList(listType);
             ToolStripMenuItem toolStripItem = new ToolStripMenuItem();
 
@@ -353,8 +354,6 @@ namespace Dalronia.Xml2PDF.Workstation.Utils
             }
 
             // An empty list disables the parent menu item and adds a disabled placeholder entry.
-            // Nothing here turns the item back on when the list later has entries, so a refill
-            // must do that.
             if (item.DropDownItems.Count == 0)
             {
                 toolStripItem = new ToolStripMenuItem("No items to show");
