@@ -187,6 +187,7 @@ namespace Dalronia.Xml2PDF.Workstation2009.Utils
             // otherwise throw in the loop below.
             RemoveUnexistingValues(recentListType);
             recentMenuItem.DropDownItems.Clear();
+            recentMenuItem.Enabled = true;
             StringCollection recentCollection = GetRecentCollection(recentListType);
             ToolStripMenuItem item = new ToolStripMenuItem();
             // Walks from the end so the newest entry appears at the top of the menu.
