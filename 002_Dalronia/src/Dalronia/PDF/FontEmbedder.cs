@@ -384,10 +384,16 @@ namespace Dalronia.Pdf
 				StringBuilder map = new StringBuilder();
 				map.Append("/CIDInit /ProcSet findresource begin 12 dict begin begincmap /CIDSystemInfo <</Registry (Adobe) /Ordering (UCS) /Supplement 0>> def /CMapName /Adobe-Identity-UCS def /CMapType 2 def ");
 				map.Append("1 begincodespacerange <0000> <" + last.ToString("X4") + "> endcodespacerange ");
-				map.Append("1 beginbfrange <0001> <" + last.ToString("X4") + "> [");
-				for (int glyph = 1; glyph <= last; glyph++)
-					map.Append("<" + (font.Encoding.GetUnicodeByCode(glyph) & 0xFFFF).ToString("X4") + "> ");
-				map.Append("] endbfrange endcmap CMapName currentdict /CMap defineresource pop end end");
+				// A bfrange may not cross a high byte, so there is one range per 256 glyph numbers.
+				for (int low = 1; low <= last; low = (low | 0xFF) + 1)
+				{
+					int high = Math.Min(low | 0xFF, last);
+					map.Append("1 beginbfrange <" + low.ToString("X4") + "> <" + high.ToString("X4") + "> [");
+					for (int glyph = low; glyph <= high; glyph++)
+						map.Append("<" + (font.Encoding.GetUnicodeByCode(glyph) & 0xFFFF).ToString("X4") + "> ");
+					map.Append("] endbfrange ");
+				}
+				map.Append("endcmap CMapName currentdict /CMap defineresource pop end end");
 
 				WriteStreamObject(writer, new MemoryStream(System.Text.Encoding.ASCII.GetBytes(map.ToString())), new string[0]);
 			}
