@@ -89,8 +89,8 @@ namespace Dalronia.Drawing.Gradients
                 isOutlining = false;
             }
             // Both the brush and the pen are created per text graphic and released here, after the
-            // renderer has finished calling back.
-            if (text.Fill != null)
+            // renderer has finished calling back. The shared Brushes.Black is never disposed.
+            if (text.Fill != null && this.fillBrush != Brushes.Black)
             {
 				this.fillBrush.Dispose();
             }
@@ -203,13 +203,13 @@ namespace Dalronia.Drawing.Gradients
 			switch (stroke.Cap2)
 			{
 				case LineCapStyle.Butt:
-					pen.EndCap = pen.StartCap = System.Drawing.Drawing2D.LineCap.Custom;
+					pen.EndCap = pen.StartCap = System.Drawing.Drawing2D.LineCap.Flat;
 					break;
 				case LineCapStyle.Round:
 					pen.EndCap = pen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
 					break;
 				case LineCapStyle.Square:
-					pen.EndCap = pen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
+					pen.EndCap = pen.StartCap = System.Drawing.Drawing2D.LineCap.Square;
 					break;
 			}
 			return pen;
@@ -441,9 +441,9 @@ namespace Dalronia.Drawing.Gradients
 				// GIF output is always rendered at 72 dpi whatever the configured resolution.
 				if (format == ImageFormat.Gif)
                     resolution = 72;
-				// Scale is applied to the width only; the height uses resolution alone.
+				// Scale is applied to both the width and the height.
 				bm = new System.Drawing.Bitmap((int)((double)page.Bounds.Width * resolution / 72 * this.Scale),
-					(int)((double)page.Bounds.Height * resolution / 72));
+					(int)((double)page.Bounds.Height * resolution / 72 * this.Scale));
 				bm.SetResolution((float)resolution, (float)resolution);
                 using (this.Canvas = System.Drawing.Graphics.FromImage(bm))
 				{
