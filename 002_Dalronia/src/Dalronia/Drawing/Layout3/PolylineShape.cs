@@ -24,16 +24,16 @@ namespace Dalronia.Drawing.Layout3
       protected override void LoadView(SvgRenderer context)
       {
         Dalronia.Drawing.Graphics.ClipPath<Dalronia.Xml.Attributes.LengthAttribute> path = new Dalronia.Drawing.Graphics.ClipPath<Dalronia.Xml.Attributes.LengthAttribute>();
-        // The cast gives null when the attribute is absent or not a list, so both cases get the
-        // default line from (0,0) to (10,10). The attribute is a list of numbers (x1, y1, x2, y2, ...):
-        // each two make a point.
+        // The cast gives null when the attribute is absent or not a list; that case, and a list
+        // with no whole point, get the default line from (0,0) to (10,10). The attribute is a list
+        // of numbers (x1, y1, x2, y2, ...): each two make a point.
         Dalronia.Xml.Attributes.ListAttribute numbers = this.Attributes.Get(context.AttributeNames.Points) as Dalronia.Xml.Attributes.ListAttribute;
         points = numbers == null ? null : new Dalronia.Xml.Attributes.ListAttribute();
         for (int i = 1; numbers != null && i < numbers.Items.Count; i += 2)
         {
           points.Items.Add(new Dalronia.Layout.Attributes.LengthPair(numbers[i - 1], numbers[i]));
         }
-        if (points == null)
+        if (points == null || points.Items.Count == 0)
         {
           points = new Dalronia.Xml.Attributes.ListAttribute();
           points.Items.Add(new Dalronia.Layout.Attributes.LengthPair(0, 0));
