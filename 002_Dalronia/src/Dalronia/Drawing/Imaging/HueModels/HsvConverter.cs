@@ -19,7 +19,7 @@ namespace Dalronia.Drawing.Imaging.HueModels
 
 		public override void DecodeToArgb(Pixel[] source, int sourceOffset, PixelFormatBase sourceFormat, Pixel[] destination, int destinationOffset, PixelFormatBase destinationFormat, int count)
 		{
-			int end = count + sourceOffset;
+			int end = count + destinationOffset;
 			int sourceIndex = sourceOffset;
 			int destinationIndex;
 			Pixel target;
@@ -92,7 +92,7 @@ namespace Dalronia.Drawing.Imaging.HueModels
 
 		public override void FromArgb(Pixel[] source, int sourceOffset, PixelFormatBase sourceFormat, Pixel[] destination, int destinationOffset, PixelFormatBase destinationFormat, int count)
 		{
-			int end = count + destinationOffset;
+			int end = count + sourceOffset;
 			int destinationIndex = destinationOffset;
 			int sourceIndex;
 			for (sourceIndex = sourceOffset; sourceIndex < end; sourceIndex++)
