@@ -172,7 +172,7 @@ namespace Dalronia.Drawing.Text
 				state.Glyphs.Add(element.Style);
 				// The width adds up (size × (glyph width + last advance) + letter spacing) × scale
 				// for each character, plus word spacing for each space.
-				state.width += (state.Sizes[0] * (element.Style.Width(SideNames.Default) + ((state.Advances.Count > 0) ? state.Advances[state.Advances.Count - 1] : 0)) + cursor.LetterSpacing) * cursor.Scale;
+				state.width += (state.Sizes[state.Sizes.Count - 1] * (element.Style.Width(SideNames.Default) + ((state.Advances.Count > 0) ? state.Advances[state.Advances.Count - 1] : 0)) + cursor.LetterSpacing) * cursor.Scale;
 				if (element.Character == 32)
 					state.width += cursor.WordSpacing * cursor.Scale;
 				if ((element.Flags & TextFlags.SoftHyphen) != 0)
@@ -183,7 +183,7 @@ namespace Dalronia.Drawing.Text
 					if (useFullLatinWidth && glyph.Selection == -1 && glyph.Font.IsBold)
 						glyph.Selection = element.Style.font.GetSubsetIndex(index);
 					state.Glyphs.Add(glyph);
-					state.width += (state.Sizes[0] * glyph.Width(SideNames.Default) + cursor.LetterSpacing) * cursor.Scale;
+					state.width += (state.Sizes[state.Sizes.Count - 1] * glyph.Width(SideNames.Default) + cursor.LetterSpacing) * cursor.Scale;
 				}
 			}
 			Flush();
