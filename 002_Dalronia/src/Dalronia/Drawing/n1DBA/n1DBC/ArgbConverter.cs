@@ -423,7 +423,7 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
                 psr = src[i];
                 pdt = dst[j];
 
-                var gray = GetLuminance(psr.Component1, psr.Component2, psr.Component3);
+                var gray = GetLuminance(psr.Component1 * base0 / r, psr.Component2 * base0 / g, psr.Component3 * base0 / b);
                 pdt.Component1 = gray * r / base0;
                 pdt.Component2 = gray * g * 12 / (base0 * 13);
                 pdt.Component3 = gray * b * 11 / (base0 * 13);
