@@ -30,8 +30,8 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
 					Pixel gray = grayPixels[j];
 					// Weights 30/59/11 sum to 100, so dividing by 100 keeps the result in range;
 					// example 255,255,255 gives 25500/100 = 255 before the alpha scaling. A zero
-					// alpha divides by zero.
-					gray.Component1 = (30 * pixel.Component1 + 59 * pixel.Component2 + 11 * pixel.Component3) * pixelMask / (100 * pixel.Alpha);
+					// alpha gives 0.
+					gray.Component1 = pixel.Alpha == 0 ? 0 : (30 * pixel.Component1 + 59 * pixel.Component2 + 11 * pixel.Component3) * pixelMask / (100 * pixel.Alpha);
 
 					if (hasAlpha)
 					{ gray.Alpha = pixel.Alpha * grayMask / pixelMask; }
@@ -50,7 +50,7 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
 				{
 					Pixel pixel = pixels[i];
 					Pixel gray = grayPixels[j];
-					gray.Component1 = (30 * pixel.Component1 + 59 * pixel.Component2 + 11 * pixel.Component3) * grayMax / scale * pixelMask / pixel.Alpha;
+					gray.Component1 = pixel.Alpha == 0 ? 0 : (30 * pixel.Component1 + 59 * pixel.Component2 + 11 * pixel.Component3) * grayMax / scale * pixelMask / pixel.Alpha;
 
 					if (hasAlpha)
 					{ gray.Alpha = pixel.Alpha * grayMask / pixelMask; }
@@ -64,7 +64,7 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
 				Pixel pixel = pixels[i];
 				Pixel gray = grayPixels[j];
 				// Mixed depths: each channel is first rescaled to the grey depth before weighting.
-				gray.Component1 = 
+				gray.Component1 = pixel.Alpha == 0 ? 0 :
 					(30 * (pixel.Component1 * grayMax / format.RedBits) +
 					59 * (pixel.Component2 * grayMax / format.GreenBits) +
 					11 * (pixel.Component3 * grayMax / format.BlueBits)
@@ -138,11 +138,11 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
 				{
 					Pixel pixel = pixels[i];
 					Pixel argb = argbPixels[j];
-					// A zero alpha makes the following divisions throw.
+					// A zero alpha gives 0 in every channel.
 					argb.Alpha = pixel.Alpha * argbMask / pixelMask;
-					argb.Component1 = pixel.Component1 * format.ColorMask / argb.Alpha;
-					argb.Component2 = pixel.Component2 * format.ColorMask / argb.Alpha;
-					argb.Component3 = pixel.Component3 * format.ColorMask / argb.Alpha;
+					argb.Component1 = argb.Alpha == 0 ? 0 : pixel.Component1 * format.ColorMask / argb.Alpha;
+					argb.Component2 = argb.Alpha == 0 ? 0 : pixel.Component2 * format.ColorMask / argb.Alpha;
+					argb.Component3 = argb.Alpha == 0 ? 0 : pixel.Component3 * format.ColorMask / argb.Alpha;
 				}
 				return;
 			}
@@ -153,9 +153,9 @@ namespace Dalronia.Drawing.n1DBA.n1DBC
 					Pixel pixel = pixels[i];
 					Pixel argb = argbPixels[j];
 					argb.Alpha = pixel.Alpha * argbMask / pixelMask;
-					argb.Component1 = pixel.Component1 * format.RedBits * format.ColorMask / (argbFormat.RedBits * argb.Alpha);
-					argb.Component2 = pixel.Component2 * format.GreenBits * format.ColorMask / (argbFormat.GreenBits * argb.Alpha);
-					argb.Component3 = pixel.Component3 * format.BlueBits * format.ColorMask / (argbFormat.BlueBits * argb.Alpha);
+					argb.Component1 = argb.Alpha == 0 ? 0 : pixel.Component1 * argbFormat.RedBits * format.ColorMask / (format.RedBits * argb.Alpha);
+					argb.Component2 = argb.Alpha == 0 ? 0 : pixel.Component2 * argbFormat.GreenBits * format.ColorMask / (format.GreenBits * argb.Alpha);
+					argb.Component3 = argb.Alpha == 0 ? 0 : pixel.Component3 * argbFormat.BlueBits * format.ColorMask / (format.BlueBits * argb.Alpha);
 				}
 
 				return;
