@@ -154,8 +154,9 @@ namespace Dalronia.Drawing.Fonts
 			saveFlagEncoderParameter = new EncoderParameter(saveFlagsEncoder, (long)EncoderValue.Flush);
 			encoderParameters.Param[1] = saveFlagEncoderParameter;
 			// Flush closes the multi-frame container. Without it the later frames may not be
-			// written completely.
-			resultImage.SaveAdd(encoderParameters);
+			// written completely. With no page there is no image to flush.
+			if (resultImage != null)
+				resultImage.SaveAdd(encoderParameters);
 
 			//finally close the thing!
 			compressionEncoderParameter.Dispose();
@@ -163,7 +164,8 @@ namespace Dalronia.Drawing.Fonts
 			encoderParameters.Dispose();
 			// After this the writer cannot be reused: resultImage and the parameter sets are
 			// already disposed.
-			resultImage.Dispose();
+			if (resultImage != null)
+				resultImage.Dispose();
 		}
 
         //Method to write all the pages
@@ -176,8 +178,8 @@ namespace Dalronia.Drawing.Fonts
 			{
 				RenderToStream(outputStream, log, progress);
 
-				// An empty page list gives an infinite step size, and resultImage stays null, so
-				// Reset fails.
+				// An empty page list gives an infinite step size that is never used, and
+				// resultImage stays null, which Reset allows.
 				double increase = 1.0 / Document.Pages.Count;	
 				foreach (PublishedPage page in Document.Pages)
 				{
