@@ -62,19 +62,19 @@ namespace Dalronia.Fonts {
 		}
 
 		/// <summary>
-		/// Falls back to 700 and 450 font units when the blue values are too short to supply the
-		/// third and fifth entries.
+		/// The third entry is the x-height and the fifth the cap height; they fall back to 450 and
+		/// 700 font units when the blue values are too short to supply them.
 		/// </summary>
 		void CalculateMetrics() {
 			if (blueValues != null && blueValues.Length >= 3)
-				capHeight = blueValues[2];
-			else
-				capHeight = 700;
-
-			if (blueValues != null && blueValues.Length >= 5)
-				lineHeight = blueValues[4];
+				lineHeight = blueValues[2];
 			else
 				lineHeight = 450;
+
+			if (blueValues != null && blueValues.Length >= 5)
+				capHeight = blueValues[4];
+			else
+				capHeight = 700;
 
 			// Both edges are shifted by the baseline overshoot; for example a bbox bottom of 900
 			// with overshoot -15 gives an ascender of 915.
