@@ -231,6 +231,7 @@ namespace Dalronia.Fonts {
             // Parse Encoding
             if (encodingOffset > 1) {
                 stream.Seek(encodingOffset, SeekOrigin.Begin);
+                buffer = new byte[2];
                 stream.Read(buffer, 0, 2);
                 int encodingSize = 2 + buffer[1] * ((buffer[0] + 1) & 15);
                 int supplementSize = 0;
