@@ -27,12 +27,15 @@ namespace Dalronia.Fonts.Cache {
     internal Dictionary<NameKey, List<FontCandidate>> LookupCache = new
         Dictionary<NameKey, List<FontCandidate>>();
 
+    /// <summary>
+    /// The reader is left on the last node of the skipped item, so the caller's next Read moves
+    /// to the node after it.
+    /// </summary>
     private static
         void SkipNode(System.Xml.XmlReader reader) {
-      if (!reader.IsEmptyElement) {
-        reader.Skip();
+      if (reader.NodeType == System.Xml.XmlNodeType.Element && !reader.IsEmptyElement) {
+        reader.ReadSubtree().Close();
       }
-      reader.Read();
     }
 
     #endregion
