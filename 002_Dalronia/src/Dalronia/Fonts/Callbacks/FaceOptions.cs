@@ -41,11 +41,14 @@ namespace Dalronia.Fonts.Callbacks {
         }
         #endregion
 
+        /// <summary>
+        /// Leaves the reader on the last node of what is skipped, so the caller's next Read moves
+        /// to the following sibling.
+        /// </summary>
         private static void SkipElement(XmlReader reader) {
-            if (!reader.IsEmptyElement) {
-                reader.Skip();
+            if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+                reader.ReadSubtree().Close();
             }
-            reader.Read();
         }
 
         private void RemoveFromIndex(FontKey font) {
