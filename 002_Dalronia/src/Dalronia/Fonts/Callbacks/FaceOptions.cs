@@ -53,6 +53,18 @@ namespace Dalronia.Fonts.Callbacks {
 
         private void RemoveFromIndex(FontKey font) {
             FontFamilyChain mask = new FontFamilyChain(font.Name);
+            // Tokens 1 and 2 also indexed the font under the other token's key; those entries
+            // are removed here as well.
+            foreach (int token in mask.tokens) {
+                switch (token) {
+                    case 1:
+                        RemoveFromKey(new FontFamilyChain(2), font);
+                        break;
+                    case 2:
+                        RemoveFromKey(new FontFamilyChain(1), font);
+                        break;
+                }
+            }
             // There is one key per non-empty token subset: three tokens give last 8 and masks 1 to
             // 7.
             int last = 1 << mask.Count;
@@ -60,22 +72,26 @@ namespace Dalronia.Fonts.Callbacks {
             for (int i = 1; i < last; ++i) {
                 FontFamilyChain key = new FontFamilyChain(mask, i);
 
-                List<FontRunScore> font_by_names;
-                if (index.TryGetValue(key, out font_by_names)) {
+                RemoveFromKey(key, font);
+            }
+        }
 
-                    int ind = -1;
+        private void RemoveFromKey(FontFamilyChain key, FontKey font) {
+            List<FontRunScore> font_by_names;
+            if (index.TryGetValue(key, out font_by_names)) {
 
-                    // The scan keeps the last match, so each call removes at most one entry per
-                    // key.
-                    for (int j = 0; j < font_by_names.Count; ++j) {
-                        if (font_by_names[j].Equals(font)) {
-                            ind = j;
-                        }
+                int ind = -1;
+
+                // The scan keeps the last match, so each call removes at most one entry per
+                // key.
+                for (int j = 0; j < font_by_names.Count; ++j) {
+                    if (font_by_names[j].Run == font) {
+                        ind = j;
                     }
+                }
 
-                    if (ind != -1) {
-                        font_by_names.RemoveAt(ind);
-                    }
+                if (ind != -1) {
+                    font_by_names.RemoveAt(ind);
                 }
             }
         }
