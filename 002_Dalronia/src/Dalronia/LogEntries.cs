@@ -74,7 +74,7 @@ namespace Dalronia
             var reading = true;
             var str = string.Empty;
 
-            while (reader.Read() && reading != false)
+            while (reading != false && reader.Read())
             {
                 switch (reader.NodeType)
                 {
