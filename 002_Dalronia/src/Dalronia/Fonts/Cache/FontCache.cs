@@ -260,7 +260,7 @@ namespace Dalronia.Fonts.Cache {
             if (reader.LocalName == "fonts-folder") {
               FontFolder folder = FontFolder.Create(reader, resolver, cache);
               if (folder != null) {
-                cache.folders.Add(folder);
+                cache.AddFolder(folder);
               }
             } else {
               SkipNode(reader);
