@@ -240,11 +240,11 @@ namespace Dalronia.Fonts.Callbacks {
                 switch (reader.NodeType) {
                     case XmlNodeType.Element:
                         if (reader.LocalName == "fonts-folder") {
-                            // Added directly rather than through AddFolder, so nothing is indexed
-                            // here; RebuildIndex does the indexing.
+                            // AddFolder indexes the folder's fonts, which RebuildIndex redoes
+                            // only when a folder has changed.
                             FontFolder folder = FontFolder.Create(reader, provider, result);
                             if (folder != null) {
-                                result.folders.Add(folder);
+                                result.AddFolder(folder);
                             }
                         } else {
                             SkipElement(reader);
