@@ -247,6 +247,10 @@ namespace Dalronia
         private string ReadText(XmlReader reader)
         {
             var text = string.Empty;
+            // The reader is left on the element's last node, so the caller's next Read moves to
+            // the following sibling. An empty message or source reads back as empty text.
+            if (reader.IsEmptyElement)
+                return text;
 
             while (reader.Read())
             {
@@ -257,11 +261,7 @@ namespace Dalronia
                         break;
 
                     case XmlNodeType.EndElement:
-                        reader.Read();
-                        // An element with no text or only empty text is rejected as corrupted.
-                        if (!string.IsNullOrEmpty(text))
-                            return text;
-                        throw new SerializationException("Corrupted file.");
+                        return text;
 
                     default:
                         throw new SerializationException("Corrupted file.");
