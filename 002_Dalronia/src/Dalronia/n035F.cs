@@ -381,8 +381,7 @@ namespace Dalronia
             writer.WriteString(message);
             writer.WriteEndElement();
             
-            // An empty source is left out entirely, since ReadText rejects an element with no
-            // text.
+            // An empty source is left out entirely.
             if (!string.IsNullOrEmpty(source))
             {
                 writer.WriteStartElement("source");
@@ -437,13 +436,18 @@ namespace Dalronia
         }
 
         /// <summary>
-        /// Reads the text of the current element and moves past its end tag. Only the last text
-        /// node is kept. An element with no text, or one holding anything other than text, comments
-        /// or whitespace, throws.
+        /// Reads the text of the current element and leaves the reader on its last node, so the
+        /// caller's next Read moves to the following sibling. Only the last text node is kept, and
+        /// an empty element reads as empty text. An element holding anything other than text,
+        /// comments or whitespace throws.
         /// </summary>
         private string ReadText(System.Xml.XmlReader reader)
         {
             var text = string.Empty;
+            if (reader.IsEmptyElement)
+            {
+                return text;
+            }
 
             while(reader.Read())
             {
@@ -453,13 +457,7 @@ namespace Dalronia
                         text = reader.Value;
                         break;
                     case System.Xml.XmlNodeType.EndElement:
-                        reader.Read();
-                        if (!string.IsNullOrEmpty(text))
-                        {
-                            return text;
-                        }
-                        throw new System.Runtime.Serialization.SerializationException(
-                                "Corrupted file.");
+                        return text;
                     case System.Xml.XmlNodeType.Comment:
                     case System.Xml.XmlNodeType.Whitespace:
                     case System.Xml.XmlNodeType.SignificantWhitespace:
