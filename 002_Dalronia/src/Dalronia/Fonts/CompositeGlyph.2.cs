@@ -100,6 +100,7 @@ namespace Dalronia.Fonts
       }
       public override void Save(System.IO.Stream stream)
       {
+         Load();
          BigEndianWriter.WriteInt16(stream, -1);
          BigEndianWriter.WriteInt16(stream, bounds.Left);
          BigEndianWriter.WriteInt16(stream, bounds.Top);
