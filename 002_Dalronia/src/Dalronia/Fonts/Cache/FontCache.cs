@@ -169,8 +169,8 @@ namespace Dalronia.Fonts.Cache {
     }
 
     /// <summary>
-    /// Results are memoised in LookupCache per key and are not cleared when folders are added,
-    /// removed or refreshed, so later changes do not reach keys already looked up.
+    /// Results are memoised in LookupCache per key; adding, removing or refreshing folders clears
+    /// it.
     /// </summary>
     internal List<FontCandidate> GetEntries(NameKey key) {
       lock (this) {
@@ -287,6 +287,7 @@ namespace Dalronia.Fonts.Cache {
       folders.Add(folder);
       // The sorted face list is rebuilt lazily on the next read of AllFaces.
       allFacesValid = false;
+      LookupCache.Clear();
       foreach (var face in folder.Fonts) {
         AddFaceEntries(face);
       }
@@ -306,6 +307,7 @@ namespace Dalronia.Fonts.Cache {
         }
         folders.RemoveAt(index);
         allFacesValid = false;
+        LookupCache.Clear();
       }
     }
 
@@ -366,6 +368,7 @@ namespace Dalronia.Fonts.Cache {
       }
       if (changed) {
         entries.Clear();
+        LookupCache.Clear();
         foreach (FontFolder folder in folders) {
           foreach (FontFace face in folder.Fonts) {
             AddFaceEntries(face);
