@@ -151,7 +151,7 @@ namespace Dalronia.Fonts.Callbacks {
         /// <summary>
         /// With several tokens, each font's scores over all subsets are summed into a new list.
         /// With one token or none, the index's own list is returned and sorted in place. Results
-        /// are cached per chain.
+        /// are cached per chain until folders are added, removed or changed.
         /// </summary>
         internal List<FontRunScore> GetScores(FontFamilyChain chain) {
 
@@ -267,7 +267,7 @@ namespace Dalronia.Fonts.Callbacks {
 
         /// <summary>
         /// A null folder is ignored. New faces are added to the existing index without clearing it,
-        /// and the sorted face list is rebuilt on next use.
+        /// cached lookups are dropped, and the sorted face list is rebuilt on next use.
         /// </summary>
         public void AddFolder(FontFolder folder) {
             if (folder == null) {
@@ -276,6 +276,7 @@ namespace Dalronia.Fonts.Callbacks {
 
             folders.Add(folder);
             facesValid = false;
+            resultCache.Clear();
 
             foreach (FontKey size in folder.FontList) {
                 IndexFace(size);
@@ -301,6 +302,7 @@ namespace Dalronia.Fonts.Callbacks {
                 }
                 folders.RemoveAt(found_folder_ind);
                 facesValid = false;
+                resultCache.Clear();
             }
         }
 
@@ -355,6 +357,7 @@ namespace Dalronia.Fonts.Callbacks {
 
             if (changed) {
                 this.facesValid = false;
+                this.resultCache.Clear();
             }
 
             if (changed) {
