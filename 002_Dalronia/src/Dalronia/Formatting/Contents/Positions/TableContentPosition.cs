@@ -123,6 +123,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
             table = other.table;
             rowNumber = other.rowNumber;
             rowGroupIndex = other.rowGroupIndex;
+            finished = other.finished;
             if (other.cells != null)
             {
                 // Sized from the table's column count, which is expected to match the source
@@ -205,6 +206,8 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 
             TableContentPosition x = (TableContentPosition)target;
             rowNumber = x.rowNumber;
+            rowGroupIndex = x.rowGroupIndex;
+            finished = x.finished;
             table = x.table;
             // Copies the target's cells into this array, which must already exist, so an empty-row
             // table cannot take a target here.
@@ -310,9 +313,9 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 
                     ContentPosition y = null;
                     // A matching position from the other table position is taken only when the
-                    // other position's row is no later than the row just after this cell's span.
-                    // Cells wholly above that row get no match.
-                    if ((other != null) && (other.rowNumber <= td.Row + td.RowSpan))
+                    // other position's row lies within this cell's span. Cells that end above that
+                    // row get no match.
+                    if ((other != null) && (other.rowNumber < td.Row + td.RowSpan))
                         y = FindPosition(i, other.Cells);
 
                     entries.Add(new CellEntry(td, z, y));
@@ -331,7 +334,9 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
                     for (int i = 0; i < table.Columns; i++)
                     {
                         TableElement.TableCell td = table[rowNumber, i];
-                        if ((td.Row == rowNumber) && (td.Column == i))
+                        if (td == null)
+                            cells[i] = null;
+                        else if ((td.Row == rowNumber) && (td.Column == i))
                             cells[i] = new CellPosition(td, td.Element.GetPosition(null, null));
                         else
                             cells[i] = new CellPosition(td, FindPosition(i, cells));
