@@ -86,9 +86,9 @@ namespace Dalronia.Formatting
 			public int CompareTo(BorderSegment other)
 			{
 				// An absent, colourless or hidden other side always loses, even when this side is
-				// hidden too.
+				// hidden too; a colourless or hidden side of this one loses to any other.
 				if (other == null || other.color == null || other.style == BorderStyle.None || other.style == BorderStyle.Hidden) return 1;
-				if (style == BorderStyle.None || style == BorderStyle.Hidden) return -1;
+				if (color == null || style == BorderStyle.None || style == BorderStyle.Hidden) return -1;
 				Int32 result;
 				double weight = style.DeflateWidth(width) * style.SortOrder;
 				if ((result = weight.CompareTo(other.style.DeflateWidth(other.width) * other.style.SortOrder)) != 0) return result;
