@@ -135,7 +135,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     if (position.Table.Rows[placement.Cell.Row + placement.Cell.RowSpan - 1 + headerRows].IsDividerRow)
                     {
-                        after = position.Table.Rows[placement.Cell.Row + headerRows + placement.Cell.RowSpan - 1].DividerHeight / 2.0 + position.Table.Geometry.Stops[row].Second;
+                        after = position.Table.Rows[placement.Cell.Row + headerRows + placement.Cell.RowSpan - 1].DividerHeight / 2.0 + position.Table.Geometry.Stops[placement.Cell.Row + headerRows + placement.Cell.RowSpan - 1].Second;
                     }
                     else
                     {
