@@ -140,7 +140,7 @@ namespace Dalronia.Formatting
                                 SetStyle(attribute, numberStyle.Span.Before, 4);
                                 break;
                             case AttributeId.border_before:
-                                SetWidthStyleColor(attribute, numberStyle.Span.Before, 5);
+                                SetWidthStyleColor(attribute, numberStyle.Span.Before, 4);
                                 break;
 
                             case AttributeId.border_after_width:
