@@ -56,14 +56,16 @@ namespace Dalronia.Formatting
 
         /// <summary>
         /// Copy constructor used by Clone. Paddings, borders and margins are cloned so that Prepare
-        /// on the copy cannot alter the source's arrays. The alternate sets are not carried over,
-        /// so a clone always takes the non-alternate paths.
+        /// on the copy cannot alter the source's arrays. The alternate sets, which Prepare only
+        /// reads, are shared with the source.
         /// </summary>
         internal SpacingBox(SpacingBox source, CellLayout owner)
             : base(owner, source.baseValues.Clone(), source.marginValues.Clone(true))
         {
             _Paddings = source._Paddings.Clone(false);
             _Borders = source._Borders.Clone(false);
+            _AlternateBorders = source._AlternateBorders;
+            _AlternatePaddings = source._AlternatePaddings;
             // Keeps the aliasing of the source. If the source's padded edge is its base object,
             // the copy's padded edge is the copy's own base. Otherwise the offsets are cloned and
             // wrapped around the new base.
