@@ -136,6 +136,7 @@ namespace Dalronia.Fonts {
                 size = 100;
                 synthesis = FontSmoothing.Normal;
                 type = FontFamilyKind.Normal;
+                italic = false;
             }
 
             public FontFamilyList.Builder Families { get { return (FontFamilyList.Builder)families; } set { families = value; } }
