@@ -515,6 +515,10 @@ namespace Dalronia.Binary
                         {
                             hasExponent = true;
                             isInteger = false;
+                            if (previous == '\0')
+                            {
+                                isRadix = isReal = false;
+                            }
                             continue;
                         }
                         // The digits read before '#' act as the radix, e.g. 8#17 gives 15.
