@@ -153,12 +153,14 @@ namespace Dalronia.Fonts.Callbacks {
                         }
                     case UnicodeCategory.UppercaseLetter:
                     case UnicodeCategory.TitlecaseLetter:
+                    case UnicodeCategory.OtherLetter:
                     case UnicodeCategory.DecimalDigitNumber: {
                             // Upper case or a digit after upper case or a digit stays in the same
                             // word, so "ABCdef" is one word.
                             switch(start) {
                                 case UnicodeCategory.UppercaseLetter:
                                 case UnicodeCategory.TitlecaseLetter:
+                                case UnicodeCategory.OtherLetter:
                                 case UnicodeCategory.DecimalDigitNumber: {
                                         start = catChar;
                                         continue;
@@ -197,6 +199,7 @@ namespace Dalronia.Fonts.Callbacks {
                                 case UnicodeCategory.UppercaseLetter:
                                 case UnicodeCategory.LowercaseLetter:
                                 case UnicodeCategory.TitlecaseLetter:
+                                case UnicodeCategory.OtherLetter:
                                 case UnicodeCategory.DecimalDigitNumber:
                                 case UnicodeCategory.LetterNumber: {
                                         if(stringStart < pos) {
