@@ -291,6 +291,7 @@ namespace Dalronia.Drawing.Fonts2
 						}
 						case UnicodeCategory.UppercaseLetter:
 						case UnicodeCategory.TitlecaseLetter:
+						case UnicodeCategory.OtherLetter:
 						case UnicodeCategory.DecimalDigitNumber:
 						{
 							switch ( previous )
@@ -315,6 +316,7 @@ namespace Dalronia.Drawing.Fonts2
 								}
 								case UnicodeCategory.UppercaseLetter:
 								case UnicodeCategory.TitlecaseLetter:
+								case UnicodeCategory.OtherLetter:
 								case UnicodeCategory.DecimalDigitNumber:
 								{
 									previous = current;
@@ -337,6 +339,7 @@ namespace Dalronia.Drawing.Fonts2
 								case UnicodeCategory.UppercaseLetter:
 								case UnicodeCategory.LowercaseLetter:
 								case UnicodeCategory.TitlecaseLetter:
+								case UnicodeCategory.OtherLetter:
 								case UnicodeCategory.DecimalDigitNumber:
 								case UnicodeCategory.LetterNumber:
 								{
