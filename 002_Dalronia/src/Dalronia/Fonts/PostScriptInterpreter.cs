@@ -2044,8 +2044,8 @@ namespace Dalronia.Fonts
 					_ = ((INumericObject)operandStack.Pop()).IntValue;
 					break;
 				case PdfObjectType.Array:
-					int scaleY = ((INumericObject)operandStack.Pop()).IntValue;
-					int scaleX = ((INumericObject)operandStack.Pop()).IntValue;
+					float scaleY = (float)((INumericObject)operandStack.Pop()).RealValue;
+					float scaleX = (float)((INumericObject)operandStack.Pop()).RealValue;
 
 					Matrix matrix = ((PsArray)operand).ToMatrix();
 					matrix.Scale(scaleX, scaleY);
@@ -2064,7 +2064,7 @@ namespace Dalronia.Fonts
 		/// </summary>
 		private void OpSetLineWidth()
 		{
-			int width = ((PdfInteger)operandStack.Pop()).IntValue;
+			double width = ((INumericObject)operandStack.Pop()).RealValue;
 
 			if (width < 0)
 				throw new Exception("Incorrect using of operator SETLINEWIDTH " + "'Incorrect int argument. It must be 0 or greater'");
@@ -2164,7 +2164,7 @@ namespace Dalronia.Fonts
         private void OpSin()
 		{
 			INumericObject angle = (INumericObject)operandStack.Pop();
-			IFontObject result = new PdfReal(Math.Sin(angle.IntValue * Math.PI / 180));
+			IFontObject result = new PdfReal(Math.Sin(angle.RealValue * Math.PI / 180));
 
 			operandStack.Push(result);
 		}
@@ -2177,7 +2177,7 @@ namespace Dalronia.Fonts
 		private void OpCos()
 		{
 			INumericObject angle = (INumericObject)operandStack.Pop();
-			IFontObject result = new PdfReal(Math.Cos(angle.IntValue * Math.PI / 180));
+			IFontObject result = new PdfReal(Math.Cos(angle.RealValue * Math.PI / 180));
 
 			operandStack.Push(result);
 		}
@@ -2216,13 +2216,13 @@ namespace Dalronia.Fonts
 						operandStack.Push(new PsBoolean(false));
 					break;
 				case PdfObjectType.Real:
-					if (second.Type == PdfObjectType.Real && ((PdfReal)first).Value == ((PdfReal)second).Value)
+					if ((second.Type == PdfObjectType.Real || second.Type == PdfObjectType.Integer) && ((INumericObject)first).RealValue == ((INumericObject)second).RealValue)
 						operandStack.Push(new PsBoolean(true));
 					else
 						operandStack.Push(new PsBoolean(false));
 					break;
 				case PdfObjectType.Integer:
-					if (second.Type == PdfObjectType.Integer && ((PdfInteger)first).Value == ((PdfInteger)second).Value)
+					if ((second.Type == PdfObjectType.Integer || second.Type == PdfObjectType.Real) && ((INumericObject)first).RealValue == ((INumericObject)second).RealValue)
 						operandStack.Push(new PsBoolean(true));
 					else
 						operandStack.Push(new PsBoolean(false));
@@ -2337,7 +2337,6 @@ namespace Dalronia.Fonts
 		/// </summary>
 		private void OpMatrix()
 		{
-			operandStack.Pop();
 			Matrix identity = new Matrix();
 
 			operandStack.Push(PsArray.FromMatrix(identity));
@@ -2610,9 +2609,9 @@ namespace Dalronia.Fonts
         /// </summary>
         private void OpSetRgbColor()
         {
-            double blue = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
-            double green = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
-            double red = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
+            double blue = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
+            double green = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
+            double red = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
         }
 
         /// <summary>
@@ -2664,7 +2663,7 @@ namespace Dalronia.Fonts
         /// </summary>
         private void OpSetGray()
         {
-            double gray = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
+            double gray = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
         }
 
         /// <summary>
