@@ -49,7 +49,8 @@ namespace Dalronia.Interop.Controls
                 // The shell call's return value is not checked. A failed call leaves the handle at
                 // zero, which is handled in the catch below.
                 SHGetFileInfo(path, 0, ref info, (uint)Marshal.SizeOf(info),
-                    (uint)(IconFlag | (iconSize == ShellIconProvider.IconSize.Large ? SmallIconFlag : TypeNameFlag)));
+                    (uint)(IconFlag | (iconSize == ShellIconProvider.IconSize.Large ? LargeIconFlag
+                        : iconSize == ShellIconProvider.IconSize.Small ? SmallIconFlag : TypeNameFlag)));
 
                 switch(iconSize)
                 {
