@@ -2796,7 +2796,8 @@ namespace Dalronia.Formatting.Presets {
             // the section type is absent or has type 5.
             if (sectionNode != null) {
                 if (sectionNode.SelectSingleNode(new QualifiedName[] { this.FormatNames.SectionTypeName }) == null
-                    || sectionNode.SelectSingleNode(new QualifiedName[] { this.FormatNames.SectionTypeName }).Attributes[this.FormatNames.SectionTypeValueAttribute].Type == 5) {
+                    || (sectionNode.SelectSingleNode(new QualifiedName[] { this.FormatNames.SectionTypeName }).Attributes[this.FormatNames.SectionTypeValueAttribute] != null
+                        && sectionNode.SelectSingleNode(new QualifiedName[] { this.FormatNames.SectionTypeName }).Attributes[this.FormatNames.SectionTypeValueAttribute].Type == 5)) {
                     stackAfter = false;
                 }
             }
