@@ -2998,7 +2998,7 @@ namespace Dalronia.Formatting.Presets {
             // Inner padding and the border override below apply only to children of a Row element
             // that has no source node, which is a synthetic paragraph group. Everything else gets
             // null.
-            if (!withPadding || (element.ParentElement.Kind != ElementKind.Row && element.ParentElement.SourceNode != null)) {
+            if (!withPadding || element.ParentElement.Kind != ElementKind.Row || element.ParentElement.SourceNode != null) {
                 return null;
             }
 
