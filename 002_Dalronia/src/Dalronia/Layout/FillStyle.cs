@@ -128,17 +128,17 @@ namespace Dalronia.Layout
 				fFocus = 1 + fFocus;
 				reversed = !reversed;
 			}
-			if (this.colorStops == null)
+			// The end stops are added to a copy, so the stored list keeps only the fill's own stops.
+			Dalronia.Xml.Attributes.ListAttribute stops = new Dalronia.Xml.Attributes.ListAttribute();
+			if (this.colorStops != null)
 			{
-				// The end stops are inserted into the stored list, so every call adds four more
-				// items.
-				this.colorStops = new Dalronia.Xml.Attributes.ListAttribute();
+				stops.Items.AddRange(this.colorStops.Items);
 			}
-			this.colorStops.Items.Insert(0, new LengthValue(0));
-			this.colorStops.Items.Insert(1, new ColorValueAttribute(this.FillColor, null));
-			this.colorStops.Items.Add(new LengthValue(1));
-			this.colorStops.Items.Add(new ColorValueAttribute(this.SecondaryColor, null));
-			this.AddStops(brush, fFocus, reversed, this.colorStops);
+			stops.Items.Insert(0, new LengthValue(0));
+			stops.Items.Insert(1, new ColorValueAttribute(this.FillColor, null));
+			stops.Items.Add(new LengthValue(1));
+			stops.Items.Add(new ColorValueAttribute(this.SecondaryColor, null));
+			this.AddStops(brush, fFocus, reversed, stops);
 			ColorGradient gradient = new ColorGradient(brush, 1.0);
 			return gradient.Apply(renderer.Canvas.State.StartArrow2.Transform((IRectangleGeometry)bounds), KeepColor);
 
