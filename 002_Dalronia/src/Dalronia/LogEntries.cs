@@ -100,7 +100,7 @@ namespace Dalronia
                 #region NodeType.EndElement
 
                     case XmlNodeType.EndElement:
-                         reader.Read();
+                        // The reader stays on the closing tag; the stage's next Read moves past it.
                         reading = false;
                         break;
 
@@ -229,8 +229,7 @@ namespace Dalronia
                         break;
 
                     case XmlNodeType.EndElement:
-                        // Moves past the closing tag so the caller continues after this entry.
-                        reader.Read();
+                        // The reader stays on the closing tag; the stage's next Read moves past it.
                         return;
 
                     default:
