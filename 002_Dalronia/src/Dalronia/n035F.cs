@@ -422,7 +422,7 @@ namespace Dalronia
                         }
                         break;
                     case System.Xml.XmlNodeType.EndElement:
-                        reader.Read();
+                        // The reader stays on the closing tag; the stage's next Read moves past it.
                         return;
                     case System.Xml.XmlNodeType.Comment:
                     case System.Xml.XmlNodeType.Whitespace:
