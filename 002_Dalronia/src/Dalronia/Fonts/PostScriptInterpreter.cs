@@ -2087,7 +2087,7 @@ namespace Dalronia.Fonts
         /// </summary>
         private void OpSetMiterLimit()
 		{
-			double ratio = ((PdfReal)operandStack.Pop()).RealValue;
+			double ratio = ((INumericObject)operandStack.Pop()).RealValue;
 
 			if (ratio < 0)
 				throw new Exception("Incorrect using of operator SETMITERLIMIT " + "'Incorrect int argument. It must be 1.0 or greater'");
@@ -2633,10 +2633,10 @@ namespace Dalronia.Fonts
         /// </summary>
         private void OpSetCmykColor()
         {
-            double black = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
-            double yellow = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
-            double magenta = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
-            double cyan = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
+            double black = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
+            double yellow = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
+            double magenta = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
+            double cyan = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
         }
 
         /// <summary>
@@ -2684,9 +2684,9 @@ namespace Dalronia.Fonts
         /// </summary>
         private void OpSetHsbColor()
         {
-            double brightness = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
-            double saturation = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
-            double hue = ColorMath.Clamp01(((PdfReal)operandStack.Pop()).RealValue);
+            double brightness = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
+            double saturation = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
+            double hue = ColorMath.Clamp01(((INumericObject)operandStack.Pop()).RealValue);
             double red, green, blue;
 
             if (hue < 1.0 / 6)
