@@ -147,19 +147,23 @@ namespace Dalronia.Formatting.Layout
                     double divider = position.Table.Rows[row].DividerHeight;
                     before = divider / 2.0;
                     TableContent.CellBorder cellBorder = position.Table.CellBorders[row, placement.Cell.Column];
-                    before += cellBorder.Sides[Edge.Top].Length;
                     after = divider / 2.0;
-                    after += cellBorder.Sides[Edge.Bottom].Length;
+                    if (cellBorder != null)
+                    {
+                        before += cellBorder.Sides[Edge.Top].Length;
+                        after += cellBorder.Sides[Edge.Bottom].Length;
+                    }
                 }
                 else
                 {
-                    // Horizontal borders are shared between rows, so each row takes half. The row
-                    // after the last table row may have no entry, and then the bottom gap is zero.
+                    // Horizontal borders are shared between rows, so each row takes half. The bottom
+                    // gap comes from the edge below the cell's last spanned row; the edge after the
+                    // last table row may have no entry, and then the bottom gap is zero.
                     Border topBorder = position.Table.Geometry.Backward[row, placement.Cell.Column].First;
                     before = topBorder.Length / 2.0;
-                    if (position.Table.Geometry.Backward[row + 1, placement.Cell.Column] != null)
+                    if (position.Table.Geometry.Backward[row + placement.Cell.RowSpan, placement.Cell.Column] != null)
                     {
-                        after = position.Table.Geometry.Backward[row + 1, placement.Cell.Column].First.Length / 2.0;
+                        after = position.Table.Geometry.Backward[row + placement.Cell.RowSpan, placement.Cell.Column].First.Length / 2.0;
                     }
                     else
                     {
