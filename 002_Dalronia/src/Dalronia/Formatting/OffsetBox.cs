@@ -27,10 +27,11 @@ namespace Dalronia.Formatting
 		{
 			get
 			{
-				Side crossSide = Measure.Opposite (side);
+				Side crossSide = Measure.n2B0F (side);
 
-				// The offsets of the side and of its opposite are scaled separately (as in
-				// OffsetCoordinates). For example, scale 0 gives the bare base edge.
+				// The offsets of the side and of its neighbour on the other axis are scaled
+				// separately (as in OffsetCoordinates), so the point is their corner. For example,
+				// scale 0 gives the bare base edge.
 				return Measure.ToVector (side, baseBox[side] + scale * offset[side]) +
 				       Measure.ToVector (crossSide, baseBox[crossSide] + crossScale * offset[crossSide]);
 			}
