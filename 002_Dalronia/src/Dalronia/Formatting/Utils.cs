@@ -511,9 +511,9 @@ namespace Dalronia.Formatting
         }
         public override Margin Clone()
         {
-            // Returns the same instance, so a change to Length through a clone also changes the
+            // Returns a new instance, so a change to Length through a clone does not change the
             // original.
-            return this;
+            return new LengthMargin(length, proportional, defaulted, usable);
         }
         /// <summary>
         /// Only stackable margins carry geometry; a fixed margin always throws here.
