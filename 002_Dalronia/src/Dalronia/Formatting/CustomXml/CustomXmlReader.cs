@@ -93,9 +93,10 @@ namespace Dalronia.Formatting.CustomXml {
 
 				foreach (var extenderMediaType in part.Relationships) {
 
-					// Targets under /customxml are used as they are; any other target has its
-					// first path segment removed, e.g. "/a/b.xml" gives "/b.xml".
-					string relType = extenderMediaType.Value.TargetPath.ToLower().StartsWith("/customxml") ? extenderMediaType.Value.TargetPath : extenderMediaType.Value.TargetPath.Substring(extenderMediaType.Value.TargetPath.IndexOf("/", 1));
+					// Targets under /customxml, and targets with no second slash, are used as they
+					// are; any other target has its first path segment removed, e.g. "/a/b.xml"
+					// gives "/b.xml".
+					string relType = extenderMediaType.Value.TargetPath.ToLower().StartsWith("/customxml") || extenderMediaType.Value.TargetPath.LastIndexOf('/') <= 0 ? extenderMediaType.Value.TargetPath : extenderMediaType.Value.TargetPath.Substring(extenderMediaType.Value.TargetPath.IndexOf("/", 1));
 					//search relationship of its properties
 					if (!string.IsNullOrEmpty(relType)) {
 						PackagePart propsPart = part.Package[relType];
