@@ -20,10 +20,10 @@ namespace Dalronia.Office.Records
             if (data.Length == 0x02)
             {
                 byte value = data[0];                
-                // Example: 0x2B gives Type 3 (low three bits) and Count 0x28 (upper five bits,
-                // left unshifted).
+                // Example: 0x2B gives Type 3 (low three bits) and Count 5 (upper five bits,
+                // shifted down).
                 Type = Convert.ToByte(value & 0x07);
-                Count = Convert.ToByte(value & 0xF8);                
+                Count = Convert.ToByte((value & 0xF8) >> 3);                
             }
             else
             {
