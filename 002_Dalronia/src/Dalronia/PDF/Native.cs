@@ -31,6 +31,10 @@ namespace Dalronia.PDF
         {
             formState.Fields.Add(field);
             field.T = field.Name;
+            if (field.FieldType == "/Sig")
+            {
+                formState.SigFlags = 3;
+            }
         }
 
         public FieldPlacement Placement
@@ -62,10 +66,10 @@ namespace Dalronia.PDF
         }
 
         /// <summary>
-        /// Shared by all AcroForm instances: fields added through any instance land in one static
-        /// list, and SigFlags stays set once any signature field has been built.
+        /// Owned by this AcroForm instance: fields added through it land in its own list, and
+        /// SigFlags is set once a signature field has been added to it.
         /// </summary>
-        private static FormState formState = new FormState();
+        private readonly FormState formState = new FormState();
 
         public void WriteAcroForm(PdfWriter writer)
         {
@@ -216,9 +220,7 @@ namespace Dalronia.PDF
                 {
                     case Dalronia.Drawing.ContentKind.Graphic:
                         {
-                            // Building any Graphic field sets the shared SigFlags to 3 for the
-                            // whole form, and nothing here resets it.
-                            AcroForm.formState.SigFlags = 3;
+                            // SigFlags is set by the form when this field is added to it.
                             Transform = new Dalronia.Drawing.AffineMatrix();
                             FieldType = "/Sig";
                         } break;
@@ -336,9 +338,9 @@ namespace Dalronia.PDF
                 // for a box 20 high and size 10 the baseline sits at (20 - 10) / 2 + 2 = 7.
                 writer.Canvas.BeginText(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, 2, (r.Height - Font.Size) / (double)2 + 2));
 
-                // V is placed between parentheses as is, so a value containing parentheses or
-                // backslashes changes the literal string that is written.
-                writer.Output.Append("(" + V + ") Tj\r");
+                // V is placed between parentheses with backslashes and parentheses escaped, so
+                // the literal string stays intact.
+                writer.Output.Append("(" + System.Convert.ToString(V).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") Tj\r");
 
                 writer.Canvas.EndText();
                 writer.Canvas.RestoreState();
@@ -346,14 +348,14 @@ namespace Dalronia.PDF
 
                 writer.EndStream();
 
+                // Taken before WriteEndStream and EndObject, so only the content is counted.
+                long streamLength = writer.Output.Length - start;
+
                 writer.Output.Append('\r');
                 writer.WriteEndStream();
 
                 writer.EndObject();
 
-                // Taken after EndObject, so the count also includes what WriteEndStream and
-                // EndObject appended, not only the content.
-                long streamLength = writer.Output.Length - start;
                 writer.BeginObject(length);
                 writer.WriteNumber(streamLength); // Set Length
                 writer.Output.Append('\r');
@@ -406,12 +408,13 @@ namespace Dalronia.PDF
 
                 writer.EndStream();
 
+                streamLength = writer.Output.Length - start;
+
                 writer.Output.Append('\r');
                 writer.WriteEndStream();
 
                 writer.EndObject();
 
-                streamLength = writer.Output.Length - start;
                 writer.BeginObject(length);
                 writer.WriteNumber(streamLength); // Set Length
                 writer.Output.Append('\r');
