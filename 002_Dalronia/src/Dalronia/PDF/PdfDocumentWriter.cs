@@ -817,8 +817,10 @@ namespace Dalronia.PDF
             // A group whose mask differs from the active one resets both alphas to 1. A
             // constant-alpha mask becomes a plain fill alpha; otherwise the mask form is used as a
             // soft mask.
-            if (!object.ReferenceEquals(pageItemState.Peek().graphstate.Mask, group.Mask) && conformance.AllowsTransparency)
+            bool maskStateSaved = false;
+            if (group.Mask != null && !object.ReferenceEquals(pageItemState.Peek().graphstate.Mask, group.Mask) && conformance.AllowsTransparency)
             {
+                maskStateSaved = true;
                 pageItemState.Peek().graphstate.FillAlpha = 1;
                 pageItemState.Peek().graphstate.StrokeAlpha = 1;
                 if (group.Mask.ConstantAlpha != -1)
@@ -838,7 +840,6 @@ namespace Dalronia.PDF
             {
                 if (group is PDFGrCustomObj)
                 {
-                    writer.Graphics.ConcatCTM(group.CTM);
                     writer.Graphics.NameDoXObject(resources.GetName(group as PDFGrCustomObj));
                 }
                 else
@@ -919,7 +920,7 @@ namespace Dalronia.PDF
                 writer.Graphics.RestoreState();
             // This Q matches the q written for a mask above. When the mask was already the active
             // one, no q was written in that branch.
-            if (group.Mask != null && conformance.AllowsTransparency)
+            if (maskStateSaved)
                 writer.Graphics.RestoreState();
             if (!AffineTransform.IsIdentity(group.CTM))
                 writer.Graphics.RestoreState();
