@@ -13,7 +13,7 @@ namespace Dalronia.PDF
         public const string Font = "Tf\n";
         public const string TextLeading = "TL\n";
         public const string NextLine = "'";
-        public const string NextLineWithSpacing = "''\n";
+        public const string NextLineWithSpacing = "\"\n";
         public const string TextRenderingMode = "Tr\n";
         public const string TextRise = "Ts\n";
         public const string HorizontalScaling = "Tz\n";
