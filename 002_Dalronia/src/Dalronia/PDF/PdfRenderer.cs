@@ -419,10 +419,12 @@ namespace Dalronia.PDF
 		/// </summary>
 		public void ApplySource(PublishedPage page)
 		{
-			// Each page that has annotations replaces acroForm. Only the form built for the last
-			// such page is still present when the pages and the catalog are written.
+			// The first page that has annotations creates acroForm, and later pages add their
+			// fields to it.
 			if (page.Annotations.Count != 0) {
-				acroForm = new AcroForm();
+				if (acroForm == null) {
+					acroForm = new AcroForm();
+				}
 				foreach (Shape annotation in page.Annotations) {
 					// An annotation lying below the origin is moved up by the page height to match
 					// the page offset. For example, a bottom of −100 on an 842-high page becomes
@@ -544,6 +546,7 @@ namespace Dalronia.PDF
 			// Opacity and the soft mask change only when the mask differs from the current one and
 			// transparency is allowed. A mask carrying a FlatnessTolerance other than −1 is
 			// treated as a plain fill alpha.
+			bool maskStateSaved = false;
 			if (!(object.ReferenceEquals(stateStack.Peek().SoftMask.Mask, group.Mask)) && conformance.AllowsTransparency) {
 				stateStack.Peek().SoftMask.FillAlpha = 1;
 				stateStack.Peek().SoftMask.StrokeAlpha = 1;
@@ -555,6 +558,7 @@ namespace Dalronia.PDF
 				SoftMaskState maskState;
 				maskState = new SoftMaskState(stateStack.Peek().SoftMask.FillAlpha, stateStack.Peek().SoftMask.StrokeAlpha, stateStack.Peek().SoftMask.Mask);
 				writer.Content.SaveState();
+				maskStateSaved = true;
 				writer.Content.SetGraphicsState(resources.GetName(maskState));
 			}
 			if (group.OptionalContent != null && conformance.AllowsOptionalContent) {
@@ -566,7 +570,6 @@ namespace Dalronia.PDF
 				if (group is PDFGrCustomObj) {
 					writer.Content.ConcatMatrix(group.Transform);
 					writer.Content.PaintXObject(resources.GetName((group as PDFGrCustomObj)));
-					return;
 				} else {
 					foreach (IGraphicsGroup item in group.Items) {
 						// Consecutive text elements share one BT/ET block. Any other element
@@ -631,7 +634,7 @@ namespace Dalronia.PDF
 			if (group.Clip != null && AffineMatrix.IsNullOrIdentity(group.Transform)) {
 				writer.Content.RestoreState();
 			}
-			if (group.Mask != null && conformance.AllowsTransparency) {
+			if (maskStateSaved) {
 				writer.Content.RestoreState();
 			}
 			if (!AffineMatrix.IsNullOrIdentity(group.Transform)) {
@@ -852,7 +855,7 @@ namespace Dalronia.PDF
 				stateStack.Peek().Stroke.MiterLimit = stroke.miterLimit;
 				writer.Content.SetMiterLimit(stroke.miterLimit);
 			}
-			if (!stateStack.Peek().Stroke.DashPattern.Equals(stroke.dashStyle)) {
+			if (!object.Equals(stateStack.Peek().Stroke.DashPattern, stroke.dashStyle)) {
 				stateStack.Peek().Stroke.DashPattern = stroke.dashStyle;
 				// A null dash style updates the tracked pattern but writes no d operator.
 				if (stroke.DashStyle != null) {
@@ -1220,9 +1223,6 @@ namespace Dalronia.PDF
 				// queued link objects are written after the page object is closed.
 				pendingLinks.Clear();
 				page.VisitLinks(this, GetPageOffset(page.BBox));
-				foreach (Link link in page.Links) {
-					writer.Array.AddReference(link);
-				}
 				writer.Array.Close();
 			}
 			writer.Dictionary.Close();
@@ -1290,7 +1290,7 @@ namespace Dalronia.PDF
 					// PDF default of ON applies and no key is written.
 					writer.Dictionary.AddName("/BaseState", "/Unchanged");
 				}
-				if (!(config.visible.Value) && config.lockStates != null) {
+				if (config.visible == false && config.lockStates != null) {
 					writer.Dictionary.BeginArray("/ON");
 					foreach (KeyValuePair<OptionalContentGroup, bool> state in config.lockStates) {
 						if (state.Value) {
@@ -1299,7 +1299,7 @@ namespace Dalronia.PDF
 					}
 					writer.Array.Close();
 				}
-				if (config.visible.Value && config.lockStates != null) {
+				if (config.visible == true && config.lockStates != null) {
 					writer.Dictionary.BeginArray("/OFF");
 					foreach (KeyValuePair<OptionalContentGroup, bool> state in config.lockStates) {
 						if (!(state.Value)) {
@@ -1900,9 +1900,9 @@ namespace Dalronia.PDF
 							resource.Read(bytes, 0, bytes.Length);
 							string text = Encoding.Default.GetString(bytes);
 							if(conformance.Level == Dalronia.Publisher.Configuration.ConfigPreset.PDFA_3A) {
-								text = string.Format(text, PdfWriter.FormatIsoDate(DateTime.Now), PdfWriter.FormatIsoDate(DateTime.Now), PdfWriter.FormatIsoDate(DateTime.Now), "1", "A");
+								text = string.Format(text, PdfWriter.FormatIsoDate(DateTime.Now), PdfWriter.FormatIsoDate(DateTime.Now), PdfWriter.FormatIsoDate(DateTime.Now), "3", "A");
 							} else if(conformance.Level == Dalronia.Publisher.Configuration.ConfigPreset.PDFA_3B) {
-								text = string.Format(text, PdfWriter.FormatIsoDate(DateTime.Now), PdfWriter.FormatIsoDate(DateTime.Now), PdfWriter.FormatIsoDate(DateTime.Now), "1", "B");
+								text = string.Format(text, PdfWriter.FormatIsoDate(DateTime.Now), PdfWriter.FormatIsoDate(DateTime.Now), PdfWriter.FormatIsoDate(DateTime.Now), "3", "B");
 							} else {
 								throw new ArgumentException("Conformance level is invalid.");
 							}
