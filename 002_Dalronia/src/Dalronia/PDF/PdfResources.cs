@@ -140,7 +140,8 @@ namespace Dalronia.PDF
             if (entry != null)
             {
                 PDFIndirect reference = output.GetReference(entry.Resolve());
-                reference.Writing += PDFDirect.Save;
+                if (reference.IsNew)
+                    reference.Writing += PDFDirect.Save;
                 output.Dictionary.AddReference("/Resources", reference);
             }
             object length = new object();
@@ -234,7 +235,11 @@ namespace Dalronia.PDF
             SoftMaskState state = (SoftMaskState)value;
             // A state with a mask also schedules the mask object, which WriteSoftMask writes.
             if (state.Mask != null)
-                output.GetReference(state.Mask).Writing += WriteSoftMask;
+            {
+                PDFIndirect reference = output.GetReference(state.Mask);
+                if (reference.IsNew)
+                    reference.Writing += WriteSoftMask;
+            }
             state.Save(output);
             output.EndObject();
         }
@@ -440,9 +445,9 @@ namespace Dalronia.PDF
 
         private static void ReadArgb1555Alpha(BitmapData data, ref int offset, out byte alpha)
         {
-            // The pixel becomes fully clear or fully opaque, from bit 0x80 of its first byte, so
+            // The pixel becomes fully clear or fully opaque, from bit 0x80 of its second byte, so
             // this format never reports semi-transparency. Each pixel takes 2 bytes.
-            alpha = (byte)((Marshal.ReadByte(data.Scan0, offset) & 0x80) == 0 ? 0 : 0xff);
+            alpha = (byte)((Marshal.ReadByte(data.Scan0, offset + 1) & 0x80) == 0 ? 0 : 0xff);
             offset += 2;
         }
 
@@ -456,9 +461,9 @@ namespace Dalronia.PDF
 
         private static void ReadArgb64Alpha(BitmapData data, ref int offset, out byte alpha)
         {
-            // Pixels take 8 bytes, and the byte at the pixel's first position is returned as
-            // alpha.
-            alpha = Marshal.ReadByte(data.Scan0, offset);
+            // Pixels take 8 bytes, and alpha is the last 16-bit channel, scaled from GDI+'s 0 to
+            // 8192 range down to a byte.
+            alpha = (byte)(Marshal.ReadInt16(data.Scan0, offset + 6) * 255 / 8192);
             offset += 8;
         }
 
@@ -608,6 +613,18 @@ namespace Dalronia.PDF
                                 reference.Writing += ImageSoftMaskStream.Write;
                             output.Dictionary.AddReference("/SMask", reference);
                         }
+                        else if (indexed)
+                        {
+                            encoder = new ImageStreamEncoder(output.Settings.GetCompression(bitmap), bitmap, 2048);
+                            for (int i = 0; i < height; i++)
+                            {
+                                for (int j = 0; j < width; j++)
+                                {
+                                    encoder.WriteIndex((int)colorIndexes[bitmap.GetPixel(j, i)], bitmap.PixelFormat);
+                                }
+                                encoder.EndRow();
+                            }
+                        }
                     }
                     // Mask
                     else if (hasTransparent)
@@ -732,6 +749,7 @@ namespace Dalronia.PDF
                             // semi-transparency was found.
                             for (int j = 0; j < rows && !hasSemiTransparent; j++)
                             {
+                                offset = j * data.Stride;
                                 for (int k = 0; k < width; k++)
                                 {
                                     byte alpha;
@@ -782,6 +800,7 @@ namespace Dalronia.PDF
                                 int offset = 0;
                                 for (int j = 0; j < rows; j++)
                                 {
+                                    offset = j * data.Stride;
                                     for (int k = 0; k < width; k++)
                                     {
                                         byte alpha;
@@ -1237,13 +1256,18 @@ namespace Dalronia.PDF
             output.SetStreamFilter(ObjectKind.File);
             output.WriteFilter();
             output.Dictionary.AddNumber("/N", iccBased.ComponentCount);
-            output.Dictionary.AddNumber("/Length", iccBased.Profile.GetData().Length);
+            object length = new object();
+            output.Dictionary.AddReference("/Length", length);
 
             output.WriteFilter();
             output.Dictionary.Close();
             output.BeginStreamData(false);
-            output.WriteStream(iccBased.Profile.GetData(), false, true);
+            long size = output.WriteStream(iccBased.Profile.GetData(), false, true);
             output.EndStreamData();
+            output.EndObject();
+
+            output.BeginObject(length);
+            output.WriteNumber(size);
             output.EndObject();
         }
 
@@ -1403,7 +1427,7 @@ namespace Dalronia.PDF
             output.Dictionary.AddNumberArray("/C1", c1);
             output.Dictionary.AddNumberArray("/Range", range);
             output.Dictionary.AddNumberArray("/Domain", domain);
-            output.Dictionary.AddNumber("/N", outputCount);
+            output.Dictionary.AddNumber("/N", 1);
             output.Dictionary.AddNumber("/FunctionType", functionType);
             output.Dictionary.Close();
 
