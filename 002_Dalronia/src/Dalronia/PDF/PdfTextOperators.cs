@@ -19,7 +19,7 @@ namespace Dalronia.Pdf
 		/// separator before the next operator.
 		/// </summary>
 		public const String NextLine = "'";
-		public const String NextLineWithSpacing = "''\n";
+		public const String NextLineWithSpacing = "\"\n";
 		public const String SetRenderMode = "Tr\n";
 		public const String SetRise = "Ts\n";
 		public const String SetHorizontalScale = "Tz\n";
