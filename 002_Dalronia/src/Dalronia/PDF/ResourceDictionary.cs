@@ -258,7 +258,11 @@ namespace Dalronia.PDF
 			{
 				// The mask is registered before the state is saved, so that the state can refer to
 				// it.
-				writer.n5357(state.Mask).n5358 += WriteSoftMask;
+				PDFIndirect maskRef = writer.n5357(state.Mask);
+				if (maskRef.n54D8)
+				{
+					maskRef.n5358 += WriteSoftMask;
+				}
 			}
 			
 			state.Save(writer);
@@ -442,7 +446,7 @@ namespace Dalronia.PDF
 		private static void ReadAlpha1555(BitmapData data, ref int offset, out byte alpha)
 		{
 			// One-bit alpha becomes fully transparent or fully opaque. Each pixel takes 2 bytes.
-			alpha = (byte)((Marshal.ReadByte(data.Scan0, offset) & 0x80) == 0 ? 0x00 : 0xFF);
+			alpha = (byte)((Marshal.ReadByte(data.Scan0, offset + 1) & 0x80) == 0 ? 0x00 : 0xFF);
 			offset += 2;
 		}
 
@@ -455,7 +459,8 @@ namespace Dalronia.PDF
 
 		private static void ReadAlpha64(BitmapData data, ref int offset, out byte alpha)
 		{
-			alpha = Marshal.ReadByte(data.Scan0, offset);
+			// Alpha is the last 16-bit channel, in GDI+'s 0 to 8192 range, scaled down to a byte.
+			alpha = (byte)(Marshal.ReadInt16(data.Scan0, offset + 6) * 255 / 8192);
 			offset += 8;
 		}
 
@@ -851,9 +856,10 @@ namespace Dalronia.PDF
 					}
 
 
-					// With n5324 at 0 the device space matching the data is named. Otherwise only
-					// CMYK stays device-dependent, and everything else refers to writer.n1F1C.
-					if (writer.n23E1.conformance.n5324 == 0)
+					// With n5324 at 0, or for gray data, the device space matching the data is
+					// named. Otherwise only CMYK stays device-dependent, and everything else refers
+					// to writer.n1F1C.
+					if (writer.n23E1.conformance.n5324 == 0 || isGray)
 					{
 						writer.n532E.n20CE("/ColorSpace", isGray ? "/DeviceGray" : isCmyk ? "/DeviceCMYK" : "/DeviceRGB");
 					}
