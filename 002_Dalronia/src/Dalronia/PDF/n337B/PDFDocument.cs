@@ -78,7 +78,7 @@ namespace Dalronia.PDF.n337B
         /// Initialize an instance of <see cref="PDFDocument"/> using a <see cref="FileStream"/> with the given file path.
         /// </summary>
         public PDFDocument(string _path)
-            : this(new FileStream(_path, FileMode.Open))
+            : this(new FileStream(_path, FileMode.Open, FileAccess.Read))
         {
         }
 
@@ -396,8 +396,10 @@ namespace Dalronia.PDF.n337B
                 var lKids = (PDFArray)_parant[KIDS];
                 for (int i = 0; i < lKids.Count; i++)
                 {
-                    _generalPageProperties.Load(_parant);
-                    BuildPageList(lKids[i].GetDirectValue() as PDFDict, _generalPageProperties);
+                    var lKidProperties = new PDFDict(this);
+                    lKidProperties.Load(_generalPageProperties);
+                    lKidProperties.Load(_parant);
+                    BuildPageList(lKids[i].GetDirectValue() as PDFDict, lKidProperties);
                 }
             }
             if (_parant[TYPE].GetValue().Equals("/Page"))
@@ -699,6 +701,10 @@ namespace Dalronia.PDF.n337B
             {
                 LookAhead(1);
                 var lNext = mTokens.First;
+                if (lNext.Kind == TokenKind.EndOfFile)
+                {
+                    throw new PDFInputException("unexpected end of file");
+                }
                 mTokens.RemoveFirst();
                 LookAhead(1);
                 if (lNext.Kind == TokenKind.DictClose)
