@@ -12,6 +12,7 @@ namespace Dalronia.PDF.n3390.CosLevel
 		PDFDict pageDict;
 		PDFDict parentDict;
 		static PDFStream saveStateStream;
+		static object saveStateOwner;
 
 		internal PDFPageNode(PDFDict pageDict, PDFDict parentDict, PDFDocument document)
 		{
@@ -74,7 +75,7 @@ namespace Dalronia.PDF.n3390.CosLevel
 			// The painting stream is put first, so the background is drawn before the page's own
 			// content. A single stream is wrapped in an array with it, and an existing array gets
 			// it inserted at index 0.
-			if (pageDict[50].Type() == CosType.n6914)
+			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].n68DD().Type() != CosType.n6980))
 			{
 				PDFArray contentsArray = new PDFArray(pageDict.n1F6E);
 				contentsArray.Add(pageDict.n1F6E.n6806(sm));
@@ -82,8 +83,24 @@ namespace Dalronia.PDF.n3390.CosLevel
 				pageDict[50] = contentsArray;
 			}
 			else
-				if (pageDict[50].Type() == CosType.n6980)
-				pageDict[50].n68F6().Insert(pageDict.n1F6E.n6806(sm), 0);
+				if (pageDict[50].n68DD().Type() == CosType.n6980)
+				pageDict[50].n68DD().n68F6().Insert(pageDict.n1F6E.n6806(sm), 0);
+
+			if (!pageDict.ContainsKey(227))
+			{
+				PDFDict res = new PDFDict(pageDict.n1F6E);
+				if (parentDict.ContainsKey(227))
+					foreach (KeyValuePair<int, PDFObject> kvp in parentDict[227].n68F5())
+						res[kvp.Key] = kvp.Value;
+				if (res.ContainsKey(277))
+				{
+					PDFDict xo = new PDFDict(pageDict.n1F6E);
+					foreach (KeyValuePair<int, PDFObject> kvp in res[277].n68F5())
+						xo[kvp.Key] = kvp.Value;
+					res[277] = xo;
+				}
+				pageDict[227] = res;
+			}
 
 			if (!pageDict[227].n68F5().ContainsKey(277))
 				pageDict[227].n68F5()[277] = new PDFDict(pageDict.n1F6E);
@@ -153,10 +170,13 @@ namespace Dalronia.PDF.n3390.CosLevel
 			writer.n6975();
 			saveDict[149] = new PDFInteger((int)ms.Length, pageDict.n1F6E);
 
-			// The save stream is kept in a static field and built only once, then shared by every
-			// page this class stamps afterwards.
-			if (saveStateStream == null)
+			// The save stream is kept in a static field and built once per document, then shared by
+			// every page of that document stamped afterwards.
+			if (saveStateStream == null || !ReferenceEquals(saveStateOwner, pageDict.n1F6E))
+			{
 				saveStateStream = new PDFStream(saveDict, ms, 0L, (int)ms.Length, pageDict.n1F6E);
+				saveStateOwner = pageDict.n1F6E;
+			}
 
 			if (!pageDict.ContainsKey(50))
 				pageDict[50] = new PDFArray(pageDict.n1F6E);
