@@ -405,16 +405,18 @@ namespace Dalronia.PDF.n3390
                         oFirstPi.Add(oItem.Clone(poTarget, poLink));
 
                     PDFDict oDefaults = poTarget.Catalog[184].GetDict()[58].GetDict();
-                    // A missing list in the target is replaced by a new array that is not stored
-                    // back, so source items added to it are lost.
-                    PDFArray oArrayFirst = oDefaults.ContainsKey(186) ? oDefaults[186].GetArray() : new PDFArray(poTarget);
+                    // A missing list in the target is created and stored, so source items can be
+                    // added to it.
+                    if (!oDefaults.ContainsKey(186)) oDefaults[186] = new PDFArray(poTarget);
+                    PDFArray oArrayFirst = oDefaults[186].GetArray();
                     oDefaults = poSourceDoc.Catalog[184].GetDict()[58].GetDict();
                     PDFArray oArraySecond = oDefaults.ContainsKey(186) ? oDefaults[186].GetArray() : new PDFArray(poTarget);
                     foreach (PDFObject oItem in oArraySecond)
                         oArrayFirst.Add(oItem.Clone(poTarget, poLink));
 
                     oDefaults = poTarget.Catalog[184].GetDict()[58].GetDict();
-                    oArrayFirst = oDefaults.ContainsKey(185) ? oDefaults[185].GetArray() : new PDFArray(poTarget);
+                    if (!oDefaults.ContainsKey(185)) oDefaults[185] = new PDFArray(poTarget);
+                    oArrayFirst = oDefaults[185].GetArray();
                     oDefaults = poSourceDoc.Catalog[184].GetDict()[58].GetDict();
                     oArraySecond = oDefaults.ContainsKey(185) ? oDefaults[185].GetArray() : new PDFArray(poTarget);
                     foreach (PDFObject oItem in oArraySecond)
