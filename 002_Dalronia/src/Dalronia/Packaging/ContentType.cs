@@ -366,9 +366,10 @@ namespace Dalronia.Packaging
             Register(VmlDrawing, "application/vnd.openxmlformats-officedocument.vmlDrawing");
             Register(Relationships, "application/vnd.openxmlformats-package.relationships+xml");
             Register(DigitalSignatureCertificate, "application/vnd.openxmlformats-package.digital-signaturecertificate");
-            // This uses the same MIME type as CoreProperties, so looking up that MIME type
-            // afterwards returns id 19, while id 11 still exists in byId.
+            // This uses the same MIME type as CoreProperties, so CoreProperties is registered again
+            // afterwards: looking up that MIME type returns id 11, while id 19 still exists in byId.
             Register(CorePropertiesAlt, "application/vnd.openxmlformats-package.core-properties+xml");
+            Register(CoreProperties, "application/vnd.openxmlformats-package.core-properties+xml");
             Register(Jpeg, "image/jpeg");
             Register(Bmp, "image/bmp");
             Register(Png, "image/png");
