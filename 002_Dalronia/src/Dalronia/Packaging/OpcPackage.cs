@@ -308,8 +308,9 @@ namespace Dalronia.Packaging
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				throw new Exception("Error loading .doc file", ex);
 			}
 
 			Hashtable snapshot = new Hashtable(parts);
