@@ -342,14 +342,14 @@ namespace Dalronia.Packaging
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                throw new Exception("Error loading .doc file", ex);
             }
 
             {
-                // Reached even when reading the archive failed, so relationships load for whatever
-                // parts were gathered.
+                // Reached once the archive has been read, so relationships load for the parts
+                // that were gathered.
                 Hashtable snapshot = new Hashtable(parts);
                 foreach (PackagePart part in snapshot.Values)
                 {
