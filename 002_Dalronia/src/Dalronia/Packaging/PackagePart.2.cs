@@ -73,7 +73,8 @@ namespace Dalronia.Packaging
                 // looks up "/word/_rels/doc.xml.rels".
                 if (Package["/" + Path.GetDirectoryName(Name).Substring(1) + "/_rels/" + Path.GetFileName(Name) + ".rels"] != null)
                     relationships = (PartRelationships)Package["/" + Path.GetDirectoryName(Name).Substring(1) + "/_rels/" + Path.GetFileName(Name) + ".rels"];
-                relationships = PartRelationships.Empty;
+                else
+                    relationships = PartRelationships.Empty;
 
             }
             return true;
@@ -206,6 +207,8 @@ namespace Dalronia.Packaging
                 {
                     Stream stream;
                     n2366.n2367.n27E3.n2923 pkp;
+                    if (Package.n29DC == null)
+                        return inputStream;
                     pkp = Package.n29DC.n2A03(Name);
                     if (pkp == null)
                     {
