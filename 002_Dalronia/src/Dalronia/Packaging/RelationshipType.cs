@@ -71,10 +71,17 @@ namespace Dalronia.Packaging
             if (found != null)
                 return (RelationshipType)found;
 
-            // Unknown URIs get values from 1000 upward, based on how many values are registered.
-            // With 42 known values the first new URI gets 1042. Values that collide in byValue
-            // lower the count, so the next number depends on the registrations.
-            return Register(name, 1000 + byValue.Count);
+            lock (byName)
+            {
+                found = byName[name];
+                if (found != null)
+                    return (RelationshipType)found;
+
+                // Unknown URIs get values from 1000 upward, based on how many values are registered.
+                // With 42 known values the first new URI gets 1042. Values that collide in byValue
+                // lower the count, so the next number depends on the registrations.
+                return Register(name, 1000 + byValue.Count);
+            }
         }
 
         static RelationshipType()
