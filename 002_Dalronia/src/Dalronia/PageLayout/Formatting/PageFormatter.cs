@@ -954,7 +954,7 @@ namespace Dalronia.PageLayout.Formatting
 				case 34:
 					return new RomanGenerator(numbering.n7ADA, "", ".", true);
 				case 31:
-					return new RomanGenerator(numbering.n7ADA, "", ".", true);
+					return new RomanGenerator(numbering.n7ADA, "", ".", false);
 				case 5:
 					return new LetterGenerator(numbering.n7ADA, "", ".", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
 				case 2:
