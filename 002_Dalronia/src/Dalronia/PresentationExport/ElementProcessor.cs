@@ -194,7 +194,7 @@ namespace Dalronia.PresentationExport
             // Maps the unit square, widened to ±0.7 to cover the diagonal, onto the bounds, and
             // flips y so shading space matches the page.
             AffineMatrix transform = AffineMatrix.FromRectangles(new BoundingBox(-0.7, -0.7, 0.7, 0.7), bounds)
-                .Multiply(new AffineMatrix(1, 0, 0, -1, bounds.Width, 0));
+                .Multiply(new AffineMatrix(1, 0, 0, -1, 0, 0));
             AffineMatrix rotation = AffineMatrix.CreateRotation(-angle, 0, 0);
             transform = transform.Multiply(rotation);
 
