@@ -37,7 +37,7 @@ namespace Dalronia.PresentationExport
                 context.Source.Bounds = new BoundingBox(0, 0, Bounds.Width, Bounds.Height);
                 context.Source.ConcatMatrix(Dalronia.Drawing.Matrix2.Translation(Bounds.Left, Bounds.Bottom));
                 XmlTree tree = lineNode.Tree;
-                string relationId = lineNode.Attributes.Get(285215287).ToString();
+                string relationId = lineNode.Attributes.Get(285215287)?.ToString();
                 if (relationId != null)
                 {
                     // The relationship id names the diagram part related to the package part
