@@ -257,7 +257,11 @@ namespace Dalronia.PresentationExport
             {
                 // With no own transform, a master-slide copy supplies the geometry. A shape
                 // lacking both gets an empty box at the origin.
-                return inheritedShape.ComputeBounds(parentBounds);
+                AffineMatrix inheritedTransform = inheritedShape.transform;
+                BoundingBox inheritedBounds = inheritedShape.ComputeBounds(parentBounds);
+                transform = inheritedShape.transform;
+                inheritedShape.transform = inheritedTransform;
+                return inheritedBounds;
             }
             return result;
         }
