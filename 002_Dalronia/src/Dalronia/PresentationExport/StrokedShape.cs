@@ -320,6 +320,10 @@ namespace Dalronia.PresentationExport
             // Style indexes above 3 are clamped to 3, since the theme lists are indexed from 1 to
             // 3.
             index = Math.Min(index, 3);
+            if (index < 1)
+            {
+                return null;
+            }
 
             Dalronia.Drawing.Colors.ColorValue color = document.CreatePaint(fillRef);
             if (color == null)
@@ -353,6 +357,11 @@ namespace Dalronia.PresentationExport
                 index = 1; // default
             }
             index = Math.Min(index, 3);
+            if (index < 1)
+            {
+                color = null;
+                return;
+            }
 
             color = document.CreatePaint(lineRef);
             if (color == null)
