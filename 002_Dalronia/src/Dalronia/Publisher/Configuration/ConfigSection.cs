@@ -526,9 +526,9 @@ namespace Dalronia.Publisher.Configuration {
 				if( b.SkipWhitespace( ref i ) && b.TryReadDouble( ref i, out d ) ) {
 					AttributeKind u = AttributeKind.None;
 					char ch;
-					switch( ch = char.ToLower( s[i] ) ) {
+					switch( ch = i < s.Length ? char.ToLower( s[i] ) : '\0' ) {
 					case 'p':
-						switch( char.ToLower( s[i + 1] ) ) {
+						switch( i + 1 < s.Length ? char.ToLower( s[i + 1] ) : '\0' ) {
 						case 't':
 							u = AttributeKind.Absolute2;
 							i += 2;
@@ -540,19 +540,19 @@ namespace Dalronia.Publisher.Configuration {
 						}
 						break;
 					case 'm':
-						if( char.ToLower( s[i + 1] ) == 'm' ) {
+						if( i + 1 < s.Length && char.ToLower( s[i + 1] ) == 'm' ) {
 							u = AttributeKind.Millimeter;
 							i += 2;
 						}
 						break;
 					case 'c':
-						if( char.ToLower( s[i + 1] ) == 'm' ) {
+						if( i + 1 < s.Length && char.ToLower( s[i + 1] ) == 'm' ) {
 							u = AttributeKind.Centimeter;
 							i += 2;
 						}
 						break;
 					case 'i':
-						if( char.ToLower( s[i + 1] ) == 'n' ) {
+						if( i + 1 < s.Length && char.ToLower( s[i + 1] ) == 'n' ) {
 							u = AttributeKind.Inch;
 							i += 2;
 						}
@@ -730,9 +730,11 @@ namespace Dalronia.Publisher.Configuration {
 								p.ParseValue( this, value );
 						}
 						// Any content nested inside a property element is skipped.
-						if( !r.IsEmptyElement )
+						if( !r.IsEmptyElement ) {
 							r.Skip();
-						b = r.Read();
+							b = !r.EOF;
+						} else
+							b = r.Read();
 						break;
 				  	case XmlNodeType.EndElement:
 						b = false;
