@@ -78,7 +78,7 @@ namespace Dalronia.Publisher.Configuration
 					ConformanceToString (ConfigPreset.PDFX_3_2003),
 					ConformanceToString (ConfigPreset.PDFX_4),
 				},
-				IgnoredOptions = new ChoiceOption [] { option_icc_profile, option_registry_name },
+				IgnoredOptions = new ConfigurableProperty [] { option_icc_profile, option_registry_name },
 			};
 
 		private static readonly BooleanOption		option_use_encoding		=
