@@ -79,9 +79,8 @@ sortOrderPairs[typeMenuItem] = new AttachmentSortOrder[] { AttachmentSortOrder.T
 sortOrderPairs[descriptionMenuItem] = new AttachmentSortOrder[] { AttachmentSortOrder.DescriptionAscending, AttachmentSortOrder.DescriptionDescending };
 DoubleBuffered = true;
 }
-public AttachmentListView(IContainer container) {
+public AttachmentListView(IContainer container) : this() {
 container.Add(this);
-InitializeComponent();
 }
 void ClearItems() {
 // Items are left in place when there was no previous document.
