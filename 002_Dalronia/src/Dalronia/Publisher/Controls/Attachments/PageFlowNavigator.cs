@@ -98,7 +98,7 @@ namespace Dalronia.Publisher.Controls.Attachments
                 if (!failed && enteredPage >= 1 && enteredPage <= currentState.PageCount)
                 {
                     currentState.CurrentPage = enteredPage;
-                    PageChanged.Invoke(this, currentState);
+                    if (PageChanged != null) PageChanged.Invoke(this, currentState);
                 }
                 else
                 {
