@@ -124,12 +124,11 @@ namespace Dalronia.Publisher.Controls.Preview {
 		}
 
 		/// <summary>
-		/// This constructor sets up no comparer, drawing, menu or sort map, so sorting and the
-		/// context menu only work with the parameterless constructor.
+		/// This constructor runs the parameterless constructor first, so it sets up the same
+		/// comparer, drawing, menu and sort map.
 		/// </summary>
-		public AttachmentListView(IContainer container) {
+		public AttachmentListView(IContainer container) : this() {
 			container.Add(this);
-			InitializeComponent();
 		}
 
 		#endregion Constructors
