@@ -57,7 +57,7 @@ namespace Dalronia.Publisher.Controls.Preview
     /// </summary>
     private Dictionary<string, Image> _attributeNodesImages;
     /// <summary>
-    /// The three group nodes are created once and reused, and children are only ever added to them.
+    /// The three group nodes are created once and reused; their children are cleared when the document changes.
     /// </summary>
     private DocumentInfoNode _documentStatistics;
     private DocumentInfoNode _documentDetails;
@@ -152,10 +152,14 @@ namespace Dalronia.Publisher.Controls.Preview
     /// <param name="containerControls">Container which holds the control.</param>
     public DocumentInfoView(IContainer containerControls)
     {
-      // Only designer initialization runs here. The attribute dictionaries, images, group nodes
-      // and context menu are not created on this path.
+      // Designer initialization runs first, then the attribute dictionaries, images, group nodes
+      // and context menu are created.
       containerControls.Add(this);
       InitializeComponent();
+      InitializeAttributeNodes();
+      InitializeAttributeImages();
+      InitializeTreeNodes();
+      InitializeGUI();
     }
 
     /// <summary>
@@ -165,6 +169,10 @@ namespace Dalronia.Publisher.Controls.Preview
     {
       if (this._document == null) { return; }
       this.Nodes.Clear();
+      InitializeAttributeNodes();
+      _documentStatistics.Nodes.Clear();
+      _documentDetails.Nodes.Clear();
+      _additional.Nodes.Clear();
     }
 
     /// <summary>
@@ -210,19 +218,19 @@ namespace Dalronia.Publisher.Controls.Preview
       }
       else
       {
-        // The key is matched against the known names in lower case, but the value is stored under
-        // the key as given.
+        // The key is matched against the known names in lower case, and the value is stored under
+        // the lower-case key.
         if (this._attributeNodesCommon.ContainsKey(key.ToLower()))
         {
-          this._attributeNodesCommon[key] = value.ToString();
+          this._attributeNodesCommon[key.ToLower()] = value.ToString();
         }
         else if (this._attributeNodesDif.ContainsKey(key.ToLower()))
         {
-          this._attributeNodesDif[key] = value.ToString();
+          this._attributeNodesDif[key.ToLower()] = value.ToString();
         }
         else if (this._attributeNodesMiscellaneous.ContainsKey(key.ToLower()))
         {
-          this._attributeNodesMiscellaneous[key] = value.ToString();
+          this._attributeNodesMiscellaneous[key.ToLower()] = value.ToString();
         }
         else { this._attributeNodesCustom[key] = value.ToString(); }
       }
@@ -247,8 +255,8 @@ namespace Dalronia.Publisher.Controls.Preview
         if (this._attributeNodesDif[attributeName] != string.Empty)
         {
           tempNode = new DocumentInfoNode(attributeName, this._attributeNodesDif[attributeName], ImageResources.LoadEmbeddedBitmap("Dalronia.Publisher.Controls.Resources.sub_info.png"));
-          // Entries from _attributeNodesDif go under the _documentDetails node.
-          _documentDetails.Nodes.Add(tempNode);
+          // Entries from _attributeNodesDif go under the _documentStatistics node.
+          _documentStatistics.Nodes.Add(tempNode);
         }
       }
 
@@ -257,8 +265,8 @@ namespace Dalronia.Publisher.Controls.Preview
         if (this._attributeNodesMiscellaneous[attributeName] != string.Empty)
         {
           tempNode = new DocumentInfoNode(attributeName, this._attributeNodesMiscellaneous[attributeName], ImageResources.LoadEmbeddedBitmap("Dalronia.Publisher.Controls.Resources.sub_info.png"));
-          // Entries from _attributeNodesMiscellaneous go under the _documentStatistics node.
-          _documentStatistics.Nodes.Add(tempNode);
+          // Entries from _attributeNodesMiscellaneous go under the _documentDetails node.
+          _documentDetails.Nodes.Add(tempNode);
         }
       }
 
