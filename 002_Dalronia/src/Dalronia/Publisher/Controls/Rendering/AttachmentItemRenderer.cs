@@ -17,7 +17,7 @@ class AttachmentItemRenderer : TreeNodeRenderer {
 void DrawNodeText(TreeNode2 node, Graphics graphics, Rectangle bounds, Font font) {
 string label = node.Tag as string;
 if (label != null) {
-Font labelFont = new Font(font, FontStyle.Underline);
+using (Font labelFont = new Font(font, FontStyle.Underline)) {
 // The colon is added only when node text follows, so a label with empty text is drawn bare.
 if (node.Text != string.Empty) {
 label += ":";
@@ -30,6 +30,7 @@ if (node.Text != string.Empty) {
 TextRenderer.DrawText(graphics, node.Text, font,
 new Point(bounds.X + TextRenderer.MeasureText(label, labelFont).Width, bounds.Top),
 node.ForeColor, TextFormatFlags.PreserveGraphicsTranslateTransform);
+}
 }
 } else {
 TextRenderer.DrawText(graphics, node.Text, font, bounds.Location,
