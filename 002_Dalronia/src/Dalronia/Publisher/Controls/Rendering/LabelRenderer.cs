@@ -13,12 +13,14 @@ namespace Dalronia.Publisher.Controls.Rendering
             var tag = node.Tag as String;
             if (tag != null)
             {
-                var f = new Font(font, FontStyle.Underline);
-                if (node.Text != String.Empty)
-                    tag = tag + ":";
-                TextRenderer.DrawText(graphics, tag, f, new Point(rect.X, rect.Top), node.ForeColor, TextFormatFlags.PreserveGraphicsTranslateTransform);
-                if (node.Text != String.Empty)
-                    TextRenderer.DrawText(graphics, node.Text, font, new Point(rect.X + TextRenderer.MeasureText(tag, f).Width, rect.Top), node.ForeColor, TextFormatFlags.PreserveGraphicsTranslateTransform);
+                using (var f = new Font(font, FontStyle.Underline))
+                {
+                    if (node.Text != String.Empty)
+                        tag = tag + ":";
+                    TextRenderer.DrawText(graphics, tag, f, new Point(rect.X, rect.Top), node.ForeColor, TextFormatFlags.PreserveGraphicsTranslateTransform);
+                    if (node.Text != String.Empty)
+                        TextRenderer.DrawText(graphics, node.Text, font, new Point(rect.X + TextRenderer.MeasureText(tag, f).Width, rect.Top), node.ForeColor, TextFormatFlags.PreserveGraphicsTranslateTransform);
+                }
             }
             else TextRenderer.DrawText(graphics, node.Text, font, rect.Location, node.ForeColor, TextFormatFlags.PreserveGraphicsTranslateTransform);
         }
