@@ -14,7 +14,7 @@ namespace Dalronia.Publisher.Controls.Rendering
 	/// </summary>
 	internal class WrappingTreeView : global::Ui.Controls.NodeTree
 	{
-		private bool wraptext;
+		private bool wraptext = true;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="WrappingTreeView"/> class.
@@ -156,8 +156,8 @@ namespace Dalronia.Publisher.Controls.Rendering
 		/// </summary>
 		public void RewrapNodes()
 		{
-			// Does nothing unless WrapNodeText is set. The field defaults to false, even though
-			// the attribute declares true.
+			// Does nothing unless WrapNodeText is set. The field defaults to true, matching
+			// the attribute.
 			if ( this.WrapNodeText )
 			{
 				for (int i = 0; i < this.Nodes.Count; i++)
