@@ -30,7 +30,7 @@ namespace Dalronia.Publisher.Controls.Rendering
     /// <summary>
     /// Specifies whether node text should be wrapped to fit tree width
     /// </summary>
-    [Description("Specifies whether node text should be wrapped to fit tree width"), DefaultValue(true)]
+    [Description("Specifies whether node text should be wrapped to fit tree width"), DefaultValue(false)]
     public bool WrapText
     {
       get { return this._wrap; }
