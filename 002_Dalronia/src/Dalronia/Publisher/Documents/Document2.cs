@@ -71,15 +71,16 @@ internal class Document2 : IDisposable
 	{
 		FontCharMap font_id;
 		Font font;
+		Font cached;
 		TextContent text = fragment.Text;
 		foreach(TextSpan pos in text.n3C73)
 		{
 			font = pos.n140F.Font;
 			font_id = font.CharMap;
-			// TryGetValue overwrites the local font on a hit; on a miss the span keeps its own
+			// TryGetValue fills a separate local on a hit; on a miss the span keeps its own
 			// font, which becomes the shared one for that map.
-			if(fontCache.TryGetValue(font_id, out font))
-				pos.n140F.Font = font;
+			if(fontCache.TryGetValue(font_id, out cached))
+				pos.n140F.Font = cached;
 			else
 				fontCache[font_id] = font;
 		}
