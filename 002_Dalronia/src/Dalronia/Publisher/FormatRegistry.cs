@@ -144,8 +144,7 @@ namespace Dalronia.Publisher
                 {
                     string key = extension.ToLowerInvariant();
                     // A key claimed by two formats is set to null rather than left with the first
-                    // one. The lookup then yields null, and that result is not checked before
-                    // Process is called in Append.
+                    // one. The lookup then yields null, and Append skips such a result.
                     if (this.formatsByExtension.ContainsKey(key))
                     {
                         this.formatsByExtension[key] = null;
@@ -289,7 +288,7 @@ namespace Dalronia.Publisher
             string charset;
             string mimeType;
             SplitContentType(source.ContentType, out mimeType, out charset);
-            if (!(string.IsNullOrEmpty(mimeType) || !this.formatsByMimeType.TryGetValue(mimeType, out FormatBase byMimeType)))
+            if (!(string.IsNullOrEmpty(mimeType) || !this.formatsByMimeType.TryGetValue(mimeType, out FormatBase byMimeType) || byMimeType == null))
             {
                 Document result = byMimeType.Process(source, layout, log, bbox);
                 if (result != null)
@@ -301,7 +300,7 @@ namespace Dalronia.Publisher
                     return this.notFoundFormat.Process(source, layout, log, bbox);
                 }
             }
-            if (source.HasExtension && this.formatsByExtension.TryGetValue(source.n34DA, out FormatBase byExtension))
+            if (source.HasExtension && this.formatsByExtension.TryGetValue(source.n34DA, out FormatBase byExtension) && byExtension != null)
             {
                 Document result = byExtension.Process(source, layout, log, bbox);
                 if (result != null)
@@ -321,7 +320,15 @@ namespace Dalronia.Publisher
                 return this.notFoundFormat.Process(source, layout, log, bbox);
             }
             Dalronia.Xml.XmlParser parser = this.CreateParser();
-            Dalronia.Xml.ParseContext parsed = parser.Parse(source, log);
+            Dalronia.Xml.ParseContext parsed;
+            try
+            {
+                parsed = parser.Parse(source, log);
+            }
+            catch
+            {
+                parsed = null;
+            }
             if (parsed != null)
             {
                 return this.Append(parsed.n4219, parsed.n4243, layout, log, bbox);
