@@ -401,7 +401,7 @@ namespace Dalronia.Publisher.Import.Alt
 						);
 						break;
 					case 'E':
-						if (pathData[size + 1] == 'A')
+						if (pathData[size] == 'A')
 						{
 							size++;
 							path.AddRoundedRectangle(
