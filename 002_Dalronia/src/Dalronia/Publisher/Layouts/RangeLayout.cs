@@ -105,7 +105,7 @@ namespace Dalronia.Publisher.Layouts
             {
                 // After formCount units, current equals or exceeds the list length, so this guard
                 // keeps the lookup inside the list.
-                if (current < formCount)
+                if (current >= 0 && current < formCount)
                 {
                     return forms[current];
                 }
