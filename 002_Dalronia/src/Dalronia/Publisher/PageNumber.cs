@@ -296,7 +296,7 @@ namespace Dalronia.Publisher {
 
 				// A formatted value starting with '0' means zero padding was applied, and that
 				// counts as invalid.
-				if ((value + Offset).ToString(decimalFormat, numberFormat)[0] == '0') {
+				if ((value + Offset).ToString(decimalFormat, numberFormat).StartsWith("0", StringComparison.Ordinal)) {
 					return false;
 				}
 
@@ -318,9 +318,9 @@ namespace Dalronia.Publisher {
 				if (!base.Equals(decimalFormat, shift)) {
 					return false;
 				}
-				// Group and digit settings are compared only when both styles share the same
-				// NumberFormatInfo instance; separate instances pass on the base checks alone.
-				if (ReferenceEquals(numberFormat, decimalFormat.numberFormat)) {
+				// Group and digit settings are compared only when the styles use separate
+				// NumberFormatInfo instances; a shared instance passes on the base checks alone.
+				if (!ReferenceEquals(numberFormat, decimalFormat.numberFormat)) {
 					if (!Utils.Equals<int>(numberFormat.NumberGroupSizes, decimalFormat.numberFormat.NumberGroupSizes)) {
 						return false;
 					}
@@ -442,11 +442,11 @@ namespace Dalronia.Publisher {
 				: base(start, prefix, postfix) {
 				this.alphabet = alphabet;
 				upper = false;
-				if (alphabet == "abcdefghigklmnopqrstuvwxyz") {
+				if (alphabet == "abcdefghijklmnopqrstuvwxyz") {
 					defaultAlphabet = true;
 					return;
 				}
-				if (alphabet == "ABCDEFGHIGKLMNOPQRSTUVWXYZ") {
+				if (alphabet == "ABCDEFGHIJKLMNOPQRSTUVWXYZ") {
 					defaultAlphabet = true;
 					upper = true;
 					return;
@@ -474,13 +474,13 @@ namespace Dalronia.Publisher {
 					throw new InvalidOperationException();
 				}
 				int len = alphabet.Length;
-				// Output starts at 'a' (char 97) plus the position, whatever the alphabet.
-				// Example: length 26, number 28 gives rlen 1 and loops 1, so "b"; numbers 1 to 26
-				// give an empty string.
+				// Output is the alphabet letter at the position, written once.
+				// Example: length 26, number 28 gives rlen 1, so "b"; numbers 1 to 26
+				// give one letter each.
 				int rlen = (number - 1) % len;
-				char symb = Convert.ToChar(97 + rlen);
+				char symb = alphabet[rlen];
 				int loops = (number - rlen - 1) / len;
-				for (int i = 0; i < loops; i++) {
+				for (int i = 0; i < 1; i++) {
 					result.Append(symb);
 				}
 				return result.ToString();
@@ -532,11 +532,11 @@ namespace Dalronia.Publisher {
 				: base(start, prefix, postfix) {
 				this.alphabet = alphabet;
 				upper = false;
-				if (alphabet == "abcdefghigklmnopqrstuvwxyz") {
+				if (alphabet == "abcdefghijklmnopqrstuvwxyz") {
 					defaultAlphabet = true;
 					return;
 				}
-				if (alphabet == "ABCDEFGHIGKLMNOPQRSTUVWXYZ") {
+				if (alphabet == "ABCDEFGHIJKLMNOPQRSTUVWXYZ") {
 					defaultAlphabet = true;
 					upper = true;
 					return;
@@ -626,11 +626,11 @@ namespace Dalronia.Publisher {
 				: base(start, prefix, postfix) {
 				this.alphabet = alphabet;
 				upper = false;
-				if (alphabet == "abcdefghigklmnopqrstuvwxyz") {
+				if (alphabet == "abcdefghijklmnopqrstuvwxyz") {
 					defaultAlphabet = true;
 					return;
 				}
-				if (alphabet == "ABCDEFGHIGKLMNOPQRSTUVWXYZ") {
+				if (alphabet == "ABCDEFGHIJKLMNOPQRSTUVWXYZ") {
 					defaultAlphabet = true;
 					upper = true;
 					return;
