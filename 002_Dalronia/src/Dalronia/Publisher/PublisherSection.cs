@@ -304,6 +304,7 @@ namespace Dalronia.Publisher
       protected override void DeserializeElement(System.Xml.XmlReader reader,
          bool serializeCollectionKey)
       {
+         int depth = reader.Depth;
          while (reader.Read())
          {
             switch (reader.NodeType)
@@ -317,9 +318,13 @@ namespace Dalronia.Publisher
                   }
                   break;
                case System.Xml.XmlNodeType.EndElement:
-                  // The first end tag reached ends the read, so it relies on each section's
-                  // ReadXml consuming its own end tag.
-                  return;
+                  // Only the end tag at the starting element's depth ends the read; end tags of
+                  // nested elements are passed over.
+                  if (reader.Depth == depth)
+                  {
+                     return;
+                  }
+                  break;
             }
          }
       }
