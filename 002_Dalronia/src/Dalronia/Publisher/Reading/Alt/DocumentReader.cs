@@ -946,7 +946,7 @@ namespace Dalronia.Publisher.Reading.Alt
                 return;
             }
 
-            if ( source != null )
+            if ( data == null )
             {
                 result = Dalronia.Fonts.Font.Create( lookup_uri );
                 fontSources.Add( result, source );
