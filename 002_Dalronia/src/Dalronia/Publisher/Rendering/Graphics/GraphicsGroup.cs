@@ -175,7 +175,8 @@ namespace Dalronia.Publisher.Rendering.Graphics {
 				GraphicsGroup inner = items[0] as GraphicsGroup;
 				if (!ReferenceEquals(inner, null) 
 						&& Brush2.IsNullOrEmpty(clip)
-						&& Brush2.IsNullOrEmpty(inner.clip)) {
+						&& Brush2.IsNullOrEmpty(inner.clip)
+						&& ReferenceEquals(mask, null)) {
 					inner.transform = AffineMatrix.Multiply(transform, inner.transform);
 					inner.optionalContent = document.OptionalContent.CombineOr(optionalContent, inner.optionalContent);
 					inner.clip = Brush2.Intersect(clip, inner.clip);
