@@ -263,7 +263,7 @@ namespace Dalronia.Publisher.Rendering
             Token saved = current.Resources;
             foreach (GraphicsRecorder recorder in other.elements)
             {
-                this.SwapCurrent(Token.Create(current.Resources, recorder.Resources));
+                this.SwapCurrent(Token.Create(saved, recorder.Resources));
                 current.DrawNested(recorder, options);
             }
             this.SwapCurrent(saved);
