@@ -8,6 +8,7 @@ namespace Dalronia.Publisher.Rendering
 			private BoundingBox frameBBox;
 			private Document2 dst;
 			private StateTrackingCanvas dest;
+			private StateTrackingCanvas form;
 			private Log log;
 			private Dalronia.Publisher.Paging.PageSet parent;
 			private int currentPageNo = -1;
@@ -28,6 +29,7 @@ namespace Dalronia.Publisher.Rendering
 						bbox = frameBBox;
 					}
 					dest = dst.Forms.Add(bbox);
+					form = dest;
 					if (holder != null)
 					{
 						holder.Dest = dest;
@@ -44,6 +46,7 @@ namespace Dalronia.Publisher.Rendering
 			{
 				// Restoring the counter to a stored code lets Dest point back at that item.
 				currentPageNo = code;
+				dest = code == 0 ? form : null;
 			}
 			/// <summary>
 			/// Forms are not placed on pages here; the caller handles the finished form.
