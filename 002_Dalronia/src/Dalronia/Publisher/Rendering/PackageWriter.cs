@@ -174,7 +174,8 @@ namespace Dalronia.Publisher.Rendering
             string[] rels = relationships.ToArray();
 
             XmlTextWriter relsWriter = StartXmlPart(zipPath, "application/vnd.openxmlformats-package.relationships+xml");
-            relsWriter.WriteStartDocument();
+            if (zipArchive != null)
+                relsWriter.WriteStartDocument();
             relsWriter.Formatting = Formatting.Indented;
             relsWriter.Indentation = 0;
             relsWriter.WriteStartElement("Relationships");
@@ -213,7 +214,8 @@ namespace Dalronia.Publisher.Rendering
             }
 
             relsWriter.WriteEndElement();
-            relsWriter.WriteEndDocument();
+            if (zipArchive != null)
+                relsWriter.WriteEndDocument();
             // EndPart calls WriteRelationships again, but the list is now the empty one made for
             // the .rels part, so it returns at once instead of recursing.
             EndPart();
@@ -257,7 +259,8 @@ namespace Dalronia.Publisher.Rendering
             // Writes the signature-definitions part before the signature, and passes Signer.n3F78
             // as SpotID into it.
             XmlTextWriter partWriter = StartXmlPart("xmls/xml_1.xaml", "application/xml");
-            partWriter.WriteStartDocument();
+            if (zipArchive != null)
+                partWriter.WriteStartDocument();
             partWriter.WriteStartElement("SignatureDefinitions");
             partWriter.WriteAttributeString("xmlns", "http://schemas.microsoft.com/xps/2005/06/signature-definitions");
             partWriter.WriteStartElement("SignatureDefinition");
@@ -302,7 +305,8 @@ namespace Dalronia.Publisher.Rendering
             XmlTextWriter partWriter = StartXmlPart(partPath, "");
             partWriter.Formatting = Formatting.Indented;
             partWriter.Indentation = 0;
-            partWriter.WriteStartDocument();
+            if (zipArchive != null)
+                partWriter.WriteStartDocument();
             partWriter.WriteStartElement("Types");
             partWriter.WriteAttributeString("xmlns", "http://schemas.openxmlformats.org/package/2006/content-types");
 
