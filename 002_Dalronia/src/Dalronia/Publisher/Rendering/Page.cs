@@ -94,10 +94,10 @@ namespace Dalronia.Publisher.Rendering
 			switch (element.Kind)
 			{
 			case GraphicsItemKind.Form:
-				// The form's matrix is multiplied in here and then passed again as the transform
-				// for the recursive call.
-				transform.Multiply(((FormGraphic)element).Form.current.Transform);
-				Traverse((GraphicsElement)((FormGraphic)element).Form.current, ((FormGraphic)element).Form.current.Transform, visitor);
+				// The form's matrix is multiplied in here and the accumulated transform is passed
+				// on to the recursive call.
+				transform = transform.Multiply(((FormGraphic)element).Form.current.Transform);
+				Traverse((GraphicsElement)((FormGraphic)element).Form.current, transform, visitor);
 				break;
 			case GraphicsItemKind.Group:
 				transform.Multiply(((GraphicsGroup)element).Transform);
