@@ -49,11 +49,11 @@ namespace Dalronia.Publisher.Rendering {
 
         public void VisitLinks(ILinkVisitor visitor, AffineMatrix matrix)
         {
-            // Only each layer's current group is walked, and its own transform is used as the
-            // starting matrix rather than the matrix passed in.
+            // Only each layer's current group is walked, starting from the matrix passed in; the
+            // group's own transform is composed when the group is visited.
             foreach (GraphicsLayer layer in Layers)
                 if (layer.currentGroup != null)
-                    VisitLinks((GraphicsElement)layer.currentGroup, layer.currentGroup.Transform, visitor);
+                    VisitLinks((GraphicsElement)layer.currentGroup, matrix, visitor);
             // Links added directly to the page, such as the logo and footer links, are reported
             // with the caller's matrix unchanged.
             foreach (Link link in PathElements)
@@ -79,9 +79,8 @@ namespace Dalronia.Publisher.Rendering {
                     );
                     foreach (Link link in formElement.Form.Parent.PathElements)
                         visitor.Visit(link, matrix);
-                    // The form's current group is walked starting from the group's own transform,
-                    // not from the accumulated form matrix.
-                    VisitLinks((GraphicsElement)formElement.Form.currentGroup, formElement.Form.currentGroup.Transform, visitor);
+                    // The form's current group is walked starting from the accumulated form matrix.
+                    VisitLinks((GraphicsElement)formElement.Form.currentGroup, matrix, visitor);
                     break;
                 case GraphicsKind.Group:
                     // Each nested group composes its transform onto the matrix inherited from its
