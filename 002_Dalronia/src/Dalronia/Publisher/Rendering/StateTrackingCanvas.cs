@@ -502,9 +502,9 @@ namespace Dalronia.Publisher.Rendering
             var previousKey = currentLayer.ZIndex;
             foreach(var layer in canvas.layers)
             {
-                // currentLayer changes on every pass, so the prefix is taken from whichever layer
-                // was reached on the previous iteration, not from previousKey.
-                SwapLayer(LayerKey.Create(currentLayer.ZIndex, layer.ZIndex));
+                // currentLayer changes on every pass, so the prefix is always taken from
+                // previousKey.
+                SwapLayer(LayerKey.Create(previousKey, layer.ZIndex));
                 currentLayer.DrawLayer(layer, bounds);
             }
             SwapLayer(previousKey);
