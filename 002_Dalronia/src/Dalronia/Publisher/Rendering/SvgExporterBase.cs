@@ -412,9 +412,9 @@ namespace Dalronia.Publisher.Rendering
 
 		void CollectResources(TextGraphic text)
 		{
-			// Fonts, fill and stroke are collected here only when SkipEmptyText is true and the
-			// range is not empty. Otherwise this item contributes no resources.
-			if (!SkipEmptyText || text.Text.IsEmpty)
+			// Fonts, fill and stroke are collected here unless SkipEmptyText is true and the
+			// range is empty. In that case this item contributes no resources.
+			if (SkipEmptyText && text.Text.IsEmpty)
 			{
 				return;
 			}
@@ -801,8 +801,8 @@ namespace Dalronia.Publisher.Rendering
 
 			// ToString drops the last character, the trailing space every segment appends, so "M
 			// 1,2 L 3,4 " becomes "M 1,2 L 3,4". A path that appends nothing leaves the builder
-			// empty, and ToString(0, -1) then throws ArgumentOutOfRangeException.
-			return OutputBuilder.ToString(0, OutputBuilder.Length - 1);
+			// empty, and an empty string is returned.
+			return OutputBuilder.Length == 0 ? string.Empty : OutputBuilder.ToString(0, OutputBuilder.Length - 1);
 		}
 
 		protected virtual void WritePath(XmlWriter writer, PathItem path)
