@@ -308,7 +308,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 				writer.WriteAttributeString("Center", FormatPoint(point));
 
 				// The same radius is used for X and Y, so the radial brush is always circular.
-				Double r = gradient.EndPoint.R;
+				Double r = gradient.EndPoint.R * Math.Sqrt(Math.Abs(base.CurrentMatrix.M11 * base.CurrentMatrix.M22 - base.CurrentMatrix.M12 * base.CurrentMatrix.M21));
 				writer.WriteAttributeString("RadiusX", Utils.FormatDouble(r, Precision));
 				writer.WriteAttributeString("RadiusY", Utils.FormatDouble(r, Precision));
 
@@ -341,8 +341,8 @@ namespace Dalronia.Publisher.Rendering.Xaml
 					break;
 			}
 
-			Matrix2 ret = base.CurrentMatrix.Invert().Multiply(gradient.Transform).Multiply(base.CurrentMatrix);
-			ret = gradient.Transform;
+			Matrix2 ret = gradient.Transform;
+			ret = base.CurrentMatrix.Multiply(ret).Multiply(base.CurrentMatrix.Invert());
 			writer.WriteAttributeString("Transform", FormatTransform(ret));
 
 			if (gradient.IsRadial)
