@@ -177,7 +177,8 @@ namespace Dalronia.Publisher.Rendering.Xaml
 					{
 						
 						Double value = (Double)component;
-						builder.Append(","+value);
+						builder.Append(',');
+						Utils.FormatNumber(value, builder, 4);
 					}
 					break;
 
@@ -591,15 +592,14 @@ namespace Dalronia.Publisher.Rendering.Xaml
 
 		protected override void WriteImage(XmlWriter writer, BitmapElement image)
 		{
-			pageTransform.Transform((IBoxGeometry)image.Position);
+			BoundingBox position = pageTransform.Transform((IBoxGeometry)image.Position) as BoundingBox;
 
 			writer.WriteStartElement("Path");
 
 			BoundingBox imageBox = new BoundingBox(0,0,image.Bitmap.Width*96.0/72.0, image.Bitmap.Height*96.0/72.0);
 
 			String viewbox = FormatRect(imageBox);
-			BoundingBox placement = new BoundingBox(image.Position.Left * 96.0 / 72.0, image.Position.Top * 96.0 / 72.0,
-							  image.Position.Right * 96.0 / 72.0, image.Position.Bottom * 96.0 / 72.0);
+			BoundingBox placement = position;
 			writer.WriteAttributeString("Data", BuildRectPath(placement));
 			writer.WriteStartElement("Path.Fill");
 
