@@ -314,6 +314,8 @@ namespace Dalronia.Publisher.Rendering
 		/// </summary>
 		void CollectResources(ColorValue color)
 		{
+			if (color == null)
+				return;
 			switch (color.ColorSpace.Type)
 			{
 				case ColorSpace3.Pattern:
@@ -599,16 +601,18 @@ namespace Dalronia.Publisher.Rendering
 
 		public override void EllipticArc(double x, double y, double radiusX, double radiusY, double startAngle, double endAngle, bool clockwise)
 		{
+			double endX = x + radiusX * Math.Cos(endAngle);
+			double endY = y + radiusY * Math.Sin(endAngle);
+			PageTransform.Transform(ref endX, ref endY);
+
 			radiusX *= PageTransform.M11;
 			radiusY *= PageTransform.M11;
 
 			PageTransform.Transform(ref x, ref y);
 
 			AppendPath("M ", x, ",", y, " ");
-			// The end point is relative to the centre and not transformed by the page matrix,
-			// unlike the start point.
-			double endX = radiusX * Math.Cos(endAngle);
-			double endY = radiusY * Math.Sin(endAngle);
+			// The end point is taken around the centre and transformed by the page matrix,
+			// like the start point.
 
 			// A negative sweep sets sweep flag 1. A sweep above pi sets the large-arc flag, for
 			// example 3pi/2 gives large=1.
