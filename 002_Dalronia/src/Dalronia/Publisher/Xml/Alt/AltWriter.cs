@@ -455,8 +455,8 @@ namespace Dalronia.Publisher.Xml.Alt
         /// </summary>
         public override void AddRoundedRectangle(double centerX, double centerY, double width, double height, double rotationAngle, double startAngle, bool isMajorArc)
         {
-            AppendValues("EA", centerX, ',', centerY, ' ', width, ',', height, ' ',
-                  rotationAngle, ',', startAngle, ' ', isMajorArc ? '1' : '0');
+            AppendValues("EA ", centerX, ',', centerY, ' ', width, ',', height, ' ',
+                  rotationAngle, ',', startAngle, ' ', isMajorArc ? '1' : '0', ' ');
         }
 
         protected override string FormatMatrix(double[] points)
