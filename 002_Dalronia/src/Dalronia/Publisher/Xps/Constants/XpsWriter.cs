@@ -336,6 +336,7 @@ namespace Dalronia.Publisher.Xps.Constants
                             if (ii > 1)
                             {
                                 indices.AppendFormat("({0}:1)", ii);
+                                ii = 1;
                             }
 
                             indices.Append(last_glyphID);
@@ -640,9 +641,9 @@ namespace Dalronia.Publisher.Xps.Constants
 				// The fully transparent fill keeps the link area invisible but still clickable.
 				writer.WriteAttributeString("Fill", "#00000000");
 
-				pageTransform.Multiply(matrix);
+				Drawing.AffineMatrix linkTransform = Drawing.AffineMatrix.Multiply(matrix, pageTransform);
 
-				writer.WriteAttributeString("Data", FormatPath(pageTransform.Transform(link.Position)));
+				writer.WriteAttributeString("Data", FormatPath(linkTransform.Transform(link.Position)));
 
 				NamedDestinationAction namedAction = link.Anchor as NamedDestinationAction;
 				if (namedAction != null)
@@ -654,7 +655,7 @@ namespace Dalronia.Publisher.Xps.Constants
 				{
 					DeferredAction px = ((GoToAction)link.Anchor).Target as DeferredAction;
 					if (px != null)
-						writer.WriteAttributeString("FixedPage.NavigateUri", "../FixedDocument.fdoc#" + PageContentWriter.GetName(px.Destination.Name));
+						writer.WriteAttributeString("FixedPage.NavigateUri", "../FixedDoc.fdoc#" + PageContentWriter.GetName(px.Destination.Name));
 				}
 
 				writer.WriteEndElement();
