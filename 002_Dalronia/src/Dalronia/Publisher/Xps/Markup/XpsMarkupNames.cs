@@ -172,7 +172,7 @@ namespace Dalronia.Publisher.Xps.Markup
 
 		public const string Name = "name";
 
-		public const string ContentTypeAttribute = "сontentType";
+		public const string ContentTypeAttribute = "contentType";
 
 		public const string XmlDataPart = "xmlData";
 
