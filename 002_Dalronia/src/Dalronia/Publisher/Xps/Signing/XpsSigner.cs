@@ -395,14 +395,17 @@ namespace Dalronia.Publisher.Xps.Signing
                                 selected.Add(((XmlElement) node).GetAttribute("Id"), node.Clone());
                             }
                             // The tree is rebuilt from the kept clones alone. Each one gets an
-                            // explicit TargetMode of Internal, so an omitted default and an
-                            // explicit value give the same digest.
+                            // explicit TargetMode of Internal when it has none, so an omitted
+                            // default and an explicit value give the same digest.
                             document.DocumentElement.RemoveAll();
                             foreach (XmlNode relationship in selected.Values)
                             {
-                                var targetMode = relationship.Attributes.Append(document.CreateAttribute("TargetMode")); ;
-                                targetMode.Value = "Internal";
-                                relationship.Attributes.Append(targetMode);
+                                if (relationship.Attributes["TargetMode"] == null)
+                                {
+                                    var targetMode = relationship.Attributes.Append(document.CreateAttribute("TargetMode")); ;
+                                    targetMode.Value = "Internal";
+                                    relationship.Attributes.Append(targetMode);
+                                }
                                 document.DocumentElement.AppendChild(relationship);
                             }
                         }
