@@ -201,8 +201,8 @@ namespace Dalronia
 
 		public void IncludeStroke(Vector start, Vector end, double width)
 		{
-			// With no end point, a square of side width is centred on start.
-			if (end.HasNaN())
+			// With no end point, or an end equal to start, a square of side width is centred on start.
+			if (end.HasNaN() || (end.X == start.X && end.Y == start.Y))
 			{
 				Include(new Vector(start.X + width / 2, start.Y + width / 2));
 				Include(new Vector(start.X - width / 2, start.Y - width / 2));
@@ -210,8 +210,8 @@ namespace Dalronia
 			else
 			{
 				// b and cos are the sine and cosine of the stroke direction. The four points are
-				// offset by half the width at right angles at each end. If start and end are the
-				// same, l is 0 and the points become NaN.
+				// offset by half the width at right angles at each end. Start and end differ
+				// here, so l is not 0.
 				double l = Math.Sqrt((end.Y - start.Y) * (end.Y - start.Y) + (end.X - start.X) * (end.X - start.X));
 				double b = (end.Y - start.Y) / l;
 				double cos = (end.X - start.X) / l;
