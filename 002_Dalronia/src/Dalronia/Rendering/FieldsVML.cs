@@ -24,17 +24,17 @@ namespace Dalronia.Rendering
             Dalronia.Collections.KeyValueMap<ShapeStyleKey, RenderNode> normTable)
             : base(node, parser, stack, dispTable, normTable)
         {
-            // Falls back to a second child; if neither exists, borderNode is null and the next
-            // line throws.
+            // Falls back to a second child; if neither exists, borderNode is null and no stroke
+            // node is looked up.
             SpreadsheetElement borderNode = base.Element.FindChild(536873798);
             if (borderNode == null)
             {
                 borderNode = base.Element.FindChild(536873793);
             }
 
-            SpreadsheetElement strokeNode = borderNode.FindChild(536871680);
+            SpreadsheetElement strokeNode = borderNode != null ? borderNode.FindChild(536871680) : null;
 
-            if (strokeNode == null)
+            if (strokeNode == null && borderNode != null)
             {
                 strokeNode = borderNode.FindChild(536871675);
             }
@@ -104,9 +104,9 @@ namespace Dalronia.Rendering
             int state = gc.SaveGraphics();
 
             gc.Transform(new AffineTransform(scaleWidth, 0, 0, scaleHeight, 0, 0));
-            // Dividing by the length of the scale vector keeps the stroke from being thickened by
-            // the transform; with scales 2 and 2 the width is divided by about 2.83.
-            gc.SetLineWidth(gc.GraphicsState.LineWidth / Math.Sqrt(scaleWidth * scaleWidth + scaleHeight * scaleHeight));
+            // Dividing by the geometric mean of the scales keeps the stroke from being thickened by
+            // the transform; with scales 2 and 2 the width is divided by 2.
+            gc.SetLineWidth(gc.GraphicsState.LineWidth / Math.Sqrt(Math.Abs(scaleWidth * scaleHeight)));
 
             // From here the two variables hold the current pen point, which the arc step needs as
             // its start.
