@@ -50,8 +50,10 @@ namespace Dalronia.Rendering.Formatting {
 			NodeAttribute reference = element.Attributes[285214721];
 			// The Contains check stops the same cached node from being attached twice under one
 			// element.
-			if (reference != null && importedNodes.ContainsKey(reference.ToString()) && !element.Children.Contains(importedNodes[reference.ToString()])) {
-				element.Children.Add(importedNodes[reference.ToString()]);
+			if (reference != null && importedNodes.ContainsKey(reference.ToString())) {
+				if (!element.Children.Contains(importedNodes[reference.ToString()])) {
+					element.Children.Add(importedNodes[reference.ToString()]);
+				}
 			} else if (reference != null) {
 				if (DocumentContext.StyleLoader != null) {
 					// Casting the package assumes every referencing element was parsed from a
@@ -217,7 +219,7 @@ namespace Dalronia.Rendering.Formatting {
 		void BuildRuns (XmlNode source, FormatElement target, ref bool newRow) {
 
 			ParseContext context = target.ParseContext;
-			FormatElement row = null;
+			FormatElement row = target.Children.Count != 0 ? target.Children[target.Children.Count - 1] as FormatElement : null;
 			FormatElement cell = null;
 
 
@@ -256,6 +258,7 @@ namespace Dalronia.Rendering.Formatting {
 						break;
 					case 1260:
 						BuildRuns(child, target, ref newRow);
+						row = target.Children.Count != 0 ? target.Children[target.Children.Count - 1] as FormatElement : null;
 						break;
 					case 3038:
 						row = BuildElement(child, target);
