@@ -598,11 +598,10 @@ namespace Dalronia.Rendering.Formatting
 			// nothing is added to the left or right side.
 			if (this.measureState != null && measureState.GutterAtTop)
 			{
-				topGutter = gutter;
+				topGutter = double.IsNaN(gutter) ? 0 : gutter;
 				gutter = 0;
 			}
-			// The NaN check runs after the top-gutter swap, so a missing gutter can still leave
-			// topGutter as NaN.
+			// A missing gutter is treated as zero on whichever side it is applied.
 			if (double.IsNaN(gutter))
 			{
 				gutter = 0;
