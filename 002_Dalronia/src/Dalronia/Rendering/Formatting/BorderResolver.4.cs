@@ -22,7 +22,7 @@ namespace Dalronia.Rendering.Formatting
 				{
 					if ((node.n038B is FormatElement))
 					{
-						Styling.Style style = ((FormatElement)node.n6589).n60A7;
+						Styling.Style style = ((FormatElement)node.n038B).n60A7;
 						// The builder base is set to the inherited style before any property is
 						// applied, so properties the style leaves unset keep their inherited
 						// values.
@@ -638,7 +638,7 @@ namespace Dalronia.Rendering.Formatting
 		{
 			if (resolveByElement && context.Behavior.Type != ContentKind.n1CC7 && node.n038B != null)
 			{
-				switch (((XmlNode)node).Name.LocalName.n22FA)
+				switch (node.n038B.Name.LocalName.n22FA)
 				{
 				case 1353:
 					return this.GetCellMargins(node, context);
