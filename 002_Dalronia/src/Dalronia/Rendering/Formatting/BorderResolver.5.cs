@@ -359,7 +359,7 @@ namespace Dalronia.Rendering.Formatting
 			FormatElement tableLevel = ((FormatElement)node.n038B).SelectSingleNode(new int[] { 486542488, 486542949 });
 			if (tableLevel != null)
 			{
-				if (tableLevel.SelectSingleNode(new int[] { 486543736 }) == null || tableLevel.SelectSingleNode(new int[] { 486543736 }).Attributes[486543851].Type == Types.n3212)
+				if (tableLevel.SelectSingleNode(new int[] { 486543736 }) == null || (tableLevel.SelectSingleNode(new int[] { 486543736 }).Attributes[486543851] != null && tableLevel.SelectSingleNode(new int[] { 486543736 }).Attributes[486543851].Type == Types.n3212))
 				{
 					pageMargin2 = false;
 				}
@@ -620,12 +620,15 @@ namespace Dalronia.Rendering.Formatting
 					else
 					{
 						FormatElement additionalPadding = element.n60B2(486542412);
-						// Values are in twentieths. This branch assumes the 486542412 child
-						// exists.
-						down = additionalPadding.GetLength(486541572) / 20.0;
-						left = additionalPadding.GetLength(486539784) / 20.0;
-						up = additionalPadding.GetLength(486542784) / 20.0;
-						right = additionalPadding.GetLength(486543669) / 20.0;
+						// Values are in twentieths. Without the 486542412 child the padding
+						// starts at 0.
+						if (additionalPadding != null)
+						{
+							down = additionalPadding.GetLength(486541572) / 20.0;
+							left = additionalPadding.GetLength(486539784) / 20.0;
+							up = additionalPadding.GetLength(486542784) / 20.0;
+							right = additionalPadding.GetLength(486543669) / 20.0;
+						}
 						BorderFormat border;
 						foreach (XmlNode item in xml.n22F9)
 						{
