@@ -83,9 +83,9 @@ namespace Dalronia.Rendering.Formatting
                 }
             }
 
-            // The sides are passed here as bottom, right, top, left. The other readers in this
-            // class pass left, bottom, right, top.
-            return new Sides<Dalronia.Formatting.Border>(bottom, right, top, left);
+            // The sides are passed here as left, bottom, right, top, like the other readers in
+            // this class.
+            return new Sides<Dalronia.Formatting.Border>(left, bottom, right, top);
         }
 
         /// <summary>Создаем экземпляр границы по параметрам элемента</summary>
