@@ -632,9 +632,13 @@ namespace Dalronia.Rendering.Formatting
 					// TOC field they count as tagged and the run is kept.
 					if (ActiveFields.Contains("TOC"))
 					{
-						foreach (TextNode text in node.ChildNodes)
+						foreach (FormatElement child in node.ChildNodes)
 						{
-							text.Tags.Add("TOC");
+							TextNode text = child as TextNode;
+							if (text != null)
+							{
+								text.Tags.Add("TOC");
+							}
 						}
 					}
 					isLeaf = true;
