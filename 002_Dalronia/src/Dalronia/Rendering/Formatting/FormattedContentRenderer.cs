@@ -441,7 +441,7 @@ namespace Dalronia.Rendering.Formatting {
 				case 4032: {
 					NodeAttribute valueAttribute = element.Attributes[4587];
 					if ( null != valueAttribute && valueAttribute.Type == -4 )
-						result = ( (Xml.Attributes.ColorAttribute)valueAttribute ).Color;
+						result = ( (Xml.Attributes.ColorAttribute)valueAttribute ).Color.Clone();
 					break;
 				}
 					 
