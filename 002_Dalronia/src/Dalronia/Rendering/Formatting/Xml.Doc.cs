@@ -383,6 +383,7 @@ namespace Dalronia.Rendering.Formatting
 							// even if this section adds an even header of its own.
 							if (!previous.n611B.ContainsKey(Names.n224E("even-header")) &&
 								!previous.n611B.ContainsKey(Names.n224E("odd-header")) &&
+								!contents.ContainsKey(Names.n224E("odd-header")) &&
 								previous.n611B.ContainsKey(Names.n224E("default-header")))
 							{
 								contents.Add(Names.n224E("odd-header"), previous.n611B[Names.n224E("default-header")]);
@@ -455,7 +456,7 @@ namespace Dalronia.Rendering.Formatting
 								layout = BuildPageLayout((ContentNode)SourceMap[body], header, footer,
 									header == null ? null : contents[header],
 									footer == null ? null : contents[footer], !measureState.n650C);
-								reference.Add(false, null, true, null, null, null, layout);
+								reference.Add(false, null, null, null, null, null, layout);
 							}
 							else if (previous != null)
 							{
@@ -596,9 +597,9 @@ namespace Dalronia.Rendering.Formatting
 				switch (child.Name.n4213)
 				{
 					case 428:
-						result = CollectAlternates(child);
-						if (result.Count > 0)
-							return result;
+						var nested = CollectAlternates(child);
+						if (nested.Count > 0)
+							return nested;
 						break;
 					case 3038:
 						if (seenFirst)
