@@ -105,6 +105,10 @@ namespace Dalronia.Rendering
                 return null;
             }
             SpreadsheetElement np2 = np.n60B2(536873797);
+            if (np2 == null)
+            {
+                return null;
+            }
             SpreadsheetElement np3 = np2.n60B2(536874064);
             if (np3 != null)
             {
