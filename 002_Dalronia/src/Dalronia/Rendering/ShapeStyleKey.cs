@@ -34,13 +34,13 @@ namespace Dalronia.Rendering
 
         public bool Equals(ShapeStyleKey other)
         {
-            // Keys match when either the identifier or the type is equal, and two nulls count as
-            // equal, so this is not transitive.
-            if (_identifier == other._identifier || _type == other._type)
+            // Keys match on the identifier when either key has one, else on the type, and two
+            // nulls count as equal.
+            if (_identifier != null || other._identifier != null)
             {
-                return true;
+                return _identifier == other._identifier;
             }
-            return false;
+            return _type == other._type;
         }
 
         public override bool Equals(object obj)
