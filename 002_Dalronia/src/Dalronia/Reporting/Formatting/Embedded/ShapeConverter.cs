@@ -320,7 +320,11 @@ namespace Dalronia.Reporting.Formatting.Embedded
                 }
                 else
                 {
-                    return FindTextNode(node);
+                    XmlNode found = FindTextNode(node);
+                    if (found != null)
+                    {
+                        return found;
+                    }
                 }
             }
             return null;
