@@ -150,9 +150,9 @@ namespace Dalronia.Shapes.Attributes
 			case 16:
 				return RoundHalfUp(Math.Sqrt(first.GetLength(unit, context, owner)));
 			case 17:
-				// Sumangle adds the second and third operands scaled by 65536 to the first, so
-				// whole angle units become fixed-point.
-				return first.GetLength(unit, context, owner) + second.GetLength(unit, context, owner) * 65536.0 + third.GetLength(unit, context, owner) * 65536.0;
+				// Sumangle adds the second operand and subtracts the third, both scaled by 65536, to
+				// the first, so whole angle units become fixed-point.
+				return first.GetLength(unit, context, owner) + second.GetLength(unit, context, owner) * 65536.0 - third.GetLength(unit, context, owner) * 65536.0;
 			case 18:
 				// Ellipse gives third * sqrt(1 - (first/second)^2), rounded; if first exceeds
 				// second in magnitude the result is NaN.
