@@ -98,9 +98,9 @@ namespace Dalronia.Spreadsheet.Functions.Attributes {
                     // Root of the sum of the three squares, e.g. 3, 4, 0 gives 5.
                     return Math.Sqrt(Math.Pow(first.GetLength(unit, context, state), 2) + Math.Pow(second.GetLength(unit, context, state), 2) + Math.Pow(third.GetLength(unit, context, state), 2));
                 case 11:
-                    // Uses Atan of b / a, so the result stays within plus or minus half pi
-                    // whatever the signs of a and b.
-                    return Math.Atan(second.GetLength(unit, context, state) / first.GetLength(unit, context, state));
+                    // Uses Atan2 of b and a, so the result follows the quadrant given by the
+                    // signs of a and b.
+                    return Math.Atan2(second.GetLength(unit, context, state), first.GetLength(unit, context, state));
                 case 12:
                     // The angle operand is scaled by RadiansPerUnit before the sine is taken.
                     return first.GetLength(unit, context, state) * Math.Sin(DrawingMlFormat.RadiansPerUnit * second.GetLength(unit, context, state));
