@@ -788,11 +788,12 @@ namespace Dalronia.Spreadsheet.Layout.Formatting
 					return TextAlignment.Justify;
 				case (int)AttrValue.fill:
 				case (int)AttrValue.general:
+				case (int)AttrValue.left:
 					return TextAlignment.Left;
 				case (int)AttrValue.right:
 					return TextAlignment.Right;
 			}
-			// Values not listed, among them left, return -1, which is not a named member of
+			// Values not listed return -1, which is not a named member of
 			// TextAlignment.
 			return (TextAlignment)(-1);
 		}
