@@ -1563,7 +1563,7 @@ namespace Dalronia.Styling
                         style.Set<bool>(Keys.SkipKey,  ReadOnOff(child));
                         break;
                     case 4623:
-                        var state = child.Attributes[AttrVal] == null ? child.Attributes[AttrVal].Type : child.Attributes[AttrVal].Type;
+                        var state = child.Attributes[AttrVal] == null ? 0 : child.Attributes[AttrVal].Type;
                         switch (state)
                         {
                             case 2:
