@@ -167,7 +167,10 @@ namespace Dalronia.Styling2
 
                 }
 
-                color = ApplyMod(color, standardColor);
+                if (color != null)
+                {
+                    color = ApplyMod(color, standardColor);
+                }
 
             }
 
@@ -237,12 +240,12 @@ namespace Dalronia.Styling2
         }
 
         /// <summary>
-        /// Blends toward 1 in linear light; percent 1 keeps the value, percent 0 gives 1. With 0.5,
-        /// 0.2 becomes 0.6.
+        /// Scales toward 0 in linear light; percent 1 keeps the value, percent 0 gives 0. With 0.5,
+        /// 0.2 becomes 0.1.
         /// </summary>
         private double transform(double C_linear, double percent)
         {
-            return C_linear * percent + 1 - percent;
+            return C_linear * percent;
         }
 
         /// <summary>
@@ -326,9 +329,9 @@ namespace Dalronia.Styling2
 
                     case 2098://lvl
 
-                        // Level goes through the same unit division as the margins, not a plain
-                        // integer read.
-                        var lvl = convert(attribute.Value);
+                        // Level is read as a plain number, without the unit division used for the
+                        // margins.
+                        var lvl = attribute.Value is NumberAttribute ? ((NumberAttribute)attribute.Value).Number : 0d;
                         style.Set(Keys.n6471, lvl);
 
                         break;
