@@ -126,16 +126,15 @@ namespace Dalronia.Text
         }
 
         /// <summary>
-        /// Only the first call succeeds; a second call throws because Advances is no longer null.
-        /// Each call starts a new list holding a single advance.
+        /// The list is created on the first call if Advances is still null; each call appends one
+        /// advance to it.
         /// </summary>
         public void AddAdvance(double advance)
         {
-            if (Advances != null)
+            if (Advances == null)
             {
-                throw new System.InvalidOperationException();
+                Advances = new Dalronia.Collections.GrowableList<double>();
             }
-            Advances = new Dalronia.Collections.GrowableList<double>();
             Advances.Add(advance);
             ref TextElement element = ref this.Elements.Items[this.Elements.FirstIndex()];
             // Bit 2 is GrowEmphasis by the constants above, even though the method adds an
@@ -264,9 +263,16 @@ namespace Dalronia.Text
                 }
                 if ((Elements[position].Flags & (TextFlags.Skipped | TextFlags.Hidden)) == 0)
                 {
-                    // Casting to char keeps only the low 16 bits, so a code point above U+FFFF
-                    // comes out as a different character. ToString uses AppendCodePoint instead.
-                    builder.Append((char)Elements[position].Character);
+                    // A code point above U+FFFF is written as a surrogate pair; others are cast to
+                    // char directly.
+                    if (Elements[position].Character > 0xFFFF)
+                    {
+                        builder.Append(char.ConvertFromUtf32(Elements[position].Character));
+                    }
+                    else
+                    {
+                        builder.Append((char)Elements[position].Character);
+                    }
                 }
                 if ((Elements[position].Flags & TextFlags.BreakAllowed) != 0)
                 {
