@@ -306,6 +306,9 @@ namespace Dalronia.Text {
         System.Int32 separator;
         while ((reader.EndOfStream == false)) {
             line = reader.ReadLine();
+            if ((line.Length == 0) || (Utils.HexDigitValue(line[0]) < 0)) {
+                continue;
+            }
             separator = line.IndexOf('.');
             // ParseHex reads separator digits, which is the length of the code before the first
             // '.'.
