@@ -264,8 +264,8 @@ namespace Dalronia.Text
                 script = parentScript;
             }
 
-            bool reading = true;
-            while (reader.Read() && (reading != false))
+            bool reading = !reader.IsEmptyElement;
+            while ((reading != false) && reader.Read())
             {
                 switch (reader.NodeType)
                 {
@@ -382,7 +382,7 @@ namespace Dalronia.Text
             }
 
             bool reading = true;
-            while (reader.Read() && (reading != false))
+            while ((reading != false) && reader.Read())
             {
                 switch (reader.NodeType)
                 {
@@ -619,7 +619,7 @@ namespace Dalronia.Text
                     case System.Xml.XmlNodeType.Element:
                         if (!reader.IsEmptyElement)
                         {
-                            reader.Skip();
+                            SkipElement(reader);
                         }
 
                         break;
