@@ -175,9 +175,11 @@ namespace Dalronia.Text {
                         }
                     }
                 }
-                // Steps past the CR, so the LF that follows is dropped by the next record's
-                // parsing.
+                // Steps past the CR and the LF that follows it.
                 this.Position++;
+                if (!EOF && Current == 10) {
+                    this.Position++;
+                }
             }
         }
 
