@@ -212,7 +212,7 @@ namespace Dalronia
         {
             // Reserves room for a sign, the integer digits, the dot and precision + 1 fraction
             // digits.
-            EnsureCapacity(14 + precision);
+            EnsureCapacity(22 + precision);
             // Rounds to one digit past precision, because one extra rounded digit is written below
             // before the trim.
             value = Math.Round(value, precision + 1);
