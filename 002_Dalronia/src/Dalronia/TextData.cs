@@ -104,8 +104,9 @@ namespace Dalronia {
 					} else {
 						// Without a cache the builder returns to its initial values after the copy
 						// is taken.
+						Data data = new Data(this);
 						Reset();
-						return new Data(this);
+						return data;
 					}
 				}
 			}
@@ -495,8 +496,8 @@ namespace Dalronia {
 						if (other.TrueFalse == other.FalseFalse) {
 							FalseFalse = FalseTrue = TrueFalse = TrueTrue = Data.Merge(other.FalseFalse, FalseFalse);
 						} else {
-							FalseFalse = FalseTrue = Data.Merge(other.FalseFalse, FalseFalse);
 							TrueFalse = TrueTrue = Data.Merge(other.TrueFalse, FalseFalse);
+							FalseFalse = FalseTrue = Data.Merge(other.FalseFalse, FalseFalse);
 						}
 					} else if (other.TrueFalse == other.FalseFalse) {
 						TrueFalse = FalseFalse = Data.Merge(other.FalseFalse, FalseFalse);
@@ -544,8 +545,8 @@ namespace Dalronia {
 						if (other.FalseTrue == other.FalseFalse) {
 							FalseFalse = FalseTrue = TrueFalse = TrueTrue = Data.Merge(FalseFalse, other.FalseFalse);
 						} else {
-							FalseFalse = TrueFalse = Data.Merge(FalseFalse, other.FalseFalse);
 							FalseTrue = TrueTrue = Data.Merge(FalseFalse, other.FalseTrue);
+							FalseFalse = TrueFalse = Data.Merge(FalseFalse, other.FalseFalse);
 						}
 					} else if (other.FalseTrue == other.FalseFalse) {
 						FalseTrue = FalseFalse = Data.Merge(FalseFalse, other.FalseFalse);
