@@ -27,6 +27,9 @@ namespace Dalronia.Workstation.Forms {
 
         private void PreviewForm_FormClosed(object sender, FormClosedEventArgs e) {
             isClosed = true;
+            foreach (PreviewControl preview in new List<PreviewControl>(documents.Keys)) {
+                ReleasePreview(preview);
+            }
         }
 
         private void tcPreview_SelectionChanged(Ui.Controls.TabControl sender, Ui.Controls.TabPage oldPage, Ui.Controls.TabPage newPage) {
@@ -36,7 +39,23 @@ namespace Dalronia.Workstation.Forms {
         }
 
         private void tcPreview_CloseRequested(object sender, EventArgs e) {
-            tcPreview.Pages.Remove(tcPreview.SelectedPage);
+            Ui.Controls.TabPage closing = tcPreview.SelectedPage;
+            tcPreview.Pages.Remove(closing);
+            if (closing != null) {
+                ReleasePreview(closing.Control as PreviewControl);
+            }
+        }
+
+        private void ReleasePreview(PreviewControl preview) {
+            if (preview == null) {
+                return;
+            }
+            OpenDocuments.OpenDocument document;
+            if (documents.TryGetValue(preview, out document)) {
+                documents.Remove(preview);
+                document.ReferenceCount -= 1;
+            }
+            preview.Dispose();
         }
 
         public void ShowDocument(OpenDocuments.OpenDocument document, string title) {
@@ -72,6 +91,7 @@ namespace Dalronia.Workstation.Forms {
             // Counts this tab as a holder of the document; only tabs that are newly added
             // increment it.
             document.ReferenceCount += 1;
+            documents[preview] = document;
         }
 
         public bool Disposed {
@@ -118,6 +138,7 @@ namespace Dalronia.Workstation.Forms {
 
         private bool isClosed;
         private string caption;
+        private readonly Dictionary<PreviewControl, OpenDocuments.OpenDocument> documents = new Dictionary<PreviewControl, OpenDocuments.OpenDocument>();
         private System.ComponentModel.IContainer components;
         private Ui.Controls.TabControl tcPreview;
     }
