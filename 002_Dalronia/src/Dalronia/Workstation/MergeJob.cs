@@ -140,6 +140,9 @@ namespace Dalronia.Workstation {
         public override void Abort() {
             aborted = true;
             worker.Abort();
+            if (worker.IsAlive) {
+                worker.Join();
+            }
             document.Close();
             document = null;
             GC.Collect();
