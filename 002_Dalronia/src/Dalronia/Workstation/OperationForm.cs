@@ -87,6 +87,7 @@ namespace Dalronia.Workstation {
 				this.UpdateStatus();
 			} else {
 				tmrProgress.Stop();
+				this.UpdateStatus();
 				// With details shown the dialog stays open so the log can be read; with details
 				// hidden it closes as soon as the job ends.
 				if (detailsShown) {
