@@ -102,6 +102,7 @@ namespace Dalronia.Xml
 							}
 
 							position++;
+							length = -1;
 							if (!ReadItem(input, ref position, ref length, embedded, node, out item) || !input.SkipWhitespace(ref position))
 							{
 								break;
@@ -120,6 +121,8 @@ namespace Dalronia.Xml
 					while (MatchSeparator(input, ref position, separator));
 					if (list.Count > 0)
 					{
+						position = lastPosition;
+						length = lastLength;
 						value = new ListAttribute(list, input.Substring(start, position - start));
 						return true;
 					}
@@ -288,7 +291,7 @@ namespace Dalronia.Xml
 								value = null;
 								return false;
 							}
-							break;
+							goto default;
 						default:
 							if (embedded)
 							{
