@@ -37,7 +37,7 @@ namespace Dalronia.Xml.Attributes.Functions {
 		/// </summary>
 		public override double GetLengthWithUnit(out AttributeKind unit, IAttributeEvaluator evaluator, object parameter) {
 			unit = AttributeKind.None;
-			return this.operation(this.operand.GetLength(unit, evaluator, parameter));
+			return this.operation(this.operand.GetLength(unit, evaluator, state));
 		}
 		
 		public override void ToString(TextBuilder builder) {
