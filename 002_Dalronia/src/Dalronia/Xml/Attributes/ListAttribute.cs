@@ -128,7 +128,7 @@ namespace Dalronia.Xml.Attributes {
 		public override int GetHashCode() {
 			int hash = 0;
 			foreach(n1CC6Attribute attr in items)
-				hash ^= attr.GetHashCode();
+				hash ^= ReferenceEquals(attr, null) ? 0 : attr.GetHashCode();
 			return hash;
 		}
 		
