@@ -125,8 +125,7 @@ namespace Dalronia.Xml.Css.Attributes
             switch (dominant.Type)
             {
             case 10:
-                return values[
-                    "use-script"];
+                return fallback;
             case 7:
                 return values[
                     "before-edge"];
