@@ -83,7 +83,10 @@ namespace Dalronia.Xml.Css.Attributes
                     }
                     items.Add(new ValueGroup(list3, text.Substring(num2, position - num2)));
                 }
-                items.Add(null);
+                else
+                {
+                    items.Add(null);
+                }
                 List<AttributeValue> list4 = new List<AttributeValue>();
                 num2 = position;
                 // Each of the two repeat keywords is optional, so this group may be empty.
