@@ -319,7 +319,7 @@ namespace Dalronia.Xml.Css.Attributes
                     {
                         if (!source.SkipWhitespace(ref index))
                         {
-                            owner.Attributes[this] = attribute;
+                            owner.Attributes[this] = collection;
                             return;
                         }
                         ReportInvalidValue(source, owner, lineInfo, context);
