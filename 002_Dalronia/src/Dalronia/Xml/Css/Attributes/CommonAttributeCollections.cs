@@ -150,7 +150,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			while (true)
 			{
-				if (value == null)
+				if (value == null && node.Attributes != null)
 					value = node.Attributes.Get(this);
 
 				if (value != null)
