@@ -44,9 +44,9 @@ namespace Dalronia.Xml.Css.Attributes {
 			items.Items.Add(ReadKeyedValue(value, ref end, node, markers));
 			if (items.Items[0] != null) {
 				items.Items.Add(ReadKeyedValue(value, ref end, node, positions));
-				// The value is stored only when IsAtEnd returns false after the position read;
+				// The value is stored only when IsAtEnd returns true after the position read;
 				// every other outcome reports an error.
-				if (!value.IsAtEnd(ref end)) {
+				if (value.IsAtEnd(ref end)) {
 					node.Attributes[this] = items;
 					return;
 				}
