@@ -60,9 +60,8 @@ namespace Dalronia.Xml.Css.Attributes
 
             if (list.Items[0] != null)
             {
-                // The second item is looked up in keywords (inherit, none), not in
-                // positionKeywords, so before and after are not read by this call.
-                list.Items.Add(CssAttributeParser.ReadKeyedValue(text, ref i, node, keywords));
+                // The second item is looked up in positionKeywords (before, after).
+                list.Items.Add(CssAttributeParser.ReadKeyedValue(text, ref i, node, positionKeywords));
 
                 // The value is stored only when nothing is left after the items; trailing text
                 // sends it to n34D6.
