@@ -54,7 +54,7 @@ namespace Dalronia.Xml
 				conversionFactors[i][i] = 1.0;
 				for (int j = i + 1; j < 11; j++)
 				{
-					if (j != 3)
+					if (j != 3 && j != 9)
 					{
 						if (i < 8 && j < 8)
 						{
@@ -64,11 +64,11 @@ namespace Dalronia.Xml
 						}
 						else
 						{
-							conversionFactors[i][j] = conversionFactors[i][8] / conversionFactors[j][8];
+							conversionFactors[i][j] = conversionFactors[i][9] / conversionFactors[j][9];
 						}
 					}
 					// The mirror entry is always the reciprocal, which keeps the table symmetric.
-					// This also covers column 3, which the branch above skips.
+					// This also covers columns 3 and 9, which the branch above skips.
 					conversionFactors[j][i] = 1.0 / conversionFactors[i][j];
 				}
 			}
