@@ -58,9 +58,10 @@ namespace Dalronia.Xml.Document.Elements
                 // Exactly one matching child is required; none or more than one throws
                 // XmlException.
                 FoElement bd = null;
-                foreach (FoElement n in children)
+                foreach (IXmlNode c in children)
                 {
-                    if (n.elementName == name)
+                    FoElement n = c as FoElement;
+                    if (n != null && n.elementName == name)
                     {
                         if (bd == null)
                         {
