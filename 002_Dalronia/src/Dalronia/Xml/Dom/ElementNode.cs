@@ -216,9 +216,9 @@ namespace Dalronia.Xml.Dom {
 					}
 				}
 				ColumnType style;
-				if (typeValue != null) {
+				if (typeValue != null && typeValue.Type != 0) {
 					style = (ColumnType)typeValue.Type;
-				} else if (shorthand != null && ((ListAttribute)shorthand).Items[0] != null) {
+				} else if (shorthand != null && shorthand.Type != 0 && ((ListAttribute)shorthand).Items[0] != null) {
 					style = (ColumnType)((ListAttribute)shorthand).Items[0].Type;
 				} else {
 					style = ColumnType.Disc;
