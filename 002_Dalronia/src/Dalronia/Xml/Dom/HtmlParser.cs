@@ -732,8 +732,13 @@ namespace Dalronia.Xml.Dom
 					charset = m_rx.Groups[1].ToString().ToLower();
 				}
 				if(charset != string.Empty) {
-					// Encoding.GetEncoding throws for a name the platform does not know.
-					m_HtmlStreamParserHandle.Decoder = Encoding.GetEncoding(charset).GetDecoder();
+					// Encoding.GetEncoding throws for a name the platform does not know. The current
+					// decoder then stays in use.
+					try {
+						m_HtmlStreamParserHandle.Decoder = Encoding.GetEncoding(charset).GetDecoder();
+					}
+					catch(ArgumentException) {
+					}
 				}
 			}
 			return Read();
@@ -1383,7 +1388,12 @@ namespace Dalronia.Xml.Dom
 					_prRetA = process_Strict_PCDATAText();
 					_newType = Reader_NodeType.SignificantWhitespace;
 				} else {
+					string _unresolvedA = _funcRetA == FuncA.UnresolvedEntity ? "&" + m_sbEntity.ToString() : null;
 					_prRetA = process_Normal_PCDATAText();
+					if(_prRetA && _unresolvedA != null) {
+						m_sb2.Remove(0, 1);
+						m_sb2.Insert(0, _unresolvedA);
+					}
 					_newType = Reader_NodeType.Text;
 				}
 				if(_prRetA) {
@@ -1435,8 +1445,15 @@ namespace Dalronia.Xml.Dom
 
 						var pom = m_dictNamespaces;
 						setMoment_keepAttributes();
-						m_currXmlTagRef = _keepStartAttrInfoA.PrefixStart != -1 ? m_dictNamespaces[
-							m_sb.ToString(_keepStartAttrInfoA.PrefixStart, _keepStartAttrInfoA.PrefixLength)] : null;
+						Tag _nsStartA = null;
+						if(_keepStartAttrInfoA.PrefixStart != -1 && !m_dictNamespaces.TryGetValue(
+							m_sb.ToString(_keepStartAttrInfoA.PrefixStart, _keepStartAttrInfoA.PrefixLength), out _nsStartA)) {
+							m_dictNamespaces = pom;
+							m_NodeType = Reader_NodeType.Element;
+							m_XmlLineInfoList.Add(m_Node);
+							return Read();
+						}
+						m_currXmlTagRef = _nsStartA;
 
 						QualifiedName _fndRef;
 						if((_fndRef = m_CurrentElement.FindChild(m_Ref, m_currXmlTagRef)) != null) {
@@ -1519,8 +1536,14 @@ namespace Dalronia.Xml.Dom
 							m_XmlLineInfoList.Add(m_Node);
 							return Read();
 						}
-						m_currXmlTagRef = _keepStartAttrInfoA.PrefixStart != -1 ? m_dictNamespaces[m_sb.ToString
-							(_keepStartAttrInfoA.PrefixStart, _keepStartAttrInfoA.PrefixLength)] : null;
+						Tag _nsEndA = null;
+						if(_keepStartAttrInfoA.PrefixStart != -1 && !m_dictNamespaces.TryGetValue(m_sb.ToString
+							(_keepStartAttrInfoA.PrefixStart, _keepStartAttrInfoA.PrefixLength), out _nsEndA)) {
+							m_NodeType = Reader_NodeType.EndElement;
+							m_XmlLineInfoList.Add(m_Node);
+							return Read();
+						}
+						m_currXmlTagRef = _nsEndA;
 
 						// empty elements have no end tag in the structure
 						if(containsSorted(m_aiPcdataEmptyElementsA, m_Ref.Code)) {
@@ -2188,7 +2211,7 @@ namespace Dalronia.Xml.Dom
 								_parsingbTag = false;
 								_lcharAddA = true;
 							}
-						} else if(m_cCh == ' ' || m_cCh == '=') {
+						} else if(char.IsWhiteSpace(m_cCh) || m_cCh == '=' || m_cCh == '>') {
 							if(_strt_w_namespace) {
 								_result_2A.LocalNameLength = m_sb.Length - _result_2A.LocalNameStart;
 								m_sb.Append(char.ToLower(m_cCh));
@@ -2746,11 +2769,15 @@ namespace Dalronia.Xml.Dom
 				else {
 					m_decoder = _fileEncodingA.GetDecoder();
 				}
-				m_charBuff = new char[1];
+				m_charBuff = new char[2];
 				m_byteBuff = new byte[1];
 			}
 
 			public char ReadChar() {
+				if(m_bPendingCharA) {
+					m_bPendingCharA = false;
+					return m_charBuff[1];
+				}
 				int _charsRead = 0;
 				// Bytes go to the decoder one at a time. A byte that only starts a multi-byte
 				// character yields no char, so the loop keeps feeding bytes until one is produced.
@@ -2774,6 +2801,7 @@ namespace Dalronia.Xml.Dom
 						m_iBytesInBuffer++;
 					}
 				}
+				m_bPendingCharA = _charsRead > 1;
 				return m_charBuff[0];
 			}
 
@@ -2870,6 +2898,7 @@ namespace Dalronia.Xml.Dom
 			private byte[] m_bytesBOM;
 			private char[] m_charBuff;
 			private int m_iBytesInBuffer;
+			private bool m_bPendingCharA;
 		}
 
 		/// <summary>
