@@ -35,6 +35,19 @@ using System.Xml;
 		}
 
 		public override object GetEntity(Uri absoluteUri, string role, Type ofObjectToReturn){
+			object entry;
+			lock(locations){
+				entry = locations[absoluteUri.AbsoluteUri];
+				if(entry == null){
+					entry = locations[absoluteUri.OriginalString];
+				}
+			}
+			if(entry is Uri){
+				return inner.GetEntity((Uri)entry, role, ofObjectToReturn);
+			}
+			if(entry != null){
+				return inner.GetEntity(absoluteUri, role, ofObjectToReturn);
+			}
 			Regex dtdPattern = new Regex("-//?W3C//?DTD");
 			if(absoluteUri.AbsoluteUri.EndsWith(".dtd") ||
 				dtdPattern.IsMatch(absoluteUri.AbsoluteUri)
