@@ -244,9 +244,9 @@ namespace Dalronia.Xml.Elements
             }
 
             CounterStyle counterStyle;
-            if (styleType != null)
+            if (styleType != null && styleType.Type != 0)
                 counterStyle = (CounterStyle)styleType.Type;
-            else if (style != null && ((ListAttribute)style).Items[0] != null)
+            else if (style != null && style.Type != 0 && ((ListAttribute)style).Items[0] != null)
                 counterStyle = (CounterStyle)((ListAttribute)style).Items[0].Type;
             else
                 counterStyle = CounterStyle.Disc;
