@@ -51,6 +51,7 @@ namespace Dalronia.Xml.Elements {
         public override void ArrangeGlyphs(IElementWriter writer, LayoutBox box, ref double x, ref double y, GlyphSlots slots) {
             writer.Begin(this);
             if (StartCursor == null || EndCursor == null) {
+                writer.End(this);
                 return;
             }
             Dalronia.Text.TextRunEnumerator run = new Dalronia.Text.TextRunEnumerator(StartCursor);
