@@ -705,8 +705,9 @@ namespace Dalronia.Xml.Formatting
 		/// </summary>
 		public override void BuildTree(HtmlNode node, ContentElement parent, List<ContentElement> items, bool needsParentBorder)
 		{
+			int itemsBefore = items.Count;
 			base.BuildTree(node, parent, items, needsParentBorder);
-			if (node.Name.LocalName.Code == 1593)
+			if (node.Name.LocalName.Code == 1593 && items.Count > itemsBefore)
 			{
 				if (node.Attributes.Get(context.Align) != null || node.Attributes.Get(context.VAlign) != null)
 				{
@@ -939,7 +940,7 @@ namespace Dalronia.Xml.Formatting
 				if (besplit)
 				{
 					pageName = tags.Get(((StringAttribute)_page2RefAttr).Value);
-					if (pages.ContainsKey(pageName))
+					if (pages != null && pages.ContainsKey(pageName))
 					{
 						// Flag 1024 is set on the node. Without it, Prepare would split the same
 						// element on every pass and never end.
@@ -2042,9 +2043,13 @@ namespace Dalronia.Xml.Formatting
 					case 715:
 						// The caption is built through the shared buffer and taken off it again,
 						// so the buffer ends as it started.
+						int captionStart = buffer.Count;
 						BuildTree(child, table, buffer, false);
-						content.Caption = buffer[buffer.Count - 1];
-						buffer.RemoveAt(buffer.Count - 1);
+						if (buffer.Count > captionStart)
+						{
+							content.Caption = buffer[buffer.Count - 1];
+							buffer.RemoveAt(buffer.Count - 1);
+						}
 						break;
 				}
 			}
