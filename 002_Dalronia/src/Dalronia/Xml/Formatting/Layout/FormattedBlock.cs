@@ -1509,8 +1509,6 @@ namespace Dalronia.Xml.Formatting.Layout
 
 			data.Extents[ Span.Left ].Limits = horizontal;
 			data.Extents[ Span.Top ].Limits = vertical;
-
-			data.Extents[ Span.Top ].Limits = new AxisLength( double.NaN, 1, double.NaN );
 			return data;
 		}
 
