@@ -435,7 +435,7 @@ namespace Dalronia.Xml.Formatting.Layout
             ChainedDictionary<Tag, SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>> regions = new ChainedDictionary<Tag, SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>>();
             foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.Owner.Directives)
             {
-                if (rule.Name != null)
+                if (rule.Name != null && !regions.ContainsKey(rule.Name))
                 {
                     Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector alternatives = CreateAlternatives(rule.Name, pageBox, pageMargins, contents, tagged);
                     regions.Add(rule.Name, new SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>(0, alternatives));
@@ -664,7 +664,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
                 // When attribute 930 has type 1, flag 4096 is set on the generated node.
                 // CreateOutput reads this flag and drops the marker's right padding.
-                if (element.Attributes.Get(930).Type == 1)
+                if (element.Attributes.Get(930) != null && element.Attributes.Get(930).Type == 1)
                 {
                     generated.Depth = 4096;
                 }
@@ -784,7 +784,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     // Flag 1024 on Depth marks an element that has already been split. Without it,
                     // the same element would split again on every pass of Prepare and the loop
                     // would never end.
-                    if (pages.ContainsKey(page) && (element.SourceNode.Depth & 1024) == 0)
+                    if (pages != null && pages.ContainsKey(page) && (element.SourceNode.Depth & 1024) == 0)
                     {
                         element.SourceNode.Depth |= 1024;
                         return true;
