@@ -1482,10 +1482,10 @@ namespace Dalronia.Xml.Formatting
                     } else if (space.Type==4){
                         limits.Minimum=1.0;
                     }
-                    if (!Double.IsNaN(extents[Span.Left].Optimum)){
+                    if (!Double.IsNaN(extents[side].Optimum)){
                         // Scale is the requested extent over the intrinsic extent. For example,
                         // 200 over 100 gives 2; type 3 caps it at 1 and type 4 floors it at 1.
-                        limits.Optimum=extents[Span.Left].Optimum/axis.Extents[side].Minimum;
+                        limits.Optimum=extents[side].Optimum/axis.Extents[side].Minimum;
                     } else {
                         limits.Optimum=1.0;
                     }
@@ -1508,9 +1508,8 @@ namespace Dalronia.Xml.Formatting
             CssAttribute sizeList = element.Attributes[key];
             switch(sizeList.Type){
                 case 1:
-                    // An auto value of type 1 marks the left axis flexible whichever side was
-                    // asked for.
-                    axis.Extents[Span.Left].IsFlexible=true;
+                    // An auto value of type 1 marks the requested axis flexible.
+                    axis.Extents[side].IsFlexible=true;
                     break;
                 case -5:
                     List<Double> candidates=new List<Double>();
