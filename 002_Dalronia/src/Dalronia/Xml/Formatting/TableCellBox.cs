@@ -1623,10 +1623,6 @@ namespace Dalronia.Xml.Formatting
             state.Segments[Edges.Left].Rounding = width;
             state.Segments[Edges.Top].Rounding = height;
 
-            // This replaces the height interval assigned just above with an unconstrained one
-            // whose value is 1.
-            state.Segments[Edges.Top].Rounding = new Interval(Double.NaN, 1, Double.NaN);
-
             return state;
         }
 
