@@ -103,7 +103,8 @@ namespace Dalronia.Xml.Formula.Layout
             // The top part ends at dx2 and the bottom part starts there. dx1 is the total width.
             if (top.layoutSize.n35D3(Side.Left) < bottom.layoutSize.n35D3(Side.Left))
             {
-                dx2 = bottom.layoutSize.n35D3(Side.Top) / divAngle;
+                dx2 = System.Math.Max(top.layoutSize.n35D3(Side.Left),
+                                      bottom.layoutSize.n35D3(Side.Top) / divAngle);
                 dx1 = dx2 + bottom.layoutSize.n35D3(Side.Left);
             }
             else
