@@ -32,10 +32,11 @@ namespace Dalronia.Xml.Formula.Layout
 			// radicand start and then runs over the full width.
 			canvas.MoveTo(pos);
 			
-			canvas.LineTo(pos.X + radicand[0].n0108.X - n0F22.n35D3(Side.Top)/slope, pos.Y);
-			canvas.LineTo(pos.X + radicand[0].n0108.X - n0F22.n35D3(Side.Top)/slope, pos.Y - n0F22[Side.Bottom]);
+			double rx = radicand.Count > 0 ? radicand[0].n0108.X : n0F22.n35D3(Side.Right);
+			canvas.LineTo(pos.X + rx - n0F22.n35D3(Side.Top)/slope, pos.Y);
+			canvas.LineTo(pos.X + rx - n0F22.n35D3(Side.Top)/slope, pos.Y - n0F22[Side.Bottom]);
 			
-			canvas.LineTo(pos.X + radicand[0].n0108.X, pos.Y + n0F22[Side.Top]);
+			canvas.LineTo(pos.X + rx, pos.Y + n0F22[Side.Top]);
 			canvas.LineTo(pos.X + n0F22.n35D3(Side.Right), pos.Y + n0F22[Side.Top]);
 
 			canvas.PaintPath(Dalronia.Drawing.PaintMode.Stroke);
@@ -92,9 +93,9 @@ namespace Dalronia.Xml.Formula.Layout
 			n0F22 = new NodeBase(0, d2, tw, r1);
 			
 			
-			// radicand[0] must exist here and in Paint; an empty list from n978A would fail on the
-			// indexer.
-			double x = btop/slope + (radicand[0].n0F22[Side.Left] - n0F22[Side.Left]);
+			// radicand[0] is read here and in Paint only when the list is non-empty; n978A may
+			// return an empty list.
+			double x = btop/slope + ((cnt > 0 ? radicand[0].n0F22[Side.Left] : 0) - n0F22[Side.Left]);
 			for(i = 0; i < cnt; i++)
 			{
 				radicand[i].n0108[Side.Bottom] = n0F22[Side.Bottom] - btop/2;
