@@ -2193,8 +2193,8 @@ namespace Dalronia.Xml.Html
 				++this.lineNumber;
 			}
 			// When entities are decoded, currentChar holds the decoded character and the result is
-			// Entity. On an unknown or malformed entity, currentChar is 0 and the raw text is in
-			// entityBuffer.
+			// Entity. On an unknown or malformed entity, the raw text is in entityBuffer and
+			// currentChar is 0, or holds the character that ended an unterminated name.
 			if (decodeEntities && this.currentChar == '&')
 			{
 				if (!this.ReadEntity())
@@ -2353,8 +2353,11 @@ namespace Dalronia.Xml.Html
 					this.currentChar = c;
 					return true;
 				}
-				this.entityBuffer.Append(this.currentChar);
-				this.currentChar = (char)0;
+				if (this.currentChar == ';')
+				{
+					this.entityBuffer.Append(this.currentChar);
+					this.currentChar = (char)0;
+				}
 				return false;
 			}
 		}
@@ -2420,7 +2423,7 @@ namespace Dalronia.Xml.Html
 				{
 					if (hasPrefix)
 					{
-						span.LocalStart = this.nameBuffer.Length - span.LocalStart;
+						span.LocalLength = this.nameBuffer.Length - span.LocalStart;
 						this.nameBuffer.Append(char.ToLower(this.currentChar));
 					}
 					else
@@ -2607,6 +2610,12 @@ namespace Dalronia.Xml.Html
 						while (reading)
 						{
 							CharResult result = this.ReadChar(true);
+							if (result == CharResult.InvalidEntity && this.currentChar != (char)0)
+							{
+								this.nameBuffer.Append('&');
+								this.nameBuffer.Append(this.entityBuffer);
+								result = CharResult.Char;
+							}
 							if (result == CharResult.Char)
 							{
 								bool inValue;
@@ -2712,7 +2721,7 @@ namespace Dalronia.Xml.Html
 					{
 						if (hasPrefix)
 						{
-							span.LocalStart = this.nameBuffer.Length - span.LocalStart;
+							span.LocalLength = this.nameBuffer.Length - span.LocalStart;
 							this.nameBuffer.Append(this.currentChar);
 						}
 						else
@@ -2896,6 +2905,12 @@ namespace Dalronia.Xml.Html
 			while (true)
 			{
 				CharResult result = this.ReadChar(true);
+				if (result == CharResult.InvalidEntity && this.currentChar != (char)0)
+				{
+					this.textBuffer.Append('&');
+					this.textBuffer.Append(this.entityBuffer);
+					result = CharResult.Char;
+				}
 				if (result == CharResult.Char)
 				{
 					if (this.currentChar == '<')
