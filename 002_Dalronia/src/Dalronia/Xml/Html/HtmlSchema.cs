@@ -526,8 +526,8 @@ namespace Dalronia.Xml.Html
             TabIndex = new AttributeDefinition((Tag)null, nameTable.Add("tabindex", 4212));
             Target = new AttributeDefinition((Tag)null, nameTable.Add("target", 4253));
             Text = new AttributeDefinition((Tag)null, nameTable.Add("text", 4311));
-            // Type and ListType both register the name "type" with the same number. input uses the
-            // ListType definition, while li, ol, ul, a, button and the other elements use the
+            // Type and ListType both register the name "type" with the same number. li, ol and ul
+            // use the ListType definition, while input, a, button and the other elements use the
             // plain Type definition.
             Type = new AttributeDefinition((Tag)null, nameTable.Add("type", 4472));
             ListType = new ListTypeAttribute(null, nameTable.Add("type", 4472));
@@ -604,13 +604,13 @@ namespace Dalronia.Xml.Html
             ItalicElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes });
             IFrameElement.AddAttributes(new object[] { coreAttributes, LongDesc, Name, Source, FrameBorder, MarginWidth, MarginHeight, Scrolling, ImageSize, Height, Width });
             ImageElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Source, Alt, LongDesc, Name, Height, Width, UseMap, IsMap, ImageSize, Border, HSpace, VSpace });
-            InputElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, ListType, Name, value, Checked, Disabled, ReadOnly, FontSize, MaxLength, Source, Alt, UseMap, IsMap, TabIndex, AccessKey, OnFocus, OnBlur, OnSelect, OnChange, Accept, ImageSize });
+            InputElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Type, Name, value, Checked, Disabled, ReadOnly, FontSize, MaxLength, Source, Alt, UseMap, IsMap, TabIndex, AccessKey, OnFocus, OnBlur, OnSelect, OnChange, Accept, ImageSize });
             InsertedElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Cite, DateTime });
             IsIndexElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, Prompt });
             KeyboardElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes });
             LabelElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, For, AccessKey, OnFocus, OnBlur });
             LegendElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, AccessKey, BlockAlign });
-            ListItemElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Type, value });
+            ListItemElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, ListType, value });
             LinkElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Charset, Href, HrefLang, Type, Rel, Rev, Media, Target });
             MapElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Name });
             MenuElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Compact });
@@ -618,7 +618,7 @@ namespace Dalronia.Xml.Html
             NoFramesElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes });
             NoScriptElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes });
             ObjectElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Declare, ClassId, CodeBase, Data, Type, CodeType, Archive, Standby, Height, Width, UseMap, Name, TabIndex, ImageSize, Border, HSpace, VSpace });
-            OrderedListElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Type, Compact, Start });
+            OrderedListElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, ListType, Compact, Start });
             OptionGroupElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Disabled, Label });
             OptionElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Selected, Disabled, Label, value });
             ParagraphElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Align });
@@ -647,7 +647,7 @@ namespace Dalronia.Xml.Html
             TitleElement.AddAttributes(i18nAttributes);
             TableRowElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, cellAlignAttributes, VerticalAlign, BackgroundColor });
             UnderlineElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes });
-            UnorderedListElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, Type, Compact });
+            UnorderedListElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes, ListType, Compact });
             VariableElement.AddAttributes(new object[] { coreAttributes, i18nAttributes, eventAttributes });
 
             // These groups drive the content models below. A change to any one array alters every
