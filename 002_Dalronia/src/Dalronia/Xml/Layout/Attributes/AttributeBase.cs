@@ -202,7 +202,7 @@ namespace Dalronia.Xml.Layout.Attributes
             {
                 // The supplied attribute stands in for the first node's own value only; higher
                 // nodes are read from their attributes.
-                if (attribute == null)
+                if (attribute == null && node.Attributes != null)
                 {
                     attribute = node.Attributes.Get(this);
                 }
