@@ -55,19 +55,19 @@ namespace Dalronia.Xml.Layout.Attributes3
 	#endregion
   #region OperatorFormAttribute
   /// <summary>
-  /// Every keyword maps to 1, so prefix, infix and function-model cannot be told apart by Type.
+  /// Each keyword maps to its own type code, so prefix, infix and function-model can be told apart by Type.
   /// </summary>
   public class OperatorFormAttribute: CssValueParser
   {
     #region Declarations
     public const int Prefix = 1;
-    public const int Infix = 1;
-    public const int FunctionModel = 1;
+    public const int Infix = 2;
+    public const int FunctionModel = 3;
 
     private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
-      1, "prefix",
-      1, "infix",
-      1, "function-model");
+      Prefix, "prefix",
+      Infix, "infix",
+      FunctionModel, "function-model");
     #endregion
     internal OperatorFormAttribute(Tag name, Tag scope)
       : base(name, scope)
