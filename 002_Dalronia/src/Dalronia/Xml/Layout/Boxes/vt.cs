@@ -112,9 +112,8 @@ namespace Dalronia.Xml.Layout.Boxes
             down_value_x += covers_down[i].Value.margin.Sum(Edge.Left);
          }
 
-         // The width uses only the wider column of one side plus the central flow; if both sides
-         // are non-empty, the positions below can run past this width.
-         margin = new Extent(0, bottom, Math.Max(Math.Max(down_key_x, down_value_x), Math.Max(up_key_x, up_value_x)) + multi.margin.Sum(Edge.Right), top);
+         // The width is the wider column of each side plus the central flow.
+         margin = new Extent(0, bottom, Math.Max(down_key_x, down_value_x) + Math.Max(up_key_x, up_value_x) + multi.margin.Sum(Edge.Right), top);
 
          double key_x = 0;
          double value_x = 0;
@@ -449,7 +448,7 @@ namespace Dalronia.Xml.Layout.Boxes
 
       /// <summary>
       /// True when `count` cells in `row` from `column` onward are all empty. The caller passes
-      /// RowSpan as the count, so the horizontal check uses the row span.
+      /// ColumnSpan as the count, so the check covers the cell's columns.
       /// </summary>
       private bool IsFree(CellInfo[,] grid, int row, int column, int count)
       {
@@ -464,6 +463,39 @@ namespace Dalronia.Xml.Layout.Boxes
          return i == count;
       }
 
+      /// <summary>
+      /// Returns the grid, copied into a wider one when it has fewer than `columns` columns.
+      /// </summary>
+      private static CellInfo[,] Widen(CellInfo[,] grid, int columns)
+      {
+         if (columns <= grid.GetLength(1))
+         {
+            return grid;
+         }
+         CellInfo[,] wider = new CellInfo[grid.GetLength(0), columns];
+         for (int r = 0; r < grid.GetLength(0); r++)
+         {
+            for (int c = 0; c < grid.GetLength(1); c++)
+            {
+               wider[r, c] = grid[r, c];
+            }
+         }
+         return wider;
+      }
+
+      /// <summary>
+      /// Width of `count` columns from `from` onward, each followed by one gap.
+      /// </summary>
+      private static double ColumnsWidth(double[] widths, int from, int count, double spacing)
+      {
+         double total = 0d;
+         for (int c = from; c < from + count; c++)
+         {
+            total += widths[c] + spacing;
+         }
+         return total;
+      }
+
       public override void Format()
       {
          _rows = GetFlows();
@@ -471,8 +503,8 @@ namespace Dalronia.Xml.Layout.Boxes
          int columnsCount = 0;
          int rowsCount = _rows.Count;
 
-         // The first row's column spans fix the column count, so a later row wider than it goes
-         // past the grid's bounds.
+         // The first row's column spans give the starting column count; the grid widens when a
+         // later row needs more columns.
          List<LayoutBox> firstRow = _rows[0].GetFlows();
          CellInfo cell;
          for (j = 0; j < firstRow.Count; j++)
@@ -484,21 +516,26 @@ namespace Dalronia.Xml.Layout.Boxes
          // Each cell goes in every grid slot it spans. The column search starts at the cell's
          // index and moves right until the span fits.
          CellInfo[,] grid = new CellInfo[rowsCount, columnsCount];
+         List<CellInfo>[] rowInfos = new List<CellInfo>[rowsCount];
          List<LayoutBox> rowCells;
          int column, spanRow, spanColumn;
          for (i = 0; i < _rows.Count; i++)
          {
             rowCells = _rows[i].GetFlows();
+            rowInfos[i] = new List<CellInfo>();
             for (j = 0; j < rowCells.Count; j++)
             {
                cell = new CellInfo(rowCells[j], i, j);
                column = j;
-               while (!IsFree(grid, i, column, cell.RowSpan))
+               grid = Widen(grid, column + cell.ColumnSpan);
+               while (!IsFree(grid, i, column, cell.ColumnSpan))
                {
                   column++;
+                  grid = Widen(grid, column + cell.ColumnSpan);
                }
                cell.GridColumn = column;
-               for (spanRow = 0; spanRow < cell.RowSpan; spanRow++)
+               rowInfos[i].Add(cell);
+               for (spanRow = 0; spanRow < cell.RowSpan && i + spanRow < rowsCount; spanRow++)
                {
                   for (spanColumn = 0; spanColumn < cell.ColumnSpan; spanColumn++)
                   {
@@ -508,14 +545,15 @@ namespace Dalronia.Xml.Layout.Boxes
             }
          }
 
+         columnsCount = grid.GetLength(1);
          double[] widths = new double[columnsCount];
          for (j = 0; j < columnsCount; j++)
          {
             for (i = 0; i < rowsCount; i++)
             {
-               // The first pass uses only cells whose RowSpan is 1. Cells with a larger span are
+               // The first pass uses only cells whose ColumnSpan is 1. Cells with a larger span are
                // dealt with next, so they do not widen a single column.
-               if (grid[i, j].RowSpan == 1)
+               if (grid[i, j] != null && grid[i, j].ColumnSpan == 1)
                {
                   widths[j] = Math.Max(widths[j], grid[i, j].Box.margin.Sum(Edge.Left));
                }
@@ -530,7 +568,7 @@ namespace Dalronia.Xml.Layout.Boxes
             {
                // A spanned cell wider than its columns spreads the extra evenly. For example, a
                // width of 30 over two columns of 10 adds 5 to each, giving 15 and 15.
-               if ((span = grid[i, j].RowSpan) > 1)
+               if (grid[i, j] != null && grid[i, j].GridColumn == j && (span = grid[i, j].ColumnSpan) > 1)
                {
                   cellWidth = grid[i, j].Box.margin.Sum(Edge.Left);
                   spannedWidth = 0d;
@@ -565,7 +603,7 @@ namespace Dalronia.Xml.Layout.Boxes
             {
                rowTop = Math.Max(rowTop, row.cells[i].margin[Edge.Top]);
                rowBottom = Math.Max(rowBottom, row.cells[i].margin[Edge.Bottom]);
-               rowRight += widths[i] + spacing;
+               rowRight = Math.Max(rowRight, ColumnsWidth(widths, 0, (int)rowInfos[j][i].GridColumn + rowInfos[j][i].ColumnSpan, spacing));
             }
             rowRight -= spacing;
             row.margin = new Extent(0, rowBottom, rowRight, rowTop);
@@ -573,9 +611,10 @@ namespace Dalronia.Xml.Layout.Boxes
             for (i = 0; i < row.cells.Count; i++)
             {
                row.cells[i].location[Edge.Top] = 0;
-               // Each cell is centred within its column width.
-               row.cells[i].location[Edge.Right] = x + row.cells[i].margin[Edge.Left] + widths[i] / 2d - row.cells[i].margin.Sum(Edge.Right) / 2d;
-               x += widths[i] + spacing;
+               x = ColumnsWidth(widths, 0, (int)rowInfos[j][i].GridColumn, spacing);
+               cellWidth = ColumnsWidth(widths, (int)rowInfos[j][i].GridColumn, rowInfos[j][i].ColumnSpan, spacing) - spacing;
+               // Each cell is centred within the width of the columns it spans.
+               row.cells[i].location[Edge.Right] = x + row.cells[i].margin[Edge.Left] + cellWidth / 2d - row.cells[i].margin.Sum(Edge.Right) / 2d;
             }
          }
 
@@ -778,6 +817,7 @@ namespace Dalronia.Xml.Layout.Boxes
          double width = 0d;
          TextEnumerator glyphs = new TextEnumerator(run.Text);
          TextMeasure.GlyphInfo glyph = default(TextMeasure.GlyphInfo);
+         bool measured = false;
          // Only visible, non-control glyphs add width. Each is scaled from font units to the run's
          // font size.
          while (glyphs.MoveNext(run.Length, 65535))
@@ -786,10 +826,17 @@ namespace Dalronia.Xml.Layout.Boxes
             if (!glyph.IsControl && !glyph.IsHidden)
             {
                width += glyph.Measure.Width(TextRangeSource.Default) * glyphs.FontSize;
+               measured = true;
             }
          }
-         // The vertical extent uses the font of the last glyph read. For an empty run, glyph is
-         // still the default value.
+         // The vertical extent uses the font of the last glyph read. A run with no visible glyph
+         // has no extent.
+         if (!measured)
+         {
+            margin = new Extent(0, 0, 0, 0);
+            location = new Vector(0, 0);
+            return;
+         }
          System.Drawing.Rectangle bbox = glyph.Measure.Font.FontBBox;
          // The bbox is given in font units, so dividing by UnitsPerEm and multiplying by the font
          // size gives the same units as the width.
