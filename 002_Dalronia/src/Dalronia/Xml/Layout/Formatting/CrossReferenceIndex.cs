@@ -226,14 +226,14 @@ namespace Dalronia.Xml.Layout.Formatting
                 case 3:
                     contentReferences = new Dalronia.Collections.BoundsMap<CrossReference>();
                     // Scopes 1 and 3 merge every content whose Id is not after the current one. A
-                    // duplicate element Id across contents goes to Add on the same key.
+                    // duplicate element Id across contents keeps the last reference seen.
                     foreach (KeyValuePair<int, Dalronia.Collections.BoundsMap<CrossReference>> @value in referencesByContent)
                     {
                         foreach (KeyValuePair<int, CrossReference> @value2 in @value.Value)
                         {
                             if (IsInScope(@value2.Key, pageIndex, @value.Key, contentIndex, scope))
                             {
-                                contentReferences.Add(@value2.Key, @value2.Value);
+                                contentReferences[@value2.Key] = @value2.Value;
                             }
                         }
                     }
