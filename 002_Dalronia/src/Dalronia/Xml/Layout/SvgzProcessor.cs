@@ -75,7 +75,7 @@ namespace Dalronia.Xml.Layout
 
 				// The "+z" suffix gives the unpacked copy an Id that differs from the compressed
 				// source's.
-				unpacked = Resource.Create (input, source.Location, "image/xml+svg", source.Parent, source.Id + "+z", true, source.Owner);
+				unpacked = Resource.Create (input, source.Location, "image/svg+xml", source.Parent, source.Id + "+z", true, source.Owner);
 				unpacked.Extension = ".svg";
 				
 				PageSet result = context.Target.Resources.Append (unpacked, context, log, bounds);
