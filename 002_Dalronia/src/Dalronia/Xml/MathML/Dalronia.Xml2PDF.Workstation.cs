@@ -95,7 +95,7 @@ namespace Dalronia.Xml.MathML {
                 // it here so later calls skip the walk. Only the root gets its own builder from
                 // ApplyConfiguration; a chain with no configured ancestor ends with null, and Text
                 // then throws on the first TextBuilder access.
-                while (styleBuilder == null && Parent is MathElement) {
+                if (styleBuilder == null && Parent is MathElement) {
                     styleBuilder = ((MathElement)Parent).TextBuilder;
                 }
                 return styleBuilder;
