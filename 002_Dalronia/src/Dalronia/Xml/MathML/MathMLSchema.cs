@@ -763,6 +763,7 @@ namespace Dalronia.Xml.MathML {
         Median.SetAttributes(new object[] { commonAttributes, DefinitionUrl, Encoding });
         MError.SetAttributes(commonAttributes);
         MFenced.SetAttributes(new object[] { commonAttributes, Open, Close, Separators });
+        MFrac.SetAttributes(new object[] { commonAttributes, LineThickness, NumAlign, DenomAlign, Bevelled });
         // mglyph accepts only alt, fontfamily and index, without the common attributes.
         MGlyph.SetAttributes(new AttributeName[] { Alt, FontFamily, Index });
         MI.SetAttributes(new object[] { commonAttributes, tokenAttributes });
@@ -785,6 +786,7 @@ namespace Dalronia.Xml.MathML {
         // The size group comes first here. Every other element lists commonAttributes first.
         MSpace.SetAttributes(new object[] { sizeAttributes, LineBreak, commonAttributes });
         MSqrt.SetAttributes(commonAttributes);
+        MStyle.SetAttributes(new object[] { commonAttributes, ScriptLevel, DisplayStyle, ScriptSizeMultiplier, ScriptMinSize, VeryVeryThinMathSpace, VeryThinMathSpace, ThinMathSpace, MediumMathSpace, ThickMathSpace, VeryThickMathSpace, VeryVeryThickMathSpace });
         MSub.SetAttributes(new object[] { commonAttributes, SubscriptShift });
         MSubSup.SetAttributes(new object[] { commonAttributes, SubscriptShift, SuperscriptShift });
         MSup.SetAttributes(new object[] { commonAttributes, SuperscriptShift });
