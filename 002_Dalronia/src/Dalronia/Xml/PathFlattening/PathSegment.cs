@@ -66,6 +66,7 @@ namespace Dalronia.Xml.PathFlattening
 
 			public override void SetOrigin(double x, double y)
 			{
+				bool wasClosed = closed;
 				closed = false;
 				originX = lastX = x;
 				originY = lastY = y;
@@ -74,7 +75,7 @@ namespace Dalronia.Xml.PathFlattening
 				Vector2D point = new Vector2D(x, y);
 				// The pending point is kept only if a segment reached it, so a move right after
 				// another move leaves no orphan entry.
-				if (current != null && current.inLength != null) segments.Add(current);
+				if (!wasClosed && current != null && current.inLength != null) segments.Add(current);
 				current = new PathSegment(point);
 			}
 
