@@ -37,9 +37,9 @@ namespace Dalronia.Xml.Styles {
             string text = attribute.ToString();
             switch (op) {
                 case SelectorOperator.DashMatch:
-                    // A DashMatch value must be followed by a hyphen here; "en" matches "en-US"
-                    // but not "en" alone.
-                    if (text.StartsWith(String.Format("{0}-", value)))
+                    // A DashMatch value must equal the text or be followed by a hyphen; "en" matches
+                    // "en-US" and "en" alone.
+                    if (text == value || text.StartsWith(String.Format("{0}-", value)))
                         return true;
                     break;
 
