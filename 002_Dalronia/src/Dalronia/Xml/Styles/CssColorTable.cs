@@ -61,11 +61,12 @@ namespace Dalronia.Xml.Styles
 										if (name != null && value != null)
 											Colors.Add(name, value);
 									}
-									// Skips any child content; the Read call after it moves past
-									// the element.
+									// Skip moves past the element and any child content; an empty
+									// element is passed with a single Read.
 									if (!reader.IsEmptyElement)
 										reader.Skip();
-									reader.Read();
+									else
+										reader.Read();
 									break;
 
 								// The first end tag at this level is the root's closing tag, which
