@@ -62,7 +62,8 @@ namespace Dalronia.Xml.Styles
 				return index == this.offset;
 			}
 			// The zero-step case is handled above because % 0 would throw DivideByZeroException.
-			return (index - this.offset) % this.step == 0;
+			int diff = index - this.offset;
+			return diff % this.step == 0 && diff / this.step >= 0;
 		}
 
 		public bool Matches(IXmlNode node)
@@ -367,7 +368,7 @@ namespace Dalronia.Xml.Styles
 				if (current.Key.LocalName.Code == 417)
 				{
 					// Every hyphen-separated part of the attribute value must occur in the
-					// selector's language as a segment bounded by a hyphen. For example, parts
+					// selector's language as a whole hyphen-separated segment. For example, parts
 					// "en" and "us" both occur in "en-us".
 					string[] array = current.Value.ToString().Split(new char[]
 					{
@@ -379,7 +380,7 @@ namespace Dalronia.Xml.Styles
 						for (int i = 0; i < array2.Length; i++)
 						{
 							string pattern = array2[i];
-							System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(string.Format("(^{0}-)|(-{0}-)|(-{0}$)", pattern));
+							System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(string.Format("(^{0}-)|(-{0}-)|(-{0}$)|(^{0}$)", System.Text.RegularExpressions.Regex.Escape(pattern)));
 							if (!regex.IsMatch(this.language))
 							{
 								result = false;
