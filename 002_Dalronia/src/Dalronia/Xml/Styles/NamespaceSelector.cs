@@ -46,7 +46,7 @@ namespace Dalronia.Xml.Styles {
             switch (matchMode) {
                 case SelectorKind.None:
                     // None accepts only elements with an empty namespace.
-                    if (!String.IsNullOrEmpty(node.Name.Namespace.ToString()))
+                    if (!ReferenceEquals(node.Name.Namespace, null) && !String.IsNullOrEmpty(node.Name.Namespace.ToString()))
                         return false;
 
                     break;
