@@ -163,6 +163,7 @@ namespace Dalronia.Xml.Svg.Attributes
                             // The computed control point is stored again, so a chain of t commands
                             // keeps reflecting.
                             path.QuadraticCurveTo(new NumberAttribute(controlX = x2), new NumberAttribute(controlY = y2), new NumberAttribute(currentX += values[0]), new NumberAttribute(currentY += values[1]));
+                            previousCommand = lastCommand;
                         }
                         break;
                     case 'T':
@@ -175,6 +176,7 @@ namespace Dalronia.Xml.Svg.Attributes
                             }
                             else { x2 = currentX; y2 = currentY; }
                             path.QuadraticCurveTo(new NumberAttribute(controlX = x2), new NumberAttribute(controlY = y2), new NumberAttribute(currentX = values[0]), new NumberAttribute(currentY = values[1]));
+                            previousCommand = lastCommand;
                         }
                         break;
                     case 's':
@@ -191,6 +193,7 @@ namespace Dalronia.Xml.Svg.Attributes
                             path.CurveTo(new NumberAttribute(x2), new NumberAttribute(y2),
                                 new NumberAttribute(controlX = currentX + values[0]), new NumberAttribute(controlY = currentY + values[1]),
                                 new NumberAttribute(currentX += values[2]), new NumberAttribute(currentY += values[3]));
+                            previousCommand = lastCommand;
                         }
                         break;
                     case 'S':
@@ -205,6 +208,7 @@ namespace Dalronia.Xml.Svg.Attributes
                             path.CurveTo(new NumberAttribute(x2), new NumberAttribute(y2),
                                 new NumberAttribute(controlX = values[0]), new NumberAttribute(controlY = values[1]),
                                 new NumberAttribute(currentX = values[2]), new NumberAttribute(currentY = values[3]));
+                            previousCommand = lastCommand;
                         }
                         break;
                     case 'a':
