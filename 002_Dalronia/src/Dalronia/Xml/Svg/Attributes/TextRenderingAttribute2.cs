@@ -25,14 +25,14 @@ namespace Dalronia.Xml.Svg.Attributes
         public const int InheritValue = 0;
         public const int Auto = 1;
         public const int OptimizeSpeedValue = 2;
-        public const int CrispEdgesValue = 3;
+        public const int OptimizeLegibilityValue = 3;
         public const int GeometricPrecisionValue = 4;
 
         private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "auto",
             2, "optimizeSpeed",
-            3, "crispEdges",
+            3, "optimizeLegibility",
             4, "geometricPrecision");
 
         public override void Parse(ParseInput s, Node tag, IXmlLineInfo xt, NodeStyle errors)
