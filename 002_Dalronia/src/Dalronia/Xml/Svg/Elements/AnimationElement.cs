@@ -152,8 +152,8 @@ namespace Dalronia.Xml.Svg.Elements
 					break;
 				case Dalronia.Xml.Svg.Elements.AnimationElement.Type.Middle:
 					angle = (this.segment.OutLength.Value + this.segment.InLength.Value) / 2.0;
-					// Above π/2 the averaged angle is turned by π.
-					if (this.segment.OutLength.Value > 1.5707963267948966)
+					// When the two angles differ by more than π, the averaged angle is turned by π.
+					if (System.Math.Abs(this.segment.OutLength.Value - this.segment.InLength.Value) > 3.141592653589793)
 					{
 						angle += 3.141592653589793;
 					}
