@@ -76,8 +76,10 @@ namespace Dalronia.Xml.Svg.Elements {
                                     ref double       extentY,
                                     TransformTable   transforms) {
             context.Begin(this);
-            if (SourceText == null || Terminator == null) 
-                return; 
+            if (SourceText == null || Terminator == null) {
+                context.End(this);
+                return;
+            }
 
             FilteredCursor cursor = new FilteredCursor(SourceText);
             SegmentPath path = context.CollectGeometry(ReferencedElement);
