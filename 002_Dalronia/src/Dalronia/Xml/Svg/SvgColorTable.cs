@@ -56,11 +56,12 @@ namespace Dalronia.Xml.Svg {
                                     if (name != null && color != null)
                                         Colors.Add(name, color);
                                 }
-                                // Skip moves past a non-empty element to its end tag, and Read
-                                // then steps to the next sibling.
+                                // Skip moves past a non-empty element and its end tag to the next
+                                // sibling, and Read does the same for an empty element.
                                 if (!reader.IsEmptyElement)
                                     reader.Skip();
-                                reader.Read();
+                                else
+                                    reader.Read();
                                 break;
                             case XmlNodeType.EndElement:
                                 reading = false;
