@@ -43,7 +43,8 @@ namespace Dalronia.Xml.Svg
     {
       if (context.Mode == RenderContext.RenderMode2.Measure)
       {
-        ComputeBounds(context, pathKind, ref startX, ref startY, transforms);
+        double x = startX, y = startY;
+        ComputeBounds(context, pathKind, ref x, ref y, transforms);
       }
       else
       {
