@@ -40,8 +40,8 @@ namespace Dalronia.Xml
 				factors[i][i] = 1;
 				for (int j = i + 1; j < 11; ++j)
 				{
-					// Column 3 is the base itself, so it is not recomputed from itself.
-					if (j != 3)
+					// Columns 3 and 9 are the bases themselves, so they are not recomputed from themselves.
+					if (j != 3 && j != 9)
 					{
 						if (i < 8 && j < 8)
 						{
@@ -49,7 +49,7 @@ namespace Dalronia.Xml
 						}
 						else
 						{
-							factors[i][j] = factors[i][8] / factors[j][8];
+							factors[i][j] = factors[i][9] / factors[j][9];
 						}
 					}
 					// The reverse direction is always the reciprocal, so factors[i][j] *
