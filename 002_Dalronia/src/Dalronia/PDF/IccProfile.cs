@@ -57,8 +57,8 @@ using FilterKind = Dalronia.PDF.RenderingIntent;
 			flags = (ProfileFlags)ReadUInt32(stream);
 			deviceManufacturer = ReadString(stream, 4);
 			deviceModel = ReadString(stream, 4);
+			Skip(stream, 4);
 			attributes = (ProfileAttributeFlags)ReadUInt32(stream);
-			profileId = ReadUInt32(stream);
 			switch(ReadUInt32(stream)){
 			case 0: renderingIntent = FilterKind.Perceptual;
 				break;
@@ -73,7 +73,8 @@ using FilterKind = Dalronia.PDF.RenderingIntent;
 			illuminantY = ReadFixed(stream);
 			illuminantZ = ReadFixed(stream);
 			creator = ReadString(stream, 4);
-			Skip(stream, 44);
+			profileId = ReadUInt32(stream);
+			Skip(stream, 40);
 			int tagCount = ReadUInt32(stream);
 			int descriptionOffset = 0,
 				descriptionLength = 0;
