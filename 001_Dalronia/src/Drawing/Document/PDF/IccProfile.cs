@@ -85,8 +85,8 @@ namespace Dalronia.Drawing.Document.PDF
             flags = (ProfileFlags)ReadInt32(stream);
             manufacturer = ReadString(stream, 4);
             model = ReadString(stream, 4);
-            attributes = (ProfileAttributes)ReadInt32(stream);
             extraAttributes = ReadInt32(stream);
+            attributes = (ProfileAttributes)ReadInt32(stream);
 
             // Values outside 0..3 match no case and leave intent at the enum's default value.
             switch (ReadInt32(stream))
