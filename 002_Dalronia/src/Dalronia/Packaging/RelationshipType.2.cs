@@ -98,13 +98,16 @@ namespace Dalronia.Packaging
 		/// </summary>
 		public static RelationshipType Create(string name)
 		{
-			object @this = byName[name];
-			if (@this != null)
-				return (RelationshipType)@this;
+			lock (byName)
+			{
+				object @this = byName[name];
+				if (@this != null)
+					return (RelationshipType)@this;
 
-			// The new code is stored in both tables, so converting it back with the int operator
-			// gives the same name.
-			return Register(name, 1000 + byValue.Count);
+				// The new code is stored in both tables, so converting it back with the int operator
+				// gives the same name.
+				return Register(name, 1000 + byValue.Count);
+			}
 		}
 
 		static RelationshipType()
