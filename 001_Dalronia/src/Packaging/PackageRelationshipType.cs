@@ -86,11 +86,14 @@ namespace Dalronia.Packaging.Flat
 		/// </summary>
 		public static PackageRelationshipType Create(string name)
 		{
-			if (byName[name] is PackageRelationshipType)
+			lock (byName)
 			{
-				return (PackageRelationshipType)byName[name];
+				if (byName[name] is PackageRelationshipType)
+				{
+					return (PackageRelationshipType)byName[name];
+				}
+				return PackageRelationshipType.Register(name, 1000 + byId.Count);
 			}
-			return PackageRelationshipType.Register(name, 1000 + byId.Count);
 		}
 
 		/// <summary>
