@@ -568,7 +568,6 @@ namespace Dalronia.PDF
 			// entirely, not drawn unconditionally.
 			if (group.OptionalContent != null && conformance.AllowsOptionalContent || group.OptionalContent == null) {
 				if (group is PDFGrCustomObj) {
-					writer.Content.ConcatMatrix(group.Transform);
 					writer.Content.PaintXObject(resources.GetName((group as PDFGrCustomObj)));
 				} else {
 					foreach (IGraphicsGroup item in group.Items) {
