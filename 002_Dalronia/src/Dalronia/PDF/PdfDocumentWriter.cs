@@ -318,7 +318,7 @@ namespace Dalronia.PDF
                 writer.Graphics.SetMiterLimit(stroke.MiterLimit);
             }
 
-            if (!pageItemState.Peek().color.LineDash.Equals(stroke.Dash))
+            if (!object.Equals(pageItemState.Peek().color.LineDash, stroke.Dash))
             {
                 pageItemState.Peek().color.LineDash = stroke.Dash;
 
