@@ -157,7 +157,10 @@ namespace Dalronia.PDF
 			if (entry != null)
 			{
 				resources = writer.n5357(entry.n540A());
-				resources.n5358 += n2259.CosLevel.PDFDirect.Save;
+				if (resources.n54D8)
+				{
+					resources.n5358 += n2259.CosLevel.PDFDirect.Save;
+				}
 				
 				writer.n532E.n532F("/Resources", resources);
 			}
