@@ -613,6 +613,18 @@ namespace Dalronia.PDF
 
 							writer.n532E.n532F("/SMask", softMaskRef);
 						}
+						else if (useIndexed)
+						{
+							colorData = new PixelPacker(writer.n1D8B.n554E(bitmap), bitmap, 2048);
+							for (int y = 0; y < height; y++)
+							{
+								for (int x = 0; x < width; x++)
+								{
+									colorData.n531C((int)paletteIndices[bitmap.GetPixel(x, y)], bitmap.PixelFormat);
+								}
+								colorData.n531E();
+							}
+						}
 					}
 					else if (mustUseTransparency)
 					{
