@@ -736,8 +736,8 @@ namespace Dalronia.PDF
 					{
 						int rows = Math.Min(rowsPerBlock, height - top);
 						BitmapData data = bitmap.LockBits(new Rectangle(0, top, bitmap.Width, rows), ImageLockMode.ReadOnly, bitmap.PixelFormat);
-						// Pixels of 4 or 8 bytes fill whole rows with no padding, so offset runs
-						// straight from one row into the next within a block.
+						// Each row starts at its stride, so padding after a row of 2-byte pixels is
+						// passed over.
 						int offset = 0;
 
 						// The first pass builds a 1-bit mask while every alpha is 0 or 255. It
@@ -745,6 +745,7 @@ namespace Dalronia.PDF
 						// the whole mask as 8-bit alpha.
 						for (int row = 0; row < rows && !hasAlpha; row++)
 						{
+							offset = row * data.Stride;
 							for (int x = 0; x < width; x++)
 							{
 								byte alpha;
@@ -786,6 +787,7 @@ namespace Dalronia.PDF
 
 								for (int row = 0; row < rows; row++)
 								{
+									offset = row * data.Stride;
 									for (int x = 0; x < width; x++)
 									{
 										byte alpha;
