@@ -114,7 +114,7 @@ namespace Dalronia.Publisher.Controls.Attachments
         }
 
         /// <summary>
-        /// This constructor skips the attribute, group node, image and menu setup done by the
+        /// This constructor does the same attribute, group node, image and menu setup as the
         /// parameterless one.
         /// </summary>
         public InfoPanel(System.ComponentModel.IContainer container)
@@ -122,6 +122,11 @@ namespace Dalronia.Publisher.Controls.Attachments
             container.Add(this);
 
             InitializeComponent();
+
+            InitializeAttributes();
+            InitializeGroupNodes();
+            InitializeImages();
+            InitializeContextMenu();
         }
 
         /// <summary>
@@ -202,6 +207,10 @@ namespace Dalronia.Publisher.Controls.Attachments
                 return;
 
             Nodes.Clear();
+            InitializeAttributes();
+            statisticsNode.Nodes.Clear();
+            detailsNode.Nodes.Clear();
+            miscellaneousNode.Nodes.Clear();
         }
 
         private void execute_doc_opened()
@@ -251,19 +260,18 @@ namespace Dalronia.Publisher.Controls.Attachments
             }
             else
             {
-                // The key is lower-cased for lookup but stored under the original name, so a name
-                // differing in case adds a second entry.
+                // The key is lower-cased for lookup and stored under the lower-case name.
                 if (summaryAttributes.ContainsKey(name.ToLower()))
                 {
-                    summaryAttributes[name] = value.ToString();
+                    summaryAttributes[name.ToLower()] = value.ToString();
                 }
                 else if (statisticAttributes.ContainsKey(name.ToLower()))
                 {
-                    statisticAttributes[name] = value.ToString();
+                    statisticAttributes[name.ToLower()] = value.ToString();
                 }
                 else if (detailAttributes.ContainsKey(name.ToLower()))
                 {
-                    detailAttributes[name] = value.ToString();
+                    detailAttributes[name.ToLower()] = value.ToString();
                 }
                 else
                 {
@@ -292,9 +300,9 @@ namespace Dalronia.Publisher.Controls.Attachments
             {
                 if (statisticAttributes[key] != String.Empty)
                 {
-                    // Statistic entries are added under the details node and detail entries under
-                    // the statistics node.
-                    detailsNode.Nodes.Add(
+                    // Statistic entries are added under the statistics node and detail entries under
+                    // the details node.
+                    statisticsNode.Nodes.Add(
                         new InfoNode(
                             key,
                             statisticAttributes[key],
@@ -307,7 +315,7 @@ namespace Dalronia.Publisher.Controls.Attachments
             {
                 if (detailAttributes[key] != String.Empty)
                 {
-                    statisticsNode.Nodes.Add(
+                    detailsNode.Nodes.Add(
                         new InfoNode(
                             key,
                             detailAttributes[key],
