@@ -96,7 +96,7 @@ namespace Dalronia.PresentationExport
                         XmlTree tree = child.Tree;
                         // The frame source's relationship id points to a diagram data part in the
                         // same package as this slide.
-                        string relationshipId = frame.Source.Attributes.Get(RelationshipIdAttribute).ToString();
+                        string relationshipId = frame.Source.Attributes.Get(RelationshipIdAttribute)?.ToString();
                         if (relationshipId != null)
                         {
                             XmlElement dataModel = (XmlElement)((PackagePart)tree.UserData).Relationships[relationshipId].GetTargetPart().XmlContent;
