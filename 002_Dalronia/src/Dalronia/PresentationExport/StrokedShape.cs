@@ -70,10 +70,9 @@ namespace Dalronia.PresentationExport
 
             int saved = canvas.SaveState();
             canvas.ConcatMatrix(new Dalronia.Drawing.Matrix2(w, 0, 0, h, 0, 0));
-            // The pen width is divided by the diagonal of the scale so the stroke keeps roughly
-            // its page width after the non-uniform scale above; with w = h = 1 it shrinks by
-            // sqrt(2).
-            canvas.SetLineWidth(canvas.State.StrokeWidth / Math.Sqrt(w * w + h * h));
+            // The pen width is divided by the geometric mean of the scales so the stroke keeps
+            // its page width after the non-uniform scale above; with w = h = 1 it is unchanged.
+            canvas.SetLineWidth(canvas.State.StrokeWidth / Math.Sqrt(Math.Abs(w * h)));
             // From here w and h hold the current pen position, which arcTo needs as its start
             // point, so every segment case must update them.
             w = 0;
