@@ -171,7 +171,8 @@ namespace Dalronia.Publisher.Rendering
             string[] targets = this.relationships.ToArray();
             XmlTextWriter relsWriter = StartXmlPart(relsName,
                 "application/vnd.openxmlformats-package.relationships+xml");
-            relsWriter.WriteStartDocument();
+            if (this.zipStream != null)
+                relsWriter.WriteStartDocument();
             relsWriter.Formatting = Formatting.Indented;
             relsWriter.Indentation = 0;
             relsWriter.WriteStartElement("Relationships");
@@ -209,7 +210,8 @@ namespace Dalronia.Publisher.Rendering
                 }
             }
             relsWriter.WriteEndElement();
-            relsWriter.WriteEndDocument();
+            if (this.zipStream != null)
+                relsWriter.WriteEndDocument();
             // EndPart calls WriteRelationships again for the .rels part. It returns at once,
             // because that part's list is empty.
             this.EndPart();
@@ -250,7 +252,8 @@ namespace Dalronia.Publisher.Rendering
                     "") + ".psdsxs";
             XmlTextWriter xmlWriter = StartXmlPart("xmls/xml_1.xaml",
                 "application/xml");
-            xmlWriter.WriteStartDocument();
+            if (this.zipStream != null)
+                xmlWriter.WriteStartDocument();
             xmlWriter.WriteStartElement("SignatureDefinitions");
             xmlWriter.WriteAttributeString("xmlns",
                 "http://schemas.microsoft.com/xps/2005/06/signature-definitions");
@@ -296,7 +299,8 @@ namespace Dalronia.Publisher.Rendering
                 "");
             typesWriter.Formatting = Formatting.Indented;
             typesWriter.Indentation = 0;
-            typesWriter.WriteStartDocument();
+            if (this.zipStream != null)
+                typesWriter.WriteStartDocument();
             typesWriter.WriteStartElement("Types");
             typesWriter.WriteAttributeString(
                 "xmlns",
