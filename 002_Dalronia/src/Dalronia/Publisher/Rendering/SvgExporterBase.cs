@@ -353,6 +353,8 @@ namespace Dalronia.Publisher.Rendering
 
 		void CollectResources(ColorValue color)
 		{
+			if (color == null)
+				return;
 			switch (color.ColorSpace.Type)
 			{
 				// A tiling pattern also carries a recorded resource, so its contents are collected
