@@ -631,18 +631,19 @@ namespace Dalronia.Publisher.Rendering
 
 		public override void AddRoundedRectangle(double x, double y, double radiusX, double radiusY, double startAngle, double endAngle, bool clockwise)
 		{
+			// The end point is taken around the centre and passed through CurrentMatrix, like the
+			// start point.
+			double endX = x + radiusX * Math.Cos(endAngle);
+			double endY = y + radiusY * Math.Sin(endAngle);
+			CurrentMatrix.Transform(ref endX, ref endY);
 			radiusX *= CurrentMatrix.M11;
 			radiusY *= CurrentMatrix.M11;
 			CurrentMatrix.Transform(ref x, ref y);
 			AppendValues('M', ' ', x, ',', y, ' ');
-			// The end point comes from the radii and angles and is not passed through
-			// CurrentMatrix.
-			double endX = radiusX * Math.Cos(endAngle);
-			double endY = radiusY * Math.Sin(endAngle);
 			double sweep = endAngle - startAngle;
 			int sweepFlag = 0;
 			// A negative sweep sets the sweep flag, and a sweep over pi selects the large arc.
-			// From 0 to pi/2 both flags are 0 and the end is (0, radiusY).
+			// From 0 to pi/2 both flags are 0 and the end is (x, y + radiusY) before the matrix.
 			if (sweep < 0)
 			{
 				sweepFlag = 1;
