@@ -821,7 +821,7 @@ namespace Dalronia.Publisher.Import.Alt
                     {
                         // 3) If not, create new one, and register
                         {
-                            if (uri != null)
+                            if (fontData == null)
                             {
                                 font = Dalronia.Fonts.Font.Create(fontFile);
                                 fontAbsolutePathsLoaded.Add(font, uri);
