@@ -107,7 +107,8 @@ namespace Dalronia.Publisher.Rendering.Graphics {
 				GraphicsGroup inner = items[0] as GraphicsGroup;
 				if (!ReferenceEquals(inner, null) 
 						&& Brush2.IsNullOrEmpty(clip)
-						&& Brush2.IsNullOrEmpty(inner.clip)) {
+						&& Brush2.IsNullOrEmpty(inner.clip)
+						&& ReferenceEquals(mask, null)) {
 					// The outer transform is the left operand, so the inner matrix still applies
 					// first after the outer group goes away.
 					inner.transform = AffineMatrix.Multiply(transform, inner.transform);
