@@ -111,11 +111,12 @@ namespace Dalronia.Publisher.Graphics
 				// Проверяем вложенную группу с преобразованием
 				GraphicsGroup inner = this.items[ 0 ] as GraphicsGroup;
 				// A lone nested group is folded into its parent only when neither group has a clip
-				// region. This lets the inner group take over the outer transform and rule without
-				// changing what is drawn.
+				// region and the outer group has no mask. This lets the inner group take over the outer
+				// transform and rule without changing what is drawn.
 				if ( !ReferenceEquals( inner, null ) &&
 					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( this.region ) &&
-					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( inner.region ) )
+					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( inner.region ) &&
+					ReferenceEquals( this.context, null ) )
 				{
 					// The inner transform applies first, then the outer one: matrix products do not commute.
 					inner.transform = this.transform.Multiply( inner.transform );
@@ -177,7 +178,8 @@ namespace Dalronia.Publisher.Graphics
 				GraphicsGroup inner = this.items[ 0 ] as GraphicsGroup;
 				if ( !ReferenceEquals( inner, null ) &&
 					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( this.region ) &&
-					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( inner.region ) )
+					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( inner.region ) &&
+					ReferenceEquals( this.context, null ) )
 				{
 					inner.transform = this.transform.Multiply( inner.transform );
 					inner.clip = publishingContext.Selections.Combine( this.clip, inner.clip );
