@@ -265,7 +265,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 				point = pageTransform.Transform(gradient.UpperBound.X, gradient.UpperBound.Y);
 				writer.WriteAttributeString("Center", FormatPoint(point));
 
-				Double radius = gradient.UpperBound.R;
+				Double radius = gradient.UpperBound.R * Math.Sqrt(Math.Abs(pageTransform.M11 * pageTransform.M22 - pageTransform.M12 * pageTransform.M21));
 				writer.WriteAttributeString("RadiusX", Utils.FormatNumber(radius, precision));
 				writer.WriteAttributeString("RadiusY", Utils.FormatNumber(radius, precision));
 
