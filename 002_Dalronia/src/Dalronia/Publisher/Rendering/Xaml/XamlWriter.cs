@@ -297,8 +297,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 					break;
 			}
 
-			AffineMatrix matrix = pageTransform.Invert().Multiply(gradient.Transform).Multiply(pageTransform);
-			matrix = gradient.Transform;
+			AffineMatrix matrix = pageTransform.Multiply(gradient.Transform).Multiply(pageTransform.Invert());
 			writer.WriteAttributeString("Transform", FormatMatrix(matrix));
 			
 			if (gradient.HasSeparation)
