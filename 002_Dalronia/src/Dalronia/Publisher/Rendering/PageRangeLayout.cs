@@ -82,7 +82,7 @@ namespace Dalronia.Publisher.Rendering
 			{
 				get
 				{
-					if (currentPageNo < formCount)
+					if (currentPageNo >= 0 && currentPageNo < formCount)
 					{
 						return dests[currentPageNo];
 					}
