@@ -731,7 +731,7 @@ namespace Dalronia.Publisher
         {
             get
             {
-                if (currentPageNo < formCount)
+                if (currentPageNo >= 0 && currentPageNo < formCount)
                 {
                     return dests[currentPageNo];
                 }
