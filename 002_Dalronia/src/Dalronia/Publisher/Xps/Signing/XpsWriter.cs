@@ -312,6 +312,7 @@ namespace Dalronia.Publisher.Xps.Signing
                             if (advanceGroup > 1)
                             {
                                 si.AppendFormat("({0}:1)", advanceGroup);
+                                advanceGroup = 1;
                             }
 
                             si.Append(lastChar);
@@ -685,9 +686,9 @@ namespace Dalronia.Publisher.Xps.Signing
                 // A fully transparent fill keeps the link area clickable without drawing anything.
                 writer.WriteAttributeString("Fill", "#00000000");
 
-                matrix.Multiply(transform);
+                Matrix2 linkMatrix = matrix.Multiply(transform);
 
-                writer.WriteAttributeString("Data", FormatRectangle(matrix.Transform(element.Position.Bounds)));
+                writer.WriteAttributeString("Data", FormatRectangle(linkMatrix.Transform(element.Position.Bounds)));
 
                 // A FontResource anchor carries an external URI. Any other anchor is cast to
                 // ImageResource, so an anchor of a third type throws InvalidCastException.
@@ -708,7 +709,7 @@ namespace Dalronia.Publisher.Xps.Signing
                     {
                         writer.WriteAttributeString(
                             "FixedPage.NavigateUri",
-                            "../FixedDocument.fdoc#" + GetName(target.Element.Name));
+                            "../FixedDoc.fdoc#" + GetName(target.Element.Name));
                     }
                 }
 
