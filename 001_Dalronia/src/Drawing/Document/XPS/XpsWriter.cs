@@ -494,6 +494,7 @@ namespace Dalronia.Drawing.Document.XPS
 									// "(n:1)" maps n characters onto one glyph in the Indices
 									// cluster syntax.
 									indices.AppendFormat("({0}:1)", clusterCount);
+									clusterCount = 1;
 								}
 								indices.Append(lastGlyph);
 								// Extra spacing is written in hundredths of an em; word spacing is
