@@ -107,7 +107,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
     /// The first letter of this value is not a Latin 'c', so the name will not match a plain-ASCII
     /// "contentType" in comparisons or in lookups by readers.
     /// </summary>
-    public const string ContentType2 = "сontentType";
+    public const string ContentType2 = "contentType";
     public const string XmlData = "xmlData";
     public const string Compression = "compression";
     public const string BinaryData = "binaryData";
