@@ -102,7 +102,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
         /// The first letter of this value is not ASCII, so the string does not equal an ASCII
         /// "contentType" and must be kept unchanged to read saved data.
         /// </summary>
-        public const string ContentTypeAttrName = "сontentType";
+        public const string ContentTypeAttrName = "contentType";
         public const string XmlDataName = "xmlData";
         public const string Compression = "compression";
         public const string BinaryDataName = "binaryData";
