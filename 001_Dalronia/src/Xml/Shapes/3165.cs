@@ -83,8 +83,8 @@ namespace Dalronia.XML.Shapes
                 case 16:
                     return Round(Math.Sqrt(first.GetLength(unit, context)));
                 case 17:
-                    // Second and third are both scaled by 65536 and added to first.
-                    return first.GetLength(unit, context) + second.GetLength(unit, context) * 65536 + third.GetLength(unit, context) * 65536;
+                    // Second times 65536 is added to first and third times 65536 is subtracted.
+                    return first.GetLength(unit, context) + second.GetLength(unit, context) * 65536 - third.GetLength(unit, context) * 65536;
                 case 18:
                     // Computes the ellipse formula third * sqrt(1 - (first/second)^2). If |first|
                     // exceeds |second|, the square root is NaN, so the result is NaN.
