@@ -134,10 +134,10 @@ namespace Dalronia.Charting.Attributes
 							           second.GetLength(kind, evaluator, context))) + 0.5);
 				case 16:
 					return Round(Math.Sqrt(first.GetLength(kind, evaluator, context)));
-				// Second and third are scaled by 65536 and added to first, e.g. (10, 1, 2) ->
-				// 196618.
+				// Second times 65536 is added to first and third times 65536 is subtracted,
+				// e.g. (10, 1, 2) -> -65526.
 				case 17:
-					return first.GetLength(kind, evaluator, context) + second.GetLength(kind, evaluator, context)*65536.0 +
+					return first.GetLength(kind, evaluator, context) + second.GetLength(kind, evaluator, context)*65536.0 -
 					       third.GetLength(kind, evaluator, context)*65536.0;
 				// Computes third*sqrt(1-(first/second)^2), e.g. (3, 5, 10) -> 8. When |first| >
 				// |second| the result is NaN, and a zero second also gives NaN.
