@@ -206,9 +206,9 @@ namespace Dalronia.Layout.Attributes
 					// sumangle
 				case SumAngle:
 					{
-						// There is no rounding here. For example, 1, 2 and 3 give 1 + 131072 +
-						// 196608 = 327681.
-						return first.GetLength(x, doc, context) + second.GetLength(x, doc, context) * 65536 + third.GetLength(x, doc, context)*65536;
+						// There is no rounding here. For example, 1, 2 and 3 give 1 + 131072 -
+						// 196608 = -65535.
+						return first.GetLength(x, doc, context) + second.GetLength(x, doc, context) * 65536 - third.GetLength(x, doc, context)*65536;
 					}
 					// ellipse
 				case Ellipse:
