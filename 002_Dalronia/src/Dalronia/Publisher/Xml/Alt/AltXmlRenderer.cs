@@ -478,7 +478,7 @@ namespace Dalronia.Publisher.Xml.Alt
 
         public override void DrawEllipticArc(double x, double y, double radiusX, double radiusY, double startAngle, double endAngle, bool clockwise)
         {
-            n3525(new object[] { "EA", x, ',', y, ' ', radiusX, ',', radiusY, ' ', startAngle, ',', endAngle, ' ', (clockwise ? '1' : '0') });
+            n3525(new object[] { "EA ", x, ',', y, ' ', radiusX, ',', radiusY, ' ', startAngle, ',', endAngle, ' ', (clockwise ? '1' : '0'), ' ' });
         }
 
         protected override string FormatMatrix(double[] matrix)
