@@ -1019,9 +1019,10 @@ namespace Dalronia
         #region {== Local Extensions ==}
         public void DrawLine(Vector from, Vector to, double width)
         {
-            // A NaN end point means a single point rather than a segment: the box grows by a
-            // square of side width centred on from, so width 2 at (5,5) covers (4,4) to (6,6).
-            if (to.HasNaN())
+            // A NaN end point, or one equal to from, means a single point rather than a segment:
+            // the box grows by a square of side width centred on from, so width 2 at (5,5) covers
+            // (4,4) to (6,6).
+            if (to.HasNaN() || (to.X == from.X && to.Y == from.Y))
             {
                 Include(new Vector(from.X + width/2, from.Y + width/2));
                 Include(new Vector(from.X - width/2, from.Y - width/2));
