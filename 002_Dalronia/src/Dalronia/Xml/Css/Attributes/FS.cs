@@ -192,7 +192,7 @@ namespace Dalronia.Xml.Css.Attributes
 				{
 					if (!context.SkipWhitespace(ref position))
 					{
-						element.Attributes[this] = rawValue;
+						element.Attributes[this] = list;
 						return;
 					}
 					ReportInvalidValue(context, element, lineInfo, errorHandler);
