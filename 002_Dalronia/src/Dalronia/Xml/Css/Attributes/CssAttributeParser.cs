@@ -392,7 +392,7 @@ namespace Dalronia.Xml.Css.Attributes
                         index = start;
                         return null;
                     }
-                    break;
+                    goto default;
 
                 // Plain text ends at the first end character when endChars is given, else at white
                 // space when readSpaces is true, else at the end of the text.
