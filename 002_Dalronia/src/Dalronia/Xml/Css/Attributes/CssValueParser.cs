@@ -312,7 +312,7 @@ namespace Dalronia.Xml.Css.Attributes
 						position = valueStart;
 						return null;
 					}
-					break;
+					goto default;
 				default:
 
 					// Without stop characters an unquoted raw value runs to the next whitespace.
