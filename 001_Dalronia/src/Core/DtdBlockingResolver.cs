@@ -49,6 +49,13 @@ namespace Dalronia.Core
 		#region Resolver
 		public override Object GetEntity(Uri absoluteUri, String role, Type type)
 		{
+            Object allowed;
+            lock (allowedUris)
+                allowed = allowedUris[absoluteUri.AbsoluteUri] ?? allowedUris[absoluteUri.OriginalString];
+            if (allowed is Uri)
+                return innerResolver.GetEntity((Uri)allowed, role, type);
+            if (allowed != null)
+                return innerResolver.GetEntity(absoluteUri, role, type);
             if (absoluteUri.AbsoluteUri.CompareTo("http://www.w3.org/TR/SVG/DTD/svg10.dtd") == 0
                     || absoluteUri.AbsoluteUri.CompareTo("http://www.w3.org/TR/2001/REC-SVG-20010904/DTD/svg10.dtd") == 0
                     || absoluteUri.AbsoluteUri.CompareTo("http://www.w3.org/Graphics/SVG/1.1/DTD/svg11-tiny.dtd") == 0
