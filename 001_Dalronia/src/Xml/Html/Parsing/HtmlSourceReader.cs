@@ -21,6 +21,7 @@ namespace Dalronia.Xml.Html.Parsing
 
         private char[] charBuffer;
         private int headerPosition;
+        private bool pending;
         #endregion
 
         public HtmlSourceReader(Stream stream)
@@ -59,6 +60,11 @@ namespace Dalronia.Xml.Html.Parsing
 
         public char ReadChar()
         {
+            if (pending)
+            {
+                pending = false;
+                return charBuffer[1];
+            }
             int count = 0;
             // A decoder can take several bytes before producing a character, so bytes are fed one
             // at a time until a character comes out.
@@ -76,8 +82,6 @@ namespace Dalronia.Xml.Html.Parsing
                         return '\0';
                     }
                     byteBuffer[0] = (byte)value;
-                    // Only charBuffer[0] is kept, so a byte that completes a surrogate pair keeps
-                    // only its first char.
                     count = decoder.GetChars(byteBuffer, 0, 1, charBuffer, 0);
                 }
                 else
@@ -86,6 +90,7 @@ namespace Dalronia.Xml.Html.Parsing
                     headerPosition++;
                 }
             }
+            pending = count > 1;
             return charBuffer[0];
         }
 
