@@ -1893,6 +1893,8 @@ namespace Dalronia.Xml.Dom
 		char m_cCh;
 		bool m_cCh_isCharRef;
 		StringBuilder m_sbEntity;
+		char m_cKeptA;
+		bool m_bKeptA;
 
 		/// <summary>
 		/// Reads one character and keeps the line and column up to date. A '\n' starts a new line
@@ -1900,10 +1902,12 @@ namespace Dalronia.Xml.Dom
 		/// '&amp;' is resolved into m_cCh. A NUL character marks the end of the stream.
 		/// </summary>
 		private FuncA ReadChar(bool entityIncluded) {
-			m_cCh = m_HtmlStreamParserHandle.ReadChar();
+			m_cCh = m_bKeptA ? m_cKeptA : m_HtmlStreamParserHandle.ReadChar();
 			m_cCh_isCharRef = false;
 
-			if(m_cCh != '\n')
+			if(m_bKeptA)
+				m_bKeptA = false;
+			else if(m_cCh != '\n')
 				m_iCol++;
 			else {
 				m_iCol = 1;
@@ -1923,7 +1927,8 @@ namespace Dalronia.Xml.Dom
 		/// <summary>
 		/// Resolves the reference after '&amp;'. On success m_cCh holds the decoded character. On
 		/// failure m_cCh is NUL and m_sbEntity holds the characters consumed, so callers can write
-		/// back "&amp;" followed by that text.
+		/// back "&amp;" followed by that text. A named reference that ends on a character other
+		/// than ';' leaves that character to the next ReadChar.
 		/// </summary>
 		private bool getEntityA() {
 			m_sbEntity.Remove(0, m_sbEntity.Length);
@@ -2052,7 +2057,12 @@ namespace Dalronia.Xml.Dom
 					return true;
 				}
 			}
-			m_sbEntity.Append(m_cCh);
+			if(m_cCh == ';') {
+				m_sbEntity.Append(m_cCh);
+			} else {
+				m_cKeptA = m_cCh;
+				m_bKeptA = true;
+			}
 			m_cCh = '\0';
 			return false;
 		}
