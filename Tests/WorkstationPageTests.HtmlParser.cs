@@ -4,7 +4,7 @@ using Xunit;
 namespace Dalronia.Tests
 {
     // The HTML reader on input that office tools and editors write: characters beyond the basic plane, undeclared
-    // prefixes, an unknown meta charset and a bare ampersand at the start of a text.
+    // prefixes, an unknown meta charset and a bare ampersand at the start of a text or right before a tag.
     public partial class WorkstationPageTests
     {
         private static string HtmlPage(string head, string body)
@@ -41,6 +41,15 @@ namespace Dalronia.Tests
         {
             string html = HtmlPage("", "<p>&foo bar</p>");
             Assert.Contains("<text transform=\"1 0 0 1 6 826.60754\" unicodes=\"&amp;foobar\"", html);
+        }
+
+        [Fact]
+        public void HtmlAmpersandThatIsNoEntityRightBeforeATagLeavesTheTagMarkup()
+        {
+            string html = HtmlPage("", "<p>x &foo<b>bold</b> y</p>");
+            Assert.Contains("unicodes=\"x&amp;foo\"", html);
+            Assert.Contains("<text transform=\"1 0 0 1 38.65137 826.60754\" unicodes=\"bold\"", html);
+            Assert.DoesNotContain("&lt;b&gt;", html);
         }
     }
 }
