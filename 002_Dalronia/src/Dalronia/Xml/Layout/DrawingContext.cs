@@ -389,11 +389,11 @@ namespace Dalronia.Xml.Layout {
                     log.Warning(Publisher.Events.LogLevel.Warning, string.Format("Can not open image file {0} - Invalid or Unsupported image format.", href), frame.node);
                     pageSet = canvas.Context.Resources.LoadPageSet(null, log, null);
                 }
-
-                // Locked content is not drawn unless the settings allow it.
-                if (pageSet.IsLocked && !svgSettings.RenderLockedContent)
-                    return;
             }
+
+            // Locked content is not drawn unless the settings allow it.
+            if (pageSet.IsLocked && !svgSettings.RenderLockedContent)
+                return;
             
             double x = this.ResolveHorizontal(this[attributeNames.X]);
             double y = this.ResolveVertical(this[attributeNames.Y]);
@@ -862,8 +862,8 @@ namespace Dalronia.Xml.Layout {
             foreach(var entry in stops)
                 function.AddStop(entry.Key, entry.Value[0], entry.Value[entry.Value.Count - 1]);
             
-            ColorValue2 gradient = new ColorValue2(function, this.GetNumber(opacityKey, 1.0));
             this.End(element);
+            ColorValue2 gradient = new ColorValue2(function, this.GetNumber(opacityKey, 1.0));
             
             return gradient.CreateColor(this.canvas.State.Ctm.Transform(this.transform.TransformRect(this.frame.bounds)) , IdentityColor);
         }
