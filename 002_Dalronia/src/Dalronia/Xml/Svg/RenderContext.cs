@@ -374,10 +374,10 @@ namespace Dalronia.Xml.Svg
                     log.Warning(ElementEventKind.ImageNotFound, string.Format("Can not open image file {0} - Invalid or Unsupported image format.", path), state.Element);
                     image = target.Host.Resources.GetOrAppend(null, log, null);
                 }
-                if (image.IsCompact && !options.PrintNotFound)
-                {
-                    return;
-                }
+            }
+            if (image.IsCompact && !options.PrintNotFound)
+            {
+                return;
             }
             double x = GetAbsoluteLength(this[names.X]);
             double y = GetAbsoluteLength(this[names.Y]);
