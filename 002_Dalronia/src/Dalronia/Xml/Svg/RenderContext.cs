@@ -850,8 +850,8 @@ namespace Dalronia.Xml.Svg
             {
                 brush.AddStop(stop.Key, stop.Value[0], stop.Value[stop.Value.Count - 1]);
             }
-            var gradient = new ColorGradient(brush, GetNumber(opacityKey, 1d));
             End(element);
+            var gradient = new ColorGradient(brush, GetNumber(opacityKey, 1d));
             return gradient.Apply(target.State.StartArrow2.Transform((IRectangleGeometry)viewport.TransformPoint(state.Bounds)), new ColorGradient.ColorMapper(IdentityColor));
         }
 
