@@ -500,7 +500,7 @@ namespace Dalronia.Xml.Formatting
 			TagMap<Tag, ReferenceList<ContentPage.Reference>> references = new TagMap<Tag, ReferenceList<ContentPage.Reference>>();
 			foreach (Page2 page in document.SourceInfo.StyleSheet.Pages)
 			{
-				if (page.Name != null)
+				if (page.Name != null && !references.ContainsKey(page.Name))
 				{
 					ContentPage.Reference reference = CreatePageReference(pageArea, margins, sources, markers);
 					references.Add(page.Name, new ReferenceList<ContentPage.Reference>(0, reference));
