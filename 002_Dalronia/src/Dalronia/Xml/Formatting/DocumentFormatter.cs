@@ -842,7 +842,7 @@ namespace Dalronia.Xml.Formatting
 				bookmark != null)
 			{
 				HtmlNode img = new ElementNode2(Context2.AnchorDefinition, element.SourceNode, element.SourceNode.SourceInfo);
-				if (element.Attributes.Get(3124).Type == 1)
+				if (element.Attributes.Get(3124) != null && element.Attributes.Get(3124).Type == 1)
 					img.Flags = 4096;
 				List<ContentElement> children = new List<ContentElement>(1);
 				ContentElement container = new ContentElement(img, this, element, children, ContentKind.Group, ContentState.Closed);
