@@ -924,7 +924,7 @@ namespace Dalronia.Xml.Css.Attributes
 			// climbs through Parent, not InheritanceParent.
 			while (true)
 			{
-				if (value == null)
+				if (value == null && element.Attributes != null)
 					value = element.Attributes.Get(this);
 
 				if (value != null)
