@@ -741,6 +741,7 @@ namespace Dalronia.Xml.Svg.Elements
             context.Begin(this);
             if (StartCursor == null || EndCursor == null)
             {
+                context.End(this);
                 return;
             }
 
