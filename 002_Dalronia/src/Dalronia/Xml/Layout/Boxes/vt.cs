@@ -214,9 +214,10 @@ namespace Dalronia.Xml.Layout.Boxes
          p.MoveTo(tl);
          // Goes back by new_height / 4 from the content, down to the bottom margin, then up to the
          // top-left of the content and along the bar.
-         p.LineTo(tl.X + _flows[0].location.X - margin.Sum(Edge.Top) / _pinHorizontal, tl.Y);
-         p.LineTo(tl.X + _flows[0].location.X - margin.Sum(Edge.Top) / _pinHorizontal, tl.Y - margin[Edge.Bottom]);
-         p.LineTo(tl.X + _flows[0].location.X, tl.Y + margin[Edge.Top]);
+         double rx = _flows.Count > 0 ? _flows[0].location.X : margin.Sum(Edge.Right);
+         p.LineTo(tl.X + rx - margin.Sum(Edge.Top) / _pinHorizontal, tl.Y);
+         p.LineTo(tl.X + rx - margin.Sum(Edge.Top) / _pinHorizontal, tl.Y - margin[Edge.Bottom]);
+         p.LineTo(tl.X + rx, tl.Y + margin[Edge.Top]);
          p.LineTo(tl.X + margin.Sum(Edge.Right), tl.Y + margin[Edge.Top]);
 
          p.Stroke(Dalronia.Drawing.Canvas.Black);
@@ -274,7 +275,7 @@ namespace Dalronia.Xml.Layout.Boxes
          margin = new Extent(0, central_area, right, up_area);
 
          // The first flow starts after the hook, less any left-edge gap between it and this box.
-         double x = new_height / _pinHorizontal + (_flows[0].margin[Edge.Left] - margin[Edge.Left]);
+         double x = new_height / _pinHorizontal + ((c > 0 ? _flows[0].margin[Edge.Left] : 0d) - margin[Edge.Left]);
          for (i = 0; i < c; i++)
          {
             _flows[i].location[Edge.Bottom] = margin[Edge.Bottom] - new_height / 2;
