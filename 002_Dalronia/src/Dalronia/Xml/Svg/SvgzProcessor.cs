@@ -58,7 +58,7 @@ namespace Dalronia.Xml.Svg
 			{
 				stream = Decompress(source.GetStream());
 				// The "+z" suffix keeps the unpacked source's key apart from the compressed one.
-				dataSource = DataSource.Create(stream, source.Location, "image/xml+svg", source.Parent, source.Id + "+z", true, source.Cache);
+				dataSource = DataSource.Create(stream, source.Location, "image/svg+xml", source.Parent, source.Id + "+z", true, source.Cache);
 				dataSource.Extension = ".svg";
 				return context.Factory.Resources.Append(dataSource, context, log, bounds);
 			}
