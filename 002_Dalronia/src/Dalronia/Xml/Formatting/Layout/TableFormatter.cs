@@ -1458,7 +1458,13 @@ namespace Dalronia.Xml.Formatting.Layout
                     // taken back off its end. This keeps the list at the same length as before the
                     // call.
                     case 135:/* caption */
+                        int captionStart = builtNodes.Count;
                         BuildNodes(child, table, builtNodes, false);
+                        // A caption that builds no element, such as a hidden one, is left out.
+                        if (builtNodes.Count == captionStart)
+                        {
+                            break;
+                        }
                         content.Caption = builtNodes[builtNodes.Count - 1];
                         builtNodes.RemoveAt(builtNodes.Count - 1);
                         // The table's top margin stands above its caption.
