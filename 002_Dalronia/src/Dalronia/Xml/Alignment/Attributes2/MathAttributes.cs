@@ -589,12 +589,12 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	{
 		public const int Prefix = 1;
 		public const int Infix = 2;
-		public const int Postfix = 2;
+		public const int Postfix = 3;
 
 		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "prefix",
 			2, "infix",
-			2, "postfix");
+			3, "postfix");
 
 		public OperatorFormAttribute() {}
 
