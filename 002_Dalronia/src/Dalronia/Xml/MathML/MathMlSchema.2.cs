@@ -908,6 +908,7 @@ namespace Dalronia.Xml.MathMl
             Median.SetAttributes(new object[] { linkWithIdsAttrs1, DefinitionUrlAttribute, EncodingAttribute });
             MError.SetAttributes(linkWithIdsAttrs1);
             MFenced.SetAttributes(new object[] { linkWithIdsAttrs1, OpenAttribute, CloseAttribute, SeparatorsAttribute });
+            MFrac.SetAttributes(new object[] { linkWithIdsAttrs1, LineThicknessAttribute, NumAlignAttribute, DenomAlignAttribute, BevelledAttribute });
             MGlyph.SetAttributes(new AttributeKey[] { AltAttribute, FontFamilyAttribute, IndexAttribute });
             Mi.SetAttributes(new object[] { linkWithIdsAttrs1, glitterLocatorsAttrs1 });
             Min.SetAttributes(new object[] { linkWithIdsAttrs1, DefinitionUrlAttribute, EncodingAttribute });
@@ -926,6 +927,7 @@ namespace Dalronia.Xml.MathMl
             Ms.SetAttributes(new object[] { linkWithIdsAttrs1, glitterLocatorsAttrs1, LQuoteAttribute, RQuoteAttribute });
             MSpace.SetAttributes(new object[] { sizeAttrs, LineBreakAttribute, linkWithIdsAttrs1 });
             MSqrt.SetAttributes(linkWithIdsAttrs1);
+            MStyle.SetAttributes(new object[] { linkWithIdsAttrs1, ScriptLevelAttribute, DisplayStyleAttribute, ScriptSizeMultiplierAttribute, ScriptMinSizeAttribute, VeryVeryThinMathSpaceAttribute, VeryThinMathSpaceAttribute, ThinMathSpaceAttribute, MediumMathSpaceAttribute, ThickMathSpaceAttribute, VeryThickMathSpaceAttribute, VeryVeryThickMathSpaceAttribute });
             MSub.SetAttributes(new object[] { linkWithIdsAttrs1, SubscriptShiftAttribute });
             MSubSup.SetAttributes(new object[] { linkWithIdsAttrs1, SubscriptShiftAttribute, SuperscriptShiftAttribute });
             MSup.SetAttributes(new object[] { linkWithIdsAttrs1, SuperscriptShiftAttribute });
