@@ -168,8 +168,11 @@ namespace Dalronia.Text {
                 }
             }
             // This skips the byte that ended the record, which is the carriage return or whatever
-            // followed the fields.
+            // followed the fields, and a line feed after it.
             this.Position = (this.Position + 1);
+            if ((this.EOF == false) && (this.Current == 10)) {
+                this.Position = (this.Position + 1);
+            }
         }
     }
     
