@@ -269,6 +269,9 @@ namespace Dalronia.Text {
             byte CharSet = 1;
             while(!streamReader.EndOfStream) {
                 string line = streamReader.ReadLine();
+                if (line.Length == 0 || Utils.HexDigitValue(line[0]) < 0) {
+                    continue;
+                }
                 // index is the number of hex digits before "..". The end code is assumed to have
                 // the same digit count as the start code.
                 int index = line.IndexOf('.');
