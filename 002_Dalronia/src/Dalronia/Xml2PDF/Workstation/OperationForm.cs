@@ -130,6 +130,7 @@ namespace Dalronia.Xml2PDF.Workstation
                 // On completion an expanded form stays open to show the messages; a collapsed one
                 // closes by itself.
                 timer.Stop();
+                UpdateStatus();
 				if (detailsVisible)
 				{
 					bCancel.Text = "Close";
