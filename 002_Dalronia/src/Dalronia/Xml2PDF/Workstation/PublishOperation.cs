@@ -202,6 +202,9 @@ namespace Dalronia.Xml2PDF.Workstation {
             // worker stops.
             aborted = true;
             workerThread.Abort();
+            if (workerThread.IsAlive) {
+                workerThread.Join();
+            }
             publication.Close();
             // After Abort the Engine property returns null.
             publication = null;
