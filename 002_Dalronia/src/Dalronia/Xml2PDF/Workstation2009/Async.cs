@@ -214,6 +214,10 @@ namespace Dalronia.Xml2PDF.Workstation2009
         {
             Aborted = true;
             engineThread.Abort();
+            if (engineThread.IsAlive)
+            {
+                engineThread.Join();
+            }
             document.Close();
             document = null;
 
