@@ -6,7 +6,7 @@ namespace Dalronia.Text
 {
   /// <summary>
   /// The TextBuffer layout's steps (TextLayout.ApplyOptions: Classify, ApplyRules, ResolveLevels, Reorder), the twins of the
-  /// TextLine steps TextLayoutBuilder.ApplyBidiLayout runs (MarkPairBreaks, ApplyBreakOverrides, HyphenateWord and the
+  /// TextLine steps TextLayoutBuilder.ApplyBidiLayout runs (MarkRuleBreaks, ApplyBreakOverrides, HyphenateWord and the
   /// mirroring of SetLevel). Each runs the same tables and passes over a line made of the buffer's characters and writes the
   /// results back into the elements. The element's flags keep the line's break states on the same bits: ForcedBreak 8 =
   /// MandatoryBreak, BreakAllowed 16 = BreakOpportunity, NoBreak 32, SoftHyphen 64 = HyphenBreak (FixedBreak).
@@ -37,15 +37,15 @@ namespace Dalronia.Text
     }
 
     /// <summary>
-    /// Marks the elements that start a cluster (WordStart), as MarkPairBreaks does for the runs of a line.
+    /// Marks the elements that start a word (WordStart): the runs MarkRuleBreaks gives a word boundary.
     /// </summary>
     public static void Classify(GrowableList<TextBuffer.TextElement> elements)
     {
       if (elements.Count == 0) return;
       TextLine line = CreateLine(elements);
-      MarkPairBreaks(line.Runs);
+      MarkRuleBreaks(line.Runs);
       for (int i = 0; i < elements.Count; i++)
-        if ((line.Runs.Items[i].BreakFlags & TextOptions.WordStart) != 0)
+        if ((line.Runs.Items[i].BreakFlags & TextOptions.WordBoundary) != 0)
           elements.Items[i].Flags |= TextFlags.WordStart;
     }
 
