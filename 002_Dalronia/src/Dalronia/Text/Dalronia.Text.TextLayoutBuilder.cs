@@ -422,6 +422,7 @@ namespace Dalronia.Text
 
 		internal void ApplyCategoryOffsets()
 		{
+			Unicode.MarkBreakOpportunities(Infos);
 			for(int i = 0; i < Infos.Count; i++)
 			{
 				if ((Infos.Items[i].Flags & (TextOptions.Break | TextOptions.Hidden)) == 0)
@@ -437,7 +438,7 @@ namespace Dalronia.Text
 							Infos.Items[i].CodePoint += Infos.Items[i].Category.lowerDelta;
 							break;
 						case TextDecoration.Capitalize:
-							if ((Infos.Items[i].Flags & TextOptions.WordStart) != 0)
+							if ((Infos.Items[i].Flags & TextOptions.WordBoundary) != 0)
 							{
 								Infos.Items[i].CodePoint += Infos.Items[i].Category.titleDelta;
 							}
