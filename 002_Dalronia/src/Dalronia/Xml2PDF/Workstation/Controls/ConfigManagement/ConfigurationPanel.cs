@@ -112,6 +112,7 @@ namespace Dalronia.Xml2PDF.Workstation.Controls.ConfigManagement
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
                 }
                 comboBoxConfig.FocusStyle.Text = usedFileName;
                 propertyGridConfiguration.SelectedObject = this.selectedConfig.Value;
