@@ -800,11 +800,11 @@ namespace Dalronia.Xml2PDF.Workstation.Controls
 
             if (dragToItem != null)
             {
-                // Only the last row is split. A drop in its lower third means append after it
-                // (index Count), and anywhere above that means insert before it.
+                // Only the last row is split. For files from outside the list, a drop in its lower
+                // third means append after it (index Count), and anywhere else means insert before it.
                 if (dragToItem.Index == listViewMergeList.Items.Count - 1)
                 {
-                    if (clientMousePos.Y > dragToItem.Bounds.Height * 2 / 3 + dragToItem.Bounds.Top)
+                    if (m_insertBefore && clientMousePos.Y > dragToItem.Bounds.Height * 2 / 3 + dragToItem.Bounds.Top)
                     {
                         m_insertionIndex = listViewMergeList.Items.Count;
 
