@@ -86,6 +86,7 @@ namespace Dalronia.Xml2PDF.Workstation
             // Capture the toolbox height before the first toggle, because collapsing resizes the
             // group box and ToggleExpanded needs the expanded height to add back later.
             toolboxHeight = groupBoxToolBox.Height;
+            bool panelCollapsed = AppSettings.Default.PanelCollapsed;
             splitContainerMainSplit.SplitterDistance = pControl.Height;
             // The designer leaves Panel2 expanded, so this toggle collapses it without changing
             // the size limits.
@@ -96,7 +97,7 @@ namespace Dalronia.Xml2PDF.Workstation
             MaximumSize = new Size(int.MaxValue, MinimumSize.Height);
             // Passing true here raises the size limits by the configuration panel's minimum
             // height, matching what a user click on expand does.
-            if (!AppSettings.Default.PanelCollapsed)
+            if (!panelCollapsed)
                 ToggleExpanded(true);
         }
 
@@ -467,6 +468,8 @@ namespace Dalronia.Xml2PDF.Workstation
                 // This overload formats without a target path. The result is tracked under an
                 // empty name and used only for the preview.
                 PublishOperation fpd = Format(OutputFormat.PDF, (ApplicationConfig)configurationPanel.GetConfigurationObject(ConfigScope.ApplicationConfig));
+                if (fpd == null)
+                    return;
                 DocumentTracker.TrackedDocument descriptor = new DocumentTracker.TrackedDocument(string.Empty, fpd.Engine, OutputFormat.PDF, fpd.Log, ReportService.Document, ReportService.TemplatePath, ReportService.StylePath, fpd.Elapsed);
                 DocumentTracker.Track(descriptor);
                 // The new descriptor is counted as referenced right after tracking, the same as in
@@ -535,6 +538,8 @@ namespace Dalronia.Xml2PDF.Workstation
             if (result.DialogResult != DialogResult.OK)
                 return;
             PublishOperation fpd = Format(result.FileName, SettingsHelper.PDFMode ? OutputFormat.PDF : result.FileFormat, (ApplicationConfig)configurationPanel.GetConfigurationObject(ConfigScope.ApplicationConfig));
+            if (fpd == null)
+                return;
             DocumentTracker.TrackedDocument descriptor = new DocumentTracker.TrackedDocument(result.FileName, fpd.Engine, result.FileFormat, fpd.Log, ReportService.Document, ReportService.TemplatePath, ReportService.StylePath, fpd.Elapsed);
             DocumentTracker.Track(descriptor);
             descriptor.RefCount++;
