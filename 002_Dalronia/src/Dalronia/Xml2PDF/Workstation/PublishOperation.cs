@@ -120,12 +120,13 @@ namespace Dalronia.Xml2PDF.Workstation {
                 // For example, the third of four sources starts at 2/4 = 0.5.
                 baseProgress = (double) offset/items.Count;
                 try {
-                    // A failing source is skipped and the next one is still appended.
+                    // A failing source is logged and skipped, and the next one is still appended.
                     using (ApSource ds = CreateDocument(dt)) {
                         publication.Append(ds, operationLog, 0.7);
                     }
                 }
-                catch (Exception) {
+                catch (Exception ex) {
+                    operationLog.LogException(ex, 1);
                 }
             }
             {
@@ -146,7 +147,8 @@ namespace Dalronia.Xml2PDF.Workstation {
                     else
                         publication.SaveAs(format, outputPath, operationLog, 0.3);
                 }
-                catch (Exception) {
+                catch (Exception ex) {
+                    operationLog.LogException(ex, 1);
                 }
             }
         }
