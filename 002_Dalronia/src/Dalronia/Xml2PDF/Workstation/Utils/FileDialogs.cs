@@ -580,13 +580,13 @@ namespace Dalronia.Xml2PDF.Workstation.Utils
                                 ".bak" : "." + string.Format("{0:yyyy}{0:MM}{0:dd}-{0:HH}{0:mm}{0:ss}",
                                 DateTime.Now) + ".bak";
 
-                            // File.Copy does not overwrite an existing backup, so a second plain
-                            // ".bak" backup fails. The empty catch ignores this and any other copy
-                            // error, and the save goes ahead.
-                            File.Copy(saveFileDialog.FileName, saveFileDialog.FileName + extPostfix);
+                            // An existing backup of the same name is replaced. If the copy fails,
+                            // the result becomes Cancel so the file is not overwritten unbacked.
+                            File.Copy(saveFileDialog.FileName, saveFileDialog.FileName + extPostfix, true);
                         }
                         catch 
                         {
+                            result = DialogResult.Cancel;
                         }
                     }
                 }
@@ -614,9 +614,9 @@ namespace Dalronia.Xml2PDF.Workstation.Utils
             }
             else
             {
-                // In PDF mode the output is always PDF, whatever filter was picked. Otherwise an
-                // index outside the list gives null and leaves ext empty.
-                outputType = SettingsHelper.PDFMode ? Dalronia.Publisher.OutputFormat.PDF : FileFilters.FormatByIndex(saveFileDialog.FilterIndex);
+                // In PDF mode, or for FormattedOutput, the output is always PDF, whatever filter
+                // was picked. Otherwise an index outside the list gives null and leaves ext empty.
+                outputType = (SettingsHelper.PDFMode || mode == SavePurpose.FormattedOutput) ? Dalronia.Publisher.OutputFormat.PDF : FileFilters.FormatByIndex(saveFileDialog.FilterIndex);
                 if (outputType != null)
                 {
                     ext = FileFilters.GetFormatExtension((Dalronia.Publisher.OutputFormat)outputType).ToLower();
