@@ -106,7 +106,7 @@ namespace Dalronia.Xml2PDF.Workstation2009
 
         /// <summary>
         /// Each source is appended in list order; a source that throws is skipped and the rest
-        /// still run, so the result may lack pages without any error being reported.
+        /// still run, so the result may lack pages; the error is written to the profile.
         /// </summary>
         private void Proc()
         {
@@ -127,8 +127,9 @@ namespace Dalronia.Xml2PDF.Workstation2009
                         document.Append(source, Profile, 0.7);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Profile.WriteError(ex, 1);
                 }
             }
 
@@ -158,8 +159,9 @@ namespace Dalronia.Xml2PDF.Workstation2009
                     document.Export(outputFormat, APOutputName, Profile, 0.3);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Profile.WriteError(ex, 1);
             }
         }
 
