@@ -149,8 +149,8 @@ namespace Dalronia.Xml2PDF.Workstation2009.Controls.ConfigManagement
             if (!System.IO.File.Exists(fileName))
                 return;
 
-            // On a load error the message is shown, but the combo box and grid still switch to the
-            // chosen file name.
+            // On a load error the message is shown, and the combo box and grid keep the current
+            // file name.
             try
             {
                 currentProvider.Load(fileName);
@@ -160,6 +160,7 @@ namespace Dalronia.Xml2PDF.Workstation2009.Controls.ConfigManagement
                 System.Windows.Forms.MessageBox.Show(ex.Message, "Error",
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Error);
+                return;
             }
 
             comboBoxConfig.Profile.Text = fileName;
