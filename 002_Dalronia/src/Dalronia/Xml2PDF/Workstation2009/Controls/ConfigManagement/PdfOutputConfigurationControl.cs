@@ -59,10 +59,11 @@ namespace Dalronia.Xml2PDF.Workstation2009.Controls.ConfigManagement
 
         public override void LoadFromSettings()
         {
-            // The flag is raised only around the encoding assignment, so loading it does not write
-            // back to settings or raise a change.
+            // The flag is raised only around the encoding and bookmarks assignments, so loading them
+            // does not write back to settings or raise a change.
             this.isPageDataLoading = true;
             checkBoxEncoding.Checked = this.settings.PdfOutputConfiguration.UseEncoding;
+            checkBoxUseBookmarks.Checked = this.settings.PdfOutputConfiguration.UseBookmarks;
             this.isPageDataLoading = false;
             // Type1 font options are loaded only in PDF mode. Outside it they are forced off and
             // disabled, and the stored font flags are left as they are.
