@@ -227,7 +227,7 @@ namespace Dalronia.Xml2PDF.Workstation2009.Controls {
             } else {
                 // During an inner drag, hovering over a selected item hides the mark, because
                 // dropping an item onto itself does nothing.
-                if (listViewMergeList.Items[this.destinationIndex].Selected) {
+                if (this.destinationIndex < 0 || this.destinationIndex >= listViewMergeList.Items.Count || listViewMergeList.Items[this.destinationIndex].Selected) {
                     pictureBoxInsertionMark.Visible = false;
                     return;
                 }
@@ -467,10 +467,10 @@ namespace Dalronia.Xml2PDF.Workstation2009.Controls {
             Point localPoint = listViewMergeList.PointToClient(new Point(e.X, e.Y));
             ListViewItem overloadedItem = listViewMergeList.GetItemAt(localPoint.X, localPoint.Y);
             if (overloadedItem != null) {
-                // Only the last row has a lower band. A pointer in the bottom third of that row
-                // targets Count, which means appending after the last item.
+                // Only the last row has a lower band. For files from outside the list, a pointer in
+                // the bottom third of that row targets Count, which means appending after the last item.
                 if (overloadedItem.Index == listViewMergeList.Items.Count - 1) {
-                    if (localPoint.Y > overloadedItem.Bounds.Height * 2 / 3 + overloadedItem.Bounds.Top) {
+                    if (insertBefore && localPoint.Y > overloadedItem.Bounds.Height * 2 / 3 + overloadedItem.Bounds.Top) {
                         destinationIndex = listViewMergeList.Items.Count;
                     } else destinationIndex = overloadedItem.Index;
                 } else {
