@@ -590,6 +590,8 @@ namespace Dalronia.Xml2PDF.Workstation2009
 				|| (File.Exists(FormattingHistory.Current.DocumentPath) && FormattingHistory.Current.DocumentTimestamp != File.GetLastWriteTime(DocumentMerger.Document)))
 			{
 				PublishJob f_Result = Format(OutputFormat.PDF, (ApplicationConfig)ConfigurationButtonControl.GetConfigObject(ConfigKey.ApplicationConfig));
+				if (f_Result == null)
+					return;
 				FormattingHistory.Entry f_State = new FormattingHistory.Entry(string.Empty, f_Result.Output, OutputFormat.PDF, f_Result.Log, DocumentMerger.Document, DocumentMerger.Stylesheet, DocumentMerger.Background, f_Result.Elapsed);
 				FormattingHistory.SetCurrent(f_State);
 				f_State.ViewCount++;
@@ -599,7 +601,7 @@ namespace Dalronia.Xml2PDF.Workstation2009
 			{
 				// The preview window can be closed and disposed by the user, so it is recreated on
 				// demand.
-				if (PreviewForm.Disposed)
+				if (PreviewForm.IsDisposed)
                     PreviewForm = new ReportPreviewForm(this.ProductName);
 
 				string f_DocFileName = Path.GetFileNameWithoutExtension(FormattingHistory.Current.DocumentPath) + "." + APEngine.GetFormatName(OutputFormat.PDF);
@@ -657,6 +659,8 @@ namespace Dalronia.Xml2PDF.Workstation2009
 			// In PDF mode the output type is forced to PDF, but the history entry records the
 			// dialog's file type.
 			PublishJob f_Result = Format(f_SaveFile.FileName, AppSettings.PDFMode ? OutputFormat.PDF : f_SaveFile.FileType, (ApplicationConfig)ConfigurationButtonControl.GetConfigObject(ConfigKey.ApplicationConfig));
+			if (f_Result == null)
+				return;
 
 			FormattingHistory.Entry f_State = new FormattingHistory.Entry(f_SaveFile.FileName, f_Result.Output, f_SaveFile.FileType, f_Result.Log, DocumentMerger.Document, DocumentMerger.Stylesheet, DocumentMerger.Background, f_Result.Elapsed);
 
@@ -970,8 +974,8 @@ namespace Dalronia.Xml2PDF.Workstation2009
 		}
 
 		/// <summary>
-		/// Only IOException is caught and handed to the log, with a null result. Callers then
-		/// dereference that null result, so other exceptions propagate.
+		/// Only IOException is caught and handed to the log, with a null result. Callers stop on
+		/// that null result. Other exceptions propagate.
 		/// </summary>
 		private PublishJob Format(string FilePath, OutputFormat FileType, ApplicationConfig f_Configuration)
 		{
