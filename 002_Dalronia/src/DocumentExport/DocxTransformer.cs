@@ -125,6 +125,7 @@ namespace DocumentExport
                         node.Children.Remove(innerDiv);
                         tree.Element.Children.Insert(0, innerDiv);
                         IsFirstSection = false;
+                        if (ProcessNode(innerDiv)) innerDiv.Parent.Children.Remove(innerDiv);
                         return true;
                     }
                     break;
