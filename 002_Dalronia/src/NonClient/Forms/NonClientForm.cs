@@ -346,7 +346,7 @@ namespace NonClient.Forms
         {
             // lParam packs x in the low 16 bits and y in the high 16 bits; Point(int) splits them
             // the same way, keeping the sign of each half.
-            Point np = new Point(m.LParam.ToInt32());
+            Point np = new Point(unchecked((int)m.LParam.ToInt64()));
             Point rp = ToWindowPoint(np);
             m.Result = GetNonClientHitTest(rp);
             return true;
@@ -440,6 +440,7 @@ namespace NonClient.Forms
 
                         if (dib != IntPtr.Zero)
                         {
+                            IntPtr oldBitmap = IntPtr.Zero;
                             try
                             {
                                 Padding np = GetNonClientInsets();
@@ -459,7 +460,7 @@ namespace NonClient.Forms
                                         GdiNative.ExcludeClipRect(paintDC, clientRect.Left, clientRect.Top, clientRect.Right, clientRect.Bottom);
                                     }
 
-                                    GdiNative.SelectObject(memoryDC, dib);
+                                    oldBitmap = GdiNative.SelectObject(memoryDC, dib);
 
                                     using (Graphics g = Graphics.FromHdc(memoryDC))
                                     {
@@ -497,6 +498,10 @@ namespace NonClient.Forms
                             }
                             finally
                             {
+                                if (oldBitmap != IntPtr.Zero)
+                                {
+                                    GdiNative.SelectObject(memoryDC, oldBitmap);
+                                }
                                 GdiNative.DeleteObject(dib);
                             }
                         }
