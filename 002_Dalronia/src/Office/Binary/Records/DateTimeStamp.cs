@@ -99,7 +99,7 @@ namespace Office.Binary.Records
             Minute = 0;
             Month = 0;
             Weekday = 0;
-            Year = 0;
+            Year = 1900;
         }
 
         /// <summary>
