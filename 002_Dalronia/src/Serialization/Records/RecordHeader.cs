@@ -405,7 +405,7 @@ namespace Serialization.Records
 			flags = reader.ReadUInt16();
 			HasIcon = BitTests.IsSet(flags, 0x0001);
 			IsLocked = BitTests.IsSet(flags, 0x0002);
-			IsReadOnly = BitTests.IsSet(flags, 0x0002);
+			IsReadOnly = BitTests.IsSet(flags, 0x0004);
 			IsDeleted = BitTests.IsSet(flags, 0x0008);
 			Tier = (ushort)((flags & 0x00F0) >> 4);
 			FlagBit256 = BitTests.IsSet(flags, 0x0100);
