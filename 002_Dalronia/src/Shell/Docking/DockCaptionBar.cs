@@ -28,15 +28,14 @@ namespace Shell.Docking
 		private bool vertical;                  // Window docked left/right
 		private Crownwood.DotNetMagic.Painting.ColorScheme colorScheme;
 		/// <summary>
-		/// This is static, so every caption bar shares it: whichever instance last ran ApplyFont
-		/// sets the height that all of them use for layout, button placement and
-		/// ShrinkWindow/GrowWindow.
+		/// Each caption bar keeps its own height, set by ApplyFont and used for its layout,
+		/// button placement and ShrinkWindow/GrowWindow.
 		/// </summary>
-		private static int captionHeight;                    // Height of caption
+		private int captionHeight;                    // Height of caption
 
 		public DockCaptionBar(DockHost dockHost, WindowOptions options, System.EventHandler closeHandler, System.EventHandler restoreHandler, System.EventHandler autoHideHandler, ContextHandler contextHandler)
 			: base(dockHost, options,
-			new System.Drawing.Size(captionHeight, captionHeight),
+			System.Drawing.Size.Empty,
 			closeHandler, restoreHandler, autoHideHandler, contextHandler)
 		{
 			colorScheme = new Crownwood.DotNetMagic.Painting.ColorScheme();
@@ -60,7 +59,7 @@ namespace Shell.Docking
 			switch (property)
 			{
 				case Crownwood.DotNetMagic.Painting.CaptionProperty.CaptionFont:
-					// ApplyFont recomputes the shared height, lays out the buttons again and
+					// ApplyFont recomputes this bar's height, lays out the buttons again and
 					// repaints.
 					ApplyFont((Font)value);
 					break;
