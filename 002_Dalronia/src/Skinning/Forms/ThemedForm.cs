@@ -347,6 +347,7 @@ namespace Skinning.Forms {
 					try {
 						IntPtr bitmap = Forms2.Widgets.Win32.GdiNative.CreateCompatibleBitmap(the_hdc, this.Width, this.Height);
 						if (bitmap != IntPtr.Zero) {
+							IntPtr oldBitmap = IntPtr.Zero;
 							try {
 								Padding padding = GetNonClientPadding();
 								Rectangle clientArea = new Rectangle(padding.Left, padding.Top,
@@ -362,7 +363,7 @@ namespace Skinning.Forms {
 										Forms2.Widgets.Win32.GdiNative.ExcludeClipRect(the_hdc,
 											clientArea.Left, clientArea.Top, clientArea.Right, clientArea.Bottom);
 									}
-									Forms2.Widgets.Win32.GdiNative.SelectObject(memoryDC, bitmap);
+									oldBitmap = Forms2.Widgets.Win32.GdiNative.SelectObject(memoryDC, bitmap);
 
 									using (Graphics graphics = Graphics.FromHdc(memoryDC)) {
 										if (WindowState == FormWindowState.Minimized) {
@@ -393,6 +394,9 @@ namespace Skinning.Forms {
 							finally {
 								// The bitmap is deleted after each paint even if drawing throws,
 								// and the window DC is always released.
+								if (oldBitmap != IntPtr.Zero) {
+									Forms2.Widgets.Win32.GdiNative.SelectObject(memoryDC, oldBitmap);
+								}
 								Forms2.Widgets.Win32.GdiNative.DeleteObject(bitmap);
 							}
 						}
