@@ -283,7 +283,7 @@ namespace Ui.Controls
                 else
                 {
                     // Drawing with ImageAttributes?
-                    if (_imageAttr == null)
+                    if (_imageIndex != -1 && _imageAttr == null)
                     {
                         Image img = _imageList.Images[_imageIndex];
                     
@@ -293,7 +293,7 @@ namespace Ui.Controls
 
                         img.Dispose();
                     }
-                    else
+                    else if (_imageIndex != -1)
                     {
                         Image img = _imageList.Images[_imageIndex];
                         Point[] pts = new Point[3];
