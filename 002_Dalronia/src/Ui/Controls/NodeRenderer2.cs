@@ -493,7 +493,7 @@ namespace Ui.Controls
 								// would be drawn at the wrong place.
 								TextRenderer.DrawText(gfx, tag + ":", fUnderLine, new Point(r.X, r.Top), node.ForeColor, TextFormatFlags.PreserveGraphicsTranslateTransform);
 								TextRenderer.DrawText(gfx, node.Text, node.NodeFont, 
-									new Point(r.X + TextRenderer.MeasureText(tag, fUnderLine).Width , r.Top),
+									new Point(r.X + TextRenderer.MeasureText(tag + ":", fUnderLine).Width , r.Top),
 									node.ForeColor, TextFormatFlags.PreserveGraphicsTranslateTransform);									 
 							}
 						}
