@@ -760,8 +760,9 @@ namespace Ui.Controls {
                 // its row index in the other mode. A change is recorded only when the value
                 // actually differs.
                 if (this.ScrollMode == NodeViewMode.Pixel) {
-                    if (this.scrollOffset.Y != region.Top) {
-                        this.scrollOffset.Y = region.Top;
+                    int top = this.scrollOffset.Y + region.Top - closeBounds.Top;
+                    if (this.scrollOffset.Y != top) {
+                        this.scrollOffset.Y = top;
                         changed = true;
                     }
                 } else {
