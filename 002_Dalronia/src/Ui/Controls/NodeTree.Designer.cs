@@ -749,6 +749,12 @@ namespace Ui.Controls
 				NodeCollection list = Nodes;
 				foreach (int index in collectionIndex)
 				{
+					if (index == -1)
+					{
+						this.focusedNode = null;
+						resultNode = null;
+						break;
+					}
 					TreeNode2 tempNode = list[index];
 					if (tempNode.Visible == true && tempNode.IsMeasured == false)
 					{
