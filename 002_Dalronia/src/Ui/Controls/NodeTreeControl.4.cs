@@ -189,9 +189,9 @@ namespace Ui.Controls
 			{
 				// Scrolling is flagged only when the top position actually changes. This avoids
 				// needless scroll-bar updates.
-				if (scrollOffset.Y != bounds.Top)
+				if (bounds.Top != viewport.Top)
 				{
-					scrollOffset.Y = bounds.Top;
+					scrollOffset.Y += bounds.Top - viewport.Top;
 					scroll = true;
 				}
 			}
