@@ -635,10 +635,10 @@ namespace Ui.Controls
                 if ((form != null) && (form.WindowState == FormWindowState.Normal) && showSizingGrip)
                 {
                     // Get mouse position of message
-                    uint x =(uint)(((int)m.LParam) & (int)0xFFFF);
+                    int x = unchecked((short)(long)m.LParam);
                     // The screen position arrives packed in LParam, x in the low 16 bits and y in
-                    // the high 16 bits. The mask and shift read both halves as unsigned values.
-                    uint y =(uint)(((int)m.LParam) & unchecked((int)0xFFFF0000)) >> 16;
+                    // the high 16 bits. Both halves are read as signed 16-bit values.
+                    int y = unchecked((short)((long)m.LParam >> 16));
 
                     // Map mouse position of click into the panel location
                     Point clientMouse = PointToClient(new Point((int)x, (int)y));
@@ -673,8 +673,9 @@ namespace Ui.Controls
             // Panels added before the handle exists are not turned into frames by OnInserted, so
             // all of them are built here in collection order. Layout then runs once for the whole
             // set.
-            foreach (StatusPanel panel in panels)
-                CreateCell(index++, panel);
+            if (Controls.Count == 0)
+                foreach (StatusPanel panel in panels)
+                    CreateCell(index++, panel);
 
             // Do the layout of all the entries
             OnLayoutAlter(this, EventArgs.Empty);
