@@ -932,8 +932,9 @@ namespace Ui.Controls
 			int iIndex = 0;
 			// Panels added before the handle existed were ignored by OnPanelInserted and are
 			// wrapped here, in collection order.
-			foreach(ImagePanel StatusPanel in Panels)
-                CreatePanelWrapper(iIndex++, StatusPanel);
+			if (Controls.Count == 0)
+				foreach(ImagePanel StatusPanel in Panels)
+                    CreatePanelWrapper(iIndex++, StatusPanel);
 
 			OnPanelsChanged(this, EventArgs.Empty);
 
