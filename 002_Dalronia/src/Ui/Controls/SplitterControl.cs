@@ -310,7 +310,7 @@ namespace Ui.Controls {
     // x=230 reports 30.
     Point offset = new Point(screenPoint.X - dragStart.X, screenPoint.Y - dragStart.Y);
      
-    if (direction == TabOrientation.Horizontal) {
+    if (direction != TabOrientation.Horizontal) {
      host.EndResize(this, offset.X);
     }
     else {
@@ -340,7 +340,7 @@ namespace Ui.Controls {
    // would land.
    Rectangle bounds = RectangleToScreen(this.ClientRectangle);
 
-   if (direction == TabOrientation.Horizontal) {
+   if (direction != TabOrientation.Horizontal) {
     bounds.Offset(offset.X, 0);
 
     // The rectangle is pushed back inside dragBounds. If it starts at x=100 and dragBounds starts
@@ -372,7 +372,7 @@ namespace Ui.Controls {
    Point offset = new Point(point.X - dragStart.X, point.Y - dragStart.Y);
    Rectangle bounds = RectangleToScreen(this.ClientRectangle);
 
-   if (direction == TabOrientation.Horizontal) {
+   if (direction != TabOrientation.Horizontal) {
     bounds.Offset(offset.X, 0);
    }
    else {
