@@ -1278,8 +1278,17 @@ namespace Ui.Controls
 				if (allowed != dropAllowed)
 				{
 					if (allowed) 
+					{
+						// Create the accumulator if the drag was refused on entry
+						if (overlay == null)
+						{
+							overlay = new Ui.Rendering.RegionAccumulator();
+							overlay.Start(TabbedGroups.Style);
+						}
+
 						// Show the drag rectangle
 						ShowDropRectangle();
+					}
 					else
 						// Remove the drag rectangle
 						overlay.UpdateDirtyRegion(Rectangle.Empty);
@@ -1310,7 +1319,7 @@ namespace Ui.Controls
 				if (HasTagHolder(e))
 					TabbedGroups.OnTabDropped(this, tabControl, GetTagHolder(e));
 				// or has user defined type?
-				else if (HasContextData(e))
+				else if ((TabbedGroups.ContextType != null) && HasContextData(e))
 					TabbedGroups.OnTabDragEntered(this, tabControl, GetContextData(e));
 				else
 					// Note, GetData is the the raw data
