@@ -913,6 +913,10 @@ namespace Ui.Controls {
                 // changes, not on every move.
                 if (newInside != _dragInside) {
                     if (newInside) {
+                        if (_dragFeedback == null) {
+                            _dragFeedback = new Crownwood.DotNetMagic.Painting.DragFeedbackLine();
+                            _dragFeedback.Start(_manager.Style);
+                        }
                         DrawDragIndicator();
                     } else {
                         _dragFeedback.Show(System.Drawing.Rectangle.Empty);
