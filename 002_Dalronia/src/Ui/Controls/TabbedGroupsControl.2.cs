@@ -1897,7 +1897,7 @@ namespace Ui.Controls
 				// Save the configuration to the stream
 				SaveToStream(fileStream, encoding);
 			}
-			catch
+			finally
 			{
 				// Make sure file is closed
 				fileStream.Close();
@@ -2013,7 +2013,7 @@ namespace Ui.Controls
 				// Load the configuration from the stream
 				LoadFromStream(fileStream);
 			}
-			catch
+			finally
 			{
 				// Make sure file is closed
 				fileStream.Close();
