@@ -1499,7 +1499,7 @@ namespace Ui.Controls
 			{
 				SaveToStream(stream, encoding);
 			}
-			catch
+			finally
 			{
 				stream.Close();
 			}
@@ -1582,7 +1582,7 @@ namespace Ui.Controls
 			{
 				LoadFromStream(stream);
 			}
-			catch
+			finally
 			{
 				stream.Close();
 			}
