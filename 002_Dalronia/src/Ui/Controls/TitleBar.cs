@@ -1156,6 +1156,7 @@ namespace Ui.Controls
                 if (_titleImageList != value)
                 {
                     _titleImageList = value;
+                    _disabledImage = null;
                     OnImageListChanged();
                     Invalidate();
                 }
@@ -1219,6 +1220,7 @@ namespace Ui.Controls
                 if (_imageIndex != value)
                 {
                     _imageIndex = value;
+                    _disabledImage = null;
                     OnImageIndexChanged();
                     Invalidate();
                 }
@@ -2181,7 +2183,7 @@ namespace Ui.Controls
                                 e.Graphics.DrawImage(image, rect.Left + ImageEdgeGap, rect.Top + yOffset);
                             else
                             {
-                                // Built once and then reused until Image is assigned again.
+                                // Built once and then reused until Image, ImageList or ImageIndex is assigned again.
                                 if (_disabledImage == null)
                                     _disabledImage = ImageTools.CreateDisabledImage(image);
                                 e.Graphics.DrawImage(_disabledImage, rect.Left + ImageEdgeGap, rect.Top + yOffset);
