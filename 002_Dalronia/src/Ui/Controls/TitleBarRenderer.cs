@@ -380,7 +380,7 @@ namespace Ui.Controls {
 							DrawButtonImage(tree, node, g, closeRect, GetTextColor(tree, node, selected, focusSelected));
 
 							// Make sure text not drawn into its space
-							reserved = buttonWidth;
+							reserved += buttonWidth;
 						}
 					}
 
