@@ -845,8 +845,10 @@ namespace Ui.Controls {
 					result = Nodes.GetFirstNode();
 				else {
 					for (TreeNode2 node = this; node != null; node = node.Parent) {
-						// Each node on the walk is expected to have a Container. The loop reads
-						// Container without a null check, including the root's.
+						// The walk stops at the first node that has no Container, which gives
+						// null when no later node was found.
+						if (node.Container == null)
+							break;
 						int index = node.Container.IndexOf(node);
 						if (node.Container.Count > index + 1) {
 							result = node.Container[index + 1];
