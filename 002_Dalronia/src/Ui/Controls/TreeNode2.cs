@@ -947,7 +947,7 @@ namespace Ui.Controls
 					// Climbs until some ancestor level has a following sibling. For a last leaf
 					// under root A with a next sibling B, this gives B. At the very end it gives
 					// null.
-					for (TreeNode2 current = this; current != null; current = current.Parent)
+					for (TreeNode2 current = this; current != null && current.Siblings != null; current = current.Parent)
 					{
 						int position = current.Siblings.IndexOf(current);
 						if (current.Siblings.Count > position + 1)
