@@ -1228,8 +1228,8 @@ namespace Ui.Controls
 		}
 
 		/// <summary>
-		/// Keeps the first visible expanded group in order and collapses every later visible
-		/// expanded one. Hidden groups are left as they are.
+		/// When GroupCollapseSiblings is set, keeps the first visible expanded group in order and
+		/// collapses every later visible expanded one. Hidden groups are left as they are.
 		/// </summary>
 		private void CollapseExtraGroups(NodeTree tree)
 		{
@@ -1238,7 +1238,7 @@ namespace Ui.Controls
 			// Find all entries that are expanded
 			foreach(TreeNode2 entry in tree.Nodes)
 			{
-				if (entry.Visible && entry.Expanded)
+				if (tree.GroupCollapseSiblings && entry.Visible && entry.Expanded)
 				{
 					if (bExpanded == false)
 						bExpanded = true;
