@@ -53,7 +53,7 @@ namespace Ui.Rendering
 			{
 				return (decimal)decimalConverter.ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, str);
 			}
-			catch(NotSupportedException)
+			catch(Exception)
 			{
 				// Then try using the current local information
 				return (decimal)decimalConverter.ConvertFrom(null, System.Globalization.CultureInfo.CurrentCulture, str);
