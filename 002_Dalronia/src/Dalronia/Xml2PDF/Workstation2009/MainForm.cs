@@ -77,16 +77,17 @@ namespace Dalronia.Xml2PDF.Workstation2009
 		/// Order matters. PanelHeight is captured before the first toggle, which collapses the
 		/// designer-expanded panel. Min and max height are then pinned to the collapsed height.
 		/// Only after that is the panel re-expanded with size adjustment if the saved setting says
-		/// it was open.
+		/// it was open. That setting is read before the first toggle, which saves over it.
 		/// </summary>
 		private void InitializePanel()
 		{
 			PanelHeight = groupBoxToolBox.Height;
+			bool panelCollapsed = Settings.Default.PanelCollapsed;
 			ToggleExpanderPanel(false);
 			MinimumSize = new Size(MinimumSize.Width, Height);
 			MaximumSize = new Size(int.MaxValue, MinimumSize.Height);
 
-			if (!Settings.Default.PanelCollapsed)
+			if (!panelCollapsed)
 				ToggleExpanderPanel(true);			
 		}
 
