@@ -491,17 +491,19 @@ namespace Dalronia.Dialogs {
 
             if ((result = SaveFileDialog.ShowDialog()) == DialogResult.OK) {
                 if (File.Exists(SaveFileDialog.FileName)) {
-                    // Backups are made only when the target already exists. If the copy fails, for
-                    // example because the backup file exists, the error is swallowed and the save
-                    // goes ahead without a backup.
+                    // Backups are made only when the target already exists. An existing backup of
+                    // the same name is replaced; if the copy fails, the result becomes Cancel so the
+                    // file is not overwritten without a backup.
                     if (overwriteMode == OverwriteMode.BackupOldFile || overwriteMode == OverwriteMode.BackupAndDateOldFile) {
                         try {
                             // The dated form adds the local time before .bak. For example,
                             // report.pdf saved on 5 Mar 2024 at 14:07:09 becomes
                             // report.pdf.20240305-140709.bak.
                             string ext = overwriteMode == OverwriteMode.BackupOldFile ? ".bak" : "." + string.Format("{0:yyyy}{0:MM}{0:dd}-{0:HH}{0:mm}{0:ss}", DateTime.Now) + ".bak";
-                            File.Copy(SaveFileDialog.FileName, SaveFileDialog.FileName + ext);
-                        } catch { }
+                            File.Copy(SaveFileDialog.FileName, SaveFileDialog.FileName + ext, true);
+                        } catch {
+                            result = DialogResult.Cancel;
+                        }
                     }
                 }
 
