@@ -373,7 +373,7 @@ namespace NonClient.Forms
 
         protected virtual bool HandleNcMouseMove(ref Message m)
         {
-            Point np = new Point(m.LParam.ToInt32());
+            Point np = new Point(unchecked((int)m.LParam.ToInt64()));
             Point rp = ToWindowPoint(np);
             OnNonClientMouseMove(rp);
             // TrackMouseEvent delivers only one leave notice per request, so it is asked again
@@ -394,20 +394,20 @@ namespace NonClient.Forms
 
         protected virtual bool HandleClientMouseMove(ref Message m)
         {
-            Point np = new Point(m.LParam.ToInt32());
+            Point np = new Point(unchecked((int)m.LParam.ToInt64()));
             return OnClientMouseMove(np);
         }
 
         protected virtual bool HandleNcLButtonDown(ref Message m)
         {
-            Point np = new Point(m.LParam.ToInt32());
+            Point np = new Point(unchecked((int)m.LParam.ToInt64()));
             Point rp = ToWindowPoint(np);
             return OnNcLButtonDown(rp);
         }
 
         protected virtual bool HandleClientLButtonUp(ref Message m)
         {
-            Point np = new Point(m.LParam.ToInt32());
+            Point np = new Point(unchecked((int)m.LParam.ToInt64()));
             return OnClientLButtonUp(np);
         }
 
