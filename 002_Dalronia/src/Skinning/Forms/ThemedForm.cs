@@ -277,7 +277,7 @@ namespace Skinning.Forms {
 			return true;
 		}
 		protected virtual bool HandleNcHitTest(ref Message m) {
-			Point screenPoint = new Point(m.LParam.ToInt32());
+			Point screenPoint = new Point(unchecked((int)m.LParam.ToInt64()));
 			Point framePoint = ToFramePoint(screenPoint);
 			m.Result = HitTestFrame(framePoint);
 			return true;
@@ -297,7 +297,7 @@ namespace Skinning.Forms {
 			return true;
 		}
 		protected virtual bool HandleNcMouseMove(ref Message m) {
-			Point screenPoint = new Point(m.LParam.ToInt32());
+			Point screenPoint = new Point(unchecked((int)m.LParam.ToInt64()));
 			Point framePoint = ToFramePoint(screenPoint);
 			OnNcMouseMove(framePoint);
 			// TrackMouseEvent is requested once per entry; WM_NCMOUSELEAVE clears the flag so the
@@ -315,18 +315,18 @@ namespace Skinning.Forms {
 			return true;
 		}
 		protected virtual bool HandleClientMouseMove(ref Message m) {
-			Point point = new Point(m.LParam.ToInt32());
+			Point point = new Point(unchecked((int)m.LParam.ToInt64()));
 			return OnClientMouseMove(point);
 		}
 		protected virtual bool HandleNcLButtonDown(ref Message m) {
-			Point point = new Point(m.LParam.ToInt32());
+			Point point = new Point(unchecked((int)m.LParam.ToInt64()));
 			Point framePoint = ToFramePoint(point);
 			return OnNcLButtonDown(framePoint);
 
 		}
 
 		protected virtual bool HandleClientLButtonUp(ref Message m) {
-			Point point = new Point(m.LParam.ToInt32());
+			Point point = new Point(unchecked((int)m.LParam.ToInt64()));
 			return OnClientLButtonUp(point);
 		}
 		protected virtual bool HandleMouseLeave(ref Message m) {
