@@ -26,10 +26,10 @@ namespace App.Docking
 		// Class fields
 		private static ImageList _images;
 		/// <summary>
-		/// Shared by every caption instance, so ApplyFont on any one caption changes the size that
-		/// ShrinkWindow, GrowWindow and painting use for all of them.
+		/// Each caption keeps its own size, set by its ApplyFont and used by its ShrinkWindow,
+		/// GrowWindow and painting.
 		/// </summary>
-		private static int _captionSize;
+		private int _captionSize;
 
 		// Instance fields
 		private bool _vertCaption;
@@ -47,15 +47,15 @@ namespace App.Docking
 		}
 	
 		/// <summary>
-		/// The base receives the static size before this instance's ApplyFont runs, so that call
-		/// resizes the control straight afterwards.
+		/// The base receives an empty size; this instance's ApplyFont sizes the control straight
+		/// afterwards.
 		/// </summary>
 		public OfficeCaption(DockManager manager, PaneHost host, 
 							   EventHandler onClose, 
 							   EventHandler onContextPosition,
 							   EventHandler onContextMenu,
 							   DockOptions options) 
-							   : base(manager, host, new Size(_captionSize, _captionSize), 
+							   : base(manager, host, Size.Empty, 
 							   onClose, onContextPosition, onContextMenu, options)
 		{
 			_colors = new Ui.Rendering.ColorScheme();
