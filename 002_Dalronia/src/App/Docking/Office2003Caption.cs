@@ -26,10 +26,9 @@ namespace App.Docking
 
         private static ImageList _images;
         /// <summary>
-        /// Shared by every instance and recomputed from the most recent caption font, so a font
-        /// change in one instance changes the size used by all of them.
+        /// Each instance keeps its own size, recomputed from its caption font.
         /// </summary>
-        private static int _captionSize;
+        private int _captionSize;
 
         private bool _vertical;
         private ColorScheme _colors;
@@ -53,7 +52,7 @@ namespace App.Docking
                                  EventHandler hideHandler,
                                  EventHandler maxHandler,
                                  DockOptions options)
-            : base(manager, host, new Size(_captionSize, _captionSize), closeHandler, hideHandler, maxHandler, options)
+            : base(manager, host, Size.Empty, closeHandler, hideHandler, maxHandler, options)
         {
             _colors = new ColorScheme();
             _vertical = false;
