@@ -822,6 +822,7 @@ namespace Ui.Controls
 				BookmarkNodeCollection nodes = Nodes;
 
 				foreach (int index in path) {
+					if (index == -1) break;
 					TreeNode2 current = nodes[index];
 
 					if (current.Visible && !current.IsDetached) {
