@@ -907,8 +907,8 @@ namespace Ui.Controls
 				if ((fParent != null) && (fParent.WindowState == FormWindowState.Normal) && ShowSizingGrip)
 				{
 					// Point is in screen coordinates
-					int iXPos = (short)((int)(m.LParam) & 0xffff);
-					int iYPos = (short)(((int)(m.LParam) >> 16) & 0xffff);
+					int iXPos = (short)((int)(long)(m.LParam) & 0xffff);
+					int iYPos = (short)(((int)(long)(m.LParam) >> 16) & 0xffff);
 
 					// Turn into client coordinates
 					Point mousePos = PointToClient(new Point(iXPos, iYPos));
