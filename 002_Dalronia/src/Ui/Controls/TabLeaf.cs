@@ -935,7 +935,7 @@ namespace Ui.Controls {
                 _dragFeedback = null;
                 if (IsTabDrag(e)) {
                     _manager.OnPageDragEnter(this, _tabControl, GetTabDragData(e));
-                } else if (IsPageTypeDrag(e)) {
+                } else if (_manager.DefaultPageType != null && IsPageTypeDrag(e)) {
                     _manager.OnPageDragData(this, _tabControl, GetPageTypeData(e));
                 } else {
                     _manager.OnPageDragDrop(this, _tabControl, e);
