@@ -51,8 +51,8 @@ namespace Ui.Controls {
 		{
 			// Enforces the single-expanded rule again whenever the tree raises this event.
 			tree.PropertyChanged14 += new System.EventHandler(OnGroupAppearanceChanged);
-			// Leaves at most one visible top-level group expanded: the first one found in order
-			// stays open and every later one is collapsed.
+			// When CollapseOtherNodesOnGroupExpand is set, leaves at most one visible top-level group
+			// expanded: the first one found in order stays open and every later one is collapsed.
 			EnsureSingleExpandedGroup(tree);
 		}
 
@@ -1361,7 +1361,7 @@ namespace Ui.Controls {
 		}
 
 		/// <summary>
-		/// Ensure only one visible group is expanded.
+		/// Ensure only one visible group is expanded when CollapseOtherNodesOnGroupExpand is set.
 		/// </summary>
 		private void EnsureSingleExpandedGroup(NodeTreeControl tree)
 		{
@@ -1370,7 +1370,7 @@ namespace Ui.Controls {
 			foreach(TreeNode2 element in tree.Nodes)
 			{
 				// Must be visible to check
-				if (element.Visible && element.Expanded)
+				if (tree.CollapseOtherNodesOnGroupExpand && element.Visible && element.Expanded)
 				{
 					if (doneOne == false)
 						doneOne = true;
