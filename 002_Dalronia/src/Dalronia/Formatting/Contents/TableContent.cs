@@ -818,7 +818,7 @@ namespace Dalronia.Formatting.Contents
     internal bool autoLayout;
     internal CellLayout.RouteData layoutEngine;
     // The cell layout's grid state under the names the layout files read it by.
-    internal CellLayout.RouteData n9009 { get { return layoutEngine; } set { layoutEngine = value; } }
+    internal CellLayout.RouteData TableLayoutContentData { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData TableLayoutContentData { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Metrics { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Geometry { get { return layoutEngine; } set { layoutEngine = value; } }

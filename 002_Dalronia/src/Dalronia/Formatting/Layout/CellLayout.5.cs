@@ -20,7 +20,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         private void BuildGrid()
         {
-            // BuildGrid only works on a table. Everything below is indexed by n9009.SelectedIndex
+            // BuildGrid only works on a table. Everything below is indexed by TableLayoutContentData.SelectedIndex
             // as the row count and table.Columns as the column count.
             var table = Content2.Children2 as TableContent;
             if (table == null)
@@ -31,8 +31,8 @@ namespace Dalronia.Formatting.Layout
             // Forward holds the vertical edges, one more than the column count per row, so both
             // outer sides fit. Backward holds the horizontal edges, one more than the row count
             // per column, so the top and bottom frame fit.
-            table.n9009.Forward = new CellBorder[table.n9009.SelectedIndex, columnsCount + 1];
-            table.n9009.Backward = new CellBorder[table.n9009.SelectedIndex + 1, columnsCount];
+            table.TableLayoutContentData.Forward = new CellBorder[table.TableLayoutContentData.SelectedIndex, columnsCount + 1];
+            table.TableLayoutContentData.Backward = new CellBorder[table.TableLayoutContentData.SelectedIndex + 1, columnsCount];
 
             // Candidate slots keep a fixed order of precedence. 0 is the table frame, 1 and 2 are
             // column-level sources (n8C2A, n60E4), 3 and 4 are row-level sources (n8B38, n60E0),
@@ -54,7 +54,7 @@ namespace Dalronia.Formatting.Layout
                 // candidate reset overwrites topEdges.
                 if (table.n60E0[0].n90BD)
                 {
-                    table.n9009.Backward[0, column] = new CellBorder(candidates[0], candidates[0], candidates[0], Edge.Top);
+                    table.TableLayoutContentData.Backward[0, column] = new CellBorder(candidates[0], candidates[0], candidates[0], Edge.Top);
                     if (table.n8B2D == 0)
                     {
                         topEdges[column] = candidates[0];
@@ -73,17 +73,17 @@ namespace Dalronia.Formatting.Layout
                 // column is filled before it is copied.
                 if (cell != null && table.n60DE == TableContent.LayoutMode.Fixed && column != cell.Column)
                 {
-                    table.n9009.Backward[0, column] = table.n9009.Backward[0, cell.Column];
+                    table.TableLayoutContentData.Backward[0, column] = table.TableLayoutContentData.Backward[0, cell.Column];
                     topEdges[column] = topEdges[cell.Column];
                     continue;
                 }
                 candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].n2FEC[Edge.Top] : null;
                 candidates[2] = table.n60E4[column] != null ? table.n60E4[column].n2FEC[Edge.Top] : null;
                 candidates[5] = table.n60E5[0, column] != null ? table.n60E5[0, column].n2FEC[Edge.Top] : null;
-                table.n9009.Backward[0, column] = PickEdge(candidates, Edge.Top);
+                table.TableLayoutContentData.Backward[0, column] = PickEdge(candidates, Edge.Top);
                 // The default comes from the side part (Second), not from the winning part
                 // (First), so it can differ from the visible edge.
-                topEdges[column] = table.n9009.Backward[0, column].Second;
+                topEdges[column] = table.TableLayoutContentData.Backward[0, column].Second;
             }
 
             candidates[0] = table.n6111[Edge.Bottom];
@@ -91,9 +91,9 @@ namespace Dalronia.Formatting.Layout
             {
                 // The bottom frame pass mirrors the top pass on the last row. It still looks up
                 // cells in row 0 to detect horizontal merges.
-                if (table.n60E0[table.n9009.SelectedIndex - 1].n90BD)
+                if (table.n60E0[table.TableLayoutContentData.SelectedIndex - 1].n90BD)
                 {
-                    table.n9009.Backward[table.n9009.SelectedIndex, column] = new CellBorder(candidates[0], candidates[0], candidates[0],
+                    table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = new CellBorder(candidates[0], candidates[0], candidates[0],
                                                                              Edge.Bottom);
                     if (table.n8B2F == 0)
                     {
@@ -103,29 +103,29 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
 
-                candidates[3] = table.n8B38[table.n9009.SelectedIndex - 1] != null
-                               ? table.n8B38[table.n9009.SelectedIndex - 1].n2FEC[Edge.Bottom]
+                candidates[3] = table.n8B38[table.TableLayoutContentData.SelectedIndex - 1] != null
+                               ? table.n8B38[table.TableLayoutContentData.SelectedIndex - 1].n2FEC[Edge.Bottom]
                                : null;
-                candidates[4] = table.n60E0[table.n9009.SelectedIndex - 1] != null
-                               ? table.n60E0[table.n9009.SelectedIndex - 1].n2FEC[Edge.Bottom]
+                candidates[4] = table.n60E0[table.TableLayoutContentData.SelectedIndex - 1] != null
+                               ? table.n60E0[table.TableLayoutContentData.SelectedIndex - 1].n2FEC[Edge.Bottom]
                                : null;
 
                 int rowIndex;
                 var cell = table.n8B31(0, column, out rowIndex);
                 if (cell != null && table.n60DE == TableContent.LayoutMode.Fixed && column != cell.Column)
                 {
-                    table.n9009.Backward[table.n9009.SelectedIndex, column] = table.n9009.Backward[table.n9009.SelectedIndex, cell.Column];
+                    table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, cell.Column];
                     bottomEdges[column] = bottomEdges[cell.Column];
                     continue;
                 }
                 candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].n2FEC[Edge.Bottom] : null;
                 candidates[2] = table.n60E4[column] != null ? table.n60E4[column].n2FEC[Edge.Bottom] : null;
-                candidates[5] = table.n60E5[table.n9009.SelectedIndex - 1, column] != null
-                               ? table.n60E5[table.n9009.SelectedIndex - 1, column].n2FEC[Edge.Bottom]
+                candidates[5] = table.n60E5[table.TableLayoutContentData.SelectedIndex - 1, column] != null
+                               ? table.n60E5[table.TableLayoutContentData.SelectedIndex - 1, column].n2FEC[Edge.Bottom]
                                : null;
-                table.n9009.Backward[table.n9009.SelectedIndex, column] = PickEdge(candidates, Edge.Bottom);
+                table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = PickEdge(candidates, Edge.Bottom);
                 // The bottom default takes Third, matching the Bottom side that PickEdge stores.
-                bottomEdges[column] = table.n9009.Backward[table.n9009.SelectedIndex, column].Third;
+                bottomEdges[column] = table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column].Third;
             }
 
             // Left frame pass. Slots 0 to 2 depend only on column 0, so they are set once before
@@ -133,12 +133,12 @@ namespace Dalronia.Formatting.Layout
             candidates[0] = table.n6111 != null ? table.n6111[Edge.Left] : null;
             candidates[1] = table.n8C2A[0] != null ? table.n8C2A[0].n2FEC[Edge.Left] : null;
             candidates[2] = table.n60E4[0] != null ? table.n60E4[0].n2FEC[Edge.Left] : null;
-            for (int row = 0; row < table.n9009.SelectedIndex; row++)
+            for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
                 if (table.n60E0[row].n90BD)
                 {
                     // An n90BD row gets only the frame on its left edge, with no side parts.
-                    table.n9009.Forward[row, 0] = new CellBorder(candidates[0], null, null, Edge.Left);
+                    table.TableLayoutContentData.Forward[row, 0] = new CellBorder(candidates[0], null, null, Edge.Left);
                     continue;
                 }
 
@@ -151,21 +151,21 @@ namespace Dalronia.Formatting.Layout
                 // cell.n4C81 + columnIndex. That row has a smaller index, so it is already filled.
                 if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.n4C81 + columnIndex))
                 {
-                    table.n9009.Forward[row, 0] = table.n9009.Forward[(cell.n4C81 + columnIndex), 0];
+                    table.TableLayoutContentData.Forward[row, 0] = table.TableLayoutContentData.Forward[(cell.n4C81 + columnIndex), 0];
                     continue;
                 }
                 candidates[5] = table.n60E5[row, 0] != null ? table.n60E5[row, 0].n2FEC[Edge.Left] : null;
-                table.n9009.Forward[row, 0] = PickEdge(candidates, Edge.Left);
+                table.TableLayoutContentData.Forward[row, 0] = PickEdge(candidates, Edge.Left);
             }
 
             // Low ends up as the widest left outer edge over all rows (First.Length). Rows with no
             // edge or no First are skipped.
-            for (int row = 0; row < table.n9009.SelectedIndex; row++)
+            for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
-                if (table.n9009.Forward[row, 0] != null && table.n9009.Forward[row, 0].First != null &&
-                    table.n9009.Forward[row, 0].First.Length > table.n9009.Low)
+                if (table.TableLayoutContentData.Forward[row, 0] != null && table.TableLayoutContentData.Forward[row, 0].First != null &&
+                    table.TableLayoutContentData.Forward[row, 0].First.Length > table.TableLayoutContentData.Low)
                 {
-                    table.n9009.Low = table.n9009.Forward[row, 0].First.Length;
+                    table.TableLayoutContentData.Low = table.TableLayoutContentData.Forward[row, 0].First.Length;
                 }
             }
 
@@ -174,11 +174,11 @@ namespace Dalronia.Formatting.Layout
             candidates[0] = table.n6111 != null ? table.n6111[Edge.Right] : null;
             candidates[1] = table.n8C2A[columnsCount - 1] != null ? table.n8C2A[columnsCount - 1].n2FEC[Edge.Right] : null;
             candidates[2] = table.n60E4[columnsCount - 1] != null ? table.n60E4[columnsCount - 1].n2FEC[Edge.Right] : null;
-            for (int row = 0; row < table.n9009.SelectedIndex; row++)
+            for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
                 if (table.n60E0[row].n90BD)
                 {
-                    table.n9009.Forward[row, columnsCount] = new CellBorder(candidates[0], null, null, Edge.Right);
+                    table.TableLayoutContentData.Forward[row, columnsCount] = new CellBorder(candidates[0], null, null, Edge.Right);
                     continue;
                 }
 
@@ -189,22 +189,22 @@ namespace Dalronia.Formatting.Layout
                 var cell = table.n8B31(row, (columnsCount - 1), out columnIndex);
                 if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.n4C81 + columnIndex))
                 {
-                    table.n9009.Forward[row, columnsCount] = table.n9009.Forward[(cell.n4C81 + columnIndex), columnsCount];
+                    table.TableLayoutContentData.Forward[row, columnsCount] = table.TableLayoutContentData.Forward[(cell.n4C81 + columnIndex), columnsCount];
                     continue;
                 }
                 candidates[5] = table.n60E5[row, columnsCount - 1] != null
                                ? table.n60E5[row, columnsCount - 1].n2FEC[Edge.Right]
                                : null;
-                table.n9009.Forward[row, columnsCount] = PickEdge(candidates, Edge.Right);
+                table.TableLayoutContentData.Forward[row, columnsCount] = PickEdge(candidates, Edge.Right);
             }
 
             // High is the counterpart of Low for the right outer edge.
-            for (int row = 0; row < table.n9009.SelectedIndex; row++)
+            for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
-                if (table.n9009.Forward[row, columnsCount] != null && table.n9009.Forward[row, columnsCount].First != null &&
-                    table.n9009.Forward[row, columnsCount].First.Length > table.n9009.High)
+                if (table.TableLayoutContentData.Forward[row, columnsCount] != null && table.TableLayoutContentData.Forward[row, columnsCount].First != null &&
+                    table.TableLayoutContentData.Forward[row, columnsCount].First.Length > table.TableLayoutContentData.High)
                 {
-                    table.n9009.High = table.n9009.Forward[row, columnsCount].First.Length;
+                    table.TableLayoutContentData.High = table.TableLayoutContentData.Forward[row, columnsCount].First.Length;
                 }
             }
 
@@ -265,7 +265,7 @@ namespace Dalronia.Formatting.Layout
             // n8B2F. For example, with 10 rows and n8B2F = 2, that is row 8.
             if (table.n8B2F > 0)
             {
-                var prevRow = table.n9009.SelectedIndex - table.n8B2F;
+                var prevRow = table.TableLayoutContentData.SelectedIndex - table.n8B2F;
                 candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].n2FEC[Edge.Top] : null;
                 candidates[1] = table.n60E0[prevRow] != null ? table.n60E0[prevRow].n2FEC[Edge.Top] : null;
 
@@ -304,7 +304,7 @@ namespace Dalronia.Formatting.Layout
 
             // Interior horizontal edges only. There are SelectedIndex - 1 boundaries, and boundary
             // "row" lies between row and row + 1, stored at Backward[row + 1].
-            for (int row = 0; row < (table.n9009.SelectedIndex - 1); row++)
+            for (int row = 0; row < (table.TableLayoutContentData.SelectedIndex - 1); row++)
             {
                 bool containsHandled = false;
 
@@ -388,7 +388,7 @@ namespace Dalronia.Formatting.Layout
                     candidates[5] = table.n60E5[row + 1, column] != null ? table.n60E5[row + 1, column].n2FEC[Edge.Top] : null;
                     // Slots 0 to 2 come from the upper side and slots 3 to 5 from the lower side.
                     // This split is what ResolveHorizontalEdge expects.
-                    table.n9009.Backward[row + 1, column] = ResolveHorizontalEdge(candidates, topEdges[column], bottomEdges[column]);
+                    table.TableLayoutContentData.Backward[row + 1, column] = ResolveHorizontalEdge(candidates, topEdges[column], bottomEdges[column]);
                 }
             }
 
@@ -434,7 +434,7 @@ namespace Dalronia.Formatting.Layout
                     candidates[4] = null;
                 }
 
-                for (int row = 0; row < table.n9009.SelectedIndex; row++)
+                for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
                 {
                     if (table.n60E0[row].n90BD)
                     {
@@ -452,13 +452,13 @@ namespace Dalronia.Formatting.Layout
 
                     candidates[2] = table.n60E5[row, column] != null ? table.n60E5[row, column].n2FEC[Edge.Right] : null;
                     candidates[5] = table.n60E5[row, column + 1] != null ? table.n60E5[row, column + 1].n2FEC[Edge.Left] : null;
-                    table.n9009.Forward[row, column + 1] = ResolveVerticalEdge(candidates);
+                    table.TableLayoutContentData.Forward[row, column + 1] = ResolveVerticalEdge(candidates);
                 }
             }
 
             // Stops holds, per row, the widest top, bottom, left and right parts. This is used as
             // the row's border extent.
-            table.n9009.Stops = new CellExtent[table.n9009.SelectedIndex];
+            table.TableLayoutContentData.Stops = new CellExtent[table.TableLayoutContentData.SelectedIndex];
             double tableTopSize = 0;
             double tableBottomSize = 0;
             if (table.n6111 != null)
@@ -467,7 +467,7 @@ namespace Dalronia.Formatting.Layout
                 tableBottomSize = table.n6111[Edge.Bottom].Length;
             }
 
-            for (int row = 0; row < table.n9009.SelectedIndex; row++)
+            for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
                 double tableFrameTopSize = 0;
                 double tableFrameBottomSize = 0;
@@ -520,7 +520,7 @@ namespace Dalronia.Formatting.Layout
                     // it (Backward[row + 1]). A side part counts only when its First is present.
                     for (int column = 0; column < columnsCount; column++)
                     {
-                        var cell = table.n9009.Backward[row, column];
+                        var cell = table.TableLayoutContentData.Backward[row, column];
                         if (cell != null)
                         {
                             var frameSize = cell.First;
@@ -535,7 +535,7 @@ namespace Dalronia.Formatting.Layout
                             }
                         }
 
-                        cell = table.n9009.Backward[(row + 1), column];
+                        cell = table.TableLayoutContentData.Backward[(row + 1), column];
                         if (cell != null)
                         {
                             var frameSize = cell.First;
@@ -552,7 +552,7 @@ namespace Dalronia.Formatting.Layout
                     }
                 }
 
-                table.n9009.Stops[row] = new CellExtent(tableFrameTopSize, tableFrameBottomSize, tableFrameLeftSize,
+                table.TableLayoutContentData.Stops[row] = new CellExtent(tableFrameTopSize, tableFrameBottomSize, tableFrameLeftSize,
                                                    tableFrameRightSize);
             }
         }

@@ -389,7 +389,7 @@ namespace Dalronia.Formatting.Layout {
           // if there is a before border
           if (table.n8B2D > 0) {
             // for each child stage in the collection
-            foreach (CellLayout child in table.n9009.StartAnchor) {
+            foreach (CellLayout child in table.TableLayoutContentData.StartAnchor) {
               child.Process(Origin, Span.Create(0, this.Span.n23D4));
             }
           }
@@ -400,7 +400,7 @@ namespace Dalronia.Formatting.Layout {
           // if there is an after border
           if (table.n8B2F > 0) {
             // for each child stage in the collection
-            foreach (CellLayout child in table.n9009.EndAnchor) {
+            foreach (CellLayout child in table.TableLayoutContentData.EndAnchor) {
               child.Process(Origin, Span.Create(0, this.Span.n23D4));
             }
           }

@@ -29,9 +29,9 @@ namespace Dalronia.Formatting.Layout {
             List<Dalronia.Formatting.Contents.TableContent.Cell> cells = new List<Dalronia.Formatting.Contents.TableContent.Cell>();
             double[] specifiedWidths = new double[table.Columns];
             for (int iCol = 0; iCol < table.Columns; iCol++) {
-                // Only rows below table.n9009.SelectedIndex are scanned, and the same bound marks
+                // Only rows below table.TableLayoutContentData.SelectedIndex are scanned, and the same bound marks
                 // the last row when the bottom border is placed in PaintBorders.
-                for (int iRow = 0; iRow < table.n9009.SelectedIndex; iRow++) {
+                for (int iRow = 0; iRow < table.TableLayoutContentData.SelectedIndex; iRow++) {
                     int ri1;
                     Dalronia.Formatting.Contents.TableContent.Cell cell = table.n8B31(iRow, iCol, out ri1);
                     // Each cell is taken once, at the row and column where it ends. Its spanned
@@ -596,7 +596,7 @@ namespace Dalronia.Formatting.Layout {
             // rows.
             int rowCount = table.n8B2D + grid.RowCount + table.n8B2F;
             BorderCell[,] borderCells = new BorderCell[rowCount + 1, table.Columns + 1];
-            Position topLeft = origin + Axes.n2B11(Span.Start, Extents.ContentValues[Span.Start]) + Axes.n2B11(Span.n2476, Extents.ContentValues[Span.n2476]) + Axes.n2B11(Span.n2476, table.n9009.Extent);
+            Position topLeft = origin + Axes.n2B11(Span.Start, Extents.ContentValues[Span.Start]) + Axes.n2B11(Span.n2476, Extents.ContentValues[Span.n2476]) + Axes.n2B11(Span.n2476, table.TableLayoutContentData.Extent);
             int columnCount = table.Columns;
             int[] rowIndices = new int[rowCount];
             int i;
@@ -625,16 +625,16 @@ namespace Dalronia.Formatting.Layout {
             double[] rowHeights = new double[rowIndices.Length];
             int index = 0;
             if (table.n8B2D > 0) {
-                for (i = 0; i < table.n9009.StartAnchor.HeightCount; i++) {
-                    rowHeights[index++] = table.n9009.StartAnchor.GetHeight(i);
+                for (i = 0; i < table.TableLayoutContentData.StartAnchor.HeightCount; i++) {
+                    rowHeights[index++] = table.TableLayoutContentData.StartAnchor.GetHeight(i);
                 }
             }
             for (i = 0; i < grid.RowCount; i++) {
                 rowHeights[index++] = grid.GetHeight(i + grid.FirstRow);
             }
             if (table.n8B2F > 0) {
-                for (i = 0; i < table.n9009.EndAnchor.HeightCount; i++) {
-                    rowHeights[index++] = table.n9009.EndAnchor.GetHeight(i);
+                for (i = 0; i < table.TableLayoutContentData.EndAnchor.HeightCount; i++) {
+                    rowHeights[index++] = table.TableLayoutContentData.EndAnchor.GetHeight(i);
                 }
             }
             double top = topLeft.Y;
@@ -653,12 +653,12 @@ namespace Dalronia.Formatting.Layout {
             // n60DB is Fixed. The right line also moves by half of the first row's n90C9.
             double dx = 0;
             if (table.n60DB == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
-                dx = table.n9009.Low / 2.0;
+                dx = table.TableLayoutContentData.Low / 2.0;
             }
             double dxmax = 0;
             if (table.n60E0[0].n90BD) {
                 if (table.n60DB == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
-                    dxmax = table.n9009.High / 2.0;
+                    dxmax = table.TableLayoutContentData.High / 2.0;
                     dxmax += table.n60E0[0].n90C9 / 2.0;
                 }
                 else {
@@ -669,26 +669,26 @@ namespace Dalronia.Formatting.Layout {
             // crossing above with this row's forward and backward lines. The row and column loops
             // must run top to bottom and left to right, so those neighbours exist before they are
             // read.
-            borderCells[0, 0] = new BorderCell(new Position(topLeft.X + dx, top), mergeBorders(null, null, table.n9009.Forward[rowIndices[0], 0], table.n9009.Backward[rowIndices[0], 0], 0));
+            borderCells[0, 0] = new BorderCell(new Position(topLeft.X + dx, top), mergeBorders(null, null, table.TableLayoutContentData.Forward[rowIndices[0], 0], table.TableLayoutContentData.Backward[rowIndices[0], 0], 0));
             for (i = 1; i < columnCount; i++) {
-                borderCells[0, i] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[i], top), mergeBorders(borderCells[0, i - 1].RightBorder, null, table.n9009.Forward[rowIndices[0], i], table.n9009.Backward[rowIndices[0], i], 0));
+                borderCells[0, i] = new BorderCell(new Position(topLeft.X + table.TableLayoutContentData.Samples[i], top), mergeBorders(borderCells[0, i - 1].RightBorder, null, table.TableLayoutContentData.Forward[rowIndices[0], i], table.TableLayoutContentData.Backward[rowIndices[0], i], 0));
             }
-            borderCells[0, columnCount] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[columnCount] + dxmax, top), mergeBorders(borderCells[0, columnCount - 1].RightBorder, null, table.n9009.Forward[rowIndices[0], columnCount], null, 0));
+            borderCells[0, columnCount] = new BorderCell(new Position(topLeft.X + table.TableLayoutContentData.Samples[columnCount] + dxmax, top), mergeBorders(borderCells[0, columnCount - 1].RightBorder, null, table.TableLayoutContentData.Forward[rowIndices[0], columnCount], null, 0));
             double y = topLeft.Y;
             for (i = 1; i < rowCount; i++) {
                 // Y decreases downward, so each row height is subtracted to reach the next grid
                 // line.
                 y -= rowHeights[i - 1];
-                borderCells[i, 0] = new BorderCell(new Position(topLeft.X + dx, y), mergeBorders(null, borderCells[i - 1, 0].BottomBorder, table.n9009.Forward[rowIndices[i], 0], table.n9009.Backward[rowIndices[i], 0], 0));
+                borderCells[i, 0] = new BorderCell(new Position(topLeft.X + dx, y), mergeBorders(null, borderCells[i - 1, 0].BottomBorder, table.TableLayoutContentData.Forward[rowIndices[i], 0], table.TableLayoutContentData.Backward[rowIndices[i], 0], 0));
                 for (int j = 1; j < columnCount; j++) {
-                    borderCells[i, j] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[j], y), mergeBorders(borderCells[i, j - 1].RightBorder, borderCells[i - 1, j].BottomBorder, table.n9009.Forward[rowIndices[i], j], table.n9009.Backward[rowIndices[i], j], 0));
+                    borderCells[i, j] = new BorderCell(new Position(topLeft.X + table.TableLayoutContentData.Samples[j], y), mergeBorders(borderCells[i, j - 1].RightBorder, borderCells[i - 1, j].BottomBorder, table.TableLayoutContentData.Forward[rowIndices[i], j], table.TableLayoutContentData.Backward[rowIndices[i], j], 0));
                 }
-                borderCells[i, columnCount] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[columnCount] + dxmax, y), mergeBorders(borderCells[i, columnCount - 1].RightBorder, borderCells[i - 1, columnCount].BottomBorder, table.n9009.Forward[rowIndices[i], columnCount], null, 0));
+                borderCells[i, columnCount] = new BorderCell(new Position(topLeft.X + table.TableLayoutContentData.Samples[columnCount] + dxmax, y), mergeBorders(borderCells[i, columnCount - 1].RightBorder, borderCells[i - 1, columnCount].BottomBorder, table.TableLayoutContentData.Forward[rowIndices[i], columnCount], null, 0));
             }
             y -= rowHeights[rowHeights.Length - 1];
             if (table.n60E0[rowIndices[rowIndices.Length - 1]].n90BD) {
-                if (rowIndices[rowIndices.Length - 1] == table.n9009.SelectedIndex - 1) {
-                    y -= table.n60E0[table.n9009.SelectedIndex - 1].n90BF / 2.0;
+                if (rowIndices[rowIndices.Length - 1] == table.TableLayoutContentData.SelectedIndex - 1) {
+                    y -= table.n60E0[table.TableLayoutContentData.SelectedIndex - 1].n90BF / 2.0;
                 }
                 if (table.n6111[Edge.Bottom] != null) {
                     y -= table.n6111[Edge.Bottom].Length / 2.0;
@@ -697,11 +697,11 @@ namespace Dalronia.Formatting.Layout {
             // The bottom line takes its backward lines from the row after the last painted row.
             // This is why Backward must have an entry one past the last row.
             int nextRow = rowIndices[rowIndices.Length - 1] + 1;
-            borderCells[rowCount, 0] = new BorderCell(new Position(topLeft.X + dx, y), mergeBorders(null, borderCells[rowCount - 1, 0].BottomBorder, null, table.n9009.Backward[nextRow, 0], 0));
+            borderCells[rowCount, 0] = new BorderCell(new Position(topLeft.X + dx, y), mergeBorders(null, borderCells[rowCount - 1, 0].BottomBorder, null, table.TableLayoutContentData.Backward[nextRow, 0], 0));
             for (i = 1; i < columnCount; i++) {
-                borderCells[rowCount, i] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[i], y), mergeBorders(borderCells[rowCount, i - 1].RightBorder, borderCells[rowCount - 1, i].BottomBorder, null, table.n9009.Backward[nextRow, i], 0));
+                borderCells[rowCount, i] = new BorderCell(new Position(topLeft.X + table.TableLayoutContentData.Samples[i], y), mergeBorders(borderCells[rowCount, i - 1].RightBorder, borderCells[rowCount - 1, i].BottomBorder, null, table.TableLayoutContentData.Backward[nextRow, i], 0));
             }
-            borderCells[rowCount, columnCount] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[columnCount] + dxmax, y), mergeBorders(borderCells[rowCount, columnCount - 1].RightBorder, borderCells[rowCount - 1, columnCount].BottomBorder, null, null, 0));
+            borderCells[rowCount, columnCount] = new BorderCell(new Position(topLeft.X + table.TableLayoutContentData.Samples[columnCount] + dxmax, y), mergeBorders(borderCells[rowCount, columnCount - 1].RightBorder, borderCells[rowCount - 1, columnCount].BottomBorder, null, null, 0));
             BorderCell.Paint(borderCells, Span, Canvas.Source);
             PlaceCellHandler placeCell;
             if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
@@ -721,10 +721,10 @@ namespace Dalronia.Formatting.Layout {
                     for (int col = 0; col < table.Columns; col++) {
                         Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetHeadCell(i, col);
                         if (cell != null && cell.n4C81 == i && cell.Column == col) {
-                            placeCell(cell, rowBase, table.n9009.StartAnchor, position);
+                            placeCell(cell, rowBase, table.TableLayoutContentData.StartAnchor, position);
                         }
                     }
-                    y -= table.n9009.StartAnchor.GetHeight(i);
+                    y -= table.TableLayoutContentData.StartAnchor.GetHeight(i);
                 }
             }
             rowBase = table.n8B2D;
@@ -745,10 +745,10 @@ namespace Dalronia.Formatting.Layout {
                     for (int col = 0; col < table.Columns; col++) {
                         Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetFootCell(i, col);
                         if (cell != null && cell.n4C81 == i && cell.Column == col) {
-                            placeCell(cell, rowBase, table.n9009.EndAnchor, position);
+                            placeCell(cell, rowBase, table.TableLayoutContentData.EndAnchor, position);
                         }
                     }
-                    y -= table.n9009.EndAnchor.GetHeight(i);
+                    y -= table.TableLayoutContentData.EndAnchor.GetHeight(i);
                 }
             }
         }

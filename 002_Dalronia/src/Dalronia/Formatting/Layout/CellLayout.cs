@@ -216,7 +216,7 @@ namespace Dalronia.Formatting.Layout
                 // Restores the caller's position and drops the per-pass samples and axis values.
                 // The next pass then starts from a clean state and does not reuse stale widths.
                 context.Apply(originalContext);
-                context.Table.n9009.Samples = null;
+                context.Table.TableLayoutContentData.Samples = null;
                 AxisValues = null;
 
                 return LayoutResult.Done;
@@ -224,27 +224,27 @@ namespace Dalronia.Formatting.Layout
 
             // Head rows are formatted once per table. A later call reuses the stored extent,
             // because FormatPart throws if StartAnchor is already set.
-            if (context.Table.n8B2D > 0 && context.Table.n9009.StartAnchor == null)
-                context.Table.n9009.Extent = FormatPart(ContentLayout.Head, context, processContext);
+            if (context.Table.n8B2D > 0 && context.Table.TableLayoutContentData.StartAnchor == null)
+                context.Table.TableLayoutContentData.Extent = FormatPart(ContentLayout.Head, context, processContext);
 
             if (context.Table.n8B2D > 0)
             {
                 // Reserves the head's height at the start edge of the stage and of both its
                 // start-side slots, so body rows are placed below it on each page.
-                processContext.Kind.TopStage.n2494.n2487(context.Table.n9009.Extent, false);
-                processContext.Kind.TopStage.Get(Span.n2476, true).n2483(context.Table.n9009.Extent, false);
-                processContext.Kind.TopStage.Get(Span.n2476, false).n2483(context.Table.n9009.Extent, false);
+                processContext.Kind.TopStage.n2494.n2487(context.Table.TableLayoutContentData.Extent, false);
+                processContext.Kind.TopStage.Get(Span.n2476, true).n2483(context.Table.TableLayoutContentData.Extent, false);
+                processContext.Kind.TopStage.Get(Span.n2476, false).n2483(context.Table.TableLayoutContentData.Extent, false);
             }
 
             // Foot rows are formatted once, like the head, and their height is then reserved at
             // the end edge.
-            if (context.Table.n8B2F > 0 && context.Table.n9009.EndAnchor == null)
-                context.Table.n9009.Pivot = FormatPart(ContentLayout.Foot, context, processContext);
+            if (context.Table.n8B2F > 0 && context.Table.TableLayoutContentData.EndAnchor == null)
+                context.Table.TableLayoutContentData.Pivot = FormatPart(ContentLayout.Foot, context, processContext);
 
             if (context.Table.n8B2F > 0)
             {
-                processContext.Kind.TopStage.Get(Span.n249C, true).n2487(context.Table.n9009.Pivot, false);
-                processContext.Kind.TopStage.Get(Span.n249C, false).n2487(context.Table.n9009.Pivot, false);
+                processContext.Kind.TopStage.Get(Span.n249C, true).n2487(context.Table.TableLayoutContentData.Pivot, false);
+                processContext.Kind.TopStage.Get(Span.n249C, false).n2487(context.Table.TableLayoutContentData.Pivot, false);
             }
 
             double tableBegin = 0d, tableEnd = 0d;
@@ -256,19 +256,19 @@ namespace Dalronia.Formatting.Layout
                     // Half of the outer border lies inside the table bounds, so that half is added
                     // on both sides.
                     double borderHalf = context.Table.n60E0[0].n90BF / 2d;
-                    tableBegin = context.Table.n9009.Stops[0].First + borderHalf;
-                    tableEnd = context.Table.n9009.Stops[context.Table.n9009.SelectedIndex - 1].Second + borderHalf;
+                    tableBegin = context.Table.TableLayoutContentData.Stops[0].First + borderHalf;
+                    tableEnd = context.Table.TableLayoutContentData.Stops[context.Table.TableLayoutContentData.SelectedIndex - 1].Second + borderHalf;
                 }
                 else
                 {
-                    tableBegin = context.Table.n9009.Stops[0].First / 2d;
-                    tableEnd = context.Table.n9009.Stops[context.Table.n9009.SelectedIndex - 1].Second / 2d;
+                    tableBegin = context.Table.TableLayoutContentData.Stops[0].First / 2d;
+                    tableEnd = context.Table.TableLayoutContentData.Stops[context.Table.TableLayoutContentData.SelectedIndex - 1].Second / 2d;
                 }
             }
             else
             {
                 // Only the end edge is computed in this mode, so tableBegin stays 0.
-                tableEnd = context.Table.n9009.Stops[context.Table.n9009.SelectedIndex - 1].Second;
+                tableEnd = context.Table.TableLayoutContentData.Stops[context.Table.TableLayoutContentData.SelectedIndex - 1].Second;
                 if (context.Table.n60E0[context.Table.n60E0.Length - 1].n90BD)
                 {
                     tableEnd += context.Table.n60E0[0].n90BF / 2d;
@@ -335,24 +335,24 @@ namespace Dalronia.Formatting.Layout
             switch (partType)
             {
                 case ContentLayout.Head:
-                    if (context.Table.n9009.StartAnchor != null)
+                    if (context.Table.TableLayoutContentData.StartAnchor != null)
                         throw new InvalidOperationException("Head have already formatted.");
                     partStart = 0;
-                    context.Table.n9009.StartSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2D, context.Table.Columns, false);
-                    partialElements = context.Table.n9009.StartSegments;
-                    context.Table.n9009.StartAnchor = new CellGrid(context.Table.n8B2D, context.Table.Columns);
-                    partSizes = context.Table.n9009.StartAnchor;
+                    context.Table.TableLayoutContentData.StartSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2D, context.Table.Columns, false);
+                    partialElements = context.Table.TableLayoutContentData.StartSegments;
+                    context.Table.TableLayoutContentData.StartAnchor = new CellGrid(context.Table.n8B2D, context.Table.Columns);
+                    partSizes = context.Table.TableLayoutContentData.StartAnchor;
                     break;
                 case ContentLayout.Foot:
-                        if (context.Table.n9009.EndAnchor != null)
+                        if (context.Table.TableLayoutContentData.EndAnchor != null)
                             throw new InvalidOperationException("Foot have already formatted.");
                         // Foot rows follow the head and body rows, so partStart offsets the
                         // part-relative row into the table-wide border and stop arrays.
                         partStart = context.Table.n8B2D + context.Table.n8B2E;
-                        context.Table.n9009.EndSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2F, context.Table.Columns, false);
-                        partialElements = context.Table.n9009.EndSegments;
-                        context.Table.n9009.EndAnchor = new CellGrid(context.Table.n8B2F, context.Table.Columns);
-                        partSizes = context.Table.n9009.EndAnchor;
+                        context.Table.TableLayoutContentData.EndSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2F, context.Table.Columns, false);
+                        partialElements = context.Table.TableLayoutContentData.EndSegments;
+                        context.Table.TableLayoutContentData.EndAnchor = new CellGrid(context.Table.n8B2F, context.Table.Columns);
+                        partSizes = context.Table.TableLayoutContentData.EndAnchor;
                     break;
                 default:
                     throw new ArgumentException("partType");
@@ -365,8 +365,8 @@ namespace Dalronia.Formatting.Layout
                 // Samples holds column edge positions. The cell's width is the sample after its
                 // last spanned column minus the sample at its first column. Example: samples 0,
                 // 40, 100 give 100 for a cell spanning both columns.
-                double tableXStart = context.Table.n9009.Samples[element.Cell.Column];
-                double tableXEnd = context.Table.n9009.Samples[element.Cell.Column + element.Cell.n6110] - tableXStart;
+                double tableXStart = context.Table.TableLayoutContentData.Samples[element.Cell.Column];
+                double tableXEnd = context.Table.TableLayoutContentData.Samples[element.Cell.Column + element.Cell.n6110] - tableXStart;
 
                 if (context.Table.n60E0[element.Cell.n4C81 + partStart].n90BD)
                 {
@@ -408,14 +408,14 @@ namespace Dalronia.Formatting.Layout
                 {
                     // With shared borders, inner borders are halved between neighbours, and only
                     // the first column takes its left border in full.
-                    Border leftBorders = context.Table.n9009.Forward[element.Cell.n4C81 + partStart, element.Cell.Column].First;
+                    Border leftBorders = context.Table.TableLayoutContentData.Forward[element.Cell.n4C81 + partStart, element.Cell.Column].First;
                     if (leftBorders != null)
                     {
                         tableXStart += (element.Cell.Column == 0 ? leftBorders.Length : leftBorders.Length/2);
                         tableXEnd -= (element.Cell.Column == 0 ? leftBorders.Length : leftBorders.Length/2);
                     }
 
-                    Border rightBorders = context.Table.n9009.Forward[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110].First;
+                    Border rightBorders = context.Table.TableLayoutContentData.Forward[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110].First;
                     if (rightBorders != null)
                     {
                         tableXEnd -= rightBorders.Length/2;
@@ -440,14 +440,14 @@ namespace Dalronia.Formatting.Layout
                 double verticalBordersRightLength;
                 if (context.Table.n60DE == TableContent.LayoutMode.Fixed)
                 {
-                    double tableYStart = context.Table.n9009.Stops[element.Cell.n4C81 + partStart].First;
+                    double tableYStart = context.Table.TableLayoutContentData.Stops[element.Cell.n4C81 + partStart].First;
                     if (context.Table.n60E0[element.Cell.n4C81 + partStart].n90BD)
                         tableYStart += context.Table.n60E0[element.Cell.n4C81 + partStart].n90BF/2;
 
                     double tableYEnd;
                     if (context.Table.n60E0[element.Cell.n4C81 + element.Cell.n610F - 1 + partStart].n90BD)
                         tableYEnd = context.Table.n60E0[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].n90BF/2 +
-                                    context.Table.n9009.Stops[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].Second;
+                                    context.Table.TableLayoutContentData.Stops[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].Second;
                     else
                         tableYEnd = 0;
 
@@ -477,9 +477,9 @@ namespace Dalronia.Formatting.Layout
                     }
                     else
                     {
-                        if (context.Table.n9009.Backward[element.Cell.n4C81 + partStart, element.Cell.Column] != null)
+                        if (context.Table.TableLayoutContentData.Backward[element.Cell.n4C81 + partStart, element.Cell.Column] != null)
                         {
-                            Border topBorders = context.Table.n9009.Backward[element.Cell.n4C81 + partStart, element.Cell.Column].First;
+                            Border topBorders = context.Table.TableLayoutContentData.Backward[element.Cell.n4C81 + partStart, element.Cell.Column].First;
                             verticalBordersLeftLength = topBorders.Length/2;
                         }
                         else
@@ -487,9 +487,9 @@ namespace Dalronia.Formatting.Layout
                             verticalBordersLeftLength = 0;
                         }
 
-                        if (context.Table.n9009.Backward[element.Cell.n4C81 + partStart + 1, element.Cell.Column] != null)
+                        if (context.Table.TableLayoutContentData.Backward[element.Cell.n4C81 + partStart + 1, element.Cell.Column] != null)
                         {
-                            Border bottomBorders = context.Table.n9009.Backward[element.Cell.n4C81 + partStart + 1, element.Cell.Column].First;
+                            Border bottomBorders = context.Table.TableLayoutContentData.Backward[element.Cell.n4C81 + partStart + 1, element.Cell.Column].First;
                             verticalBordersRightLength = bottomBorders.Length/2;
                         }
                         else
@@ -567,9 +567,9 @@ namespace Dalronia.Formatting.Layout
                 }
                 break;
             case ContentLayout.Foot:
-                if (context.Table.n60E0[context.Table.n9009.SelectedIndex - 1].n90BD)
+                if (context.Table.n60E0[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BD)
                 {
-                    tableHeight += context.Table.n60E0[context.Table.n9009.SelectedIndex - 1].n90BF/2;
+                    tableHeight += context.Table.n60E0[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BF/2;
                     if (context.Table.n6111[Edge.Top] != null)
                     {
                         tableHeight += context.Table.n6111[Edge.Top].Length/2;
