@@ -819,7 +819,6 @@ namespace Dalronia.Formatting.Contents
     internal CellLayout.RouteData layoutEngine;
     // The cell layout's grid state under the names the layout files read it by.
     internal CellLayout.RouteData TableLayoutContentData { get { return layoutEngine; } set { layoutEngine = value; } }
-    internal CellLayout.RouteData TableLayoutContentData { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Metrics { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Geometry { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Route { get { return layoutEngine; } set { layoutEngine = value; } }
