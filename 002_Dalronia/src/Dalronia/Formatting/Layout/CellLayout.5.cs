@@ -994,7 +994,7 @@ namespace Dalronia.Formatting.Layout
 
                                 // Any side not named in placement.Lines is pushed to infinity. The
                                 // box then extends without limit in that direction.
-                                foreach (Edge side in new[] {owner.Span.n2476, owner.Span.Start, owner.Span.End})
+                                foreach (Edge side in new[] {owner.Span.Before, owner.Span.Start, owner.Span.End})
                                 {
                                     if (((int)placement.Lines & (int)side) == 0)
                                     {
@@ -1016,8 +1016,8 @@ namespace Dalronia.Formatting.Layout
                         foreach (LayoutContent box in processBoxes)
                         {
                             // Boxes that do not overlap the full line across the span are ignored.
-                            if (box[owner.Span.n249C] <= -fullBorder[owner.Span.n2476] ||
-                                fullBorder[owner.Span.n249C] <= -box[owner.Span.n2476])
+                            if (box[owner.Span.n249C] <= -fullBorder[owner.Span.Before] ||
+                                fullBorder[owner.Span.n249C] <= -box[owner.Span.Before])
                             {
                                 continue;
                             }
@@ -1063,7 +1063,7 @@ namespace Dalronia.Formatting.Layout
                         {
                             // The cross-axis sides of each segment are zeroed, so only the extent
                             // along the span is kept.
-                            segment[owner.Span.n2476] = segment[owner.Span.n249C] = 0.0;
+                            segment[owner.Span.Before] = segment[owner.Span.n249C] = 0.0;
                         }
 
                         return borders;

@@ -277,14 +277,14 @@ namespace Dalronia.Formatting.Layout
             switch (result.n5FDD)
             {
                 case PlacementMode.Before:
-                    pos += Extents[Span.n2476] = result.n5FD5;
+                    pos += Extents[Span.Before] = result.n5FD5;
                     pos += Extents[Span.n249C] = result.n5FD4;
                     break;
                 case PlacementMode.After:
                     // With After placement, the middle value of the centered scale is added to
                     // each margin. Both margins therefore grow by the same amount.
                     RangeUtil.SimpleFuzzy pre = ScaleCentered(result.n3C8D, result.n5FF9 + result.n5FFA);
-                    pos += Extents[Span.n2476] = result.n5FF9 + pre.Data.Mode;
+                    pos += Extents[Span.Before] = result.n5FF9 + pre.Data.Mode;
                     pos += Extents[Span.n249C] = result.n5FFA + pre.Data.Mode;
                     break;
                 default:
@@ -294,18 +294,18 @@ namespace Dalronia.Formatting.Layout
                     {
                         if (flows.Count == 0)
                         {
-                            pos += Extents[Span.n2476] = result.n5FF9 = result.n6001 = result.n5FD5;
+                            pos += Extents[Span.Before] = result.n5FF9 = result.n6001 = result.n5FD5;
                             pos += Extents[Span.n249C] = result.n5FFA = result.n6002 = result.n5FD4;
                         }
                         else
                         {
-                            pos += Extents[Span.n2476] = 0;
+                            pos += Extents[Span.Before] = 0;
                             pos += Extents[Span.n249C] = 0;
                         }
                     }
                     else
                     {
-                        pos += Extents[Span.n2476] = result.n5FF9;
+                        pos += Extents[Span.Before] = result.n5FF9;
                         pos += Extents[Span.n249C] = result.n5FFA;
                     }
                     break;
@@ -314,22 +314,22 @@ namespace Dalronia.Formatting.Layout
             switch (result.n5FD6)
             {
                 case ScaleMode.NoLabels:
-                    Extents.marginValues[Span.n2476].Content = RangeUtil.Empty;
+                    Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
                     Extents.marginValues[Span.n249C].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.CenteredLabels:
                     RangeUtil.SimpleFuzzy result0 = ScaleCentered(result.n3C8D, pos);
-                    Extents.marginValues[Span.n2476].Content = result0;
+                    Extents.marginValues[Span.Before].Content = result0;
                     Extents.marginValues[Span.n249C].Content = result0;
                     break;
                 case ScaleMode.StartLabels:
                     RangeUtil.SimpleFuzzy result1 = ScaleFull(result.n3C8D, pos);
-                    Extents.marginValues[Span.n2476].Content = result1;
+                    Extents.marginValues[Span.Before].Content = result1;
                     Extents.marginValues[Span.n249C].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.EndLabels:
                     RangeUtil.SimpleFuzzy result2 = ScaleFull(result.n3C8D, pos);
-                    Extents.marginValues[Span.n2476].Content = RangeUtil.Empty;
+                    Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
                     Extents.marginValues[Span.n249C].Content = result2;
                     break;
                 case ScaleMode.ClipLabels:
@@ -342,14 +342,14 @@ namespace Dalronia.Formatting.Layout
                     if (result.n3C8D.Data.Mode > pos)
                     {
                         borderResult.UpdateFrom(result.n3C8D, 1, -pos, 1);
-                        Extents.marginValues[Span.n2476].Content = RangeUtil.Empty;
+                        Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
                         Extents.marginValues[Span.n249C].Content = borderResult.Create();
                     }
                     else if (pos > 0)
                     {
-                        double px = Extents[Span.n2476] / pos;
+                        double px = Extents[Span.Before] / pos;
                         borderResult.UpdateFrom(result.n3C8D, 1, -pos * px, px);
-                        Extents.marginValues[Span.n2476].Content = borderResult.Create();
+                        Extents.marginValues[Span.Before].Content = borderResult.Create();
 
                         double p = Extents[Span.n249C] / pos;
                         borderResult.UpdateFrom(result.n3C8D, 1, -pos * p, p);
@@ -365,7 +365,7 @@ namespace Dalronia.Formatting.Layout
                     resultEmpty.Data.UpdateHigh(Math.Max(0, result.n3C8D.Data.Max - pos), 1);
                     resultEmpty.Data.UpdateRank(result.n3C8D.Data.Rank, 1);
                     resultEmpty.UpdateNegated(result.n3C8D.IsNegated, 1);
-                    Extents.marginValues[Span.n2476].Content = RangeUtil.Empty;
+                    Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
                     Extents.marginValues[Span.n249C].Content = resultEmpty.Create();
                     break;
             }
@@ -548,7 +548,7 @@ namespace Dalronia.Formatting.Layout
             if (bufferFrom.HasValue)
                 state.Kind.Points[state.Kind.Points.Count - 1].n601A.Merge(bufferFrom.Value);
             state.Kind.TopStage.OppositeInner = state.Kind.TopStage.OppositeOuter = new Range();
-            state.Kind.TopStage.OppositeInner.n2487(Extents.marginValues[Span.n2476].Content, true);
+            state.Kind.TopStage.OppositeInner.n2487(Extents.marginValues[Span.Before].Content, true);
             state.Kind.TopStage.Extent = new Range(state.Kind.TopStage.OppositeInner, false);
             state.Kind.TopStage.Content.n2487(Extents.baseValues.n2466(Span.n249C), false);
             // When no position items are left, the position jumps to the limit so that callers see
@@ -669,9 +669,9 @@ namespace Dalronia.Formatting.Layout
                         }
                         else
                         {
-                            if (extents[Span.n2476].n1D19 > state.currentRun.n2466(Span.n2476))
+                            if (extents[Span.Before].n1D19 > state.currentRun.n2466(Span.Before))
                             {
-                                ((ExpandableRange)state.currentRun).Expand(extents[Span.n2476].n1D19 - state.currentRun.n2466(Span.n2476), Span.n2476);
+                                ((ExpandableRange)state.currentRun).Expand(extents[Span.Before].n1D19 - state.currentRun.n2466(Span.Before), Span.Before);
                             }
                         }
                     }
@@ -744,11 +744,11 @@ namespace Dalronia.Formatting.Layout
                 // runs the same way as the parent's, or is inverted.
                 if (Span.n249C == arangment.n249C || Span.n249C == arangment.End || IsInvertedAxis())
                 {
-                    Extents[Span.n249C] = length - Extents[Span.n2476];
+                    Extents[Span.n249C] = length - Extents[Span.Before];
                 }
                 else
                 {
-                    Extents[Span.n2476] = length - Extents[Span.n249C];
+                    Extents[Span.Before] = length - Extents[Span.n249C];
                 }
 
                 double exparnd = 0;

@@ -59,7 +59,7 @@ namespace Dalronia.Formatting.Layout
                 LayoutContent limits = placement.Offset;
                 // Any edge not set in placement.Lines is given positive infinity, so that edge
                 // places no bound.
-                foreach (Edge edge in new[] { placement.Cell.Span.n2476, placement.Cell.Span.Start, placement.Cell.Span.End })
+                foreach (Edge edge in new[] { placement.Cell.Span.Before, placement.Cell.Span.Start, placement.Cell.Span.End })
                 {
                     if (((int)placement.Lines & (int)edge) == 0)
                     {
@@ -79,12 +79,12 @@ namespace Dalronia.Formatting.Layout
                     {
                         overflow = true;
                     }
-                    if (state.Kind.MeasureLength(-1) > -placement.Offset[placement.Cell.Span.n2476])
+                    if (state.Kind.MeasureLength(-1) > -placement.Offset[placement.Cell.Span.Before])
                     {
                         overflow = true;
                     }
                 }
-                else if (!AreEqual(placement.Offset[placement.Cell.Span.Start], previous[placement.Cell.Span.Start]) || !AreEqual(placement.Offset[placement.Cell.Span.End], previous[placement.Cell.Span.End]) || placement.Offset[placement.Cell.Span.n2476] > previous[placement.Cell.Span.n2476])
+                else if (!AreEqual(placement.Offset[placement.Cell.Span.Start], previous[placement.Cell.Span.Start]) || !AreEqual(placement.Offset[placement.Cell.Span.End], previous[placement.Cell.Span.End]) || placement.Offset[placement.Cell.Span.Before] > previous[placement.Cell.Span.Before])
                 {
                     overflow = true;
                 }
@@ -126,31 +126,31 @@ namespace Dalronia.Formatting.Layout
                 // extent.
                 if (double.IsNaN(Extents[Span.n249C]))
                 {
-                    Extents[Span.n249C] = state.Kind.RootStage.Content[false, false].GetLength(-1) - Extents[Span.n2476];
+                    Extents[Span.n249C] = state.Kind.RootStage.Content[false, false].GetLength(-1) - Extents[Span.Before];
                 }
 
-                ApplyPlacement(Offset, Extents[Span.n2476], Extents[Span.n249C], Span.n249C, -1);
+                ApplyPlacement(Offset, Extents[Span.Before], Extents[Span.n249C], Span.n249C, -1);
                 if (!isDirty)
                 {
-                    Dirty[Span.n2476] = true;
+                    Dirty[Span.Before] = true;
                     PrepareBorders();
                 }
 
                 double leading;
                 if (Span.n249C == placement.Cell.Span.n249C)
                 {
-                    leading = state.Kind.RootStage.Get(Span.n2476, false).GetLength();
+                    leading = state.Kind.RootStage.Get(Span.Before, false).GetLength();
                 }
                 else
                 {
-                    leading = +-Extents[placement.Cell.Span.n2476] + Extents.ComputedMargins[placement.Cell.Span.n2476];
+                    leading = +-Extents[placement.Cell.Span.Before] + Extents.ComputedMargins[placement.Cell.Span.Before];
                 }
 
                 // Weight accumulates the indent, the caller's measured length and the leading
                 // space. The placement offset and the extent are derived from it.
                 placement.Weight += stack.MeasureLength(0d) + leading;
 
-                double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.n2476] + Extents.ComputedMargins[placement.Cell.Span.n249C];
+                double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.Before] + Extents.ComputedMargins[placement.Cell.Span.n249C];
                 placement.Offset = EdgeValues.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
 
                 // Climbs past ancestors with the n6122 flag or the n8FCE option, so MaxExtent is
@@ -176,7 +176,7 @@ namespace Dalronia.Formatting.Layout
             CellLayout cell = placement.Cell;
             // Resets the placement offset from this cell's margins and the owning cell's leading
             // extent before a pass compares offsets.
-            placement.Offset = EdgeValues.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.n2476] - cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.n249C] + cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
+            placement.Offset = EdgeValues.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.Before] - cell.Extents[cell.Span.Before], Extents.ComputedMargins[cell.Span.n249C] + cell.Extents[cell.Span.Before], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
         }
 
         /// <summary>
@@ -218,12 +218,12 @@ namespace Dalronia.Formatting.Layout
                 // extent is zero and the span is applied through ApplyExtent.
                 if (Definition.n6122)
                 {
-                    Extents[Span.n2476] = layout.Offsets[Span.n2476];
+                    Extents[Span.Before] = layout.Offsets[Span.Before];
                     Extents[Span.n249C] = layout.Offsets[Span.n249C];
                 }
                 else
                 {
-                    Extents[Span.n2476] = 0;
+                    Extents[Span.Before] = 0;
                     Extents[Span.n249C] = layout.Offsets.n2466(Span.n249C);
                     ApplyExtent(state, layout.Offsets.n2466(Span.Start));
                 }
@@ -275,11 +275,11 @@ namespace Dalronia.Formatting.Layout
                 if (index >= 0)
                 {
                     current = current.Parent.ChildSegments.items[index];
-                    return current.Origin + Axes.n2B11(current.Span.End, current.Extents[current.Span.End]) + Axes.n2B11(page.Span.n2476, page.Extents[page.Span.n2476]);
+                    return current.Origin + Axes.n2B11(current.Span.End, current.Extents[current.Span.End]) + Axes.n2B11(page.Span.Before, page.Extents[page.Span.Before]);
                 }
                 current = current.Parent;
             }
-            return current.Origin + Axes.n2B11(current.Span.Start, current.Extents[current.Span.Start]) + Axes.n2B11(page.Span.n2476, page.Extents[page.Span.n2476]);
+            return current.Origin + Axes.n2B11(current.Span.Start, current.Extents[current.Span.Start]) + Axes.n2B11(page.Span.Before, page.Extents[page.Span.Before]);
         }
 
         /// <summary>
@@ -715,7 +715,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     side = span.Start;
                 }
-                if (Span.n249C == span.n2476 && IsInvertedAxis())
+                if (Span.n249C == span.Before && IsInvertedAxis())
                 {
                     side = span.Start;
                 }

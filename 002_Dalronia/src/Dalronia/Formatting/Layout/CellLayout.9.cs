@@ -247,7 +247,7 @@ namespace Dalronia.Formatting.Layout {
     /// </summary>
     protected double GetChildEdge(Edge edge) {
       // if this is not our edge or we don't rely on this edge
-      if (Span.n2476 != edge && Span.n249C != edge) return double.NaN;
+      if (Span.Before != edge && Span.n249C != edge) return double.NaN;
       // if this is a leaf, simply return the position of the element
       if (Definition.n015D == ElementKind.Page) return Extents[edge];
       // if this is a cell container
@@ -257,14 +257,14 @@ namespace Dalronia.Formatting.Layout {
         // double value
         var value = double.NaN;
         // check the top edge
-        if (Span.n2476 == edge) {
+        if (Span.Before == edge) {
           // for each cell from top to bottom
           for (var i = 0; i < cells.Count; i++) {
             // skip empty cell
             if (!cells[i].Definition.n609D) continue;
             // check the result
             if (!double.IsNaN(value = cells[i].GetChildEdge(edge)))
-              return value + cells[i].Offset + cells[i].minimumHeight - cells[i].Extents[Span.n2476];
+              return value + cells[i].Offset + cells[i].minimumHeight - cells[i].Extents[Span.Before];
           }
         }
         // check the bottom edge
@@ -497,7 +497,7 @@ namespace Dalronia.Formatting.Layout {
         corner[Axes.n2684(edge2)] = edges[edge1];
         // assign into corresponding place
         if (edge1 == Span.End) cells[0, 1] = new BorderCell(point, corner);
-        else if (edge1 == Span.n2476) cells[0, 0] = new BorderCell(point, corner);
+        else if (edge1 == Span.Before) cells[0, 0] = new BorderCell(point, corner);
         else if (edge1 == Span.Start) cells[1, 0] = new BorderCell(point, corner);
         else if (edge1 == Span.n249C) cells[1, 1] = new BorderCell(point, corner);
         else throw new InvalidOperationException();
@@ -523,19 +523,19 @@ namespace Dalronia.Formatting.Layout {
         result += Axes.n2B11(cursor.End, Offset + this.minimumHeight - this.Parent.Extents[parentSpan.Start]);
         var alignment = Align;
         if (alignment != null) {
-          result += Axes.n2B11(cursor.n2476, alignment.n5FFF);
+          result += Axes.n2B11(cursor.Before, alignment.n5FFF);
         }
       }
       if (Definition.n608C) {
         if (Definition.n609D) {
           // For n609D, the offset is recomputed from the cell weight before it is used below.
-          Offset = CellSpec.Weight + Extents[CellSpec.Cell.Span.n2476];
+          Offset = CellSpec.Weight + Extents[CellSpec.Cell.Span.Before];
         }
         // n608C replaces the accumulated result with the owning cell's origin.
         result = CellSpec.Cell.Origin;
       }
       if (Definition.n609D) {
-        result += Axes.n2B11(cursor.n249C, Offset + minimumHeight - Parent.Extents[parentSpan.n2476]);
+        result += Axes.n2B11(cursor.n249C, Offset + minimumHeight - Parent.Extents[parentSpan.Before]);
       }
       // return the calculated position
       return result;
@@ -756,9 +756,9 @@ namespace Dalronia.Formatting.Layout {
           }
           break;
         case HeightMode.Fixed:
-          // The Fixed mode draws a single rule between two corner cells along the n2476 side.
+          // The Fixed mode draws a single rule between two corner cells along the Before side.
           var cells = new BorderCell[1, 2];
-          var edge = new BorderDrawing.BorderEdge(new Border(behavior.BorderWidth, behavior.BorderColor, behavior.BorderStyle, false), 0, Span.n2476, Span, Span.n2476);
+          var edge = new BorderDrawing.BorderEdge(new Border(behavior.BorderWidth, behavior.BorderColor, behavior.BorderStyle, false), 0, Span.Before, Span, Span.Before);
           var start = this.Origin + Axes.n2B11(Span.Start, Extents[Span.Start]);
           cells[0, 0] = new BorderCell(start, SideMap<BorderDrawing.BorderEdge>.FromStartEnd(Span, null, null, null, edge));
           var end = this.Origin + Axes.n2B11(Span.End, Extents[Span.End]);

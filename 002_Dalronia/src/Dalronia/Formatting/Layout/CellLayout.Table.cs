@@ -596,7 +596,7 @@ namespace Dalronia.Formatting.Layout {
             // rows.
             int rowCount = table.n8B2D + grid.RowCount + table.n8B2F;
             BorderCell[,] borderCells = new BorderCell[rowCount + 1, table.Columns + 1];
-            Position topLeft = origin + Axes.n2B11(Span.Start, Extents.ContentValues[Span.Start]) + Axes.n2B11(Span.n2476, Extents.ContentValues[Span.n2476]) + Axes.n2B11(Span.n2476, table.TableLayoutContentData.Extent);
+            Position topLeft = origin + Axes.n2B11(Span.Start, Extents.ContentValues[Span.Start]) + Axes.n2B11(Span.Before, Extents.ContentValues[Span.Before]) + Axes.n2B11(Span.Before, table.TableLayoutContentData.Extent);
             int columnCount = table.Columns;
             int[] rowIndices = new int[rowCount];
             int i;

@@ -232,8 +232,8 @@ namespace Dalronia.Formatting.Layout
                 // Reserves the head's height at the start edge of the stage and of both its
                 // start-side slots, so body rows are placed below it on each page.
                 processContext.Kind.TopStage.n2494.n2487(context.Table.TableLayoutContentData.Extent, false);
-                processContext.Kind.TopStage.Get(Span.n2476, true).n2483(context.Table.TableLayoutContentData.Extent, false);
-                processContext.Kind.TopStage.Get(Span.n2476, false).n2483(context.Table.TableLayoutContentData.Extent, false);
+                processContext.Kind.TopStage.Get(Span.Before, true).n2483(context.Table.TableLayoutContentData.Extent, false);
+                processContext.Kind.TopStage.Get(Span.Before, false).n2483(context.Table.TableLayoutContentData.Extent, false);
             }
 
             // Foot rows are formatted once, like the head, and their height is then reserved at
@@ -275,8 +275,8 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            processContext.Kind.TopStage.Get(Span.n2476, true).n2483(tableBegin, false);
-            processContext.Kind.TopStage.Get(Span.n2476, false).n2483(tableBegin, false);
+            processContext.Kind.TopStage.Get(Span.Before, true).n2483(tableBegin, false);
+            processContext.Kind.TopStage.Get(Span.Before, false).n2483(tableBegin, false);
             processContext.Kind.TopStage.n2494.n2487(tableBegin, false);
 
             processContext.Kind.TopStage.Get(Span.n249C, true).n2487(tableEnd, false);
@@ -502,13 +502,13 @@ namespace Dalronia.Formatting.Layout
                 // The vertical border allowance is removed only while the cell is resolved and put
                 // back right after, so arranging sees the full run again.
                 processContext2.currentRun[Span.n249C] -= verticalBordersRightLength;
-                processContext2.currentRun[Span.n2476] -= verticalBordersLeftLength;
+                processContext2.currentRun[Span.Before] -= verticalBordersLeftLength;
 
                 CellLayout element2 = beginElementDecor.Resolve(this, processContext2);
                 element2.n5FA6<StageStack>(CellProperty.Constraint, processContext2.Kind);
                 
                 processContext2.currentRun[Span.n249C] += verticalBordersRightLength;
-                processContext2.currentRun[Span.n2476] += verticalBordersLeftLength;
+                processContext2.currentRun[Span.Before] += verticalBordersLeftLength;
 
                 element2.ArrangeBlock(processContext2, beginElementDecor, endElementDecor);
                 // Trim(0) closes the unbounded stage so its length can be read below as the
@@ -521,14 +521,14 @@ namespace Dalronia.Formatting.Layout
                     Double.IsNaN(element2.Extents[element2.Span.n249C]))
                 {
                     element2.Extents[element2.Span.n249C] = processContext2.Kind.RootStage.n03C4[false, false].GetLength() -
-                                                            element2.Extents[element2.Span.n2476];
+                                                            element2.Extents[element2.Span.Before];
                 }
 
                 double partHeight;
                 // partHeight is -1 when no child edge is available or the cell's VerticalAlign is not 0.
                 if (element.Cell.VerticalAlign == 0)
                 {
-                    partHeight = element2.GetChildEdge(Span.n2476);
+                    partHeight = element2.GetChildEdge(Span.Before);
                     if (Double.IsNaN(partHeight))
                         partHeight = -1;
                 }
@@ -601,15 +601,15 @@ namespace Dalronia.Formatting.Layout
                         // empty start extents of the cell layout.
                         currentHeight = current.Item.Height +
                             borderHeight +
-                            partSizes[current.Row, col].Item.Extents.BaseValues.n2466(Span.n2476) -
-                            partSizes[current.Row, col].Item.Extents.EmptyValues.n2466(Span.n2476);
+                            partSizes[current.Row, col].Item.Extents.BaseValues.n2466(Span.Before) -
+                            partSizes[current.Row, col].Item.Extents.EmptyValues.n2466(Span.Before);
                     }
                     else
                     {
                         currentHeight = current.Item.Height +
                             borderHeight +
-                            partSizes[current.Row, col].Item.Extents.BaseValues.n2466(Span.n2476) -
-                            partSizes[current.Row, col].Item.Extents.EmptyValues.n2466(Span.n2476);
+                            partSizes[current.Row, col].Item.Extents.BaseValues.n2466(Span.Before) -
+                            partSizes[current.Row, col].Item.Extents.EmptyValues.n2466(Span.Before);
                         // A spanned cell needs only what the rows above it did not already give.
                         // Example: a 3-row cell 90 high over rows of 20 and 30 leaves 40 for its
                         // last row.

@@ -226,7 +226,7 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		/// <summary>Before and after as the cell layout names them (its Span is a Direction).</summary>
-		public Side n2476
+		public Side Before
 		{
 			get { return before; }
 		}

@@ -49,10 +49,10 @@ namespace Dalronia.Formatting.Presets
 
                 var values = Extents.BaseValues.ToValues();
 
-                // Page clips are widened by the margin stacks on both n2476 and n249C sides,
+                // Page clips are widened by the margin stacks on both Before and n249C sides,
                 // measured along the parent's direction. The page's default direction is used when
                 // there is no parent.
-                values[direction.n2476] += Extents.MarginItems[direction.n2476].Content.GetLength(false, false, -1d);
+                values[direction.Before] += Extents.MarginItems[direction.Before].Content.GetLength(false, false, -1d);
                 values[direction.n249C] += Extents.MarginItems[direction.n249C].Content.GetLength(false, false, -1d);
 
                 var clip = new Dalronia.Drawing.Graphics.ClipPath<double>();
@@ -97,9 +97,9 @@ namespace Dalronia.Formatting.Presets
             n5FA6(Dalronia.Formatting.Layout.DataKey.n5F9F, content.Kind);
 
             // This adjustment applies only at a starting position without the Wrap flag. It keeps
-            // this block from overlapping siblings placed at the top or bottom. The block's n2476
+            // this block from overlapping siblings placed at the top or bottom. The block's Before
             // extent is capped by a top sibling's n249C extent, and its n249C extent is adjusted
-            // against a bottom sibling's n2476 extent.
+            // against a bottom sibling's Before extent.
             if (start != null && !start.Wrap)
             {
                 // The cast assumes every element of the parent's page list is a ContentBlock. Any
@@ -108,14 +108,14 @@ namespace Dalronia.Formatting.Presets
                 {
                     if (sibling.Placement == BorderSide.Top)
                     {
-                        if (Extents[Parent.Span.n2476] > -sibling.Extents[Parent.Span.n249C])
+                        if (Extents[Parent.Span.Before] > -sibling.Extents[Parent.Span.n249C])
                         {
-                            Extents[Parent.Span.n2476] = -sibling.Extents[Parent.Span.n249C];
+                            Extents[Parent.Span.Before] = -sibling.Extents[Parent.Span.n249C];
                         }
                     }
-                    else if (sibling.Placement == BorderSide.Bottom && -Extents[Parent.Span.n249C] < sibling.Extents[Parent.Span.n2476])
+                    else if (sibling.Placement == BorderSide.Bottom && -Extents[Parent.Span.n249C] < sibling.Extents[Parent.Span.Before])
                     {
-                        Extents[Parent.Span.n249C] = -sibling.Extents[Parent.Span.n2476];
+                        Extents[Parent.Span.n249C] = -sibling.Extents[Parent.Span.Before];
                     }
                 }
             }
@@ -131,8 +131,8 @@ namespace Dalronia.Formatting.Presets
 
             // For starting positions with the Wrap flag, the extent is grown to at least the
             // summed line extents of the children. The growth goes to the side opposite the
-            // content kind: a Top block grows its n249C side so that n2476 plus n249C equals the
-            // sum. With a sum of 30 and n2476 at 10, n249C becomes 20.
+            // content kind: a Top block grows its n249C side so that Before plus n249C equals the
+            // sum. With a sum of 30 and Before at 10, n249C becomes 20.
             if (start != null && start.Wrap)
             {
                 var state = RenderState.Placement;
@@ -150,11 +150,11 @@ namespace Dalronia.Formatting.Presets
                     {
                         if (content.Kind == BorderSide.Top)
                         {
-                            Extents[Span.n249C] = height - Extents[Span.n2476];
+                            Extents[Span.n249C] = height - Extents[Span.Before];
                         }
                         else
                         {
-                            Extents[Span.n2476] = height - Extents[Span.n249C];
+                            Extents[Span.Before] = height - Extents[Span.n249C];
                         }
                     }
                 }
@@ -534,7 +534,7 @@ namespace Dalronia.Formatting.Presets
                     var child = position.Resolve(this, state);
 
                     child.AxisValues[Span.End].n1D19 = bounds.GetValue(Span.End);
-                    child.AxisValues[Span.n2476].n1D19 = bounds.GetValue(Span.n2476);
+                    child.AxisValues[Span.Before].n1D19 = bounds.GetValue(Span.Before);
 
                     // All three runs start from the same bounds, so the child arranges inside
                     // exactly that rectangle.
@@ -551,7 +551,7 @@ namespace Dalronia.Formatting.Presets
                     // step does not overwrite them.
                     state.Kind.Trim(-1d);
                     child.Extents.ContentValues = bounds;
-                    child.Offset = Extents[Span.n2476];
+                    child.Offset = Extents[Span.Before];
                     child.Process(origin, Span);
                 }
             }
@@ -659,7 +659,7 @@ namespace Dalronia.Formatting.Presets
                     state.n5FE0 = parentAlignment.n5FE0;
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
-                    state.WidthLimit = state.n6001 = state.n5FF9 = Extents[Span.n2476];
+                    state.WidthLimit = state.n6001 = state.n5FF9 = Extents[Span.Before];
                     state.HeightLimit = state.n6002 = state.n5FFA = Extents[Span.n249C];
 
                     state.n6003();
@@ -742,7 +742,7 @@ namespace Dalronia.Formatting.Presets
                     // After the children, row limits are widened by the difference between base
                     // extents and current extents.
                     state.HeightLimit += Extents.BaseValues[Span.n249C] - Extents[Span.n249C];
-                    state.WidthLimit += Extents.BaseValues[Span.n2476] - Extents[Span.n2476];
+                    state.WidthLimit += Extents.BaseValues[Span.Before] - Extents[Span.Before];
 
                     break;
 
@@ -780,7 +780,7 @@ namespace Dalronia.Formatting.Presets
                         var ascent = state.WidthLimit;
                         // The descent is never smaller than the parent's n6000 value.
                         var descent = System.Math.Max(state.HeightLimit, parentAlignment.n6000);
-                        Extents[Span.n2476] = ascent;
+                        Extents[Span.Before] = ascent;
                         Extents[Span.n249C] = descent;
                         state.n5FD4 = state.n6002 = state.n5FFA = descent;
                         state.n5FD5 = state.n6001 = state.n5FF9 = ascent;
@@ -813,7 +813,7 @@ namespace Dalronia.Formatting.Presets
 
                         state = new AlignmentState();
 
-                        state.WidthLimit = Extents[Span.n2476] = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
+                        state.WidthLimit = Extents[Span.Before] = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
                         state.HeightLimit = Extents[Span.n249C] = -size * font.Descent2 / font.UnitsPerEm;
 
                         state.n5FD1 = parentAlignment.n5FD1;
@@ -821,7 +821,7 @@ namespace Dalronia.Formatting.Presets
                         state.n5FFF = 0;
                         state.n6000 = parentAlignment.n6000 + state.n5FFF;
                         state.n5FE0 = parentAlignment.n5FE0;
-                        state.n6001 = state.n5FF9 = Extents[Span.n2476];
+                        state.n6001 = state.n5FF9 = Extents[Span.Before];
                         state.n6002 = state.n5FFA = Extents[Span.n249C];
 
                         state.n6003();
@@ -899,7 +899,7 @@ namespace Dalronia.Formatting.Presets
                         }
                     }
 
-                    Extents[Span.n2476] = state.n5FF9;
+                    Extents[Span.Before] = state.n5FF9;
                     Extents[Span.n249C] = state.n5FFA;
 
                     // The parent is updated only under the n5FDF alignment. Other alignments keep
@@ -909,7 +909,7 @@ namespace Dalronia.Formatting.Presets
                         break;
                     }
 
-                    parentAlignment.n600C(state, Extents.BaseValues[Span.n2476], Extents.BaseValues[Span.n249C]);
+                    parentAlignment.n600C(state, Extents.BaseValues[Span.Before], Extents.BaseValues[Span.n249C]);
 
                     break;
 
@@ -1256,8 +1256,8 @@ namespace Dalronia.Formatting.Presets
                 new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.Start] = System.Math.Max(0, coordinates.offsets[Parent.Span.Start] - startShift), false);
             ((Dalronia.Formatting.SpacingBox)Extents).Paddings[Parent.Span.End] =
                 new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.End] = System.Math.Max(0, coordinates.offsets[Parent.Span.End] - endShift), false);
-            ((Dalronia.Formatting.SpacingBox)Extents).Paddings[Parent.Span.n2476] =
-                new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.n2476] = System.Math.Max(0, coordinates.offsets[Parent.Span.n2476] - leadShift), false);
+            ((Dalronia.Formatting.SpacingBox)Extents).Paddings[Parent.Span.Before] =
+                new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.Before] = System.Math.Max(0, coordinates.offsets[Parent.Span.Before] - leadShift), false);
             ((Dalronia.Formatting.SpacingBox)Extents).Paddings[Parent.Span.n249C] =
                 new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.n249C] = System.Math.Max(0, coordinates.offsets[Parent.Span.n249C] - trailShift), false);
         }
@@ -1829,9 +1829,9 @@ namespace Dalronia.Formatting.Presets
                             if (Definition.n608C && state != null)
                             {
                                 // For flagged definitions with a state, the top is measured back
-                                // from the root stage's n2476 extent by the length already laid
+                                // from the root stage's Before extent by the length already laid
                                 // out up to the vertical reference.
-                                result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.n2476] - state.Kind.MeasureLength(-1, vertical);
+                                result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.Before] - state.Kind.MeasureLength(-1, vertical);
                             }
                             else
                             {
@@ -1985,7 +1985,7 @@ namespace Dalronia.Formatting.Presets
 
                                 if (Definition.n608C && state != null)
                                 {
-                                    result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.n2476] - state.Kind.MeasureLength(-1);
+                                    result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.Before] - state.Kind.MeasureLength(-1);
                                 }
                                 else
                                 {
@@ -2024,7 +2024,7 @@ namespace Dalronia.Formatting.Presets
 
                                 if (Definition.n608C && state != null)
                                 {
-                                    result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.n2476] - state.Kind.MeasureLength(-1, vertical);
+                                    result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.Before] - state.Kind.MeasureLength(-1, vertical);
                                 }
                                 else
                                 {
@@ -2148,7 +2148,7 @@ namespace Dalronia.Formatting.Presets
 
                                         if (Definition.n608C && state != null)
                                         {
-                                            result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.n2476] - state.Kind.MeasureLength(-1, vertical);
+                                            result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.Before] - state.Kind.MeasureLength(-1, vertical);
                                         }
                                         else
                                         {
