@@ -1002,9 +1002,9 @@ namespace Dalronia.Formatting.Layout
                                     }
                                 }
 
-                                // A placement must include the n249C side of the owner span;
+                                // A placement must include the After side of the owner span;
                                 // otherwise the layout is rejected.
-                                if (((int)placement.Lines & (int)owner.Span.n249C) == 0)
+                                if (((int)placement.Lines & (int)owner.Span.After) == 0)
                                 {
                                     throw new InvalidOperationException();
                                 }
@@ -1016,8 +1016,8 @@ namespace Dalronia.Formatting.Layout
                         foreach (LayoutContent box in processBoxes)
                         {
                             // Boxes that do not overlap the full line across the span are ignored.
-                            if (box[owner.Span.n249C] <= -fullBorder[owner.Span.Before] ||
-                                fullBorder[owner.Span.n249C] <= -box[owner.Span.Before])
+                            if (box[owner.Span.After] <= -fullBorder[owner.Span.Before] ||
+                                fullBorder[owner.Span.After] <= -box[owner.Span.Before])
                             {
                                 continue;
                             }
@@ -1063,7 +1063,7 @@ namespace Dalronia.Formatting.Layout
                         {
                             // The cross-axis sides of each segment are zeroed, so only the extent
                             // along the span is kept.
-                            segment[owner.Span.Before] = segment[owner.Span.n249C] = 0.0;
+                            segment[owner.Span.Before] = segment[owner.Span.After] = 0.0;
                         }
 
                         return borders;

@@ -278,14 +278,14 @@ namespace Dalronia.Formatting.Layout
             {
                 case PlacementMode.Before:
                     pos += Extents[Span.Before] = result.n5FD5;
-                    pos += Extents[Span.n249C] = result.n5FD4;
+                    pos += Extents[Span.After] = result.n5FD4;
                     break;
                 case PlacementMode.After:
                     // With After placement, the middle value of the centered scale is added to
                     // each margin. Both margins therefore grow by the same amount.
                     RangeUtil.SimpleFuzzy pre = ScaleCentered(result.n3C8D, result.n5FF9 + result.n5FFA);
                     pos += Extents[Span.Before] = result.n5FF9 + pre.Data.Mode;
-                    pos += Extents[Span.n249C] = result.n5FFA + pre.Data.Mode;
+                    pos += Extents[Span.After] = result.n5FFA + pre.Data.Mode;
                     break;
                 default:
                     // When both margins are negative infinity, they are unset. They are taken from
@@ -295,18 +295,18 @@ namespace Dalronia.Formatting.Layout
                         if (flows.Count == 0)
                         {
                             pos += Extents[Span.Before] = result.n5FF9 = result.n6001 = result.n5FD5;
-                            pos += Extents[Span.n249C] = result.n5FFA = result.n6002 = result.n5FD4;
+                            pos += Extents[Span.After] = result.n5FFA = result.n6002 = result.n5FD4;
                         }
                         else
                         {
                             pos += Extents[Span.Before] = 0;
-                            pos += Extents[Span.n249C] = 0;
+                            pos += Extents[Span.After] = 0;
                         }
                     }
                     else
                     {
                         pos += Extents[Span.Before] = result.n5FF9;
-                        pos += Extents[Span.n249C] = result.n5FFA;
+                        pos += Extents[Span.After] = result.n5FFA;
                     }
                     break;
             }
@@ -315,27 +315,27 @@ namespace Dalronia.Formatting.Layout
             {
                 case ScaleMode.NoLabels:
                     Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
-                    Extents.marginValues[Span.n249C].Content = RangeUtil.Empty;
+                    Extents.marginValues[Span.After].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.CenteredLabels:
                     RangeUtil.SimpleFuzzy result0 = ScaleCentered(result.n3C8D, pos);
                     Extents.marginValues[Span.Before].Content = result0;
-                    Extents.marginValues[Span.n249C].Content = result0;
+                    Extents.marginValues[Span.After].Content = result0;
                     break;
                 case ScaleMode.StartLabels:
                     RangeUtil.SimpleFuzzy result1 = ScaleFull(result.n3C8D, pos);
                     Extents.marginValues[Span.Before].Content = result1;
-                    Extents.marginValues[Span.n249C].Content = RangeUtil.Empty;
+                    Extents.marginValues[Span.After].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.EndLabels:
                     RangeUtil.SimpleFuzzy result2 = ScaleFull(result.n3C8D, pos);
                     Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
-                    Extents.marginValues[Span.n249C].Content = result2;
+                    Extents.marginValues[Span.After].Content = result2;
                     break;
                 case ScaleMode.ClipLabels:
                     RangeUtil.SimpleFuzzy.SimpleBuilder borderResult = style.Options;
                     // If the border middle value is larger than the total margin, the whole scale
-                    // shifts to the n249C side. Otherwise each side gets a share of the scale in
+                    // shifts to the After side. Otherwise each side gets a share of the scale in
                     // proportion to its margin. For example, margins of 3 and 1 give factors 0.75
                     // and 0.25. The check on pos greater than zero avoids dividing by zero; with
                     // zero total margin, no scale is assigned.
@@ -343,7 +343,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         borderResult.UpdateFrom(result.n3C8D, 1, -pos, 1);
                         Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
-                        Extents.marginValues[Span.n249C].Content = borderResult.Create();
+                        Extents.marginValues[Span.After].Content = borderResult.Create();
                     }
                     else if (pos > 0)
                     {
@@ -351,9 +351,9 @@ namespace Dalronia.Formatting.Layout
                         borderResult.UpdateFrom(result.n3C8D, 1, -pos * px, px);
                         Extents.marginValues[Span.Before].Content = borderResult.Create();
 
-                        double p = Extents[Span.n249C] / pos;
+                        double p = Extents[Span.After] / pos;
                         borderResult.UpdateFrom(result.n3C8D, 1, -pos * p, p);
-                        Extents.marginValues[Span.n249C].Content = borderResult.Create();
+                        Extents.marginValues[Span.After].Content = borderResult.Create();
                     }
                     break;
                 case ScaleMode.ClampLabels:
@@ -366,7 +366,7 @@ namespace Dalronia.Formatting.Layout
                     resultEmpty.Data.UpdateRank(result.n3C8D.Data.Rank, 1);
                     resultEmpty.UpdateNegated(result.n3C8D.IsNegated, 1);
                     Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
-                    Extents.marginValues[Span.n249C].Content = resultEmpty.Create();
+                    Extents.marginValues[Span.After].Content = resultEmpty.Create();
                     break;
             }
             Align = result;
@@ -537,7 +537,7 @@ namespace Dalronia.Formatting.Layout
                 FinalizeLayout(state.textStyle, lastFlows);
                 // flowLength never decreases between passes. This keeps the border resolution
                 // monotonic, which is what allows the loop to settle.
-                flowLength = Math.Max(flowLength, Extents.ComputedMargins.n2466(Span.n249C));
+                flowLength = Math.Max(flowLength, Extents.ComputedMargins.n2466(Span.After));
             }
 
             if (bufferUntil.HasValue)
@@ -550,7 +550,7 @@ namespace Dalronia.Formatting.Layout
             state.Kind.TopStage.OppositeInner = state.Kind.TopStage.OppositeOuter = new Range();
             state.Kind.TopStage.OppositeInner.n2487(Extents.marginValues[Span.Before].Content, true);
             state.Kind.TopStage.Extent = new Range(state.Kind.TopStage.OppositeInner, false);
-            state.Kind.TopStage.Content.n2487(Extents.baseValues.n2466(Span.n249C), false);
+            state.Kind.TopStage.Content.n2487(Extents.baseValues.n2466(Span.After), false);
             // When no position items are left, the position jumps to the limit so that callers see
             // it as complete.
             if (position.items.Count == 0)
@@ -687,7 +687,7 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            if (Definition.n6122 || Span.n249C != Parent.Span.n249C || Definition.n6124)
+            if (Definition.n6122 || Span.After != Parent.Span.After || Definition.n6124)
             {
                 SideMap<Interval> extents = AxisValues;
                 foreach (Edge side in Axes.n2B09)
@@ -720,7 +720,7 @@ namespace Dalronia.Formatting.Layout
                 inner.mode = state.mode;
                 inner.Kind = new StageStack(Double.PositiveInfinity, false);
 
-                inner.Kind.Begin(this, Span.n249C);
+                inner.Kind.Begin(this, Span.After);
                 while (position.Overlaps(limit))
                 {
                     ProcessSegments(inner, position, limit, false);
@@ -733,22 +733,22 @@ namespace Dalronia.Formatting.Layout
                 double bufferLength = inner.Kind.MeasureSpan(0);
                 double desiredLength = bufferLength;
                 double length = desiredLength;
-                if (!Double.IsNaN(extents[Span.n249C].n1D19))
-                    length = extents[Span.n249C].n1D19;
-                if (length < extents[Span.n249C].n1804)
-                    length = extents[Span.n249C].n1804;
-                if (length > extents[Span.n249C].n09DA)
-                    length = extents[Span.n249C].n09DA;
+                if (!Double.IsNaN(extents[Span.After].n1D19))
+                    length = extents[Span.After].n1D19;
+                if (length < extents[Span.After].n1804)
+                    length = extents[Span.After].n1804;
+                if (length > extents[Span.After].n09DA)
+                    length = extents[Span.After].n09DA;
                 Span arangment = Parent.Span;
                 // Which margin receives the remaining length depends on whether this cell's axis
                 // runs the same way as the parent's, or is inverted.
-                if (Span.n249C == arangment.n249C || Span.n249C == arangment.End || IsInvertedAxis())
+                if (Span.After == arangment.After || Span.After == arangment.End || IsInvertedAxis())
                 {
-                    Extents[Span.n249C] = length - Extents[Span.Before];
+                    Extents[Span.After] = length - Extents[Span.Before];
                 }
                 else
                 {
-                    Extents[Span.Before] = length - Extents[Span.n249C];
+                    Extents[Span.Before] = length - Extents[Span.After];
                 }
 
                 double exparnd = 0;
@@ -791,7 +791,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         private void ClampExtent(SideMap<Interval> extents)
         {
-            if (Definition.n6122 || Span.n249C != Parent.Span.n249C || Definition.n6124)
+            if (Definition.n6122 || Span.After != Parent.Span.After || Definition.n6124)
             {
                 double minus = MeasureExtent(LayoutAction.Measure, true, Double.PositiveInfinity);
                 double plus = MeasureExtent(LayoutAction.Arrange, true, Double.PositiveInfinity);

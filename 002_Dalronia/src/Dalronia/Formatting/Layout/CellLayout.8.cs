@@ -124,12 +124,12 @@ namespace Dalronia.Formatting.Layout
 
                 // A height left at NaN is taken from the measured root length less the leading
                 // extent.
-                if (double.IsNaN(Extents[Span.n249C]))
+                if (double.IsNaN(Extents[Span.After]))
                 {
-                    Extents[Span.n249C] = state.Kind.RootStage.Content[false, false].GetLength(-1) - Extents[Span.Before];
+                    Extents[Span.After] = state.Kind.RootStage.Content[false, false].GetLength(-1) - Extents[Span.Before];
                 }
 
-                ApplyPlacement(Offset, Extents[Span.Before], Extents[Span.n249C], Span.n249C, -1);
+                ApplyPlacement(Offset, Extents[Span.Before], Extents[Span.After], Span.After, -1);
                 if (!isDirty)
                 {
                     Dirty[Span.Before] = true;
@@ -137,7 +137,7 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 double leading;
-                if (Span.n249C == placement.Cell.Span.n249C)
+                if (Span.After == placement.Cell.Span.After)
                 {
                     leading = state.Kind.RootStage.Get(Span.Before, false).GetLength();
                 }
@@ -150,7 +150,7 @@ namespace Dalronia.Formatting.Layout
                 // space. The placement offset and the extent are derived from it.
                 placement.Weight += stack.MeasureLength(0d) + leading;
 
-                double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.Before] + Extents.ComputedMargins[placement.Cell.Span.n249C];
+                double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.Before] + Extents.ComputedMargins[placement.Cell.Span.After];
                 placement.Offset = EdgeValues.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
 
                 // Climbs past ancestors with the n6122 flag or the n8FCE option, so MaxExtent is
@@ -176,7 +176,7 @@ namespace Dalronia.Formatting.Layout
             CellLayout cell = placement.Cell;
             // Resets the placement offset from this cell's margins and the owning cell's leading
             // extent before a pass compares offsets.
-            placement.Offset = EdgeValues.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.Before] - cell.Extents[cell.Span.Before], Extents.ComputedMargins[cell.Span.n249C] + cell.Extents[cell.Span.Before], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
+            placement.Offset = EdgeValues.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.Before] - cell.Extents[cell.Span.Before], Extents.ComputedMargins[cell.Span.After] + cell.Extents[cell.Span.Before], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
         }
 
         /// <summary>
@@ -219,12 +219,12 @@ namespace Dalronia.Formatting.Layout
                 if (Definition.n6122)
                 {
                     Extents[Span.Before] = layout.Offsets[Span.Before];
-                    Extents[Span.n249C] = layout.Offsets[Span.n249C];
+                    Extents[Span.After] = layout.Offsets[Span.After];
                 }
                 else
                 {
                     Extents[Span.Before] = 0;
-                    Extents[Span.n249C] = layout.Offsets.n2466(Span.n249C);
+                    Extents[Span.After] = layout.Offsets.n2466(Span.After);
                     ApplyExtent(state, layout.Offsets.n2466(Span.Start));
                 }
 
@@ -687,13 +687,13 @@ namespace Dalronia.Formatting.Layout
                 extent = values[span.End].n09DA;
             }
             // A NaN height is kept as NaN so it can be measured later in ArrangeInline.
-            if (double.IsNaN(values[span.n249C].n1D19))
+            if (double.IsNaN(values[span.After].n1D19))
             {
-                Extents[span.n249C] = double.NaN;
+                Extents[span.After] = double.NaN;
             }
             else
             {
-                Extents[span.n249C] = values[span.n249C].n1D19;
+                Extents[span.After] = values[span.After].n1D19;
             }
 
             ApplyExtent(state, extent);
@@ -715,7 +715,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     side = span.Start;
                 }
-                if (Span.n249C == span.Before && IsInvertedAxis())
+                if (Span.After == span.Before && IsInvertedAxis())
                 {
                     side = span.Start;
                 }
@@ -764,7 +764,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         private Edge PickEdge(StageStack stack, bool primary)
         {
-            var side = primary ? Span.n249C : Span.End;
+            var side = primary ? Span.After : Span.End;
             if (stack.RootStage == null || side == stack.RootStage.OwnSide || Axes.n1CD9(side, stack.RootStage.OwnSide))
             {
                 return side;
@@ -872,7 +872,7 @@ namespace Dalronia.Formatting.Layout
                     else
                     {
                         var spacer = new EmptyMeasurer();
-                        state.Kind.Begin(spacer, Parent.Span.n249C);
+                        state.Kind.Begin(spacer, Parent.Span.After);
                         state.Kind.TopStage.Content.n2487(indent);
                         state.Kind.End(spacer);
                     }
@@ -884,7 +884,7 @@ namespace Dalronia.Formatting.Layout
                 values = AxisValues;
                 displayAlign = GetAlignKind();
 
-                if (values[side].IsNaN || (Span.n249C != side && !Axes.n1CD9(Span.n249C, side)) || displayAlign == -1)
+                if (values[side].IsNaN || (Span.After != side && !Axes.n1CD9(Span.After, side)) || displayAlign == -1)
                 {
                     values = null;
                 }
@@ -916,14 +916,14 @@ namespace Dalronia.Formatting.Layout
                 double gap = 0;
                 // The block is padded with an empty filler up to the MaxExtent that inline
                 // children recorded, but only along the root stage side.
-                if (Span.n249C == state.Kind.RootStage.OwnSide && cellMap.ContainsKey(CellProperty.MaxExtentKey))
+                if (Span.After == state.Kind.RootStage.OwnSide && cellMap.ContainsKey(CellProperty.MaxExtentKey))
                 {
                     gap = MaxExtent - state.Kind.MeasureLength(-1);
                 }
                 if (gap > 0)
                 {
                     var filler = new EmptyMeasurer() {IsEmpty = true};
-                    state.Kind.Begin(filler, Parent.Span.n249C);
+                    state.Kind.Begin(filler, Parent.Span.After);
                     state.Kind.TopStage.Content.n2487(gap);
                     state.Kind.End(filler);
                 }
@@ -973,7 +973,7 @@ namespace Dalronia.Formatting.Layout
 
                     if (!double.IsNaN(before))
                     {
-                        var leading = new Track(null, track, Span.n249C);
+                        var leading = new Track(null, track, Span.After);
                         leading.Content.n2487(before);
                         leading.Extent.n2487(before);
                         if (track.Children == null)
@@ -989,7 +989,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     if (!double.IsNaN(after))
                     {
-                        var trailing = new Track(null, track, Span.n249C);
+                        var trailing = new Track(null, track, Span.After);
                         trailing.Content.n2487(after);
                         trailing.Extent.n2487(after);
                         track.Add(trailing);

@@ -247,7 +247,7 @@ namespace Dalronia.Formatting.Layout {
     /// </summary>
     protected double GetChildEdge(Edge edge) {
       // if this is not our edge or we don't rely on this edge
-      if (Span.Before != edge && Span.n249C != edge) return double.NaN;
+      if (Span.Before != edge && Span.After != edge) return double.NaN;
       // if this is a leaf, simply return the position of the element
       if (Definition.n015D == ElementKind.Page) return Extents[edge];
       // if this is a cell container
@@ -275,7 +275,7 @@ namespace Dalronia.Formatting.Layout {
             if (!cells[i].Definition.n609D) continue;
             // check the result
             if (!double.IsNaN(value = cells[i].GetChildEdge(edge)))
-              return (value + Extents.baseValues.GetValue(Span.n249C)) - cells[i].Offset - cells[i].minimumHeight - cells[i].Extents[Span.n249C];
+              return (value + Extents.baseValues.GetValue(Span.After)) - cells[i].Offset - cells[i].minimumHeight - cells[i].Extents[Span.After];
           }
         }
         // if nothing suitable was found, mark negative
@@ -474,7 +474,7 @@ namespace Dalronia.Formatting.Layout {
       foreach (Edge i in Axes.n2B09) {
         if (!Border.IsNullOrEmpty(Extents.GetInsets(i))) {
           // the end edges may be drawn on the mirrored side
-          if (i == Span.End || i == Span.n249C)
+          if (i == Span.End || i == Span.After)
             edges[i] = new BorderDrawing.BorderEdge(Extents.GetInsets(i), 0, IsMirrored ? Axes.n2684(i) : i, Span, i);
           else
             edges[i] = new BorderDrawing.BorderEdge(Extents.GetInsets(i), 0, i, Span, i);
@@ -499,7 +499,7 @@ namespace Dalronia.Formatting.Layout {
         if (edge1 == Span.End) cells[0, 1] = new BorderCell(point, corner);
         else if (edge1 == Span.Before) cells[0, 0] = new BorderCell(point, corner);
         else if (edge1 == Span.Start) cells[1, 0] = new BorderCell(point, corner);
-        else if (edge1 == Span.n249C) cells[1, 1] = new BorderCell(point, corner);
+        else if (edge1 == Span.After) cells[1, 1] = new BorderCell(point, corner);
         else throw new InvalidOperationException();
       }
       // paint the table
@@ -535,7 +535,7 @@ namespace Dalronia.Formatting.Layout {
         result = CellSpec.Cell.Origin;
       }
       if (Definition.n609D) {
-        result += Axes.n2B11(cursor.n249C, Offset + minimumHeight - Parent.Extents[parentSpan.Before]);
+        result += Axes.n2B11(cursor.After, Offset + minimumHeight - Parent.Extents[parentSpan.Before]);
       }
       // return the calculated position
       return result;

@@ -65,7 +65,7 @@ namespace Dalronia.Formatting.Layout
         {
             if (processContext.mode != 0)
             {
-                if (Axes.IsSameAxis(Span.n249C, Parent.Span.n249C))
+                if (Axes.IsSameAxis(Span.After, Parent.Span.After))
                 {
                     double[] headWidths = new double[context.Table.Columns];
                     for (int column = 0; column < headWidths.Length; column++)
@@ -243,8 +243,8 @@ namespace Dalronia.Formatting.Layout
 
             if (context.Table.n8B2F > 0)
             {
-                processContext.Kind.TopStage.Get(Span.n249C, true).n2487(context.Table.TableLayoutContentData.Pivot, false);
-                processContext.Kind.TopStage.Get(Span.n249C, false).n2487(context.Table.TableLayoutContentData.Pivot, false);
+                processContext.Kind.TopStage.Get(Span.After, true).n2487(context.Table.TableLayoutContentData.Pivot, false);
+                processContext.Kind.TopStage.Get(Span.After, false).n2487(context.Table.TableLayoutContentData.Pivot, false);
             }
 
             double tableBegin = 0d, tableEnd = 0d;
@@ -279,8 +279,8 @@ namespace Dalronia.Formatting.Layout
             processContext.Kind.TopStage.Get(Span.Before, false).n2483(tableBegin, false);
             processContext.Kind.TopStage.n2494.n2487(tableBegin, false);
 
-            processContext.Kind.TopStage.Get(Span.n249C, true).n2487(tableEnd, false);
-            processContext.Kind.TopStage.Get(Span.n249C, false).n2487(tableEnd, false);
+            processContext.Kind.TopStage.Get(Span.After, true).n2487(tableEnd, false);
+            processContext.Kind.TopStage.Get(Span.After, false).n2487(tableEnd, false);
 
             childGrid = new CellGrid(context);
             // With no body rows, only the head and foot reservations above remain, and arranging
@@ -301,12 +301,12 @@ namespace Dalronia.Formatting.Layout
                 // An unbounded or unset end of the left run is replaced before arranging, so row
                 // groups are never laid out against an infinite size. An infinite stage width
                 // falls back to 1000000.
-                if (Double.IsNaN(processContext.leftRun[Span.n249C]) || Double.IsInfinity(processContext.leftRun[Span.n249C]))
+                if (Double.IsNaN(processContext.leftRun[Span.After]) || Double.IsInfinity(processContext.leftRun[Span.After]))
                 {
                     if (Double.IsInfinity(processContext.Kind.Width))
-                        processContext.currentRun[Span.n249C] = processContext.leftRun[Span.n249C] = 1000000;
+                        processContext.currentRun[Span.After] = processContext.leftRun[Span.After] = 1000000;
                     else
-                        processContext.currentRun[Span.n249C] = processContext.leftRun[Span.n249C] = processContext.Kind.Width;
+                        processContext.currentRun[Span.After] = processContext.leftRun[Span.After] = processContext.Kind.Width;
                 }
 
                 LayoutResult r = ArrangeSpannedCells(processContext, context, originalContext);
@@ -501,13 +501,13 @@ namespace Dalronia.Formatting.Layout
                 
                 // The vertical border allowance is removed only while the cell is resolved and put
                 // back right after, so arranging sees the full run again.
-                processContext2.currentRun[Span.n249C] -= verticalBordersRightLength;
+                processContext2.currentRun[Span.After] -= verticalBordersRightLength;
                 processContext2.currentRun[Span.Before] -= verticalBordersLeftLength;
 
                 CellLayout element2 = beginElementDecor.Resolve(this, processContext2);
                 element2.n5FA6<StageStack>(CellProperty.Constraint, processContext2.Kind);
                 
-                processContext2.currentRun[Span.n249C] += verticalBordersRightLength;
+                processContext2.currentRun[Span.After] += verticalBordersRightLength;
                 processContext2.currentRun[Span.Before] += verticalBordersLeftLength;
 
                 element2.ArrangeBlock(processContext2, beginElementDecor, endElementDecor);
@@ -518,9 +518,9 @@ namespace Dalronia.Formatting.Layout
                 // A cell in the same direction as its parent with no set end extent takes the
                 // measured stage length, minus its start extent.
                 if (ReferenceEquals(element2.Span, element2.Parent.Span) &&
-                    Double.IsNaN(element2.Extents[element2.Span.n249C]))
+                    Double.IsNaN(element2.Extents[element2.Span.After]))
                 {
-                    element2.Extents[element2.Span.n249C] = processContext2.Kind.RootStage.n03C4[false, false].GetLength() -
+                    element2.Extents[element2.Span.After] = processContext2.Kind.RootStage.n03C4[false, false].GetLength() -
                                                             element2.Extents[element2.Span.Before];
                 }
 

@@ -231,7 +231,7 @@ namespace Dalronia.Formatting.Layout
 			get { return before; }
 		}
 
-		public Side n249C
+		public Side After
 		{
 			get { return after; }
 		}

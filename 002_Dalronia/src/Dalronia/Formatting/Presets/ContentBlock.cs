@@ -49,11 +49,11 @@ namespace Dalronia.Formatting.Presets
 
                 var values = Extents.BaseValues.ToValues();
 
-                // Page clips are widened by the margin stacks on both Before and n249C sides,
+                // Page clips are widened by the margin stacks on both Before and After sides,
                 // measured along the parent's direction. The page's default direction is used when
                 // there is no parent.
                 values[direction.Before] += Extents.MarginItems[direction.Before].Content.GetLength(false, false, -1d);
-                values[direction.n249C] += Extents.MarginItems[direction.n249C].Content.GetLength(false, false, -1d);
+                values[direction.After] += Extents.MarginItems[direction.After].Content.GetLength(false, false, -1d);
 
                 var clip = new Dalronia.Drawing.Graphics.ClipPath<double>();
 
@@ -98,7 +98,7 @@ namespace Dalronia.Formatting.Presets
 
             // This adjustment applies only at a starting position without the Wrap flag. It keeps
             // this block from overlapping siblings placed at the top or bottom. The block's Before
-            // extent is capped by a top sibling's n249C extent, and its n249C extent is adjusted
+            // extent is capped by a top sibling's After extent, and its After extent is adjusted
             // against a bottom sibling's Before extent.
             if (start != null && !start.Wrap)
             {
@@ -108,14 +108,14 @@ namespace Dalronia.Formatting.Presets
                 {
                     if (sibling.Placement == BorderSide.Top)
                     {
-                        if (Extents[Parent.Span.Before] > -sibling.Extents[Parent.Span.n249C])
+                        if (Extents[Parent.Span.Before] > -sibling.Extents[Parent.Span.After])
                         {
-                            Extents[Parent.Span.Before] = -sibling.Extents[Parent.Span.n249C];
+                            Extents[Parent.Span.Before] = -sibling.Extents[Parent.Span.After];
                         }
                     }
-                    else if (sibling.Placement == BorderSide.Bottom && -Extents[Parent.Span.n249C] < sibling.Extents[Parent.Span.Before])
+                    else if (sibling.Placement == BorderSide.Bottom && -Extents[Parent.Span.After] < sibling.Extents[Parent.Span.Before])
                     {
-                        Extents[Parent.Span.n249C] = -sibling.Extents[Parent.Span.Before];
+                        Extents[Parent.Span.After] = -sibling.Extents[Parent.Span.Before];
                     }
                 }
             }
@@ -131,8 +131,8 @@ namespace Dalronia.Formatting.Presets
 
             // For starting positions with the Wrap flag, the extent is grown to at least the
             // summed line extents of the children. The growth goes to the side opposite the
-            // content kind: a Top block grows its n249C side so that Before plus n249C equals the
-            // sum. With a sum of 30 and Before at 10, n249C becomes 20.
+            // content kind: a Top block grows its After side so that Before plus After equals the
+            // sum. With a sum of 30 and Before at 10, After becomes 20.
             if (start != null && start.Wrap)
             {
                 var state = RenderState.Placement;
@@ -146,15 +146,15 @@ namespace Dalronia.Formatting.Presets
                         height += child.LineState.Extent;
                     }
 
-                    if (Extents.baseValues.GetValue(Span.n249C) < height)
+                    if (Extents.baseValues.GetValue(Span.After) < height)
                     {
                         if (content.Kind == BorderSide.Top)
                         {
-                            Extents[Span.n249C] = height - Extents[Span.Before];
+                            Extents[Span.After] = height - Extents[Span.Before];
                         }
                         else
                         {
-                            Extents[Span.Before] = height - Extents[Span.n249C];
+                            Extents[Span.Before] = height - Extents[Span.After];
                         }
                     }
                 }
@@ -660,7 +660,7 @@ namespace Dalronia.Formatting.Presets
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
                     state.WidthLimit = state.n6001 = state.n5FF9 = Extents[Span.Before];
-                    state.HeightLimit = state.n6002 = state.n5FFA = Extents[Span.n249C];
+                    state.HeightLimit = state.n6002 = state.n5FFA = Extents[Span.After];
 
                     state.n6003();
 
@@ -741,7 +741,7 @@ namespace Dalronia.Formatting.Presets
 
                     // After the children, row limits are widened by the difference between base
                     // extents and current extents.
-                    state.HeightLimit += Extents.BaseValues[Span.n249C] - Extents[Span.n249C];
+                    state.HeightLimit += Extents.BaseValues[Span.After] - Extents[Span.After];
                     state.WidthLimit += Extents.BaseValues[Span.Before] - Extents[Span.Before];
 
                     break;
@@ -781,7 +781,7 @@ namespace Dalronia.Formatting.Presets
                         // The descent is never smaller than the parent's n6000 value.
                         var descent = System.Math.Max(state.HeightLimit, parentAlignment.n6000);
                         Extents[Span.Before] = ascent;
-                        Extents[Span.n249C] = descent;
+                        Extents[Span.After] = descent;
                         state.n5FD4 = state.n6002 = state.n5FFA = descent;
                         state.n5FD5 = state.n6001 = state.n5FF9 = ascent;
 
@@ -814,7 +814,7 @@ namespace Dalronia.Formatting.Presets
                         state = new AlignmentState();
 
                         state.WidthLimit = Extents[Span.Before] = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
-                        state.HeightLimit = Extents[Span.n249C] = -size * font.Descent2 / font.UnitsPerEm;
+                        state.HeightLimit = Extents[Span.After] = -size * font.Descent2 / font.UnitsPerEm;
 
                         state.n5FD1 = parentAlignment.n5FD1;
                         state.n5FD2 = parentAlignment.n5FD2;
@@ -822,7 +822,7 @@ namespace Dalronia.Formatting.Presets
                         state.n6000 = parentAlignment.n6000 + state.n5FFF;
                         state.n5FE0 = parentAlignment.n5FE0;
                         state.n6001 = state.n5FF9 = Extents[Span.Before];
-                        state.n6002 = state.n5FFA = Extents[Span.n249C];
+                        state.n6002 = state.n5FFA = Extents[Span.After];
 
                         state.n6003();
 
@@ -900,7 +900,7 @@ namespace Dalronia.Formatting.Presets
                     }
 
                     Extents[Span.Before] = state.n5FF9;
-                    Extents[Span.n249C] = state.n5FFA;
+                    Extents[Span.After] = state.n5FFA;
 
                     // The parent is updated only under the n5FDF alignment. Other alignments keep
                     // their extents without reporting back.
@@ -909,7 +909,7 @@ namespace Dalronia.Formatting.Presets
                         break;
                     }
 
-                    parentAlignment.n600C(state, Extents.BaseValues[Span.Before], Extents.BaseValues[Span.n249C]);
+                    parentAlignment.n600C(state, Extents.BaseValues[Span.Before], Extents.BaseValues[Span.After]);
 
                     break;
 
@@ -1258,8 +1258,8 @@ namespace Dalronia.Formatting.Presets
                 new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.End] = System.Math.Max(0, coordinates.offsets[Parent.Span.End] - endShift), false);
             ((Dalronia.Formatting.SpacingBox)Extents).Paddings[Parent.Span.Before] =
                 new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.Before] = System.Math.Max(0, coordinates.offsets[Parent.Span.Before] - leadShift), false);
-            ((Dalronia.Formatting.SpacingBox)Extents).Paddings[Parent.Span.n249C] =
-                new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.n249C] = System.Math.Max(0, coordinates.offsets[Parent.Span.n249C] - trailShift), false);
+            ((Dalronia.Formatting.SpacingBox)Extents).Paddings[Parent.Span.After] =
+                new Dalronia.Formatting.Padding(coordinates.offsets[Parent.Span.After] = System.Math.Max(0, coordinates.offsets[Parent.Span.After] - trailShift), false);
         }
 
         protected internal override TextData.Data CreateSpacingData(double spacing)
