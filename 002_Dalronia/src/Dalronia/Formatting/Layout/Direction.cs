@@ -197,7 +197,7 @@ namespace Dalronia.Formatting.Layout
 			get { return after; }
 		}
 
-		public Side n35E2
+		public Side Before
 		{
 			get { return before; }
 		}

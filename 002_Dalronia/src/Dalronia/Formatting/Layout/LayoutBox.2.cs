@@ -40,7 +40,7 @@ namespace Dalronia.Formatting.Layout
 				}
 				BoundsMap<EdgeValues> spanned = constraint.Owner.GetData<BoundsMap<EdgeValues>>(DataKeys.n9AB1, null);
 				EdgeValues limits = constraint.Bounds;
-				Side[] sides = new Side[] { constraint.Owner.Edges.n35E2, constraint.Owner.Edges.Start, constraint.Owner.Edges.End };
+				Side[] sides = new Side[] { constraint.Owner.Edges.Before, constraint.Owner.Edges.Start, constraint.Owner.Edges.End };
 				foreach(Side side in sides) {
 					// An edge that is not in the active layer gets an unbounded limit, so it never
 					// restricts the content.
@@ -60,12 +60,12 @@ namespace Dalronia.Formatting.Layout
 					if(constraint.Owner.Style.Kind==Dalronia.Formatting.Layout.ContentKind.Ancestor) {
 						changed = true;
 					}
-					if(context.document.GetPathLength(-1d) > -constraint.Bounds[constraint.Owner.Edges.n35E2]) {
+					if(context.document.GetPathLength(-1d) > -constraint.Bounds[constraint.Owner.Edges.Before]) {
 						changed = true;
 					}
 				} else if(!SameValue(constraint.Bounds[constraint.Owner.Edges.Start], previous[constraint.Owner.Edges.Start])
 					|| !SameValue(constraint.Bounds[constraint.Owner.Edges.End], previous[constraint.Owner.Edges.End])
-					|| constraint.Bounds[constraint.Owner.Edges.n35E2] > previous[constraint.Owner.Edges.n35E2]) {
+					|| constraint.Bounds[constraint.Owner.Edges.Before] > previous[constraint.Owner.Edges.Before]) {
 					changed = true;
 				}
 				if(changed) {
@@ -107,22 +107,22 @@ namespace Dalronia.Formatting.Layout
 				result = Arrange(context, start, end);
 				context.document.Settle(0d);
 				if(double.IsNaN(Offsets[Edges.n360C])) {
-					Offsets[Edges.n360C] = context.document.RootStage.n03B0[false, false].GetLength(-1d) - Offsets[Edges.n35E2];
+					Offsets[Edges.n360C] = context.document.RootStage.n03B0[false, false].GetLength(-1d) - Offsets[Edges.Before];
 				}
-				Place(ExtraSpacing, Offsets[Edges.n35E2], Offsets[Edges.n360C], Edges.n360C, -1d);
+				Place(ExtraSpacing, Offsets[Edges.Before], Offsets[Edges.n360C], Edges.n360C, -1d);
 				if(!IsDeferred) {
-					Flags[Edges.n35E2] = true;
+					Flags[Edges.Before] = true;
 					ResolveSpans();
 				}
 
 				double lead;
 				if(Edges.n360C==constraint.Owner.Edges.n360C) {
-					lead = context.document.RootStage.Get(Edges.n35E2, false).GetLength();
+					lead = context.document.RootStage.Get(Edges.Before, false).GetLength();
 				} else {
-					lead = -Offsets[constraint.Owner.Edges.n35E2] + Offsets.MarginBox[constraint.Owner.Edges.n35E2];
+					lead = -Offsets[constraint.Owner.Edges.Before] + Offsets.MarginBox[constraint.Owner.Edges.Before];
 				}
 				constraint.Offset += outerSolver.GetPathLength(0d) + lead;
-				double extent = constraint.Offset + Offsets.ContentBox[constraint.Owner.Edges.n35E2] + Offsets.MarginBox[constraint.Owner.Edges.n360C];
+				double extent = constraint.Offset + Offsets.ContentBox[constraint.Owner.Edges.Before] + Offsets.MarginBox[constraint.Owner.Edges.n360C];
 				constraint.Bounds = EdgeValues.n35E0(
 					constraint.Owner.Edges,
 					-constraint.Offset + lead,
@@ -153,8 +153,8 @@ namespace Dalronia.Formatting.Layout
 			LayoutBox c = constraint.Owner;
 			constraint.Bounds=EdgeValues.n35E0(
 				c.Edges, 
-				Offsets.MarginBox[c.Edges.n35E2]-c.Offsets[c.Edges.n35E2],
-				Offsets.MarginBox[c.Edges.n360C]+c.Offsets[c.Edges.n35E2],
+				Offsets.MarginBox[c.Edges.Before]-c.Offsets[c.Edges.Before],
+				Offsets.MarginBox[c.Edges.n360C]+c.Offsets[c.Edges.Before],
 				Offsets.MarginBox[c.Edges.Start],
 				Offsets.MarginBox[c.Edges.End]);
 		}
@@ -164,9 +164,9 @@ namespace Dalronia.Formatting.Layout
 			// up the main axis is not positive once the tolerance is counted. Otherwise it returns
 			// the first sum as the overlap width.
 			if(first[direction.Start]+second[direction.End]<=0d || second[direction.Start]+first[direction.End]<=0d) return 0d;
-			double a = first[direction.n360C] + second[direction.n35E2];
+			double a = first[direction.n360C] + second[direction.Before];
 			if(a<=0d) return 0d;
-			if(second[direction.n360C] + first[direction.n35E2] + tolerance <= 0d) return 0d;
+			if(second[direction.n360C] + first[direction.Before] + tolerance <= 0d) return 0d;
 			return a;
 		}
 
@@ -438,8 +438,8 @@ namespace Dalronia.Formatting.Layout
 
 					reservation[Edges.End]=data.Columns[j].Right-reservation[Edges.Start];
 					EdgeValues leftHeightBlockReservation=reservation;
-					leftHeightBlockReservation[Edges.n35E2]=leftHeightBlockReservation[Edges.n35E2]-Parent.RenderContextOwner.Context.document.Measure(0d);	// space above base
-					if(data.ExplicitHeight!=null) reservation[Edges.n360C]=data.ExplicitHeight.Value-reservation[Edges.n35E2];	// height limitation
+					leftHeightBlockReservation[Edges.Before]=leftHeightBlockReservation[Edges.Before]-Parent.RenderContextOwner.Context.document.Measure(0d);	// space above base
+					if(data.ExplicitHeight!=null) reservation[Edges.n360C]=data.ExplicitHeight.Value-reservation[Edges.Before];	// height limitation
 
 					columnContext.Reference=columnContext.previousElement=reservation.Clone();
 
