@@ -202,7 +202,7 @@ namespace Dalronia.Formatting.Layout
 			get { return before; }
 		}
 
-		public Side n360C
+		public Side After
 		{
 			get { return after; }
 		}

@@ -106,23 +106,23 @@ namespace Dalronia.Formatting.Layout
 				constraint.ActivePipeline = context.document = new Solver(double.PositiveInfinity, false);
 				result = Arrange(context, start, end);
 				context.document.Settle(0d);
-				if(double.IsNaN(Offsets[Edges.n360C])) {
-					Offsets[Edges.n360C] = context.document.RootStage.n03B0[false, false].GetLength(-1d) - Offsets[Edges.Before];
+				if(double.IsNaN(Offsets[Edges.After])) {
+					Offsets[Edges.After] = context.document.RootStage.n03B0[false, false].GetLength(-1d) - Offsets[Edges.Before];
 				}
-				Place(ExtraSpacing, Offsets[Edges.Before], Offsets[Edges.n360C], Edges.n360C, -1d);
+				Place(ExtraSpacing, Offsets[Edges.Before], Offsets[Edges.After], Edges.After, -1d);
 				if(!IsDeferred) {
 					Flags[Edges.Before] = true;
 					ResolveSpans();
 				}
 
 				double lead;
-				if(Edges.n360C==constraint.Owner.Edges.n360C) {
+				if(Edges.After==constraint.Owner.Edges.After) {
 					lead = context.document.RootStage.Get(Edges.Before, false).GetLength();
 				} else {
 					lead = -Offsets[constraint.Owner.Edges.Before] + Offsets.MarginBox[constraint.Owner.Edges.Before];
 				}
 				constraint.Offset += outerSolver.GetPathLength(0d) + lead;
-				double extent = constraint.Offset + Offsets.ContentBox[constraint.Owner.Edges.Before] + Offsets.MarginBox[constraint.Owner.Edges.n360C];
+				double extent = constraint.Offset + Offsets.ContentBox[constraint.Owner.Edges.Before] + Offsets.MarginBox[constraint.Owner.Edges.After];
 				constraint.Bounds = EdgeValues.n35E0(
 					constraint.Owner.Edges,
 					-constraint.Offset + lead,
@@ -154,7 +154,7 @@ namespace Dalronia.Formatting.Layout
 			constraint.Bounds=EdgeValues.n35E0(
 				c.Edges, 
 				Offsets.MarginBox[c.Edges.Before]-c.Offsets[c.Edges.Before],
-				Offsets.MarginBox[c.Edges.n360C]+c.Offsets[c.Edges.Before],
+				Offsets.MarginBox[c.Edges.After]+c.Offsets[c.Edges.Before],
 				Offsets.MarginBox[c.Edges.Start],
 				Offsets.MarginBox[c.Edges.End]);
 		}
@@ -164,9 +164,9 @@ namespace Dalronia.Formatting.Layout
 			// up the main axis is not positive once the tolerance is counted. Otherwise it returns
 			// the first sum as the overlap width.
 			if(first[direction.Start]+second[direction.End]<=0d || second[direction.Start]+first[direction.End]<=0d) return 0d;
-			double a = first[direction.n360C] + second[direction.Before];
+			double a = first[direction.After] + second[direction.Before];
 			if(a<=0d) return 0d;
-			if(second[direction.n360C] + first[direction.Before] + tolerance <= 0d) return 0d;
+			if(second[direction.After] + first[direction.Before] + tolerance <= 0d) return 0d;
 			return a;
 		}
 
@@ -439,13 +439,13 @@ namespace Dalronia.Formatting.Layout
 					reservation[Edges.End]=data.Columns[j].Right-reservation[Edges.Start];
 					EdgeValues leftHeightBlockReservation=reservation;
 					leftHeightBlockReservation[Edges.Before]=leftHeightBlockReservation[Edges.Before]-Parent.RenderContextOwner.Context.document.Measure(0d);	// space above base
-					if(data.ExplicitHeight!=null) reservation[Edges.n360C]=data.ExplicitHeight.Value-reservation[Edges.Before];	// height limitation
+					if(data.ExplicitHeight!=null) reservation[Edges.After]=data.ExplicitHeight.Value-reservation[Edges.Before];	// height limitation
 
 					columnContext.Reference=columnContext.previousElement=reservation.Clone();
 
 					columnContext.currentElement=reservation.Clone();
 
-					columnContext.document = solver ?? new Solver(reservation.n35D3(Edges.n360C), false) {Suspended=start.n7DBA, Locked=Container.CanBreak};
+					columnContext.document = solver ?? new Solver(reservation.n35D3(Edges.After), false) {Suspended=start.n7DBA, Locked=Container.CanBreak};
 					
 					data.Columns[j].Stream = columnContext.document;
 
@@ -482,7 +482,7 @@ namespace Dalronia.Formatting.Layout
 					childBox.Offsets.ContentBox = reservation;
 
 					Children.Add(childBox);
-					columnContext.document.Begin(childBox, Edges.n360C);
+					columnContext.document.Begin(childBox, Edges.After);
 					childBox.ReplayDeferred(columnContext);
 
 					ArrangeResult pageBreakInTable = childBox.LayoutChildren(columnContext, start, end, false);
