@@ -197,16 +197,6 @@ namespace Dalronia.Formatting.Layout
 			get { return after; }
 		}
 
-		public Side Before
-		{
-			get { return before; }
-		}
-
-		public Side After
-		{
-			get { return after; }
-		}
-
 		/// <summary>The writing mode under the name the box layout reads it by (Edges.Axis).</summary>
 		internal Justification Axis
 		{
@@ -223,17 +213,6 @@ namespace Dalronia.Formatting.Layout
 		internal Justification n23D4
 		{
 			get { return mode; }
-		}
-
-		/// <summary>Before and after as the cell layout names them (its Span is a Direction).</summary>
-		public Side Before
-		{
-			get { return before; }
-		}
-
-		public Side After
-		{
-			get { return after; }
 		}
 
 		public Side BlockStart
