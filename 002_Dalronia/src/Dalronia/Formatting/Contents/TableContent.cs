@@ -741,7 +741,7 @@ namespace Dalronia.Formatting.Contents
     internal List<IXmlNode> RowNodes { get { return elements; } }
     internal List<IXmlNode> RowElements { get { return elements; } }
     internal List<IXmlNode> ColumnElements { get { return elements; } }
-    // The Word block's coded name (ContentBlock.LayoutContent reads row i's node beside n60E0[i]).
+    // The Word block's coded name (ContentBlock.LayoutContent reads row i's node beside Rows[i]).
     internal List<IXmlNode> n60E1 { get { return elements; } }
     /// <summary>
     /// For internal use only.
@@ -824,12 +824,12 @@ namespace Dalronia.Formatting.Contents
     internal CellLayout.RouteData Route { get { return layoutEngine; } set { layoutEngine = value; } }
 
     // The border sources of the cell layout's grid pass, in its order of precedence: column groups
-    // (n8C2A), columns (n60E4), row groups (n8B38), rows (n60E0), cells (n60E5). InitFormatting
+    // (n8C2A), columns (n60E4), row groups (n8B38), rows (Rows), cells (n60E5). InitFormatting
     // sizes columnDefs and rowDefs by the columns, rowLayouts, spanDefs and cellStyles by the rows.
     internal RowInfo[] n8C2A { get { return rowDefs; } }
     internal Column[] n60E4 { get { return columnDefs; } }
     internal SpanInfo[] n8B38 { get { return spanDefs; } }
-    internal RowLayout[] n60E0 { get { return rowLayouts; } }
+    internal RowLayout[] Rows { get { return rowLayouts; } }
     internal RowLayout[] Rows { get { return rowLayouts; } }
     internal RowLayout[] BorderWidths { get { return rowLayouts; } }
     internal CellBorder[,] n60E5 { get { return cellStyles; } }

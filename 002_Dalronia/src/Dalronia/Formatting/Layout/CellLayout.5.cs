@@ -35,7 +35,7 @@ namespace Dalronia.Formatting.Layout
             table.TableLayoutContentData.Backward = new CellBorder[table.TableLayoutContentData.SelectedIndex + 1, columnsCount];
 
             // Candidate slots keep a fixed order of precedence. 0 is the table frame, 1 and 2 are
-            // column-level sources (n8C2A, n60E4), 3 and 4 are row-level sources (n8B38, n60E0),
+            // column-level sources (n8C2A, n60E4), 3 and 4 are row-level sources (n8B38, Rows),
             // and 5 is the cell itself. PickEdge and the Resolve methods rely on these positions.
             var candidates = new Border[6];
 
@@ -52,7 +52,7 @@ namespace Dalronia.Formatting.Layout
                 // In an n90BD row, the table frame alone makes all three parts of the edge. It
                 // seeds the default only when n8B2D is zero, because otherwise the block after the
                 // candidate reset overwrites topEdges.
-                if (table.n60E0[0].n90BD)
+                if (table.Rows[0].n90BD)
                 {
                     table.TableLayoutContentData.Backward[0, column] = new CellBorder(candidates[0], candidates[0], candidates[0], Edge.Top);
                     if (table.n8B2D == 0)
@@ -64,7 +64,7 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 candidates[3] = table.n8B38[0] != null ? table.n8B38[0].n2FEC[Edge.Top] : null;
-                candidates[4] = table.n60E0[0] != null ? table.n60E0[0].n2FEC[Edge.Top] : null;
+                candidates[4] = table.Rows[0] != null ? table.Rows[0].n2FEC[Edge.Top] : null;
 
                 int rowIndex;
                 var cell = table.n8B31(0, column, out rowIndex);
@@ -91,7 +91,7 @@ namespace Dalronia.Formatting.Layout
             {
                 // The bottom frame pass mirrors the top pass on the last row. It still looks up
                 // cells in row 0 to detect horizontal merges.
-                if (table.n60E0[table.TableLayoutContentData.SelectedIndex - 1].n90BD)
+                if (table.Rows[table.TableLayoutContentData.SelectedIndex - 1].n90BD)
                 {
                     table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = new CellBorder(candidates[0], candidates[0], candidates[0],
                                                                              Edge.Bottom);
@@ -106,8 +106,8 @@ namespace Dalronia.Formatting.Layout
                 candidates[3] = table.n8B38[table.TableLayoutContentData.SelectedIndex - 1] != null
                                ? table.n8B38[table.TableLayoutContentData.SelectedIndex - 1].n2FEC[Edge.Bottom]
                                : null;
-                candidates[4] = table.n60E0[table.TableLayoutContentData.SelectedIndex - 1] != null
-                               ? table.n60E0[table.TableLayoutContentData.SelectedIndex - 1].n2FEC[Edge.Bottom]
+                candidates[4] = table.Rows[table.TableLayoutContentData.SelectedIndex - 1] != null
+                               ? table.Rows[table.TableLayoutContentData.SelectedIndex - 1].n2FEC[Edge.Bottom]
                                : null;
 
                 int rowIndex;
@@ -135,7 +135,7 @@ namespace Dalronia.Formatting.Layout
             candidates[2] = table.n60E4[0] != null ? table.n60E4[0].n2FEC[Edge.Left] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
-                if (table.n60E0[row].n90BD)
+                if (table.Rows[row].n90BD)
                 {
                     // An n90BD row gets only the frame on its left edge, with no side parts.
                     table.TableLayoutContentData.Forward[row, 0] = new CellBorder(candidates[0], null, null, Edge.Left);
@@ -143,7 +143,7 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 candidates[3] = table.n8B38[row] != null ? table.n8B38[row].n2FEC[Edge.Left] : null;
-                candidates[4] = table.n60E0[row] != null ? table.n60E0[row].n2FEC[Edge.Left] : null;
+                candidates[4] = table.Rows[row] != null ? table.Rows[row].n2FEC[Edge.Left] : null;
 
                 int columnIndex;
                 var cell = table.n8B31(row, 0, out columnIndex);
@@ -176,14 +176,14 @@ namespace Dalronia.Formatting.Layout
             candidates[2] = table.n60E4[columnsCount - 1] != null ? table.n60E4[columnsCount - 1].n2FEC[Edge.Right] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
-                if (table.n60E0[row].n90BD)
+                if (table.Rows[row].n90BD)
                 {
                     table.TableLayoutContentData.Forward[row, columnsCount] = new CellBorder(candidates[0], null, null, Edge.Right);
                     continue;
                 }
 
                 candidates[3] = table.n8B38[row] != null ? table.n8B38[row].n2FEC[Edge.Right] : null;
-                candidates[4] = table.n60E0[row] != null ? table.n60E0[row].n2FEC[Edge.Right] : null;
+                candidates[4] = table.Rows[row] != null ? table.Rows[row].n2FEC[Edge.Right] : null;
 
                 int columnIndex;
                 var cell = table.n8B31(row, (columnsCount - 1), out columnIndex);
@@ -223,7 +223,7 @@ namespace Dalronia.Formatting.Layout
             {
                 var prevRow = table.n8B2D - 1;
                 candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].n2FEC[Edge.Bottom] : null;
-                candidates[1] = table.n60E0[prevRow] != null ? table.n60E0[prevRow].n2FEC[Edge.Bottom] : null;
+                candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].n2FEC[Edge.Bottom] : null;
 
                 for (int column = 0; column < columnsCount; column++)
                 {
@@ -267,7 +267,7 @@ namespace Dalronia.Formatting.Layout
             {
                 var prevRow = table.TableLayoutContentData.SelectedIndex - table.n8B2F;
                 candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].n2FEC[Edge.Top] : null;
-                candidates[1] = table.n60E0[prevRow] != null ? table.n60E0[prevRow].n2FEC[Edge.Top] : null;
+                candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].n2FEC[Edge.Top] : null;
 
                 for (int column = 0; column < columnsCount; column++)
                 {
@@ -308,7 +308,7 @@ namespace Dalronia.Formatting.Layout
             {
                 bool containsHandled = false;
 
-                if (!table.n60E0[row].n90BD)
+                if (!table.Rows[row].n90BD)
                 {
                     containsHandled = true;
                     // A row-span source adds its bottom border only on its last row (n8C2B + n5803
@@ -322,9 +322,9 @@ namespace Dalronia.Formatting.Layout
                         candidates[0] = null;
                     }
 
-                    if (table.n60E0[row] != null)
+                    if (table.Rows[row] != null)
                     {
-                        candidates[1] = table.n60E0[row].n2FEC[Edge.Bottom];
+                        candidates[1] = table.Rows[row].n2FEC[Edge.Bottom];
                     }
                     else
                     {
@@ -339,7 +339,7 @@ namespace Dalronia.Formatting.Layout
 
                 // The same check for the row below. A row-span source adds its top border only on
                 // its first row.
-                if (!table.n60E0[row + 1].n90BD)
+                if (!table.Rows[row + 1].n90BD)
                 {
                     containsHandled = true;
                     if (table.n8B38[row + 1] != null && table.n8B38[row + 1].n8C2B == (row + 1))
@@ -351,9 +351,9 @@ namespace Dalronia.Formatting.Layout
                         candidates[3] = null;
                     }
 
-                    if (table.n60E0[row + 1] != null)
+                    if (table.Rows[row + 1] != null)
                     {
-                        candidates[4] = table.n60E0[row + 1].n2FEC[Edge.Top];
+                        candidates[4] = table.Rows[row + 1].n2FEC[Edge.Top];
                     }
                     else
                     {
@@ -436,7 +436,7 @@ namespace Dalronia.Formatting.Layout
 
                 for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
                 {
-                    if (table.n60E0[row].n90BD)
+                    if (table.Rows[row].n90BD)
                     {
                         continue;
                     }
@@ -476,7 +476,7 @@ namespace Dalronia.Formatting.Layout
                 // An n90BD row in the n61EF.Horizontal direction takes its sizes from the table
                 // frame. The left size reuses the top size and the right size reuses the bottom
                 // size.
-                if (table.n60E0[row].n90BD)
+                if (table.Rows[row].n90BD)
                 {
                     if (table.n60DE == TableContent.LayoutMode.Fixed)
                     {

@@ -251,11 +251,11 @@ namespace Dalronia.Formatting.Layout
 
             if (context.Table.n60DE == 0)
             {
-                if (context.Table.n60E0[0].n90BD)
+                if (context.Table.Rows[0].n90BD)
                 {
                     // Half of the outer border lies inside the table bounds, so that half is added
                     // on both sides.
-                    double borderHalf = context.Table.n60E0[0].n90BF / 2d;
+                    double borderHalf = context.Table.Rows[0].n90BF / 2d;
                     tableBegin = context.Table.TableLayoutContentData.Stops[0].First + borderHalf;
                     tableEnd = context.Table.TableLayoutContentData.Stops[context.Table.TableLayoutContentData.SelectedIndex - 1].Second + borderHalf;
                 }
@@ -269,9 +269,9 @@ namespace Dalronia.Formatting.Layout
             {
                 // Only the end edge is computed in this mode, so tableBegin stays 0.
                 tableEnd = context.Table.TableLayoutContentData.Stops[context.Table.TableLayoutContentData.SelectedIndex - 1].Second;
-                if (context.Table.n60E0[context.Table.n60E0.Length - 1].n90BD)
+                if (context.Table.Rows[context.Table.Rows.Length - 1].n90BD)
                 {
-                    tableEnd += context.Table.n60E0[0].n90BF / 2d;
+                    tableEnd += context.Table.Rows[0].n90BF / 2d;
                 }
             }
 
@@ -368,9 +368,9 @@ namespace Dalronia.Formatting.Layout
                 double tableXStart = context.Table.TableLayoutContentData.Samples[element.Cell.Column];
                 double tableXEnd = context.Table.TableLayoutContentData.Samples[element.Cell.Column + element.Cell.n6110] - tableXStart;
 
-                if (context.Table.n60E0[element.Cell.n4C81 + partStart].n90BD)
+                if (context.Table.Rows[element.Cell.n4C81 + partStart].n90BD)
                 {
-                    double borderWidth = context.Table.n60E0[(element.Cell.n4C81 + partStart)].n90C9;
+                    double borderWidth = context.Table.Rows[(element.Cell.n4C81 + partStart)].n90C9;
                     // With separate borders, the gap is split: half goes before the cell. The
                     // width loses a whole gap because half is taken on each side.
                     tableXStart += borderWidth/2;
@@ -441,12 +441,12 @@ namespace Dalronia.Formatting.Layout
                 if (context.Table.n60DE == TableContent.LayoutMode.Fixed)
                 {
                     double tableYStart = context.Table.TableLayoutContentData.Stops[element.Cell.n4C81 + partStart].First;
-                    if (context.Table.n60E0[element.Cell.n4C81 + partStart].n90BD)
-                        tableYStart += context.Table.n60E0[element.Cell.n4C81 + partStart].n90BF/2;
+                    if (context.Table.Rows[element.Cell.n4C81 + partStart].n90BD)
+                        tableYStart += context.Table.Rows[element.Cell.n4C81 + partStart].n90BF/2;
 
                     double tableYEnd;
-                    if (context.Table.n60E0[element.Cell.n4C81 + element.Cell.n610F - 1 + partStart].n90BD)
-                        tableYEnd = context.Table.n60E0[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].n90BF/2 +
+                    if (context.Table.Rows[element.Cell.n4C81 + element.Cell.n610F - 1 + partStart].n90BD)
+                        tableYEnd = context.Table.Rows[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].n90BF/2 +
                                     context.Table.TableLayoutContentData.Stops[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].Second;
                     else
                         tableYEnd = 0;
@@ -456,9 +456,9 @@ namespace Dalronia.Formatting.Layout
                 }
                 else
                 {
-                    if (context.Table.n60E0[element.Cell.n4C81 + partStart].n90BD)
+                    if (context.Table.Rows[element.Cell.n4C81 + partStart].n90BD)
                     {
-                        double borderElementWidth = context.Table.n60E0[(element.Cell.n4C81 + partStart)].n90BF;
+                        double borderElementWidth = context.Table.Rows[(element.Cell.n4C81 + partStart)].n90BF;
                         verticalBordersLeftLength = borderElementWidth/2;
 
                         TableContent.CellBorder topBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column];
@@ -557,9 +557,9 @@ namespace Dalronia.Formatting.Layout
             switch (partType)
             {
             case ContentLayout.Head:
-                if (context.Table.n60E0[0].n90BD)
+                if (context.Table.Rows[0].n90BD)
                 {                    
-                    tableHeight += context.Table.n60E0[0].n90BF/2;
+                    tableHeight += context.Table.Rows[0].n90BF/2;
                     if (context.Table.n6111[Edge.Top] != null)
                     {
                         tableHeight += (context.Table.n6111[Edge.Top].Length/2);
@@ -567,9 +567,9 @@ namespace Dalronia.Formatting.Layout
                 }
                 break;
             case ContentLayout.Foot:
-                if (context.Table.n60E0[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BD)
+                if (context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BD)
                 {
-                    tableHeight += context.Table.n60E0[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BF/2;
+                    tableHeight += context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BF/2;
                     if (context.Table.n6111[Edge.Top] != null)
                     {
                         tableHeight += context.Table.n6111[Edge.Top].Length/2;

@@ -2791,11 +2791,11 @@ namespace Dalronia.Formatting.Presets
 
             // Every column gets no borders of its own and the same style value as both of its
             // lengths.
-            for (int column = 0; column < table.n60E0.Length; column++)
+            for (int column = 0; column < table.Rows.Length; column++)
             {
                 var columnStyle = ((ElementNode)table.n60E1[column]).style;
 
-                table.n60E0[column] =
+                table.Rows[column] =
                     new Dalronia.Formatting.Contents.TableContent.RowLayout(noBorders, columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent), columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent));
             }
 
