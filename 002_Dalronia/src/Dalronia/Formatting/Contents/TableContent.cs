@@ -156,7 +156,7 @@ namespace Dalronia.Formatting.Contents
       {
         get { return style; }
       }
-      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Style { get { return style; } }
       internal IMutableSideValues<Border> Sides { get { return style; } }
       private Border top;
       internal Border Top
@@ -218,7 +218,7 @@ namespace Dalronia.Formatting.Contents
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
-      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Style { get { return style; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
     }
 
@@ -257,7 +257,7 @@ namespace Dalronia.Formatting.Contents
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
-      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Style { get { return style; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
     }
 
@@ -306,7 +306,7 @@ namespace Dalronia.Formatting.Contents
 
       // The row's separated-border spacing under the names the cell layout reads: a row with a
       // width keeps its own borders apart (Height is the vertical, Width2 the horizontal gap).
-      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Style { get { return style; } }
       internal bool n90BD { get { return HasWidth; } }
       internal bool IsDividerRow { get { return HasWidth; } }
       internal bool DrawBorder { get { return HasWidth; } }
@@ -367,7 +367,7 @@ namespace Dalronia.Formatting.Contents
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
-      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Style { get { return style; } }
     }
     #endregion
 

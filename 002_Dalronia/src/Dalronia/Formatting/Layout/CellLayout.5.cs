@@ -63,8 +63,8 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
 
-                candidates[3] = table.n8B38[0] != null ? table.n8B38[0].n2FEC[Edge.Top] : null;
-                candidates[4] = table.Rows[0] != null ? table.Rows[0].n2FEC[Edge.Top] : null;
+                candidates[3] = table.n8B38[0] != null ? table.n8B38[0].Style[Edge.Top] : null;
+                candidates[4] = table.Rows[0] != null ? table.Rows[0].Style[Edge.Top] : null;
 
                 int rowIndex;
                 var cell = table.n8B31(0, column, out rowIndex);
@@ -77,9 +77,9 @@ namespace Dalronia.Formatting.Layout
                     topEdges[column] = topEdges[cell.Column];
                     continue;
                 }
-                candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].n2FEC[Edge.Top] : null;
-                candidates[2] = table.n60E4[column] != null ? table.n60E4[column].n2FEC[Edge.Top] : null;
-                candidates[5] = table.n60E5[0, column] != null ? table.n60E5[0, column].n2FEC[Edge.Top] : null;
+                candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].Style[Edge.Top] : null;
+                candidates[2] = table.n60E4[column] != null ? table.n60E4[column].Style[Edge.Top] : null;
+                candidates[5] = table.n60E5[0, column] != null ? table.n60E5[0, column].Style[Edge.Top] : null;
                 table.TableLayoutContentData.Backward[0, column] = PickEdge(candidates, Edge.Top);
                 // The default comes from the side part (Second), not from the winning part
                 // (First), so it can differ from the visible edge.
@@ -104,10 +104,10 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 candidates[3] = table.n8B38[table.TableLayoutContentData.SelectedIndex - 1] != null
-                               ? table.n8B38[table.TableLayoutContentData.SelectedIndex - 1].n2FEC[Edge.Bottom]
+                               ? table.n8B38[table.TableLayoutContentData.SelectedIndex - 1].Style[Edge.Bottom]
                                : null;
                 candidates[4] = table.Rows[table.TableLayoutContentData.SelectedIndex - 1] != null
-                               ? table.Rows[table.TableLayoutContentData.SelectedIndex - 1].n2FEC[Edge.Bottom]
+                               ? table.Rows[table.TableLayoutContentData.SelectedIndex - 1].Style[Edge.Bottom]
                                : null;
 
                 int rowIndex;
@@ -118,10 +118,10 @@ namespace Dalronia.Formatting.Layout
                     bottomEdges[column] = bottomEdges[cell.Column];
                     continue;
                 }
-                candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].n2FEC[Edge.Bottom] : null;
-                candidates[2] = table.n60E4[column] != null ? table.n60E4[column].n2FEC[Edge.Bottom] : null;
+                candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].Style[Edge.Bottom] : null;
+                candidates[2] = table.n60E4[column] != null ? table.n60E4[column].Style[Edge.Bottom] : null;
                 candidates[5] = table.n60E5[table.TableLayoutContentData.SelectedIndex - 1, column] != null
-                               ? table.n60E5[table.TableLayoutContentData.SelectedIndex - 1, column].n2FEC[Edge.Bottom]
+                               ? table.n60E5[table.TableLayoutContentData.SelectedIndex - 1, column].Style[Edge.Bottom]
                                : null;
                 table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = PickEdge(candidates, Edge.Bottom);
                 // The bottom default takes Third, matching the Bottom side that PickEdge stores.
@@ -131,8 +131,8 @@ namespace Dalronia.Formatting.Layout
             // Left frame pass. Slots 0 to 2 depend only on column 0, so they are set once before
             // the row loop.
             candidates[0] = table.n6111 != null ? table.n6111[Edge.Left] : null;
-            candidates[1] = table.n8C2A[0] != null ? table.n8C2A[0].n2FEC[Edge.Left] : null;
-            candidates[2] = table.n60E4[0] != null ? table.n60E4[0].n2FEC[Edge.Left] : null;
+            candidates[1] = table.n8C2A[0] != null ? table.n8C2A[0].Style[Edge.Left] : null;
+            candidates[2] = table.n60E4[0] != null ? table.n60E4[0].Style[Edge.Left] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
                 if (table.Rows[row].n90BD)
@@ -142,8 +142,8 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
 
-                candidates[3] = table.n8B38[row] != null ? table.n8B38[row].n2FEC[Edge.Left] : null;
-                candidates[4] = table.Rows[row] != null ? table.Rows[row].n2FEC[Edge.Left] : null;
+                candidates[3] = table.n8B38[row] != null ? table.n8B38[row].Style[Edge.Left] : null;
+                candidates[4] = table.Rows[row] != null ? table.Rows[row].Style[Edge.Left] : null;
 
                 int columnIndex;
                 var cell = table.n8B31(row, 0, out columnIndex);
@@ -154,7 +154,7 @@ namespace Dalronia.Formatting.Layout
                     table.TableLayoutContentData.Forward[row, 0] = table.TableLayoutContentData.Forward[(cell.n4C81 + columnIndex), 0];
                     continue;
                 }
-                candidates[5] = table.n60E5[row, 0] != null ? table.n60E5[row, 0].n2FEC[Edge.Left] : null;
+                candidates[5] = table.n60E5[row, 0] != null ? table.n60E5[row, 0].Style[Edge.Left] : null;
                 table.TableLayoutContentData.Forward[row, 0] = PickEdge(candidates, Edge.Left);
             }
 
@@ -172,8 +172,8 @@ namespace Dalronia.Formatting.Layout
             // Right frame pass, using the last column (columnsCount - 1) and storing into the
             // extra slot, columnsCount.
             candidates[0] = table.n6111 != null ? table.n6111[Edge.Right] : null;
-            candidates[1] = table.n8C2A[columnsCount - 1] != null ? table.n8C2A[columnsCount - 1].n2FEC[Edge.Right] : null;
-            candidates[2] = table.n60E4[columnsCount - 1] != null ? table.n60E4[columnsCount - 1].n2FEC[Edge.Right] : null;
+            candidates[1] = table.n8C2A[columnsCount - 1] != null ? table.n8C2A[columnsCount - 1].Style[Edge.Right] : null;
+            candidates[2] = table.n60E4[columnsCount - 1] != null ? table.n60E4[columnsCount - 1].Style[Edge.Right] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
                 if (table.Rows[row].n90BD)
@@ -182,8 +182,8 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
 
-                candidates[3] = table.n8B38[row] != null ? table.n8B38[row].n2FEC[Edge.Right] : null;
-                candidates[4] = table.Rows[row] != null ? table.Rows[row].n2FEC[Edge.Right] : null;
+                candidates[3] = table.n8B38[row] != null ? table.n8B38[row].Style[Edge.Right] : null;
+                candidates[4] = table.Rows[row] != null ? table.Rows[row].Style[Edge.Right] : null;
 
                 int columnIndex;
                 var cell = table.n8B31(row, (columnsCount - 1), out columnIndex);
@@ -193,7 +193,7 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
                 candidates[5] = table.n60E5[row, columnsCount - 1] != null
-                               ? table.n60E5[row, columnsCount - 1].n2FEC[Edge.Right]
+                               ? table.n60E5[row, columnsCount - 1].Style[Edge.Right]
                                : null;
                 table.TableLayoutContentData.Forward[row, columnsCount] = PickEdge(candidates, Edge.Right);
             }
@@ -222,13 +222,13 @@ namespace Dalronia.Formatting.Layout
             if (table.n8B2D > 0)
             {
                 var prevRow = table.n8B2D - 1;
-                candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].n2FEC[Edge.Bottom] : null;
-                candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].n2FEC[Edge.Bottom] : null;
+                candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].Style[Edge.Bottom] : null;
+                candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].Style[Edge.Bottom] : null;
 
                 for (int column = 0; column < columnsCount; column++)
                 {
                     candidates[2] = table.n60E5[prevRow, column] != null
-                                   ? table.n60E5[prevRow, column].n2FEC[Edge.Bottom]
+                                   ? table.n60E5[prevRow, column].Style[Edge.Bottom]
                                    : null;
 
                     // The first non-null slot is the starting value, so a later slot replaces it
@@ -266,13 +266,13 @@ namespace Dalronia.Formatting.Layout
             if (table.n8B2F > 0)
             {
                 var prevRow = table.TableLayoutContentData.SelectedIndex - table.n8B2F;
-                candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].n2FEC[Edge.Top] : null;
-                candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].n2FEC[Edge.Top] : null;
+                candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].Style[Edge.Top] : null;
+                candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].Style[Edge.Top] : null;
 
                 for (int column = 0; column < columnsCount; column++)
                 {
                     candidates[2] = table.n60E5[prevRow, column] != null
-                                   ? table.n60E5[prevRow, column].n2FEC[Edge.Top]
+                                   ? table.n60E5[prevRow, column].Style[Edge.Top]
                                    : null;
 
                     Border prev = null;
@@ -315,7 +315,7 @@ namespace Dalronia.Formatting.Layout
                     // - 1). For example, n8C2B = 3 and n5803 = 2 contribute at row 4 only.
                     if (table.n8B38[row] != null && (table.n8B38[row].n8C2B + table.n8B38[row].n5803 - 1) == row)
                     {
-                        candidates[0] = table.n8B38[row].n2FEC[Edge.Bottom];
+                        candidates[0] = table.n8B38[row].Style[Edge.Bottom];
                     }
                     else
                     {
@@ -324,7 +324,7 @@ namespace Dalronia.Formatting.Layout
 
                     if (table.Rows[row] != null)
                     {
-                        candidates[1] = table.Rows[row].n2FEC[Edge.Bottom];
+                        candidates[1] = table.Rows[row].Style[Edge.Bottom];
                     }
                     else
                     {
@@ -344,7 +344,7 @@ namespace Dalronia.Formatting.Layout
                     containsHandled = true;
                     if (table.n8B38[row + 1] != null && table.n8B38[row + 1].n8C2B == (row + 1))
                     {
-                        candidates[3] = table.n8B38[row + 1].n2FEC[Edge.Top];
+                        candidates[3] = table.n8B38[row + 1].Style[Edge.Top];
                     }
                     else
                     {
@@ -353,7 +353,7 @@ namespace Dalronia.Formatting.Layout
 
                     if (table.Rows[row + 1] != null)
                     {
-                        candidates[4] = table.Rows[row + 1].n2FEC[Edge.Top];
+                        candidates[4] = table.Rows[row + 1].Style[Edge.Top];
                     }
                     else
                     {
@@ -384,8 +384,8 @@ namespace Dalronia.Formatting.Layout
                         continue;
                     }
 
-                    candidates[2] = table.n60E5[row, column] != null ? table.n60E5[row, column].n2FEC[Edge.Bottom] : null;
-                    candidates[5] = table.n60E5[row + 1, column] != null ? table.n60E5[row + 1, column].n2FEC[Edge.Top] : null;
+                    candidates[2] = table.n60E5[row, column] != null ? table.n60E5[row, column].Style[Edge.Bottom] : null;
+                    candidates[5] = table.n60E5[row + 1, column] != null ? table.n60E5[row + 1, column].Style[Edge.Top] : null;
                     // Slots 0 to 2 come from the upper side and slots 3 to 5 from the lower side.
                     // This split is what ResolveHorizontalEdge expects.
                     table.TableLayoutContentData.Backward[row + 1, column] = ResolveHorizontalEdge(candidates, topEdges[column], bottomEdges[column]);
@@ -400,7 +400,7 @@ namespace Dalronia.Formatting.Layout
                 // n5803 - 1), and its left border only at its first column.
                 if (table.n8C2A[column] != null && (table.n8C2A[column].n8C28 + table.n8C2A[column].n5803 - 1) == column)
                 {
-                    candidates[0] = table.n8C2A[column].n2FEC[Edge.Right];
+                    candidates[0] = table.n8C2A[column].Style[Edge.Right];
                 }
                 else
                 {
@@ -409,7 +409,7 @@ namespace Dalronia.Formatting.Layout
 
                 if (table.n60E4[column] != null && (table.n60E4[column].n8C28 + table.n60E4[column].n5803 - 1) == column)
                 {
-                    candidates[1] = table.n60E4[column].n2FEC[Edge.Right];
+                    candidates[1] = table.n60E4[column].Style[Edge.Right];
                 }
                 else
                 {
@@ -418,7 +418,7 @@ namespace Dalronia.Formatting.Layout
 
                 if (table.n8C2A[column + 1] != null && table.n8C2A[column + 1].n8C28 == (column + 1))
                 {
-                    candidates[3] = table.n8C2A[column + 1].n2FEC[Edge.Left];
+                    candidates[3] = table.n8C2A[column + 1].Style[Edge.Left];
                 }
                 else
                 {
@@ -427,7 +427,7 @@ namespace Dalronia.Formatting.Layout
 
                 if (table.n60E4[column + 1] != null && table.n60E4[column + 1].n8C28 == (column + 1))
                 {
-                    candidates[4] = table.n60E4[column + 1].n2FEC[Edge.Left];
+                    candidates[4] = table.n60E4[column + 1].Style[Edge.Left];
                 }
                 else
                 {
@@ -450,8 +450,8 @@ namespace Dalronia.Formatting.Layout
                         continue;
                     }
 
-                    candidates[2] = table.n60E5[row, column] != null ? table.n60E5[row, column].n2FEC[Edge.Right] : null;
-                    candidates[5] = table.n60E5[row, column + 1] != null ? table.n60E5[row, column + 1].n2FEC[Edge.Left] : null;
+                    candidates[2] = table.n60E5[row, column] != null ? table.n60E5[row, column].Style[Edge.Right] : null;
+                    candidates[5] = table.n60E5[row, column + 1] != null ? table.n60E5[row, column + 1].Style[Edge.Left] : null;
                     table.TableLayoutContentData.Forward[row, column + 1] = ResolveVerticalEdge(candidates);
                 }
             }
@@ -496,7 +496,7 @@ namespace Dalronia.Formatting.Layout
                                 continue;
                             }
 
-                            var frameSize = table.n60E5[row, column].n2FEC;
+                            var frameSize = table.n60E5[row, column].Style;
                             tableFrameTopSize = Math.Max(tableFrameTopSize, frameSize[Edge.Top].Length);
                             tableFrameBottomSize = Math.Max(tableFrameBottomSize, frameSize[Edge.Bottom].Length);
 

@@ -393,14 +393,14 @@ namespace Dalronia.Formatting.Layout
 
                     if (context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column] != null)
                     {
-                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column].n2FEC[Edge.Left];
+                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column].Style[Edge.Left];
                         tableXStart += lBorders.Length;
                         tableXEnd -= lBorders.Length;
                     }
 
                     if (context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110 - 1] != null)
                     {
-                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110 - 1].n2FEC[Edge.Right];
+                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110 - 1].Style[Edge.Right];
                         tableXEnd -= lBorders.Length;
                     }
                 }
@@ -464,7 +464,7 @@ namespace Dalronia.Formatting.Layout
                         TableContent.CellBorder topBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column];
                         if (topBorders != null)
                         {
-                            verticalBordersLeftLength += topBorders.n2FEC[Edge.Top].Length;
+                            verticalBordersLeftLength += topBorders.Style[Edge.Top].Length;
                         }
 
                         verticalBordersRightLength = borderElementWidth/2;
@@ -472,7 +472,7 @@ namespace Dalronia.Formatting.Layout
                         TableContent.CellBorder bottomBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column];
                         if (bottomBorders != null)
                         {
-                            verticalBordersRightLength += bottomBorders.n2FEC[Edge.Bottom].Length;
+                            verticalBordersRightLength += bottomBorders.Style[Edge.Bottom].Length;
                         }
                     }
                     else
