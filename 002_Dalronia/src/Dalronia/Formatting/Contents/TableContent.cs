@@ -72,7 +72,7 @@ namespace Dalronia.Formatting.Contents
       // Row (part-relative), RowSpan and ColSpan under the names the cell layout reads.
       internal int n4C81 { get { return row; } }
       internal int n610F { get { return rowSpan; } set { rowSpan = value; } }
-      internal int n6110 { get { return colSpan; } }
+      internal int ColSpan { get { return colSpan; } }
       internal int Span { get { return colSpan; } }
       internal int Height { get { return rowSpan; } }
 

@@ -444,8 +444,8 @@ namespace Dalronia.Formatting.Layout
                     int rowIndex;
                     var cell = table.n8B31(row, column, out rowIndex);
                     // The edge is skipped where a cell spans across this column boundary. Its last
-                    // column is Column + n6110 - 1.
-                    if (cell != null && (cell.Column + cell.n6110 - 1) != column)
+                    // column is Column + ColSpan - 1.
+                    if (cell != null && (cell.Column + cell.ColSpan - 1) != column)
                     {
                         continue;
                     }

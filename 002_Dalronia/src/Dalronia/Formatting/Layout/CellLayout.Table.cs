@@ -37,7 +37,7 @@ namespace Dalronia.Formatting.Layout {
                     // Each cell is taken once, at the row and column where it ends. Its spanned
                     // columns to the left therefore already hold their specified widths when its
                     // own width is split.
-                    if (cell != null && cell.n4C81 + ri1 == iRow && cell.Column + cell.n6110 - 1 == iCol) {
+                    if (cell != null && cell.n4C81 + ri1 == iRow && cell.Column + cell.ColSpan - 1 == iCol) {
                         cells.Add(cell);
                         double width, mul;
                         // TryParseWidth gives an absolute part and a multiplier. A NaN multiplier
@@ -59,7 +59,7 @@ namespace Dalronia.Formatting.Layout {
                             // subtracted, so only the remainder is credited to the last spanned
                             // column. For example, a 300 wide cell over two columns, with 120
                             // already recorded for the first, credits 180.
-                            for (int i = cell.Column; i < cell.Column + cell.n6110 - 1; i++) {
+                            for (int i = cell.Column; i < cell.Column + cell.ColSpan - 1; i++) {
                                 width -= specifiedWidths[i];
                             }
                             specifiedWidths[iCol] = Math.Max(specifiedWidths[iCol], width);
@@ -125,7 +125,7 @@ namespace Dalronia.Formatting.Layout {
                     // Percentage width. A single column keeps the largest percentage asked for. A
                     // spanning cell gives only the part not yet claimed by its percentage columns.
                     if (!double.IsNaN(mul1)) {
-                        if (cell1.n6110 == 1) {
+                        if (cell1.ColSpan == 1) {
                             if (columns[cell1.Column].Dashed) {
                                 columns[cell1.Column].Size = Math.Max(columns[cell1.Column].Size, mul1);
                             }
@@ -137,7 +137,7 @@ namespace Dalronia.Formatting.Layout {
                         else {
                             int unsetCount = 0;
                             double assignedPercent = 0;
-                            for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
+                            for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
                                 if (!columns[i].Dashed) {
                                     unsetCount++;
                                 }
@@ -152,12 +152,12 @@ namespace Dalronia.Formatting.Layout {
                             double remainder = mul1 - assignedPercent;
                             if (remainder > 0) {
                                 if (unsetCount == 0) {
-                                    for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
-                                        columns[i].Size += remainder / cell1.n6110;
+                                    for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
+                                        columns[i].Size += remainder / cell1.ColSpan;
                                     }
                                 }
                                 else {
-                                    for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
+                                    for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
                                         if (!columns[i].Dashed) {
                                             columns[i].Size = remainder / unsetCount;
                                             columns[i].Filled = true;
@@ -168,7 +168,7 @@ namespace Dalronia.Formatting.Layout {
                             }
                         }
                     }
-                    else if (cell1.n6110 == 1) {
+                    else if (cell1.ColSpan == 1) {
                         // An absolute width never replaces a column that already holds a
                         // percentage.
                         if (!columns[cell1.Column].Dashed) {
@@ -180,7 +180,7 @@ namespace Dalronia.Formatting.Layout {
                         // columns are subtracted first. What is left, if positive, is given out.
                         int openCount = 0;
                         bool hasPercent = false;
-                        for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
+                        for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
                             if (columns[i].Dashed) {
                                 hasPercent = true;
                                 break;
@@ -197,7 +197,7 @@ namespace Dalronia.Formatting.Layout {
                         }
                         if (width1 > 0) {
                             if (openCount > 0) {
-                                for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
+                                for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
                                     if (!columns[i].Filled) {
                                         // An open column whose even share would fall below its
                                         // minimum is first raised to its minimum. The rest is then
@@ -211,7 +211,7 @@ namespace Dalronia.Formatting.Layout {
                                     }
                                 }
                                 if (width1 > 0 && openCount > 0) {
-                                    for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
+                                    for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
                                         if (!columns[i].Filled) {
                                             columns[i].Size += width1 / openCount;
                                             columns[i].Filled = true;
@@ -220,8 +220,8 @@ namespace Dalronia.Formatting.Layout {
                                 }
                             }
                             else {
-                                for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
-                                    columns[i].Size += width1 / cell1.n6110;
+                                for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
+                                    columns[i].Size += width1 / cell1.ColSpan;
                                 }
                             }
                         }
@@ -235,8 +235,8 @@ namespace Dalronia.Formatting.Layout {
                     // maximum width recorded for its last spanned column, or for the table's last
                     // column when its span reaches the right edge.
                     int openCount = 0;
-                    width1 = cell1.Column + cell1.n6110 < maximumWidths.Length ? maximumWidths[cell1.Column + cell1.n6110 - 1] : maximumWidths[maximumWidths.Length - 1];
-                    for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
+                    width1 = cell1.Column + cell1.ColSpan < maximumWidths.Length ? maximumWidths[cell1.Column + cell1.ColSpan - 1] : maximumWidths[maximumWidths.Length - 1];
+                    for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
                         width1 -= columns[i].Size;
                         if (!columns[i].Filled) {
                             openCount++;
@@ -244,15 +244,15 @@ namespace Dalronia.Formatting.Layout {
                     }
                     if (width1 > 0) {
                         if (openCount > 0) {
-                            for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
+                            for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
                                 if (!columns[i].Filled) {
                                     columns[i].Size += width1 / openCount;
                                 }
                             }
                         }
                         else {
-                            for (int i = cell1.Column; i < cell1.Column + cell1.n6110; i++) {
-                                columns[i].Size += width1 / cell1.n6110;
+                            for (int i = cell1.Column; i < cell1.Column + cell1.ColSpan; i++) {
+                                columns[i].Size += width1 / cell1.ColSpan;
                             }
                         }
                     }
@@ -529,7 +529,7 @@ namespace Dalronia.Formatting.Layout {
             foreach (Dalronia.Formatting.Contents.TableContent.Cell cell in cells) {
                 double width = cell.n8B32;
                 double mul = cell.n8B33;
-                if (cell.n6110 == 1) {
+                if (cell.ColSpan == 1) {
                     maximumWidths[cell.Column] = Math.Max(maximumWidths[cell.Column], width);
                     minimumWidths[cell.Column] = Math.Max(minimumWidths[cell.Column], mul);
                 }
@@ -538,7 +538,7 @@ namespace Dalronia.Formatting.Layout {
                     double minSum = 0;
                     double specifiedSum = 0;
                     bool _greater = true;
-                    for (int i = cell.Column; i < cell.Column + cell.n6110; i++) {
+                    for (int i = cell.Column; i < cell.Column + cell.ColSpan; i++) {
                         maxSum += maximumWidths[i];
                         minSum += minimumWidths[i];
                         specifiedSum += specifiedWidths[i];
@@ -553,14 +553,14 @@ namespace Dalronia.Formatting.Layout {
                     if (!_greater || specifiedSum == 0) {
                         double add = width - maxSum;
                         if (add > 0) {
-                            for (int i = cell.Column; i < cell.Column + cell.n6110; i++) {
-                                maximumWidths[i] += add / cell.n6110;
+                            for (int i = cell.Column; i < cell.Column + cell.ColSpan; i++) {
+                                maximumWidths[i] += add / cell.ColSpan;
                             }
                         }
                         add = mul - minSum;
                         if (add > 0) {
-                            for (int i = cell.Column; i < cell.Column + cell.n6110; i++) {
-                                minimumWidths[i] += add / cell.n6110;
+                            for (int i = cell.Column; i < cell.Column + cell.ColSpan; i++) {
+                                minimumWidths[i] += add / cell.ColSpan;
                             }
                         }
                     }
@@ -569,12 +569,12 @@ namespace Dalronia.Formatting.Layout {
                         // width exceeds its minimum. Math.Max keeps a negative weight from
                         // shrinking a column.
                         if (width > maxSum) {
-                            for (int i = cell.Column; i < cell.Column + cell.n6110; i++) {
+                            for (int i = cell.Column; i < cell.Column + cell.ColSpan; i++) {
                                 maximumWidths[i] += Math.Max(0, (width - maxSum) * (specifiedWidths[i] - minimumWidths[i]) / (specifiedSum - minSum));
                             }
                         }
                         if (mul > minSum) {
-                            for (int i = cell.Column; i < cell.Column + cell.n6110; i++) {
+                            for (int i = cell.Column; i < cell.Column + cell.ColSpan; i++) {
                                 minimumWidths[i] += Math.Max(0, (mul - minSum) * (specifiedWidths[i] - minimumWidths[i]) / (specifiedSum - minSum));
                             }
                         }

@@ -92,7 +92,7 @@ namespace Dalronia.Formatting.Layout
                                 {
                                     // Cells spanning several columns are skipped here because one
                                     // column cannot be sized from them alone.
-                                    if (tableElement.n6110 > 1)
+                                    if (tableElement.ColSpan > 1)
                                         continue;
                                     if (tableElement.n8B33 <= headWidths[col])
                                         continue;
@@ -114,11 +114,11 @@ namespace Dalronia.Formatting.Layout
                                     // single-column width is known. Otherwise their excess would
                                     // be spread over columns that a later single cell might widen
                                     // anyway.
-                                    if (tableElement.n6110 == 1)
+                                    if (tableElement.ColSpan == 1)
                                         continue;
 
                                     double spanWidth = 0;
-                                    for (int i = 0; i < tableElement.n6110; i++)
+                                    for (int i = 0; i < tableElement.ColSpan; i++)
                                     {
                                         spanWidth += headWidths[col + i];
                                     }
@@ -126,13 +126,13 @@ namespace Dalronia.Formatting.Layout
                                     if (tableElement.n8B33 <= spanWidth)
                                         continue;
 
-                                    for (int i = 0; i < tableElement.n6110; i++)
+                                    for (int i = 0; i < tableElement.ColSpan; i++)
                                     {
                                         // Only the shortfall is spread, in equal shares, so
                                         // columns already wide enough for single-column cells keep
                                         // their width. Example: a cell spanning 2 columns of 30
                                         // and 50 that needs 100 adds 10 to each, giving 40 and 60.
-                                        headWidths[col + i] += (tableElement.n8B33 - spanWidth) / tableElement.n6110;
+                                        headWidths[col + i] += (tableElement.n8B33 - spanWidth) / tableElement.ColSpan;
                                     }
                                 }
                             }
@@ -148,7 +148,7 @@ namespace Dalronia.Formatting.Layout
                                 TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
                                 if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
                                 {
-                                    if (tableElement.n6110 > 1)
+                                    if (tableElement.ColSpan > 1)
                                         continue;
                                     if (tableElement.n8B32 <= headWidths[col])
                                         continue;
@@ -166,11 +166,11 @@ namespace Dalronia.Formatting.Layout
                                 TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
                                 if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
                                 {
-                                    if (tableElement.n6110 == 1)
+                                    if (tableElement.ColSpan == 1)
                                         continue;
 
                                     double spanWidth = 0;
-                                    for (int i = 0; i < tableElement.n6110; i++)
+                                    for (int i = 0; i < tableElement.ColSpan; i++)
                                     {
                                         spanWidth += headWidths[col + i];
                                     }
@@ -178,9 +178,9 @@ namespace Dalronia.Formatting.Layout
                                     if (tableElement.n8B32 <= spanWidth)
                                         continue;
 
-                                    for (int i = 0; i < tableElement.n6110; i++)
+                                    for (int i = 0; i < tableElement.ColSpan; i++)
                                     {
-                                        headWidths[col + i] += (tableElement.n8B32 - spanWidth) / tableElement.n6110;
+                                        headWidths[col + i] += (tableElement.n8B32 - spanWidth) / tableElement.ColSpan;
                                     }
                                 }
                             }
@@ -366,7 +366,7 @@ namespace Dalronia.Formatting.Layout
                 // last spanned column minus the sample at its first column. Example: samples 0,
                 // 40, 100 give 100 for a cell spanning both columns.
                 double tableXStart = context.Table.TableLayoutContentData.Samples[element.Cell.Column];
-                double tableXEnd = context.Table.TableLayoutContentData.Samples[element.Cell.Column + element.Cell.n6110] - tableXStart;
+                double tableXEnd = context.Table.TableLayoutContentData.Samples[element.Cell.Column + element.Cell.ColSpan] - tableXStart;
 
                 if (context.Table.Rows[element.Cell.n4C81 + partStart].n90BD)
                 {
@@ -398,9 +398,9 @@ namespace Dalronia.Formatting.Layout
                         tableXEnd -= lBorders.Length;
                     }
 
-                    if (context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110 - 1] != null)
+                    if (context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.ColSpan - 1] != null)
                     {
-                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110 - 1].Style[Edge.Right];
+                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.ColSpan - 1].Style[Edge.Right];
                         tableXEnd -= lBorders.Length;
                     }
                 }
@@ -415,7 +415,7 @@ namespace Dalronia.Formatting.Layout
                         tableXEnd -= (element.Cell.Column == 0 ? leftBorders.Length : leftBorders.Length/2);
                     }
 
-                    Border rightBorders = context.Table.TableLayoutContentData.Forward[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110].First;
+                    Border rightBorders = context.Table.TableLayoutContentData.Forward[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.ColSpan].First;
                     if (rightBorders != null)
                     {
                         tableXEnd -= rightBorders.Length/2;
@@ -538,7 +538,7 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 partialElements[element.Cell.n4C81, element.Cell.Column] = new GridCell<CellPlacement2>(
-                    element.Cell.n4C81, element.Cell.Column, element.Cell.n610F, element.Cell.n6110, new CellPlacement2(processContext2, element2));
+                    element.Cell.n4C81, element.Cell.Column, element.Cell.n610F, element.Cell.ColSpan, new CellPlacement2(processContext2, element2));
                 // A cell spanning several rows is stored again at its last row, because heights
                 // are settled on the row where the span ends.
                 if (element.Cell.n610F > 1)
@@ -548,7 +548,7 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 partSizes[element.Cell.n4C81, element.Cell.Column] = new GridCell<CellLayout>(
-                    element.Cell.n4C81, element.Cell.Column, element.Cell.n610F, element.Cell.n6110, element2, partHeight);
+                    element.Cell.n4C81, element.Cell.Column, element.Cell.n610F, element.Cell.ColSpan, element2, partHeight);
             }
 
             // The start value is half the separating border at the part's outer row, plus half the

@@ -2961,7 +2961,7 @@ namespace Dalronia.Formatting.Presets
                                 // The loop covers the above cell's full column span, not just the
                                 // current column. A horizontally merged cell therefore stays
                                 // merged when it also spans rows.
-                                for (int spanned = above.Column; spanned < above.Column + above.n6110; spanned++)
+                                for (int spanned = above.Column; spanned < above.Column + above.ColSpan; spanned++)
                                 {
                                     table[row, spanned] = above;
                                 }
