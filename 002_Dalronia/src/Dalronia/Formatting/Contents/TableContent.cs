@@ -70,7 +70,7 @@ namespace Dalronia.Formatting.Contents
       private int colSpan;
       internal int ColumnSpan { get { return colSpan; } set { colSpan = value; } }
       // Row (part-relative), RowSpan and ColSpan under the names the cell layout reads.
-      internal int n4C81 { get { return row; } }
+      internal int Row { get { return row; } }
       internal int n610F { get { return rowSpan; } set { rowSpan = value; } }
       internal int ColSpan { get { return colSpan; } }
       internal int Span { get { return colSpan; } }

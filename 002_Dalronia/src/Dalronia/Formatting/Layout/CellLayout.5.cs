@@ -148,10 +148,10 @@ namespace Dalronia.Formatting.Layout
                 int columnIndex;
                 var cell = table.n8B31(row, 0, out columnIndex);
                 // A cell merged in the n60DB direction copies the edge of its starting row,
-                // cell.n4C81 + columnIndex. That row has a smaller index, so it is already filled.
-                if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.n4C81 + columnIndex))
+                // cell.Row + columnIndex. That row has a smaller index, so it is already filled.
+                if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.Row + columnIndex))
                 {
-                    table.TableLayoutContentData.Forward[row, 0] = table.TableLayoutContentData.Forward[(cell.n4C81 + columnIndex), 0];
+                    table.TableLayoutContentData.Forward[row, 0] = table.TableLayoutContentData.Forward[(cell.Row + columnIndex), 0];
                     continue;
                 }
                 candidates[5] = table.n60E5[row, 0] != null ? table.n60E5[row, 0].Style[Edge.Left] : null;
@@ -187,9 +187,9 @@ namespace Dalronia.Formatting.Layout
 
                 int columnIndex;
                 var cell = table.n8B31(row, (columnsCount - 1), out columnIndex);
-                if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.n4C81 + columnIndex))
+                if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.Row + columnIndex))
                 {
-                    table.TableLayoutContentData.Forward[row, columnsCount] = table.TableLayoutContentData.Forward[(cell.n4C81 + columnIndex), columnsCount];
+                    table.TableLayoutContentData.Forward[row, columnsCount] = table.TableLayoutContentData.Forward[(cell.Row + columnIndex), columnsCount];
                     continue;
                 }
                 candidates[5] = table.n60E5[row, columnsCount - 1] != null
@@ -378,8 +378,8 @@ namespace Dalronia.Formatting.Layout
                     int rowIndex;
                     var cell = table.n8B31(row, column, out rowIndex);
                     // If a cell spans past this boundary, no edge is drawn inside it. Its last row
-                    // is n4C81 + rowIndex + n610F - 1.
-                    if (cell != null && (cell.n4C81 + rowIndex + cell.n610F - 1) != row)
+                    // is Row + rowIndex + n610F - 1.
+                    if (cell != null && (cell.Row + rowIndex + cell.n610F - 1) != row)
                     {
                         continue;
                     }

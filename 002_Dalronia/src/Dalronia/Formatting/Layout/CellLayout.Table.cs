@@ -37,7 +37,7 @@ namespace Dalronia.Formatting.Layout {
                     // Each cell is taken once, at the row and column where it ends. Its spanned
                     // columns to the left therefore already hold their specified widths when its
                     // own width is split.
-                    if (cell != null && cell.n4C81 + ri1 == iRow && cell.Column + cell.ColSpan - 1 == iCol) {
+                    if (cell != null && cell.Row + ri1 == iRow && cell.Column + cell.ColSpan - 1 == iCol) {
                         cells.Add(cell);
                         double width, mul;
                         // TryParseWidth gives an absolute part and a multiplier. A NaN multiplier
@@ -720,7 +720,7 @@ namespace Dalronia.Formatting.Layout {
                      position = new Position(topLeft.X, y);
                     for (int col = 0; col < table.Columns; col++) {
                         Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetHeadCell(i, col);
-                        if (cell != null && cell.n4C81 == i && cell.Column == col) {
+                        if (cell != null && cell.Row == i && cell.Column == col) {
                             placeCell(cell, rowBase, table.TableLayoutContentData.StartAnchor, position);
                         }
                     }
@@ -732,7 +732,7 @@ namespace Dalronia.Formatting.Layout {
                  position = new Position(topLeft.X, y);
                 for (int col = 0; col < table.Columns; col++) {
                     Dalronia.Formatting.Contents.TableContent.Cell cell = table[i, col];
-                    if (cell != null && cell.n4C81 == i && cell.Column == col) {
+                    if (cell != null && cell.Row == i && cell.Column == col) {
                         placeCell(cell, rowBase, FormatState, position);
                     }
                 }
@@ -744,7 +744,7 @@ namespace Dalronia.Formatting.Layout {
                      position = new Position(topLeft.X, y);
                     for (int col = 0; col < table.Columns; col++) {
                         Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetFootCell(i, col);
-                        if (cell != null && cell.n4C81 == i && cell.Column == col) {
+                        if (cell != null && cell.Row == i && cell.Column == col) {
                             placeCell(cell, rowBase, table.TableLayoutContentData.EndAnchor, position);
                         }
                     }

@@ -88,7 +88,7 @@ namespace Dalronia.Formatting.Layout
                                 // A cell covering several grid slots is counted once, at its own
                                 // top-left slot. Without this check a spanned cell would add its
                                 // width once per covered slot.
-                                if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
+                                if (tableElement != null && tableElement.Row + dy == row && tableElement.Column == col)
                                 {
                                     // Cells spanning several columns are skipped here because one
                                     // column cannot be sized from them alone.
@@ -108,7 +108,7 @@ namespace Dalronia.Formatting.Layout
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
-                                if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
+                                if (tableElement != null && tableElement.Row + dy == row && tableElement.Column == col)
                                 {
                                     // Spanned cells are handled in this second pass, after every
                                     // single-column width is known. Otherwise their excess would
@@ -146,7 +146,7 @@ namespace Dalronia.Formatting.Layout
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
-                                if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
+                                if (tableElement != null && tableElement.Row + dy == row && tableElement.Column == col)
                                 {
                                     if (tableElement.ColSpan > 1)
                                         continue;
@@ -164,7 +164,7 @@ namespace Dalronia.Formatting.Layout
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
-                                if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
+                                if (tableElement != null && tableElement.Row + dy == row && tableElement.Column == col)
                                 {
                                     if (tableElement.ColSpan == 1)
                                         continue;
@@ -368,9 +368,9 @@ namespace Dalronia.Formatting.Layout
                 double tableXStart = context.Table.TableLayoutContentData.Samples[element.Cell.Column];
                 double tableXEnd = context.Table.TableLayoutContentData.Samples[element.Cell.Column + element.Cell.ColSpan] - tableXStart;
 
-                if (context.Table.Rows[element.Cell.n4C81 + partStart].n90BD)
+                if (context.Table.Rows[element.Cell.Row + partStart].n90BD)
                 {
-                    double borderWidth = context.Table.Rows[(element.Cell.n4C81 + partStart)].n90C9;
+                    double borderWidth = context.Table.Rows[(element.Cell.Row + partStart)].n90C9;
                     // With separate borders, the gap is split: half goes before the cell. The
                     // width loses a whole gap because half is taken on each side.
                     tableXStart += borderWidth/2;
@@ -391,16 +391,16 @@ namespace Dalronia.Formatting.Layout
                         }
                     }
 
-                    if (context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column] != null)
+                    if (context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column] != null)
                     {
-                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column].Style[Edge.Left];
+                        Border lBorders = context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column].Style[Edge.Left];
                         tableXStart += lBorders.Length;
                         tableXEnd -= lBorders.Length;
                     }
 
-                    if (context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.ColSpan - 1] != null)
+                    if (context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column + element.Cell.ColSpan - 1] != null)
                     {
-                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.ColSpan - 1].Style[Edge.Right];
+                        Border lBorders = context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column + element.Cell.ColSpan - 1].Style[Edge.Right];
                         tableXEnd -= lBorders.Length;
                     }
                 }
@@ -408,14 +408,14 @@ namespace Dalronia.Formatting.Layout
                 {
                     // With shared borders, inner borders are halved between neighbours, and only
                     // the first column takes its left border in full.
-                    Border leftBorders = context.Table.TableLayoutContentData.Forward[element.Cell.n4C81 + partStart, element.Cell.Column].First;
+                    Border leftBorders = context.Table.TableLayoutContentData.Forward[element.Cell.Row + partStart, element.Cell.Column].First;
                     if (leftBorders != null)
                     {
                         tableXStart += (element.Cell.Column == 0 ? leftBorders.Length : leftBorders.Length/2);
                         tableXEnd -= (element.Cell.Column == 0 ? leftBorders.Length : leftBorders.Length/2);
                     }
 
-                    Border rightBorders = context.Table.TableLayoutContentData.Forward[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.ColSpan].First;
+                    Border rightBorders = context.Table.TableLayoutContentData.Forward[element.Cell.Row + partStart, element.Cell.Column + element.Cell.ColSpan].First;
                     if (rightBorders != null)
                     {
                         tableXEnd -= rightBorders.Length/2;
@@ -440,14 +440,14 @@ namespace Dalronia.Formatting.Layout
                 double verticalBordersRightLength;
                 if (context.Table.n60DE == TableContent.LayoutMode.Fixed)
                 {
-                    double tableYStart = context.Table.TableLayoutContentData.Stops[element.Cell.n4C81 + partStart].First;
-                    if (context.Table.Rows[element.Cell.n4C81 + partStart].n90BD)
-                        tableYStart += context.Table.Rows[element.Cell.n4C81 + partStart].n90BF/2;
+                    double tableYStart = context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart].First;
+                    if (context.Table.Rows[element.Cell.Row + partStart].n90BD)
+                        tableYStart += context.Table.Rows[element.Cell.Row + partStart].n90BF/2;
 
                     double tableYEnd;
-                    if (context.Table.Rows[element.Cell.n4C81 + element.Cell.n610F - 1 + partStart].n90BD)
-                        tableYEnd = context.Table.Rows[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].n90BF/2 +
-                                    context.Table.TableLayoutContentData.Stops[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].Second;
+                    if (context.Table.Rows[element.Cell.Row + element.Cell.n610F - 1 + partStart].n90BD)
+                        tableYEnd = context.Table.Rows[element.Cell.Row + partStart + element.Cell.n610F - 1].n90BF/2 +
+                                    context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart + element.Cell.n610F - 1].Second;
                     else
                         tableYEnd = 0;
 
@@ -456,12 +456,12 @@ namespace Dalronia.Formatting.Layout
                 }
                 else
                 {
-                    if (context.Table.Rows[element.Cell.n4C81 + partStart].n90BD)
+                    if (context.Table.Rows[element.Cell.Row + partStart].n90BD)
                     {
-                        double borderElementWidth = context.Table.Rows[(element.Cell.n4C81 + partStart)].n90BF;
+                        double borderElementWidth = context.Table.Rows[(element.Cell.Row + partStart)].n90BF;
                         verticalBordersLeftLength = borderElementWidth/2;
 
-                        TableContent.CellBorder topBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column];
+                        TableContent.CellBorder topBorders = context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column];
                         if (topBorders != null)
                         {
                             verticalBordersLeftLength += topBorders.Style[Edge.Top].Length;
@@ -469,7 +469,7 @@ namespace Dalronia.Formatting.Layout
 
                         verticalBordersRightLength = borderElementWidth/2;
 
-                        TableContent.CellBorder bottomBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column];
+                        TableContent.CellBorder bottomBorders = context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column];
                         if (bottomBorders != null)
                         {
                             verticalBordersRightLength += bottomBorders.Style[Edge.Bottom].Length;
@@ -477,9 +477,9 @@ namespace Dalronia.Formatting.Layout
                     }
                     else
                     {
-                        if (context.Table.TableLayoutContentData.Backward[element.Cell.n4C81 + partStart, element.Cell.Column] != null)
+                        if (context.Table.TableLayoutContentData.Backward[element.Cell.Row + partStart, element.Cell.Column] != null)
                         {
-                            Border topBorders = context.Table.TableLayoutContentData.Backward[element.Cell.n4C81 + partStart, element.Cell.Column].First;
+                            Border topBorders = context.Table.TableLayoutContentData.Backward[element.Cell.Row + partStart, element.Cell.Column].First;
                             verticalBordersLeftLength = topBorders.Length/2;
                         }
                         else
@@ -487,9 +487,9 @@ namespace Dalronia.Formatting.Layout
                             verticalBordersLeftLength = 0;
                         }
 
-                        if (context.Table.TableLayoutContentData.Backward[element.Cell.n4C81 + partStart + 1, element.Cell.Column] != null)
+                        if (context.Table.TableLayoutContentData.Backward[element.Cell.Row + partStart + 1, element.Cell.Column] != null)
                         {
-                            Border bottomBorders = context.Table.TableLayoutContentData.Backward[element.Cell.n4C81 + partStart + 1, element.Cell.Column].First;
+                            Border bottomBorders = context.Table.TableLayoutContentData.Backward[element.Cell.Row + partStart + 1, element.Cell.Column].First;
                             verticalBordersRightLength = bottomBorders.Length/2;
                         }
                         else
@@ -537,18 +537,18 @@ namespace Dalronia.Formatting.Layout
                     partHeight = -1;
                 }
 
-                partialElements[element.Cell.n4C81, element.Cell.Column] = new GridCell<CellPlacement2>(
-                    element.Cell.n4C81, element.Cell.Column, element.Cell.n610F, element.Cell.ColSpan, new CellPlacement2(processContext2, element2));
+                partialElements[element.Cell.Row, element.Cell.Column] = new GridCell<CellPlacement2>(
+                    element.Cell.Row, element.Cell.Column, element.Cell.n610F, element.Cell.ColSpan, new CellPlacement2(processContext2, element2));
                 // A cell spanning several rows is stored again at its last row, because heights
                 // are settled on the row where the span ends.
                 if (element.Cell.n610F > 1)
                 {
-                    partialElements[(element.Cell.n4C81 + element.Cell.n610F - 1), element.Cell.Column] =
-                        partialElements[element.Cell.n4C81, element.Cell.Column];
+                    partialElements[(element.Cell.Row + element.Cell.n610F - 1), element.Cell.Column] =
+                        partialElements[element.Cell.Row, element.Cell.Column];
                 }
 
-                partSizes[element.Cell.n4C81, element.Cell.Column] = new GridCell<CellLayout>(
-                    element.Cell.n4C81, element.Cell.Column, element.Cell.n610F, element.Cell.ColSpan, element2, partHeight);
+                partSizes[element.Cell.Row, element.Cell.Column] = new GridCell<CellLayout>(
+                    element.Cell.Row, element.Cell.Column, element.Cell.n610F, element.Cell.ColSpan, element2, partHeight);
             }
 
             // The start value is half the separating border at the part's outer row, plus half the
