@@ -71,7 +71,7 @@ namespace Dalronia.Formatting.Contents
       internal int ColumnSpan { get { return colSpan; } set { colSpan = value; } }
       // Row (part-relative), RowSpan and ColSpan under the names the cell layout reads.
       internal int Row { get { return row; } }
-      internal int n610F { get { return rowSpan; } set { rowSpan = value; } }
+      internal int RowSpan { get { return rowSpan; } set { rowSpan = value; } }
       internal int ColSpan { get { return colSpan; } }
       internal int Span { get { return colSpan; } }
       internal int Height { get { return rowSpan; } }

@@ -378,8 +378,8 @@ namespace Dalronia.Formatting.Layout
                     int rowIndex;
                     var cell = table.n8B31(row, column, out rowIndex);
                     // If a cell spans past this boundary, no edge is drawn inside it. Its last row
-                    // is Row + rowIndex + n610F - 1.
-                    if (cell != null && (cell.Row + rowIndex + cell.n610F - 1) != row)
+                    // is Row + rowIndex + RowSpan - 1.
+                    if (cell != null && (cell.Row + rowIndex + cell.RowSpan - 1) != row)
                     {
                         continue;
                     }
@@ -849,9 +849,9 @@ namespace Dalronia.Formatting.Layout
                         oldRow.RowSpan = remainingSpan;
                         var tableContent = (TableContent) (Content2.Children2);
                         var cellContent = tableContent[oldRow.Row, i];
-                        // The content's n610F is set to the shortened span, so later border
+                        // The content's RowSpan is set to the shortened span, so later border
                         // building sees the same span.
-                        cellContent.n610F = oldRow.RowSpan;
+                        cellContent.RowSpan = oldRow.RowSpan;
                     }
                 }
 
@@ -877,7 +877,7 @@ namespace Dalronia.Formatting.Layout
                     oldRow.RowSpan = remainingSpan + 1;
                     var tableContent = (TableContent) (Content2.Children2);
                     var cellContent = tableContent[oldRow.Row, i];
-                    cellContent.n610F = oldRow.RowSpan;
+                    cellContent.RowSpan = oldRow.RowSpan;
                 }
             }
 

@@ -445,9 +445,9 @@ namespace Dalronia.Formatting.Layout
                         tableYStart += context.Table.Rows[element.Cell.Row + partStart].n90BF/2;
 
                     double tableYEnd;
-                    if (context.Table.Rows[element.Cell.Row + element.Cell.n610F - 1 + partStart].n90BD)
-                        tableYEnd = context.Table.Rows[element.Cell.Row + partStart + element.Cell.n610F - 1].n90BF/2 +
-                                    context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart + element.Cell.n610F - 1].Second;
+                    if (context.Table.Rows[element.Cell.Row + element.Cell.RowSpan - 1 + partStart].n90BD)
+                        tableYEnd = context.Table.Rows[element.Cell.Row + partStart + element.Cell.RowSpan - 1].n90BF/2 +
+                                    context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart + element.Cell.RowSpan - 1].Second;
                     else
                         tableYEnd = 0;
 
@@ -538,17 +538,17 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 partialElements[element.Cell.Row, element.Cell.Column] = new GridCell<CellPlacement2>(
-                    element.Cell.Row, element.Cell.Column, element.Cell.n610F, element.Cell.ColSpan, new CellPlacement2(processContext2, element2));
+                    element.Cell.Row, element.Cell.Column, element.Cell.RowSpan, element.Cell.ColSpan, new CellPlacement2(processContext2, element2));
                 // A cell spanning several rows is stored again at its last row, because heights
                 // are settled on the row where the span ends.
-                if (element.Cell.n610F > 1)
+                if (element.Cell.RowSpan > 1)
                 {
-                    partialElements[(element.Cell.Row + element.Cell.n610F - 1), element.Cell.Column] =
+                    partialElements[(element.Cell.Row + element.Cell.RowSpan - 1), element.Cell.Column] =
                         partialElements[element.Cell.Row, element.Cell.Column];
                 }
 
                 partSizes[element.Cell.Row, element.Cell.Column] = new GridCell<CellLayout>(
-                    element.Cell.Row, element.Cell.Column, element.Cell.n610F, element.Cell.ColSpan, element2, partHeight);
+                    element.Cell.Row, element.Cell.Column, element.Cell.RowSpan, element.Cell.ColSpan, element2, partHeight);
             }
 
             // The start value is half the separating border at the part's outer row, plus half the

@@ -2956,7 +2956,7 @@ namespace Dalronia.Formatting.Presets
                             {
                                 var above = table[row - 1, column];
 
-                                above.n610F += 1;
+                                above.RowSpan += 1;
 
                                 // The loop covers the above cell's full column span, not just the
                                 // current column. A horizontally merged cell therefore stays
