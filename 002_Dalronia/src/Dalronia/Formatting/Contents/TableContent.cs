@@ -824,7 +824,7 @@ namespace Dalronia.Formatting.Contents
     internal CellLayout.RouteData Route { get { return layoutEngine; } set { layoutEngine = value; } }
 
     // The border sources of the cell layout's grid pass, in its order of precedence: column groups
-    // (n8C2A), columns (n60E4), row groups (n8B38), rows (Rows), cells (n60E5). InitFormatting
+    // (n8C2A), columns (n60E4), row groups (n8B38), rows (Rows), cells (CellBorders). InitFormatting
     // sizes columnDefs and rowDefs by the columns, rowLayouts, spanDefs and cellStyles by the rows.
     internal RowInfo[] n8C2A { get { return rowDefs; } }
     internal Column[] n60E4 { get { return columnDefs; } }
@@ -832,7 +832,7 @@ namespace Dalronia.Formatting.Contents
     internal RowLayout[] Rows { get { return rowLayouts; } }
     internal RowLayout[] Rows { get { return rowLayouts; } }
     internal RowLayout[] BorderWidths { get { return rowLayouts; } }
-    internal CellBorder[,] n60E5 { get { return cellStyles; } }
+    internal CellBorder[,] CellBorders { get { return cellStyles; } }
     internal CellBorder[,] CellBorders { get { return cellStyles; } }
     internal RowInfo[] ColumnGroups { get { return rowDefs; } }
     internal SpanInfo[] RowBands { get { return spanDefs; } }

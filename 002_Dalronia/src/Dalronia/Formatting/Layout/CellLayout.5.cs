@@ -79,7 +79,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].Style[Edge.Top] : null;
                 candidates[2] = table.n60E4[column] != null ? table.n60E4[column].Style[Edge.Top] : null;
-                candidates[5] = table.n60E5[0, column] != null ? table.n60E5[0, column].Style[Edge.Top] : null;
+                candidates[5] = table.CellBorders[0, column] != null ? table.CellBorders[0, column].Style[Edge.Top] : null;
                 table.TableLayoutContentData.Backward[0, column] = PickEdge(candidates, Edge.Top);
                 // The default comes from the side part (Second), not from the winning part
                 // (First), so it can differ from the visible edge.
@@ -120,8 +120,8 @@ namespace Dalronia.Formatting.Layout
                 }
                 candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].Style[Edge.Bottom] : null;
                 candidates[2] = table.n60E4[column] != null ? table.n60E4[column].Style[Edge.Bottom] : null;
-                candidates[5] = table.n60E5[table.TableLayoutContentData.SelectedIndex - 1, column] != null
-                               ? table.n60E5[table.TableLayoutContentData.SelectedIndex - 1, column].Style[Edge.Bottom]
+                candidates[5] = table.CellBorders[table.TableLayoutContentData.SelectedIndex - 1, column] != null
+                               ? table.CellBorders[table.TableLayoutContentData.SelectedIndex - 1, column].Style[Edge.Bottom]
                                : null;
                 table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = PickEdge(candidates, Edge.Bottom);
                 // The bottom default takes Third, matching the Bottom side that PickEdge stores.
@@ -154,7 +154,7 @@ namespace Dalronia.Formatting.Layout
                     table.TableLayoutContentData.Forward[row, 0] = table.TableLayoutContentData.Forward[(cell.Row + columnIndex), 0];
                     continue;
                 }
-                candidates[5] = table.n60E5[row, 0] != null ? table.n60E5[row, 0].Style[Edge.Left] : null;
+                candidates[5] = table.CellBorders[row, 0] != null ? table.CellBorders[row, 0].Style[Edge.Left] : null;
                 table.TableLayoutContentData.Forward[row, 0] = PickEdge(candidates, Edge.Left);
             }
 
@@ -192,8 +192,8 @@ namespace Dalronia.Formatting.Layout
                     table.TableLayoutContentData.Forward[row, columnsCount] = table.TableLayoutContentData.Forward[(cell.Row + columnIndex), columnsCount];
                     continue;
                 }
-                candidates[5] = table.n60E5[row, columnsCount - 1] != null
-                               ? table.n60E5[row, columnsCount - 1].Style[Edge.Right]
+                candidates[5] = table.CellBorders[row, columnsCount - 1] != null
+                               ? table.CellBorders[row, columnsCount - 1].Style[Edge.Right]
                                : null;
                 table.TableLayoutContentData.Forward[row, columnsCount] = PickEdge(candidates, Edge.Right);
             }
@@ -227,8 +227,8 @@ namespace Dalronia.Formatting.Layout
 
                 for (int column = 0; column < columnsCount; column++)
                 {
-                    candidates[2] = table.n60E5[prevRow, column] != null
-                                   ? table.n60E5[prevRow, column].Style[Edge.Bottom]
+                    candidates[2] = table.CellBorders[prevRow, column] != null
+                                   ? table.CellBorders[prevRow, column].Style[Edge.Bottom]
                                    : null;
 
                     // The first non-null slot is the starting value, so a later slot replaces it
@@ -271,8 +271,8 @@ namespace Dalronia.Formatting.Layout
 
                 for (int column = 0; column < columnsCount; column++)
                 {
-                    candidates[2] = table.n60E5[prevRow, column] != null
-                                   ? table.n60E5[prevRow, column].Style[Edge.Top]
+                    candidates[2] = table.CellBorders[prevRow, column] != null
+                                   ? table.CellBorders[prevRow, column].Style[Edge.Top]
                                    : null;
 
                     Border prev = null;
@@ -384,8 +384,8 @@ namespace Dalronia.Formatting.Layout
                         continue;
                     }
 
-                    candidates[2] = table.n60E5[row, column] != null ? table.n60E5[row, column].Style[Edge.Bottom] : null;
-                    candidates[5] = table.n60E5[row + 1, column] != null ? table.n60E5[row + 1, column].Style[Edge.Top] : null;
+                    candidates[2] = table.CellBorders[row, column] != null ? table.CellBorders[row, column].Style[Edge.Bottom] : null;
+                    candidates[5] = table.CellBorders[row + 1, column] != null ? table.CellBorders[row + 1, column].Style[Edge.Top] : null;
                     // Slots 0 to 2 come from the upper side and slots 3 to 5 from the lower side.
                     // This split is what ResolveHorizontalEdge expects.
                     table.TableLayoutContentData.Backward[row + 1, column] = ResolveHorizontalEdge(candidates, topEdges[column], bottomEdges[column]);
@@ -450,8 +450,8 @@ namespace Dalronia.Formatting.Layout
                         continue;
                     }
 
-                    candidates[2] = table.n60E5[row, column] != null ? table.n60E5[row, column].Style[Edge.Right] : null;
-                    candidates[5] = table.n60E5[row, column + 1] != null ? table.n60E5[row, column + 1].Style[Edge.Left] : null;
+                    candidates[2] = table.CellBorders[row, column] != null ? table.CellBorders[row, column].Style[Edge.Right] : null;
+                    candidates[5] = table.CellBorders[row, column + 1] != null ? table.CellBorders[row, column + 1].Style[Edge.Left] : null;
                     table.TableLayoutContentData.Forward[row, column + 1] = ResolveVerticalEdge(candidates);
                 }
             }
@@ -491,22 +491,22 @@ namespace Dalronia.Formatting.Layout
                         // and Bottom may be null and are then ignored.
                         for (int column = 0; column < columnsCount; column++)
                         {
-                            if (table.n60E5[row, column] == null)
+                            if (table.CellBorders[row, column] == null)
                             {
                                 continue;
                             }
 
-                            var frameSize = table.n60E5[row, column].Style;
+                            var frameSize = table.CellBorders[row, column].Style;
                             tableFrameTopSize = Math.Max(tableFrameTopSize, frameSize[Edge.Top].Length);
                             tableFrameBottomSize = Math.Max(tableFrameBottomSize, frameSize[Edge.Bottom].Length);
 
-                            var sideBorder = table.n60E5[row, column].Top;
+                            var sideBorder = table.CellBorders[row, column].Top;
                             if (sideBorder != null)
                             {
                                 tableFrameLeftSize = Math.Max(tableFrameLeftSize, sideBorder.Length);
                             }
 
-                            sideBorder = table.n60E5[row, column].Bottom;
+                            sideBorder = table.CellBorders[row, column].Bottom;
                             if (sideBorder != null)
                             {
                                 tableFrameRightSize = Math.Max(tableFrameRightSize, sideBorder.Length);

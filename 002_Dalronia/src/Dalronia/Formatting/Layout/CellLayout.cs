@@ -391,16 +391,16 @@ namespace Dalronia.Formatting.Layout
                         }
                     }
 
-                    if (context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column] != null)
+                    if (context.Table.CellBorders[element.Cell.Row + partStart, element.Cell.Column] != null)
                     {
-                        Border lBorders = context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column].Style[Edge.Left];
+                        Border lBorders = context.Table.CellBorders[element.Cell.Row + partStart, element.Cell.Column].Style[Edge.Left];
                         tableXStart += lBorders.Length;
                         tableXEnd -= lBorders.Length;
                     }
 
-                    if (context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column + element.Cell.ColSpan - 1] != null)
+                    if (context.Table.CellBorders[element.Cell.Row + partStart, element.Cell.Column + element.Cell.ColSpan - 1] != null)
                     {
-                        Border lBorders = context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column + element.Cell.ColSpan - 1].Style[Edge.Right];
+                        Border lBorders = context.Table.CellBorders[element.Cell.Row + partStart, element.Cell.Column + element.Cell.ColSpan - 1].Style[Edge.Right];
                         tableXEnd -= lBorders.Length;
                     }
                 }
@@ -461,7 +461,7 @@ namespace Dalronia.Formatting.Layout
                         double borderElementWidth = context.Table.Rows[(element.Cell.Row + partStart)].n90BF;
                         verticalBordersLeftLength = borderElementWidth/2;
 
-                        TableContent.CellBorder topBorders = context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column];
+                        TableContent.CellBorder topBorders = context.Table.CellBorders[element.Cell.Row + partStart, element.Cell.Column];
                         if (topBorders != null)
                         {
                             verticalBordersLeftLength += topBorders.Style[Edge.Top].Length;
@@ -469,7 +469,7 @@ namespace Dalronia.Formatting.Layout
 
                         verticalBordersRightLength = borderElementWidth/2;
 
-                        TableContent.CellBorder bottomBorders = context.Table.n60E5[element.Cell.Row + partStart, element.Cell.Column];
+                        TableContent.CellBorder bottomBorders = context.Table.CellBorders[element.Cell.Row + partStart, element.Cell.Column];
                         if (bottomBorders != null)
                         {
                             verticalBordersRightLength += bottomBorders.Style[Edge.Bottom].Length;

@@ -2806,9 +2806,9 @@ namespace Dalronia.Formatting.Presets
                 table.n60E4[index] = null;
             }
 
-            for (int row = 0; row < table.n60E5.GetLength(0); row++)
+            for (int row = 0; row < table.CellBorders.GetLength(0); row++)
             {
-                for (int column = 0; column < table.n60E5.GetLength(1); column++)
+                for (int column = 0; column < table.CellBorders.GetLength(1); column++)
                 {
                     var cell = table[row, column];
 
@@ -2823,7 +2823,7 @@ namespace Dalronia.Formatting.Presets
                         {
                             var hidden = new Dalronia.Formatting.Border(0, new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1, 1, 1 }), Dalronia.Formatting.BorderStyle.Nil, false);
 
-                            table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(new SideMap<Dalronia.Formatting.Border>(hidden, hidden));
+                            table.CellBorders[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(new SideMap<Dalronia.Formatting.Border>(hidden, hidden));
                             table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.NumberAttribute>(Dalronia.Document.Styling.Keys.ClassRef);
                         }
                         else
@@ -2865,7 +2865,7 @@ namespace Dalronia.Formatting.Presets
                             // and every other column uses the inner chain.
                             if (IsBorderMissing(cellStyle, out rightBorder, Dalronia.Document.Styling.Keys.BottomIndent))
                             {
-                                if (column == table.n60E5.GetLength(1) - 1)
+                                if (column == table.CellBorders.GetLength(1) - 1)
                                 {
                                     if (IsBorderMissing(cellStyle, out rightBorder, Dalronia.Document.Styling.Keys.BottomRadius) && IsBorderMissing(cellStyle, out rightBorder, Dalronia.Document.Styling.Keys.BottomPadding) &&
                                         IsBorderMissing(cellStyle, out rightBorder, Dalronia.Document.Styling.Keys.RightSpacing))
@@ -2881,7 +2881,7 @@ namespace Dalronia.Formatting.Presets
                             }
                             if (rightBorder == null || ReferenceEquals(rightBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
-                                IsBorderMissing(cellStyle, out rightBorder, column == table.n60E5.GetLength(1) - 1 ? Dalronia.Document.Styling.Keys.RightBorderWidth : Dalronia.Document.Styling.Keys.LeftPadding);
+                                IsBorderMissing(cellStyle, out rightBorder, column == table.CellBorders.GetLength(1) - 1 ? Dalronia.Document.Styling.Keys.RightBorderWidth : Dalronia.Document.Styling.Keys.LeftPadding);
                             }
 
                             Dalronia.Formatting.Border topBorder;
@@ -2915,7 +2915,7 @@ namespace Dalronia.Formatting.Presets
                             // border grid.
                             if (IsBorderMissing(cellStyle, out bottomBorder, Dalronia.Document.Styling.Keys.RightWidth))
                             {
-                                if (row == table.n60E5.GetLength(0) - 1)
+                                if (row == table.CellBorders.GetLength(0) - 1)
                                 {
                                     if (IsBorderMissing(cellStyle, out bottomBorder, Dalronia.Document.Styling.Keys.RightGap) && IsBorderMissing(cellStyle, out bottomBorder, Dalronia.Document.Styling.Keys.RightMargin) &&
                                         IsBorderMissing(cellStyle, out bottomBorder, Dalronia.Document.Styling.Keys.BottomSpacing))
@@ -2931,7 +2931,7 @@ namespace Dalronia.Formatting.Presets
                             }
                             if (bottomBorder == null || ReferenceEquals(bottomBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
-                                IsBorderMissing(cellStyle, out bottomBorder, row == table.n60E5.GetLength(0) - 1 ? Dalronia.Document.Styling.Keys.BottomBorderWidth : Dalronia.Document.Styling.Keys.RightPadding);
+                                IsBorderMissing(cellStyle, out bottomBorder, row == table.CellBorders.GetLength(0) - 1 ? Dalronia.Document.Styling.Keys.BottomBorderWidth : Dalronia.Document.Styling.Keys.RightPadding);
                             }
 
                             // Sides that stay null become Border.Empty, so each cell border map
@@ -2942,7 +2942,7 @@ namespace Dalronia.Formatting.Presets
 
                             table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.LengthAttribute>(Dalronia.Document.Styling.Keys.ValueSource) as Dalronia.Xml.Attributes.NumberAttribute;
 
-                            table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(cellBorders);
+                            table.CellBorders[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(cellBorders);
                             table[row, column].VerticalAlignment = ((ReportFormatter)style).MapVerticalAlignment(cellStyle.Get<Dalronia.Document.Styling.VerticalAlign>(Dalronia.Document.Styling.Keys.VerticalAlign));
 
                             var merge = new n5EBB(cell.ContentElement.SourceNode, ((ReportFormatter)style).FormatNames);
