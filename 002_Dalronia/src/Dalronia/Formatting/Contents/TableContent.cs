@@ -69,10 +69,6 @@ namespace Dalronia.Formatting.Contents
       }
       private int colSpan;
       internal int ColumnSpan { get { return colSpan; } set { colSpan = value; } }
-      // Row (part-relative), RowSpan and ColSpan under the names the cell layout reads.
-      internal int Row { get { return row; } }
-      internal int RowSpan { get { return rowSpan; } set { rowSpan = value; } }
-      internal int ColSpan { get { return colSpan; } }
       internal int Span { get { return colSpan; } }
       internal int Height { get { return rowSpan; } }
 
@@ -156,7 +152,6 @@ namespace Dalronia.Formatting.Contents
       {
         get { return style; }
       }
-      internal IMutableSideValues<Border> Style { get { return style; } }
       internal IMutableSideValues<Border> Sides { get { return style; } }
       private Border top;
       internal Border Top
@@ -218,7 +213,6 @@ namespace Dalronia.Formatting.Contents
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
-      internal IMutableSideValues<Border> Style { get { return style; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
     }
 
@@ -257,7 +251,6 @@ namespace Dalronia.Formatting.Contents
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
-      internal IMutableSideValues<Border> Style { get { return style; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
     }
 
@@ -306,7 +299,6 @@ namespace Dalronia.Formatting.Contents
 
       // The row's separated-border spacing under the names the cell layout reads: a row with a
       // width keeps its own borders apart (Height is the vertical, Width2 the horizontal gap).
-      internal IMutableSideValues<Border> Style { get { return style; } }
       internal bool n90BD { get { return HasWidth; } }
       internal bool IsDividerRow { get { return HasWidth; } }
       internal bool DrawBorder { get { return HasWidth; } }
@@ -367,7 +359,6 @@ namespace Dalronia.Formatting.Contents
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
-      internal IMutableSideValues<Border> Style { get { return style; } }
     }
     #endregion
 
@@ -830,9 +821,7 @@ namespace Dalronia.Formatting.Contents
     internal Column[] n60E4 { get { return columnDefs; } }
     internal SpanInfo[] n8B38 { get { return spanDefs; } }
     internal RowLayout[] Rows { get { return rowLayouts; } }
-    internal RowLayout[] Rows { get { return rowLayouts; } }
     internal RowLayout[] BorderWidths { get { return rowLayouts; } }
-    internal CellBorder[,] CellBorders { get { return cellStyles; } }
     internal CellBorder[,] CellBorders { get { return cellStyles; } }
     internal RowInfo[] ColumnGroups { get { return rowDefs; } }
     internal SpanInfo[] RowBands { get { return spanDefs; } }
