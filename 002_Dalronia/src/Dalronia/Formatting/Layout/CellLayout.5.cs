@@ -35,7 +35,7 @@ namespace Dalronia.Formatting.Layout
             table.TableLayoutContentData.Backward = new CellBorder[table.TableLayoutContentData.SelectedIndex + 1, columnsCount];
 
             // Candidate slots keep a fixed order of precedence. 0 is the table frame, 1 and 2 are
-            // column-level sources (n8C2A, n60E4), 3 and 4 are row-level sources (n8B38, Rows),
+            // column-level sources (ColumnGroups, n60E4), 3 and 4 are row-level sources (n8B38, Rows),
             // and 5 is the cell itself. PickEdge and the Resolve methods rely on these positions.
             var candidates = new Border[6];
 
@@ -77,7 +77,7 @@ namespace Dalronia.Formatting.Layout
                     topEdges[column] = topEdges[cell.Column];
                     continue;
                 }
-                candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].Style[Edge.Top] : null;
+                candidates[1] = table.ColumnGroups[column] != null ? table.ColumnGroups[column].Style[Edge.Top] : null;
                 candidates[2] = table.n60E4[column] != null ? table.n60E4[column].Style[Edge.Top] : null;
                 candidates[5] = table.CellBorders[0, column] != null ? table.CellBorders[0, column].Style[Edge.Top] : null;
                 table.TableLayoutContentData.Backward[0, column] = PickEdge(candidates, Edge.Top);
@@ -118,7 +118,7 @@ namespace Dalronia.Formatting.Layout
                     bottomEdges[column] = bottomEdges[cell.Column];
                     continue;
                 }
-                candidates[1] = table.n8C2A[column] != null ? table.n8C2A[column].Style[Edge.Bottom] : null;
+                candidates[1] = table.ColumnGroups[column] != null ? table.ColumnGroups[column].Style[Edge.Bottom] : null;
                 candidates[2] = table.n60E4[column] != null ? table.n60E4[column].Style[Edge.Bottom] : null;
                 candidates[5] = table.CellBorders[table.TableLayoutContentData.SelectedIndex - 1, column] != null
                                ? table.CellBorders[table.TableLayoutContentData.SelectedIndex - 1, column].Style[Edge.Bottom]
@@ -131,7 +131,7 @@ namespace Dalronia.Formatting.Layout
             // Left frame pass. Slots 0 to 2 depend only on column 0, so they are set once before
             // the row loop.
             candidates[0] = table.n6111 != null ? table.n6111[Edge.Left] : null;
-            candidates[1] = table.n8C2A[0] != null ? table.n8C2A[0].Style[Edge.Left] : null;
+            candidates[1] = table.ColumnGroups[0] != null ? table.ColumnGroups[0].Style[Edge.Left] : null;
             candidates[2] = table.n60E4[0] != null ? table.n60E4[0].Style[Edge.Left] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
@@ -172,7 +172,7 @@ namespace Dalronia.Formatting.Layout
             // Right frame pass, using the last column (columnsCount - 1) and storing into the
             // extra slot, columnsCount.
             candidates[0] = table.n6111 != null ? table.n6111[Edge.Right] : null;
-            candidates[1] = table.n8C2A[columnsCount - 1] != null ? table.n8C2A[columnsCount - 1].Style[Edge.Right] : null;
+            candidates[1] = table.ColumnGroups[columnsCount - 1] != null ? table.ColumnGroups[columnsCount - 1].Style[Edge.Right] : null;
             candidates[2] = table.n60E4[columnsCount - 1] != null ? table.n60E4[columnsCount - 1].Style[Edge.Right] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
@@ -398,9 +398,9 @@ namespace Dalronia.Formatting.Layout
             {
                 // A column-span source adds its right border only at its last column (n8C28 +
                 // n5803 - 1), and its left border only at its first column.
-                if (table.n8C2A[column] != null && (table.n8C2A[column].n8C28 + table.n8C2A[column].n5803 - 1) == column)
+                if (table.ColumnGroups[column] != null && (table.ColumnGroups[column].n8C28 + table.ColumnGroups[column].n5803 - 1) == column)
                 {
-                    candidates[0] = table.n8C2A[column].Style[Edge.Right];
+                    candidates[0] = table.ColumnGroups[column].Style[Edge.Right];
                 }
                 else
                 {
@@ -416,9 +416,9 @@ namespace Dalronia.Formatting.Layout
                     candidates[1] = null;
                 }
 
-                if (table.n8C2A[column + 1] != null && table.n8C2A[column + 1].n8C28 == (column + 1))
+                if (table.ColumnGroups[column + 1] != null && table.ColumnGroups[column + 1].n8C28 == (column + 1))
                 {
-                    candidates[3] = table.n8C2A[column + 1].Style[Edge.Left];
+                    candidates[3] = table.ColumnGroups[column + 1].Style[Edge.Left];
                 }
                 else
                 {
