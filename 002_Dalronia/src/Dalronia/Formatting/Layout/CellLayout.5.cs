@@ -35,7 +35,7 @@ namespace Dalronia.Formatting.Layout
             table.TableLayoutContentData.Backward = new CellBorder[table.TableLayoutContentData.SelectedIndex + 1, columnsCount];
 
             // Candidate slots keep a fixed order of precedence. 0 is the table frame, 1 and 2 are
-            // column-level sources (ColumnGroups, n60E4), 3 and 4 are row-level sources (n8B38, Rows),
+            // column-level sources (ColumnGroups, ColumnSlots), 3 and 4 are row-level sources (n8B38, Rows),
             // and 5 is the cell itself. PickEdge and the Resolve methods rely on these positions.
             var candidates = new Border[6];
 
@@ -78,7 +78,7 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
                 candidates[1] = table.ColumnGroups[column] != null ? table.ColumnGroups[column].Style[Edge.Top] : null;
-                candidates[2] = table.n60E4[column] != null ? table.n60E4[column].Style[Edge.Top] : null;
+                candidates[2] = table.ColumnSlots[column] != null ? table.ColumnSlots[column].Style[Edge.Top] : null;
                 candidates[5] = table.CellBorders[0, column] != null ? table.CellBorders[0, column].Style[Edge.Top] : null;
                 table.TableLayoutContentData.Backward[0, column] = PickEdge(candidates, Edge.Top);
                 // The default comes from the side part (Second), not from the winning part
@@ -119,7 +119,7 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
                 candidates[1] = table.ColumnGroups[column] != null ? table.ColumnGroups[column].Style[Edge.Bottom] : null;
-                candidates[2] = table.n60E4[column] != null ? table.n60E4[column].Style[Edge.Bottom] : null;
+                candidates[2] = table.ColumnSlots[column] != null ? table.ColumnSlots[column].Style[Edge.Bottom] : null;
                 candidates[5] = table.CellBorders[table.TableLayoutContentData.SelectedIndex - 1, column] != null
                                ? table.CellBorders[table.TableLayoutContentData.SelectedIndex - 1, column].Style[Edge.Bottom]
                                : null;
@@ -132,7 +132,7 @@ namespace Dalronia.Formatting.Layout
             // the row loop.
             candidates[0] = table.n6111 != null ? table.n6111[Edge.Left] : null;
             candidates[1] = table.ColumnGroups[0] != null ? table.ColumnGroups[0].Style[Edge.Left] : null;
-            candidates[2] = table.n60E4[0] != null ? table.n60E4[0].Style[Edge.Left] : null;
+            candidates[2] = table.ColumnSlots[0] != null ? table.ColumnSlots[0].Style[Edge.Left] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
                 if (table.Rows[row].n90BD)
@@ -173,7 +173,7 @@ namespace Dalronia.Formatting.Layout
             // extra slot, columnsCount.
             candidates[0] = table.n6111 != null ? table.n6111[Edge.Right] : null;
             candidates[1] = table.ColumnGroups[columnsCount - 1] != null ? table.ColumnGroups[columnsCount - 1].Style[Edge.Right] : null;
-            candidates[2] = table.n60E4[columnsCount - 1] != null ? table.n60E4[columnsCount - 1].Style[Edge.Right] : null;
+            candidates[2] = table.ColumnSlots[columnsCount - 1] != null ? table.ColumnSlots[columnsCount - 1].Style[Edge.Right] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
                 if (table.Rows[row].n90BD)
@@ -407,9 +407,9 @@ namespace Dalronia.Formatting.Layout
                     candidates[0] = null;
                 }
 
-                if (table.n60E4[column] != null && (table.n60E4[column].n8C28 + table.n60E4[column].n5803 - 1) == column)
+                if (table.ColumnSlots[column] != null && (table.ColumnSlots[column].n8C28 + table.ColumnSlots[column].n5803 - 1) == column)
                 {
-                    candidates[1] = table.n60E4[column].Style[Edge.Right];
+                    candidates[1] = table.ColumnSlots[column].Style[Edge.Right];
                 }
                 else
                 {
@@ -425,9 +425,9 @@ namespace Dalronia.Formatting.Layout
                     candidates[3] = null;
                 }
 
-                if (table.n60E4[column + 1] != null && table.n60E4[column + 1].n8C28 == (column + 1))
+                if (table.ColumnSlots[column + 1] != null && table.ColumnSlots[column + 1].n8C28 == (column + 1))
                 {
-                    candidates[4] = table.n60E4[column + 1].Style[Edge.Left];
+                    candidates[4] = table.ColumnSlots[column + 1].Style[Edge.Left];
                 }
                 else
                 {

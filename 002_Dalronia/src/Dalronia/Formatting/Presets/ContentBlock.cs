@@ -2801,9 +2801,9 @@ namespace Dalronia.Formatting.Presets
 
             // The per-row entries are cleared so that no values from an earlier layout pass carry
             // over.
-            for (int index = 0; index < table.n60E4.Length; index++)
+            for (int index = 0; index < table.ColumnSlots.Length; index++)
             {
-                table.n60E4[index] = null;
+                table.ColumnSlots[index] = null;
             }
 
             for (int row = 0; row < table.CellBorders.GetLength(0); row++)
