@@ -815,11 +815,11 @@ namespace Dalronia.Formatting.Contents
     internal CellLayout.RouteData Route { get { return layoutEngine; } set { layoutEngine = value; } }
 
     // The border sources of the cell layout's grid pass, in its order of precedence: column groups
-    // (ColumnGroups), columns (ColumnSlots), row groups (n8B38), rows (Rows), cells (CellBorders). InitFormatting
+    // (ColumnGroups), columns (ColumnSlots), row groups (RowBands), rows (Rows), cells (CellBorders). InitFormatting
     // sizes columnDefs and rowDefs by the columns, rowLayouts, spanDefs and cellStyles by the rows.
     internal RowInfo[] ColumnGroups { get { return rowDefs; } }
     internal Column[] ColumnSlots { get { return columnDefs; } }
-    internal SpanInfo[] n8B38 { get { return spanDefs; } }
+    internal SpanInfo[] RowBands { get { return spanDefs; } }
     internal RowLayout[] Rows { get { return rowLayouts; } }
     internal RowLayout[] BorderWidths { get { return rowLayouts; } }
     internal CellBorder[,] CellBorders { get { return cellStyles; } }

@@ -35,7 +35,7 @@ namespace Dalronia.Formatting.Layout
             table.TableLayoutContentData.Backward = new CellBorder[table.TableLayoutContentData.SelectedIndex + 1, columnsCount];
 
             // Candidate slots keep a fixed order of precedence. 0 is the table frame, 1 and 2 are
-            // column-level sources (ColumnGroups, ColumnSlots), 3 and 4 are row-level sources (n8B38, Rows),
+            // column-level sources (ColumnGroups, ColumnSlots), 3 and 4 are row-level sources (RowBands, Rows),
             // and 5 is the cell itself. PickEdge and the Resolve methods rely on these positions.
             var candidates = new Border[6];
 
@@ -63,7 +63,7 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
 
-                candidates[3] = table.n8B38[0] != null ? table.n8B38[0].Style[Edge.Top] : null;
+                candidates[3] = table.RowBands[0] != null ? table.RowBands[0].Style[Edge.Top] : null;
                 candidates[4] = table.Rows[0] != null ? table.Rows[0].Style[Edge.Top] : null;
 
                 int rowIndex;
@@ -103,8 +103,8 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
 
-                candidates[3] = table.n8B38[table.TableLayoutContentData.SelectedIndex - 1] != null
-                               ? table.n8B38[table.TableLayoutContentData.SelectedIndex - 1].Style[Edge.Bottom]
+                candidates[3] = table.RowBands[table.TableLayoutContentData.SelectedIndex - 1] != null
+                               ? table.RowBands[table.TableLayoutContentData.SelectedIndex - 1].Style[Edge.Bottom]
                                : null;
                 candidates[4] = table.Rows[table.TableLayoutContentData.SelectedIndex - 1] != null
                                ? table.Rows[table.TableLayoutContentData.SelectedIndex - 1].Style[Edge.Bottom]
@@ -142,7 +142,7 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
 
-                candidates[3] = table.n8B38[row] != null ? table.n8B38[row].Style[Edge.Left] : null;
+                candidates[3] = table.RowBands[row] != null ? table.RowBands[row].Style[Edge.Left] : null;
                 candidates[4] = table.Rows[row] != null ? table.Rows[row].Style[Edge.Left] : null;
 
                 int columnIndex;
@@ -182,7 +182,7 @@ namespace Dalronia.Formatting.Layout
                     continue;
                 }
 
-                candidates[3] = table.n8B38[row] != null ? table.n8B38[row].Style[Edge.Right] : null;
+                candidates[3] = table.RowBands[row] != null ? table.RowBands[row].Style[Edge.Right] : null;
                 candidates[4] = table.Rows[row] != null ? table.Rows[row].Style[Edge.Right] : null;
 
                 int columnIndex;
@@ -222,7 +222,7 @@ namespace Dalronia.Formatting.Layout
             if (table.n8B2D > 0)
             {
                 var prevRow = table.n8B2D - 1;
-                candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].Style[Edge.Bottom] : null;
+                candidates[0] = table.RowBands[prevRow] != null ? table.RowBands[prevRow].Style[Edge.Bottom] : null;
                 candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].Style[Edge.Bottom] : null;
 
                 for (int column = 0; column < columnsCount; column++)
@@ -266,7 +266,7 @@ namespace Dalronia.Formatting.Layout
             if (table.n8B2F > 0)
             {
                 var prevRow = table.TableLayoutContentData.SelectedIndex - table.n8B2F;
-                candidates[0] = table.n8B38[prevRow] != null ? table.n8B38[prevRow].Style[Edge.Top] : null;
+                candidates[0] = table.RowBands[prevRow] != null ? table.RowBands[prevRow].Style[Edge.Top] : null;
                 candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].Style[Edge.Top] : null;
 
                 for (int column = 0; column < columnsCount; column++)
@@ -313,9 +313,9 @@ namespace Dalronia.Formatting.Layout
                     containsHandled = true;
                     // A row-span source adds its bottom border only on its last row (n8C2B + n5803
                     // - 1). For example, n8C2B = 3 and n5803 = 2 contribute at row 4 only.
-                    if (table.n8B38[row] != null && (table.n8B38[row].n8C2B + table.n8B38[row].n5803 - 1) == row)
+                    if (table.RowBands[row] != null && (table.RowBands[row].n8C2B + table.RowBands[row].n5803 - 1) == row)
                     {
-                        candidates[0] = table.n8B38[row].Style[Edge.Bottom];
+                        candidates[0] = table.RowBands[row].Style[Edge.Bottom];
                     }
                     else
                     {
@@ -342,9 +342,9 @@ namespace Dalronia.Formatting.Layout
                 if (!table.Rows[row + 1].n90BD)
                 {
                     containsHandled = true;
-                    if (table.n8B38[row + 1] != null && table.n8B38[row + 1].n8C2B == (row + 1))
+                    if (table.RowBands[row + 1] != null && table.RowBands[row + 1].n8C2B == (row + 1))
                     {
-                        candidates[3] = table.n8B38[row + 1].Style[Edge.Top];
+                        candidates[3] = table.RowBands[row + 1].Style[Edge.Top];
                     }
                     else
                     {
