@@ -831,9 +831,9 @@ namespace Dalronia.Formatting.Contents
 
     // FindCell (the cell at a row of the whole grid, with the first row of its part) under the
     // names the layouts call it by.
-    internal Cell n8B31(int row, int column, out int partStart) { return FindCell(row, column, out partStart); }
-    internal Cell GetCellByCellNumber(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
-    internal Cell GetCell(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
+    internal Cell GetCell(int row, int column, out int partStart) { return FindCell(row, column, out partStart); }
+    internal Cell GetCellByCellNumber(int row, int column, out int partStart) { return GetCell(row, column, out partStart); }
+    internal Cell GetCell(int row, int column, out int partStart) { return GetCell(row, column, out partStart); }
 
     /// <summary>
     /// For internal use only.

@@ -67,7 +67,7 @@ namespace Dalronia.Formatting.Layout
                 candidates[4] = table.Rows[0] != null ? table.Rows[0].Style[Edge.Top] : null;
 
                 int rowIndex;
-                var cell = table.n8B31(0, column, out rowIndex);
+                var cell = table.GetCell(0, column, out rowIndex);
                 // A horizontally merged cell shares the edge already computed for its first
                 // column. This depends on columns being visited left to right, so the source
                 // column is filled before it is copied.
@@ -111,7 +111,7 @@ namespace Dalronia.Formatting.Layout
                                : null;
 
                 int rowIndex;
-                var cell = table.n8B31(0, column, out rowIndex);
+                var cell = table.GetCell(0, column, out rowIndex);
                 if (cell != null && table.n60DE == TableContent.LayoutMode.Fixed && column != cell.Column)
                 {
                     table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, cell.Column];
@@ -146,7 +146,7 @@ namespace Dalronia.Formatting.Layout
                 candidates[4] = table.Rows[row] != null ? table.Rows[row].Style[Edge.Left] : null;
 
                 int columnIndex;
-                var cell = table.n8B31(row, 0, out columnIndex);
+                var cell = table.GetCell(row, 0, out columnIndex);
                 // A cell merged in the n60DB direction copies the edge of its starting row,
                 // cell.Row + columnIndex. That row has a smaller index, so it is already filled.
                 if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.Row + columnIndex))
@@ -186,7 +186,7 @@ namespace Dalronia.Formatting.Layout
                 candidates[4] = table.Rows[row] != null ? table.Rows[row].Style[Edge.Right] : null;
 
                 int columnIndex;
-                var cell = table.n8B31(row, (columnsCount - 1), out columnIndex);
+                var cell = table.GetCell(row, (columnsCount - 1), out columnIndex);
                 if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.Row + columnIndex))
                 {
                     table.TableLayoutContentData.Forward[row, columnsCount] = table.TableLayoutContentData.Forward[(cell.Row + columnIndex), columnsCount];
@@ -376,7 +376,7 @@ namespace Dalronia.Formatting.Layout
                 for (int column = 0; column < columnsCount; column++)
                 {
                     int rowIndex;
-                    var cell = table.n8B31(row, column, out rowIndex);
+                    var cell = table.GetCell(row, column, out rowIndex);
                     // If a cell spans past this boundary, no edge is drawn inside it. Its last row
                     // is Row + rowIndex + RowSpan - 1.
                     if (cell != null && (cell.Row + rowIndex + cell.RowSpan - 1) != row)
@@ -442,7 +442,7 @@ namespace Dalronia.Formatting.Layout
                     }
 
                     int rowIndex;
-                    var cell = table.n8B31(row, column, out rowIndex);
+                    var cell = table.GetCell(row, column, out rowIndex);
                     // The edge is skipped where a cell spans across this column boundary. Its last
                     // column is Column + ColSpan - 1.
                     if (cell != null && (cell.Column + cell.ColSpan - 1) != column)

@@ -33,7 +33,7 @@ namespace Dalronia.Formatting.Layout {
                 // the last row when the bottom border is placed in PaintBorders.
                 for (int iRow = 0; iRow < table.TableLayoutContentData.SelectedIndex; iRow++) {
                     int ri1;
-                    Dalronia.Formatting.Contents.TableContent.Cell cell = table.n8B31(iRow, iCol, out ri1);
+                    Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetCell(iRow, iCol, out ri1);
                     // Each cell is taken once, at the row and column where it ends. Its spanned
                     // columns to the left therefore already hold their specified widths when its
                     // own width is split.

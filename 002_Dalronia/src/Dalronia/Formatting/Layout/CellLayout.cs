@@ -84,7 +84,7 @@ namespace Dalronia.Formatting.Layout
                             for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
                             {
                                 int dy;
-                                TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
+                                TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
                                 // A cell covering several grid slots is counted once, at its own
                                 // top-left slot. Without this check a spanned cell would add its
                                 // width once per covered slot.
@@ -107,7 +107,7 @@ namespace Dalronia.Formatting.Layout
                             for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
                             {
                                 int dy;
-                                TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
+                                TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
                                 if (tableElement != null && tableElement.Row + dy == row && tableElement.Column == col)
                                 {
                                     // Spanned cells are handled in this second pass, after every
@@ -145,7 +145,7 @@ namespace Dalronia.Formatting.Layout
                             for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
                             {
                                 int dy;
-                                TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
+                                TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
                                 if (tableElement != null && tableElement.Row + dy == row && tableElement.Column == col)
                                 {
                                     if (tableElement.ColSpan > 1)
@@ -163,7 +163,7 @@ namespace Dalronia.Formatting.Layout
                             for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
                             {
                                 int dy;
-                                TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
+                                TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
                                 if (tableElement != null && tableElement.Row + dy == row && tableElement.Column == col)
                                 {
                                     if (tableElement.ColSpan == 1)
