@@ -209,7 +209,7 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
-      internal int n8C28 { get { return index; } }
+      internal int Start { get { return index; } }
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
@@ -247,7 +247,7 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
-      internal int n8C28 { get { return index; } }
+      internal int Start { get { return index; } }
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }

@@ -396,9 +396,9 @@ namespace Dalronia.Formatting.Layout
             // column + 1].
             for (int column = 0; column < (columnsCount - 1); column++)
             {
-                // A column-span source adds its right border only at its last column (n8C28 +
+                // A column-span source adds its right border only at its last column (Start +
                 // n5803 - 1), and its left border only at its first column.
-                if (table.ColumnGroups[column] != null && (table.ColumnGroups[column].n8C28 + table.ColumnGroups[column].n5803 - 1) == column)
+                if (table.ColumnGroups[column] != null && (table.ColumnGroups[column].Start + table.ColumnGroups[column].n5803 - 1) == column)
                 {
                     candidates[0] = table.ColumnGroups[column].Style[Edge.Right];
                 }
@@ -407,7 +407,7 @@ namespace Dalronia.Formatting.Layout
                     candidates[0] = null;
                 }
 
-                if (table.ColumnSlots[column] != null && (table.ColumnSlots[column].n8C28 + table.ColumnSlots[column].n5803 - 1) == column)
+                if (table.ColumnSlots[column] != null && (table.ColumnSlots[column].Start + table.ColumnSlots[column].n5803 - 1) == column)
                 {
                     candidates[1] = table.ColumnSlots[column].Style[Edge.Right];
                 }
@@ -416,7 +416,7 @@ namespace Dalronia.Formatting.Layout
                     candidates[1] = null;
                 }
 
-                if (table.ColumnGroups[column + 1] != null && table.ColumnGroups[column + 1].n8C28 == (column + 1))
+                if (table.ColumnGroups[column + 1] != null && table.ColumnGroups[column + 1].Start == (column + 1))
                 {
                     candidates[3] = table.ColumnGroups[column + 1].Style[Edge.Left];
                 }
@@ -425,7 +425,7 @@ namespace Dalronia.Formatting.Layout
                     candidates[3] = null;
                 }
 
-                if (table.ColumnSlots[column + 1] != null && table.ColumnSlots[column + 1].n8C28 == (column + 1))
+                if (table.ColumnSlots[column + 1] != null && table.ColumnSlots[column + 1].Start == (column + 1))
                 {
                     candidates[4] = table.ColumnSlots[column + 1].Style[Edge.Left];
                 }
