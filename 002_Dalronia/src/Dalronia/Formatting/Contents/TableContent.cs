@@ -355,7 +355,7 @@ namespace Dalronia.Formatting.Contents
       public int Index { get { return index; } }
 
       public IMutableSideValues<Border> Style { get { return style; } }
-      internal int n8C2B { get { return index; } }
+      internal int Start { get { return index; } }
       internal int n5803 { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }

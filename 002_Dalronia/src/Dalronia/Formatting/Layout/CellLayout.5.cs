@@ -311,9 +311,9 @@ namespace Dalronia.Formatting.Layout
                 if (!table.Rows[row].n90BD)
                 {
                     containsHandled = true;
-                    // A row-span source adds its bottom border only on its last row (n8C2B + n5803
-                    // - 1). For example, n8C2B = 3 and n5803 = 2 contribute at row 4 only.
-                    if (table.RowBands[row] != null && (table.RowBands[row].n8C2B + table.RowBands[row].n5803 - 1) == row)
+                    // A row-span source adds its bottom border only on its last row (Start + n5803
+                    // - 1). For example, Start = 3 and n5803 = 2 contribute at row 4 only.
+                    if (table.RowBands[row] != null && (table.RowBands[row].Start + table.RowBands[row].n5803 - 1) == row)
                     {
                         candidates[0] = table.RowBands[row].Style[Edge.Bottom];
                     }
@@ -342,7 +342,7 @@ namespace Dalronia.Formatting.Layout
                 if (!table.Rows[row + 1].n90BD)
                 {
                     containsHandled = true;
-                    if (table.RowBands[row + 1] != null && table.RowBands[row + 1].n8C2B == (row + 1))
+                    if (table.RowBands[row + 1] != null && table.RowBands[row + 1].Start == (row + 1))
                     {
                         candidates[3] = table.RowBands[row + 1].Style[Edge.Top];
                     }
