@@ -99,7 +99,7 @@ namespace Dalronia.Formatting.Contents
       internal double ContentMaximumWidth;
       internal double MinWidth { get { return ContentMinimumWidth; } set { ContentMinimumWidth = value; } }
       internal double MaxWidth { get { return ContentMaximumWidth; } set { ContentMaximumWidth = value; } }
-      internal double n8B33 { get { return ContentMinimumWidth; } }
+      internal double MinWidth { get { return ContentMinimumWidth; } }
       internal double n8B32 { get { return ContentMaximumWidth; } }
       /// <summary>
       /// Width.

@@ -522,13 +522,13 @@ namespace Dalronia.Formatting.Layout {
 
         /// <summary>
         /// Spreads each cell's measured widths over the columns it spans. In this method n8B32
-        /// feeds the maximum widths and n8B33 feeds the minimum widths. A single-column cell keeps
+        /// feeds the maximum widths and MinWidth feeds the minimum widths. A single-column cell keeps
         /// the larger value.
         /// </summary>
         private static void DistributeCellWidths(List<Dalronia.Formatting.Contents.TableContent.Cell> cells, double[] specifiedWidths, double[] minimumWidths, double[] maximumWidths) {
             foreach (Dalronia.Formatting.Contents.TableContent.Cell cell in cells) {
                 double width = cell.n8B32;
-                double mul = cell.n8B33;
+                double mul = cell.MinWidth;
                 if (cell.ColSpan == 1) {
                     maximumWidths[cell.Column] = Math.Max(maximumWidths[cell.Column], width);
                     minimumWidths[cell.Column] = Math.Max(minimumWidths[cell.Column], mul);

@@ -73,7 +73,7 @@ namespace Dalronia.Formatting.Layout
                         headWidths[column] = 0;
                     }
 
-                    // The two branches are the same except for the width they read per cell: n8B33
+                    // The two branches are the same except for the width they read per cell: MinWidth
                     // in measure mode, n8B32 otherwise.
                     if (processContext.mode == LayoutAction.Measure)
                     {
@@ -94,10 +94,10 @@ namespace Dalronia.Formatting.Layout
                                     // column cannot be sized from them alone.
                                     if (tableElement.ColSpan > 1)
                                         continue;
-                                    if (tableElement.n8B33 <= headWidths[col])
+                                    if (tableElement.MinWidth <= headWidths[col])
                                         continue;
 
-                                    headWidths[col] = tableElement.n8B33;
+                                    headWidths[col] = tableElement.MinWidth;
                                 }
                             }
                         }
@@ -123,7 +123,7 @@ namespace Dalronia.Formatting.Layout
                                         spanWidth += headWidths[col + i];
                                     }
 
-                                    if (tableElement.n8B33 <= spanWidth)
+                                    if (tableElement.MinWidth <= spanWidth)
                                         continue;
 
                                     for (int i = 0; i < tableElement.ColSpan; i++)
@@ -132,7 +132,7 @@ namespace Dalronia.Formatting.Layout
                                         // columns already wide enough for single-column cells keep
                                         // their width. Example: a cell spanning 2 columns of 30
                                         // and 50 that needs 100 adds 10 to each, giving 40 and 60.
-                                        headWidths[col + i] += (tableElement.n8B33 - spanWidth) / tableElement.ColSpan;
+                                        headWidths[col + i] += (tableElement.MinWidth - spanWidth) / tableElement.ColSpan;
                                     }
                                 }
                             }
