@@ -100,7 +100,7 @@ namespace Dalronia.Formatting.Contents
       internal double MinWidth { get { return ContentMinimumWidth; } set { ContentMinimumWidth = value; } }
       internal double MaxWidth { get { return ContentMaximumWidth; } set { ContentMaximumWidth = value; } }
       internal double MinWidth { get { return ContentMinimumWidth; } }
-      internal double n8B32 { get { return ContentMaximumWidth; } }
+      internal double MaxWidth { get { return ContentMaximumWidth; } }
       /// <summary>
       /// Width.
       /// </summary>

@@ -521,13 +521,13 @@ namespace Dalronia.Formatting.Layout {
         }
 
         /// <summary>
-        /// Spreads each cell's measured widths over the columns it spans. In this method n8B32
+        /// Spreads each cell's measured widths over the columns it spans. In this method MaxWidth
         /// feeds the maximum widths and MinWidth feeds the minimum widths. A single-column cell keeps
         /// the larger value.
         /// </summary>
         private static void DistributeCellWidths(List<Dalronia.Formatting.Contents.TableContent.Cell> cells, double[] specifiedWidths, double[] minimumWidths, double[] maximumWidths) {
             foreach (Dalronia.Formatting.Contents.TableContent.Cell cell in cells) {
-                double width = cell.n8B32;
+                double width = cell.MaxWidth;
                 double mul = cell.MinWidth;
                 if (cell.ColSpan == 1) {
                     maximumWidths[cell.Column] = Math.Max(maximumWidths[cell.Column], width);

@@ -74,7 +74,7 @@ namespace Dalronia.Formatting.Layout
                     }
 
                     // The two branches are the same except for the width they read per cell: MinWidth
-                    // in measure mode, n8B32 otherwise.
+                    // in measure mode, MaxWidth otherwise.
                     if (processContext.mode == LayoutAction.Measure)
                     {
                         for (int col = 0; col < context.Table.Columns; col++)
@@ -150,10 +150,10 @@ namespace Dalronia.Formatting.Layout
                                 {
                                     if (tableElement.ColSpan > 1)
                                         continue;
-                                    if (tableElement.n8B32 <= headWidths[col])
+                                    if (tableElement.MaxWidth <= headWidths[col])
                                         continue;
 
-                                    headWidths[col] = tableElement.n8B32;
+                                    headWidths[col] = tableElement.MaxWidth;
                                 }
                             }
                         }
@@ -175,12 +175,12 @@ namespace Dalronia.Formatting.Layout
                                         spanWidth += headWidths[col + i];
                                     }
 
-                                    if (tableElement.n8B32 <= spanWidth)
+                                    if (tableElement.MaxWidth <= spanWidth)
                                         continue;
 
                                     for (int i = 0; i < tableElement.ColSpan; i++)
                                     {
-                                        headWidths[col + i] += (tableElement.n8B32 - spanWidth) / tableElement.ColSpan;
+                                        headWidths[col + i] += (tableElement.MaxWidth - spanWidth) / tableElement.ColSpan;
                                     }
                                 }
                             }
