@@ -299,7 +299,7 @@ namespace Dalronia.Formatting.Contents
 
       // The row's separated-border spacing under the names the cell layout reads: a row with a
       // width keeps its own borders apart (Height is the vertical, Width2 the horizontal gap).
-      internal bool n90BD { get { return HasWidth; } }
+      internal bool SeparateBorders { get { return HasWidth; } }
       internal bool IsDividerRow { get { return HasWidth; } }
       internal bool DrawBorder { get { return HasWidth; } }
       internal double n90BF { get { return height; } }

@@ -49,10 +49,10 @@ namespace Dalronia.Formatting.Layout
             candidates[0] = table.n6111[Edge.Top];
             for (int column = 0; column < columnsCount; column++)
             {
-                // In an n90BD row, the table frame alone makes all three parts of the edge. It
+                // In an SeparateBorders row, the table frame alone makes all three parts of the edge. It
                 // seeds the default only when n8B2D is zero, because otherwise the block after the
                 // candidate reset overwrites topEdges.
-                if (table.Rows[0].n90BD)
+                if (table.Rows[0].SeparateBorders)
                 {
                     table.TableLayoutContentData.Backward[0, column] = new CellBorder(candidates[0], candidates[0], candidates[0], Edge.Top);
                     if (table.n8B2D == 0)
@@ -91,7 +91,7 @@ namespace Dalronia.Formatting.Layout
             {
                 // The bottom frame pass mirrors the top pass on the last row. It still looks up
                 // cells in row 0 to detect horizontal merges.
-                if (table.Rows[table.TableLayoutContentData.SelectedIndex - 1].n90BD)
+                if (table.Rows[table.TableLayoutContentData.SelectedIndex - 1].SeparateBorders)
                 {
                     table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = new CellBorder(candidates[0], candidates[0], candidates[0],
                                                                              Edge.Bottom);
@@ -135,9 +135,9 @@ namespace Dalronia.Formatting.Layout
             candidates[2] = table.ColumnSlots[0] != null ? table.ColumnSlots[0].Style[Edge.Left] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
-                if (table.Rows[row].n90BD)
+                if (table.Rows[row].SeparateBorders)
                 {
-                    // An n90BD row gets only the frame on its left edge, with no side parts.
+                    // An SeparateBorders row gets only the frame on its left edge, with no side parts.
                     table.TableLayoutContentData.Forward[row, 0] = new CellBorder(candidates[0], null, null, Edge.Left);
                     continue;
                 }
@@ -176,7 +176,7 @@ namespace Dalronia.Formatting.Layout
             candidates[2] = table.ColumnSlots[columnsCount - 1] != null ? table.ColumnSlots[columnsCount - 1].Style[Edge.Right] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
             {
-                if (table.Rows[row].n90BD)
+                if (table.Rows[row].SeparateBorders)
                 {
                     table.TableLayoutContentData.Forward[row, columnsCount] = new CellBorder(candidates[0], null, null, Edge.Right);
                     continue;
@@ -308,7 +308,7 @@ namespace Dalronia.Formatting.Layout
             {
                 bool containsHandled = false;
 
-                if (!table.Rows[row].n90BD)
+                if (!table.Rows[row].SeparateBorders)
                 {
                     containsHandled = true;
                     // A row-span source adds its bottom border only on its last row (Start + n5803
@@ -339,7 +339,7 @@ namespace Dalronia.Formatting.Layout
 
                 // The same check for the row below. A row-span source adds its top border only on
                 // its first row.
-                if (!table.Rows[row + 1].n90BD)
+                if (!table.Rows[row + 1].SeparateBorders)
                 {
                     containsHandled = true;
                     if (table.RowBands[row + 1] != null && table.RowBands[row + 1].Start == (row + 1))
@@ -366,7 +366,7 @@ namespace Dalronia.Formatting.Layout
                     candidates[4] = null;
                 }
 
-                // When both neighbouring rows are n90BD, nothing on this boundary is written, so
+                // When both neighbouring rows are SeparateBorders, nothing on this boundary is written, so
                 // those Backward entries keep their earlier value.
                 if (!containsHandled)
                 {
@@ -436,7 +436,7 @@ namespace Dalronia.Formatting.Layout
 
                 for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
                 {
-                    if (table.Rows[row].n90BD)
+                    if (table.Rows[row].SeparateBorders)
                     {
                         continue;
                     }
@@ -473,10 +473,10 @@ namespace Dalronia.Formatting.Layout
                 double tableFrameBottomSize = 0;
                 double tableFrameLeftSize = 0;
                 double tableFrameRightSize = 0;
-                // An n90BD row in the n61EF.Horizontal direction takes its sizes from the table
+                // An SeparateBorders row in the n61EF.Horizontal direction takes its sizes from the table
                 // frame. The left size reuses the top size and the right size reuses the bottom
                 // size.
-                if (table.Rows[row].n90BD)
+                if (table.Rows[row].SeparateBorders)
                 {
                     if (table.n60DE == TableContent.LayoutMode.Fixed)
                     {
@@ -487,7 +487,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     else
                     {
-                        // Otherwise, an n90BD row takes the largest sizes over its cells. Top
+                        // Otherwise, an SeparateBorders row takes the largest sizes over its cells. Top
                         // and Bottom may be null and are then ignored.
                         for (int column = 0; column < columnsCount; column++)
                         {

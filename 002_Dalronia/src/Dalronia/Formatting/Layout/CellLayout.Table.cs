@@ -641,7 +641,7 @@ namespace Dalronia.Formatting.Layout {
             // In fixed layout, the top grid line is pushed down by half of the table's top border.
             // When the first painted row is row 0, it is pushed down again by half of that row's
             // n90BF.
-            if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed && table.Rows[rowIndices[0]].n90BD) {
+            if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed && table.Rows[rowIndices[0]].SeparateBorders) {
                 if (table.n6111[Edge.Top] != null) {
                     top += table.n6111[Edge.Top].Length / 2.0;
                 }
@@ -656,7 +656,7 @@ namespace Dalronia.Formatting.Layout {
                 dx = table.TableLayoutContentData.Low / 2.0;
             }
             double dxmax = 0;
-            if (table.Rows[0].n90BD) {
+            if (table.Rows[0].SeparateBorders) {
                 if (table.n60DB == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                     dxmax = table.TableLayoutContentData.High / 2.0;
                     dxmax += table.Rows[0].n90C9 / 2.0;
@@ -686,7 +686,7 @@ namespace Dalronia.Formatting.Layout {
                 borderCells[i, columnCount] = new BorderCell(new Position(topLeft.X + table.TableLayoutContentData.Samples[columnCount] + dxmax, y), mergeBorders(borderCells[i, columnCount - 1].RightBorder, borderCells[i - 1, columnCount].BottomBorder, table.TableLayoutContentData.Forward[rowIndices[i], columnCount], null, 0));
             }
             y -= rowHeights[rowHeights.Length - 1];
-            if (table.Rows[rowIndices[rowIndices.Length - 1]].n90BD) {
+            if (table.Rows[rowIndices[rowIndices.Length - 1]].SeparateBorders) {
                 if (rowIndices[rowIndices.Length - 1] == table.TableLayoutContentData.SelectedIndex - 1) {
                     y -= table.Rows[table.TableLayoutContentData.SelectedIndex - 1].n90BF / 2.0;
                 }

@@ -251,7 +251,7 @@ namespace Dalronia.Formatting.Layout
 
             if (context.Table.n60DE == 0)
             {
-                if (context.Table.Rows[0].n90BD)
+                if (context.Table.Rows[0].SeparateBorders)
                 {
                     // Half of the outer border lies inside the table bounds, so that half is added
                     // on both sides.
@@ -269,7 +269,7 @@ namespace Dalronia.Formatting.Layout
             {
                 // Only the end edge is computed in this mode, so tableBegin stays 0.
                 tableEnd = context.Table.TableLayoutContentData.Stops[context.Table.TableLayoutContentData.SelectedIndex - 1].Second;
-                if (context.Table.Rows[context.Table.Rows.Length - 1].n90BD)
+                if (context.Table.Rows[context.Table.Rows.Length - 1].SeparateBorders)
                 {
                     tableEnd += context.Table.Rows[0].n90BF / 2d;
                 }
@@ -368,7 +368,7 @@ namespace Dalronia.Formatting.Layout
                 double tableXStart = context.Table.TableLayoutContentData.Samples[element.Cell.Column];
                 double tableXEnd = context.Table.TableLayoutContentData.Samples[element.Cell.Column + element.Cell.ColSpan] - tableXStart;
 
-                if (context.Table.Rows[element.Cell.Row + partStart].n90BD)
+                if (context.Table.Rows[element.Cell.Row + partStart].SeparateBorders)
                 {
                     double borderWidth = context.Table.Rows[(element.Cell.Row + partStart)].n90C9;
                     // With separate borders, the gap is split: half goes before the cell. The
@@ -441,11 +441,11 @@ namespace Dalronia.Formatting.Layout
                 if (context.Table.n60DE == TableContent.LayoutMode.Fixed)
                 {
                     double tableYStart = context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart].First;
-                    if (context.Table.Rows[element.Cell.Row + partStart].n90BD)
+                    if (context.Table.Rows[element.Cell.Row + partStart].SeparateBorders)
                         tableYStart += context.Table.Rows[element.Cell.Row + partStart].n90BF/2;
 
                     double tableYEnd;
-                    if (context.Table.Rows[element.Cell.Row + element.Cell.RowSpan - 1 + partStart].n90BD)
+                    if (context.Table.Rows[element.Cell.Row + element.Cell.RowSpan - 1 + partStart].SeparateBorders)
                         tableYEnd = context.Table.Rows[element.Cell.Row + partStart + element.Cell.RowSpan - 1].n90BF/2 +
                                     context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart + element.Cell.RowSpan - 1].Second;
                     else
@@ -456,7 +456,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 else
                 {
-                    if (context.Table.Rows[element.Cell.Row + partStart].n90BD)
+                    if (context.Table.Rows[element.Cell.Row + partStart].SeparateBorders)
                     {
                         double borderElementWidth = context.Table.Rows[(element.Cell.Row + partStart)].n90BF;
                         verticalBordersLeftLength = borderElementWidth/2;
@@ -557,7 +557,7 @@ namespace Dalronia.Formatting.Layout
             switch (partType)
             {
             case ContentLayout.Head:
-                if (context.Table.Rows[0].n90BD)
+                if (context.Table.Rows[0].SeparateBorders)
                 {                    
                     tableHeight += context.Table.Rows[0].n90BF/2;
                     if (context.Table.n6111[Edge.Top] != null)
@@ -567,7 +567,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 break;
             case ContentLayout.Foot:
-                if (context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BD)
+                if (context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].SeparateBorders)
                 {
                     tableHeight += context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BF/2;
                     if (context.Table.n6111[Edge.Top] != null)
