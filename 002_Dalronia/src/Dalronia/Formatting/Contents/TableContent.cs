@@ -302,7 +302,7 @@ namespace Dalronia.Formatting.Contents
       internal bool SeparateBorders { get { return HasWidth; } }
       internal bool IsDividerRow { get { return HasWidth; } }
       internal bool DrawBorder { get { return HasWidth; } }
-      internal double n90BF { get { return height; } }
+      internal double VerticalSpacing { get { return height; } }
       internal double DividerHeight { get { return height; } }
       internal double n90C9 { get { return width; } }
       internal double DividerWidth { get { return width; } }

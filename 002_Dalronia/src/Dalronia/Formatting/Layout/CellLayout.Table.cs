@@ -640,13 +640,13 @@ namespace Dalronia.Formatting.Layout {
             double top = topLeft.Y;
             // In fixed layout, the top grid line is pushed down by half of the table's top border.
             // When the first painted row is row 0, it is pushed down again by half of that row's
-            // n90BF.
+            // VerticalSpacing.
             if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed && table.Rows[rowIndices[0]].SeparateBorders) {
                 if (table.n6111[Edge.Top] != null) {
                     top += table.n6111[Edge.Top].Length / 2.0;
                 }
                 if (rowIndices[0] == 0) {
-                    top += table.Rows[rowIndices[0]].n90BF / 2.0;
+                    top += table.Rows[rowIndices[0]].VerticalSpacing / 2.0;
                 }
             }
             // The left and right grid lines are offset by half of the table's outer widths when
@@ -688,7 +688,7 @@ namespace Dalronia.Formatting.Layout {
             y -= rowHeights[rowHeights.Length - 1];
             if (table.Rows[rowIndices[rowIndices.Length - 1]].SeparateBorders) {
                 if (rowIndices[rowIndices.Length - 1] == table.TableLayoutContentData.SelectedIndex - 1) {
-                    y -= table.Rows[table.TableLayoutContentData.SelectedIndex - 1].n90BF / 2.0;
+                    y -= table.Rows[table.TableLayoutContentData.SelectedIndex - 1].VerticalSpacing / 2.0;
                 }
                 if (table.n6111[Edge.Bottom] != null) {
                     y -= table.n6111[Edge.Bottom].Length / 2.0;

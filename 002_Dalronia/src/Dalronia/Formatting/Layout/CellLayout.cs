@@ -255,7 +255,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     // Half of the outer border lies inside the table bounds, so that half is added
                     // on both sides.
-                    double borderHalf = context.Table.Rows[0].n90BF / 2d;
+                    double borderHalf = context.Table.Rows[0].VerticalSpacing / 2d;
                     tableBegin = context.Table.TableLayoutContentData.Stops[0].First + borderHalf;
                     tableEnd = context.Table.TableLayoutContentData.Stops[context.Table.TableLayoutContentData.SelectedIndex - 1].Second + borderHalf;
                 }
@@ -271,7 +271,7 @@ namespace Dalronia.Formatting.Layout
                 tableEnd = context.Table.TableLayoutContentData.Stops[context.Table.TableLayoutContentData.SelectedIndex - 1].Second;
                 if (context.Table.Rows[context.Table.Rows.Length - 1].SeparateBorders)
                 {
-                    tableEnd += context.Table.Rows[0].n90BF / 2d;
+                    tableEnd += context.Table.Rows[0].VerticalSpacing / 2d;
                 }
             }
 
@@ -442,11 +442,11 @@ namespace Dalronia.Formatting.Layout
                 {
                     double tableYStart = context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart].First;
                     if (context.Table.Rows[element.Cell.Row + partStart].SeparateBorders)
-                        tableYStart += context.Table.Rows[element.Cell.Row + partStart].n90BF/2;
+                        tableYStart += context.Table.Rows[element.Cell.Row + partStart].VerticalSpacing/2;
 
                     double tableYEnd;
                     if (context.Table.Rows[element.Cell.Row + element.Cell.RowSpan - 1 + partStart].SeparateBorders)
-                        tableYEnd = context.Table.Rows[element.Cell.Row + partStart + element.Cell.RowSpan - 1].n90BF/2 +
+                        tableYEnd = context.Table.Rows[element.Cell.Row + partStart + element.Cell.RowSpan - 1].VerticalSpacing/2 +
                                     context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart + element.Cell.RowSpan - 1].Second;
                     else
                         tableYEnd = 0;
@@ -458,7 +458,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     if (context.Table.Rows[element.Cell.Row + partStart].SeparateBorders)
                     {
-                        double borderElementWidth = context.Table.Rows[(element.Cell.Row + partStart)].n90BF;
+                        double borderElementWidth = context.Table.Rows[(element.Cell.Row + partStart)].VerticalSpacing;
                         verticalBordersLeftLength = borderElementWidth/2;
 
                         TableContent.CellBorder topBorders = context.Table.CellBorders[element.Cell.Row + partStart, element.Cell.Column];
@@ -559,7 +559,7 @@ namespace Dalronia.Formatting.Layout
             case ContentLayout.Head:
                 if (context.Table.Rows[0].SeparateBorders)
                 {                    
-                    tableHeight += context.Table.Rows[0].n90BF/2;
+                    tableHeight += context.Table.Rows[0].VerticalSpacing/2;
                     if (context.Table.n6111[Edge.Top] != null)
                     {
                         tableHeight += (context.Table.n6111[Edge.Top].Length/2);
@@ -569,7 +569,7 @@ namespace Dalronia.Formatting.Layout
             case ContentLayout.Foot:
                 if (context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].SeparateBorders)
                 {
-                    tableHeight += context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].n90BF/2;
+                    tableHeight += context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].VerticalSpacing/2;
                     if (context.Table.n6111[Edge.Top] != null)
                     {
                         tableHeight += context.Table.n6111[Edge.Top].Length/2;
