@@ -304,7 +304,7 @@ namespace Dalronia.Formatting.Contents
       internal bool DrawBorder { get { return HasWidth; } }
       internal double VerticalSpacing { get { return height; } }
       internal double DividerHeight { get { return height; } }
-      internal double n90C9 { get { return width; } }
+      internal double HorizontalSpacing { get { return width; } }
       internal double DividerWidth { get { return width; } }
       internal double Width { get { return width; } }
       internal bool IsSpacer { get { return HasWidth; } }

@@ -650,7 +650,7 @@ namespace Dalronia.Formatting.Layout {
                 }
             }
             // The left and right grid lines are offset by half of the table's outer widths when
-            // n60DB is Fixed. The right line also moves by half of the first row's n90C9.
+            // n60DB is Fixed. The right line also moves by half of the first row's HorizontalSpacing.
             double dx = 0;
             if (table.n60DB == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                 dx = table.TableLayoutContentData.Low / 2.0;
@@ -659,10 +659,10 @@ namespace Dalronia.Formatting.Layout {
             if (table.Rows[0].SeparateBorders) {
                 if (table.n60DB == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                     dxmax = table.TableLayoutContentData.High / 2.0;
-                    dxmax += table.Rows[0].n90C9 / 2.0;
+                    dxmax += table.Rows[0].HorizontalSpacing / 2.0;
                 }
                 else {
-                    dxmax += table.Rows[0].n90C9 / 2.0;
+                    dxmax += table.Rows[0].HorizontalSpacing / 2.0;
                 }
             }
             // Each crossing merges the border coming from its left neighbour and the one from the

@@ -370,7 +370,7 @@ namespace Dalronia.Formatting.Layout
 
                 if (context.Table.Rows[element.Cell.Row + partStart].SeparateBorders)
                 {
-                    double borderWidth = context.Table.Rows[(element.Cell.Row + partStart)].n90C9;
+                    double borderWidth = context.Table.Rows[(element.Cell.Row + partStart)].HorizontalSpacing;
                     // With separate borders, the gap is split: half goes before the cell. The
                     // width loses a whole gap because half is taken on each side.
                     tableXStart += borderWidth/2;
