@@ -884,7 +884,7 @@ namespace Dalronia.Formatting.Contents
     }
 
     // The names the cell layout files read the row counts by (header, body and footer rows).
-    internal int n8B2D { get { return headRows; } }
+    internal int HeaderRows { get { return headRows; } }
     internal int n8B2E { get { return bodyRows; } }
     internal int n8B2F { get { return footRows; } }
 

@@ -50,12 +50,12 @@ namespace Dalronia.Formatting.Layout
             for (int column = 0; column < columnsCount; column++)
             {
                 // In an SeparateBorders row, the table frame alone makes all three parts of the edge. It
-                // seeds the default only when n8B2D is zero, because otherwise the block after the
+                // seeds the default only when HeaderRows is zero, because otherwise the block after the
                 // candidate reset overwrites topEdges.
                 if (table.Rows[0].SeparateBorders)
                 {
                     table.TableLayoutContentData.Backward[0, column] = new CellBorder(candidates[0], candidates[0], candidates[0], Edge.Top);
-                    if (table.n8B2D == 0)
+                    if (table.HeaderRows == 0)
                     {
                         topEdges[column] = candidates[0];
                     }
@@ -216,12 +216,12 @@ namespace Dalronia.Formatting.Layout
                 candidates[index] = null;
             }
 
-            // When n8B2D is positive, the top defaults are rebuilt from the bottom borders of row
-            // n8B2D - 1 instead of the frame. The strongest of the three wins, and an earlier slot
+            // When HeaderRows is positive, the top defaults are rebuilt from the bottom borders of row
+            // HeaderRows - 1 instead of the frame. The strongest of the three wins, and an earlier slot
             // keeps its place on a tie.
-            if (table.n8B2D > 0)
+            if (table.HeaderRows > 0)
             {
-                var prevRow = table.n8B2D - 1;
+                var prevRow = table.HeaderRows - 1;
                 candidates[0] = table.RowBands[prevRow] != null ? table.RowBands[prevRow].Style[Edge.Bottom] : null;
                 candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].Style[Edge.Bottom] : null;
 

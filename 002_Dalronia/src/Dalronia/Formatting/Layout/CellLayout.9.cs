@@ -387,7 +387,7 @@ namespace Dalronia.Formatting.Layout {
           // fragment.
           var table = (TableContent)Content2.Children2;
           // if there is a before border
-          if (table.n8B2D > 0) {
+          if (table.HeaderRows > 0) {
             // for each child stage in the collection
             foreach (CellLayout child in table.TableLayoutContentData.StartAnchor) {
               child.Process(Origin, Span.Create(0, this.Span.n23D4));

@@ -594,22 +594,22 @@ namespace Dalronia.Formatting.Layout {
             // rowIndices maps each painted row to its table row. Header rows keep their index,
             // body rows are shifted by grid.FirstRow, and footer rows follow the table's n8B2E
             // rows.
-            int rowCount = table.n8B2D + grid.RowCount + table.n8B2F;
+            int rowCount = table.HeaderRows + grid.RowCount + table.n8B2F;
             BorderCell[,] borderCells = new BorderCell[rowCount + 1, table.Columns + 1];
             Position topLeft = origin + Axes.n2B11(Span.Start, Extents.ContentValues[Span.Start]) + Axes.n2B11(Span.Before, Extents.ContentValues[Span.Before]) + Axes.n2B11(Span.Before, table.TableLayoutContentData.Extent);
             int columnCount = table.Columns;
             int[] rowIndices = new int[rowCount];
             int i;
-            for (i = 0; i < table.n8B2D; i++) {
+            for (i = 0; i < table.HeaderRows; i++) {
                 rowIndices[i] = i;
             }
-            int offset = table.n8B2D;
+            int offset = table.HeaderRows;
             for (i = 0; i < grid.RowCount; i++) {
                 rowIndices[offset + i] = offset + i + grid.FirstRow;
             }
             offset += grid.RowCount;
             for (i = 0; i < table.n8B2F; i++) {
-                rowIndices[i + offset] = table.n8B2D + table.n8B2E + i;
+                rowIndices[i + offset] = table.HeaderRows + table.n8B2E + i;
             }
             // Fixed layout merges adjoining border lines with a different handler from other
             // layouts.
@@ -624,7 +624,7 @@ namespace Dalronia.Formatting.Layout {
             // the end anchor for footer rows. They follow the same order as rowIndices.
             double[] rowHeights = new double[rowIndices.Length];
             int index = 0;
-            if (table.n8B2D > 0) {
+            if (table.HeaderRows > 0) {
                 for (i = 0; i < table.TableLayoutContentData.StartAnchor.HeightCount; i++) {
                     rowHeights[index++] = table.TableLayoutContentData.StartAnchor.GetHeight(i);
                 }
@@ -715,8 +715,8 @@ namespace Dalronia.Formatting.Layout {
             y = topLeft.Y;
             int rowBase = 0;
             Position position;
-            if (table.n8B2D > 0) {
-                for (i = 0; i < table.n8B2D; i++) {
+            if (table.HeaderRows > 0) {
+                for (i = 0; i < table.HeaderRows; i++) {
                      position = new Position(topLeft.X, y);
                     for (int col = 0; col < table.Columns; col++) {
                         Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetHeadCell(i, col);
@@ -727,7 +727,7 @@ namespace Dalronia.Formatting.Layout {
                     y -= table.TableLayoutContentData.StartAnchor.GetHeight(i);
                 }
             }
-            rowBase = table.n8B2D;
+            rowBase = table.HeaderRows;
             for (i = grid.FirstRow; i < grid.FirstRow + grid.RowCount; i++) {
                  position = new Position(topLeft.X, y);
                 for (int col = 0; col < table.Columns; col++) {
@@ -738,7 +738,7 @@ namespace Dalronia.Formatting.Layout {
                 }
                 y -= FormatState.GetHeight(i);
             }
-            rowBase = table.n8B2D + table.n8B2E;
+            rowBase = table.HeaderRows + table.n8B2E;
             if (table.n8B2F > 0) {
                 for (i = 0; i < table.n8B2F; i++) {
                      position = new Position(topLeft.X, y);

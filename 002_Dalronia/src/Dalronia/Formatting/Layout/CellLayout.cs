@@ -81,7 +81,7 @@ namespace Dalronia.Formatting.Layout
                         {
                             // Walks every row of all three parts in one grid, so head and foot
                             // cells size the shared columns too.
-                            for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.n8B2E + context.Table.n8B2F; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -104,7 +104,7 @@ namespace Dalronia.Formatting.Layout
 
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.n8B2E + context.Table.n8B2F; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -142,7 +142,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.n8B2E + context.Table.n8B2F; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -160,7 +160,7 @@ namespace Dalronia.Formatting.Layout
 
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.n8B2E + context.Table.n8B2F; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -224,10 +224,10 @@ namespace Dalronia.Formatting.Layout
 
             // Head rows are formatted once per table. A later call reuses the stored extent,
             // because FormatPart throws if StartAnchor is already set.
-            if (context.Table.n8B2D > 0 && context.Table.TableLayoutContentData.StartAnchor == null)
+            if (context.Table.HeaderRows > 0 && context.Table.TableLayoutContentData.StartAnchor == null)
                 context.Table.TableLayoutContentData.Extent = FormatPart(ContentLayout.Head, context, processContext);
 
-            if (context.Table.n8B2D > 0)
+            if (context.Table.HeaderRows > 0)
             {
                 // Reserves the head's height at the start edge of the stage and of both its
                 // start-side slots, so body rows are placed below it on each page.
@@ -338,9 +338,9 @@ namespace Dalronia.Formatting.Layout
                     if (context.Table.TableLayoutContentData.StartAnchor != null)
                         throw new InvalidOperationException("Head have already formatted.");
                     partStart = 0;
-                    context.Table.TableLayoutContentData.StartSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2D, context.Table.Columns, false);
+                    context.Table.TableLayoutContentData.StartSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.HeaderRows, context.Table.Columns, false);
                     partialElements = context.Table.TableLayoutContentData.StartSegments;
-                    context.Table.TableLayoutContentData.StartAnchor = new CellGrid(context.Table.n8B2D, context.Table.Columns);
+                    context.Table.TableLayoutContentData.StartAnchor = new CellGrid(context.Table.HeaderRows, context.Table.Columns);
                     partSizes = context.Table.TableLayoutContentData.StartAnchor;
                     break;
                 case ContentLayout.Foot:
@@ -348,7 +348,7 @@ namespace Dalronia.Formatting.Layout
                             throw new InvalidOperationException("Foot have already formatted.");
                         // Foot rows follow the head and body rows, so partStart offsets the
                         // part-relative row into the table-wide border and stop arrays.
-                        partStart = context.Table.n8B2D + context.Table.n8B2E;
+                        partStart = context.Table.HeaderRows + context.Table.n8B2E;
                         context.Table.TableLayoutContentData.EndSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2F, context.Table.Columns, false);
                         partialElements = context.Table.TableLayoutContentData.EndSegments;
                         context.Table.TableLayoutContentData.EndAnchor = new CellGrid(context.Table.n8B2F, context.Table.Columns);
