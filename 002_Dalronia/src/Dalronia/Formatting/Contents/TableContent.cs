@@ -885,7 +885,7 @@ namespace Dalronia.Formatting.Contents
 
     // The names the cell layout files read the row counts by (header, body and footer rows).
     internal int HeaderRows { get { return headRows; } }
-    internal int n8B2E { get { return bodyRows; } }
+    internal int BodyRows { get { return bodyRows; } }
     internal int n8B2F { get { return footRows; } }
 
     // The names the table position reads the parts by (Positions/TableContentPosition.2.cs).

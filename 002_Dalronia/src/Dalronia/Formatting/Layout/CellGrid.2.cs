@@ -73,7 +73,7 @@ namespace Dalronia.Formatting.Layout {
         public CellGrid(Dalronia.Formatting.Contents.Positions.TableContentPosition position) {
             // Rows run from the current row index to the end of the table, so a grid started
             // mid-table holds only the remaining rows.
-            this.cells = new DynamicArray2D<GridCell<CellLayout>>(position.Table.n8B2E - position.RowIndex, position.Table.Columns, false);
+            this.cells = new DynamicArray2D<GridCell<CellLayout>>(position.Table.BodyRows - position.RowIndex, position.Table.Columns, false);
 			rowCount = cells.RowCount;
 			firstRow = position.RowIndex;
             this.heights = new List<double>();

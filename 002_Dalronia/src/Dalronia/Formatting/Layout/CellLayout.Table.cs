@@ -592,7 +592,7 @@ namespace Dalronia.Formatting.Layout {
             Dalronia.Formatting.Contents.TableContent table = (Dalronia.Formatting.Contents.TableContent)Content2.Children2;
             CellGrid grid = (CellGrid)childGrid;
             // rowIndices maps each painted row to its table row. Header rows keep their index,
-            // body rows are shifted by grid.FirstRow, and footer rows follow the table's n8B2E
+            // body rows are shifted by grid.FirstRow, and footer rows follow the table's BodyRows
             // rows.
             int rowCount = table.HeaderRows + grid.RowCount + table.n8B2F;
             BorderCell[,] borderCells = new BorderCell[rowCount + 1, table.Columns + 1];
@@ -609,7 +609,7 @@ namespace Dalronia.Formatting.Layout {
             }
             offset += grid.RowCount;
             for (i = 0; i < table.n8B2F; i++) {
-                rowIndices[i + offset] = table.HeaderRows + table.n8B2E + i;
+                rowIndices[i + offset] = table.HeaderRows + table.BodyRows + i;
             }
             // Fixed layout merges adjoining border lines with a different handler from other
             // layouts.
@@ -738,7 +738,7 @@ namespace Dalronia.Formatting.Layout {
                 }
                 y -= FormatState.GetHeight(i);
             }
-            rowBase = table.HeaderRows + table.n8B2E;
+            rowBase = table.HeaderRows + table.BodyRows;
             if (table.n8B2F > 0) {
                 for (i = 0; i < table.n8B2F; i++) {
                      position = new Position(topLeft.X, y);

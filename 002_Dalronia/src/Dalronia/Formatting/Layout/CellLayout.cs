@@ -81,7 +81,7 @@ namespace Dalronia.Formatting.Layout
                         {
                             // Walks every row of all three parts in one grid, so head and foot
                             // cells size the shared columns too.
-                            for (int row = 0; row < context.Table.HeaderRows + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.n8B2F; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -104,7 +104,7 @@ namespace Dalronia.Formatting.Layout
 
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.HeaderRows + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.n8B2F; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -142,7 +142,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.HeaderRows + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.n8B2F; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -160,7 +160,7 @@ namespace Dalronia.Formatting.Layout
 
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.HeaderRows + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.n8B2F; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -285,7 +285,7 @@ namespace Dalronia.Formatting.Layout
             childGrid = new CellGrid(context);
             // With no body rows, only the head and foot reservations above remain, and arranging
             // stops here.
-            if (context.Table.n8B2E == 0)
+            if (context.Table.BodyRows == 0)
                 return LayoutResult.Stopped | LayoutResult.Handled;
 
             // If the body cannot start at the given position, the caller's position is restored
@@ -348,7 +348,7 @@ namespace Dalronia.Formatting.Layout
                             throw new InvalidOperationException("Foot have already formatted.");
                         // Foot rows follow the head and body rows, so partStart offsets the
                         // part-relative row into the table-wide border and stop arrays.
-                        partStart = context.Table.HeaderRows + context.Table.n8B2E;
+                        partStart = context.Table.HeaderRows + context.Table.BodyRows;
                         context.Table.TableLayoutContentData.EndSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2F, context.Table.Columns, false);
                         partialElements = context.Table.TableLayoutContentData.EndSegments;
                         context.Table.TableLayoutContentData.EndAnchor = new CellGrid(context.Table.n8B2F, context.Table.Columns);
