@@ -886,7 +886,7 @@ namespace Dalronia.Formatting.Contents
     // The names the cell layout files read the row counts by (header, body and footer rows).
     internal int HeaderRows { get { return headRows; } }
     internal int BodyRows { get { return bodyRows; } }
-    internal int n8B2F { get { return footRows; } }
+    internal int FooterRows { get { return footRows; } }
 
     // The names the table position reads the parts by (Positions/TableContentPosition.2.cs).
     internal int RowCount { get { return bodyRows; } }

@@ -95,7 +95,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = new CellBorder(candidates[0], candidates[0], candidates[0],
                                                                              Edge.Bottom);
-                    if (table.n8B2F == 0)
+                    if (table.FooterRows == 0)
                     {
                         bottomEdges[column] = candidates[0];
                     }
@@ -262,10 +262,10 @@ namespace Dalronia.Formatting.Layout
             }
 
             // Mirror case for the bottom defaults. It reads the top borders of row SelectedIndex -
-            // n8B2F. For example, with 10 rows and n8B2F = 2, that is row 8.
-            if (table.n8B2F > 0)
+            // FooterRows. For example, with 10 rows and FooterRows = 2, that is row 8.
+            if (table.FooterRows > 0)
             {
-                var prevRow = table.TableLayoutContentData.SelectedIndex - table.n8B2F;
+                var prevRow = table.TableLayoutContentData.SelectedIndex - table.FooterRows;
                 candidates[0] = table.RowBands[prevRow] != null ? table.RowBands[prevRow].Style[Edge.Top] : null;
                 candidates[1] = table.Rows[prevRow] != null ? table.Rows[prevRow].Style[Edge.Top] : null;
 

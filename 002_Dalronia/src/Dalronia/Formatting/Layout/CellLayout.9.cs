@@ -398,7 +398,7 @@ namespace Dalronia.Formatting.Layout {
             child.Process(Origin, Span.Create(0, this.Span.n23D4));
           }
           // if there is an after border
-          if (table.n8B2F > 0) {
+          if (table.FooterRows > 0) {
             // for each child stage in the collection
             foreach (CellLayout child in table.TableLayoutContentData.EndAnchor) {
               child.Process(Origin, Span.Create(0, this.Span.n23D4));

@@ -594,7 +594,7 @@ namespace Dalronia.Formatting.Layout {
             // rowIndices maps each painted row to its table row. Header rows keep their index,
             // body rows are shifted by grid.FirstRow, and footer rows follow the table's BodyRows
             // rows.
-            int rowCount = table.HeaderRows + grid.RowCount + table.n8B2F;
+            int rowCount = table.HeaderRows + grid.RowCount + table.FooterRows;
             BorderCell[,] borderCells = new BorderCell[rowCount + 1, table.Columns + 1];
             Position topLeft = origin + Axes.n2B11(Span.Start, Extents.ContentValues[Span.Start]) + Axes.n2B11(Span.Before, Extents.ContentValues[Span.Before]) + Axes.n2B11(Span.Before, table.TableLayoutContentData.Extent);
             int columnCount = table.Columns;
@@ -608,7 +608,7 @@ namespace Dalronia.Formatting.Layout {
                 rowIndices[offset + i] = offset + i + grid.FirstRow;
             }
             offset += grid.RowCount;
-            for (i = 0; i < table.n8B2F; i++) {
+            for (i = 0; i < table.FooterRows; i++) {
                 rowIndices[i + offset] = table.HeaderRows + table.BodyRows + i;
             }
             // Fixed layout merges adjoining border lines with a different handler from other
@@ -632,7 +632,7 @@ namespace Dalronia.Formatting.Layout {
             for (i = 0; i < grid.RowCount; i++) {
                 rowHeights[index++] = grid.GetHeight(i + grid.FirstRow);
             }
-            if (table.n8B2F > 0) {
+            if (table.FooterRows > 0) {
                 for (i = 0; i < table.TableLayoutContentData.EndAnchor.HeightCount; i++) {
                     rowHeights[index++] = table.TableLayoutContentData.EndAnchor.GetHeight(i);
                 }
@@ -739,8 +739,8 @@ namespace Dalronia.Formatting.Layout {
                 y -= FormatState.GetHeight(i);
             }
             rowBase = table.HeaderRows + table.BodyRows;
-            if (table.n8B2F > 0) {
-                for (i = 0; i < table.n8B2F; i++) {
+            if (table.FooterRows > 0) {
+                for (i = 0; i < table.FooterRows; i++) {
                      position = new Position(topLeft.X, y);
                     for (int col = 0; col < table.Columns; col++) {
                         Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetFootCell(i, col);

@@ -81,7 +81,7 @@ namespace Dalronia.Formatting.Layout
                         {
                             // Walks every row of all three parts in one grid, so head and foot
                             // cells size the shared columns too.
-                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.FooterRows; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -104,7 +104,7 @@ namespace Dalronia.Formatting.Layout
 
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.FooterRows; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -142,7 +142,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.FooterRows; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -160,7 +160,7 @@ namespace Dalronia.Formatting.Layout
 
                         for (int col = 0; col < context.Table.Columns; col++)
                         {
-                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.n8B2F; row++)
+                            for (int row = 0; row < context.Table.HeaderRows + context.Table.BodyRows + context.Table.FooterRows; row++)
                             {
                                 int dy;
                                 TableContent.Cell tableElement = context.Table.GetCell(row, col, out dy);
@@ -238,10 +238,10 @@ namespace Dalronia.Formatting.Layout
 
             // Foot rows are formatted once, like the head, and their height is then reserved at
             // the end edge.
-            if (context.Table.n8B2F > 0 && context.Table.TableLayoutContentData.EndAnchor == null)
+            if (context.Table.FooterRows > 0 && context.Table.TableLayoutContentData.EndAnchor == null)
                 context.Table.TableLayoutContentData.Pivot = FormatPart(ContentLayout.Foot, context, processContext);
 
-            if (context.Table.n8B2F > 0)
+            if (context.Table.FooterRows > 0)
             {
                 processContext.Kind.TopStage.Get(Span.After, true).n2487(context.Table.TableLayoutContentData.Pivot, false);
                 processContext.Kind.TopStage.Get(Span.After, false).n2487(context.Table.TableLayoutContentData.Pivot, false);
@@ -349,9 +349,9 @@ namespace Dalronia.Formatting.Layout
                         // Foot rows follow the head and body rows, so partStart offsets the
                         // part-relative row into the table-wide border and stop arrays.
                         partStart = context.Table.HeaderRows + context.Table.BodyRows;
-                        context.Table.TableLayoutContentData.EndSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2F, context.Table.Columns, false);
+                        context.Table.TableLayoutContentData.EndSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.FooterRows, context.Table.Columns, false);
                         partialElements = context.Table.TableLayoutContentData.EndSegments;
-                        context.Table.TableLayoutContentData.EndAnchor = new CellGrid(context.Table.n8B2F, context.Table.Columns);
+                        context.Table.TableLayoutContentData.EndAnchor = new CellGrid(context.Table.FooterRows, context.Table.Columns);
                         partSizes = context.Table.TableLayoutContentData.EndAnchor;
                     break;
                 default:
