@@ -780,7 +780,7 @@ namespace Dalronia.Formatting.Contents
     }
     private IMutableSideValues<Border> defaultStyle;
     // The table's own (frame) borders under the names the layouts and table builders use.
-    internal IMutableSideValues<Border> n6111 { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> TableBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> FrameBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> TableBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> EdgeBorders { get { return defaultStyle; } set { defaultStyle = value; } }

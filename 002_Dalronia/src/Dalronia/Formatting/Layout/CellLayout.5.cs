@@ -46,7 +46,7 @@ namespace Dalronia.Formatting.Layout
 
             // Top frame pass. Slot 0 stays fixed for the whole loop, while slots 1 to 5 are
             // refilled per column.
-            candidates[0] = table.n6111[Edge.Top];
+            candidates[0] = table.TableBorders[Edge.Top];
             for (int column = 0; column < columnsCount; column++)
             {
                 // In an SeparateBorders row, the table frame alone makes all three parts of the edge. It
@@ -86,7 +86,7 @@ namespace Dalronia.Formatting.Layout
                 topEdges[column] = table.TableLayoutContentData.Backward[0, column].Second;
             }
 
-            candidates[0] = table.n6111[Edge.Bottom];
+            candidates[0] = table.TableBorders[Edge.Bottom];
             for (int column = 0; column < columnsCount; column++)
             {
                 // The bottom frame pass mirrors the top pass on the last row. It still looks up
@@ -130,7 +130,7 @@ namespace Dalronia.Formatting.Layout
 
             // Left frame pass. Slots 0 to 2 depend only on column 0, so they are set once before
             // the row loop.
-            candidates[0] = table.n6111 != null ? table.n6111[Edge.Left] : null;
+            candidates[0] = table.TableBorders != null ? table.TableBorders[Edge.Left] : null;
             candidates[1] = table.ColumnGroups[0] != null ? table.ColumnGroups[0].Style[Edge.Left] : null;
             candidates[2] = table.ColumnSlots[0] != null ? table.ColumnSlots[0].Style[Edge.Left] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
@@ -171,7 +171,7 @@ namespace Dalronia.Formatting.Layout
 
             // Right frame pass, using the last column (columnsCount - 1) and storing into the
             // extra slot, columnsCount.
-            candidates[0] = table.n6111 != null ? table.n6111[Edge.Right] : null;
+            candidates[0] = table.TableBorders != null ? table.TableBorders[Edge.Right] : null;
             candidates[1] = table.ColumnGroups[columnsCount - 1] != null ? table.ColumnGroups[columnsCount - 1].Style[Edge.Right] : null;
             candidates[2] = table.ColumnSlots[columnsCount - 1] != null ? table.ColumnSlots[columnsCount - 1].Style[Edge.Right] : null;
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)
@@ -461,10 +461,10 @@ namespace Dalronia.Formatting.Layout
             table.TableLayoutContentData.Stops = new CellExtent[table.TableLayoutContentData.SelectedIndex];
             double tableTopSize = 0;
             double tableBottomSize = 0;
-            if (table.n6111 != null)
+            if (table.TableBorders != null)
             {
-                tableTopSize = table.n6111[Edge.Top].Length;
-                tableBottomSize = table.n6111[Edge.Bottom].Length;
+                tableTopSize = table.TableBorders[Edge.Top].Length;
+                tableBottomSize = table.TableBorders[Edge.Bottom].Length;
             }
 
             for (int row = 0; row < table.TableLayoutContentData.SelectedIndex; row++)

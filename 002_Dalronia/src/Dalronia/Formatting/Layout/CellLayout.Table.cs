@@ -642,8 +642,8 @@ namespace Dalronia.Formatting.Layout {
             // When the first painted row is row 0, it is pushed down again by half of that row's
             // VerticalSpacing.
             if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed && table.Rows[rowIndices[0]].SeparateBorders) {
-                if (table.n6111[Edge.Top] != null) {
-                    top += table.n6111[Edge.Top].Length / 2.0;
+                if (table.TableBorders[Edge.Top] != null) {
+                    top += table.TableBorders[Edge.Top].Length / 2.0;
                 }
                 if (rowIndices[0] == 0) {
                     top += table.Rows[rowIndices[0]].VerticalSpacing / 2.0;
@@ -690,8 +690,8 @@ namespace Dalronia.Formatting.Layout {
                 if (rowIndices[rowIndices.Length - 1] == table.TableLayoutContentData.SelectedIndex - 1) {
                     y -= table.Rows[table.TableLayoutContentData.SelectedIndex - 1].VerticalSpacing / 2.0;
                 }
-                if (table.n6111[Edge.Bottom] != null) {
-                    y -= table.n6111[Edge.Bottom].Length / 2.0;
+                if (table.TableBorders[Edge.Bottom] != null) {
+                    y -= table.TableBorders[Edge.Bottom].Length / 2.0;
                 }
             }
             // The bottom line takes its backward lines from the row after the last painted row.

@@ -383,7 +383,7 @@ namespace Dalronia.Formatting.Layout
                         tableXStart += borderWidth/2;
                         tableXEnd -= borderWidth/2;
 
-                        Border lBorders = context.Table.n6111[Edge.Left];
+                        Border lBorders = context.Table.TableBorders[Edge.Left];
                         if (lBorders != null)
                         {
                             tableXStart += lBorders.Length;
@@ -560,9 +560,9 @@ namespace Dalronia.Formatting.Layout
                 if (context.Table.Rows[0].SeparateBorders)
                 {                    
                     tableHeight += context.Table.Rows[0].VerticalSpacing/2;
-                    if (context.Table.n6111[Edge.Top] != null)
+                    if (context.Table.TableBorders[Edge.Top] != null)
                     {
-                        tableHeight += (context.Table.n6111[Edge.Top].Length/2);
+                        tableHeight += (context.Table.TableBorders[Edge.Top].Length/2);
                     }
                 }
                 break;
@@ -570,9 +570,9 @@ namespace Dalronia.Formatting.Layout
                 if (context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].SeparateBorders)
                 {
                     tableHeight += context.Table.Rows[context.Table.TableLayoutContentData.SelectedIndex - 1].VerticalSpacing/2;
-                    if (context.Table.n6111[Edge.Top] != null)
+                    if (context.Table.TableBorders[Edge.Top] != null)
                     {
-                        tableHeight += context.Table.n6111[Edge.Top].Length/2;
+                        tableHeight += context.Table.TableBorders[Edge.Top].Length/2;
                     }
                 }
                 break;

@@ -2978,7 +2978,7 @@ namespace Dalronia.Formatting.Presets
 
             // The table's outer borders default to Border.Empty, never null. The constructor order
             // here is top, bottom, right, left, which differs from the per-cell order above.
-            table.n6111 = new SideMap<Dalronia.Formatting.Border>(top == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)top,
+            table.TableBorders = new SideMap<Dalronia.Formatting.Border>(top == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)top,
                                                                  bottom == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)bottom,
                                                                  right == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)right,
                                                                  left == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)left);
