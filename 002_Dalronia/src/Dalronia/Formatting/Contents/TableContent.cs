@@ -210,7 +210,7 @@ namespace Dalronia.Formatting.Contents
         set { style = value; }
       }
       internal int Start { get { return index; } }
-      internal int n5803 { get { return span; } }
+      internal int Count { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
@@ -248,7 +248,7 @@ namespace Dalronia.Formatting.Contents
         set { style = value; }
       }
       internal int Start { get { return index; } }
-      internal int n5803 { get { return span; } }
+      internal int Count { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
@@ -356,7 +356,7 @@ namespace Dalronia.Formatting.Contents
 
       public IMutableSideValues<Border> Style { get { return style; } }
       internal int Start { get { return index; } }
-      internal int n5803 { get { return span; } }
+      internal int Count { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
     }

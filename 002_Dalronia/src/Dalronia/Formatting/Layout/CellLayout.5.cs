@@ -311,9 +311,9 @@ namespace Dalronia.Formatting.Layout
                 if (!table.Rows[row].SeparateBorders)
                 {
                     containsHandled = true;
-                    // A row-span source adds its bottom border only on its last row (Start + n5803
-                    // - 1). For example, Start = 3 and n5803 = 2 contribute at row 4 only.
-                    if (table.RowBands[row] != null && (table.RowBands[row].Start + table.RowBands[row].n5803 - 1) == row)
+                    // A row-span source adds its bottom border only on its last row (Start + Count
+                    // - 1). For example, Start = 3 and Count = 2 contribute at row 4 only.
+                    if (table.RowBands[row] != null && (table.RowBands[row].Start + table.RowBands[row].Count - 1) == row)
                     {
                         candidates[0] = table.RowBands[row].Style[Edge.Bottom];
                     }
@@ -397,8 +397,8 @@ namespace Dalronia.Formatting.Layout
             for (int column = 0; column < (columnsCount - 1); column++)
             {
                 // A column-span source adds its right border only at its last column (Start +
-                // n5803 - 1), and its left border only at its first column.
-                if (table.ColumnGroups[column] != null && (table.ColumnGroups[column].Start + table.ColumnGroups[column].n5803 - 1) == column)
+                // Count - 1), and its left border only at its first column.
+                if (table.ColumnGroups[column] != null && (table.ColumnGroups[column].Start + table.ColumnGroups[column].Count - 1) == column)
                 {
                     candidates[0] = table.ColumnGroups[column].Style[Edge.Right];
                 }
@@ -407,7 +407,7 @@ namespace Dalronia.Formatting.Layout
                     candidates[0] = null;
                 }
 
-                if (table.ColumnSlots[column] != null && (table.ColumnSlots[column].Start + table.ColumnSlots[column].n5803 - 1) == column)
+                if (table.ColumnSlots[column] != null && (table.ColumnSlots[column].Start + table.ColumnSlots[column].Count - 1) == column)
                 {
                     candidates[1] = table.ColumnSlots[column].Style[Edge.Right];
                 }

@@ -258,12 +258,12 @@ namespace Dalronia.Formatting.Layout {
                     }
                 }
             }
-            // Widths set on columns are applied after the cell widths. Only columns whose n5803 is
+            // Widths set on columns are applied after the cell widths. Only columns whose Count is
             // 1 are used. An absolute column width replaces the cell-derived width only on a
             // column not yet Filled; otherwise the larger of the two is kept.
             for (int i = 0; i < table.Columns; i++) {
                 Dalronia.Formatting.Contents.TableContent.Column column = table.ColumnSlots[i];
-                if (column != null && column.n5803 == 1 && this.TryParseWidth(column.Width, out width1, out mul1)) {
+                if (column != null && column.Count == 1 && this.TryParseWidth(column.Width, out width1, out mul1)) {
                     if (!double.IsNaN(width1) && !double.IsNaN(mul1)) {
                         if (autoWidth) {
                             width1 = double.NaN;
