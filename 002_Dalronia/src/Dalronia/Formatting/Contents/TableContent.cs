@@ -99,8 +99,6 @@ namespace Dalronia.Formatting.Contents
       internal double ContentMaximumWidth;
       internal double MinWidth { get { return ContentMinimumWidth; } set { ContentMinimumWidth = value; } }
       internal double MaxWidth { get { return ContentMaximumWidth; } set { ContentMaximumWidth = value; } }
-      internal double MinWidth { get { return ContentMinimumWidth; } }
-      internal double MaxWidth { get { return ContentMaximumWidth; } }
       /// <summary>
       /// Width.
       /// </summary>
@@ -209,8 +207,6 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
-      internal int Start { get { return index; } }
-      internal int Count { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
@@ -247,8 +243,6 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
-      internal int Start { get { return index; } }
-      internal int Count { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
@@ -299,12 +293,9 @@ namespace Dalronia.Formatting.Contents
 
       // The row's separated-border spacing under the names the cell layout reads: a row with a
       // width keeps its own borders apart (Height is the vertical, Width2 the horizontal gap).
-      internal bool SeparateBorders { get { return HasWidth; } }
       internal bool IsDividerRow { get { return HasWidth; } }
       internal bool DrawBorder { get { return HasWidth; } }
-      internal double VerticalSpacing { get { return height; } }
       internal double DividerHeight { get { return height; } }
-      internal double HorizontalSpacing { get { return width; } }
       internal double DividerWidth { get { return width; } }
       internal double Width { get { return width; } }
       internal bool IsSpacer { get { return HasWidth; } }
@@ -355,8 +346,6 @@ namespace Dalronia.Formatting.Contents
       public int Index { get { return index; } }
 
       public IMutableSideValues<Border> Style { get { return style; } }
-      internal int Start { get { return index; } }
-      internal int Count { get { return span; } }
       internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
       internal int Count { get { return span; } }
     }
@@ -780,7 +769,6 @@ namespace Dalronia.Formatting.Contents
     }
     private IMutableSideValues<Border> defaultStyle;
     // The table's own (frame) borders under the names the layouts and table builders use.
-    internal IMutableSideValues<Border> TableBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> FrameBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> TableBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> EdgeBorders { get { return defaultStyle; } set { defaultStyle = value; } }
@@ -817,9 +805,6 @@ namespace Dalronia.Formatting.Contents
     // The border sources of the cell layout's grid pass, in its order of precedence: column groups
     // (ColumnGroups), columns (ColumnSlots), row groups (RowBands), rows (Rows), cells (CellBorders). InitFormatting
     // sizes columnDefs and rowDefs by the columns, rowLayouts, spanDefs and cellStyles by the rows.
-    internal RowInfo[] ColumnGroups { get { return rowDefs; } }
-    internal Column[] ColumnSlots { get { return columnDefs; } }
-    internal SpanInfo[] RowBands { get { return spanDefs; } }
     internal RowLayout[] Rows { get { return rowLayouts; } }
     internal RowLayout[] BorderWidths { get { return rowLayouts; } }
     internal CellBorder[,] CellBorders { get { return cellStyles; } }
@@ -833,7 +818,6 @@ namespace Dalronia.Formatting.Contents
     // names the layouts call it by.
     internal Cell GetCell(int row, int column, out int partStart) { return FindCell(row, column, out partStart); }
     internal Cell GetCellByCellNumber(int row, int column, out int partStart) { return GetCell(row, column, out partStart); }
-    internal Cell GetCell(int row, int column, out int partStart) { return GetCell(row, column, out partStart); }
 
     /// <summary>
     /// For internal use only.
@@ -884,9 +868,6 @@ namespace Dalronia.Formatting.Contents
     }
 
     // The names the cell layout files read the row counts by (header, body and footer rows).
-    internal int HeaderRows { get { return headRows; } }
-    internal int BodyRows { get { return bodyRows; } }
-    internal int FooterRows { get { return footRows; } }
 
     // The names the table position reads the parts by (Positions/TableContentPosition.2.cs).
     internal int RowCount { get { return bodyRows; } }
