@@ -157,7 +157,7 @@ namespace Dalronia.Formatting
 			return GetSize(side);
 		}
 
-		/// <summary>The extent across the axis of a side (GetSize; the gen-A boxes' name, twin of n2466).</summary>
+		/// <summary>The extent across the axis of a side (GetSize; the gen-A boxes' name, twin of GetSize).</summary>
 		public double GetSide(Side side)
 		{
 			return GetSize(side);
@@ -195,7 +195,7 @@ namespace Dalronia.Formatting
 		}
 
 		/// <summary>GetSize under the name the cell layout calls it by (the run's width across Start/End).</summary>
-		public double n2466(Side side)
+		public double GetSize(Side side)
 		{
 			return GetSize(side);
 		}

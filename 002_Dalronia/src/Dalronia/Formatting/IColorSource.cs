@@ -25,7 +25,7 @@ namespace Dalronia.Formatting
 
         double SizeAt(Side side);
 
-        double n2466(Side side);
+        double GetSize(Side side);
 
         /// <summary>The rectangle of the edge around the origin, its sides named through the direction.</summary>
         BoundingBox GetBoundingBox(PointD origin, SideNames direction);

@@ -67,7 +67,7 @@ namespace Dalronia.Formatting
 			return GetSize(side);
 		}
 
-		public double n2466(Side side)
+		public double GetSize(Side side)
 		{
 			return GetSize(side);
 		}

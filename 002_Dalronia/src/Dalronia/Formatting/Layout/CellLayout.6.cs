@@ -47,7 +47,7 @@ namespace Dalronia.Formatting.Layout
                 // range has been rebased so its lower bound is zero.
                 if (step.Layout != null && step.Layout.Behavior.Alignment == Alignment2.Fill)
                 {
-                    double offset = step.Offsets.n2466(Span.End);
+                    double offset = step.Offsets.GetSize(Span.End);
                     Interval range = new Interval(0);
                     AccumulateTabOffset(step.Measure.RootStage, range);
                     // These three lines rebase the range so n1804 becomes zero. Each other bound
@@ -66,7 +66,7 @@ namespace Dalronia.Formatting.Layout
                 // length over its sibling tracks, in the else branch.
                 if (step.Layout == null || stepType != 3)
                 {
-                    double offset = step.Offsets.n2466(Span.End);
+                    double offset = step.Offsets.GetSize(Span.End);
                     double len = offset - step.Measure.MeasureSpan(0);
                     // A negative leftover means the content is longer than its slot. When the
                     // style is dirty, the trim length comes from the end offset clamped into the
@@ -74,7 +74,7 @@ namespace Dalronia.Formatting.Layout
                     if (len < 0 && style.IsLayoutDirty)
                     {
                         Range.Data ranges = step.Measure.RootStage.Extent[true, true];
-                        step.Measure.Trim(Interval.n1D1A(step.Offsets.n2466(Span.End), ranges.GetLength(-1), ranges.GetLength(0), ranges.GetLength(1)));
+                        step.Measure.Trim(Interval.n1D1A(step.Offsets.GetSize(Span.End), ranges.GetLength(-1), ranges.GetLength(0), ranges.GetLength(1)));
                     }
                     else
                         switch (stepType)
@@ -108,7 +108,7 @@ namespace Dalronia.Formatting.Layout
                                 break;
                             case 3:
                                 Range.Data rons = step.Measure.RootStage.Extent[true, true];
-                                step.Measure.Trim(Interval.n1D1A(step.Offsets.n2466(Span.End), rons.GetLength(-1), rons.GetLength(0), rons.GetLength(1)));
+                                step.Measure.Trim(Interval.n1D1A(step.Offsets.GetSize(Span.End), rons.GetLength(-1), rons.GetLength(0), rons.GetLength(1)));
                                 break;
                         }
 
@@ -129,7 +129,7 @@ namespace Dalronia.Formatting.Layout
                     // Walks up from the anchor's owner to the root. It collects the extents beyond
                     // the anchor on each level into one range, and uses that range to clamp the
                     // leftover length.
-                    double len = step.Offsets.n2466(Span.End) - step.Measure.MeasureSpan(-1);
+                    double len = step.Offsets.GetSize(Span.End) - step.Measure.MeasureSpan(-1);
                     Track ginger = step.Layout.Behavior.Owner;
                     Track first = ginger;
                     Range row = new Range();
@@ -412,9 +412,9 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            if (state.currentRun.n2466(Span.End) < bufferWidth)
+            if (state.currentRun.GetSize(Span.End) < bufferWidth)
             {
-                ((ExpandableRange)state.currentRun).Expand(bufferWidth - state.currentRun.n2466(Span.End), Span.End);
+                ((ExpandableRange)state.currentRun).Expand(bufferWidth - state.currentRun.GetSize(Span.End), Span.End);
             }
             return LayoutResult.Done;
         }
@@ -490,7 +490,7 @@ namespace Dalronia.Formatting.Layout
                     inner.mode = state.mode;
                     inner.currentRun = flow;
                     inner.leftRun = flow;
-                    inner.Kind = step.Measure = StageStack.Create(flow.n2466(Span.End));
+                    inner.Kind = step.Measure = StageStack.Create(flow.GetSize(Span.End));
                     // When the style is dirty and a flow is more than twice the parent width, the
                     // flow is widened by the smaller of the parent width and 5%. For example,
                     // width 1000 with parent 300 grows by 50.
@@ -537,7 +537,7 @@ namespace Dalronia.Formatting.Layout
                 FinalizeLayout(state.textStyle, lastFlows);
                 // flowLength never decreases between passes. This keeps the border resolution
                 // monotonic, which is what allows the loop to settle.
-                flowLength = Math.Max(flowLength, Extents.ComputedMargins.n2466(Span.After));
+                flowLength = Math.Max(flowLength, Extents.ComputedMargins.GetSize(Span.After));
             }
 
             if (bufferUntil.HasValue)
@@ -550,7 +550,7 @@ namespace Dalronia.Formatting.Layout
             state.Kind.TopStage.OppositeInner = state.Kind.TopStage.OppositeOuter = new Range();
             state.Kind.TopStage.OppositeInner.n2487(Extents.marginValues[Span.Before].Content, true);
             state.Kind.TopStage.Extent = new Range(state.Kind.TopStage.OppositeInner, false);
-            state.Kind.TopStage.Content.n2487(Extents.baseValues.n2466(Span.After), false);
+            state.Kind.TopStage.Content.n2487(Extents.baseValues.GetSize(Span.After), false);
             // When no position items are left, the position jumps to the limit so that callers see
             // it as complete.
             if (position.items.Count == 0)
@@ -630,7 +630,7 @@ namespace Dalronia.Formatting.Layout
             // In Format mode, a Fixed parent's end axis value is pinned to the current run end.
             if (state.mode == LayoutAction.Format && Parent.Definition.n015D == ElementKind.Fixed)
             {
-                AxisValues[Parent.Span.End].n1D19 = state.currentRun.n2466(Parent.Span.End);
+                AxisValues[Parent.Span.End].n1D19 = state.currentRun.GetSize(Parent.Span.End);
             }
 
             if (state.mode != LayoutAction.Format)
@@ -662,16 +662,16 @@ namespace Dalronia.Formatting.Layout
                     {
                         if (((ExpandableRange)state.currentRun).sides[Span.End] != null)
                         {
-                            if (extents[Span.End].n1D19 > state.currentRun.n2466(Span.End))
+                            if (extents[Span.End].n1D19 > state.currentRun.GetSize(Span.End))
                             {
-                                ((ExpandableRange)state.currentRun).Expand(extents[Span.End].n1D19 - state.currentRun.n2466(Span.End), Span.End);
+                                ((ExpandableRange)state.currentRun).Expand(extents[Span.End].n1D19 - state.currentRun.GetSize(Span.End), Span.End);
                             }
                         }
                         else
                         {
-                            if (extents[Span.Before].n1D19 > state.currentRun.n2466(Span.Before))
+                            if (extents[Span.Before].n1D19 > state.currentRun.GetSize(Span.Before))
                             {
-                                ((ExpandableRange)state.currentRun).Expand(extents[Span.Before].n1D19 - state.currentRun.n2466(Span.Before), Span.Before);
+                                ((ExpandableRange)state.currentRun).Expand(extents[Span.Before].n1D19 - state.currentRun.GetSize(Span.Before), Span.Before);
                             }
                         }
                     }
@@ -706,7 +706,7 @@ namespace Dalronia.Formatting.Layout
                     // relative to that edge.
                     Extents[end] = extents[end].n1D19 - Extents[Axes.n2684(end)];
                 }
-                else if (extents[end].n09DA < Extents.baseValues.n2466(end))
+                else if (extents[end].n09DA < Extents.baseValues.GetSize(end))
                 {
                     if (state.mode != LayoutAction.Format)
                     {
@@ -774,7 +774,7 @@ namespace Dalronia.Formatting.Layout
 
                 if (state.mode == LayoutAction.Format)
                 {
-                    state.Kind.TopStage.Content.n2487(Extents.baseValues.n2466(state.Kind.RootStage.OwnSide), false);
+                    state.Kind.TopStage.Content.n2487(Extents.baseValues.GetSize(state.Kind.RootStage.OwnSide), false);
                     if (state.Kind.Stop)
                     {
                         return LayoutResult.Stopped | LayoutResult.Handled;

@@ -109,7 +109,7 @@ namespace Dalronia.Formatting.Layout
                 // computed margin. A value that is already set is left alone.
                 if (double.IsNaN(AxisValues[Span.End].n1D19))
                 {
-                    AxisValues[Span.End].n1D19 = MeasureExtent(LayoutAction.Arrange, false, state.leftRun.n2466(Span.End)) + Extents.baseValues.n2466(Span.End) - Extents.ComputedMargins.n2466(Span.End);
+                    AxisValues[Span.End].n1D19 = MeasureExtent(LayoutAction.Arrange, false, state.leftRun.GetSize(Span.End)) + Extents.baseValues.GetSize(Span.End) - Extents.ComputedMargins.GetSize(Span.End);
                 }
 
                 // Works on a cloned state with a stack of unlimited length, so measuring this
@@ -224,13 +224,13 @@ namespace Dalronia.Formatting.Layout
                 else
                 {
                     Extents[Span.Before] = 0;
-                    Extents[Span.After] = layout.Offsets.n2466(Span.After);
-                    ApplyExtent(state, layout.Offsets.n2466(Span.Start));
+                    Extents[Span.After] = layout.Offsets.GetSize(Span.After);
+                    ApplyExtent(state, layout.Offsets.GetSize(Span.Start));
                 }
 
                 if ((state.mode) == 0 || Definition.n6122)
                 {
-                    state.Kind.Current.n2487(layout.Offsets.n2466(state.Kind.TopStage.OwnSide));
+                    state.Kind.Current.n2487(layout.Offsets.GetSize(state.Kind.TopStage.OwnSide));
                 }
                 
                 start.Apply(end);
@@ -295,11 +295,11 @@ namespace Dalronia.Formatting.Layout
                 ResolveAxes(layout, bounds);
                 if (double.IsNaN(values[Span.Left].n1D19))
                 {
-                    values[Span.Left].n1D19 = layout.Offsets.n2466(Span.Left);
+                    values[Span.Left].n1D19 = layout.Offsets.GetSize(Span.Left);
                 }
                 if (double.IsNaN(values[Span.Top].n1D19))
                 {
-                    values[Span.Top].n1D19 = layout.Offsets.n2466(Span.Top);
+                    values[Span.Top].n1D19 = layout.Offsets.GetSize(Span.Top);
                 }
             }
         }
@@ -575,7 +575,7 @@ namespace Dalronia.Formatting.Layout
                 throw new InvalidOperationException();
             }
 
-            child.Offset2 = Offset2 + Extents.baseValues.n2466(Parent.Span.End);
+            child.Offset2 = Offset2 + Extents.baseValues.GetSize(Parent.Span.End);
             return child;
         }
 
@@ -673,7 +673,7 @@ namespace Dalronia.Formatting.Layout
             // the maximum. The maximum wins last.
             Extents[span.Start] = state.currentRun[span.Start];
             Extents[span.End] = state.currentRun[span.End];
-            double extent = Extents.baseValues.n2466(span.Start);
+            double extent = Extents.baseValues.GetSize(span.Start);
             if (!double.IsNaN(values[span.End].n1D19))
             {
                 extent = values[span.End].n1D19;
@@ -706,7 +706,7 @@ namespace Dalronia.Formatting.Layout
         protected virtual void ApplyExtent(LayoutState state, double extent)
         {
             Span span = Parent.Span;
-            if (extent != Extents.baseValues.n2466(span.Start))
+            if (extent != Extents.baseValues.GetSize(span.Start))
             {
                 var side = span.End;
                 // The edge falls back to the start when the n608C flag is set and the end edge is
@@ -719,15 +719,15 @@ namespace Dalronia.Formatting.Layout
                 {
                     side = span.Start;
                 }
-                Extents[side] += extent - Extents.baseValues.n2466(side);
+                Extents[side] += extent - Extents.baseValues.GetSize(side);
                 // In mode 0 the run edge is set exactly. In other modes it goes through Expand.
                 if ((state.mode) == 0)
                 {
-                    state.currentRun[side] += extent - state.currentRun.n2466(side);
+                    state.currentRun[side] += extent - state.currentRun.GetSize(side);
                 }
                 else
                 {
-                    ((ExpandableRange)state.currentRun).Expand(extent - state.currentRun.n2466(side), side);
+                    ((ExpandableRange)state.currentRun).Expand(extent - state.currentRun.GetSize(side), side);
                 }
             }
         }
@@ -901,9 +901,9 @@ namespace Dalronia.Formatting.Layout
             else
             {
                 // Outside mode 0 a negative end run is expanded back to zero.
-                if (state.currentRun.n2466(Span.End) < 0)
+                if (state.currentRun.GetSize(Span.End) < 0)
                 {
-                    ((ExpandableRange)state.currentRun).Expand(-state.currentRun.n2466(Span.End), Span.End);
+                    ((ExpandableRange)state.currentRun).Expand(-state.currentRun.GetSize(Span.End), Span.End);
                 }
             }
 

@@ -195,9 +195,9 @@ namespace Dalronia.Formatting.Layout
 
                     // Widens the current run only when the columns need more room than it offers.
                     // A run that is already wider is never narrowed.
-                    if (processContext.currentRun.n2466(Span.End) < tableWidth)
+                    if (processContext.currentRun.GetSize(Span.End) < tableWidth)
                     {
-                        ((ExpandableRange) processContext.currentRun).Expand(tableWidth - processContext.currentRun.n2466(Span.End), Span.End);
+                        ((ExpandableRange) processContext.currentRun).Expand(tableWidth - processContext.currentRun.GetSize(Span.End), Span.End);
                     }
 
                 }
@@ -206,9 +206,9 @@ namespace Dalronia.Formatting.Layout
                     SideMap<Interval> originalProcessContents = AxisValues;
                     // A NaN stored extent means nothing was recorded, so the run is left
                     // unchanged.
-                    if (!Double.IsNaN(originalProcessContents[Parent.Span.End].n1D19) && originalProcessContents[Parent.Span.End].n1D19 > processContext.currentRun.n2466(Parent.Span.End))
+                    if (!Double.IsNaN(originalProcessContents[Parent.Span.End].n1D19) && originalProcessContents[Parent.Span.End].n1D19 > processContext.currentRun.GetSize(Parent.Span.End))
                     {
-                        ((ExpandableRange) processContext.currentRun).Expand(originalProcessContents[Parent.Span.End].n1D19 - processContext.currentRun.n2466(Parent.Span.End),
+                        ((ExpandableRange) processContext.currentRun).Expand(originalProcessContents[Parent.Span.End].n1D19 - processContext.currentRun.GetSize(Parent.Span.End),
                             Parent.Span.End);
                     }
                 }
@@ -601,15 +601,15 @@ namespace Dalronia.Formatting.Layout
                         // empty start extents of the cell layout.
                         currentHeight = current.Item.Height +
                             borderHeight +
-                            partSizes[current.Row, col].Item.Extents.BaseValues.n2466(Span.Before) -
-                            partSizes[current.Row, col].Item.Extents.EmptyValues.n2466(Span.Before);
+                            partSizes[current.Row, col].Item.Extents.BaseValues.GetSize(Span.Before) -
+                            partSizes[current.Row, col].Item.Extents.EmptyValues.GetSize(Span.Before);
                     }
                     else
                     {
                         currentHeight = current.Item.Height +
                             borderHeight +
-                            partSizes[current.Row, col].Item.Extents.BaseValues.n2466(Span.Before) -
-                            partSizes[current.Row, col].Item.Extents.EmptyValues.n2466(Span.Before);
+                            partSizes[current.Row, col].Item.Extents.BaseValues.GetSize(Span.Before) -
+                            partSizes[current.Row, col].Item.Extents.EmptyValues.GetSize(Span.Before);
                         // A spanned cell needs only what the rows above it did not already give.
                         // Example: a 3-row cell 90 high over rows of 20 and 30 leaves 40 for its
                         // last row.
