@@ -157,7 +157,7 @@ namespace Dalronia.Formatting
 			return GetSize(side);
 		}
 
-		/// <summary>The extent across the axis of a side (GetSize; the gen-A boxes' name, twin of GetSize).</summary>
+		/// <summary>The extent across the axis of a side (GetSize under the gen-A boxes' name).</summary>
 		public double GetSide(Side side)
 		{
 			return GetSize(side);
@@ -192,12 +192,6 @@ namespace Dalronia.Formatting
 		public void ShiftValue(EdgeValues reference, double amount, Side side)
 		{
 			OffsetSide(reference, amount, side);
-		}
-
-		/// <summary>GetSize under the name the cell layout calls it by (the run's width across Start/End).</summary>
-		public double GetSize(Side side)
-		{
-			return GetSize(side);
 		}
 
 		/// <summary>GetSize as CellLayout.MeasureSize reads the measured run (LayoutBox.MeasureExtent's GetSize).</summary>

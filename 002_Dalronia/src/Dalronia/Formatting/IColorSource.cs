@@ -19,13 +19,11 @@ namespace Dalronia.Formatting
 
         /// <summary>
         /// The extent across the axis of a side: the side's length plus its opposite's (EdgeValues'
-        /// GetSize; the cell layout calls it by all three names).
+        /// GetSize; the cell layout calls it by both names).
         /// </summary>
         double GetSize(Side side);
 
         double SizeAt(Side side);
-
-        double GetSize(Side side);
 
         /// <summary>The rectangle of the edge around the origin, its sides named through the direction.</summary>
         BoundingBox GetBoundingBox(PointD origin, SideNames direction);

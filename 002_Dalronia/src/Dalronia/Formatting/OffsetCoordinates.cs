@@ -67,11 +67,6 @@ namespace Dalronia.Formatting
 			return GetSize(side);
 		}
 
-		public double GetSize(Side side)
-		{
-			return GetSize(side);
-		}
-
 		public double GetValue(Side side)
 		{
 			return baseCoordinates.GetValue(side) + offsets.GetValue(side);
