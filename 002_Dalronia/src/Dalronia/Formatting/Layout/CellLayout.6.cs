@@ -141,14 +141,14 @@ namespace Dalronia.Formatting.Layout
                         {
                             for (int k = ginger.Parent.Children.IndexOf(ginger) + 1; k < ginger.Parent.Children.Count; k++)
                             {
-                                row.n2487(ginger.Parent.Children[k].Extent, false);
+                                row.Append(ginger.Parent.Children[k].Extent, false);
                             }
                         }
                         else
                         {
-                            row.n2487(ginger.Offset, true);
+                            row.Append(ginger.Offset, true);
                         }
-                        row.n2487(ginger.Parent.Get(Span.End, false), false);
+                        row.Append(ginger.Parent.Get(Span.End, false), false);
                         ginger = ginger.Parent;
                     }
                     Range.Data rrr = row[true, true];
@@ -548,9 +548,9 @@ namespace Dalronia.Formatting.Layout
             if (bufferFrom.HasValue)
                 state.Kind.Points[state.Kind.Points.Count - 1].n601A.Merge(bufferFrom.Value);
             state.Kind.TopStage.OppositeInner = state.Kind.TopStage.OppositeOuter = new Range();
-            state.Kind.TopStage.OppositeInner.n2487(Extents.marginValues[Span.Before].Content, true);
+            state.Kind.TopStage.OppositeInner.Append(Extents.marginValues[Span.Before].Content, true);
             state.Kind.TopStage.Extent = new Range(state.Kind.TopStage.OppositeInner, false);
-            state.Kind.TopStage.Content.n2487(Extents.baseValues.GetSize(Span.After), false);
+            state.Kind.TopStage.Content.Append(Extents.baseValues.GetSize(Span.After), false);
             // When no position items are left, the position jumps to the limit so that callers see
             // it as complete.
             if (position.items.Count == 0)
@@ -643,7 +643,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         if (!Double.IsNaN(AxisValues[state.Kind.RootStage.OwnSide].n1D19))
                         {
-                            state.Kind.TopStage.Content.n2487(AxisValues[state.Kind.RootStage.OwnSide].n1D19, false);
+                            state.Kind.TopStage.Content.Append(AxisValues[state.Kind.RootStage.OwnSide].n1D19, false);
                         }
                         position.Apply(limit);
                         return LayoutResult.Done | LayoutResult.Handled;
@@ -774,7 +774,7 @@ namespace Dalronia.Formatting.Layout
 
                 if (state.mode == LayoutAction.Format)
                 {
-                    state.Kind.TopStage.Content.n2487(Extents.baseValues.GetSize(state.Kind.RootStage.OwnSide), false);
+                    state.Kind.TopStage.Content.Append(Extents.baseValues.GetSize(state.Kind.RootStage.OwnSide), false);
                     if (state.Kind.Stop)
                     {
                         return LayoutResult.Stopped | LayoutResult.Handled;

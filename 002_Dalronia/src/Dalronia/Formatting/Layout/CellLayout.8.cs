@@ -230,7 +230,7 @@ namespace Dalronia.Formatting.Layout
 
                 if ((state.mode) == 0 || Definition.n6122)
                 {
-                    state.Kind.Current.n2487(layout.Offsets.GetSize(state.Kind.TopStage.OwnSide));
+                    state.Kind.Current.Append(layout.Offsets.GetSize(state.Kind.TopStage.OwnSide));
                 }
                 
                 start.Apply(end);
@@ -489,8 +489,8 @@ namespace Dalronia.Formatting.Layout
                     // The leading spacer goes first, and every later child is shifted by the same
                     // amount so that relative positions are kept.
                     var leading = new Track(null, track, Span.End);
-                    leading.Content.n2487(before);
-                    leading.Extent.n2487(before);
+                    leading.Content.Append(before);
+                    leading.Extent.Append(before);
                     if (track.Children == null)
                     {
                         track.Children = new List<Track>();
@@ -506,10 +506,10 @@ namespace Dalronia.Formatting.Layout
                 if (!double.IsNaN(after))
                 {
                     var trailing = new Track(null, track, Span.End);
-                    trailing.Content.n2487(after);
-                    trailing.Extent.n2487(after);
+                    trailing.Content.Append(after);
+                    trailing.Extent.Append(after);
                     track.Add(trailing);
-                    track.Content.n2487(after);
+                    track.Content.Append(after);
                 }
 
                 state.Kind.Locked = locked;
@@ -873,7 +873,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         var spacer = new EmptyMeasurer();
                         state.Kind.Begin(spacer, Parent.Span.After);
-                        state.Kind.TopStage.Content.n2487(indent);
+                        state.Kind.TopStage.Content.Append(indent);
                         state.Kind.End(spacer);
                     }
                 }
@@ -924,7 +924,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     var filler = new EmptyMeasurer() {IsEmpty = true};
                     state.Kind.Begin(filler, Parent.Span.After);
-                    state.Kind.TopStage.Content.n2487(gap);
+                    state.Kind.TopStage.Content.Append(gap);
                     state.Kind.End(filler);
                 }
 
@@ -974,8 +974,8 @@ namespace Dalronia.Formatting.Layout
                     if (!double.IsNaN(before))
                     {
                         var leading = new Track(null, track, Span.After);
-                        leading.Content.n2487(before);
-                        leading.Extent.n2487(before);
+                        leading.Content.Append(before);
+                        leading.Extent.Append(before);
                         if (track.Children == null)
                         {
                             track.Children = new List<Track>();
@@ -990,10 +990,10 @@ namespace Dalronia.Formatting.Layout
                     if (!double.IsNaN(after))
                     {
                         var trailing = new Track(null, track, Span.After);
-                        trailing.Content.n2487(after);
-                        trailing.Extent.n2487(after);
+                        trailing.Content.Append(after);
+                        trailing.Extent.Append(after);
                         track.Add(trailing);
-                        track.Content.n2487(after);
+                        track.Content.Append(after);
                     }
                     state.Kind.Locked = locked;
                     if (state.Kind.Stop)

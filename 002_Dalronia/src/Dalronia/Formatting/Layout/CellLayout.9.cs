@@ -595,10 +595,10 @@ namespace Dalronia.Formatting.Layout {
           case Alignment2.Start:
             // Start-aligned tabs advance to the stop at once. Centre and end tabs wait for
             // AlignTabs to measure the content that follows.
-            state.Kind.TopStage.Content.n2487(behavior.Start2 - behavior.Extent, false);
+            state.Kind.TopStage.Content.Append(behavior.Start2 - behavior.Extent, false);
             break;
           case Alignment2.Center: case Alignment2.End:
-            state.Kind.TopStage.Content.n2487(0d, false);
+            state.Kind.TopStage.Content.Append(0d, false);
             break;
           case Alignment2.Fill:
             state.Kind.TopStage.Content.AppendLength(behavior.Rect.min, behavior.Rect.Value, behavior.Rect.max);
@@ -652,21 +652,21 @@ namespace Dalronia.Formatting.Layout {
       }
       // we have the indent, no need in checks
       var owner = Behavior.Owner;
-      owner.Content.n2487(widthDiv2, false);
+      owner.Content.Append(widthDiv2, false);
       var buff = owner;
       // The new size bubbles up through every resolved ancestor. At each level, the later siblings
       // are restacked after the changed one.
       while (buff.Parent != null && buff.IsResolved) {
         buff.Extent = new Range(buff.Content, buff.OwnSide != buff.Parent.OwnSide);
         buff.Extent.n2483(buff.Get(Axes.n2684(buff.Parent.OwnSide), false), true);
-        buff.Extent.n2487(buff.Get(buff.Parent.OwnSide, false), false);
+        buff.Extent.Append(buff.Get(buff.Parent.OwnSide, false), false);
         var offset = new Range(buff.Offset, false);
-        offset.n2487(buff.Extent, false);
+        offset.Append(buff.Extent, false);
         if (buff.Parent.Children.Count > 0)
           for (var i = buff.Parent.Children.IndexOf(buff) + 1; i < buff.Parent.Children.Count; i++) {
             // Each later sibling starts where the previous one ends.
             buff.Parent.Children[i].Offset = new Range(offset, false);
-            offset.n2487(buff.Parent.Children[i].Extent, false);
+            offset.Append(buff.Parent.Children[i].Extent, false);
           }
         buff.Parent.Content = offset;
         buff = buff.Parent;

@@ -231,7 +231,7 @@ namespace Dalronia.Formatting.Layout
             {
                 // Reserves the head's height at the start edge of the stage and of both its
                 // start-side slots, so body rows are placed below it on each page.
-                processContext.Kind.TopStage.n2494.n2487(context.Table.TableLayoutContentData.Extent, false);
+                processContext.Kind.TopStage.n2494.Append(context.Table.TableLayoutContentData.Extent, false);
                 processContext.Kind.TopStage.Get(Span.Before, true).n2483(context.Table.TableLayoutContentData.Extent, false);
                 processContext.Kind.TopStage.Get(Span.Before, false).n2483(context.Table.TableLayoutContentData.Extent, false);
             }
@@ -243,8 +243,8 @@ namespace Dalronia.Formatting.Layout
 
             if (context.Table.FooterRows > 0)
             {
-                processContext.Kind.TopStage.Get(Span.After, true).n2487(context.Table.TableLayoutContentData.Pivot, false);
-                processContext.Kind.TopStage.Get(Span.After, false).n2487(context.Table.TableLayoutContentData.Pivot, false);
+                processContext.Kind.TopStage.Get(Span.After, true).Append(context.Table.TableLayoutContentData.Pivot, false);
+                processContext.Kind.TopStage.Get(Span.After, false).Append(context.Table.TableLayoutContentData.Pivot, false);
             }
 
             double tableBegin = 0d, tableEnd = 0d;
@@ -277,10 +277,10 @@ namespace Dalronia.Formatting.Layout
 
             processContext.Kind.TopStage.Get(Span.Before, true).n2483(tableBegin, false);
             processContext.Kind.TopStage.Get(Span.Before, false).n2483(tableBegin, false);
-            processContext.Kind.TopStage.n2494.n2487(tableBegin, false);
+            processContext.Kind.TopStage.n2494.Append(tableBegin, false);
 
-            processContext.Kind.TopStage.Get(Span.After, true).n2487(tableEnd, false);
-            processContext.Kind.TopStage.Get(Span.After, false).n2487(tableEnd, false);
+            processContext.Kind.TopStage.Get(Span.After, true).Append(tableEnd, false);
+            processContext.Kind.TopStage.Get(Span.After, false).Append(tableEnd, false);
 
             childGrid = new CellGrid(context);
             // With no body rows, only the head and foot reservations above remain, and arranging

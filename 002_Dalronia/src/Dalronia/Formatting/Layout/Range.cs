@@ -74,22 +74,22 @@ namespace Dalronia.Formatting.Layout
 			AppendSpace(space);
 		}
 
-		public void n2487(Range range, bool reversed)
+		public void Append(Range range, bool reversed)
 		{
 			AppendSequence(range, reversed);
 		}
 
-		public void n2487(RangeUtil space, bool reversed)
+		public void Append(RangeUtil space, bool reversed)
 		{
 			AppendSequence(Of(space), reversed);
 		}
 
-		public void n2487(double length, bool conditional)
+		public void Append(double length, bool conditional)
 		{
 			AppendLength(length, conditional);
 		}
 
-		public void n2487(double length)
+		public void Append(double length)
 		{
 			AppendLength(length, false);
 		}
