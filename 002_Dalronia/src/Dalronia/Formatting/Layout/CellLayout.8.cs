@@ -423,10 +423,10 @@ namespace Dalronia.Formatting.Layout
                 // The stack stays locked while the content is arranged so the spacer tracks can be
                 // inserted afterwards. The earlier lock state is put back once padding is done.
                 state.Kind.Locked = true;
-                track.n8F91(side, true).n2483(0);
-                track.n8F91(side, false).n2483(0);
-                track.n8F91(Axes.n2684(side), true).n2483(0);
-                track.n8F91(Axes.n2684(side), false).n2483(0);
+                track.n8F91(side, true).Prepend(0);
+                track.n8F91(side, false).Prepend(0);
+                track.n8F91(Axes.n2684(side), true).Prepend(0);
+                track.n8F91(Axes.n2684(side), false).Prepend(0);
             }
 
             LayoutResult result = ArrangeByKind(state, start, end);
@@ -496,10 +496,10 @@ namespace Dalronia.Formatting.Layout
                         track.Children = new List<Track>();
                     }
                     track.Children.Insert(0, leading);
-                    track.Content.n2483(before);
+                    track.Content.Prepend(before);
                     for (int j = 1; j < track.Children.Count; j++)
                     {
-                        track.Children[j].Offset.n2483(before);
+                        track.Children[j].Offset.Prepend(before);
                     }
                 }
 
@@ -892,10 +892,10 @@ namespace Dalronia.Formatting.Layout
                 if (values != null)
                 {
                     state.Kind.Locked = true;
-                    track.n8F91(side, true).n2483(0);
-                    track.n8F91(side, false).n2483(0);
-                    track.n8F91(Axes.n2684(side), true).n2483(0);
-                    track.n8F91(Axes.n2684(side), false).n2483(0);
+                    track.n8F91(side, true).Prepend(0);
+                    track.n8F91(side, false).Prepend(0);
+                    track.n8F91(Axes.n2684(side), true).Prepend(0);
+                    track.n8F91(Axes.n2684(side), false).Prepend(0);
                 }
             }
             else
@@ -981,10 +981,10 @@ namespace Dalronia.Formatting.Layout
                             track.Children = new List<Track>();
                         }
                         track.Children.Insert(0, leading);
-                        track.Content.n2483(before);
+                        track.Content.Prepend(before);
                         for (int j = 1; j < track.Children.Count; j++)
                         {
-                            track.Children[j].Offset.n2483(before);
+                            track.Children[j].Offset.Prepend(before);
                         }
                     }
                     if (!double.IsNaN(after))

@@ -658,7 +658,7 @@ namespace Dalronia.Formatting.Layout {
       // are restacked after the changed one.
       while (buff.Parent != null && buff.IsResolved) {
         buff.Extent = new Range(buff.Content, buff.OwnSide != buff.Parent.OwnSide);
-        buff.Extent.n2483(buff.Get(Axes.n2684(buff.Parent.OwnSide), false), true);
+        buff.Extent.Prepend(buff.Get(Axes.n2684(buff.Parent.OwnSide), false), true);
         buff.Extent.Append(buff.Get(buff.Parent.OwnSide, false), false);
         var offset = new Range(buff.Offset, false);
         offset.Append(buff.Extent, false);

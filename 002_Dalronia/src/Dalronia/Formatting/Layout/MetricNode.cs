@@ -93,7 +93,7 @@ namespace Dalronia.Formatting.Layout
 			AppendSpace(space);
 		}
 
-		/// <summary>Joins a length at the start (Range.n2483).</summary>
+		/// <summary>Joins a length at the start (Range.Prepend).</summary>
 		public void Adjust(double length, bool conditional)
 		{
 			PrependLength(length, conditional);

@@ -6,7 +6,7 @@ namespace Dalronia.Formatting.Layout
 	/// The cell layout's length of a track part (its content, its extent, a margin, the offset
 	/// before it): a SpaceSequence. Append and Extend join a range, space or length at the end;
 	/// Add joins a range at the start (the stage stack walks from the innermost track outward) but
-	/// a space or length at the end, and n2483 joins at the start. The flag of a joined range tells
+	/// a space or length at the end, and Prepend joins at the start. The flag of a joined range tells
 	/// that it runs reversed, the flag of a joined length that it drops out at an edge.
 	/// </summary>
 	public class Range : SpaceSequence
@@ -119,17 +119,17 @@ namespace Dalronia.Formatting.Layout
 			AppendLength(length, conditional);
 		}
 
-		public void n2483(Range range, bool reversed)
+		public void Prepend(Range range, bool reversed)
 		{
 			PrependSequence(range, reversed);
 		}
 
-		public void n2483(double length)
+		public void Prepend(double length)
 		{
 			PrependLength(length, false);
 		}
 
-		public void n2483(double length, bool conditional)
+		public void Prepend(double length, bool conditional)
 		{
 			PrependLength(length, conditional);
 		}
