@@ -74,21 +74,6 @@ namespace Dalronia.Formatting.Layout
 			AppendSpace(space);
 		}
 
-		public void Append(Range range, bool reversed)
-		{
-			AppendSequence(range, reversed);
-		}
-
-		public void Append(RangeUtil space, bool reversed)
-		{
-			AppendSequence(Of(space), reversed);
-		}
-
-		public void Append(double length, bool conditional)
-		{
-			AppendLength(length, conditional);
-		}
-
 		public void Append(double length)
 		{
 			AppendLength(length, false);
