@@ -90,7 +90,7 @@ namespace Dalronia.Formatting.Layout
         /// (CellLayout.6) is LayoutBox.4's, where ElementDescriptor's AcceptsChildren, Positioned,
         /// IsTerminal and IsDeferred stand in the same places.
         /// </summary>
-        public bool n609D
+        public bool IsBlock
         {
             get { return AllowsText; }
         }

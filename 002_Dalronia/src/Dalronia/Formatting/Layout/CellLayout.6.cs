@@ -767,7 +767,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     foreach (CellLayout child in childGrid)
                     {
-                        if (child.Definition.n609D)
+                        if (child.Definition.IsBlock)
                             child.Offset += exparnd;
                     }
                 }
@@ -813,9 +813,9 @@ namespace Dalronia.Formatting.Layout
 
                 CellLayout child = from.Resolve(this, state);
 
-                // Flow layout rejects n609D children and block layout rejects n6122 children,
+                // Flow layout rejects IsBlock children and block layout rejects n6122 children,
                 // because each kind belongs to the other pass.
-                if (isFlow && child.Definition.n609D || !isFlow && child.Definition.n6122)
+                if (isFlow && child.Definition.IsBlock || !isFlow && child.Definition.n6122)
                     throw new InvalidOperationException();
 
                 // Container and Wrapper cells give their children a full clone of the state. Other

@@ -102,7 +102,7 @@ namespace Dalronia.Formatting.Layout
             }
             else
             {
-                LayoutContent margins = Parent.Definition.n609D ? Parent.Extents.baseValues.Clone() : placement.Cell.Extents.baseValues.Clone();
+                LayoutContent margins = Parent.Definition.IsBlock ? Parent.Extents.baseValues.Clone() : placement.Cell.Extents.baseValues.Clone();
                 placement.Weight = GetIndent(state);
 
                 // A NaN end value is filled once from the arranged width plus base extent minus
@@ -613,7 +613,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         protected virtual void RefreshLayout([FieldMarker] LayoutState state)
         {
-            if (!Definition.n609D)
+            if (!Definition.IsBlock)
             {
                 throw new InvalidOperationException();
             }
@@ -837,7 +837,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         public virtual LayoutResult ArrangeBlock([FieldMarker] LayoutState state, [FieldMarker] Contents.Positions.Position start, [Children] Contents.Positions.Position end)
         {
-            if (!Definition.n609D)
+            if (!Definition.IsBlock)
             {
                 throw new InvalidOperationException();
             }

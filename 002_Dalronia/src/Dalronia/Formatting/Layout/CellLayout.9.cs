@@ -261,7 +261,7 @@ namespace Dalronia.Formatting.Layout {
           // for each cell from top to bottom
           for (var i = 0; i < cells.Count; i++) {
             // skip empty cell
-            if (!cells[i].Definition.n609D) continue;
+            if (!cells[i].Definition.IsBlock) continue;
             // check the result
             if (!double.IsNaN(value = cells[i].GetChildEdge(edge)))
               return value + cells[i].Offset + cells[i].minimumHeight - cells[i].Extents[Span.Before];
@@ -272,7 +272,7 @@ namespace Dalronia.Formatting.Layout {
           // (bottom to top)
           for (var i = cells.Count - 1; i >= 0; i--) {
             // skip empty cell
-            if (!cells[i].Definition.n609D) continue;
+            if (!cells[i].Definition.IsBlock) continue;
             // check the result
             if (!double.IsNaN(value = cells[i].GetChildEdge(edge)))
               return (value + Extents.baseValues.GetValue(Span.After)) - cells[i].Offset - cells[i].minimumHeight - cells[i].Extents[Span.After];
@@ -527,14 +527,14 @@ namespace Dalronia.Formatting.Layout {
         }
       }
       if (Definition.n608C) {
-        if (Definition.n609D) {
-          // For n609D, the offset is recomputed from the cell weight before it is used below.
+        if (Definition.IsBlock) {
+          // For IsBlock, the offset is recomputed from the cell weight before it is used below.
           Offset = CellSpec.Weight + Extents[CellSpec.Cell.Span.Before];
         }
         // n608C replaces the accumulated result with the owning cell's origin.
         result = CellSpec.Cell.Origin;
       }
-      if (Definition.n609D) {
+      if (Definition.IsBlock) {
         result += Axes.n2B11(cursor.After, Offset + minimumHeight - Parent.Extents[parentSpan.Before]);
       }
       // return the calculated position

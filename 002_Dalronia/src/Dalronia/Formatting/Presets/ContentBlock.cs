@@ -2144,7 +2144,7 @@ namespace Dalronia.Formatting.Presets
 
                                     case 2:
 
-                                        vertical = Definition.n608C && Parent.Definition.n609D ? Parent : GetParent(Dalronia.Formatting.Layout.ElementKind.Field);
+                                        vertical = Definition.n608C && Parent.Definition.IsBlock ? Parent : GetParent(Dalronia.Formatting.Layout.ElementKind.Field);
 
                                         if (Definition.n608C && state != null)
                                         {
