@@ -95,7 +95,7 @@ namespace Dalronia.Formatting.Layout
             get { return AllowsText; }
         }
 
-        public bool n6122
+        public bool IsInline
         {
             get { return AllowsChildren; }
         }

@@ -113,14 +113,14 @@ namespace Dalronia.Formatting.Layout
                         }
 
 
-                    // Child cells flagged n6122 are moved by the gap between this cell's start and
+                    // Child cells flagged IsInline are moved by the gap between this cell's start and
                     // the entry's start. This runs whichever branch of the switch was taken.
                     double convert = Extents[Span.Start] - step.Offsets[Span.Start];
                     if (step.Measure.RootStage.Children != null)
                         foreach (Track component in step.Measure.RootStage.Children)
                         {
                             CellLayout hang = component.Owner as CellLayout;
-                            if (hang != null && hang.Definition.n6122)
+                            if (hang != null && hang.Definition.IsInline)
                                 hang.Offset += convert;
                         }
                 }
@@ -635,9 +635,9 @@ namespace Dalronia.Formatting.Layout
 
             if (state.mode != LayoutAction.Format)
             {
-                if (Definition.n6122)
+                if (Definition.IsInline)
                 {
-                    // Outside Format, an n6122 cell directly under a Page root only contributes
+                    // Outside Format, an IsInline cell directly under a Page root only contributes
                     // its set axis length, then reports done without laying out its content.
                     if (state.Kind.RootStage != null && ((CellLayout)state.Kind.RootStage.Owner).Definition.n015D == ElementKind.Page)
                     {
@@ -687,7 +687,7 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            if (Definition.n6122 || Span.After != Parent.Span.After || Definition.n6124)
+            if (Definition.IsInline || Span.After != Parent.Span.After || Definition.n6124)
             {
                 SideMap<Interval> extents = AxisValues;
                 foreach (Edge side in Axes.n2B09)
@@ -791,7 +791,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         private void ClampExtent(SideMap<Interval> extents)
         {
-            if (Definition.n6122 || Span.After != Parent.Span.After || Definition.n6124)
+            if (Definition.IsInline || Span.After != Parent.Span.After || Definition.n6124)
             {
                 double minus = MeasureExtent(LayoutAction.Measure, true, Double.PositiveInfinity);
                 double plus = MeasureExtent(LayoutAction.Arrange, true, Double.PositiveInfinity);
@@ -813,9 +813,9 @@ namespace Dalronia.Formatting.Layout
 
                 CellLayout child = from.Resolve(this, state);
 
-                // Flow layout rejects IsBlock children and block layout rejects n6122 children,
+                // Flow layout rejects IsBlock children and block layout rejects IsInline children,
                 // because each kind belongs to the other pass.
-                if (isFlow && child.Definition.IsBlock || !isFlow && child.Definition.n6122)
+                if (isFlow && child.Definition.IsBlock || !isFlow && child.Definition.IsInline)
                     throw new InvalidOperationException();
 
                 // Container and Wrapper cells give their children a full clone of the state. Other

@@ -153,10 +153,10 @@ namespace Dalronia.Formatting.Layout
                 double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.Before] + Extents.ComputedMargins[placement.Cell.Span.After];
                 placement.Offset = EdgeValues.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
 
-                // Climbs past ancestors with the n6122 flag or the n8FCE option, so MaxExtent is
+                // Climbs past ancestors with the IsInline flag or the n8FCE option, so MaxExtent is
                 // recorded on the first ancestor that has neither.
                 var ancestor = Parent.Parent;
-                while (ancestor.Definition.n6122 || (ancestor.Content2 != null && ancestor.Content2.Options.n8FCE))
+                while (ancestor.Definition.IsInline || (ancestor.Content2 != null && ancestor.Content2.Options.n8FCE))
                     ancestor = ancestor.Parent;
                 ancestor.MaxExtent = Math.Max(ancestor.MaxExtent, extent);
             }
@@ -214,9 +214,9 @@ namespace Dalronia.Formatting.Layout
                 AxisLayout layout = CreateAxisLayout(values);
                 ResolveAxes(layout, values);
 
-                // With the n6122 flag the image size is taken directly. Otherwise the leading
+                // With the IsInline flag the image size is taken directly. Otherwise the leading
                 // extent is zero and the span is applied through ApplyExtent.
-                if (Definition.n6122)
+                if (Definition.IsInline)
                 {
                     Extents[Span.Before] = layout.Offsets[Span.Before];
                     Extents[Span.After] = layout.Offsets[Span.After];
@@ -228,7 +228,7 @@ namespace Dalronia.Formatting.Layout
                     ApplyExtent(state, layout.Offsets.GetSize(Span.Start));
                 }
 
-                if ((state.mode) == 0 || Definition.n6122)
+                if ((state.mode) == 0 || Definition.IsInline)
                 {
                     state.Kind.Current.Append(layout.Offsets.GetSize(state.Kind.TopStage.OwnSide));
                 }
@@ -246,13 +246,13 @@ namespace Dalronia.Formatting.Layout
 
         /// <summary>
         /// Returns the origin for the next line: the end of the closest earlier sibling with the
-        /// n6122 flag, or else the start of the page ancestor. In both cases the page's leading
+        /// IsInline flag, or else the start of the page ancestor. In both cases the page's leading
         /// extent is added.
         /// </summary>
         protected Position GetLineOrigin()
         {
-            // Only valid when the parent has the n6122 flag or is a page.
-            if (!Parent.Definition.n6122 && Parent.Definition.n015D != ElementKind.Page)
+            // Only valid when the parent has the IsInline flag or is a page.
+            if (!Parent.Definition.IsInline && Parent.Definition.n015D != ElementKind.Page)
             {
                 throw new InvalidOperationException();
             }
@@ -266,7 +266,7 @@ namespace Dalronia.Formatting.Layout
                 int index = current.Parent.ChildSegments.items.IndexOf(current) - 1;
                 while (index >= 0)
                 {
-                    if (current.Parent.ChildSegments.items[index].Definition.n6122)
+                    if (current.Parent.ChildSegments.items[index].Definition.IsInline)
                     {
                         break;
                     }
@@ -371,7 +371,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         protected virtual void PrepareContainer([FieldMarker] LayoutState state)
         {
-            if (!Definition.n6122)
+            if (!Definition.IsInline)
             {
                 throw new InvalidOperationException();
             }
@@ -393,7 +393,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         public LayoutResult Arrange([FieldMarker] LayoutState state, [FieldMarker] Contents.Positions.Position start, [Children] Contents.Positions.Position end)
         {
-            if (!Definition.n6122)
+            if (!Definition.IsInline)
             {
                 throw new InvalidOperationException();
             }
@@ -525,7 +525,7 @@ namespace Dalronia.Formatting.Layout
         }
 
         protected virtual LayoutResult ArrangeByKind([FieldMarker] LayoutState state, [FieldMarker] Contents.Positions.Position start, [Children] Contents.Positions.Position end){
-            if (!Definition.n6122)
+            if (!Definition.IsInline)
             {
                 throw new InvalidOperationException();
             }
@@ -558,7 +558,7 @@ namespace Dalronia.Formatting.Layout
             {
                 return SplitTail(record);
             }
-            if (!Definition.n6122)
+            if (!Definition.IsInline)
             {
                 throw new InvalidOperationException();
             }

@@ -517,7 +517,7 @@ namespace Dalronia.Formatting.Layout {
       // specify that the parent position could be calculated
       var result = parentOrigin; // parent coordinate by default
       // if the position of the child determines the position of parent
-      if (Definition.n6122) {
+      if (Definition.IsInline) {
         // The child's offset is measured from the parent's start inset, so that inset is
         // subtracted.
         result += Axes.n2B11(cursor.End, Offset + this.minimumHeight - this.Parent.Extents[parentSpan.Start]);
