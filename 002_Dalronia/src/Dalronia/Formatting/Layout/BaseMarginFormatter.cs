@@ -104,7 +104,7 @@ namespace Dalronia.Formatting.Layout
         /// The second flag as the Word block's row alignment reads it (its twin FormatElement
         /// tests the descriptor's IsPositioned there).
         /// </summary>
-        public bool n6006
+        public bool IsInline
         {
             get { return AllowsChildren; }
         }

@@ -728,7 +728,7 @@ namespace Dalronia.Formatting.Presets
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
                         {
                             // Only inline children (the definition's second flag) take part in row alignment.
-                            if (child.Definition.n6006)
+                            if (child.Definition.IsInline)
                             {
                                 child.OnAlignmentApplied(state, textBuffer);
                             }
@@ -892,7 +892,7 @@ namespace Dalronia.Formatting.Presets
                     {
                         foreach (ContentBlock child in ChildSegments)
                         {
-                            if (child.Definition.n6006)
+                            if (child.Definition.IsInline)
                             {
                                 child.OnAlignmentSet(state, textBuffer);
                             }
