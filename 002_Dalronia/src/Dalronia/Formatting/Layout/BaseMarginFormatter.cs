@@ -113,7 +113,7 @@ namespace Dalronia.Formatting.Layout
         /// The first flag as the Word block's row alignment reads it (its twin FormatElement tests
         /// the descriptor's IsContainer there, gen A's first constructor flag).
         /// </summary>
-        public bool n6021
+        public bool IsBlock
         {
             get { return AllowsText; }
         }

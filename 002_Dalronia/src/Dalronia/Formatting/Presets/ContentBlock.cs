@@ -1020,7 +1020,7 @@ namespace Dalronia.Formatting.Presets
                 constraint.Primary = float.PositiveInfinity;
             }
 
-            if (Definition.n015D == Dalronia.Formatting.Layout.ElementKind.Row && Definition.n6021 && Content2.SourceNode != null)
+            if (Definition.n015D == Dalronia.Formatting.Layout.ElementKind.Row && Definition.IsBlock && Content2.SourceNode != null)
             {
                 if (((ElementNode)Content2.SourceNode).NameId == 128 && ((ElementNode)Content2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n6022] != null)
                 {
