@@ -118,7 +118,7 @@ namespace Dalronia.Formatting.Layout
             get { return AllowsText; }
         }
 
-        public bool n608C
+        public bool IsFloat
         {
             get { return withMargins; }
         }
@@ -150,7 +150,7 @@ namespace Dalronia.Formatting.Layout
 
         /// <summary>
         /// The two flags the constructor leaves clear: a float (its box is placed through the
-        /// cell's float placement, CellSpec: n608C) and an absolutely positioned box (n6124). The
+        /// cell's float placement, CellSpec: IsFloat) and an absolutely positioned box (n6124). The
         /// block formatters set them when they build a formatter for such an element.
         /// </summary>
         public bool IsFloated

@@ -930,7 +930,7 @@ namespace Dalronia.Formatting.Layout
 
         /// <summary>
         /// ResolveBorderSegments returns the pieces of the owner's line left after cutting out the
-        /// boxes of line-offset entries and of non-fixed children that have n608C set. isDefault is
+        /// boxes of line-offset entries and of non-fixed children that have IsFloat set. isDefault is
         /// true only when nothing was cut.
         /// </summary>
         [FieldMarker]
@@ -952,7 +952,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         foreach (CellLayout child in children)
                         {
-                            if (child.Definition.n608C)
+                            if (child.Definition.IsFloat)
                             {
                                 containsHorizontal = true;
                             }
@@ -977,7 +977,7 @@ namespace Dalronia.Formatting.Layout
                         {
                             foreach (CellLayout child in children)
                             {
-                                if (!child.Definition.n608C || child.CellSpec.IsFixed)
+                                if (!child.Definition.IsFloat || child.CellSpec.IsFixed)
                                 {
                                     continue;
                                 }

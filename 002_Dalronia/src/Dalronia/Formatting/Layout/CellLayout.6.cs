@@ -828,7 +828,7 @@ namespace Dalronia.Formatting.Layout
 
                 LayoutState childState = state.Clone(cloneFull);
 
-                LayoutResult result = !isFlow && child.Definition.n608C ? child.ArrangeInline(childState, from, to) : child.Definition.n6124 ? child.SkipContent(childState, from, to) : isFlow ? child.Arrange(childState, from, to) : child.ArrangeBlock(childState, from, to);
+                LayoutResult result = !isFlow && child.Definition.IsFloat ? child.ArrangeInline(childState, from, to) : child.Definition.n6124 ? child.SkipContent(childState, from, to) : isFlow ? child.Arrange(childState, from, to) : child.ArrangeBlock(childState, from, to);
 
                 // Only handled children are recorded in ChildSegments, and only during Format, so
                 // Measure passes leave the segment list untouched.

@@ -709,9 +709,9 @@ namespace Dalronia.Formatting.Layout
             if (extent != Extents.baseValues.GetSize(span.Start))
             {
                 var side = span.End;
-                // The edge falls back to the start when the n608C flag is set and the end edge is
+                // The edge falls back to the start when the IsFloat flag is set and the end edge is
                 // not among CellSpec.Lines, or when the axes run inverted.
-                if (Definition.n608C && ((int)CellSpec.Lines & (int)side) == 0)
+                if (Definition.IsFloat && ((int)CellSpec.Lines & (int)side) == 0)
                 {
                     side = span.Start;
                 }
@@ -778,8 +778,8 @@ namespace Dalronia.Formatting.Layout
         }
 
         /// <summary>
-        /// Without a root stage only cells with the n608C flag continue, using the placement's
-        /// saved state. Only Image, Container and Fixed kinds, or cells with the n608C flag, apply
+        /// Without a root stage only cells with the IsFloat flag continue, using the placement's
+        /// saved state. Only Image, Container and Fixed kinds, or cells with the IsFloat flag, apply
         /// the leading space.
         /// </summary>
         protected virtual void ApplyLeadingSpace(LayoutState state, SideMap<Interval> values)
@@ -787,7 +787,7 @@ namespace Dalronia.Formatting.Layout
             LayoutState source = state;
             if (state.Kind.RootStage == null)
             {
-                if (Definition.n608C)
+                if (Definition.IsFloat)
                 {
                     source = CellSpec.Placement;
                 }
@@ -804,7 +804,7 @@ namespace Dalronia.Formatting.Layout
             case ElementKind.Fixed:
                 break;
             default:
-                if (!Definition.n608C)
+                if (!Definition.IsFloat)
                 {
                     return;
                 }

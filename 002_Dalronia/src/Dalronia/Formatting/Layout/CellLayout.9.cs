@@ -526,12 +526,12 @@ namespace Dalronia.Formatting.Layout {
           result += Axes.n2B11(cursor.Before, alignment.n5FFF);
         }
       }
-      if (Definition.n608C) {
+      if (Definition.IsFloat) {
         if (Definition.IsBlock) {
           // For IsBlock, the offset is recomputed from the cell weight before it is used below.
           Offset = CellSpec.Weight + Extents[CellSpec.Cell.Span.Before];
         }
-        // n608C replaces the accumulated result with the owning cell's origin.
+        // IsFloat replaces the accumulated result with the owning cell's origin.
         result = CellSpec.Cell.Origin;
       }
       if (Definition.IsBlock) {

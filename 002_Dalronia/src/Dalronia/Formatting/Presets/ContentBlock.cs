@@ -1826,7 +1826,7 @@ namespace Dalronia.Formatting.Presets
                         {
                             vertical = GetParent(Dalronia.Formatting.Layout.ElementKind.Field);
 
-                            if (Definition.n608C && state != null)
+                            if (Definition.IsFloat && state != null)
                             {
                                 // For flagged definitions with a state, the top is measured back
                                 // from the root stage's Before extent by the length already laid
@@ -1983,7 +1983,7 @@ namespace Dalronia.Formatting.Presets
 
                             case 2:
 
-                                if (Definition.n608C && state != null)
+                                if (Definition.IsFloat && state != null)
                                 {
                                     result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.Before] - state.Kind.MeasureLength(-1);
                                 }
@@ -2022,7 +2022,7 @@ namespace Dalronia.Formatting.Presets
 
                                 vertical = GetParent(Dalronia.Formatting.Layout.ElementKind.Field);
 
-                                if (Definition.n608C && state != null)
+                                if (Definition.IsFloat && state != null)
                                 {
                                     result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.Before] - state.Kind.MeasureLength(-1, vertical);
                                 }
@@ -2144,9 +2144,9 @@ namespace Dalronia.Formatting.Presets
 
                                     case 2:
 
-                                        vertical = Definition.n608C && Parent.Definition.IsBlock ? Parent : GetParent(Dalronia.Formatting.Layout.ElementKind.Field);
+                                        vertical = Definition.IsFloat && Parent.Definition.IsBlock ? Parent : GetParent(Dalronia.Formatting.Layout.ElementKind.Field);
 
-                                        if (Definition.n608C && state != null)
+                                        if (Definition.IsFloat && state != null)
                                         {
                                             result[Side.Top] = ((Dalronia.Formatting.Layout.CellLayout)state.Kind.RootStage.Key).Extents[Span.Before] - state.Kind.MeasureLength(-1, vertical);
                                         }
