@@ -123,7 +123,7 @@ namespace Dalronia.Formatting.Layout
             get { return withMargins; }
         }
 
-        public bool n6124
+        public bool IsAbsolute
         {
             get { return clipped; }
         }
@@ -150,7 +150,7 @@ namespace Dalronia.Formatting.Layout
 
         /// <summary>
         /// The two flags the constructor leaves clear: a float (its box is placed through the
-        /// cell's float placement, CellSpec: IsFloat) and an absolutely positioned box (n6124). The
+        /// cell's float placement, CellSpec: IsFloat) and an absolutely positioned box (IsAbsolute). The
         /// block formatters set them when they build a formatter for such an element.
         /// </summary>
         public bool IsFloated

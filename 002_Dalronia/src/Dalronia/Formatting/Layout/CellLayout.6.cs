@@ -651,7 +651,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 else
                 {
-                    if (Definition.n6124 && state.Kind.RootStage != null)
+                    if (Definition.IsAbsolute && state.Kind.RootStage != null)
                     {
                         position.Apply(limit);
                         return LayoutResult.Done | LayoutResult.Handled;
@@ -687,7 +687,7 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            if (Definition.IsInline || Span.After != Parent.Span.After || Definition.n6124)
+            if (Definition.IsInline || Span.After != Parent.Span.After || Definition.IsAbsolute)
             {
                 SideMap<Interval> extents = AxisValues;
                 foreach (Edge side in Axes.n2B09)
@@ -791,7 +791,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         private void ClampExtent(SideMap<Interval> extents)
         {
-            if (Definition.IsInline || Span.After != Parent.Span.After || Definition.n6124)
+            if (Definition.IsInline || Span.After != Parent.Span.After || Definition.IsAbsolute)
             {
                 double minus = MeasureExtent(LayoutAction.Measure, true, Double.PositiveInfinity);
                 double plus = MeasureExtent(LayoutAction.Arrange, true, Double.PositiveInfinity);
@@ -828,7 +828,7 @@ namespace Dalronia.Formatting.Layout
 
                 LayoutState childState = state.Clone(cloneFull);
 
-                LayoutResult result = !isFlow && child.Definition.IsFloat ? child.ArrangeInline(childState, from, to) : child.Definition.n6124 ? child.SkipContent(childState, from, to) : isFlow ? child.Arrange(childState, from, to) : child.ArrangeBlock(childState, from, to);
+                LayoutResult result = !isFlow && child.Definition.IsFloat ? child.ArrangeInline(childState, from, to) : child.Definition.IsAbsolute ? child.SkipContent(childState, from, to) : isFlow ? child.Arrange(childState, from, to) : child.ArrangeBlock(childState, from, to);
 
                 // Only handled children are recorded in ChildSegments, and only during Format, so
                 // Measure passes leave the segment list untouched.

@@ -45,7 +45,7 @@ namespace Dalronia.Formatting.Layout
             LayoutResult result;
             // In this branch the offsets measured on each pass are kept per element id, so that a
             // later pass can tell whether placement moved.
-            if (Definition.n6124)
+            if (Definition.IsAbsolute)
             {
                 MeasureLayout(state);
                 ResetPassState(placement);
@@ -288,7 +288,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         private void ResolveImageAxes(SideMap<Interval> values, LayoutState state)
         {
-            if (Definition.n6124)
+            if (Definition.IsAbsolute)
             {
                 SideMap<Interval> bounds = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
                 AxisLayout layout = CreateAxisLayout(bounds);

@@ -309,8 +309,8 @@ namespace Dalronia.Formatting.Layout {
       // retrieve the helper data of the parent or default, if the parent is null
       var parentSpan = this.Parent == null ? Span.Default : this.Parent.Span;
       // update the position area
-      if (this.Definition.n6124) {
-        // For n6124 definitions, MeasureLayout sets the origin instead of ComputeOrigin.
+      if (this.Definition.IsAbsolute) {
+        // For IsAbsolute definitions, MeasureLayout sets the origin instead of ComputeOrigin.
         MeasureLayout(null);
       } else {
         // The origin must be set before the rotation, background and border below, because they
