@@ -143,7 +143,7 @@ namespace Dalronia.Formatting.Layout
         }
 
         /// <summary>The kind under the name the cell layout reads it by.</summary>
-        public ElementKind n015D
+        public ElementKind Type
         {
             get { return Kind; }
         }

@@ -792,7 +792,7 @@ namespace Dalronia.Formatting.Layout
         {
             // ApplyMerge is valid only for Fixed elements. It returns a clone that takes the new
             // grid, while this instance keeps the old one.
-            if (Definition.n015D != ElementKind.Fixed)
+            if (Definition.Type != ElementKind.Fixed)
             {
                 throw new InvalidOperationException();
             }
@@ -1089,7 +1089,7 @@ namespace Dalronia.Formatting.Layout
         private void AccumulateTabOffset(Track track, Interval total)
         {
             var cur = track.Owner as CellLayout;
-            if (cur != null && cur.Definition.n015D == ElementKind.Tab)
+            if (cur != null && cur.Definition.Type == ElementKind.Tab)
             {
                 Behavior2 tabDesc = cur.Behavior;
                 if (tabDesc.Alignment == Alignment2.Fill)
@@ -1114,7 +1114,7 @@ namespace Dalronia.Formatting.Layout
         private void ShiftTabs(Track track, double amount)
         {
             var cur = track.Owner as CellLayout;
-            if (cur != null && cur.Definition.n015D == ElementKind.Tab)
+            if (cur != null && cur.Definition.Type == ElementKind.Tab)
             {
                 Behavior2 tabDesc = cur.Behavior;
                 if (tabDesc.Alignment == Alignment2.Fill)

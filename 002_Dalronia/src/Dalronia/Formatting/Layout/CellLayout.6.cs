@@ -628,7 +628,7 @@ namespace Dalronia.Formatting.Layout
         public LayoutResult ResolveRange([FieldMarker] LayoutState state, [FieldMarker] ContentPosition position, [Children] ContentPosition limit)
         {
             // In Format mode, a Fixed parent's end axis value is pinned to the current run end.
-            if (state.mode == LayoutAction.Format && Parent.Definition.n015D == ElementKind.Fixed)
+            if (state.mode == LayoutAction.Format && Parent.Definition.Type == ElementKind.Fixed)
             {
                 AxisValues[Parent.Span.End].n1D19 = state.currentRun.GetSize(Parent.Span.End);
             }
@@ -639,7 +639,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     // Outside Format, an IsInline cell directly under a Page root only contributes
                     // its set axis length, then reports done without laying out its content.
-                    if (state.Kind.RootStage != null && ((CellLayout)state.Kind.RootStage.Owner).Definition.n015D == ElementKind.Page)
+                    if (state.Kind.RootStage != null && ((CellLayout)state.Kind.RootStage.Owner).Definition.Type == ElementKind.Page)
                     {
                         if (!Double.IsNaN(AxisValues[state.Kind.RootStage.OwnSide].n1D19))
                         {
@@ -821,7 +821,7 @@ namespace Dalronia.Formatting.Layout
                 // Container and Wrapper cells give their children a full clone of the state. Other
                 // cells pass a shallow clone.
                 bool cloneFull = false;
-                ElementKind kind = Definition.n015D;
+                ElementKind kind = Definition.Type;
                 if (kind == ElementKind.Container || kind == ElementKind.Wrapper)
                     cloneFull = true;
 

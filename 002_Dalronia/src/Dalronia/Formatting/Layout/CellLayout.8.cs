@@ -75,7 +75,7 @@ namespace Dalronia.Formatting.Layout
                 // one segment, or when the measured length goes past the start offset.
                 if (previous == null)
                 {
-                    if (placement.Cell.Definition.n015D == ElementKind.Block && GetParent(ElementKind.Root).ChildSegments.Count > 1)
+                    if (placement.Cell.Definition.Type == ElementKind.Block && GetParent(ElementKind.Root).ChildSegments.Count > 1)
                     {
                         overflow = true;
                     }
@@ -252,7 +252,7 @@ namespace Dalronia.Formatting.Layout
         protected Position GetLineOrigin()
         {
             // Only valid when the parent has the IsInline flag or is a page.
-            if (!Parent.Definition.IsInline && Parent.Definition.n015D != ElementKind.Page)
+            if (!Parent.Definition.IsInline && Parent.Definition.Type != ElementKind.Page)
             {
                 throw new InvalidOperationException();
             }
@@ -261,7 +261,7 @@ namespace Dalronia.Formatting.Layout
             CellLayout page = GetPage();
             // Walks up parent by parent. At each level the earlier siblings are searched from
             // nearest to farthest.
-            while (current.Definition.n015D != ElementKind.Page)
+            while (current.Definition.Type != ElementKind.Page)
             {
                 int index = current.Parent.ChildSegments.items.IndexOf(current) - 1;
                 while (index >= 0)
@@ -376,7 +376,7 @@ namespace Dalronia.Formatting.Layout
                 throw new InvalidOperationException();
             }
 
-            if (Definition.n015D == ElementKind.Container)
+            if (Definition.Type == ElementKind.Container)
             {
                 ClampExtent(AxisValues);
             }
@@ -530,7 +530,7 @@ namespace Dalronia.Formatting.Layout
                 throw new InvalidOperationException();
             }
 
-            switch (Definition.n015D)
+            switch (Definition.Type)
             {
             case ElementKind.Container:
                 return ResolveRange(state, (ContentPosition) start, (ContentPosition) end);
@@ -554,7 +554,7 @@ namespace Dalronia.Formatting.Layout
         [FieldMarker]
         protected internal virtual CellLayout CreateChild([FieldMarker] StageRecord record)
         {
-            if (Definition.n015D == ElementKind.Page)
+            if (Definition.Type == ElementKind.Page)
             {
                 return SplitTail(record);
             }
@@ -563,7 +563,7 @@ namespace Dalronia.Formatting.Layout
                 throw new InvalidOperationException();
             }
             CellLayout child;
-            switch (Definition.n015D)
+            switch (Definition.Type)
             {
             case ElementKind.Text:
                 child = MergeSegments(record);
@@ -593,7 +593,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         protected void CollectRenderable(List<CellLayout> result)
         {
-            ElementKind kind = Definition.n015D;
+            ElementKind kind = Definition.Type;
             if (kind == ElementKind.Page || kind == ElementKind.Row)
             {
                 foreach (CellLayout child in childGrid)
@@ -623,19 +623,19 @@ namespace Dalronia.Formatting.Layout
             Extents.ShiftMargin(state, span.Start);
             Extents.ShiftMargin(state, span.End);
 
-            if (Definition.n015D == ElementKind.Container)
+            if (Definition.Type == ElementKind.Container)
             {
                 ClampExtent(values);
             }
             else
             {
-                if (Definition.n015D == ElementKind.Fixed)
+                if (Definition.Type == ElementKind.Fixed)
                 {
                     ResolveEndPosition(values, state);
                 }
                 else
                 {
-                    if (Definition.n015D == ElementKind.Image)
+                    if (Definition.Type == ElementKind.Image)
                     {
                         ResolveImageAxes(values, state);
                     }
@@ -734,7 +734,7 @@ namespace Dalronia.Formatting.Layout
 
         protected virtual LayoutResult ArrangeDispatch([FieldMarker] LayoutState state, [FieldMarker] Contents.Positions.Position start, [Children] Contents.Positions.Position end)
         {
-            switch (Definition.n015D)
+            switch (Definition.Type)
             {
             case ElementKind.Row:
                 return ProcessSegments(state, (ContentPosition)start, (ContentPosition)end, false);
@@ -797,7 +797,7 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            switch (Definition.n015D)
+            switch (Definition.Type)
             {
             case ElementKind.Image:
             case ElementKind.Container:
@@ -1007,7 +1007,7 @@ namespace Dalronia.Formatting.Layout
                 // geometry is final.
                 state.Kind.End(this);
 
-                if (Definition.n015D == ElementKind.Page)
+                if (Definition.Type == ElementKind.Page)
                 {
                     var renderables = new List<CellLayout>();
                     foreach (CellLayout child in ChildGrid)

@@ -249,7 +249,7 @@ namespace Dalronia.Formatting.Layout {
       // if this is not our edge or we don't rely on this edge
       if (Span.Before != edge && Span.After != edge) return double.NaN;
       // if this is a leaf, simply return the position of the element
-      if (Definition.n015D == ElementKind.Page) return Extents[edge];
+      if (Definition.Type == ElementKind.Page) return Extents[edge];
       // if this is a cell container
       var cells = childGrid as ElementCollection;
       // Only a cell container can report an edge from its children. Any other layout gives NaN.
@@ -358,7 +358,7 @@ namespace Dalronia.Formatting.Layout {
         }
       }
       // process the stage
-      switch (this.Definition.n015D) {
+      switch (this.Definition.Type) {
           // it is a leaf
         case ElementKind.Page:
           PaintSegments();
@@ -442,7 +442,7 @@ namespace Dalronia.Formatting.Layout {
         // if this is not a grouping stage and this is not a cell-paragraph, draw the border
         if (!Extents.IsFixed) {
           // if the parent is not finalizable content holder paragraph, draw the border
-          if (Parent == null || Parent.Definition.n015D != ElementKind.Fixed) {
+          if (Parent == null || Parent.Definition.Type != ElementKind.Fixed) {
             // A stage inside a Fixed parent does not draw its own border here. The table path
             // handles it.
             PaintConnectors(location);
@@ -450,7 +450,7 @@ namespace Dalronia.Formatting.Layout {
           }
         }
         // if this is a contentholder paragraph and it doesn't have a column parent
-        if (Definition.n015D == ElementKind.Fixed) {
+        if (Definition.Type == ElementKind.Fixed) {
           // For a Fixed stage, PaintBorders draws the table borders.
           PaintBorders(location, cursor, parentSpan);
         }
@@ -560,7 +560,7 @@ namespace Dalronia.Formatting.Layout {
     [FieldMarker]
     public CellLayout GetParent(ElementKind kind) {
       var parent = this.Parent;
-      while (parent != null && parent.Definition.n015D != kind) parent = parent.Parent;
+      while (parent != null && parent.Definition.Type != kind) parent = parent.Parent;
       return parent;
     }
 
@@ -679,7 +679,7 @@ namespace Dalronia.Formatting.Layout {
     /// </summary>
     private void RenderTab(){
       // This method is valid only for Tab stages.
-      if (this.Definition.n015D != ElementKind.Tab)
+      if (this.Definition.Type != ElementKind.Tab)
         throw new System.InvalidOperationException();
       // Leaders are drawn only in the painting pass. On that pass, Behavior has already been set
       // by LayoutTab.
@@ -704,7 +704,7 @@ namespace Dalronia.Formatting.Layout {
           // check for remaining
           if (currPos + one - two < Extents.baseValues.GetValue(Span.End)) {
             // Chech for optimization
-            if (ChildSegments.Count == 1 && ChildSegments[0].Definition.n015D == ElementKind.Text && ChildSegments[0].CurrentLine.ToString().Length == 1) {
+            if (ChildSegments.Count == 1 && ChildSegments[0].Definition.Type == ElementKind.Text && ChildSegments[0].CurrentLine.ToString().Length == 1) {
               // Use normal char
               var one1 = ChildSegments[0].CurrentLine.ToString()[0];
               // Create start point
@@ -774,7 +774,7 @@ namespace Dalronia.Formatting.Layout {
     /// </summary>
     public ParagraphInfo Paragraph {
       get {
-        if (Definition.n015D != ElementKind.Field)
+        if (Definition.Type != ElementKind.Field)
           throw new System.InvalidOperationException();
         // The paragraph data is created on the first access and stored in PassState. This is valid
         // only for Field stages.
@@ -845,7 +845,7 @@ namespace Dalronia.Formatting.Layout {
     /// </summary>
     protected bool MarkOverflow([FieldMarker] Track track,
       [FieldMarker] LayoutState state) {
-      if (Definition.n015D != ElementKind.Field)
+      if (Definition.Type != ElementKind.Field)
         throw new System.InvalidOperationException();
       // ensure that the stage is correct
       if (!object.ReferenceEquals(this, track.Owner))

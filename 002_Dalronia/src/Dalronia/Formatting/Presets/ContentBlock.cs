@@ -1020,7 +1020,7 @@ namespace Dalronia.Formatting.Presets
                 constraint.Primary = float.PositiveInfinity;
             }
 
-            if (Definition.n015D == Dalronia.Formatting.Layout.ElementKind.Row && Definition.IsBlock && Content2.SourceNode != null)
+            if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && Definition.IsBlock && Content2.SourceNode != null)
             {
                 if (((ElementNode)Content2.SourceNode).NameId == 128 && ((ElementNode)Content2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n6022] != null)
                 {
@@ -1091,7 +1091,7 @@ namespace Dalronia.Formatting.Presets
 
         public override Dalronia.Formatting.BorderOptions GetBorder()
         {
-            if (Definition.n015D != 0 && Definition.n015D != Dalronia.Formatting.Layout.ElementKind.Tab)
+            if (Definition.Type != 0 && Definition.Type != Dalronia.Formatting.Layout.ElementKind.Tab)
             {
                 return base.GetBorder();
             }
@@ -1320,7 +1320,7 @@ namespace Dalronia.Formatting.Presets
             // This walks up to the nearest Block, or to a Container whose parent is Fixed or
             // Image. The tab indent is measured from that ancestor's start edge. The loop has no
             // null check, so such an ancestor must exist.
-            for (; block.Definition.n015D != Dalronia.Formatting.Layout.ElementKind.Block && (block.Definition.n015D != Dalronia.Formatting.Layout.ElementKind.Container || (block.Parent.Definition.n015D != Dalronia.Formatting.Layout.ElementKind.Fixed && block.Parent.Definition.n015D != Dalronia.Formatting.Layout.ElementKind.Image)); block = block.Parent)
+            for (; block.Definition.Type != Dalronia.Formatting.Layout.ElementKind.Block && (block.Definition.Type != Dalronia.Formatting.Layout.ElementKind.Container || (block.Parent.Definition.Type != Dalronia.Formatting.Layout.ElementKind.Fixed && block.Parent.Definition.Type != Dalronia.Formatting.Layout.ElementKind.Image)); block = block.Parent)
             {
             }
 
@@ -2516,7 +2516,7 @@ namespace Dalronia.Formatting.Presets
 
             // Placement needs a Container or Block ancestor. Without one, this throws instead of
             // placing the shape against nothing.
-            for (; cell != null && cell.Definition.n015D != Dalronia.Formatting.Layout.ElementKind.Container && cell.Definition.n015D != Dalronia.Formatting.Layout.ElementKind.Block;)
+            for (; cell != null && cell.Definition.Type != Dalronia.Formatting.Layout.ElementKind.Container && cell.Definition.Type != Dalronia.Formatting.Layout.ElementKind.Block;)
             {
                 cell = cell.Parent;
             }
@@ -2995,7 +2995,7 @@ namespace Dalronia.Formatting.Presets
 
             var properties = style.Document3.DocumentReader;
 
-            if (Definition.n015D == Dalronia.Formatting.Layout.ElementKind.Wrapper)
+            if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Wrapper)
             {
                 switch (RenderState.Theme.Kind)
                 {
