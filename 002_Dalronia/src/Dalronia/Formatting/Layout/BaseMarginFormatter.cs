@@ -86,49 +86,6 @@ namespace Dalronia.Formatting.Layout
         }
 
         /// <summary>
-        /// The four flags under the names the cell layout reads them by. Its child dispatch
-        /// (CellLayout.6) is LayoutBox.4's, where ElementDescriptor's AcceptsChildren, Positioned,
-        /// IsTerminal and IsDeferred stand in the same places.
-        /// </summary>
-        public bool IsBlock
-        {
-            get { return AllowsText; }
-        }
-
-        public bool IsInline
-        {
-            get { return AllowsChildren; }
-        }
-
-        /// <summary>
-        /// The second flag as the Word block's row alignment reads it (its twin FormatElement
-        /// tests the descriptor's IsPositioned there).
-        /// </summary>
-        public bool IsInline
-        {
-            get { return AllowsChildren; }
-        }
-
-        /// <summary>
-        /// The first flag as the Word block's row alignment reads it (its twin FormatElement tests
-        /// the descriptor's IsContainer there, gen A's first constructor flag).
-        /// </summary>
-        public bool IsBlock
-        {
-            get { return AllowsText; }
-        }
-
-        public bool IsFloat
-        {
-            get { return withMargins; }
-        }
-
-        public bool IsAbsolute
-        {
-            get { return clipped; }
-        }
-
-        /// <summary>
         /// The fourth and third flags as CellLayout.000 reads them: its inline-content placement
         /// and SkipContent are LayoutBox's with Style.IsTerminal and ArrangeFixed's Style.IsDeferred.
         /// </summary>
@@ -140,12 +97,6 @@ namespace Dalronia.Formatting.Layout
         public bool IsSkippable
         {
             get { return clipped; }
-        }
-
-        /// <summary>The kind under the name the cell layout reads it by.</summary>
-        public ElementKind Type
-        {
-            get { return Kind; }
         }
 
         /// <summary>
