@@ -28,8 +28,8 @@ namespace Dalronia.Xml.Formatting.Layout
 			bool hasSource = node != null && (!(node is Dalronia.Formatting.Contents.ContentElement) || ((Dalronia.Formatting.Contents.ContentElement)node).SourceNode != null);
 			bool first = IsBlock;
 			bool second = IsInline;
-			// When n6124 is set, both first and second are cleared, whatever the flags say.
-			if (n6124)
+			// When IsAbsolute is set, both first and second are cleared, whatever the flags say.
+			if (IsAbsolute)
 				first = second = false;
 			switch (Kind)
 			{
@@ -43,7 +43,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				case Dalronia.Formatting.Layout.ElementKind.Block:
 				case Dalronia.Formatting.Layout.ElementKind.Root:
 					// Block and Root always pass true for first and clear everything else,
-					// whatever n6124 says.
+					// whatever IsAbsolute says.
 					return formatter.BuildBoxFormat(node, (FormattedBlock)schema, true, false, false, false, false, position);
 				case Dalronia.Formatting.Layout.ElementKind.Page:
 				case Dalronia.Formatting.Layout.ElementKind.Field:
