@@ -172,14 +172,14 @@ namespace Dalronia.Formatting.Layout
 
 		/// <summary>
 		/// A node resolved for its two edge flags (Range.Data): n35F1 holds the spaces of a node
-		/// without fixed length (n116E and n13CC are null then); else n116E holds the spaces after the
-		/// fixed length (met by what follows, as FormatNode.Place resolves the preceding node's n116E
-		/// against the next margin) and n13CC the spaces before it. Callers that move n35F1 into n116E
+		/// without fixed length (SpaceAfter and n13CC are null then); else SpaceAfter holds the spaces after the
+		/// fixed length (met by what follows, as FormatNode.Place resolves the preceding node's SpaceAfter
+		/// against the next margin) and n13CC the spaces before it. Callers that move n35F1 into SpaceAfter
 		/// or n13CC leave it set, so it counts only while both are null.
 		/// </summary>
 		public class Data
 		{
-			public Sentinels.Data n116E;
+			public Sentinels.Data SpaceAfter;
 			public Sentinels.Data n35F1;
 			public Sentinels.Data n13CC;
 			private double low;
@@ -188,7 +188,7 @@ namespace Dalronia.Formatting.Layout
 
 			internal Data(SpaceSequence node, bool atStart, bool atEnd)
 			{
-				node.Resolve(atStart, atEnd, out n13CC, out n35F1, out n116E, out low, out mid, out high);
+				node.Resolve(atStart, atEnd, out n13CC, out n35F1, out SpaceAfter, out low, out mid, out high);
 			}
 
 			/// <summary>The parts under the names of the text layout: Leading the spaces before the fixed length, Trailing those after.</summary>
@@ -204,7 +204,7 @@ namespace Dalronia.Formatting.Layout
 
 			public Sentinels.Data Trailing
 			{
-				get { return n116E; }
+				get { return SpaceAfter; }
 			}
 
 			/// <summary>The spaces before and after under Interval.AddExtended's names.</summary>
@@ -215,7 +215,7 @@ namespace Dalronia.Formatting.Layout
 
 			public Sentinels.Data SpaceAfter
 			{
-				get { return n116E; }
+				get { return SpaceAfter; }
 			}
 
 			/// <summary>The fixed length alone at the minimum, the optimum and the maximum (Range.Data's).</summary>
@@ -262,7 +262,7 @@ namespace Dalronia.Formatting.Layout
 
 			public double GetLength(double position)
 			{
-				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(n116E, position) + (n116E == null && n13CC == null ? SpaceSequence.LengthAt(n35F1, position) : 0) + SpaceSequence.LengthAt(n13CC, position);
+				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(SpaceAfter, position) + (SpaceAfter == null && n13CC == null ? SpaceSequence.LengthAt(n35F1, position) : 0) + SpaceSequence.LengthAt(n13CC, position);
 			}
 
 			public double GetLength()
