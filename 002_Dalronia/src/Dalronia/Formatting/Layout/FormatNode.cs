@@ -170,17 +170,17 @@ namespace Dalronia.Formatting.Layout
                 MetricNode.Data data4 = this.Get(this.Parent.FlowSide, false)[(edges[Measure.n37AB(this.Parent.FlowSide)] && before.n35FF) && (n.n35FF && this.Content.n35FF), edges[this.Parent.FlowSide]];
                 // Recorded before the merges below, so an edge that only becomes fixed during them
                 // can be detected.
-                bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.n13CC : data3.SpaceAfter) != Sentinels.EmptyData;
+                bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.SpaceBefore : data3.SpaceAfter) != Sentinels.EmptyData;
                 if (data.n35F1 != null)
                 {
                     data.SpaceAfter = data.n35F1;
-                    data.n13CC = null;
+                    data.SpaceBefore = null;
                 }
                 if (data2.n35F1 != null)
                 {
-                    data2.n13CC = data2.n35F1;
+                    data2.SpaceBefore = data2.n35F1;
                     data2.SpaceAfter = null;
-                    Sentinels.Data.Normalize(ref data.SpaceAfter, ref data2.n13CC);
+                    Sentinels.Data.Normalize(ref data.SpaceAfter, ref data2.SpaceBefore);
                 }
                 else
                 {
@@ -188,32 +188,32 @@ namespace Dalronia.Formatting.Layout
                 }
                 if (data4.n35F1 != null)
                 {
-                    data4.n13CC = data4.n35F1;
+                    data4.SpaceBefore = data4.n35F1;
                     data4.SpaceAfter = null;
                 }
                 if (this.FlowSide == this.Parent.FlowSide)
                 {
-                    if ((data2.n13CC == Sentinels.EmptyData) && (data2.SpaceAfter == null))
+                    if ((data2.SpaceBefore == Sentinels.EmptyData) && (data2.SpaceAfter == null))
                     {
-                        Sentinels.Data.Normalize(ref data3.n13CC, ref data.SpaceAfter);
+                        Sentinels.Data.Normalize(ref data3.SpaceBefore, ref data.SpaceAfter);
                     }
                     else
                     {
-                        Sentinels.Data.Normalize(ref data3.n13CC, ref data2.n13CC);
+                        Sentinels.Data.Normalize(ref data3.SpaceBefore, ref data2.SpaceBefore);
                     }
-                    Sentinels.Data.Normalize(ref data3.SpaceAfter, ref data4.n13CC);
+                    Sentinels.Data.Normalize(ref data3.SpaceAfter, ref data4.SpaceBefore);
                 }
                 else
                 {
-                    if ((data2.n13CC == Sentinels.EmptyData) && (data2.SpaceAfter == null))
+                    if ((data2.SpaceBefore == Sentinels.EmptyData) && (data2.SpaceAfter == null))
                     {
                         Sentinels.Data.Normalize(ref data3.SpaceAfter, ref data.SpaceAfter);
                     }
                     else
                     {
-                        Sentinels.Data.Normalize(ref data3.SpaceAfter, ref data2.n13CC);
+                        Sentinels.Data.Normalize(ref data3.SpaceAfter, ref data2.SpaceBefore);
                     }
-                    Sentinels.Data.Normalize(ref data3.n13CC, ref data4.n13CC);
+                    Sentinels.Data.Normalize(ref data3.SpaceBefore, ref data4.SpaceBefore);
                 }
                 LayoutBox box = this.Area as LayoutBox;
                 data.n35F2(data2, true);
@@ -221,8 +221,8 @@ namespace Dalronia.Formatting.Layout
                 {
                     if (box.Style.Kind == ContentKind.Text)
                     {
-                        data.n35F2(data3.n13CC);
-                        data3.n13CC = Sentinels.EmptyData;
+                        data.n35F2(data3.SpaceBefore);
+                        data3.SpaceBefore = Sentinels.EmptyData;
                         data3.SpaceAfter = Sentinels.EmptyData;
                     }
                     box.Place(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.FlowSide, scale);
@@ -239,7 +239,7 @@ namespace Dalronia.Formatting.Layout
                 // Children start with fresh preceding metrics; if this node's edge was closed by
                 // the merges, a large fixed value is added to block further collapsing.
                 before = new MetricNode();
-                if (flag && (((this.FlowSide == this.Parent.FlowSide) ? data3.n13CC : data3.SpaceAfter) == Sentinels.EmptyData))
+                if (flag && (((this.FlowSide == this.Parent.FlowSide) ? data3.SpaceBefore : data3.SpaceAfter) == Sentinels.EmptyData))
                 {
                     before.n35F2(Sentinels.Create(0.0, 0x7fffffff, false), false);
                 }

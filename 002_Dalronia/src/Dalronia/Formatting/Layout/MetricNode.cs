@@ -172,29 +172,29 @@ namespace Dalronia.Formatting.Layout
 
 		/// <summary>
 		/// A node resolved for its two edge flags (Range.Data): n35F1 holds the spaces of a node
-		/// without fixed length (SpaceAfter and n13CC are null then); else SpaceAfter holds the spaces after the
+		/// without fixed length (SpaceAfter and SpaceBefore are null then); else SpaceAfter holds the spaces after the
 		/// fixed length (met by what follows, as FormatNode.Place resolves the preceding node's SpaceAfter
-		/// against the next margin) and n13CC the spaces before it. Callers that move n35F1 into SpaceAfter
-		/// or n13CC leave it set, so it counts only while both are null.
+		/// against the next margin) and SpaceBefore the spaces before it. Callers that move n35F1 into SpaceAfter
+		/// or SpaceBefore leave it set, so it counts only while both are null.
 		/// </summary>
 		public class Data
 		{
 			public Sentinels.Data SpaceAfter;
 			public Sentinels.Data n35F1;
-			public Sentinels.Data n13CC;
+			public Sentinels.Data SpaceBefore;
 			private double low;
 			private double mid;
 			private double high;
 
 			internal Data(SpaceSequence node, bool atStart, bool atEnd)
 			{
-				node.Resolve(atStart, atEnd, out n13CC, out n35F1, out SpaceAfter, out low, out mid, out high);
+				node.Resolve(atStart, atEnd, out SpaceBefore, out n35F1, out SpaceAfter, out low, out mid, out high);
 			}
 
 			/// <summary>The parts under the names of the text layout: Leading the spaces before the fixed length, Trailing those after.</summary>
 			public Sentinels.Data Leading
 			{
-				get { return n13CC; }
+				get { return SpaceBefore; }
 			}
 
 			public Sentinels.Data Exact
@@ -210,7 +210,7 @@ namespace Dalronia.Formatting.Layout
 			/// <summary>The spaces before and after under Interval.AddExtended's names.</summary>
 			public Sentinels.Data SpaceBefore
 			{
-				get { return n13CC; }
+				get { return SpaceBefore; }
 			}
 
 			public Sentinels.Data SpaceAfter
@@ -262,7 +262,7 @@ namespace Dalronia.Formatting.Layout
 
 			public double GetLength(double position)
 			{
-				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(SpaceAfter, position) + (SpaceAfter == null && n13CC == null ? SpaceSequence.LengthAt(n35F1, position) : 0) + SpaceSequence.LengthAt(n13CC, position);
+				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(SpaceAfter, position) + (SpaceAfter == null && SpaceBefore == null ? SpaceSequence.LengthAt(n35F1, position) : 0) + SpaceSequence.LengthAt(SpaceBefore, position);
 			}
 
 			public double GetLength()
