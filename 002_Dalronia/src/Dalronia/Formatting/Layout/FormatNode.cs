@@ -171,14 +171,14 @@ namespace Dalronia.Formatting.Layout
                 // Recorded before the merges below, so an edge that only becomes fixed during them
                 // can be detected.
                 bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.SpaceBefore : data3.SpaceAfter) != Sentinels.EmptyData;
-                if (data.n35F1 != null)
+                if (data.Exact != null)
                 {
-                    data.SpaceAfter = data.n35F1;
+                    data.SpaceAfter = data.Exact;
                     data.SpaceBefore = null;
                 }
-                if (data2.n35F1 != null)
+                if (data2.Exact != null)
                 {
-                    data2.SpaceBefore = data2.n35F1;
+                    data2.SpaceBefore = data2.Exact;
                     data2.SpaceAfter = null;
                     Sentinels.Data.Normalize(ref data.SpaceAfter, ref data2.SpaceBefore);
                 }
@@ -186,9 +186,9 @@ namespace Dalronia.Formatting.Layout
                 {
                     Sentinels.Data.Normalize(ref data.SpaceAfter, ref data2.SpaceAfter);
                 }
-                if (data4.n35F1 != null)
+                if (data4.Exact != null)
                 {
-                    data4.SpaceBefore = data4.n35F1;
+                    data4.SpaceBefore = data4.Exact;
                     data4.SpaceAfter = null;
                 }
                 if (this.FlowSide == this.Parent.FlowSide)

@@ -171,16 +171,16 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		/// <summary>
-		/// A node resolved for its two edge flags (Range.Data): n35F1 holds the spaces of a node
+		/// A node resolved for its two edge flags (Range.Data): Exact holds the spaces of a node
 		/// without fixed length (SpaceAfter and SpaceBefore are null then); else SpaceAfter holds the spaces after the
 		/// fixed length (met by what follows, as FormatNode.Place resolves the preceding node's SpaceAfter
-		/// against the next margin) and SpaceBefore the spaces before it. Callers that move n35F1 into SpaceAfter
+		/// against the next margin) and SpaceBefore the spaces before it. Callers that move Exact into SpaceAfter
 		/// or SpaceBefore leave it set, so it counts only while both are null.
 		/// </summary>
 		public class Data
 		{
 			public Sentinels.Data SpaceAfter;
-			public Sentinels.Data n35F1;
+			public Sentinels.Data Exact;
 			public Sentinels.Data SpaceBefore;
 			private double low;
 			private double mid;
@@ -188,7 +188,7 @@ namespace Dalronia.Formatting.Layout
 
 			internal Data(SpaceSequence node, bool atStart, bool atEnd)
 			{
-				node.Resolve(atStart, atEnd, out SpaceBefore, out n35F1, out SpaceAfter, out low, out mid, out high);
+				node.Resolve(atStart, atEnd, out SpaceBefore, out Exact, out SpaceAfter, out low, out mid, out high);
 			}
 
 			/// <summary>The parts under the names of the text layout: Leading the spaces before the fixed length, Trailing those after.</summary>
@@ -199,7 +199,7 @@ namespace Dalronia.Formatting.Layout
 
 			public Sentinels.Data Exact
 			{
-				get { return n35F1; }
+				get { return Exact; }
 			}
 
 			public Sentinels.Data Trailing
@@ -262,7 +262,7 @@ namespace Dalronia.Formatting.Layout
 
 			public double GetLength(double position)
 			{
-				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(SpaceAfter, position) + (SpaceAfter == null && SpaceBefore == null ? SpaceSequence.LengthAt(n35F1, position) : 0) + SpaceSequence.LengthAt(SpaceBefore, position);
+				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(SpaceAfter, position) + (SpaceAfter == null && SpaceBefore == null ? SpaceSequence.LengthAt(Exact, position) : 0) + SpaceSequence.LengthAt(SpaceBefore, position);
 			}
 
 			public double GetLength()
