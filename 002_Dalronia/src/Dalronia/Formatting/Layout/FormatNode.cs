@@ -38,7 +38,7 @@ namespace Dalronia.Formatting.Layout
             this.Depth = (parent == null) ? 0 : (parent.Depth + 1);
             this.Content = new MetricNode();
             this.Total = new MetricNode();
-            this.Total.n35F2(this.Get(Measure.n37AB(flowSide), false), true);
+            this.Total.Add(this.Get(Measure.n37AB(flowSide), false), true);
             if (parent == null)
             {
                 this.Preceding = new MetricNode();
@@ -48,7 +48,7 @@ namespace Dalronia.Formatting.Layout
                 // A child's preceding metrics start from the parent's total plus the content
                 // placed so far, so they must be set up before the parent adds more content.
                 this.Preceding = new MetricNode(parent.Total, false);
-                this.Preceding.n35F2(parent.Content, false);
+                this.Preceding.Add(parent.Content, false);
             }
         }
 
@@ -146,11 +146,11 @@ namespace Dalronia.Formatting.Layout
         internal void Complete()
         {
             this.Closed = true;
-            this.Total.n35F2(this.Content, false);
-            this.Total.n35F2(this.Get(this.FlowSide, false), false);
+            this.Total.Add(this.Content, false);
+            this.Total.Add(this.Get(this.FlowSide, false), false);
             if (this.Parent != null)
             {
-                this.Parent.Content.n35F2(this.Total, this.FlowSide != this.Parent.FlowSide);
+                this.Parent.Content.Add(this.Total, this.FlowSide != this.Parent.FlowSide);
             }
         }
 
@@ -216,12 +216,12 @@ namespace Dalronia.Formatting.Layout
                     Sentinels.Data.Normalize(ref data3.SpaceBefore, ref data4.SpaceBefore);
                 }
                 LayoutBox box = this.Area as LayoutBox;
-                data.n35F2(data2, true);
+                data.Add(data2, true);
                 if (box != null)
                 {
                     if (box.Style.Kind == ContentKind.Text)
                     {
-                        data.n35F2(data3.SpaceBefore);
+                        data.Add(data3.SpaceBefore);
                         data3.SpaceBefore = Sentinels.EmptyData;
                         data3.SpaceAfter = Sentinels.EmptyData;
                     }
@@ -241,7 +241,7 @@ namespace Dalronia.Formatting.Layout
                 before = new MetricNode();
                 if (flag && (((this.FlowSide == this.Parent.FlowSide) ? data3.SpaceBefore : data3.SpaceAfter) == Sentinels.EmptyData))
                 {
-                    before.n35F2(Sentinels.Create(0.0, 0x7fffffff, false), false);
+                    before.Add(Sentinels.Create(0.0, 0x7fffffff, false), false);
                 }
             }
             else
@@ -276,7 +276,7 @@ namespace Dalronia.Formatting.Layout
                     child.Place(rootSide, childEdges, before, scale);
                     // Each child's total is added to the running preceding metrics before the next
                     // sibling is placed.
-                    before.n35F2(child.Total, child.FlowSide != this.FlowSide);
+                    before.Add(child.Total, child.FlowSide != this.FlowSide);
                 }
             }
         }
@@ -293,14 +293,14 @@ namespace Dalronia.Formatting.Layout
                 for (int i = 0; i < this.Children.Count; i++)
                 {
                     this.Children[i].Preceding = new MetricNode(this.Content, false);
-                    this.Content.n35F2(this.Children[i].Total, this.Children[i].FlowSide != this.FlowSide);
+                    this.Content.Add(this.Children[i].Total, this.Children[i].FlowSide != this.FlowSide);
                 }
                 this.Total = new MetricNode();
                 // The root uses its own flow side because it has no parent.
                 Side n = (this.Parent ?? this).FlowSide;
-                this.Total.n35F2(this.Get(Measure.n37AB(n), false), true);
-                this.Total.n35F2(this.Content, this.FlowSide != n);
-                this.Total.n35F2(this.Get(n, false), false);
+                this.Total.Add(this.Get(Measure.n37AB(n), false), true);
+                this.Total.Add(this.Content, this.FlowSide != n);
+                this.Total.Add(this.Get(n, false), false);
             }
         }
 

@@ -264,8 +264,8 @@ namespace Dalronia.Formatting.Layout
 
 				if(!double.IsNaN(margin1)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);
-					spaceBox.n03B0.n35F2(margin1);
-					spaceBox.n3602.n35F2(margin1);
+					spaceBox.n03B0.Add(margin1);
+					spaceBox.n3602.Add(margin1);
 					// The leading spacer goes in at index 0, so every later child is moved by
 					// margin1 to keep its place after it.
 					box.n68EC.Insert(0, spaceBox);
@@ -274,10 +274,10 @@ namespace Dalronia.Formatting.Layout
 				}
 				if(!double.IsNaN(margin2)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);
-					spaceBox.n03B0.n35F2(margin2);
-					spaceBox.n3602.n35F2(margin2);
+					spaceBox.n03B0.Add(margin2);
+					spaceBox.n3602.Add(margin2);
 					box.Add(spaceBox);
-					box.n03B0.n35F2(margin2);
+					box.n03B0.Add(margin2);
 				}
 				context.document.Suspended = last__;
 				

@@ -4,7 +4,7 @@ namespace Dalronia.Formatting.Layout
 
 	/// <summary>
 	/// The box layout's length of a format node part (its content, its total, a margin, the metrics
-	/// before it): the SpaceSequence that the cell layout names Range. n35F2, Merge and Add join at
+	/// before it): the SpaceSequence that the cell layout names Range. Add, Merge and Add join at
 	/// the end, Append at the start (the solver's walk from the innermost node outward); the flag of
 	/// a joined node tells that it runs reversed, the flag of a joined length that it drops out at
 	/// an edge.
@@ -34,12 +34,12 @@ namespace Dalronia.Formatting.Layout
 			get { return new Data(this, atStart, atEnd); }
 		}
 
-		public void n35F2(MetricNode node, bool reversed)
+		public void Add(MetricNode node, bool reversed)
 		{
 			AppendSequence(node, reversed);
 		}
 
-		public void n35F2(Sentinels space, bool reversed)
+		public void Add(Sentinels space, bool reversed)
 		{
 			AppendSequence(Of(space), reversed);
 		}
@@ -99,7 +99,7 @@ namespace Dalronia.Formatting.Layout
 			PrependLength(length, conditional);
 		}
 
-		public void n35F2(double length)
+		public void Add(double length)
 		{
 			AppendLength(length, false);
 		}
@@ -242,14 +242,14 @@ namespace Dalronia.Formatting.Layout
 
 			/// <summary>Adds another resolved node's parts to the fixed length; the flag changes nothing
 			/// once the parts are resolved.</summary>
-			public void n35F2(Data other, bool reversed)
+			public void Add(Data other, bool reversed)
 			{
 				low += other.GetLength(-1);
 				mid += other.GetLength(0);
 				high += other.GetLength(1);
 			}
 
-			public void n35F2(Sentinels.Data space)
+			public void Add(Sentinels.Data space)
 			{
 				if (space == null)
 				{
