@@ -164,10 +164,10 @@ namespace Dalronia.Formatting.Layout
             {
                 MetricNode n = this.Get(Measure.n37AB(this.Parent.FlowSide), false);
                 MetricNode n2 = this.Get(this.Parent.FlowSide, false);
-                MetricNode.Data data = before[edges[Measure.n37AB(this.Parent.FlowSide)], ((edges[this.Parent.FlowSide] && n.n35FF) && this.Content.n35FF) && n2.n35FF];
-                MetricNode.Data data2 = this.Get(Measure.n37AB(this.Parent.FlowSide), false)[edges[this.Parent.FlowSide] && (this.Content.n35FF && n2.n35FF), edges[Measure.n37AB(this.Parent.FlowSide)] && before.n35FF];
-                MetricNode.Data data3 = this.Content[edges[Measure.n37AB(this.Parent.FlowSide)] && (before.n35FF && n.n35FF), edges[this.Parent.FlowSide] && n2.n35FF];
-                MetricNode.Data data4 = this.Get(this.Parent.FlowSide, false)[(edges[Measure.n37AB(this.Parent.FlowSide)] && before.n35FF) && (n.n35FF && this.Content.n35FF), edges[this.Parent.FlowSide]];
+                MetricNode.Data data = before[edges[Measure.n37AB(this.Parent.FlowSide)], ((edges[this.Parent.FlowSide] && n.IsFixed) && this.Content.IsFixed) && n2.IsFixed];
+                MetricNode.Data data2 = this.Get(Measure.n37AB(this.Parent.FlowSide), false)[edges[this.Parent.FlowSide] && (this.Content.IsFixed && n2.IsFixed), edges[Measure.n37AB(this.Parent.FlowSide)] && before.IsFixed];
+                MetricNode.Data data3 = this.Content[edges[Measure.n37AB(this.Parent.FlowSide)] && (before.IsFixed && n.IsFixed), edges[this.Parent.FlowSide] && n2.IsFixed];
+                MetricNode.Data data4 = this.Get(this.Parent.FlowSide, false)[(edges[Measure.n37AB(this.Parent.FlowSide)] && before.IsFixed) && (n.IsFixed && this.Content.IsFixed), edges[this.Parent.FlowSide]];
                 // Recorded before the merges below, so an edge that only becomes fixed during them
                 // can be detected.
                 bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.SpaceBefore : data3.SpaceAfter) != Sentinels.EmptyData;
@@ -227,15 +227,15 @@ namespace Dalronia.Formatting.Layout
                     }
                     box.Place(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.FlowSide, scale);
                 }
-                edges[Measure.n37AB(this.Parent.FlowSide)] &= before.n35FF;
+                edges[Measure.n37AB(this.Parent.FlowSide)] &= before.IsFixed;
                 if ((this.Parent != null) && (box != null))
                 {
                     box.Flags[this.FlowSide] = edges[this.FlowSide] & box.Offsets.IsConditional(this.FlowSide);
                     box.Flags[Measure.n37AB(this.FlowSide)] = edges[Measure.n37AB(this.FlowSide)] & box.Offsets.IsConditional(Measure.n37AB(this.FlowSide));
                     box.ResolveSpans();
                 }
-                edges[Measure.n37AB(this.Parent.FlowSide)] &= n.n35FF;
-                edges[this.Parent.FlowSide] &= n2.n35FF;
+                edges[Measure.n37AB(this.Parent.FlowSide)] &= n.IsFixed;
+                edges[this.Parent.FlowSide] &= n2.IsFixed;
                 // Children start with fresh preceding metrics; if this node's edge was closed by
                 // the merges, a large fixed value is added to block further collapsing.
                 before = new MetricNode();
@@ -253,12 +253,12 @@ namespace Dalronia.Formatting.Layout
                 int index = -1;
                 // The last child with a non-collapsible total, or else the last child, is marked
                 // as touching the end edge.
-                if (edges[this.FlowSide] && this.Get(this.FlowSide, false).n35FF)
+                if (edges[this.FlowSide] && this.Get(this.FlowSide, false).IsFixed)
                 {
                     index = this.Children.Count - 1;
                     for (int i = this.Children.Count - 1; i >= 0; i--)
                     {
-                        if (!this.Children[i].Total.n35FF)
+                        if (!this.Children[i].Total.IsFixed)
                         {
                             index = i;
                             break;

@@ -24,7 +24,7 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		/// <summary>True when the node holds only spaces (Range.IsFixed).</summary>
-		public bool n35FF
+		public bool IsFixed
 		{
 			get { return HoldsSpacesOnly; }
 		}
