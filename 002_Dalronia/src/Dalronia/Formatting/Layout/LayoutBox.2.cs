@@ -221,10 +221,10 @@ namespace Dalronia.Formatting.Layout
 			// the earlier suspended state is restored afterwards.
 			if(tableMin!=null) {
 				context.document.Suspended=true;
-				box.n9A79(axisRef, true).n35F4(0d);
-				box.n9A79(axisRef, false).n35F4(0d);
-				box.n9A79(Sides.n37AB(axisRef), true).n35F4(0d);
-				box.n9A79(Sides.n37AB(axisRef), false).n35F4(0d);
+				box.n9A79(axisRef, true).Prepend(0d);
+				box.n9A79(axisRef, false).Prepend(0d);
+				box.n9A79(Sides.n37AB(axisRef), true).Prepend(0d);
+				box.n9A79(Sides.n37AB(axisRef), false).Prepend(0d);
 			}
 
 			ArrangeResult result = DispatchLayout2(context, start, end);
@@ -269,8 +269,8 @@ namespace Dalronia.Formatting.Layout
 					// The leading spacer goes in at index 0, so every later child is moved by
 					// margin1 to keep its place after it.
 					box.n68EC.Insert(0, spaceBox);
-					box.n03B0.n35F4(margin1);
-					for(int i=1; i<box.n68EC.Count; i++) box.n68EC[i].n9A7F.n35F4(margin1);
+					box.n03B0.Prepend(margin1);
+					for(int i=1; i<box.n68EC.Count; i++) box.n68EC[i].n9A7F.Prepend(margin1);
 				}
 				if(!double.IsNaN(margin2)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);

@@ -104,7 +104,7 @@ namespace Dalronia.Formatting.Layout
 			AppendLength(length, false);
 		}
 
-		public void n35F4(double length)
+		public void Prepend(double length)
 		{
 			PrependLength(length, false);
 		}
