@@ -4,7 +4,7 @@ namespace Dalronia.Formatting.Layout
 
 	/// <summary>
 	/// The box layout's length of a format node part (its content, its total, a margin, the metrics
-	/// before it): the SpaceSequence that the cell layout names Range. Add, Merge and Add join at
+	/// before it): the SpaceSequence that the cell layout names Range. Merge and Add join at
 	/// the end, Append at the start (the solver's walk from the innermost node outward); the flag of
 	/// a joined node tells that it runs reversed, the flag of a joined length that it drops out at
 	/// an edge.
@@ -32,16 +32,6 @@ namespace Dalronia.Formatting.Layout
 		public Data this[bool atStart, bool atEnd]
 		{
 			get { return new Data(this, atStart, atEnd); }
-		}
-
-		public void Add(MetricNode node, bool reversed)
-		{
-			AppendSequence(node, reversed);
-		}
-
-		public void Add(Sentinels space, bool reversed)
-		{
-			AppendSequence(Of(space), reversed);
 		}
 
 		public void Merge(MetricNode node, bool reversed)
@@ -197,23 +187,7 @@ namespace Dalronia.Formatting.Layout
 				get { return SpaceBefore; }
 			}
 
-			public Sentinels.Data Exact
-			{
-				get { return Exact; }
-			}
-
 			public Sentinels.Data Trailing
-			{
-				get { return SpaceAfter; }
-			}
-
-			/// <summary>The spaces before and after under Interval.AddExtended's names.</summary>
-			public Sentinels.Data SpaceBefore
-			{
-				get { return SpaceBefore; }
-			}
-
-			public Sentinels.Data SpaceAfter
 			{
 				get { return SpaceAfter; }
 			}
