@@ -150,7 +150,7 @@ namespace Dalronia.Formatting
 		/// The fields under the names the cell layout's twin of LayoutBox.5's line placement reads
 		/// them by (CellLayout.6: the same cases in the same order).
 		/// </summary>
-		public double n5FD5 { get { return ScaledAscent; } set { ScaledAscent = value; } }
+		public double ScaledAscent { get { return ScaledAscent; } set { ScaledAscent = value; } }
 		public double n5FD4 { get { return ScaledDescent; } set { ScaledDescent = value; } }
 		public double n5FF9 { get { return StartExtent; } set { StartExtent = value; } }
 		public double n5FFA { get { return EndExtent; } set { EndExtent = value; } }

@@ -277,7 +277,7 @@ namespace Dalronia.Formatting.Layout
             switch (result.n5FDD)
             {
                 case PlacementMode.Before:
-                    pos += Extents[Span.Before] = result.n5FD5;
+                    pos += Extents[Span.Before] = result.ScaledAscent;
                     pos += Extents[Span.After] = result.n5FD4;
                     break;
                 case PlacementMode.After:
@@ -289,12 +289,12 @@ namespace Dalronia.Formatting.Layout
                     break;
                 default:
                     // When both margins are negative infinity, they are unset. They are taken from
-                    // n5FD5 and n5FD4 only when there are no flows; otherwise they become zero.
+                    // ScaledAscent and n5FD4 only when there are no flows; otherwise they become zero.
                     if (Double.IsNegativeInfinity(result.n5FF9) && Double.IsNegativeInfinity(result.n5FFA))
                     {
                         if (flows.Count == 0)
                         {
-                            pos += Extents[Span.Before] = result.n5FF9 = result.n6001 = result.n5FD5;
+                            pos += Extents[Span.Before] = result.n5FF9 = result.n6001 = result.ScaledAscent;
                             pos += Extents[Span.After] = result.n5FFA = result.n6002 = result.n5FD4;
                         }
                         else

@@ -450,7 +450,7 @@ namespace Dalronia.Formatting.Presets
             result.n5FD2 = new Dalronia.Formatting.LineMetrics(result.n5FD1, parentContent.Width, direction, font);
 
             result.n5FD4 = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
-            result.n5FD5 = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
+            result.ScaledAscent = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
             result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FD8;
             result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(parentContent.Width, int.MaxValue, false);
 
@@ -593,7 +593,7 @@ namespace Dalronia.Formatting.Presets
                 // descent values.
                 if (ChildGrid.Count == 0)
                 {
-                    ((AlignmentState)alignment).WidthLimit = alignment.n5FD5;
+                    ((AlignmentState)alignment).WidthLimit = alignment.ScaledAscent;
                     ((AlignmentState)alignment).HeightLimit = alignment.n5FD4;
                 }
                 var lineStyle = ((ElementNode)Parent.Content2.SourceNode).CurrentStyle;
@@ -783,7 +783,7 @@ namespace Dalronia.Formatting.Presets
                         Extents[Span.Before] = ascent;
                         Extents[Span.After] = descent;
                         state.n5FD4 = state.n6002 = state.n5FFA = descent;
-                        state.n5FD5 = state.n6001 = state.n5FF9 = ascent;
+                        state.ScaledAscent = state.n6001 = state.n5FF9 = ascent;
 
                         parentAlignment.n6004(ascent, descent);
                     }
