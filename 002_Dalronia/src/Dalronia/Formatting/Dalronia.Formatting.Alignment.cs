@@ -151,7 +151,7 @@ namespace Dalronia.Formatting
 		/// them by (CellLayout.6: the same cases in the same order).
 		/// </summary>
 		public double ScaledAscent { get { return ScaledAscent; } set { ScaledAscent = value; } }
-		public double n5FD4 { get { return ScaledDescent; } set { ScaledDescent = value; } }
+		public double ScaledDescent { get { return ScaledDescent; } set { ScaledDescent = value; } }
 		public double n5FF9 { get { return StartExtent; } set { StartExtent = value; } }
 		public double n5FFA { get { return EndExtent; } set { EndExtent = value; } }
 		public double n6001 { get { return AboveMax; } set { AboveMax = value; } }

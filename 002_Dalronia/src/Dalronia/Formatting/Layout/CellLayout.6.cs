@@ -278,7 +278,7 @@ namespace Dalronia.Formatting.Layout
             {
                 case PlacementMode.Before:
                     pos += Extents[Span.Before] = result.ScaledAscent;
-                    pos += Extents[Span.After] = result.n5FD4;
+                    pos += Extents[Span.After] = result.ScaledDescent;
                     break;
                 case PlacementMode.After:
                     // With After placement, the middle value of the centered scale is added to
@@ -289,13 +289,13 @@ namespace Dalronia.Formatting.Layout
                     break;
                 default:
                     // When both margins are negative infinity, they are unset. They are taken from
-                    // ScaledAscent and n5FD4 only when there are no flows; otherwise they become zero.
+                    // ScaledAscent and ScaledDescent only when there are no flows; otherwise they become zero.
                     if (Double.IsNegativeInfinity(result.n5FF9) && Double.IsNegativeInfinity(result.n5FFA))
                     {
                         if (flows.Count == 0)
                         {
                             pos += Extents[Span.Before] = result.n5FF9 = result.n6001 = result.ScaledAscent;
-                            pos += Extents[Span.After] = result.n5FFA = result.n6002 = result.n5FD4;
+                            pos += Extents[Span.After] = result.n5FFA = result.n6002 = result.ScaledDescent;
                         }
                         else
                         {

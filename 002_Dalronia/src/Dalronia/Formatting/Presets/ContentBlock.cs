@@ -449,7 +449,7 @@ namespace Dalronia.Formatting.Presets
             result.n5FD1 = font.Hints.MetricKindFor(Dalronia.Text.GlyphCode.Default2, direction.IsHorizontal);
             result.n5FD2 = new Dalronia.Formatting.LineMetrics(result.n5FD1, parentContent.Width, direction, font);
 
-            result.n5FD4 = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
+            result.ScaledDescent = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
             result.ScaledAscent = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
             result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FD8;
             result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(parentContent.Width, int.MaxValue, false);
@@ -594,7 +594,7 @@ namespace Dalronia.Formatting.Presets
                 if (ChildGrid.Count == 0)
                 {
                     ((AlignmentState)alignment).WidthLimit = alignment.ScaledAscent;
-                    ((AlignmentState)alignment).HeightLimit = alignment.n5FD4;
+                    ((AlignmentState)alignment).HeightLimit = alignment.ScaledDescent;
                 }
                 var lineStyle = ((ElementNode)Parent.Content2.SourceNode).CurrentStyle;
                 // The height is clamped at 0 because both limits start at negative infinity. Their
@@ -782,7 +782,7 @@ namespace Dalronia.Formatting.Presets
                         var descent = System.Math.Max(state.HeightLimit, parentAlignment.n6000);
                         Extents[Span.Before] = ascent;
                         Extents[Span.After] = descent;
-                        state.n5FD4 = state.n6002 = state.n5FFA = descent;
+                        state.ScaledDescent = state.n6002 = state.n5FFA = descent;
                         state.ScaledAscent = state.n6001 = state.n5FF9 = ascent;
 
                         parentAlignment.n6004(ascent, descent);
