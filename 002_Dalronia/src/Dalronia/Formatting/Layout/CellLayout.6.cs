@@ -283,18 +283,18 @@ namespace Dalronia.Formatting.Layout
                 case PlacementMode.After:
                     // With After placement, the middle value of the centered scale is added to
                     // each margin. Both margins therefore grow by the same amount.
-                    RangeUtil.SimpleFuzzy pre = ScaleCentered(result.n3C8D, result.n5FF9 + result.n5FFA);
-                    pos += Extents[Span.Before] = result.n5FF9 + pre.Data.Mode;
+                    RangeUtil.SimpleFuzzy pre = ScaleCentered(result.n3C8D, result.StartExtent + result.n5FFA);
+                    pos += Extents[Span.Before] = result.StartExtent + pre.Data.Mode;
                     pos += Extents[Span.After] = result.n5FFA + pre.Data.Mode;
                     break;
                 default:
                     // When both margins are negative infinity, they are unset. They are taken from
                     // ScaledAscent and ScaledDescent only when there are no flows; otherwise they become zero.
-                    if (Double.IsNegativeInfinity(result.n5FF9) && Double.IsNegativeInfinity(result.n5FFA))
+                    if (Double.IsNegativeInfinity(result.StartExtent) && Double.IsNegativeInfinity(result.n5FFA))
                     {
                         if (flows.Count == 0)
                         {
-                            pos += Extents[Span.Before] = result.n5FF9 = result.n6001 = result.ScaledAscent;
+                            pos += Extents[Span.Before] = result.StartExtent = result.n6001 = result.ScaledAscent;
                             pos += Extents[Span.After] = result.n5FFA = result.n6002 = result.ScaledDescent;
                         }
                         else
@@ -305,7 +305,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     else
                     {
-                        pos += Extents[Span.Before] = result.n5FF9;
+                        pos += Extents[Span.Before] = result.StartExtent;
                         pos += Extents[Span.After] = result.n5FFA;
                     }
                     break;

@@ -600,7 +600,7 @@ namespace Dalronia.Formatting.Presets
                 // The height is clamped at 0 because both limits start at negative infinity. Their
                 // sum stays at negative infinity until a child sets them.
                 double height = System.Math.Max(0, ((AlignmentState)alignment).WidthLimit + ((AlignmentState)alignment).HeightLimit);
-                if (height < (alignment.n5FF9 + alignment.n5FFA))
+                if (height < (alignment.StartExtent + alignment.n5FFA))
                 {
                     alignment.n5FD6 = Dalronia.Formatting.ScaleMode.n5FDB;
                 }
@@ -659,7 +659,7 @@ namespace Dalronia.Formatting.Presets
                     state.n5FE0 = parentAlignment.n5FE0;
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
-                    state.WidthLimit = state.n6001 = state.n5FF9 = Extents[Span.Before];
+                    state.WidthLimit = state.n6001 = state.StartExtent = Extents[Span.Before];
                     state.HeightLimit = state.n6002 = state.n5FFA = Extents[Span.After];
 
                     state.n6003();
@@ -783,7 +783,7 @@ namespace Dalronia.Formatting.Presets
                         Extents[Span.Before] = ascent;
                         Extents[Span.After] = descent;
                         state.ScaledDescent = state.n6002 = state.n5FFA = descent;
-                        state.ScaledAscent = state.n6001 = state.n5FF9 = ascent;
+                        state.ScaledAscent = state.n6001 = state.StartExtent = ascent;
 
                         parentAlignment.n6004(ascent, descent);
                     }
@@ -821,7 +821,7 @@ namespace Dalronia.Formatting.Presets
                         state.n5FFF = 0;
                         state.n6000 = parentAlignment.n6000 + state.n5FFF;
                         state.n5FE0 = parentAlignment.n5FE0;
-                        state.n6001 = state.n5FF9 = Extents[Span.Before];
+                        state.n6001 = state.StartExtent = Extents[Span.Before];
                         state.n6002 = state.n5FFA = Extents[Span.After];
 
                         state.n6003();
@@ -857,7 +857,7 @@ namespace Dalronia.Formatting.Presets
                     // are zeroed. This keeps infinities out of the shifts.
                     if (double.IsNegativeInfinity(state.n6001) || double.IsNegativeInfinity(state.n6002))
                     {
-                        state.n6001 = state.n6002 = state.n5FF9 = state.n5FFA = 0;
+                        state.n6001 = state.n6002 = state.StartExtent = state.n5FFA = 0;
                     }
 
                     switch (state.n5FD1)
@@ -899,7 +899,7 @@ namespace Dalronia.Formatting.Presets
                         }
                     }
 
-                    Extents[Span.Before] = state.n5FF9;
+                    Extents[Span.Before] = state.StartExtent;
                     Extents[Span.After] = state.n5FFA;
 
                     // The parent is updated only under the n5FDF alignment. Other alignments keep
@@ -941,7 +941,7 @@ namespace Dalronia.Formatting.Presets
                             break;
                     }
 
-                    parentAlignment.n600C(state, state.n5FF9, state.n5FFA);
+                    parentAlignment.n600C(state, state.StartExtent, state.n5FFA);
 
                     break;
 
