@@ -153,7 +153,7 @@ namespace Dalronia.Formatting
 		public double ScaledAscent { get { return ScaledAscent; } set { ScaledAscent = value; } }
 		public double ScaledDescent { get { return ScaledDescent; } set { ScaledDescent = value; } }
 		public double StartExtent { get { return StartExtent; } set { StartExtent = value; } }
-		public double n5FFA { get { return EndExtent; } set { EndExtent = value; } }
+		public double EndExtent { get { return EndExtent; } set { EndExtent = value; } }
 		public double n6001 { get { return AboveMax; } set { AboveMax = value; } }
 		public double n6002 { get { return BelowMax; } set { BelowMax = value; } }
 		public Dalronia.TextData.SimpleFuzzy n3C8D { get { return Source; } set { Source = value; } }

@@ -283,19 +283,19 @@ namespace Dalronia.Formatting.Layout
                 case PlacementMode.After:
                     // With After placement, the middle value of the centered scale is added to
                     // each margin. Both margins therefore grow by the same amount.
-                    RangeUtil.SimpleFuzzy pre = ScaleCentered(result.n3C8D, result.StartExtent + result.n5FFA);
+                    RangeUtil.SimpleFuzzy pre = ScaleCentered(result.n3C8D, result.StartExtent + result.EndExtent);
                     pos += Extents[Span.Before] = result.StartExtent + pre.Data.Mode;
-                    pos += Extents[Span.After] = result.n5FFA + pre.Data.Mode;
+                    pos += Extents[Span.After] = result.EndExtent + pre.Data.Mode;
                     break;
                 default:
                     // When both margins are negative infinity, they are unset. They are taken from
                     // ScaledAscent and ScaledDescent only when there are no flows; otherwise they become zero.
-                    if (Double.IsNegativeInfinity(result.StartExtent) && Double.IsNegativeInfinity(result.n5FFA))
+                    if (Double.IsNegativeInfinity(result.StartExtent) && Double.IsNegativeInfinity(result.EndExtent))
                     {
                         if (flows.Count == 0)
                         {
                             pos += Extents[Span.Before] = result.StartExtent = result.n6001 = result.ScaledAscent;
-                            pos += Extents[Span.After] = result.n5FFA = result.n6002 = result.ScaledDescent;
+                            pos += Extents[Span.After] = result.EndExtent = result.n6002 = result.ScaledDescent;
                         }
                         else
                         {
@@ -306,7 +306,7 @@ namespace Dalronia.Formatting.Layout
                     else
                     {
                         pos += Extents[Span.Before] = result.StartExtent;
-                        pos += Extents[Span.After] = result.n5FFA;
+                        pos += Extents[Span.After] = result.EndExtent;
                     }
                     break;
             }

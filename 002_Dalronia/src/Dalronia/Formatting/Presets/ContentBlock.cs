@@ -600,7 +600,7 @@ namespace Dalronia.Formatting.Presets
                 // The height is clamped at 0 because both limits start at negative infinity. Their
                 // sum stays at negative infinity until a child sets them.
                 double height = System.Math.Max(0, ((AlignmentState)alignment).WidthLimit + ((AlignmentState)alignment).HeightLimit);
-                if (height < (alignment.StartExtent + alignment.n5FFA))
+                if (height < (alignment.StartExtent + alignment.EndExtent))
                 {
                     alignment.n5FD6 = Dalronia.Formatting.ScaleMode.n5FDB;
                 }
@@ -660,7 +660,7 @@ namespace Dalronia.Formatting.Presets
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
                     state.WidthLimit = state.n6001 = state.StartExtent = Extents[Span.Before];
-                    state.HeightLimit = state.n6002 = state.n5FFA = Extents[Span.After];
+                    state.HeightLimit = state.n6002 = state.EndExtent = Extents[Span.After];
 
                     state.n6003();
 
@@ -782,7 +782,7 @@ namespace Dalronia.Formatting.Presets
                         var descent = System.Math.Max(state.HeightLimit, parentAlignment.n6000);
                         Extents[Span.Before] = ascent;
                         Extents[Span.After] = descent;
-                        state.ScaledDescent = state.n6002 = state.n5FFA = descent;
+                        state.ScaledDescent = state.n6002 = state.EndExtent = descent;
                         state.ScaledAscent = state.n6001 = state.StartExtent = ascent;
 
                         parentAlignment.n6004(ascent, descent);
@@ -822,7 +822,7 @@ namespace Dalronia.Formatting.Presets
                         state.n6000 = parentAlignment.n6000 + state.n5FFF;
                         state.n5FE0 = parentAlignment.n5FE0;
                         state.n6001 = state.StartExtent = Extents[Span.Before];
-                        state.n6002 = state.n5FFA = Extents[Span.After];
+                        state.n6002 = state.EndExtent = Extents[Span.After];
 
                         state.n6003();
 
@@ -857,7 +857,7 @@ namespace Dalronia.Formatting.Presets
                     // are zeroed. This keeps infinities out of the shifts.
                     if (double.IsNegativeInfinity(state.n6001) || double.IsNegativeInfinity(state.n6002))
                     {
-                        state.n6001 = state.n6002 = state.StartExtent = state.n5FFA = 0;
+                        state.n6001 = state.n6002 = state.StartExtent = state.EndExtent = 0;
                     }
 
                     switch (state.n5FD1)
@@ -900,7 +900,7 @@ namespace Dalronia.Formatting.Presets
                     }
 
                     Extents[Span.Before] = state.StartExtent;
-                    Extents[Span.After] = state.n5FFA;
+                    Extents[Span.After] = state.EndExtent;
 
                     // The parent is updated only under the n5FDF alignment. Other alignments keep
                     // their extents without reporting back.
@@ -941,7 +941,7 @@ namespace Dalronia.Formatting.Presets
                             break;
                     }
 
-                    parentAlignment.n600C(state, state.StartExtent, state.n5FFA);
+                    parentAlignment.n600C(state, state.StartExtent, state.EndExtent);
 
                     break;
 
