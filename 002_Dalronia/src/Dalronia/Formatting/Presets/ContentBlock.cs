@@ -659,12 +659,12 @@ namespace Dalronia.Formatting.Presets
                     state.n5FE0 = parentAlignment.n5FE0;
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
-                    state.WidthLimit = state.n6001 = state.StartExtent = Extents[Span.Before];
+                    state.WidthLimit = state.AboveMax = state.StartExtent = Extents[Span.Before];
                     state.HeightLimit = state.n6002 = state.EndExtent = Extents[Span.After];
 
                     state.n6003();
 
-                    parentAlignment.n6004(state, state.n6001, state.n6002);
+                    parentAlignment.n6004(state, state.AboveMax, state.n6002);
 
                     break;
 
@@ -687,7 +687,7 @@ namespace Dalronia.Formatting.Presets
 
                         state.n6003();
 
-                        parentAlignment.n6004(state.n6001, state.n6002);
+                        parentAlignment.n6004(state.AboveMax, state.n6002);
                     }
                     else
                     {
@@ -736,7 +736,7 @@ namespace Dalronia.Formatting.Presets
 
                         state.n6003();
 
-                        parentAlignment.n6004(state.n6001, state.n6002);
+                        parentAlignment.n6004(state.AboveMax, state.n6002);
                     }
 
                     // After the children, row limits are widened by the difference between base
@@ -783,7 +783,7 @@ namespace Dalronia.Formatting.Presets
                         Extents[Span.Before] = ascent;
                         Extents[Span.After] = descent;
                         state.ScaledDescent = state.n6002 = state.EndExtent = descent;
-                        state.ScaledAscent = state.n6001 = state.StartExtent = ascent;
+                        state.ScaledAscent = state.AboveMax = state.StartExtent = ascent;
 
                         parentAlignment.n6004(ascent, descent);
                     }
@@ -821,12 +821,12 @@ namespace Dalronia.Formatting.Presets
                         state.n5FFF = 0;
                         state.n6000 = parentAlignment.n6000 + state.n5FFF;
                         state.n5FE0 = parentAlignment.n5FE0;
-                        state.n6001 = state.StartExtent = Extents[Span.Before];
+                        state.AboveMax = state.StartExtent = Extents[Span.Before];
                         state.n6002 = state.EndExtent = Extents[Span.After];
 
                         state.n6003();
 
-                        parentAlignment.n6004(state, state.n6001, state.n6002);
+                        parentAlignment.n6004(state, state.AboveMax, state.n6002);
                     }
                     break;
             }
@@ -855,17 +855,17 @@ namespace Dalronia.Formatting.Presets
 
                     // When either bound is still negative infinity, nothing set it, so all bounds
                     // are zeroed. This keeps infinities out of the shifts.
-                    if (double.IsNegativeInfinity(state.n6001) || double.IsNegativeInfinity(state.n6002))
+                    if (double.IsNegativeInfinity(state.AboveMax) || double.IsNegativeInfinity(state.n6002))
                     {
-                        state.n6001 = state.n6002 = state.StartExtent = state.EndExtent = 0;
+                        state.AboveMax = state.n6002 = state.StartExtent = state.EndExtent = 0;
                     }
 
                     switch (state.n5FD1)
                     {
                         case Dalronia.Fonts.FontLocale.Forward:
 
-                            state.n5FFF -= state.n6001;
-                            state.n6000 -= state.n6001;
+                            state.n5FFF -= state.AboveMax;
+                            state.n6000 -= state.AboveMax;
                             state.n600B(parentAlignment);
 
                             break;
@@ -882,8 +882,8 @@ namespace Dalronia.Formatting.Presets
 
                             // Centring moves the block by half the difference between its own span
                             // and the parent's span.
-                            state.n5FFF -= (state.n6001 - state.n6002) / 2 - (parentAlignment.n6001 - parentAlignment.n6002) / 2;
-                            state.n6000 -= (state.n6001 - state.n6002) / 2 - (parentAlignment.n6001 - parentAlignment.n6002) / 2;
+                            state.n5FFF -= (state.AboveMax - state.n6002) / 2 - (parentAlignment.AboveMax - parentAlignment.n6002) / 2;
+                            state.n6000 -= (state.AboveMax - state.n6002) / 2 - (parentAlignment.AboveMax - parentAlignment.n6002) / 2;
 
                             break;
                     }
@@ -919,8 +919,8 @@ namespace Dalronia.Formatting.Presets
                     {
                         case Dalronia.Fonts.FontLocale.Forward:
 
-                            state.n5FFF -= state.n6001;
-                            state.n6000 -= state.n6001;
+                            state.n5FFF -= state.AboveMax;
+                            state.n6000 -= state.AboveMax;
                             state.n600B(parentAlignment);
 
                             break;
@@ -935,8 +935,8 @@ namespace Dalronia.Formatting.Presets
 
                         case Dalronia.Fonts.FontLocale.n2F7F:
 
-                            state.n5FFF -= (state.n6001 - state.n6002) / 2 - (parentAlignment.n6001 - parentAlignment.n6002) / 2;
-                            state.n6000 -= (state.n6001 - state.n6002) / 2 - (parentAlignment.n6001 - parentAlignment.n6002) / 2;
+                            state.n5FFF -= (state.AboveMax - state.n6002) / 2 - (parentAlignment.AboveMax - parentAlignment.n6002) / 2;
+                            state.n6000 -= (state.AboveMax - state.n6002) / 2 - (parentAlignment.AboveMax - parentAlignment.n6002) / 2;
 
                             break;
                     }
