@@ -155,7 +155,7 @@ namespace Dalronia.Formatting
 		public double StartExtent { get { return StartExtent; } set { StartExtent = value; } }
 		public double EndExtent { get { return EndExtent; } set { EndExtent = value; } }
 		public double AboveMax { get { return AboveMax; } set { AboveMax = value; } }
-		public double n6002 { get { return BelowMax; } set { BelowMax = value; } }
+		public double BelowMax { get { return BelowMax; } set { BelowMax = value; } }
 		public Dalronia.TextData.SimpleFuzzy n3C8D { get { return Source; } set { Source = value; } }
 		public double n5FFF { get { return Offset; } set { Offset = value; } }
 		public double n6000 { get { return TrailingOffset; } set { TrailingOffset = value; } }

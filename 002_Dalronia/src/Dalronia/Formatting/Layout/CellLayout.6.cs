@@ -295,7 +295,7 @@ namespace Dalronia.Formatting.Layout
                         if (flows.Count == 0)
                         {
                             pos += Extents[Span.Before] = result.StartExtent = result.AboveMax = result.ScaledAscent;
-                            pos += Extents[Span.After] = result.EndExtent = result.n6002 = result.ScaledDescent;
+                            pos += Extents[Span.After] = result.EndExtent = result.BelowMax = result.ScaledDescent;
                         }
                         else
                         {

@@ -660,11 +660,11 @@ namespace Dalronia.Formatting.Presets
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
                     state.WidthLimit = state.AboveMax = state.StartExtent = Extents[Span.Before];
-                    state.HeightLimit = state.n6002 = state.EndExtent = Extents[Span.After];
+                    state.HeightLimit = state.BelowMax = state.EndExtent = Extents[Span.After];
 
                     state.n6003();
 
-                    parentAlignment.n6004(state, state.AboveMax, state.n6002);
+                    parentAlignment.n6004(state, state.AboveMax, state.BelowMax);
 
                     break;
 
@@ -687,7 +687,7 @@ namespace Dalronia.Formatting.Presets
 
                         state.n6003();
 
-                        parentAlignment.n6004(state.AboveMax, state.n6002);
+                        parentAlignment.n6004(state.AboveMax, state.BelowMax);
                     }
                     else
                     {
@@ -736,7 +736,7 @@ namespace Dalronia.Formatting.Presets
 
                         state.n6003();
 
-                        parentAlignment.n6004(state.AboveMax, state.n6002);
+                        parentAlignment.n6004(state.AboveMax, state.BelowMax);
                     }
 
                     // After the children, row limits are widened by the difference between base
@@ -782,7 +782,7 @@ namespace Dalronia.Formatting.Presets
                         var descent = System.Math.Max(state.HeightLimit, parentAlignment.n6000);
                         Extents[Span.Before] = ascent;
                         Extents[Span.After] = descent;
-                        state.ScaledDescent = state.n6002 = state.EndExtent = descent;
+                        state.ScaledDescent = state.BelowMax = state.EndExtent = descent;
                         state.ScaledAscent = state.AboveMax = state.StartExtent = ascent;
 
                         parentAlignment.n6004(ascent, descent);
@@ -822,11 +822,11 @@ namespace Dalronia.Formatting.Presets
                         state.n6000 = parentAlignment.n6000 + state.n5FFF;
                         state.n5FE0 = parentAlignment.n5FE0;
                         state.AboveMax = state.StartExtent = Extents[Span.Before];
-                        state.n6002 = state.EndExtent = Extents[Span.After];
+                        state.BelowMax = state.EndExtent = Extents[Span.After];
 
                         state.n6003();
 
-                        parentAlignment.n6004(state, state.AboveMax, state.n6002);
+                        parentAlignment.n6004(state, state.AboveMax, state.BelowMax);
                     }
                     break;
             }
@@ -855,9 +855,9 @@ namespace Dalronia.Formatting.Presets
 
                     // When either bound is still negative infinity, nothing set it, so all bounds
                     // are zeroed. This keeps infinities out of the shifts.
-                    if (double.IsNegativeInfinity(state.AboveMax) || double.IsNegativeInfinity(state.n6002))
+                    if (double.IsNegativeInfinity(state.AboveMax) || double.IsNegativeInfinity(state.BelowMax))
                     {
-                        state.AboveMax = state.n6002 = state.StartExtent = state.EndExtent = 0;
+                        state.AboveMax = state.BelowMax = state.StartExtent = state.EndExtent = 0;
                     }
 
                     switch (state.n5FD1)
@@ -872,8 +872,8 @@ namespace Dalronia.Formatting.Presets
 
                         case Dalronia.Fonts.FontLocale.Backward:
 
-                            state.n5FFF += state.n6002;
-                            state.n6000 += state.n6002;
+                            state.n5FFF += state.BelowMax;
+                            state.n6000 += state.BelowMax;
                             state.n600B(parentAlignment);
 
                             break;
@@ -882,8 +882,8 @@ namespace Dalronia.Formatting.Presets
 
                             // Centring moves the block by half the difference between its own span
                             // and the parent's span.
-                            state.n5FFF -= (state.AboveMax - state.n6002) / 2 - (parentAlignment.AboveMax - parentAlignment.n6002) / 2;
-                            state.n6000 -= (state.AboveMax - state.n6002) / 2 - (parentAlignment.AboveMax - parentAlignment.n6002) / 2;
+                            state.n5FFF -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
+                            state.n6000 -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
 
                             break;
                     }
@@ -927,16 +927,16 @@ namespace Dalronia.Formatting.Presets
 
                         case Dalronia.Fonts.FontLocale.Backward:
 
-                            state.n5FFF += state.n6002;
-                            state.n6000 += state.n6002;
+                            state.n5FFF += state.BelowMax;
+                            state.n6000 += state.BelowMax;
                             state.n600B(parentAlignment);
 
                             break;
 
                         case Dalronia.Fonts.FontLocale.n2F7F:
 
-                            state.n5FFF -= (state.AboveMax - state.n6002) / 2 - (parentAlignment.AboveMax - parentAlignment.n6002) / 2;
-                            state.n6000 -= (state.AboveMax - state.n6002) / 2 - (parentAlignment.AboveMax - parentAlignment.n6002) / 2;
+                            state.n5FFF -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
+                            state.n6000 -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
 
                             break;
                     }
