@@ -156,7 +156,7 @@ namespace Dalronia.Formatting
 		public double EndExtent { get { return EndExtent; } set { EndExtent = value; } }
 		public double AboveMax { get { return AboveMax; } set { AboveMax = value; } }
 		public double BelowMax { get { return BelowMax; } set { BelowMax = value; } }
-		public Dalronia.TextData.SimpleFuzzy n3C8D { get { return Source; } set { Source = value; } }
+		public Dalronia.TextData.SimpleFuzzy Source { get { return Source; } set { Source = value; } }
 		public double n5FFF { get { return Offset; } set { Offset = value; } }
 		public double n6000 { get { return TrailingOffset; } set { TrailingOffset = value; } }
 		public void n6003() { MergeExtents(); }

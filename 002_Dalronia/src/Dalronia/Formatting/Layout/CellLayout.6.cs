@@ -283,7 +283,7 @@ namespace Dalronia.Formatting.Layout
                 case PlacementMode.After:
                     // With After placement, the middle value of the centered scale is added to
                     // each margin. Both margins therefore grow by the same amount.
-                    RangeUtil.SimpleFuzzy pre = ScaleCentered(result.n3C8D, result.StartExtent + result.EndExtent);
+                    RangeUtil.SimpleFuzzy pre = ScaleCentered(result.Source, result.StartExtent + result.EndExtent);
                     pos += Extents[Span.Before] = result.StartExtent + pre.Data.Mode;
                     pos += Extents[Span.After] = result.EndExtent + pre.Data.Mode;
                     break;
@@ -318,17 +318,17 @@ namespace Dalronia.Formatting.Layout
                     Extents.marginValues[Span.After].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.CenteredLabels:
-                    RangeUtil.SimpleFuzzy result0 = ScaleCentered(result.n3C8D, pos);
+                    RangeUtil.SimpleFuzzy result0 = ScaleCentered(result.Source, pos);
                     Extents.marginValues[Span.Before].Content = result0;
                     Extents.marginValues[Span.After].Content = result0;
                     break;
                 case ScaleMode.StartLabels:
-                    RangeUtil.SimpleFuzzy result1 = ScaleFull(result.n3C8D, pos);
+                    RangeUtil.SimpleFuzzy result1 = ScaleFull(result.Source, pos);
                     Extents.marginValues[Span.Before].Content = result1;
                     Extents.marginValues[Span.After].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.EndLabels:
-                    RangeUtil.SimpleFuzzy result2 = ScaleFull(result.n3C8D, pos);
+                    RangeUtil.SimpleFuzzy result2 = ScaleFull(result.Source, pos);
                     Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
                     Extents.marginValues[Span.After].Content = result2;
                     break;
@@ -339,20 +339,20 @@ namespace Dalronia.Formatting.Layout
                     // proportion to its margin. For example, margins of 3 and 1 give factors 0.75
                     // and 0.25. The check on pos greater than zero avoids dividing by zero; with
                     // zero total margin, no scale is assigned.
-                    if (result.n3C8D.Data.Mode > pos)
+                    if (result.Source.Data.Mode > pos)
                     {
-                        borderResult.UpdateFrom(result.n3C8D, 1, -pos, 1);
+                        borderResult.UpdateFrom(result.Source, 1, -pos, 1);
                         Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
                         Extents.marginValues[Span.After].Content = borderResult.Create();
                     }
                     else if (pos > 0)
                     {
                         double px = Extents[Span.Before] / pos;
-                        borderResult.UpdateFrom(result.n3C8D, 1, -pos * px, px);
+                        borderResult.UpdateFrom(result.Source, 1, -pos * px, px);
                         Extents.marginValues[Span.Before].Content = borderResult.Create();
 
                         double p = Extents[Span.After] / pos;
-                        borderResult.UpdateFrom(result.n3C8D, 1, -pos * p, p);
+                        borderResult.UpdateFrom(result.Source, 1, -pos * p, p);
                         Extents.marginValues[Span.After].Content = borderResult.Create();
                     }
                     break;
@@ -360,11 +360,11 @@ namespace Dalronia.Formatting.Layout
                     RangeUtil.SimpleFuzzy.SimpleBuilder resultEmpty = style.Options;
                     // The bounds are floored at zero, so a margin larger than the border never
                     // produces a negative scale value.
-                    resultEmpty.Data.UpdateLow(Math.Max(0, result.n3C8D.Data.Min - pos), 1);
-                    resultEmpty.Data.UpdateMode(Math.Max(0, result.n3C8D.Data.Mode - pos), 1);
-                    resultEmpty.Data.UpdateHigh(Math.Max(0, result.n3C8D.Data.Max - pos), 1);
-                    resultEmpty.Data.UpdateRank(result.n3C8D.Data.Rank, 1);
-                    resultEmpty.UpdateNegated(result.n3C8D.IsNegated, 1);
+                    resultEmpty.Data.UpdateLow(Math.Max(0, result.Source.Data.Min - pos), 1);
+                    resultEmpty.Data.UpdateMode(Math.Max(0, result.Source.Data.Mode - pos), 1);
+                    resultEmpty.Data.UpdateHigh(Math.Max(0, result.Source.Data.Max - pos), 1);
+                    resultEmpty.Data.UpdateRank(result.Source.Data.Rank, 1);
+                    resultEmpty.UpdateNegated(result.Source.IsNegated, 1);
                     Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
                     Extents.marginValues[Span.After].Content = resultEmpty.Create();
                     break;

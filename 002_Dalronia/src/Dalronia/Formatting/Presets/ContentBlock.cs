@@ -452,7 +452,7 @@ namespace Dalronia.Formatting.Presets
             result.ScaledDescent = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
             result.ScaledAscent = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
             result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FD8;
-            result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(parentContent.Width, int.MaxValue, false);
+            result.Source = (TextData.SimpleFuzzy)TextData.Create(parentContent.Width, int.MaxValue, false);
 
             if (Parent.Content2 != null && ((ElementNode)Parent.Content2.SourceNode).CurrentStyle != null)
             {
@@ -463,14 +463,14 @@ namespace Dalronia.Formatting.Presets
                     case Dalronia.Document.Styling.LineSpacingKind.n592D:
 
                         result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FDB;
-                        result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
+                        result.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
 
                     case Dalronia.Document.Styling.LineSpacingKind.n4074:
 
                         result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FD8;
-                        result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
+                        result.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
                 }
@@ -610,7 +610,7 @@ namespace Dalronia.Formatting.Presets
 
                         // Auto line spacing scales the height by LineHeight / 240. A LineHeight of
                         // 360 gives 1.5 times the height.
-                        alignment.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) * height / 240, int.MaxValue, false);
+                        alignment.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) * height / 240, int.MaxValue, false);
 
                         break;
 
@@ -620,10 +620,10 @@ namespace Dalronia.Formatting.Presets
                         // the plain height, so a line is never set to zero spacing.
                         if (double.IsNaN(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight)) || lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) < 0.1)
                         {
-                            alignment.n3C8D = (TextData.SimpleFuzzy)TextData.Create(height, int.MaxValue, false);
+                            alignment.Source = (TextData.SimpleFuzzy)TextData.Create(height, int.MaxValue, false);
                             break;
                         }
-                        alignment.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) * height / 240, int.MaxValue, false);
+                        alignment.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) * height / 240, int.MaxValue, false);
 
                         break;
                 }
