@@ -523,7 +523,7 @@ namespace Dalronia.Formatting.Layout {
         result += Axes.n2B11(cursor.End, Offset + this.minimumHeight - this.Parent.Extents[parentSpan.Start]);
         var alignment = Align;
         if (alignment != null) {
-          result += Axes.n2B11(cursor.Before, alignment.n5FFF);
+          result += Axes.n2B11(cursor.Before, alignment.Offset);
         }
       }
       if (Definition.IsFloat) {

@@ -652,10 +652,10 @@ namespace Dalronia.Formatting.Presets
 
                     state.n5FD1 = parentAlignment.n5FD1;
                     state.n5FD2 = parentAlignment.n5FD2;
-                    state.n5FFF = 0;
+                    state.Offset = 0;
                     // The n6000 value of each child builds on the parent's value plus the child's
                     // own shift.
-                    state.n6000 = parentAlignment.n6000 + state.n5FFF;
+                    state.n6000 = parentAlignment.n6000 + state.Offset;
                     state.n5FE0 = parentAlignment.n5FE0;
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
@@ -676,8 +676,8 @@ namespace Dalronia.Formatting.Presets
                     {
                         state.n5FD1 = parentAlignment.n5FD1;
                         state.n5FD2 = parentAlignment.n5FD2;
-                        state.n5FFF = 0;
-                        state.n6000 = parentAlignment.n6000 + state.n5FFF;
+                        state.Offset = 0;
+                        state.n6000 = parentAlignment.n6000 + state.Offset;
                         state.n5FE0 = parentAlignment.n5FE0;
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
@@ -721,8 +721,8 @@ namespace Dalronia.Formatting.Presets
                         state.n5FD2 = parentAlignment.n5FD2;
                         // The shift is half the style Position value. A value of 6 gives a shift
                         // of 3.
-                        state.n5FFF = ((ElementNode)Content2.SourceNode).style.Get<double>(Dalronia.Document.Styling.Keys.Position) / 2;
-                        state.n6000 = parentAlignment.n6000 + state.n5FFF;
+                        state.Offset = ((ElementNode)Content2.SourceNode).style.Get<double>(Dalronia.Document.Styling.Keys.Position) / 2;
+                        state.n6000 = parentAlignment.n6000 + state.Offset;
                         state.n5FE0 = parentAlignment.n5FE0;
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
@@ -768,15 +768,15 @@ namespace Dalronia.Formatting.Presets
                             if (raised.Value)
                             {
                                 var scale = font.CharMap.n2030 * 1 / font.UnitsPerEm;
-                                state.n5FFF = -size * font.CharMap.n2032 * scale / font.UnitsPerEm;
+                                state.Offset = -size * font.CharMap.n2032 * scale / font.UnitsPerEm;
                             }
                             else
                             {
                                 var scale = font.CharMap.n2034 * 1 / font.UnitsPerEm;
-                                state.n5FFF = size * font.CharMap.n2036 * scale / font.UnitsPerEm;
+                                state.Offset = size * font.CharMap.n2036 * scale / font.UnitsPerEm;
                             }
                         }
-                        state.n6000 = parentAlignment.n6000 + state.n5FFF;
+                        state.n6000 = parentAlignment.n6000 + state.Offset;
                         var ascent = state.WidthLimit;
                         // The descent is never smaller than the parent's n6000 value.
                         var descent = System.Math.Max(state.HeightLimit, parentAlignment.n6000);
@@ -818,8 +818,8 @@ namespace Dalronia.Formatting.Presets
 
                         state.n5FD1 = parentAlignment.n5FD1;
                         state.n5FD2 = parentAlignment.n5FD2;
-                        state.n5FFF = 0;
-                        state.n6000 = parentAlignment.n6000 + state.n5FFF;
+                        state.Offset = 0;
+                        state.n6000 = parentAlignment.n6000 + state.Offset;
                         state.n5FE0 = parentAlignment.n5FE0;
                         state.AboveMax = state.StartExtent = Extents[Span.Before];
                         state.BelowMax = state.EndExtent = Extents[Span.After];
@@ -864,7 +864,7 @@ namespace Dalronia.Formatting.Presets
                     {
                         case Dalronia.Fonts.FontLocale.Forward:
 
-                            state.n5FFF -= state.AboveMax;
+                            state.Offset -= state.AboveMax;
                             state.n6000 -= state.AboveMax;
                             state.n600B(parentAlignment);
 
@@ -872,7 +872,7 @@ namespace Dalronia.Formatting.Presets
 
                         case Dalronia.Fonts.FontLocale.Backward:
 
-                            state.n5FFF += state.BelowMax;
+                            state.Offset += state.BelowMax;
                             state.n6000 += state.BelowMax;
                             state.n600B(parentAlignment);
 
@@ -882,7 +882,7 @@ namespace Dalronia.Formatting.Presets
 
                             // Centring moves the block by half the difference between its own span
                             // and the parent's span.
-                            state.n5FFF -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
+                            state.Offset -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
                             state.n6000 -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
 
                             break;
@@ -919,7 +919,7 @@ namespace Dalronia.Formatting.Presets
                     {
                         case Dalronia.Fonts.FontLocale.Forward:
 
-                            state.n5FFF -= state.AboveMax;
+                            state.Offset -= state.AboveMax;
                             state.n6000 -= state.AboveMax;
                             state.n600B(parentAlignment);
 
@@ -927,7 +927,7 @@ namespace Dalronia.Formatting.Presets
 
                         case Dalronia.Fonts.FontLocale.Backward:
 
-                            state.n5FFF += state.BelowMax;
+                            state.Offset += state.BelowMax;
                             state.n6000 += state.BelowMax;
                             state.n600B(parentAlignment);
 
@@ -935,7 +935,7 @@ namespace Dalronia.Formatting.Presets
 
                         case Dalronia.Fonts.FontLocale.n2F7F:
 
-                            state.n5FFF -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
+                            state.Offset -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
                             state.n6000 -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
 
                             break;
