@@ -653,9 +653,9 @@ namespace Dalronia.Formatting.Presets
                     state.n5FD1 = parentAlignment.n5FD1;
                     state.n5FD2 = parentAlignment.n5FD2;
                     state.Offset = 0;
-                    // The n6000 value of each child builds on the parent's value plus the child's
+                    // The TrailingOffset value of each child builds on the parent's value plus the child's
                     // own shift.
-                    state.n6000 = parentAlignment.n6000 + state.Offset;
+                    state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
                     state.n5FE0 = parentAlignment.n5FE0;
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
@@ -677,7 +677,7 @@ namespace Dalronia.Formatting.Presets
                         state.n5FD1 = parentAlignment.n5FD1;
                         state.n5FD2 = parentAlignment.n5FD2;
                         state.Offset = 0;
-                        state.n6000 = parentAlignment.n6000 + state.Offset;
+                        state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
                         state.n5FE0 = parentAlignment.n5FE0;
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
@@ -722,7 +722,7 @@ namespace Dalronia.Formatting.Presets
                         // The shift is half the style Position value. A value of 6 gives a shift
                         // of 3.
                         state.Offset = ((ElementNode)Content2.SourceNode).style.Get<double>(Dalronia.Document.Styling.Keys.Position) / 2;
-                        state.n6000 = parentAlignment.n6000 + state.Offset;
+                        state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
                         state.n5FE0 = parentAlignment.n5FE0;
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
@@ -776,10 +776,10 @@ namespace Dalronia.Formatting.Presets
                                 state.Offset = size * font.CharMap.n2036 * scale / font.UnitsPerEm;
                             }
                         }
-                        state.n6000 = parentAlignment.n6000 + state.Offset;
+                        state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
                         var ascent = state.WidthLimit;
-                        // The descent is never smaller than the parent's n6000 value.
-                        var descent = System.Math.Max(state.HeightLimit, parentAlignment.n6000);
+                        // The descent is never smaller than the parent's TrailingOffset value.
+                        var descent = System.Math.Max(state.HeightLimit, parentAlignment.TrailingOffset);
                         Extents[Span.Before] = ascent;
                         Extents[Span.After] = descent;
                         state.ScaledDescent = state.BelowMax = state.EndExtent = descent;
@@ -819,7 +819,7 @@ namespace Dalronia.Formatting.Presets
                         state.n5FD1 = parentAlignment.n5FD1;
                         state.n5FD2 = parentAlignment.n5FD2;
                         state.Offset = 0;
-                        state.n6000 = parentAlignment.n6000 + state.Offset;
+                        state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
                         state.n5FE0 = parentAlignment.n5FE0;
                         state.AboveMax = state.StartExtent = Extents[Span.Before];
                         state.BelowMax = state.EndExtent = Extents[Span.After];
@@ -865,7 +865,7 @@ namespace Dalronia.Formatting.Presets
                         case Dalronia.Fonts.FontLocale.Forward:
 
                             state.Offset -= state.AboveMax;
-                            state.n6000 -= state.AboveMax;
+                            state.TrailingOffset -= state.AboveMax;
                             state.n600B(parentAlignment);
 
                             break;
@@ -873,7 +873,7 @@ namespace Dalronia.Formatting.Presets
                         case Dalronia.Fonts.FontLocale.Backward:
 
                             state.Offset += state.BelowMax;
-                            state.n6000 += state.BelowMax;
+                            state.TrailingOffset += state.BelowMax;
                             state.n600B(parentAlignment);
 
                             break;
@@ -883,7 +883,7 @@ namespace Dalronia.Formatting.Presets
                             // Centring moves the block by half the difference between its own span
                             // and the parent's span.
                             state.Offset -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
-                            state.n6000 -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
+                            state.TrailingOffset -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
 
                             break;
                     }
@@ -920,7 +920,7 @@ namespace Dalronia.Formatting.Presets
                         case Dalronia.Fonts.FontLocale.Forward:
 
                             state.Offset -= state.AboveMax;
-                            state.n6000 -= state.AboveMax;
+                            state.TrailingOffset -= state.AboveMax;
                             state.n600B(parentAlignment);
 
                             break;
@@ -928,7 +928,7 @@ namespace Dalronia.Formatting.Presets
                         case Dalronia.Fonts.FontLocale.Backward:
 
                             state.Offset += state.BelowMax;
-                            state.n6000 += state.BelowMax;
+                            state.TrailingOffset += state.BelowMax;
                             state.n600B(parentAlignment);
 
                             break;
@@ -936,7 +936,7 @@ namespace Dalronia.Formatting.Presets
                         case Dalronia.Fonts.FontLocale.n2F7F:
 
                             state.Offset -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
-                            state.n6000 -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
+                            state.TrailingOffset -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
 
                             break;
                     }
