@@ -159,7 +159,7 @@ namespace Dalronia.Formatting
 		public Dalronia.TextData.SimpleFuzzy Source { get { return Source; } set { Source = value; } }
 		public double Offset { get { return Offset; } set { Offset = value; } }
 		public double TrailingOffset { get { return TrailingOffset; } set { TrailingOffset = value; } }
-		public void n6003() { MergeExtents(); }
+		public void MergeExtents() { MergeExtents(); }
 		public void n6004(Alignment child, double above, double below) { ExtendFromAnchor(child, above, below); }
 
 		/// <summary>

@@ -255,7 +255,7 @@ namespace Dalronia.Formatting.Layout
         }
 
         /// <summary>
-        /// The order matters here. Children see the alignment before n6003 runs and again after it,
+        /// The order matters here. Children see the alignment before MergeExtents runs and again after it,
         /// and only then does this cell's OnAlignmentChanged hook run.
         /// </summary>
         protected internal void FinalizeLayout(TextBuffer textStyle, List<LayoutContent> flows)
@@ -264,7 +264,7 @@ namespace Dalronia.Formatting.Layout
 
             foreach (CellLayout component in ChildGrid)
                 component.OnAlignmentApplied(result, textStyle);
-            result.n6003();
+            result.MergeExtents();
 
             foreach (CellLayout component in ChildGrid)
                 component.OnAlignmentSet(result, textStyle);

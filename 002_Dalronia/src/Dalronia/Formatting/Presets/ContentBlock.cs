@@ -662,7 +662,7 @@ namespace Dalronia.Formatting.Presets
                     state.WidthLimit = state.AboveMax = state.StartExtent = Extents[Span.Before];
                     state.HeightLimit = state.BelowMax = state.EndExtent = Extents[Span.After];
 
-                    state.n6003();
+                    state.MergeExtents();
 
                     parentAlignment.n6004(state, state.AboveMax, state.BelowMax);
 
@@ -685,7 +685,7 @@ namespace Dalronia.Formatting.Presets
                             child.OnAlignmentApplied(state, textBuffer);
                         }
 
-                        state.n6003();
+                        state.MergeExtents();
 
                         parentAlignment.n6004(state.AboveMax, state.BelowMax);
                     }
@@ -734,7 +734,7 @@ namespace Dalronia.Formatting.Presets
                             }
                         }
 
-                        state.n6003();
+                        state.MergeExtents();
 
                         parentAlignment.n6004(state.AboveMax, state.BelowMax);
                     }
@@ -824,7 +824,7 @@ namespace Dalronia.Formatting.Presets
                         state.AboveMax = state.StartExtent = Extents[Span.Before];
                         state.BelowMax = state.EndExtent = Extents[Span.After];
 
-                        state.n6003();
+                        state.MergeExtents();
 
                         parentAlignment.n6004(state, state.AboveMax, state.BelowMax);
                     }
