@@ -160,7 +160,7 @@ namespace Dalronia.Formatting
 		public double Offset { get { return Offset; } set { Offset = value; } }
 		public double TrailingOffset { get { return TrailingOffset; } set { TrailingOffset = value; } }
 		public void MergeExtents() { MergeExtents(); }
-		public void n6004(Alignment child, double above, double below) { ExtendFromAnchor(child, above, below); }
+		public void Include(Alignment child, double above, double below) { ExtendFromAnchor(child, above, below); }
 
 		/// <summary>
 		/// The same fields and steps under the names the XHTML block (FormattedBlock) calls them by;
@@ -194,7 +194,7 @@ namespace Dalronia.Formatting
 		internal ContentAlignment2 n5FDD { get { return Placement; } set { Placement = value; } }
 		internal ScaleMode n5FD6 { get { return Sizing; } set { Sizing = value; } }
 		internal ContentDirection n5FE0 { get { return Mode; } set { Mode = value; } }
-		public void n6004(double above, double below) { Extend(above, below); }
+		public void Include(double above, double below) { Extend(above, below); }
 		public void n600B(Alignment parent) { ApplyAnchorShift(parent); }
 		public void n600C(Alignment child, double above, double below) { ExtendStart(child, above, below); }
 

@@ -664,7 +664,7 @@ namespace Dalronia.Formatting.Presets
 
                     state.MergeExtents();
 
-                    parentAlignment.n6004(state, state.AboveMax, state.BelowMax);
+                    parentAlignment.Include(state, state.AboveMax, state.BelowMax);
 
                     break;
 
@@ -687,7 +687,7 @@ namespace Dalronia.Formatting.Presets
 
                         state.MergeExtents();
 
-                        parentAlignment.n6004(state.AboveMax, state.BelowMax);
+                        parentAlignment.Include(state.AboveMax, state.BelowMax);
                     }
                     else
                     {
@@ -736,7 +736,7 @@ namespace Dalronia.Formatting.Presets
 
                         state.MergeExtents();
 
-                        parentAlignment.n6004(state.AboveMax, state.BelowMax);
+                        parentAlignment.Include(state.AboveMax, state.BelowMax);
                     }
 
                     // After the children, row limits are widened by the difference between base
@@ -785,7 +785,7 @@ namespace Dalronia.Formatting.Presets
                         state.ScaledDescent = state.BelowMax = state.EndExtent = descent;
                         state.ScaledAscent = state.AboveMax = state.StartExtent = ascent;
 
-                        parentAlignment.n6004(ascent, descent);
+                        parentAlignment.Include(ascent, descent);
                     }
                     break;
 
@@ -826,7 +826,7 @@ namespace Dalronia.Formatting.Presets
 
                         state.MergeExtents();
 
-                        parentAlignment.n6004(state, state.AboveMax, state.BelowMax);
+                        parentAlignment.Include(state, state.AboveMax, state.BelowMax);
                     }
                     break;
             }
