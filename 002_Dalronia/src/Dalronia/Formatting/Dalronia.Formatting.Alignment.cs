@@ -189,7 +189,7 @@ namespace Dalronia.Formatting
 		/// The same fields and steps under the names the Word block (ContentBlock) and the cell
 		/// layout (CellLayout.FinalizeLayout) read them by; the XHTML block's lines are their twins.
 		/// </summary>
-		internal Fonts.FontLocale n5FD1 { get { return Anchor; } set { Anchor = value; } }
+		internal Fonts.FontLocale Anchor { get { return Anchor; } set { Anchor = value; } }
 		internal LineMetrics n5FD2 { get { return Metrics; } set { Metrics = value; } }
 		internal ContentAlignment2 n5FDD { get { return Placement; } set { Placement = value; } }
 		internal ScaleMode n5FD6 { get { return Sizing; } set { Sizing = value; } }

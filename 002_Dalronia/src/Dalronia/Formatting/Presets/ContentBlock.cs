@@ -446,8 +446,8 @@ namespace Dalronia.Formatting.Presets
 
             var direction = SideNames.Create(0, Span.n23D4);
 
-            result.n5FD1 = font.Hints.MetricKindFor(Dalronia.Text.GlyphCode.Default2, direction.IsHorizontal);
-            result.n5FD2 = new Dalronia.Formatting.LineMetrics(result.n5FD1, parentContent.Width, direction, font);
+            result.Anchor = font.Hints.MetricKindFor(Dalronia.Text.GlyphCode.Default2, direction.IsHorizontal);
+            result.n5FD2 = new Dalronia.Formatting.LineMetrics(result.Anchor, parentContent.Width, direction, font);
 
             result.ScaledDescent = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
             result.ScaledAscent = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
@@ -650,7 +650,7 @@ namespace Dalronia.Formatting.Presets
 
                     state = new AlignmentState();
 
-                    state.n5FD1 = parentAlignment.n5FD1;
+                    state.Anchor = parentAlignment.Anchor;
                     state.n5FD2 = parentAlignment.n5FD2;
                     state.Offset = 0;
                     // The TrailingOffset value of each child builds on the parent's value plus the child's
@@ -674,7 +674,7 @@ namespace Dalronia.Formatting.Presets
 
                     if (Content2.SourceNode == null)
                     {
-                        state.n5FD1 = parentAlignment.n5FD1;
+                        state.Anchor = parentAlignment.Anchor;
                         state.n5FD2 = parentAlignment.n5FD2;
                         state.Offset = 0;
                         state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
@@ -696,24 +696,24 @@ namespace Dalronia.Formatting.Presets
                         switch (textAlign)
                         {
                             case Dalronia.Document.Styling.TextAlign.n2157:
-                                state.n5FD1 = Dalronia.Fonts.FontLocale.n2F83;
+                                state.Anchor = Dalronia.Fonts.FontLocale.n2F83;
                                 break;
 
                             case Dalronia.Document.Styling.TextAlign.Bottom:
-                                state.n5FD1 = Dalronia.Fonts.FontLocale.Backward;
+                                state.Anchor = Dalronia.Fonts.FontLocale.Backward;
                                 break;
 
                             case Dalronia.Document.Styling.TextAlign.Top:
-                                state.n5FD1 = Dalronia.Fonts.FontLocale.Forward;
+                                state.Anchor = Dalronia.Fonts.FontLocale.Forward;
                                 break;
 
                             case Dalronia.Document.Styling.TextAlign.Center:
-                                state.n5FD1 = Dalronia.Fonts.FontLocale.n2F7F;
+                                state.Anchor = Dalronia.Fonts.FontLocale.n2F7F;
                                 break;
 
                             case Dalronia.Document.Styling.TextAlign.Auto:
 
-                                state.n5FD1 = Dalronia.Fonts.FontLocale.n2F83;
+                                state.Anchor = Dalronia.Fonts.FontLocale.n2F83;
 
                                 break;
                         }
@@ -750,7 +750,7 @@ namespace Dalronia.Formatting.Presets
                     {
                         state = new AlignmentState();
 
-                        state.n5FD1 = parentAlignment.n5FD1;
+                        state.Anchor = parentAlignment.Anchor;
                         state.n5FD2 = parentAlignment.n5FD2;
                         font = Content2.FindFont(textBuffer);
                         size = Content2.Width;
@@ -816,7 +816,7 @@ namespace Dalronia.Formatting.Presets
                         state.WidthLimit = Extents[Span.Before] = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
                         state.HeightLimit = Extents[Span.After] = -size * font.Descent2 / font.UnitsPerEm;
 
-                        state.n5FD1 = parentAlignment.n5FD1;
+                        state.Anchor = parentAlignment.Anchor;
                         state.n5FD2 = parentAlignment.n5FD2;
                         state.Offset = 0;
                         state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
@@ -860,7 +860,7 @@ namespace Dalronia.Formatting.Presets
                         state.AboveMax = state.BelowMax = state.StartExtent = state.EndExtent = 0;
                     }
 
-                    switch (state.n5FD1)
+                    switch (state.Anchor)
                     {
                         case Dalronia.Fonts.FontLocale.Forward:
 
@@ -915,7 +915,7 @@ namespace Dalronia.Formatting.Presets
 
                 case Dalronia.Formatting.Layout.ElementKind.Text:
 
-                    switch (state.n5FD1)
+                    switch (state.Anchor)
                     {
                         case Dalronia.Fonts.FontLocale.Forward:
 
