@@ -190,7 +190,7 @@ namespace Dalronia.Formatting
 		/// layout (CellLayout.FinalizeLayout) read them by; the XHTML block's lines are their twins.
 		/// </summary>
 		internal Fonts.FontLocale Anchor { get { return Anchor; } set { Anchor = value; } }
-		internal LineMetrics n5FD2 { get { return Metrics; } set { Metrics = value; } }
+		internal LineMetrics Metrics { get { return Metrics; } set { Metrics = value; } }
 		internal ContentAlignment2 n5FDD { get { return Placement; } set { Placement = value; } }
 		internal ScaleMode n5FD6 { get { return Sizing; } set { Sizing = value; } }
 		internal ContentDirection n5FE0 { get { return Mode; } set { Mode = value; } }

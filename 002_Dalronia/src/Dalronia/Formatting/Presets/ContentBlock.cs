@@ -447,7 +447,7 @@ namespace Dalronia.Formatting.Presets
             var direction = SideNames.Create(0, Span.n23D4);
 
             result.Anchor = font.Hints.MetricKindFor(Dalronia.Text.GlyphCode.Default2, direction.IsHorizontal);
-            result.n5FD2 = new Dalronia.Formatting.LineMetrics(result.Anchor, parentContent.Width, direction, font);
+            result.Metrics = new Dalronia.Formatting.LineMetrics(result.Anchor, parentContent.Width, direction, font);
 
             result.ScaledDescent = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
             result.ScaledAscent = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
@@ -651,7 +651,7 @@ namespace Dalronia.Formatting.Presets
                     state = new AlignmentState();
 
                     state.Anchor = parentAlignment.Anchor;
-                    state.n5FD2 = parentAlignment.n5FD2;
+                    state.Metrics = parentAlignment.Metrics;
                     state.Offset = 0;
                     // The TrailingOffset value of each child builds on the parent's value plus the child's
                     // own shift.
@@ -675,7 +675,7 @@ namespace Dalronia.Formatting.Presets
                     if (Content2.SourceNode == null)
                     {
                         state.Anchor = parentAlignment.Anchor;
-                        state.n5FD2 = parentAlignment.n5FD2;
+                        state.Metrics = parentAlignment.Metrics;
                         state.Offset = 0;
                         state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
                         state.n5FE0 = parentAlignment.n5FE0;
@@ -718,7 +718,7 @@ namespace Dalronia.Formatting.Presets
                                 break;
                         }
 
-                        state.n5FD2 = parentAlignment.n5FD2;
+                        state.Metrics = parentAlignment.Metrics;
                         // The shift is half the style Position value. A value of 6 gives a shift
                         // of 3.
                         state.Offset = ((ElementNode)Content2.SourceNode).style.Get<double>(Dalronia.Document.Styling.Keys.Position) / 2;
@@ -751,7 +751,7 @@ namespace Dalronia.Formatting.Presets
                         state = new AlignmentState();
 
                         state.Anchor = parentAlignment.Anchor;
-                        state.n5FD2 = parentAlignment.n5FD2;
+                        state.Metrics = parentAlignment.Metrics;
                         font = Content2.FindFont(textBuffer);
                         size = Content2.Width;
                         // The ascent includes the font's CollectionIndex, and the descent is made
@@ -817,7 +817,7 @@ namespace Dalronia.Formatting.Presets
                         state.HeightLimit = Extents[Span.After] = -size * font.Descent2 / font.UnitsPerEm;
 
                         state.Anchor = parentAlignment.Anchor;
-                        state.n5FD2 = parentAlignment.n5FD2;
+                        state.Metrics = parentAlignment.Metrics;
                         state.Offset = 0;
                         state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
                         state.n5FE0 = parentAlignment.n5FE0;
