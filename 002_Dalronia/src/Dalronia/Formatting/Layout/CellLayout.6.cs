@@ -274,7 +274,7 @@ namespace Dalronia.Formatting.Layout
 
             // Sets both margin extents according to the placement mode. pos accumulates their sum,
             // and that sum is used below to size the label scale.
-            switch (result.n5FDD)
+            switch (result.Placement)
             {
                 case PlacementMode.Before:
                     pos += Extents[Span.Before] = result.ScaledAscent;

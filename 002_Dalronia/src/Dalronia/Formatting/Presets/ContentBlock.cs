@@ -476,7 +476,7 @@ namespace Dalronia.Formatting.Presets
                 }
             }
 
-            result.n5FDD = Dalronia.Formatting.ContentAlignment2.n5FDF;
+            result.Placement = Dalronia.Formatting.ContentAlignment2.n5FDF;
             result.n5FE0 = Dalronia.Formatting.ContentDirection.n5FE2;
 
             return result;
@@ -904,7 +904,7 @@ namespace Dalronia.Formatting.Presets
 
                     // The parent is updated only under the n5FDF alignment. Other alignments keep
                     // their extents without reporting back.
-                    if (parentAlignment.n5FDD != Dalronia.Formatting.ContentAlignment2.n5FDF)
+                    if (parentAlignment.Placement != Dalronia.Formatting.ContentAlignment2.n5FDF)
                     {
                         break;
                     }
