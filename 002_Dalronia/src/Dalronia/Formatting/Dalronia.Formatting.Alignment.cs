@@ -192,7 +192,7 @@ namespace Dalronia.Formatting
 		internal Fonts.FontLocale Anchor { get { return Anchor; } set { Anchor = value; } }
 		internal LineMetrics Metrics { get { return Metrics; } set { Metrics = value; } }
 		internal ContentAlignment2 Placement { get { return Placement; } set { Placement = value; } }
-		internal ScaleMode n5FD6 { get { return Sizing; } set { Sizing = value; } }
+		internal ScaleMode Sizing { get { return Sizing; } set { Sizing = value; } }
 		internal ContentDirection n5FE0 { get { return Mode; } set { Mode = value; } }
 		public void Include(double above, double below) { Extend(above, below); }
 		public void n600B(Alignment parent) { ApplyAnchorShift(parent); }

@@ -311,7 +311,7 @@ namespace Dalronia.Formatting.Layout
                     break;
             }
 
-            switch (result.n5FD6)
+            switch (result.Sizing)
             {
                 case ScaleMode.NoLabels:
                     Extents.marginValues[Span.Before].Content = RangeUtil.Empty;

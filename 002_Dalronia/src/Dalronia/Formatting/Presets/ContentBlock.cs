@@ -451,7 +451,7 @@ namespace Dalronia.Formatting.Presets
 
             result.ScaledDescent = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
             result.ScaledAscent = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
-            result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FD8;
+            result.Sizing = Dalronia.Formatting.ScaleMode.n5FD8;
             result.Source = (TextData.SimpleFuzzy)TextData.Create(parentContent.Width, int.MaxValue, false);
 
             if (Parent.Content2 != null && ((ElementNode)Parent.Content2.SourceNode).CurrentStyle != null)
@@ -462,14 +462,14 @@ namespace Dalronia.Formatting.Presets
                 {
                     case Dalronia.Document.Styling.LineSpacingKind.n592D:
 
-                        result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FDB;
+                        result.Sizing = Dalronia.Formatting.ScaleMode.n5FDB;
                         result.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
 
                     case Dalronia.Document.Styling.LineSpacingKind.n4074:
 
-                        result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FD8;
+                        result.Sizing = Dalronia.Formatting.ScaleMode.n5FD8;
                         result.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
@@ -602,7 +602,7 @@ namespace Dalronia.Formatting.Presets
                 double height = System.Math.Max(0, ((AlignmentState)alignment).WidthLimit + ((AlignmentState)alignment).HeightLimit);
                 if (height < (alignment.StartExtent + alignment.EndExtent))
                 {
-                    alignment.n5FD6 = Dalronia.Formatting.ScaleMode.n5FDB;
+                    alignment.Sizing = Dalronia.Formatting.ScaleMode.n5FDB;
                 }
                 switch (lineStyle.Get<Dalronia.Document.Styling.LineSpacingKind>(Dalronia.Document.Styling.Keys.Unit))
                 {
