@@ -193,7 +193,7 @@ namespace Dalronia.Formatting
 		internal LineMetrics Metrics { get { return Metrics; } set { Metrics = value; } }
 		internal ContentAlignment2 Placement { get { return Placement; } set { Placement = value; } }
 		internal ScaleMode Sizing { get { return Sizing; } set { Sizing = value; } }
-		internal ContentDirection n5FE0 { get { return Mode; } set { Mode = value; } }
+		internal ContentDirection Mode { get { return Mode; } set { Mode = value; } }
 		public void Include(double above, double below) { Extend(above, below); }
 		public void n600B(Alignment parent) { ApplyAnchorShift(parent); }
 		public void n600C(Alignment child, double above, double below) { ExtendStart(child, above, below); }

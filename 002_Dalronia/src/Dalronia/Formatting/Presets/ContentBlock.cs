@@ -477,7 +477,7 @@ namespace Dalronia.Formatting.Presets
             }
 
             result.Placement = Dalronia.Formatting.ContentAlignment2.n5FDF;
-            result.n5FE0 = Dalronia.Formatting.ContentDirection.n5FE2;
+            result.Mode = Dalronia.Formatting.ContentDirection.n5FE2;
 
             return result;
         }
@@ -656,7 +656,7 @@ namespace Dalronia.Formatting.Presets
                     // The TrailingOffset value of each child builds on the parent's value plus the child's
                     // own shift.
                     state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
-                    state.n5FE0 = parentAlignment.n5FE0;
+                    state.Mode = parentAlignment.Mode;
                     // The image's height counts in its line's height, as a text's ascent and descent do (the Tab case's
                     // limits), so an auto-spaced line grows to hold it.
                     state.WidthLimit = state.AboveMax = state.StartExtent = Extents[Span.Before];
@@ -678,7 +678,7 @@ namespace Dalronia.Formatting.Presets
                         state.Metrics = parentAlignment.Metrics;
                         state.Offset = 0;
                         state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
-                        state.n5FE0 = parentAlignment.n5FE0;
+                        state.Mode = parentAlignment.Mode;
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
                         {
@@ -723,7 +723,7 @@ namespace Dalronia.Formatting.Presets
                         // of 3.
                         state.Offset = ((ElementNode)Content2.SourceNode).style.Get<double>(Dalronia.Document.Styling.Keys.Position) / 2;
                         state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
-                        state.n5FE0 = parentAlignment.n5FE0;
+                        state.Mode = parentAlignment.Mode;
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
                         {
@@ -820,7 +820,7 @@ namespace Dalronia.Formatting.Presets
                         state.Metrics = parentAlignment.Metrics;
                         state.Offset = 0;
                         state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
-                        state.n5FE0 = parentAlignment.n5FE0;
+                        state.Mode = parentAlignment.Mode;
                         state.AboveMax = state.StartExtent = Extents[Span.Before];
                         state.BelowMax = state.EndExtent = Extents[Span.After];
 
