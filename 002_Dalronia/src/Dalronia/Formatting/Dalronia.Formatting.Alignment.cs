@@ -195,7 +195,7 @@ namespace Dalronia.Formatting
 		internal ScaleMode Sizing { get { return Sizing; } set { Sizing = value; } }
 		internal ContentDirection Mode { get { return Mode; } set { Mode = value; } }
 		public void Include(double above, double below) { Extend(above, below); }
-		public void n600B(Alignment parent) { ApplyAnchorShift(parent); }
+		public void ApplyAnchorShift(Alignment parent) { ApplyAnchorShift(parent); }
 		public void n600C(Alignment child, double above, double below) { ExtendStart(child, above, below); }
 
 		/// <summary>

@@ -866,7 +866,7 @@ namespace Dalronia.Formatting.Presets
 
                             state.Offset -= state.AboveMax;
                             state.TrailingOffset -= state.AboveMax;
-                            state.n600B(parentAlignment);
+                            state.ApplyAnchorShift(parentAlignment);
 
                             break;
 
@@ -874,7 +874,7 @@ namespace Dalronia.Formatting.Presets
 
                             state.Offset += state.BelowMax;
                             state.TrailingOffset += state.BelowMax;
-                            state.n600B(parentAlignment);
+                            state.ApplyAnchorShift(parentAlignment);
 
                             break;
 
@@ -921,7 +921,7 @@ namespace Dalronia.Formatting.Presets
 
                             state.Offset -= state.AboveMax;
                             state.TrailingOffset -= state.AboveMax;
-                            state.n600B(parentAlignment);
+                            state.ApplyAnchorShift(parentAlignment);
 
                             break;
 
@@ -929,7 +929,7 @@ namespace Dalronia.Formatting.Presets
 
                             state.Offset += state.BelowMax;
                             state.TrailingOffset += state.BelowMax;
-                            state.n600B(parentAlignment);
+                            state.ApplyAnchorShift(parentAlignment);
 
                             break;
 
@@ -947,7 +947,7 @@ namespace Dalronia.Formatting.Presets
 
                 case Dalronia.Formatting.Layout.ElementKind.n0B59:
 
-                    state.n600B(parentAlignment);
+                    state.ApplyAnchorShift(parentAlignment);
 
                     break;
             }
