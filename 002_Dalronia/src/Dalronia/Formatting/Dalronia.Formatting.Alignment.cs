@@ -196,7 +196,7 @@ namespace Dalronia.Formatting
 		internal ContentDirection Mode { get { return Mode; } set { Mode = value; } }
 		public void Include(double above, double below) { Extend(above, below); }
 		public void ApplyAnchorShift(Alignment parent) { ApplyAnchorShift(parent); }
-		public void n600C(Alignment child, double above, double below) { ExtendStart(child, above, below); }
+		public void ExtendStart(Alignment child, double above, double below) { ExtendStart(child, above, below); }
 
 		/// <summary>
 		/// The accumulated baseline offset under the name the cell layout's border painter reads it by

@@ -909,7 +909,7 @@ namespace Dalronia.Formatting.Presets
                         break;
                     }
 
-                    parentAlignment.n600C(state, Extents.BaseValues[Span.Before], Extents.BaseValues[Span.After]);
+                    parentAlignment.ExtendStart(state, Extents.BaseValues[Span.Before], Extents.BaseValues[Span.After]);
 
                     break;
 
@@ -941,7 +941,7 @@ namespace Dalronia.Formatting.Presets
                             break;
                     }
 
-                    parentAlignment.n600C(state, state.StartExtent, state.EndExtent);
+                    parentAlignment.ExtendStart(state, state.StartExtent, state.EndExtent);
 
                     break;
 
