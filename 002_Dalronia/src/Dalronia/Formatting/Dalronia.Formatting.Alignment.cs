@@ -200,10 +200,10 @@ namespace Dalronia.Formatting
 
 		/// <summary>
 		/// The accumulated baseline offset under the name the cell layout's border painter reads it by
-		/// (CellLayout.10 PaintBorders: `layout.Parent.Align.Baseline`; LayoutBox.14 Paint, its twin line, writes n7F99).
+		/// (CellLayout.10 PaintBorders: `layout.Parent.Align.Baseline`; LayoutBox.14 Paint, its twin line, writes Baseline).
 		/// </summary>
 		public double Baseline { get { return TrailingOffset; } set { TrailingOffset = value; } }
-		public double n7F99 { get { return TrailingOffset; } set { TrailingOffset = value; } }
+		public double Baseline { get { return TrailingOffset; } set { TrailingOffset = value; } }
 
 		/// <summary>
 		/// The cell layout's (gen B's) twins of CreateStacked and CreateAligned (Alignment.Fo.cs): both build
