@@ -147,22 +147,6 @@ namespace Dalronia.Formatting
 	    public Dalronia.TextData.SimpleFuzzy Source;
 
 		/// <summary>
-		/// The fields under the names the cell layout's twin of LayoutBox.5's line placement reads
-		/// them by (CellLayout.6: the same cases in the same order).
-		/// </summary>
-		public double ScaledAscent { get { return ScaledAscent; } set { ScaledAscent = value; } }
-		public double ScaledDescent { get { return ScaledDescent; } set { ScaledDescent = value; } }
-		public double StartExtent { get { return StartExtent; } set { StartExtent = value; } }
-		public double EndExtent { get { return EndExtent; } set { EndExtent = value; } }
-		public double AboveMax { get { return AboveMax; } set { AboveMax = value; } }
-		public double BelowMax { get { return BelowMax; } set { BelowMax = value; } }
-		public Dalronia.TextData.SimpleFuzzy Source { get { return Source; } set { Source = value; } }
-		public double Offset { get { return Offset; } set { Offset = value; } }
-		public double TrailingOffset { get { return TrailingOffset; } set { TrailingOffset = value; } }
-		public void MergeExtents() { MergeExtents(); }
-		public void Include(Alignment child, double above, double below) { ExtendFromAnchor(child, above, below); }
-
-		/// <summary>
 		/// The same fields and steps under the names the XHTML block (FormattedBlock) calls them by;
 		/// TableCellBox's OnEndRender/OnBeginRender is its twin step for step.
 		/// </summary>
@@ -186,23 +170,9 @@ namespace Dalronia.Formatting
 		internal ContentDirection Direction { get { return Mode; } set { Mode = value; } }
 
 		/// <summary>
-		/// The same fields and steps under the names the Word block (ContentBlock) and the cell
-		/// layout (CellLayout.FinalizeLayout) read them by; the XHTML block's lines are their twins.
-		/// </summary>
-		internal Fonts.FontLocale Anchor { get { return Anchor; } set { Anchor = value; } }
-		internal LineMetrics Metrics { get { return Metrics; } set { Metrics = value; } }
-		internal ContentAlignment2 Placement { get { return Placement; } set { Placement = value; } }
-		internal ScaleMode Sizing { get { return Sizing; } set { Sizing = value; } }
-		internal ContentDirection Mode { get { return Mode; } set { Mode = value; } }
-		public void Include(double above, double below) { Extend(above, below); }
-		public void ApplyAnchorShift(Alignment parent) { ApplyAnchorShift(parent); }
-		public void ExtendStart(Alignment child, double above, double below) { ExtendStart(child, above, below); }
-
-		/// <summary>
 		/// The accumulated baseline offset under the name the cell layout's border painter reads it by
 		/// (CellLayout.10 PaintBorders: `layout.Parent.Align.Baseline`; LayoutBox.14 Paint, its twin line, writes Baseline).
 		/// </summary>
-		public double Baseline { get { return TrailingOffset; } set { TrailingOffset = value; } }
 		public double Baseline { get { return TrailingOffset; } set { TrailingOffset = value; } }
 
 		/// <summary>
