@@ -28,7 +28,7 @@ namespace Dalronia.Formatting.Attributes
 
         /// <summary>
         /// Keys must match exactly, including camel case such as "countNums" and "stdDev". A
-        /// different spelling falls to n2F0C.
+        /// different spelling falls to ReportInvalidValue.
         /// </summary>
         private readonly StringKeyDictionary<n1CE3Attribute> values =
             AttributeFactory.CreateAttributeMap(
@@ -49,7 +49,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // A value that does not match is passed to n2F0C.
+            // A value that does not match is passed to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

@@ -36,7 +36,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // A value that does not match, such as "1", is passed to n2F0C.
+            // A value that does not match, such as "1", is passed to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

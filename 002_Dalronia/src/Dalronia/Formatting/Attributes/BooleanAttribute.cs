@@ -37,7 +37,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // Any other spelling, such as "yes", is passed to n2F0C.
+            // Any other spelling, such as "yes", is passed to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

@@ -22,7 +22,7 @@ namespace Dalronia.Formatting.Attributes
 
         /// <summary>
         /// Keys are the abbreviated forms, such as "cust" and "fixedVal". Full words fall through
-        /// to n2F0C.
+        /// to ReportInvalidValue.
         /// </summary>
         private readonly StringKeyDictionary<n1CE3Attribute> values =
             AttributeFactory.CreateAttributeMap(
@@ -38,7 +38,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // If lookup fails, the value is handed to n2F0C.
+            // If lookup fails, the value is handed to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

@@ -41,7 +41,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // If the value does not match a known keyword, it is handed to n2F0C instead of being
+            // If the value does not match a known keyword, it is handed to ReportInvalidValue instead of being
             // dropped.
             if (!TryReadKeyword(context, node, values))
             {

@@ -22,7 +22,7 @@ namespace Dalronia.Formatting.Attributes
 
         /// <summary>
         /// Keys use the abbreviated camel case forms shown, such as "ptInSeries". Other spellings
-        /// fall through to n2F0C.
+        /// fall through to ReportInvalidValue.
         /// </summary>
         private readonly StringKeyDictionary<n1CE3Attribute> values =
             AttributeFactory.CreateAttributeMap(
@@ -38,7 +38,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // A value that does not match goes to n2F0C.
+            // A value that does not match goes to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

@@ -34,7 +34,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // When n2F3A returns false, the node goes on to n2F0C. Every enum attribute in this
+            // When n2F3A returns false, the node goes on to ReportInvalidValue. Every enum attribute in this
             // file follows this same two-step order.
             if (!TryReadKeyword(context, node, values))
             {

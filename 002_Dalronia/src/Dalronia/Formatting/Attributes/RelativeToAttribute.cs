@@ -25,7 +25,7 @@ namespace Dalronia.Formatting.Attributes
         public const int RightMargin = 7;
 
         /// <summary>
-        /// Each keyword must match exactly, for example "insideMargin". Other values fall to n2F0C.
+        /// Each keyword must match exactly, for example "insideMargin". Other values fall to ReportInvalidValue.
         /// </summary>
         private readonly StringKeyDictionary<n1CE3Attribute> values =
             AttributeFactory.CreateAttributeMap(
@@ -44,7 +44,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // A value that does not match goes to n2F0C.
+            // A value that does not match goes to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

@@ -20,7 +20,7 @@ namespace Dalronia.Formatting.Attributes
         public const int Right = 3;
 
         /// <summary>
-        /// Each code is paired with its exact keyword. Values outside these four go to n2F0C.
+        /// Each code is paired with its exact keyword. Values outside these four go to ReportInvalidValue.
         /// </summary>
         private readonly StringKeyDictionary<n1CE3Attribute> values =
             AttributeFactory.CreateAttributeMap(
@@ -35,7 +35,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // A keyword that does not match is passed on to n2F0C and not ignored.
+            // A keyword that does not match is passed on to ReportInvalidValue and not ignored.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

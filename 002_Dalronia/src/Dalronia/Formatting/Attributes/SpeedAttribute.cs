@@ -33,7 +33,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // Any other value is sent to n2F0C.
+            // Any other value is sent to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

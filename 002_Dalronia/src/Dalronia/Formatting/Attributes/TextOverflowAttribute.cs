@@ -19,7 +19,7 @@ namespace Dalronia.Formatting.Attributes
         public const int Overflow = 2;
 
         /// <summary>
-        /// Only these three keywords are recognised. Anything else is sent to n2F0C.
+        /// Only these three keywords are recognised. Anything else is sent to ReportInvalidValue.
         /// </summary>
         private readonly StringKeyDictionary<n1CE3Attribute> values =
             AttributeFactory.CreateAttributeMap(
@@ -33,7 +33,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // If lookup fails, n2F0C handles the value.
+            // If lookup fails, ReportInvalidValue handles the value.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

@@ -22,7 +22,7 @@ namespace Dalronia.Formatting.Attributes
         public const int Top = 4;
 
         /// <summary>
-        /// Keywords must match these strings exactly. Anything else reaches n2F0C.
+        /// Keywords must match these strings exactly. Anything else reaches ReportInvalidValue.
         /// </summary>
         private readonly StringKeyDictionary<n1CE3Attribute> values =
             AttributeFactory.CreateAttributeMap(
@@ -38,7 +38,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // A value that does not match falls through to n2F0C.
+            // A value that does not match falls through to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);

@@ -19,7 +19,7 @@ namespace Dalronia.Formatting.Attributes
         public const int PageLayout = 2;
 
         /// <summary>
-        /// Keys must match exactly in camel case. Any other value goes to n2F0C.
+        /// Keys must match exactly in camel case. Any other value goes to ReportInvalidValue.
         /// </summary>
         private readonly StringKeyDictionary<n1CE3Attribute> values =
             AttributeFactory.CreateAttributeMap(
@@ -33,7 +33,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // If lookup fails, the value is handed to n2F0C.
+            // If lookup fails, the value is handed to ReportInvalidValue.
             if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);
