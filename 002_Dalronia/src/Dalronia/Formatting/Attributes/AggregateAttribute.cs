@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Aggregate keywords map to codes 0 to 9 in alphabetical order of keyword. For example, "none"
     /// is 6 and "var" is 9.
@@ -30,7 +30,7 @@ namespace Dalronia.Formatting.Attributes
         /// Keys must match exactly, including camel case such as "countNums" and "stdDev". A
         /// different spelling falls to ReportInvalidValue.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Average, "average",
                 Count, "count",

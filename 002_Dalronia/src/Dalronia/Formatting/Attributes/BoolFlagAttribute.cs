@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Unlike BooleanAttribute, each spelling gets its own code here. "f" is 0 and "false" is 1, so
     /// they do not collapse into one value.
@@ -23,7 +23,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Only these four lower-case spellings are recognised.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 F, "f",
                 False, "false",

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Several spellings collapse to two codes: "0", "false" and "off" give 3, while "1", "true"
     /// and "on" give 4.
@@ -22,7 +22,7 @@ namespace Dalronia.Formatting.Attributes
         /// The same code appears more than once on purpose. Each spelling is its own key, and all
         /// of them resolve to Disabled or Enabled.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Disabled, "0",
                 Enabled, "1",

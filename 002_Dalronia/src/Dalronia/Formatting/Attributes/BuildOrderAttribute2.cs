@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Build order keywords map to codes 0 to 4 in alphabetical order of keyword.
     /// </summary>
@@ -24,7 +24,7 @@ namespace Dalronia.Formatting.Attributes
         /// "category" and "categoryEl" are distinct keys, and so are "series" and "seriesEl". Each
         /// has its own code.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 AllAtOnce, "allAtOnce",
                 Category, "category",

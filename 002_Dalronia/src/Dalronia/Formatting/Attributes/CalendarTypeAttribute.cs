@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Calendar keywords map to codes 0 to 12 in alphabetical order of keyword. For example,
     /// "hijri" is 7, "none" is 10 and "thai" is 12.
@@ -34,7 +34,7 @@ namespace Dalronia.Formatting.Attributes
         /// "gregorianXlitEnglish" must match exactly, and adding a calendar in the middle would
         /// shift every later code.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Gregorian, "gregorian",
                 GregorianArabic, "gregorianArabic",

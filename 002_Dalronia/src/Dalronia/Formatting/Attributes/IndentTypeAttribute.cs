@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Indent type keywords map to codes 0 to 4 in alphabetical order of keyword. "l" and "r" are
     /// single-letter keys.
@@ -24,7 +24,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Keys must match exactly, including case.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Hang, "hang",
                 Init, "init",

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Justification keywords map to codes 1 to 10. "both" takes 10 instead of 0, so no keyword
     /// produces 0.
@@ -30,7 +30,7 @@ namespace Dalronia.Formatting.Attributes
         /// The three kashida keys and "thaiDistribute" are separate keywords, each with its own
         /// code. Spelling and case must match exactly.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Both, "both",
                 Center, "center",

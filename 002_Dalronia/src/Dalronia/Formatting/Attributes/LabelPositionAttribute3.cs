@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Keyword values of this attribute map to the integer codes below. The codes run 1 to 6 and
     /// are not in alphabetical order, because "bottom" takes 6 and no keyword takes 0.
@@ -26,7 +26,7 @@ namespace Dalronia.Formatting.Attributes
         /// Each code is paired with its keyword as it appears in the XML. Any keyword not listed
         /// here is treated as unrecognised.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Bottom, "bottom",
                 Center, "center",

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Lock mode has exactly two codes: 0 for "canSlip" and 1 for "locked".
     /// </summary>
@@ -20,7 +20,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Spelling and case must match. Any other value is treated as unrecognised.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 CanSlip, "canSlip",
                 Locked, "locked");

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Note end has two codes: 0 for "docEnd" and 1 for "sectEnd".
     /// </summary>
@@ -20,7 +20,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Any other value is treated as unrecognised.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 DocEnd, "docEnd",
                 SectEnd, "sectEnd");

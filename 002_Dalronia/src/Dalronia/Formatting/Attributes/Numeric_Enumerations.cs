@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Maps the keywords "in", "none" and "out" to the codes 0, 1 and 2. The public consts are
     /// compiled into the assemblies that use them, so a changed code only reaches those assemblies
@@ -24,7 +24,7 @@ namespace Dalronia.Formatting.Attributes
         /// The map arguments alternate between a code and its keyword. Each code must come right
         /// before the keyword it stands for.
         /// </summary>
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             In, "in",
             None, "none",
             Out, "out"
@@ -52,7 +52,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Miter = 1;
         public const Int32 Round = 2;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Bevel, "bevel",
             Miter, "miter",
             Round, "round"
@@ -79,7 +79,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Round = 1;
         public const Int32 Square = 2;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Flat, "flat",
             Round, "round",
             Square, "square"
@@ -109,7 +109,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Pyramid = 4;
         public const Int32 PyramidToMax = 5;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Box, "box",
             Cone, "cone",
             ConeToMax, "coneToMax",
@@ -138,7 +138,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 None = 1;
         public const Int32 TextAndBackground = 2;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Full, "full",
             None, "none",
             TextAndBackground, "textAndBackground"
@@ -164,7 +164,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 None = 1;
         public const Int32 Placeholders = 2;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             All, "all",
             None, "none",
             Placeholders, "placeholders"
@@ -189,7 +189,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 AutoText = 0;
         public const Int32 Text = 1;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             AutoText, "autoText",
             Text, "text"
         );
@@ -214,7 +214,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 None = 1;
         public const Int32 Rtf = 2;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             All, "all",
             None, "none",
             Rtf, "rtf"
@@ -245,7 +245,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Page = 1;
         public const Int32 Text = 2;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Margin, "margin",
             Page, "page",
             Text, "text"
@@ -280,7 +280,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// There are eight keywords with the codes 0 to 7. "posEven" and "posOdd" map to 4 and 5.
         /// </summary>
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Count, "cnt",
             Depth, "depth",
             MaxDepth, "maxDepth",
@@ -314,7 +314,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Reference = 3;
         public const Int32 ReferenceError = 4;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Area, "area",
             AreaError, "areaError",
             ComputedArea, "computedArea",
@@ -343,7 +343,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Minor = 1;
         public const Int32 None = 2;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Major, "major",
             Minor, "minor",
             None, "none"
@@ -368,7 +368,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Sibling = 0;
         public const Int32 Tree = 1;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Sibling, "sib",
             Tree, "tree"
         );
@@ -397,7 +397,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Stacked = 5;
         public const Int32 Venn = 6;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Bullseye, "bullseye",
             Canvas, "canvas",
             Cycle, "cycle",
@@ -429,7 +429,7 @@ namespace Dalronia.Formatting.Attributes
         public const Int32 Round = 3;
         public const Int32 Square = 4;
 
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             Angle, "angle",
             Curly, "curly",
             None, "none",
@@ -476,7 +476,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// The "top10" keyword contains digits. It must appear exactly as written to match.
         /// </summary>
-        readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+        readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
             AboveAverage, "aboveAverage",
             BeginsWith, "beginsWith",
             CellIs, "cellIs",

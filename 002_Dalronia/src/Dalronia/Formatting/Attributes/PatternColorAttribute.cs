@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Pattern colour keywords map to codes 0 to 10 in alphabetical order of keyword. For example,
     /// "hidden" is 7 and "white" is 10.
@@ -31,7 +31,7 @@ namespace Dalronia.Formatting.Attributes
         /// Keys are camel case abbreviations such as "ltGray" and "invGray", and they must match
         /// exactly.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Auto, "auto",
                 Black, "black",

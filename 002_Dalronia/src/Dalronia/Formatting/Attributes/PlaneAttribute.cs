@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Plane keywords map to codes 0 to 2 and are upper case: "XY", "YZ" and "ZX".
     /// </summary>
@@ -21,7 +21,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Upper-case keys mean that a lower-case value such as "xy" is not among them.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 XY, "XY",
                 YZ, "YZ",

@@ -9,13 +9,13 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
   public class PositionTypeAttribute : EnumAttributeBase
   {
     /// <summary>
     /// Each spelling pairs with the constant listed before it, so "fixed" is 0 and "relative" is 1.
     /// </summary>
-    private readonly StringKeyDictionary<n1CE3Attribute> values =
+    private readonly StringKeyDictionary<IAttribute> values =
       AttributeFactory.CreateAttributeMap(new object[] {
         Fixed, "fixed",
         Relative, "relative" });

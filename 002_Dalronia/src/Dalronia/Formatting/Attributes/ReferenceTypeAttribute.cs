@@ -10,14 +10,14 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
   public class ReferenceTypeAttribute : EnumAttributeBase
   {
     /// <summary>
     /// Spellings here start with a capital letter, and no constant is 0: Internal is 1 and External
     /// is 2.
     /// </summary>
-    private readonly StringKeyDictionary<n1CE3Attribute> values =
+    private readonly StringKeyDictionary<IAttribute> values =
       AttributeFactory.CreateAttributeMap(new object[] {
         External, "External",
         Internal, "Internal" });

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Relative-to keywords map to codes 1 to 8. "character" takes 8 instead of 0, so no keyword
     /// produces 0 and the remaining codes follow alphabetical order from "column" at 1.
@@ -27,7 +27,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Each keyword must match exactly, for example "insideMargin". Other values fall to ReportInvalidValue.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Character, "character",
                 Column, "column",

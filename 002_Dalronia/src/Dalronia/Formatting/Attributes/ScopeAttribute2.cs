@@ -13,7 +13,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     public class ScopeAttribute2 : EnumAttributeBase
     {
         /// <summary>
@@ -48,7 +48,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Entries alternate number, then keyword. Keep each number equal to its constant above.
         /// </summary>
-        public static readonly StringKeyDictionary<n1CE3Attribute> ScopeNames = AttributeFactory.CreateAttributesUnordered(new object[] {
+        public static readonly StringKeyDictionary<IAttribute> ScopeNames = AttributeFactory.CreateAttributesUnordered(new object[] {
             0, "all",
             1, "asst",
             2, "doc",

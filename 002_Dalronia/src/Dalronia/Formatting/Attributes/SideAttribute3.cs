@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Side keywords map to codes 0 to 3 in alphabetical order.
     /// </summary>
@@ -22,7 +22,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Each code is paired with its exact keyword. Values outside these four go to ReportInvalidValue.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Both, "both",
                 Largest, "largest",

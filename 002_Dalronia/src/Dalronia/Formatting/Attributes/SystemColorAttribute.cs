@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// System colour keywords map to codes 0 to 29. The two keywords beginning with "3d" come
     /// first, at 0 and 1. The rest follow in alphabetical order, so "activeBorder" is 2 and
@@ -56,7 +56,7 @@ namespace Dalronia.Formatting.Attributes
         /// that spelling, because the C# names differ from them. Inserting a colour in the middle
         /// would shift every later code.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 ThreeDDkShadow, "3dDkShadow",
                 ThreeDLight, "3dLight",

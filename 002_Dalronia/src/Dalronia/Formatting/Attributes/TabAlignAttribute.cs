@@ -10,14 +10,14 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
   public class TabAlignAttribute : EnumAttributeBase
   {
     /// <summary>
     /// The short spellings "ctr", "dec", "l" and "r" are the only ones in this map; the longer
     /// forms belong to TabStopAttribute.
     /// </summary>
-    private readonly StringKeyDictionary<n1CE3Attribute> values =
+    private readonly StringKeyDictionary<IAttribute> values =
       AttributeFactory.CreateAttributeMap(new object[] {
         Center, "ctr",
         Decimal, "dec",

@@ -10,14 +10,14 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
   public class TabStopAttribute : EnumAttributeBase
   {
     /// <summary>
     /// Constants start at 1, so 0 matches no spelling. They follow the map's alphabetical order,
     /// from "bar" at 1 to "right" at 7.
     /// </summary>
-    private readonly StringKeyDictionary<n1CE3Attribute> values =
+    private readonly StringKeyDictionary<IAttribute> values =
       AttributeFactory.CreateAttributeMap(new object[] {
         Bar, "bar",
         Center, "center",

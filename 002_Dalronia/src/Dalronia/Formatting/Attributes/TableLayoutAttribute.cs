@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Table layout has two codes: 0 for "autofit" and 1 for "fixed".
     /// </summary>
@@ -20,7 +20,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// The key "autofit" is all lower case, so a different spelling is treated as unrecognised.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Autofit, "autofit",
                 Fixed, "fixed");

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Text overflow keywords map to codes 0 to 2: clip, ellipsis and overflow.
     /// </summary>
@@ -21,7 +21,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Only these three keywords are recognised. Anything else is sent to ReportInvalidValue.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Clip, "clip",
                 Ellipsis, "ellipsis",

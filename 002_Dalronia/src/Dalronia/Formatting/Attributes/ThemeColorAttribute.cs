@@ -9,7 +9,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
   public class ThemeColorAttribute : EnumAttributeBase
   {
     /// <summary>
@@ -17,7 +17,7 @@ namespace Dalronia.Formatting.Attributes
     /// spelling pairs with the constant listed before it, and a new color needs both an entry and a
     /// constant.
     /// </summary>
-    private readonly StringKeyDictionary<n1CE3Attribute> values =
+    private readonly StringKeyDictionary<IAttribute> values =
       AttributeFactory.CreateAttributeMap(new object[] {
         Accent1, "accent1",
         Accent2, "accent2",

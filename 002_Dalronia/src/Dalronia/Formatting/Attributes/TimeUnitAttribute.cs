@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Three short keywords, "el", "lt" and "wd", map to codes 0, 1 and 2. The C# names are longer
     /// than the keywords they match.
@@ -22,7 +22,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Only the two-letter keys are recognised, so a value such as "element" does not match.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Element, "el",
                 Lines, "lt",

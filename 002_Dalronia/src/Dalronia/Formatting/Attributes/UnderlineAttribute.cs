@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Underline keywords map to codes 0 to 4 in alphabetical order of keyword. For example, "none"
     /// is 2.
@@ -25,7 +25,7 @@ namespace Dalronia.Formatting.Attributes
         /// Keys are camel case, such as "doubleAccounting", and only these five strings are
         /// recognised.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Double, "double",
                 DoubleAccounting, "doubleAccounting",

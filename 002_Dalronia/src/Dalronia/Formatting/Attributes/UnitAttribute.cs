@@ -9,13 +9,13 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
   public class UnitAttribute : EnumAttributeBase
   {
     /// <summary>
     /// Only "img" and "pt" are in the map, and the map is built anew for every instance.
     /// </summary>
-    private readonly StringKeyDictionary<n1CE3Attribute> values =
+    private readonly StringKeyDictionary<IAttribute> values =
       AttributeFactory.CreateAttributeMap(new object[] {
         Image, "img",
         Point, "pt" });

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Vertical justify keywords map to codes 1 to 5. "bottom" takes 5 instead of 0, so no keyword
     /// produces code 0.
@@ -24,7 +24,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Keywords must match these strings exactly. Anything else reaches ReportInvalidValue.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Bottom, "bottom",
                 Center, "center",

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// View mode keywords map to codes 0 to 2: normal, pageBreakPreview and pageLayout.
     /// </summary>
@@ -21,7 +21,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Keys must match exactly in camel case. Any other value goes to ReportInvalidValue.
         /// </summary>
-        private readonly StringKeyDictionary<n1CE3Attribute> values =
+        private readonly StringKeyDictionary<IAttribute> values =
             AttributeFactory.CreateAttributeMap(
                 Normal, "normal",
                 PageBreakPreview, "pageBreakPreview",

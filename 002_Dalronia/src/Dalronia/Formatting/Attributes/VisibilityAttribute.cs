@@ -9,14 +9,14 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
   public class VisibilityAttribute : EnumAttributeBase
   {
     /// <summary>
     /// Each string is the accepted spelling and the constant before it is the value stored, so a
     /// new value needs both an entry and a constant.
     /// </summary>
-    private readonly StringKeyDictionary<n1CE3Attribute> values = 
+    private readonly StringKeyDictionary<IAttribute> values = 
       AttributeFactory.CreateAttributeMap(new object[] {
         Always, "always",
         Never, "never",
