@@ -117,13 +117,13 @@ namespace Dalronia.Formatting.Layout
 							// Outer columns also carry half of the row border width, plus half of
 							// the table edge when borders are separate.
 							spacing += data4Preparation.BorderWidths[row].Width / 2;
-							if (data4Preparation.n60DE == TableContent.LayoutMode.Default)
+							if (data4Preparation.WidthMode == TableContent.LayoutMode.Default)
 								spacing += data4Preparation.TableBorders[Edge.Left].Length / 2;
 						}
 						if (column == data4Preparation.Columns - 1)
 						{
 							spacing += data4Preparation.BorderWidths[row].Width / 2;
-							if (data4Preparation.n60DE == TableContent.LayoutMode.Default)
+							if (data4Preparation.WidthMode == TableContent.LayoutMode.Default)
 								spacing += data4Preparation.TableBorders[Edge.Right].Length / 2;
 						}
 						cell.ContentMinimumWidth += spacing;
@@ -182,7 +182,7 @@ namespace Dalronia.Formatting.Layout
 					content, execArgs.mode);
 
 				double table2ContentWidthDifference = 0;
-				if (content.n60DE == TableContent.LayoutMode.Default)
+				if (content.WidthMode == TableContent.LayoutMode.Default)
 				{
 					if (content.BorderWidths[0].DrawBorder)
 					{
@@ -255,7 +255,7 @@ namespace Dalronia.Formatting.Layout
 
 			// Border allowances are removed before columns are sized, so the columns fill only the
 			// space between the table borders.
-			if (content.n60DE == TableContent.LayoutMode.Default)
+			if (content.WidthMode == TableContent.LayoutMode.Default)
 			{
 				if (content.BorderWidths[0].DrawBorder)
 				{
@@ -487,7 +487,7 @@ namespace Dalronia.Formatting.Layout
 			// x starts at the left inner edge of the table. Samples then holds cumulative column
 			// edges, starting at 0, with one more entry than there are columns.
 			double x;
-			if (content.n60DE == TableContent.LayoutMode.Default)
+			if (content.WidthMode == TableContent.LayoutMode.Default)
 			{
 				if (content.BorderWidths[0].DrawBorder)
 				{

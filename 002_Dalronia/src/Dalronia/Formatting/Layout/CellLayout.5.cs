@@ -71,7 +71,7 @@ namespace Dalronia.Formatting.Layout
                 // A horizontally merged cell shares the edge already computed for its first
                 // column. This depends on columns being visited left to right, so the source
                 // column is filled before it is copied.
-                if (cell != null && table.n60DE == TableContent.LayoutMode.Fixed && column != cell.Column)
+                if (cell != null && table.WidthMode == TableContent.LayoutMode.Fixed && column != cell.Column)
                 {
                     table.TableLayoutContentData.Backward[0, column] = table.TableLayoutContentData.Backward[0, cell.Column];
                     topEdges[column] = topEdges[cell.Column];
@@ -112,7 +112,7 @@ namespace Dalronia.Formatting.Layout
 
                 int rowIndex;
                 var cell = table.GetCell(0, column, out rowIndex);
-                if (cell != null && table.n60DE == TableContent.LayoutMode.Fixed && column != cell.Column)
+                if (cell != null && table.WidthMode == TableContent.LayoutMode.Fixed && column != cell.Column)
                 {
                     table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, column] = table.TableLayoutContentData.Backward[table.TableLayoutContentData.SelectedIndex, cell.Column];
                     bottomEdges[column] = bottomEdges[cell.Column];
@@ -478,7 +478,7 @@ namespace Dalronia.Formatting.Layout
                 // size.
                 if (table.Rows[row].SeparateBorders)
                 {
-                    if (table.n60DE == TableContent.LayoutMode.Fixed)
+                    if (table.WidthMode == TableContent.LayoutMode.Fixed)
                     {
                         tableFrameTopSize = tableTopSize;
                         tableFrameBottomSize = tableBottomSize;

@@ -70,14 +70,14 @@ namespace Dalronia.Formatting.Layout {
             // In fixed layout the specified widths are cleared to NaN. In DistributeCellWidths the
             // check specifiedWidths[i] >= minimumWidths[i] is then false for every column, so
             // spanning cells are always split evenly.
-            if (table.n60DE == TableContent.LayoutMode.Fixed) {
+            if (table.WidthMode == TableContent.LayoutMode.Fixed) {
                 for (int i = 0; i < specifiedWidths.Length; i++) {
                      specifiedWidths[i] = double.NaN;
                 }
             }
             // The sort order decides which spanning cell claims column space first in both passes
             // below, so changing a comparer changes the resulting widths.
-            if (table.n60DE == TableContent.LayoutMode.Fixed) {
+            if (table.WidthMode == TableContent.LayoutMode.Fixed) {
                 cells.Sort(this.endComparer);
             }
             else {
@@ -93,7 +93,7 @@ namespace Dalronia.Formatting.Layout {
             // Only in fixed layout are minimum widths that exceed maxWidth shrunk in proportion to
             // their size. For example, minimums of 300 and 100 against maxWidth 300 lose 75 and
             // 25, giving 225 and 75. In other layouts the table may stay wider than maxWidth.
-            if (minimumTotal > maxWidth && table.n60DE == TableContent.LayoutMode.Fixed) {
+            if (minimumTotal > maxWidth && table.WidthMode == TableContent.LayoutMode.Fixed) {
                 double excess = minimumTotal - maxWidth;
                 for (int i = 0; i < minimumWidths.Length; i++) {
                     minimumWidths[i] -= excess * (minimumWidths[i] / minimumTotal);
@@ -614,7 +614,7 @@ namespace Dalronia.Formatting.Layout {
             // Fixed layout merges adjoining border lines with a different handler from other
             // layouts.
             MergePairHandler mergeBorders;
-            if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
+            if (table.WidthMode == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                 mergeBorders = BuildOffsetBorderLines;
             }
             else {
@@ -641,7 +641,7 @@ namespace Dalronia.Formatting.Layout {
             // In fixed layout, the top grid line is pushed down by half of the table's top border.
             // When the first painted row is row 0, it is pushed down again by half of that row's
             // VerticalSpacing.
-            if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed && table.Rows[rowIndices[0]].SeparateBorders) {
+            if (table.WidthMode == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed && table.Rows[rowIndices[0]].SeparateBorders) {
                 if (table.TableBorders[Edge.Top] != null) {
                     top += table.TableBorders[Edge.Top].Length / 2.0;
                 }
@@ -704,7 +704,7 @@ namespace Dalronia.Formatting.Layout {
             borderCells[rowCount, columnCount] = new BorderCell(new Position(topLeft.X + table.TableLayoutContentData.Samples[columnCount] + dxmax, y), mergeBorders(borderCells[rowCount, columnCount - 1].RightBorder, borderCells[rowCount - 1, columnCount].BottomBorder, null, null, 0));
             BorderCell.Paint(borderCells, Span, Canvas.Source);
             PlaceCellHandler placeCell;
-            if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
+            if (table.WidthMode == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                 placeCell = PaintMergedCellBorders;
             }
             else {

@@ -249,7 +249,7 @@ namespace Dalronia.Formatting.Layout
 
             double tableBegin = 0d, tableEnd = 0d;
 
-            if (context.Table.n60DE == 0)
+            if (context.Table.WidthMode == 0)
             {
                 if (context.Table.Rows[0].SeparateBorders)
                 {
@@ -438,7 +438,7 @@ namespace Dalronia.Formatting.Layout
 
                 double verticalBordersLeftLength;
                 double verticalBordersRightLength;
-                if (context.Table.n60DE == TableContent.LayoutMode.Fixed)
+                if (context.Table.WidthMode == TableContent.LayoutMode.Fixed)
                 {
                     double tableYStart = context.Table.TableLayoutContentData.Stops[element.Cell.Row + partStart].First;
                     if (context.Table.Rows[element.Cell.Row + partStart].SeparateBorders)
