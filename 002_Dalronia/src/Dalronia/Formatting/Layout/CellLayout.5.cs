@@ -147,9 +147,9 @@ namespace Dalronia.Formatting.Layout
 
                 int columnIndex;
                 var cell = table.GetCell(row, 0, out columnIndex);
-                // A cell merged in the n60DB direction copies the edge of its starting row,
+                // A cell merged in the HeightMode direction copies the edge of its starting row,
                 // cell.Row + columnIndex. That row has a smaller index, so it is already filled.
-                if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.Row + columnIndex))
+                if (cell != null && table.HeightMode == TableContent.LayoutMode.Fixed && row != (cell.Row + columnIndex))
                 {
                     table.TableLayoutContentData.Forward[row, 0] = table.TableLayoutContentData.Forward[(cell.Row + columnIndex), 0];
                     continue;
@@ -187,7 +187,7 @@ namespace Dalronia.Formatting.Layout
 
                 int columnIndex;
                 var cell = table.GetCell(row, (columnsCount - 1), out columnIndex);
-                if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.Row + columnIndex))
+                if (cell != null && table.HeightMode == TableContent.LayoutMode.Fixed && row != (cell.Row + columnIndex))
                 {
                     table.TableLayoutContentData.Forward[row, columnsCount] = table.TableLayoutContentData.Forward[(cell.Row + columnIndex), columnsCount];
                     continue;

@@ -650,14 +650,14 @@ namespace Dalronia.Formatting.Layout {
                 }
             }
             // The left and right grid lines are offset by half of the table's outer widths when
-            // n60DB is Fixed. The right line also moves by half of the first row's HorizontalSpacing.
+            // HeightMode is Fixed. The right line also moves by half of the first row's HorizontalSpacing.
             double dx = 0;
-            if (table.n60DB == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
+            if (table.HeightMode == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                 dx = table.TableLayoutContentData.Low / 2.0;
             }
             double dxmax = 0;
             if (table.Rows[0].SeparateBorders) {
-                if (table.n60DB == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
+                if (table.HeightMode == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                     dxmax = table.TableLayoutContentData.High / 2.0;
                     dxmax += table.Rows[0].HorizontalSpacing / 2.0;
                 }

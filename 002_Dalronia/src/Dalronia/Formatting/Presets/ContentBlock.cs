@@ -2782,7 +2782,7 @@ namespace Dalronia.Formatting.Presets
 
             // Both layout modes are forced to Fixed before the columns are filled in. The column
             // widths below then come straight from the style instead of being measured.
-            table.n60DB = Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed;
+            table.HeightMode = Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed;
             table.WidthMode = Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed;
 
             var tableStyle = ((ElementNode)Content2.SourceNode).style;
