@@ -475,7 +475,7 @@ namespace Dalronia.Formatting.Layout {
                 }
                 // Children are processed after any shift so they pick up their final offsets.
                 foreach (CellLayout area in childGrid) {
-                    area.Process(Origin, Dalronia.Formatting.Layout.Direction.Create(0, Span.n23D4));
+                    area.Process(Origin, Dalronia.Formatting.Layout.Direction.Create(0, Span.Axis));
                 }
             }
         }

@@ -604,7 +604,7 @@ namespace Dalronia.Formatting.Layout
                 style.Host.Source.enabled = false;
             }
             foreach (CellLayout component in childGrid)
-                component.Process(Origin, Span.Create(0, Span.n23D4));
+                component.Process(Origin, Span.Create(0, Span.Axis));
             if (!style.IsFirstPass)
             {
                 bufferProcess.Paint(Canvas.Source, Origin + Axes.n2B11(Span.Start, Extents[Span.Start]), Span);

@@ -323,7 +323,7 @@ namespace Dalronia.Formatting.Layout {
       if (!style.IsFirstPass) {
         // calculate the restored rotation origin
         var rotation = Span.Create(this.Span.Orientation - parentSpan.Orientation,
-          this.Span.n23D4);
+          this.Span.Axis);
         // if the rotation is OK
         if (rotation.Orientation != 0) {
           // save data
@@ -377,7 +377,7 @@ namespace Dalronia.Formatting.Layout {
         case ElementKind.Root:
           // for each child stage in the collection
           foreach (CellLayout child in childGrid) {
-            child.Process(Origin, Span.Create(0, this.Span.n23D4));
+            child.Process(Origin, Span.Create(0, this.Span.Axis));
           }
           break;
           // it is a finalizable paragraph
@@ -390,18 +390,18 @@ namespace Dalronia.Formatting.Layout {
           if (table.HeaderRows > 0) {
             // for each child stage in the collection
             foreach (CellLayout child in table.TableLayoutContentData.StartAnchor) {
-              child.Process(Origin, Span.Create(0, this.Span.n23D4));
+              child.Process(Origin, Span.Create(0, this.Span.Axis));
             }
           }
           // for each child stage in the collection
           foreach (CellLayout child in childGrid) {
-            child.Process(Origin, Span.Create(0, this.Span.n23D4));
+            child.Process(Origin, Span.Create(0, this.Span.Axis));
           }
           // if there is an after border
           if (table.FooterRows > 0) {
             // for each child stage in the collection
             foreach (CellLayout child in table.TableLayoutContentData.EndAnchor) {
-              child.Process(Origin, Span.Create(0, this.Span.n23D4));
+              child.Process(Origin, Span.Create(0, this.Span.Axis));
             }
           }
           break;
@@ -743,7 +743,7 @@ namespace Dalronia.Formatting.Layout {
                 // forward by one pitch.
                 c.Offset += currPos - two;
               }
-              var oldState = Span.Create(0, Span.n23D4);
+              var oldState = Span.Create(0, Span.Axis);
               // render all the children
               while (currPos + one - two < Extents.baseValues.GetValue(Span.End)) {
                 foreach (CellLayout c in childGrid) {

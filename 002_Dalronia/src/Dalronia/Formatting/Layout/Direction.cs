@@ -209,8 +209,8 @@ namespace Dalronia.Formatting.Layout
 			get { return !IsHorizontal; }
 		}
 
-		/// <summary>The writing mode under the name the cell layout reads it by (Span.n23D4).</summary>
-		internal Justification n23D4
+		/// <summary>The writing mode under the name the cell layout reads it by (Span.Axis).</summary>
+		internal Justification Axis
 		{
 			get { return mode; }
 		}

@@ -444,7 +444,7 @@ namespace Dalronia.Formatting.Presets
 
             result.Fill(font, SideNames.Default, Dalronia.Text.GlyphCode.Default2, parentContent.Width);
 
-            var direction = SideNames.Create(0, Span.n23D4);
+            var direction = SideNames.Create(0, Span.Axis);
 
             result.Anchor = font.Hints.MetricKindFor(Dalronia.Text.GlyphCode.Default2, direction.IsHorizontal);
             result.Metrics = new Dalronia.Formatting.LineMetrics(result.Anchor, parentContent.Width, direction, font);
@@ -2649,7 +2649,7 @@ namespace Dalronia.Formatting.Presets
                     edges[index + 1, 0] = new SideMap<Dalronia.Formatting.BorderDrawing.BorderEdge>();
                     edges[index + 1, 1] = new SideMap<Dalronia.Formatting.BorderDrawing.BorderEdge>();
 
-                    var childOrigin = child.ComputeOrigin(origin, SideNames.Create(0, Span.n23D4), Span);
+                    var childOrigin = child.ComputeOrigin(origin, SideNames.Create(0, Span.Axis), Span);
 
                     foreach (Side side in SideHelper.n2B09)
                     {
