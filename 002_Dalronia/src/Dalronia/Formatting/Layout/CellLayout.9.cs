@@ -487,7 +487,7 @@ namespace Dalronia.Formatting.Layout {
       // now distribute each
       foreach (Edge edge1 in Axes.n2B09) {
         // retrieve the point from the corresponding pair
-        var edge2 = Span.n24A4(edge1);
+        var edge2 = Span.Orthogonal(edge1);
         // retrieve the corresponding point
         var point = location + Axes.n2B11(edge1, coordinates.baseCoordinates[edge1] + 0.5d * coordinates.offsets[edge1]) + Axes.n2B11(edge2, coordinates.baseCoordinates[edge2] + 0.5d * coordinates.offsets[edge2]);
         // create the data matrix

@@ -150,7 +150,7 @@ namespace Dalronia.Formatting.Layout
 			throw new ArgumentException("Invalid side", "side");
 		}
 
-		internal Side n24A4(Side side) { return Orthogonal(side); }
+		internal Side Orthogonal(Side side) { return Orthogonal(side); }
 
 		/// <summary>
 		/// True when the writing mode, at the given reference orientation, runs its inline progression
