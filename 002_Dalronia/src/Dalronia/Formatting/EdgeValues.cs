@@ -152,7 +152,7 @@ namespace Dalronia.Formatting
 			return Create(edges, before, after, start, end);
 		}
 
-		public double n35D3(Side side)
+		public double GetSize(Side side)
 		{
 			return GetSize(side);
 		}

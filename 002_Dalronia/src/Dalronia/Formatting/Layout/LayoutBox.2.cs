@@ -98,7 +98,7 @@ namespace Dalronia.Formatting.Layout
 				// A missing end constraint is filled from the max-width measure, adjusted from the
 				// content box to the margin box.
 				if(double.IsNaN(Constraints[Edges.End].Value)) {
-					Constraints[Edges.End].Value = MeasureExtent(WidthMode.MaxWidth, false, context.previousElement.n35D3(Edges.End)) + Offsets.content.n35D3(Edges.End) - Offsets.MarginBox.n35D3(Edges.End);
+					Constraints[Edges.End].Value = MeasureExtent(WidthMode.MaxWidth, false, context.previousElement.GetSize(Edges.End)) + Offsets.content.GetSize(Edges.End) - Offsets.MarginBox.GetSize(Edges.End);
 				}
 				context = context.Clone(false);
 				context.previousElement = context.Reference = area.Clone();
@@ -329,7 +329,7 @@ namespace Dalronia.Formatting.Layout
 
 			// The new segment's base offset continues from this box's base offset plus its content
 			// start along the parent's end edge.
-			result.BaseOffset=this.BaseOffset+Offsets.content.n35D3(Parent.Edges.End);
+			result.BaseOffset=this.BaseOffset+Offsets.content.GetSize(Parent.Edges.End);
 
 			return result;
 		}
@@ -445,7 +445,7 @@ namespace Dalronia.Formatting.Layout
 
 					columnContext.currentElement=reservation.Clone();
 
-					columnContext.document = solver ?? new Solver(reservation.n35D3(Edges.After), false) {Suspended=start.n7DBA, Locked=Container.CanBreak};
+					columnContext.document = solver ?? new Solver(reservation.GetSize(Edges.After), false) {Suspended=start.n7DBA, Locked=Container.CanBreak};
 					
 					data.Columns[j].Stream = columnContext.document;
 
