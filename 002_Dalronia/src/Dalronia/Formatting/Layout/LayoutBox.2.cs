@@ -107,7 +107,7 @@ namespace Dalronia.Formatting.Layout
 				result = Arrange(context, start, end);
 				context.document.Settle(0d);
 				if(double.IsNaN(Offsets[Edges.After])) {
-					Offsets[Edges.After] = context.document.RootStage.n03B0[false, false].GetLength(-1d) - Offsets[Edges.Before];
+					Offsets[Edges.After] = context.document.RootStage.Content[false, false].GetLength(-1d) - Offsets[Edges.Before];
 				}
 				Place(ExtraSpacing, Offsets[Edges.Before], Offsets[Edges.After], Edges.After, -1d);
 				if(!IsDeferred) {
@@ -231,7 +231,7 @@ namespace Dalronia.Formatting.Layout
 			IsReversed = start.n363C;
 
 			if(tableMin!=null) {
-				double actual = context.document.currentStage.n03B0[false, false].GetLength();
+				double actual = context.document.currentStage.Content[false, false].GetLength();
 				double goal = actual;
 				// The goal is the actual length clamped to min and max. A set Value overrides the
 				// clamp. All three are shifted by BaseOffset.
@@ -264,20 +264,20 @@ namespace Dalronia.Formatting.Layout
 
 				if(!double.IsNaN(margin1)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);
-					spaceBox.n03B0.Add(margin1);
+					spaceBox.Content.Add(margin1);
 					spaceBox.n3602.Add(margin1);
 					// The leading spacer goes in at index 0, so every later child is moved by
 					// margin1 to keep its place after it.
 					box.n68EC.Insert(0, spaceBox);
-					box.n03B0.Prepend(margin1);
+					box.Content.Prepend(margin1);
 					for(int i=1; i<box.n68EC.Count; i++) box.n68EC[i].n9A7F.Prepend(margin1);
 				}
 				if(!double.IsNaN(margin2)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);
-					spaceBox.n03B0.Add(margin2);
+					spaceBox.Content.Add(margin2);
 					spaceBox.n3602.Add(margin2);
 					box.Add(spaceBox);
-					box.n03B0.Add(margin2);
+					box.Content.Add(margin2);
 				}
 				context.document.Suspended = last__;
 				
