@@ -265,7 +265,7 @@ namespace Dalronia.Formatting.Layout
 				if(!double.IsNaN(margin1)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);
 					spaceBox.Content.Add(margin1);
-					spaceBox.n3602.Add(margin1);
+					spaceBox.Total.Add(margin1);
 					// The leading spacer goes in at index 0, so every later child is moved by
 					// margin1 to keep its place after it.
 					box.n68EC.Insert(0, spaceBox);
@@ -275,7 +275,7 @@ namespace Dalronia.Formatting.Layout
 				if(!double.IsNaN(margin2)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);
 					spaceBox.Content.Add(margin2);
-					spaceBox.n3602.Add(margin2);
+					spaceBox.Total.Add(margin2);
 					box.Add(spaceBox);
 					box.Content.Add(margin2);
 				}
@@ -562,7 +562,7 @@ namespace Dalronia.Formatting.Layout
 								cont = true;
 								break;
 							}
-							data.Width = System.Math.Max(data.Width, columnContext.document.RootStage.n3602[true, true].GetLength(-1d));
+							data.Width = System.Math.Max(data.Width, columnContext.document.RootStage.Total[true, true].GetLength(-1d));
 							if(cont) {
 								result = ArrangeResult.Retry|ArrangeResult.Handled;
 								break;
@@ -574,11 +574,11 @@ namespace Dalronia.Formatting.Layout
 								break;
 							}
 						} else {
-							data.Width = System.Math.Max(data.Width, columnContext.document.RootStage.n3602[true, true].GetLength(-1d));
+							data.Width = System.Math.Max(data.Width, columnContext.document.RootStage.Total[true, true].GetLength(-1d));
 						}
 					} else {
 						data.Width = System.Math.Max(data.Width, columnContext.document.ApplyPlacements(start, columnContext.document.Target));//closest value proposal.
-						data.Width = System.Math.Max(data.Width, columnContext.document.RootStage.n3602[true, true].GetLength(-1d));
+						data.Width = System.Math.Max(data.Width, columnContext.document.RootStage.Total[true, true].GetLength(-1d));
 					}
 
 					if((pageBreakInTable&ArrangeResult.Stop)!=0) {
