@@ -443,7 +443,7 @@ namespace Dalronia.Formatting.Layout
         internal Side n94AF { get { return this.FlowSide; } }
         internal MetricNode Content { get { return this.Content; } set { this.Content = value; } }
         internal MetricNode Total { get { return this.Total; } set { this.Total = value; } }
-        internal List<FormatNode> n68EC { get { return this.Children; } set { this.Children = value; } }
+        internal List<FormatNode> Children { get { return this.Children; } set { this.Children = value; } }
         internal MetricNode n9A7F { get { return this.Preceding; } set { this.Preceding = value; } }
         internal MetricNode n9A79(Side side, bool inner) { return this.GetWritable(side, inner); }
         /// <summary>

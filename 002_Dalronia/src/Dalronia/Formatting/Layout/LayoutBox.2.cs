@@ -268,9 +268,9 @@ namespace Dalronia.Formatting.Layout
 					spaceBox.Total.Add(margin1);
 					// The leading spacer goes in at index 0, so every later child is moved by
 					// margin1 to keep its place after it.
-					box.n68EC.Insert(0, spaceBox);
+					box.Children.Insert(0, spaceBox);
 					box.Content.Prepend(margin1);
-					for(int i=1; i<box.n68EC.Count; i++) box.n68EC[i].n9A7F.Prepend(margin1);
+					for(int i=1; i<box.Children.Count; i++) box.Children[i].n9A7F.Prepend(margin1);
 				}
 				if(!double.IsNaN(margin2)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);
