@@ -445,7 +445,7 @@ namespace Dalronia.Formatting.Layout
         internal MetricNode Total { get { return this.Total; } set { this.Total = value; } }
         internal List<FormatNode> Children { get { return this.Children; } set { this.Children = value; } }
         internal MetricNode n9A7F { get { return this.Preceding; } set { this.Preceding = value; } }
-        internal MetricNode n9A79(Side side, bool inner) { return this.GetWritable(side, inner); }
+        internal MetricNode GetWritable(Side side, bool inner) { return this.GetWritable(side, inner); }
         /// <summary>
         /// StageStack.Begin/End/ExpandSegment pair these with Track's LastChild, EffectiveMode,
         /// OwnInner/OwnOuter and ResolvedMode in the same places.

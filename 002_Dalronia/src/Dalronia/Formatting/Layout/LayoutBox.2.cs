@@ -221,10 +221,10 @@ namespace Dalronia.Formatting.Layout
 			// the earlier suspended state is restored afterwards.
 			if(tableMin!=null) {
 				context.document.Suspended=true;
-				box.n9A79(axisRef, true).Prepend(0d);
-				box.n9A79(axisRef, false).Prepend(0d);
-				box.n9A79(Sides.n37AB(axisRef), true).Prepend(0d);
-				box.n9A79(Sides.n37AB(axisRef), false).Prepend(0d);
+				box.GetWritable(axisRef, true).Prepend(0d);
+				box.GetWritable(axisRef, false).Prepend(0d);
+				box.GetWritable(Sides.n37AB(axisRef), true).Prepend(0d);
+				box.GetWritable(Sides.n37AB(axisRef), false).Prepend(0d);
 			}
 
 			ArrangeResult result = DispatchLayout2(context, start, end);
