@@ -444,7 +444,7 @@ namespace Dalronia.Formatting.Layout
         internal MetricNode Content { get { return this.Content; } set { this.Content = value; } }
         internal MetricNode Total { get { return this.Total; } set { this.Total = value; } }
         internal List<FormatNode> Children { get { return this.Children; } set { this.Children = value; } }
-        internal MetricNode n9A7F { get { return this.Preceding; } set { this.Preceding = value; } }
+        internal MetricNode Preceding { get { return this.Preceding; } set { this.Preceding = value; } }
         internal MetricNode GetWritable(Side side, bool inner) { return this.GetWritable(side, inner); }
         /// <summary>
         /// StageStack.Begin/End/ExpandSegment pair these with Track's LastChild, EffectiveMode,

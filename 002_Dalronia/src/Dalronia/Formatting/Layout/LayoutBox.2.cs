@@ -270,7 +270,7 @@ namespace Dalronia.Formatting.Layout
 					// margin1 to keep its place after it.
 					box.Children.Insert(0, spaceBox);
 					box.Content.Prepend(margin1);
-					for(int i=1; i<box.Children.Count; i++) box.Children[i].n9A7F.Prepend(margin1);
+					for(int i=1; i<box.Children.Count; i++) box.Children[i].Preceding.Prepend(margin1);
 				}
 				if(!double.IsNaN(margin2)) {
 					FormatNode spaceBox = new FormatNode(null, box, Edges.End);
