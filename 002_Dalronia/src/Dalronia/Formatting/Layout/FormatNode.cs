@@ -440,7 +440,7 @@ namespace Dalronia.Formatting.Layout
         internal int Level { get { return this.Depth; } }
         internal bool IsFlexible { get { return this.Closed; } }
         /// <summary>The same members under the codes LayoutBox.2 reads them by (its twin CellLayout.8 Arrange reads Track's names there).</summary>
-        internal Side n94AF { get { return this.FlowSide; } }
+        internal Side FlowSide { get { return this.FlowSide; } }
         internal MetricNode Content { get { return this.Content; } set { this.Content = value; } }
         internal MetricNode Total { get { return this.Total; } set { this.Total = value; } }
         internal List<FormatNode> Children { get { return this.Children; } set { this.Children = value; } }

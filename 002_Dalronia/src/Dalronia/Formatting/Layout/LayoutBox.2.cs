@@ -203,7 +203,7 @@ namespace Dalronia.Formatting.Layout
 			BaseOffset=start.n9A73;
 			IsDeferred=(start.n9A74==false);
 			int b = context.document.Points.Count;
-			Side axisRef = context.document.RootStage.n94AF;
+			Side axisRef = context.document.RootStage.FlowSide;
 			FormatNode box = context.document.Begin(this, (Edges.End!=axisRef && Sides.n1CBD(Edges.End, axisRef)==false) ? axisRef : Edges.End);
 			PrepareEdges(context);
 
