@@ -17,7 +17,7 @@ namespace Dalronia.Formatting.Layout
 			get { return items; }
 		}
 
-		internal List<LayoutBox> n0206
+		internal List<LayoutBox> Items
 		{
 			get { return items; }
 		}

@@ -71,7 +71,7 @@ namespace Dalronia.Formatting.Layout {
                             }
                         } while (last.n3D5B(first, 65535));
 						if (last.n2D01 != -2 && (last.n2373.n0ACD & n2377.n3D66) != 0) {
-                            ref n2372.n2373 entry = ref last.n2426.n2374.n0206[last.n2D01];
+                            ref n2372.n2373 entry = ref last.n2426.n2374.Items[last.n2D01];
                             entry.n0ACD = entry.n0ACD | n2377.n2CFD;
                         }
 					} else

@@ -423,7 +423,7 @@ namespace Dalronia.Formatting.Layout
 				// column boxes built before, so the children only ever hold one pass's columns.
 				if(l>0) {
 					start.n1F80(restart);
-					Children.n0206.Clear();
+					Children.Items.Clear();
 				}
 				result = ArrangeResult.Stop|ArrangeResult.Handled;
 				for(int j=0; j<data.Columns.Count; j++) {
@@ -519,9 +519,9 @@ namespace Dalronia.Formatting.Layout
 					if((pageBreakInTable&(ArrangeResult.Overflow|ArrangeResult.Retry))!=0 || (columnContext.document.Complete)) {
 						LayoutBox spanningBlock = columnContext.document.SelectNextLane();
 						if(spanningBlock!=null) {
-							start.ChildPosition = spanningBlock.Children.n0206[0].CreatePosition(columnContext);
+							start.ChildPosition = spanningBlock.Children.Items[0].CreatePosition(columnContext);
 							start.Index = start.Children.IndexOf(start.ChildPosition.Element);
-							if(spanningBlock.Children.n0206[0].IsDeferred) {
+							if(spanningBlock.Children.Items[0].IsDeferred) {
 								start.ChildPosition=null;
 							}
 						}
@@ -531,7 +531,7 @@ namespace Dalronia.Formatting.Layout
 							if(childBox.Children[i].Options.IsSpecial(childBox.Children[i].Content2)) {
 								var oc = spanningBlock!=null ? spanningBlock.FindContaining(childBox.Children[i]) : null;
 								if(oc!=null) {
-									childBox.Children.n0206.RemoveAt(i);
+									childBox.Children.Items.RemoveAt(i);
 								}
 							}
 						}
@@ -626,7 +626,7 @@ namespace Dalronia.Formatting.Layout
 				// overflow, so heights go 23.75, 25, 26.25 and so on. There is no pass limit; the
 				// loop ends only when a pass lays out without Overflow.
 				while(true) {
-					Children.n0206.Clear();
+					Children.Items.Clear();
 					data.Width = 0d;
 					data.ExplicitHeight=(ar-al);
 					PositionInfo position = (PositionInfo)restart.Clone();
