@@ -31,8 +31,8 @@ namespace Dalronia.Formatting.Attributes
         public const int Presentation = 8;
         public const int SiblingTransparent = 9;
 
-        internal ScopeAttribute2(Tag tag, Tag n2354)
-            : base(tag, n2354)
+        internal ScopeAttribute2(Tag tag, Tag ownerTag)
+            : base(tag, ownerTag)
         {
 
         }

@@ -13,8 +13,8 @@ namespace Dalronia.Formatting.Attributes
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class UnlessAttribute : EnumAttributeBase
     {
-        internal UnlessAttribute(Tag tag, Tag n2354)
-            : base(tag, n2354)
+        internal UnlessAttribute(Tag tag, Tag ownerTag)
+            : base(tag, ownerTag)
         {
 
         }

@@ -13,8 +13,8 @@ namespace Dalronia.Formatting.Attributes
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class UnlessEitherAttribute : EnumAttributeBase
     {
-        internal UnlessEitherAttribute(Tag tag, Tag n2354)
-            : base(tag, n2354)
+        internal UnlessEitherAttribute(Tag tag, Tag ownerTag)
+            : base(tag, ownerTag)
         {
 
         }
