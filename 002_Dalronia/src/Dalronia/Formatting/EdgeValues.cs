@@ -152,11 +152,6 @@ namespace Dalronia.Formatting
 			return Create(edges, before, after, start, end);
 		}
 
-		public double GetSize(Side side)
-		{
-			return GetSize(side);
-		}
-
 		/// <summary>The extent across the axis of a side (GetSize under the gen-A boxes' name).</summary>
 		public double GetSide(Side side)
 		{

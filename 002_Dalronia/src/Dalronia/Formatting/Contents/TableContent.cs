@@ -931,8 +931,6 @@ namespace Dalronia.Formatting.Contents
     }
     private LayoutMode heightMode = LayoutMode.Default;
     // The column (width) and row (height) modes under the names the cell layout reads them by.
-    internal LayoutMode WidthMode { get { return widthMode; } set { widthMode = value; } }
-    internal LayoutMode HeightMode { get { return heightMode; } set { heightMode = value; } }
     internal LayoutMode ColumnMode { get { return widthMode; } set { widthMode = value; } }
     internal LayoutMode RowMode { get { return heightMode; } set { heightMode = value; } }
 

@@ -17,11 +17,6 @@ namespace Dalronia.Formatting.Layout
 			get { return items; }
 		}
 
-		internal List<LayoutBox> Items
-		{
-			get { return items; }
-		}
-
 		public void Add (LayoutBox item)
 		{
 			items.Add (item);

@@ -150,8 +150,6 @@ namespace Dalronia.Formatting.Layout
 			throw new ArgumentException("Invalid side", "side");
 		}
 
-		internal Side Orthogonal(Side side) { return Orthogonal(side); }
-
 		/// <summary>
 		/// True when the writing mode, at the given reference orientation, runs its inline progression
 		/// from the content's right (rl-tb, rl-bt): text-align left then means end and right means start.
@@ -207,12 +205,6 @@ namespace Dalronia.Formatting.Layout
 		public bool IsVertical
 		{
 			get { return !IsHorizontal; }
-		}
-
-		/// <summary>The writing mode under the name the cell layout reads it by (Span.Axis).</summary>
-		internal Justification Axis
-		{
-			get { return mode; }
 		}
 
 		public Side BlockStart

@@ -439,13 +439,6 @@ namespace Dalronia.Formatting.Layout
         internal AreaBase Owner { get { return this.Area; } }
         internal int Level { get { return this.Depth; } }
         internal bool IsFlexible { get { return this.Closed; } }
-        /// <summary>The same members under the codes LayoutBox.2 reads them by (its twin CellLayout.8 Arrange reads Track's names there).</summary>
-        internal Side FlowSide { get { return this.FlowSide; } }
-        internal MetricNode Content { get { return this.Content; } set { this.Content = value; } }
-        internal MetricNode Total { get { return this.Total; } set { this.Total = value; } }
-        internal List<FormatNode> Children { get { return this.Children; } set { this.Children = value; } }
-        internal MetricNode Preceding { get { return this.Preceding; } set { this.Preceding = value; } }
-        internal MetricNode GetWritable(Side side, bool inner) { return this.GetWritable(side, inner); }
         /// <summary>
         /// StageStack.Begin/End/ExpandSegment pair these with Track's LastChild, EffectiveMode,
         /// OwnInner/OwnOuter and ResolvedMode in the same places.
