@@ -961,7 +961,7 @@ namespace Dalronia.Formatting.Layout
 
                     if (containsHorizontal || dict != null)
                     {
-                        double offset = state.Kind.n608D(0d);
+                        double offset = state.Kind.MeasureLength(0d);
                         // Start-side coordinates are stored negated. That is why the overlap tests
                         // below compare a value against the negated opposite side.
                         var fullBorder = EdgeValues.n2474(owner.Span, -offset, offset + length, margins[owner.Span.Start],

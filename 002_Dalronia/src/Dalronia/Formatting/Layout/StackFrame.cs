@@ -811,7 +811,7 @@ namespace Dalronia.Formatting.Layout
     internal Track Area { get { return RootStage; } }
     internal bool CanBreak { get { return Overflows; } }
     internal bool ForcedBreak { get { return StopRequested; } set { StopRequested = value; } }
-    public double n608D(double offset) { return MeasureLength(offset); }
+    public double MeasureLength(double offset) { return MeasureLength(offset); }
     public CellLayout n8FE5(StageRecord r) { return ExpandSegment(r); }
     public Range CreateExtent() { return ComputeFootprint(); }
   }
