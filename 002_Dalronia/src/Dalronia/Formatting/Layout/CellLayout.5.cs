@@ -810,7 +810,7 @@ namespace Dalronia.Formatting.Layout
             {
                 if (plan.Cells[i] != null)
                 {
-                    mergedCells[i] = plan.Measures[i].n8FE5(plan.Cells[i]);
+                    mergedCells[i] = plan.Measures[i].ExpandSegment(plan.Cells[i]);
                 }
             }
 

@@ -812,7 +812,7 @@ namespace Dalronia.Formatting.Layout
     internal bool CanBreak { get { return Overflows; } }
     internal bool ForcedBreak { get { return StopRequested; } set { StopRequested = value; } }
     public double MeasureLength(double offset) { return MeasureLength(offset); }
-    public CellLayout n8FE5(StageRecord r) { return ExpandSegment(r); }
+    public CellLayout ExpandSegment(StageRecord r) { return ExpandSegment(r); }
     public Range CreateExtent() { return ComputeFootprint(); }
   }
 
