@@ -807,7 +807,7 @@ namespace Dalronia.Formatting.Layout
     /// layout's Solver has them as RootStage, Locked, Complete, GetPathLength, ResolveLane and
     /// GetProfile): the outermost stage is the area the content is placed in.
     /// </summary>
-    internal Track n0BBF { get { return RootStage; } }
+    internal Track RootStage { get { return RootStage; } }
     internal Track Area { get { return RootStage; } }
     internal bool CanBreak { get { return Overflows; } }
     internal bool ForcedBreak { get { return StopRequested; } set { StopRequested = value; } }
