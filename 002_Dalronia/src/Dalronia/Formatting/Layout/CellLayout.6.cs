@@ -404,8 +404,8 @@ namespace Dalronia.Formatting.Layout
                 // when the primary value is finite, or in Arrange mode when the point says it
                 // applies.
                 if (i == inner.Kind.Points.Count - 1 ||
-                    inner.mode == LayoutAction.Measure && inner.Kind.Points[i].n601A.Primary < Single.MaxValue ||
-                    inner.mode == LayoutAction.Arrange && inner.Kind.Points[i].n601A.ShouldApply(true, inner.Kind, i == 0))
+                    inner.mode == LayoutAction.Measure && inner.Kind.Points[i].Sizing.Primary < Single.MaxValue ||
+                    inner.mode == LayoutAction.Arrange && inner.Kind.Points[i].Sizing.ShouldApply(true, inner.Kind, i == 0))
                 {
                     bufferWidth = Math.Max(bufferWidth, inner.Kind.MeasureBetween(pointer, i) + (pointer == 0 ? GetLeadingSpace() : 0));
                     pointer = i;
@@ -546,7 +546,7 @@ namespace Dalronia.Formatting.Layout
             ArrangeSegments(steps, position.IsComplete , needToBeFilled);
 
             if (bufferFrom.HasValue)
-                state.Kind.Points[state.Kind.Points.Count - 1].n601A.Merge(bufferFrom.Value);
+                state.Kind.Points[state.Kind.Points.Count - 1].Sizing.Merge(bufferFrom.Value);
             state.Kind.TopStage.OppositeInner = state.Kind.TopStage.OppositeOuter = new Range();
             state.Kind.TopStage.OppositeInner.Append(Extents.marginValues[Span.Before].Content, true);
             state.Kind.TopStage.Extent = new Range(state.Kind.TopStage.OppositeInner, false);

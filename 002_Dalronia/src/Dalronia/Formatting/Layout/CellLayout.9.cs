@@ -860,9 +860,9 @@ namespace Dalronia.Formatting.Layout {
         // are flagged with n907C. Every other row has the flag cleared. For first 2, count 10,
         // DefaultRows 3 and DefaultColumns 2, rows 3, 4 and 9 are flagged.
         if (i < first + info.DefaultRows || i > count - info.DefaultColumns)
-          state.Kind.Points[i].n601A.n907C = true;
+          state.Kind.Points[i].Sizing.n907C = true;
         else
-          state.Kind.Points[i].n601A.n907C = false;
+          state.Kind.Points[i].Sizing.n907C = false;
       }
       // check whether the count of rows is still greater than the repetition
       return count - first > info.DefaultRows + info.DefaultColumns;

@@ -831,7 +831,7 @@ namespace Dalronia.Formatting.Layout
     /// The sizing under the name the cell layout reads it by (the solver's twin reads Spec there);
     /// by reference, as the cell layout flags and merges the record's own sizing through it.
     /// </summary>
-    internal ref Coordinate n601A
+    internal ref Coordinate Sizing
     {
       get { return ref sizing; }
     }
