@@ -231,7 +231,7 @@ namespace Dalronia.Formatting.Layout
             {
                 // Reserves the head's height at the start edge of the stage and of both its
                 // start-side slots, so body rows are placed below it on each page.
-                processContext.Kind.TopStage.n2494.Append(context.Table.TableLayoutContentData.Extent, false);
+                processContext.Kind.TopStage.Extent.Append(context.Table.TableLayoutContentData.Extent, false);
                 processContext.Kind.TopStage.Get(Span.Before, true).Prepend(context.Table.TableLayoutContentData.Extent, false);
                 processContext.Kind.TopStage.Get(Span.Before, false).Prepend(context.Table.TableLayoutContentData.Extent, false);
             }
@@ -277,7 +277,7 @@ namespace Dalronia.Formatting.Layout
 
             processContext.Kind.TopStage.Get(Span.Before, true).Prepend(tableBegin, false);
             processContext.Kind.TopStage.Get(Span.Before, false).Prepend(tableBegin, false);
-            processContext.Kind.TopStage.n2494.Append(tableBegin, false);
+            processContext.Kind.TopStage.Extent.Append(tableBegin, false);
 
             processContext.Kind.TopStage.Get(Span.After, true).Append(tableEnd, false);
             processContext.Kind.TopStage.Get(Span.After, false).Append(tableEnd, false);

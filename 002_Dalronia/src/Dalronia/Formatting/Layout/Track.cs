@@ -101,7 +101,7 @@ namespace Dalronia.Formatting.Layout
 		/// start of the open stage, the root's measured length (LayoutBox.8 and the solver read
 		/// FormatNode's Extent/EndPoint in the same places).
 		/// </summary>
-		internal Range n2494
+		internal Range Extent
 		{
 			get { return this.Extent; }
 		}
