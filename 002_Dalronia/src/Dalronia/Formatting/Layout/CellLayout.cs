@@ -520,7 +520,7 @@ namespace Dalronia.Formatting.Layout
                 if (ReferenceEquals(element2.Span, element2.Parent.Span) &&
                     Double.IsNaN(element2.Extents[element2.Span.After]))
                 {
-                    element2.Extents[element2.Span.After] = processContext2.Kind.RootStage.n03C4[false, false].GetLength() -
+                    element2.Extents[element2.Span.After] = processContext2.Kind.RootStage.Extent[false, false].GetLength() -
                                                             element2.Extents[element2.Span.Before];
                 }
 

@@ -106,7 +106,7 @@ namespace Dalronia.Formatting.Layout
 			get { return this.Extent; }
 		}
 
-		internal Range n03C4
+		internal Range Extent
 		{
 			get { return this.Extent; }
 		}
