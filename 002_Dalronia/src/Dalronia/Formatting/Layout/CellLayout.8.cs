@@ -423,10 +423,10 @@ namespace Dalronia.Formatting.Layout
                 // The stack stays locked while the content is arranged so the spacer tracks can be
                 // inserted afterwards. The earlier lock state is put back once padding is done.
                 state.Kind.Locked = true;
-                track.n8F91(side, true).Prepend(0);
-                track.n8F91(side, false).Prepend(0);
-                track.n8F91(Axes.n2684(side), true).Prepend(0);
-                track.n8F91(Axes.n2684(side), false).Prepend(0);
+                track.GetWritable(side, true).Prepend(0);
+                track.GetWritable(side, false).Prepend(0);
+                track.GetWritable(Axes.n2684(side), true).Prepend(0);
+                track.GetWritable(Axes.n2684(side), false).Prepend(0);
             }
 
             LayoutResult result = ArrangeByKind(state, start, end);
@@ -892,10 +892,10 @@ namespace Dalronia.Formatting.Layout
                 if (values != null)
                 {
                     state.Kind.Locked = true;
-                    track.n8F91(side, true).Prepend(0);
-                    track.n8F91(side, false).Prepend(0);
-                    track.n8F91(Axes.n2684(side), true).Prepend(0);
-                    track.n8F91(Axes.n2684(side), false).Prepend(0);
+                    track.GetWritable(side, true).Prepend(0);
+                    track.GetWritable(side, false).Prepend(0);
+                    track.GetWritable(Axes.n2684(side), true).Prepend(0);
+                    track.GetWritable(Axes.n2684(side), false).Prepend(0);
                 }
             }
             else

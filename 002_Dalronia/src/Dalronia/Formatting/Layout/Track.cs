@@ -112,7 +112,7 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		/// <summary>GetWritable under the name the cell layout calls it by (Get is called by its own name there).</summary>
-		internal Range n8F91(Edge side, bool outer)
+		internal Range GetWritable(Edge side, bool outer)
 		{
 			return this.GetWritable(side, outer);
 		}
