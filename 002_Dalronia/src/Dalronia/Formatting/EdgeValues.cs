@@ -106,7 +106,7 @@ namespace Dalronia.Formatting
 		/// <summary>
 		/// The lengths of a box laid out along a direction: before and after along the flow, start
 		/// and end across it (e.g. an area that starts pathLength into the flow is before
-		/// -pathLength). The layout code also names it FromStartEnd and n2474.
+		/// -pathLength). The layout code also names it FromStartEnd and Create.
 		/// </summary>
 		public static EdgeValues Create(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
 		{
@@ -142,7 +142,7 @@ namespace Dalronia.Formatting
 			return Create(edges, before, after, start, end);
 		}
 
-		public static EdgeValues n2474(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		public static EdgeValues Create(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
 		{
 			return Create(edges, before, after, start, end);
 		}

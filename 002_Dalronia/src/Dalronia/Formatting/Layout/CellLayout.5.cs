@@ -964,7 +964,7 @@ namespace Dalronia.Formatting.Layout
                         double offset = state.Kind.MeasureLength(0d);
                         // Start-side coordinates are stored negated. That is why the overlap tests
                         // below compare a value against the negated opposite side.
-                        var fullBorder = EdgeValues.n2474(owner.Span, -offset, offset + length, margins[owner.Span.Start],
+                        var fullBorder = EdgeValues.Create(owner.Span, -offset, offset + length, margins[owner.Span.Start],
                                                 margins[owner.Span.End]);
                         borders.Add(fullBorder);
                         var processBoxes = new List<LayoutContent>();
@@ -1072,7 +1072,7 @@ namespace Dalronia.Formatting.Layout
             }
 
             // Without any boxes to cut, one zero-length segment is returned between the margins.
-            borders.Add(EdgeValues.n2474(owner.Span, 0, 0, margins[owner.Span.Start], margins[owner.Span.End]));
+            borders.Add(EdgeValues.Create(owner.Span, 0, 0, margins[owner.Span.Start], margins[owner.Span.End]));
             isDefault = true;
             return borders;
         }
