@@ -131,9 +131,9 @@ namespace Dalronia.Formatting.Layout
 					Offsets.MarginBox[constraint.Owner.Edges.End]);
 
 				// The extent is raised on the nearest frame above the parent that is neither
-				// positioned nor flagged n9ABB. It only ever grows because of Math.Max.
+				// positioned nor flagged IsHandled. It only ever grows because of Math.Max.
 				LayoutBox frame = Parent.Parent;
-				while(frame.Style.Positioned || frame.Content2!=null && frame.Content2.Style.n9ABB) {
+				while(frame.Style.Positioned || frame.Content2!=null && frame.Content2.Style.IsHandled) {
 					frame = frame.Parent;
 				}
 				frame.Extent = Math.Max(frame.Extent, extent);
