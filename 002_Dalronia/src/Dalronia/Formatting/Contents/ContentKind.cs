@@ -66,6 +66,6 @@ namespace Dalronia.Formatting.Contents
         // The wrapper flag the cell layout reads when it records an extent (CellLayout.8: it climbs past the
         // ancestors so marked): the one flag set after construction, by ContentFormatter on the regrouped
         // wrappers (`{ Transparent = true }`); gen A reads the same slot as ContentState.IsHandled (IsHandled).
-        internal bool n8FCE { get { return IsResolved; } }
+        internal bool IsResolved { get { return IsResolved; } }
     }
 }

@@ -153,10 +153,10 @@ namespace Dalronia.Formatting.Layout
                 double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.Before] + Extents.ComputedMargins[placement.Cell.Span.After];
                 placement.Offset = EdgeValues.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
 
-                // Climbs past ancestors with the IsInline flag or the n8FCE option, so MaxExtent is
+                // Climbs past ancestors with the IsInline flag or the IsResolved option, so MaxExtent is
                 // recorded on the first ancestor that has neither.
                 var ancestor = Parent.Parent;
-                while (ancestor.Definition.IsInline || (ancestor.Content2 != null && ancestor.Content2.Options.n8FCE))
+                while (ancestor.Definition.IsInline || (ancestor.Content2 != null && ancestor.Content2.Options.IsResolved))
                     ancestor = ancestor.Parent;
                 ancestor.MaxExtent = Math.Max(ancestor.MaxExtent, extent);
             }
