@@ -66,7 +66,7 @@ namespace Dalronia.Formatting {
     /// IsSuppressed under the name the cell layout sets it by when the content overflows the
     /// target (every point added then is laid out again: ShouldApply).
     /// </summary>
-    public bool n8B13 {
+    public bool IsSuppressed {
       get { return suppressed; }
       set { suppressed = value; }
     }

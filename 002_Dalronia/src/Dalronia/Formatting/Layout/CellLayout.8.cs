@@ -458,7 +458,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     for (int i = pointCount; i < state.Kind.Points.Count; i++)
                     {
-                        state.Kind.Points[i].sizing.n8B13 = true;
+                        state.Kind.Points[i].sizing.IsSuppressed = true;
                     }
                 }
 
@@ -949,7 +949,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         for (int i = pointCount; i < state.Kind.Points.Count; i++)
                         {
-                            state.Kind.Points[i].sizing.n8B13 = true;
+                            state.Kind.Points[i].sizing.IsSuppressed = true;
                         }
                     }
 
