@@ -76,7 +76,7 @@ namespace Dalronia.Formatting {
     /// widows/orphans, gets a break point that never applies) and the line breaker (an owner whose
     /// mode is suppressed, e.g. an atomic run that cannot be split, is not broken) read it by.
     /// </summary>
-    public bool n907C {
+    public bool IsSuppressed {
       get { return suppressed; }
       set { suppressed = value; }
     }

@@ -857,12 +857,12 @@ namespace Dalronia.Formatting.Layout {
       // hide non-needed rows
       for (var i = first + 1; i < count; i++) {
         // Rows among the first DefaultRows after MinSpan, and rows past count - DefaultColumns,
-        // are flagged with n907C. Every other row has the flag cleared. For first 2, count 10,
+        // are flagged with IsSuppressed. Every other row has the flag cleared. For first 2, count 10,
         // DefaultRows 3 and DefaultColumns 2, rows 3, 4 and 9 are flagged.
         if (i < first + info.DefaultRows || i > count - info.DefaultColumns)
-          state.Kind.Points[i].Sizing.n907C = true;
+          state.Kind.Points[i].Sizing.IsSuppressed = true;
         else
-          state.Kind.Points[i].Sizing.n907C = false;
+          state.Kind.Points[i].Sizing.IsSuppressed = false;
       }
       // check whether the count of rows is still greater than the repetition
       return count - first > info.DefaultRows + info.DefaultColumns;
