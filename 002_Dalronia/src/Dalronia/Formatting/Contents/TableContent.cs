@@ -722,7 +722,7 @@ namespace Dalronia.Formatting.Contents
     internal List<IXmlNode> RowElements { get { return elements; } }
     internal List<IXmlNode> ColumnElements { get { return elements; } }
     // The Word block's coded name (ContentBlock.LayoutContent reads row i's node beside Rows[i]).
-    internal List<IXmlNode> n60E1 { get { return elements; } }
+    internal List<IXmlNode> RowNodes { get { return elements; } }
     /// <summary>
     /// For internal use only.
     /// </summary>

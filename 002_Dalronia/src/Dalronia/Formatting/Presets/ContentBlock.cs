@@ -2793,7 +2793,7 @@ namespace Dalronia.Formatting.Presets
             // lengths.
             for (int column = 0; column < table.Rows.Length; column++)
             {
-                var columnStyle = ((ElementNode)table.n60E1[column]).style;
+                var columnStyle = ((ElementNode)table.RowNodes[column]).style;
 
                 table.Rows[column] =
                     new Dalronia.Formatting.Contents.TableContent.RowLayout(noBorders, columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent), columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent));
