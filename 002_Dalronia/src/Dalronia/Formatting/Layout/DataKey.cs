@@ -143,7 +143,7 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<StageStack> Constraint = Margin;
         internal static readonly Key<CellLayout.AxisLayout> AxisLayoutKey = Direction;
         internal static readonly Key<CellLayout.AxisLayout> Axes = Direction;
-        internal static readonly Key<CellLayout.AxisLayout> n5FE6 = Direction;
+        internal static readonly Key<CellLayout.AxisLayout> Direction = Direction;
         public static readonly Key<CellLayout.CellPlacement> CellSpec = Fill;
         internal static readonly Key<CellLayout.TextSpan> CurrentLine = Justification;
         public static readonly Key<Dalronia.Text.TextSpan> HyphenCache = Font;

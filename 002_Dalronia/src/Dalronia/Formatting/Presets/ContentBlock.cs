@@ -501,7 +501,7 @@ namespace Dalronia.Formatting.Presets
 
             base.DrawImage();
 
-            var layout = GetData(Dalronia.Formatting.Layout.DataKey.n5FE6, (Dalronia.Formatting.Layout.CellLayout.AxisLayout)null);
+            var layout = GetData(Dalronia.Formatting.Layout.DataKey.Direction, (Dalronia.Formatting.Layout.CellLayout.AxisLayout)null);
 
             foreach (Dalronia.Publisher.Layout.TextBox box in layout.Font.textBoxes)
             {
@@ -1502,7 +1502,7 @@ namespace Dalronia.Formatting.Presets
 
         protected override Dalronia.Formatting.Layout.CellLayout.AxisLayout CreateAxisLayout(IMutableSideValues<AxisLength> extents)
         {
-            var layout = GetData(Dalronia.Formatting.Layout.DataKey.n5FE6, (Dalronia.Formatting.Layout.CellLayout.AxisLayout)null);
+            var layout = GetData(Dalronia.Formatting.Layout.DataKey.Direction, (Dalronia.Formatting.Layout.CellLayout.AxisLayout)null);
 
             if (layout != null)
             {
@@ -1510,7 +1510,7 @@ namespace Dalronia.Formatting.Presets
             }
 
             // The axis layout is cached in block data, so it is built only once per block.
-            n5FA6(Dalronia.Formatting.Layout.DataKey.n5FE6, layout = BuildAxisLayout(Content2.SourceNode));
+            n5FA6(Dalronia.Formatting.Layout.DataKey.Direction, layout = BuildAxisLayout(Content2.SourceNode));
 
             return layout;
         }
