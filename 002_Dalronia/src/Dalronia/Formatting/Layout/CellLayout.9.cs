@@ -545,8 +545,8 @@ namespace Dalronia.Formatting.Layout {
     /// Gets or sets the data which is used by tab stages.
     /// </summary>
     public Behavior2 Behavior {
-      get { return GetData<Behavior2>(DataKey.n907F, null); }
-      set { n5FA6<Behavior2>(DataKey.n907F, value); }
+      get { return GetData<Behavior2>(DataKey.Clip, null); }
+      set { n5FA6<Behavior2>(DataKey.Clip, value); }
     }
 
     /// <summary>
@@ -684,7 +684,7 @@ namespace Dalronia.Formatting.Layout {
       // Leaders are drawn only in the painting pass. On that pass, Behavior has already been set
       // by LayoutTab.
       if (style.IsFirstPass) return;
-      var behavior = GetData<Behavior2>(DataKey.n907F, null);
+      var behavior = GetData<Behavior2>(DataKey.Clip, null);
       switch (behavior.HeightMode) {
         default: return;
         case HeightMode.Content:

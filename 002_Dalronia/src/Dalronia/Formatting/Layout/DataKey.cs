@@ -147,7 +147,7 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<CellLayout.CellPlacement> CellSpec = Fill;
         internal static readonly Key<CellLayout.TextSpan> CurrentLine = Justification;
         public static readonly Key<Dalronia.Text.TextSpan> HyphenCache = Font;
-        internal static readonly Key<CellLayout.Behavior2> n907F = Clip;
+        internal static readonly Key<CellLayout.Behavior2> Clip = Clip;
         public static readonly Key<Dalronia.Text.TextBuffer> n2327 = TextStyle;
         public static readonly Key<Highlight2> n9051 = Spacing;
         public static readonly Key<Highlight2> BorderLinePainter = Spacing;
