@@ -245,7 +245,7 @@ namespace Dalronia.Formatting.Layout
         {
             get
             {
-                return GetData<Highlight2>(DataKey.n9051, null);
+                return GetData<Highlight2>(DataKey.Spacing, null);
             }
         }
 
@@ -599,7 +599,7 @@ namespace Dalronia.Formatting.Layout
             if (!style.IsFirstPass)
             {
                 bufferProcess = new Highlight2(IsOverlayVisible());
-                n5FA6(DataKey.n9051, bufferProcess);
+                n5FA6(DataKey.Spacing, bufferProcess);
 
                 style.Host.Source.enabled = false;
             }

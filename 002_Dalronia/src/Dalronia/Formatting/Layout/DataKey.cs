@@ -149,7 +149,7 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<Dalronia.Text.TextSpan> HyphenCache = Font;
         internal static readonly Key<CellLayout.Behavior2> Clip = Clip;
         public static readonly Key<Dalronia.Text.TextBuffer> n2327 = TextStyle;
-        public static readonly Key<Highlight2> n9051 = Spacing;
+        public static readonly Key<Highlight2> Spacing = Spacing;
         public static readonly Key<Highlight2> BorderLinePainter = Spacing;
         internal static readonly Key<CellLayout> n9056 = Owner;
         public static readonly Key<Dictionary<int, LayoutContent>> LineOffsets = Overrides;
