@@ -374,8 +374,8 @@ namespace Dalronia.Formatting.Layout
 
         public CellLayout Anchor
         {
-            get { return GetData<CellLayout>(DataKey.n9056, null); }
-            set { n5FA6(DataKey.n9056, value); }
+            get { return GetData<CellLayout>(DataKey.Owner, null); }
+            set { n5FA6(DataKey.Owner, value); }
         }
 
         /// <summary>

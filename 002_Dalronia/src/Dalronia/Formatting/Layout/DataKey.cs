@@ -151,7 +151,7 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<Dalronia.Text.TextBuffer> n2327 = TextStyle;
         public static readonly Key<Highlight2> Spacing = Spacing;
         public static readonly Key<Highlight2> BorderLinePainter = Spacing;
-        internal static readonly Key<CellLayout> n9056 = Owner;
+        internal static readonly Key<CellLayout> Owner = Owner;
         public static readonly Key<Dictionary<int, LayoutContent>> LineOffsets = Overrides;
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> PendingSlots = LinesByRow;
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> ContentSlots = LinesByRow;
