@@ -900,8 +900,8 @@ namespace Dalronia.Formatting.Layout
         [Children]
         protected Coordinate? MeasuredSize
         {
-            get { return n8FFF<Coordinate>(CellProperty.n9037); }
-            set { n9000(CellProperty.n9037, value); }
+            get { return n8FFF<Coordinate>(CellProperty.Extent); }
+            set { n9000(CellProperty.Extent, value); }
         }
 
         protected Alignment LineAlignment

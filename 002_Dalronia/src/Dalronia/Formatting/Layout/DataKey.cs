@@ -155,7 +155,7 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<Dictionary<int, LayoutContent>> LineOffsets = Overrides;
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> PendingSlots = LinesByRow;
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> ContentSlots = LinesByRow;
-        internal static readonly Key<Coordinate> n9037 = Extent;
+        internal static readonly Key<Coordinate> Extent = Extent;
         internal static readonly Key<Alignment> AlignmentKey = TextAlignment;
         public static readonly Key<Dalronia.Text.TextBuffer> Buffer = TextStyle;
         internal static readonly Key<Dalronia.Publisher.PageNumber> PageNumber = new Key<Dalronia.Publisher.PageNumber>(ElementProperty.Scale, true, false);
