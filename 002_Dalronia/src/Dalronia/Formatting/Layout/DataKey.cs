@@ -162,12 +162,12 @@ namespace Dalronia.Formatting.Layout {
         /// <summary>
         /// The region a Word block stands in (its content's kind: before, after or fill), as the
         /// report formatter sets it on the block it builds and the block sets and reads it again
-        /// (ContentBlock.Placement reads it under the code n5F9F); copies keep it, as gen A's twin
+        /// (ContentBlock.Placement reads it under the code Alignment); copies keep it, as gen A's twin
         /// DataKeys.DockProperty. It shares the Position token; the differing T keeps it apart from
         /// the Position key.
         /// </summary>
         internal static readonly Key<Dalronia.Edges> Alignment = new Key<Dalronia.Edges>(ElementProperty.Position, true, false);
-        internal static readonly Key<Dalronia.Edges> n5F9F = Alignment;
+        internal static readonly Key<Dalronia.Edges> Alignment = Alignment;
 
         /// <summary>
         /// T gives the value type, and the closed generic type is part of the key's identity.

@@ -86,7 +86,7 @@ namespace Dalronia.Formatting.Presets
             return result;
         }
 
-        internal BorderSide Placement => GetData(Dalronia.Formatting.Layout.DataKey.n5F9F, BorderSide.Fill);
+        internal BorderSide Placement => GetData(Dalronia.Formatting.Layout.DataKey.Alignment, BorderSide.Fill);
 
         protected internal override void ArrangePositions(Dalronia.Formatting.Contents.FormatContent content,
                                                           Dalronia.Formatting.Contents.Positions.PositionInfo start,
@@ -94,7 +94,7 @@ namespace Dalronia.Formatting.Presets
         {
             // The content kind is stored before the base arrange runs, because the Placement of
             // siblings reads this value during the loop below.
-            n5FA6(Dalronia.Formatting.Layout.DataKey.n5F9F, content.Kind);
+            n5FA6(Dalronia.Formatting.Layout.DataKey.Alignment, content.Kind);
 
             // This adjustment applies only at a starting position without the Wrap flag. It keeps
             // this block from overlapping siblings placed at the top or bottom. The block's Before
