@@ -66,9 +66,9 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<LayoutBox.BoxConstraint> Constraint = new Key<LayoutBox.BoxConstraint>(false, false);
         public static readonly Key<BorderLines2> BorderLines = new Key<BorderLines2>(false, false);
         /// <summary>
-        /// The border lines a block keeps for the text boxes inside it (read by those as n9B61).
+        /// The border lines a block keeps for the text boxes inside it (read by those as BorderLines).
         /// </summary>
-        public static readonly Key<BorderLines2> n9B61 = BorderLines;
+        public static readonly Key<BorderLines2> BorderLines = BorderLines;
         public static readonly Key<BoundsMap<ArrangeRequest>> Bounds = new Key<BoundsMap<ArrangeRequest>>(false, false);
         public static readonly Key<BoundsMap<ArrangeRequest>> PendingBounds = new Key<BoundsMap<ArrangeRequest>>(false, false);
         public static readonly Key<BoundsMap<ArrangeRequest>> ContentBounds = new Key<BoundsMap<ArrangeRequest>>(false, false);

@@ -233,7 +233,7 @@ namespace Dalronia.Formatting.Layout
 				Dalronia.Fonts.Font font=layout.Content2.FindFont(line);
 				double fontSize=layout.Content2.Length;
 				var block=layout.FindBlockParent();
-				target=block.GetData<BorderLines2>(DataKeys.n9B61,null);
+				target=block.GetData<BorderLines2>(DataKeys.BorderLines,null);
 				// left is the distance along the start edge from this box to its block parent, so
 				// the x values passed to target are relative to the block.
 				left=block.Offsets[block.Edges.Start]+block.Origin[block.Edges.Start]-layout.Offsets.MarginBox[block.Edges.Start]-layout.Origin[block.Edges.Start];
