@@ -82,7 +82,7 @@ namespace Dalronia.Formatting.Layout
         /// The bounds of the special content (footnote bodies) a column box placed in the layout pass
         /// before (n7BD2 of that pass), by content id: the later ones shift the earlier up (Shifts).
         /// </summary>
-        public static readonly Key<BoundsMap<EdgeValues>> n8031 = Shifts;
+        public static readonly Key<BoundsMap<EdgeValues>> Shifts = Shifts;
         public static readonly Key<BoundsMap<EdgeValues>> n9AAF = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> n9AB1 = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<BoundsMap<EdgeValues>>> FragmentsById = new Key<BoundsMap<BoundsMap<EdgeValues>>>(false, false);

@@ -77,7 +77,7 @@ namespace Dalronia.Formatting.Layout
 				// no cell data yet, the container is flagged so layout runs again.
 				if(Options.IsSpecial(Content2)) {
 					LayoutBox ancestor = GetParent(Dalronia.Formatting.Layout.ContentKind.Ancestor);
-					BoundsMap<EdgeValues> cells = ancestor.GetData<BoundsMap<EdgeValues>>(DataKeys.n8031, null);
+					BoundsMap<EdgeValues> cells = ancestor.GetData<BoundsMap<EdgeValues>>(DataKeys.Shifts, null);
 					BoundsMap<EdgeValues> placed = ancestor.GetData<BoundsMap<EdgeValues>>(DataKeys.n7BD2, null);
 					if(placed==null) {
 						placed = new BoundsMap<EdgeValues>();
@@ -451,7 +451,7 @@ namespace Dalronia.Formatting.Layout
 
 					LayoutBox childBox = Options.LayoutBox(Content2, this, columnContext, start, Dalronia.Formatting.Layout.ContentKind.Ancestor);
 					if(l>0 && data.Columns[j].Extents!=null) childBox.SetData(DataKeys.n9AB1, data.Columns[j].Extents);
-					if(l>0 && data.Columns[j].Cells!=null) childBox.SetData(DataKeys.n8031, data.Columns[j].Cells);
+					if(l>0 && data.Columns[j].Cells!=null) childBox.SetData(DataKeys.Shifts, data.Columns[j].Cells);
 					childBox.SetData(DataKeys.DeferredContent, start.n9A8F);
 					if(l>0 && data.Columns[j].ExtentRows!=null) childBox.SetData(DataKeys.n9AD6, data.Columns[j].ExtentRows);
 
