@@ -92,11 +92,11 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<TagMap<int, List<LayoutBox.CursorSnapshot>>> DeferredContent = new Key<TagMap<int, List<LayoutBox.CursorSnapshot>>>(false, false);
         /// <summary>
         /// Where a replayed box starts (ReplayDeferred stores it, AddPendingContent reads it as
-        /// n9A94; the cell layout's twins are ProcessPendingSlots and ArrangeLinkedContent with
+        /// SourcePosition; the cell layout's twins are ProcessPendingSlots and ArrangeLinkedContent with
         /// one key, StartPosition).
         /// </summary>
         public static readonly Key<ContentPosition> SourcePosition = new Key<ContentPosition>(false, false);
-        public static readonly Key<ContentPosition> n9A94 = SourcePosition;
+        public static readonly Key<ContentPosition> SourcePosition = SourcePosition;
         /// <summary>
         /// The ids of the special content (headers) placed inside a box; FindContaining reads
         /// them as ContainedIds.

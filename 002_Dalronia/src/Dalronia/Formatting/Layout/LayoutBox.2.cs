@@ -366,7 +366,7 @@ namespace Dalronia.Formatting.Layout
 			Contents.Fo.ContentElement header = (Contents.Fo.ContentElement)Content2.Style.Node;
 			if(header==null) return;
 
-			ContentPosition areas = GetData<ContentPosition>(DataKeys.n9A94, null);
+			ContentPosition areas = GetData<ContentPosition>(DataKeys.SourcePosition, null);
 			if(areas==null) {
 				areas = header.GetPosition(null, context);
 			}
