@@ -101,8 +101,8 @@ namespace Dalronia.Formatting.Layout
         /// The ids of the special content (headers) placed inside a box; FindContaining reads
         /// them as ContainedIds.
         /// </summary>
-        public static readonly Key<List<int>> n9AC9 = new Key<List<int>>(false, false);
-        public static readonly Key<List<int>> ContainedIds = n9AC9;
+        public static readonly Key<List<int>> ContainedIds = new Key<List<int>>(false, false);
+        public static readonly Key<List<int>> ContainedIds = ContainedIds;
         /// <summary>
         /// The solver of a table cell's box: the table layouts store it as HeaderFooter/Streams,
         /// the row layout reads it as CellSolver.

@@ -378,10 +378,10 @@ namespace Dalronia.Formatting.Layout
 			if(Options.IsSpecial(header)) {
 				// The id list on the grandparent is created on first use, so later special headers
 				// add to one shared list.
-				if(Parent.Parent.GetData<List<int>>(DataKeys.n9AC9, null)==null) {
-					Parent.Parent.SetData(DataKeys.n9AC9, new List<int>());
+				if(Parent.Parent.GetData<List<int>>(DataKeys.ContainedIds, null)==null) {
+					Parent.Parent.SetData(DataKeys.ContainedIds, new List<int>());
 				}
-				Parent.Parent.GetData<List<int>>(DataKeys.n9AC9, null).Add(header.Id);
+				Parent.Parent.GetData<List<int>>(DataKeys.ContainedIds, null).Add(header.Id);
 			}
 			pc.Children.Add(childBox);
 		}
