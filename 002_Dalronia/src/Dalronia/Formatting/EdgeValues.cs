@@ -147,7 +147,7 @@ namespace Dalronia.Formatting
 			return Create(edges, before, after, start, end);
 		}
 
-		public static EdgeValues n35E0(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		public static EdgeValues Create(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
 		{
 			return Create(edges, before, after, start, end);
 		}

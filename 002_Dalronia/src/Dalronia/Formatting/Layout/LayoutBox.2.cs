@@ -123,7 +123,7 @@ namespace Dalronia.Formatting.Layout
 				}
 				constraint.Offset += outerSolver.GetPathLength(0d) + lead;
 				double extent = constraint.Offset + Offsets.ContentBox[constraint.Owner.Edges.Before] + Offsets.MarginBox[constraint.Owner.Edges.After];
-				constraint.Bounds = EdgeValues.n35E0(
+				constraint.Bounds = EdgeValues.Create(
 					constraint.Owner.Edges,
 					-constraint.Offset + lead,
 					extent,
@@ -151,7 +151,7 @@ namespace Dalronia.Formatting.Layout
 
 		protected virtual void ComputeBounds(LayoutBox.BoxConstraint constraint) {
 			LayoutBox c = constraint.Owner;
-			constraint.Bounds=EdgeValues.n35E0(
+			constraint.Bounds=EdgeValues.Create(
 				c.Edges, 
 				Offsets.MarginBox[c.Edges.Before]-c.Offsets[c.Edges.Before],
 				Offsets.MarginBox[c.Edges.After]+c.Offsets[c.Edges.Before],
