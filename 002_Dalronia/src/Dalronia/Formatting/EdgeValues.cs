@@ -142,16 +142,6 @@ namespace Dalronia.Formatting
 			return Create(edges, before, after, start, end);
 		}
 
-		public static EdgeValues Create(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
-		{
-			return Create(edges, before, after, start, end);
-		}
-
-		public static EdgeValues Create(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
-		{
-			return Create(edges, before, after, start, end);
-		}
-
 		/// <summary>The extent across the axis of a side (GetSize under the gen-A boxes' name).</summary>
 		public double GetSide(Side side)
 		{

@@ -62,25 +62,6 @@ namespace Dalronia.Formatting {
       set { suppressed = value; }
     }
 
-    /// <summary>
-    /// IsSuppressed under the name the cell layout sets it by when the content overflows the
-    /// target (every point added then is laid out again: ShouldApply).
-    /// </summary>
-    public bool IsSuppressed {
-      get { return suppressed; }
-      set { suppressed = value; }
-    }
-
-    /// <summary>
-    /// IsSuppressed under the names the paragraph split (MarkOverflow: a keep-together row,
-    /// widows/orphans, gets a break point that never applies) and the line breaker (an owner whose
-    /// mode is suppressed, e.g. an atomic run that cannot be split, is not broken) read it by.
-    /// </summary>
-    public bool IsSuppressed {
-      get { return suppressed; }
-      set { suppressed = value; }
-    }
-
     public bool IsLocked {
       get { return suppressed; }
     }

@@ -63,9 +63,5 @@ namespace Dalronia.Formatting.Contents
         public static readonly ContentKind Default = Leaf;
         public static readonly ContentKind Anonymous = Root;
         internal bool KeepChildren { get { return IsPlaceholder; } }
-        // The wrapper flag the cell layout reads when it records an extent (CellLayout.8: it climbs past the
-        // ancestors so marked): the one flag set after construction, by ContentFormatter on the regrouped
-        // wrappers (`{ Transparent = true }`); gen A reads the same slot as ContentState.IsHandled (IsHandled).
-        internal bool IsResolved { get { return IsResolved; } }
     }
 }

@@ -47,10 +47,6 @@ namespace Dalronia.Formatting.Contents
         // ContentBlock reads at the same steps: a group that takes its children as they are (the skipped state) and its node.
         internal bool AcceptsChildren { get { return IsSkipped; } }
         internal IXmlNode Template { get { return Node; } }
-        // The wrapper flag the box layout reads when it raises a frame's extent (LayoutBox.2: it climbs past the
-        // ancestors so marked): the one flag set after construction, by ContentLayoutBase on the regrouped
-        // wrappers (`{ IsHandled = true }`); gen B reads the same slot as ContentKind.IsResolved (IsResolved).
-        internal bool IsHandled { get { return IsHandled; } }
         // The Word section formatter's name for the same floating flag (SectionFormatter.9 GetBorders/GetCellBorders,
         // twin ReportFormatter.GetBorder 3018/3413: `element.SourceNode == null && element.Options.IsFloating`).
         internal bool IsGenerated { get { return IsSkipped; } }

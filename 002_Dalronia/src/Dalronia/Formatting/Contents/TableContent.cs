@@ -721,8 +721,6 @@ namespace Dalronia.Formatting.Contents
     internal List<IXmlNode> RowNodes { get { return elements; } }
     internal List<IXmlNode> RowElements { get { return elements; } }
     internal List<IXmlNode> ColumnElements { get { return elements; } }
-    // The Word block's coded name (ContentBlock.LayoutContent reads row i's node beside Rows[i]).
-    internal List<IXmlNode> RowNodes { get { return elements; } }
     /// <summary>
     /// For internal use only.
     /// </summary>

@@ -143,19 +143,14 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<StageStack> Constraint = Margin;
         internal static readonly Key<CellLayout.AxisLayout> AxisLayoutKey = Direction;
         internal static readonly Key<CellLayout.AxisLayout> Axes = Direction;
-        internal static readonly Key<CellLayout.AxisLayout> Direction = Direction;
         public static readonly Key<CellLayout.CellPlacement> CellSpec = Fill;
         internal static readonly Key<CellLayout.TextSpan> CurrentLine = Justification;
         public static readonly Key<Dalronia.Text.TextSpan> HyphenCache = Font;
-        internal static readonly Key<CellLayout.Behavior2> Clip = Clip;
         public static readonly Key<Dalronia.Text.TextBuffer> n2327 = TextStyle;
-        public static readonly Key<Highlight2> Spacing = Spacing;
         public static readonly Key<Highlight2> BorderLinePainter = Spacing;
-        internal static readonly Key<CellLayout> Owner = Owner;
         public static readonly Key<Dictionary<int, LayoutContent>> LineOffsets = Overrides;
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> PendingSlots = LinesByRow;
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> ContentSlots = LinesByRow;
-        internal static readonly Key<Coordinate> Extent = Extent;
         internal static readonly Key<Alignment> AlignmentKey = TextAlignment;
         public static readonly Key<Dalronia.Text.TextBuffer> Buffer = TextStyle;
         internal static readonly Key<Dalronia.Publisher.PageNumber> PageNumber = new Key<Dalronia.Publisher.PageNumber>(ElementProperty.Scale, true, false);
@@ -167,7 +162,6 @@ namespace Dalronia.Formatting.Layout {
         /// the Position key.
         /// </summary>
         internal static readonly Key<Dalronia.Edges> Alignment = new Key<Dalronia.Edges>(ElementProperty.Position, true, false);
-        internal static readonly Key<Dalronia.Edges> Alignment = Alignment;
 
         /// <summary>
         /// T gives the value type, and the closed generic type is part of the key's identity.

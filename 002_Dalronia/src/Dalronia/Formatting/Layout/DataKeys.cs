@@ -65,10 +65,6 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<LayoutBox> PendingStage = new Key<LayoutBox>(false, false);
         public static readonly Key<LayoutBox.BoxConstraint> Constraint = new Key<LayoutBox.BoxConstraint>(false, false);
         public static readonly Key<BorderLines2> BorderLines = new Key<BorderLines2>(false, false);
-        /// <summary>
-        /// The border lines a block keeps for the text boxes inside it (read by those as BorderLines).
-        /// </summary>
-        public static readonly Key<BorderLines2> BorderLines = BorderLines;
         public static readonly Key<BoundsMap<ArrangeRequest>> Bounds = new Key<BoundsMap<ArrangeRequest>>(false, false);
         public static readonly Key<BoundsMap<ArrangeRequest>> PendingBounds = new Key<BoundsMap<ArrangeRequest>>(false, false);
         public static readonly Key<BoundsMap<ArrangeRequest>> ContentBounds = new Key<BoundsMap<ArrangeRequest>>(false, false);
@@ -78,11 +74,6 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<BoundsMap<EdgeValues>> Fragments = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> Pieces = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> n7BD2 = new Key<BoundsMap<EdgeValues>>(false, false);
-        /// <summary>
-        /// The bounds of the special content (footnote bodies) a column box placed in the layout pass
-        /// before (n7BD2 of that pass), by content id: the later ones shift the earlier up (Shifts).
-        /// </summary>
-        public static readonly Key<BoundsMap<EdgeValues>> Shifts = Shifts;
         public static readonly Key<BoundsMap<EdgeValues>> n9AAF = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> n9AB1 = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<BoundsMap<EdgeValues>>> FragmentsById = new Key<BoundsMap<BoundsMap<EdgeValues>>>(false, false);
@@ -96,13 +87,11 @@ namespace Dalronia.Formatting.Layout
         /// one key, StartPosition).
         /// </summary>
         public static readonly Key<ContentPosition> SourcePosition = new Key<ContentPosition>(false, false);
-        public static readonly Key<ContentPosition> SourcePosition = SourcePosition;
         /// <summary>
         /// The ids of the special content (headers) placed inside a box; FindContaining reads
         /// them as ContainedIds.
         /// </summary>
         public static readonly Key<List<int>> ContainedIds = new Key<List<int>>(false, false);
-        public static readonly Key<List<int>> ContainedIds = ContainedIds;
         /// <summary>
         /// The solver of a table cell's box: the table layouts store it as HeaderFooter/Streams,
         /// the row layout reads it as CellSolver.

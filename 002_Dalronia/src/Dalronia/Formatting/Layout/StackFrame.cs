@@ -807,12 +807,9 @@ namespace Dalronia.Formatting.Layout
     /// layout's Solver has them as RootStage, Locked, Complete, GetPathLength, ResolveLane and
     /// GetProfile): the outermost stage is the area the content is placed in.
     /// </summary>
-    internal Track RootStage { get { return RootStage; } }
     internal Track Area { get { return RootStage; } }
     internal bool CanBreak { get { return Overflows; } }
     internal bool ForcedBreak { get { return StopRequested; } set { StopRequested = value; } }
-    public double MeasureLength(double offset) { return MeasureLength(offset); }
-    public CellLayout ExpandSegment(StageRecord r) { return ExpandSegment(r); }
     public Range CreateExtent() { return ComputeFootprint(); }
   }
 

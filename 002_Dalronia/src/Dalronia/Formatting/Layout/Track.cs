@@ -96,26 +96,6 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		/// <summary>
-		/// Extent under the names the table layout reads it by: the head's height reserved at the
-		/// start of the open stage, the root's measured length (LayoutBox.8 and the solver read
-		/// FormatNode's Extent/EndPoint in the same places).
-		/// </summary>
-		internal Range Extent
-		{
-			get { return this.Extent; }
-		}
-
-		internal Range Extent
-		{
-			get { return this.Extent; }
-		}
-
-		/// <summary>GetWritable under the name the cell layout calls it by (Get is called by its own name there).</summary>
-		internal Range GetWritable(Edge side, bool outer)
-		{
-			return this.GetWritable(side, outer);
-		}
 
 		internal Range Get(Edge side, bool outer)
 		{
