@@ -264,7 +264,7 @@ namespace Dalronia.Formatting.Layout {
         }
 
         /// <summary>SetData, GetNullableData and SetNullableData under the names the setters call them by.</summary>
-        protected internal void n5FA6<T>(DataKey.Key<T> key, T value) {
+        protected internal void SetData<T>(DataKey.Key<T> key, T value) {
             SetData(key, value);
         }
 

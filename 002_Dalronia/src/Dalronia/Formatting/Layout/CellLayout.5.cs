@@ -907,7 +907,7 @@ namespace Dalronia.Formatting.Layout
         protected Alignment LineAlignment
         {
             get { return GetData<Alignment>(CellProperty.LineAlignment, null); }
-            set { n5FA6(CellProperty.LineAlignment, value); }
+            set { SetData(CellProperty.LineAlignment, value); }
         }
 
         protected virtual RangeUtil MinimumWidth
@@ -921,7 +921,7 @@ namespace Dalronia.Formatting.Layout
                     // The value is computed once and cached on the parent: at least 1.147 times
                     // the parent width, with Int32.MaxValue as the upper limit.
                     result = RangeUtil.Create((1.147 * Parent.Content2.Width), Int32.MaxValue, false);
-                    Parent.n5FA6(CellProperty.n3C9C, result);
+                    Parent.SetData(CellProperty.n3C9C, result);
                 }
 
                 return result;

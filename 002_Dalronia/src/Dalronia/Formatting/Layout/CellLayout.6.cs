@@ -375,7 +375,7 @@ namespace Dalronia.Formatting.Layout
         public CellLayout Anchor
         {
             get { return GetData<CellLayout>(DataKey.Owner, null); }
-            set { n5FA6(DataKey.Owner, value); }
+            set { SetData(DataKey.Owner, value); }
         }
 
         /// <summary>
@@ -599,7 +599,7 @@ namespace Dalronia.Formatting.Layout
             if (!style.IsFirstPass)
             {
                 bufferProcess = new Highlight2(IsOverlayVisible());
-                n5FA6(DataKey.Spacing, bufferProcess);
+                SetData(DataKey.Spacing, bufferProcess);
 
                 style.Host.Source.enabled = false;
             }

@@ -53,7 +53,7 @@ namespace Dalronia.Formatting.Layout
                 Dictionary<int, LayoutContent> offsets;
                 if ((offsets = placement.Cell.GetData<Dictionary<int, LayoutContent>>(CellProperty.LineOffsets, null)) == null)
                 {
-                    placement.Cell.n5FA6(CellProperty.LineOffsets, offsets = new Dictionary<int, LayoutContent>());
+                    placement.Cell.SetData(CellProperty.LineOffsets, offsets = new Dictionary<int, LayoutContent>());
                 }
 
                 LayoutContent limits = placement.Offset;
@@ -91,7 +91,7 @@ namespace Dalronia.Formatting.Layout
 
                 if (overflow)
                 {
-                    placement.Cell.n5FA6(CellProperty.OverflowFlag, true);
+                    placement.Cell.SetData(CellProperty.OverflowFlag, true);
                 }
 
                 // Stored after the comparison so the next pass compares against this pass's
@@ -341,7 +341,7 @@ namespace Dalronia.Formatting.Layout
             }
             set
             {
-                n5FA6<Alignment>(CellProperty.AlignmentKey, value);
+                SetData<Alignment>(CellProperty.AlignmentKey, value);
             }
         }
 

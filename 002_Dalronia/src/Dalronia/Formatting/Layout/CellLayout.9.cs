@@ -546,7 +546,7 @@ namespace Dalronia.Formatting.Layout {
     /// </summary>
     public Behavior2 Behavior {
       get { return GetData<Behavior2>(DataKey.Clip, null); }
-      set { n5FA6<Behavior2>(DataKey.Clip, value); }
+      set { SetData<Behavior2>(DataKey.Clip, value); }
     }
 
     /// <summary>
@@ -801,7 +801,7 @@ namespace Dalronia.Formatting.Layout {
       // tag this stage to remember it
       state.textStyle = position.source;
       // The source buffer is stored on the stage so later passes can find it.
-      n5FA6<TextBuffer>(DataKey.n2327, position.source);
+      SetData<TextBuffer>(DataKey.n2327, position.source);
       // the children stage counter
       var rows = 0;
       // load from limit to position

@@ -505,7 +505,7 @@ namespace Dalronia.Formatting.Layout
                 processContext2.currentRun[Span.Before] -= verticalBordersLeftLength;
 
                 CellLayout element2 = beginElementDecor.Resolve(this, processContext2);
-                element2.n5FA6<StageStack>(CellProperty.Constraint, processContext2.Kind);
+                element2.SetData<StageStack>(CellProperty.Constraint, processContext2.Kind);
                 
                 processContext2.currentRun[Span.After] += verticalBordersRightLength;
                 processContext2.currentRun[Span.Before] += verticalBordersLeftLength;

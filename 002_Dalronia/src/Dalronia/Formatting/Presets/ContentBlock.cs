@@ -94,7 +94,7 @@ namespace Dalronia.Formatting.Presets
         {
             // The content kind is stored before the base arrange runs, because the Placement of
             // siblings reads this value during the loop below.
-            n5FA6(Dalronia.Formatting.Layout.DataKey.Alignment, content.Kind);
+            SetData(Dalronia.Formatting.Layout.DataKey.Alignment, content.Kind);
 
             // This adjustment applies only at a starting position without the Wrap flag. It keeps
             // this block from overlapping siblings placed at the top or bottom. The block's Before
@@ -1510,7 +1510,7 @@ namespace Dalronia.Formatting.Presets
             }
 
             // The axis layout is cached in block data, so it is built only once per block.
-            n5FA6(Dalronia.Formatting.Layout.DataKey.Direction, layout = BuildAxisLayout(Content2.SourceNode));
+            SetData(Dalronia.Formatting.Layout.DataKey.Direction, layout = BuildAxisLayout(Content2.SourceNode));
 
             return layout;
         }
