@@ -268,7 +268,7 @@ namespace Dalronia.Formatting.Layout {
             SetData(key, value);
         }
 
-        protected T? n8FFF<T>(DataKey.Key<T> key) where T : struct {
+        protected T? GetNullableData<T>(DataKey.Key<T> key) where T : struct {
             return GetNullableData(key);
         }
 

@@ -900,7 +900,7 @@ namespace Dalronia.Formatting.Layout
         [Children]
         protected Coordinate? MeasuredSize
         {
-            get { return n8FFF<Coordinate>(CellProperty.Extent); }
+            get { return GetNullableData<Coordinate>(CellProperty.Extent); }
             set { n9000(CellProperty.Extent, value); }
         }
 
