@@ -272,7 +272,7 @@ namespace Dalronia.Formatting.Layout {
             return GetNullableData(key);
         }
 
-        protected void n9000<T>(DataKey.Key<T> key, T? value) where T : struct {
+        protected void SetNullableData<T>(DataKey.Key<T> key, T? value) where T : struct {
             SetNullableData(key, value);
         }
 

@@ -901,7 +901,7 @@ namespace Dalronia.Formatting.Layout
         protected Coordinate? MeasuredSize
         {
             get { return GetNullableData<Coordinate>(CellProperty.Extent); }
-            set { n9000(CellProperty.Extent, value); }
+            set { SetNullableData(CellProperty.Extent, value); }
         }
 
         protected Alignment LineAlignment
