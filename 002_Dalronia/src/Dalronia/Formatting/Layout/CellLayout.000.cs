@@ -263,19 +263,6 @@ namespace Dalronia.Formatting.Layout {
             cellMap.Entries[index].value = value.HasValue ? (object)value.Value : null;
         }
 
-        /// <summary>SetData, GetNullableData and SetNullableData under the names the setters call them by.</summary>
-        protected internal void SetData<T>(DataKey.Key<T> key, T value) {
-            SetData(key, value);
-        }
-
-        protected T? GetNullableData<T>(DataKey.Key<T> key) where T : struct {
-            return GetNullableData(key);
-        }
-
-        protected void SetNullableData<T>(DataKey.Key<T> key, T? value) where T : struct {
-            SetNullableData(key, value);
-        }
-
         internal void ProcessPendingSlots(LayoutState state) {
             // Pending slots are handled only in the default layout mode, and only for areas that
             // own content. They are looked up on the root stage's owner by this content's element
