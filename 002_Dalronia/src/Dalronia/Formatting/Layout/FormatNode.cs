@@ -78,17 +78,17 @@ namespace Dalronia.Formatting.Layout
                     {
                         atStart = flag;
                     }
-                    this.Children[i].Preceding.n35F7(scale, atStart, atEnd);
+                    this.Children[i].Preceding.Scale(scale, atStart, atEnd);
                     // After the first child, following children are not at the start.
                     atStart = false;
                 }
             }
-            this.Total.n35F7(scale, flag, flag2);
-            this.Content.n35F7(scale, flag, flag2);
-            this.Get(this.FlowSide, true).n35F7(scale, flag, flag2);
-            this.Get(this.FlowSide, false).n35F7(scale, flag, flag2);
-            this.Get(Measure.n37AB(this.FlowSide), true).n35F7(scale, flag, flag2);
-            this.Get(Measure.n37AB(this.FlowSide), false).n35F7(scale, flag, flag2);
+            this.Total.Scale(scale, flag, flag2);
+            this.Content.Scale(scale, flag, flag2);
+            this.Get(this.FlowSide, true).Scale(scale, flag, flag2);
+            this.Get(this.FlowSide, false).Scale(scale, flag, flag2);
+            this.Get(Measure.n37AB(this.FlowSide), true).Scale(scale, flag, flag2);
+            this.Get(Measure.n37AB(this.FlowSide), false).Scale(scale, flag, flag2);
             this.Area.SetScaleHint(scale);
         }
 

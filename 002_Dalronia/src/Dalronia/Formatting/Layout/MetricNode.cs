@@ -127,7 +127,7 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		/// <summary>Fixes the node at a stretch position (Range.Scale; FormatNode.SetScale's edge flags are resolved later by Data).</summary>
-		public void n35F7(double position, bool atStart, bool atEnd)
+		public void Scale(double position, bool atStart, bool atEnd)
 		{
 			Fix(position);
 		}
