@@ -19,7 +19,7 @@ namespace Dalronia.Formatting.Layout
 	{
 		public ArrangeResult Arrange2(ContextState context, ContentPosition start, ContentPosition end) {
 			if(context.mode!=WidthMode.Format) {
-				start.n1F80(end);
+				start.MoveTo(end);
 				return ArrangeResult.Stop;
 			}
 
@@ -422,7 +422,7 @@ namespace Dalronia.Formatting.Layout
 				// Every pass after the first restarts from the saved start position and drops the
 				// column boxes built before, so the children only ever hold one pass's columns.
 				if(l>0) {
-					start.n1F80(restart);
+					start.MoveTo(restart);
 					Children.Items.Clear();
 				}
 				result = ArrangeResult.Stop|ArrangeResult.Handled;

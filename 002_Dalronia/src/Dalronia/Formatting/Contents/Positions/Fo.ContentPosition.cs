@@ -121,7 +121,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			return CreateBox(parent, context);
 		}
 
-		internal void n1F80(ContentPosition target)
+		internal void MoveTo(ContentPosition target)
 		{
 			MoveTo(target);
 		}
