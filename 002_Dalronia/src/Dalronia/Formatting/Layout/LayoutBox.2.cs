@@ -427,7 +427,7 @@ namespace Dalronia.Formatting.Layout
 				}
 				result = ArrangeResult.Stop|ArrangeResult.Handled;
 				for(int j=0; j<data.Columns.Count; j++) {
-					if(start.n9A9E(end)==false) break;
+					if(start.HasContentAhead(end)==false) break;
 
 					ContextState columnContext = new ContextState {mode=WidthMode.Format};
 

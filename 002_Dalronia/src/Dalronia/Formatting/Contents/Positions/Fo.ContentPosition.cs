@@ -126,7 +126,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			MoveTo(target);
 		}
 
-		internal bool n9A9E(ContentPosition limit)
+		internal bool HasContentAhead(ContentPosition limit)
 		{
 			return HasContentAhead(limit);
 		}
