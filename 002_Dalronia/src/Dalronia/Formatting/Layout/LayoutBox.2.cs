@@ -200,7 +200,7 @@ namespace Dalronia.Formatting.Layout
 				throw new InvalidOperationException();
 			}
 
-			BaseOffset=start.n9A73;
+			BaseOffset=start.Offset;
 			IsDeferred=(start.n9A74==false);
 			int b = context.document.Points.Count;
 			Side axisRef = context.document.RootStage.FlowSide;

@@ -131,7 +131,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			return HasContentAhead(limit);
 		}
 
-		internal double n9A73
+		internal double Offset
 		{
 			get { return length; }
 		}
