@@ -201,7 +201,7 @@ namespace Dalronia.Formatting.Layout
 			}
 
 			BaseOffset=start.Offset;
-			IsDeferred=(start.n9A74==false);
+			IsDeferred=(start.IsAtStart==false);
 			int b = context.document.Points.Count;
 			Side axisRef = context.document.RootStage.FlowSide;
 			FormatNode box = context.document.Begin(this, (Edges.End!=axisRef && Sides.n1CBD(Edges.End, axisRef)==false) ? axisRef : Edges.End);

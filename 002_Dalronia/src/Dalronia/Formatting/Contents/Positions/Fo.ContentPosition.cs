@@ -136,7 +136,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return length; }
 		}
 
-		internal bool n9A74
+		internal bool IsAtStart
 		{
 			get { return IsAtStart; }
 		}
