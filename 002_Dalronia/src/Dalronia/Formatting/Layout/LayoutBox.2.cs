@@ -228,7 +228,7 @@ namespace Dalronia.Formatting.Layout
 			}
 
 			ArrangeResult result = DispatchLayout2(context, start, end);
-			IsReversed = start.n363C;
+			IsReversed = start.IsAtEnd;
 
 			if(tableMin!=null) {
 				double actual = context.document.currentStage.Content[false, false].GetLength();

@@ -141,7 +141,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return IsAtStart; }
 		}
 
-		internal bool n363C
+		internal bool IsAtEnd
 		{
 			get { return IsAtEnd; }
 		}
