@@ -371,7 +371,7 @@ namespace Dalronia.Formatting.Layout
 				areas = header.GetPosition(null, context);
 			}
 
-			LayoutBox childBox = areas.n78D8(this, context);
+			LayoutBox childBox = areas.CreateBox(this, context);
 			childBox.Format(context, areas, null);
 			LayoutBox pc = Options.IsSpecial(header) ? GetParent(Dalronia.Formatting.Layout.ContentKind.Ancestor) : this;
 

@@ -146,7 +146,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return IsAtEnd; }
 		}
 
-		internal LayoutBox n78D8(LayoutBox parent, ContextState context)
+		internal LayoutBox CreateBox(LayoutBox parent, ContextState context)
 		{
 			return CreateBox(parent, context);
 		}
