@@ -634,7 +634,7 @@ namespace Dalronia.Formatting.Layout
 					// trial layout and put back right after, so a trial pass leaves the frame as
 					// it found it.
 					ContentGroups g = GetParent(Dalronia.Formatting.Layout.ContentKind.Frame).RenderContextOwner.Alignment;
-					GetParent(Dalronia.Formatting.Layout.ContentKind.Frame).RenderContextOwner.Alignment = position.n627D;
+					GetParent(Dalronia.Formatting.Layout.ContentKind.Frame).RenderContextOwner.Alignment = position.Groups;
 
 					ArrangeResult layoutResult = CreateLayoutInfo(position, null);
 

@@ -201,7 +201,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return groups; }
 		}
 
-		internal ContentGroups n627D
+		internal ContentGroups Groups
 		{
 			get { return groups; }
 		}
