@@ -452,7 +452,7 @@ namespace Dalronia.Formatting.Layout
 					LayoutBox childBox = Options.LayoutBox(Content2, this, columnContext, start, Dalronia.Formatting.Layout.ContentKind.Ancestor);
 					if(l>0 && data.Columns[j].Extents!=null) childBox.SetData(DataKeys.n9AB1, data.Columns[j].Extents);
 					if(l>0 && data.Columns[j].Cells!=null) childBox.SetData(DataKeys.Shifts, data.Columns[j].Cells);
-					childBox.SetData(DataKeys.DeferredContent, start.n9A8F);
+					childBox.SetData(DataKeys.DeferredContent, start.Snapshots);
 					if(l>0 && data.Columns[j].ExtentRows!=null) childBox.SetData(DataKeys.n9AD6, data.Columns[j].ExtentRows);
 
 					// From the second column on, footer spans left open by the column before are

@@ -225,7 +225,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return snapshots; }
 		}
 
-		internal TagMap<int, List<LayoutBox.CursorSnapshot>> n9A8F
+		internal TagMap<int, List<LayoutBox.CursorSnapshot>> Snapshots
 		{
 			get { return snapshots; }
 		}
