@@ -548,13 +548,13 @@ namespace Dalronia.Formatting.Layout
 							switch(columnContext.document.activeExtent.Flags) {
 							case 7:
 								if(Container.CanBreak) {
-									start.n9AE5=true;
+									start.ForcePageBreak=true;
 								}
 								cont = true;
 								break;
 							case 8:
 								if(Container.CanWrap) {
-									start.n9AE5=true;
+									start.ForcePageBreak=true;
 								}
 								cont = true;
 								break;

@@ -239,7 +239,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return false; }
 		}
 
-		internal bool n9AE5
+		internal bool ForcePageBreak
 		{
 			get { return ForcePageBreak; }
 			set { ForcePageBreak = value; }
