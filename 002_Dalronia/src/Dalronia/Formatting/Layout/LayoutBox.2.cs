@@ -445,7 +445,7 @@ namespace Dalronia.Formatting.Layout
 
 					columnContext.currentElement=reservation.Clone();
 
-					columnContext.document = solver ?? new Solver(reservation.GetSize(Edges.After), false) {Suspended=start.n7DBA, Locked=Container.CanBreak};
+					columnContext.document = solver ?? new Solver(reservation.GetSize(Edges.After), false) {Suspended=start.IsLocked, Locked=Container.CanBreak};
 					
 					data.Columns[j].Stream = columnContext.document;
 

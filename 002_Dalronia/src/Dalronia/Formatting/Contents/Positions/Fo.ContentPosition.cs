@@ -234,7 +234,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 		/// Always false: a flow position is never locked against a page break (gen B's twin,
 		/// CompositePosition.IsLocked, is false as well).
 		/// </summary>
-		internal bool n7DBA
+		internal bool IsLocked
 		{
 			get { return false; }
 		}
