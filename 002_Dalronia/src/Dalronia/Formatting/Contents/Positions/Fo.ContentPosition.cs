@@ -121,36 +121,6 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			return CreateBox(parent, context);
 		}
 
-		internal void MoveTo(ContentPosition target)
-		{
-			MoveTo(target);
-		}
-
-		internal bool HasContentAhead(ContentPosition limit)
-		{
-			return HasContentAhead(limit);
-		}
-
-		internal double Offset
-		{
-			get { return length; }
-		}
-
-		internal bool IsAtStart
-		{
-			get { return IsAtStart; }
-		}
-
-		internal bool IsAtEnd
-		{
-			get { return IsAtEnd; }
-		}
-
-		internal LayoutBox CreateBox(LayoutBox parent, ContextState context)
-		{
-			return CreateBox(parent, context);
-		}
-
 		object ICloneable.Clone()
 		{
 			return Clone();
@@ -201,11 +171,6 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return groups; }
 		}
 
-		internal ContentGroups Groups
-		{
-			get { return groups; }
-		}
-
 		/// <summary>
 		/// A static flow (fo:static-content) is laid out from its start on every page and never
 		/// counts as content left.
@@ -225,11 +190,6 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return snapshots; }
 		}
 
-		internal TagMap<int, List<LayoutBox.CursorSnapshot>> Snapshots
-		{
-			get { return snapshots; }
-		}
-
 		/// <summary>
 		/// Always false: a flow position is never locked against a page break (gen B's twin,
 		/// CompositePosition.IsLocked, is false as well).
@@ -237,12 +197,6 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 		internal bool IsLocked
 		{
 			get { return false; }
-		}
-
-		internal bool ForcePageBreak
-		{
-			get { return ForcePageBreak; }
-			set { ForcePageBreak = value; }
 		}
 
 		/// <summary>
