@@ -33,10 +33,10 @@ namespace Dalronia.Formatting.Layout
 			if(Style.IsDeferred) {
 				ArrangeContent(context);
 				ComputeBounds(constraint);
-				BoundsMap<EdgeValues> bounds = constraint.Owner.GetData<BoundsMap<EdgeValues>>(DataKeys.n9AAF, null);
+				BoundsMap<EdgeValues> bounds = constraint.Owner.GetData<BoundsMap<EdgeValues>>(DataKeys.DeferredBounds, null);
 				if(bounds==null) {
 					bounds = new BoundsMap<EdgeValues>();
-					constraint.Owner.SetData(DataKeys.n9AAF, bounds);
+					constraint.Owner.SetData(DataKeys.DeferredBounds, bounds);
 				}
 				BoundsMap<EdgeValues> spanned = constraint.Owner.GetData<BoundsMap<EdgeValues>>(DataKeys.n9AB1, null);
 				EdgeValues limits = constraint.Bounds;
@@ -493,7 +493,7 @@ namespace Dalronia.Formatting.Layout
 						fetch=true;
 					}
 
-					data.Columns[j].Extents = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.n9AAF, null);
+					data.Columns[j].Extents = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.DeferredBounds, null);
 					// The first column's extents become its footers, which seeds the chain that
 					// later columns inherit from.
 					if(j==0) data.Columns[j].Footers=data.Columns[j].Extents;
