@@ -75,7 +75,7 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<BoundsMap<EdgeValues>> Pieces = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> n7BD2 = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> DeferredBounds = new Key<BoundsMap<EdgeValues>>(false, false);
-        public static readonly Key<BoundsMap<EdgeValues>> n9AB1 = new Key<BoundsMap<EdgeValues>>(false, false);
+        public static readonly Key<BoundsMap<EdgeValues>> PreviousDeferredBounds = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<BoundsMap<EdgeValues>>> FragmentsById = new Key<BoundsMap<BoundsMap<EdgeValues>>>(false, false);
         public static readonly Key<BoundsMap<BoundsMap<EdgeValues>>> n9AD6 = new Key<BoundsMap<BoundsMap<EdgeValues>>>(false, false);
         public static readonly Key<BoundsMap<double>> ColumnWidths = new Key<BoundsMap<double>>(false, false);

@@ -38,7 +38,7 @@ namespace Dalronia.Formatting.Layout
 					bounds = new BoundsMap<EdgeValues>();
 					constraint.Owner.SetData(DataKeys.DeferredBounds, bounds);
 				}
-				BoundsMap<EdgeValues> spanned = constraint.Owner.GetData<BoundsMap<EdgeValues>>(DataKeys.n9AB1, null);
+				BoundsMap<EdgeValues> spanned = constraint.Owner.GetData<BoundsMap<EdgeValues>>(DataKeys.PreviousDeferredBounds, null);
 				EdgeValues limits = constraint.Bounds;
 				Side[] sides = new Side[] { constraint.Owner.Edges.Before, constraint.Owner.Edges.Start, constraint.Owner.Edges.End };
 				foreach(Side side in sides) {
@@ -450,7 +450,7 @@ namespace Dalronia.Formatting.Layout
 					data.Columns[j].Stream = columnContext.document;
 
 					LayoutBox childBox = Options.LayoutBox(Content2, this, columnContext, start, Dalronia.Formatting.Layout.ContentKind.Ancestor);
-					if(l>0 && data.Columns[j].Extents!=null) childBox.SetData(DataKeys.n9AB1, data.Columns[j].Extents);
+					if(l>0 && data.Columns[j].Extents!=null) childBox.SetData(DataKeys.PreviousDeferredBounds, data.Columns[j].Extents);
 					if(l>0 && data.Columns[j].Cells!=null) childBox.SetData(DataKeys.Shifts, data.Columns[j].Cells);
 					childBox.SetData(DataKeys.DeferredContent, start.Snapshots);
 					if(l>0 && data.Columns[j].ExtentRows!=null) childBox.SetData(DataKeys.n9AD6, data.Columns[j].ExtentRows);
@@ -468,12 +468,12 @@ namespace Dalronia.Formatting.Layout
 								data.Columns[j].Footers = inheritedRowSpans;
 							}
 
-							var selfRows = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.n9AB1, null);
+							var selfRows = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.PreviousDeferredBounds, null);
 							if(selfRows!=null) {
 								foreach(int key in inheritedRowSpans.Keys) selfRows.n1CB6(key, inheritedRowSpans[key]);
-								childBox.SetData(DataKeys.n9AB1, selfRows);
+								childBox.SetData(DataKeys.PreviousDeferredBounds, selfRows);
 							} else {
-								childBox.SetData(DataKeys.n9AB1, inheritedRowSpans);
+								childBox.SetData(DataKeys.PreviousDeferredBounds, inheritedRowSpans);
 							}
 						}
 
@@ -504,7 +504,7 @@ namespace Dalronia.Formatting.Layout
 
 					// A spanned row missing from this column's own extents means its bounds are
 					// not known yet, so another pass is requested.
-					var rowSpanning = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.n9AB1, null);
+					var rowSpanning = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.PreviousDeferredBounds, null);
 					if(rowSpanning!=null) {
 						foreach(int ind in rowSpanning.Keys) {
 							if(data.Columns[j].Extents==null || !data.Columns[j].Extents.ContainsKey(ind)) {
