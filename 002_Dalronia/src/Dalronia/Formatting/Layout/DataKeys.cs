@@ -58,7 +58,7 @@ namespace Dalronia.Formatting.Layout
         // What a pass measured or placed: stays with the box.
         public static readonly Key<bool> Measured = new Key<bool>(false, false);
         public static readonly Key<bool> Flagged = new Key<bool>(false, false);
-        public static readonly Key<bool> n9AB4 = new Key<bool>(false, false);
+        public static readonly Key<bool> BoundsChanged = new Key<bool>(false, false);
         public static readonly Key<double> Extent = new Key<double>(false, false);
         public static readonly Key<double> Clear = new Key<double>(false, false);
         public static readonly Key<List<LayoutBox>> Boxes = new Key<List<LayoutBox>>(false, false);

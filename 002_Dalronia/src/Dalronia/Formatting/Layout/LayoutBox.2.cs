@@ -69,7 +69,7 @@ namespace Dalronia.Formatting.Layout
 					changed = true;
 				}
 				if(changed) {
-					constraint.Owner.SetData(DataKeys.n9AB4, true);
+					constraint.Owner.SetData(DataKeys.BoundsChanged, true);
 				}
 				bounds[Content2.Id] = constraint.Bounds;
 
@@ -85,7 +85,7 @@ namespace Dalronia.Formatting.Layout
 					}
 					placed[Content2.Id] = constraint.Bounds;
 					if(cells==null) {
-						Container.SetData(DataKeys.n9AB4, true);
+						Container.SetData(DataKeys.BoundsChanged, true);
 					}
 				}
 				result = ArrangeResult.Stop|ArrangeResult.Handled;
@@ -489,7 +489,7 @@ namespace Dalronia.Formatting.Layout
 
 					columnContext.document.End(childBox);
 
-					if(childBox.GetData<bool>(DataKeys.n9AB4, false)) {
+					if(childBox.GetData<bool>(DataKeys.BoundsChanged, false)) {
 						fetch=true;
 					}
 
