@@ -73,7 +73,7 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<BoundsMap<EdgeValues>> Shifts = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> Fragments = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> Pieces = new Key<BoundsMap<EdgeValues>>(false, false);
-        public static readonly Key<BoundsMap<EdgeValues>> n7BD2 = new Key<BoundsMap<EdgeValues>>(false, false);
+        public static readonly Key<BoundsMap<EdgeValues>> SpecialContentBounds = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> DeferredBounds = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> PreviousDeferredBounds = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<BoundsMap<EdgeValues>>> FragmentsById = new Key<BoundsMap<BoundsMap<EdgeValues>>>(false, false);

@@ -78,10 +78,10 @@ namespace Dalronia.Formatting.Layout
 				if(Options.IsSpecial(Content2)) {
 					LayoutBox ancestor = GetParent(Dalronia.Formatting.Layout.ContentKind.Ancestor);
 					BoundsMap<EdgeValues> cells = ancestor.GetData<BoundsMap<EdgeValues>>(DataKeys.Shifts, null);
-					BoundsMap<EdgeValues> placed = ancestor.GetData<BoundsMap<EdgeValues>>(DataKeys.n7BD2, null);
+					BoundsMap<EdgeValues> placed = ancestor.GetData<BoundsMap<EdgeValues>>(DataKeys.SpecialContentBounds, null);
 					if(placed==null) {
 						placed = new BoundsMap<EdgeValues>();
-						ancestor.SetData(DataKeys.n7BD2, placed);
+						ancestor.SetData(DataKeys.SpecialContentBounds, placed);
 					}
 					placed[Content2.Id] = constraint.Bounds;
 					if(cells==null) {
@@ -498,7 +498,7 @@ namespace Dalronia.Formatting.Layout
 					// later columns inherit from.
 					if(j==0) data.Columns[j].Footers=data.Columns[j].Extents;
 
-					data.Columns[j].Cells = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.n7BD2, null);
+					data.Columns[j].Cells = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.SpecialContentBounds, null);
 
 					data.Columns[j].ExtentRows = childBox.GetData<Dalronia.Collections.BoundsMap<Dalronia.Collections.BoundsMap<EdgeValues>>>(DataKeys.n9AD6, null);
 
