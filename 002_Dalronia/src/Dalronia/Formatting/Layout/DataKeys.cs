@@ -36,7 +36,7 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<LengthSpec> FixedSize = new Key<LengthSpec>(true, false);
         public static readonly Key<Vector> ExplicitOrigin = new Key<Vector>(true, false);
         public static readonly Key<Alignment> LineAlignment = new Key<Alignment>(true, false);
-        public static readonly Key<Alignment> n9ABD = new Key<Alignment>(true, false);
+        public static readonly Key<Alignment> BoxAlignment = new Key<Alignment>(true, false);
         public static readonly Key<LayoutBox.AlignmentInfo> Alignment = new Key<LayoutBox.AlignmentInfo>(true, false);
         public static readonly Key<double> HorizontalScale = new Key<double>(true, false);
         public static readonly Key<double> n9CBE = new Key<double>(true, false);

@@ -173,10 +173,10 @@ namespace Dalronia.Formatting.Layout
 		[Dalronia.n35D0.Untracked]
 		protected virtual Alignment Align {
 			get {
-				return GetData<Alignment>(DataKeys.n9ABD, null);
+				return GetData<Alignment>(DataKeys.BoxAlignment, null);
 			}
 			set {
-				this.SetData(DataKeys.n9ABD, value);
+				this.SetData(DataKeys.BoxAlignment, value);
 			}
 		}
 
