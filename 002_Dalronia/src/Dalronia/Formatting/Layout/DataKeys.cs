@@ -39,7 +39,7 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<Alignment> BoxAlignment = new Key<Alignment>(true, false);
         public static readonly Key<LayoutBox.AlignmentInfo> Alignment = new Key<LayoutBox.AlignmentInfo>(true, false);
         public static readonly Key<double> HorizontalScale = new Key<double>(true, false);
-        public static readonly Key<double> n9CBE = new Key<double>(true, false);
+        public static readonly Key<double> Scale = new Key<double>(true, false);
         public static readonly Key<bool> UseFontMetrics = new Key<bool>(true, false);
         public static readonly Key<Edges> DockProperty = new Key<Edges>(true, false);
         /// <summary>

@@ -47,7 +47,7 @@ namespace Dalronia.Formatting.Layout
 				if (cn == null) box.TrailingBorder = cn = box.CreateSpacing();
 				Parent = cn;
                 Marker = Dalronia.Formatting.Layout.Direction.Create(0, box.Edges.Mode);
-				Scale = box.GetData<double>(DataKeys.n9CBE, 1);
+				Scale = box.GetData<double>(DataKeys.Scale, 1);
 			}
 
 			[Buffer]
