@@ -914,14 +914,14 @@ namespace Dalronia.Formatting.Layout
         {
             get
             {
-                var result = Parent.GetData<RangeUtil>(CellProperty.n3C9C, null);
+                var result = Parent.GetData<RangeUtil>(CellProperty.LineSpacing, null);
 
                 if (result == null)
                 {
                     // The value is computed once and cached on the parent: at least 1.147 times
                     // the parent width, with Int32.MaxValue as the upper limit.
                     result = RangeUtil.Create((1.147 * Parent.Content2.Width), Int32.MaxValue, false);
-                    Parent.SetData(CellProperty.n3C9C, result);
+                    Parent.SetData(CellProperty.LineSpacing, result);
                 }
 
                 return result;

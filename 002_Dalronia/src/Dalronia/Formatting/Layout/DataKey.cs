@@ -129,7 +129,7 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<bool> Measured = new Key<bool>(ElementProperty.Measured, false, false);
         public static readonly Key<bool> OverflowFlag = new Key<bool>(ElementProperty.Overflow, false, false);
         public static readonly Key<double> ZoomFactor = new Key<double>(ElementProperty.Zoom, true, false);
-        internal static readonly Key<RangeUtil> n3C9C = new Key<RangeUtil>(ElementProperty.LineSpacing, false, false);
+        internal static readonly Key<RangeUtil> LineSpacing = new Key<RangeUtil>(ElementProperty.LineSpacing, false, false);
         internal static readonly Key<RangeUtil> SpaceSpacing = new Key<RangeUtil>(ElementProperty.SpaceSpacing, true, false);
         internal static readonly Key<RangeUtil> HyphenSpacing = new Key<RangeUtil>(ElementProperty.HyphenSpacing, true, false);
         internal static readonly Key<double> HorizontalScale = Scale;
