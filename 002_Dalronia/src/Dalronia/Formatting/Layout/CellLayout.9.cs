@@ -801,7 +801,7 @@ namespace Dalronia.Formatting.Layout {
       // tag this stage to remember it
       state.textStyle = position.source;
       // The source buffer is stored on the stage so later passes can find it.
-      SetData<TextBuffer>(DataKey.n2327, position.source);
+      SetData<TextBuffer>(DataKey.TextStyle, position.source);
       // the children stage counter
       var rows = 0;
       // load from limit to position
