@@ -146,7 +146,6 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<CellLayout.CellPlacement> CellSpec = Fill;
         internal static readonly Key<CellLayout.TextSpan> CurrentLine = Justification;
         public static readonly Key<Dalronia.Text.TextSpan> HyphenCache = Font;
-        public static readonly Key<Dalronia.Text.TextBuffer> TextStyle = TextStyle;
         public static readonly Key<Highlight2> BorderLinePainter = Spacing;
         public static readonly Key<Dictionary<int, LayoutContent>> LineOffsets = Overrides;
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> PendingSlots = LinesByRow;
