@@ -5,7 +5,7 @@ namespace Dalronia.Formatting
 	/// every child's extents as they stand (the max-height rule, and a plain alignment's), Auto
 	/// takes the font's own ascent and descent and counts no child, Central adds each child's half
 	/// leading (the line-height rule). CellLayout.FinalizeLayout names Auto and Central Before and
-	/// After, the gen-A box layout (LayoutBox.5, TableCellBox) Proportional and Centered, Normal and
+	/// After, the gen-A box layout (LayoutBox.Lines, TableCellBox) Proportional and Centered, Normal and
 	/// Bordered, the XSL-FO blocks by their line-stacking-strategy keywords LineHeight, FontHeight and
 	/// MaxHeight.
 	/// </summary>
@@ -30,7 +30,7 @@ namespace Dalronia.Formatting
 	/// How the line's leading (Alignment.Source) is put into its before and after margins
 	/// (Alignment.Sizing, read by CellLayout.FinalizeLayout): none, half each side, all before,
 	/// all after, split by the margins' shares, or after and clamped at zero. Block leaves the
-	/// margins as the block laid them out. The gen-A box layout (LayoutBox.5, TableCellBox) names them
+	/// margins as the block laid them out. The gen-A box layout (LayoutBox.Lines, TableCellBox) names them
 	/// None, Center, Before, After, Distribute, AfterClamped and Outer; the Word blocks' at-least and exact line
 	/// spacing (FormatElement Fixed and Proportional, ContentBlock n5FD8 and n5FDB) are ClampLabels and ClipLabels.
 	/// </summary>

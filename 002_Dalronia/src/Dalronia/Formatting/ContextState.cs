@@ -21,8 +21,8 @@ namespace Dalronia.Formatting
 		public Double offset;
 
 		/// <summary>
-		/// The fields under the names the table cell layout (LayoutBox.9) uses; its twin in
-		/// CellLayout.2 sets LayoutState's leftRun, rightRun, currentRun and Kind in the same places
+		/// The fields under the names the table cell layout (LayoutBox.RepeatedParts) uses; its twin in
+		/// CellLayout.SpannedCells sets LayoutState's leftRun, rightRun, currentRun and Kind in the same places
 		/// (the copy constructors pair previousElement with leftRun and currentElement with currentRun).
 		/// </summary>
 		public ContentBuilder Available { get { return previousElement; } set { previousElement = value; } }

@@ -171,7 +171,7 @@ namespace Dalronia.Formatting
 
 		/// <summary>
 		/// The accumulated baseline offset under the name the cell layout's border painter reads it by
-		/// (CellLayout.10 PaintBorders: `layout.Parent.Align.Baseline`; LayoutBox.14 Paint, its twin line, writes Baseline).
+		/// (CellLayout.NestedTypes PaintBorders: `layout.Parent.Align.Baseline`; LayoutBox.NestedTypes Paint, its twin line, writes Baseline).
 		/// </summary>
 		public double Baseline { get { return TrailingOffset; } set { TrailingOffset = value; } }
 

@@ -224,7 +224,7 @@ namespace Dalronia.Formatting
 			return GetSize(side);
 		}
 
-		/// <summary>ToRectangle under the names the layout areas paint a box by (LayoutArea.2, LayoutBox.5).</summary>
+		/// <summary>ToRectangle under the names the layout areas paint a box by (LayoutArea.2, LayoutBox.Lines).</summary>
 		public BoundingBox ToRect(Vector origin, Dalronia.Formatting.Layout.Direction edges)
 		{
 			return ToRectangle(origin, edges);

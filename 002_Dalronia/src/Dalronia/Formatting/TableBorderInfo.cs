@@ -21,7 +21,7 @@ namespace Dalronia.Formatting
 			this.style = style;
 		}
 
-		/// <summary>The width and style under the names the table layout (LayoutBox.6) reads them by.</summary>
+		/// <summary>The width and style under the names the table layout (LayoutBox.Paragraphs) reads them by.</summary>
 		public double Width
 		{
 			get { return width; }

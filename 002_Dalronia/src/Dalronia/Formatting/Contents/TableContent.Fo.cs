@@ -76,7 +76,7 @@ namespace Dalronia.Formatting.Contents.Fo
 
       /// <summary>
       /// The cell's content; a transparent formatter replaces it by the node it resolves to
-      /// (LayoutBox.9: Cell.Node = Options.ResolveNode(Cell.Node)).
+      /// (LayoutBox.RepeatedParts: Cell.Node = Options.ResolveNode(Cell.Node)).
       /// </summary>
       public ContentElement Content
       {

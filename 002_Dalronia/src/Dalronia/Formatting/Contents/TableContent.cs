@@ -163,8 +163,8 @@ namespace Dalronia.Formatting.Contents
         get { return bottom; }
         set { bottom = value; }
       }
-      // The cell's inner before and after edges as the row extents read them (CellLayout.5; gen A
-      // reads the same slots as TableCell.BeforeEdge/AfterEdge in LayoutBox.8's InsetList pass).
+      // The cell's inner before and after edges as the row extents read them (CellLayout.BorderGrid; gen A
+      // reads the same slots as TableCell.BeforeEdge/AfterEdge in LayoutBox.BorderGrid's InsetList pass).
       internal Border n9162 { get { return top; } }
       internal Border n9163 { get { return bottom; } }
     }
@@ -969,7 +969,7 @@ namespace Dalronia.Formatting.Contents
       widthMode = (LayoutMode)(-1);
       heightMode = (LayoutMode)(-1);
     }
-    // The table layout's name for InitFormatting (CellLayout.3, once per table before its grid is
+    // The table layout's name for InitFormatting (CellLayout.TableSetup, once per table before its grid is
     // built; gen A calls the same step TableContent.BuildGrid).
     internal void PrepareColumnsCount() { InitFormatting(); }
     #endregion

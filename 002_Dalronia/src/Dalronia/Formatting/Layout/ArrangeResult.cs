@@ -10,8 +10,8 @@ namespace Dalronia.Formatting.Layout
 	/// pass; NoRoom: a table row group did not fit. Break is the mask of the bits that end a loop over
 	/// consecutive children (a Stop only ends the child that reports it).
 	/// The cell layout (CellLayout, which calls this LayoutResult) names the same bits otherwise, as the
-	/// parallel code of the two generations shows (LayoutBox.5 and CellLayout.6 end a pass alike, LayoutBox.6
-	/// and CellLayout.000 loop over root segments alike): Stopped = Overflow, Done = Stop, Continue =
+	/// parallel code of the two generations shows (LayoutBox.Lines and CellLayout.Segments end a pass alike, LayoutBox.Paragraphs
+	/// and CellLayout.Core loop over root segments alike): Stopped = Overflow, Done = Stop, Continue =
 	/// Completed, BreakLoop = Retry, Propagate = Break.
 	/// </summary>
 	[Flags]

@@ -86,7 +86,7 @@ namespace Dalronia.Formatting.Layout
         }
 
         /// <summary>
-        /// The fourth and third flags as CellLayout.000 reads them: its inline-content placement
+        /// The fourth and third flags as CellLayout.Core reads them: its inline-content placement
         /// and SkipContent are LayoutBox's with Style.IsTerminal and ArrangeFixed's Style.IsDeferred.
         /// </summary>
         public bool HasInlineContent
@@ -143,7 +143,7 @@ namespace Dalronia.Formatting.Layout
 
         /// <summary>
         /// The flags under the names the float re-measuring (StackFrame) and the row balancing
-        /// (CellLayout.2) read them by: a float (its CellSpec carries the float's own stage stack),
+        /// (CellLayout.SpannedCells) read them by: a float (its CellSpec carries the float's own stage stack),
         /// splittable as the first constructor flag says (gen A's descriptor names that parameter
         /// getPossiblySplitted; its row balancing tests the same flag), and not absolutely placed.
         /// </summary>

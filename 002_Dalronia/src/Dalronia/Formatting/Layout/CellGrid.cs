@@ -142,7 +142,7 @@ namespace Dalronia.Formatting.Layout {
             return GetHeight(row);
         }
 
-        /// <summary>GetHeight under the name the table border painter (LayoutBox.7) reads it by.</summary>
+        /// <summary>GetHeight under the name the table border painter (LayoutBox.CellBorders) reads it by.</summary>
         public double RowHeight(int row) {
             return GetHeight(row);
         }
@@ -151,7 +151,7 @@ namespace Dalronia.Formatting.Layout {
             heights.Add(height);
         }
 
-        /// <summary>AddHeight under the name the cell layout calls it by after each row (LayoutBox.10's twin: AddRowHeight).</summary>
+        /// <summary>AddHeight under the name the cell layout calls it by after each row (LayoutBox.RowGroups's twin: AddRowHeight).</summary>
         public void AppendRow(double height) {
             AddHeight(height);
         }

@@ -84,7 +84,7 @@ namespace Dalronia.Formatting.Layout
 
 		/// <summary>
 		/// The flags under the names the placement (Solver.ApplyPlacements) and the row layout
-		/// (LayoutBox.10) read them by; the twins in BaseMarginFormatter are IsFlow (withMargins),
+		/// (LayoutBox.RowGroups) read them by; the twins in BaseMarginFormatter are IsFlow (withMargins),
 		/// IsSplittable/BalanceRows (the first constructor flag), IsFixed (clipped) and IsTransparent
 		/// (the anonymous kind, made around loose content).
 		/// </summary>

@@ -113,7 +113,7 @@ namespace Dalronia.Formatting.Layout {
         internal static readonly Key<int> Columns = new Key<int>(ElementProperty.Columns, false, false);
         /// <summary>
         /// The text block's horizontal scale (w:w / 100): the report formatter writes it as a double
-        /// and the line formatter reads it under HorizontalScale (CellLayout.7), so it is one double
+        /// and the line formatter reads it under HorizontalScale (CellLayout.TextFlow), so it is one double
         /// key; the page number of a page cell is the PageNumber key below.
         /// </summary>
         internal static readonly Key<double> Scale = new Key<double>(ElementProperty.Scale, true, false);

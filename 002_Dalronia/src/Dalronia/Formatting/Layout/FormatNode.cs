@@ -418,7 +418,7 @@ namespace Dalronia.Formatting.Layout
         /// <summary>
         /// The members under the names the solver and the box layout call them by; their twins in
         /// the cell layout's Track/StageStack show the pairs (Total = Extent, Content, Preceding =
-        /// Offset, Closed = IsResolved). Size and Metrics are Content: their twins (CellLayout.8 Arrange, CellLayout.7
+        /// Offset, Closed = IsResolved). Size and Metrics are Content: their twins (CellLayout.Arrange Arrange, CellLayout.TextFlow
         /// FinishSegment) write the track's Content there.
         /// </summary>
         internal Side Dir { get { return this.FlowSide; } }

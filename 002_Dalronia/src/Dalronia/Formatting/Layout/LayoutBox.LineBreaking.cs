@@ -683,7 +683,7 @@ namespace Dalronia.Formatting.Layout
             public bool IsFixed;
             public PositionInfo Start2;
             // The extent under the name FormatElement sums it by (its twin ContentBlock reads LayoutPass.Extent there, as
-            // LayoutBox.6 appends Width where CellLayout.000 appends LayoutPass.Extent).
+            // LayoutBox.Paragraphs appends Width where CellLayout.Core appends LayoutPass.Extent).
             public double Height { get { return Width; } }
         }
 

@@ -156,7 +156,7 @@ namespace Dalronia.Formatting.Layout
 
                 // Drops the rows that moved into the copy. RowOffset (the row count) goes down with
                 // each removal, so the loop bound is FirstRow plus the count captured at the start
-                // (the twin CellLayout.5 SplitRows loops to FirstRow + the captured RowCount).
+                // (the twin CellLayout.BorderGrid SplitRows loops to FirstRow + the captured RowCount).
                 for (int removed = Cells.RowOffset, i = col; i < Cells.FirstRow + removed; i++)
                 {
                     Cells.RemoveRow(i);

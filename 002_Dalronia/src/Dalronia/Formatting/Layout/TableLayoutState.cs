@@ -295,7 +295,7 @@ namespace Dalronia.Formatting.Layout
 
 		#region The names the box layout reads them by
 
-		/// <summary>HeaderGrid under the names LayoutBox.3/.4/.6 (Header) and .8 (HeaderArea) read it by.</summary>
+		/// <summary>HeaderGrid under the names LayoutBox.Core/.Painting/.Paragraphs (Header) and .BorderGrid (HeaderArea) read it by.</summary>
 		internal TableLayoutState Header
 		{
 			get { return headerGrid; }
@@ -308,7 +308,7 @@ namespace Dalronia.Formatting.Layout
 			set { headerGrid = value; }
 		}
 
-		/// <summary>FooterGrid under the names LayoutBox.3/.4/.6 (Footer) and .8 (FooterArea) read it by.</summary>
+		/// <summary>FooterGrid under the names LayoutBox.Core/.Painting/.Paragraphs (Footer) and .BorderGrid (FooterArea) read it by.</summary>
 		internal TableLayoutState Footer
 		{
 			get { return footerGrid; }
@@ -321,7 +321,7 @@ namespace Dalronia.Formatting.Layout
 			set { footerGrid = value; }
 		}
 
-		/// <summary>Context under the name LayoutBox.8 stores it by.</summary>
+		/// <summary>Context under the name LayoutBox.BorderGrid stores it by.</summary>
 		internal ArrangeContext SavedContext
 		{
 			get { return context; }
@@ -330,7 +330,7 @@ namespace Dalronia.Formatting.Layout
 
 		/// <summary>
 		/// Where the body rows start: the header rows are laid out before 0, so the running row
-		/// offset starts at minus the header height (LayoutBox.3's LeadingOffset, LayoutBox.6's
+		/// offset starts at minus the header height (LayoutBox.Core's LeadingOffset, LayoutBox.Paragraphs's
 		/// TopOffset; the cell layout's twin reads it as the table route's Extent).
 		/// </summary>
 		internal double LeadingOffset
