@@ -8,7 +8,7 @@ namespace Dalronia.n35BD
     /// presence on a target matters, like the markers of Dalronia.n35D0.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
-    internal class n375BAttribute : Attribute
+    internal class CachedDataAttribute : Attribute
     {
     }
 
