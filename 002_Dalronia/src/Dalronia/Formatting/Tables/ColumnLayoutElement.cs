@@ -550,25 +550,25 @@ namespace Dalronia.Formatting.Tables
 			}
 		}
 
-		[Dalronia.n35BD.n375B]
+		[Dalronia.n35BD.CachedData]
 		protected internal virtual RenderState PendingState {
 			get { return GetData<RenderState>(n7A35.n9785, null); }
 			set { n7A34<RenderState>(n7A35.n9785, value);}
 		}
 
-		[Dalronia.n35BD.n375B]
+		[Dalronia.n35BD.CachedData]
 		protected internal virtual Spacing CachedSpacing {
 			get { return GetData<Spacing>(n7A35.n9C6F, null); }
 			set { n7A34<Spacing>(n7A35.n9C6F, value);}
 		}
 
-		[Dalronia.n35BD.n375B]
+		[Dalronia.n35BD.CachedData]
 		protected internal virtual Spacing CachedTrailingSpacing {
 			get { return GetData<Spacing>(n7A35.n9C71, null); }
 			set { n7A34<Spacing>(n7A35.n9C71, value);}
 		}
 
-		[Dalronia.n35BD.n375B]
+		[Dalronia.n35BD.CachedData]
 		protected internal virtual Dalronia.Text.TextMarker CachedMarker {
 			get { return GetData<Dalronia.Text.TextMarker>(n7A35.n9C72, null); }
 			set { n7A34<Dalronia.Text.TextMarker>(n7A35.n9C72, value);}

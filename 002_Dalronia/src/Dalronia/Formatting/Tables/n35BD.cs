@@ -3,7 +3,7 @@ using System;
 namespace Dalronia.n35BD
 {
     /// <summary>
-    /// Marker attributes that ColumnLayoutElement puts on its cached-data properties (n375B) and on
+    /// Marker attributes that ColumnLayoutElement puts on its cached-data properties (CachedData) and on
     /// its render steps and their context parameters (n35C4). They carry no data; only their
     /// presence on a target matters, like the markers of Dalronia.n35D0.
     /// </summary>
