@@ -13,7 +13,7 @@ namespace Dalronia.n35BD
     }
 
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter, AllowMultiple = false)]
-    internal class n35C4Attribute : Attribute
+    internal class RenderStepAttribute : Attribute
     {
     }
 }
