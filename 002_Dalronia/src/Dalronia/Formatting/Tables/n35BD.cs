@@ -4,7 +4,7 @@ namespace Dalronia.n35BD
 {
     /// <summary>
     /// Marker attributes that ColumnLayoutElement puts on its cached-data properties (CachedData) and on
-    /// its render steps and their context parameters (n35C4). They carry no data; only their
+    /// its render steps and their context parameters (RenderStep). They carry no data; only their
     /// presence on a target matters, like the markers of Dalronia.n35D0.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
