@@ -550,31 +550,31 @@ namespace Dalronia.Formatting.Tables
 			}
 		}
 
-		[Dalronia.n35BD.CachedData]
+		[Dalronia.ColumnLayoutMarkers.CachedData]
 		protected internal virtual RenderState PendingState {
 			get { return GetData<RenderState>(n7A35.n9785, null); }
 			set { n7A34<RenderState>(n7A35.n9785, value);}
 		}
 
-		[Dalronia.n35BD.CachedData]
+		[Dalronia.ColumnLayoutMarkers.CachedData]
 		protected internal virtual Spacing CachedSpacing {
 			get { return GetData<Spacing>(n7A35.n9C6F, null); }
 			set { n7A34<Spacing>(n7A35.n9C6F, value);}
 		}
 
-		[Dalronia.n35BD.CachedData]
+		[Dalronia.ColumnLayoutMarkers.CachedData]
 		protected internal virtual Spacing CachedTrailingSpacing {
 			get { return GetData<Spacing>(n7A35.n9C71, null); }
 			set { n7A34<Spacing>(n7A35.n9C71, value);}
 		}
 
-		[Dalronia.n35BD.CachedData]
+		[Dalronia.ColumnLayoutMarkers.CachedData]
 		protected internal virtual Dalronia.Text.TextMarker CachedMarker {
 			get { return GetData<Dalronia.Text.TextMarker>(n7A35.n9C72, null); }
 			set { n7A34<Dalronia.Text.TextMarker>(n7A35.n9C72, value);}
 		}
 
-		[Dalronia.n35BD.RenderStep]
+		[Dalronia.ColumnLayoutMarkers.RenderStep]
 		protected internal virtual Spacing GetEmptySpacing()
 		{
 			return Spacing.Empty;
@@ -587,7 +587,7 @@ namespace Dalronia.Formatting.Tables
 			return new Spacing.Data(size, size, Parent.LayoutMetrics.n7866.n35C0(TextRange.End), int.MaxValue);
 		}
 
-		[Dalronia.n35BD.RenderStep]
+		[Dalronia.ColumnLayoutMarkers.RenderStep]
 		protected internal virtual Spacing CreateSpacing(double size)
 		{
 			bool atStart;
@@ -620,7 +620,7 @@ namespace Dalronia.Formatting.Tables
 			return Spacing.Create(CreateSpacingData(size), atStart, atEnd);
 		}
 
-		[Dalronia.n35BD.RenderStep]
+		[Dalronia.ColumnLayoutMarkers.RenderStep]
 		protected internal virtual Dalronia.Text.TextMarker GetMarker()
 		{
 			// Created lazily and cached, so later calls share one marker.
@@ -638,7 +638,7 @@ namespace Dalronia.Formatting.Tables
 			Publisher.Dest.n1F4E(Colors.Black);
 		}
 
-		protected internal void RenderCell([Dalronia.n35BD.RenderStep] ColumnLayoutElement.RenderContext context)
+		protected internal void RenderCell([Dalronia.ColumnLayoutMarkers.RenderStep] ColumnLayoutElement.RenderContext context)
 		{
 			if (context.n3DB9.n1415 != null)
 			{
@@ -698,7 +698,7 @@ namespace Dalronia.Formatting.Tables
 			else context.n35EB = null;
 		}
 
-		protected internal bool TryRenderSegment([Dalronia.n35BD.RenderStep] ColumnLayoutElement.RenderContext context)
+		protected internal bool TryRenderSegment([Dalronia.ColumnLayoutMarkers.RenderStep] ColumnLayoutElement.RenderContext context)
 		{
 			// Nothing is recorded when n7F9A is set. A fresh list is then built from any snapshot
 			// followed by the current commands.
@@ -722,7 +722,7 @@ namespace Dalronia.Formatting.Tables
 			return true;
 		}
 
-		protected internal bool TryFlushPending([Dalronia.n35BD.RenderStep] ColumnLayoutElement.RenderContext context)
+		protected internal bool TryFlushPending([Dalronia.ColumnLayoutMarkers.RenderStep] ColumnLayoutElement.RenderContext context)
 		{
 			// Runs at most once per context, since n9C7F is set below and checked above.
 			if (context.n9C7F)
@@ -738,7 +738,7 @@ namespace Dalronia.Formatting.Tables
 			return true;
 		}
 
-		protected internal bool TryRestoreSnapshot([Dalronia.n35BD.RenderStep] ColumnLayoutElement.RenderContext context)
+		protected internal bool TryRestoreSnapshot([Dalronia.ColumnLayoutMarkers.RenderStep] ColumnLayoutElement.RenderContext context)
 		{
 			if (context.n9C7E || context.n9C7D)
 				return false;
@@ -775,7 +775,7 @@ namespace Dalronia.Formatting.Tables
 			return true;
 		}
 
-		protected internal void SaveSnapshot([Dalronia.n35BD.RenderStep] ColumnLayoutElement.RenderContext context)
+		protected internal void SaveSnapshot([Dalronia.ColumnLayoutMarkers.RenderStep] ColumnLayoutElement.RenderContext context)
 		{
 			// An existing snapshot is kept in n9C81/n9C80 before the current commands are added to
 			// it, so TryRestoreSnapshot can step back one level.
@@ -797,7 +797,7 @@ namespace Dalronia.Formatting.Tables
 		/// Records the snapshot and current commands as separate states. Both are also kept in
 		/// PendingState so they can continue after a break.
 		/// </summary>
-		protected internal RenderResult BeginRecording([Dalronia.n35BD.RenderStep] ColumnLayoutElement.RenderContext context)
+		protected internal RenderResult BeginRecording([Dalronia.ColumnLayoutMarkers.RenderStep] ColumnLayoutElement.RenderContext context)
 		{
 			context.n4F3A.n7FC7.n03B0.n03B0 = new CommandList();
 			if (context.n9C7B != null)
@@ -841,7 +841,7 @@ namespace Dalronia.Formatting.Tables
 			return RenderResult.n9A46|RenderResult.n94F6;
 		}
 
-		protected internal bool IsRendered([Dalronia.n35BD.RenderStep] ColumnLayoutElement.RenderContext context)
+		protected internal bool IsRendered([Dalronia.ColumnLayoutMarkers.RenderStep] ColumnLayoutElement.RenderContext context)
 		{
 			return context.n9C7F;
 		}

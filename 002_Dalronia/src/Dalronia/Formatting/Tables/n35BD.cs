@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalronia.n35BD
+namespace Dalronia.ColumnLayoutMarkers
 {
     /// <summary>
     /// Marker attributes that ColumnLayoutElement puts on its cached-data properties (CachedData) and on
