@@ -938,7 +938,7 @@ namespace Dalronia.Formatting.Layout
         {
             List<LayoutContent> borders = new List<LayoutContent>();
 
-            CellLayout owner = state.Kind.RootStage.n0769 as CellLayout;
+            CellLayout owner = state.Kind.RootStage.Owner as CellLayout;
 
             if (owner != null)
             {
