@@ -101,7 +101,7 @@ namespace Dalronia.Formatting.Contents
         internal void Complete() { Reset(); }
         // The Word page layout's coded names (PageFormatter.QueuePage/IndexPageContainers), joined by the
         // layout base's twin lines (ContentLayoutBase.QueuePage; ContentFormatter.ApplyRegion's page.Root).
-        internal bool n7AE7 { get { return IsDeferred; } }
+        internal bool IsDeferred { get { return IsDeferred; } }
         internal ContentFit n2F66 { get { return State; } set { State = value; } }
         internal void n7AEF() { Release(); }
         internal Dalronia.Formatting.Layout.LayoutBox n0451 { get { return Box; } }
