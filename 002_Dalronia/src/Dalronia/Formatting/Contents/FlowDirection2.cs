@@ -102,7 +102,7 @@ namespace Dalronia.Formatting.Contents
         // The Word page layout's coded names (PageFormatter.QueuePage/IndexPageContainers), joined by the
         // layout base's twin lines (ContentLayoutBase.QueuePage; ContentFormatter.ApplyRegion's page.Root).
         internal bool IsDeferred { get { return IsDeferred; } }
-        internal ContentFit n2F66 { get { return State; } set { State = value; } }
+        internal ContentFit State { get { return State; } set { State = value; } }
         internal void n7AEF() { Release(); }
         internal Dalronia.Formatting.Layout.LayoutBox n0451 { get { return Box; } }
         // The number the page's section starts its page numbers from (the Word section formatter's page
