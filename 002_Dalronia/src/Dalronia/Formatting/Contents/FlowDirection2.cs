@@ -103,7 +103,7 @@ namespace Dalronia.Formatting.Contents
         // layout base's twin lines (ContentLayoutBase.QueuePage; ContentFormatter.ApplyRegion's page.Root).
         internal bool IsDeferred { get { return IsDeferred; } }
         internal ContentFit State { get { return State; } set { State = value; } }
-        internal void n7AEF() { Release(); }
+        internal void Release() { Release(); }
         internal Dalronia.Formatting.Layout.LayoutBox n0451 { get { return Box; } }
         // The number the page's section starts its page numbers from (the Word section formatter's page
         // field adds a section's restart offset to it; the older twin reads CurrentPage.FirstPageNumber).
