@@ -104,7 +104,7 @@ namespace Dalronia.Formatting.Contents
         internal bool IsDeferred { get { return IsDeferred; } }
         internal ContentFit State { get { return State; } set { State = value; } }
         internal void Release() { Release(); }
-        internal Dalronia.Formatting.Layout.LayoutBox n0451 { get { return Box; } }
+        internal Dalronia.Formatting.Layout.LayoutBox Box { get { return Box; } }
         // The number the page's section starts its page numbers from (the Word section formatter's page
         // field adds a section's restart offset to it; the older twin reads CurrentPage.FirstPageNumber).
         // Nothing sets it, so it stays 0 (DECISION 6).
