@@ -83,7 +83,7 @@ namespace Dalronia.Formatting
         // The Word block's coded names (ContentBlock), joined by its twin FormatElement, which names the
         // same styles at the same steps (the text decoration line, the selectable/editable edges, the
         // hidden and the empty cell border).
-        internal static readonly BorderStyle n6033 = Single;
+        internal static readonly BorderStyle Single = Single;
         internal static readonly BorderStyle n6034 = ScaledDouble;
         internal static readonly BorderStyle n6035 = Thick;
         internal static readonly BorderStyle n6037 = BoldDotted;
