@@ -84,7 +84,7 @@ namespace Dalronia.Formatting
         // same styles at the same steps (the text decoration line, the selectable/editable edges, the
         // hidden and the empty cell border).
         internal static readonly BorderStyle Single = Single;
-        internal static readonly BorderStyle n6034 = ScaledDouble;
+        internal static readonly BorderStyle ScaledDouble = ScaledDouble;
         internal static readonly BorderStyle n6035 = Thick;
         internal static readonly BorderStyle n6037 = BoldDotted;
         internal static readonly BorderStyle n6038 = HeavyDotted;
