@@ -85,7 +85,7 @@ namespace Dalronia.Formatting
         // hidden and the empty cell border).
         internal static readonly BorderStyle Single = Single;
         internal static readonly BorderStyle ScaledDouble = ScaledDouble;
-        internal static readonly BorderStyle n6035 = Thick;
+        internal static readonly BorderStyle Thick = Thick;
         internal static readonly BorderStyle n6037 = BoldDotted;
         internal static readonly BorderStyle n6038 = HeavyDotted;
         internal static readonly BorderStyle n6039 = Dash;
