@@ -87,7 +87,7 @@ namespace Dalronia.Formatting
         internal static readonly BorderStyle ScaledDouble = ScaledDouble;
         internal static readonly BorderStyle Thick = Thick;
         internal static readonly BorderStyle BoldDotted = BoldDotted;
-        internal static readonly BorderStyle n6038 = HeavyDotted;
+        internal static readonly BorderStyle HeavyDotted = HeavyDotted;
         internal static readonly BorderStyle n6039 = Dash;
         internal static readonly BorderStyle n603A = HeavyDash;
         internal static readonly BorderStyle n603B = LongDash;
