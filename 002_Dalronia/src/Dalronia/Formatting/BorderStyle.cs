@@ -89,7 +89,7 @@ namespace Dalronia.Formatting
         internal static readonly BorderStyle BoldDotted = BoldDotted;
         internal static readonly BorderStyle HeavyDotted = HeavyDotted;
         internal static readonly BorderStyle Dash = Dash;
-        internal static readonly BorderStyle n603A = HeavyDash;
+        internal static readonly BorderStyle HeavyDash = HeavyDash;
         internal static readonly BorderStyle n603B = LongDash;
         internal static readonly BorderStyle n603C = HeavyLongDash;
         internal static readonly BorderStyle n603D = SpacedDotDash;
