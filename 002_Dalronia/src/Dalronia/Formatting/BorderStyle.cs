@@ -90,7 +90,7 @@ namespace Dalronia.Formatting
         internal static readonly BorderStyle HeavyDotted = HeavyDotted;
         internal static readonly BorderStyle Dash = Dash;
         internal static readonly BorderStyle HeavyDash = HeavyDash;
-        internal static readonly BorderStyle n603B = LongDash;
+        internal static readonly BorderStyle LongDash = LongDash;
         internal static readonly BorderStyle n603C = HeavyLongDash;
         internal static readonly BorderStyle n603D = SpacedDotDash;
         internal static readonly BorderStyle n603E = HeavyDashDot;
