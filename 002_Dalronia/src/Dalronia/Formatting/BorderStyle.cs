@@ -95,7 +95,7 @@ namespace Dalronia.Formatting
         internal static readonly BorderStyle SpacedDotDash = SpacedDotDash;
         internal static readonly BorderStyle HeavyDashDot = HeavyDashDot;
         internal static readonly BorderStyle SpacedDotDotDash = SpacedDotDotDash;
-        internal static readonly BorderStyle n6040 = HeavyDashDotDot;
+        internal static readonly BorderStyle HeavyDashDotDot = HeavyDashDotDot;
         internal static readonly BorderStyle n6041 = WideDashed;
         internal static readonly BorderStyle n6048 = ParallelDouble;
         internal static readonly BorderStyle n60E8 = Nil;
