@@ -98,7 +98,7 @@ namespace Dalronia.Formatting
         internal static readonly BorderStyle HeavyDashDotDot = HeavyDashDotDot;
         internal static readonly BorderStyle WideDashed = WideDashed;
         internal static readonly BorderStyle ParallelDouble = ParallelDouble;
-        internal static readonly BorderStyle n60E8 = Nil;
+        internal static readonly BorderStyle Nil = Nil;
         internal static readonly BorderStyle n60F2 = Empty;
 
 		/// <summary>
