@@ -99,7 +99,7 @@ namespace Dalronia.Formatting
         internal static readonly BorderStyle WideDashed = WideDashed;
         internal static readonly BorderStyle ParallelDouble = ParallelDouble;
         internal static readonly BorderStyle Nil = Nil;
-        internal static readonly BorderStyle n60F2 = Empty;
+        internal static readonly BorderStyle Empty = Empty;
 
 		/// <summary>
 		/// Numeric codes kept separate from SortOrder. The two sets of values do not match.
