@@ -166,7 +166,7 @@ namespace Dalronia.Formatting.Contents
       // The cell's inner before and after edges as the row extents read them (CellLayout.BorderGrid; gen A
       // reads the same slots as TableCell.BeforeEdge/AfterEdge in LayoutBox.BorderGrid's InsetList pass).
       internal Border Top { get { return top; } }
-      internal Border n9163 { get { return bottom; } }
+      internal Border Bottom { get { return bottom; } }
     }
     #region For internal using
     /// <summary>
