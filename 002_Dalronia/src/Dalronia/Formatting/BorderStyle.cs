@@ -80,26 +80,6 @@ namespace Dalronia.Formatting
         public static readonly BorderStyle DoubleWave = ThickThinMediumGap;
         public static readonly BorderStyle Hairline = Triple;
         public static readonly BorderStyle Outline = Empty;
-        // The Word block's coded names (ContentBlock), joined by its twin FormatElement, which names the
-        // same styles at the same steps (the text decoration line, the selectable/editable edges, the
-        // hidden and the empty cell border).
-        internal static readonly BorderStyle Single = Single;
-        internal static readonly BorderStyle ScaledDouble = ScaledDouble;
-        internal static readonly BorderStyle Thick = Thick;
-        internal static readonly BorderStyle BoldDotted = BoldDotted;
-        internal static readonly BorderStyle HeavyDotted = HeavyDotted;
-        internal static readonly BorderStyle Dash = Dash;
-        internal static readonly BorderStyle HeavyDash = HeavyDash;
-        internal static readonly BorderStyle LongDash = LongDash;
-        internal static readonly BorderStyle HeavyLongDash = HeavyLongDash;
-        internal static readonly BorderStyle SpacedDotDash = SpacedDotDash;
-        internal static readonly BorderStyle HeavyDashDot = HeavyDashDot;
-        internal static readonly BorderStyle SpacedDotDotDash = SpacedDotDotDash;
-        internal static readonly BorderStyle HeavyDashDotDot = HeavyDashDotDot;
-        internal static readonly BorderStyle WideDashed = WideDashed;
-        internal static readonly BorderStyle ParallelDouble = ParallelDouble;
-        internal static readonly BorderStyle Nil = Nil;
-        internal static readonly BorderStyle Empty = Empty;
 
 		/// <summary>
 		/// Numeric codes kept separate from SortOrder. The two sets of values do not match.

@@ -99,12 +99,6 @@ namespace Dalronia.Formatting.Contents
         // is Reset (ContentFormatter calls its page's twins Validate/Reset).
         internal void Resolve(bool final) { IsReady(final); }
         internal void Complete() { Reset(); }
-        // The Word page layout's coded names (PageFormatter.QueuePage/IndexPageContainers), joined by the
-        // layout base's twin lines (ContentLayoutBase.QueuePage; ContentFormatter.ApplyRegion's page.Root).
-        internal bool IsDeferred { get { return IsDeferred; } }
-        internal ContentFit State { get { return State; } set { State = value; } }
-        internal void Release() { Release(); }
-        internal Dalronia.Formatting.Layout.LayoutBox Box { get { return Box; } }
         // The number the page's section starts its page numbers from (the Word section formatter's page
         // field adds a section's restart offset to it; the older twin reads CurrentPage.FirstPageNumber).
         // Nothing sets it, so it stays 0 (DECISION 6).

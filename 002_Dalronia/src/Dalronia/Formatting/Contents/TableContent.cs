@@ -163,10 +163,6 @@ namespace Dalronia.Formatting.Contents
         get { return bottom; }
         set { bottom = value; }
       }
-      // The cell's inner before and after edges as the row extents read them (CellLayout.BorderGrid; gen A
-      // reads the same slots as TableCell.BeforeEdge/AfterEdge in LayoutBox.BorderGrid's InsetList pass).
-      internal Border Top { get { return top; } }
-      internal Border Bottom { get { return bottom; } }
     }
     #region For internal using
     /// <summary>

@@ -20,7 +20,6 @@ namespace Dalronia.Formatting.Layout
 		internal Track.ITrackOwner Owner;
 		/// <summary>The owner under the names the cell layout reads it by.</summary>
 		internal Track.ITrackOwner Key { get { return Owner; } }
-		internal Track.ITrackOwner Owner { get { return Owner; } }
 
 		internal Track Parent;
 
