@@ -1180,7 +1180,7 @@ public class PendingEntry
 		    public Dalronia.Formatting.Contents.ContentBuilder Section { get { return Lines; } }
 		    // The Word block's coded names (ContentBlock.ArrangePositions; gen A ParagraphState HasPrevious/HasNext): the region
 		    // has a part on an earlier / a later page. Nothing sets them yet, so a region counts as whole.
-		    internal bool n23F3;
+		    internal bool HasPrevious;
 		    internal bool n5FAC;
 		}
 
