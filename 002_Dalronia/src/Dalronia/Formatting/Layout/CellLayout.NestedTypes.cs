@@ -1181,7 +1181,7 @@ public class PendingEntry
 		    // The Word block's coded names (ContentBlock.ArrangePositions; gen A ParagraphState HasPrevious/HasNext): the region
 		    // has a part on an earlier / a later page. Nothing sets them yet, so a region counts as whole.
 		    internal bool HasPrevious;
-		    internal bool n5FAC;
+		    internal bool HasNext;
 		}
 
 	    public class Behavior2
