@@ -14,7 +14,7 @@ namespace Dalronia.Formatting.Contents
         internal CellLayout styleSheet;
         // Set by the Word block (ContentBlock.ArrangePositions) on a page whose body region has neither a
         // previous nor a next part (gen A Layer.IsContinued, as FlowDirection2.IsContinued). Nothing reads it yet.
-        internal bool n532D;
+        internal bool IsWhole;
         /// <summary>
         /// The owner is cast to PageBuilder, so a formatter that is not one throws here. Only this
         /// constructor sets the page-number source and regions; the public one leaves both null.

@@ -89,7 +89,7 @@ namespace Dalronia.Formatting.Contents
         internal ContentFit State { get { return state; } set { state = value; } }
         internal bool IsDeferred { get { return flag; } set { flag = value; } }
         // Set by the Word layout (FormatElement.Layout) on a body page whose frame has neither a previous nor a next part;
-        // gen B sets the same flag on its page (ContentBlock, ContentItem.n532D). Nothing reads it yet.
+        // gen B sets the same flag on its page (ContentBlock, ContentItem.IsWhole). Nothing reads it yet.
         internal bool IsContinued;
         internal object ItemId { get { return tag; } set { tag = value; } }
         internal ContentPage Template { get { return page; } }

@@ -126,7 +126,7 @@ namespace Dalronia.Formatting.Presets
             {
                 // This is set after the base arrange, because it reads state that the arrange
                 // updates.
-                RenderState.Page.n532D = !RenderState.HasPrevious && !RenderState.HasNext;
+                RenderState.Page.IsWhole = !RenderState.HasPrevious && !RenderState.HasNext;
             }
 
             // For starting positions with the Wrap flag, the extent is grown to at least the
