@@ -62,7 +62,7 @@ namespace Dalronia.Formatting.Presets
 		}
 
 		/// <summary>VerticalMerge under the Word block's coded name (ContentBlock's merge step).</summary>
-		internal bool? n5EBE
+		internal bool? VerticalMerge
 		{
 			get { return verticalMerge; }
 		}

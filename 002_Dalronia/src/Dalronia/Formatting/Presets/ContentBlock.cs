@@ -2952,7 +2952,7 @@ namespace Dalronia.Formatting.Presets
                             // at that same cell object, so the merged block is treated as one
                             // cell. Row 0 must never be a continuation, because row - 1 would then
                             // be out of range.
-                            if (merge.n5EBE == false)
+                            if (merge.VerticalMerge == false)
                             {
                                 var above = table[row - 1, column];
 
