@@ -13,7 +13,7 @@ namespace Dalronia.Formatting.Presets
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
 	using AlignmentFlags = Dalronia.Alignment2;
 	using static Dalronia.Drawing.Matrix2Geometry;
-	using n5EBB = Dalronia.Formatting.Presets.CellProperties;
+	using CellProperties = Dalronia.Formatting.Presets.CellProperties;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
         protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
@@ -2945,7 +2945,7 @@ namespace Dalronia.Formatting.Presets
                             table.CellBorders[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(cellBorders);
                             table[row, column].VerticalAlignment = ((ReportFormatter)style).MapVerticalAlignment(cellStyle.Get<Dalronia.Document.Styling.VerticalAlign>(Dalronia.Document.Styling.Keys.VerticalAlign));
 
-                            var merge = new n5EBB(cell.ContentElement.SourceNode, ((ReportFormatter)style).FormatNames);
+                            var merge = new CellProperties(cell.ContentElement.SourceNode, ((ReportFormatter)style).FormatNames);
 
                             // This covers a cell that continues a vertical merge. The cell above
                             // grows by one row, and every column it spans in this row is pointed
