@@ -60,11 +60,5 @@ namespace Dalronia.Formatting.Presets
 		{
 			get { return verticalMerge; }
 		}
-
-		/// <summary>VerticalMerge under the Word block's coded name (ContentBlock's merge step).</summary>
-		internal bool? VerticalMerge
-		{
-			get { return verticalMerge; }
-		}
 	}
 }
