@@ -77,7 +77,7 @@ namespace Dalronia.Formatting.Layout
         public static readonly Key<BoundsMap<EdgeValues>> DeferredBounds = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<EdgeValues>> PreviousDeferredBounds = new Key<BoundsMap<EdgeValues>>(false, false);
         public static readonly Key<BoundsMap<BoundsMap<EdgeValues>>> FragmentsById = new Key<BoundsMap<BoundsMap<EdgeValues>>>(false, false);
-        public static readonly Key<BoundsMap<BoundsMap<EdgeValues>>> n9AD6 = new Key<BoundsMap<BoundsMap<EdgeValues>>>(false, false);
+        public static readonly Key<BoundsMap<BoundsMap<EdgeValues>>> ExtentRows = new Key<BoundsMap<BoundsMap<EdgeValues>>>(false, false);
         public static readonly Key<BoundsMap<double>> ColumnWidths = new Key<BoundsMap<double>>(false, false);
         public static readonly Key<BoundsMap<double>> ContentOffsets = new Key<BoundsMap<double>>(false, false);
         public static readonly Key<TagMap<int, List<LayoutBox.CursorSnapshot>>> DeferredContent = new Key<TagMap<int, List<LayoutBox.CursorSnapshot>>>(false, false);

@@ -453,7 +453,7 @@ namespace Dalronia.Formatting.Layout
 					if(l>0 && data.Columns[j].Extents!=null) childBox.SetData(DataKeys.PreviousDeferredBounds, data.Columns[j].Extents);
 					if(l>0 && data.Columns[j].Cells!=null) childBox.SetData(DataKeys.Shifts, data.Columns[j].Cells);
 					childBox.SetData(DataKeys.DeferredContent, start.Snapshots);
-					if(l>0 && data.Columns[j].ExtentRows!=null) childBox.SetData(DataKeys.n9AD6, data.Columns[j].ExtentRows);
+					if(l>0 && data.Columns[j].ExtentRows!=null) childBox.SetData(DataKeys.ExtentRows, data.Columns[j].ExtentRows);
 
 					// From the second column on, footer spans left open by the column before are
 					// carried into this column's footers and into the child's spanned-row data, so
@@ -500,7 +500,7 @@ namespace Dalronia.Formatting.Layout
 
 					data.Columns[j].Cells = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.SpecialContentBounds, null);
 
-					data.Columns[j].ExtentRows = childBox.GetData<Dalronia.Collections.BoundsMap<Dalronia.Collections.BoundsMap<EdgeValues>>>(DataKeys.n9AD6, null);
+					data.Columns[j].ExtentRows = childBox.GetData<Dalronia.Collections.BoundsMap<Dalronia.Collections.BoundsMap<EdgeValues>>>(DataKeys.ExtentRows, null);
 
 					// A spanned row missing from this column's own extents means its bounds are
 					// not known yet, so another pass is requested.
