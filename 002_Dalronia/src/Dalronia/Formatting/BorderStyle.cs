@@ -9,7 +9,7 @@ namespace Dalronia.Formatting
 {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using DashArray = Dalronia.Drawing.DashPattern;
-	// The drawing canvas of the layout's painters (DECISION 1: the engine's GraphicsContext; StateTrackingCanvas is its older name).
+	// The drawing canvas of the layout's painters (the engine's GraphicsContext; StateTrackingCanvas is its older name).
 	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     /// <summary>
     /// Catalogue of border styles. Each style is a shared singleton, compared by exact runtime type

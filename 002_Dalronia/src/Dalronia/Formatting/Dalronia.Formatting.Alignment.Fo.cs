@@ -17,7 +17,7 @@ namespace Dalronia.Formatting
 	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	/// <summary>
 	/// The gen-A (XSL-FO) factories of Alignment: they build from LayoutBox and StyleMetrics, so they stay out
-	/// with gen A (DECISION 2); the XHTML path's twins stand in the class's main file.
+	/// with gen A; the XHTML path's twins stand in the class's main file.
 	/// </summary>
 	public partial class Alignment
 	{

@@ -12,7 +12,7 @@ namespace Dalronia.Formatting
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     /// <summary>
     /// The XSL-FO (gen A) part of Padding: the padding reader that reports to the box layout's
-    /// AttributeNode; it stays out with gen A (DECISION 2, moved unchanged from Padding.cs).
+    /// AttributeNode; it stays out with gen A (moved unchanged from Padding.cs).
     /// </summary>
     public partial class Padding
     {

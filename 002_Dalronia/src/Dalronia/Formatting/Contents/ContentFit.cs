@@ -20,7 +20,7 @@ namespace Dalronia.Formatting.Contents
 		n7AEC = Unresolved,
 
 		// PageFormatter.QueuePage's two states that do nothing (one `break` case group). The twin switch (ContentLayoutBase.QueuePage)
-		// leaves Resolved/Printed pages to other cases, so the lines do not say which is which: distinct values (DECISION 6).
+		// leaves Resolved/Printed pages to other cases, so the lines do not say which is which: distinct values.
 		n37FC = 4,
 		n9E0F = 5,
 	}

@@ -7,7 +7,7 @@ using Dalronia.Publisher.Paging;
 namespace Dalronia.Formatting.Contents
 {
     using Number = Dalronia.Publisher.PageNumber;
-    // The engine's page and page list (DECISION 1: Paging.PageContext = Layout.PropertyBinding, Paging.PageSet = Layout.PageBuilder).
+    // The engine's page and page list (Paging.PageContext = Layout.PropertyBinding, Paging.PageSet = Layout.PageBuilder).
     using PageContext = Dalronia.Publisher.Layout.PropertyBinding;
     using PageSet = Dalronia.Publisher.Layout.PageBuilder;
     internal class FlowDirection2 : PageContext
@@ -101,7 +101,7 @@ namespace Dalronia.Formatting.Contents
         internal void Complete() { Reset(); }
         // The number the page's section starts its page numbers from (the Word section formatter's page
         // field adds a section's restart offset to it; the older twin reads CurrentPage.FirstPageNumber).
-        // Nothing sets it, so it stays 0 (DECISION 6).
+        // Nothing sets it, so it stays 0.
         public int StartNumber { get; set; }
 
     }
