@@ -13,7 +13,6 @@ namespace Dalronia.Formatting.Presets
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
 	using AlignmentFlags = Dalronia.Alignment2;
 	using static Dalronia.Drawing.Matrix2Geometry;
-	using CellProperties = Dalronia.Formatting.Presets.CellProperties;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
         protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
