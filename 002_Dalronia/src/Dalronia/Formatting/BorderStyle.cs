@@ -181,7 +181,7 @@ namespace Dalronia.Formatting
 		}
 
 		/// <summary>
-		/// The table border painter's (BorderDrawing, ContinuousPageSet.cs) form of GetSegments: the
+		/// The table border painter's (BorderDrawing, BorderCell.cs) form of GetSegments: the
 		/// same parallel lines as nodes of its grid.
 		/// </summary>
 		internal System.Collections.Generic.List<BorderDrawing.BorderNode> CreateNodes(Border border, double x, Side pos, LayoutContext fl, Side side)

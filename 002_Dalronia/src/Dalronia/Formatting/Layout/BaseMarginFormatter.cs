@@ -142,7 +142,7 @@ namespace Dalronia.Formatting.Layout
         }
 
         /// <summary>
-        /// The flags under the names the float re-measuring (StackFrame) and the row balancing
+        /// The flags under the names the float re-measuring (StageStack) and the row balancing
         /// (CellLayout.SpannedCells) read them by: a float (its CellSpec carries the float's own stage stack),
         /// splittable as the first constructor flag says (gen A's descriptor names that parameter
         /// getPossiblySplitted; its row balancing tests the same flag), and not absolutely placed.
