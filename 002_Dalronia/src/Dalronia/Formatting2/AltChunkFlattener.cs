@@ -6,7 +6,7 @@ using System.Xml;
 using Dalronia.Publisher;
 using Dalronia.Packaging;
 
-namespace Dalronia.Formatting2
+namespace Dalronia.Office
 {
     /// <summary>
     /// Folds every altChunk of a Word package into one flat main document before conversion.

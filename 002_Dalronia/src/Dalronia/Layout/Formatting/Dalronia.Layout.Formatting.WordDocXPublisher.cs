@@ -61,7 +61,7 @@ namespace Dalronia.Layout.Formatting
 
         public PageSet Process(OpcPackage package, Resource source, IRenderContext renderContext, Log log, BoundingBox bounds)
         {
-            package = Dalronia.Formatting2.AltChunkFlattener.Process(package, options, log);
+            package = Dalronia.Office.AltChunkFlattener.Process(package, options, log);
 
             // Sets a process-wide flag, so every later format lookup sees DOCX mode.
             FormatDefaults.DocxMode = true;
