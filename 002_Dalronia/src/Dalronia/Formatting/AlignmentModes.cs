@@ -32,7 +32,7 @@ namespace Dalronia.Formatting
 	/// all after, split by the margins' shares, or after and clamped at zero. Block leaves the
 	/// margins as the block laid them out. The gen-A box layout (LayoutBox.Lines, TableCellBox) names them
 	/// None, Center, Before, After, Distribute, AfterClamped and Outer; the Word blocks' at-least and exact line
-	/// spacing (FormatElement Fixed and Proportional, ContentBlock n5FD8 and n5FDB) are ClampLabels and ClipLabels.
+	/// spacing (FormatElement Fixed and Proportional, ContentBlock Fixed and n5FDB) are ClampLabels and ClipLabels.
 	/// </summary>
 	internal enum ScaleMode
 	{
@@ -52,7 +52,7 @@ namespace Dalronia.Formatting
 		Outer = Block,
 		Fixed = ClampLabels,
 		Proportional = ClipLabels,
-		n5FD8 = ClampLabels,
+		Fixed = ClampLabels,
 		n5FDB = ClipLabels
 	}
 

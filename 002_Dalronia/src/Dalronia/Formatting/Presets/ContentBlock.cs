@@ -450,7 +450,7 @@ namespace Dalronia.Formatting.Presets
 
             result.ScaledDescent = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
             result.ScaledAscent = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
-            result.Sizing = Dalronia.Formatting.ScaleMode.n5FD8;
+            result.Sizing = Dalronia.Formatting.ScaleMode.Fixed;
             result.Source = (TextData.SimpleFuzzy)TextData.Create(parentContent.Width, int.MaxValue, false);
 
             if (Parent.Content2 != null && ((ElementNode)Parent.Content2.SourceNode).CurrentStyle != null)
@@ -468,7 +468,7 @@ namespace Dalronia.Formatting.Presets
 
                     case Dalronia.Document.Styling.LineSpacingKind.n4074:
 
-                        result.Sizing = Dalronia.Formatting.ScaleMode.n5FD8;
+                        result.Sizing = Dalronia.Formatting.ScaleMode.Fixed;
                         result.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
