@@ -32,7 +32,7 @@ namespace Dalronia.Formatting
 	/// all after, split by the margins' shares, or after and clamped at zero. Block leaves the
 	/// margins as the block laid them out. The gen-A box layout (LayoutBox.Lines, TableCellBox) names them
 	/// None, Center, Before, After, Distribute, AfterClamped and Outer; the Word blocks' at-least and exact line
-	/// spacing (FormatElement Fixed and Proportional, ContentBlock Fixed and n5FDB) are ClampLabels and ClipLabels.
+	/// spacing (FormatElement Fixed and Proportional, ContentBlock Fixed and Proportional) are ClampLabels and ClipLabels.
 	/// </summary>
 	internal enum ScaleMode
 	{
@@ -53,7 +53,7 @@ namespace Dalronia.Formatting
 		Fixed = ClampLabels,
 		Proportional = ClipLabels,
 		Fixed = ClampLabels,
-		n5FDB = ClipLabels
+		Proportional = ClipLabels
 	}
 
 	/// <summary>

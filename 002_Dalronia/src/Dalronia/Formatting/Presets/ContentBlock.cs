@@ -461,7 +461,7 @@ namespace Dalronia.Formatting.Presets
                 {
                     case Dalronia.Document.Styling.LineSpacingKind.n592D:
 
-                        result.Sizing = Dalronia.Formatting.ScaleMode.n5FDB;
+                        result.Sizing = Dalronia.Formatting.ScaleMode.Proportional;
                         result.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
@@ -601,7 +601,7 @@ namespace Dalronia.Formatting.Presets
                 double height = System.Math.Max(0, ((AlignmentState)alignment).WidthLimit + ((AlignmentState)alignment).HeightLimit);
                 if (height < (alignment.StartExtent + alignment.EndExtent))
                 {
-                    alignment.Sizing = Dalronia.Formatting.ScaleMode.n5FDB;
+                    alignment.Sizing = Dalronia.Formatting.ScaleMode.Proportional;
                 }
                 switch (lineStyle.Get<Dalronia.Document.Styling.LineSpacingKind>(Dalronia.Document.Styling.Keys.Unit))
                 {
