@@ -16,7 +16,7 @@ namespace Dalronia.Formatting
 		Central,
 		Before = Auto,
 		After = Central,
-		n5FDF = Baseline,
+		Baseline = Baseline,
 		Normal = Baseline,
 		Proportional = Auto,
 		Centered = Central,

@@ -475,7 +475,7 @@ namespace Dalronia.Formatting.Presets
                 }
             }
 
-            result.Placement = Dalronia.Formatting.ContentAlignment2.n5FDF;
+            result.Placement = Dalronia.Formatting.ContentAlignment2.Baseline;
             result.Mode = Dalronia.Formatting.ContentDirection.n5FE2;
 
             return result;
@@ -901,9 +901,9 @@ namespace Dalronia.Formatting.Presets
                     Extents[Span.Before] = state.StartExtent;
                     Extents[Span.After] = state.EndExtent;
 
-                    // The parent is updated only under the n5FDF alignment. Other alignments keep
+                    // The parent is updated only under the Baseline alignment. Other alignments keep
                     // their extents without reporting back.
-                    if (parentAlignment.Placement != Dalronia.Formatting.ContentAlignment2.n5FDF)
+                    if (parentAlignment.Placement != Dalronia.Formatting.ContentAlignment2.Baseline)
                     {
                         break;
                     }
