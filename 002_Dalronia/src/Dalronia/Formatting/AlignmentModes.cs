@@ -65,7 +65,7 @@ namespace Dalronia.Formatting
 	{
 		LeftToRight,
 		Disregard,
-		n5FE2 = LeftToRight,
+		LeftToRight = LeftToRight,
 		Default = LeftToRight,
 		Absolute = Disregard,
 		Consider = LeftToRight

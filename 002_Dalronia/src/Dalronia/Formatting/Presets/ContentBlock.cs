@@ -476,7 +476,7 @@ namespace Dalronia.Formatting.Presets
             }
 
             result.Placement = Dalronia.Formatting.ContentAlignment2.Baseline;
-            result.Mode = Dalronia.Formatting.ContentDirection.n5FE2;
+            result.Mode = Dalronia.Formatting.ContentDirection.LeftToRight;
 
             return result;
         }
