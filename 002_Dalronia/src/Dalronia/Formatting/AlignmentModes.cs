@@ -16,7 +16,6 @@ namespace Dalronia.Formatting
 		Central,
 		Before = Auto,
 		After = Central,
-		Baseline = Baseline,
 		Normal = Baseline,
 		Proportional = Auto,
 		Centered = Central,
@@ -32,7 +31,7 @@ namespace Dalronia.Formatting
 	/// all after, split by the margins' shares, or after and clamped at zero. Block leaves the
 	/// margins as the block laid them out. The gen-A box layout (LayoutBox.Lines, TableCellBox) names them
 	/// None, Center, Before, After, Distribute, AfterClamped and Outer; the Word blocks' at-least and exact line
-	/// spacing (FormatElement Fixed and Proportional, ContentBlock Fixed and Proportional) are ClampLabels and ClipLabels.
+	/// spacing (FormatElement and ContentBlock: Fixed and Proportional) are ClampLabels and ClipLabels.
 	/// </summary>
 	internal enum ScaleMode
 	{
@@ -51,8 +50,6 @@ namespace Dalronia.Formatting
 		AfterClamped = ClampLabels,
 		Outer = Block,
 		Fixed = ClampLabels,
-		Proportional = ClipLabels,
-		Fixed = ClampLabels,
 		Proportional = ClipLabels
 	}
 
@@ -65,7 +62,6 @@ namespace Dalronia.Formatting
 	{
 		LeftToRight,
 		Disregard,
-		LeftToRight = LeftToRight,
 		Default = LeftToRight,
 		Absolute = Disregard,
 		Consider = LeftToRight
