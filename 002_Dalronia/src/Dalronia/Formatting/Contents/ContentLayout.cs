@@ -26,9 +26,9 @@ namespace Dalronia.Formatting.Contents
 
 		Replace = Body,
 
-		// The Word page layouts' coded name of the same part (PageFormatter.BuildTable `table.n7838(Alignment2.n7235)`, SectionFormatter.5's
+		// The Word page layouts' coded name of the same part (PageFormatter.BuildTable `table.n7838(Alignment2.Body)`, SectionFormatter.5's
 		// row offset by the header rows): the twin step in WorkbookLayout opens it as SetAlignment(Alignment2.Start), SectionFormatter.7 as
 		// SetMode(Replace): the body.
-		n7235 = Body,
+		Body = Body,
 	}
 }
