@@ -25,10 +25,5 @@ namespace Dalronia.Formatting.Contents
 		Merged = Head,
 
 		Replace = Body,
-
-		// The Word page layouts' coded name of the same part (PageFormatter.BuildTable `table.n7838(Alignment2.Body)`, SectionFormatter.5's
-		// row offset by the header rows): the twin step in WorkbookLayout opens it as SetAlignment(Alignment2.Start), SectionFormatter.7 as
-		// SetMode(Replace): the body.
-		Body = Body,
 	}
 }
