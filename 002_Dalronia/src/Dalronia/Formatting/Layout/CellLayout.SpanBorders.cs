@@ -8,19 +8,19 @@ namespace Dalronia.Formatting.Layout {
 		/// <summary>
 		/// Remplissage un bordure sans fond d'une cellule partiellement sautée.
 		/// </summary>
-		/// <param name="Elem">Cellule partiellement sautée.</param>
+		/// <param name="cell">Cellule partiellement sautée.</param>
 		/// <param name="k">Indice de position de la cellule de remplissage relativement à la cellule sautée.</param>
 		/// <param name="yf">Calculateur de position pour les lignes.</param>
 		/// <param name="p">Abscisse et ordonnée calculée de la position d'origine du tableau.</param>
-		private void PaintSpanBorders(TableContent.Cell Elem, int k, CellGrid yf, Position p) {
-			// Every access below reads row Elem.Row + k, so Elem.Row + k must lie inside Rows,
-			// CellBorders and Metrics.Stops, and Elem.Column + Elem.ColSpan must lie inside
+		private void PaintSpanBorders(TableContent.Cell cell, int k, CellGrid yf, Position p) {
+			// Every access below reads row cell.Row + k, so cell.Row + k must lie inside Rows,
+			// CellBorders and Metrics.Stops, and cell.Column + cell.ColSpan must lie inside
 			// Metrics.Samples.
 			TableContent grid = (TableContent)Content2.Children2;
-			if (Elem.Height == 1) {
+			if (cell.Height == 1) {
 				// A row whose IsDividerRow flag is false gets no border lines at all; the method returns
 				// before allocating anything.
-				if (!grid.Rows[Elem.Row + k].IsDividerRow) return; // Ligne sans estampille
+				if (!grid.Rows[cell.Row + k].IsDividerRow) return; // Ligne sans estampille
 				// Une seule ligne dans la hauteur
 				BorderCell[,] cells = new BorderCell[2, 2]; // Cellules de stockage
 				double h;	// Ordonnées des lignes
@@ -30,56 +30,56 @@ namespace Dalronia.Formatting.Layout {
 				// width and the row's first stop, then back by half the border's own length, so a
 				// 2-wide border sits centred on its edge.
 				h = p.Y;
-				Border b = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Top];
+				Border b = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Top];
 				if (!object.ReferenceEquals(b, Border.Empty)) {
-					h -= grid.Rows[Elem.Row + k].DividerHeight / 2;
-					h -= grid.Metrics.Stops[Elem.Row + k].First;
+					h -= grid.Rows[cell.Row + k].DividerHeight / 2;
+					h -= grid.Metrics.Stops[cell.Row + k].First;
 					h += b.Length / 2;
 					pr = new BorderDrawing.BorderEdge(b, 0, Edge.Top, Span, Edge.Top);
-				} else if (Elem.Row + k == 0) {
-					h += grid.Rows[Elem.Row + k].DividerHeight / 2;
+				} else if (cell.Row + k == 0) {
+					h += grid.Rows[cell.Row + k].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Top] != null)
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
-				// Only the height of Elem.Row is subtracted here, which suffices because this
-				// branch is reached only when Elem.Height is 1.
-				double pos2 = p.Y - yf.GetHeight(Elem.Row); // Ordonnée suivante
-				b0 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
+				// Only the height of cell.Row is subtracted here, which suffices because this
+				// branch is reached only when cell.Height is 1.
+				double pos2 = p.Y - yf.GetHeight(cell.Row); // Ordonnée suivante
+				b0 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
-					pos2 += grid.Rows[Elem.Row + k].DividerHeight / 2;
-					pos2 += grid.Metrics.Stops[Elem.Row + k].Second;
+					pos2 += grid.Rows[cell.Row + k].DividerHeight / 2;
+					pos2 += grid.Metrics.Stops[cell.Row + k].Second;
 					pos2 -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge(b0, 0, Edge.Bottom, Span, Edge.Bottom);
-				} else if (Elem.Row + k + Elem.Height == grid.Metrics.SelectedIndex) {
-					pos2 -= grid.Rows[Elem.Row + k + Elem.Height - 1].DividerHeight / 2;
+				} else if (cell.Row + k + cell.Height == grid.Metrics.SelectedIndex) {
+					pos2 -= grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
 						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
-				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
+				double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
 				// The first column takes the full stamp column width and the frame's left border,
 				// inner columns half the width, because an inner column shares its separating
 				// width with its neighbour.
-				if (Elem.Column == 0) {
-					w += grid.Rows[Elem.Row + k].DividerWidth;
+				if (cell.Column == 0) {
+					w += grid.Rows[cell.Row + k].DividerWidth;
 					if (grid.FrameBorders[Edge.Left] != null)
 						w += grid.FrameBorders[Edge.Left].Length;
 				} else {
-					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
+					w += grid.Rows[cell.Row + k].DividerWidth / 2;
 				}
 				BorderDrawing.BorderEdge pl = null;
-				Border b1 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Left];
+				Border b1 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
 					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 				}
 				// Samples holds cumulative column abscissas, so Samples[Column + Width] is the
 				// right edge of the span; for Column 1 and Width 2 it reads Samples[3].
-				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
+				double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
 				// Every column, the last one too, ends half the divider before its sample: the
 				// table's width holds the other half past the last column.
-				wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
-				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
+				wf -= grid.Rows[cell.Row + k].DividerWidth / 2;
+				Border b2 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -102,41 +102,41 @@ namespace Dalronia.Formatting.Layout {
 			BorderCell[,] rectsLast = new BorderCell[2, 2];
 			BorderCell[,] rectsMiddle = new BorderCell[2, 1];
 			// Remplissage première ligne
-			if (grid.Rows[Elem.Row + k].IsDividerRow) {
+			if (grid.Rows[cell.Row + k].IsDividerRow) {
 				// Ligne avec estampille
 				double h;	// Ordonnée des lignes
 				h = p.Y;
-				Border b = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Top];
+				Border b = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Top];
 				BorderDrawing.BorderEdge pr = null;
 				if (!object.ReferenceEquals(b, Border.Empty)) {
-					h -= grid.Rows[Elem.Row + k].DividerHeight / 2;
-					h -= grid.Metrics.Stops[Elem.Row + k].First;
+					h -= grid.Rows[cell.Row + k].DividerHeight / 2;
+					h -= grid.Metrics.Stops[cell.Row + k].First;
 					h += b.Length / 2;
 					pr = new BorderDrawing.BorderEdge (b, 0, Edge.Top, Span, Edge.Top);
-				} else if (Elem.Row + k == 0) {
-					h += grid.Rows[Elem.Row + k].DividerHeight / 2;
+				} else if (cell.Row + k == 0) {
+					h += grid.Rows[cell.Row + k].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Top] != null)
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
 				double pos2 = p.Y;
-				pos2 -= yf.GetHeight(Elem.Row);
-				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
-				if (Elem.Column == 0) {
-					w += grid.Rows[Elem.Row + k].DividerWidth;
+				pos2 -= yf.GetHeight(cell.Row);
+				double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
+				if (cell.Column == 0) {
+					w += grid.Rows[cell.Row + k].DividerWidth;
 					if (grid.FrameBorders[Edge.Left] != null)
 						w += grid.FrameBorders[Edge.Left].Length;
 				} else {
-					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
+					w += grid.Rows[cell.Row + k].DividerWidth / 2;
 				}
 				BorderDrawing.BorderEdge pl = null;
-				Border b1 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Left];
+				Border b1 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
 					pl = new BorderDrawing.BorderEdge (b1, 0, Edge.Left, Span, Edge.Left);
 				}
-				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
-				wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
-				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
+				double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
+				wf -= grid.Rows[cell.Row + k].DividerWidth / 2;
+				Border b2 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -150,46 +150,46 @@ namespace Dalronia.Formatting.Layout {
 				rectsFirst[1, 1] = new BorderCell (new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pr3));
 				BorderCell.Paint(rectsFirst, Span, Canvas.Source);
 			}
-			// The last row's flag is read at Elem.Row + k + Elem.Height - 1, but the borders below
-			// are still read from row Elem.Row + k.
-			if (grid.Rows[Elem.Row + k + Elem.Height - 1].IsDividerRow) {
+			// The last row's flag is read at cell.Row + k + cell.Height - 1, but the borders below
+			// are still read from row cell.Row + k.
+			if (grid.Rows[cell.Row + k + cell.Height - 1].IsDividerRow) {
 				// Remplissage dernière ligne
 				double h = p.Y;				// Ordonnée des lignes
-				// Heights are summed from Elem.Row up to the row before the last; for Height 3
+				// Heights are summed from cell.Row up to the row before the last; for Height 3
 				// that takes rows Top and Top + 1, so h is the top of the last row.
-				for (int i = Elem.Row; i < Elem.Row + Elem.Height - 1; i++) {
+				for (int i = cell.Row; i < cell.Row + cell.Height - 1; i++) {
 					h -= yf.GetHeight(i);
 				}
-				double pos2 = h - yf.GetHeight(Elem.Row + Elem.Height - 1); // Ordonnée de la position de fin
-				Border b0 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
+				double pos2 = h - yf.GetHeight(cell.Row + cell.Height - 1); // Ordonnée de la position de fin
+				Border b0 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
-					pos2 += grid.Rows[Elem.Row + k].DividerHeight / 2;
-					pos2 += grid.Metrics.Stops[Elem.Row + k].Second;
+					pos2 += grid.Rows[cell.Row + k].DividerHeight / 2;
+					pos2 += grid.Metrics.Stops[cell.Row + k].Second;
 					pos2 -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge (b0, 0, Edge.Bottom, Span, Edge.Bottom);
-				} else if (Elem.Row + k + Elem.Height == grid.Metrics.SelectedIndex) {
-					pos2 -= grid.Rows[Elem.Row + k + Elem.Height - 1].DividerHeight / 2;
+				} else if (cell.Row + k + cell.Height == grid.Metrics.SelectedIndex) {
+					pos2 -= grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
 						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
-				double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
-				if (Elem.Column == 0) {
-					w += grid.Rows[Elem.Row + k].DividerWidth;
+				double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
+				if (cell.Column == 0) {
+					w += grid.Rows[cell.Row + k].DividerWidth;
 					if (grid.FrameBorders[Edge.Left] != null)
 						w += grid.FrameBorders[Edge.Left].Length;
 				} else {
-					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
+					w += grid.Rows[cell.Row + k].DividerWidth / 2;
 				}
-				Border b1 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Left];
+				Border b1 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
 				BorderDrawing.BorderEdge pl = null;
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
 					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 				}
-				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
-				wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
-				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
+				double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
+				wf -= grid.Rows[cell.Row + k].DividerWidth / 2;
+				Border b2 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -205,32 +205,32 @@ namespace Dalronia.Formatting.Layout {
 			}
 			// Remplissage lignes intermédiaires
 			double hf = p.Y;	// Ordonnée des lignes
-			hf -= yf.GetHeight(Elem.Row);
-			// The loop skips both end rows, so it does nothing when Elem.Height is 2; hf gathers
+			hf -= yf.GetHeight(cell.Row);
+			// The loop skips both end rows, so it does nothing when cell.Height is 2; hf gathers
 			// heights row by row, ending one row's range where the next begins.
-			for (int i = Elem.Row + 1; i < Elem.Row + Elem.Height - 1; i++) {
+			for (int i = cell.Row + 1; i < cell.Row + cell.Height - 1; i++) {
 				double posh = hf;	// Valeur haute de la hauteur traitée
 				double pos2 = hf - yf.GetHeight(i);  // Valeur basse de la hauteur traitée
 				// Each middle row is tested for its own IsDividerRow flag, so a run of rows can show gaps
 				// in its vertical lines.
 				if (grid.Rows[i + k].IsDividerRow) {
-					double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
-					if (Elem.Column == 0) {
+					double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
+					if (cell.Column == 0) {
 						w += grid.Rows[i + k].DividerWidth;
 						if (grid.FrameBorders[Edge.Left] != null)
 							w += grid.FrameBorders[Edge.Left].Length;
 					} else {
 						w += grid.Rows[i + k].DividerWidth / 2;
 					}
-					Border b1 = grid.CellBorders[i + k, Elem.Column].Sides[Edge.Left];
+					Border b1 = grid.CellBorders[i + k, cell.Column].Sides[Edge.Left];
 					BorderDrawing.BorderEdge pl = null;
 					if (!object.ReferenceEquals(b1, Border.Empty)) {
 						w += b1.Length / 2;
 						pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 					}
-					double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
+					double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
 					wf -= grid.Rows[i + k].DividerWidth / 2;
-					Border b2 = grid.CellBorders[i + k, Elem.Column].Sides[Edge.Right];
+					Border b2 = grid.CellBorders[i + k, cell.Column].Sides[Edge.Right];
 					BorderDrawing.BorderEdge pr3 = null;
 					if (!object.ReferenceEquals(b2, Border.Empty)) {
 						wf -= b2.Length / 2;
@@ -253,16 +253,16 @@ namespace Dalronia.Formatting.Layout {
 		/// <summary>
 		/// Remplissage un bordure sans fond d'une cellule non sautée.
 		/// </summary>
-		/// <param name="Elem">Cellule non sautée.</param>
+		/// <param name="cell">Cellule non sautée.</param>
 		/// <param name="k">Indice de position de la cellule de remplissage relativement à la cellule sautée.</param>
 		/// <param name="yf">Calculateur de position pour les lignes.</param>
 		/// <param name="p">Abscisse et ordonnée calculée de la position d'origine du tableau.</param>
-		private void PaintMergedCellBorders(TableContent.Cell Elem, int k, CellGrid yf, Position p) {
+		private void PaintMergedCellBorders(TableContent.Cell cell, int k, CellGrid yf, Position p) {
 			TableContent grid = (TableContent)Content2.Children2;
 			// A null cell at that position is skipped as well, because every later line reads its
 			// Borders.
-			if (!grid.Rows[Elem.Row + k].IsDividerRow
-			 || grid.CellBorders[Elem.Row + k, Elem.Column] == null) {
+			if (!grid.Rows[cell.Row + k].IsDividerRow
+			 || grid.CellBorders[cell.Row + k, cell.Column] == null) {
 				return;	// Ligne sans estampille
 			}
 			// Remplissage cellule
@@ -271,21 +271,21 @@ namespace Dalronia.Formatting.Layout {
 			h = p.Y;
 			// Unlike the spanned case, the half stamp width is always taken off here, whether or
 			// not a top border is present.
-			h -= grid.Rows[Elem.Row + k].DividerHeight / 2;
-			Border b = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Top];
+			h -= grid.Rows[cell.Row + k].DividerHeight / 2;
+			Border b = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Top];
 			BorderDrawing.BorderEdge pr = null;
 			if (!object.ReferenceEquals(b, Border.Empty)) {
 				h -= b.Length / 2;
 				pr = new BorderDrawing.BorderEdge(b, 0, Edge.Top, Span, Edge.Top);
 			}
 			double pos2 = p.Y;	// Ordonnée suivante
-			// Summing all Elem.Height rows gives the cell's full vertical extent; for row heights
+			// Summing all cell.Height rows gives the cell's full vertical extent; for row heights
 			// 10 and 12 pos2 is p.Y - 22.
-			for (int i = Elem.Row; i < Elem.Row + Elem.Height; i++) {
+			for (int i = cell.Row; i < cell.Row + cell.Height; i++) {
 				pos2 -= yf.GetHeight(i);
 			}
-			pos2 += grid.Rows[Elem.Row + k + Elem.Height - 1].DividerHeight / 2;
-			b = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
+			pos2 += grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
+			b = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
 			BorderDrawing.BorderEdge pr2 = null;
 			if (!object.ReferenceEquals(b, Border.Empty)) {
 				pos2 += b.Length / 2;
@@ -293,25 +293,25 @@ namespace Dalronia.Formatting.Layout {
 			}
 			// The left abscissa starts from the span's own column sample, not from p.X alone as in
 			// the spanned case.
-			double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
-			if (Elem.Column == 0) {
-				w += grid.Rows[Elem.Row + k].DividerWidth;
+			double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
+			if (cell.Column == 0) {
+				w += grid.Rows[cell.Row + k].DividerWidth;
 				// The first column also clears the whole width of the frame's left border, not
 				// just half of it.
 				if (grid.FrameBorders[Edge.Left] != null)
 					w += grid.FrameBorders[Edge.Left].Length;
 			} else {
-				w += grid.Rows[Elem.Row + k].DividerWidth / 2;
+				w += grid.Rows[cell.Row + k].DividerWidth / 2;
 			}
 			BorderDrawing.BorderEdge pl = null;
-			Border b1 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Left];
+			Border b1 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
 			if (!object.ReferenceEquals(b1, Border.Empty)) {
 				w += b1.Length / 2;
 				pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 			}
-			double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
-			wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
-			Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
+			double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
+			wf -= grid.Rows[cell.Row + k].DividerWidth / 2;
+			Border b2 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
 			BorderDrawing.BorderEdge pr3 = null;
 			if (!object.ReferenceEquals(b2, Border.Empty)) {
 				wf -= b2.Length / 2;
