@@ -10,9 +10,9 @@ namespace Dalronia.Formatting.Layout {
 		/// </summary>
 		/// <param name="cell">Cellule partiellement sautée.</param>
 		/// <param name="k">Indice de position de la cellule de remplissage relativement à la cellule sautée.</param>
-		/// <param name="yf">Calculateur de position pour les lignes.</param>
+		/// <param name="rowGrid">Calculateur de position pour les lignes.</param>
 		/// <param name="p">Abscisse et ordonnée calculée de la position d'origine du tableau.</param>
-		private void PaintSpanBorders(TableContent.Cell cell, int k, CellGrid yf, Position p) {
+		private void PaintSpanBorders(TableContent.Cell cell, int k, CellGrid rowGrid, Position p) {
 			// Every access below reads row cell.Row + k, so cell.Row + k must lie inside Rows,
 			// CellBorders and Metrics.Stops, and cell.Column + cell.ColSpan must lie inside
 			// Metrics.Samples.
@@ -43,7 +43,7 @@ namespace Dalronia.Formatting.Layout {
 				}
 				// Only the height of cell.Row is subtracted here, which suffices because this
 				// branch is reached only when cell.Height is 1.
-				double pos2 = p.Y - yf.GetHeight(cell.Row); // Ordonnée suivante
+				double pos2 = p.Y - rowGrid.GetHeight(cell.Row); // Ordonnée suivante
 				b0 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
@@ -119,7 +119,7 @@ namespace Dalronia.Formatting.Layout {
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
 				double pos2 = p.Y;
-				pos2 -= yf.GetHeight(cell.Row);
+				pos2 -= rowGrid.GetHeight(cell.Row);
 				double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
 				if (cell.Column == 0) {
 					w += grid.Rows[cell.Row + k].DividerWidth;
@@ -158,9 +158,9 @@ namespace Dalronia.Formatting.Layout {
 				// Heights are summed from cell.Row up to the row before the last; for Height 3
 				// that takes rows Top and Top + 1, so h is the top of the last row.
 				for (int i = cell.Row; i < cell.Row + cell.Height - 1; i++) {
-					h -= yf.GetHeight(i);
+					h -= rowGrid.GetHeight(i);
 				}
-				double pos2 = h - yf.GetHeight(cell.Row + cell.Height - 1); // Ordonnée de la position de fin
+				double pos2 = h - rowGrid.GetHeight(cell.Row + cell.Height - 1); // Ordonnée de la position de fin
 				Border b0 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
@@ -205,12 +205,12 @@ namespace Dalronia.Formatting.Layout {
 			}
 			// Remplissage lignes intermédiaires
 			double hf = p.Y;	// Ordonnée des lignes
-			hf -= yf.GetHeight(cell.Row);
+			hf -= rowGrid.GetHeight(cell.Row);
 			// The loop skips both end rows, so it does nothing when cell.Height is 2; hf gathers
 			// heights row by row, ending one row's range where the next begins.
 			for (int i = cell.Row + 1; i < cell.Row + cell.Height - 1; i++) {
 				double posh = hf;	// Valeur haute de la hauteur traitée
-				double pos2 = hf - yf.GetHeight(i);  // Valeur basse de la hauteur traitée
+				double pos2 = hf - rowGrid.GetHeight(i);  // Valeur basse de la hauteur traitée
 				// Each middle row is tested for its own IsDividerRow flag, so a run of rows can show gaps
 				// in its vertical lines.
 				if (grid.Rows[i + k].IsDividerRow) {
@@ -255,9 +255,9 @@ namespace Dalronia.Formatting.Layout {
 		/// </summary>
 		/// <param name="cell">Cellule non sautée.</param>
 		/// <param name="k">Indice de position de la cellule de remplissage relativement à la cellule sautée.</param>
-		/// <param name="yf">Calculateur de position pour les lignes.</param>
+		/// <param name="rowGrid">Calculateur de position pour les lignes.</param>
 		/// <param name="p">Abscisse et ordonnée calculée de la position d'origine du tableau.</param>
-		private void PaintMergedCellBorders(TableContent.Cell cell, int k, CellGrid yf, Position p) {
+		private void PaintMergedCellBorders(TableContent.Cell cell, int k, CellGrid rowGrid, Position p) {
 			TableContent grid = (TableContent)Content2.Children2;
 			// A null cell at that position is skipped as well, because every later line reads its
 			// Borders.
@@ -282,7 +282,7 @@ namespace Dalronia.Formatting.Layout {
 			// Summing all cell.Height rows gives the cell's full vertical extent; for row heights
 			// 10 and 12 pos2 is p.Y - 22.
 			for (int i = cell.Row; i < cell.Row + cell.Height; i++) {
-				pos2 -= yf.GetHeight(i);
+				pos2 -= rowGrid.GetHeight(i);
 			}
 			pos2 += grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
 			b = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
