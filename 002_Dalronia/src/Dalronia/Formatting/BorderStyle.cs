@@ -175,7 +175,7 @@ namespace Dalronia.Formatting
         /// <summary>
         /// Only pattern styles override this. Any other style that reaches Paint throws.
         /// </summary>
-        internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas gen)
+        internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas canvas)
 		{
 			throw new InvalidOperationException();
 		}
@@ -199,7 +199,7 @@ namespace Dalronia.Formatting
 		/// The table border painter's form of Paint, for its edge. Only pattern styles override this.
 		/// Any other style that reaches Paint throws.
 		/// </summary>
-		internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, StateTrackingCanvas gen)
+		internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, StateTrackingCanvas canvas)
 		{
 			throw new InvalidOperationException();
 		}
@@ -361,7 +361,7 @@ namespace Dalronia.Formatting
             /// Sets the dash pattern for one edge. The size argument is the border width already
             /// multiplied by the fitting scale from Paint.
             /// </summary>
-            protected abstract void SetStyle(double size, bool firstRow, StateTrackingCanvas gen);
+            protected abstract void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas);
 
 			protected PatternBorderStyle(double norm)
 			{
@@ -379,7 +379,7 @@ namespace Dalronia.Formatting
             /// fit between start and end. The firstRow and lastRow flags decide whether the pattern
             /// is extended past either end.
             /// </summary>
-            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas gen)
+            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas canvas)
 			{
                 double length = (end - start).Length();
                 double size = brd.width;
@@ -406,19 +406,19 @@ namespace Dalronia.Formatting
 
                 // Butt caps are set before SetStyle on purpose. This lets a style such as
                 // RoundDotted switch the cap inside SetStyle without the change being undone.
-                gen.SetLineJoin(LineCap2.Butt);
+                canvas.SetLineJoin(LineCap2.Butt);
                 // Only the dash pattern is scaled. The stroke width set on the next line stays at
                 // the true border width.
-                SetStyle(brd.width * scale, firstRow, gen);
-                gen.SetLineWidth(brd.width);
-                gen.SetStrokeColor(brd.color);
-                gen.MoveTo(start);
-                gen.LineTo(end);
-                gen.StrokePath();
+                SetStyle(brd.width * scale, firstRow, canvas);
+                canvas.SetLineWidth(brd.width);
+                canvas.SetStrokeColor(brd.color);
+                canvas.MoveTo(start);
+                canvas.LineTo(end);
+                canvas.StrokePath();
 			}
 
             // The same drawing for the table border painter's edge (BorderDrawing).
-            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, StateTrackingCanvas gen)
+            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, StateTrackingCanvas canvas)
 			{
                 double length = (end - start).Length();
                 double size = brd.width;
@@ -445,15 +445,15 @@ namespace Dalronia.Formatting
 
                 // Butt caps are set before SetStyle on purpose. This lets a style such as
                 // RoundDotted switch the cap inside SetStyle without the change being undone.
-                gen.SetLineJoin(LineCap2.Butt);
+                canvas.SetLineJoin(LineCap2.Butt);
                 // Only the dash pattern is scaled. The stroke width set on the next line stays at
                 // the true border width.
-                SetStyle(brd.width * scale, firstRow, gen);
-                gen.SetLineWidth(brd.width);
-                gen.SetStrokeColor(brd.color);
-                gen.MoveTo(start);
-                gen.LineTo(end);
-                gen.StrokePath();
+                SetStyle(brd.width * scale, firstRow, canvas);
+                canvas.SetLineWidth(brd.width);
+                canvas.SetStrokeColor(brd.color);
+                canvas.MoveTo(start);
+                canvas.LineTo(end);
+                canvas.StrokePath();
 			}
 		}
 
@@ -466,9 +466,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[] { 2 * size, 2 * size, 0.5 * size + (firstRow ? 0 : size) });
+                canvas.SetDash(new double[] { 2 * size, 2 * size, 0.5 * size + (firstRow ? 0 : size) });
 			}
 
 			public override int SortOrder
@@ -506,12 +506,12 @@ namespace Dalronia.Formatting
 				get { return 5; }
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
                 // A near-zero dash with round caps draws each dash as a dot about one border width
                 // across.
-                gen.SetLineJoin(LineCap2.Round);
-                gen.SetDash(
+                canvas.SetLineJoin(LineCap2.Round);
+                canvas.SetDash(
                     new DashArray(new double[]{ 
                         0.001 * size,
                         1.999 * size,
@@ -755,9 +755,9 @@ namespace Dalronia.Formatting
 				get { return 4; }
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[] { size, size, 0 + (firstRow ? 0 : size) });
+                canvas.SetDash(new double[] { size, size, 0 + (firstRow ? 0 : size) });
 			}
 
 			public override string ToString()
@@ -785,9 +785,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     4 * size,
                     1 * size,
                     1.5 * size + (firstRow ? 0 : size)
@@ -824,9 +824,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     size * 4,
                     size * 4,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -863,9 +863,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     3 * size,
                     1 * size,
                     1 * size,
@@ -904,9 +904,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     6 * size,
                     2 * size,
                     2 * size,
@@ -1800,9 +1800,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     size * 3,
                     size * 2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -1839,9 +1839,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     size,
                     size * 2,
                     0 + (firstRow ? 0 : size)
@@ -1878,9 +1878,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     size,
                     size * 2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -1972,11 +1972,11 @@ namespace Dalronia.Formatting
 				get { return 30; }
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
                 // The dash lengths here are absolute and are not multiplied by size. Only the last
                 // entry depends on the width.
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     1.5,
                     1.5,
                     0 + (firstRow ? 0 : size)
@@ -2026,9 +2026,9 @@ namespace Dalronia.Formatting
 				get { return 30; }
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     1.5,
                     1.5,
                     0 + (firstRow ? 0 : size)
@@ -2060,9 +2060,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     8,
                     4,
                     1.5 * size + (firstRow ? 0 : size)
@@ -2099,9 +2099,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     8,
                     4,
                     1.5 * size + (firstRow ? 0 : size)
@@ -2148,9 +2148,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     4,
                     2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -2187,9 +2187,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     4,
                     2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -2236,11 +2236,11 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
                 // Absolute dot and dash lengths. Their sum, 0.96 + 0.96 + 3 + 0.96 = 5.88, matches
                 // the GapLength passed to the base.
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     0.96,
                     0.96,
                     3,
@@ -2279,9 +2279,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     0.96,
                     0.96,
                     3,
@@ -2330,11 +2330,11 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
                 // Absolute lengths summing to 0.72 × 5 + 2.2 = 5.8, which matches the GapLength
                 // passed to the base.
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     0.72,
                     0.72,
                     0.72,
@@ -2375,9 +2375,9 @@ namespace Dalronia.Formatting
 			{
 			}
 
-			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
+			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas canvas)
 			{
-                gen.SetDash(new double[]{ 
+                canvas.SetDash(new double[]{ 
                     0.72,
                     0.72,
                     0.72,
