@@ -159,7 +159,7 @@ namespace Dalronia.Formatting
 		/// Default is a single line of the full border width at x. The offsets of the overriding
 		/// styles are centre positions relative to x.
 		/// </summary>
-		internal virtual BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+		internal virtual BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 		{
             return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color, border.Length, new BorderOffset(x, pos)) };
 		}
@@ -184,9 +184,9 @@ namespace Dalronia.Formatting
 		/// The table border painter's (BorderDrawing, BorderCell.cs) form of GetSegments: the
 		/// same parallel lines as nodes of its grid.
 		/// </summary>
-		internal System.Collections.Generic.List<BorderDrawing.BorderNode> CreateNodes(Border border, double x, Side pos, LayoutContext fl, Side side)
+		internal System.Collections.Generic.List<BorderDrawing.BorderNode> CreateNodes(Border border, double x, Side pos, LayoutContext direction, Side side)
 		{
-			BorderLines.SegmentJoint[] segments = GetSegments(border, x, pos, fl, side);
+			BorderLines.SegmentJoint[] segments = GetSegments(border, x, pos, direction, side);
 			System.Collections.Generic.List<BorderDrawing.BorderNode> nodes = new System.Collections.Generic.List<BorderDrawing.BorderNode>(segments.Length);
 			for (int i = 0; i < segments.Length; i++)
 			{
@@ -317,7 +317,7 @@ namespace Dalronia.Formatting
 				get { return 8; }
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // Two lines, each a third of the border, centred at ∓ Length / 3, leaving a middle
                 // gap of one third. For example, Length 3 gives lines 1 wide at x ∓ 1.
@@ -559,11 +559,11 @@ namespace Dalronia.Formatting
 				return (obj != null && obj.GetType() == typeof(BorderStyle.GrooveStyle));
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
 				// Top and left edges get the lighter line on the negative side. The other edges
 				// swap the shades, so the edges form one consistent lit groove.
-				if (side == fl.Top || side == fl.Left)
+				if (side == direction.Top || side == direction.Left)
 				{
                     return new BorderLines.SegmentJoint[] {
 						new BorderLines.SegmentJoint(border.Color.Forward, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
@@ -591,10 +591,10 @@ namespace Dalronia.Formatting
 				get { return 4; }
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
 				// The shade order is the opposite of Groove on every edge.
-				if (side == fl.Top || side == fl.Left)
+				if (side == direction.Top || side == direction.Left)
 				{
                     return new BorderLines.SegmentJoint[] {
 						new BorderLines.SegmentJoint(border.Color.Reverse, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
@@ -652,11 +652,11 @@ namespace Dalronia.Formatting
 				return (obj != null && obj.GetType() == typeof(BorderStyle.InsetStyle));
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
 				// Top and left edges are darker and the other edges lighter. Outset uses the
 				// reverse.
-				if (side == fl.Top || side == fl.Left)
+				if (side == direction.Top || side == direction.Left)
 				{
                     return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Reverse, border.Length, new BorderOffset(x, pos)) };
 				}
@@ -678,9 +678,9 @@ namespace Dalronia.Formatting
 				get { return 3; }
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
-				if (side == fl.Top || side == fl.Left)
+				if (side == direction.Top || side == direction.Left)
 				{
                     return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Forward, border.Length, new BorderOffset(x, pos)) };
 				}
@@ -964,7 +964,7 @@ namespace Dalronia.Formatting
 				return w - 0.72d - 0.72d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // For example, with Length 3: the thick line is 1.56 wide at x + 0.72 and the thin
                 // line is 0.72 wide at x - (1.56 + 0.72) / 2 = x - 1.14.
@@ -1025,7 +1025,7 @@ namespace Dalronia.Formatting
 				return w - 0.72d - 0.72d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // This mirrors ThinThickSmallGap, with the thick line on the negative side and the
                 // thin line on the positive side.
@@ -1089,7 +1089,7 @@ namespace Dalronia.Formatting
 				return w - 2.88d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // For example, with Length 4: the thick line is 1.12 wide at x, and the thin lines
                 // are 0.72 wide at x ∓ (1.12 + 2.16) / 2 = x ∓ 1.64.
@@ -1144,7 +1144,7 @@ namespace Dalronia.Formatting
 				return w / 2d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // For example, with Length 4: DeflateWidth is 2, the thin line is 1 wide at x -
                 // 1.5, and the thick line is 2 wide at x + 1. Together they span x - 2 to x + 2.
@@ -1202,7 +1202,7 @@ namespace Dalronia.Formatting
 				return w / 2d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // This mirrors ThinThickMediumGap, with the thick line first.
                 return new BorderLines.SegmentJoint[]{
@@ -1266,7 +1266,7 @@ namespace Dalronia.Formatting
 				return w / 3d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // For example, with Length 6: DeflateWidth is 2, the thick line is 2 wide at x,
                 // and the thin lines are 1 wide at x ∓ 2.5.
@@ -1327,7 +1327,7 @@ namespace Dalronia.Formatting
 				return 2 * (w - 0.72) / 3d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // For example, with Length 3.72: DeflateWidth is 2, the thin line is 0.72 wide at
                 // x - 1.5, and the second line is 1 wide at x + 1.36.
@@ -1388,7 +1388,7 @@ namespace Dalronia.Formatting
 				return 2 * (w - 0.72) / 3d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // This mirrors ThinThickLargeGap, with the thin 0.72 line on the positive side.
                 return new BorderLines.SegmentJoint[]{
@@ -1451,7 +1451,7 @@ namespace Dalronia.Formatting
 				return 2d * (w - 1.44) / 5d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // For example, with Length 6.44: DeflateWidth is 2, the middle line is 1 wide at
                 // x, and the thin lines are 0.72 wide at x ∓ 2.86.
@@ -1509,7 +1509,7 @@ namespace Dalronia.Formatting
 				return w / 2d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
 				// colors[0] is the lightest shade and goes on the negative-offset side.
 				// ThreeDEmboss uses the same shades in reverse order.
@@ -1574,7 +1574,7 @@ namespace Dalronia.Formatting
 				return w / 2d;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
 				// The shade order is mirrored from ThreeDEngrave, so the two styles are each
 				// other's Invert.
@@ -1640,7 +1640,7 @@ namespace Dalronia.Formatting
 				return w / 5;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // For example, with Length 5: three lines 1 wide at x - 2, x and x + 2, leaving
                 // gaps of 1.
@@ -1694,7 +1694,7 @@ namespace Dalronia.Formatting
 				return w / 3;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // Same layout as Double, but with InflateWidth and DeflateWidth set to a factor of
                 // 3.
@@ -1927,7 +1927,7 @@ namespace Dalronia.Formatting
 				return w / 8;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // Two lines each half the border width, centred a full half-width either side of
                 // x. This layout is independent of the 8x InflateWidth.
@@ -2438,7 +2438,7 @@ namespace Dalronia.Formatting
 				return w / 1.9;
 			}
 
-			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext fl, Side side)
+			internal override BorderLines.SegmentJoint[] GetSegments(Border border, double x, Side pos, LayoutContext direction, Side side)
 			{
                 // Two lines, each half the deflated width, centred at ∓ 0.7 of it. For example,
                 // with Length 3.8: DeflateWidth is 2, and the lines are 1 wide at x ∓ 1.4.
