@@ -123,13 +123,13 @@ namespace Dalronia.Formatting
 		/// Orders by SortOrder. A null argument makes this style compare as smaller. Different
 		/// styles can share a SortOrder and then compare equal.
 		/// </summary>
-		public virtual int CompareTo(BorderStyle bb)
+		public virtual int CompareTo(BorderStyle other)
 		{
-			if (bb == null)
+			if (other == null)
 			{
 				return -1;
 			}
-			return SortOrder - bb.SortOrder;
+			return SortOrder - other.SortOrder;
 		}
 
 		/// <summary>
