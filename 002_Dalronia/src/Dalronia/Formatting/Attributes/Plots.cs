@@ -38,11 +38,11 @@ namespace Dalronia.Formatting.Attributes
 		internal LabelPosition(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
 		{
-			if (!Parse(pc, attr, valueMap))
+			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(pc, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, xp);
 			}
 		}
 	}
@@ -71,11 +71,11 @@ namespace Dalronia.Formatting.Attributes
 		internal AnnotationKind(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
 		{
-			if (!Parse(pc, attr, valueMap))
+			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(pc, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, xp);
 			}
 		}
 	}
@@ -96,11 +96,11 @@ namespace Dalronia.Formatting.Attributes
 		internal ElementSize(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
 		{
-			if (!Parse(pc, attr, valueMap))
+			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(pc, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, xp);
 			}
 		}
 	}
@@ -149,11 +149,11 @@ namespace Dalronia.Formatting.Attributes
 		internal ColorName(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
 		{
-			if (!Parse(pc, attr, valueMap))
+			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(pc, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, xp);
 			}
 		}
 	}
@@ -172,11 +172,11 @@ namespace Dalronia.Formatting.Attributes
 		internal SizeMode(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
 		{
-			if (!Parse(pc, attr, valueMap))
+			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(pc, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, xp);
 			}
 		}
 	}
@@ -199,11 +199,11 @@ namespace Dalronia.Formatting.Attributes
 		internal PivotAxis(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
 		{
-			if (!Parse(pc, attr, valueMap))
+			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(pc, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, xp);
 			}
 		}
 	}
@@ -346,11 +346,11 @@ namespace Dalronia.Formatting.Attributes
 		internal LayoutParameter(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
 		{
-			if (!Parse(pc, attr, valueMap))
+			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(pc, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, xp);
 			}
 		}
 	}
