@@ -38,11 +38,11 @@ namespace Dalronia.Formatting.Attributes
 		internal LabelPosition(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(context, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, tree);
 			}
 		}
 	}
@@ -71,11 +71,11 @@ namespace Dalronia.Formatting.Attributes
 		internal AnnotationKind(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(context, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, tree);
 			}
 		}
 	}
@@ -96,11 +96,11 @@ namespace Dalronia.Formatting.Attributes
 		internal ElementSize(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(context, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, tree);
 			}
 		}
 	}
@@ -149,11 +149,11 @@ namespace Dalronia.Formatting.Attributes
 		internal ColorName(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(context, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, tree);
 			}
 		}
 	}
@@ -172,11 +172,11 @@ namespace Dalronia.Formatting.Attributes
 		internal SizeMode(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(context, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, tree);
 			}
 		}
 	}
@@ -199,11 +199,11 @@ namespace Dalronia.Formatting.Attributes
 		internal PivotAxis(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(context, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, tree);
 			}
 		}
 	}
@@ -346,11 +346,11 @@ namespace Dalronia.Formatting.Attributes
 		internal LayoutParameter(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(context, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, tree);
 			}
 		}
 	}

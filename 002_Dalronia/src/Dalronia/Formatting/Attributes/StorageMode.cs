@@ -30,11 +30,11 @@ namespace Dalronia.Formatting.Attributes
 		internal StorageMode(Tag sTag, Tag pTag) : base(sTag, pTag) { }
 
 
-		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		public override void Parse(ParseContext context, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!Parse(context, attr, valueMap))
 			{
-			    ReportInvalidValue(context, attr, li, xp);
+			    ReportInvalidValue(context, attr, li, tree);
 			}
 		}
 	}
