@@ -44,12 +44,12 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
-			// When TryParseValue fails, ReportInvalidValue gets the line info and logger so the
+			// When TryParseValue fails, ReportInvalidValue gets the line info and tree so the
 			// bad value can be located.
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -85,10 +85,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -114,10 +114,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -150,10 +150,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -180,10 +180,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -214,10 +214,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -259,10 +259,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -295,10 +295,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -351,10 +351,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
         {
             if (!TryReadKeyword(reader, attr, values))
-                ReportInvalidValue(reader, attr, li, logger);
+                ReportInvalidValue(reader, attr, li, tree);
         }
     }
 
@@ -380,10 +380,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -421,10 +421,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 	
@@ -445,10 +445,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -475,10 +475,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -511,10 +511,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -540,10 +540,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -576,10 +576,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 
@@ -606,10 +606,10 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Runs the parser for this block of markup.
         /// </summary>
-        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree logger)
+        public override void Parse(ParseContext reader, IXmlNode attr, IXmlLineInfo li, XmlTree tree)
 		{
 			if (!TryReadKeyword(reader, attr, values))
-				ReportInvalidValue(reader, attr, li, logger);
+				ReportInvalidValue(reader, attr, li, tree);
 		}
 	}
 }
