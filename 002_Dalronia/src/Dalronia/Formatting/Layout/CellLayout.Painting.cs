@@ -706,7 +706,7 @@ namespace Dalronia.Formatting.Layout {
             // Chech for optimization
             if (ChildSegments.Count == 1 && ChildSegments[0].Definition.Type == ElementKind.Text && ChildSegments[0].CurrentLine.ToString().Length == 1) {
               // Use normal char
-              var one1 = ChildSegments[0].CurrentLine.ToString()[0];
+              var leaderChar = ChildSegments[0].CurrentLine.ToString()[0];
               // Create start point
               var one2 = this.Origin + Axes.n2B11(Span.Start, Extents[Span.Start] - (currPos - two));
               // Starting group
@@ -714,7 +714,7 @@ namespace Dalronia.Formatting.Layout {
               // Form chars
               while (currPos + one - two < Extents.baseValues.GetValue(Span.End)){
                 // Charge data
-                one3.Append(one1);
+                one3.Append(leaderChar);
                 currPos += one;
               }
               // Create buffer
