@@ -708,7 +708,7 @@ namespace Dalronia.Formatting.Layout {
               // Use normal char
               var leaderChar = ChildSegments[0].CurrentLine.ToString()[0];
               // Create start point
-              var one2 = this.Origin + Axes.n2B11(Span.Start, Extents[Span.Start] - (currPos - two));
+              var startPoint = this.Origin + Axes.n2B11(Span.Start, Extents[Span.Start] - (currPos - two));
               // Starting group
               var one3 = new System.Text.StringBuilder();
               // Form chars
@@ -732,7 +732,7 @@ namespace Dalronia.Formatting.Layout {
               // Shift text to remainder
               TextCursor.SetCharSpacing(one-one7, one5, one6);
               // Draw text with proper position
-              var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), one2.X, one2.Y, Span.Progression);
+              var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), startPoint.X, startPoint.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
               // width does not change it.
               one8.Width = one * one3.Length;
