@@ -710,18 +710,18 @@ namespace Dalronia.Formatting.Layout {
               // Create start point
               var startPoint = this.Origin + Axes.n2B11(Span.Start, Extents[Span.Start] - (currPos - two));
               // Starting group
-              var one3 = new System.Text.StringBuilder();
+              var leaderText = new System.Text.StringBuilder();
               // Form chars
               while (currPos + one - two < Extents.baseValues.GetValue(Span.End)){
                 // Charge data
-                one3.Append(leaderChar);
+                leaderText.Append(leaderChar);
                 currPos += one;
               }
               // Create buffer
               var one4 = new TextLayout();
               // Remember start point
               var one5 = one4.Cursor;
-              one4.AppendText(one3.ToString(), ChildSegments[0].Content2.Run);
+              one4.AppendText(leaderText.ToString(), ChildSegments[0].Content2.Run);
               var one6 = one4.Cursor;
               // Reformat document
               one4.Layout(0, false, this.Canvas.Factory.Resources.Resolver);
@@ -735,7 +735,7 @@ namespace Dalronia.Formatting.Layout {
               var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), startPoint.X, startPoint.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
               // width does not change it.
-              one8.Width = one * one3.Length;
+              one8.Width = one * leaderText.Length;
             } else {
               // for each new child
               foreach(CellLayout c in childGrid){
