@@ -718,13 +718,13 @@ namespace Dalronia.Formatting.Layout {
                 currPos += one;
               }
               // Create buffer
-              var one4 = new TextLayout();
+              var leaderLayout = new TextLayout();
               // Remember start point
-              var one5 = one4.Cursor;
-              one4.AppendText(leaderText.ToString(), ChildSegments[0].Content2.Run);
-              var one6 = one4.Cursor;
+              var one5 = leaderLayout.Cursor;
+              leaderLayout.AppendText(leaderText.ToString(), ChildSegments[0].Content2.Run);
+              var one6 = leaderLayout.Cursor;
               // Reformat document
-              one4.Layout(0, false, this.Canvas.Factory.Resources.Resolver);
+              leaderLayout.Layout(0, false, this.Canvas.Factory.Resources.Resolver);
               // Process chars immediately
               style.Host.Source.enabled = true;
               ChildSegments[0].ResetColor();
