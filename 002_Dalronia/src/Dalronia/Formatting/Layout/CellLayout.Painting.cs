@@ -720,7 +720,7 @@ namespace Dalronia.Formatting.Layout {
               // Create buffer
               var leaderLayout = new TextLayout();
               // Remember start point
-              var one5 = leaderLayout.Cursor;
+              var startCursor = leaderLayout.Cursor;
               leaderLayout.AppendText(leaderText.ToString(), ChildSegments[0].Content2.Run);
               var one6 = leaderLayout.Cursor;
               // Reformat document
@@ -730,9 +730,9 @@ namespace Dalronia.Formatting.Layout {
               ChildSegments[0].ResetColor();
               var one7 = one6.FontSize * one6.Element.Style.Width(Span.Default) * one6.Scale;
               // Shift text to remainder
-              TextCursor.SetCharSpacing(one-one7, one5, one6);
+              TextCursor.SetCharSpacing(one-one7, startCursor, one6);
               // Draw text with proper position
-              var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), startPoint.X, startPoint.Y, Span.Progression);
+              var one8 = style.Host.Source.DrawText(new TextRange(startCursor, one6), startPoint.X, startPoint.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
               // width does not change it.
               one8.Width = one * leaderText.Length;
