@@ -722,17 +722,17 @@ namespace Dalronia.Formatting.Layout {
               // Remember start point
               var startCursor = leaderLayout.Cursor;
               leaderLayout.AppendText(leaderText.ToString(), ChildSegments[0].Content2.Run);
-              var one6 = leaderLayout.Cursor;
+              var endCursor = leaderLayout.Cursor;
               // Reformat document
               leaderLayout.Layout(0, false, this.Canvas.Factory.Resources.Resolver);
               // Process chars immediately
               style.Host.Source.enabled = true;
               ChildSegments[0].ResetColor();
-              var one7 = one6.FontSize * one6.Element.Style.Width(Span.Default) * one6.Scale;
+              var one7 = endCursor.FontSize * endCursor.Element.Style.Width(Span.Default) * endCursor.Scale;
               // Shift text to remainder
-              TextCursor.SetCharSpacing(one-one7, startCursor, one6);
+              TextCursor.SetCharSpacing(one-one7, startCursor, endCursor);
               // Draw text with proper position
-              var one8 = style.Host.Source.DrawText(new TextRange(startCursor, one6), startPoint.X, startPoint.Y, Span.Progression);
+              var one8 = style.Host.Source.DrawText(new TextRange(startCursor, endCursor), startPoint.X, startPoint.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
               // width does not change it.
               one8.Width = one * leaderText.Length;
