@@ -728,9 +728,9 @@ namespace Dalronia.Formatting.Layout {
               // Process chars immediately
               style.Host.Source.enabled = true;
               ChildSegments[0].ResetColor();
-              var one7 = endCursor.FontSize * endCursor.Element.Style.Width(Span.Default) * endCursor.Scale;
+              var glyphWidth = endCursor.FontSize * endCursor.Element.Style.Width(Span.Default) * endCursor.Scale;
               // Shift text to remainder
-              TextCursor.SetCharSpacing(one-one7, startCursor, endCursor);
+              TextCursor.SetCharSpacing(one-glyphWidth, startCursor, endCursor);
               // Draw text with proper position
               var one8 = style.Host.Source.DrawText(new TextRange(startCursor, endCursor), startPoint.X, startPoint.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
