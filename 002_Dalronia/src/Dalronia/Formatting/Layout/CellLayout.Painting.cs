@@ -732,10 +732,10 @@ namespace Dalronia.Formatting.Layout {
               // Shift text to remainder
               TextCursor.SetCharSpacing(one-glyphWidth, startCursor, endCursor);
               // Draw text with proper position
-              var one8 = style.Host.Source.DrawText(new TextRange(startCursor, endCursor), startPoint.X, startPoint.Y, Span.Progression);
+              var drawnText = style.Host.Source.DrawText(new TextRange(startCursor, endCursor), startPoint.X, startPoint.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
               // width does not change it.
-              one8.Width = one * leaderText.Length;
+              drawnText.Width = one * leaderText.Length;
             } else {
               // for each new child
               foreach(CellLayout c in childGrid){
