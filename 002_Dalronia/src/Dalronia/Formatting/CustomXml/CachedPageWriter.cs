@@ -141,12 +141,12 @@ namespace Dalronia.Formatting.CustomXml
                 {
                     // Surrounding line breaks are stripped, but a value made only of line breaks
                     // becomes a single space so it is not treated as empty.
-                    string str2 = data.Trim(new char[] { '\n', '\r' });
-                    if ((str2.Length == 0) && (data.Length > 0))
+                    string trimmed = data.Trim(new char[] { '\n', '\r' });
+                    if ((trimmed.Length == 0) && (data.Length > 0))
                     {
-                        str2 = " ";
+                        trimmed = " ";
                     }
-                    data = str2;
+                    data = trimmed;
                 }
                 switch (this.mode)
                 {
