@@ -160,11 +160,11 @@ namespace Dalronia.Formatting.CustomXml
                         // name rather than image data, and the placeholder is left as is.
                         if (data.Length < 100)
                         {
-                            string str3 = data.ToLower();
+                            string lowerData = data.ToLower();
                             string[] strArray = new string[] { ".png", ".jpg", ".gif", ".wmf", ".emf", ".wmz", ".emz", ".tiff" };
                             foreach (string str4 in strArray)
                             {
-                                if (str3.IndexOf(str4) != -1)
+                                if (lowerData.IndexOf(str4) != -1)
                                 {
                                     return;
                                 }
