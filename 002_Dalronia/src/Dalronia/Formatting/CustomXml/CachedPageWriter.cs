@@ -162,9 +162,9 @@ namespace Dalronia.Formatting.CustomXml
                         {
                             string lowerData = data.ToLower();
                             string[] strArray = new string[] { ".png", ".jpg", ".gif", ".wmf", ".emf", ".wmz", ".emz", ".tiff" };
-                            foreach (string str4 in strArray)
+                            foreach (string imageExtension in strArray)
                             {
-                                if (lowerData.IndexOf(str4) != -1)
+                                if (lowerData.IndexOf(imageExtension) != -1)
                                 {
                                     return;
                                 }
