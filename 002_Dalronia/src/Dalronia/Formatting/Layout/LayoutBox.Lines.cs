@@ -721,7 +721,7 @@ namespace Dalronia.Formatting.Layout
 			var num2 = -1;
 			// This is the sign of LeadingOffset along the box axis, so a positive product means
 			// the leading offset extends the first segment.
-			var num3 = ((int) Edges.Axis == 0) ? 1 : -1;
+			var leadingSign = ((int) Edges.Axis == 0) ? 1 : -1;
 
 			int i;
 			double valueOf;
@@ -730,19 +730,19 @@ namespace Dalronia.Formatting.Layout
 				var isLast = i == state.document.Points.Count - 1;
 				if (isLast || (state.mode == WidthMode.MinWidth && state.document.Points[i].Extent.ComputedLength < float.MaxValue || state.mode == WidthMode.MaxWidth && state.document.Points[i].Extent.NeedsLayout(true, state.document, i == 0)))
 				{
-					if (num == 0.0 && isLast || (state.document.MeasureBetween(0, i) > -LeadingOffset()*num3 || state.mode != WidthMode.MinWidth))
+					if (num == 0.0 && isLast || (state.document.MeasureBetween(0, i) > -LeadingOffset()*leadingSign || state.mode != WidthMode.MinWidth))
 					{
 						valueOf = 0.0;
-						if (offset == 0 && LeadingOffset()*num3 > 0.0)
+						if (offset == 0 && LeadingOffset()*leadingSign > 0.0)
 						{
 							valueOf = LeadingOffset();
 							num2 = i;
 						}
-						if (num2 > 1 && LeadingOffset()*num3 < 0.0)
+						if (num2 > 1 && LeadingOffset()*leadingSign < 0.0)
 						{
 							valueOf = state.document.MeasureBetween(0, num2 - 1);
 						}
-						if (offset == 0 && LeadingOffset()*num3 < 0.0)
+						if (offset == 0 && LeadingOffset()*leadingSign < 0.0)
 						{
 							num2 = i;
 						}
