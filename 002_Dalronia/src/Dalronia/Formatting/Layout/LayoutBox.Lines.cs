@@ -718,7 +718,7 @@ namespace Dalronia.Formatting.Layout
 
 			var num = 0.0;
 			var offset = 0;
-			var num2 = -1;
+			var leadingIndex = -1;
 			// This is the sign of LeadingOffset along the box axis, so a positive product means
 			// the leading offset extends the first segment.
 			var leadingSign = ((int) Edges.Axis == 0) ? 1 : -1;
@@ -736,15 +736,15 @@ namespace Dalronia.Formatting.Layout
 						if (offset == 0 && LeadingOffset()*leadingSign > 0.0)
 						{
 							valueOf = LeadingOffset();
-							num2 = i;
+							leadingIndex = i;
 						}
-						if (num2 > 1 && LeadingOffset()*leadingSign < 0.0)
+						if (leadingIndex > 1 && LeadingOffset()*leadingSign < 0.0)
 						{
-							valueOf = state.document.MeasureBetween(0, num2 - 1);
+							valueOf = state.document.MeasureBetween(0, leadingIndex - 1);
 						}
 						if (offset == 0 && LeadingOffset()*leadingSign < 0.0)
 						{
-							num2 = i;
+							leadingIndex = i;
 						}
 						// The widest segment between accepted break points is kept, plus any
 						// leading offset that applies to the first segment.
