@@ -1178,7 +1178,7 @@ public class PendingEntry
 		    public bool IsSuspended { get { return HasOverflow; } }
 		    public Dalronia.Formatting.Contents.ContentBuilder Builder { get { return Lines; } set { Lines = value; } }
 		    public Dalronia.Formatting.Contents.ContentBuilder Section { get { return Lines; } }
-		    // The Word block's coded names (ContentBlock.ArrangePositions; gen A ParagraphState HasPrevious/HasNext): the region
+		    // The Word block's names (ContentBlock.ArrangePositions; gen A ParagraphState HasPrevious/HasNext): the region
 		    // has a part on an earlier / a later page. Nothing sets them yet, so a region counts as whole.
 		    internal bool HasPrevious;
 		    internal bool HasNext;
