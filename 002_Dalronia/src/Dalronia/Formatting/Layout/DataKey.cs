@@ -156,7 +156,7 @@ namespace Dalronia.Formatting.Layout {
         /// <summary>
         /// The region a Word block stands in (its content's kind: before, after or fill), as the
         /// report formatter sets it on the block it builds and the block sets and reads it again
-        /// (ContentBlock.Placement reads it under the code Alignment); copies keep it, as gen A's twin
+        /// (ContentBlock.Placement reads it as Alignment); copies keep it, as gen A's twin
         /// DataKeys.DockProperty. It shares the Position token; the differing T keeps it apart from
         /// the Position key.
         /// </summary>
