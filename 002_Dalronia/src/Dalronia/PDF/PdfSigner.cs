@@ -70,23 +70,23 @@ namespace Dalronia.Pdf {
         }
 
         public void WriteAcroForm(PdfWriter writer) {
-            writer.n5221.n5270("/AcroForm");
-            writer.n5221.n5229("/SigFlags", acroForm.SigFlags);
-            writer.n5221.n5262("/Fields");
+            writer.CurrentDictionary.n5270("/AcroForm");
+            writer.CurrentDictionary.n5229("/SigFlags", acroForm.SigFlags);
+            writer.CurrentDictionary.n5262("/Fields");
             // Fields.Count is read once before the loop starts.
             for (int i = acroForm.Fields.Count, j = 0; j < i; j++) {
                 writer.n525A(acroForm.Fields[j]).OnWrite += SignatureField.WriteFieldDictionary;
                 writer.n5263.n5226(acroForm.Fields[j]);
             }
             writer.n5263.Close();
-            writer.n5221.Close();
+            writer.CurrentDictionary.Close();
         }
 
         public void WritePerms(PdfWriter writer) {
-            writer.n5221.n5270("/Perms");
+            writer.CurrentDictionary.n5270("/Perms");
             // /DocMDP points at the first, and only, signature field.
-            writer.n5221.n5226("/DocMDP", acroForm.Fields[0]);
-            writer.n5221.Close();
+            writer.CurrentDictionary.n5226("/DocMDP", acroForm.Fields[0]);
+            writer.CurrentDictionary.Close();
         }
 
         public DeferredWrite WriteSignatureField(PdfWriter writer) {
@@ -221,25 +221,25 @@ namespace Dalronia.Pdf {
             public static void WriteFieldDictionary(PdfWriter writer, Object value) {
                 SignatureField field = (SignatureField)value;
                 writer.n5220();
-                writer.n5221.n20C2("/FT", field.FieldType);
-                writer.n5221.AddString("/T", field.FieldName);
-                writer.n5221.n20C2("/Type", field.Type);
-                writer.n5221.n20C2("/Subtype", field.Subtype);
+                writer.CurrentDictionary.n20C2("/FT", field.FieldType);
+                writer.CurrentDictionary.AddString("/T", field.FieldName);
+                writer.CurrentDictionary.n20C2("/Type", field.Type);
+                writer.CurrentDictionary.n20C2("/Subtype", field.Subtype);
 
-                writer.n5221.n5229("/F", field.Flags);
-                writer.n5221.n524C("/Rect", field.Rect);
+                writer.CurrentDictionary.n5229("/F", field.Flags);
+                writer.CurrentDictionary.n524C("/Rect", field.Rect);
                 if (field.Value != null) {
                     // The value dictionary is registered as a deferred object and suppressed, so
                     // it is written out separately from the field and only /V refers to it here.
                     writer.n52B3 = writer.n525A(field.Value, true);
                     writer.n52B3.OnWrite += SignatureValue.WriteValueDictionary;
                     writer.n52B3.Suppressed = true;
-                    writer.n5221.n5226("/V", field.Value);
+                    writer.CurrentDictionary.n5226("/V", field.Value);
                 }
                 if (field.Permissions != null) {
-                    writer.n5221.n5226("/P", field.Permissions);
+                    writer.CurrentDictionary.n5226("/P", field.Permissions);
                 }
-                writer.n5221.Close();
+                writer.CurrentDictionary.Close();
                 writer.n5228();
             }
         }
@@ -266,28 +266,28 @@ namespace Dalronia.Pdf {
                 SignatureValue sig = (SignatureValue)value;
                 PdfSigner signer = sig.Field.Owner;
                 writer.n5220();
-                writer.n5221.n20C2("/Type", sig.Type);
-                writer.n5221.n20C2("/Filter", sig.Filter);
-                writer.n5221.n20C2("/SubFilter", sig.SubFilter);
+                writer.CurrentDictionary.n20C2("/Type", sig.Type);
+                writer.CurrentDictionary.n20C2("/Filter", sig.Filter);
+                writer.CurrentDictionary.n20C2("/SubFilter", sig.SubFilter);
                 if (sig.SignerName != null) {
-                    writer.n5221.AddString("/Name", sig.SignerName);
+                    writer.CurrentDictionary.AddString("/Name", sig.SignerName);
                 }
                 if (sig.Location != null) {
-                    writer.n5221.AddString("/Location", sig.Location);
+                    writer.CurrentDictionary.AddString("/Location", sig.Location);
                 }
                 if (sig.Reason != null) {
-                    writer.n5221.AddString("/Reason", sig.Reason);
+                    writer.CurrentDictionary.AddString("/Reason", sig.Reason);
                 }
                 if (sig.ContactInfo != null) {
-                    writer.n5221.AddString("/ContactInfo", sig.ContactInfo);
+                    writer.CurrentDictionary.AddString("/ContactInfo", sig.ContactInfo);
                 }
                 if (sig.SigningTime != DateTime.MinValue) {
-                    writer.n5221.n52C4("/M", sig.SigningTime);
+                    writer.CurrentDictionary.n52C4("/M", sig.SigningTime);
                 }
                 // The /Reference array is written only in Reference mode. SignerSettings defaults
                 // to that mode.
                 if (signer.Signer.Mode == ReferenceMode.Reference) {
-                    writer.n5221.n5262("/Reference");
+                    writer.CurrentDictionary.n5262("/Reference");
                     SignatureReference.WriteReference(writer, sig.Reference);
                     writer.n5263.Close();
                 }
@@ -315,7 +315,7 @@ namespace Dalronia.Pdf {
                     writer.n1596.Append(' ');
                 }
 
-                writer.n5221.n5262("/ByteRange");
+                writer.CurrentDictionary.n5262("/ByteRange");
                 for (int i = 0; i < 3; ++i) {
                     writer.n5263.n5229(sig.ByteRange[i]);
                 }
@@ -327,7 +327,7 @@ namespace Dalronia.Pdf {
                     writer.n1596.Append(' ');
                 }
                 writer.n5263.Close();
-                writer.n5221.Close();
+                writer.CurrentDictionary.Close();
                 writer.n5228();
             }
         }
@@ -338,10 +338,10 @@ namespace Dalronia.Pdf {
 
             public static void WriteTransformParams(string name, PdfWriter writer, Object value) {
                 TransformParams dcm = (TransformParams)value;
-                writer.n5221.n5270(name);
-                writer.n5221.n20C2("/Type", dcm.Type);
-                writer.n5221.n5229("/P", dcm.PermissionLevel);
-                writer.n5221.Close();
+                writer.CurrentDictionary.n5270(name);
+                writer.CurrentDictionary.n20C2("/Type", dcm.Type);
+                writer.CurrentDictionary.n5229("/P", dcm.PermissionLevel);
+                writer.CurrentDictionary.Close();
             }
         }
 
@@ -357,7 +357,7 @@ namespace Dalronia.Pdf {
             public static void WriteReference(PdfWriter writer, Object value) {
                 SignatureReference reference = (SignatureReference)value;
                 writer.n5220();
-                writer.n5221.n20C2("/Type", reference.Type);
+                writer.CurrentDictionary.n20C2("/Type", reference.Type);
                 string method;
                 switch (reference.Method) {
                     case TransformMethod.DocMdp:
@@ -369,10 +369,10 @@ namespace Dalronia.Pdf {
                         throw new ApplicationException("Unsupported transform method");
                 }
 
-                writer.n5221.n20C2("/TransformMethod", method);
+                writer.CurrentDictionary.n20C2("/TransformMethod", method);
                 TransformParams.WriteTransformParams("/TransformParams", writer, reference.Params);
-                writer.n5221.n5226("/Data", reference.Data);
-                writer.n5221.n20C2("/DigestMethod", (reference.DigestMethod == DigestMethod.Md5) ? "/MD5" : "/SHA1");
+                writer.CurrentDictionary.n5226("/Data", reference.Data);
+                writer.CurrentDictionary.n20C2("/DigestMethod", (reference.DigestMethod == DigestMethod.Md5) ? "/MD5" : "/SHA1");
                 reference.DigestLocation = new int[2];
                 // The digest location is the stream position plus pending text, taken just before
                 // /DigestValue is written.
@@ -388,14 +388,14 @@ namespace Dalronia.Pdf {
                 // The digest of a single zero byte is stored. Its length depends only on the
                 // algorithm, 16 bytes for MD5 or 20 for SHA-1.
                 reference.DigestValue = digest.ComputeHash(new byte[1]);
-                writer.n5221.n52C5("/DigestValue", reference.DigestValue, false);
+                writer.CurrentDictionary.n52C5("/DigestValue", reference.DigestValue, false);
 
                 reference.DigestLocation[1] = (int)writer.n0AF9.Position + writer.n1596.Length;
-                writer.n5221.n5262("/DigestLocation");
+                writer.CurrentDictionary.n5262("/DigestLocation");
                 writer.n5263.n5229(reference.DigestLocation[0]);
                 writer.n5263.n5229(reference.DigestLocation[1]);
                 writer.n5263.Close();
-                writer.n5221.Close();
+                writer.CurrentDictionary.Close();
             }
         }
 
