@@ -76,9 +76,9 @@ namespace Dalronia.Pdf {
             // Fields.Count is read once before the loop starts.
             for (int i = acroForm.Fields.Count, j = 0; j < i; j++) {
                 writer.n525A(acroForm.Fields[j]).OnWrite += SignatureField.WriteFieldDictionary;
-                writer.n5263.n5226(acroForm.Fields[j]);
+                writer.CurrentArray.n5226(acroForm.Fields[j]);
             }
-            writer.n5263.Close();
+            writer.CurrentArray.Close();
             writer.CurrentDictionary.Close();
         }
 
@@ -289,7 +289,7 @@ namespace Dalronia.Pdf {
                 if (signer.Signer.Mode == ReferenceMode.Reference) {
                     writer.CurrentDictionary.n5262("/Reference");
                     SignatureReference.WriteReference(writer, sig.Reference);
-                    writer.n5263.Close();
+                    writer.CurrentArray.Close();
                 }
 
                 PdfOutputStream W = (PdfOutputStream)writer.n0AF9;
@@ -317,7 +317,7 @@ namespace Dalronia.Pdf {
 
                 writer.CurrentDictionary.n5262("/ByteRange");
                 for (int i = 0; i < 3; ++i) {
-                    writer.n5263.n5229(sig.ByteRange[i]);
+                    writer.CurrentArray.n5229(sig.ByteRange[i]);
                 }
                 // The fourth /ByteRange value is unknown until the file is complete. Its position
                 // is recorded here and ten spaces are reserved for it.
@@ -326,7 +326,7 @@ namespace Dalronia.Pdf {
                 for (int i = 0; i < signer.byteRangeLengthWidth; ++i) {
                     writer.n1596.Append(' ');
                 }
-                writer.n5263.Close();
+                writer.CurrentArray.Close();
                 writer.CurrentDictionary.Close();
                 writer.n5228();
             }
@@ -392,9 +392,9 @@ namespace Dalronia.Pdf {
 
                 reference.DigestLocation[1] = (int)writer.n0AF9.Position + writer.n1596.Length;
                 writer.CurrentDictionary.n5262("/DigestLocation");
-                writer.n5263.n5229(reference.DigestLocation[0]);
-                writer.n5263.n5229(reference.DigestLocation[1]);
-                writer.n5263.Close();
+                writer.CurrentArray.n5229(reference.DigestLocation[0]);
+                writer.CurrentArray.n5229(reference.DigestLocation[1]);
+                writer.CurrentArray.Close();
                 writer.CurrentDictionary.Close();
             }
         }
