@@ -295,9 +295,9 @@ namespace Dalronia.Pdf {
                 PdfOutputStream W = (PdfOutputStream)writer.n0AF9;
                 writer.n52F5();
                 W.n52AF();
-                // The offset is the stream position plus text still pending in n1596. Both must be
+                // The offset is the stream position plus text still pending in Buffer. Both must be
                 // counted, or the later Seek lands on the wrong bytes.
-                signer.contentsOffset = (int)W.Position + writer.n1596.Length;
+                signer.contentsOffset = (int)W.Position + writer.Buffer.Length;
                 // Reserves "/Contents" (9), the " <" and ">" delimiters (3), and two hex digits
                 // per signature byte. A 1500-byte signature reserves 9 + 3000 + 3 = 3012
                 // characters. The real signature must not be longer than the one measured here, or
@@ -312,7 +312,7 @@ namespace Dalronia.Pdf {
                 // Spaces keep the /Contents slot at its final width until FillSignatureContents
                 // overwrites it in place.
                 for (int i = 0; i < signer.contentsLength; ++i) {
-                    writer.n1596.Append(' ');
+                    writer.Buffer.Append(' ');
                 }
 
                 writer.CurrentDictionary.n5262("/ByteRange");
@@ -321,10 +321,10 @@ namespace Dalronia.Pdf {
                 }
                 // The fourth /ByteRange value is unknown until the file is complete. Its position
                 // is recorded here and ten spaces are reserved for it.
-                signer.byteRangeLengthOffset = (int)W.Position + writer.n1596.Length;
+                signer.byteRangeLengthOffset = (int)W.Position + writer.Buffer.Length;
                 signer.byteRangeLengthWidth = 10;
                 for (int i = 0; i < signer.byteRangeLengthWidth; ++i) {
-                    writer.n1596.Append(' ');
+                    writer.Buffer.Append(' ');
                 }
                 writer.CurrentArray.Close();
                 writer.CurrentDictionary.Close();
@@ -376,7 +376,7 @@ namespace Dalronia.Pdf {
                 reference.DigestLocation = new int[2];
                 // The digest location is the stream position plus pending text, taken just before
                 // /DigestValue is written.
-                reference.DigestLocation[0] = (int)writer.n0AF9.Position + writer.n1596.Length;
+                reference.DigestLocation[0] = (int)writer.n0AF9.Position + writer.Buffer.Length;
 
                 HashAlgorithm digest;
                 if (reference.DigestMethod != DigestMethod.Md5) {
@@ -390,7 +390,7 @@ namespace Dalronia.Pdf {
                 reference.DigestValue = digest.ComputeHash(new byte[1]);
                 writer.CurrentDictionary.n52C5("/DigestValue", reference.DigestValue, false);
 
-                reference.DigestLocation[1] = (int)writer.n0AF9.Position + writer.n1596.Length;
+                reference.DigestLocation[1] = (int)writer.n0AF9.Position + writer.Buffer.Length;
                 writer.CurrentDictionary.n5262("/DigestLocation");
                 writer.CurrentArray.n5229(reference.DigestLocation[0]);
                 writer.CurrentArray.n5229(reference.DigestLocation[1]);
