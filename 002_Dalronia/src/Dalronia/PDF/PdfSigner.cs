@@ -231,9 +231,9 @@ namespace Dalronia.Pdf {
                 if (field.Value != null) {
                     // The value dictionary is registered as a deferred object and suppressed, so
                     // it is written out separately from the field and only /V refers to it here.
-                    writer.n52B3 = writer.n525A(field.Value, true);
-                    writer.n52B3.OnWrite += SignatureValue.WriteValueDictionary;
-                    writer.n52B3.Suppressed = true;
+                    writer.SignatureWrite = writer.n525A(field.Value, true);
+                    writer.SignatureWrite.OnWrite += SignatureValue.WriteValueDictionary;
+                    writer.SignatureWrite.Suppressed = true;
                     writer.CurrentDictionary.n5226("/V", field.Value);
                 }
                 if (field.Permissions != null) {
