@@ -220,7 +220,7 @@ namespace Dalronia.Pdf {
 
             public static void WriteFieldDictionary(PdfWriter writer, Object value) {
                 SignatureField field = (SignatureField)value;
-                writer.n5220();
+                writer.BeginObject();
                 writer.CurrentDictionary.n20C2("/FT", field.FieldType);
                 writer.CurrentDictionary.AddString("/T", field.FieldName);
                 writer.CurrentDictionary.n20C2("/Type", field.Type);
@@ -265,7 +265,7 @@ namespace Dalronia.Pdf {
             public static void WriteValueDictionary(PdfWriter writer, Object value) {
                 SignatureValue sig = (SignatureValue)value;
                 PdfSigner signer = sig.Field.Owner;
-                writer.n5220();
+                writer.BeginObject();
                 writer.CurrentDictionary.n20C2("/Type", sig.Type);
                 writer.CurrentDictionary.n20C2("/Filter", sig.Filter);
                 writer.CurrentDictionary.n20C2("/SubFilter", sig.SubFilter);
@@ -356,7 +356,7 @@ namespace Dalronia.Pdf {
 
             public static void WriteReference(PdfWriter writer, Object value) {
                 SignatureReference reference = (SignatureReference)value;
-                writer.n5220();
+                writer.BeginObject();
                 writer.CurrentDictionary.n20C2("/Type", reference.Type);
                 string method;
                 switch (reference.Method) {
