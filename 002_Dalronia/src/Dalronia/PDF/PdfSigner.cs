@@ -240,7 +240,7 @@ namespace Dalronia.Pdf {
                     writer.CurrentDictionary.n5226("/P", field.Permissions);
                 }
                 writer.CurrentDictionary.Close();
-                writer.n5228();
+                writer.EndObject();
             }
         }
 
@@ -328,7 +328,7 @@ namespace Dalronia.Pdf {
                 }
                 writer.CurrentArray.Close();
                 writer.CurrentDictionary.Close();
-                writer.n5228();
+                writer.EndObject();
             }
         }
 
