@@ -221,10 +221,10 @@ namespace Dalronia.Pdf {
             public static void WriteFieldDictionary(PdfWriter writer, Object value) {
                 SignatureField field = (SignatureField)value;
                 writer.BeginObject();
-                writer.CurrentDictionary.n20C2("/FT", field.FieldType);
+                writer.CurrentDictionary.AddName("/FT", field.FieldType);
                 writer.CurrentDictionary.AddString("/T", field.FieldName);
-                writer.CurrentDictionary.n20C2("/Type", field.Type);
-                writer.CurrentDictionary.n20C2("/Subtype", field.Subtype);
+                writer.CurrentDictionary.AddName("/Type", field.Type);
+                writer.CurrentDictionary.AddName("/Subtype", field.Subtype);
 
                 writer.CurrentDictionary.n5229("/F", field.Flags);
                 writer.CurrentDictionary.n524C("/Rect", field.Rect);
@@ -266,9 +266,9 @@ namespace Dalronia.Pdf {
                 SignatureValue sig = (SignatureValue)value;
                 PdfSigner signer = sig.Field.Owner;
                 writer.BeginObject();
-                writer.CurrentDictionary.n20C2("/Type", sig.Type);
-                writer.CurrentDictionary.n20C2("/Filter", sig.Filter);
-                writer.CurrentDictionary.n20C2("/SubFilter", sig.SubFilter);
+                writer.CurrentDictionary.AddName("/Type", sig.Type);
+                writer.CurrentDictionary.AddName("/Filter", sig.Filter);
+                writer.CurrentDictionary.AddName("/SubFilter", sig.SubFilter);
                 if (sig.SignerName != null) {
                     writer.CurrentDictionary.AddString("/Name", sig.SignerName);
                 }
@@ -339,7 +339,7 @@ namespace Dalronia.Pdf {
             public static void WriteTransformParams(string name, PdfWriter writer, Object value) {
                 TransformParams dcm = (TransformParams)value;
                 writer.CurrentDictionary.n5270(name);
-                writer.CurrentDictionary.n20C2("/Type", dcm.Type);
+                writer.CurrentDictionary.AddName("/Type", dcm.Type);
                 writer.CurrentDictionary.n5229("/P", dcm.PermissionLevel);
                 writer.CurrentDictionary.Close();
             }
@@ -357,7 +357,7 @@ namespace Dalronia.Pdf {
             public static void WriteReference(PdfWriter writer, Object value) {
                 SignatureReference reference = (SignatureReference)value;
                 writer.BeginObject();
-                writer.CurrentDictionary.n20C2("/Type", reference.Type);
+                writer.CurrentDictionary.AddName("/Type", reference.Type);
                 string method;
                 switch (reference.Method) {
                     case TransformMethod.DocMdp:
@@ -369,10 +369,10 @@ namespace Dalronia.Pdf {
                         throw new ApplicationException("Unsupported transform method");
                 }
 
-                writer.CurrentDictionary.n20C2("/TransformMethod", method);
+                writer.CurrentDictionary.AddName("/TransformMethod", method);
                 TransformParams.WriteTransformParams("/TransformParams", writer, reference.Params);
                 writer.CurrentDictionary.n5226("/Data", reference.Data);
-                writer.CurrentDictionary.n20C2("/DigestMethod", (reference.DigestMethod == DigestMethod.Md5) ? "/MD5" : "/SHA1");
+                writer.CurrentDictionary.AddName("/DigestMethod", (reference.DigestMethod == DigestMethod.Md5) ? "/MD5" : "/SHA1");
                 reference.DigestLocation = new int[2];
                 // The digest location is the stream position plus pending text, taken just before
                 // /DigestValue is written.
