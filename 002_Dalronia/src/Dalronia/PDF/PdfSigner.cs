@@ -71,7 +71,7 @@ namespace Dalronia.Pdf {
 
         public void WriteAcroForm(PdfWriter writer) {
             writer.CurrentDictionary.n5270("/AcroForm");
-            writer.CurrentDictionary.n5229("/SigFlags", acroForm.SigFlags);
+            writer.CurrentDictionary.AddNumber("/SigFlags", acroForm.SigFlags);
             writer.CurrentDictionary.n5262("/Fields");
             // Fields.Count is read once before the loop starts.
             for (int i = acroForm.Fields.Count, j = 0; j < i; j++) {
@@ -226,7 +226,7 @@ namespace Dalronia.Pdf {
                 writer.CurrentDictionary.AddName("/Type", field.Type);
                 writer.CurrentDictionary.AddName("/Subtype", field.Subtype);
 
-                writer.CurrentDictionary.n5229("/F", field.Flags);
+                writer.CurrentDictionary.AddNumber("/F", field.Flags);
                 writer.CurrentDictionary.n524C("/Rect", field.Rect);
                 if (field.Value != null) {
                     // The value dictionary is registered as a deferred object and suppressed, so
@@ -317,7 +317,7 @@ namespace Dalronia.Pdf {
 
                 writer.CurrentDictionary.n5262("/ByteRange");
                 for (int i = 0; i < 3; ++i) {
-                    writer.CurrentArray.n5229(sig.ByteRange[i]);
+                    writer.CurrentArray.AddNumber(sig.ByteRange[i]);
                 }
                 // The fourth /ByteRange value is unknown until the file is complete. Its position
                 // is recorded here and ten spaces are reserved for it.
@@ -340,7 +340,7 @@ namespace Dalronia.Pdf {
                 TransformParams dcm = (TransformParams)value;
                 writer.CurrentDictionary.n5270(name);
                 writer.CurrentDictionary.AddName("/Type", dcm.Type);
-                writer.CurrentDictionary.n5229("/P", dcm.PermissionLevel);
+                writer.CurrentDictionary.AddNumber("/P", dcm.PermissionLevel);
                 writer.CurrentDictionary.Close();
             }
         }
@@ -392,8 +392,8 @@ namespace Dalronia.Pdf {
 
                 reference.DigestLocation[1] = (int)writer.n0AF9.Position + writer.Buffer.Length;
                 writer.CurrentDictionary.n5262("/DigestLocation");
-                writer.CurrentArray.n5229(reference.DigestLocation[0]);
-                writer.CurrentArray.n5229(reference.DigestLocation[1]);
+                writer.CurrentArray.AddNumber(reference.DigestLocation[0]);
+                writer.CurrentArray.AddNumber(reference.DigestLocation[1]);
                 writer.CurrentArray.Close();
                 writer.CurrentDictionary.Close();
             }
