@@ -76,7 +76,7 @@ namespace Dalronia.Pdf {
             // Fields.Count is read once before the loop starts.
             for (int i = acroForm.Fields.Count, j = 0; j < i; j++) {
                 writer.n525A(acroForm.Fields[j]).OnWrite += SignatureField.WriteFieldDictionary;
-                writer.CurrentArray.n5226(acroForm.Fields[j]);
+                writer.CurrentArray.AddReference(acroForm.Fields[j]);
             }
             writer.CurrentArray.Close();
             writer.CurrentDictionary.Close();
@@ -85,7 +85,7 @@ namespace Dalronia.Pdf {
         public void WritePerms(PdfWriter writer) {
             writer.CurrentDictionary.n5270("/Perms");
             // /DocMDP points at the first, and only, signature field.
-            writer.CurrentDictionary.n5226("/DocMDP", acroForm.Fields[0]);
+            writer.CurrentDictionary.AddReference("/DocMDP", acroForm.Fields[0]);
             writer.CurrentDictionary.Close();
         }
 
@@ -234,10 +234,10 @@ namespace Dalronia.Pdf {
                     writer.SignatureWrite = writer.n525A(field.Value, true);
                     writer.SignatureWrite.OnWrite += SignatureValue.WriteValueDictionary;
                     writer.SignatureWrite.Suppressed = true;
-                    writer.CurrentDictionary.n5226("/V", field.Value);
+                    writer.CurrentDictionary.AddReference("/V", field.Value);
                 }
                 if (field.Permissions != null) {
-                    writer.CurrentDictionary.n5226("/P", field.Permissions);
+                    writer.CurrentDictionary.AddReference("/P", field.Permissions);
                 }
                 writer.CurrentDictionary.Close();
                 writer.EndObject();
@@ -371,7 +371,7 @@ namespace Dalronia.Pdf {
 
                 writer.CurrentDictionary.AddName("/TransformMethod", method);
                 TransformParams.WriteTransformParams("/TransformParams", writer, reference.Params);
-                writer.CurrentDictionary.n5226("/Data", reference.Data);
+                writer.CurrentDictionary.AddReference("/Data", reference.Data);
                 writer.CurrentDictionary.AddName("/DigestMethod", (reference.DigestMethod == DigestMethod.Md5) ? "/MD5" : "/SHA1");
                 reference.DigestLocation = new int[2];
                 // The digest location is the stream position plus pending text, taken just before
