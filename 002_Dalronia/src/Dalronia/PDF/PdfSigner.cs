@@ -70,7 +70,7 @@ namespace Dalronia.Pdf {
         }
 
         public void WriteAcroForm(PdfWriter writer) {
-            writer.CurrentDictionary.n5270("/AcroForm");
+            writer.CurrentDictionary.BeginDictionary("/AcroForm");
             writer.CurrentDictionary.AddNumber("/SigFlags", acroForm.SigFlags);
             writer.CurrentDictionary.n5262("/Fields");
             // Fields.Count is read once before the loop starts.
@@ -83,7 +83,7 @@ namespace Dalronia.Pdf {
         }
 
         public void WritePerms(PdfWriter writer) {
-            writer.CurrentDictionary.n5270("/Perms");
+            writer.CurrentDictionary.BeginDictionary("/Perms");
             // /DocMDP points at the first, and only, signature field.
             writer.CurrentDictionary.AddReference("/DocMDP", acroForm.Fields[0]);
             writer.CurrentDictionary.Close();
@@ -338,7 +338,7 @@ namespace Dalronia.Pdf {
 
             public static void WriteTransformParams(string name, PdfWriter writer, Object value) {
                 TransformParams dcm = (TransformParams)value;
-                writer.CurrentDictionary.n5270(name);
+                writer.CurrentDictionary.BeginDictionary(name);
                 writer.CurrentDictionary.AddName("/Type", dcm.Type);
                 writer.CurrentDictionary.AddNumber("/P", dcm.PermissionLevel);
                 writer.CurrentDictionary.Close();
