@@ -72,7 +72,7 @@ namespace Dalronia.Pdf {
         public void WriteAcroForm(PdfWriter writer) {
             writer.CurrentDictionary.BeginDictionary("/AcroForm");
             writer.CurrentDictionary.AddNumber("/SigFlags", acroForm.SigFlags);
-            writer.CurrentDictionary.n5262("/Fields");
+            writer.CurrentDictionary.BeginArray("/Fields");
             // Fields.Count is read once before the loop starts.
             for (int i = acroForm.Fields.Count, j = 0; j < i; j++) {
                 writer.n525A(acroForm.Fields[j]).OnWrite += SignatureField.WriteFieldDictionary;
@@ -287,7 +287,7 @@ namespace Dalronia.Pdf {
                 // The /Reference array is written only in Reference mode. SignerSettings defaults
                 // to that mode.
                 if (signer.Signer.Mode == ReferenceMode.Reference) {
-                    writer.CurrentDictionary.n5262("/Reference");
+                    writer.CurrentDictionary.BeginArray("/Reference");
                     SignatureReference.WriteReference(writer, sig.Reference);
                     writer.CurrentArray.Close();
                 }
@@ -315,7 +315,7 @@ namespace Dalronia.Pdf {
                     writer.Buffer.Append(' ');
                 }
 
-                writer.CurrentDictionary.n5262("/ByteRange");
+                writer.CurrentDictionary.BeginArray("/ByteRange");
                 for (int i = 0; i < 3; ++i) {
                     writer.CurrentArray.AddNumber(sig.ByteRange[i]);
                 }
@@ -391,7 +391,7 @@ namespace Dalronia.Pdf {
                 writer.CurrentDictionary.n52C5("/DigestValue", reference.DigestValue, false);
 
                 reference.DigestLocation[1] = (int)writer.n0AF9.Position + writer.Buffer.Length;
-                writer.CurrentDictionary.n5262("/DigestLocation");
+                writer.CurrentDictionary.BeginArray("/DigestLocation");
                 writer.CurrentArray.AddNumber(reference.DigestLocation[0]);
                 writer.CurrentArray.AddNumber(reference.DigestLocation[1]);
                 writer.CurrentArray.Close();
