@@ -282,7 +282,7 @@ namespace Dalronia.Pdf {
                     writer.CurrentDictionary.AddString("/ContactInfo", sig.ContactInfo);
                 }
                 if (sig.SigningTime != DateTime.MinValue) {
-                    writer.CurrentDictionary.n52C4("/M", sig.SigningTime);
+                    writer.CurrentDictionary.AddDate("/M", sig.SigningTime);
                 }
                 // The /Reference array is written only in Reference mode. SignerSettings defaults
                 // to that mode.
