@@ -388,7 +388,7 @@ namespace Dalronia.Pdf {
                 // The digest of a single zero byte is stored. Its length depends only on the
                 // algorithm, 16 bytes for MD5 or 20 for SHA-1.
                 reference.DigestValue = digest.ComputeHash(new byte[1]);
-                writer.CurrentDictionary.n52C5("/DigestValue", reference.DigestValue, false);
+                writer.CurrentDictionary.AddHexString("/DigestValue", reference.DigestValue, false);
 
                 reference.DigestLocation[1] = (int)writer.n0AF9.Position + writer.Buffer.Length;
                 writer.CurrentDictionary.BeginArray("/DigestLocation");
