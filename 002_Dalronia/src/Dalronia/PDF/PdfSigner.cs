@@ -227,7 +227,7 @@ namespace Dalronia.Pdf {
                 writer.CurrentDictionary.AddName("/Subtype", field.Subtype);
 
                 writer.CurrentDictionary.AddNumber("/F", field.Flags);
-                writer.CurrentDictionary.n524C("/Rect", field.Rect);
+                writer.CurrentDictionary.AddRectangle("/Rect", field.Rect);
                 if (field.Value != null) {
                     // The value dictionary is registered as a deferred object and suppressed, so
                     // it is written out separately from the field and only /V refers to it here.
