@@ -75,7 +75,7 @@ namespace Dalronia.Pdf {
             writer.CurrentDictionary.BeginArray("/Fields");
             // Fields.Count is read once before the loop starts.
             for (int i = acroForm.Fields.Count, j = 0; j < i; j++) {
-                writer.n525A(acroForm.Fields[j]).OnWrite += SignatureField.WriteFieldDictionary;
+                writer.GetDeferred(acroForm.Fields[j]).OnWrite += SignatureField.WriteFieldDictionary;
                 writer.CurrentArray.AddReference(acroForm.Fields[j]);
             }
             writer.CurrentArray.Close();
@@ -90,7 +90,7 @@ namespace Dalronia.Pdf {
         }
 
         public DeferredWrite WriteSignatureField(PdfWriter writer) {
-            DeferredWrite deferred = writer.n525A(signatureField);
+            DeferredWrite deferred = writer.GetDeferred(signatureField);
             deferred.OnWrite += SignatureField.WriteFieldDictionary;
             return deferred;
         }
@@ -187,7 +187,7 @@ namespace Dalronia.Pdf {
         /// Stores the deferred write of signedData as the /Data target of the signature reference.
         /// </summary>
         public void SetSignedData(PdfWriter writer, Object signedData) {
-            signatureField.Value.Reference.Data = writer.n525A(signedData);
+            signatureField.Value.Reference.Data = writer.GetDeferred(signedData);
         }
 
         public bool IsSignerReady {
@@ -231,7 +231,7 @@ namespace Dalronia.Pdf {
                 if (field.Value != null) {
                     // The value dictionary is registered as a deferred object and suppressed, so
                     // it is written out separately from the field and only /V refers to it here.
-                    writer.SignatureWrite = writer.n525A(field.Value, true);
+                    writer.SignatureWrite = writer.GetDeferred(field.Value, true);
                     writer.SignatureWrite.OnWrite += SignatureValue.WriteValueDictionary;
                     writer.SignatureWrite.Suppressed = true;
                     writer.CurrentDictionary.AddReference("/V", field.Value);

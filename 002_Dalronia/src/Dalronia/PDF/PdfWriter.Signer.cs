@@ -15,7 +15,7 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>GetDeferred, with the entry suppressed or released.</summary>
-		public DeferredWrite n525A(object key, bool suppressed)
+		public DeferredWrite GetDeferred(object key, bool suppressed)
 		{
 			DeferredWrite entry = GetDeferred(key);
 			entry.Suppressed = suppressed;
