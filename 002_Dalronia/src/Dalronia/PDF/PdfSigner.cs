@@ -292,7 +292,7 @@ namespace Dalronia.Pdf {
                     writer.CurrentArray.Close();
                 }
 
-                PdfOutputStream W = (PdfOutputStream)writer.n0AF9;
+                PdfOutputStream W = (PdfOutputStream)writer.OutputStream;
                 writer.n52F5();
                 W.n52AF();
                 // The offset is the stream position plus text still pending in Buffer. Both must be
@@ -376,7 +376,7 @@ namespace Dalronia.Pdf {
                 reference.DigestLocation = new int[2];
                 // The digest location is the stream position plus pending text, taken just before
                 // /DigestValue is written.
-                reference.DigestLocation[0] = (int)writer.n0AF9.Position + writer.Buffer.Length;
+                reference.DigestLocation[0] = (int)writer.OutputStream.Position + writer.Buffer.Length;
 
                 HashAlgorithm digest;
                 if (reference.DigestMethod != DigestMethod.Md5) {
@@ -390,7 +390,7 @@ namespace Dalronia.Pdf {
                 reference.DigestValue = digest.ComputeHash(new byte[1]);
                 writer.CurrentDictionary.AddHexString("/DigestValue", reference.DigestValue, false);
 
-                reference.DigestLocation[1] = (int)writer.n0AF9.Position + writer.Buffer.Length;
+                reference.DigestLocation[1] = (int)writer.OutputStream.Position + writer.Buffer.Length;
                 writer.CurrentDictionary.BeginArray("/DigestLocation");
                 writer.CurrentArray.AddNumber(reference.DigestLocation[0]);
                 writer.CurrentArray.AddNumber(reference.DigestLocation[1]);

@@ -9,7 +9,7 @@ namespace Dalronia.Pdf
 	internal partial class PdfWriter
 	{
 		/// <summary>The output stream (the signer's PdfStream).</summary>
-		public Stream n0AF9
+		public Stream OutputStream
 		{
 			get { return output; }
 		}
