@@ -293,7 +293,7 @@ namespace Dalronia.Pdf {
                 }
 
                 PdfOutputStream W = (PdfOutputStream)writer.OutputStream;
-                writer.n52F5();
+                writer.DrainBuffer();
                 W.n52AF();
                 // The offset is the stream position plus text still pending in Buffer. Both must be
                 // counted, or the later Seek lands on the wrong bytes.

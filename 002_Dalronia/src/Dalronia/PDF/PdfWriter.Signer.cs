@@ -23,7 +23,7 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>Drains Buffer into the output, so the output's position is the file offset.</summary>
-		public void n52F5()
+		public void DrainBuffer()
 		{
 			Drain(buffer);
 		}
