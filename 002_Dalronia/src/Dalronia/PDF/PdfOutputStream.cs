@@ -6,7 +6,7 @@ namespace Dalronia.Pdf
 	/// <summary>
 	/// The PDF writer's output. Without a signer it writes through to the target and counts the
 	/// position. With one it keeps the file in memory, passes every byte to the signer's hash
-	/// until the signature's /Contents slot is reached (n52AF), and on Close lets the signer fill
+	/// until the signature's /Contents slot is reached (EndHashing), and on Close lets the signer fill
 	/// the slot (FillSignatureContents seeks back into this stream) before the file goes to the
 	/// target. The target stays open.
 	/// </summary>
@@ -36,7 +36,7 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>Ends the hashed part: the signature's /Contents slot starts here.</summary>
-		public void n52AF()
+		public void EndHashing()
 		{
 			hashing = false;
 			signed = true;

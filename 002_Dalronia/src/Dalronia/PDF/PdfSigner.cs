@@ -294,7 +294,7 @@ namespace Dalronia.Pdf {
 
                 PdfOutputStream W = (PdfOutputStream)writer.OutputStream;
                 writer.DrainBuffer();
-                W.n52AF();
+                W.EndHashing();
                 // The offset is the stream position plus text still pending in Buffer. Both must be
                 // counted, or the later Seek lands on the wrong bytes.
                 signer.contentsOffset = (int)W.Position + writer.Buffer.Length;
