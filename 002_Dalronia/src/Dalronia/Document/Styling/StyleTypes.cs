@@ -23,7 +23,7 @@ namespace Dalronia.Document.Styling
 	/// </summary>
 	public enum LineSpacingKind
 	{
-		n4074 = 1,
+		AtLeast = 1,
 		Auto = 2,
 		n592D = 3
 	}

@@ -466,7 +466,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.LineSpacingKind.n4074:
+                    case Dalronia.Document.Styling.LineSpacingKind.AtLeast:
 
                         result.Sizing = Dalronia.Formatting.ScaleMode.Fixed;
                         result.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
@@ -2758,7 +2758,7 @@ namespace Dalronia.Formatting.Presets
 
                             break;
 
-                        case Dalronia.Document.Styling.LineSpacingKind.n4074:
+                        case Dalronia.Document.Styling.LineSpacingKind.AtLeast:
 
                             offsets[Parent.Span.Top].n1D19 = height;
 
