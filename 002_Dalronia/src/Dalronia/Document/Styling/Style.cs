@@ -695,7 +695,7 @@ namespace Dalronia.Document.Styling
         public static Key<Measure> BottomSpacing = new Key<Measure>();
         public static Key<Measure> LeftIndent = new Key<Measure>();
         public static Key<Measure> RightIndent = new Key<Measure>();
-        public static Key<LineSpacingKind> ContentUnit = new Key<LineSpacingKind>(LineSpacingKind.n592D);
+        public static Key<LineSpacingKind> ContentUnit = new Key<LineSpacingKind>(LineSpacingKind.Exact);
         public static Key<int> Level = new Key<int>();
         public static Key<int> Depth = new Key<int>();
         public static Key<int> VariantBits = new Key<int>();

@@ -25,7 +25,7 @@ namespace Dalronia.Document.Styling
 	{
 		AtLeast = 1,
 		Auto = 2,
-		n592D = 3
+		Exact = 3
 	}
 
 	/// <summary>

@@ -459,7 +459,7 @@ namespace Dalronia.Formatting.Presets
 
                 switch (lineStyle.Get<Dalronia.Document.Styling.LineSpacingKind>(Dalronia.Document.Styling.Keys.Unit))
                 {
-                    case Dalronia.Document.Styling.LineSpacingKind.n592D:
+                    case Dalronia.Document.Styling.LineSpacingKind.Exact:
 
                         result.Sizing = Dalronia.Formatting.ScaleMode.Proportional;
                         result.Source = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
@@ -2750,7 +2750,7 @@ namespace Dalronia.Formatting.Presets
 
                     switch (rowStyle.Get<Dalronia.Document.Styling.LineSpacingKind>(Dalronia.Document.Styling.Keys.ContentUnit))
                     {
-                        case Dalronia.Document.Styling.LineSpacingKind.n592D:
+                        case Dalronia.Document.Styling.LineSpacingKind.Exact:
 
                             // Row height goes to one of two offset fields, depending on the unit.
                             // A missing size stays NaN.
