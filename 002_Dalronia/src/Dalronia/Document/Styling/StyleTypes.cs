@@ -34,7 +34,7 @@ namespace Dalronia.Document.Styling
 	public enum ListStyle2
 	{
 		Center = 1,
-		n3DEB = 2,
+		Distribute = 2,
 		Left = 4,
 		Right = 8,
 		n3EBC = 10

@@ -988,9 +988,9 @@ namespace Dalronia.Formatting.Presets
                     case Dalronia.Document.Styling.ListStyle2.Center:
                         return 1;
 
-                    case Dalronia.Document.Styling.ListStyle2.n3DEB:
+                    case Dalronia.Document.Styling.ListStyle2.Distribute:
 
-                        // For n3DEB alignment only the first span gets 0; every later span gets 3.
+                        // For Distribute alignment only the first span gets 0; every later span gets 3.
                         return isFirst ? 0 : 3;
 
                     case Dalronia.Document.Styling.ListStyle2.n3EBC:
