@@ -46,7 +46,7 @@ namespace Dalronia.Document.Styling
 	public enum TextAlign
 	{
 		Auto = 1,
-		n2157 = 2,
+		Baseline = 2,
 		Bottom = 3,
 		Center = 4,
 		Top = 5

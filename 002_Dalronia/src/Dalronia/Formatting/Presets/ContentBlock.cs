@@ -694,7 +694,7 @@ namespace Dalronia.Formatting.Presets
 
                         switch (textAlign)
                         {
-                            case Dalronia.Document.Styling.TextAlign.n2157:
+                            case Dalronia.Document.Styling.TextAlign.Baseline:
                                 state.Anchor = Dalronia.Fonts.FontLocale.n2F83;
                                 break;
 
