@@ -715,6 +715,6 @@ namespace Dalronia.Document.Styling
         public static Key<n2EEEAttribute> ValueSource = new Key<n2EEEAttribute>();
         public static Key<VerticalAlign> VerticalAlign = new Key<VerticalAlign>(Dalronia.Document.Styling.VerticalAlign.Top);
         public static Key<bool> Repeated = new Key<bool>();
-        public static Key<FieldKind> Direction = new Key<FieldKind>(FieldKind.n3EC9);
+        public static Key<FieldKind> Direction = new Key<FieldKind>(FieldKind.Horizontal);
     }
 }

@@ -69,7 +69,7 @@ namespace Dalronia.Document.Styling
 	public enum FieldKind
 	{
 		Rotate270 = 1,
-		n3EC9 = 2,
+		Horizontal = 2,
 		Rotate90 = 5
 	}
 
