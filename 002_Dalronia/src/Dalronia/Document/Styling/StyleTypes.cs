@@ -104,7 +104,7 @@ namespace Dalronia.Document.Styling
 	public enum BorderLineStyle
 	{
 		Dash = 0,
-		n5E57 = 1,
+		DashDotDotHeavy = 1,
 		n5E58 = 2,
 		n5DD0 = 3,
 		n5DD1 = 4,

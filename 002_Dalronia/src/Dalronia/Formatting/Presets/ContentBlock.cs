@@ -1192,7 +1192,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n5E57:
+                    case Dalronia.Document.Styling.BorderLineStyle.DashDotDotHeavy:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDashDotDot;
 
