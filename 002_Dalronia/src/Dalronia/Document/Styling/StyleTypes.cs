@@ -105,7 +105,7 @@ namespace Dalronia.Document.Styling
 	{
 		Dash = 0,
 		DashDotDotHeavy = 1,
-		n5E58 = 2,
+		DashDotHeavy = 2,
 		n5DD0 = 3,
 		n5DD1 = 4,
 		n5E59 = 5,

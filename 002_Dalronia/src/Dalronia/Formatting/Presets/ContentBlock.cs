@@ -1180,7 +1180,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n5E58:
+                    case Dalronia.Document.Styling.BorderLineStyle.DashDotHeavy:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDashDot;
 
