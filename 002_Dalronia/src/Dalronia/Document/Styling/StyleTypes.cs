@@ -106,7 +106,7 @@ namespace Dalronia.Document.Styling
 		Dash = 0,
 		DashDotDotHeavy = 1,
 		DashDotHeavy = 2,
-		n5DD0 = 3,
+		DashLong = 3,
 		n5DD1 = 4,
 		n5E59 = 5,
 		n3DD1 = 6,

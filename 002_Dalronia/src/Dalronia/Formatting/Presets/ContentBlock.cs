@@ -1162,7 +1162,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n5DD0:
+                    case Dalronia.Document.Styling.BorderLineStyle.DashLong:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.LongDash;
 
