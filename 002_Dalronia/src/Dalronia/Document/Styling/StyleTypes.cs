@@ -107,7 +107,7 @@ namespace Dalronia.Document.Styling
 		DashDotDotHeavy = 1,
 		DashDotHeavy = 2,
 		DashLong = 3,
-		n5DD1 = 4,
+		DashLongHeavy = 4,
 		n5E59 = 5,
 		n3DD1 = 6,
 		n3DD2 = 7,

@@ -1168,7 +1168,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n5DD1:
+                    case Dalronia.Document.Styling.BorderLineStyle.DashLongHeavy:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyLongDash;
 
