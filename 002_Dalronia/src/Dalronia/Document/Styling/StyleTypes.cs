@@ -108,7 +108,7 @@ namespace Dalronia.Document.Styling
 		DashDotHeavy = 2,
 		DashLong = 3,
 		DashLongHeavy = 4,
-		n5E59 = 5,
+		DashedHeavy = 5,
 		n3DD1 = 6,
 		n3DD2 = 7,
 		Dotted = 8,

@@ -1156,7 +1156,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n5E59:
+                    case Dalronia.Document.Styling.BorderLineStyle.DashedHeavy:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDash;
 
