@@ -109,7 +109,7 @@ namespace Dalronia.Document.Styling
 		DashLong = 3,
 		DashLongHeavy = 4,
 		DashedHeavy = 5,
-		n3DD1 = 6,
+		DotDash = 6,
 		n3DD2 = 7,
 		Dotted = 8,
 		n5DD4 = 9,

@@ -1174,7 +1174,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n3DD1:
+                    case Dalronia.Document.Styling.BorderLineStyle.DotDash:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.SpacedDotDash;
 
