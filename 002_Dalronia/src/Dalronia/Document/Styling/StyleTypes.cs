@@ -110,7 +110,7 @@ namespace Dalronia.Document.Styling
 		DashLongHeavy = 4,
 		DashedHeavy = 5,
 		DotDash = 6,
-		n3DD2 = 7,
+		DotDotDash = 7,
 		Dotted = 8,
 		n5DD4 = 9,
 		Double = 10,

@@ -1186,7 +1186,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n3DD2:
+                    case Dalronia.Document.Styling.BorderLineStyle.DotDotDash:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.SpacedDotDotDash;
 
