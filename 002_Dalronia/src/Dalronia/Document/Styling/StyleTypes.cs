@@ -112,7 +112,7 @@ namespace Dalronia.Document.Styling
 		DotDash = 6,
 		DotDotDash = 7,
 		Dotted = 8,
-		n5DD4 = 9,
+		DottedHeavy = 9,
 		Double = 10,
 		None = 11,
 		n1006 = 12,

@@ -1144,7 +1144,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n5DD4:
+                    case Dalronia.Document.Styling.BorderLineStyle.DottedHeavy:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDotted;
 
