@@ -117,7 +117,7 @@ namespace Dalronia.Document.Styling
 		None = 11,
 		n1006 = 12,
 		n3DD8 = 13,
-		n503D = 17
+		Words = 17
 	}
 
 	/// <summary>

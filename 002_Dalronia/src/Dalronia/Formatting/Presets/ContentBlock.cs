@@ -1131,7 +1131,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n503D:
+                    case Dalronia.Document.Styling.BorderLineStyle.Words:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.Single;
                         result.TopJoins = false;
