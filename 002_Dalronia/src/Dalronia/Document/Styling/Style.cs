@@ -190,7 +190,7 @@ namespace Dalronia.Document.Styling
             : this()
         {
             this.element = (ElementNode)node;
-            kind = ParagraphKind.n29F0;
+            kind = ParagraphKind.Element;
         }
         #endregion ctor
 
@@ -521,8 +521,8 @@ namespace Dalronia.Document.Styling
     {
         public override bool Get(Style style)
         {
-            // An own value on a style of kind n29F0 is taken directly, without toggling.
-            if (style.Values.TryGetValue(Id, out object obj1) && style.Type == ParagraphKind.n29F0)
+            // An own value on a style of kind Element is taken directly, without toggling.
+            if (style.Values.TryGetValue(Id, out object obj1) && style.Type == ParagraphKind.Element)
                 return (bool)obj1;
             bool flag = false;
             foreach(Style current in style.Ancestors)

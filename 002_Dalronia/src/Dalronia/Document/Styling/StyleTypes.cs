@@ -6,11 +6,11 @@ namespace Dalronia.Document.Styling
 
 	/// <summary>
 	/// The kind of a style (w:type: character 1, paragraph 2, numbering 3, table 4); an
-	/// element's own style has n29F0, the document defaults Document, the last fallback.
+	/// element's own style has Element, the document defaults Document, the last fallback.
 	/// </summary>
 	public enum ParagraphKind
 	{
-		n29F0 = 0,
+		Element = 0,
 		Run = 1,
 		Paragraph = 2,
 		List2 = 3,
