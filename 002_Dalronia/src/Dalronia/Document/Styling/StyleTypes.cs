@@ -37,7 +37,7 @@ namespace Dalronia.Document.Styling
 		Distribute = 2,
 		Left = 4,
 		Right = 8,
-		n3EBC = 10
+		Both = 10
 	}
 
 	/// <summary>

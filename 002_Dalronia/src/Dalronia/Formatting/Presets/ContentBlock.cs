@@ -993,7 +993,7 @@ namespace Dalronia.Formatting.Presets
                         // For Distribute alignment only the first span gets 0; every later span gets 3.
                         return isFirst ? 0 : 3;
 
-                    case Dalronia.Document.Styling.ListStyle2.n3EBC:
+                    case Dalronia.Document.Styling.ListStyle2.Both:
                         return 3;
 
                     default:
@@ -1237,7 +1237,7 @@ namespace Dalronia.Formatting.Presets
                            40;
 
             bool justified = ((ElementNode)Content2.SourceNode.Parent).CurrentStyle.Get<Dalronia.Document.Styling.ListStyle2>(Dalronia.Document.Styling.Keys.Alignment) ==
-                             Dalronia.Document.Styling.ListStyle2.n3EBC;
+                             Dalronia.Document.Styling.ListStyle2.Both;
 
             // Justified spacing may stretch up to the end extent of the page content.
             return justified ? TextData.Create(width, width, GetPage().Extents.ContentValues.GetValue(Span.End), int.MaxValue, true) :
@@ -1266,7 +1266,7 @@ namespace Dalronia.Formatting.Presets
             if (((ElementNode)Content2.SourceNode.Parent).CurrentStyle != null)
             {
                 bool justified = ((ElementNode)Content2.SourceNode.Parent).CurrentStyle.Get<Dalronia.Document.Styling.ListStyle2>(Dalronia.Document.Styling.Keys.Alignment) ==
-                                 Dalronia.Document.Styling.ListStyle2.n3EBC;
+                                 Dalronia.Document.Styling.ListStyle2.Both;
                 if (justified)
                 {
                     return new TextData.Data(spacing, spacing, spacing, int.MaxValue);
