@@ -115,7 +115,7 @@ namespace Dalronia.Document.Styling
 		DottedHeavy = 9,
 		Double = 10,
 		None = 11,
-		n1006 = 12,
+		Single = 12,
 		n3DD8 = 13,
 		Words = 17
 	}

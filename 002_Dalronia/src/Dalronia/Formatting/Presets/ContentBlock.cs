@@ -1113,7 +1113,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n1006:
+                    case Dalronia.Document.Styling.BorderLineStyle.Single:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.Single;
 
