@@ -116,7 +116,7 @@ namespace Dalronia.Document.Styling
 		Double = 10,
 		None = 11,
 		Single = 12,
-		n3DD8 = 13,
+		Thick = 13,
 		Words = 17
 	}
 

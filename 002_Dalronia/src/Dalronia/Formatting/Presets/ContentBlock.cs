@@ -1125,7 +1125,7 @@ namespace Dalronia.Formatting.Presets
 
                         break;
 
-                    case Dalronia.Document.Styling.BorderLineStyle.n3DD8:
+                    case Dalronia.Document.Styling.BorderLineStyle.Thick:
 
                         result.TopStyle = Dalronia.Formatting.BorderStyle.Thick;
 
