@@ -97,9 +97,7 @@ namespace Dalronia.Document.Styling
 	/// w:u, the underline (keywords in code order, from 0): dash, dashDotDotHeavy, dashDotHeavy,
 	/// dashLong, dashLongHeavy, dashedHeavy, dotDash, dotDotDash, dotted, dottedHeavy, double,
 	/// none, single, thick, (wave, wavyDouble, wavyHeavy,) words. The reader takes 12 (single) for
-	/// a w:u without a value. The members with coded names follow the order of the case labels
-	/// that draw them (single, double, thick, words, dotted, dottedHeavy, dash, dashedHeavy,
-	/// dashLong, dashLongHeavy, dotDash, dashDotHeavy, dotDotDash, dashDotDotHeavy).
+	/// a w:u without a value.
 	/// </summary>
 	public enum BorderLineStyle
 	{
