@@ -45,16 +45,6 @@ namespace Dalronia.Publisher.Layout {
 			set { defaultValue = value; }
 		}
 
-		/// <summary>
-		/// The page box under the Word block's coded name (ContentBlock: the minimum extents of an
-		/// embedded drawing; its twin FormatElement reads the page context's Size there): the box a
-		/// drawing's renderer sets (SvgRenderer.SetViewport, turned by ApplyTransformAttributes), else
-		/// the drawn bounds, as the older page context's ClipBounds.
-		/// </summary>
-		internal Box n311D {
-			get { return Value; }
-		}
-
 		private Dalronia.Publisher.Rendering.GraphicsContext source;
 		private PageBuilder builder;
 		private Box defaultValue;
