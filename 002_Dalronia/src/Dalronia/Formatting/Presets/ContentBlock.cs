@@ -1571,8 +1571,8 @@ namespace Dalronia.Formatting.Presets
             }
             else
             {
-                layout.Extents[Span.Left].Minimum = layout.Font.n311D.Width;
-                layout.Extents[Span.Top].Minimum = layout.Font.n311D.Height;
+                layout.Extents[Span.Left].Minimum = layout.Font.Value.Width;
+                layout.Extents[Span.Top].Minimum = layout.Font.Value.Height;
             }
 
             layout.Extents[Span.Left].Limits = new AxisLength(1);
