@@ -59,8 +59,8 @@ namespace Dalronia
 				private void AddFont(FontKey font)
 				{
 					// A font with no backing path has no key to store it under, so it is dropped.
-					if (String.IsNullOrEmpty(font.n20F1.Path)) return;
-					this.fonts.Add(font.n20F1.Path, font);
+					if (String.IsNullOrEmpty(font.Source.Path)) return;
+					this.fonts.Add(font.Source.Path, font);
 				}
 
 				private void AddCollection(List<FontKey> collection)
@@ -70,7 +70,7 @@ namespace Dalronia
 						// Every font in a collection file shares one path, so the index is
 						// appended to keep keys unique, for example "a.ttc" becomes
 						// "a.ttcCollection Index = 1".
-						this.fonts.Add(collection[i].n20F1.Path + CollectionIndexSeparator + i.ToString(), collection[i]);
+						this.fonts.Add(collection[i].Source.Path + CollectionIndexSeparator + i.ToString(), collection[i]);
 					}
 				}
 
@@ -187,7 +187,7 @@ namespace Dalronia
 									// The fonts of one collection file share its path, so their
 									// index keeps their keys apart, as in AddCollection.
 									if (font != null && font.sourceKind == 1)
-										ff.fonts.Add(font.n20F1.Path + CollectionIndexSeparator + font.FaceIndex.ToString(), font);
+										ff.fonts.Add(font.Source.Path + CollectionIndexSeparator + font.FaceIndex.ToString(), font);
 									else if (font != null)
 										ff.AddFont(font);
 								} else SkipElement(reader);

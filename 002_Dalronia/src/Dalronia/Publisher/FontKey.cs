@@ -78,7 +78,7 @@ namespace Dalronia.Fonts.Callbacks
 			set { faceName = value; }
 		}
 
-		internal FileItem n20F1
+		internal FileItem Source
 		{
 			get { return source; }
 		}
