@@ -950,15 +950,15 @@ namespace Dalronia.PageLayout.Formatting
 			switch (numbering.Type.Type)
 			{
 				case 12:
-					return new DecimalGenerator(numbering.n7ADA, "", ".");
+					return new DecimalGenerator(numbering.Start, "", ".");
 				case 34:
-					return new RomanGenerator(numbering.n7ADA, "", ".", true);
+					return new RomanGenerator(numbering.Start, "", ".", true);
 				case 31:
-					return new RomanGenerator(numbering.n7ADA, "", ".", false);
+					return new RomanGenerator(numbering.Start, "", ".", false);
 				case 5:
-					return new LetterGenerator(numbering.n7ADA, "", ".", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
+					return new LetterGenerator(numbering.Start, "", ".", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
 				case 2:
-					return new LetterGenerator(numbering.n7ADA, "", ".", "abcdefghijklmnopqrstuvwxyz");
+					return new LetterGenerator(numbering.Start, "", ".", "abcdefghijklmnopqrstuvwxyz");
 				default:
 					return null;
 			}
