@@ -14,8 +14,8 @@ namespace Dalronia.PDF
 	using Dalronia.Publisher.Rendering.Graphics;
 	using Dalronia.Fonts;
 	using Dalronia.Text;
-	using Dalronia.PDF.n3390;
-	using Dalronia.PDF.n3390.CosLevel;
+	using Dalronia.PDF.Input;
+	using Dalronia.PDF.Input.CosLevel;
 	using System;
 	using System.Collections.Generic;
 	using System.IO;

@@ -1,4 +1,4 @@
-namespace Dalronia.PDF.n3390
+namespace Dalronia.PDF.Input
 {
 	/// <summary>
 	/// Backed by byte, so at most 256 members fit; the current values run from 0 to 15.

@@ -1,4 +1,4 @@
-namespace Dalronia.PDF.n3390.CosLevel
+namespace Dalronia.PDF.Input.CosLevel
 {
 	internal enum CosType
 	{

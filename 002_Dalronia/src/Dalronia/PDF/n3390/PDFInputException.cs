@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalronia.PDF.n3390
+namespace Dalronia.PDF.Input
 {
 	/// <summary>
 	/// Raised when the input document is missing a structure it requires, such as a page box.

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using Dalronia.IO;
-using Dalronia.PDF.n3390.CosLevel;
+using Dalronia.PDF.Input.CosLevel;
 using Dalronia.Publisher.Paging;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Rendering.Graphics;
 
-namespace Dalronia.PDF.n3390
+namespace Dalronia.PDF.Input
 {
     class PDFInputFormat : IStreamProcessor, INamedItem
     {

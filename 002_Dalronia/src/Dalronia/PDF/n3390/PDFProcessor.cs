@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dalronia.Collections;
-using Dalronia.PDF.n3390.CosLevel;
+using Dalronia.PDF.Input.CosLevel;
 using Dalronia.PDF.PDFGenerator;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Rendering.Collections;
@@ -12,7 +12,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Paging;
 using Tag=Dalronia.Drawing.Destinations.DrawingFactory;
 
-namespace Dalronia.PDF.n3390
+namespace Dalronia.PDF.Input
 {
 	/// <summary>
 	/// Class to read PDF document and create PDFDocument based on it.

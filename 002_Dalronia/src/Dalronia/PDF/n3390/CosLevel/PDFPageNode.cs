@@ -5,7 +5,7 @@ using Dalronia.Publisher.Configuration;
 using Dalronia.Drawing;
 using Dalronia.Collections;
 
-namespace Dalronia.PDF.n3390.CosLevel
+namespace Dalronia.PDF.Input.CosLevel
 {
 	class PDFPageNode
 	{

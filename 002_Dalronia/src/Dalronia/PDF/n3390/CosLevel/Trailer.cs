@@ -1,4 +1,4 @@
-namespace Dalronia.PDF.n3390.CosLevel
+namespace Dalronia.PDF.Input.CosLevel
 {
 	/// <summary>
 	/// The document's trailer dictionary; it adds nothing to PDFDict except binding to a document.
