@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Dalronia.Collections;
-using Dalronia.PDF.n337B.CosLevel;
+using Dalronia.PDF.Reader.CosLevel;
 using System.IO;
 using Dalronia.Publisher.Configuration;
 
-namespace Dalronia.PDF.n337B
+namespace Dalronia.PDF.Reader
 {
     /// <summary>
     /// Represents an PDF document
