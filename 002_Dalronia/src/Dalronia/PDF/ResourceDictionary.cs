@@ -142,14 +142,14 @@ namespace Dalronia.PDF
 
 		internal void WriteFormObject(ObjectWriter writer, object value)
 		{
-			n2259.PDFGrCustomObj customObject = value as n2259.PDFGrCustomObj;
+			Model.PDFGrCustomObj customObject = value as Model.PDFGrCustomObj;
 
 			writer.n532D();
 			writer.n532E.n20CE("/Type", "/XObject");
 			writer.n532E.n20CE("/Subtype", "/Form");
 			writer.n532E.n534F("/BBox", customObject.n540E);
 			
-			n2259.CosLevel.PDFObject entry;
+			Model.CosLevel.PDFObject entry;
 
 			customObject.Page.n384E.TryGetValue(227, out entry);
 			PDFIndirect resources;
@@ -159,7 +159,7 @@ namespace Dalronia.PDF
 				resources = writer.n5357(entry.n540A());
 				if (resources.n54D8)
 				{
-					resources.n5358 += n2259.CosLevel.PDFDirect.Save;
+					resources.n5358 += Model.CosLevel.PDFDirect.Save;
 				}
 				
 				writer.n532E.n532F("/Resources", resources);
@@ -171,14 +171,14 @@ namespace Dalronia.PDF
 			// The entry under 50 is either a single stream or an array of them. An array with
 			// several parts is merged into one new stream, and no /Filter is carried over in that
 			// case.
-			n2259.CosLevel.PDFObject contents = customObject.Page[50].n540A();
+			Model.CosLevel.PDFObject contents = customObject.Page[50].n540A();
 			
-			n2259.CosLevel.PDFStream stream =  null;
+			Model.CosLevel.PDFStream stream =  null;
 			long length = 0;
 
-			if (contents is n2259.CosLevel.PDFStream)
+			if (contents is Model.CosLevel.PDFStream)
 			{
-				stream = contents as n2259.CosLevel.PDFStream;
+				stream = contents as Model.CosLevel.PDFStream;
 				stream.n384E.TryGetValue(92, out entry);
 				// The source's entry under 92 is carried over as /Filter. It is written raw,
 				// because the dictionary is still open at this point.
@@ -193,13 +193,13 @@ namespace Dalronia.PDF
 			}
 
 
-			if (contents is n2259.CosLevel.PDFArray)
+			if (contents is Model.CosLevel.PDFArray)
 			{
-				n2259.CosLevel.PDFArray array = contents as n2259.CosLevel.PDFArray;
+				Model.CosLevel.PDFArray array = contents as Model.CosLevel.PDFArray;
 				
 				if (array.Count == 1)
 				{
-					stream = array[0].n540A() as n2259.CosLevel.PDFStream;
+					stream = array[0].n540A() as Model.CosLevel.PDFStream;
 					stream.n384E.TryGetValue(92, out entry);
 					if (entry != null)
 					{
@@ -211,10 +211,10 @@ namespace Dalronia.PDF
 				}
 				else 
 				{
-						stream = new n2259.CosLevel.PDFStream((n2259.PDFDocument)null);
-					foreach (n2259.CosLevel.PDFObject item in array)
+						stream = new Model.CosLevel.PDFStream((Model.PDFDocument)null);
+					foreach (Model.CosLevel.PDFObject item in array)
 					{
-						stream.Append(((n2259.CosLevel.PDFStream)item.n540A()).n5507());
+						stream.Append(((Model.CosLevel.PDFStream)item.n540A()).n5507());
 					}
 				}
 			}
@@ -1316,7 +1316,7 @@ namespace Dalronia.PDF
 			writer.n5330();
 		}
 
-		public string GetName(n2259.PDFGrCustomObj customObject)
+		public string GetName(Model.PDFGrCustomObj customObject)
 		{
 			if (!forms.ContainsKey(customObject))
 			{

@@ -1,4 +1,4 @@
-namespace Dalronia.PDF.n2259.CosLevel
+namespace Dalronia.PDF.Model.CosLevel
 {
     //Work with Pdf Names
     internal class PDFName : PDFDirect
