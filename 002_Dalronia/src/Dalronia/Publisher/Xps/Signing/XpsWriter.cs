@@ -692,13 +692,13 @@ namespace Dalronia.Publisher.Xps.Signing
 
                 // A FontResource anchor carries an external URI. Any other anchor is cast to
                 // ImageResource, so an anchor of a third type throws InvalidCastException.
-                Dalronia.Drawing.Markup.Fragments.FontResource lu1 = element.Anchor as Dalronia.Drawing.Markup.Fragments.FontResource;
+                Dalronia.Drawing.Markup.Fragments.FontResource uriAnchor = element.Anchor as Dalronia.Drawing.Markup.Fragments.FontResource;
 
-                if (lu1 != null)
+                if (uriAnchor != null)
                 {
-                    if (lu1.Name != null)
+                    if (uriAnchor.Name != null)
                     {
-                        writer.WriteAttributeString("FixedPage.NavigateUri", lu1.Name);
+                        writer.WriteAttributeString("FixedPage.NavigateUri", uriAnchor.Name);
                     }
                 }
                 else
