@@ -27,9 +27,9 @@ namespace Dalronia.Publisher.Controls.Rendering
 
         public int MeasureTotalWidth(NodeTreeControl easeControl, TreeNode2 styleItem)
         {
-            var sz1 = GetCheckBoxSize(easeControl, styleItem);
+            var checkBoxSize = GetCheckBoxSize(easeControl, styleItem);
             var sz2 = GetImageSize(easeControl, styleItem);
-            return easeControl.CheckIndent + sz1.Width + easeControl.ImageGap +
+            return easeControl.CheckIndent + checkBoxSize.Width + easeControl.ImageGap +
                    easeControl.ImageStartOffset + sz2.Width + easeControl.ImageTextGap;
         }
 
