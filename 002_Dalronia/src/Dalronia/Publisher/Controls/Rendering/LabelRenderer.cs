@@ -28,9 +28,9 @@ namespace Dalronia.Publisher.Controls.Rendering
         public int MeasureTotalWidth(NodeTreeControl easeControl, TreeNode2 styleItem)
         {
             var checkBoxSize = GetCheckBoxSize(easeControl, styleItem);
-            var sz2 = GetImageSize(easeControl, styleItem);
+            var imageSize = GetImageSize(easeControl, styleItem);
             return easeControl.CheckIndent + checkBoxSize.Width + easeControl.ImageGap +
-                   easeControl.ImageStartOffset + sz2.Width + easeControl.ImageTextGap;
+                   easeControl.ImageStartOffset + imageSize.Width + easeControl.ImageTextGap;
         }
 
         public override Size GetNodeSize(NodeTreeControl easeControl, TreeNode2 controlItem, Graphics graphics)
