@@ -318,24 +318,24 @@ namespace Dalronia.Document.Styling
 
                 if(key.IsLocal)
                 {
-                    if(Values.TryGetValue(key.Id, out object obj1))
-                        return (T)obj1;
+                    if(Values.TryGetValue(key.Id, out object stored))
+                        return (T)stored;
                     return key.DefaultValue;
                 }
 
                 foreach (Style style in ancestors)
                 {
-                    if (style.Values.TryGetValue(Keys.VariantBits.Id, out object obj1))
+                    if (style.Values.TryGetValue(Keys.VariantBits.Id, out object stored))
                     {
-                        int dig = (int)obj1;
+                        int dig = (int)stored;
                         // The default mask 255 allows bits 0 to 7 only, which means variant
                         // numbers 5 to 12. The first VariantMask found along the ancestors
                         // replaces it.
                         int required = 255;
                         foreach (Style _style in ancestors)
-                            if (_style.Values.TryGetValue(Keys.VariantMask.Id, out obj1))
+                            if (_style.Values.TryGetValue(Keys.VariantMask.Id, out stored))
                             {
-                                required = (int)obj1;
+                                required = (int)stored;
                                 break;
                             }
                         foreach (Style _style in ancestors)
@@ -343,17 +343,17 @@ namespace Dalronia.Document.Styling
                                 if ((dig & required & (1 << 12 - kvp.Key)) == (1 << 12 - kvp.Key) && _style.TryGetVariant<T>(key, kvp.Key, out T value))
                                     return value;
                     }
-                    if (style.Values.TryGetValue(Keys.StateBits.Id, out obj1))
+                    if (style.Values.TryGetValue(Keys.StateBits.Id, out stored))
                     {
-                        int dig = (int)obj1;
+                        int dig = (int)stored;
                         // The default state mask 240 (bits 4 to 7) allows variant numbers 5 to 8
                         // only. For example, variant 6 maps to 1 << 6 = 64, and 64 & 240 is not
                         // zero, so it can match.
                         int required = 240;
                         foreach (Style _style in ancestors)
-                            if (_style.Values.TryGetValue(Keys.VariantMask.Id, out obj1))
+                            if (_style.Values.TryGetValue(Keys.VariantMask.Id, out stored))
                             {
-                                required = (int)obj1;
+                                required = (int)stored;
                                 break;
                             }
                         foreach (Style _style in ancestors)
@@ -380,9 +380,9 @@ namespace Dalronia.Document.Styling
             if (resolved == false)
                 Resolve();
 
-            if(this.variants.ContainsKey(variant) && variants[variant].Values.TryGetValue(key.Id,out object obj1))
+            if(this.variants.ContainsKey(variant) && variants[variant].Values.TryGetValue(key.Id,out object stored))
             {
-                value = (T)obj1;
+                value = (T)stored;
                 return true;
             }
 
@@ -522,16 +522,16 @@ namespace Dalronia.Document.Styling
         public override bool Get(Style style)
         {
             // An own value on a style of kind Element is taken directly, without toggling.
-            if (style.Values.TryGetValue(Id, out object obj1) && style.Type == ParagraphKind.Element)
-                return (bool)obj1;
+            if (style.Values.TryGetValue(Id, out object stored) && style.Type == ParagraphKind.Element)
+                return (bool)stored;
             bool flag = false;
             foreach(Style current in style.Ancestors)
             {
-                if (current.Values.TryGetValue(Id, out obj1))
+                if (current.Values.TryGetValue(Id, out stored))
                 {
                     // A false anywhere along the ancestors ends the search with false, whatever
                     // was found before it.
-                    if ((bool)obj1 == false)
+                    if ((bool)stored == false)
                         return false;
                     // For example, true on this style and true on the base style gives false, and
                     // three trues give true.
