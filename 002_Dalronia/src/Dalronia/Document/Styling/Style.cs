@@ -272,17 +272,17 @@ namespace Dalronia.Document.Styling
                     // A variant bit selects variant number k through bit (12 - k). For example,
                     // variant 4 uses 1 << 8 = 256. Unlike Get, no mask is applied here, so any set
                     // bit counts.
-                    if (style.Values.TryGetValue(Keys.VariantBits.Id, out object value6))
+                    if (style.Values.TryGetValue(Keys.VariantBits.Id, out object storedBits))
                     {
-                        int bits = (int)value6;
+                        int bits = (int)storedBits;
                         foreach(Style style2 in ancestors)
                             foreach( KeyValuePair<int,Style> kvp in style2.Variants)
                                 if((bits & (1<<12-kvp.Key)) == (1<<12-kvp.Key) && style2.TryGetVariant<T>(key,kvp.Key, out T _value))
                                     return true;
                     }
-                    if (style.Values.TryGetValue(Keys.StateBits.Id, out value6))
+                    if (style.Values.TryGetValue(Keys.StateBits.Id, out storedBits))
                     {
-                        int bits = (int)value6;
+                        int bits = (int)storedBits;
                         foreach (Style style2 in ancestors)
                             foreach (KeyValuePair<int, Style> kvp in style2.Variants)
                                 if ((bits & (1 << 12 - kvp.Key)) == (1 << 12 - kvp.Key) && style2.TryGetVariant<T>(key, kvp.Key, out T _value))
