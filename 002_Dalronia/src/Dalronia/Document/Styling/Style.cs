@@ -539,7 +539,7 @@ namespace Dalronia.Document.Styling
                 }
                 if(current.Values.TryGetValue(Keys.VariantBits.Id,out object value))
                 {
-                    int value2 = (int)value;
+                    int bits = (int)value;
                     int mask = 255;
                     foreach (Style style2 in style.Ancestors)
                         if (style2.Values.TryGetValue(Keys.VariantMask.Id, out value))
@@ -549,12 +549,12 @@ namespace Dalronia.Document.Styling
                         }
                     foreach (Style style3 in style.Ancestors)
                         foreach (KeyValuePair<int, Style> kvp in style3.Variants)
-                            if ((value2 & mask & (1 << 12 - kvp.Key)) == (1 << 12 - kvp.Key) && style3.TryGetVariant<bool>(this, kvp.Key, out bool _value) )
+                            if ((bits & mask & (1 << 12 - kvp.Key)) == (1 << 12 - kvp.Key) && style3.TryGetVariant<bool>(this, kvp.Key, out bool _value) )
                                 return !flag;
                 }
                 if (current.Values.TryGetValue(Keys.StateBits.Id, out value))
                 {
-                    int value2 = (int)value;
+                    int bits = (int)value;
                     int mask = 240;
                     foreach (Style style2 in style.Ancestors)
                         if (style2.Values.TryGetValue(Keys.VariantMask.Id, out value))
@@ -564,7 +564,7 @@ namespace Dalronia.Document.Styling
                         }
                     foreach (Style style3 in style.Ancestors)
                         foreach (KeyValuePair<int, Style> kvp in style3.Variants)
-                            if ((value2 & mask & (1 << 12 - kvp.Key)) == (1 << 12 - kvp.Key) && style3.TryGetVariant<bool>(this, kvp.Key, out bool _value))
+                            if ((bits & mask & (1 << 12 - kvp.Key)) == (1 << 12 - kvp.Key) && style3.TryGetVariant<bool>(this, kvp.Key, out bool _value))
                                 return !flag;
                 }
             }
