@@ -525,16 +525,16 @@ namespace Dalronia.Publisher.Xps.Signing
                 }
             }
 
-            foreach (Page s1 in Context.Pages)
+            foreach (Page listedPage in Context.Pages)
             {
                 w.WriteStartElement("PageContent");
 
                 // Page parts are numbered Number + 1, which matches the names WritePage uses.
-                w.WriteAttributeString("Source", "/Documents/1/Pages/" + (s1.Number + 1) + ".fpage");
+                w.WriteAttributeString("Source", "/Documents/1/Pages/" + (listedPage.Number + 1) + ".fpage");
 
-                if (dlts.ContainsKey(s1))
+                if (dlts.ContainsKey(listedPage))
                 {
-                    List<PageLocator> lps = dlts[s1];
+                    List<PageLocator> lps = dlts[listedPage];
                     w.WriteStartElement("PageContent.LinkTargets");
                     foreach (PageLocator lp in lps)
                     {
