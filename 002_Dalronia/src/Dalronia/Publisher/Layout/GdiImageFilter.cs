@@ -19,14 +19,14 @@ namespace Dalronia.Publisher.Layout {
         public GdiImageFilter()
         {
             List<string> list = new List<string>();
-            List<string> list2 = new List<string>();
+            List<string> mimeTypeList = new List<string>();
             foreach (ImageCodecInfo info in ImageCodecInfo.GetImageDecoders())
             {
                 // WMF is excluded from both lists, although the two checks compare different
                 // strings.
                 if (info.MimeType != "image/x-wmf")
                 {
-                    list2.Add(info.MimeType);
+                    mimeTypeList.Add(info.MimeType);
                 }
                 foreach (string str in info.FilenameExtension.Split(new char[] { ';' }))
                 {
@@ -39,7 +39,7 @@ namespace Dalronia.Publisher.Layout {
             // EPS and PS are accepted by extension; whether they decode depends on ImageSource.
             list.Add(".eps");
             list.Add(".ps");
-            this.mimeTypes = list2.ToArray();
+            this.mimeTypes = mimeTypeList.ToArray();
             this.extensions = list.ToArray();
         }
 
