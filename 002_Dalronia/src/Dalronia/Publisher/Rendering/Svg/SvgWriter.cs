@@ -195,15 +195,15 @@ namespace Dalronia.Publisher.Rendering.Svg
 			// never written twice.
 			if (writer.LookupPrefix("http://www.w3.org/1999/xlink") != "xlink")
 				writer.WriteAttributeString("xmlns:xlink", "http://www.w3.org/1999/xlink");
-			var str1 = Utils.FormatDouble(page.Bounds.Width, Precision);
+			var widthText = Utils.FormatDouble(page.Bounds.Width, Precision);
 			var str2 = Utils.FormatDouble(page.Bounds.Height, Precision);
 
 			// Width and height are given in points while the viewBox uses the same numbers without
 			// units. One user unit is therefore one point, for example 595 by 842 for a page of
 			// that size.
-			writer.WriteAttributeString("width", str1 + "pt");
+			writer.WriteAttributeString("width", widthText + "pt");
 			writer.WriteAttributeString("height", str2 + "pt");
-			writer.WriteAttributeString("viewBox", "0 0 " + str1 + " " + str2);
+			writer.WriteAttributeString("viewBox", "0 0 " + widthText + " " + str2);
 		}
 		protected override Matrix2 GetDocumentMatrix(Page page)
 		{
