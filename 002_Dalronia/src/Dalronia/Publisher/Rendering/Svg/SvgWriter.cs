@@ -196,14 +196,14 @@ namespace Dalronia.Publisher.Rendering.Svg
 			if (writer.LookupPrefix("http://www.w3.org/1999/xlink") != "xlink")
 				writer.WriteAttributeString("xmlns:xlink", "http://www.w3.org/1999/xlink");
 			var widthText = Utils.FormatDouble(page.Bounds.Width, Precision);
-			var str2 = Utils.FormatDouble(page.Bounds.Height, Precision);
+			var heightText = Utils.FormatDouble(page.Bounds.Height, Precision);
 
 			// Width and height are given in points while the viewBox uses the same numbers without
 			// units. One user unit is therefore one point, for example 595 by 842 for a page of
 			// that size.
 			writer.WriteAttributeString("width", widthText + "pt");
-			writer.WriteAttributeString("height", str2 + "pt");
-			writer.WriteAttributeString("viewBox", "0 0 " + widthText + " " + str2);
+			writer.WriteAttributeString("height", heightText + "pt");
+			writer.WriteAttributeString("viewBox", "0 0 " + widthText + " " + heightText);
 		}
 		protected override Matrix2 GetDocumentMatrix(Page page)
 		{
