@@ -258,10 +258,10 @@ namespace Dalronia.Publisher.Xps.Signing
 
             for (i = 0; i < gs.Count; i++)
             {
-                int index2 = gs[i].Selection;
-                if (index2 == -1)
+                int glyphId = gs[i].Selection;
+                if (glyphId == -1)
                 {
-                    index2 = gs[i].GlyphIndex;
+                    glyphId = gs[i].GlyphIndex;
                 }
 
                 lastNextChar = nextChar;
@@ -299,7 +299,7 @@ namespace Dalronia.Publisher.Xps.Signing
                     // Glyph index 0xFFFF means this character has no glyph of its own, so it joins
                     // the current cluster. The cluster is written as "(n:1)", meaning n characters
                     // map to one glyph.
-                    if (index2 == 0xFFFF)
+                    if (glyphId == 0xFFFF)
                     {
                         advanceGroup++;
                     }
@@ -342,7 +342,7 @@ namespace Dalronia.Publisher.Xps.Signing
                             si.Append(';');
                         }
 
-                        lastChar = index2;
+                        lastChar = glyphId;
                         gs[i].Width(SideNames.Default);
                     }
                 }
