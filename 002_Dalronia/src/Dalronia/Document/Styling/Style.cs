@@ -11,7 +11,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Colors;
 using ElementNode = Dalronia.Components.ElementNode;
 using Measure = Dalronia.Numbering.BorderLine;
-using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 #endregion
 
@@ -655,7 +655,7 @@ namespace Dalronia.Document.Styling
         public static Key<bool> Toggled = new Key<bool>();
         public static Key<int> Rank = new Key<int>();
         public static Key<int> Priority = new Key<int>();
-        public static Key<n2EEEAttribute> SourceAttribute = new Key<n2EEEAttribute>();
+        public static Key<LengthAttribute> SourceAttribute = new Key<LengthAttribute>();
         public static Key<bool> Sealed = new Key<bool>(false);
         public static Key<Measure> TopPadding = new Key<Measure>();
         public static Key<Measure> BottomPadding = new Key<Measure>();
@@ -712,7 +712,7 @@ namespace Dalronia.Document.Styling
         public static Key<double> ClipLeft = new Key<double>(double.NaN);
         public static Key<double> ClipRight = new Key<double>(double.NaN);
         public static Key<bool> Nested = new Key<bool>();
-        public static Key<n2EEEAttribute> ValueSource = new Key<n2EEEAttribute>();
+        public static Key<LengthAttribute> ValueSource = new Key<LengthAttribute>();
         public static Key<VerticalAlign> VerticalAlign = new Key<VerticalAlign>(Dalronia.Document.Styling.VerticalAlign.Top);
         public static Key<bool> Repeated = new Key<bool>();
         public static Key<FieldKind> Direction = new Key<FieldKind>(FieldKind.Horizontal);
