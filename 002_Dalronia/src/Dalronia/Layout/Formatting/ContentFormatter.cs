@@ -21,7 +21,7 @@ using Dalronia.Publisher;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Paging;
 using Dalronia.Publisher.Rendering;
-using Dalronia.Publishing.Content.Keys2;
+using Dalronia.Publishing.Content.Keys;
 using Dalronia.Text;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;

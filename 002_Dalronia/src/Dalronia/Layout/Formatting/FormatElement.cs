@@ -16,7 +16,7 @@ using Dalronia.PageLayout.Formatting;
 using Dalronia.Publisher.Paging;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Rendering.Graphics;
-using Dalronia.Publishing.Content.Keys2;
+using Dalronia.Publishing.Content.Keys;
 using Dalronia.IO;
 using Dalronia.Text;
 using Dalronia.Xml;

@@ -16,7 +16,7 @@ using Dalronia.Packaging;
 using Dalronia.PresentationExport;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Rendering;
-using Dalronia.Publishing.Content.Keys2;
+using Dalronia.Publishing.Content.Keys;
 using Dalronia.Text;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;

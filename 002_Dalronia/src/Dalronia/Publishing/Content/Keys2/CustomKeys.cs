@@ -1,7 +1,7 @@
 using Dalronia.Numbering;
 using Dalronia.Drawing.Colors;
 
-namespace Dalronia.Publishing.Content.Keys2
+namespace Dalronia.Publishing.Content.Keys
 {
     /// <summary>
     /// Static property keys with their default values; a key created without an argument has no

@@ -1,4 +1,4 @@
-namespace Dalronia.Publishing.Content.Keys2
+namespace Dalronia.Publishing.Content.Keys
 {
     /// <summary>
     /// The automatic numbering of a list label (CustomKeys.Path): the kind of numbers (Type: 12
