@@ -140,8 +140,7 @@ using FilterKind = Dalronia.PDF.RenderingIntent;
 		private static float ReadFixed(Stream stream){
 			short integerPart = (short)ReadUInt16(stream);
 			ushort fractionPart = (ushort)ReadUInt16(stream);
-			float result = (float)(integerPart + fractionPart / 65535.0);
-			return result;
+			return (float)(integerPart + fractionPart / 65535.0);
 		}
 
 		private static string ReadString(Stream stream, int count){
