@@ -7,8 +7,7 @@ namespace Dalronia.Publisher.Controls
         public static Bitmap LoadEmbeddedBitmap(string image)
         {
             var stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(image);
-            var bitmap = new Bitmap(stream);
-            return bitmap;
+            return new Bitmap(stream);
         }
     }
 }
