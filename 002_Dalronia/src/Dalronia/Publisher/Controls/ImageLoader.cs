@@ -16,8 +16,7 @@ namespace Dalronia.Publisher.Controls
             System.IO.Stream m_imgStream =
                 System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
 
-            Bitmap bmp = new Bitmap(m_imgStream);
-            return bmp;
+            return new Bitmap(m_imgStream);
         }
         #endregion
     }
