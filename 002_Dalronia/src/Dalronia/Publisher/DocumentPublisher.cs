@@ -277,8 +277,7 @@ namespace Dalronia.Publisher {
 
                 if (xmlDocument != null) {
                     if (this.xmlFormatsByRoot[xmlDocument.Element.Name] == format) {
-                        PageBuilder result = Append(xmlDocument.Element, xmlDocument.Owner, context, log, bounds);
-                        return result;
+                        return Append(xmlDocument.Element, xmlDocument.Owner, context, log, bounds);
                     }
                 }
             }
