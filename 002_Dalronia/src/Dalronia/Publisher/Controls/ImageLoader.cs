@@ -13,10 +13,10 @@ namespace Dalronia.Publisher.Controls
         /// </summary>
         public static Bitmap Load(string name)
         {
-            System.IO.Stream m_imgStream =
+            System.IO.Stream stream =
                 System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
 
-            return new Bitmap(m_imgStream);
+            return new Bitmap(stream);
         }
         #endregion
     }
