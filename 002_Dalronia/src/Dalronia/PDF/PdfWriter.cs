@@ -580,7 +580,7 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>Writes the entries of an open dictionary: each value follows its key.</summary>
-		internal partial class DictionaryWriter
+		internal class DictionaryWriter
 		{
 			private readonly PdfWriter writer;
 
@@ -719,7 +719,7 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>Writes the items of an open array, separated by spaces.</summary>
-		internal partial class ArrayWriter
+		internal class ArrayWriter
 		{
 			private readonly PdfWriter writer;
 			private bool empty = true;
