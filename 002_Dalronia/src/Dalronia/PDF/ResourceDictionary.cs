@@ -66,11 +66,11 @@ namespace Dalronia.PDF
 			if (Dalronia.Fonts.Font.IsBuiltIn(font))
 			{
 				writer.n532D();
-				writer.n532E.n2A10("/Type", "/Font");
-				writer.n532E.n2A10("/Subtype", "/Type1");
-				writer.n532E.n2A10("/Encoding", "/WinAnsiEncoding");
-				writer.n532E.n2A10("/BaseFont", "/" + font.FontName);
-				writer.n532E.Close();
+				writer.Dictionary.n2A10("/Type", "/Font");
+				writer.Dictionary.n2A10("/Subtype", "/Type1");
+				writer.Dictionary.n2A10("/Encoding", "/WinAnsiEncoding");
+				writer.Dictionary.n2A10("/BaseFont", "/" + font.FontName);
+				writer.Dictionary.Close();
 				writer.n5330();
 				return;
 			}
@@ -92,22 +92,22 @@ namespace Dalronia.PDF
 		{
 			Form2 form = (Form2)value;
 			writer.n532D();
-			writer.n532E.n20CE("/Type", "/Mask");
-			writer.n532E.n20CE("/S", "/Luminosity");
-			writer.n532E.n532F("/G", form.n226D);
-			writer.n532E.Close();
+			writer.Dictionary.n20CE("/Type", "/Mask");
+			writer.Dictionary.n20CE("/S", "/Luminosity");
+			writer.Dictionary.n532F("/G", form.n226D);
+			writer.Dictionary.Close();
 			writer.n5330();
 
 			ResourceDictionary resources = new ResourceDictionary(writer);
 
 			writer.n532B(form.n226D);
 			writer.n532D();
-			writer.n532E.n20CE("/Type", "/XObject");
-			writer.n532E.n20CE("/Subtype", "/Form");
-			writer.n532E.n534F("/BBox", form.BBox);
+			writer.Dictionary.n20CE("/Type", "/XObject");
+			writer.Dictionary.n20CE("/Subtype", "/Form");
+			writer.Dictionary.n534F("/BBox", form.BBox);
 
-			writer.n532E.n535C("/Group");
-			writer.n532E.n20CE("/S", "/Transparency");
+			writer.Dictionary.n535C("/Group");
+			writer.Dictionary.n20CE("/S", "/Transparency");
 
 			PDFIndirect colorSpace = writer.n5357(writer.n1F1C);
 			// Each += adds another invocation, so the writer is attached only when n54D8 is set.
@@ -117,15 +117,15 @@ namespace Dalronia.PDF
 				colorSpace.n5358 += WriteColorSpace;
 			}
 			
-			writer.n532E.n20CE("/CS", "/DeviceGray");
-			writer.n532E.Close();
+			writer.Dictionary.n20CE("/CS", "/DeviceGray");
+			writer.Dictionary.Close();
 
-			writer.n532E.n532F("/Resources", resources);
+			writer.Dictionary.n532F("/Resources", resources);
 			// A fresh object keys the /Length entry, whose value is only known once the stream has
 			// been written. The value is written under the same key below.
 			object lengthKey = new object();
-			writer.n532E.n532F("/Length", lengthKey);
-			writer.n532E.Close();
+			writer.Dictionary.n532F("/Length", lengthKey);
+			writer.Dictionary.Close();
 			
 
 			long length = documentWriter.WriteContentCollection(form.n226D, resources);
@@ -145,9 +145,9 @@ namespace Dalronia.PDF
 			Model.PDFGrCustomObj customObject = value as Model.PDFGrCustomObj;
 
 			writer.n532D();
-			writer.n532E.n20CE("/Type", "/XObject");
-			writer.n532E.n20CE("/Subtype", "/Form");
-			writer.n532E.n534F("/BBox", customObject.n540E);
+			writer.Dictionary.n20CE("/Type", "/XObject");
+			writer.Dictionary.n20CE("/Subtype", "/Form");
+			writer.Dictionary.n534F("/BBox", customObject.n540E);
 			
 			Model.CosLevel.PDFObject entry;
 
@@ -162,11 +162,11 @@ namespace Dalronia.PDF
 					resources.n5358 += Model.CosLevel.PDFDirect.Save;
 				}
 				
-				writer.n532E.n532F("/Resources", resources);
+				writer.Dictionary.n532F("/Resources", resources);
 			}
 			
 			object lengthKey = new object();
-			writer.n532E.n532F("/Length", lengthKey);
+			writer.Dictionary.n532F("/Length", lengthKey);
 			
 			// The entry under 50 is either a single stream or an array of them. An array with
 			// several parts is merged into one new stream, and no /Filter is carried over in that
@@ -219,7 +219,7 @@ namespace Dalronia.PDF
 				}
 			}
 
-			writer.n532E.Close();
+			writer.Dictionary.Close();
 			length = writer.n5332(stream.Stream, true, true);
 			writer.n5330();
 			writer.n532B(lengthKey);
@@ -235,15 +235,15 @@ namespace Dalronia.PDF
 			ContentElement element = (ContentElement)value;
 			
 			writer.n532D();
-			writer.n532E.n20CE("/Type", "/XObject");
-			writer.n532E.n20CE("/Subtype", "/Form");
-			writer.n532E.n534F("/BBox", element.n2270.n09C7.BBox);
-			writer.n532E.n532F("/Resources", resources);
+			writer.Dictionary.n20CE("/Type", "/XObject");
+			writer.Dictionary.n20CE("/Subtype", "/Form");
+			writer.Dictionary.n534F("/BBox", element.n2270.n09C7.BBox);
+			writer.Dictionary.n532F("/Resources", resources);
 			
 			object lengthKey = new object();
-			writer.n532E.n532F("/Length", lengthKey);
+			writer.Dictionary.n532F("/Length", lengthKey);
 			
-			writer.n532E.Close();
+			writer.Dictionary.Close();
 			long length = documentWriter.WriteContentItem(element.n2270, resources);
 			writer.n5330();
 			
@@ -289,83 +289,83 @@ namespace Dalronia.PDF
 		{
 			OptionalContentGroup group = (OptionalContentGroup)value;
 			writer.n532D();
-			writer.n532E.n20CE("/Type", "/OCG");
-			writer.n532E.AddString("/Name", group.Name);
-			writer.n532E.n20CE("/Intent", "/" + group.Intent);
+			writer.Dictionary.n20CE("/Type", "/OCG");
+			writer.Dictionary.AddString("/Name", group.Name);
+			writer.Dictionary.n20CE("/Intent", "/" + group.Intent);
 
-			writer.n532E.n535C("/Usage");
+			writer.Dictionary.n535C("/Usage");
 			// CreatorInfo is written only when both the creator and the content type are present.
 			if (!string.IsNullOrEmpty(group.Creator) && !string.IsNullOrEmpty(group.ContentType))
 			{
-				writer.n532E.n535C("/CreatorInfo");
-				writer.n532E.AddString("/Creator", group.Creator);
-				writer.n532E.AddString("/Subtype", group.ContentType);
-				writer.n532E.Close();
+				writer.Dictionary.n535C("/CreatorInfo");
+				writer.Dictionary.AddString("/Creator", group.Creator);
+				writer.Dictionary.AddString("/Subtype", group.ContentType);
+				writer.Dictionary.Close();
 			}
 			if (!string.IsNullOrEmpty(group.Language))
 			{
-				writer.n532E.n535C("/Language");
-				writer.n532E.AddString("/Lang", group.Language);
-				writer.n532E.n20CE("/Preferred", "/OFF");
-				writer.n532E.Close();
+				writer.Dictionary.n535C("/Language");
+				writer.Dictionary.AddString("/Lang", group.Language);
+				writer.Dictionary.n20CE("/Preferred", "/OFF");
+				writer.Dictionary.Close();
 			}
 			if (!group.n2CBD)
 			{
-				writer.n532E.n535C("/Export");
-				writer.n532E.n20CE("/ExportState", "/OFF");
-				writer.n532E.Close();
+				writer.Dictionary.n535C("/Export");
+				writer.Dictionary.n20CE("/ExportState", "/OFF");
+				writer.Dictionary.Close();
 			}
 			// Zoom bounds at their defaults (0 and infinity) are left out, and the whole Zoom
 			// dictionary is omitted when both are.
 			if (group.n2CB8 != 0 || group.n2CB9 != float.PositiveInfinity)
 			{
-				writer.n532E.n535C("/Zoom");
+				writer.Dictionary.n535C("/Zoom");
 				if (group.n2CB8 != 0)
 				{
-					writer.n532E.n5331("/min", group.n2CB8);
+					writer.Dictionary.n5331("/min", group.n2CB8);
 				}
 				if (group.n2CB9 != float.PositiveInfinity)
 				{
-					writer.n532E.n5331("/max", group.n2CB9);
+					writer.Dictionary.n5331("/max", group.n2CB9);
 				}
-				writer.n532E.Close();
+				writer.Dictionary.Close();
 			}
 			if (!string.IsNullOrEmpty(group.n2CBA) || !group.n009F)
 			{
-				writer.n532E.n535C("/Print");
+				writer.Dictionary.n535C("/Print");
 				if (!string.IsNullOrEmpty(group.n2CBA))
 				{
 					// Missing leading slashes are added, so Printed becomes /Printed. Indexing is
 					// safe because emptiness was checked above.
 					string printSubtype = group.n2CBA[0].Equals('/') ? group.n2CBA : "/" + group.n2CBA;
-					writer.n532E.n20CE("/Subtype", printSubtype);
+					writer.Dictionary.n20CE("/Subtype", printSubtype);
 				}
 				if (!group.n009F)
 				{
-					writer.n532E.n20CE("/PrintState", "/OFF");
+					writer.Dictionary.n20CE("/PrintState", "/OFF");
 				}
-				writer.n532E.Close();
+				writer.Dictionary.Close();
 			}
-			writer.n532E.n535C("/View");
+			writer.Dictionary.n535C("/View");
 			if (!group.n2CBB)
 			{
-				writer.n532E.n20CE("/ViewState", "/OFF");
+				writer.Dictionary.n20CE("/ViewState", "/OFF");
 			}
 			else
 			{
-				writer.n532E.n20CE("/ViewState", "/ON");
+				writer.Dictionary.n20CE("/ViewState", "/ON");
 			}
-			writer.n532E.Close();
+			writer.Dictionary.Close();
 			if (!string.IsNullOrEmpty(group.User))
 			{
-				writer.n532E.n535C("/User");
-				writer.n532E.n20CE("/Type", "/" + group.n2CBC);
-				writer.n532E.AddString("/Name", group.User);
-				writer.n532E.Close();
+				writer.Dictionary.n535C("/User");
+				writer.Dictionary.n20CE("/Type", "/" + group.n2CBC);
+				writer.Dictionary.AddString("/Name", group.User);
+				writer.Dictionary.Close();
 			}
 			// The first Close ends /Usage and the second ends the group dictionary.
-			writer.n532E.Close();
-			writer.n532E.Close();
+			writer.Dictionary.Close();
+			writer.Dictionary.Close();
 			writer.n5330();
 		}
 
@@ -373,32 +373,32 @@ namespace Dalronia.PDF
 		{
 			OptionalContentMembership membership = (OptionalContentMembership)value;
 			writer.n532D();
-			writer.n532E.n20CE("/Type", "/OCMD");
+			writer.Dictionary.n20CE("/Type", "/OCMD");
 			// /OCGs lists every group reachable through nested memberships, flattened into one
 			// array.
-			writer.n532E.n5361("/OCGs");
+			writer.Dictionary.n5361("/OCGs");
 			WriteGroupReferences(writer, membership);
 			writer.n5362.Close();
 
 			switch (membership.n2CAB)
 			{
 				case OptionalContentMembership.MembershipPolicy.AnyOn:
-					writer.n532E.n20CE("/P", "/AnyOn");
+					writer.Dictionary.n20CE("/P", "/AnyOn");
 					break;
 				case OptionalContentMembership.MembershipPolicy.AnyOff:
-					writer.n532E.n20CE("/P", "/AnyOff");
+					writer.Dictionary.n20CE("/P", "/AnyOff");
 					break;
 				case OptionalContentMembership.MembershipPolicy.AllOn:
-					writer.n532E.n20CE("/P", "/AllOn");
+					writer.Dictionary.n20CE("/P", "/AllOn");
 					break;
 				case OptionalContentMembership.MembershipPolicy.AllOff:
-					writer.n532E.n20CE("/P", "/AllOff");
+					writer.Dictionary.n20CE("/P", "/AllOff");
 					break;
 				// The remaining policies are written as a visibility expression instead of /P.
 				case OptionalContentMembership.MembershipPolicy.n2CA8:
 				case OptionalContentMembership.MembershipPolicy.n2CA9:
 				case OptionalContentMembership.MembershipPolicy.n2CAA:
-					writer.n532E.n5361("/VE");
+					writer.Dictionary.n5361("/VE");
 					WriteVisibilityExpression(writer, membership);
 					writer.n5362.Close();
 					break;
@@ -406,7 +406,7 @@ namespace Dalronia.PDF
 					throw new InvalidOperationException("Unknown expression operation.");
 			}
 
-			writer.n532E.Close();
+			writer.Dictionary.Close();
 			writer.n5330();
 		}
 
@@ -502,10 +502,10 @@ namespace Dalronia.PDF
 				}
 
 				writer.n532D();
-				writer.n532E.n20CE("/Type", "/XObject");
-				writer.n532E.n20CE("/Subtype", "/Image");
-				writer.n532E.n5331("/Width", bitmap.Width);
-				writer.n532E.n5331("/Height", bitmap.Height);
+				writer.Dictionary.n20CE("/Type", "/XObject");
+				writer.Dictionary.n20CE("/Subtype", "/Image");
+				writer.Dictionary.n5331("/Width", bitmap.Width);
+				writer.Dictionary.n5331("/Height", bitmap.Height);
 				bool mustUseTransparency = false;
 				bool hasAlpha = false;
 				bool colorsPending = true;
@@ -555,7 +555,7 @@ namespace Dalronia.PDF
 
 					if (useIndexed)
 					{
-						writer.n532E.n532F("/ColorSpace", paletteColorSpace);
+						writer.Dictionary.n532F("/ColorSpace", paletteColorSpace);
 					}
 
 					if (hasAlpha)
@@ -611,7 +611,7 @@ namespace Dalronia.PDF
 								softMaskRef.n5358 += ImageXObject.n5529;
 							}
 
-							writer.n532E.n532F("/SMask", softMaskRef);
+							writer.Dictionary.n532F("/SMask", softMaskRef);
 						}
 						else if (useIndexed)
 						{
@@ -677,7 +677,7 @@ namespace Dalronia.PDF
 							maskRef.n5358 += ImageXObject.n5529;
 						}
 
-						writer.n532E.n532F("/Mask", mask);
+						writer.Dictionary.n532F("/Mask", mask);
 					}
 					else if (useIndexed)
 					{
@@ -705,13 +705,13 @@ namespace Dalronia.PDF
 							switch (bitmap.PixelFormat)
 							{
 								case PixelFormat.Format1bppIndexed:
-									writer.n532E.n5331("/BitsPerComponent", 1);
+									writer.Dictionary.n5331("/BitsPerComponent", 1);
 									break;
 								case PixelFormat.Format4bppIndexed:
-									writer.n532E.n5331("/BitsPerComponent", 4);
+									writer.Dictionary.n5331("/BitsPerComponent", 4);
 									break;
 								default:
-									writer.n532E.n5331("/BitsPerComponent", 8);
+									writer.Dictionary.n5331("/BitsPerComponent", 8);
 									break;
 							}
 							colorsPending = false;
@@ -813,7 +813,7 @@ namespace Dalronia.PDF
 								softMaskRef.n5358 += ImageXObject.n5529;
 							}
 
-							writer.n532E.n532F("/SMask", softMaskRef);
+							writer.Dictionary.n532F("/SMask", softMaskRef);
 						}
 					}
 					else if (mustUseTransparency)
@@ -835,7 +835,7 @@ namespace Dalronia.PDF
 								maskRef.n5358 += ImageXObject.n5529;
 							}
 
-							writer.n532E.n532F("/Mask", maskRef);
+							writer.Dictionary.n532F("/Mask", maskRef);
 						}
 					}
 				}
@@ -863,12 +863,12 @@ namespace Dalronia.PDF
 						jpegStream.Position = 0;
 
 						colorData = new PixelPacker(StreamFilters.n5557, bitmap, jpegStream);
-						writer.n532E.n20CE("/Filter", "/DCTDecode");
+						writer.Dictionary.n20CE("/Filter", "/DCTDecode");
 					}
 					else
 					{
 						colorData = new PixelPacker(StreamFilters.n5319, bitmap, 2048);
-						writer.n532E.n20CE("/Filter", "/FlateDecode");
+						writer.Dictionary.n20CE("/Filter", "/FlateDecode");
 						WritePixels(writer, bitmap, colorData, height, width, isCmyk, isGray);
 					}
 
@@ -878,23 +878,23 @@ namespace Dalronia.PDF
 					// to writer.n1F1C.
 					if (writer.n23E1.conformance.n5324 == 0 || isGray)
 					{
-						writer.n532E.n20CE("/ColorSpace", isGray ? "/DeviceGray" : isCmyk ? "/DeviceCMYK" : "/DeviceRGB");
+						writer.Dictionary.n20CE("/ColorSpace", isGray ? "/DeviceGray" : isCmyk ? "/DeviceCMYK" : "/DeviceRGB");
 					}
 					else if (isCmyk)
 					{
-						writer.n532E.n20CE("/ColorSpace", "/DeviceCMYK");
+						writer.Dictionary.n20CE("/ColorSpace", "/DeviceCMYK");
 					}
 					else
 					{
-						writer.n532E.n532F("/ColorSpace", writer.n1F1C);
+						writer.Dictionary.n532F("/ColorSpace", writer.n1F1C);
 					}
 
-					writer.n532E.n5331("/BitsPerComponent", 8);
+					writer.Dictionary.n5331("/BitsPerComponent", 8);
 				}
 				object lengthKey = new object();
-				writer.n532E.n532F("/Length", lengthKey);
+				writer.Dictionary.n532F("/Length", lengthKey);
 				
-				writer.n532E.Close();
+				writer.Dictionary.Close();
 				// Flush before taking the output, so that buffered pixels reach the stream and its
 				// length.
 				colorData.Flush();
@@ -1113,13 +1113,13 @@ namespace Dalronia.PDF
 				domain = new double[] { 0, 1 };
 				range = new double[] { 0, 1 };
 			}
-			writer.n532E.n5474("/C0", c0);
-			writer.n532E.n5474("/C1", c1);
-			writer.n532E.n5474("/Range", range);
-			writer.n532E.n5474("/Domain", domain);
-			writer.n532E.n5331("/N", exponent);
-			writer.n532E.n5331("/FunctionType", functionType);
-			writer.n532E.Close();
+			writer.Dictionary.n5474("/C0", c0);
+			writer.Dictionary.n5474("/C1", c1);
+			writer.Dictionary.n5474("/Range", range);
+			writer.Dictionary.n5474("/Domain", domain);
+			writer.Dictionary.n5331("/N", exponent);
+			writer.Dictionary.n5331("/FunctionType", functionType);
+			writer.Dictionary.Close();
 			writer.n5330();
 		}
 
@@ -1128,23 +1128,23 @@ namespace Dalronia.PDF
 			PatternBrush pattern = (PatternBrush)colorSource;
 
 			writer.n532D();
-			writer.n532E.n20CE("/Type", "/Pattern");
-			writer.n532E.n5473("/Matrix", pattern.Transform);
-			writer.n532E.n5331("/PatternType", 1);
-			writer.n532E.n5331("/PaintType", 1);
+			writer.Dictionary.n20CE("/Type", "/Pattern");
+			writer.Dictionary.n5473("/Matrix", pattern.Transform);
+			writer.Dictionary.n5331("/PatternType", 1);
+			writer.Dictionary.n5331("/PaintType", 1);
 			// Steps equal the bounding box size, so the tiles abut with no gap or overlap.
-			writer.n532E.n5331("/TilingType", 1);
-			writer.n532E.n5331("/XStep", pattern.Owner.BBox.Width);
-			writer.n532E.n5331("/YStep", pattern.Owner.BBox.Height);
-			writer.n532E.n534F("/BBox", pattern.Owner.BBox);
+			writer.Dictionary.n5331("/TilingType", 1);
+			writer.Dictionary.n5331("/XStep", pattern.Owner.BBox.Width);
+			writer.Dictionary.n5331("/YStep", pattern.Owner.BBox.Height);
+			writer.Dictionary.n534F("/BBox", pattern.Owner.BBox);
 
 			ResourceDictionary resources = new ResourceDictionary(writer);
 
-			writer.n532E.n532F("/Resources", resources);
+			writer.Dictionary.n532F("/Resources", resources);
 			object lengthKey = new object();
-			writer.n532E.n532F("/Length", lengthKey);
+			writer.Dictionary.n532F("/Length", lengthKey);
 			
-			writer.n532E.Close();
+			writer.Dictionary.Close();
 			long length = documentWriter.WriteContentCollection(pattern.Owner.n226D, resources);
 			writer.n5330();
 			
@@ -1159,12 +1159,12 @@ namespace Dalronia.PDF
 		{
 			ShadingColorSpace shading = (ShadingColorSpace)colorSource;
 			writer.n532D();
-			writer.n532E.n20CE("/Type", "/Pattern");
-			writer.n532E.n5331("/PatternType", 2);
-			writer.n532E.n5473("/Matrix", shading.Transform);
+			writer.Dictionary.n20CE("/Type", "/Pattern");
+			writer.Dictionary.n5331("/PatternType", 2);
+			writer.Dictionary.n5473("/Matrix", shading.Transform);
 			object shadingKey = new object();
-			writer.n532E.n532F("/Shading", shadingKey);
-			writer.n532E.Close();
+			writer.Dictionary.n532F("/Shading", shadingKey);
+			writer.Dictionary.Close();
 			writer.n5330();
 
 			writer.n532B(shadingKey);
@@ -1173,24 +1173,24 @@ namespace Dalronia.PDF
 			// Otherwise it is axial (type 2) from A to B.
 			if (shading.B.n22D5)
 			{
-				writer.n532E.n5331("/ShadingType", 3);
-				writer.n532E.n5474("/Coords", new double[] { shading.A.X, shading.A.Y, 0, shading.B.X, shading.B.Y, shading.B.R });
+				writer.Dictionary.n5331("/ShadingType", 3);
+				writer.Dictionary.n5474("/Coords", new double[] { shading.A.X, shading.A.Y, 0, shading.B.X, shading.B.Y, shading.B.R });
 			}
 			else
 			{
-				writer.n532E.n5331("/ShadingType", 2);
-				writer.n532E.n5474("/Coords", new double[] { shading.A.X, shading.A.Y, shading.B.X, shading.B.Y });
+				writer.Dictionary.n5331("/ShadingType", 2);
+				writer.Dictionary.n5474("/Coords", new double[] { shading.A.X, shading.A.Y, shading.B.X, shading.B.Y });
 			}
 			IList<ShadingStop> stops = shading.n2C4B();
 			// The shading's colour space follows the first stop only. All stops are expected to
 			// convert to the same space.
 			if (writer.n23E1.conformance.n5338(stops[0].Out).ColorSpace is Dalronia.Drawing.Colors.DeviceGray)
 			{
-				writer.n532E.n20CE("/ColorSpace", "/DeviceGray");
+				writer.Dictionary.n20CE("/ColorSpace", "/DeviceGray");
 			}
 			else if (writer.n23E1.conformance.n5338(stops[0].Out).ColorSpace is Dalronia.Drawing.Colors.DeviceCMYK)
 			{
-				writer.n532E.n20CE("/ColorSpace", "/DeviceCMYK");
+				writer.Dictionary.n20CE("/ColorSpace", "/DeviceCMYK");
 			}
 			else
 			{
@@ -1199,21 +1199,21 @@ namespace Dalronia.PDF
 				{
 					colorSpaceRef.n5358 += WriteColorSpace;
 				}
-				writer.n532E.n532F("/ColorSpace", colorSpaceRef);
+				writer.Dictionary.n532F("/ColorSpace", colorSpaceRef);
 			}
 			
 			object functionKey = new object();
-			writer.n532E.n532F("/Function", functionKey);
-			writer.n532E.Close();
+			writer.Dictionary.n532F("/Function", functionKey);
+			writer.Dictionary.Close();
 			writer.n5330();
 
 			writer.n532B(functionKey);
 			writer.n532D();
-			writer.n532E.n5331("/FunctionType", 3);
-			writer.n532E.n5361("/Domain");
+			writer.Dictionary.n5331("/FunctionType", 3);
+			writer.Dictionary.n5361("/Domain");
 			writer.n5362.n5476(new double[] { 0.0, 1.0 });
 			writer.n5362.Close();
-			writer.n532E.n5361("/Functions");
+			writer.Dictionary.n5361("/Functions");
 			// One type-2 function is written for each pair of neighbouring stops. Stops at 0, 0.4
 			// and 1 give two functions, Bounds [0.4] and Encode [0 1 0 1]. There must be at least
 			// one stop; with exactly one, Functions and Bounds are empty.
@@ -1222,38 +1222,38 @@ namespace Dalronia.PDF
 				writer.n5362.n532F(stops[index]);
 			}
 			writer.n5362.Close();
-			writer.n532E.n5361("/Bounds");
+			writer.Dictionary.n5361("/Bounds");
 			for (int index = 1; index < stops.Count - 1; index++)
 			{
 				writer.n5362.n5331(stops[index].n23FA);
 			}
 			writer.n5362.Close();
-			writer.n532E.n5361("/Encode");
+			writer.Dictionary.n5361("/Encode");
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
 				writer.n5362.n5476(new double[] { 0.0, 1.0 });
 			}
 			writer.n5362.Close();
-			writer.n532E.Close();
+			writer.Dictionary.Close();
 			writer.n5330();
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
 				writer.n532B(stops[index]);
 				writer.n532D();
-				writer.n532E.n5331("/FunctionType", 2);
-				writer.n532E.n5361("/Domain");
+				writer.Dictionary.n5331("/FunctionType", 2);
+				writer.Dictionary.n5361("/Domain");
 				writer.n5362.n5476(new double[] { 0.0, 1.0 });
 				writer.n5362.Close();
-				writer.n532E.n5361("/C0");
+				writer.Dictionary.n5361("/C0");
 				writer.n5362.n5476(writer.n23E1.conformance.n5338(stops[index].Out).n23DB);
 				writer.n5362.Close();
-				writer.n532E.n5361("/C1");
+				writer.Dictionary.n5361("/C1");
 				// Each segment runs from the Out colour of one stop to the n23FB colour of the
 				// next, so a stop can carry different colours on its two sides.
 				writer.n5362.n5476(writer.n23E1.conformance.n5338(stops[index + 1].n23FB).n23DB);
 				writer.n5362.Close();
-				writer.n532E.n5331("/N", 1);
-				writer.n532E.Close();
+				writer.Dictionary.n5331("/N", 1);
+				writer.Dictionary.Close();
 				writer.n5330();
 			}
 		}
@@ -1264,10 +1264,10 @@ namespace Dalronia.PDF
 			Lab lab = (Lab)colorSource;
 			writer.n5362.n20CE("/Lab");
 			writer.n5362.n535C();
-			writer.n532E.n5474("/WhitePoint", lab.WhitePoint);
-			writer.n532E.n5474("/BlackPoint", lab.BlackPoint);
-			writer.n532E.n5474("/Range", lab.Range);
-			writer.n532E.Close();
+			writer.Dictionary.n5474("/WhitePoint", lab.WhitePoint);
+			writer.Dictionary.n5474("/BlackPoint", lab.BlackPoint);
+			writer.Dictionary.n5474("/Range", lab.Range);
+			writer.Dictionary.Close();
 			writer.n5362.Close();
 			writer.n5330();
 		}
@@ -1278,10 +1278,10 @@ namespace Dalronia.PDF
 			CalGray calGray = (CalGray)colorSource;
 			writer.n5362.n20CE("/CalGray");
 			writer.n5362.n535C();
-			writer.n532E.n5474("/WhitePoint", calGray.WhitePoint);
-			writer.n532E.n5474("/BlackPoint", calGray.BlackPoint);
-			writer.n532E.n5331("/Gamma", calGray.Gamma);
-			writer.n532E.Close();
+			writer.Dictionary.n5474("/WhitePoint", calGray.WhitePoint);
+			writer.Dictionary.n5474("/BlackPoint", calGray.BlackPoint);
+			writer.Dictionary.n5331("/Gamma", calGray.Gamma);
+			writer.Dictionary.Close();
 			writer.n5362.Close();
 			writer.n5330();
 		}
@@ -1292,11 +1292,11 @@ namespace Dalronia.PDF
 			CalRGB calRgb = (CalRGB)colorSource;
 			writer.n5362.n20CE("/CalRGB");
 			writer.n5362.n535C();
-			writer.n532E.n5474("/WhitePoint", calRgb.WhitePoint);
-			writer.n532E.n5474("/BlackPoint", calRgb.BlackPoint);
-			writer.n532E.n5474("/Gamma", calRgb.Gamma);
-			writer.n532E.n5474("/Matrix", calRgb.Matrix);
-			writer.n532E.Close();
+			writer.Dictionary.n5474("/WhitePoint", calRgb.WhitePoint);
+			writer.Dictionary.n5474("/BlackPoint", calRgb.BlackPoint);
+			writer.Dictionary.n5474("/Gamma", calRgb.Gamma);
+			writer.Dictionary.n5474("/Matrix", calRgb.Matrix);
+			writer.Dictionary.Close();
 			writer.n5362.Close();
 			writer.n5330();
 		}
@@ -1308,10 +1308,10 @@ namespace Dalronia.PDF
 			writer.n5362.n535C();
 			// CalRGB with the D65 white point, gamma 2.2 and the sRGB-to-XYZ matrix. Each group of
 			// three values is the X, Y and Z of one primary.
-			writer.n532E.n5474("/WhitePoint", new double[] { 0.95045, 1.0, 1.08905 });
-			writer.n532E.n5474("/Gamma", new double[] { 2.2, 2.2, 2.2 });
-			writer.n532E.n5474("/Matrix", new double[] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 });
-			writer.n532E.Close();
+			writer.Dictionary.n5474("/WhitePoint", new double[] { 0.95045, 1.0, 1.08905 });
+			writer.Dictionary.n5474("/Gamma", new double[] { 2.2, 2.2, 2.2 });
+			writer.Dictionary.n5474("/Matrix", new double[] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 });
+			writer.Dictionary.Close();
 			writer.n5362.Close();
 			writer.n5330();
 		}
@@ -1473,7 +1473,7 @@ namespace Dalronia.PDF
 			writer.n532D();
 
 			// ProcSet is always written, even when the dictionary is otherwise empty.
-			writer.n532E.n5361("/ProcSet");
+			writer.Dictionary.n5361("/ProcSet");
 			writer.n5362.n20CE("/PDF");
 			writer.n5362.n20CE("/Text");
 			writer.n5362.n20CE("/ImageB");
@@ -1493,14 +1493,14 @@ namespace Dalronia.PDF
 					{
 						if (!opened)
 						{
-							writer.n532E.n535C("/ColorSpace");
+							writer.Dictionary.n535C("/ColorSpace");
 							opened = true;
 						}
-						writer.n532E.n532F(colorSpaces[colorSource].Key, colorSource);
+						writer.Dictionary.n532F(colorSpaces[colorSource].Key, colorSource);
 					}
 				}
 				if (opened)
-					writer.n532E.Close();
+					writer.Dictionary.Close();
 			}
 			
 			if (colorSpaces.Count != 0)
@@ -1512,62 +1512,62 @@ namespace Dalronia.PDF
 					{
 						if (!opened)
 						{
-							writer.n532E.n535C("/Pattern");
+							writer.Dictionary.n535C("/Pattern");
 							opened = true;
 						}
-						writer.n532E.n532F(colorSpaces[colorSource].Key, colorSource);
+						writer.Dictionary.n532F(colorSpaces[colorSource].Key, colorSource);
 					}
 				}
 				if (opened)
-					writer.n532E.Close();
+					writer.Dictionary.Close();
 			}
 
 			if (fonts.Count != 0)
 			{
-				writer.n532E.n535C("/Font");
+				writer.Dictionary.n535C("/Font");
 				foreach (IFontObject font in fonts.Keys)
 				{
-					writer.n532E.n532F(fonts[font].Key, font);
+					writer.Dictionary.n532F(fonts[font].Key, font);
 				}
-				writer.n532E.Close();
+				writer.Dictionary.Close();
 			}
 
 			// Images and both kinds of form share the single /XObject dictionary.
 			if (images.Count != 0 || forms.Count != 0)
 			{
-				writer.n532E.n535C("/XObject");
+				writer.Dictionary.n535C("/XObject");
 				foreach (ImageElement image in images.Keys)
 				{
-					writer.n532E.n532F(images[image].Key, image);
+					writer.Dictionary.n532F(images[image].Key, image);
 				}
 				foreach (object form in forms.Keys)
 				{
-					writer.n532E.n532F(forms[form].Key, form);
+					writer.Dictionary.n532F(forms[form].Key, form);
 				}
-				writer.n532E.Close();
+				writer.Dictionary.Close();
 			}
 
 			if (graphicsStates.Count != 0)
 			{
-				writer.n532E.n535C("/ExtGState");
+				writer.Dictionary.n535C("/ExtGState");
 				foreach (TransparencyState state in graphicsStates.Keys)
 				{
-					writer.n532E.n532F(graphicsStates[state].Key, state);
+					writer.Dictionary.n532F(graphicsStates[state].Key, state);
 				}
-				writer.n532E.Close();
+				writer.Dictionary.Close();
 			}
 
 			if (optionalContents.Count != 0)
 			{
-				writer.n532E.n535C("/Properties");
+				writer.Dictionary.n535C("/Properties");
 				foreach (OptionalContentItem item in optionalContents.Keys)
 				{
-					writer.n532E.n532F(optionalContents[item].Key, item);
+					writer.Dictionary.n532F(optionalContents[item].Key, item);
 				}
-				writer.n532E.Close();
+				writer.Dictionary.Close();
 			}
 
-			writer.n532E.Close();
+			writer.Dictionary.Close();
 			writer.n5330();
 		}
 
