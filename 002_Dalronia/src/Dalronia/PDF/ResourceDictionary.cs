@@ -378,7 +378,7 @@ namespace Dalronia.PDF
 			// array.
 			writer.Dictionary.n5361("/OCGs");
 			WriteGroupReferences(writer, membership);
-			writer.n5362.Close();
+			writer.Array.Close();
 
 			switch (membership.n2CAB)
 			{
@@ -400,7 +400,7 @@ namespace Dalronia.PDF
 				case OptionalContentMembership.MembershipPolicy.n2CAA:
 					writer.Dictionary.n5361("/VE");
 					WriteVisibilityExpression(writer, membership);
-					writer.n5362.Close();
+					writer.Array.Close();
 					break;
 				default:
 					throw new InvalidOperationException("Unknown expression operation.");
@@ -413,22 +413,22 @@ namespace Dalronia.PDF
 		private static void WriteVisibilityExpression(ObjectWriter writer, OptionalContentMembership membership)
 		{
 			membership.n2CAC();
-			writer.n5362.n5361();
+			writer.Array.n5361();
 			// The operator name is the enum member's name. Nested memberships become nested
 			// arrays, and groups become references.
-			writer.n5362.n20CE("/" + membership.n2CAB);
+			writer.Array.n20CE("/" + membership.n2CAB);
 			foreach (OptionalContentItem item in membership.Items)
 			{
 				if (item is OptionalContentGroup)
 				{
-					writer.n5362.n532F(item);
+					writer.Array.n532F(item);
 				}
 				else
 				{
 					WriteVisibilityExpression(writer, item as OptionalContentMembership);
 				}
 			}
-			writer.n5362.Close();
+			writer.Array.Close();
 		}
 
 		private static void WriteGroupReferences(ObjectWriter writer, OptionalContentMembership membership)
@@ -437,7 +437,7 @@ namespace Dalronia.PDF
 			{
 				if (item is OptionalContentGroup)
 				{
-					writer.n5362.n532F(item);
+					writer.Array.n532F(item);
 				}
 				else
 				{
@@ -1068,20 +1068,20 @@ namespace Dalronia.PDF
 			if (separation.n1E8A == "#CMYK")
 			{
 				writer.n54A9();
-				writer.n5362.n20CE("/Separation");
-				writer.n5362.n20CE('/' + colorantName);
-				writer.n5362.n20CE("/DeviceCMYK");
-				writer.n5362.n532F(tintTransform);
-				writer.n5362.Close();
+				writer.Array.n20CE("/Separation");
+				writer.Array.n20CE('/' + colorantName);
+				writer.Array.n20CE("/DeviceCMYK");
+				writer.Array.n532F(tintTransform);
+				writer.Array.Close();
 			}
 			else
 			{
 				writer.n54A9();
-				writer.n5362.n20CE("/Separation");
-				writer.n5362.n20CE('/' + colorantName);
-				writer.n5362.n20CE("/DeviceGray");
-				writer.n5362.n532F(tintTransform);
-				writer.n5362.Close();
+				writer.Array.n20CE("/Separation");
+				writer.Array.n20CE('/' + colorantName);
+				writer.Array.n20CE("/DeviceGray");
+				writer.Array.n532F(tintTransform);
+				writer.Array.Close();
 			}
 			writer.n5330();
 			writer.n532B(tintTransform);
@@ -1211,29 +1211,29 @@ namespace Dalronia.PDF
 			writer.n532D();
 			writer.Dictionary.n5331("/FunctionType", 3);
 			writer.Dictionary.n5361("/Domain");
-			writer.n5362.n5476(new double[] { 0.0, 1.0 });
-			writer.n5362.Close();
+			writer.Array.n5476(new double[] { 0.0, 1.0 });
+			writer.Array.Close();
 			writer.Dictionary.n5361("/Functions");
 			// One type-2 function is written for each pair of neighbouring stops. Stops at 0, 0.4
 			// and 1 give two functions, Bounds [0.4] and Encode [0 1 0 1]. There must be at least
 			// one stop; with exactly one, Functions and Bounds are empty.
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
-				writer.n5362.n532F(stops[index]);
+				writer.Array.n532F(stops[index]);
 			}
-			writer.n5362.Close();
+			writer.Array.Close();
 			writer.Dictionary.n5361("/Bounds");
 			for (int index = 1; index < stops.Count - 1; index++)
 			{
-				writer.n5362.n5331(stops[index].n23FA);
+				writer.Array.n5331(stops[index].n23FA);
 			}
-			writer.n5362.Close();
+			writer.Array.Close();
 			writer.Dictionary.n5361("/Encode");
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
-				writer.n5362.n5476(new double[] { 0.0, 1.0 });
+				writer.Array.n5476(new double[] { 0.0, 1.0 });
 			}
-			writer.n5362.Close();
+			writer.Array.Close();
 			writer.Dictionary.Close();
 			writer.n5330();
 			for (int index = 0; index < stops.Count - 1; index++)
@@ -1242,16 +1242,16 @@ namespace Dalronia.PDF
 				writer.n532D();
 				writer.Dictionary.n5331("/FunctionType", 2);
 				writer.Dictionary.n5361("/Domain");
-				writer.n5362.n5476(new double[] { 0.0, 1.0 });
-				writer.n5362.Close();
+				writer.Array.n5476(new double[] { 0.0, 1.0 });
+				writer.Array.Close();
 				writer.Dictionary.n5361("/C0");
-				writer.n5362.n5476(writer.n23E1.conformance.n5338(stops[index].Out).n23DB);
-				writer.n5362.Close();
+				writer.Array.n5476(writer.n23E1.conformance.n5338(stops[index].Out).n23DB);
+				writer.Array.Close();
 				writer.Dictionary.n5361("/C1");
 				// Each segment runs from the Out colour of one stop to the n23FB colour of the
 				// next, so a stop can carry different colours on its two sides.
-				writer.n5362.n5476(writer.n23E1.conformance.n5338(stops[index + 1].n23FB).n23DB);
-				writer.n5362.Close();
+				writer.Array.n5476(writer.n23E1.conformance.n5338(stops[index + 1].n23FB).n23DB);
+				writer.Array.Close();
 				writer.Dictionary.n5331("/N", 1);
 				writer.Dictionary.Close();
 				writer.n5330();
@@ -1262,13 +1262,13 @@ namespace Dalronia.PDF
 		{
 			writer.n54A9();
 			Lab lab = (Lab)colorSource;
-			writer.n5362.n20CE("/Lab");
-			writer.n5362.n535C();
+			writer.Array.n20CE("/Lab");
+			writer.Array.n535C();
 			writer.Dictionary.n5474("/WhitePoint", lab.WhitePoint);
 			writer.Dictionary.n5474("/BlackPoint", lab.BlackPoint);
 			writer.Dictionary.n5474("/Range", lab.Range);
 			writer.Dictionary.Close();
-			writer.n5362.Close();
+			writer.Array.Close();
 			writer.n5330();
 		}
 
@@ -1276,13 +1276,13 @@ namespace Dalronia.PDF
 		{
 			writer.n54A9();
 			CalGray calGray = (CalGray)colorSource;
-			writer.n5362.n20CE("/CalGray");
-			writer.n5362.n535C();
+			writer.Array.n20CE("/CalGray");
+			writer.Array.n535C();
 			writer.Dictionary.n5474("/WhitePoint", calGray.WhitePoint);
 			writer.Dictionary.n5474("/BlackPoint", calGray.BlackPoint);
 			writer.Dictionary.n5331("/Gamma", calGray.Gamma);
 			writer.Dictionary.Close();
-			writer.n5362.Close();
+			writer.Array.Close();
 			writer.n5330();
 		}
 
@@ -1290,29 +1290,29 @@ namespace Dalronia.PDF
 		{
 			writer.n54A9();
 			CalRGB calRgb = (CalRGB)colorSource;
-			writer.n5362.n20CE("/CalRGB");
-			writer.n5362.n535C();
+			writer.Array.n20CE("/CalRGB");
+			writer.Array.n535C();
 			writer.Dictionary.n5474("/WhitePoint", calRgb.WhitePoint);
 			writer.Dictionary.n5474("/BlackPoint", calRgb.BlackPoint);
 			writer.Dictionary.n5474("/Gamma", calRgb.Gamma);
 			writer.Dictionary.n5474("/Matrix", calRgb.Matrix);
 			writer.Dictionary.Close();
-			writer.n5362.Close();
+			writer.Array.Close();
 			writer.n5330();
 		}
 
 		internal static void WriteSrgbColorSpace(ObjectWriter writer, object value)
 		{
 			writer.n54A9();
-			writer.n5362.n20CE("/CalRGB");
-			writer.n5362.n535C();
+			writer.Array.n20CE("/CalRGB");
+			writer.Array.n535C();
 			// CalRGB with the D65 white point, gamma 2.2 and the sRGB-to-XYZ matrix. Each group of
 			// three values is the X, Y and Z of one primary.
 			writer.Dictionary.n5474("/WhitePoint", new double[] { 0.95045, 1.0, 1.08905 });
 			writer.Dictionary.n5474("/Gamma", new double[] { 2.2, 2.2, 2.2 });
 			writer.Dictionary.n5474("/Matrix", new double[] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 });
 			writer.Dictionary.Close();
-			writer.n5362.Close();
+			writer.Array.Close();
 			writer.n5330();
 		}
 
@@ -1474,12 +1474,12 @@ namespace Dalronia.PDF
 
 			// ProcSet is always written, even when the dictionary is otherwise empty.
 			writer.Dictionary.n5361("/ProcSet");
-			writer.n5362.n20CE("/PDF");
-			writer.n5362.n20CE("/Text");
-			writer.n5362.n20CE("/ImageB");
-			writer.n5362.n20CE("/ImageC");
-			writer.n5362.n20CE("/ImageI");
-			writer.n5362.Close();
+			writer.Array.n20CE("/PDF");
+			writer.Array.n20CE("/Text");
+			writer.Array.n20CE("/ImageB");
+			writer.Array.n20CE("/ImageC");
+			writer.Array.n20CE("/ImageI");
+			writer.Array.Close();
 
 			if (colorSpaces.Count != 0)
 			{
