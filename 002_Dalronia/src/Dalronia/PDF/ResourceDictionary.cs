@@ -92,8 +92,8 @@ namespace Dalronia.PDF
 		{
 			Form2 form = (Form2)value;
 			writer.n532D();
-			writer.Dictionary.n20CE("/Type", "/Mask");
-			writer.Dictionary.n20CE("/S", "/Luminosity");
+			writer.Dictionary.AddName("/Type", "/Mask");
+			writer.Dictionary.AddName("/S", "/Luminosity");
 			writer.Dictionary.n532F("/G", form.n226D);
 			writer.Dictionary.Close();
 			writer.n5330();
@@ -102,12 +102,12 @@ namespace Dalronia.PDF
 
 			writer.n532B(form.n226D);
 			writer.n532D();
-			writer.Dictionary.n20CE("/Type", "/XObject");
-			writer.Dictionary.n20CE("/Subtype", "/Form");
+			writer.Dictionary.AddName("/Type", "/XObject");
+			writer.Dictionary.AddName("/Subtype", "/Form");
 			writer.Dictionary.n534F("/BBox", form.BBox);
 
 			writer.Dictionary.n535C("/Group");
-			writer.Dictionary.n20CE("/S", "/Transparency");
+			writer.Dictionary.AddName("/S", "/Transparency");
 
 			PDFIndirect colorSpace = writer.n5357(writer.n1F1C);
 			// Each += adds another invocation, so the writer is attached only when n54D8 is set.
@@ -117,7 +117,7 @@ namespace Dalronia.PDF
 				colorSpace.n5358 += WriteColorSpace;
 			}
 			
-			writer.Dictionary.n20CE("/CS", "/DeviceGray");
+			writer.Dictionary.AddName("/CS", "/DeviceGray");
 			writer.Dictionary.Close();
 
 			writer.Dictionary.n532F("/Resources", resources);
@@ -145,8 +145,8 @@ namespace Dalronia.PDF
 			Model.PDFGrCustomObj customObject = value as Model.PDFGrCustomObj;
 
 			writer.n532D();
-			writer.Dictionary.n20CE("/Type", "/XObject");
-			writer.Dictionary.n20CE("/Subtype", "/Form");
+			writer.Dictionary.AddName("/Type", "/XObject");
+			writer.Dictionary.AddName("/Subtype", "/Form");
 			writer.Dictionary.n534F("/BBox", customObject.n540E);
 			
 			Model.CosLevel.PDFObject entry;
@@ -235,8 +235,8 @@ namespace Dalronia.PDF
 			ContentElement element = (ContentElement)value;
 			
 			writer.n532D();
-			writer.Dictionary.n20CE("/Type", "/XObject");
-			writer.Dictionary.n20CE("/Subtype", "/Form");
+			writer.Dictionary.AddName("/Type", "/XObject");
+			writer.Dictionary.AddName("/Subtype", "/Form");
 			writer.Dictionary.n534F("/BBox", element.n2270.n09C7.BBox);
 			writer.Dictionary.n532F("/Resources", resources);
 			
@@ -289,9 +289,9 @@ namespace Dalronia.PDF
 		{
 			OptionalContentGroup group = (OptionalContentGroup)value;
 			writer.n532D();
-			writer.Dictionary.n20CE("/Type", "/OCG");
+			writer.Dictionary.AddName("/Type", "/OCG");
 			writer.Dictionary.AddString("/Name", group.Name);
-			writer.Dictionary.n20CE("/Intent", "/" + group.Intent);
+			writer.Dictionary.AddName("/Intent", "/" + group.Intent);
 
 			writer.Dictionary.n535C("/Usage");
 			// CreatorInfo is written only when both the creator and the content type are present.
@@ -306,13 +306,13 @@ namespace Dalronia.PDF
 			{
 				writer.Dictionary.n535C("/Language");
 				writer.Dictionary.AddString("/Lang", group.Language);
-				writer.Dictionary.n20CE("/Preferred", "/OFF");
+				writer.Dictionary.AddName("/Preferred", "/OFF");
 				writer.Dictionary.Close();
 			}
 			if (!group.n2CBD)
 			{
 				writer.Dictionary.n535C("/Export");
-				writer.Dictionary.n20CE("/ExportState", "/OFF");
+				writer.Dictionary.AddName("/ExportState", "/OFF");
 				writer.Dictionary.Close();
 			}
 			// Zoom bounds at their defaults (0 and infinity) are left out, and the whole Zoom
@@ -338,28 +338,28 @@ namespace Dalronia.PDF
 					// Missing leading slashes are added, so Printed becomes /Printed. Indexing is
 					// safe because emptiness was checked above.
 					string printSubtype = group.n2CBA[0].Equals('/') ? group.n2CBA : "/" + group.n2CBA;
-					writer.Dictionary.n20CE("/Subtype", printSubtype);
+					writer.Dictionary.AddName("/Subtype", printSubtype);
 				}
 				if (!group.n009F)
 				{
-					writer.Dictionary.n20CE("/PrintState", "/OFF");
+					writer.Dictionary.AddName("/PrintState", "/OFF");
 				}
 				writer.Dictionary.Close();
 			}
 			writer.Dictionary.n535C("/View");
 			if (!group.n2CBB)
 			{
-				writer.Dictionary.n20CE("/ViewState", "/OFF");
+				writer.Dictionary.AddName("/ViewState", "/OFF");
 			}
 			else
 			{
-				writer.Dictionary.n20CE("/ViewState", "/ON");
+				writer.Dictionary.AddName("/ViewState", "/ON");
 			}
 			writer.Dictionary.Close();
 			if (!string.IsNullOrEmpty(group.User))
 			{
 				writer.Dictionary.n535C("/User");
-				writer.Dictionary.n20CE("/Type", "/" + group.n2CBC);
+				writer.Dictionary.AddName("/Type", "/" + group.n2CBC);
 				writer.Dictionary.AddString("/Name", group.User);
 				writer.Dictionary.Close();
 			}
@@ -373,7 +373,7 @@ namespace Dalronia.PDF
 		{
 			OptionalContentMembership membership = (OptionalContentMembership)value;
 			writer.n532D();
-			writer.Dictionary.n20CE("/Type", "/OCMD");
+			writer.Dictionary.AddName("/Type", "/OCMD");
 			// /OCGs lists every group reachable through nested memberships, flattened into one
 			// array.
 			writer.Dictionary.n5361("/OCGs");
@@ -383,16 +383,16 @@ namespace Dalronia.PDF
 			switch (membership.n2CAB)
 			{
 				case OptionalContentMembership.MembershipPolicy.AnyOn:
-					writer.Dictionary.n20CE("/P", "/AnyOn");
+					writer.Dictionary.AddName("/P", "/AnyOn");
 					break;
 				case OptionalContentMembership.MembershipPolicy.AnyOff:
-					writer.Dictionary.n20CE("/P", "/AnyOff");
+					writer.Dictionary.AddName("/P", "/AnyOff");
 					break;
 				case OptionalContentMembership.MembershipPolicy.AllOn:
-					writer.Dictionary.n20CE("/P", "/AllOn");
+					writer.Dictionary.AddName("/P", "/AllOn");
 					break;
 				case OptionalContentMembership.MembershipPolicy.AllOff:
-					writer.Dictionary.n20CE("/P", "/AllOff");
+					writer.Dictionary.AddName("/P", "/AllOff");
 					break;
 				// The remaining policies are written as a visibility expression instead of /P.
 				case OptionalContentMembership.MembershipPolicy.n2CA8:
@@ -416,7 +416,7 @@ namespace Dalronia.PDF
 			writer.Array.n5361();
 			// The operator name is the enum member's name. Nested memberships become nested
 			// arrays, and groups become references.
-			writer.Array.n20CE("/" + membership.n2CAB);
+			writer.Array.AddName("/" + membership.n2CAB);
 			foreach (OptionalContentItem item in membership.Items)
 			{
 				if (item is OptionalContentGroup)
@@ -502,8 +502,8 @@ namespace Dalronia.PDF
 				}
 
 				writer.n532D();
-				writer.Dictionary.n20CE("/Type", "/XObject");
-				writer.Dictionary.n20CE("/Subtype", "/Image");
+				writer.Dictionary.AddName("/Type", "/XObject");
+				writer.Dictionary.AddName("/Subtype", "/Image");
 				writer.Dictionary.n5331("/Width", bitmap.Width);
 				writer.Dictionary.n5331("/Height", bitmap.Height);
 				bool mustUseTransparency = false;
@@ -863,12 +863,12 @@ namespace Dalronia.PDF
 						jpegStream.Position = 0;
 
 						colorData = new PixelPacker(StreamFilters.n5557, bitmap, jpegStream);
-						writer.Dictionary.n20CE("/Filter", "/DCTDecode");
+						writer.Dictionary.AddName("/Filter", "/DCTDecode");
 					}
 					else
 					{
 						colorData = new PixelPacker(StreamFilters.n5319, bitmap, 2048);
-						writer.Dictionary.n20CE("/Filter", "/FlateDecode");
+						writer.Dictionary.AddName("/Filter", "/FlateDecode");
 						WritePixels(writer, bitmap, colorData, height, width, isCmyk, isGray);
 					}
 
@@ -878,11 +878,11 @@ namespace Dalronia.PDF
 					// to writer.n1F1C.
 					if (writer.n23E1.conformance.n5324 == 0 || isGray)
 					{
-						writer.Dictionary.n20CE("/ColorSpace", isGray ? "/DeviceGray" : isCmyk ? "/DeviceCMYK" : "/DeviceRGB");
+						writer.Dictionary.AddName("/ColorSpace", isGray ? "/DeviceGray" : isCmyk ? "/DeviceCMYK" : "/DeviceRGB");
 					}
 					else if (isCmyk)
 					{
-						writer.Dictionary.n20CE("/ColorSpace", "/DeviceCMYK");
+						writer.Dictionary.AddName("/ColorSpace", "/DeviceCMYK");
 					}
 					else
 					{
@@ -1068,18 +1068,18 @@ namespace Dalronia.PDF
 			if (separation.n1E8A == "#CMYK")
 			{
 				writer.n54A9();
-				writer.Array.n20CE("/Separation");
-				writer.Array.n20CE('/' + colorantName);
-				writer.Array.n20CE("/DeviceCMYK");
+				writer.Array.AddName("/Separation");
+				writer.Array.AddName('/' + colorantName);
+				writer.Array.AddName("/DeviceCMYK");
 				writer.Array.n532F(tintTransform);
 				writer.Array.Close();
 			}
 			else
 			{
 				writer.n54A9();
-				writer.Array.n20CE("/Separation");
-				writer.Array.n20CE('/' + colorantName);
-				writer.Array.n20CE("/DeviceGray");
+				writer.Array.AddName("/Separation");
+				writer.Array.AddName('/' + colorantName);
+				writer.Array.AddName("/DeviceGray");
 				writer.Array.n532F(tintTransform);
 				writer.Array.Close();
 			}
@@ -1128,7 +1128,7 @@ namespace Dalronia.PDF
 			PatternBrush pattern = (PatternBrush)colorSource;
 
 			writer.n532D();
-			writer.Dictionary.n20CE("/Type", "/Pattern");
+			writer.Dictionary.AddName("/Type", "/Pattern");
 			writer.Dictionary.n5473("/Matrix", pattern.Transform);
 			writer.Dictionary.n5331("/PatternType", 1);
 			writer.Dictionary.n5331("/PaintType", 1);
@@ -1159,7 +1159,7 @@ namespace Dalronia.PDF
 		{
 			ShadingColorSpace shading = (ShadingColorSpace)colorSource;
 			writer.n532D();
-			writer.Dictionary.n20CE("/Type", "/Pattern");
+			writer.Dictionary.AddName("/Type", "/Pattern");
 			writer.Dictionary.n5331("/PatternType", 2);
 			writer.Dictionary.n5473("/Matrix", shading.Transform);
 			object shadingKey = new object();
@@ -1186,11 +1186,11 @@ namespace Dalronia.PDF
 			// convert to the same space.
 			if (writer.n23E1.conformance.n5338(stops[0].Out).ColorSpace is Dalronia.Drawing.Colors.DeviceGray)
 			{
-				writer.Dictionary.n20CE("/ColorSpace", "/DeviceGray");
+				writer.Dictionary.AddName("/ColorSpace", "/DeviceGray");
 			}
 			else if (writer.n23E1.conformance.n5338(stops[0].Out).ColorSpace is Dalronia.Drawing.Colors.DeviceCMYK)
 			{
-				writer.Dictionary.n20CE("/ColorSpace", "/DeviceCMYK");
+				writer.Dictionary.AddName("/ColorSpace", "/DeviceCMYK");
 			}
 			else
 			{
@@ -1262,7 +1262,7 @@ namespace Dalronia.PDF
 		{
 			writer.n54A9();
 			Lab lab = (Lab)colorSource;
-			writer.Array.n20CE("/Lab");
+			writer.Array.AddName("/Lab");
 			writer.Array.n535C();
 			writer.Dictionary.n5474("/WhitePoint", lab.WhitePoint);
 			writer.Dictionary.n5474("/BlackPoint", lab.BlackPoint);
@@ -1276,7 +1276,7 @@ namespace Dalronia.PDF
 		{
 			writer.n54A9();
 			CalGray calGray = (CalGray)colorSource;
-			writer.Array.n20CE("/CalGray");
+			writer.Array.AddName("/CalGray");
 			writer.Array.n535C();
 			writer.Dictionary.n5474("/WhitePoint", calGray.WhitePoint);
 			writer.Dictionary.n5474("/BlackPoint", calGray.BlackPoint);
@@ -1290,7 +1290,7 @@ namespace Dalronia.PDF
 		{
 			writer.n54A9();
 			CalRGB calRgb = (CalRGB)colorSource;
-			writer.Array.n20CE("/CalRGB");
+			writer.Array.AddName("/CalRGB");
 			writer.Array.n535C();
 			writer.Dictionary.n5474("/WhitePoint", calRgb.WhitePoint);
 			writer.Dictionary.n5474("/BlackPoint", calRgb.BlackPoint);
@@ -1304,7 +1304,7 @@ namespace Dalronia.PDF
 		internal static void WriteSrgbColorSpace(ObjectWriter writer, object value)
 		{
 			writer.n54A9();
-			writer.Array.n20CE("/CalRGB");
+			writer.Array.AddName("/CalRGB");
 			writer.Array.n535C();
 			// CalRGB with the D65 white point, gamma 2.2 and the sRGB-to-XYZ matrix. Each group of
 			// three values is the X, Y and Z of one primary.
@@ -1474,11 +1474,11 @@ namespace Dalronia.PDF
 
 			// ProcSet is always written, even when the dictionary is otherwise empty.
 			writer.Dictionary.n5361("/ProcSet");
-			writer.Array.n20CE("/PDF");
-			writer.Array.n20CE("/Text");
-			writer.Array.n20CE("/ImageB");
-			writer.Array.n20CE("/ImageC");
-			writer.Array.n20CE("/ImageI");
+			writer.Array.AddName("/PDF");
+			writer.Array.AddName("/Text");
+			writer.Array.AddName("/ImageB");
+			writer.Array.AddName("/ImageC");
+			writer.Array.AddName("/ImageI");
 			writer.Array.Close();
 
 			if (colorSpaces.Count != 0)
