@@ -66,10 +66,10 @@ namespace Dalronia.PDF
 			if (Dalronia.Fonts.Font.IsBuiltIn(font))
 			{
 				writer.n532D();
-				writer.Dictionary.n2A10("/Type", "/Font");
-				writer.Dictionary.n2A10("/Subtype", "/Type1");
-				writer.Dictionary.n2A10("/Encoding", "/WinAnsiEncoding");
-				writer.Dictionary.n2A10("/BaseFont", "/" + font.FontName);
+				writer.Dictionary.AddEntry("/Type", "/Font");
+				writer.Dictionary.AddEntry("/Subtype", "/Type1");
+				writer.Dictionary.AddEntry("/Encoding", "/WinAnsiEncoding");
+				writer.Dictionary.AddEntry("/BaseFont", "/" + font.FontName);
 				writer.Dictionary.Close();
 				writer.n5330();
 				return;
