@@ -94,7 +94,7 @@ namespace Dalronia.PDF
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/Mask");
 			writer.Dictionary.AddName("/S", "/Luminosity");
-			writer.Dictionary.n532F("/G", form.n226D);
+			writer.Dictionary.AddReference("/G", form.n226D);
 			writer.Dictionary.Close();
 			writer.n5330();
 
@@ -120,11 +120,11 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddName("/CS", "/DeviceGray");
 			writer.Dictionary.Close();
 
-			writer.Dictionary.n532F("/Resources", resources);
+			writer.Dictionary.AddReference("/Resources", resources);
 			// A fresh object keys the /Length entry, whose value is only known once the stream has
 			// been written. The value is written under the same key below.
 			object lengthKey = new object();
-			writer.Dictionary.n532F("/Length", lengthKey);
+			writer.Dictionary.AddReference("/Length", lengthKey);
 			writer.Dictionary.Close();
 			
 
@@ -162,11 +162,11 @@ namespace Dalronia.PDF
 					resources.n5358 += Model.CosLevel.PDFDirect.Save;
 				}
 				
-				writer.Dictionary.n532F("/Resources", resources);
+				writer.Dictionary.AddReference("/Resources", resources);
 			}
 			
 			object lengthKey = new object();
-			writer.Dictionary.n532F("/Length", lengthKey);
+			writer.Dictionary.AddReference("/Length", lengthKey);
 			
 			// The entry under 50 is either a single stream or an array of them. An array with
 			// several parts is merged into one new stream, and no /Filter is carried over in that
@@ -238,10 +238,10 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
 			writer.Dictionary.n534F("/BBox", element.n2270.n09C7.BBox);
-			writer.Dictionary.n532F("/Resources", resources);
+			writer.Dictionary.AddReference("/Resources", resources);
 			
 			object lengthKey = new object();
-			writer.Dictionary.n532F("/Length", lengthKey);
+			writer.Dictionary.AddReference("/Length", lengthKey);
 			
 			writer.Dictionary.Close();
 			long length = documentWriter.WriteContentItem(element.n2270, resources);
@@ -421,7 +421,7 @@ namespace Dalronia.PDF
 			{
 				if (item is OptionalContentGroup)
 				{
-					writer.Array.n532F(item);
+					writer.Array.AddReference(item);
 				}
 				else
 				{
@@ -437,7 +437,7 @@ namespace Dalronia.PDF
 			{
 				if (item is OptionalContentGroup)
 				{
-					writer.Array.n532F(item);
+					writer.Array.AddReference(item);
 				}
 				else
 				{
@@ -555,7 +555,7 @@ namespace Dalronia.PDF
 
 					if (useIndexed)
 					{
-						writer.Dictionary.n532F("/ColorSpace", paletteColorSpace);
+						writer.Dictionary.AddReference("/ColorSpace", paletteColorSpace);
 					}
 
 					if (hasAlpha)
@@ -611,7 +611,7 @@ namespace Dalronia.PDF
 								softMaskRef.n5358 += ImageXObject.n5529;
 							}
 
-							writer.Dictionary.n532F("/SMask", softMaskRef);
+							writer.Dictionary.AddReference("/SMask", softMaskRef);
 						}
 						else if (useIndexed)
 						{
@@ -677,7 +677,7 @@ namespace Dalronia.PDF
 							maskRef.n5358 += ImageXObject.n5529;
 						}
 
-						writer.Dictionary.n532F("/Mask", mask);
+						writer.Dictionary.AddReference("/Mask", mask);
 					}
 					else if (useIndexed)
 					{
@@ -813,7 +813,7 @@ namespace Dalronia.PDF
 								softMaskRef.n5358 += ImageXObject.n5529;
 							}
 
-							writer.Dictionary.n532F("/SMask", softMaskRef);
+							writer.Dictionary.AddReference("/SMask", softMaskRef);
 						}
 					}
 					else if (mustUseTransparency)
@@ -835,7 +835,7 @@ namespace Dalronia.PDF
 								maskRef.n5358 += ImageXObject.n5529;
 							}
 
-							writer.Dictionary.n532F("/Mask", maskRef);
+							writer.Dictionary.AddReference("/Mask", maskRef);
 						}
 					}
 				}
@@ -886,13 +886,13 @@ namespace Dalronia.PDF
 					}
 					else
 					{
-						writer.Dictionary.n532F("/ColorSpace", writer.n1F1C);
+						writer.Dictionary.AddReference("/ColorSpace", writer.n1F1C);
 					}
 
 					writer.Dictionary.n5331("/BitsPerComponent", 8);
 				}
 				object lengthKey = new object();
-				writer.Dictionary.n532F("/Length", lengthKey);
+				writer.Dictionary.AddReference("/Length", lengthKey);
 				
 				writer.Dictionary.Close();
 				// Flush before taking the output, so that buffered pixels reach the stream and its
@@ -1071,7 +1071,7 @@ namespace Dalronia.PDF
 				writer.Array.AddName("/Separation");
 				writer.Array.AddName('/' + colorantName);
 				writer.Array.AddName("/DeviceCMYK");
-				writer.Array.n532F(tintTransform);
+				writer.Array.AddReference(tintTransform);
 				writer.Array.Close();
 			}
 			else
@@ -1080,7 +1080,7 @@ namespace Dalronia.PDF
 				writer.Array.AddName("/Separation");
 				writer.Array.AddName('/' + colorantName);
 				writer.Array.AddName("/DeviceGray");
-				writer.Array.n532F(tintTransform);
+				writer.Array.AddReference(tintTransform);
 				writer.Array.Close();
 			}
 			writer.n5330();
@@ -1140,9 +1140,9 @@ namespace Dalronia.PDF
 
 			ResourceDictionary resources = new ResourceDictionary(writer);
 
-			writer.Dictionary.n532F("/Resources", resources);
+			writer.Dictionary.AddReference("/Resources", resources);
 			object lengthKey = new object();
-			writer.Dictionary.n532F("/Length", lengthKey);
+			writer.Dictionary.AddReference("/Length", lengthKey);
 			
 			writer.Dictionary.Close();
 			long length = documentWriter.WriteContentCollection(pattern.Owner.n226D, resources);
@@ -1163,7 +1163,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.n5331("/PatternType", 2);
 			writer.Dictionary.n5473("/Matrix", shading.Transform);
 			object shadingKey = new object();
-			writer.Dictionary.n532F("/Shading", shadingKey);
+			writer.Dictionary.AddReference("/Shading", shadingKey);
 			writer.Dictionary.Close();
 			writer.n5330();
 
@@ -1199,11 +1199,11 @@ namespace Dalronia.PDF
 				{
 					colorSpaceRef.n5358 += WriteColorSpace;
 				}
-				writer.Dictionary.n532F("/ColorSpace", colorSpaceRef);
+				writer.Dictionary.AddReference("/ColorSpace", colorSpaceRef);
 			}
 			
 			object functionKey = new object();
-			writer.Dictionary.n532F("/Function", functionKey);
+			writer.Dictionary.AddReference("/Function", functionKey);
 			writer.Dictionary.Close();
 			writer.n5330();
 
@@ -1219,7 +1219,7 @@ namespace Dalronia.PDF
 			// one stop; with exactly one, Functions and Bounds are empty.
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
-				writer.Array.n532F(stops[index]);
+				writer.Array.AddReference(stops[index]);
 			}
 			writer.Array.Close();
 			writer.Dictionary.n5361("/Bounds");
@@ -1496,7 +1496,7 @@ namespace Dalronia.PDF
 							writer.Dictionary.n535C("/ColorSpace");
 							opened = true;
 						}
-						writer.Dictionary.n532F(colorSpaces[colorSource].Key, colorSource);
+						writer.Dictionary.AddReference(colorSpaces[colorSource].Key, colorSource);
 					}
 				}
 				if (opened)
@@ -1515,7 +1515,7 @@ namespace Dalronia.PDF
 							writer.Dictionary.n535C("/Pattern");
 							opened = true;
 						}
-						writer.Dictionary.n532F(colorSpaces[colorSource].Key, colorSource);
+						writer.Dictionary.AddReference(colorSpaces[colorSource].Key, colorSource);
 					}
 				}
 				if (opened)
@@ -1527,7 +1527,7 @@ namespace Dalronia.PDF
 				writer.Dictionary.n535C("/Font");
 				foreach (IFontObject font in fonts.Keys)
 				{
-					writer.Dictionary.n532F(fonts[font].Key, font);
+					writer.Dictionary.AddReference(fonts[font].Key, font);
 				}
 				writer.Dictionary.Close();
 			}
@@ -1538,11 +1538,11 @@ namespace Dalronia.PDF
 				writer.Dictionary.n535C("/XObject");
 				foreach (ImageElement image in images.Keys)
 				{
-					writer.Dictionary.n532F(images[image].Key, image);
+					writer.Dictionary.AddReference(images[image].Key, image);
 				}
 				foreach (object form in forms.Keys)
 				{
-					writer.Dictionary.n532F(forms[form].Key, form);
+					writer.Dictionary.AddReference(forms[form].Key, form);
 				}
 				writer.Dictionary.Close();
 			}
@@ -1552,7 +1552,7 @@ namespace Dalronia.PDF
 				writer.Dictionary.n535C("/ExtGState");
 				foreach (TransparencyState state in graphicsStates.Keys)
 				{
-					writer.Dictionary.n532F(graphicsStates[state].Key, state);
+					writer.Dictionary.AddReference(graphicsStates[state].Key, state);
 				}
 				writer.Dictionary.Close();
 			}
@@ -1562,7 +1562,7 @@ namespace Dalronia.PDF
 				writer.Dictionary.n535C("/Properties");
 				foreach (OptionalContentItem item in optionalContents.Keys)
 				{
-					writer.Dictionary.n532F(optionalContents[item].Key, item);
+					writer.Dictionary.AddReference(optionalContents[item].Key, item);
 				}
 				writer.Dictionary.Close();
 			}
