@@ -322,11 +322,11 @@ namespace Dalronia.PDF
 				writer.Dictionary.n535C("/Zoom");
 				if (group.n2CB8 != 0)
 				{
-					writer.Dictionary.n5331("/min", group.n2CB8);
+					writer.Dictionary.AddNumber("/min", group.n2CB8);
 				}
 				if (group.n2CB9 != float.PositiveInfinity)
 				{
-					writer.Dictionary.n5331("/max", group.n2CB9);
+					writer.Dictionary.AddNumber("/max", group.n2CB9);
 				}
 				writer.Dictionary.Close();
 			}
@@ -504,8 +504,8 @@ namespace Dalronia.PDF
 				writer.n532D();
 				writer.Dictionary.AddName("/Type", "/XObject");
 				writer.Dictionary.AddName("/Subtype", "/Image");
-				writer.Dictionary.n5331("/Width", bitmap.Width);
-				writer.Dictionary.n5331("/Height", bitmap.Height);
+				writer.Dictionary.AddNumber("/Width", bitmap.Width);
+				writer.Dictionary.AddNumber("/Height", bitmap.Height);
 				bool mustUseTransparency = false;
 				bool hasAlpha = false;
 				bool colorsPending = true;
@@ -705,13 +705,13 @@ namespace Dalronia.PDF
 							switch (bitmap.PixelFormat)
 							{
 								case PixelFormat.Format1bppIndexed:
-									writer.Dictionary.n5331("/BitsPerComponent", 1);
+									writer.Dictionary.AddNumber("/BitsPerComponent", 1);
 									break;
 								case PixelFormat.Format4bppIndexed:
-									writer.Dictionary.n5331("/BitsPerComponent", 4);
+									writer.Dictionary.AddNumber("/BitsPerComponent", 4);
 									break;
 								default:
-									writer.Dictionary.n5331("/BitsPerComponent", 8);
+									writer.Dictionary.AddNumber("/BitsPerComponent", 8);
 									break;
 							}
 							colorsPending = false;
@@ -889,7 +889,7 @@ namespace Dalronia.PDF
 						writer.Dictionary.AddReference("/ColorSpace", writer.n1F1C);
 					}
 
-					writer.Dictionary.n5331("/BitsPerComponent", 8);
+					writer.Dictionary.AddNumber("/BitsPerComponent", 8);
 				}
 				object lengthKey = new object();
 				writer.Dictionary.AddReference("/Length", lengthKey);
@@ -1117,8 +1117,8 @@ namespace Dalronia.PDF
 			writer.Dictionary.n5474("/C1", c1);
 			writer.Dictionary.n5474("/Range", range);
 			writer.Dictionary.n5474("/Domain", domain);
-			writer.Dictionary.n5331("/N", exponent);
-			writer.Dictionary.n5331("/FunctionType", functionType);
+			writer.Dictionary.AddNumber("/N", exponent);
+			writer.Dictionary.AddNumber("/FunctionType", functionType);
 			writer.Dictionary.Close();
 			writer.n5330();
 		}
@@ -1130,12 +1130,12 @@ namespace Dalronia.PDF
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/Pattern");
 			writer.Dictionary.n5473("/Matrix", pattern.Transform);
-			writer.Dictionary.n5331("/PatternType", 1);
-			writer.Dictionary.n5331("/PaintType", 1);
+			writer.Dictionary.AddNumber("/PatternType", 1);
+			writer.Dictionary.AddNumber("/PaintType", 1);
 			// Steps equal the bounding box size, so the tiles abut with no gap or overlap.
-			writer.Dictionary.n5331("/TilingType", 1);
-			writer.Dictionary.n5331("/XStep", pattern.Owner.BBox.Width);
-			writer.Dictionary.n5331("/YStep", pattern.Owner.BBox.Height);
+			writer.Dictionary.AddNumber("/TilingType", 1);
+			writer.Dictionary.AddNumber("/XStep", pattern.Owner.BBox.Width);
+			writer.Dictionary.AddNumber("/YStep", pattern.Owner.BBox.Height);
 			writer.Dictionary.n534F("/BBox", pattern.Owner.BBox);
 
 			ResourceDictionary resources = new ResourceDictionary(writer);
@@ -1160,7 +1160,7 @@ namespace Dalronia.PDF
 			ShadingColorSpace shading = (ShadingColorSpace)colorSource;
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/Pattern");
-			writer.Dictionary.n5331("/PatternType", 2);
+			writer.Dictionary.AddNumber("/PatternType", 2);
 			writer.Dictionary.n5473("/Matrix", shading.Transform);
 			object shadingKey = new object();
 			writer.Dictionary.AddReference("/Shading", shadingKey);
@@ -1173,12 +1173,12 @@ namespace Dalronia.PDF
 			// Otherwise it is axial (type 2) from A to B.
 			if (shading.B.n22D5)
 			{
-				writer.Dictionary.n5331("/ShadingType", 3);
+				writer.Dictionary.AddNumber("/ShadingType", 3);
 				writer.Dictionary.n5474("/Coords", new double[] { shading.A.X, shading.A.Y, 0, shading.B.X, shading.B.Y, shading.B.R });
 			}
 			else
 			{
-				writer.Dictionary.n5331("/ShadingType", 2);
+				writer.Dictionary.AddNumber("/ShadingType", 2);
 				writer.Dictionary.n5474("/Coords", new double[] { shading.A.X, shading.A.Y, shading.B.X, shading.B.Y });
 			}
 			IList<ShadingStop> stops = shading.n2C4B();
@@ -1209,7 +1209,7 @@ namespace Dalronia.PDF
 
 			writer.n532B(functionKey);
 			writer.n532D();
-			writer.Dictionary.n5331("/FunctionType", 3);
+			writer.Dictionary.AddNumber("/FunctionType", 3);
 			writer.Dictionary.n5361("/Domain");
 			writer.Array.n5476(new double[] { 0.0, 1.0 });
 			writer.Array.Close();
@@ -1225,7 +1225,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.n5361("/Bounds");
 			for (int index = 1; index < stops.Count - 1; index++)
 			{
-				writer.Array.n5331(stops[index].n23FA);
+				writer.Array.AddNumber(stops[index].n23FA);
 			}
 			writer.Array.Close();
 			writer.Dictionary.n5361("/Encode");
@@ -1240,7 +1240,7 @@ namespace Dalronia.PDF
 			{
 				writer.n532B(stops[index]);
 				writer.n532D();
-				writer.Dictionary.n5331("/FunctionType", 2);
+				writer.Dictionary.AddNumber("/FunctionType", 2);
 				writer.Dictionary.n5361("/Domain");
 				writer.Array.n5476(new double[] { 0.0, 1.0 });
 				writer.Array.Close();
@@ -1252,7 +1252,7 @@ namespace Dalronia.PDF
 				// next, so a stop can carry different colours on its two sides.
 				writer.Array.n5476(writer.n23E1.conformance.n5338(stops[index + 1].n23FB).n23DB);
 				writer.Array.Close();
-				writer.Dictionary.n5331("/N", 1);
+				writer.Dictionary.AddNumber("/N", 1);
 				writer.Dictionary.Close();
 				writer.n5330();
 			}
@@ -1280,7 +1280,7 @@ namespace Dalronia.PDF
 			writer.Array.n535C();
 			writer.Dictionary.n5474("/WhitePoint", calGray.WhitePoint);
 			writer.Dictionary.n5474("/BlackPoint", calGray.BlackPoint);
-			writer.Dictionary.n5331("/Gamma", calGray.Gamma);
+			writer.Dictionary.AddNumber("/Gamma", calGray.Gamma);
 			writer.Dictionary.Close();
 			writer.Array.Close();
 			writer.n5330();
