@@ -1113,10 +1113,10 @@ namespace Dalronia.PDF
 				domain = new double[] { 0, 1 };
 				range = new double[] { 0, 1 };
 			}
-			writer.Dictionary.n5474("/C0", c0);
-			writer.Dictionary.n5474("/C1", c1);
-			writer.Dictionary.n5474("/Range", range);
-			writer.Dictionary.n5474("/Domain", domain);
+			writer.Dictionary.AddNumbers("/C0", c0);
+			writer.Dictionary.AddNumbers("/C1", c1);
+			writer.Dictionary.AddNumbers("/Range", range);
+			writer.Dictionary.AddNumbers("/Domain", domain);
 			writer.Dictionary.AddNumber("/N", exponent);
 			writer.Dictionary.AddNumber("/FunctionType", functionType);
 			writer.Dictionary.Close();
@@ -1174,12 +1174,12 @@ namespace Dalronia.PDF
 			if (shading.B.n22D5)
 			{
 				writer.Dictionary.AddNumber("/ShadingType", 3);
-				writer.Dictionary.n5474("/Coords", new double[] { shading.A.X, shading.A.Y, 0, shading.B.X, shading.B.Y, shading.B.R });
+				writer.Dictionary.AddNumbers("/Coords", new double[] { shading.A.X, shading.A.Y, 0, shading.B.X, shading.B.Y, shading.B.R });
 			}
 			else
 			{
 				writer.Dictionary.AddNumber("/ShadingType", 2);
-				writer.Dictionary.n5474("/Coords", new double[] { shading.A.X, shading.A.Y, shading.B.X, shading.B.Y });
+				writer.Dictionary.AddNumbers("/Coords", new double[] { shading.A.X, shading.A.Y, shading.B.X, shading.B.Y });
 			}
 			IList<ShadingStop> stops = shading.n2C4B();
 			// The shading's colour space follows the first stop only. All stops are expected to
@@ -1264,9 +1264,9 @@ namespace Dalronia.PDF
 			Lab lab = (Lab)colorSource;
 			writer.Array.AddName("/Lab");
 			writer.Array.n535C();
-			writer.Dictionary.n5474("/WhitePoint", lab.WhitePoint);
-			writer.Dictionary.n5474("/BlackPoint", lab.BlackPoint);
-			writer.Dictionary.n5474("/Range", lab.Range);
+			writer.Dictionary.AddNumbers("/WhitePoint", lab.WhitePoint);
+			writer.Dictionary.AddNumbers("/BlackPoint", lab.BlackPoint);
+			writer.Dictionary.AddNumbers("/Range", lab.Range);
 			writer.Dictionary.Close();
 			writer.Array.Close();
 			writer.n5330();
@@ -1278,8 +1278,8 @@ namespace Dalronia.PDF
 			CalGray calGray = (CalGray)colorSource;
 			writer.Array.AddName("/CalGray");
 			writer.Array.n535C();
-			writer.Dictionary.n5474("/WhitePoint", calGray.WhitePoint);
-			writer.Dictionary.n5474("/BlackPoint", calGray.BlackPoint);
+			writer.Dictionary.AddNumbers("/WhitePoint", calGray.WhitePoint);
+			writer.Dictionary.AddNumbers("/BlackPoint", calGray.BlackPoint);
 			writer.Dictionary.AddNumber("/Gamma", calGray.Gamma);
 			writer.Dictionary.Close();
 			writer.Array.Close();
@@ -1292,10 +1292,10 @@ namespace Dalronia.PDF
 			CalRGB calRgb = (CalRGB)colorSource;
 			writer.Array.AddName("/CalRGB");
 			writer.Array.n535C();
-			writer.Dictionary.n5474("/WhitePoint", calRgb.WhitePoint);
-			writer.Dictionary.n5474("/BlackPoint", calRgb.BlackPoint);
-			writer.Dictionary.n5474("/Gamma", calRgb.Gamma);
-			writer.Dictionary.n5474("/Matrix", calRgb.Matrix);
+			writer.Dictionary.AddNumbers("/WhitePoint", calRgb.WhitePoint);
+			writer.Dictionary.AddNumbers("/BlackPoint", calRgb.BlackPoint);
+			writer.Dictionary.AddNumbers("/Gamma", calRgb.Gamma);
+			writer.Dictionary.AddNumbers("/Matrix", calRgb.Matrix);
 			writer.Dictionary.Close();
 			writer.Array.Close();
 			writer.n5330();
@@ -1308,9 +1308,9 @@ namespace Dalronia.PDF
 			writer.Array.n535C();
 			// CalRGB with the D65 white point, gamma 2.2 and the sRGB-to-XYZ matrix. Each group of
 			// three values is the X, Y and Z of one primary.
-			writer.Dictionary.n5474("/WhitePoint", new double[] { 0.95045, 1.0, 1.08905 });
-			writer.Dictionary.n5474("/Gamma", new double[] { 2.2, 2.2, 2.2 });
-			writer.Dictionary.n5474("/Matrix", new double[] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 });
+			writer.Dictionary.AddNumbers("/WhitePoint", new double[] { 0.95045, 1.0, 1.08905 });
+			writer.Dictionary.AddNumbers("/Gamma", new double[] { 2.2, 2.2, 2.2 });
+			writer.Dictionary.AddNumbers("/Matrix", new double[] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 });
 			writer.Dictionary.Close();
 			writer.Array.Close();
 			writer.n5330();
