@@ -106,7 +106,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddName("/Subtype", "/Form");
 			writer.Dictionary.n534F("/BBox", form.BBox);
 
-			writer.Dictionary.n535C("/Group");
+			writer.Dictionary.BeginDictionary("/Group");
 			writer.Dictionary.AddName("/S", "/Transparency");
 
 			PDFIndirect colorSpace = writer.n5357(writer.n1F1C);
@@ -293,25 +293,25 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddString("/Name", group.Name);
 			writer.Dictionary.AddName("/Intent", "/" + group.Intent);
 
-			writer.Dictionary.n535C("/Usage");
+			writer.Dictionary.BeginDictionary("/Usage");
 			// CreatorInfo is written only when both the creator and the content type are present.
 			if (!string.IsNullOrEmpty(group.Creator) && !string.IsNullOrEmpty(group.ContentType))
 			{
-				writer.Dictionary.n535C("/CreatorInfo");
+				writer.Dictionary.BeginDictionary("/CreatorInfo");
 				writer.Dictionary.AddString("/Creator", group.Creator);
 				writer.Dictionary.AddString("/Subtype", group.ContentType);
 				writer.Dictionary.Close();
 			}
 			if (!string.IsNullOrEmpty(group.Language))
 			{
-				writer.Dictionary.n535C("/Language");
+				writer.Dictionary.BeginDictionary("/Language");
 				writer.Dictionary.AddString("/Lang", group.Language);
 				writer.Dictionary.AddName("/Preferred", "/OFF");
 				writer.Dictionary.Close();
 			}
 			if (!group.n2CBD)
 			{
-				writer.Dictionary.n535C("/Export");
+				writer.Dictionary.BeginDictionary("/Export");
 				writer.Dictionary.AddName("/ExportState", "/OFF");
 				writer.Dictionary.Close();
 			}
@@ -319,7 +319,7 @@ namespace Dalronia.PDF
 			// dictionary is omitted when both are.
 			if (group.n2CB8 != 0 || group.n2CB9 != float.PositiveInfinity)
 			{
-				writer.Dictionary.n535C("/Zoom");
+				writer.Dictionary.BeginDictionary("/Zoom");
 				if (group.n2CB8 != 0)
 				{
 					writer.Dictionary.AddNumber("/min", group.n2CB8);
@@ -332,7 +332,7 @@ namespace Dalronia.PDF
 			}
 			if (!string.IsNullOrEmpty(group.n2CBA) || !group.n009F)
 			{
-				writer.Dictionary.n535C("/Print");
+				writer.Dictionary.BeginDictionary("/Print");
 				if (!string.IsNullOrEmpty(group.n2CBA))
 				{
 					// Missing leading slashes are added, so Printed becomes /Printed. Indexing is
@@ -346,7 +346,7 @@ namespace Dalronia.PDF
 				}
 				writer.Dictionary.Close();
 			}
-			writer.Dictionary.n535C("/View");
+			writer.Dictionary.BeginDictionary("/View");
 			if (!group.n2CBB)
 			{
 				writer.Dictionary.AddName("/ViewState", "/OFF");
@@ -358,7 +358,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.Close();
 			if (!string.IsNullOrEmpty(group.User))
 			{
-				writer.Dictionary.n535C("/User");
+				writer.Dictionary.BeginDictionary("/User");
 				writer.Dictionary.AddName("/Type", "/" + group.n2CBC);
 				writer.Dictionary.AddString("/Name", group.User);
 				writer.Dictionary.Close();
@@ -1263,7 +1263,7 @@ namespace Dalronia.PDF
 			writer.n54A9();
 			Lab lab = (Lab)colorSource;
 			writer.Array.AddName("/Lab");
-			writer.Array.n535C();
+			writer.Array.BeginDictionary();
 			writer.Dictionary.AddNumbers("/WhitePoint", lab.WhitePoint);
 			writer.Dictionary.AddNumbers("/BlackPoint", lab.BlackPoint);
 			writer.Dictionary.AddNumbers("/Range", lab.Range);
@@ -1277,7 +1277,7 @@ namespace Dalronia.PDF
 			writer.n54A9();
 			CalGray calGray = (CalGray)colorSource;
 			writer.Array.AddName("/CalGray");
-			writer.Array.n535C();
+			writer.Array.BeginDictionary();
 			writer.Dictionary.AddNumbers("/WhitePoint", calGray.WhitePoint);
 			writer.Dictionary.AddNumbers("/BlackPoint", calGray.BlackPoint);
 			writer.Dictionary.AddNumber("/Gamma", calGray.Gamma);
@@ -1291,7 +1291,7 @@ namespace Dalronia.PDF
 			writer.n54A9();
 			CalRGB calRgb = (CalRGB)colorSource;
 			writer.Array.AddName("/CalRGB");
-			writer.Array.n535C();
+			writer.Array.BeginDictionary();
 			writer.Dictionary.AddNumbers("/WhitePoint", calRgb.WhitePoint);
 			writer.Dictionary.AddNumbers("/BlackPoint", calRgb.BlackPoint);
 			writer.Dictionary.AddNumbers("/Gamma", calRgb.Gamma);
@@ -1305,7 +1305,7 @@ namespace Dalronia.PDF
 		{
 			writer.n54A9();
 			writer.Array.AddName("/CalRGB");
-			writer.Array.n535C();
+			writer.Array.BeginDictionary();
 			// CalRGB with the D65 white point, gamma 2.2 and the sRGB-to-XYZ matrix. Each group of
 			// three values is the X, Y and Z of one primary.
 			writer.Dictionary.AddNumbers("/WhitePoint", new double[] { 0.95045, 1.0, 1.08905 });
@@ -1493,7 +1493,7 @@ namespace Dalronia.PDF
 					{
 						if (!opened)
 						{
-							writer.Dictionary.n535C("/ColorSpace");
+							writer.Dictionary.BeginDictionary("/ColorSpace");
 							opened = true;
 						}
 						writer.Dictionary.AddReference(colorSpaces[colorSource].Key, colorSource);
@@ -1512,7 +1512,7 @@ namespace Dalronia.PDF
 					{
 						if (!opened)
 						{
-							writer.Dictionary.n535C("/Pattern");
+							writer.Dictionary.BeginDictionary("/Pattern");
 							opened = true;
 						}
 						writer.Dictionary.AddReference(colorSpaces[colorSource].Key, colorSource);
@@ -1524,7 +1524,7 @@ namespace Dalronia.PDF
 
 			if (fonts.Count != 0)
 			{
-				writer.Dictionary.n535C("/Font");
+				writer.Dictionary.BeginDictionary("/Font");
 				foreach (IFontObject font in fonts.Keys)
 				{
 					writer.Dictionary.AddReference(fonts[font].Key, font);
@@ -1535,7 +1535,7 @@ namespace Dalronia.PDF
 			// Images and both kinds of form share the single /XObject dictionary.
 			if (images.Count != 0 || forms.Count != 0)
 			{
-				writer.Dictionary.n535C("/XObject");
+				writer.Dictionary.BeginDictionary("/XObject");
 				foreach (ImageElement image in images.Keys)
 				{
 					writer.Dictionary.AddReference(images[image].Key, image);
@@ -1549,7 +1549,7 @@ namespace Dalronia.PDF
 
 			if (graphicsStates.Count != 0)
 			{
-				writer.Dictionary.n535C("/ExtGState");
+				writer.Dictionary.BeginDictionary("/ExtGState");
 				foreach (TransparencyState state in graphicsStates.Keys)
 				{
 					writer.Dictionary.AddReference(graphicsStates[state].Key, state);
@@ -1559,7 +1559,7 @@ namespace Dalronia.PDF
 
 			if (optionalContents.Count != 0)
 			{
-				writer.Dictionary.n535C("/Properties");
+				writer.Dictionary.BeginDictionary("/Properties");
 				foreach (OptionalContentItem item in optionalContents.Keys)
 				{
 					writer.Dictionary.AddReference(optionalContents[item].Key, item);
