@@ -376,7 +376,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddName("/Type", "/OCMD");
 			// /OCGs lists every group reachable through nested memberships, flattened into one
 			// array.
-			writer.Dictionary.n5361("/OCGs");
+			writer.Dictionary.BeginArray("/OCGs");
 			WriteGroupReferences(writer, membership);
 			writer.Array.Close();
 
@@ -398,7 +398,7 @@ namespace Dalronia.PDF
 				case OptionalContentMembership.MembershipPolicy.n2CA8:
 				case OptionalContentMembership.MembershipPolicy.n2CA9:
 				case OptionalContentMembership.MembershipPolicy.n2CAA:
-					writer.Dictionary.n5361("/VE");
+					writer.Dictionary.BeginArray("/VE");
 					WriteVisibilityExpression(writer, membership);
 					writer.Array.Close();
 					break;
@@ -413,7 +413,7 @@ namespace Dalronia.PDF
 		private static void WriteVisibilityExpression(ObjectWriter writer, OptionalContentMembership membership)
 		{
 			membership.n2CAC();
-			writer.Array.n5361();
+			writer.Array.BeginArray();
 			// The operator name is the enum member's name. Nested memberships become nested
 			// arrays, and groups become references.
 			writer.Array.AddName("/" + membership.n2CAB);
@@ -1210,10 +1210,10 @@ namespace Dalronia.PDF
 			writer.n532B(functionKey);
 			writer.n532D();
 			writer.Dictionary.AddNumber("/FunctionType", 3);
-			writer.Dictionary.n5361("/Domain");
+			writer.Dictionary.BeginArray("/Domain");
 			writer.Array.n5476(new double[] { 0.0, 1.0 });
 			writer.Array.Close();
-			writer.Dictionary.n5361("/Functions");
+			writer.Dictionary.BeginArray("/Functions");
 			// One type-2 function is written for each pair of neighbouring stops. Stops at 0, 0.4
 			// and 1 give two functions, Bounds [0.4] and Encode [0 1 0 1]. There must be at least
 			// one stop; with exactly one, Functions and Bounds are empty.
@@ -1222,13 +1222,13 @@ namespace Dalronia.PDF
 				writer.Array.AddReference(stops[index]);
 			}
 			writer.Array.Close();
-			writer.Dictionary.n5361("/Bounds");
+			writer.Dictionary.BeginArray("/Bounds");
 			for (int index = 1; index < stops.Count - 1; index++)
 			{
 				writer.Array.AddNumber(stops[index].n23FA);
 			}
 			writer.Array.Close();
-			writer.Dictionary.n5361("/Encode");
+			writer.Dictionary.BeginArray("/Encode");
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
 				writer.Array.n5476(new double[] { 0.0, 1.0 });
@@ -1241,13 +1241,13 @@ namespace Dalronia.PDF
 				writer.n532B(stops[index]);
 				writer.n532D();
 				writer.Dictionary.AddNumber("/FunctionType", 2);
-				writer.Dictionary.n5361("/Domain");
+				writer.Dictionary.BeginArray("/Domain");
 				writer.Array.n5476(new double[] { 0.0, 1.0 });
 				writer.Array.Close();
-				writer.Dictionary.n5361("/C0");
+				writer.Dictionary.BeginArray("/C0");
 				writer.Array.n5476(writer.n23E1.conformance.n5338(stops[index].Out).n23DB);
 				writer.Array.Close();
-				writer.Dictionary.n5361("/C1");
+				writer.Dictionary.BeginArray("/C1");
 				// Each segment runs from the Out colour of one stop to the n23FB colour of the
 				// next, so a stop can carry different colours on its two sides.
 				writer.Array.n5476(writer.n23E1.conformance.n5338(stops[index + 1].n23FB).n23DB);
@@ -1473,7 +1473,7 @@ namespace Dalronia.PDF
 			writer.n532D();
 
 			// ProcSet is always written, even when the dictionary is otherwise empty.
-			writer.Dictionary.n5361("/ProcSet");
+			writer.Dictionary.BeginArray("/ProcSet");
 			writer.Array.AddName("/PDF");
 			writer.Array.AddName("/Text");
 			writer.Array.AddName("/ImageB");
