@@ -104,7 +104,7 @@ namespace Dalronia.PDF
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
-			writer.Dictionary.n534F("/BBox", form.BBox);
+			writer.Dictionary.AddRectangle("/BBox", form.BBox);
 
 			writer.Dictionary.BeginDictionary("/Group");
 			writer.Dictionary.AddName("/S", "/Transparency");
@@ -147,7 +147,7 @@ namespace Dalronia.PDF
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
-			writer.Dictionary.n534F("/BBox", customObject.n540E);
+			writer.Dictionary.AddRectangle("/BBox", customObject.n540E);
 			
 			Model.CosLevel.PDFObject entry;
 
@@ -237,7 +237,7 @@ namespace Dalronia.PDF
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
-			writer.Dictionary.n534F("/BBox", element.n2270.n09C7.BBox);
+			writer.Dictionary.AddRectangle("/BBox", element.n2270.n09C7.BBox);
 			writer.Dictionary.AddReference("/Resources", resources);
 			
 			object lengthKey = new object();
@@ -1136,7 +1136,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddNumber("/TilingType", 1);
 			writer.Dictionary.AddNumber("/XStep", pattern.Owner.BBox.Width);
 			writer.Dictionary.AddNumber("/YStep", pattern.Owner.BBox.Height);
-			writer.Dictionary.n534F("/BBox", pattern.Owner.BBox);
+			writer.Dictionary.AddRectangle("/BBox", pattern.Owner.BBox);
 
 			ResourceDictionary resources = new ResourceDictionary(writer);
 
