@@ -1129,7 +1129,7 @@ namespace Dalronia.PDF
 
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/Pattern");
-			writer.Dictionary.n5473("/Matrix", pattern.Transform);
+			writer.Dictionary.AddMatrix("/Matrix", pattern.Transform);
 			writer.Dictionary.AddNumber("/PatternType", 1);
 			writer.Dictionary.AddNumber("/PaintType", 1);
 			// Steps equal the bounding box size, so the tiles abut with no gap or overlap.
@@ -1161,7 +1161,7 @@ namespace Dalronia.PDF
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/Pattern");
 			writer.Dictionary.AddNumber("/PatternType", 2);
-			writer.Dictionary.n5473("/Matrix", shading.Transform);
+			writer.Dictionary.AddMatrix("/Matrix", shading.Transform);
 			object shadingKey = new object();
 			writer.Dictionary.AddReference("/Shading", shadingKey);
 			writer.Dictionary.Close();
