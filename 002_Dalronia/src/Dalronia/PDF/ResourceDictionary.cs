@@ -71,7 +71,7 @@ namespace Dalronia.PDF
 				writer.Dictionary.AddEntry("/Encoding", "/WinAnsiEncoding");
 				writer.Dictionary.AddEntry("/BaseFont", "/" + font.FontName);
 				writer.Dictionary.Close();
-				writer.n5330();
+				writer.EndObject();
 				return;
 			}
 			
@@ -96,7 +96,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddName("/S", "/Luminosity");
 			writer.Dictionary.AddReference("/G", form.n226D);
 			writer.Dictionary.Close();
-			writer.n5330();
+			writer.EndObject();
 
 			ResourceDictionary resources = new ResourceDictionary(writer);
 
@@ -129,7 +129,7 @@ namespace Dalronia.PDF
 			
 
 			long length = documentWriter.WriteContentCollection(form.n226D, resources);
-			writer.n5330();
+			writer.EndObject();
 			
 			// Resources are written after the content, because writing the content is what adds
 			// names to this nested dictionary.
@@ -137,7 +137,7 @@ namespace Dalronia.PDF
 			
 			writer.n532B(lengthKey);
 			writer.n5333(length);
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		internal void WriteFormObject(ObjectWriter writer, object value)
@@ -221,11 +221,11 @@ namespace Dalronia.PDF
 
 			writer.Dictionary.Close();
 			length = writer.n5332(stream.Stream, true, true);
-			writer.n5330();
+			writer.EndObject();
 			writer.n532B(lengthKey);
 			writer.n5333(length);
 			writer.n1575.Append('\r');
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		internal void WriteFormElement(ObjectWriter writer, object value)
@@ -245,13 +245,13 @@ namespace Dalronia.PDF
 			
 			writer.Dictionary.Close();
 			long length = documentWriter.WriteContentItem(element.n2270, resources);
-			writer.n5330();
+			writer.EndObject();
 			
 			resources.WriteResources();
 			writer.n532B(lengthKey);
 			writer.n5333(length);
 			writer.n1575.Append('\r');
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		private void WriteGraphicsState(ObjectWriter writer, object value)
@@ -269,7 +269,7 @@ namespace Dalronia.PDF
 			}
 			
 			state.Save(writer);
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		internal void RegisterOptionalContent(OptionalContentItem item)
@@ -366,7 +366,7 @@ namespace Dalronia.PDF
 			// The first Close ends /Usage and the second ends the group dictionary.
 			writer.Dictionary.Close();
 			writer.Dictionary.Close();
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		private static void WriteOptionalContentMembership(ObjectWriter writer, object value)
@@ -407,7 +407,7 @@ namespace Dalronia.PDF
 			}
 
 			writer.Dictionary.Close();
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		private static void WriteVisibilityExpression(ObjectWriter writer, OptionalContentMembership membership)
@@ -899,11 +899,11 @@ namespace Dalronia.PDF
 				// length.
 				colorData.Flush();
 				long length = writer.n5332(colorData.GetOutput(), false, true);
-				writer.n5330();
+				writer.EndObject();
 				
 				writer.n532B(lengthKey);
 				writer.n5333(length);
-				writer.n5330();
+				writer.EndObject();
 
 				// Only a resampled copy belongs to this method. The source bitmap stays with
 				// image.Bitmap and must not be disposed here.
@@ -1083,7 +1083,7 @@ namespace Dalronia.PDF
 				writer.Array.AddReference(tintTransform);
 				writer.Array.Close();
 			}
-			writer.n5330();
+			writer.EndObject();
 			writer.n532B(tintTransform);
 			writer.n532D();
 
@@ -1120,7 +1120,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddNumber("/N", exponent);
 			writer.Dictionary.AddNumber("/FunctionType", functionType);
 			writer.Dictionary.Close();
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		private void WriteTilingPattern(ObjectWriter writer, ColorSource colorSource)
@@ -1146,12 +1146,12 @@ namespace Dalronia.PDF
 			
 			writer.Dictionary.Close();
 			long length = documentWriter.WriteContentCollection(pattern.Owner.n226D, resources);
-			writer.n5330();
+			writer.EndObject();
 			
 			resources.WriteResources();
 			writer.n532B(lengthKey);
 			writer.n5333(length);
-			writer.n5330();
+			writer.EndObject();
 			writer.n1575.Append('\r');
 		}
 
@@ -1165,7 +1165,7 @@ namespace Dalronia.PDF
 			object shadingKey = new object();
 			writer.Dictionary.AddReference("/Shading", shadingKey);
 			writer.Dictionary.Close();
-			writer.n5330();
+			writer.EndObject();
 
 			writer.n532B(shadingKey);
 			writer.n532D();
@@ -1205,7 +1205,7 @@ namespace Dalronia.PDF
 			object functionKey = new object();
 			writer.Dictionary.AddReference("/Function", functionKey);
 			writer.Dictionary.Close();
-			writer.n5330();
+			writer.EndObject();
 
 			writer.n532B(functionKey);
 			writer.n532D();
@@ -1235,7 +1235,7 @@ namespace Dalronia.PDF
 			}
 			writer.Array.Close();
 			writer.Dictionary.Close();
-			writer.n5330();
+			writer.EndObject();
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
 				writer.n532B(stops[index]);
@@ -1254,7 +1254,7 @@ namespace Dalronia.PDF
 				writer.Array.Close();
 				writer.Dictionary.AddNumber("/N", 1);
 				writer.Dictionary.Close();
-				writer.n5330();
+				writer.EndObject();
 			}
 		}
 
@@ -1269,7 +1269,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddNumbers("/Range", lab.Range);
 			writer.Dictionary.Close();
 			writer.Array.Close();
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		private static void WriteCalGray(ObjectWriter writer, ColorSource colorSource)
@@ -1283,7 +1283,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddNumber("/Gamma", calGray.Gamma);
 			writer.Dictionary.Close();
 			writer.Array.Close();
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		private static void WriteCalRgb(ObjectWriter writer, ColorSource colorSource)
@@ -1298,7 +1298,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddNumbers("/Matrix", calRgb.Matrix);
 			writer.Dictionary.Close();
 			writer.Array.Close();
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		internal static void WriteSrgbColorSpace(ObjectWriter writer, object value)
@@ -1313,7 +1313,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddNumbers("/Matrix", new double[] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 });
 			writer.Dictionary.Close();
 			writer.Array.Close();
-			writer.n5330();
+			writer.EndObject();
 		}
 
 		public string GetName(Model.PDFGrCustomObj customObject)
@@ -1568,7 +1568,7 @@ namespace Dalronia.PDF
 			}
 
 			writer.Dictionary.Close();
-			writer.n5330();
+			writer.EndObject();
 		}
 
 	}
