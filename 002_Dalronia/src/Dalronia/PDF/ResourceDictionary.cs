@@ -100,7 +100,7 @@ namespace Dalronia.PDF
 
 			ResourceDictionary resources = new ResourceDictionary(writer);
 
-			writer.n532B(form.n226D);
+			writer.BeginObject(form.n226D);
 			writer.n532D();
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
@@ -135,7 +135,7 @@ namespace Dalronia.PDF
 			// names to this nested dictionary.
 			resources.WriteResources();
 			
-			writer.n532B(lengthKey);
+			writer.BeginObject(lengthKey);
 			writer.n5333(length);
 			writer.EndObject();
 		}
@@ -222,7 +222,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.Close();
 			length = writer.n5332(stream.Stream, true, true);
 			writer.EndObject();
-			writer.n532B(lengthKey);
+			writer.BeginObject(lengthKey);
 			writer.n5333(length);
 			writer.n1575.Append('\r');
 			writer.EndObject();
@@ -248,7 +248,7 @@ namespace Dalronia.PDF
 			writer.EndObject();
 			
 			resources.WriteResources();
-			writer.n532B(lengthKey);
+			writer.BeginObject(lengthKey);
 			writer.n5333(length);
 			writer.n1575.Append('\r');
 			writer.EndObject();
@@ -901,7 +901,7 @@ namespace Dalronia.PDF
 				long length = writer.n5332(colorData.GetOutput(), false, true);
 				writer.EndObject();
 				
-				writer.n532B(lengthKey);
+				writer.BeginObject(lengthKey);
 				writer.n5333(length);
 				writer.EndObject();
 
@@ -1084,7 +1084,7 @@ namespace Dalronia.PDF
 				writer.Array.Close();
 			}
 			writer.EndObject();
-			writer.n532B(tintTransform);
+			writer.BeginObject(tintTransform);
 			writer.n532D();
 
 			int exponent;
@@ -1149,7 +1149,7 @@ namespace Dalronia.PDF
 			writer.EndObject();
 			
 			resources.WriteResources();
-			writer.n532B(lengthKey);
+			writer.BeginObject(lengthKey);
 			writer.n5333(length);
 			writer.EndObject();
 			writer.n1575.Append('\r');
@@ -1167,7 +1167,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.Close();
 			writer.EndObject();
 
-			writer.n532B(shadingKey);
+			writer.BeginObject(shadingKey);
 			writer.n532D();
 			// With n22D5 set, the shading is radial (type 3) and starts from a zero radius at A.
 			// Otherwise it is axial (type 2) from A to B.
@@ -1207,7 +1207,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.Close();
 			writer.EndObject();
 
-			writer.n532B(functionKey);
+			writer.BeginObject(functionKey);
 			writer.n532D();
 			writer.Dictionary.AddNumber("/FunctionType", 3);
 			writer.Dictionary.BeginArray("/Domain");
@@ -1238,7 +1238,7 @@ namespace Dalronia.PDF
 			writer.EndObject();
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
-				writer.n532B(stops[index]);
+				writer.BeginObject(stops[index]);
 				writer.n532D();
 				writer.Dictionary.AddNumber("/FunctionType", 2);
 				writer.Dictionary.BeginArray("/Domain");
@@ -1469,7 +1469,7 @@ namespace Dalronia.PDF
 		/// </summary>
 		public void WriteResources()
 		{
-			writer.n532B(this);
+			writer.BeginObject(this);
 			writer.n532D();
 
 			// ProcSet is always written, even when the dictionary is otherwise empty.
