@@ -136,7 +136,7 @@ namespace Dalronia.PDF
 			resources.WriteResources();
 			
 			writer.BeginObject(lengthKey);
-			writer.n5333(length);
+			writer.WriteLength(length);
 			writer.EndObject();
 		}
 
@@ -223,7 +223,7 @@ namespace Dalronia.PDF
 			length = writer.n5332(stream.Stream, true, true);
 			writer.EndObject();
 			writer.BeginObject(lengthKey);
-			writer.n5333(length);
+			writer.WriteLength(length);
 			writer.n1575.Append('\r');
 			writer.EndObject();
 		}
@@ -249,7 +249,7 @@ namespace Dalronia.PDF
 			
 			resources.WriteResources();
 			writer.BeginObject(lengthKey);
-			writer.n5333(length);
+			writer.WriteLength(length);
 			writer.n1575.Append('\r');
 			writer.EndObject();
 		}
@@ -902,7 +902,7 @@ namespace Dalronia.PDF
 				writer.EndObject();
 				
 				writer.BeginObject(lengthKey);
-				writer.n5333(length);
+				writer.WriteLength(length);
 				writer.EndObject();
 
 				// Only a resampled copy belongs to this method. The source bitmap stays with
@@ -1150,7 +1150,7 @@ namespace Dalronia.PDF
 			
 			resources.WriteResources();
 			writer.BeginObject(lengthKey);
-			writer.n5333(length);
+			writer.WriteLength(length);
 			writer.EndObject();
 			writer.n1575.Append('\r');
 		}
