@@ -109,7 +109,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.BeginDictionary("/Group");
 			writer.Dictionary.AddName("/S", "/Transparency");
 
-			PDFIndirect colorSpace = writer.n5357(writer.n1F1C);
+			PDFIndirect colorSpace = writer.GetReference(writer.n1F1C);
 			// Each += adds another invocation, so the writer is attached only when n54D8 is set.
 			// This same guard is used at every registration below.
 			if (colorSpace.n54D8)
@@ -156,7 +156,7 @@ namespace Dalronia.PDF
 			
 			if (entry != null)
 			{
-				resources = writer.n5357(entry.n540A());
+				resources = writer.GetReference(entry.n540A());
 				if (resources.n54D8)
 				{
 					resources.n5358 += Model.CosLevel.PDFDirect.Save;
@@ -261,7 +261,7 @@ namespace Dalronia.PDF
 			{
 				// The mask is registered before the state is saved, so that the state can refer to
 				// it.
-				PDFIndirect maskRef = writer.n5357(state.Mask);
+				PDFIndirect maskRef = writer.GetReference(state.Mask);
 				if (maskRef.n54D8)
 				{
 					maskRef.n5358 += WriteSoftMask;
@@ -274,7 +274,7 @@ namespace Dalronia.PDF
 
 		internal void RegisterOptionalContent(OptionalContentItem item)
 		{
-			PDFIndirect reference = writer.n5357(item);
+			PDFIndirect reference = writer.GetReference(item);
 			if (item is OptionalContentGroup)
 			{
 				reference.n5358 += WriteOptionalContentGroup;
@@ -605,7 +605,7 @@ namespace Dalronia.PDF
 							maskEntries.Add("/ColorSpace", "/DeviceGray");
 							maskEntries.Add("/BitsPerComponent", "8");
 							ImageXObject softMask = new ImageXObject(maskEntries, alphaData.GetOutput());
-							PDFIndirect softMaskRef = writer.n5357(softMask);
+							PDFIndirect softMaskRef = writer.GetReference(softMask);
 							if (softMaskRef.n54D8)
 							{
 								softMaskRef.n5358 += ImageXObject.n5529;
@@ -671,7 +671,7 @@ namespace Dalronia.PDF
 						{ "/Filter", "/FlateDecode" },
 						{ "/BitsPerComponent", "1" }
 					}, maskData.GetOutput());
-						PDFIndirect maskRef = writer.n5357(mask);
+						PDFIndirect maskRef = writer.GetReference(mask);
 						if (maskRef.n54D8)
 						{
 							maskRef.n5358 += ImageXObject.n5529;
@@ -807,7 +807,7 @@ namespace Dalronia.PDF
 							maskEntries.Add("/ColorSpace", "/DeviceGray");
 							maskEntries.Add("/BitsPerComponent", "8");
 							ImageXObject softMask = new ImageXObject(maskEntries, maskData.GetOutput());
-							PDFIndirect softMaskRef = writer.n5357(softMask);
+							PDFIndirect softMaskRef = writer.GetReference(softMask);
 							if (softMaskRef.n54D8)
 							{
 								softMaskRef.n5358 += ImageXObject.n5529;
@@ -829,7 +829,7 @@ namespace Dalronia.PDF
 							maskEntries.Add("/ImageMask", "true");
 							maskEntries.Add("/BitsPerComponent", "1");
 							ImageXObject mask = new ImageXObject(maskEntries, maskData.GetOutput());
-							PDFIndirect maskRef = writer.n5357(mask);
+							PDFIndirect maskRef = writer.GetReference(mask);
 							if (maskRef.n54D8)
 							{
 								maskRef.n5358 += ImageXObject.n5529;
@@ -1194,7 +1194,7 @@ namespace Dalronia.PDF
 			}
 			else
 			{
-				PDFIndirect colorSpaceRef = writer.n5357(stops[0].Out.ColorSpace);
+				PDFIndirect colorSpaceRef = writer.GetReference(stops[0].Out.ColorSpace);
 				if (colorSpaceRef.n54D8)
 				{
 					colorSpaceRef.n5358 += WriteColorSpace;
@@ -1323,7 +1323,7 @@ namespace Dalronia.PDF
 				// Names come from the entry count before insertion, so they stay unique while
 				// entries are only ever added. Both form kinds share one counter: /Form0, /Form1.
 				string name = "/Form" + forms.Count;
-				PDFIndirect reference = writer.n5357(customObject);
+				PDFIndirect reference = writer.GetReference(customObject);
 				if (reference.n54D8)
 				{
 					reference.n5358 += WriteFormObject;
@@ -1339,7 +1339,7 @@ namespace Dalronia.PDF
 			{
 				// Optional content names are bare numbers: /0, /1.
 				string name = "/" + optionalContents.Count;
-				PDFIndirect reference = writer.n5357(item);
+				PDFIndirect reference = writer.GetReference(item);
 				if (reference.n54D8)
 				{
 					if (item is OptionalContentGroup)
@@ -1371,7 +1371,7 @@ namespace Dalronia.PDF
 				{
 					name = "/sRGB";
 				}
-				PDFIndirect reference = writer.n5357(colorSource);
+				PDFIndirect reference = writer.GetReference(colorSource);
 				if (reference.n54D8)
 				{
 					reference.n5358 += WriteColorSpace;
@@ -1386,7 +1386,7 @@ namespace Dalronia.PDF
 			if (!fonts.ContainsKey(font))
 			{
 				string name = "/F" + fonts.Count;
-				PDFIndirect reference = writer.n5357(font);
+				PDFIndirect reference = writer.GetReference(font);
 				if (reference.n54D8)
 				{
 					reference.n5358 += WriteFont;
@@ -1401,7 +1401,7 @@ namespace Dalronia.PDF
 			if (!forms.ContainsKey(element))
 			{
 				string name = "/Form" + forms.Count;
-				PDFIndirect reference = writer.n5357(element);
+				PDFIndirect reference = writer.GetReference(element);
 				if (reference.n54D8)
 				{
 					reference.n5358 += WriteFormElement;
@@ -1427,7 +1427,7 @@ namespace Dalronia.PDF
 					name.Append('/');
 				}
 				name.Append(state.Name);
-				PDFIndirect reference = writer.n5357(state);
+				PDFIndirect reference = writer.GetReference(state);
 				if (reference.n54D8)
 				{
 					reference.n5358 += WriteGraphicsState;
@@ -1442,7 +1442,7 @@ namespace Dalronia.PDF
 			if (!images.ContainsKey(image))
 			{
 				string name = "/Im" + images.Count;
-				PDFIndirect reference = writer.n5357(image);
+				PDFIndirect reference = writer.GetReference(image);
 				if (reference.n54D8)
 				{
 					reference.n5358 += WriteImage;
