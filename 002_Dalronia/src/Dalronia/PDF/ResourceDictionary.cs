@@ -109,7 +109,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.BeginDictionary("/Group");
 			writer.Dictionary.AddName("/S", "/Transparency");
 
-			PDFIndirect colorSpace = writer.GetReference(writer.n1F1C);
+			PDFIndirect colorSpace = writer.GetReference(writer.CalibratedRgb);
 			// Each += adds another invocation, so the writer is attached only when n54D8 is set.
 			// This same guard is used at every registration below.
 			if (colorSpace.n54D8)
@@ -875,7 +875,7 @@ namespace Dalronia.PDF
 
 					// With n5324 at 0, or for gray data, the device space matching the data is
 					// named. Otherwise only CMYK stays device-dependent, and everything else refers
-					// to writer.n1F1C.
+					// to writer.CalibratedRgb.
 					if (writer.n23E1.conformance.n5324 == 0 || isGray)
 					{
 						writer.Dictionary.AddName("/ColorSpace", isGray ? "/DeviceGray" : isCmyk ? "/DeviceCMYK" : "/DeviceRGB");
@@ -886,7 +886,7 @@ namespace Dalronia.PDF
 					}
 					else
 					{
-						writer.Dictionary.AddReference("/ColorSpace", writer.n1F1C);
+						writer.Dictionary.AddReference("/ColorSpace", writer.CalibratedRgb);
 					}
 
 					writer.Dictionary.AddNumber("/BitsPerComponent", 8);
@@ -1020,7 +1020,7 @@ namespace Dalronia.PDF
 			ColorSource colorSource = (ColorSource)value;
 			switch (colorSource.Type)
 			{
-				case ColorSpaceType.n1F1C:
+				case ColorSpaceType.CalibratedRgb:
 					WriteSrgbColorSpace(writer, null);
 					break;
 				case ColorSpaceType.CalRGB:
@@ -1361,9 +1361,9 @@ namespace Dalronia.PDF
 			if (!colorSpaces.ContainsKey(colorSource))
 			{
 				string name;
-				// writer.n1F1C is always named /sRGB, but it still uses up a count. After it, the
+				// writer.CalibratedRgb is always named /sRGB, but it still uses up a count. After it, the
 				// next name is /C1.
-				if (!colorSource.Equals(writer.n1F1C))
+				if (!colorSource.Equals(writer.CalibratedRgb))
 				{
 					name = "/C" + colorSpaces.Count;
 				}
