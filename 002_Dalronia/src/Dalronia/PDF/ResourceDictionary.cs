@@ -42,7 +42,7 @@ namespace Dalronia.PDF
 		public ResourceDictionary(ObjectWriter writer)
 		{
 			this.writer = writer;
-			documentWriter = writer.n23E1;
+			documentWriter = writer.DocumentWriter;
 			// Maps each pixel format with alpha to a reader for that format. A format not listed
 			// yields null from the as-cast.
 			alphaReaders = new Hashtable();
@@ -75,10 +75,10 @@ namespace Dalronia.PDF
 				return;
 			}
 			
-			writer.n23E1.currentFont = font;
+			writer.DocumentWriter.currentFont = font;
 			if (writer.n1D8B.n23C8)
 			{
-				font.n215C((IFontWriter)writer.n23E1);
+				font.n215C((IFontWriter)writer.DocumentWriter);
 			}
 
 			n5346.n2EB1(font, writer);
@@ -563,7 +563,7 @@ namespace Dalronia.PDF
 						// When n5325 is false, partial alpha leaves the image with no mask at all.
 						// That includes pixels with alpha 0, because the 1-bit mask branch below
 						// is an else.
-						if (writer.n23E1.conformance.n5325)
+						if (writer.DocumentWriter.conformance.n5325)
 						{
 							PixelPacker alphaData = new PixelPacker(writer.n1D8B.n554E(bitmap), bitmap, 2048);
 							if (useIndexed)
@@ -773,7 +773,7 @@ namespace Dalronia.PDF
 					}
 					if (hasAlpha)
 					{
-						if (writer.n23E1.conformance.n5325)
+						if (writer.DocumentWriter.conformance.n5325)
 						{
 							// The partly filled 1-bit data is discarded and replaced by a fresh
 							// packer.
@@ -818,7 +818,7 @@ namespace Dalronia.PDF
 					}
 					else if (mustUseTransparency)
 					{
-						if (writer.n23E1.conformance.n5325)
+						if (writer.DocumentWriter.conformance.n5325)
 						{
 							Dictionary<string, string> maskEntries = new Dictionary<string, string>();
 							maskEntries.Add("/Type", "/XObject");
@@ -840,7 +840,7 @@ namespace Dalronia.PDF
 					}
 				}
 
-				bool isCmyk = !(writer.n23E1.conformance is StandardConformance) && writer.n23E1.conformance.ColorSpace == "CMYK";
+				bool isCmyk = !(writer.DocumentWriter.conformance is StandardConformance) && writer.DocumentWriter.conformance.ColorSpace == "CMYK";
 
 				// Direct colour is written when no palette indices were, or whenever CMYK output
 				// is required. In that case it replaces any indexed data.
@@ -876,7 +876,7 @@ namespace Dalronia.PDF
 					// With n5324 at 0, or for gray data, the device space matching the data is
 					// named. Otherwise only CMYK stays device-dependent, and everything else refers
 					// to writer.CalibratedRgb.
-					if (writer.n23E1.conformance.n5324 == 0 || isGray)
+					if (writer.DocumentWriter.conformance.n5324 == 0 || isGray)
 					{
 						writer.Dictionary.AddName("/ColorSpace", isGray ? "/DeviceGray" : isCmyk ? "/DeviceCMYK" : "/DeviceRGB");
 					}
@@ -946,7 +946,7 @@ namespace Dalronia.PDF
 						{
 							// Channels are scaled to 0..1 for n5339, and the four results are
 							// scaled back by 255 and truncated: 0.5 becomes 127.
-							ColorValue cmyk = writer.n23E1.conformance.n5339(new ColorValue(DeviceRGB.Instance, new double[] { pixel.n1E1A / 255.0, pixel.n1CE4 / 255.0, pixel.n1CE5 / 255.0 }));
+							ColorValue cmyk = writer.DocumentWriter.conformance.n5339(new ColorValue(DeviceRGB.Instance, new double[] { pixel.n1E1A / 255.0, pixel.n1CE4 / 255.0, pixel.n1CE5 / 255.0 }));
 							output.n531D((byte)(cmyk.n23DB[0] * 255.0));
 							output.n531D((byte)(cmyk.n23DB[1] * 255.0));
 							output.n531D((byte)(cmyk.n23DB[2] * 255.0));
@@ -976,7 +976,7 @@ namespace Dalronia.PDF
 						}
 						else if (toCmyk)
 						{
-							ColorValue cmyk = writer.n23E1.conformance.n5339(new ColorValue(DeviceRGB.Instance, new double[] { color.R / 255.0, color.G / 255.0, color.B / 255.0 }));
+							ColorValue cmyk = writer.DocumentWriter.conformance.n5339(new ColorValue(DeviceRGB.Instance, new double[] { color.R / 255.0, color.G / 255.0, color.B / 255.0 }));
 							output.n531D((byte)(cmyk.n23DB[0] * 255.0));
 							output.n531D((byte)(cmyk.n23DB[1] * 255.0));
 							output.n531D((byte)(cmyk.n23DB[2] * 255.0));
@@ -1184,11 +1184,11 @@ namespace Dalronia.PDF
 			IList<ShadingStop> stops = shading.n2C4B();
 			// The shading's colour space follows the first stop only. All stops are expected to
 			// convert to the same space.
-			if (writer.n23E1.conformance.n5338(stops[0].Out).ColorSpace is Dalronia.Drawing.Colors.DeviceGray)
+			if (writer.DocumentWriter.conformance.n5338(stops[0].Out).ColorSpace is Dalronia.Drawing.Colors.DeviceGray)
 			{
 				writer.Dictionary.AddName("/ColorSpace", "/DeviceGray");
 			}
-			else if (writer.n23E1.conformance.n5338(stops[0].Out).ColorSpace is Dalronia.Drawing.Colors.DeviceCMYK)
+			else if (writer.DocumentWriter.conformance.n5338(stops[0].Out).ColorSpace is Dalronia.Drawing.Colors.DeviceCMYK)
 			{
 				writer.Dictionary.AddName("/ColorSpace", "/DeviceCMYK");
 			}
@@ -1245,12 +1245,12 @@ namespace Dalronia.PDF
 				writer.Array.n5476(new double[] { 0.0, 1.0 });
 				writer.Array.Close();
 				writer.Dictionary.BeginArray("/C0");
-				writer.Array.n5476(writer.n23E1.conformance.n5338(stops[index].Out).n23DB);
+				writer.Array.n5476(writer.DocumentWriter.conformance.n5338(stops[index].Out).n23DB);
 				writer.Array.Close();
 				writer.Dictionary.BeginArray("/C1");
 				// Each segment runs from the Out colour of one stop to the n23FB colour of the
 				// next, so a stop can carry different colours on its two sides.
-				writer.Array.n5476(writer.n23E1.conformance.n5338(stops[index + 1].n23FB).n23DB);
+				writer.Array.n5476(writer.DocumentWriter.conformance.n5338(stops[index + 1].n23FB).n23DB);
 				writer.Array.Close();
 				writer.Dictionary.AddNumber("/N", 1);
 				writer.Dictionary.Close();
