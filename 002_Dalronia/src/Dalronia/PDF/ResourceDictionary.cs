@@ -76,7 +76,7 @@ namespace Dalronia.PDF
 			}
 			
 			writer.DocumentWriter.currentFont = font;
-			if (writer.n1D8B.n23C8)
+			if (writer.Options.n23C8)
 			{
 				font.n215C((IFontWriter)writer.DocumentWriter);
 			}
@@ -478,7 +478,7 @@ namespace Dalronia.PDF
 				// resampling is wanted.
 				double resolutionX = (image.Bitmap.n2C8E * 72) / image.Position.Width;
 				double resolutionY = (image.Bitmap.n2C8F * 72) / image.Position.Height;
-				bool resample = writer.n1D8B.n5543(image.Bitmap.n23EB(), ref resolutionX, ref resolutionY);
+				bool resample = writer.Options.n5543(image.Bitmap.n23EB(), ref resolutionX, ref resolutionY);
 
 				Bitmap bitmap;
 				if (!resample && image.Bitmap.n23EB() is Bitmap)
@@ -513,11 +513,11 @@ namespace Dalronia.PDF
 				int height = bitmap.Height;
 				PixelPacker colorData = null;
 				
-				if (bitmap.Palette.Entries.Length > 0 && !writer.n1D8B.n5548)
+				if (bitmap.Palette.Entries.Length > 0 && !writer.Options.n5548)
 				{
 					PixelPacker paletteColorSpace = null;
 					Hashtable paletteIndices = null;
-					bool useIndexed = writer.n1D8B.n554C(bitmap);
+					bool useIndexed = writer.Options.n554C(bitmap);
 					if (useIndexed)
 					{
 						paletteColorSpace = new PixelPacker(StreamFilters.n5319, bitmap, 2048);
@@ -565,12 +565,12 @@ namespace Dalronia.PDF
 						// is an else.
 						if (writer.DocumentWriter.conformance.n5325)
 						{
-							PixelPacker alphaData = new PixelPacker(writer.n1D8B.n554E(bitmap), bitmap, 2048);
+							PixelPacker alphaData = new PixelPacker(writer.Options.n554E(bitmap), bitmap, 2048);
 							if (useIndexed)
 							{
 								if (colorsPending)
 								{
-									colorData = new PixelPacker(writer.n1D8B.n554E(bitmap), bitmap, 2048);
+									colorData = new PixelPacker(writer.Options.n554E(bitmap), bitmap, 2048);
 								}
 							}
 
@@ -615,7 +615,7 @@ namespace Dalronia.PDF
 						}
 						else if (useIndexed)
 						{
-							colorData = new PixelPacker(writer.n1D8B.n554E(bitmap), bitmap, 2048);
+							colorData = new PixelPacker(writer.Options.n554E(bitmap), bitmap, 2048);
 							for (int y = 0; y < height; y++)
 							{
 								for (int x = 0; x < width; x++)
@@ -633,7 +633,7 @@ namespace Dalronia.PDF
 						{
 							if (colorsPending)
 							{
-								colorData = new PixelPacker(writer.n1D8B.n554E(bitmap), bitmap, 2048);
+								colorData = new PixelPacker(writer.Options.n554E(bitmap), bitmap, 2048);
 							}
 						}
 
@@ -683,7 +683,7 @@ namespace Dalronia.PDF
 					{
 						if (colorsPending)
 						{
-							colorData = new PixelPacker(writer.n1D8B.n554E(bitmap), bitmap, 2048);
+							colorData = new PixelPacker(writer.Options.n554E(bitmap), bitmap, 2048);
 							for (int y = 0; y < height; y++)
 							{
 								for (int x = 0; x < width; x++)
@@ -718,7 +718,7 @@ namespace Dalronia.PDF
 						}
 					}
 				}
-				else if (Image.IsAlphaPixelFormat(bitmap.PixelFormat) && !writer.n1D8B.n5548)
+				else if (Image.IsAlphaPixelFormat(bitmap.PixelFormat) && !writer.Options.n5548)
 				{
 					PixelReader readAlpha = alphaReaders[bitmap.PixelFormat] as PixelReader;
 					PixelPacker maskData = new PixelPacker(StreamFilters.n5319, bitmap, 2048);
@@ -847,9 +847,9 @@ namespace Dalronia.PDF
 				if (colorsPending || isCmyk)
 				{
 					bool isGray = (image.Bitmap.n23EB().Flags & (int)ImageFlags.ColorSpaceGray) != 0;
-					bool useJpeg = writer.n1D8B.n5555(image.Bitmap);
+					bool useJpeg = writer.Options.n5555(image.Bitmap);
 
-					if (writer.n1D8B.n5548)
+					if (writer.Options.n5548)
 					{
 						useJpeg = true;
 					}
