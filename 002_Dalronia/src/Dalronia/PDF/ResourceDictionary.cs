@@ -224,7 +224,7 @@ namespace Dalronia.PDF
 			writer.EndObject();
 			writer.BeginObject(lengthKey);
 			writer.WriteLength(length);
-			writer.n1575.Append('\r');
+			writer.Output.Append('\r');
 			writer.EndObject();
 		}
 
@@ -250,7 +250,7 @@ namespace Dalronia.PDF
 			resources.WriteResources();
 			writer.BeginObject(lengthKey);
 			writer.WriteLength(length);
-			writer.n1575.Append('\r');
+			writer.Output.Append('\r');
 			writer.EndObject();
 		}
 
@@ -1152,7 +1152,7 @@ namespace Dalronia.PDF
 			writer.BeginObject(lengthKey);
 			writer.WriteLength(length);
 			writer.EndObject();
-			writer.n1575.Append('\r');
+			writer.Output.Append('\r');
 		}
 
 		private void WriteShadingPattern(ObjectWriter writer, ColorSource colorSource)
