@@ -220,7 +220,7 @@ namespace Dalronia.PDF
 			}
 
 			writer.Dictionary.Close();
-			length = writer.n5332(stream.Stream, true, true);
+			length = writer.WriteStream(stream.Stream, true, true);
 			writer.EndObject();
 			writer.BeginObject(lengthKey);
 			writer.WriteLength(length);
@@ -898,7 +898,7 @@ namespace Dalronia.PDF
 				// Flush before taking the output, so that buffered pixels reach the stream and its
 				// length.
 				colorData.Flush();
-				long length = writer.n5332(colorData.GetOutput(), false, true);
+				long length = writer.WriteStream(colorData.GetOutput(), false, true);
 				writer.EndObject();
 				
 				writer.BeginObject(lengthKey);
