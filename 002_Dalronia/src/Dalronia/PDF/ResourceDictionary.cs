@@ -1211,7 +1211,7 @@ namespace Dalronia.PDF
 			writer.n532D();
 			writer.Dictionary.AddNumber("/FunctionType", 3);
 			writer.Dictionary.BeginArray("/Domain");
-			writer.Array.n5476(new double[] { 0.0, 1.0 });
+			writer.Array.AddNumbers(new double[] { 0.0, 1.0 });
 			writer.Array.Close();
 			writer.Dictionary.BeginArray("/Functions");
 			// One type-2 function is written for each pair of neighbouring stops. Stops at 0, 0.4
@@ -1231,7 +1231,7 @@ namespace Dalronia.PDF
 			writer.Dictionary.BeginArray("/Encode");
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
-				writer.Array.n5476(new double[] { 0.0, 1.0 });
+				writer.Array.AddNumbers(new double[] { 0.0, 1.0 });
 			}
 			writer.Array.Close();
 			writer.Dictionary.Close();
@@ -1242,15 +1242,15 @@ namespace Dalronia.PDF
 				writer.n532D();
 				writer.Dictionary.AddNumber("/FunctionType", 2);
 				writer.Dictionary.BeginArray("/Domain");
-				writer.Array.n5476(new double[] { 0.0, 1.0 });
+				writer.Array.AddNumbers(new double[] { 0.0, 1.0 });
 				writer.Array.Close();
 				writer.Dictionary.BeginArray("/C0");
-				writer.Array.n5476(writer.DocumentWriter.conformance.n5338(stops[index].Out).n23DB);
+				writer.Array.AddNumbers(writer.DocumentWriter.conformance.n5338(stops[index].Out).n23DB);
 				writer.Array.Close();
 				writer.Dictionary.BeginArray("/C1");
 				// Each segment runs from the Out colour of one stop to the n23FB colour of the
 				// next, so a stop can carry different colours on its two sides.
-				writer.Array.n5476(writer.DocumentWriter.conformance.n5338(stops[index + 1].n23FB).n23DB);
+				writer.Array.AddNumbers(writer.DocumentWriter.conformance.n5338(stops[index + 1].n23FB).n23DB);
 				writer.Array.Close();
 				writer.Dictionary.AddNumber("/N", 1);
 				writer.Dictionary.Close();
