@@ -65,7 +65,7 @@ namespace Dalronia.PDF
 			Dalronia.Fonts.Font font = value as Dalronia.Fonts.Font;
 			if (Dalronia.Fonts.Font.IsBuiltIn(font))
 			{
-				writer.n532D();
+				writer.BeginDictionary();
 				writer.Dictionary.AddEntry("/Type", "/Font");
 				writer.Dictionary.AddEntry("/Subtype", "/Type1");
 				writer.Dictionary.AddEntry("/Encoding", "/WinAnsiEncoding");
@@ -91,7 +91,7 @@ namespace Dalronia.PDF
 		private void WriteSoftMask(ObjectWriter writer, object value)
 		{
 			Form2 form = (Form2)value;
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/Mask");
 			writer.Dictionary.AddName("/S", "/Luminosity");
 			writer.Dictionary.AddReference("/G", form.n226D);
@@ -101,7 +101,7 @@ namespace Dalronia.PDF
 			ResourceDictionary resources = new ResourceDictionary(writer);
 
 			writer.BeginObject(form.n226D);
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
 			writer.Dictionary.AddRectangle("/BBox", form.BBox);
@@ -144,7 +144,7 @@ namespace Dalronia.PDF
 		{
 			Model.PDFGrCustomObj customObject = value as Model.PDFGrCustomObj;
 
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
 			writer.Dictionary.AddRectangle("/BBox", customObject.n540E);
@@ -234,7 +234,7 @@ namespace Dalronia.PDF
 
 			ContentElement element = (ContentElement)value;
 			
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
 			writer.Dictionary.AddRectangle("/BBox", element.n2270.n09C7.BBox);
@@ -288,7 +288,7 @@ namespace Dalronia.PDF
 		private static void WriteOptionalContentGroup(ObjectWriter writer, object value)
 		{
 			OptionalContentGroup group = (OptionalContentGroup)value;
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/OCG");
 			writer.Dictionary.AddString("/Name", group.Name);
 			writer.Dictionary.AddName("/Intent", "/" + group.Intent);
@@ -372,7 +372,7 @@ namespace Dalronia.PDF
 		private static void WriteOptionalContentMembership(ObjectWriter writer, object value)
 		{
 			OptionalContentMembership membership = (OptionalContentMembership)value;
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/OCMD");
 			// /OCGs lists every group reachable through nested memberships, flattened into one
 			// array.
@@ -501,7 +501,7 @@ namespace Dalronia.PDF
 					}
 				}
 
-				writer.n532D();
+				writer.BeginDictionary();
 				writer.Dictionary.AddName("/Type", "/XObject");
 				writer.Dictionary.AddName("/Subtype", "/Image");
 				writer.Dictionary.AddNumber("/Width", bitmap.Width);
@@ -1085,7 +1085,7 @@ namespace Dalronia.PDF
 			}
 			writer.EndObject();
 			writer.BeginObject(tintTransform);
-			writer.n532D();
+			writer.BeginDictionary();
 
 			int exponent;
 			double[] c0;
@@ -1127,7 +1127,7 @@ namespace Dalronia.PDF
 		{
 			PatternBrush pattern = (PatternBrush)colorSource;
 
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/Pattern");
 			writer.Dictionary.AddMatrix("/Matrix", pattern.Transform);
 			writer.Dictionary.AddNumber("/PatternType", 1);
@@ -1158,7 +1158,7 @@ namespace Dalronia.PDF
 		private void WriteShadingPattern(ObjectWriter writer, ColorSource colorSource)
 		{
 			ShadingColorSpace shading = (ShadingColorSpace)colorSource;
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/Pattern");
 			writer.Dictionary.AddNumber("/PatternType", 2);
 			writer.Dictionary.AddMatrix("/Matrix", shading.Transform);
@@ -1168,7 +1168,7 @@ namespace Dalronia.PDF
 			writer.EndObject();
 
 			writer.BeginObject(shadingKey);
-			writer.n532D();
+			writer.BeginDictionary();
 			// With n22D5 set, the shading is radial (type 3) and starts from a zero radius at A.
 			// Otherwise it is axial (type 2) from A to B.
 			if (shading.B.n22D5)
@@ -1208,7 +1208,7 @@ namespace Dalronia.PDF
 			writer.EndObject();
 
 			writer.BeginObject(functionKey);
-			writer.n532D();
+			writer.BeginDictionary();
 			writer.Dictionary.AddNumber("/FunctionType", 3);
 			writer.Dictionary.BeginArray("/Domain");
 			writer.Array.AddNumbers(new double[] { 0.0, 1.0 });
@@ -1239,7 +1239,7 @@ namespace Dalronia.PDF
 			for (int index = 0; index < stops.Count - 1; index++)
 			{
 				writer.BeginObject(stops[index]);
-				writer.n532D();
+				writer.BeginDictionary();
 				writer.Dictionary.AddNumber("/FunctionType", 2);
 				writer.Dictionary.BeginArray("/Domain");
 				writer.Array.AddNumbers(new double[] { 0.0, 1.0 });
@@ -1470,7 +1470,7 @@ namespace Dalronia.PDF
 		public void WriteResources()
 		{
 			writer.BeginObject(this);
-			writer.n532D();
+			writer.BeginDictionary();
 
 			// ProcSet is always written, even when the dictionary is otherwise empty.
 			writer.Dictionary.BeginArray("/ProcSet");
