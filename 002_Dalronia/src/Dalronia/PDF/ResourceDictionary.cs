@@ -1067,7 +1067,7 @@ namespace Dalronia.PDF
 
 			if (separation.n1E8A == "#CMYK")
 			{
-				writer.n54A9();
+				writer.BeginArrayObject();
 				writer.Array.AddName("/Separation");
 				writer.Array.AddName('/' + colorantName);
 				writer.Array.AddName("/DeviceCMYK");
@@ -1076,7 +1076,7 @@ namespace Dalronia.PDF
 			}
 			else
 			{
-				writer.n54A9();
+				writer.BeginArrayObject();
 				writer.Array.AddName("/Separation");
 				writer.Array.AddName('/' + colorantName);
 				writer.Array.AddName("/DeviceGray");
@@ -1260,7 +1260,7 @@ namespace Dalronia.PDF
 
 		private static void WriteLab(ObjectWriter writer, ColorSource colorSource)
 		{
-			writer.n54A9();
+			writer.BeginArrayObject();
 			Lab lab = (Lab)colorSource;
 			writer.Array.AddName("/Lab");
 			writer.Array.BeginDictionary();
@@ -1274,7 +1274,7 @@ namespace Dalronia.PDF
 
 		private static void WriteCalGray(ObjectWriter writer, ColorSource colorSource)
 		{
-			writer.n54A9();
+			writer.BeginArrayObject();
 			CalGray calGray = (CalGray)colorSource;
 			writer.Array.AddName("/CalGray");
 			writer.Array.BeginDictionary();
@@ -1288,7 +1288,7 @@ namespace Dalronia.PDF
 
 		private static void WriteCalRgb(ObjectWriter writer, ColorSource colorSource)
 		{
-			writer.n54A9();
+			writer.BeginArrayObject();
 			CalRGB calRgb = (CalRGB)colorSource;
 			writer.Array.AddName("/CalRGB");
 			writer.Array.BeginDictionary();
@@ -1303,7 +1303,7 @@ namespace Dalronia.PDF
 
 		internal static void WriteSrgbColorSpace(ObjectWriter writer, object value)
 		{
-			writer.n54A9();
+			writer.BeginArrayObject();
 			writer.Array.AddName("/CalRGB");
 			writer.Array.BeginDictionary();
 			// CalRGB with the D65 white point, gamma 2.2 and the sRGB-to-XYZ matrix. Each group of
