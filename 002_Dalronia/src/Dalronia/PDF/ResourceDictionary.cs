@@ -110,9 +110,9 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddName("/S", "/Transparency");
 
 			PDFIndirect colorSpace = writer.GetReference(writer.CalibratedRgb);
-			// Each += adds another invocation, so the writer is attached only when n54D8 is set.
+			// Each += adds another invocation, so the writer is attached only when IsUnresolved is set.
 			// This same guard is used at every registration below.
-			if (colorSpace.n54D8)
+			if (colorSpace.IsUnresolved)
 			{
 				colorSpace.n5358 += WriteColorSpace;
 			}
@@ -157,7 +157,7 @@ namespace Dalronia.PDF
 			if (entry != null)
 			{
 				resources = writer.GetReference(entry.n540A());
-				if (resources.n54D8)
+				if (resources.IsUnresolved)
 				{
 					resources.n5358 += Model.CosLevel.PDFDirect.Save;
 				}
@@ -262,7 +262,7 @@ namespace Dalronia.PDF
 				// The mask is registered before the state is saved, so that the state can refer to
 				// it.
 				PDFIndirect maskRef = writer.GetReference(state.Mask);
-				if (maskRef.n54D8)
+				if (maskRef.IsUnresolved)
 				{
 					maskRef.n5358 += WriteSoftMask;
 				}
@@ -606,7 +606,7 @@ namespace Dalronia.PDF
 							maskEntries.Add("/BitsPerComponent", "8");
 							ImageXObject softMask = new ImageXObject(maskEntries, alphaData.GetOutput());
 							PDFIndirect softMaskRef = writer.GetReference(softMask);
-							if (softMaskRef.n54D8)
+							if (softMaskRef.IsUnresolved)
 							{
 								softMaskRef.n5358 += ImageXObject.n5529;
 							}
@@ -672,7 +672,7 @@ namespace Dalronia.PDF
 						{ "/BitsPerComponent", "1" }
 					}, maskData.GetOutput());
 						PDFIndirect maskRef = writer.GetReference(mask);
-						if (maskRef.n54D8)
+						if (maskRef.IsUnresolved)
 						{
 							maskRef.n5358 += ImageXObject.n5529;
 						}
@@ -808,7 +808,7 @@ namespace Dalronia.PDF
 							maskEntries.Add("/BitsPerComponent", "8");
 							ImageXObject softMask = new ImageXObject(maskEntries, maskData.GetOutput());
 							PDFIndirect softMaskRef = writer.GetReference(softMask);
-							if (softMaskRef.n54D8)
+							if (softMaskRef.IsUnresolved)
 							{
 								softMaskRef.n5358 += ImageXObject.n5529;
 							}
@@ -830,7 +830,7 @@ namespace Dalronia.PDF
 							maskEntries.Add("/BitsPerComponent", "1");
 							ImageXObject mask = new ImageXObject(maskEntries, maskData.GetOutput());
 							PDFIndirect maskRef = writer.GetReference(mask);
-							if (maskRef.n54D8)
+							if (maskRef.IsUnresolved)
 							{
 								maskRef.n5358 += ImageXObject.n5529;
 							}
@@ -1195,7 +1195,7 @@ namespace Dalronia.PDF
 			else
 			{
 				PDFIndirect colorSpaceRef = writer.GetReference(stops[0].Out.ColorSpace);
-				if (colorSpaceRef.n54D8)
+				if (colorSpaceRef.IsUnresolved)
 				{
 					colorSpaceRef.n5358 += WriteColorSpace;
 				}
@@ -1324,7 +1324,7 @@ namespace Dalronia.PDF
 				// entries are only ever added. Both form kinds share one counter: /Form0, /Form1.
 				string name = "/Form" + forms.Count;
 				PDFIndirect reference = writer.GetReference(customObject);
-				if (reference.n54D8)
+				if (reference.IsUnresolved)
 				{
 					reference.n5358 += WriteFormObject;
 				}
@@ -1340,7 +1340,7 @@ namespace Dalronia.PDF
 				// Optional content names are bare numbers: /0, /1.
 				string name = "/" + optionalContents.Count;
 				PDFIndirect reference = writer.GetReference(item);
-				if (reference.n54D8)
+				if (reference.IsUnresolved)
 				{
 					if (item is OptionalContentGroup)
 					{
@@ -1372,7 +1372,7 @@ namespace Dalronia.PDF
 					name = "/sRGB";
 				}
 				PDFIndirect reference = writer.GetReference(colorSource);
-				if (reference.n54D8)
+				if (reference.IsUnresolved)
 				{
 					reference.n5358 += WriteColorSpace;
 				}
@@ -1387,7 +1387,7 @@ namespace Dalronia.PDF
 			{
 				string name = "/F" + fonts.Count;
 				PDFIndirect reference = writer.GetReference(font);
-				if (reference.n54D8)
+				if (reference.IsUnresolved)
 				{
 					reference.n5358 += WriteFont;
 				}
@@ -1402,7 +1402,7 @@ namespace Dalronia.PDF
 			{
 				string name = "/Form" + forms.Count;
 				PDFIndirect reference = writer.GetReference(element);
-				if (reference.n54D8)
+				if (reference.IsUnresolved)
 				{
 					reference.n5358 += WriteFormElement;
 				}
@@ -1428,7 +1428,7 @@ namespace Dalronia.PDF
 				}
 				name.Append(state.Name);
 				PDFIndirect reference = writer.GetReference(state);
-				if (reference.n54D8)
+				if (reference.IsUnresolved)
 				{
 					reference.n5358 += WriteGraphicsState;
 				}
@@ -1443,7 +1443,7 @@ namespace Dalronia.PDF
 			{
 				string name = "/Im" + images.Count;
 				PDFIndirect reference = writer.GetReference(image);
-				if (reference.n54D8)
+				if (reference.IsUnresolved)
 				{
 					reference.n5358 += WriteImage;
 				}
