@@ -114,7 +114,7 @@ namespace Dalronia.PDF
 			// This same guard is used at every registration below.
 			if (colorSpace.IsUnresolved)
 			{
-				colorSpace.n5358 += WriteColorSpace;
+				colorSpace.OnWrite += WriteColorSpace;
 			}
 			
 			writer.Dictionary.AddName("/CS", "/DeviceGray");
@@ -159,7 +159,7 @@ namespace Dalronia.PDF
 				resources = writer.GetReference(entry.n540A());
 				if (resources.IsUnresolved)
 				{
-					resources.n5358 += Model.CosLevel.PDFDirect.Save;
+					resources.OnWrite += Model.CosLevel.PDFDirect.Save;
 				}
 				
 				writer.Dictionary.AddReference("/Resources", resources);
@@ -264,7 +264,7 @@ namespace Dalronia.PDF
 				PDFIndirect maskRef = writer.GetReference(state.Mask);
 				if (maskRef.IsUnresolved)
 				{
-					maskRef.n5358 += WriteSoftMask;
+					maskRef.OnWrite += WriteSoftMask;
 				}
 			}
 			
@@ -277,11 +277,11 @@ namespace Dalronia.PDF
 			PDFIndirect reference = writer.GetReference(item);
 			if (item is OptionalContentGroup)
 			{
-				reference.n5358 += WriteOptionalContentGroup;
+				reference.OnWrite += WriteOptionalContentGroup;
 			}
 			else
 			{
-				reference.n5358 += WriteOptionalContentMembership;
+				reference.OnWrite += WriteOptionalContentMembership;
 			}
 		}
 
@@ -608,7 +608,7 @@ namespace Dalronia.PDF
 							PDFIndirect softMaskRef = writer.GetReference(softMask);
 							if (softMaskRef.IsUnresolved)
 							{
-								softMaskRef.n5358 += ImageXObject.n5529;
+								softMaskRef.OnWrite += ImageXObject.n5529;
 							}
 
 							writer.Dictionary.AddReference("/SMask", softMaskRef);
@@ -674,7 +674,7 @@ namespace Dalronia.PDF
 						PDFIndirect maskRef = writer.GetReference(mask);
 						if (maskRef.IsUnresolved)
 						{
-							maskRef.n5358 += ImageXObject.n5529;
+							maskRef.OnWrite += ImageXObject.n5529;
 						}
 
 						writer.Dictionary.AddReference("/Mask", mask);
@@ -810,7 +810,7 @@ namespace Dalronia.PDF
 							PDFIndirect softMaskRef = writer.GetReference(softMask);
 							if (softMaskRef.IsUnresolved)
 							{
-								softMaskRef.n5358 += ImageXObject.n5529;
+								softMaskRef.OnWrite += ImageXObject.n5529;
 							}
 
 							writer.Dictionary.AddReference("/SMask", softMaskRef);
@@ -832,7 +832,7 @@ namespace Dalronia.PDF
 							PDFIndirect maskRef = writer.GetReference(mask);
 							if (maskRef.IsUnresolved)
 							{
-								maskRef.n5358 += ImageXObject.n5529;
+								maskRef.OnWrite += ImageXObject.n5529;
 							}
 
 							writer.Dictionary.AddReference("/Mask", maskRef);
@@ -1197,7 +1197,7 @@ namespace Dalronia.PDF
 				PDFIndirect colorSpaceRef = writer.GetReference(stops[0].Out.ColorSpace);
 				if (colorSpaceRef.IsUnresolved)
 				{
-					colorSpaceRef.n5358 += WriteColorSpace;
+					colorSpaceRef.OnWrite += WriteColorSpace;
 				}
 				writer.Dictionary.AddReference("/ColorSpace", colorSpaceRef);
 			}
@@ -1326,7 +1326,7 @@ namespace Dalronia.PDF
 				PDFIndirect reference = writer.GetReference(customObject);
 				if (reference.IsUnresolved)
 				{
-					reference.n5358 += WriteFormObject;
+					reference.OnWrite += WriteFormObject;
 				}
 				forms.Add(customObject, new KeyValuePair<string, PDFIndirect>(name, reference));
 			}
@@ -1344,11 +1344,11 @@ namespace Dalronia.PDF
 				{
 					if (item is OptionalContentGroup)
 					{
-						reference.n5358 += WriteOptionalContentGroup;
+						reference.OnWrite += WriteOptionalContentGroup;
 					}
 					else
 					{
-						reference.n5358 += WriteOptionalContentMembership;
+						reference.OnWrite += WriteOptionalContentMembership;
 					}
 				}
 				optionalContents.Add(item, new KeyValuePair<string, PDFIndirect>(name, reference));
@@ -1374,7 +1374,7 @@ namespace Dalronia.PDF
 				PDFIndirect reference = writer.GetReference(colorSource);
 				if (reference.IsUnresolved)
 				{
-					reference.n5358 += WriteColorSpace;
+					reference.OnWrite += WriteColorSpace;
 				}
 				colorSpaces.Add(colorSource, new KeyValuePair<string, PDFIndirect>(name, reference));
 			}
@@ -1389,7 +1389,7 @@ namespace Dalronia.PDF
 				PDFIndirect reference = writer.GetReference(font);
 				if (reference.IsUnresolved)
 				{
-					reference.n5358 += WriteFont;
+					reference.OnWrite += WriteFont;
 				}
 				fonts.Add(font, new KeyValuePair<string, PDFIndirect>(name, reference));
 			}
@@ -1404,7 +1404,7 @@ namespace Dalronia.PDF
 				PDFIndirect reference = writer.GetReference(element);
 				if (reference.IsUnresolved)
 				{
-					reference.n5358 += WriteFormElement;
+					reference.OnWrite += WriteFormElement;
 				}
 				forms.Add(element, new KeyValuePair<string, PDFIndirect>(name, reference));
 			}
@@ -1430,7 +1430,7 @@ namespace Dalronia.PDF
 				PDFIndirect reference = writer.GetReference(state);
 				if (reference.IsUnresolved)
 				{
-					reference.n5358 += WriteGraphicsState;
+					reference.OnWrite += WriteGraphicsState;
 				}
 				graphicsStates.Add(state, new KeyValuePair<string, PDFIndirect>(name.ToString(), reference));
 			}
@@ -1445,7 +1445,7 @@ namespace Dalronia.PDF
 				PDFIndirect reference = writer.GetReference(image);
 				if (reference.IsUnresolved)
 				{
-					reference.n5358 += WriteImage;
+					reference.OnWrite += WriteImage;
 				}
 				images.Add(image, new KeyValuePair<string, PDFIndirect>(name, reference));
 			}
