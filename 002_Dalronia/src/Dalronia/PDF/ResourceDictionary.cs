@@ -474,11 +474,11 @@ namespace Dalronia.PDF
 			if (image.Position.Width > 0 && image.Position.Height > 0)
 			{
 				// n2C8E times 72 over the placed width, and likewise for height. With 600 and a
-				// 144-point width this gives 300. n5543 may lower both values and reports whether
+				// 144-point width this gives 300. TryLimitImageResolution may lower both values and reports whether
 				// resampling is wanted.
 				double resolutionX = (image.Bitmap.n2C8E * 72) / image.Position.Width;
 				double resolutionY = (image.Bitmap.n2C8F * 72) / image.Position.Height;
-				bool resample = writer.Options.n5543(image.Bitmap.n23EB(), ref resolutionX, ref resolutionY);
+				bool resample = writer.Options.TryLimitImageResolution(image.Bitmap.n23EB(), ref resolutionX, ref resolutionY);
 
 				Bitmap bitmap;
 				if (!resample && image.Bitmap.n23EB() is Bitmap)
