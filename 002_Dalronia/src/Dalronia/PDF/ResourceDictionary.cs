@@ -513,7 +513,7 @@ namespace Dalronia.PDF
 				int height = bitmap.Height;
 				PixelPacker colorData = null;
 				
-				if (bitmap.Palette.Entries.Length > 0 && !writer.Options.n5548)
+				if (bitmap.Palette.Entries.Length > 0 && !writer.Options.IgnoreImageOpacity)
 				{
 					PixelPacker paletteColorSpace = null;
 					Hashtable paletteIndices = null;
@@ -718,7 +718,7 @@ namespace Dalronia.PDF
 						}
 					}
 				}
-				else if (Image.IsAlphaPixelFormat(bitmap.PixelFormat) && !writer.Options.n5548)
+				else if (Image.IsAlphaPixelFormat(bitmap.PixelFormat) && !writer.Options.IgnoreImageOpacity)
 				{
 					PixelReader readAlpha = alphaReaders[bitmap.PixelFormat] as PixelReader;
 					PixelPacker maskData = new PixelPacker(StreamFilters.n5319, bitmap, 2048);
@@ -849,7 +849,7 @@ namespace Dalronia.PDF
 					bool isGray = (image.Bitmap.n23EB().Flags & (int)ImageFlags.ColorSpaceGray) != 0;
 					bool useJpeg = writer.Options.n5555(image.Bitmap);
 
-					if (writer.Options.n5548)
+					if (writer.Options.IgnoreImageOpacity)
 					{
 						useJpeg = true;
 					}
