@@ -108,7 +108,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     if (color.n227A != null)
                     {
                         result.Append('(');
-                        Utils.n3504(color.n227A, result, ",", n3505);
+                        Utils.n3504(color.n227A, result, ",", Precision);
                         result.Append(") ");
                     }
 
@@ -123,7 +123,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     result.Append('(');
                     // Unlike the branch above, n227A is not null-checked here, so these spaces
                     // always carry components.
-                    Utils.n3504(color.n227A, result, ",", n3505);
+                    Utils.n3504(color.n227A, result, ",", Precision);
                     result.Append(')');                    
                         
                     break;
@@ -279,14 +279,14 @@ namespace Dalronia.Publisher.Xml.Alt
         string FormatColorPoint(Dalronia.Drawing.Colors.ColorTriple point)
         {
             StringBuilder result = new StringBuilder();
-            Utils.n3504(new double[] { point.X, point.Y }, result, " ", n3505);
+            Utils.n3504(new double[] { point.X, point.Y }, result, " ", Precision);
             result.Append(' ');
             result.Append(Utils.ToString(point.n3406));
 
             if (point.n3406)
             {
                 result.Append(' ');
-                Utils.n3515(point.R, result, n3505);
+                Utils.n3515(point.R, result, Precision);
             }
 
             return result.ToString();
@@ -316,15 +316,15 @@ namespace Dalronia.Publisher.Xml.Alt
                         Dalronia.Drawing.Colors.CalGray calGray = (Dalronia.Drawing.Colors.CalGray)i.Key;
 
                         buffer.Length = 0;
-                        Utils.n3504(calGray.WhitePoint, buffer, " ", n3505);
+                        Utils.n3504(calGray.WhitePoint, buffer, " ", Precision);
                         writer.WriteAttributeString("white-point", buffer.ToString());
                         
                         buffer.Length = 0;
-                        Utils.n3504(calGray.BlackPoint, buffer, " ", n3505);
+                        Utils.n3504(calGray.BlackPoint, buffer, " ", Precision);
                         writer.WriteAttributeString("black-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3515(calGray.Gamma, buffer, n3505);
+                        Utils.n3515(calGray.Gamma, buffer, Precision);
                         writer.WriteAttributeString("gamma", buffer.ToString());
 
                         writer.WriteEndElement();
@@ -338,19 +338,19 @@ namespace Dalronia.Publisher.Xml.Alt
                         Dalronia.Drawing.Colors.CalRGB calRgb = (Dalronia.Drawing.Colors.CalRGB)i.Key;
 
                         buffer.Length = 0;
-                        Utils.n3504(calRgb.WhitePoint, buffer, " ", n3505);
+                        Utils.n3504(calRgb.WhitePoint, buffer, " ", Precision);
                         writer.WriteAttributeString("white-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(calRgb.BlackPoint, buffer, " ", n3505);
+                        Utils.n3504(calRgb.BlackPoint, buffer, " ", Precision);
                         writer.WriteAttributeString("black-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(calRgb.Gamma, buffer, " ", n3505);
+                        Utils.n3504(calRgb.Gamma, buffer, " ", Precision);
                         writer.WriteAttributeString("gamma", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(calRgb.Matrix, buffer, " ", n3505);
+                        Utils.n3504(calRgb.Matrix, buffer, " ", Precision);
                         writer.WriteAttributeString("matrix", buffer.ToString());
 
                         writer.WriteEndElement();
@@ -369,15 +369,15 @@ namespace Dalronia.Publisher.Xml.Alt
                         Dalronia.Drawing.Colors.Lab lab = (Dalronia.Drawing.Colors.Lab)i.Key;
 
                         buffer.Length = 0;
-                        Utils.n3504(lab.WhitePoint, buffer, " ", n3505);
+                        Utils.n3504(lab.WhitePoint, buffer, " ", Precision);
                         writer.WriteAttributeString("white-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(lab.BlackPoint, buffer, " ", n3505);
+                        Utils.n3504(lab.BlackPoint, buffer, " ", Precision);
                         writer.WriteAttributeString("black-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(lab.Range, buffer, " ", n3505);
+                        Utils.n3504(lab.Range, buffer, " ", Precision);
                         writer.WriteAttributeString("range", buffer.ToString());
 
                         writer.WriteEndElement();
@@ -426,7 +426,7 @@ namespace Dalronia.Publisher.Xml.Alt
                                 stops += ";";
                             }
 
-                            stops += Utils.n3515(j.Position, n3505) + " " + this[j.StartColor] + " " + this[j.Out];
+                            stops += Utils.n3515(j.Position, Precision) + " " + this[j.StartColor] + " " + this[j.Out];
 
                             first = false;
                         }
@@ -483,7 +483,7 @@ namespace Dalronia.Publisher.Xml.Alt
 
         protected override string FormatMatrix(double[] matrix)
         {
-            return Utils.n3504(matrix, " ", n3505);
+            return Utils.n3504(matrix, " ", Precision);
         }
 
         protected string FormatMatrix(Dalronia.Drawing.AffineMatrix matrix)
@@ -647,7 +647,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         }
 
                         boundEm = 1;
-                        ems.Append(Utils.n3515(iterator.n1F71, n3505));
+                        ems.Append(Utils.n3515(iterator.n1F71, Precision));
                     }
                     else
                     {
@@ -675,7 +675,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             hScaling = false;
                         }
 
-                        hs.Append(Utils.n3515(iterator.n33F2, n3505));
+                        hs.Append(Utils.n3515(iterator.n33F2, Precision));
                     }
                     else
                     {
@@ -750,7 +750,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             con = false;
                         }
 
-                        rises.Append(Utils.n3515(iterator.n3546, n3505));
+                        rises.Append(Utils.n3515(iterator.n3546, Precision));
                     }
                     else
                     {
@@ -775,7 +775,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             dx = false;
                         }
 
-                        kernings.Append(Utils.n3515(iterator.n21A7, n3505));
+                        kernings.Append(Utils.n3515(iterator.n21A7, Precision));
                     }
                     else
                     {
@@ -800,7 +800,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             wsCon = false;
                         }
 
-                        wordSpacings.Append(Utils.n3515(iterator.n33E9, n3505));
+                        wordSpacings.Append(Utils.n3515(iterator.n33E9, Precision));
                     }
                     else
                     {
@@ -825,7 +825,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             cs = false;
                         }
 
-                        charSpacings.Append(Utils.n3515(iterator.n33EC, n3505));
+                        charSpacings.Append(Utils.n3515(iterator.n33EC, Precision));
                     }
                     else
                     {
