@@ -94,7 +94,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       if (fill.Color.Alpha < 1d)
         writer.WriteAttributeString(
           "fill-opacity", 
-          Utils.n3515(fill.Color.Alpha, Precision)
+          Utils.FormatDouble(fill.Color.Alpha, Precision)
         );
     }
 
@@ -116,8 +116,8 @@ namespace Dalronia.Publisher.Rendering.Svg
     {
       n3F2A.WriteStartElement("tspan");
 
-      n3F2A.WriteAttributeString("x", Utils.n3515(n33FE.n1CEC, Precision));
-      n3F2A.WriteAttributeString("y", Utils.n3515(n33FE.n1CED, Precision));
+      n3F2A.WriteAttributeString("x", Utils.FormatDouble(n33FE.n1CEC, Precision));
+      n3F2A.WriteAttributeString("y", Utils.FormatDouble(n33FE.n1CED, Precision));
 
       Font font = style.n04E3;
       n3F2A.WriteAttributeString("font-family", this[font]);
@@ -128,28 +128,28 @@ namespace Dalronia.Publisher.Rendering.Svg
       }
       if (font.n20D0 != 400)
       {
-        n3F2A.WriteAttributeString("font-weight", Utils.n3515((Double)font.n20D0, Precision));
+        n3F2A.WriteAttributeString("font-weight", Utils.FormatDouble((Double)font.n20D0, Precision));
       }
       if (font.n20FA != 100)
       {
         n3F2A.WriteAttributeString("font-stretch", FontStretch.ToString(font.n20FA));
       }
 
-      n3F2A.WriteAttributeString("font-size", Utils.n3515(style.n1EB1 [ 0 ], Precision));
+      n3F2A.WriteAttributeString("font-size", Utils.FormatDouble(style.n1EB1 [ 0 ], Precision));
       // A nonzero first value becomes a horizontal scale with the vertical factor fixed at 1.
       if (style.n33F1[ 0 ] != 0)
       {
-        n3F2A.WriteAttributeString("transform", "scale (" + Utils.n3515(style.n33F1 [ 0 ], Precision) + ",1)");
+        n3F2A.WriteAttributeString("transform", "scale (" + Utils.FormatDouble(style.n33F1 [ 0 ], Precision) + ",1)");
       }
 
       if (style.n33E8 [ 0 ] != 0)
-        n3F2A.WriteAttributeString("word-spacing", Utils.n3515(style.n33E8 [ 0 ], Precision));
+        n3F2A.WriteAttributeString("word-spacing", Utils.FormatDouble(style.n33E8 [ 0 ], Precision));
       if (style.n33EB [ 0 ] != 0)
-        n3F2A.WriteAttributeString("letter-spacing", Utils.n3515(style.n33EB [ 0 ], Precision));
+        n3F2A.WriteAttributeString("letter-spacing", Utils.FormatDouble(style.n33EB [ 0 ], Precision));
 
       n3F2A.WriteAttributeString(
         "textLength", 
-        Utils.n3515(style.n0549, Precision)
+        Utils.FormatDouble(style.n0549, Precision)
       );
       // textLength with lengthAdjust="spacing" makes the viewer stretch or shrink the gaps between
       // glyphs to the measured width, rather than scaling the glyphs.
@@ -186,21 +186,21 @@ namespace Dalronia.Publisher.Rendering.Svg
       {
         writer.WriteStartElement("image");
         writer.WriteAttributeString(
-          "height", Utils.n3515(image.Position.Height, Precision)
+          "height", Utils.FormatDouble(image.Position.Height, Precision)
         );
         writer.WriteAttributeString(
-          "width", Utils.n3515(image.Position.Width, Precision)
+          "width", Utils.FormatDouble(image.Position.Width, Precision)
         );
         writer.WriteAttributeString(
           "xlink:href", image.Bitmap.BaseURI
         );
       }
       writer.WriteAttributeString(
-        "x", Utils.n3515(image.Position.Left, Precision)
+        "x", Utils.FormatDouble(image.Position.Left, Precision)
       );
       // The y attribute takes the Bottom edge of the position.
       writer.WriteAttributeString(
-        "y", Utils.n3515(image.Position.Bottom, Precision)
+        "y", Utils.FormatDouble(image.Position.Bottom, Precision)
       );
 
       writer.WriteEndElement();
@@ -242,8 +242,8 @@ namespace Dalronia.Publisher.Rendering.Svg
         );
 
       String width =
-        Utils.n3515(page.BBox.Width, Precision),
-        height = Utils.n3515(page.BBox.Height, Precision);
+        Utils.FormatDouble(page.BBox.Width, Precision),
+        height = Utils.FormatDouble(page.BBox.Height, Precision);
       // Width and height are given in points, while the viewBox uses the same numbers unitless, so
       // one user unit equals one point.
       writer.WriteAttributeString("width", width + "pt");
@@ -388,8 +388,8 @@ namespace Dalronia.Publisher.Rendering.Svg
           writer.WriteAttributeString("id", imageEntry.Value);
           writer.WriteAttributeString("x", "0");
           writer.WriteAttributeString("y", "0");
-          writer.WriteAttributeString("height", Utils.n3515(imageEntry.Key.Height, Precision));
-          writer.WriteAttributeString("width", Utils.n3515(imageEntry.Key.Width, Precision));
+          writer.WriteAttributeString("height", Utils.FormatDouble(imageEntry.Key.Height, Precision));
+          writer.WriteAttributeString("width", Utils.FormatDouble(imageEntry.Key.Width, Precision));
 
           writer.WriteStartAttribute("xlink:href");
 
@@ -415,8 +415,8 @@ namespace Dalronia.Publisher.Rendering.Svg
 
           writer.WriteStartElement("svg");
           writer.WriteAttributeString("id", formEntry.Value);
-          writer.WriteAttributeString("height", Utils.n3515(bounds.Height, Precision));
-          writer.WriteAttributeString("width", Utils.n3515(bounds.Width, Precision));
+          writer.WriteAttributeString("height", Utils.FormatDouble(bounds.Height, Precision));
+          writer.WriteAttributeString("width", Utils.FormatDouble(bounds.Width, Precision));
 
           // Each form gets the same y-flip about its own top that CreateRootTransform applies to a
           // page.
@@ -428,8 +428,8 @@ namespace Dalronia.Publisher.Rendering.Svg
 
           n33FE.Transform(ref x, ref y);
 
-          writer.WriteAttributeString("x", Utils.n3515(x, Precision));
-          writer.WriteAttributeString("y", Utils.n3515(y, Precision));
+          writer.WriteAttributeString("x", Utils.FormatDouble(x, Precision));
+          writer.WriteAttributeString("y", Utils.FormatDouble(y, Precision));
 
           n350D(writer, formEntry.Key);
 

@@ -286,7 +286,7 @@ namespace Dalronia.Publisher.Xml.Alt
             if (point.n3406)
             {
                 result.Append(' ');
-                Utils.n3515(point.R, result, Precision);
+                Utils.FormatDouble(point.R, result, Precision);
             }
 
             return result.ToString();
@@ -324,7 +324,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteAttributeString("black-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3515(calGray.Gamma, buffer, Precision);
+                        Utils.FormatDouble(calGray.Gamma, buffer, Precision);
                         writer.WriteAttributeString("gamma", buffer.ToString());
 
                         writer.WriteEndElement();
@@ -426,7 +426,7 @@ namespace Dalronia.Publisher.Xml.Alt
                                 stops += ";";
                             }
 
-                            stops += Utils.n3515(j.Position, Precision) + " " + this[j.StartColor] + " " + this[j.Out];
+                            stops += Utils.FormatDouble(j.Position, Precision) + " " + this[j.StartColor] + " " + this[j.Out];
 
                             first = false;
                         }
@@ -503,7 +503,7 @@ namespace Dalronia.Publisher.Xml.Alt
             // Opacity is written only when the fill is not fully opaque.
             if (fill.color.Alpha < 1.0)
             {
-                writer.WriteAttributeString("fill-opacity", Utils.n3515(fill.color.Alpha, 2));
+                writer.WriteAttributeString("fill-opacity", Utils.FormatDouble(fill.color.Alpha, 2));
             }
         }
 
@@ -647,7 +647,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         }
 
                         boundEm = 1;
-                        ems.Append(Utils.n3515(iterator.n1F71, Precision));
+                        ems.Append(Utils.FormatDouble(iterator.n1F71, Precision));
                     }
                     else
                     {
@@ -675,7 +675,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             hScaling = false;
                         }
 
-                        hs.Append(Utils.n3515(iterator.n33F2, Precision));
+                        hs.Append(Utils.FormatDouble(iterator.n33F2, Precision));
                     }
                     else
                     {
@@ -750,7 +750,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             con = false;
                         }
 
-                        rises.Append(Utils.n3515(iterator.n3546, Precision));
+                        rises.Append(Utils.FormatDouble(iterator.n3546, Precision));
                     }
                     else
                     {
@@ -775,7 +775,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             dx = false;
                         }
 
-                        kernings.Append(Utils.n3515(iterator.n21A7, Precision));
+                        kernings.Append(Utils.FormatDouble(iterator.n21A7, Precision));
                     }
                     else
                     {
@@ -800,7 +800,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             wsCon = false;
                         }
 
-                        wordSpacings.Append(Utils.n3515(iterator.n33E9, Precision));
+                        wordSpacings.Append(Utils.FormatDouble(iterator.n33E9, Precision));
                     }
                     else
                     {
@@ -825,7 +825,7 @@ namespace Dalronia.Publisher.Xml.Alt
                             cs = false;
                         }
 
-                        charSpacings.Append(Utils.n3515(iterator.n33EC, Precision));
+                        charSpacings.Append(Utils.FormatDouble(iterator.n33EC, Precision));
                     }
                     else
                     {
