@@ -46,7 +46,7 @@ namespace Dalronia.Publisher.Rendering.Svg
     
     protected override string FormatMatrix( double[] values )
     {
-      return "matrix(" + Utils.n3504(values, ",", Precision) + ")";
+      return "matrix(" + Utils.FormatDoubleArray(values, ",", Precision) + ")";
     }
 
     /// <summary>

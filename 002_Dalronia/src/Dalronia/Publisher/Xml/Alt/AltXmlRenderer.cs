@@ -108,7 +108,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     if (color.n227A != null)
                     {
                         result.Append('(');
-                        Utils.n3504(color.n227A, result, ",", Precision);
+                        Utils.FormatDoubleArray(color.n227A, result, ",", Precision);
                         result.Append(") ");
                     }
 
@@ -123,7 +123,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     result.Append('(');
                     // Unlike the branch above, n227A is not null-checked here, so these spaces
                     // always carry components.
-                    Utils.n3504(color.n227A, result, ",", Precision);
+                    Utils.FormatDoubleArray(color.n227A, result, ",", Precision);
                     result.Append(')');                    
                         
                     break;
@@ -279,7 +279,7 @@ namespace Dalronia.Publisher.Xml.Alt
         string FormatColorPoint(Dalronia.Drawing.Colors.ColorTriple point)
         {
             StringBuilder result = new StringBuilder();
-            Utils.n3504(new double[] { point.X, point.Y }, result, " ", Precision);
+            Utils.FormatDoubleArray(new double[] { point.X, point.Y }, result, " ", Precision);
             result.Append(' ');
             result.Append(Utils.ToString(point.n3406));
 
@@ -316,11 +316,11 @@ namespace Dalronia.Publisher.Xml.Alt
                         Dalronia.Drawing.Colors.CalGray calGray = (Dalronia.Drawing.Colors.CalGray)i.Key;
 
                         buffer.Length = 0;
-                        Utils.n3504(calGray.WhitePoint, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(calGray.WhitePoint, buffer, " ", Precision);
                         writer.WriteAttributeString("white-point", buffer.ToString());
                         
                         buffer.Length = 0;
-                        Utils.n3504(calGray.BlackPoint, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(calGray.BlackPoint, buffer, " ", Precision);
                         writer.WriteAttributeString("black-point", buffer.ToString());
 
                         buffer.Length = 0;
@@ -338,19 +338,19 @@ namespace Dalronia.Publisher.Xml.Alt
                         Dalronia.Drawing.Colors.CalRGB calRgb = (Dalronia.Drawing.Colors.CalRGB)i.Key;
 
                         buffer.Length = 0;
-                        Utils.n3504(calRgb.WhitePoint, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(calRgb.WhitePoint, buffer, " ", Precision);
                         writer.WriteAttributeString("white-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(calRgb.BlackPoint, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(calRgb.BlackPoint, buffer, " ", Precision);
                         writer.WriteAttributeString("black-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(calRgb.Gamma, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(calRgb.Gamma, buffer, " ", Precision);
                         writer.WriteAttributeString("gamma", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(calRgb.Matrix, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(calRgb.Matrix, buffer, " ", Precision);
                         writer.WriteAttributeString("matrix", buffer.ToString());
 
                         writer.WriteEndElement();
@@ -369,15 +369,15 @@ namespace Dalronia.Publisher.Xml.Alt
                         Dalronia.Drawing.Colors.Lab lab = (Dalronia.Drawing.Colors.Lab)i.Key;
 
                         buffer.Length = 0;
-                        Utils.n3504(lab.WhitePoint, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(lab.WhitePoint, buffer, " ", Precision);
                         writer.WriteAttributeString("white-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(lab.BlackPoint, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(lab.BlackPoint, buffer, " ", Precision);
                         writer.WriteAttributeString("black-point", buffer.ToString());
 
                         buffer.Length = 0;
-                        Utils.n3504(lab.Range, buffer, " ", Precision);
+                        Utils.FormatDoubleArray(lab.Range, buffer, " ", Precision);
                         writer.WriteAttributeString("range", buffer.ToString());
 
                         writer.WriteEndElement();
@@ -483,7 +483,7 @@ namespace Dalronia.Publisher.Xml.Alt
 
         protected override string FormatMatrix(double[] matrix)
         {
-            return Utils.n3504(matrix, " ", Precision);
+            return Utils.FormatDoubleArray(matrix, " ", Precision);
         }
 
         protected string FormatMatrix(Dalronia.Drawing.AffineMatrix matrix)
