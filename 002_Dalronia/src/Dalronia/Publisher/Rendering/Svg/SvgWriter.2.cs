@@ -114,49 +114,49 @@ namespace Dalronia.Publisher.Rendering.Svg
     /// </summary>
     protected override void DrawText(AffineMatrix matrix, TextRenderer2.TextDrawStyle style)
     {
-      n3F2A.WriteStartElement("tspan");
+      OutputWriter.WriteStartElement("tspan");
 
-      n3F2A.WriteAttributeString("x", Utils.FormatDouble(n33FE.n1CEC, Precision));
-      n3F2A.WriteAttributeString("y", Utils.FormatDouble(n33FE.n1CED, Precision));
+      OutputWriter.WriteAttributeString("x", Utils.FormatDouble(n33FE.n1CEC, Precision));
+      OutputWriter.WriteAttributeString("y", Utils.FormatDouble(n33FE.n1CED, Precision));
 
       Font font = style.n04E3;
-      n3F2A.WriteAttributeString("font-family", this[font]);
+      OutputWriter.WriteAttributeString("font-family", this[font]);
       String fontStyle = Utils.n3FD5(font.Style);
       if (fontStyle == "italic" || fontStyle == "oblique")
       {
-        n3F2A.WriteAttributeString("font-style", fontStyle);
+        OutputWriter.WriteAttributeString("font-style", fontStyle);
       }
       if (font.n20D0 != 400)
       {
-        n3F2A.WriteAttributeString("font-weight", Utils.FormatDouble((Double)font.n20D0, Precision));
+        OutputWriter.WriteAttributeString("font-weight", Utils.FormatDouble((Double)font.n20D0, Precision));
       }
       if (font.n20FA != 100)
       {
-        n3F2A.WriteAttributeString("font-stretch", FontStretch.ToString(font.n20FA));
+        OutputWriter.WriteAttributeString("font-stretch", FontStretch.ToString(font.n20FA));
       }
 
-      n3F2A.WriteAttributeString("font-size", Utils.FormatDouble(style.n1EB1 [ 0 ], Precision));
+      OutputWriter.WriteAttributeString("font-size", Utils.FormatDouble(style.n1EB1 [ 0 ], Precision));
       // A nonzero first value becomes a horizontal scale with the vertical factor fixed at 1.
       if (style.n33F1[ 0 ] != 0)
       {
-        n3F2A.WriteAttributeString("transform", "scale (" + Utils.FormatDouble(style.n33F1 [ 0 ], Precision) + ",1)");
+        OutputWriter.WriteAttributeString("transform", "scale (" + Utils.FormatDouble(style.n33F1 [ 0 ], Precision) + ",1)");
       }
 
       if (style.n33E8 [ 0 ] != 0)
-        n3F2A.WriteAttributeString("word-spacing", Utils.FormatDouble(style.n33E8 [ 0 ], Precision));
+        OutputWriter.WriteAttributeString("word-spacing", Utils.FormatDouble(style.n33E8 [ 0 ], Precision));
       if (style.n33EB [ 0 ] != 0)
-        n3F2A.WriteAttributeString("letter-spacing", Utils.FormatDouble(style.n33EB [ 0 ], Precision));
+        OutputWriter.WriteAttributeString("letter-spacing", Utils.FormatDouble(style.n33EB [ 0 ], Precision));
 
-      n3F2A.WriteAttributeString(
+      OutputWriter.WriteAttributeString(
         "textLength", 
         Utils.FormatDouble(style.n0549, Precision)
       );
       // textLength with lengthAdjust="spacing" makes the viewer stretch or shrink the gaps between
       // glyphs to the measured width, rather than scaling the glyphs.
-      n3F2A.WriteAttributeString("lengthAdjust", "spacing");
+      OutputWriter.WriteAttributeString("lengthAdjust", "spacing");
 
-      n3F2A.WriteString(style.n1F0D.ToString());
-      n3F2A.WriteEndElement();
+      OutputWriter.WriteString(style.n1F0D.ToString());
+      OutputWriter.WriteEndElement();
     }
 
     protected override string GetPatternId(GraphicsLayer layer, BoundingBox bounds)
