@@ -116,8 +116,8 @@ namespace Dalronia.Publisher.Rendering.Svg
     {
       OutputWriter.WriteStartElement("tspan");
 
-      OutputWriter.WriteAttributeString("x", Utils.FormatDouble(n33FE.n1CEC, Precision));
-      OutputWriter.WriteAttributeString("y", Utils.FormatDouble(n33FE.n1CED, Precision));
+      OutputWriter.WriteAttributeString("x", Utils.FormatDouble(CurrentMatrix.n1CEC, Precision));
+      OutputWriter.WriteAttributeString("y", Utils.FormatDouble(CurrentMatrix.n1CED, Precision));
 
       Font font = style.n04E3;
       OutputWriter.WriteAttributeString("font-family", this[font]);
@@ -220,7 +220,7 @@ namespace Dalronia.Publisher.Rendering.Svg
     /// </summary>
     protected override string GetUseTransform(GraphicsLayer layer, BoundingBox bounds)
     {
-      BoundingBox transformed = n33FE.Transform(bounds) as BoundingBox;
+      BoundingBox transformed = CurrentMatrix.Transform(bounds) as BoundingBox;
       return this.FormatMatrix
       (
         new[]
@@ -353,8 +353,8 @@ namespace Dalronia.Publisher.Rendering.Svg
 
         // The current transform is saved and replaced by identity while defs are written, because
         // definitions are placed in their own coordinates; it is restored after the forms.
-        AffineMatrix currentTransform = n33FE.Clone();
-        n33FE = AffineMatrix.Identity;
+        AffineMatrix currentTransform = CurrentMatrix.Clone();
+        CurrentMatrix = AffineMatrix.Identity;
 
         MemoryStream imageStream;
         String imageFormat;
@@ -420,13 +420,13 @@ namespace Dalronia.Publisher.Rendering.Svg
 
           // Each form gets the same y-flip about its own top that CreateRootTransform applies to a
           // page.
-          n33FE = new AffineMatrix(1d, 0, 0, -1, 0, bounds.Top);
+          CurrentMatrix = new AffineMatrix(1d, 0, 0, -1, 0, bounds.Top);
 
           Double
             x = bounds.Left,
             y = bounds.Top;
 
-          n33FE.Transform(ref x, ref y);
+          CurrentMatrix.Transform(ref x, ref y);
 
           writer.WriteAttributeString("x", Utils.FormatDouble(x, Precision));
           writer.WriteAttributeString("y", Utils.FormatDouble(y, Precision));
@@ -437,7 +437,7 @@ namespace Dalronia.Publisher.Rendering.Svg
         }
         #endregion
 
-        n33FE = currentTransform;
+        CurrentMatrix = currentTransform;
         writer.WriteEndElement();
       }
     }

@@ -922,9 +922,9 @@ namespace Dalronia.Publisher.Xml.Alt
 
             if (!Dalronia.Drawing.AffineMatrix.n3550(text.Transform))
             {
-                // Conjugates the text transform by n33FE (n33FE × T × n33FE⁻¹), which expresses it
+                // Conjugates the text transform by CurrentMatrix (CurrentMatrix × T × CurrentMatrix⁻¹), which expresses it
                 // in the coordinate system the page output uses.
-                Dalronia.Drawing.AffineMatrix transform = this.n33FE.Multiply(text.Transform).Multiply(this.n33FE.Invert());
+                Dalronia.Drawing.AffineMatrix transform = this.CurrentMatrix.Multiply(text.Transform).Multiply(this.CurrentMatrix.Invert());
                 double[] matrix = new double[] { transform.n3526, transform.n3527, transform.n3528, transform.n3529, transform.n1CEC, transform.n1CED };
                 
                 writer.WriteAttributeString("transform", FormatMatrix(matrix));
