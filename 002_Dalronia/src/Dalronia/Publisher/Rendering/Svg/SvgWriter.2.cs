@@ -116,7 +116,7 @@ namespace Dalronia.Publisher.Rendering.Svg
     {
       OutputWriter.WriteStartElement("tspan");
 
-      OutputWriter.WriteAttributeString("x", Utils.FormatDouble(CurrentMatrix.n1CEC, Precision));
+      OutputWriter.WriteAttributeString("x", Utils.FormatDouble(CurrentMatrix.OffsetX, Precision));
       OutputWriter.WriteAttributeString("y", Utils.FormatDouble(CurrentMatrix.n1CED, Precision));
 
       Font font = style.n04E3;
