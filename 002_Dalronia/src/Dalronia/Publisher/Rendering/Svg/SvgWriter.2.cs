@@ -117,7 +117,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       OutputWriter.WriteStartElement("tspan");
 
       OutputWriter.WriteAttributeString("x", Utils.FormatDouble(CurrentMatrix.OffsetX, Precision));
-      OutputWriter.WriteAttributeString("y", Utils.FormatDouble(CurrentMatrix.n1CED, Precision));
+      OutputWriter.WriteAttributeString("y", Utils.FormatDouble(CurrentMatrix.OffsetY, Precision));
 
       Font font = style.n04E3;
       OutputWriter.WriteAttributeString("font-family", this[font]);

@@ -488,7 +488,7 @@ namespace Dalronia.Publisher.Xml.Alt
 
         protected string FormatMatrix(Dalronia.Drawing.AffineMatrix matrix)
         {
-            return FormatMatrix(new double[] { matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.OffsetX, matrix.n1CED });
+            return FormatMatrix(new double[] { matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.OffsetX, matrix.OffsetY });
         }
 
         protected override void WriteFill(XmlWriter writer, Dalronia.Publisher.Rendering.Graphics.FillOptions fill)
@@ -925,7 +925,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 // Conjugates the text transform by CurrentMatrix (CurrentMatrix × T × CurrentMatrix⁻¹), which expresses it
                 // in the coordinate system the page output uses.
                 Dalronia.Drawing.AffineMatrix transform = this.CurrentMatrix.Multiply(text.Transform).Multiply(this.CurrentMatrix.Invert());
-                double[] matrix = new double[] { transform.M11, transform.M12, transform.M21, transform.M22, transform.OffsetX, transform.n1CED };
+                double[] matrix = new double[] { transform.M11, transform.M12, transform.M21, transform.M22, transform.OffsetX, transform.OffsetY };
                 
                 writer.WriteAttributeString("transform", FormatMatrix(matrix));
             }
