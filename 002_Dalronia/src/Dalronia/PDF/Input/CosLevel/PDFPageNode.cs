@@ -35,11 +35,11 @@ namespace Dalronia.PDF.Input.CosLevel
 		{
 			// Clone the source page's dictionary into this page's owner, using objectMap to remap
 			// indirect objects so shared ones are copied once.
-			PDFDict p = (PDFDict)source.pageDict.Clone(pageDict.n1F6E, objectMap);
+			PDFDict p = (PDFDict)source.pageDict.Clone(pageDict.Document, objectMap);
 
 			// Retype the clone so it is placed as a drawable object rather than as a page.
-			p[259] = new PDFName(pageDict.n1F6E.n3368.n3384(277), pageDict.n1F6E);
-			p[245] = new PDFName(pageDict.n1F6E.n3368.n3384(114), pageDict.n1F6E);
+			p[259] = new PDFName(pageDict.Document.n3368.n3384(277), pageDict.Document);
+			p[245] = new PDFName(pageDict.Document.n3368.n3384(114), pageDict.Document);
 
 			p.Remove(205);
 
@@ -55,46 +55,46 @@ namespace Dalronia.PDF.Input.CosLevel
 			if (p.ContainsKey(12))
 			{
 				if (!pageDict.ContainsKey(12))
-					pageDict[12] = new PDFArray(pageDict.n1F6E);
+					pageDict[12] = new PDFArray(pageDict.Document);
 
 				foreach (PDFObject o in p[12].n68F6())
-					pageDict[12].n68F6().Add(pageDict.n1F6E.n6806(o.n68DD()));
+					pageDict[12].n68F6().Add(pageDict.Document.n6806(o.n68DD()));
 			}
 
 			// A tiny content stream that only paints "/BackgroundForm"; its length goes into key
 			// 149 so the stream dictionary matches the bytes written.
 			MemoryStream ms = new MemoryStream();
-			PDFDict d = new PDFDict(pageDict.n1F6E);
+			PDFDict d = new PDFDict(pageDict.Document);
 			PdfWriter writer = new PdfWriter(ms, null);
 			PdfWriter.OperatorWriter ops = new PdfWriter.OperatorWriter(writer);
 			ops.n6955("/BackgroundForm");
 			writer.n6975();
-			d[149] = new PDFInteger((int)ms.Length, pageDict.n1F6E);
-			PDFStream sm = new PDFStream(d, ms, 0L, (int)ms.Length, pageDict.n1F6E);
+			d[149] = new PDFInteger((int)ms.Length, pageDict.Document);
+			PDFStream sm = new PDFStream(d, ms, 0L, (int)ms.Length, pageDict.Document);
 
 			// The painting stream is put first, so the background is drawn before the page's own
 			// content. A single stream is wrapped in an array with it, and an existing array gets
 			// it inserted at index 0.
 			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].n68DD().Type() != CosType.n6980))
 			{
-				PDFArray contentsArray = new PDFArray(pageDict.n1F6E);
-				contentsArray.Add(pageDict.n1F6E.n6806(sm));
+				PDFArray contentsArray = new PDFArray(pageDict.Document);
+				contentsArray.Add(pageDict.Document.n6806(sm));
 				contentsArray.Add(pageDict[50]);
 				pageDict[50] = contentsArray;
 			}
 			else
 				if (pageDict[50].n68DD().Type() == CosType.n6980)
-				pageDict[50].n68DD().n68F6().Insert(pageDict.n1F6E.n6806(sm), 0);
+				pageDict[50].n68DD().n68F6().Insert(pageDict.Document.n6806(sm), 0);
 
 			if (!pageDict.ContainsKey(227))
 			{
-				PDFDict res = new PDFDict(pageDict.n1F6E);
+				PDFDict res = new PDFDict(pageDict.Document);
 				if (parentDict.ContainsKey(227))
 					foreach (KeyValuePair<int, PDFObject> kvp in parentDict[227].n68F5())
 						res[kvp.Key] = kvp.Value;
 				if (res.ContainsKey(277))
 				{
-					PDFDict xo = new PDFDict(pageDict.n1F6E);
+					PDFDict xo = new PDFDict(pageDict.Document);
 					foreach (KeyValuePair<int, PDFObject> kvp in res[277].n68F5())
 						xo[kvp.Key] = kvp.Value;
 					res[277] = xo;
@@ -103,11 +103,11 @@ namespace Dalronia.PDF.Input.CosLevel
 			}
 
 			if (!pageDict[227].n68F5().ContainsKey(277))
-				pageDict[227].n68F5()[277] = new PDFDict(pageDict.n1F6E);
+				pageDict[227].n68F5()[277] = new PDFDict(pageDict.Document);
 
 			// The name must match the one painted above, or the stream refers to a resource that
 			// does not exist.
-			pageDict[227].n68F5()[277].n68F5()[pageDict.n1F6E.n3368.n3378("/BackgroundForm")] = pageDict.n1F6E.n6806(p);
+			pageDict[227].n68F5()[277].n68F5()[pageDict.Document.n3368.n3378("/BackgroundForm")] = pageDict.Document.n6806(p);
 		}
 
 		/// <summary>
@@ -117,7 +117,7 @@ namespace Dalronia.PDF.Input.CosLevel
 		internal void AddOverlay(PDFStream overlay, PDFDirect resource)
 		{
 			MemoryStream ms = new MemoryStream();
-			PDFDict matrixDict = new PDFDict(pageDict.n1F6E);
+			PDFDict matrixDict = new PDFDict(pageDict.Document);
 			PdfWriter writer = new PdfWriter(ms, null);
 			PdfWriter.OperatorWriter ops = new PdfWriter.OperatorWriter(writer);
 
@@ -146,11 +146,11 @@ namespace Dalronia.PDF.Input.CosLevel
 			ops.n0FC1(matrix);
 			writer.n6975();
 
-			matrixDict[149] = new PDFInteger((int)ms.Length, pageDict.n1F6E);
-			PDFStream matrixStream = new PDFStream(matrixDict, ms, 0L, (int)ms.Length, pageDict.n1F6E);
+			matrixDict[149] = new PDFInteger((int)ms.Length, pageDict.Document);
+			PDFStream matrixStream = new PDFStream(matrixDict, ms, 0L, (int)ms.Length, pageDict.Document);
 
 			ms = new MemoryStream();
-			PDFDict restoreDict = new PDFDict(pageDict.n1F6E);
+			PDFDict restoreDict = new PDFDict(pageDict.Document);
 			writer = new PdfWriter(ms, null);
 			ops = new PdfWriter.OperatorWriter(writer);
 			// Matched by the restore stream, so the page's state after the overlay is the same as
@@ -158,107 +158,107 @@ namespace Dalronia.PDF.Input.CosLevel
 			writer.n0AE7.Flush();
 			ops.n682F();
 			writer.n6975();
-			restoreDict[149] = new PDFInteger((int)ms.Length, pageDict.n1F6E);
-			PDFStream restoreStream = new PDFStream(restoreDict, ms, 0L, (int)ms.Length, pageDict.n1F6E);
+			restoreDict[149] = new PDFInteger((int)ms.Length, pageDict.Document);
+			PDFStream restoreStream = new PDFStream(restoreDict, ms, 0L, (int)ms.Length, pageDict.Document);
 
 			ms = new MemoryStream();
-			PDFDict saveDict = new PDFDict(pageDict.n1F6E);
+			PDFDict saveDict = new PDFDict(pageDict.Document);
 			writer = new PdfWriter(ms, null);
 			ops = new PdfWriter.OperatorWriter(writer);
 			writer.n0AE7.Flush();
 			ops.n682B();
 			writer.n6975();
-			saveDict[149] = new PDFInteger((int)ms.Length, pageDict.n1F6E);
+			saveDict[149] = new PDFInteger((int)ms.Length, pageDict.Document);
 
 			// The save stream is kept in a static field and built once per document, then shared by
 			// every page of that document stamped afterwards.
-			if (saveStateStream == null || !ReferenceEquals(saveStateOwner, pageDict.n1F6E))
+			if (saveStateStream == null || !ReferenceEquals(saveStateOwner, pageDict.Document))
 			{
-				saveStateStream = new PDFStream(saveDict, ms, 0L, (int)ms.Length, pageDict.n1F6E);
-				saveStateOwner = pageDict.n1F6E;
+				saveStateStream = new PDFStream(saveDict, ms, 0L, (int)ms.Length, pageDict.Document);
+				saveStateOwner = pageDict.Document;
 			}
 
 			if (!pageDict.ContainsKey(50))
-				pageDict[50] = new PDFArray(pageDict.n1F6E);
+				pageDict[50] = new PDFArray(pageDict.Document);
 
 			// The save stream goes first and the matrix, overlay and restore streams go last, so
 			// the existing content draws under the same state as before. Either a single stream or
 			// an array is handled.
 			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].n68DD().Type() != CosType.n6980))
 			{
-				PDFArray contents = new PDFArray(pageDict.n1F6E);
-				contents.Add(pageDict.n1F6E.n6806(saveStateStream));
+				PDFArray contents = new PDFArray(pageDict.Document);
+				contents.Add(pageDict.Document.n6806(saveStateStream));
 				contents.Add(pageDict[50]);
-				contents.Add(pageDict.n1F6E.n6806(matrixStream));
-				contents.Add(pageDict.n1F6E.n6806(overlay));
-				contents.Add(pageDict.n1F6E.n6806(restoreStream));
+				contents.Add(pageDict.Document.n6806(matrixStream));
+				contents.Add(pageDict.Document.n6806(overlay));
+				contents.Add(pageDict.Document.n6806(restoreStream));
 				pageDict[50] = contents;
 			}
 			else
 				if ((pageDict[50].n68DD().Type() == CosType.n6980))
 			{
-				pageDict[50].n68DD().n68F6().Insert(pageDict.n1F6E.n6806(saveStateStream), 0);
-				pageDict[50].n68DD().n68F6().Add(pageDict.n1F6E.n6806(matrixStream));
-				pageDict[50].n68DD().n68F6().Add(pageDict.n1F6E.n6806(overlay));
-				pageDict[50].n68DD().n68F6().Add(pageDict.n1F6E.n6806(restoreStream));
+				pageDict[50].n68DD().n68F6().Insert(pageDict.Document.n6806(saveStateStream), 0);
+				pageDict[50].n68DD().n68F6().Add(pageDict.Document.n6806(matrixStream));
+				pageDict[50].n68DD().n68F6().Add(pageDict.Document.n6806(overlay));
+				pageDict[50].n68DD().n68F6().Add(pageDict.Document.n6806(restoreStream));
 			}
 
 			if (!pageDict.ContainsKey(227))
-				pageDict[227] = pageDict.n1F6E.n6806(new PDFDict(pageDict.n1F6E));
+				pageDict[227] = pageDict.Document.n6806(new PDFDict(pageDict.Document));
 
 			PDFDict pd = pageDict[227].n68F5();
 
 			if (!pd.ContainsKey(47))
-				pd[47] = new PDFDict(pageDict.n1F6E);
+				pd[47] = new PDFDict(pageDict.Document);
 
 			// The resource is added only when key 303 is absent, so an existing entry is kept.
 			if (!pd[47].n68F5().ContainsKey(303))
-				pd[47].n68F5()[303] = pageDict.n1F6E.n6806(resource);
+				pd[47].n68F5()[303] = pageDict.Document.n6806(resource);
 
-			PDFDict ai = new PDFDict(pageDict.n1F6E);
-			ai[259] = new PDFName(pageDict.n1F6E.n3368.n3384(11), pageDict.n1F6E);
-			ai[245] = new PDFName(pageDict.n1F6E.n3368.n3384(154), pageDict.n1F6E);
+			PDFDict ai = new PDFDict(pageDict.Document);
+			ai[259] = new PDFName(pageDict.Document.n3368.n3384(11), pageDict.Document);
+			ai[245] = new PDFName(pageDict.Document.n3368.n3384(154), pageDict.Document);
 
 			// The value 4 goes under key 88; the value under key 26 is three zeros.
-			ai[88] = new PDFInteger(4, pageDict.n1F6E);
+			ai[88] = new PDFInteger(4, pageDict.Document);
 
-			ai[26] = new PDFArray(pageDict.n1F6E);
-			ai[26].n68F6().Add(new PDFObject[] { new PDFInteger(0, pageDict.n1F6E), new PDFInteger(0, pageDict.n1F6E), new PDFInteger(0, pageDict.n1F6E) });
+			ai[26] = new PDFArray(pageDict.Document);
+			ai[26].n68F6().Add(new PDFObject[] { new PDFInteger(0, pageDict.Document), new PDFInteger(0, pageDict.Document), new PDFInteger(0, pageDict.Document) });
 
-			ai[1] = new PDFDict(pageDict.n1F6E);
+			ai[1] = new PDFDict(pageDict.Document);
 
-			ai[1].n68F5()[229] = new PDFName(pageDict.n1F6E.n3368.n3384(264), pageDict.n1F6E);
-			ai[1].n68F5()[264] = new PDFString("http://www.vendor.example", pageDict.n1F6E);
+			ai[1].n68F5()[229] = new PDFName(pageDict.Document.n3368.n3384(264), pageDict.Document);
+			ai[1].n68F5()[264] = new PDFString("http://www.vendor.example", pageDict.Document);
 
 			double xb, yb;
 			// The rectangle and the quadrilateral points are given in overlay space and run
 			// through the same matrix, so the clickable area follows the overlay through scaling
 			// and rotation.
 			matrix.Transform(116.00235, 249.20005, out xb, out yb);
-			ai[223] = new PDFArray(pageDict.n1F6E);
-			ai[223].n68F6().Add(new PDFDouble(xb, pageDict.n1F6E));
-			ai[223].n68F6().Add(new PDFDouble(yb, pageDict.n1F6E));
+			ai[223] = new PDFArray(pageDict.Document);
+			ai[223].n68F6().Add(new PDFDouble(xb, pageDict.Document));
+			ai[223].n68F6().Add(new PDFDouble(yb, pageDict.Document));
 			matrix.Transform(213.26085, 387.39807, out xb, out yb);
-			ai[223].n68F6().Add(new PDFDouble(xb, pageDict.n1F6E));
-			ai[223].n68F6().Add(new PDFDouble(yb, pageDict.n1F6E));
-			ai[217] = new PDFArray(pageDict.n1F6E);
+			ai[223].n68F6().Add(new PDFDouble(xb, pageDict.Document));
+			ai[223].n68F6().Add(new PDFDouble(yb, pageDict.Document));
+			ai[217] = new PDFArray(pageDict.Document);
 			matrix.Transform(116.00235, 266.68163, out xb, out yb);
-			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.n1F6E));
-			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.n1F6E));
+			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.Document));
+			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.Document));
 			matrix.Transform(180.58434, 387.39807, out xb, out yb);
-			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.n1F6E));
-			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.n1F6E));
+			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.Document));
+			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.Document));
 			matrix.Transform(213.26085, 369.91649, out xb, out yb);
-			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.n1F6E));
-			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.n1F6E));
+			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.Document));
+			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.Document));
 			matrix.Transform(148.67886, 249.20005, out xb, out yb);
-			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.n1F6E));
-			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.n1F6E));
+			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.Document));
+			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.Document));
 
 			if (!pageDict.ContainsKey(12))
-				pageDict[12] = new PDFArray(pageDict.n1F6E);
+				pageDict[12] = new PDFArray(pageDict.Document);
 
-			pageDict[12].n68F6().Add(pageDict.n1F6E.n6806(ai));
+			pageDict[12].n68F6().Add(pageDict.Document.n6806(ai));
 		}
 
 		internal void Placeholder()
@@ -288,7 +288,7 @@ namespace Dalronia.PDF.Input.CosLevel
 
 			PDFDict d = obj as PDFDict;
 
-			if (!d.n1F6E.Equals(pageDict.n1F6E))
+			if (!d.Document.Equals(pageDict.Document))
 				return false;
 
 			foreach (KeyValuePair<int, PDFObject> kvp in d)
