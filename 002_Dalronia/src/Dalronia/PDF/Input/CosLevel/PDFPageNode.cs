@@ -58,7 +58,7 @@ namespace Dalronia.PDF.Input.CosLevel
 					pageDict[12] = new PDFArray(pageDict.Document);
 
 				foreach (PDFObject o in p[12].n68F6())
-					pageDict[12].n68F6().Add(pageDict.Document.n6806(o.n68DD()));
+					pageDict[12].n68F6().Add(pageDict.Document.n6806(o.GetDirectValue()));
 			}
 
 			// A tiny content stream that only paints "/BackgroundForm"; its length goes into key
@@ -75,7 +75,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			// The painting stream is put first, so the background is drawn before the page's own
 			// content. A single stream is wrapped in an array with it, and an existing array gets
 			// it inserted at index 0.
-			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].n68DD().Type() != CosType.n6980))
+			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].GetDirectValue().Type() != CosType.n6980))
 			{
 				PDFArray contentsArray = new PDFArray(pageDict.Document);
 				contentsArray.Add(pageDict.Document.n6806(sm));
@@ -83,8 +83,8 @@ namespace Dalronia.PDF.Input.CosLevel
 				pageDict[50] = contentsArray;
 			}
 			else
-				if (pageDict[50].n68DD().Type() == CosType.n6980)
-				pageDict[50].n68DD().n68F6().Insert(pageDict.Document.n6806(sm), 0);
+				if (pageDict[50].GetDirectValue().Type() == CosType.n6980)
+				pageDict[50].GetDirectValue().n68F6().Insert(pageDict.Document.n6806(sm), 0);
 
 			if (!pageDict.ContainsKey(227))
 			{
@@ -184,7 +184,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			// The save stream goes first and the matrix, overlay and restore streams go last, so
 			// the existing content draws under the same state as before. Either a single stream or
 			// an array is handled.
-			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].n68DD().Type() != CosType.n6980))
+			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].GetDirectValue().Type() != CosType.n6980))
 			{
 				PDFArray contents = new PDFArray(pageDict.Document);
 				contents.Add(pageDict.Document.n6806(saveStateStream));
@@ -195,12 +195,12 @@ namespace Dalronia.PDF.Input.CosLevel
 				pageDict[50] = contents;
 			}
 			else
-				if ((pageDict[50].n68DD().Type() == CosType.n6980))
+				if ((pageDict[50].GetDirectValue().Type() == CosType.n6980))
 			{
-				pageDict[50].n68DD().n68F6().Insert(pageDict.Document.n6806(saveStateStream), 0);
-				pageDict[50].n68DD().n68F6().Add(pageDict.Document.n6806(matrixStream));
-				pageDict[50].n68DD().n68F6().Add(pageDict.Document.n6806(overlay));
-				pageDict[50].n68DD().n68F6().Add(pageDict.Document.n6806(restoreStream));
+				pageDict[50].GetDirectValue().n68F6().Insert(pageDict.Document.n6806(saveStateStream), 0);
+				pageDict[50].GetDirectValue().n68F6().Add(pageDict.Document.n6806(matrixStream));
+				pageDict[50].GetDirectValue().n68F6().Add(pageDict.Document.n6806(overlay));
+				pageDict[50].GetDirectValue().n68F6().Add(pageDict.Document.n6806(restoreStream));
 			}
 
 			if (!pageDict.ContainsKey(227))
