@@ -90,24 +90,24 @@ namespace Dalronia.PDF.Input.CosLevel
 			{
 				PDFDict res = new PDFDict(pageDict.Document);
 				if (parentDict.ContainsKey(227))
-					foreach (KeyValuePair<int, PDFObject> kvp in parentDict[227].n68F5())
+					foreach (KeyValuePair<int, PDFObject> kvp in parentDict[227].GetDictValue())
 						res[kvp.Key] = kvp.Value;
 				if (res.ContainsKey(277))
 				{
 					PDFDict xo = new PDFDict(pageDict.Document);
-					foreach (KeyValuePair<int, PDFObject> kvp in res[277].n68F5())
+					foreach (KeyValuePair<int, PDFObject> kvp in res[277].GetDictValue())
 						xo[kvp.Key] = kvp.Value;
 					res[277] = xo;
 				}
 				pageDict[227] = res;
 			}
 
-			if (!pageDict[227].n68F5().ContainsKey(277))
-				pageDict[227].n68F5()[277] = new PDFDict(pageDict.Document);
+			if (!pageDict[227].GetDictValue().ContainsKey(277))
+				pageDict[227].GetDictValue()[277] = new PDFDict(pageDict.Document);
 
 			// The name must match the one painted above, or the stream refers to a resource that
 			// does not exist.
-			pageDict[227].n68F5()[277].n68F5()[pageDict.Document.n3368.n3378("/BackgroundForm")] = pageDict.Document.n6806(p);
+			pageDict[227].GetDictValue()[277].GetDictValue()[pageDict.Document.n3368.n3378("/BackgroundForm")] = pageDict.Document.n6806(p);
 		}
 
 		/// <summary>
@@ -206,14 +206,14 @@ namespace Dalronia.PDF.Input.CosLevel
 			if (!pageDict.ContainsKey(227))
 				pageDict[227] = pageDict.Document.n6806(new PDFDict(pageDict.Document));
 
-			PDFDict pd = pageDict[227].n68F5();
+			PDFDict pd = pageDict[227].GetDictValue();
 
 			if (!pd.ContainsKey(47))
 				pd[47] = new PDFDict(pageDict.Document);
 
 			// The resource is added only when key 303 is absent, so an existing entry is kept.
-			if (!pd[47].n68F5().ContainsKey(303))
-				pd[47].n68F5()[303] = pageDict.Document.n6806(resource);
+			if (!pd[47].GetDictValue().ContainsKey(303))
+				pd[47].GetDictValue()[303] = pageDict.Document.n6806(resource);
 
 			PDFDict ai = new PDFDict(pageDict.Document);
 			ai[259] = new PDFName(pageDict.Document.n3368.n3384(11), pageDict.Document);
@@ -227,8 +227,8 @@ namespace Dalronia.PDF.Input.CosLevel
 
 			ai[1] = new PDFDict(pageDict.Document);
 
-			ai[1].n68F5()[229] = new PDFName(pageDict.Document.n3368.n3384(264), pageDict.Document);
-			ai[1].n68F5()[264] = new PDFString("http://www.vendor.example", pageDict.Document);
+			ai[1].GetDictValue()[229] = new PDFName(pageDict.Document.n3368.n3384(264), pageDict.Document);
+			ai[1].GetDictValue()[264] = new PDFString("http://www.vendor.example", pageDict.Document);
 
 			double xb, yb;
 			// The rectangle and the quadrilateral points are given in overlay space and run
