@@ -57,8 +57,8 @@ namespace Dalronia.PDF.Input.CosLevel
 				if (!pageDict.ContainsKey(12))
 					pageDict[12] = new PDFArray(pageDict.Document);
 
-				foreach (PDFObject o in p[12].n68F6())
-					pageDict[12].n68F6().Add(pageDict.Document.n6806(o.GetDirectValue()));
+				foreach (PDFObject o in p[12].GetArrayValue())
+					pageDict[12].GetArrayValue().Add(pageDict.Document.n6806(o.GetDirectValue()));
 			}
 
 			// A tiny content stream that only paints "/BackgroundForm"; its length goes into key
@@ -84,7 +84,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			}
 			else
 				if (pageDict[50].GetDirectValue().Type() == CosType.n6980)
-				pageDict[50].GetDirectValue().n68F6().Insert(pageDict.Document.n6806(sm), 0);
+				pageDict[50].GetDirectValue().GetArrayValue().Insert(pageDict.Document.n6806(sm), 0);
 
 			if (!pageDict.ContainsKey(227))
 			{
@@ -197,10 +197,10 @@ namespace Dalronia.PDF.Input.CosLevel
 			else
 				if ((pageDict[50].GetDirectValue().Type() == CosType.n6980))
 			{
-				pageDict[50].GetDirectValue().n68F6().Insert(pageDict.Document.n6806(saveStateStream), 0);
-				pageDict[50].GetDirectValue().n68F6().Add(pageDict.Document.n6806(matrixStream));
-				pageDict[50].GetDirectValue().n68F6().Add(pageDict.Document.n6806(overlay));
-				pageDict[50].GetDirectValue().n68F6().Add(pageDict.Document.n6806(restoreStream));
+				pageDict[50].GetDirectValue().GetArrayValue().Insert(pageDict.Document.n6806(saveStateStream), 0);
+				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.n6806(matrixStream));
+				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.n6806(overlay));
+				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.n6806(restoreStream));
 			}
 
 			if (!pageDict.ContainsKey(227))
@@ -223,7 +223,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			ai[88] = new PDFInteger(4, pageDict.Document);
 
 			ai[26] = new PDFArray(pageDict.Document);
-			ai[26].n68F6().Add(new PDFObject[] { new PDFInteger(0, pageDict.Document), new PDFInteger(0, pageDict.Document), new PDFInteger(0, pageDict.Document) });
+			ai[26].GetArrayValue().Add(new PDFObject[] { new PDFInteger(0, pageDict.Document), new PDFInteger(0, pageDict.Document), new PDFInteger(0, pageDict.Document) });
 
 			ai[1] = new PDFDict(pageDict.Document);
 
@@ -236,29 +236,29 @@ namespace Dalronia.PDF.Input.CosLevel
 			// and rotation.
 			matrix.Transform(116.00235, 249.20005, out xb, out yb);
 			ai[223] = new PDFArray(pageDict.Document);
-			ai[223].n68F6().Add(new PDFDouble(xb, pageDict.Document));
-			ai[223].n68F6().Add(new PDFDouble(yb, pageDict.Document));
+			ai[223].GetArrayValue().Add(new PDFDouble(xb, pageDict.Document));
+			ai[223].GetArrayValue().Add(new PDFDouble(yb, pageDict.Document));
 			matrix.Transform(213.26085, 387.39807, out xb, out yb);
-			ai[223].n68F6().Add(new PDFDouble(xb, pageDict.Document));
-			ai[223].n68F6().Add(new PDFDouble(yb, pageDict.Document));
+			ai[223].GetArrayValue().Add(new PDFDouble(xb, pageDict.Document));
+			ai[223].GetArrayValue().Add(new PDFDouble(yb, pageDict.Document));
 			ai[217] = new PDFArray(pageDict.Document);
 			matrix.Transform(116.00235, 266.68163, out xb, out yb);
-			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.Document));
-			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.Document));
+			ai[217].GetArrayValue().Add(new PDFDouble(xb, pageDict.Document));
+			ai[217].GetArrayValue().Add(new PDFDouble(yb, pageDict.Document));
 			matrix.Transform(180.58434, 387.39807, out xb, out yb);
-			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.Document));
-			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.Document));
+			ai[217].GetArrayValue().Add(new PDFDouble(xb, pageDict.Document));
+			ai[217].GetArrayValue().Add(new PDFDouble(yb, pageDict.Document));
 			matrix.Transform(213.26085, 369.91649, out xb, out yb);
-			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.Document));
-			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.Document));
+			ai[217].GetArrayValue().Add(new PDFDouble(xb, pageDict.Document));
+			ai[217].GetArrayValue().Add(new PDFDouble(yb, pageDict.Document));
 			matrix.Transform(148.67886, 249.20005, out xb, out yb);
-			ai[217].n68F6().Add(new PDFDouble(xb, pageDict.Document));
-			ai[217].n68F6().Add(new PDFDouble(yb, pageDict.Document));
+			ai[217].GetArrayValue().Add(new PDFDouble(xb, pageDict.Document));
+			ai[217].GetArrayValue().Add(new PDFDouble(yb, pageDict.Document));
 
 			if (!pageDict.ContainsKey(12))
 				pageDict[12] = new PDFArray(pageDict.Document);
 
-			pageDict[12].n68F6().Add(pageDict.Document.n6806(ai));
+			pageDict[12].GetArrayValue().Add(pageDict.Document.n6806(ai));
 		}
 
 		internal void Placeholder()
