@@ -58,7 +58,7 @@ namespace Dalronia.PDF.Input.CosLevel
 					pageDict[12] = new PDFArray(pageDict.Document);
 
 				foreach (PDFObject o in p[12].GetArrayValue())
-					pageDict[12].GetArrayValue().Add(pageDict.Document.n6806(o.GetDirectValue()));
+					pageDict[12].GetArrayValue().Add(pageDict.Document.GetOrAddIndirect(o.GetDirectValue()));
 			}
 
 			// A tiny content stream that only paints "/BackgroundForm"; its length goes into key
@@ -78,13 +78,13 @@ namespace Dalronia.PDF.Input.CosLevel
 			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].GetDirectValue().Type() != CosType.n6980))
 			{
 				PDFArray contentsArray = new PDFArray(pageDict.Document);
-				contentsArray.Add(pageDict.Document.n6806(sm));
+				contentsArray.Add(pageDict.Document.GetOrAddIndirect(sm));
 				contentsArray.Add(pageDict[50]);
 				pageDict[50] = contentsArray;
 			}
 			else
 				if (pageDict[50].GetDirectValue().Type() == CosType.n6980)
-				pageDict[50].GetDirectValue().GetArrayValue().Insert(pageDict.Document.n6806(sm), 0);
+				pageDict[50].GetDirectValue().GetArrayValue().Insert(pageDict.Document.GetOrAddIndirect(sm), 0);
 
 			if (!pageDict.ContainsKey(227))
 			{
@@ -107,7 +107,7 @@ namespace Dalronia.PDF.Input.CosLevel
 
 			// The name must match the one painted above, or the stream refers to a resource that
 			// does not exist.
-			pageDict[227].GetDictValue()[277].GetDictValue()[pageDict.Document.n3368.n3378("/BackgroundForm")] = pageDict.Document.n6806(p);
+			pageDict[227].GetDictValue()[277].GetDictValue()[pageDict.Document.n3368.n3378("/BackgroundForm")] = pageDict.Document.GetOrAddIndirect(p);
 		}
 
 		/// <summary>
@@ -187,24 +187,24 @@ namespace Dalronia.PDF.Input.CosLevel
 			if ((pageDict[50].Type() == CosType.n6914) && (pageDict[50].GetDirectValue().Type() != CosType.n6980))
 			{
 				PDFArray contents = new PDFArray(pageDict.Document);
-				contents.Add(pageDict.Document.n6806(saveStateStream));
+				contents.Add(pageDict.Document.GetOrAddIndirect(saveStateStream));
 				contents.Add(pageDict[50]);
-				contents.Add(pageDict.Document.n6806(matrixStream));
-				contents.Add(pageDict.Document.n6806(overlay));
-				contents.Add(pageDict.Document.n6806(restoreStream));
+				contents.Add(pageDict.Document.GetOrAddIndirect(matrixStream));
+				contents.Add(pageDict.Document.GetOrAddIndirect(overlay));
+				contents.Add(pageDict.Document.GetOrAddIndirect(restoreStream));
 				pageDict[50] = contents;
 			}
 			else
 				if ((pageDict[50].GetDirectValue().Type() == CosType.n6980))
 			{
-				pageDict[50].GetDirectValue().GetArrayValue().Insert(pageDict.Document.n6806(saveStateStream), 0);
-				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.n6806(matrixStream));
-				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.n6806(overlay));
-				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.n6806(restoreStream));
+				pageDict[50].GetDirectValue().GetArrayValue().Insert(pageDict.Document.GetOrAddIndirect(saveStateStream), 0);
+				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.GetOrAddIndirect(matrixStream));
+				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.GetOrAddIndirect(overlay));
+				pageDict[50].GetDirectValue().GetArrayValue().Add(pageDict.Document.GetOrAddIndirect(restoreStream));
 			}
 
 			if (!pageDict.ContainsKey(227))
-				pageDict[227] = pageDict.Document.n6806(new PDFDict(pageDict.Document));
+				pageDict[227] = pageDict.Document.GetOrAddIndirect(new PDFDict(pageDict.Document));
 
 			PDFDict pd = pageDict[227].GetDictValue();
 
@@ -213,7 +213,7 @@ namespace Dalronia.PDF.Input.CosLevel
 
 			// The resource is added only when key 303 is absent, so an existing entry is kept.
 			if (!pd[47].GetDictValue().ContainsKey(303))
-				pd[47].GetDictValue()[303] = pageDict.Document.n6806(resource);
+				pd[47].GetDictValue()[303] = pageDict.Document.GetOrAddIndirect(resource);
 
 			PDFDict ai = new PDFDict(pageDict.Document);
 			ai[259] = new PDFName(pageDict.Document.n3368.n3384(11), pageDict.Document);
@@ -258,7 +258,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			if (!pageDict.ContainsKey(12))
 				pageDict[12] = new PDFArray(pageDict.Document);
 
-			pageDict[12].GetArrayValue().Add(pageDict.Document.n6806(ai));
+			pageDict[12].GetArrayValue().Add(pageDict.Document.GetOrAddIndirect(ai));
 		}
 
 		internal void Placeholder()
