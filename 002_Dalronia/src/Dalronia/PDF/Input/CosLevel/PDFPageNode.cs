@@ -317,49 +317,49 @@ namespace Dalronia.PDF.Input.CosLevel
 				if (pageDict.ContainsKey(56))
 				{
 					PDFArray point = (PDFArray)pageDict[56];
-					return new BoundingBox(point[0].n690A(), point[1].n690A(), point[2].n690A(), point[3].n690A());
+					return new BoundingBox(point[0].GetNumber(), point[1].GetNumber(), point[2].GetNumber(), point[3].GetNumber());
 				}
 
 				if (parentDict.ContainsKey(56))
 				{
 					PDFArray point = (PDFArray)parentDict[56];
-					return new BoundingBox(point[0].n690A(), point[1].n690A(), point[2].n690A(), point[3].n690A());
+					return new BoundingBox(point[0].GetNumber(), point[1].GetNumber(), point[2].GetNumber(), point[3].GetNumber());
 				}
 
 				if (pageDict.ContainsKey(306))
 				{
 					PDFArray point = (PDFArray)pageDict[306];
-					return new BoundingBox(point[0].n690A(), point[1].n690A(), point[2].n690A(), point[3].n690A());
+					return new BoundingBox(point[0].GetNumber(), point[1].GetNumber(), point[2].GetNumber(), point[3].GetNumber());
 				}
 
 				if (parentDict.ContainsKey(306))
 				{
 					PDFArray point = (PDFArray)parentDict[306];
-					return new BoundingBox(point[0].n690A(), point[1].n690A(), point[2].n690A(), point[3].n690A());
+					return new BoundingBox(point[0].GetNumber(), point[1].GetNumber(), point[2].GetNumber(), point[3].GetNumber());
 				}
 
 				if (pageDict.ContainsKey(166))
 				{
 					PDFArray point = (PDFArray)pageDict[166];
-					return new BoundingBox(point[0].n690A(), point[1].n690A(), point[2].n690A(), point[3].n690A());
+					return new BoundingBox(point[0].GetNumber(), point[1].GetNumber(), point[2].GetNumber(), point[3].GetNumber());
 				}
 
 				if (parentDict.ContainsKey(166))
 				{
 					PDFArray point = (PDFArray)parentDict[166];
-					return new BoundingBox(point[0].n690A(), point[1].n690A(), point[2].n690A(), point[3].n690A());
+					return new BoundingBox(point[0].GetNumber(), point[1].GetNumber(), point[2].GetNumber(), point[3].GetNumber());
 				}
 
 				if (pageDict.ContainsKey(305))
 				{
 					PDFArray point = (PDFArray)pageDict[305];
-					return new BoundingBox(point[0].n690A(), point[1].n690A(), point[2].n690A(), point[3].n690A());
+					return new BoundingBox(point[0].GetNumber(), point[1].GetNumber(), point[2].GetNumber(), point[3].GetNumber());
 				}
 
 				if (parentDict.ContainsKey(305))
 				{
 					PDFArray point = (PDFArray)parentDict[305];
-					return new BoundingBox(point[0].n690A(), point[1].n690A(), point[2].n690A(), point[3].n690A());
+					return new BoundingBox(point[0].GetNumber(), point[1].GetNumber(), point[2].GetNumber(), point[3].GetNumber());
 				}
 
 				throw new PDFInputException("Media box is absent");
