@@ -141,7 +141,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			}
 
 			// Ordered operators followed by the matrix; this stream runs just before the overlay.
-			ops.n682F();
+			ops.RestoreState();
 			ops.n682B();
 			ops.n0FC1(matrix);
 			writer.n6975();
@@ -156,7 +156,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			// Matched by the restore stream, so the page's state after the overlay is the same as
 			// before it.
 			writer.n0AE7.Flush();
-			ops.n682F();
+			ops.RestoreState();
 			writer.n6975();
 			restoreDict[149] = new PDFInteger((int)ms.Length, pageDict.Document);
 			PDFStream restoreStream = new PDFStream(restoreDict, ms, 0L, (int)ms.Length, pageDict.Document);
