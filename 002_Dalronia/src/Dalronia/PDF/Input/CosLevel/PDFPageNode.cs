@@ -142,7 +142,7 @@ namespace Dalronia.PDF.Input.CosLevel
 
 			// Ordered operators followed by the matrix; this stream runs just before the overlay.
 			ops.RestoreState();
-			ops.n682B();
+			ops.SaveState();
 			ops.n0FC1(matrix);
 			writer.n6975();
 
@@ -166,7 +166,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			writer = new PdfWriter(ms, null);
 			ops = new PdfWriter.OperatorWriter(writer);
 			writer.n0AE7.Flush();
-			ops.n682B();
+			ops.SaveState();
 			writer.n6975();
 			saveDict[149] = new PDFInteger((int)ms.Length, pageDict.Document);
 
