@@ -143,7 +143,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			// Ordered operators followed by the matrix; this stream runs just before the overlay.
 			ops.RestoreState();
 			ops.SaveState();
-			ops.n0FC1(matrix);
+			ops.Transform(matrix);
 			writer.n6975();
 
 			matrixDict[149] = new PDFInteger((int)ms.Length, pageDict.Document);
