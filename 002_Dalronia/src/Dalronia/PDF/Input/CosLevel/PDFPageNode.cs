@@ -127,7 +127,7 @@ namespace Dalronia.PDF.Input.CosLevel
 			// Maps the fixed 262.46832 x 383.59536 overlay area onto BBox; when key 304 is
 			// present, a rotation is applied first and the target box is recomputed from the
 			// rotated corners.
-			AffineMatrix matrix = AffineMatrix.n3EE7(bbox, BBox);
+			AffineMatrix matrix = AffineMatrix.FromRectangles(bbox, BBox);
 
 			if (pageDict.ContainsKey(304))
 			{
@@ -136,7 +136,7 @@ namespace Dalronia.PDF.Input.CosLevel
 				double xr, yr;
 				rotation.Transform(0, 0, out xr, out yr);
 				rotation.Transform(262.46832, 383.59536, out width, out height);
-				matrix = AffineMatrix.n3EE7(new BoundingBox(xr, yr, width, height), BBox);
+				matrix = AffineMatrix.FromRectangles(new BoundingBox(xr, yr, width, height), BBox);
 				matrix = matrix.Multiply(rotation);
 			}
 
