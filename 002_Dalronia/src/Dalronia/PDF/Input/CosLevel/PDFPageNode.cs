@@ -38,8 +38,8 @@ namespace Dalronia.PDF.Input.CosLevel
 			PDFDict p = (PDFDict)source.pageDict.Clone(pageDict.Document, objectMap);
 
 			// Retype the clone so it is placed as a drawable object rather than as a page.
-			p[259] = new PDFName(pageDict.Document.NameTable.n3384(277), pageDict.Document);
-			p[245] = new PDFName(pageDict.Document.NameTable.n3384(114), pageDict.Document);
+			p[259] = new PDFName(pageDict.Document.NameTable.GetFromID(277), pageDict.Document);
+			p[245] = new PDFName(pageDict.Document.NameTable.GetFromID(114), pageDict.Document);
 
 			p.Remove(205);
 
@@ -216,8 +216,8 @@ namespace Dalronia.PDF.Input.CosLevel
 				pd[47].GetDictValue()[303] = pageDict.Document.GetOrAddIndirect(resource);
 
 			PDFDict ai = new PDFDict(pageDict.Document);
-			ai[259] = new PDFName(pageDict.Document.NameTable.n3384(11), pageDict.Document);
-			ai[245] = new PDFName(pageDict.Document.NameTable.n3384(154), pageDict.Document);
+			ai[259] = new PDFName(pageDict.Document.NameTable.GetFromID(11), pageDict.Document);
+			ai[245] = new PDFName(pageDict.Document.NameTable.GetFromID(154), pageDict.Document);
 
 			// The value 4 goes under key 88; the value under key 26 is three zeros.
 			ai[88] = new PDFInteger(4, pageDict.Document);
@@ -227,7 +227,7 @@ namespace Dalronia.PDF.Input.CosLevel
 
 			ai[1] = new PDFDict(pageDict.Document);
 
-			ai[1].GetDictValue()[229] = new PDFName(pageDict.Document.NameTable.n3384(264), pageDict.Document);
+			ai[1].GetDictValue()[229] = new PDFName(pageDict.Document.NameTable.GetFromID(264), pageDict.Document);
 			ai[1].GetDictValue()[264] = new PDFString("http://www.vendor.example", pageDict.Document);
 
 			double xb, yb;
