@@ -119,7 +119,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       OutputWriter.WriteAttributeString("x", Utils.FormatDouble(CurrentMatrix.OffsetX, Precision));
       OutputWriter.WriteAttributeString("y", Utils.FormatDouble(CurrentMatrix.OffsetY, Precision));
 
-      Font font = style.n04E3;
+      Font font = style.CurrentFont;
       OutputWriter.WriteAttributeString("font-family", this[font]);
       String fontStyle = Utils.n3FD5(font.Style);
       if (fontStyle == "italic" || fontStyle == "oblique")
