@@ -121,7 +121,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 
       Font font = style.CurrentFont;
       OutputWriter.WriteAttributeString("font-family", this[font]);
-      String fontStyle = Utils.n3FD5(font.Style);
+      String fontStyle = Utils.FontStyleToString(font.Style);
       if (fontStyle == "italic" || fontStyle == "oblique")
       {
         OutputWriter.WriteAttributeString("font-style", fontStyle);
