@@ -126,9 +126,9 @@ namespace Dalronia.Publisher.Rendering.Svg
       {
         OutputWriter.WriteAttributeString("font-style", fontStyle);
       }
-      if (font.n20D0 != 400)
+      if (font.Weight != 400)
       {
-        OutputWriter.WriteAttributeString("font-weight", Utils.FormatDouble((Double)font.n20D0, Precision));
+        OutputWriter.WriteAttributeString("font-weight", Utils.FormatDouble((Double)font.Weight, Precision));
       }
       if (font.n20FA != 100)
       {
