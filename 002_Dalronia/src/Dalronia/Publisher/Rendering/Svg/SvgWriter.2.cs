@@ -135,7 +135,7 @@ namespace Dalronia.Publisher.Rendering.Svg
         OutputWriter.WriteAttributeString("font-stretch", FontStretch.ToString(font.n20FA));
       }
 
-      OutputWriter.WriteAttributeString("font-size", Utils.FormatDouble(style.n1EB1 [ 0 ], Precision));
+      OutputWriter.WriteAttributeString("font-size", Utils.FormatDouble(style.Sizes [ 0 ], Precision));
       // A nonzero first value becomes a horizontal scale with the vertical factor fixed at 1.
       if (style.n33F1[ 0 ] != 0)
       {
