@@ -142,8 +142,8 @@ namespace Dalronia.Publisher.Rendering.Svg
         OutputWriter.WriteAttributeString("transform", "scale (" + Utils.FormatDouble(style.n33F1 [ 0 ], Precision) + ",1)");
       }
 
-      if (style.n33E8 [ 0 ] != 0)
-        OutputWriter.WriteAttributeString("word-spacing", Utils.FormatDouble(style.n33E8 [ 0 ], Precision));
+      if (style.WordSpacings [ 0 ] != 0)
+        OutputWriter.WriteAttributeString("word-spacing", Utils.FormatDouble(style.WordSpacings [ 0 ], Precision));
       if (style.n33EB [ 0 ] != 0)
         OutputWriter.WriteAttributeString("letter-spacing", Utils.FormatDouble(style.n33EB [ 0 ], Precision));
 
