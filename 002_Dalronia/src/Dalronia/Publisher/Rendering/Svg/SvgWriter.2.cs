@@ -144,8 +144,8 @@ namespace Dalronia.Publisher.Rendering.Svg
 
       if (style.WordSpacings [ 0 ] != 0)
         OutputWriter.WriteAttributeString("word-spacing", Utils.FormatDouble(style.WordSpacings [ 0 ], Precision));
-      if (style.n33EB [ 0 ] != 0)
-        OutputWriter.WriteAttributeString("letter-spacing", Utils.FormatDouble(style.n33EB [ 0 ], Precision));
+      if (style.LetterSpacings [ 0 ] != 0)
+        OutputWriter.WriteAttributeString("letter-spacing", Utils.FormatDouble(style.LetterSpacings [ 0 ], Precision));
 
       OutputWriter.WriteAttributeString(
         "textLength", 
