@@ -137,9 +137,9 @@ namespace Dalronia.Publisher.Rendering.Svg
 
       OutputWriter.WriteAttributeString("font-size", Utils.FormatDouble(style.Sizes [ 0 ], Precision));
       // A nonzero first value becomes a horizontal scale with the vertical factor fixed at 1.
-      if (style.n33F1[ 0 ] != 0)
+      if (style.Scales[ 0 ] != 0)
       {
-        OutputWriter.WriteAttributeString("transform", "scale (" + Utils.FormatDouble(style.n33F1 [ 0 ], Precision) + ",1)");
+        OutputWriter.WriteAttributeString("transform", "scale (" + Utils.FormatDouble(style.Scales [ 0 ], Precision) + ",1)");
       }
 
       if (style.WordSpacings [ 0 ] != 0)
