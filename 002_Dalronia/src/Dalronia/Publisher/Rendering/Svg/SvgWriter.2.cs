@@ -149,7 +149,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 
       OutputWriter.WriteAttributeString(
         "textLength", 
-        Utils.FormatDouble(style.n0549, Precision)
+        Utils.FormatDouble(style.width, Precision)
       );
       // textLength with lengthAdjust="spacing" makes the viewer stretch or shrink the gaps between
       // glyphs to the measured width, rather than scaling the glyphs.
