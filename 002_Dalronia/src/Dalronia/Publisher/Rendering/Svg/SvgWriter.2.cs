@@ -155,7 +155,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       // glyphs to the measured width, rather than scaling the glyphs.
       OutputWriter.WriteAttributeString("lengthAdjust", "spacing");
 
-      OutputWriter.WriteString(style.n1F0D.ToString());
+      OutputWriter.WriteString(style.Text.ToString());
       OutputWriter.WriteEndElement();
     }
 
