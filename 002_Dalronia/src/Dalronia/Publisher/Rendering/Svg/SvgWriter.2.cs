@@ -174,7 +174,7 @@ namespace Dalronia.Publisher.Rendering.Svg
     {
       // When this flag is set, the image is a use pointing at the shared entry in defs, so its
       // size comes from that entry; otherwise a standalone image carries its own size and link.
-      if (n34F4)
+      if (UseBaseUri)
       {
         writer.WriteStartElement("use");
 
@@ -303,7 +303,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 
     protected override String GetImageUri(IImageResource image)
     {
-      return n34F4 ?
+      return UseBaseUri ?
         base.GetImageUri(image) :
         image.BaseURI;
     }
