@@ -315,7 +315,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       int i;
 
       // An indexed colour becomes a url(#id) reference to its definition; any other colour is
-      // converted to RGB and written as #, followed by one piece from n3F3C per channel.
+      // converted to RGB and written as #, followed by one piece from FormatHexByte per channel.
       switch (color.ColorSpace.Type)
       {
         case ColorSpace3.Indexed:
@@ -328,7 +328,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 
           builder.Append('#');
           for (i = 0; i < 3; i++)
-            builder.Append(n3F3C(rgb.n227A[ i ]));
+            builder.Append(FormatHexByte(rgb.n227A[ i ]));
 
           break;
       }
