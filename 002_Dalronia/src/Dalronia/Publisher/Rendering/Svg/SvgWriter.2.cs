@@ -345,7 +345,7 @@ namespace Dalronia.Publisher.Rendering.Svg
     {
       // The defs element is only written when at least one of the clip, image, form or other
       // collections has entries, so an empty defs is never emitted.
-      if (n3F30.Count > 0 ||
+      if (ImageNames.Count > 0 ||
         n3F2F.Count > 0 || n3F32.Count > 0 ||
         n3F31.Count > 0)
       {
@@ -382,7 +382,7 @@ namespace Dalronia.Publisher.Rendering.Svg
         #region Images.
 
         foreach (KeyValuePair<IImageResource, string>
-          imageEntry in n3F30)
+          imageEntry in ImageNames)
         {
           writer.WriteStartElement("image");
           writer.WriteAttributeString("id", imageEntry.Value);
