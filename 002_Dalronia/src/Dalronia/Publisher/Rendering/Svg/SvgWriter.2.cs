@@ -346,7 +346,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       // The defs element is only written when at least one of the clip, image, form or other
       // collections has entries, so an empty defs is never emitted.
       if (ImageNames.Count > 0 ||
-        n3F2F.Count > 0 || n3F32.Count > 0 ||
+        FormNames.Count > 0 || n3F32.Count > 0 ||
         n3F31.Count > 0)
       {
         writer.WriteStartElement("defs");
@@ -409,7 +409,7 @@ namespace Dalronia.Publisher.Rendering.Svg
         #region Forms.
 
         foreach (KeyValuePair<GraphicsLayer, string>
-          formEntry in n3F2F)
+          formEntry in FormNames)
         {
           BoundingBox bounds = formEntry.Key.page.BBox;
 
