@@ -346,7 +346,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       // The defs element is only written when at least one of the clip, image, form or other
       // collections has entries, so an empty defs is never emitted.
       if (ImageNames.Count > 0 ||
-        FormNames.Count > 0 || n3F32.Count > 0 ||
+        FormNames.Count > 0 || ClipPathNames.Count > 0 ||
         n3F31.Count > 0)
       {
         writer.WriteStartElement("defs");
@@ -363,7 +363,7 @@ namespace Dalronia.Publisher.Rendering.Svg
         #region clipPathes.
 
         foreach (KeyValuePair<Brush2, string>
-          clipEntry in n3F32)
+          clipEntry in ClipPathNames)
         {
           writer.WriteStartElement("clipPath");
           writer.WriteAttributeString("id", clipEntry.Value);
