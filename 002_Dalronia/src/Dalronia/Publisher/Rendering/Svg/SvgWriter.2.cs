@@ -347,7 +347,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       // collections has entries, so an empty defs is never emitted.
       if (ImageNames.Count > 0 ||
         FormNames.Count > 0 || ClipPathNames.Count > 0 ||
-        n3F31.Count > 0)
+        ColorNames.Count > 0)
       {
         writer.WriteStartElement("defs");
 
