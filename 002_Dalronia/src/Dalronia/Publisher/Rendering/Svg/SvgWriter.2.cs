@@ -371,7 +371,7 @@ namespace Dalronia.Publisher.Rendering.Svg
             clipPath in clipEntry.Key.Items)
           {
             writer.WriteStartElement("path");
-            writer.WriteAttributeString("d", n3F4A(clipPath));
+            writer.WriteAttributeString("d", ToPathData(clipPath));
             writer.WriteEndElement();
           }
 
