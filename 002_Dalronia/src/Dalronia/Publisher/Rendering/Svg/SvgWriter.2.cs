@@ -394,9 +394,9 @@ namespace Dalronia.Publisher.Rendering.Svg
           writer.WriteStartAttribute("xlink:href");
 
           imageStream = new MemoryStream();
-          // Each image is embedded inline as a base64 data URI, with the format returned by n3F3F
+          // Each image is embedded inline as a base64 data URI, with the format returned by GetImageExtension
           // used as the MIME subtype.
-          imageFormat = n3F3F(imageEntry.Key as LazyImage, imageStream);
+          imageFormat = GetImageExtension(imageEntry.Key as LazyImage, imageStream);
           writer.WriteString("data:image/" + imageFormat + ";base64,");
           imageBytes = imageStream.ToArray();
           writer.WriteBase64(imageBytes, 0, imageBytes.Length);
