@@ -431,7 +431,7 @@ namespace Dalronia.Publisher.Rendering.Svg
           writer.WriteAttributeString("x", Utils.FormatDouble(x, Precision));
           writer.WriteAttributeString("y", Utils.FormatDouble(y, Precision));
 
-          n350D(writer, formEntry.Key);
+          WriteFormEntry(writer, formEntry.Key);
 
           writer.WriteEndElement();
         }
