@@ -277,7 +277,7 @@ namespace Dalronia.Publisher.Rendering.Svg
       if (page.NumberValue > 0)
         return;
 
-      n1ED4(xmlWriter, page);
+      WritePage(xmlWriter, page);
     }
 
     public override void RenderToStream(Stream output, Log log, Double scale)
