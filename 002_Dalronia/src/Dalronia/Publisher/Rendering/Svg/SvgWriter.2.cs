@@ -338,7 +338,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 
     protected override String GetColorSpaceName(ColorSpace3 colorSpace)
     {
-      return Utils.n3507(colorSpace);
+      return Utils.GetColorSpaceName(colorSpace);
     }
 
     protected override void WriteDefs(XmlWriter writer, PublishedPage page)
