@@ -73,7 +73,7 @@ namespace Dalronia.Publisher.Rendering.Svg
         case ColorSpace3.Mask:
         case ColorSpace3.Gradient:
           skipFill = true;
-          foreach (Double value in fill.Color.n227A)
+          foreach (Double value in fill.Color.Components)
           {
             component = (Double)value;
             if (component != 0d)
@@ -328,7 +328,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 
           builder.Append('#');
           for (i = 0; i < 3; i++)
-            builder.Append(FormatHexByte(rgb.n227A[ i ]));
+            builder.Append(FormatHexByte(rgb.Components[ i ]));
 
           break;
       }

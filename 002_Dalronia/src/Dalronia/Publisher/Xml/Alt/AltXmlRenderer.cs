@@ -105,10 +105,10 @@ namespace Dalronia.Publisher.Xml.Alt
 
                     // Components are optional for these spaces. Without them only "{space}" is
                     // written.
-                    if (color.n227A != null)
+                    if (color.Components != null)
                     {
                         result.Append('(');
-                        Utils.FormatDoubleArray(color.n227A, result, ",", Precision);
+                        Utils.FormatDoubleArray(color.Components, result, ",", Precision);
                         result.Append(") ");
                     }
 
@@ -121,9 +121,9 @@ namespace Dalronia.Publisher.Xml.Alt
                 case Dalronia.Drawing.Colors.ColorSpace3.Gradient:
                     result.Append(this[color.ColorSpace]);
                     result.Append('(');
-                    // Unlike the branch above, n227A is not null-checked here, so these spaces
+                    // Unlike the branch above, Components is not null-checked here, so these spaces
                     // always carry components.
-                    Utils.FormatDoubleArray(color.n227A, result, ",", Precision);
+                    Utils.FormatDoubleArray(color.Components, result, ",", Precision);
                     result.Append(')');                    
                         
                     break;
