@@ -140,23 +140,23 @@ namespace Dalronia.Publisher.Xml.Alt
         }
 
         /// <summary>
-        /// Writing a form can register further forms in n350A. Each pass writes only the entries
+        /// Writing a form can register further forms in FormIdMap. Each pass writes only the entries
         /// added since the previous snapshot, and the loop ends once a pass adds nothing. This
         /// relies on new entries enumerating after the existing ones.
         /// </summary>
         void WriteForms(System.Xml.XmlWriter writer)
         {
-            if (n350A.Count == 0)
+            if (FormIdMap.Count == 0)
             {
                 return;
             }
 
             // On the first pass every registered form counts as new.
-            int count = n350A.Count;
+            int count = FormIdMap.Count;
 
             while (count > 0)
             {
-                List<KeyValuePair<PageObject, string>> list = new List<KeyValuePair<PageObject,string>>(n350A);
+                List<KeyValuePair<PageObject, string>> list = new List<KeyValuePair<PageObject,string>>(FormIdMap);
 
                 // Walks the last count entries of the snapshot, newest first. For example, with 5
                 // entries and count 2, it writes indices 4 and 3.
@@ -172,7 +172,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 }
 
                 // The number of forms registered while writing this pass. Zero ends the loop.
-                count = n350A.Count - list.Count;
+                count = FormIdMap.Count - list.Count;
             }
         }
 
