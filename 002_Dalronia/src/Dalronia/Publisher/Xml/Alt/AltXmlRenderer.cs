@@ -468,17 +468,17 @@ namespace Dalronia.Publisher.Xml.Alt
 
         public override void DrawCircle(double x, double y, double r)
         {
-            n3525(new object[] { "R ", x, ',', y, ' ', r, ' ' });
+            AppendValues(new object[] { "R ", x, ',', y, ' ', r, ' ' });
         }
 
         public override void DrawEllipse(double x, double y, double radiusX, double radiusY)
         {
-            n3525(new object[] { "E ", x, ',', y, ' ', radiusX, ',', radiusY, ' ' });
+            AppendValues(new object[] { "E ", x, ',', y, ' ', radiusX, ',', radiusY, ' ' });
         }
 
         public override void DrawEllipticArc(double x, double y, double radiusX, double radiusY, double startAngle, double endAngle, bool clockwise)
         {
-            n3525(new object[] { "EA ", x, ',', y, ' ', radiusX, ',', radiusY, ' ', startAngle, ',', endAngle, ' ', (clockwise ? '1' : '0'), ' ' });
+            AppendValues(new object[] { "EA ", x, ',', y, ' ', radiusX, ',', radiusY, ' ', startAngle, ',', endAngle, ' ', (clockwise ? '1' : '0'), ' ' });
         }
 
         protected override string FormatMatrix(double[] matrix)
