@@ -720,12 +720,12 @@ namespace Dalronia.Publisher.Xml.Alt
 
                         boundMode = 1;
 
-                        if (iterator.n33F5.n3544 != 0 || iterator.n33F5.Orientation != Dalronia.Drawing.Text.GlyphOrientation.Default)
+                        if (iterator.Offset.n3544 != 0 || iterator.Offset.Orientation != Dalronia.Drawing.Text.GlyphOrientation.Default)
                         {
                             mode = false;
                         }
 
-                        glyphModes.Append("{" + iterator.n33F5.Orientation + "," + (int)iterator.n33F5.n3544 + "}");
+                        glyphModes.Append("{" + iterator.Offset.Orientation + "," + (int)iterator.Offset.n3544 + "}");
                     }
                     else
                     {
