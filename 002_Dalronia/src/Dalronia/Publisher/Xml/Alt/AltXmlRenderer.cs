@@ -720,12 +720,12 @@ namespace Dalronia.Publisher.Xml.Alt
 
                         boundMode = 1;
 
-                        if (iterator.Offset.n3544 != 0 || iterator.Offset.Orientation != Dalronia.Drawing.Text.GlyphOrientation.Default)
+                        if (iterator.Offset.Progression != 0 || iterator.Offset.Orientation != Dalronia.Drawing.Text.GlyphOrientation.Default)
                         {
                             mode = false;
                         }
 
-                        glyphModes.Append("{" + iterator.Offset.Orientation + "," + (int)iterator.Offset.n3544 + "}");
+                        glyphModes.Append("{" + iterator.Offset.Orientation + "," + (int)iterator.Offset.Progression + "}");
                     }
                     else
                     {
