@@ -38,7 +38,7 @@ namespace Dalronia.Publisher.Xml.Alt
             // The Background setting is read once here. EmbedFonts and EmbedImages cast it to
             // AltOutputSettings, so a setting of any other type fails on the first call to either
             // property.
-            n1D9E = context.settings[Dalronia.Configuration.PageSetting.Background];
+            Configuration = context.settings[Dalronia.Configuration.PageSetting.Background];
         }
 
         protected override bool SupportsClipping
@@ -53,7 +53,7 @@ namespace Dalronia.Publisher.Xml.Alt
         {
             get 
             { 
-              return ((Dalronia.Publisher.Configuration.AltOutputSettings)n1D9E).EmbedFonts; 
+              return ((Dalronia.Publisher.Configuration.AltOutputSettings)Configuration).EmbedFonts; 
             }
         }
 
@@ -61,7 +61,7 @@ namespace Dalronia.Publisher.Xml.Alt
         {
             get
             {
-               return ((Dalronia.Publisher.Configuration.AltOutputSettings)n1D9E).EmbedImages; 
+               return ((Dalronia.Publisher.Configuration.AltOutputSettings)Configuration).EmbedImages; 
             }
         }
 
