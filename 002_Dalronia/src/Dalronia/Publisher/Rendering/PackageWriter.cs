@@ -98,7 +98,7 @@ namespace Dalronia.Publisher.Rendering
             // Signing options are created only when signing is asked for and a certificate path is
             // given; otherwise WriteSignature must not be called.
             if (sign && securitySettings != null && !string.IsNullOrEmpty(securitySettings.CertificatePath))
-                Signer.n0241 = new DigitalSigner.SigningOptions(securitySettings);
+                Signer.Credentials = new DigitalSigner.SigningOptions(securitySettings);
         }
         /// <summary>
         /// Инициализация класса при записе пакета в простой XML файл.
@@ -112,7 +112,7 @@ namespace Dalronia.Publisher.Rendering
             // Opens the root element here; Close ends it.
             writer.WriteStartElement(PackagePrefix, "package", PackageNamespace);
             if (sign && securitySettings != null && !string.IsNullOrEmpty(securitySettings.CertificatePath))
-                Signer.n0241 = new DigitalSigner.SigningOptions(securitySettings);
+                Signer.Credentials = new DigitalSigner.SigningOptions(securitySettings);
         }
         private void StartPart(string partPath, string contentType)
         {
@@ -236,19 +236,19 @@ namespace Dalronia.Publisher.Rendering
         /// Растановывет цифровую подпись
         /// </summary>
         public void WriteSignature() {
-            // With no signing options set, Signer.n0241 is null and this line throws, so it should
+            // With no signing options set, Signer.Credentials is null and this line throws, so it should
             // only be called when signing was set up in the constructor.
-            if (Signer.n0241.n3F73 == null) 
+            if (Signer.Credentials.n3F73 == null) 
                 return;
 
             string certificatePath;
             // The certificate part is named by its serial number, so the certificate and signature
             // parts get unique names per certificate and per call.
-            certificatePath = "package/services/digital-signature/certificate/" + Signer.n0241.n3F73.SerialNumber + ".cer";
+            certificatePath = "package/services/digital-signature/certificate/" + Signer.Credentials.n3F73.SerialNumber + ".cer";
 
             Stream certificateStream = StartBinaryPart(certificatePath, "application/vnd.openxmlformats-package.digital-signature-certificate");
             
-            byte[] certificateData = Signer.n0241.n3F73.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Cert, Signer.n0241.n0084);
+            byte[] certificateData = Signer.Credentials.n3F73.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Cert, Signer.Credentials.n0084);
             certificateStream.Write(certificateData, 0, certificateData.Length);
 
             EndBinaryPart();
@@ -265,14 +265,14 @@ namespace Dalronia.Publisher.Rendering
             partWriter.WriteAttributeString("xmlns", "http://schemas.microsoft.com/xps/2005/06/signature-definitions");
             partWriter.WriteStartElement("SignatureDefinition");
             partWriter.WriteAttributeString("SpotID", Signer.n3F78);
-            partWriter.WriteAttributeString("SignerName", Signer.n0241.n0087);
+            partWriter.WriteAttributeString("SignerName", Signer.Credentials.n0087);
 
             partWriter.WriteStartElement("Intent");
-            partWriter.WriteString(Signer.n0241.n0089);
+            partWriter.WriteString(Signer.Credentials.n0089);
             partWriter.WriteEndElement();
 
             partWriter.WriteStartElement("SigningLocation");
-            partWriter.WriteString(Signer.n0241.n008B);
+            partWriter.WriteString(Signer.Credentials.n008B);
             partWriter.WriteEndElement();
 
             partWriter.WriteEndElement();
