@@ -238,17 +238,17 @@ namespace Dalronia.Publisher.Rendering
         public void WriteSignature() {
             // With no signing options set, Signer.Credentials is null and this line throws, so it should
             // only be called when signing was set up in the constructor.
-            if (Signer.Credentials.n3F73 == null) 
+            if (Signer.Credentials.Certificate == null) 
                 return;
 
             string certificatePath;
             // The certificate part is named by its serial number, so the certificate and signature
             // parts get unique names per certificate and per call.
-            certificatePath = "package/services/digital-signature/certificate/" + Signer.Credentials.n3F73.SerialNumber + ".cer";
+            certificatePath = "package/services/digital-signature/certificate/" + Signer.Credentials.Certificate.SerialNumber + ".cer";
 
             Stream certificateStream = StartBinaryPart(certificatePath, "application/vnd.openxmlformats-package.digital-signature-certificate");
             
-            byte[] certificateData = Signer.Credentials.n3F73.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Cert, Signer.Credentials.n0084);
+            byte[] certificateData = Signer.Credentials.Certificate.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Cert, Signer.Credentials.n0084);
             certificateStream.Write(certificateData, 0, certificateData.Length);
 
             EndBinaryPart();
