@@ -248,7 +248,7 @@ namespace Dalronia.Publisher.Rendering
 
             Stream certificateStream = StartBinaryPart(certificatePath, "application/vnd.openxmlformats-package.digital-signature-certificate");
             
-            byte[] certificateData = Signer.Credentials.Certificate.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Cert, Signer.Credentials.n0084);
+            byte[] certificateData = Signer.Credentials.Certificate.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Cert, Signer.Credentials.Password);
             certificateStream.Write(certificateData, 0, certificateData.Length);
 
             EndBinaryPart();
