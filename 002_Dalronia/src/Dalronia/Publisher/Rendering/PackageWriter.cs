@@ -256,7 +256,7 @@ namespace Dalronia.Publisher.Rendering
             string signaturePath;
             signaturePath = "package/services/digital-signature/xml-signature/" + System.Guid.NewGuid().ToString().Replace("-", "") + ".psdsxs";
 
-            // Writes the signature-definitions part before the signature, and passes Signer.n3F78
+            // Writes the signature-definitions part before the signature, and passes Signer.SignatureId
             // as SpotID into it.
             XmlTextWriter partWriter = StartXmlPart("xmls/xml_1.xaml", "application/xml");
             if (zipArchive != null)
@@ -264,7 +264,7 @@ namespace Dalronia.Publisher.Rendering
             partWriter.WriteStartElement("SignatureDefinitions");
             partWriter.WriteAttributeString("xmlns", "http://schemas.microsoft.com/xps/2005/06/signature-definitions");
             partWriter.WriteStartElement("SignatureDefinition");
-            partWriter.WriteAttributeString("SpotID", Signer.n3F78);
+            partWriter.WriteAttributeString("SpotID", Signer.SignatureId);
             partWriter.WriteAttributeString("SignerName", Signer.Credentials.n0087);
 
             partWriter.WriteStartElement("Intent");
