@@ -265,7 +265,7 @@ namespace Dalronia.Publisher.Rendering
             partWriter.WriteAttributeString("xmlns", "http://schemas.microsoft.com/xps/2005/06/signature-definitions");
             partWriter.WriteStartElement("SignatureDefinition");
             partWriter.WriteAttributeString("SpotID", Signer.SignatureId);
-            partWriter.WriteAttributeString("SignerName", Signer.Credentials.n0087);
+            partWriter.WriteAttributeString("SignerName", Signer.Credentials.Role);
 
             partWriter.WriteStartElement("Intent");
             partWriter.WriteString(Signer.Credentials.n0089);
