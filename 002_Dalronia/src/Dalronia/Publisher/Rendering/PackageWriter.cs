@@ -268,7 +268,7 @@ namespace Dalronia.Publisher.Rendering
             partWriter.WriteAttributeString("SignerName", Signer.Credentials.Role);
 
             partWriter.WriteStartElement("Intent");
-            partWriter.WriteString(Signer.Credentials.n0089);
+            partWriter.WriteString(Signer.Credentials.Reason);
             partWriter.WriteEndElement();
 
             partWriter.WriteStartElement("SigningLocation");
