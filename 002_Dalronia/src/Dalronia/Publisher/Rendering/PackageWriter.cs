@@ -272,7 +272,7 @@ namespace Dalronia.Publisher.Rendering
             partWriter.WriteEndElement();
 
             partWriter.WriteStartElement("SigningLocation");
-            partWriter.WriteString(Signer.Credentials.n008B);
+            partWriter.WriteString(Signer.Credentials.Location);
             partWriter.WriteEndElement();
 
             partWriter.WriteEndElement();
