@@ -286,7 +286,7 @@ namespace Dalronia.Publisher.Rendering
             EndBinaryPart();
 
             partWriter = StartXmlPart(signaturePath, "application/vnd.openxmlformats-package.digital-signature-xmlsignature+xml");
-            Signer.n3F79(partWriter);
+            Signer.WriteSignature(partWriter);
             // Added while the signature part is open, so the link to the certificate lands in the
             // signature's .rels file.
             AddRelationship("/" + certificatePath);
