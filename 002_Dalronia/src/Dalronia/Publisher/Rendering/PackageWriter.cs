@@ -139,7 +139,7 @@ namespace Dalronia.Publisher.Rendering
         }
         private void SignPart(Stream partData)
         {
-            Signer.n3F66(partData, partPath, contentType);
+            Signer.AddPart(partData, partPath, contentType);
         }
         private void WriteZipEntry()
         {
