@@ -631,7 +631,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     else if (glyphModeCount == 1)
                         glyphModes.Append(';');
                     glyphModeCount = 1;
-                    // Glyph mode is written as "{orientation,n23D4}" and counts as default only
+                    // Glyph mode is written as "{orientation,progression}" and counts as default only
                     // when both are 0.
                     if ((int)cursor.Offset.Progression != 0 || cursor.Offset.Orientation != 0)
                         defaultGlyphMode = false;
