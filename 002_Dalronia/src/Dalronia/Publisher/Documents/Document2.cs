@@ -134,7 +134,7 @@ internal class Document2 : IDisposable
 	{
 		// The log entry opened here is closed on success or, on failure, has the exception
 		// recorded before it is rethrown unchanged.
-		int login = log.n1EA4("Formatting", 1d);
+		int login = log.BeginTask("Formatting", 1d);
 		n2259.RenderOptions result;
 		try
 		{
@@ -161,7 +161,7 @@ internal class Document2 : IDisposable
 		// against that entry.
 		FormattingContext state = new FormattingContext(appearanceProvider, this, log);
 		n2259.RenderOptions result;
-		int login = log.n1EA4("Formatting " + format, percentage);
+		int login = log.BeginTask("Formatting " + format, percentage);
 		try
 		{
 			result = resources.Append(xmlStream, format, state, log, appearanceProvider);
