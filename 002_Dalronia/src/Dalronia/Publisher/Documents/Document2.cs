@@ -143,7 +143,7 @@ internal class Document2 : IDisposable
 		}
 		catch(Exception ex)
 		{
-			log.n1EA7(ex, login);
+			log.FailTask(ex, login);
 			throw;
 		}
 		log.n1EA8(login);
@@ -168,7 +168,7 @@ internal class Document2 : IDisposable
 		}
 		catch(Exception ex)
 		{
-			log.n1EA7(ex, login);
+			log.FailTask(ex, login);
 			throw;
 		}
 		log.n1EA8(login);
