@@ -146,7 +146,7 @@ internal class Document2 : IDisposable
 			log.FailTask(ex, login);
 			throw;
 		}
-		log.n1EA8(login);
+		log.EndTask(login);
 		return result;
 	}
 
@@ -171,7 +171,7 @@ internal class Document2 : IDisposable
 			log.FailTask(ex, login);
 			throw;
 		}
-		log.n1EA8(login);
+		log.EndTask(login);
 		return result;
 	}
 
