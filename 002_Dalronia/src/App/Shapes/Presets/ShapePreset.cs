@@ -7,7 +7,7 @@ namespace App.Shapes.Presets
     using System.Reflection;
     using Serialization.Writers;
     using StructBase = Serialization.Writers.RecordBase;
-    using n699EAttribute = Office.Binary.Parts.ShapeTypeAttribute;
+    using ShapeTypeAttribute = Office.Binary.Parts.ShapeTypeAttribute;
     using n69A1 = System.Collections.Generic.List<int>;
     using Office.Binary.Parts;
 
@@ -27,11 +27,11 @@ namespace App.Shapes.Presets
             get
             {
                 uint id = 0;
-                object[] attributes = GetType().GetCustomAttributes(typeof(n699EAttribute), false);
-                n699EAttribute attribute = null;
+                object[] attributes = GetType().GetCustomAttributes(typeof(ShapeTypeAttribute), false);
+                ShapeTypeAttribute attribute = null;
                 if (attributes.Length > 0) 
                 {
-                    attribute = attributes[0] as n699EAttribute;
+                    attribute = attributes[0] as ShapeTypeAttribute;
                 }
                 if (attribute != null)
                 {
@@ -188,11 +188,11 @@ namespace App.Shapes.Presets
             {
                 if ((namespaceName == null) || (type.Namespace == namespaceName))
                 {
-                    object[] attributes = type.GetCustomAttributes(typeof(n699EAttribute), false);
-                    n699EAttribute attribute = null;
+                    object[] attributes = type.GetCustomAttributes(typeof(ShapeTypeAttribute), false);
+                    ShapeTypeAttribute attribute = null;
                     if (attributes.Length > 0)
                     {
-                        attribute = attributes[0] as n699EAttribute;
+                        attribute = attributes[0] as ShapeTypeAttribute;
                     }
                     if (attribute != null)
                     {
