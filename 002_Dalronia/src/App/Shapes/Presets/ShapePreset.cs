@@ -12,7 +12,7 @@ namespace App.Shapes.Presets
     using Office.Binary.Parts;
 
     /// <summary>
-    /// Base for preset shapes. Each subclass carries an n699E attribute whose Id is the key under
+    /// Base for preset shapes. Each subclass carries an ShapeTypeAttribute attribute whose Id is the key under
     /// which it is registered and later built by Create.
     /// </summary>
     internal class ShapePreset : StructBase
@@ -20,7 +20,7 @@ namespace App.Shapes.Presets
         public String Path;
         public List<string> Guides;
         /// <summary>
-        /// Reads the Id from the n699E attribute on the runtime type, returning 0 when the type has
+        /// Reads the Id from the ShapeTypeAttribute attribute on the runtime type, returning 0 when the type has
         /// none. Inherited attributes are not searched, so each subclass needs its own attribute.
         /// </summary>
         public uint PresetId {
@@ -202,7 +202,7 @@ namespace App.Shapes.Presets
             }
         }
     }
-    [n699E(1)]
+    [ShapeTypeAttribute(1)]
     internal class RectangleShape2 : ShapePreset
     {
         /// <summary>
@@ -217,7 +217,7 @@ namespace App.Shapes.Presets
         }
     }
 
-    [n699E(123)]
+    [ShapeTypeAttribute(123)]
     internal class EightPointShape : ShapePreset
     {
         public EightPointShape()
@@ -230,7 +230,7 @@ namespace App.Shapes.Presets
         }
     }
 
-    [n699E(135)]
+    [ShapeTypeAttribute(135)]
     internal class RoundedEndShape : ShapePreset
     {
         public RoundedEndShape()
