@@ -8,7 +8,6 @@ namespace App.Shapes.Presets
     using Serialization.Writers;
     using StructBase = Serialization.Writers.RecordBase;
     using ShapeTypeAttribute = Office.Binary.Parts.ShapeTypeAttribute;
-    using n69A1 = System.Collections.Generic.List<int>;
     using Office.Binary.Parts;
 
     /// <summary>
@@ -86,7 +85,7 @@ namespace App.Shapes.Presets
 
         public bool Clipped = true;
 
-        public n69A1 Adjustments = new n69A1(0);
+        public List<int> Adjustments = new List<int>(0);
 
         public string Label;
 
