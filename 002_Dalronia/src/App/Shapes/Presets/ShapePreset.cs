@@ -11,7 +11,7 @@ namespace App.Shapes.Presets
     using Office.Binary.Parts;
 
     /// <summary>
-    /// Base for preset shapes. Each subclass carries an ShapeTypeAttribute attribute whose Id is the key under
+    /// Base for preset shapes. Each subclass carries a ShapeTypeAttribute whose Id is the key under
     /// which it is registered and later built by Create.
     /// </summary>
     internal class ShapePreset : StructBase
@@ -19,7 +19,7 @@ namespace App.Shapes.Presets
         public String Path;
         public List<string> Guides;
         /// <summary>
-        /// Reads the Id from the ShapeTypeAttribute attribute on the runtime type, returning 0 when the type has
+        /// Reads the Id from the ShapeTypeAttribute on the runtime type, returning 0 when the type has
         /// none. Inherited attributes are not searched, so each subclass needs its own attribute.
         /// </summary>
         public uint PresetId {
