@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using n006D.n006E.Win32;
+using Crownwood.n006E.Win32;
 
 namespace Ui.Rendering {
 	/// <summary>
