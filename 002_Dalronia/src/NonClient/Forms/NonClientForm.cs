@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 
-using Crownwood.n006E.Win32;
+using Crownwood.DotNetMagic.Win32;
 using Ui.Rendering;
 
 namespace NonClient.Forms

@@ -5,7 +5,7 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using Ui.Rendering;
-using Crownwood.n006E.Win32;
+using Crownwood.DotNetMagic.Win32;
 
 
 namespace NonClient.Forms

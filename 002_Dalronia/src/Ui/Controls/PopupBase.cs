@@ -4,7 +4,7 @@ namespace Ui.Controls
 	using System.Drawing;
 	using System.ComponentModel;
     using Ui.Rendering;
-    using Crownwood.n006E.Win32;
+    using Crownwood.DotNetMagic.Win32;
 
 	/// <summary>
 	/// Borderless, topmost popup that can be shown without taking focus. For some styles it has a

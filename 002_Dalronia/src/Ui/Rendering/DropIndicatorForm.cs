@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using Crownwood.n006E.Win32;
+using Crownwood.DotNetMagic.Win32;
 
 namespace Ui.Rendering {
 	/// <summary>

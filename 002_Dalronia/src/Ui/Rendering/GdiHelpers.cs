@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 using System.Windows.Forms;
-using Crownwood.n006E.Win32;
+using Crownwood.DotNetMagic.Win32;
 
 namespace Ui.Rendering
 {

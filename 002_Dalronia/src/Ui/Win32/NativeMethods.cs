@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Crownwood.n006E.Win32
+namespace Crownwood.DotNetMagic.Win32
 {
     /// <summary>
     /// Rectangle as the Win32 API lays it out: left, top, right and bottom edges.

@@ -69,7 +69,7 @@ namespace Crownwood.DotNetMagic.Painting
                 {
                     // init and display
                     this.SetBounds(bounds.X, bounds.Y, bounds.Width, bounds.Height);
-                    Crownwood.n006E.Win32.NativeMethods.ShowWindow(this.Handle, SW_SHOWNOACTIVATE);
+                    Crownwood.DotNetMagic.Win32.NativeMethods.ShowWindow(this.Handle, SW_SHOWNOACTIVATE);
                 }
             }
 
