@@ -291,7 +291,7 @@ namespace Ui.Rendering {
 				case VisualStyle.Office2007Blue:
 				case VisualStyle.Office2007Silver:
 				case VisualStyle.Office2007Black:
-					c1 = StyleColors.n0627(visualStyle);
+					c1 = StyleColors.ActiveCaptionColor(visualStyle);
 					c2 = StyleColors.n0628(visualStyle);
 					break;
 
@@ -336,7 +336,7 @@ namespace Ui.Rendering {
 				case VisualStyle.Office2007Blue:
 				case VisualStyle.Office2007Silver:
 				case VisualStyle.Office2007Black:
-					c1 = StyleColors.n0627(visualStyle);
+					c1 = StyleColors.ActiveCaptionColor(visualStyle);
 					c2 = StyleColors.n0628(visualStyle);
 					textColor = c1;
 					break;

@@ -236,7 +236,7 @@ namespace Ui.Rendering
         /// <summary>
         /// Colour of an active caption in the style.
         /// </summary>
-        public static Color n0627(VisualStyle style)
+        public static Color ActiveCaptionColor(VisualStyle style)
         {
             return GetColor(style, StyleColor.Dark);
         }
