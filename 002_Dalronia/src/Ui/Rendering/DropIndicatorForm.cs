@@ -292,7 +292,7 @@ namespace Ui.Rendering {
 				case VisualStyle.Office2007Silver:
 				case VisualStyle.Office2007Black:
 					c1 = StyleColors.ActiveCaptionColor(visualStyle);
-					c2 = StyleColors.n0628(visualStyle);
+					c2 = StyleColors.InactiveCaptionColor(visualStyle);
 					break;
 
 				default:
@@ -337,7 +337,7 @@ namespace Ui.Rendering {
 				case VisualStyle.Office2007Silver:
 				case VisualStyle.Office2007Black:
 					c1 = StyleColors.ActiveCaptionColor(visualStyle);
-					c2 = StyleColors.n0628(visualStyle);
+					c2 = StyleColors.InactiveCaptionColor(visualStyle);
 					textColor = c1;
 					break;
 

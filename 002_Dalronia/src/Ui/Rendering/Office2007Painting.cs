@@ -244,7 +244,7 @@ namespace Ui.Rendering
         /// <summary>
         /// Colour of an inactive caption in the style.
         /// </summary>
-        public static Color n0628(VisualStyle style)
+        public static Color InactiveCaptionColor(VisualStyle style)
         {
             return GetColor(style, StyleColor.Border);
         }
