@@ -1,7 +1,7 @@
 using System;
 
 
-namespace n2258.n2984.n225A
+namespace Imaging.n2984.n225A
 {
     internal partial class Tiff : IDisposable
     {
