@@ -1,7 +1,7 @@
 using System;
 
 
-namespace Imaging.n2984.n225A
+namespace Imaging.Codecs.n225A
 {
     internal partial class Tiff : IDisposable
     {
