@@ -1,7 +1,7 @@
 using System;
 
 
-namespace Imaging.Codecs.n225A
+namespace Imaging.Codecs.Tiff
 {
     internal partial class Tiff : IDisposable
     {
