@@ -6,7 +6,7 @@ namespace Ui.Controls
 	/// The host of a SplitterBar (a tab group sequence or a docking zone): it decides whether a bar
 	/// may be dragged and how far, takes the moved distance, and gives the bar its colours, style
 	/// and thickness. (The older generation's interface of the same name, for SplitterControl,
-	/// stands in n_00420.2.cs.)
+	/// stands in ControlTypes.2.cs.)
 	/// </summary>
 	public interface IControlStyle
 	{
