@@ -7,7 +7,7 @@ using System.Collections;
 using Microsoft.Win32;
 using Ui.Rendering;
 using Ui.Win32;
-// The node and group events of NodeTreeControl.3.cs (and their fields in NodeTreeControl.cs) name their handler
+// The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
 using ButtonRenderer = Ui.Controls.NodeEventHandler;
 using ImageRenderer = Ui.Controls.NodeEventHandler;
@@ -175,7 +175,7 @@ namespace Ui.Controls
 		private ButtonRenderer buttonRenderer5;
 		private ButtonRenderer buttonRenderer6;
 
-		// RaiseEvent001..114 (NodeTreeControl.6.cs) raise the handler fields above in declaration order
+		// RaiseEvent001..114 (NodeTreeControl.Overrides.cs) raise the handler fields above in declaration order
 		// (changedEvent42 is Event042 ...); dragLeaveHandler is the DragLeave relay, not one of them.
 		private EventHandler Event001 { get { return activeViewChanged; } }
 		private EventHandler Event002 { get { return titleChanged; } }
@@ -294,7 +294,7 @@ namespace Ui.Controls
 		// The padding's Changed event is relayed as the tree's fifth property event.
 		private void RaiseEvent005(object sender, EventArgs e) { RaiseEvent005(); }
 
-		// Backing fields of the properties in NodeTreeControl.4.cs and .5.cs, under the names those files read
+		// Backing fields of the properties in NodeTreeControl.Properties.cs and .GroupProperties.cs, under the names those files read
 		// (the declarations above that would match them are used nowhere).
 		private bool allowGroupSelection;
 		private ContextMenuStrip backgroundContextMenu;
@@ -467,7 +467,7 @@ namespace Ui.Controls
 			RequestNodeLayout(Nodes);
 		}
 
-		// GroupFont changed (NodeTreeControl.4.cs): the group font's cached metrics go; then the nodes are measured
+		// GroupFont changed (NodeTreeControl.Properties.cs): the group font's cached metrics go; then the nodes are measured
 		// again and the scroll range follows.
 		private void DoSoftFontChanged()
 		{
@@ -506,7 +506,7 @@ namespace Ui.Controls
 		// Brings the node into view, scrolling in both directions as needed (IsNodeVisible in .3 passes both fixed flags).
 		public bool ScrollNodeIntoView(TreeNode2 node) { return ScrollNodeIntoView(node, false, false); }
 
-		// Defaults the constructor applies, one group each, in the order NodeTreeControl.3.cs declares the resets.
+		// Defaults the constructor applies, one group each, in the order NodeTreeControl.Resets.cs declares the resets.
 		private void ResetBorderSettings()
 		{
 			// the built-in view controllers of the current mode first (resizing and layout go through them), then
