@@ -471,18 +471,18 @@ namespace App.Ui.Controls
         /// </summary>
         private void CreateScrollBars()
         {
-            n13B5 = new VScrollBar();
+            verticalScrollBar = new VScrollBar();
             n13B7 = new HScrollBar();
-            n13B5.ValueChanged += new EventHandler(OnVerticalScrollChanged);
+            verticalScrollBar.ValueChanged += new EventHandler(OnVerticalScrollChanged);
             n13B7.ValueChanged += new EventHandler(OnHorizontalScrollChanged);
             n12D4 = new Panel();
             n12D4.BackColor = SystemColors.Control;
-            n13B5.Visible = false;
+            verticalScrollBar.Visible = false;
             n13B7.Visible = false;
             n12D4.Visible = false;
             Controls.AddRange(new Control[]
             {
-                n13B5,
+                verticalScrollBar,
                 n13B7,
                 n12D4
             });
@@ -749,21 +749,21 @@ namespace App.Ui.Controls
                             smallChange = ButtonScrollAmount;
                         }
                         smallChange = Math.Min(smallChange, viewSize.Height);
-                        n13B5.Minimum = 0;
+                        verticalScrollBar.Minimum = 0;
                         // WinForms scroll bars can only reach Maximum - LargeChange + 1. With
                         // Maximum = content - 1 and LargeChange = view, the top value is exactly
                         // maxOffset. For example, 40 rows with 12 per page gives Maximum 39,
                         // LargeChange 12 and a top value of 28.
-                        n13B5.Maximum = contentSize.Height - 1;
-                        n13B5.SmallChange = smallChange;
-                        n13B5.LargeChange = viewSize.Height;
-                        n13B5.Value = n118D.Y;
+                        verticalScrollBar.Maximum = contentSize.Height - 1;
+                        verticalScrollBar.SmallChange = smallChange;
+                        verticalScrollBar.LargeChange = viewSize.Height;
+                        verticalScrollBar.Value = n118D.Y;
                     }
                     else
                     {
-                        n13B5.Minimum = 0;
-                        n13B5.Maximum = 0;
-                        n13B5.Value = 0;
+                        verticalScrollBar.Minimum = 0;
+                        verticalScrollBar.Maximum = 0;
+                        verticalScrollBar.Value = 0;
                         showVertical = false;
                     }
                 }
@@ -815,8 +815,8 @@ namespace App.Ui.Controls
                 }
                 if (showVertical)
                 {
-                    n13B5.Location = new Point(Width - n13B5.Width - n08AF.Width, n08AF.Height);
-                    verticalSize = new Size(n13B5.Width, Height - n08AF.Height * 2);
+                    verticalScrollBar.Location = new Point(Width - verticalScrollBar.Width - n08AF.Width, n08AF.Height);
+                    verticalSize = new Size(verticalScrollBar.Width, Height - n08AF.Height * 2);
                 }
                 if (showHorizontal)
                 {
@@ -825,20 +825,20 @@ namespace App.Ui.Controls
                     if (showVertical)
                     {
                         verticalSize.Height -= n13B7.Height;
-                        horizontalSize.Width -= n13B5.Width;
+                        horizontalSize.Width -= verticalScrollBar.Width;
                     }
                 }
                 if (verticalSize != Size.Empty)
                 {
-                    n13B5.Size = verticalSize;
+                    verticalScrollBar.Size = verticalSize;
                 }
                 if (horizontalSize != Size.Empty)
                 {
                     n13B7.Size = horizontalSize;
                 }
-                if (n13B5.Enabled != enableVertical)
+                if (verticalScrollBar.Enabled != enableVertical)
                 {
-                    n13B5.Enabled = enableVertical;
+                    verticalScrollBar.Enabled = enableVertical;
                 }
                 if (n13B7.Enabled != enableHorizontal)
                 {
@@ -849,17 +849,17 @@ namespace App.Ui.Controls
                     if (showHorizontal)
                     {
                         // n12D4 fills the square corner where the two bars meet.
-                        n12D4.Size = new Size(n13B5.Width, n13B7.Height);
-                        n12D4.Location = new Point(n13B5.Left, n13B7.Top);
+                        n12D4.Size = new Size(verticalScrollBar.Width, n13B7.Height);
+                        n12D4.Location = new Point(verticalScrollBar.Left, n13B7.Top);
                     }
                 }
                 n12D4.Visible = (showVertical && showHorizontal);
                 // A change in bar visibility alters the usable area, so the display area must be
                 // recomputed. CalculateDisplayArea runs after this in PerformLayoutPass and reads
                 // these Visible flags.
-                if (n13B5.Visible != showVertical)
+                if (verticalScrollBar.Visible != showVertical)
                 {
-                    n13B5.Visible = showVertical;
+                    verticalScrollBar.Visible = showVertical;
                     ResetDisplayArea();
                 }
                 if (n13B7.Visible != showHorizontal)
@@ -875,9 +875,9 @@ namespace App.Ui.Controls
             if (!n142A)
             {
                 n12B6 = n13E3;
-                if (n13B5.Visible)
+                if (verticalScrollBar.Visible)
                 {
-                    n12B6.Width -= n13B5.Width;
+                    n12B6.Width -= verticalScrollBar.Width;
                 }
                 if (n13B7.Visible)
                 {
