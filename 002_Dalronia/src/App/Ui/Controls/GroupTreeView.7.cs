@@ -472,18 +472,18 @@ namespace App.Ui.Controls
         private void CreateScrollBars()
         {
             verticalScrollBar = new VScrollBar();
-            n13B7 = new HScrollBar();
+            horizontalScrollBar = new HScrollBar();
             verticalScrollBar.ValueChanged += new EventHandler(OnVerticalScrollChanged);
-            n13B7.ValueChanged += new EventHandler(OnHorizontalScrollChanged);
+            horizontalScrollBar.ValueChanged += new EventHandler(OnHorizontalScrollChanged);
             n12D4 = new Panel();
             n12D4.BackColor = SystemColors.Control;
             verticalScrollBar.Visible = false;
-            n13B7.Visible = false;
+            horizontalScrollBar.Visible = false;
             n12D4.Visible = false;
             Controls.AddRange(new Control[]
             {
                 verticalScrollBar,
-                n13B7,
+                horizontalScrollBar,
                 n12D4
             });
         }
@@ -777,17 +777,17 @@ namespace App.Ui.Controls
                             smallChange = ButtonScrollAmount;
                         }
                         smallChange = Math.Min(smallChange, viewSize.Width);
-                        n13B7.Minimum = 0;
-                        n13B7.Maximum = contentSize.Width - 1;
-                        n13B7.SmallChange = smallChange;
-                        n13B7.LargeChange = viewSize.Width;
-                        n13B7.Value = n118D.X;
+                        horizontalScrollBar.Minimum = 0;
+                        horizontalScrollBar.Maximum = contentSize.Width - 1;
+                        horizontalScrollBar.SmallChange = smallChange;
+                        horizontalScrollBar.LargeChange = viewSize.Width;
+                        horizontalScrollBar.Value = n118D.X;
                     }
                     else
                     {
-                        n13B7.Minimum = 0;
-                        n13B7.Maximum = 0;
-                        n13B7.Value = 0;
+                        horizontalScrollBar.Minimum = 0;
+                        horizontalScrollBar.Maximum = 0;
+                        horizontalScrollBar.Value = 0;
                         showHorizontal = false;
                     }
                 }
@@ -820,11 +820,11 @@ namespace App.Ui.Controls
                 }
                 if (showHorizontal)
                 {
-                    n13B7.Location = new Point(n08AF.Width, Height - n13B7.Height - n08AF.Height);
-                    horizontalSize = new Size(Width - n08AF.Width * 2, n13B7.Height);
+                    horizontalScrollBar.Location = new Point(n08AF.Width, Height - horizontalScrollBar.Height - n08AF.Height);
+                    horizontalSize = new Size(Width - n08AF.Width * 2, horizontalScrollBar.Height);
                     if (showVertical)
                     {
-                        verticalSize.Height -= n13B7.Height;
+                        verticalSize.Height -= horizontalScrollBar.Height;
                         horizontalSize.Width -= verticalScrollBar.Width;
                     }
                 }
@@ -834,23 +834,23 @@ namespace App.Ui.Controls
                 }
                 if (horizontalSize != Size.Empty)
                 {
-                    n13B7.Size = horizontalSize;
+                    horizontalScrollBar.Size = horizontalSize;
                 }
                 if (verticalScrollBar.Enabled != enableVertical)
                 {
                     verticalScrollBar.Enabled = enableVertical;
                 }
-                if (n13B7.Enabled != enableHorizontal)
+                if (horizontalScrollBar.Enabled != enableHorizontal)
                 {
-                    n13B7.Enabled = enableHorizontal;
+                    horizontalScrollBar.Enabled = enableHorizontal;
                 }
                 if (showVertical)
                 {
                     if (showHorizontal)
                     {
                         // n12D4 fills the square corner where the two bars meet.
-                        n12D4.Size = new Size(verticalScrollBar.Width, n13B7.Height);
-                        n12D4.Location = new Point(verticalScrollBar.Left, n13B7.Top);
+                        n12D4.Size = new Size(verticalScrollBar.Width, horizontalScrollBar.Height);
+                        n12D4.Location = new Point(verticalScrollBar.Left, horizontalScrollBar.Top);
                     }
                 }
                 n12D4.Visible = (showVertical && showHorizontal);
@@ -862,9 +862,9 @@ namespace App.Ui.Controls
                     verticalScrollBar.Visible = showVertical;
                     ResetDisplayArea();
                 }
-                if (n13B7.Visible != showHorizontal)
+                if (horizontalScrollBar.Visible != showHorizontal)
                 {
-                    n13B7.Visible = showHorizontal;
+                    horizontalScrollBar.Visible = showHorizontal;
                     ResetDisplayArea();
                 }
                 n12A7 = true;
@@ -879,9 +879,9 @@ namespace App.Ui.Controls
                 {
                     n12B6.Width -= verticalScrollBar.Width;
                 }
-                if (n13B7.Visible)
+                if (horizontalScrollBar.Visible)
                 {
-                    n12B6.Height -= n13B7.Height;
+                    n12B6.Height -= horizontalScrollBar.Height;
                 }
                 n142A = true;
             }
