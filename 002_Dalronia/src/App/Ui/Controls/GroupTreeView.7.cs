@@ -475,16 +475,16 @@ namespace App.Ui.Controls
             horizontalScrollBar = new HScrollBar();
             verticalScrollBar.ValueChanged += new EventHandler(OnVerticalScrollChanged);
             horizontalScrollBar.ValueChanged += new EventHandler(OnHorizontalScrollChanged);
-            n12D4 = new Panel();
-            n12D4.BackColor = SystemColors.Control;
+            cornerPanel = new Panel();
+            cornerPanel.BackColor = SystemColors.Control;
             verticalScrollBar.Visible = false;
             horizontalScrollBar.Visible = false;
-            n12D4.Visible = false;
+            cornerPanel.Visible = false;
             Controls.AddRange(new Control[]
             {
                 verticalScrollBar,
                 horizontalScrollBar,
-                n12D4
+                cornerPanel
             });
         }
         /// <summary>
@@ -848,12 +848,12 @@ namespace App.Ui.Controls
                 {
                     if (showHorizontal)
                     {
-                        // n12D4 fills the square corner where the two bars meet.
-                        n12D4.Size = new Size(verticalScrollBar.Width, horizontalScrollBar.Height);
-                        n12D4.Location = new Point(verticalScrollBar.Left, horizontalScrollBar.Top);
+                        // cornerPanel fills the square corner where the two bars meet.
+                        cornerPanel.Size = new Size(verticalScrollBar.Width, horizontalScrollBar.Height);
+                        cornerPanel.Location = new Point(verticalScrollBar.Left, horizontalScrollBar.Top);
                     }
                 }
-                n12D4.Visible = (showVertical && showHorizontal);
+                cornerPanel.Visible = (showVertical && showHorizontal);
                 // A change in bar visibility alters the usable area, so the display area must be
                 // recomputed. CalculateDisplayArea runs after this in PerformLayoutPass and reads
                 // these Visible flags.
