@@ -917,7 +917,7 @@ namespace App.Ui.Controls
                 }
                 if (n1424)
                 {
-                    ControlPaint.DrawBorder3D(e.Graphics, ClientRectangle, n1425);
+                    ControlPaint.DrawBorder3D(e.Graphics, ClientRectangle, border3DStyle);
                     return;
                 }
                 ControlPaint.DrawBorder(e.Graphics, ClientRectangle, BorderColor, n1426);
@@ -1153,7 +1153,7 @@ namespace App.Ui.Controls
             }
         }
         /// <summary>
-        /// This must run before DrawBorder, which reads the n1424, n1425 and n1426 values set here.
+        /// This must run before DrawBorder, which reads the n1424, border3DStyle and n1426 values set here.
         /// </summary>
         private void CalculateBorderSize(Graphics graphics)
         {
@@ -1167,43 +1167,43 @@ namespace App.Ui.Controls
             {
             case FrameStyle.Adjust2:
                 n1424 = true;
-                n1425 = Border3DStyle.Adjust;
+                border3DStyle = Border3DStyle.Adjust;
                 break;
             case FrameStyle.Bump2:
                 n1424 = true;
-                n1425 = Border3DStyle.Bump;
+                border3DStyle = Border3DStyle.Bump;
                 break;
             case FrameStyle.Etched2:
                 n1424 = true;
-                n1425 = Border3DStyle.Etched;
+                border3DStyle = Border3DStyle.Etched;
                 break;
             case FrameStyle.Flat2:
                 n1424 = true;
-                n1425 = Border3DStyle.Flat;
+                border3DStyle = Border3DStyle.Flat;
                 break;
             case FrameStyle.Raised2:
                 n1424 = true;
-                n1425 = Border3DStyle.Raised;
+                border3DStyle = Border3DStyle.Raised;
                 break;
             case FrameStyle.RaisedInner2:
                 n1424 = true;
-                n1425 = Border3DStyle.RaisedInner;
+                border3DStyle = Border3DStyle.RaisedInner;
                 break;
             case FrameStyle.RaisedOuter2:
                 n1424 = true;
-                n1425 = Border3DStyle.RaisedOuter;
+                border3DStyle = Border3DStyle.RaisedOuter;
                 break;
             case FrameStyle.Sunken2:
                 n1424 = true;
-                n1425 = Border3DStyle.Sunken;
+                border3DStyle = Border3DStyle.Sunken;
                 break;
             case FrameStyle.SunkenInner2:
                 n1424 = true;
-                n1425 = Border3DStyle.SunkenInner;
+                border3DStyle = Border3DStyle.SunkenInner;
                 break;
             case FrameStyle.SunkenOuter2:
                 n1424 = true;
-                n1425 = Border3DStyle.SunkenOuter;
+                border3DStyle = Border3DStyle.SunkenOuter;
                 break;
             case FrameStyle.Dashed:
                 n1424 = false;
@@ -1229,7 +1229,7 @@ namespace App.Ui.Controls
                 }
                 // When visual styles are off, Themed falls back to a sunken 3D border.
                 n1424 = true;
-                n1425 = Border3DStyle.Sunken;
+                border3DStyle = Border3DStyle.Sunken;
                 break;
             }
             if (useSystemSize)
