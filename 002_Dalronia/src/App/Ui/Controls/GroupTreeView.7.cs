@@ -920,7 +920,7 @@ namespace App.Ui.Controls
                     ControlPaint.DrawBorder3D(e.Graphics, ClientRectangle, border3DStyle);
                     return;
                 }
-                ControlPaint.DrawBorder(e.Graphics, ClientRectangle, BorderColor, n1426);
+                ControlPaint.DrawBorder(e.Graphics, ClientRectangle, BorderColor, buttonBorderStyle);
             }
         }
         private void DrawNodes(PaintEventArgs e)
@@ -1153,7 +1153,7 @@ namespace App.Ui.Controls
             }
         }
         /// <summary>
-        /// This must run before DrawBorder, which reads the n1424, border3DStyle and n1426 values set here.
+        /// This must run before DrawBorder, which reads the n1424, border3DStyle and buttonBorderStyle values set here.
         /// </summary>
         private void CalculateBorderSize(Graphics graphics)
         {
@@ -1207,15 +1207,15 @@ namespace App.Ui.Controls
                 break;
             case FrameStyle.Dashed:
                 n1424 = false;
-                n1426 = ButtonBorderStyle.Dashed;
+                buttonBorderStyle = ButtonBorderStyle.Dashed;
                 break;
             case FrameStyle.Dotted:
                 n1424 = false;
-                n1426 = ButtonBorderStyle.Dotted;
+                buttonBorderStyle = ButtonBorderStyle.Dotted;
                 break;
             case FrameStyle.Solid:
                 n1424 = false;
-                n1426 = ButtonBorderStyle.Solid;
+                buttonBorderStyle = ButtonBorderStyle.Solid;
                 break;
             case FrameStyle.Themed:
                 if (VisualStylesEnabled)
