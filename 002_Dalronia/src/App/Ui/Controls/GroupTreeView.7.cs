@@ -899,7 +899,7 @@ namespace App.Ui.Controls
         {
             if (BorderStyle != FrameStyle.None)
             {
-                // The themed path does not read n1424, which CalculateBorderSize leaves untouched
+                // The themed path does not read drawBorder, which CalculateBorderSize leaves untouched
                 // for this style.
                 if (BorderStyle == FrameStyle.Themed && VisualStylesEnabled)
                 {
@@ -915,7 +915,7 @@ namespace App.Ui.Controls
                     n117A.DrawThemeBackground(e.Graphics, ClientRectangle, n12B6, 1, (int)state);
                     return;
                 }
-                if (n1424)
+                if (drawBorder)
                 {
                     ControlPaint.DrawBorder3D(e.Graphics, ClientRectangle, border3DStyle);
                     return;
@@ -1153,7 +1153,7 @@ namespace App.Ui.Controls
             }
         }
         /// <summary>
-        /// This must run before DrawBorder, which reads the n1424, border3DStyle and buttonBorderStyle values set here.
+        /// This must run before DrawBorder, which reads the drawBorder, border3DStyle and buttonBorderStyle values set here.
         /// </summary>
         private void CalculateBorderSize(Graphics graphics)
         {
@@ -1166,55 +1166,55 @@ namespace App.Ui.Controls
             switch (BorderStyle)
             {
             case FrameStyle.Adjust2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.Adjust;
                 break;
             case FrameStyle.Bump2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.Bump;
                 break;
             case FrameStyle.Etched2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.Etched;
                 break;
             case FrameStyle.Flat2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.Flat;
                 break;
             case FrameStyle.Raised2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.Raised;
                 break;
             case FrameStyle.RaisedInner2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.RaisedInner;
                 break;
             case FrameStyle.RaisedOuter2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.RaisedOuter;
                 break;
             case FrameStyle.Sunken2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.Sunken;
                 break;
             case FrameStyle.SunkenInner2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.SunkenInner;
                 break;
             case FrameStyle.SunkenOuter2:
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.SunkenOuter;
                 break;
             case FrameStyle.Dashed:
-                n1424 = false;
+                drawBorder = false;
                 buttonBorderStyle = ButtonBorderStyle.Dashed;
                 break;
             case FrameStyle.Dotted:
-                n1424 = false;
+                drawBorder = false;
                 buttonBorderStyle = ButtonBorderStyle.Dotted;
                 break;
             case FrameStyle.Solid:
-                n1424 = false;
+                drawBorder = false;
                 buttonBorderStyle = ButtonBorderStyle.Solid;
                 break;
             case FrameStyle.Themed:
@@ -1228,13 +1228,13 @@ namespace App.Ui.Controls
                     return;
                 }
                 // When visual styles are off, Themed falls back to a sunken 3D border.
-                n1424 = true;
+                drawBorder = true;
                 border3DStyle = Border3DStyle.Sunken;
                 break;
             }
             if (useSystemSize)
             {
-                if (n1424)
+                if (drawBorder)
                 {
                     n08AF = SystemInformation.Border3DSize;
                     return;
