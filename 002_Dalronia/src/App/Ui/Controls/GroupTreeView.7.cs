@@ -615,7 +615,7 @@ namespace App.Ui.Controls
             if (!n1429)
             {
                 n13E3 = ClientRectangle;
-                n13E3.Inflate(-n08AF.Width, -n08AF.Height);
+                n13E3.Inflate(-borderSize.Width, -borderSize.Height);
                 n13E3.Y += n117D.Top;
                 n13E3.X += n117D.Left;
                 n13E3.Width -= n117D.Left + n117D.Right;
@@ -815,13 +815,13 @@ namespace App.Ui.Controls
                 }
                 if (showVertical)
                 {
-                    verticalScrollBar.Location = new Point(Width - verticalScrollBar.Width - n08AF.Width, n08AF.Height);
-                    verticalSize = new Size(verticalScrollBar.Width, Height - n08AF.Height * 2);
+                    verticalScrollBar.Location = new Point(Width - verticalScrollBar.Width - borderSize.Width, borderSize.Height);
+                    verticalSize = new Size(verticalScrollBar.Width, Height - borderSize.Height * 2);
                 }
                 if (showHorizontal)
                 {
-                    horizontalScrollBar.Location = new Point(n08AF.Width, Height - horizontalScrollBar.Height - n08AF.Height);
-                    horizontalSize = new Size(Width - n08AF.Width * 2, horizontalScrollBar.Height);
+                    horizontalScrollBar.Location = new Point(borderSize.Width, Height - horizontalScrollBar.Height - borderSize.Height);
+                    horizontalSize = new Size(Width - borderSize.Width * 2, horizontalScrollBar.Height);
                     if (showVertical)
                     {
                         verticalSize.Height -= horizontalScrollBar.Height;
@@ -1159,7 +1159,7 @@ namespace App.Ui.Controls
         {
             if (BorderStyle == FrameStyle.None)
             {
-                n08AF = Size.Empty;
+                borderSize = Size.Empty;
                 return;
             }
             bool useSystemSize = true;
@@ -1223,7 +1223,7 @@ namespace App.Ui.Controls
                     Size size = n117A.GetThemePartSize(graphics, 1, 1, ThemeClass.TrueSize);
                     // A themed border uses half the part size plus 1 per side, so a 4x4 part gives
                     // 3x3.
-                    n08AF = new Size(size.Width / 2 + 1, size.Height / 2 + 1);
+                    borderSize = new Size(size.Width / 2 + 1, size.Height / 2 + 1);
                     useSystemSize = false;
                     return;
                 }
@@ -1236,10 +1236,10 @@ namespace App.Ui.Controls
             {
                 if (drawBorder)
                 {
-                    n08AF = SystemInformation.Border3DSize;
+                    borderSize = SystemInformation.Border3DSize;
                     return;
                 }
-                n08AF = SystemInformation.BorderSize;
+                borderSize = SystemInformation.BorderSize;
             }
         }
         /// <summary>
