@@ -118,17 +118,17 @@ namespace App.Ui.Controls
             bool deselected = false;
             if (node.Observer.CanSelect(this, node))
             {
-                if (!n0E4A.ContainsKey(node))
+                if (!selectedNodes.ContainsKey(node))
                 {
                     if (OnNodeCollapsing(node))
                     {
-                        n0E4A.Add(node, node);
+                        selectedNodes.Add(node, node);
                         selected = true;
                     }
                 }
                 else
                 {
-                    n0E4A.Remove(node);
+                    selectedNodes.Remove(node);
                     deselected = true;
                 }
                 n13EF = node;
@@ -167,7 +167,7 @@ namespace App.Ui.Controls
                     }
                     else
                     {
-                        Hashtable previous = (Hashtable)n0E4A.Clone();
+                        Hashtable previous = (Hashtable)selectedNodes.Clone();
                         ClearNodeStates();
                         int[] anchorPath = GetNodePath(n13EF);
                         int[] nodePath = GetNodePath(node);
@@ -198,7 +198,7 @@ namespace App.Ui.Controls
                                 {
                                     // Hashtable.Add throws on a duplicate key, so each node may be
                                     // added only once per rebuild.
-                                    n0E4A.Add(current, current);
+                                    selectedNodes.Add(current, current);
                                     InvalidateNode(current);
                                     if (!wasSelected)
                                     {
@@ -224,7 +224,7 @@ namespace App.Ui.Controls
                         bool changed = false;
                         foreach (TreeViewNode removedNode in previous.Keys)
                         {
-                            if (!n0E4A.Contains(removedNode))
+                            if (!selectedNodes.Contains(removedNode))
                             {
                                 OnNodeExpanded(removedNode);
                                 changed = true;
@@ -259,8 +259,8 @@ namespace App.Ui.Controls
         {
             bool selected = false;
             bool deselected = false;
-            bool wasSelected = n0E4A.ContainsKey(node);
-            Hashtable previous = (Hashtable)n0E4A.Clone();
+            bool wasSelected = selectedNodes.ContainsKey(node);
+            Hashtable previous = (Hashtable)selectedNodes.Clone();
             ClearNodeStates();
             if (node.Observer.CanSelect(this, node))
             {
@@ -268,7 +268,7 @@ namespace App.Ui.Controls
                 // be kept.
                 if (wasSelected || OnNodeCollapsing(node))
                 {
-                    n0E4A.Add(node, node);
+                    selectedNodes.Add(node, node);
                     n13EF = node;
                     InvalidateNode(node);
                     if (!wasSelected)
@@ -287,7 +287,7 @@ namespace App.Ui.Controls
             }
             // Removing every kept node from the snapshot leaves exactly the nodes that lost
             // selection. If the node cannot be selected, all previous nodes are reported.
-            foreach (TreeViewNode keptNode in n0E4A.Keys)
+            foreach (TreeViewNode keptNode in selectedNodes.Keys)
             {
                 previous.Remove(keptNode);
             }
