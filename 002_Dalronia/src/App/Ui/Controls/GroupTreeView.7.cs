@@ -109,7 +109,7 @@ namespace App.Ui.Controls
             return true;
         }
         /// <summary>
-        /// The anchor n13EF moves whenever CanSelect passes, even if OnNodeCollapsing refuses the
+        /// The anchor anchorNode moves whenever CanSelect passes, even if OnNodeCollapsing refuses the
         /// add. SetActiveNode runs in every case.
         /// </summary>
         private void ToggleNodeSelection(TreeViewNode node)
@@ -131,7 +131,7 @@ namespace App.Ui.Controls
                     selectedNodes.Remove(node);
                     deselected = true;
                 }
-                n13EF = node;
+                anchorNode = node;
                 InvalidateNode(node);
             }
             SetActiveNode(node);
@@ -150,17 +150,17 @@ namespace App.Ui.Controls
             }
         }
         /// <summary>
-        /// n13EF is the range anchor. A range is only built while the anchor is fully visible;
+        /// anchorNode is the range anchor. A range is only built while the anchor is fully visible;
         /// otherwise the anchor is dropped and the click falls back to a single toggle. The anchor
         /// itself is left unchanged, so repeated shift-clicks all extend from the same node.
         /// </summary>
         private void SelectRange(TreeViewNode node)
         {
-            if (n13EF != null)
+            if (anchorNode != null)
             {
-                if (IsNodeFullyVisible(n13EF))
+                if (IsNodeFullyVisible(anchorNode))
                 {
-                    if (n13EF == node)
+                    if (anchorNode == node)
                     {
                         SelectSingleNode(node);
                         SetActiveNode(node);
@@ -169,15 +169,15 @@ namespace App.Ui.Controls
                     {
                         Hashtable previous = (Hashtable)selectedNodes.Clone();
                         ClearNodeStates();
-                        int[] anchorPath = GetNodePath(n13EF);
+                        int[] anchorPath = GetNodePath(anchorNode);
                         int[] nodePath = GetNodePath(node);
                         TreeViewNode current = node;
-                        TreeViewNode last = n13EF;
+                        TreeViewNode last = anchorNode;
                         // Order the two ends by tree position so the walk always runs forward
                         // along NextVisibleNode.
                         if (IsPathBefore(anchorPath, nodePath))
                         {
-                            current = n13EF;
+                            current = anchorNode;
                             last = node;
                         }
                         // reachedLast is set when the step lands on last, so last is still
@@ -243,10 +243,10 @@ namespace App.Ui.Controls
                 }
                 else
                 {
-                    n13EF = null;
+                    anchorNode = null;
                 }
             }
-            if (n13EF == null)
+            if (anchorNode == null)
             {
                 ToggleNodeSelection(node);
             }
@@ -269,7 +269,7 @@ namespace App.Ui.Controls
                 if (wasSelected || OnNodeCollapsing(node))
                 {
                     selectedNodes.Add(node, node);
-                    n13EF = node;
+                    anchorNode = node;
                     InvalidateNode(node);
                     if (!wasSelected)
                     {
