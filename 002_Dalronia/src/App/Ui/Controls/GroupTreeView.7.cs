@@ -999,23 +999,23 @@ namespace App.Ui.Controls
         /// </summary>
         private void SetHotNode(TreeViewNode node)
         {
-            if (node != n141F)
+            if (node != hotNode)
             {
-                if (n141F != null)
+                if (hotNode != null)
                 {
-                    InvalidateFullRow(n141F, false);
+                    InvalidateFullRow(hotNode, false);
                 }
-                n141F = node;
-                if (n141F != null)
+                hotNode = node;
+                if (hotNode != null)
                 {
-                    InvalidateFullRow(n141F, false);
+                    InvalidateFullRow(hotNode, false);
                 }
                 RaiseNodeEvent095();
                 return;
             }
-            if (n141F != null)
+            if (hotNode != null)
             {
-                InvalidateNodeBounds(n141F, false);
+                InvalidateNodeBounds(hotNode, false);
             }
         }
         /// <summary>
