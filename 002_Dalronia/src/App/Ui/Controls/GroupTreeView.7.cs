@@ -975,9 +975,9 @@ namespace App.Ui.Controls
         /// </summary>
         private void SetHoverNode(TreeViewNode node)
         {
-            if (node != n1421)
+            if (node != tipNode)
             {
-                if (n1421 != null)
+                if (tipNode != null)
                 {
                     HideTooltip();
                 }
@@ -985,8 +985,8 @@ namespace App.Ui.Controls
                 {
                     node = null;
                 }
-                n1421 = node;
-                if (n1421 != null)
+                tipNode = node;
+                if (tipNode != null)
                 {
                     ShowTooltip();
                     return;
@@ -1019,7 +1019,7 @@ namespace App.Ui.Controls
             }
         }
         /// <summary>
-        /// n1421 is cleared only when a popup existed. The timer is stopped in either case.
+        /// tipNode is cleared only when a popup existed. The timer is stopped in either case.
         /// </summary>
         private void HideTooltip()
         {
@@ -1032,7 +1032,7 @@ namespace App.Ui.Controls
                 n0E41.Hide();
                 n0E41.Dispose();
                 n0E41 = null;
-                n1421 = null;
+                tipNode = null;
             }
         }
         /// <summary>
