@@ -1023,9 +1023,9 @@ namespace App.Ui.Controls
         /// </summary>
         private void HideTooltip()
         {
-            if (n118A.Enabled)
+            if (tipTimer.Enabled)
             {
-                n118A.Stop();
+                tipTimer.Stop();
             }
             if (n0E41 != null)
             {
@@ -1048,11 +1048,11 @@ namespace App.Ui.Controls
                     TreeViewNode node = ContextNode;
                     if (node != null)
                     {
-                        // A node's own ToolTipText takes precedence and is shown through the n118A
+                        // A node's own ToolTipText takes precedence and is shown through the tipTimer
                         // timer.
                         if (UseNodeTooltips && node.ToolTipText != null && node.ToolTipText.Length > 0)
                         {
-                            n118A.Start();
+                            tipTimer.Start();
                             return;
                         }
                         if (ShowNodeTooltips && node.Layout != null && node.Observer != null)
