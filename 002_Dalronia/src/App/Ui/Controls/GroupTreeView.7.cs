@@ -1027,11 +1027,11 @@ namespace App.Ui.Controls
             {
                 tipTimer.Stop();
             }
-            if (n0E41 != null)
+            if (toolTip != null)
             {
-                n0E41.Hide();
-                n0E41.Dispose();
-                n0E41 = null;
+                toolTip.Hide();
+                toolTip.Dispose();
+                toolTip = null;
                 tipNode = null;
             }
         }
@@ -1087,15 +1087,15 @@ namespace App.Ui.Controls
                                     style = VisualStyle.Office2003;
                                     break;
                                 }
-                                n0E41 = new PopupMenu(style, node.GetOwnFont());
+                                toolTip = new PopupMenu(style, node.GetOwnFont());
                                 Rectangle textBounds = node.Observer.GetTextBounds(this, node);
                                 textBounds = OffsetToClient(textBounds);
                                 // The text bounds are converted to content, then client, then
                                 // screen coordinates. The popup is shifted 3 px left.
                                 textBounds = RectangleToScreen(textBounds);
-                                n0E41.TextHeight = textBounds.Height;
-                                n0E41.Caption = node.Text;
-                                n0E41.ShowAt(new Point(textBounds.X - 3, textBounds.Y));
+                                toolTip.TextHeight = textBounds.Height;
+                                toolTip.Caption = node.Text;
+                                toolTip.ShowAt(new Point(textBounds.X - 3, textBounds.Y));
                             }
                         }
                     }
