@@ -912,7 +912,7 @@ namespace App.Ui.Controls
                     {
                         state = ThemeState.Disabled;
                     }
-                    n117A.DrawThemeBackground(e.Graphics, ClientRectangle, n12B6, 1, (int)state);
+                    treeViewTheme.DrawThemeBackground(e.Graphics, ClientRectangle, n12B6, 1, (int)state);
                     return;
                 }
                 if (drawBorder)
@@ -1220,7 +1220,7 @@ namespace App.Ui.Controls
             case FrameStyle.Themed:
                 if (VisualStylesEnabled)
                 {
-                    Size size = n117A.GetThemePartSize(graphics, 1, 1, ThemeClass.TrueSize);
+                    Size size = treeViewTheme.GetThemePartSize(graphics, 1, 1, ThemeClass.TrueSize);
                     // A themed border uses half the part size plus 1 per side, so a 4x4 part gives
                     // 3x3.
                     borderSize = new Size(size.Width / 2 + 1, size.Height / 2 + 1);
