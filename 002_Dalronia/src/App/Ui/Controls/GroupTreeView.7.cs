@@ -23,9 +23,9 @@ namespace App.Ui.Controls
                 int index = GetFirstVisibleIndex(n12B6);
                 if (index >= 0)
                 {
-                    if (n118E.IndexOf(n12CA) > index)
+                    if (displayNodes.IndexOf(n12CA) > index)
                     {
-                        target = (n118E[index] as TreeViewNode);
+                        target = (displayNodes[index] as TreeViewNode);
                     }
                     else
                     {
@@ -61,9 +61,9 @@ namespace App.Ui.Controls
                 int index = GetLastVisibleIndex(n12B6);
                 if (index >= 0)
                 {
-                    if (n118E.IndexOf(n12CA) < index)
+                    if (displayNodes.IndexOf(n12CA) < index)
                     {
-                        target = (n118E[index] as TreeViewNode);
+                        target = (displayNodes[index] as TreeViewNode);
                     }
                     else
                     {
@@ -531,7 +531,7 @@ namespace App.Ui.Controls
         {
             if (!n12A6)
             {
-                n118E.Clear();
+                displayNodes.Clear();
                 if (n141E)
                 {
                     ResetNodeLayouts(Nodes);
@@ -553,7 +553,7 @@ namespace App.Ui.Controls
             Point location = new Point(origin.X, origin.Y);
             location.X += padding.Left;
             location.Y += padding.Top;
-            if (n118E.Count > 0 && collection.VisibleCount > 0)
+            if (displayNodes.Count > 0 && collection.VisibleCount > 0)
             {
                 location.Y += NodeGap;
             }
@@ -562,10 +562,10 @@ namespace App.Ui.Controls
             {
                 if (node.Visible)
                 {
-                    // Nodes are added before their children are laid out, so n118E holds the
+                    // Nodes are added before their children are laid out, so displayNodes holds the
                     // visible nodes in display order. Paging, page sizing and scroll values all
                     // index into it.
-                    n118E.Add(node);
+                    displayNodes.Add(node);
                     Size size = LayoutNode(graphics, node, location);
                     location.Y += size.Height;
                     location.Y += NodeGap;
@@ -631,12 +631,12 @@ namespace App.Ui.Controls
                 Size viewSize;
                 // In node mode the vertical axis counts rows, not pixels. The content is the
                 // number of visible nodes and the page is n1428 rows, so the scroll value is a row
-                // index into n118E.
+                // index into displayNodes.
                 if (ScrollGranularity == IndentMode.Node)
                 {
                     CalculatePageSizes();
                     Size size = Nodes.Layout.Bounds.Size;
-                    contentSize = new Size(size.Width, n118E.Count);
+                    contentSize = new Size(size.Width, displayNodes.Count);
                     viewSize = new Size(n13E3.Size.Width, n1428);
                 }
                 else
@@ -890,8 +890,8 @@ namespace App.Ui.Controls
         {
             if (!n12A6)
             {
-                NodeController.Arrange(this, n118E);
-                GroupController.Arrange(this, n118E);
+                NodeController.Arrange(this, displayNodes);
+                GroupController.Arrange(this, displayNodes);
                 n12A6 = true;
             }
         }
@@ -1118,13 +1118,13 @@ namespace App.Ui.Controls
                 int reducedHeight = fullHeight - SystemInformation.HorizontalScrollBarHeight;
                 n1428 = 0;
                 n1427 = 0;
-                if (n118E.Count > 0)
+                if (displayNodes.Count > 0)
                 {
                     Rectangle bounds = Nodes.Layout.Bounds;
                     int bottom = bounds.Bottom;
-                    for (int i = n118E.Count - 1; i >= 0; i--)
+                    for (int i = displayNodes.Count - 1; i >= 0; i--)
                     {
-                        int distance = bottom - (n118E[i] as TreeViewNode).Layout.Bounds.Top;
+                        int distance = bottom - (displayNodes[i] as TreeViewNode).Layout.Bounds.Top;
                         if (reducedHeight >= distance)
                         {
                             n1427++;
