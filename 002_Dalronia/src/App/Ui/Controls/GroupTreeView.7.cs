@@ -18,18 +18,18 @@ namespace App.Ui.Controls
         private bool ProcessPageUp(bool shift, bool control)
         {
             TreeViewNode target = null;
-            if (n12CA != null)
+            if (focusNode != null)
             {
                 int index = GetFirstVisibleIndex(n12B6);
                 if (index >= 0)
                 {
-                    if (displayNodes.IndexOf(n12CA) > index)
+                    if (displayNodes.IndexOf(focusNode) > index)
                     {
                         target = (displayNodes[index] as TreeViewNode);
                     }
                     else
                     {
-                        target = GetPageAboveNode(n12CA, n12B6);
+                        target = GetPageAboveNode(focusNode, n12B6);
                     }
                 }
             }
@@ -56,18 +56,18 @@ namespace App.Ui.Controls
         private bool ProcessPageDown(bool shift, bool control)
         {
             TreeViewNode target = null;
-            if (n12CA != null)
+            if (focusNode != null)
             {
                 int index = GetLastVisibleIndex(n12B6);
                 if (index >= 0)
                 {
-                    if (displayNodes.IndexOf(n12CA) < index)
+                    if (displayNodes.IndexOf(focusNode) < index)
                     {
                         target = (displayNodes[index] as TreeViewNode);
                     }
                     else
                     {
-                        target = GetPageBelowNode(n12CA, n12B6);
+                        target = GetPageBelowNode(focusNode, n12B6);
                     }
                 }
             }
@@ -94,17 +94,17 @@ namespace App.Ui.Controls
         /// </summary>
         private bool ProcessExpandKey()
         {
-            if (n12CA != null && !n12CA.Expanded && n12CA.Observer.CanExpand(this, n12CA, true, false))
+            if (focusNode != null && !focusNode.Expanded && focusNode.Observer.CanExpand(this, focusNode, true, false))
             {
-                n12CA.Expand();
+                focusNode.Expand();
             }
             return true;
         }
         private bool ProcessCollapseKey()
         {
-            if (n12CA != null && n12CA.Expanded && n12CA.Observer.CanCollapse(this, n12CA, true, false))
+            if (focusNode != null && focusNode.Expanded && focusNode.Observer.CanCollapse(this, focusNode, true, false))
             {
-                n12CA.Collapse();
+                focusNode.Collapse();
             }
             return true;
         }
@@ -275,7 +275,7 @@ namespace App.Ui.Controls
                     {
                         selected = true;
                     }
-                    else if (n12CA != node)
+                    else if (focusNode != node)
                     {
                         selected = true;
                     }
@@ -350,9 +350,9 @@ namespace App.Ui.Controls
         }
         private void InvalidateActiveNode()
         {
-            if (n12CA != null)
+            if (focusNode != null)
             {
-                InvalidateNode(n12CA);
+                InvalidateNode(focusNode);
             }
         }
         /// <summary>
