@@ -512,7 +512,7 @@ namespace App.Ui.Controls
         }
         /// <summary>
         /// The steps run in this order because each one reads the previous one's output: node
-        /// bounds, then n13E3, then bar visibility, then n12B6.
+        /// bounds, then clientArea, then bar visibility, then n12B6.
         /// </summary>
         private void PerformLayoutPass(Graphics graphics)
         {
@@ -614,12 +614,12 @@ namespace App.Ui.Controls
         {
             if (!n1429)
             {
-                n13E3 = ClientRectangle;
-                n13E3.Inflate(-borderSize.Width, -borderSize.Height);
-                n13E3.Y += n117D.Top;
-                n13E3.X += n117D.Left;
-                n13E3.Width -= n117D.Left + n117D.Right;
-                n13E3.Height -= n117D.Top + n117D.Bottom;
+                clientArea = ClientRectangle;
+                clientArea.Inflate(-borderSize.Width, -borderSize.Height);
+                clientArea.Y += n117D.Top;
+                clientArea.X += n117D.Left;
+                clientArea.Width -= n117D.Left + n117D.Right;
+                clientArea.Height -= n117D.Top + n117D.Bottom;
                 n1429 = true;
             }
         }
@@ -637,12 +637,12 @@ namespace App.Ui.Controls
                     CalculatePageSizes();
                     Size size = Nodes.Layout.Bounds.Size;
                     contentSize = new Size(size.Width, displayNodes.Count);
-                    viewSize = new Size(n13E3.Size.Width, n1428);
+                    viewSize = new Size(clientArea.Size.Width, n1428);
                 }
                 else
                 {
                     contentSize = Nodes.Layout.Bounds.Size;
-                    viewSize = n13E3.Size;
+                    viewSize = clientArea.Size;
                 }
                 bool showVertical = false;
                 bool showHorizontal = false;
@@ -874,7 +874,7 @@ namespace App.Ui.Controls
         {
             if (!n142A)
             {
-                n12B6 = n13E3;
+                n12B6 = clientArea;
                 if (verticalScrollBar.Visible)
                 {
                     n12B6.Width -= verticalScrollBar.Width;
@@ -1114,7 +1114,7 @@ namespace App.Ui.Controls
         {
             if (ScrollGranularity == IndentMode.Node)
             {
-                int fullHeight = n13E3.Size.Height;
+                int fullHeight = clientArea.Size.Height;
                 int reducedHeight = fullHeight - SystemInformation.HorizontalScrollBarHeight;
                 n1428 = 0;
                 n1427 = 0;
