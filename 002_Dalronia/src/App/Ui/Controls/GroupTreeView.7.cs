@@ -20,7 +20,7 @@ namespace App.Ui.Controls
             TreeViewNode target = null;
             if (focusNode != null)
             {
-                int index = GetFirstVisibleIndex(n12B6);
+                int index = GetFirstVisibleIndex(displayArea);
                 if (index >= 0)
                 {
                     if (displayNodes.IndexOf(focusNode) > index)
@@ -29,7 +29,7 @@ namespace App.Ui.Controls
                     }
                     else
                     {
-                        target = GetPageAboveNode(focusNode, n12B6);
+                        target = GetPageAboveNode(focusNode, displayArea);
                     }
                 }
             }
@@ -58,7 +58,7 @@ namespace App.Ui.Controls
             TreeViewNode target = null;
             if (focusNode != null)
             {
-                int index = GetLastVisibleIndex(n12B6);
+                int index = GetLastVisibleIndex(displayArea);
                 if (index >= 0)
                 {
                     if (displayNodes.IndexOf(focusNode) < index)
@@ -67,7 +67,7 @@ namespace App.Ui.Controls
                     }
                     else
                     {
-                        target = GetPageBelowNode(focusNode, n12B6);
+                        target = GetPageBelowNode(focusNode, displayArea);
                     }
                 }
             }
@@ -512,7 +512,7 @@ namespace App.Ui.Controls
         }
         /// <summary>
         /// The steps run in this order because each one reads the previous one's output: node
-        /// bounds, then clientArea, then bar visibility, then n12B6.
+        /// bounds, then clientArea, then bar visibility, then displayArea.
         /// </summary>
         private void PerformLayoutPass(Graphics graphics)
         {
@@ -874,14 +874,14 @@ namespace App.Ui.Controls
         {
             if (!n142A)
             {
-                n12B6 = clientArea;
+                displayArea = clientArea;
                 if (verticalScrollBar.Visible)
                 {
-                    n12B6.Width -= verticalScrollBar.Width;
+                    displayArea.Width -= verticalScrollBar.Width;
                 }
                 if (horizontalScrollBar.Visible)
                 {
-                    n12B6.Height -= horizontalScrollBar.Height;
+                    displayArea.Height -= horizontalScrollBar.Height;
                 }
                 n142A = true;
             }
@@ -912,7 +912,7 @@ namespace App.Ui.Controls
                     {
                         state = ThemeState.Disabled;
                     }
-                    treeViewTheme.DrawThemeBackground(e.Graphics, ClientRectangle, n12B6, 1, (int)state);
+                    treeViewTheme.DrawThemeBackground(e.Graphics, ClientRectangle, displayArea, 1, (int)state);
                     return;
                 }
                 if (drawBorder)
@@ -1059,8 +1059,8 @@ namespace App.Ui.Controls
                         {
                             Rectangle bounds = OffsetToClient(node.Layout.Bounds);
                             // The inline popup appears only when the node's bounds extend past
-                            // n12B6 horizontally.
-                            if (bounds.Left < n12B6.Left || bounds.Right > n12B6.Right)
+                            // displayArea horizontally.
+                            if (bounds.Left < displayArea.Left || bounds.Right > displayArea.Right)
                             {
                                 VisualStyle style;
                                 // Each GroupColoring pair maps to one popup style, and anything
