@@ -712,27 +712,27 @@ namespace App.Ui.Controls
                     // Clamp the stored offset when content shrinks, so the view never scrolls past
                     // the end and shows empty space below the last row.
                     maxOffset.Y = contentSize.Height - viewSize.Height;
-                    if (n118D.Y > maxOffset.Y)
+                    if (scrollOffset.Y > maxOffset.Y)
                     {
-                        n118D.Y = maxOffset.Y;
+                        scrollOffset.Y = maxOffset.Y;
                     }
                 }
                 else
                 {
-                    n118D.Y = 0;
+                    scrollOffset.Y = 0;
                     maxOffset.Y = 0;
                 }
                 if (showHorizontal)
                 {
                     maxOffset.X = contentSize.Width - viewSize.Width;
-                    if (n118D.X > maxOffset.X)
+                    if (scrollOffset.X > maxOffset.X)
                     {
-                        n118D.X = maxOffset.X;
+                        scrollOffset.X = maxOffset.X;
                     }
                 }
                 else
                 {
-                    n118D.X = 0;
+                    scrollOffset.X = 0;
                     maxOffset.X = 0;
                 }
                 Size verticalSize = Size.Empty;
@@ -757,7 +757,7 @@ namespace App.Ui.Controls
                         verticalScrollBar.Maximum = contentSize.Height - 1;
                         verticalScrollBar.SmallChange = smallChange;
                         verticalScrollBar.LargeChange = viewSize.Height;
-                        verticalScrollBar.Value = n118D.Y;
+                        verticalScrollBar.Value = scrollOffset.Y;
                     }
                     else
                     {
@@ -781,7 +781,7 @@ namespace App.Ui.Controls
                         horizontalScrollBar.Maximum = contentSize.Width - 1;
                         horizontalScrollBar.SmallChange = smallChange;
                         horizontalScrollBar.LargeChange = viewSize.Width;
-                        horizontalScrollBar.Value = n118D.X;
+                        horizontalScrollBar.Value = scrollOffset.X;
                     }
                     else
                     {
