@@ -630,14 +630,14 @@ namespace App.Ui.Controls
                 Size contentSize;
                 Size viewSize;
                 // In node mode the vertical axis counts rows, not pixels. The content is the
-                // number of visible nodes and the page is n1428 rows, so the scroll value is a row
+                // number of visible nodes and the page is fullPageRows rows, so the scroll value is a row
                 // index into displayNodes.
                 if (ScrollGranularity == IndentMode.Node)
                 {
                     CalculatePageSizes();
                     Size size = Nodes.Layout.Bounds.Size;
                     contentSize = new Size(size.Width, displayNodes.Count);
-                    viewSize = new Size(clientArea.Size.Width, n1428);
+                    viewSize = new Size(clientArea.Size.Width, fullPageRows);
                 }
                 else
                 {
@@ -1105,9 +1105,9 @@ namespace App.Ui.Controls
         /// <summary>
         /// This walks the visible nodes from the last one upward and measures from the content
         /// bottom to each node's top. Because layout places nodes top-down, these distances only
-        /// grow. n1427 counts the nodes that fit above a horizontal bar and n1428 the nodes that
+        /// grow. n1427 counts the nodes that fit above a horizontal bar and fullPageRows the nodes that
         /// fit in the full height. For example, with a height of 100, a bar of 17 and rows every 20
-        /// px, the distances 20 to 80 fit in 83 (n1427 = 4), 100 fits only the full height (n1428 =
+        /// px, the distances 20 to 80 fit in 83 (n1427 = 4), 100 fits only the full height (fullPageRows =
         /// 5), and 120 stops the walk.
         /// </summary>
         private void CalculatePageSizes()
@@ -1116,7 +1116,7 @@ namespace App.Ui.Controls
             {
                 int fullHeight = clientArea.Size.Height;
                 int reducedHeight = fullHeight - SystemInformation.HorizontalScrollBarHeight;
-                n1428 = 0;
+                fullPageRows = 0;
                 n1427 = 0;
                 if (displayNodes.Count > 0)
                 {
@@ -1128,7 +1128,7 @@ namespace App.Ui.Controls
                         if (reducedHeight >= distance)
                         {
                             n1427++;
-                            n1428++;
+                            fullPageRows++;
                         }
                         else
                         {
@@ -1136,15 +1136,15 @@ namespace App.Ui.Controls
                             {
                                 break;
                             }
-                            n1428++;
+                            fullPageRows++;
                         }
                     }
                 }
                 // Both counts are kept at least 1 so that LargeChange and the page are never 0,
                 // even when one row is taller than the view.
-                if (n1428 == 0)
+                if (fullPageRows == 0)
                 {
-                    n1428 = 1;
+                    fullPageRows = 1;
                 }
                 if (n1427 == 0)
                 {
