@@ -660,7 +660,7 @@ namespace App.Ui.Controls
                 {
                     if (ScrollGranularity == IndentMode.Node)
                     {
-                        viewSize.Height = n1427;
+                        viewSize.Height = reducedPageRows;
                     }
                     else
                     {
@@ -688,9 +688,9 @@ namespace App.Ui.Controls
                     {
                         if (ScrollGranularity == IndentMode.Node)
                         {
-                            // In node mode a horizontal bar shrinks the page to n1427, the rows
+                            // In node mode a horizontal bar shrinks the page to reducedPageRows, the rows
                             // that fit above the bar, instead of subtracting pixels.
-                            viewSize.Height = n1427;
+                            viewSize.Height = reducedPageRows;
                         }
                         else
                         {
@@ -1105,9 +1105,9 @@ namespace App.Ui.Controls
         /// <summary>
         /// This walks the visible nodes from the last one upward and measures from the content
         /// bottom to each node's top. Because layout places nodes top-down, these distances only
-        /// grow. n1427 counts the nodes that fit above a horizontal bar and fullPageRows the nodes that
+        /// grow. reducedPageRows counts the nodes that fit above a horizontal bar and fullPageRows the nodes that
         /// fit in the full height. For example, with a height of 100, a bar of 17 and rows every 20
-        /// px, the distances 20 to 80 fit in 83 (n1427 = 4), 100 fits only the full height (fullPageRows =
+        /// px, the distances 20 to 80 fit in 83 (reducedPageRows = 4), 100 fits only the full height (fullPageRows =
         /// 5), and 120 stops the walk.
         /// </summary>
         private void CalculatePageSizes()
@@ -1117,7 +1117,7 @@ namespace App.Ui.Controls
                 int fullHeight = clientArea.Size.Height;
                 int reducedHeight = fullHeight - SystemInformation.HorizontalScrollBarHeight;
                 fullPageRows = 0;
-                n1427 = 0;
+                reducedPageRows = 0;
                 if (displayNodes.Count > 0)
                 {
                     Rectangle bounds = Nodes.Layout.Bounds;
@@ -1127,7 +1127,7 @@ namespace App.Ui.Controls
                         int distance = bottom - (displayNodes[i] as TreeViewNode).Layout.Bounds.Top;
                         if (reducedHeight >= distance)
                         {
-                            n1427++;
+                            reducedPageRows++;
                             fullPageRows++;
                         }
                         else
@@ -1146,9 +1146,9 @@ namespace App.Ui.Controls
                 {
                     fullPageRows = 1;
                 }
-                if (n1427 == 0)
+                if (reducedPageRows == 0)
                 {
-                    n1427 = 1;
+                    reducedPageRows = 1;
                 }
             }
         }
