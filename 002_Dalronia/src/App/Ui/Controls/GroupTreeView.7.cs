@@ -1243,14 +1243,14 @@ namespace App.Ui.Controls
             }
         }
         /// <summary>
-        /// n13DE coalesces repaint requests. Only the first call invalidates, until that flag is
+        /// repaintPending coalesces repaint requests. Only the first call invalidates, until that flag is
         /// cleared.
         /// </summary>
         private void RequestRepaint()
         {
-            if (!n13DE)
+            if (!repaintPending)
             {
-                n13DE = true;
+                repaintPending = true;
                 Invalidate();
             }
         }
