@@ -493,7 +493,7 @@ namespace App.Ui.Controls
         /// </summary>
         private void ResetLayout()
         {
-            n1429 = false;
+            clientAreaValid = false;
             n12A7 = false;
             ResetDisplayArea();
         }
@@ -612,7 +612,7 @@ namespace App.Ui.Controls
         /// </summary>
         private void CalculateClientArea()
         {
-            if (!n1429)
+            if (!clientAreaValid)
             {
                 clientArea = ClientRectangle;
                 clientArea.Inflate(-borderSize.Width, -borderSize.Height);
@@ -620,7 +620,7 @@ namespace App.Ui.Controls
                 clientArea.X += n117D.Left;
                 clientArea.Width -= n117D.Left + n117D.Right;
                 clientArea.Height -= n117D.Top + n117D.Bottom;
-                n1429 = true;
+                clientAreaValid = true;
             }
         }
         private void UpdateScrollBars()
