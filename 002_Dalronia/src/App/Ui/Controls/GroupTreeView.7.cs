@@ -499,7 +499,7 @@ namespace App.Ui.Controls
         }
         private void ResetDisplayArea()
         {
-            n142A = false;
+            displayAreaValid = false;
             RequestRepaint();
         }
         private void ResetNodeLayouts(NodeCollection collection)
@@ -872,7 +872,7 @@ namespace App.Ui.Controls
         }
         private void CalculateDisplayArea()
         {
-            if (!n142A)
+            if (!displayAreaValid)
             {
                 displayArea = clientArea;
                 if (verticalScrollBar.Visible)
@@ -883,7 +883,7 @@ namespace App.Ui.Controls
                 {
                     displayArea.Height -= horizontalScrollBar.Height;
                 }
-                n142A = true;
+                displayAreaValid = true;
             }
         }
         private void UpdateControllers()
