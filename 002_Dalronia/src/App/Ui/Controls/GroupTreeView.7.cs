@@ -494,7 +494,7 @@ namespace App.Ui.Controls
         private void ResetLayout()
         {
             clientAreaValid = false;
-            n12A7 = false;
+            scrollBarsValid = false;
             ResetDisplayArea();
         }
         private void ResetDisplayArea()
@@ -625,7 +625,7 @@ namespace App.Ui.Controls
         }
         private void UpdateScrollBars()
         {
-            if (!n12A7)
+            if (!scrollBarsValid)
             {
                 Size contentSize;
                 Size viewSize;
@@ -867,7 +867,7 @@ namespace App.Ui.Controls
                     horizontalScrollBar.Visible = showHorizontal;
                     ResetDisplayArea();
                 }
-                n12A7 = true;
+                scrollBarsValid = true;
             }
         }
         private void CalculateDisplayArea()
