@@ -488,7 +488,7 @@ namespace App.Ui.Controls
             });
         }
         /// <summary>
-        /// This clears the cached client area, scroll bars and display area but not n12A6, so nodes
+        /// This clears the cached client area, scroll bars and display area but not nodesArranged, so nodes
         /// are not laid out again.
         /// </summary>
         private void ResetLayout()
@@ -523,13 +523,13 @@ namespace App.Ui.Controls
             UpdateControllers();
         }
         /// <summary>
-        /// This is skipped while n12A6 is true. UpdateControllers sets that flag, so node layout
-        /// reruns only after n12A6 is cleared elsewhere. n141E causes a single recursive reset of
+        /// This is skipped while nodesArranged is true. UpdateControllers sets that flag, so node layout
+        /// reruns only after nodesArranged is cleared elsewhere. n141E causes a single recursive reset of
         /// the cached node layouts.
         /// </summary>
         private void LayoutNodes(Graphics graphics)
         {
-            if (!n12A6)
+            if (!nodesArranged)
             {
                 displayNodes.Clear();
                 if (n141E)
@@ -888,11 +888,11 @@ namespace App.Ui.Controls
         }
         private void UpdateControllers()
         {
-            if (!n12A6)
+            if (!nodesArranged)
             {
                 NodeController.Arrange(this, displayNodes);
                 GroupController.Arrange(this, displayNodes);
-                n12A6 = true;
+                nodesArranged = true;
             }
         }
         private void DrawBorder(PaintEventArgs e)
