@@ -524,7 +524,7 @@ namespace App.Ui.Controls
         }
         /// <summary>
         /// This is skipped while nodesArranged is true. UpdateControllers sets that flag, so node layout
-        /// reruns only after nodesArranged is cleared elsewhere. n141E causes a single recursive reset of
+        /// reruns only after nodesArranged is cleared elsewhere. nodeLayoutsStale causes a single recursive reset of
         /// the cached node layouts.
         /// </summary>
         private void LayoutNodes(Graphics graphics)
@@ -532,10 +532,10 @@ namespace App.Ui.Controls
             if (!nodesArranged)
             {
                 displayNodes.Clear();
-                if (n141E)
+                if (nodeLayoutsStale)
                 {
                     ResetNodeLayouts(Nodes);
-                    n141E = false;
+                    nodeLayoutsStale = false;
                 }
                 LayoutCollection(graphics, Nodes, Point.Empty);
             }
