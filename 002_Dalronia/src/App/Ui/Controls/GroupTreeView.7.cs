@@ -607,7 +607,7 @@ namespace App.Ui.Controls
             return bounds.Size;
         }
         /// <summary>
-        /// The border is removed from each side, then the n117D margins. For example, a 200x100
+        /// The border is removed from each side, then the indentSettings margins. For example, a 200x100
         /// client with a 2x2 border and margins of 3 gives (5,5,190,90).
         /// </summary>
         private void CalculateClientArea()
@@ -616,10 +616,10 @@ namespace App.Ui.Controls
             {
                 clientArea = ClientRectangle;
                 clientArea.Inflate(-borderSize.Width, -borderSize.Height);
-                clientArea.Y += n117D.Top;
-                clientArea.X += n117D.Left;
-                clientArea.Width -= n117D.Left + n117D.Right;
-                clientArea.Height -= n117D.Top + n117D.Bottom;
+                clientArea.Y += indentSettings.Top;
+                clientArea.X += indentSettings.Left;
+                clientArea.Width -= indentSettings.Left + indentSettings.Right;
+                clientArea.Height -= indentSettings.Top + indentSettings.Bottom;
                 clientAreaValid = true;
             }
         }
