@@ -928,19 +928,19 @@ namespace App.Ui.Controls
             DrawCollection(e.Graphics, Nodes);
         }
         /// <summary>
-        /// The loop starts at the first row touching n13DC.Top and stops at the first row whose top
-        /// is below n13DC.Bottom. This relies on layout giving tops that never decrease. The
+        /// The loop starts at the first row touching clipBounds.Top and stops at the first row whose top
+        /// is below clipBounds.Bottom. This relies on layout giving tops that never decrease. The
         /// controller draws once before the nodes (true) and once after them (false).
         /// </summary>
         private void DrawCollection(Graphics graphics, NodeCollection collection)
         {
             IViewController controller = collection.Observer;
-            if (controller.IntersectsWith(this, collection, n13DC))
+            if (controller.IntersectsWith(this, collection, clipBounds))
             {
-                controller.Draw(this, collection, graphics, n13DC, true);
-                for (int i = collection.IndexFromY(n13DC.Top); i < collection.Count; i++)
+                controller.Draw(this, collection, graphics, clipBounds, true);
+                for (int i = collection.IndexFromY(clipBounds.Top); i < collection.Count; i++)
                 {
-                    if (collection[i].Layout.ExtendedBounds.Top > n13DC.Bottom)
+                    if (collection[i].Layout.ExtendedBounds.Top > clipBounds.Bottom)
                     {
                         break;
                     }
@@ -949,7 +949,7 @@ namespace App.Ui.Controls
                         DrawNode(graphics, collection[i]);
                     }
                 }
-                controller.Draw(this, collection, graphics, n13DC, false);
+                controller.Draw(this, collection, graphics, clipBounds, false);
             }
         }
         private void DrawNode(Graphics graphics, TreeViewNode node)
@@ -957,13 +957,13 @@ namespace App.Ui.Controls
             if (node.Visible)
             {
                 NodeObserver observer = node.Observer;
-                if (observer.IntersectsWith(this, node, n13DC, false))
+                if (observer.IntersectsWith(this, node, clipBounds, false))
                 {
-                    observer.Draw(this, node, graphics, n13DC, 0, 0);
+                    observer.Draw(this, node, graphics, clipBounds, 0, 0);
                 }
                 // Children are drawn only for expanded nodes that pass the second IntersectsWith
                 // check, which is separate from the one used for the node itself.
-                if (observer.IntersectsWith(this, node, n13DC, true) && node.IsExpanded)
+                if (observer.IntersectsWith(this, node, clipBounds, true) && node.IsExpanded)
                 {
                     DrawCollection(graphics, node.Nodes);
                 }
