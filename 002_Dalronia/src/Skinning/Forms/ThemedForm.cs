@@ -139,19 +139,19 @@ namespace Skinning.Forms {
 			NativeMethods.GetWindowRect(Handle, ref windowRect);
 			// Width and height only; the origin is 0,0 because frame painting works in
 			// window-relative coordinates.
-			return new Rectangle(0, 0, windowRect.n057B - windowRect.n05BD, windowRect.n057C - windowRect.n05BE);
+			return new Rectangle(0, 0, windowRect.n057B - windowRect.Left, windowRect.n057C - windowRect.n05BE);
 		}
 
 		protected internal Padding GetNonClientPadding() {
 			NativeRect rect = new NativeRect();
-			rect.n05BD = 0;
+			rect.Left = 0;
 			rect.n057B = 0;
 			rect.n05BE = 0;
 			rect.n057C = 0;
 			NativeMethods.AdjustWindowRectEx(ref rect, CreateParams.Style, false, CreateParams.ExStyle);
 			// AdjustWindowRectEx grows a zero rectangle outward, so left and top come back
 			// negative and are negated to get border widths.
-			return new Padding(-rect.n05BD, -rect.n05BE, rect.n057B, rect.n057C);
+			return new Padding(-rect.Left, -rect.n05BE, rect.n057B, rect.n057C);
 		}
 
 		protected override void WndProc(ref Message m) {
@@ -247,7 +247,7 @@ namespace Skinning.Forms {
 				// When WParam is zero, LParam points to a single RECT holding the proposed window
 				// rectangle, shrunk here to the client area.
 				NativeRect rect = (NativeRect)m.GetLParam(typeof(NativeRect));
-				rect.n05BD = rect.n05BD + padding.Left;
+				rect.Left = rect.Left + padding.Left;
 				rect.n05BE = rect.n05BE + padding.Top;
 				rect.n057B = rect.n057B - padding.Right;
 				rect.n057C = rect.n057C - padding.Bottom;
@@ -259,7 +259,7 @@ namespace Skinning.Forms {
 				// Otherwise LParam points to a NCCALCSIZE_PARAMS block whose first rectangle is
 				// the one adjusted to give the new client area.
 				CalcSizeParams sizeParams = (CalcSizeParams)m.GetLParam(typeof(CalcSizeParams));
-				sizeParams.n18F7.n05BD = sizeParams.n18F7.n05BD + padding.Left;
+				sizeParams.n18F7.Left = sizeParams.n18F7.Left + padding.Left;
 				sizeParams.n18F7.n05BE = sizeParams.n18F7.n05BE + padding.Top;
 				sizeParams.n18F7.n057B = sizeParams.n18F7.n057B - padding.Right;
 				sizeParams.n18F7.n057C = sizeParams.n18F7.n057C - padding.Bottom;
