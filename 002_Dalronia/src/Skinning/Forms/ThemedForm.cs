@@ -139,19 +139,19 @@ namespace Skinning.Forms {
 			NativeMethods.GetWindowRect(Handle, ref windowRect);
 			// Width and height only; the origin is 0,0 because frame painting works in
 			// window-relative coordinates.
-			return new Rectangle(0, 0, windowRect.n057B - windowRect.Left, windowRect.n057C - windowRect.n05BE);
+			return new Rectangle(0, 0, windowRect.n057B - windowRect.Left, windowRect.n057C - windowRect.Top);
 		}
 
 		protected internal Padding GetNonClientPadding() {
 			NativeRect rect = new NativeRect();
 			rect.Left = 0;
 			rect.n057B = 0;
-			rect.n05BE = 0;
+			rect.Top = 0;
 			rect.n057C = 0;
 			NativeMethods.AdjustWindowRectEx(ref rect, CreateParams.Style, false, CreateParams.ExStyle);
 			// AdjustWindowRectEx grows a zero rectangle outward, so left and top come back
 			// negative and are negated to get border widths.
-			return new Padding(-rect.Left, -rect.n05BE, rect.n057B, rect.n057C);
+			return new Padding(-rect.Left, -rect.Top, rect.n057B, rect.n057C);
 		}
 
 		protected override void WndProc(ref Message m) {
@@ -248,7 +248,7 @@ namespace Skinning.Forms {
 				// rectangle, shrunk here to the client area.
 				NativeRect rect = (NativeRect)m.GetLParam(typeof(NativeRect));
 				rect.Left = rect.Left + padding.Left;
-				rect.n05BE = rect.n05BE + padding.Top;
+				rect.Top = rect.Top + padding.Top;
 				rect.n057B = rect.n057B - padding.Right;
 				rect.n057C = rect.n057C - padding.Bottom;
 				// The changed struct must be copied back into native memory; otherwise the window
@@ -260,7 +260,7 @@ namespace Skinning.Forms {
 				// the one adjusted to give the new client area.
 				CalcSizeParams sizeParams = (CalcSizeParams)m.GetLParam(typeof(CalcSizeParams));
 				sizeParams.n18F7.Left = sizeParams.n18F7.Left + padding.Left;
-				sizeParams.n18F7.n05BE = sizeParams.n18F7.n05BE + padding.Top;
+				sizeParams.n18F7.Top = sizeParams.n18F7.Top + padding.Top;
 				sizeParams.n18F7.n057B = sizeParams.n18F7.n057B - padding.Right;
 				sizeParams.n18F7.n057C = sizeParams.n18F7.n057C - padding.Bottom;
 
