@@ -139,19 +139,19 @@ namespace Skinning.Forms {
 			NativeMethods.GetWindowRect(Handle, ref windowRect);
 			// Width and height only; the origin is 0,0 because frame painting works in
 			// window-relative coordinates.
-			return new Rectangle(0, 0, windowRect.n057B - windowRect.Left, windowRect.n057C - windowRect.Top);
+			return new Rectangle(0, 0, windowRect.Right - windowRect.Left, windowRect.n057C - windowRect.Top);
 		}
 
 		protected internal Padding GetNonClientPadding() {
 			NativeRect rect = new NativeRect();
 			rect.Left = 0;
-			rect.n057B = 0;
+			rect.Right = 0;
 			rect.Top = 0;
 			rect.n057C = 0;
 			NativeMethods.AdjustWindowRectEx(ref rect, CreateParams.Style, false, CreateParams.ExStyle);
 			// AdjustWindowRectEx grows a zero rectangle outward, so left and top come back
 			// negative and are negated to get border widths.
-			return new Padding(-rect.Left, -rect.Top, rect.n057B, rect.n057C);
+			return new Padding(-rect.Left, -rect.Top, rect.Right, rect.n057C);
 		}
 
 		protected override void WndProc(ref Message m) {
@@ -249,7 +249,7 @@ namespace Skinning.Forms {
 				NativeRect rect = (NativeRect)m.GetLParam(typeof(NativeRect));
 				rect.Left = rect.Left + padding.Left;
 				rect.Top = rect.Top + padding.Top;
-				rect.n057B = rect.n057B - padding.Right;
+				rect.Right = rect.Right - padding.Right;
 				rect.n057C = rect.n057C - padding.Bottom;
 				// The changed struct must be copied back into native memory; otherwise the window
 				// never sees the new client rectangle.
@@ -261,7 +261,7 @@ namespace Skinning.Forms {
 				CalcSizeParams sizeParams = (CalcSizeParams)m.GetLParam(typeof(CalcSizeParams));
 				sizeParams.n18F7.Left = sizeParams.n18F7.Left + padding.Left;
 				sizeParams.n18F7.Top = sizeParams.n18F7.Top + padding.Top;
-				sizeParams.n18F7.n057B = sizeParams.n18F7.n057B - padding.Right;
+				sizeParams.n18F7.Right = sizeParams.n18F7.Right - padding.Right;
 				sizeParams.n18F7.n057C = sizeParams.n18F7.n057C - padding.Bottom;
 
 				Marshal.StructureToPtr(sizeParams, m.LParam, false);
