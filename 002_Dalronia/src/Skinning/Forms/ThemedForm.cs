@@ -139,7 +139,7 @@ namespace Skinning.Forms {
 			NativeMethods.GetWindowRect(Handle, ref windowRect);
 			// Width and height only; the origin is 0,0 because frame painting works in
 			// window-relative coordinates.
-			return new Rectangle(0, 0, windowRect.Right - windowRect.Left, windowRect.n057C - windowRect.Top);
+			return new Rectangle(0, 0, windowRect.Right - windowRect.Left, windowRect.Bottom - windowRect.Top);
 		}
 
 		protected internal Padding GetNonClientPadding() {
@@ -147,11 +147,11 @@ namespace Skinning.Forms {
 			rect.Left = 0;
 			rect.Right = 0;
 			rect.Top = 0;
-			rect.n057C = 0;
+			rect.Bottom = 0;
 			NativeMethods.AdjustWindowRectEx(ref rect, CreateParams.Style, false, CreateParams.ExStyle);
 			// AdjustWindowRectEx grows a zero rectangle outward, so left and top come back
 			// negative and are negated to get border widths.
-			return new Padding(-rect.Left, -rect.Top, rect.Right, rect.n057C);
+			return new Padding(-rect.Left, -rect.Top, rect.Right, rect.Bottom);
 		}
 
 		protected override void WndProc(ref Message m) {
@@ -250,7 +250,7 @@ namespace Skinning.Forms {
 				rect.Left = rect.Left + padding.Left;
 				rect.Top = rect.Top + padding.Top;
 				rect.Right = rect.Right - padding.Right;
-				rect.n057C = rect.n057C - padding.Bottom;
+				rect.Bottom = rect.Bottom - padding.Bottom;
 				// The changed struct must be copied back into native memory; otherwise the window
 				// never sees the new client rectangle.
 				Marshal.StructureToPtr(rect, m.LParam, false);
@@ -262,7 +262,7 @@ namespace Skinning.Forms {
 				sizeParams.n18F7.Left = sizeParams.n18F7.Left + padding.Left;
 				sizeParams.n18F7.Top = sizeParams.n18F7.Top + padding.Top;
 				sizeParams.n18F7.Right = sizeParams.n18F7.Right - padding.Right;
-				sizeParams.n18F7.n057C = sizeParams.n18F7.n057C - padding.Bottom;
+				sizeParams.n18F7.Bottom = sizeParams.n18F7.Bottom - padding.Bottom;
 
 				Marshal.StructureToPtr(sizeParams, m.LParam, false);
 			}
