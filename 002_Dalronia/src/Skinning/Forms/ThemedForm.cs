@@ -259,10 +259,10 @@ namespace Skinning.Forms {
 				// Otherwise LParam points to a NCCALCSIZE_PARAMS block whose first rectangle is
 				// the one adjusted to give the new client area.
 				CalcSizeParams sizeParams = (CalcSizeParams)m.GetLParam(typeof(CalcSizeParams));
-				sizeParams.n18F7.Left = sizeParams.n18F7.Left + padding.Left;
-				sizeParams.n18F7.Top = sizeParams.n18F7.Top + padding.Top;
-				sizeParams.n18F7.Right = sizeParams.n18F7.Right - padding.Right;
-				sizeParams.n18F7.Bottom = sizeParams.n18F7.Bottom - padding.Bottom;
+				sizeParams.rgrc0.Left = sizeParams.rgrc0.Left + padding.Left;
+				sizeParams.rgrc0.Top = sizeParams.rgrc0.Top + padding.Top;
+				sizeParams.rgrc0.Right = sizeParams.rgrc0.Right - padding.Right;
+				sizeParams.rgrc0.Bottom = sizeParams.rgrc0.Bottom - padding.Bottom;
 
 				Marshal.StructureToPtr(sizeParams, m.LParam, false);
 			}
