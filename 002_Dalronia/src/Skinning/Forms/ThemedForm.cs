@@ -304,7 +304,7 @@ namespace Skinning.Forms {
 			// next move re-arms tracking.
 			if (!trackingMouse) {
 				TrackMouseInfo trackInfo = new TrackMouseInfo();
-				trackInfo.n18FE = (uint)Marshal.SizeOf(typeof(TrackMouseInfo));
+				trackInfo.cbSize = (uint)Marshal.SizeOf(typeof(TrackMouseInfo));
 				trackInfo.n18FF = 100;
 				trackInfo.n1900 = TME_LEAVE | TME_NONCLIENT;
 				trackInfo.n0D77 = Handle;
