@@ -305,7 +305,7 @@ namespace Skinning.Forms {
 			if (!trackingMouse) {
 				TrackMouseInfo trackInfo = new TrackMouseInfo();
 				trackInfo.cbSize = (uint)Marshal.SizeOf(typeof(TrackMouseInfo));
-				trackInfo.n18FF = 100;
+				trackInfo.dwHoverTime = 100;
 				trackInfo.n1900 = TME_LEAVE | TME_NONCLIENT;
 				trackInfo.n0D77 = Handle;
 				NativeMethods.TrackMouseEvent(ref trackInfo);
