@@ -306,7 +306,7 @@ namespace Skinning.Forms {
 				TrackMouseInfo trackInfo = new TrackMouseInfo();
 				trackInfo.cbSize = (uint)Marshal.SizeOf(typeof(TrackMouseInfo));
 				trackInfo.dwHoverTime = 100;
-				trackInfo.n1900 = TME_LEAVE | TME_NONCLIENT;
+				trackInfo.dwFlags = TME_LEAVE | TME_NONCLIENT;
 				trackInfo.n0D77 = Handle;
 				NativeMethods.TrackMouseEvent(ref trackInfo);
 				trackingMouse = true;
