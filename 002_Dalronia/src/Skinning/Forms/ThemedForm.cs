@@ -307,7 +307,7 @@ namespace Skinning.Forms {
 				trackInfo.cbSize = (uint)Marshal.SizeOf(typeof(TrackMouseInfo));
 				trackInfo.dwHoverTime = 100;
 				trackInfo.dwFlags = TME_LEAVE | TME_NONCLIENT;
-				trackInfo.n0D77 = Handle;
+				trackInfo.hwndTrack = Handle;
 				NativeMethods.TrackMouseEvent(ref trackInfo);
 				trackingMouse = true;
 			}
