@@ -450,14 +450,14 @@ namespace App.Ui.Controls
             if (VisualStylesEnabled)
             {
                 bounds = OffsetToClient(bounds);
-                Crownwood.n0071.Win32.GlyphState glyphState;
+                Crownwood.DotNetMagic.Win32.GlyphState glyphState;
                 if (expanded)
                 {
-                    glyphState = Crownwood.n0071.Win32.GlyphState.Open;
+                    glyphState = Crownwood.DotNetMagic.Win32.GlyphState.Open;
                 }
                 else
                 {
-                    glyphState = Crownwood.n0071.Win32.GlyphState.Closed;
+                    glyphState = Crownwood.DotNetMagic.Win32.GlyphState.Closed;
                 }
                 treeTheme.DrawThemeBackground(graphics, bounds, 2, (int)glyphState);
             }
@@ -474,43 +474,43 @@ namespace App.Ui.Controls
             {
                 bounds = OffsetToClient(bounds);
                 System.Int32 iBaseState;
-                Crownwood.n0071.Win32.BoxType boxType =
-                    Crownwood.n0071.Win32.BoxType.CheckBox;
+                Crownwood.DotNetMagic.Win32.BoxType boxType =
+                    Crownwood.DotNetMagic.Win32.BoxType.CheckBox;
                 if (kind == BoxKind.Radio)
                 {
-                    boxType = Crownwood.n0071.Win32.BoxType.RadioButton;
+                    boxType = Crownwood.DotNetMagic.Win32.BoxType.RadioButton;
                 }
                 switch (state)
                 {
                     case CheckState.Checked:
                         if (hot)
                         {
-                            iBaseState = (System.Int32)Crownwood.n0071.Win32.CheckBoxState.CheckedHot;
+                            iBaseState = (System.Int32)Crownwood.DotNetMagic.Win32.CheckBoxState.CheckedHot;
                         }
                         else
                         {
-                            iBaseState = (System.Int32)Crownwood.n0071.Win32.CheckBoxState.CheckedNormal;
+                            iBaseState = (System.Int32)Crownwood.DotNetMagic.Win32.CheckBoxState.CheckedNormal;
                         }
                         break;
                     case CheckState.Indeterminate:
                         if (hot)
                         {
-                            iBaseState = (System.Int32)Crownwood.n0071.Win32.CheckBoxState.MixedHot;
+                            iBaseState = (System.Int32)Crownwood.DotNetMagic.Win32.CheckBoxState.MixedHot;
                         }
                         else
                         {
-                            iBaseState = (System.Int32)Crownwood.n0071.Win32.CheckBoxState.MixedNormal;
+                            iBaseState = (System.Int32)Crownwood.DotNetMagic.Win32.CheckBoxState.MixedNormal;
                         }
                         break;
                     case CheckState.Unchecked:
                     default:
                         if (hot)
                         {
-                            iBaseState = (System.Int32)Crownwood.n0071.Win32.CheckBoxState.UncheckedHot;
+                            iBaseState = (System.Int32)Crownwood.DotNetMagic.Win32.CheckBoxState.UncheckedHot;
                         }
                         else
                         {
-                            iBaseState = (System.Int32)Crownwood.n0071.Win32.CheckBoxState.UncheckedNormal;
+                            iBaseState = (System.Int32)Crownwood.DotNetMagic.Win32.CheckBoxState.UncheckedNormal;
                         }
                         break;
                 }
@@ -1073,7 +1073,7 @@ namespace App.Ui.Controls
                 if (VisualStylesEnabled)
                 {
                     checkBoxSize = treeTheme.GetThemePartSize(graphics, 2, 1, 
-                        Crownwood.n0071.Win32.ThemeClass.Draw);
+                        Crownwood.DotNetMagic.Win32.ThemeClass.Draw);
                 }
             }
             CalculateNodeLayout();

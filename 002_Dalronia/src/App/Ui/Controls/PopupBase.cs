@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
-using Crownwood.n0071.Win32;
+using Crownwood.DotNetMagic.Win32;
 
 namespace App.Ui.Controls
 {

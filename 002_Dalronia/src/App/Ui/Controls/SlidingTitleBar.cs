@@ -1460,12 +1460,12 @@ namespace App.Ui.Controls {
 				Rectangle oldBounds = Bounds;
 
 				// Suspend drawing while the bounds change
-                Crownwood.n0071.Win32.NativeMethods.SendMessage(Handle, 11, 0, 0);
+                Crownwood.DotNetMagic.Win32.NativeMethods.SendMessage(Handle, 11, 0, 0);
                 // Keeps Bottom where it is while changing the height, then lays out the children
                 // for the new size before drawing resumes.
                 SetBounds(Left, Bottom-height, Width, height);
                 UpdateLayout();
-                Crownwood.n0071.Win32.NativeMethods.SendMessage(Handle, 11, 1, 0);
+                Crownwood.DotNetMagic.Win32.NativeMethods.SendMessage(Handle, 11, 1, 0);
 
 				// Force the parent to repaint
 				if (Parent != null)
@@ -1496,11 +1496,11 @@ namespace App.Ui.Controls {
 				Rectangle oldBounds = Bounds;
 
 				// Suspend drawing while the bounds change
-                Crownwood.n0071.Win32.NativeMethods.SendMessage(Handle, 11, 0, 0);
+                Crownwood.DotNetMagic.Win32.NativeMethods.SendMessage(Handle, 11, 0, 0);
                 // Keeps Right where it is while changing the width.
                 SetBounds(Right-width, Top, width, Height);
                 UpdateLayout();
-                Crownwood.n0071.Win32.NativeMethods.SendMessage(Handle, 11, 1, 0);
+                Crownwood.DotNetMagic.Win32.NativeMethods.SendMessage(Handle, 11, 1, 0);
 
 				// Force the parent to repaint
 				if (Parent != null)
@@ -1645,15 +1645,15 @@ namespace App.Ui.Controls {
 			// and only while not pinned open.
 			if ((form != null) && (form == Form.ActiveForm) && form.ContainsFocus && !IsDisposed) {
 				// Check for mosue moving over the control
-				if ((message.Msg == (int)Crownwood.n0071.Win32.NativeMethods.Msgs.WM_MOUSEMOVE) && !Open) {
+				if ((message.Msg == (int)Crownwood.DotNetMagic.Win32.NativeMethods.Msgs.WM_MOUSEMOVE) && !Open) {
 					// Mouse has moved over our window
-                    Crownwood.n0071.Win32.NativePoint point;
+                    Crownwood.DotNetMagic.Win32.NativePoint point;
                     // Low word of LParam is x and high word is y, in the client coordinates of the
                     // window that got the message. They are changed to screen coordinates so they
                     // can be compared with this control.
                     point.x = (int)message.LParam & 0xffff;
                     point.y = (int)((uint)((int)message.LParam & 0xffff0000) >> 16);
-					Crownwood.n0071.Win32.NativeMethods.ClientToScreen(message.HWnd, ref point);
+					Crownwood.DotNetMagic.Win32.NativeMethods.ClientToScreen(message.HWnd, ref point);
 
 					// Then within our control?
 					Rectangle bounds = RectangleToScreen(ClientRectangle);
