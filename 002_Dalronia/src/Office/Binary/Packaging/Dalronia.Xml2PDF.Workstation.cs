@@ -17,7 +17,7 @@ namespace Office.Binary.Packaging {
         }
         public override string TargetFileName {
             get {
-                return string.Concat("theme", n6C55);
+                return string.Concat("theme", PartIndex);
             }
         }
         public override string PartBaseName {

@@ -47,7 +47,7 @@ namespace Office.Binary.Packaging.Styles2
 		{
 			get
 			{
-				return "itemProps" + this.n6C55;
+				return "itemProps" + this.PartIndex;
 			}
 		}
 		/// <summary>

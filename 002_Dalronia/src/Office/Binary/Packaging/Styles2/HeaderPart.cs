@@ -33,8 +33,8 @@ namespace Office.Binary.Packaging.Styles2
         {
             get
             {
-                // n6C55 is appended with no separator.
-                return @"header" + n6C55;
+                // PartIndex is appended with no separator.
+                return @"header" + PartIndex;
             }
         }
 
