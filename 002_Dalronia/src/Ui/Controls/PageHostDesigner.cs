@@ -40,7 +40,7 @@ namespace Ui.Controls {
 				// selection, so the strip can react at design time.
 				DesignPageControl page = SelectionService.PrimarySelection as DesignPageControl;
 				if (page != null) {
-					TabStripPanel strip = page.n029A;
+					TabStripPanel strip = page.TabStrip;
 					if (strip != null) {
 						// LParam packs client x in the low word and y in the high word; casting
 						// through short keeps negative coordinates, e.g. 0xFFFF becomes -1.
@@ -57,7 +57,7 @@ namespace Ui.Controls {
 			else if (m.Msg == WM_LBUTTONDBLCLK) {
 				DesignPageControl page = SelectionService.PrimarySelection as DesignPageControl;
 				if (page != null) {
-					TabStripPanel strip = page.n029A;
+					TabStripPanel strip = page.TabStrip;
 					if (strip != null) {
 						int x = unchecked((int)(short)((int)m.LParam & 0xFFFF));
 						int y = unchecked((int)(short)(((uint)((int)m.LParam & -65536))>>16));
