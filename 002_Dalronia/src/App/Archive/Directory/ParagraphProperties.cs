@@ -229,7 +229,7 @@ namespace App.Archive.Directory
 
         public void Convert<T>(T visitor)
         {
-            ((IVisitor<ParagraphProperties>)(object)visitor).n7EC4(this);
+            ((IVisitor<ParagraphProperties>)(object)visitor).Visit(this);
         }
 
         public enum PropertyKind
@@ -286,7 +286,7 @@ namespace App.Archive.Directory
 
         public override void Convert<T>(T visitor)
         {
-            ((IVisitor<PropertyModifiers>)(object)visitor).n7EC4(this);
+            ((IVisitor<PropertyModifiers>)(object)visitor).Visit(this);
         }
     }
 
@@ -422,7 +422,7 @@ namespace App.Archive.Directory
 
         public virtual void Convert<T>(T visitor)
         {
-            ((IVisitor<StyleDefinition>)(object)visitor).n7EC4(this);
+            ((IVisitor<StyleDefinition>)(object)visitor).Visit(this);
         }
 
         public enum StyleType
@@ -739,7 +739,7 @@ namespace App.Archive.Directory
 
         public override void Convert<T>(T visitor)
         {
-            ((IVisitor<PropertyBlock>)(object)visitor).n7EC4(this);
+            ((IVisitor<PropertyBlock>)(object)visitor).Visit(this);
         }
     }
 
@@ -788,7 +788,7 @@ namespace App.Archive.Directory
 
         public void Convert<T>(T visitor)
         {
-            ((IVisitor<ShadingDescriptor>)(object)visitor).n7EC4(this);
+            ((IVisitor<ShadingDescriptor>)(object)visitor).Visit(this);
         }
 
         public enum ShadingPattern
