@@ -118,7 +118,7 @@ namespace App.Archive.Directory
                     if (ea.n89E3[i] == position)
                     {
                         this.StyleIndex = ea.n89ED[i].n86D1;
-                        foreach (PropertyItem n2 in ea.n89ED[i].n8709)
+                        foreach (PropertyItem n2 in ea.n89ED[i].Items)
                         {
                             this.ApplyProperty(n2);
                         }
@@ -263,7 +263,7 @@ namespace App.Archive.Directory
             {
                 this.StyleIndex = BitConverter.ToUInt16(data, 0);
             }
-            using (enumerator = this.n8709.GetEnumerator())
+            using (enumerator = this.Items.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -277,8 +277,8 @@ namespace App.Archive.Directory
                         ushort num2 = BitConverter.ToUInt16(buffer, 0);
                         byte[] buff = reader.ReadBytes((int) num2);
                         PropertyList n2 = new PropertyList(buff);
-                        this.n8709 = n2.n8709;
-                        this.n8709.Remove(current);
+                        this.Items = n2.Items;
+                        this.Items.Remove(current);
                     }
                 }
             }
@@ -400,7 +400,7 @@ namespace App.Archive.Directory
         public static int FindFileOffset(n86FE properties)
         {
             int num = -1;
-            using (IEnumerator<PropertyItem> enumerator = properties.n8709.GetEnumerator())
+            using (IEnumerator<PropertyItem> enumerator = properties.Items.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
