@@ -268,7 +268,7 @@ namespace App.Archive.Directory
                 while (enumerator.MoveNext())
                 {
                     PropertyItem current = enumerator.Current;
-                    if ((current.n870A == PropertyItem.n870B.n8C03) || (current.n870A == (PropertyItem.n870B) 0x66ce))
+                    if ((current.Code == PropertyItem.n870B.n8C03) || (current.Code == (PropertyItem.n870B) 0x66ce))
                     {
                         n8556 reader = new ArchiveReader(source);
                         uint num = BitConverter.ToUInt32(current.n870D, 0);
@@ -405,7 +405,7 @@ namespace App.Archive.Directory
                 while (enumerator.MoveNext())
                 {
                     PropertyItem current = enumerator.Current;
-                    switch (current.n870A)
+                    switch (current.Code)
                     {
                         case PropertyItem.n870B.n8BA2:
                             num = BitConverter.ToInt32(current.n870D, 0);
