@@ -268,7 +268,7 @@ namespace App.Archive.Directory
                 while (enumerator.MoveNext())
                 {
                     PropertyItem current = enumerator.Current;
-                    if ((current.Code == PropertyItem.n870B.n8C03) || (current.Code == (PropertyItem.n870B) 0x66ce))
+                    if ((current.Code == PropertyItem.PropertyCode.n8C03) || (current.Code == (PropertyItem.PropertyCode) 0x66ce))
                     {
                         n8556 reader = new ArchiveReader(source);
                         uint num = BitConverter.ToUInt32(current.n870D, 0);
@@ -407,11 +407,11 @@ namespace App.Archive.Directory
                     PropertyItem current = enumerator.Current;
                     switch (current.Code)
                     {
-                        case PropertyItem.n870B.n8BA2:
+                        case PropertyItem.PropertyCode.n8BA2:
                             num = BitConverter.ToInt32(current.n870D, 0);
                             break;
 
-                        case PropertyItem.n870B.n8C21:
+                        case PropertyItem.PropertyCode.n8C21:
                             num = BitConverter.ToInt32(current.n870D, 0);
                             break;
                     }
