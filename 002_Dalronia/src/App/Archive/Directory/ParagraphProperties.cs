@@ -271,7 +271,7 @@ namespace App.Archive.Directory
                     if ((current.Code == PropertyItem.PropertyCode.n8C03) || (current.Code == (PropertyItem.PropertyCode) 0x66ce))
                     {
                         n8556 reader = new ArchiveReader(source);
-                        uint num = BitConverter.ToUInt32(current.n870D, 0);
+                        uint num = BitConverter.ToUInt32(current.Operand, 0);
                         byte[] buffer = new byte[2];
                         source.Read(buffer, 0, 2, (int) num);
                         ushort num2 = BitConverter.ToUInt16(buffer, 0);
@@ -408,11 +408,11 @@ namespace App.Archive.Directory
                     switch (current.Code)
                     {
                         case PropertyItem.PropertyCode.n8BA2:
-                            num = BitConverter.ToInt32(current.n870D, 0);
+                            num = BitConverter.ToInt32(current.Operand, 0);
                             break;
 
                         case PropertyItem.PropertyCode.n8C21:
-                            num = BitConverter.ToInt32(current.n870D, 0);
+                            num = BitConverter.ToInt32(current.Operand, 0);
                             break;
                     }
                 }
