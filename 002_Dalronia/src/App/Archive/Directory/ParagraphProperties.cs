@@ -304,11 +304,11 @@ namespace App.Archive.Directory
             if (data.Length == 6)
             {
                 short num = BitConverter.ToInt16(data, 0);
-                this.Top = Utils.n8151(num, 1);
-                this.Bottom = Utils.n8151(num, 2);
-                this.Left = Utils.n8151(num, 4);
-                this.Right = Utils.n8151(num, 8);
-                this.Inside = Utils.n8151(num, 0x1000);
+                this.Top = Utils.IsBitSet(num, 1);
+                this.Bottom = Utils.IsBitSet(num, 2);
+                this.Left = Utils.IsBitSet(num, 4);
+                this.Right = Utils.IsBitSet(num, 8);
+                this.Inside = Utils.IsBitSet(num, 0x1000);
                 this.BorderColor = BitConverter.ToInt32(data, 2);
             }
             else
@@ -453,7 +453,7 @@ namespace App.Archive.Directory
             if (data.Length == 8)
             {
                 uint num = BitConverter.ToUInt32(data, 2);
-                bool compressed = Utils.n8151((int) num, 0x40000000);
+                bool compressed = Utils.IsBitSet((int) num, 0x40000000);
                 num &= 0xBFFFFFFF;
                 if (compressed)
                 {
