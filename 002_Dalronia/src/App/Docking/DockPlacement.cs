@@ -82,7 +82,7 @@ namespace App.Docking {
 		/// <inheritdoc />
         public override bool PerformDrop(Point point, DragTracker tracker) {
 			var dragData = tracker as DockContainer;
-			var manager = dragData.n155A;
+			var manager = dragData.Manager;
 			// Layout stays suspended while the alignment is added, reordered and filled, and it
 			// resumes only afterwards.
 			manager.Container.SuspendLayout();
