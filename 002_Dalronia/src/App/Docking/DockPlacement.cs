@@ -90,7 +90,7 @@ namespace App.Docking {
 
             // A dragged n045D keeps its own alignment after n174E; any other drag gets a new
             // alignment from the manager for the target state.
-            if (dragData.n1792 == DockContainer.DragSourceKind.n045D) {
+            if (dragData.SourceKind == DockContainer.DragSourceKind.n045D) {
                 dragData.n045D.n174E();
                 alignment = dragData.n045D.n15F9;
             } else {
@@ -112,7 +112,7 @@ namespace App.Docking {
 					break;
 			}
 
-			switch (dragData.n1792) {
+			switch (dragData.SourceKind) {
 				case DockContainer.DragSourceKind.n1612:
 					// The window leaves its current owner before it is added here, so it is never
 					// listed twice; in state n159E, each of its contents first gets n163A.
