@@ -88,11 +88,11 @@ namespace App.Docking {
 			manager.Container.SuspendLayout();
 			DockAlignment alignment;
 
-            // A dragged n045D keeps its own alignment after n174E; any other drag gets a new
+            // A dragged Pane keeps its own alignment after n174E; any other drag gets a new
             // alignment from the manager for the target state.
-            if (dragData.SourceKind == DockContainer.DragSourceKind.n045D) {
-                dragData.n045D.n174E();
-                alignment = dragData.n045D.n15F9;
+            if (dragData.SourceKind == DockContainer.DragSourceKind.Pane) {
+                dragData.Pane.n174E();
+                alignment = dragData.Pane.n15F9;
             } else {
                 alignment = manager.n16E8(state);
             }
@@ -143,7 +143,7 @@ namespace App.Docking {
 					break;
 				// Only the moved alignment's dock style, direction and state change; no windows
 				// are added.
-				case DockContainer.DragSourceKind.n045D:
+				case DockContainer.DragSourceKind.Pane:
 					DockStyle dockStyle;
 					Orientation2 direction;
 					manager.n16EB(state, out dockStyle, out direction);
