@@ -88,10 +88,10 @@ namespace App.Docking {
 			manager.Container.SuspendLayout();
 			DockAlignment alignment;
 
-            // A dragged Pane keeps its own alignment after n174E; any other drag gets a new
+            // A dragged Pane keeps its own alignment after Detach; any other drag gets a new
             // alignment from the manager for the target state.
             if (dragData.SourceKind == DockContainer.DragSourceKind.Pane) {
-                dragData.Pane.n174E();
+                dragData.Pane.Detach();
                 alignment = dragData.Pane.n15F9;
             } else {
                 alignment = manager.n16E8(state);
