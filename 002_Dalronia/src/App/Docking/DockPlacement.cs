@@ -92,7 +92,7 @@ namespace App.Docking {
             // alignment from the manager for the target state.
             if (dragData.SourceKind == DockContainer.DragSourceKind.Pane) {
                 dragData.Pane.Detach();
-                alignment = dragData.Pane.n15F9;
+                alignment = dragData.Pane.Group;
             } else {
                 alignment = manager.n16E8(state);
             }
