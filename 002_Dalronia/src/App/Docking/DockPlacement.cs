@@ -113,20 +113,20 @@ namespace App.Docking {
 			}
 
 			switch (dragData.SourceKind) {
-				case DockContainer.DragSourceKind.n1612:
+				case DockContainer.DragSourceKind.Host:
 					// The window leaves its current owner before it is added here, so it is never
 					// listed twice; in state n159E, each of its contents first gets n163A.
-					if (dragData.n1612.n1629!= null) {
-						if (dragData.n1612.State == State.n159E) {
-							foreach (Content content in dragData.n1612.Contents) {
+					if (dragData.Host.n1629!= null) {
+						if (dragData.Host.State == State.n159E) {
+							foreach (Content content in dragData.Host.Contents) {
 								content.n163A();
 							}
 						}
 
-						dragData.n1612.n1629.Windows.Remove(dragData.n1612);
+						dragData.Host.n1629.Windows.Remove(dragData.Host);
 					}
 
-					alignment.Windows.Add(dragData.n1612);
+					alignment.Windows.Add(dragData.Host);
 					break;
 				case DockContainer.DragSourceKind.n1798:
 					if (dragData.Content.n1624 != null) {
