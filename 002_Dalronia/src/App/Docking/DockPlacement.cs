@@ -129,12 +129,12 @@ namespace App.Docking {
 					alignment.Windows.Add(dragData.Host);
 					break;
 				case DockContainer.DragSourceKind.n1798:
-					if (dragData.Content.n1624 != null) {
-						if (dragData.Content.n1624.State == State.n159E) {
+					if (dragData.Content.Owner != null) {
+						if (dragData.Content.Owner.State == State.n159E) {
 							dragData.Content.n163A();
 						}
 
-						dragData.Content.n1624.Contents.Remove(dragData.Content);
+						dragData.Content.Owner.Contents.Remove(dragData.Content);
 					}
 
 					// A dragged content is wrapped in a new window from the manager.
