@@ -128,7 +128,7 @@ namespace App.Docking {
 
 					alignment.Windows.Add(dragData.Host);
 					break;
-				case DockContainer.DragSourceKind.n1798:
+				case DockContainer.DragSourceKind.Content:
 					if (dragData.Content.Owner != null) {
 						if (dragData.Content.Owner.State == State.n159E) {
 							dragData.Content.n163A();
