@@ -138,7 +138,7 @@ namespace App.Docking {
 					}
 
 					// A dragged content is wrapped in a new window from the manager.
-					Window window = manager.n15BA(dragData.Content);
+					Window window = manager.CreateWindow(dragData.Content);
 					alignment.Windows.Add(window);
 					break;
 				// Only the moved alignment's dock style, direction and state change; no windows
