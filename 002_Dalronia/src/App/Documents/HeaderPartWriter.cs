@@ -19,8 +19,8 @@ namespace App.Documents
 		public override void WriteTo(FileContext fileContext)
 		{
 			n6FF2 = fileContext;
-			n23E9.WriteStartDocument();
-			n23E9.WriteStartElement("w", "hdr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			Writer.WriteStartDocument();
+			Writer.WriteStartElement("w", "hdr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			n7049 = n6FF2.n6FE5[0].n6A5A[0];
 			int i = range.n6783;
 			// For example, start 10 and length 5 give end 14, so the loop runs while i is below
@@ -40,9 +40,9 @@ namespace App.Documents
 					i = n7034(i);
 				}
 			}
-			n23E9.WriteEndElement();
-			n23E9.WriteEndDocument();
-			n23E9.Flush();
+			Writer.WriteEndElement();
+			Writer.WriteEndDocument();
+			Writer.Flush();
 		}
 
 		private CharacterRange range;
