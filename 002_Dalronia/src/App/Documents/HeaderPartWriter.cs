@@ -22,10 +22,10 @@ namespace App.Documents
 			Writer.WriteStartDocument();
 			Writer.WriteStartElement("w", "hdr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			n7049 = n6FF2.n6FE5[0].n6A5A[0];
-			int i = range.n6783;
+			int i = range.Start;
 			// For example, start 10 and length 5 give end 14, so the loop runs while i is below
 			// 14.
-			int end = range.n6783 + range.n6784 - 1;
+			int end = range.Start + range.n6784 - 1;
 			while (i < end)
 			{
 				int index = n6FF2.n6C98.n6C9A[i];
