@@ -25,7 +25,7 @@ namespace App.Documents
 			int i = range.Start;
 			// For example, start 10 and length 5 give end 14, so the loop runs while i is below
 			// 14.
-			int end = range.Start + range.n6784 - 1;
+			int end = range.Start + range.Length - 1;
 			while (i < end)
 			{
 				int index = n6FF2.n6C98.n6C9A[i];
