@@ -14,7 +14,7 @@ using Ui.Rendering;
 using Ui.Win32;
 // The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
-using ButtonRenderer = Ui.Controls.NodeEventHandler;
+using NodeEventHandler = Ui.Controls.NodeEventHandler;
 using ImageRenderer = Ui.Controls.NodeEventHandler;
 using BorderStyleInfo = Ui.Controls.NodeEventHandler;
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
@@ -36,13 +36,13 @@ namespace Ui.Controls
 		[Category("Nodes")]
 		public event NodeDragEventHandler NodeDragOver;
 		[Category("Nodes")]
-		public event ButtonRenderer NodeSelected;
+		public event NodeEventHandler NodeSelected;
 		[Category("Nodes")]
 		public event NodeMouseEventHandler NodeMouseDown;
 		[Category("Nodes")]
-		public event ButtonRenderer NodeMouseUp;
+		public event NodeEventHandler NodeMouseUp;
 		[Category("Nodes")]
-		public event ButtonRenderer NodeDoubleClick;
+		public event NodeEventHandler NodeDoubleClick;
 		[Category("Nodes")]
 		public event BorderStyleInfo NodeKeyDown;
 		[Category("Nodes")]
@@ -79,13 +79,13 @@ namespace Ui.Controls
 		/// Group events follow and are listed under the Group category.
 		/// </summary>
 		[Category("Group")]
-		public event ButtonRenderer GroupSelected;
+		public event NodeEventHandler GroupSelected;
 		[Category("Group")]
 		public event NodeMouseEventHandler GroupMouseDown;
 		[Category("Group")]
-		public event ButtonRenderer GroupDoubleClick;
+		public event NodeEventHandler GroupDoubleClick;
 		[Category("Group")]
-		public event ButtonRenderer GroupEnter;
+		public event NodeEventHandler GroupEnter;
 		#endregion
 		#region Properties
 		public void ResetFontStyle()

@@ -9,7 +9,7 @@ using Ui.Rendering;
 using Ui.Win32;
 // The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
-using ButtonRenderer = Ui.Controls.NodeEventHandler;
+using NodeEventHandler = Ui.Controls.NodeEventHandler;
 using ImageRenderer = Ui.Controls.NodeEventHandler;
 using BorderStyleInfo = Ui.Controls.NodeEventHandler;
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
@@ -150,10 +150,10 @@ namespace Ui.Controls
 		private EventHandler dragLeaveHandler;
 		private DragEventHandler dragOverHandler;
 		private DragEventHandler dragDropHandler;
-		private ButtonRenderer buttonRenderer1;
+		private NodeEventHandler buttonRenderer1;
 		private NodeMouseEventHandler nodeMouseHandler1;
-		private ButtonRenderer buttonRenderer2;
-		private ButtonRenderer buttonRenderer3;
+		private NodeEventHandler buttonRenderer2;
+		private NodeEventHandler buttonRenderer3;
 		private BorderStyleInfo borderStyleInfoHandler;
 		private ImageRenderer imageRenderer1;
 		private NodeMouseEventHandler nodeMouseHandler2;
@@ -170,10 +170,10 @@ namespace Ui.Controls
 		private LayoutEngine layoutEngineHandler;
 		private ImageRenderer imageRenderer5;
 		private CancelEventHandler cancelHandler;
-		private ButtonRenderer buttonRenderer4;
+		private NodeEventHandler buttonRenderer4;
 		private NodeMouseEventHandler nodeMouseHandler7;
-		private ButtonRenderer buttonRenderer5;
-		private ButtonRenderer buttonRenderer6;
+		private NodeEventHandler buttonRenderer5;
+		private NodeEventHandler buttonRenderer6;
 
 		// RaiseEvent001..114 (NodeTreeControl.Overrides.cs) raise the handler fields above in declaration order
 		// (changedEvent42 is Event042 ...); dragLeaveHandler is the DragLeave relay, not one of them.
