@@ -14,7 +14,7 @@ using Ui.Rendering;
 using Ui.Win32;
 // The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
-using ImageRenderer = Ui.Controls.NodeEventHandler;
+using NodeEventHandler = Ui.Controls.NodeEventHandler;
 using BorderStyleInfo = Ui.Controls.NodeEventHandler;
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
@@ -45,21 +45,21 @@ namespace Ui.Controls
 		[Category("Nodes")]
 		public event BorderStyleInfo NodeKeyDown;
 		[Category("Nodes")]
-		public event ImageRenderer NodeKeyPress;
+		public event NodeEventHandler NodeKeyPress;
 		[Category("Nodes")]
 		public event NodeMouseEventHandler NodeKeyUp;
 		[Category("Nodes")]
 		public event NodeMouseEventHandler NodeEnter;
 		[Category("Nodes")]
-		public event ImageRenderer NodeLeave;
+		public event NodeEventHandler NodeLeave;
 		[Category("Nodes")]
 		public event NodeMouseEventHandler NodeFocus;
 		[Category("Nodes")]
-		public event ImageRenderer NodeBlur;
+		public event NodeEventHandler NodeBlur;
 		[Category("Nodes")]
 		public event NodeMouseEventHandler NodeHover;
 		[Category("Nodes")]
-		public event ImageRenderer NodeCheck;
+		public event NodeEventHandler NodeCheck;
 		[Category("Nodes")]
 		public event NodeMouseEventHandler NodeUncheck;
 		[Category("Nodes")]
@@ -71,7 +71,7 @@ namespace Ui.Controls
 		[Category("Nodes")]
 		public event LayoutEngine ScrollChanged2;
 		[Category("Nodes")]
-		public event ImageRenderer NodeResized;
+		public event NodeEventHandler NodeResized;
 		[Category("Nodes")]
 		public event System.ComponentModel.CancelEventHandler NodeEditing;
 		/// <summary>

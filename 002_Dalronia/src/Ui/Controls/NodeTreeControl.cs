@@ -9,7 +9,7 @@ using Ui.Rendering;
 using Ui.Win32;
 // The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
-using ImageRenderer = Ui.Controls.NodeEventHandler;
+using NodeEventHandler = Ui.Controls.NodeEventHandler;
 using BorderStyleInfo = Ui.Controls.NodeEventHandler;
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
@@ -154,20 +154,20 @@ namespace Ui.Controls
 		private NodeEventHandler buttonRenderer2;
 		private NodeEventHandler buttonRenderer3;
 		private BorderStyleInfo borderStyleInfoHandler;
-		private ImageRenderer imageRenderer1;
+		private NodeEventHandler imageRenderer1;
 		private NodeMouseEventHandler nodeMouseHandler2;
 		private NodeMouseEventHandler nodeMouseHandler3;
-		private ImageRenderer imageRenderer2;
+		private NodeEventHandler imageRenderer2;
 		private NodeMouseEventHandler nodeMouseHandler4;
-		private ImageRenderer imageRenderer3;
+		private NodeEventHandler imageRenderer3;
 		private NodeMouseEventHandler nodeMouseHandler5;
-		private ImageRenderer imageRenderer4;
+		private NodeEventHandler imageRenderer4;
 		private NodeMouseEventHandler nodeMouseHandler6;
 		private NodeBeforeEventHandler nodeBeforeHandler1;
 		private NodeBeforeEventHandler nodeBeforeHandler2;
 		private EventHandler changedEvent114;
 		private LayoutEngine layoutEngineHandler;
-		private ImageRenderer imageRenderer5;
+		private NodeEventHandler imageRenderer5;
 		private CancelEventHandler cancelHandler;
 		private NodeEventHandler buttonRenderer4;
 		private NodeMouseEventHandler nodeMouseHandler7;
