@@ -14,7 +14,7 @@ using Ui.Rendering;
 using Ui.Win32;
 // The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
-using BorderStyleInfo = Ui.Controls.NodeEventHandler;
+using NodeEventHandler = Ui.Controls.NodeEventHandler;
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
 using LayoutEngine = System.EventHandler;
@@ -42,7 +42,7 @@ namespace Ui.Controls
 		[Category("Nodes")]
 		public event NodeEventHandler NodeDoubleClick;
 		[Category("Nodes")]
-		public event BorderStyleInfo NodeKeyDown;
+		public event NodeEventHandler NodeKeyDown;
 		[Category("Nodes")]
 		public event NodeEventHandler NodeKeyPress;
 		[Category("Nodes")]

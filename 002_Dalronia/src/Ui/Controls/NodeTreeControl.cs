@@ -9,7 +9,7 @@ using Ui.Rendering;
 using Ui.Win32;
 // The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
-using BorderStyleInfo = Ui.Controls.NodeEventHandler;
+using NodeEventHandler = Ui.Controls.NodeEventHandler;
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
 using LayoutEngine = System.EventHandler;
@@ -152,7 +152,7 @@ namespace Ui.Controls
 		private NodeMouseEventHandler nodeMouseHandler1;
 		private NodeEventHandler buttonRenderer2;
 		private NodeEventHandler buttonRenderer3;
-		private BorderStyleInfo borderStyleInfoHandler;
+		private NodeEventHandler borderStyleInfoHandler;
 		private NodeEventHandler imageRenderer1;
 		private NodeMouseEventHandler nodeMouseHandler2;
 		private NodeMouseEventHandler nodeMouseHandler3;
