@@ -16,7 +16,7 @@ using Ui.Win32;
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
-using LayoutEngine = System.EventHandler;
+using EventHandler = System.EventHandler;
 namespace Ui.Controls
 {
 	public partial class NodeTreeControl: Control
@@ -67,7 +67,7 @@ namespace Ui.Controls
 		[Category("Nodes")]
 		public event EventHandler ViewChanged;
 		[Category("Nodes")]
-		public event LayoutEngine ScrollChanged2;
+		public event EventHandler ScrollChanged2;
 		[Category("Nodes")]
 		public event NodeEventHandler NodeResized;
 		[Category("Nodes")]

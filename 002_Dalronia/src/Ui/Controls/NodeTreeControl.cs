@@ -11,7 +11,7 @@ using Ui.Win32;
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
-using LayoutEngine = System.EventHandler;
+using EventHandler = System.EventHandler;
 
 namespace Ui.Controls
 {
@@ -164,7 +164,7 @@ namespace Ui.Controls
 		private NodeBeforeEventHandler nodeBeforeHandler1;
 		private NodeBeforeEventHandler nodeBeforeHandler2;
 		private EventHandler changedEvent114;
-		private LayoutEngine layoutEngineHandler;
+		private EventHandler layoutEngineHandler;
 		private NodeEventHandler imageRenderer5;
 		private CancelEventHandler cancelHandler;
 		private NodeEventHandler buttonRenderer4;
