@@ -11,7 +11,6 @@ using Ui.Win32;
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
-using EventHandler = System.EventHandler;
 
 namespace Ui.Controls
 {
