@@ -12,7 +12,7 @@ using System.ComponentModel.Design;
 using System.Security.Permissions;
 using Ui.Rendering;
 using Ui.Win32;
-// The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
+// Some node events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;

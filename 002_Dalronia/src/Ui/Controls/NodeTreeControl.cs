@@ -7,7 +7,7 @@ using System.Collections;
 using Microsoft.Win32;
 using Ui.Rendering;
 using Ui.Win32;
-// The node and group events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
+// Some node events of NodeTreeControl.Resets.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
 using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
 using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
