@@ -7,7 +7,6 @@ namespace App.Shapes.Presets
     using System.Reflection;
     using Serialization.Writers;
     using StructBase = Serialization.Writers.RecordBase;
-    using ShapeTypeAttribute = Office.Binary.Parts.ShapeTypeAttribute;
     using Office.Binary.Parts;
 
     /// <summary>
