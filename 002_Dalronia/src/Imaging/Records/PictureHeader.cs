@@ -115,23 +115,23 @@ namespace Imaging.Records
     {
       // Fields are read in file order, and the fixed part is 1+1+16+2+4+4+4+1+1+1+1 = 36 bytes.
       // Byte values with no PenStyle member stay bare numbers after the cast.
-      StartStyle = (PenStyle)n1ED4.ReadByte();
-      EndStyle = (PenStyle)n1ED4.ReadByte();
-      Guid = n1ED4.ReadBytes(0x10);
+      StartStyle = (PenStyle)Reader.ReadByte();
+      EndStyle = (PenStyle)Reader.ReadByte();
+      Guid = Reader.ReadBytes(0x10);
 
-      Version = n1ED4.ReadInt16();
-      Width = n1ED4.ReadUInt32();
-      BoundsLeft = n1ED4.ReadUInt32();
-      BoundsTop = n1ED4.ReadUInt32();
-      Orientation = (OrientationMode)n1ED4.ReadByte();
-      Flag1 = n1ED4.ReadByte();
-      Flag2 = n1ED4.ReadByte();
-      Flag3 = n1ED4.ReadByte();
+      Version = Reader.ReadInt16();
+      Width = Reader.ReadUInt32();
+      BoundsLeft = Reader.ReadUInt32();
+      BoundsTop = Reader.ReadUInt32();
+      Orientation = (OrientationMode)Reader.ReadByte();
+      Flag1 = Reader.ReadByte();
+      Flag2 = Reader.ReadByte();
+      Flag3 = Reader.ReadByte();
 
       // n6190 is compared with those 36 bytes, and a nested record is read only when it is larger.
       if (n6190 > 36)
       {
-        NextRecord = BinaryRecord.n283F(n1ED4, 0);
+        NextRecord = BinaryRecord.n283F(Reader, 0);
       }
     }
   }
