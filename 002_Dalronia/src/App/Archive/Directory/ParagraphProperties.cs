@@ -724,10 +724,10 @@ namespace App.Archive.Directory
 
         public FormattedElement(ArchiveReader reader, int size) : base(reader, size)
         {
-            this.Index = this.n810E.ReadInt16();
-            this.Value = this.n810E.ReadInt32();
-            this.Flags = this.n810E.ReadInt16();
-            this.Offset = this.n810E.ReadInt32();
+            this.Index = this.Reader.ReadInt16();
+            this.Value = this.Reader.ReadInt32();
+            this.Flags = this.Reader.ReadInt16();
+            this.Offset = this.Reader.ReadInt32();
         }
     }
 
