@@ -383,11 +383,11 @@ namespace App.Archive.Directory
                     this.Weight = reader.ReadInt16();
                     this.Kind = reader.ReadInt16();
                     this.Tag = reader.ReadInt16();
-                    this.Primary = (Record) RecordReader.n395A(reader, 0);
+                    this.Primary = (Record) RecordReader.ReadRecord(reader, 0);
                     long position = reader.BaseStream.Position;
                     if (position < ((long) (offset + num)))
                     {
-                        RecordReader next = RecordReader.n395A(reader, 0);
+                        RecordReader next = RecordReader.ReadRecord(reader, 0);
                         if (next.GetType() == typeof(ExtendedRecord))
                         {
                             this.Subrecord = (ExtendedRecord) next;
