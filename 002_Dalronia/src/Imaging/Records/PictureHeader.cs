@@ -131,7 +131,7 @@ namespace Imaging.Records
       // n6190 is compared with those 36 bytes, and a nested record is read only when it is larger.
       if (n6190 > 36)
       {
-        NextRecord = BinaryRecord.n283F(Reader, 0);
+        NextRecord = BinaryRecord.ReadRecord(Reader, 0);
       }
     }
   }
