@@ -6,7 +6,7 @@ namespace Ui.Controls
 	{
 		public DocumentTab Add(DocumentTab value)
 		{
-			List.Add((object)value);
+			List.Add(value);
 			return value;
 		}
 
@@ -20,17 +20,17 @@ namespace Ui.Controls
 
 		public void Remove(DocumentTab value)
 		{
-			List.Remove((object)value);
+			List.Remove(value);
 		}
 
 		public void Insert(int index, DocumentTab value)
 		{
-			List.Insert(index, (object)value);
+			List.Insert(index, value);
 		}
 
 		public bool Contains(DocumentTab value)
 		{
-			return List.Contains((object)value);
+			return List.Contains(value);
 		}
 
 		public DocumentTab this[int index]
@@ -63,7 +63,7 @@ namespace Ui.Controls
 
 		public int IndexOf(DocumentTab value)
 		{
-			return List.IndexOf((object)value);
+			return List.IndexOf(value);
 		}
 	}
 }
