@@ -365,7 +365,7 @@ namespace Dalronia.MathML
 			// property on this element only, then inherited as a whole if missing.
 			if( name.Right != null)
 			{
-				Dalronia.Xml.n00D4.CompoundAttribute attrs = Get( element, name.Left, false, null) as Dalronia.Xml.n00D4.CompoundAttribute;
+				Dalronia.Xml.ElementTree.CompoundAttribute attrs = Get( element, name.Left, false, null) as Dalronia.Xml.ElementTree.CompoundAttribute;
 				if( attrs != null)
 				{
 					value = attrs[ name.Right];

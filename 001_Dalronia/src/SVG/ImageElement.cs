@@ -452,7 +452,7 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
         public System.Collections.IList Contents { get { return null; } }
         public PropertyName Name { get { return null; } }
         public Dalronia.Xml.IDocumentElement Owner { get { return null; } }
-        public void Load(IList contents, Dalronia.Xml.n00D4.Element parent, object state, Dalronia.Xml.Parsing.IParserContext stage) { }
+        public void Load(IList contents, Dalronia.Xml.ElementTree.Element parent, object state, Dalronia.Xml.Parsing.IParserContext stage) { }
         #endregion
     }
 }

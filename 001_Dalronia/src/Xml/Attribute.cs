@@ -5,7 +5,7 @@ namespace Dalronia.Xml {
   using Dalronia.Drawing;
   using Dalronia.Drawing.Colors;
 
-  using Dalronia.Xml.n00D4;
+  using Dalronia.Xml.ElementTree;
 
   /// <summary>
   /// Color given against a named color profile, with CMYK and grayscale handled as special cases.

@@ -25,7 +25,7 @@ namespace Dalronia.Xml
         /// <summary>
         /// Parses a whole attribute value, starting at the first character.
         /// </summary>
-        public static IG_Attribute ParseValue(Dalronia.Xml.n00D4.Factory factory, string str)
+        public static IG_Attribute ParseValue(Dalronia.Xml.ElementTree.Factory factory, string str)
         {
             int pos = 0;
             return Read(ref str, ref pos, factory.Resolver, factory.NameTable);
@@ -34,7 +34,7 @@ namespace Dalronia.Xml
         /// Turns a colour value into a ColorAttribute. Function calls and ProfileColor values are
         /// passed through, and anything unrecognised gives null.
         /// </summary>
-        public static IG_Attribute ResolveColor(PropertyName property, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string str)
+        public static IG_Attribute ResolveColor(PropertyName property, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string str)
         {
             int pos = 0;
             IG_Attribute attr = AttributeParser.ReadII(ref str, ref pos, factory.Resolver, factory.NameTable);
@@ -123,7 +123,7 @@ namespace Dalronia.Xml
         /// Other values are resolved against the current source's base directory, falling back to
         /// the raw text if they cannot be resolved. Any other exception gives null.
         /// </summary>
-        public static IG_Attribute ParseUrl(string str, Dalronia.Xml.n00D4.Factory factory)
+        public static IG_Attribute ParseUrl(string str, Dalronia.Xml.ElementTree.Factory factory)
         {
             try
             {
@@ -131,16 +131,16 @@ namespace Dalronia.Xml
                 if (str.StartsWith("url(")) str = str.Substring(4, str.Length - 5);
                 if (str.StartsWith("'") && str.EndsWith("'")) str = str.Substring(1, str.Length - 2);
                 if (str.StartsWith("data:"))
-                    return new Dalronia.Xml.n00D4.String(str);
+                    return new Dalronia.Xml.ElementTree.String(str);
                 System.Uri url;
                 try
                 {
                     url = new System.Uri(factory.CurrentSource.BaseUri, str);
-                    return new Dalronia.Xml.n00D4.String(url.AbsoluteUri);
+                    return new Dalronia.Xml.ElementTree.String(url.AbsoluteUri);
                 }
                 catch
                 {
-                    return new Dalronia.Xml.n00D4.String(str);
+                    return new Dalronia.Xml.ElementTree.String(str);
                 }
             }
             catch
@@ -152,7 +152,7 @@ namespace Dalronia.Xml
         /// Splits a value into items by reading until no input is left. Items may be null, for
         /// example where a ',' or ')' stops Read at once.
         /// </summary>
-        public static IG_Attribute[] ParseList(Dalronia.Xml.n00D4.Factory factory, string str)
+        public static IG_Attribute[] ParseList(Dalronia.Xml.ElementTree.Factory factory, string str)
         {
             int pos = 0;
             while (pos < str.Length && char.IsWhiteSpace(str[pos])) pos++;
@@ -187,7 +187,7 @@ namespace Dalronia.Xml
 											str[pos]=='_'
 											))
 				pos++;
-			return new Dalronia.Xml.n00D4.Name(str.Substring(start,pos-start),ns);
+			return new Dalronia.Xml.ElementTree.Name(str.Substring(start,pos-start),ns);
         }
         
         /// <summary>
@@ -659,7 +659,7 @@ namespace Dalronia.Xml
                             start = pos;
                             while (pos < str.Length && str[pos] != '\'')
                                 pos++;
-                            parameters.Add(new Dalronia.Xml.n00D4.String(str.Substring(start, pos - start)));
+                            parameters.Add(new Dalronia.Xml.ElementTree.String(str.Substring(start, pos - start)));
                             pos++;
                             break;
                         case '(':
@@ -675,7 +675,7 @@ namespace Dalronia.Xml
             {
                 // Without parentheses the token is a name, and its value comes from evaluating it
                 // in the context.
-                Dalronia.Xml.n00D4.Name n = new Dalronia.Xml.n00D4.Name(function, ns);
+                Dalronia.Xml.ElementTree.Name n = new Dalronia.Xml.ElementTree.Name(function, ns);
                 return ((IG_Attribute)n).Resolve(context);
             }
             // Reached only when the string ends before the closing ')' of a function call.
@@ -839,7 +839,7 @@ namespace Dalronia.Xml
 
                             if (pos < str.Length && str[pos]==')' && zeEnumerateOperatorState == OP_NONE)
                             {
-                                attribute = new Dalronia.Xml.n00D4.String(str.Substring(start_pos, pos - start_pos));
+                                attribute = new Dalronia.Xml.ElementTree.String(str.Substring(start_pos, pos - start_pos));
                                 zeEnumerateOperatorState = OP_OPERAND;
                                 pos++;
                                 break;

@@ -5,7 +5,7 @@ namespace Dalronia.Xml {
   using Dalronia.Drawing;
   using Dalronia.Drawing.Colors;
 
-  using Dalronia.Xml.n00D4;
+  using Dalronia.Xml.ElementTree;
 
   /// <summary>
   /// Number with a unit. Type -1 marks it as a length for callers that switch on Type.

@@ -246,7 +246,7 @@ namespace Dalronia.Xml
 						pars[i] = this.arguments[i].Resolve(context);
 					}
 					pars[pars.Length - 1] =
-						new n00D4.Name(name);
+						new ElementTree.Name(name);
 
 					FO.IAttributeValue result =
 						function(pars);

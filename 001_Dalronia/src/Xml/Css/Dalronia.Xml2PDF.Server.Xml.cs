@@ -26,7 +26,7 @@ using System.Collections;
     get;
     set;
     }
-    void Load(IList contents, Dalronia.Xml.n00D4.Element element, object data, Dalronia.Xml.Parsing.IParserContext factory);
+    void Load(IList contents, Dalronia.Xml.ElementTree.Element element, object data, Dalronia.Xml.Parsing.IParserContext factory);
     IXmlElement CreateElement(IAttributeCollection attributes, IList contents, Dalronia.Core.ProgressTracker tracker);
     }
 
@@ -111,7 +111,7 @@ using System.Collections;
     }
     }
 }
-namespace Dalronia.Xml.n00D4
+namespace Dalronia.Xml.ElementTree
 {
 using System.Xml;
 

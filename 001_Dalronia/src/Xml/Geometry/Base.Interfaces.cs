@@ -35,7 +35,7 @@ namespace Dalronia.Xml.FO
 namespace Dalronia.Xml
 {
     using XmlContext = Dalronia.Xml.PropertyName;
-    using Factory = Dalronia.Xml.n00D4.Factory;
+    using Factory = Dalronia.Xml.ElementTree.Factory;
     using ElementFactory = Dalronia.Xml.Parsing.IParserContext;
     using IFoAttribute = Dalronia.Xml.FO.IAttributeValue;
 

@@ -5,7 +5,7 @@ using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Unicode;
 
-namespace Dalronia.Xml.n00D4
+namespace Dalronia.Xml.ElementTree
 {
 	using ElementName = Dalronia.Xml.PropertyName;
 	using ContentNode = Dalronia.Xml.IDocumentElement;

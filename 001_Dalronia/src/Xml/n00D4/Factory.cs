@@ -1,13 +1,13 @@
 using System.Collections;
 using System.Xml;
 
-namespace Dalronia.Xml.n00D4
+namespace Dalronia.Xml.ElementTree
 {
 	using ElementName = Dalronia.Xml.PropertyName;
 	using ContentNode = Dalronia.Xml.IDocumentElement;
-	using ResolveContext = Dalronia.Xml.n00D4.LengthContext;
-	using n25EF = Dalronia.Xml.n00D4.ElementFactory;
-	using n243E = Dalronia.Xml.n00D4.AttributeFactory;
+	using ResolveContext = Dalronia.Xml.ElementTree.LengthContext;
+	using n25EF = Dalronia.Xml.ElementTree.ElementFactory;
+	using n243E = Dalronia.Xml.ElementTree.AttributeFactory;
 
 	/// <summary>
 	/// Реализует базовый функционал создания и разбора элементов xml-документа

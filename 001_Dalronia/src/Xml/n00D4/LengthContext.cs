@@ -1,6 +1,6 @@
 using System.Collections;
 
-namespace Dalronia.Xml.n00D4
+namespace Dalronia.Xml.ElementTree
 {
 	using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
 	using ImageMarker = Dalronia.Xml.INamedAttribute;

@@ -1,4 +1,4 @@
-namespace Dalronia.Xml.n00D4
+namespace Dalronia.Xml.ElementTree
 {
 	using System;
 

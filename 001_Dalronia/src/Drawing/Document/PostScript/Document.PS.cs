@@ -8,7 +8,7 @@ using Dalronia.Drawing.Images;
 using Dalronia.Core;
 using Dalronia.Drawing.Document.PDF;
 using Dalronia.Xml;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 namespace Dalronia.Drawing.Document.PostScript
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;

@@ -1,7 +1,7 @@
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Core;
 using System.Xml.Schema;
 
@@ -46,7 +46,7 @@ namespace Dalronia.Xml.FO.Attributes
 				case "right":
 					return new XmlEnum(8);
 			}
-			return new Dalronia.Xml.n00D4.String(value);
+			return new Dalronia.Xml.ElementTree.String(value);
 		}
 
 		public static n1B74Attribute ParseWithRelative(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
@@ -74,7 +74,7 @@ namespace Dalronia.Xml.FO.Attributes
 				case "relative":
 					return new XmlEnum(9);
 			}
-			return new Dalronia.Xml.n00D4.String(value);
+			return new Dalronia.Xml.ElementTree.String(value);
 		}
 
 		/// <summary>

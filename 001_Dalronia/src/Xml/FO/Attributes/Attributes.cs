@@ -11,12 +11,12 @@ namespace Dalronia.Xml.FO.Attributes
 {
 	internal class StringAttributes
 	{
-		static public FoAttribute ParseDelegated( AttributeName fOName, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore contextVariables, string name )
+		static public FoAttribute ParseDelegated( AttributeName fOName, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore contextVariables, string name )
 		{
 			return UrlSourceAttribute.ParseUrl( fOName, element, factory, contextVariables, name );
 		}
 
-		static public FoAttribute ParseString( AttributeName fOName, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore contextVariables, string name )
+		static public FoAttribute ParseString( AttributeName fOName, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore contextVariables, string name )
 		{
 			// An empty value is reported as a warning and yields null. Any other text, including
 			// whitespace, is kept as it is.
@@ -25,12 +25,12 @@ namespace Dalronia.Xml.FO.Attributes
 				factory.OnWarning( ErrorFactory.Create( element, fOName, factory.LineInfo), "Unknown value : "+ name );
 			}
 			else
-				return new Dalronia.Xml.n00D4.String( name );
+				return new Dalronia.Xml.ElementTree.String( name );
 			return null;
 		}
 	}
 
-	internal class LengthRangeAttribute : Dalronia.Xml.n00D4.CompoundAttribute
+	internal class LengthRangeAttribute : Dalronia.Xml.ElementTree.CompoundAttribute
 	{
 		public const byte Auto = 1;
 		
@@ -109,7 +109,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Sets one component of the range named by fOName.ComponentKey. It returns null because
 		/// the value is stored in the shared group, not returned.
 		/// </summary>
-		static public FoAttribute SetValue( AttributeName fOName, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore contextVariables, string name )
+		static public FoAttribute SetValue( AttributeName fOName, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore contextVariables, string name )
 		{
 			if ( name == "inherit" )
 			{
@@ -139,7 +139,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Shorthand form: one value spreads to minimum, optimum and maximum. It always returns
 		/// null because the result is stored in the group inside contextVariables.
 		/// </summary>
-		static public FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore contextVariables, string name )
+		static public FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore contextVariables, string name )
 		{
 			LengthRangeAttribute attributeGroup = GetAttributeGroup( contextVariables, fOName);
 			
@@ -196,7 +196,7 @@ namespace Dalronia.Xml.FO.Attributes
 		public const byte Reserved3 = 3;
 		public const byte Reserved4 = 4;
 
-		public static FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore contextVariables, string name )
+		public static FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore contextVariables, string name )
 		{
 			if ( name == "inherit" )
 			{
@@ -224,7 +224,7 @@ namespace Dalronia.Xml.FO.Attributes
 		public const byte After = 4;
 		public const byte Reserved5 = 5;
 		
-		static public FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore contextVariables, string name )
+		static public FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore contextVariables, string name )
 		{
 			if ( name == "inherit" )
 			{
@@ -258,7 +258,7 @@ namespace Dalronia.Xml.FO.Attributes
 		public const byte Show = 1; 
 		public const byte Hide = 2;
 
-		static public FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore contextVariables, string name )
+		static public FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore contextVariables, string name )
 		{
 			if ( name == "inherit" )
 			{
@@ -347,7 +347,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Keywords are matched case-sensitively. Anything unlisted is reported as a warning and
 		/// gives null.
 		/// </summary>
-		static public FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore contextVariables, string name )
+		static public FoAttribute Parse( AttributeName fOName, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore contextVariables, string name )
 		{
 			switch ( name )
 			{

@@ -6,7 +6,7 @@ using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Collections;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {

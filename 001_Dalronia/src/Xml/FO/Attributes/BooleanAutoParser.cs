@@ -2,7 +2,7 @@ using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Xml.Schema;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Core;
 
 namespace Dalronia.Xml.FO.Attributes

@@ -168,7 +168,7 @@ namespace Dalronia.Xml.FO.Attributes
         /// Finds the set stored under the shorthand of the given name, or creates and stores one,
         /// so several longhands on one element share a single instance.
         /// </summary>
-        private static FontAttributeSet GetOrCreate( AttributeStore store, AttributeName name, Dalronia.Xml.n00D4.Factory factory)
+        private static FontAttributeSet GetOrCreate( AttributeStore store, AttributeName name, Dalronia.Xml.ElementTree.Factory factory)
         {
             FontAttributeSet result = (object)store[ name.Left] as FontAttributeSet;
             if( result == null)
@@ -182,7 +182,7 @@ namespace Dalronia.Xml.FO.Attributes
         /// Every parser here stores its result in the shared set and returns null; unknown values
         /// only raise a warning and leave the slot unchanged.
         /// </summary>
-        public static IAttributeValue ParseSelectionStrategy( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseSelectionStrategy( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             switch( value)
             {
@@ -199,7 +199,7 @@ namespace Dalronia.Xml.FO.Attributes
             factory.OnWarning( ErrorFactory.Create( element, name, factory.LineInfo), "Unknown value : " + value);
             return null;
         }
-        public static IAttributeValue ParseSize( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseSize( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             IAttributeValue names;
             switch( value)
@@ -244,7 +244,7 @@ namespace Dalronia.Xml.FO.Attributes
                     return null;
             }
         }
-        public static IAttributeValue ParseStretch( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseStretch( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             IAttributeValue result;
             switch( value)
@@ -292,7 +292,7 @@ namespace Dalronia.Xml.FO.Attributes
                     return null;
             }
         }
-        public static IAttributeValue ParseSizeAdjust( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseSizeAdjust( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             IAttributeValue names;
             switch( value)
@@ -313,7 +313,7 @@ namespace Dalronia.Xml.FO.Attributes
         /// <summary>
         /// Normal is shared code 16, also used for stretch, variant and weight.
         /// </summary>
-        public static IAttributeValue ParseStyle( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseStyle( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             switch( value)
             {
@@ -336,7 +336,7 @@ namespace Dalronia.Xml.FO.Attributes
             factory.OnWarning( ErrorFactory.Create( element, name, factory.LineInfo), "Unknown value : " + value);
             return null;
         }
-        public static IAttributeValue ParseVariant( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseVariant( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             switch( value)
             {
@@ -353,7 +353,7 @@ namespace Dalronia.Xml.FO.Attributes
             factory.OnWarning( ErrorFactory.Create( element, name, factory.LineInfo), "Unknown value : " + value);
             return null;
         }
-        public static IAttributeValue ParseWeight( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseWeight( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             switch( value)
             {
@@ -440,13 +440,13 @@ namespace Dalronia.Xml.FO.Attributes
             else if( value == "fantasy")
                 return new XmlEnum( 4);
             else
-                return new Dalronia.Xml.n00D4.String( value);
+                return new Dalronia.Xml.ElementTree.String( value);
         }
         /// <summary>
         /// The value is split into quoted or bare tokens, each read as one family; an empty list
         /// warns instead of storing.
         /// </summary>
-        public static IAttributeValue ParseFamily( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseFamily( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             if( value == "inherit")
             {
@@ -475,7 +475,7 @@ namespace Dalronia.Xml.FO.Attributes
         /// Parses the font shorthand: optional style, variant and weight in any order, then the
         /// size, an optional slash and line height, then the family list.
         /// </summary>
-        public static IAttributeValue ParseFont( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseFont( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             int position,start;
             IAttributeValue token;
@@ -483,7 +483,7 @@ namespace Dalronia.Xml.FO.Attributes
             string word;
             IAttributeValue next;
             LengthRangeAttribute2 range;
-            Dalronia.Xml.n00D4.Name keyword;
+            Dalronia.Xml.ElementTree.Name keyword;
             LengthRangeAttribute2 normalRange;
 
             // Line height gets defaults first, so even a shorthand with no slash part leaves every
@@ -623,7 +623,7 @@ namespace Dalronia.Xml.FO.Attributes
                                         range.Precedence = new XmlEnum( 3);
                                     break;
                                 }
-                                keyword = next as Dalronia.Xml.n00D4.Name;
+                                keyword = next as Dalronia.Xml.ElementTree.Name;
                                 if( keyword != null && keyword.ToString() == "normal")
                                 {
                                     normalRange = LengthRangeAttribute2.GetOrCreate( store, PropertyIds.LineHeightAttribute);

@@ -4,7 +4,7 @@ using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Xml.Schema;
 using Dalronia.Core;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {

@@ -22,7 +22,7 @@ namespace Dalronia.Xml.FO.Attributes
         /// The store is not used; the parsed value is returned for the caller to store. Auto has a
         /// constant but no keyword case, so "auto" warns.
         /// </summary>
-        public static IAttributeValue Parse( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue Parse( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             switch( value)
             {

@@ -3,7 +3,7 @@ using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml.Schema;
 using Dalronia.Core;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {
@@ -21,7 +21,7 @@ namespace Dalronia.Xml.FO.Attributes
 				case "inherit":
 					return Values.Inherit;
 			}
-			return new Dalronia.Xml.n00D4.String(value);
+			return new Dalronia.Xml.ElementTree.String(value);
 		}
 
 		/// <summary>
@@ -36,7 +36,7 @@ namespace Dalronia.Xml.FO.Attributes
 				case "auto":
 					return new XmlEnum(1);
 			}
-			return new Dalronia.Xml.n00D4.String(value);
+			return new Dalronia.Xml.ElementTree.String(value);
 		}
 	}
 }

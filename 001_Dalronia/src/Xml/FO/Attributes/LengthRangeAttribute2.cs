@@ -7,7 +7,7 @@ using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml.Schema;
 using Dalronia.Core;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {

@@ -20,14 +20,14 @@ namespace Dalronia.Xml.FO.Attributes
         /// <summary>
         /// Returns any text as a string value with no check and no warning.
         /// </summary>
-        public static IAttributeValue Parse( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue Parse( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
-            return new Dalronia.Xml.n00D4.String( value);
+            return new Dalronia.Xml.ElementTree.String( value);
         }
         /// <summary>
         /// Returns null after warning when the value parser rejects the text.
         /// </summary>
-        public static IAttributeValue ParseValue( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseValue( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             IAttributeValue result = ValueResolver.ParseValue( factory, value);
             if( result == null)
@@ -38,7 +38,7 @@ namespace Dalronia.Xml.FO.Attributes
         /// Maps the three letter-value keywords to codes 1 to 3; anything else warns and gives
         /// null.
         /// </summary>
-        public static IAttributeValue ParseLetterValue( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseLetterValue( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             switch( value)
             {

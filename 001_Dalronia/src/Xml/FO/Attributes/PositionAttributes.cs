@@ -2,7 +2,7 @@ using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using AttributeName = Dalronia.Xml.PropertyName;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Formatting;
 
 namespace Dalronia.Xml.FO.Attributes
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// Maps a keyword to its position constant. Unknown values raise a warning and return null.
 		/// </summary>
-		public static AttributeValue Parse(AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore attributes, string value)
+		public static AttributeValue Parse(AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
 			{
@@ -41,7 +41,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// value. inherit stores 0 in both; static gives Auto and 1, relative Auto and 2, absolute
 		/// Absolute and 1, fixed Fixed and 1.
 		/// </summary>
-		public static AttributeValue ParseOffsetPosition(AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore attributes, string value)
+		public static AttributeValue ParseOffsetPosition(AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
 			{

@@ -8,7 +8,7 @@ using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.FO.Formatting;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {
@@ -146,7 +146,7 @@ namespace Dalronia.Xml.FO.Attributes
 	{
 		public new static IAttributeValue Parse( AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value )
 		{
-			ImageMarker marker = new Dalronia.Xml.n00D4.Name( value, factory.NameTable );
+			ImageMarker marker = new Dalronia.Xml.ElementTree.Name( value, factory.NameTable );
 			FoFactory foFactory = factory as FoFactory;
 			if( foFactory != null )
 				foFactory.FlowObjectRegistry[marker.ToString()] = element;
@@ -155,7 +155,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public new static IAttributeValue ParseNameOnly( AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value )
 		{
-			return new Dalronia.Xml.n00D4.Name( value, factory.NameTable );
+			return new Dalronia.Xml.ElementTree.Name( value, factory.NameTable );
 		}
 	}
 
@@ -936,7 +936,7 @@ namespace Dalronia.Xml.FO.Attributes
 				default:
 					// ToLower() uses the current culture, so the stored text can depend on the
 					// machine's locale.
-					GetOrCreate( attributes, name )[name.Right] = new Dalronia.Xml.n00D4.String( value.ToLower() );
+					GetOrCreate( attributes, name )[name.Right] = new Dalronia.Xml.ElementTree.String( value.ToLower() );
 					break;
 			}
 

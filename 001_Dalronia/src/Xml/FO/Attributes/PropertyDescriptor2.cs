@@ -1,5 +1,5 @@
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {
@@ -11,18 +11,18 @@ namespace Dalronia.Xml.FO.Attributes
 	{
 		public delegate n1B74Attribute AttributeFactory( IXmlElement element );
 
-		private Dalronia.Xml.n00D4.AttributeFactory name;
+		private Dalronia.Xml.ElementTree.AttributeFactory name;
 		private object defaultValue;
 		private bool inherited;
 
-		public PropertyDescriptor2( Dalronia.Xml.n00D4.AttributeFactory name, object defaultValue, bool inherited )
+		public PropertyDescriptor2( Dalronia.Xml.ElementTree.AttributeFactory name, object defaultValue, bool inherited )
 		{
 			this.name = name;
 			this.defaultValue = defaultValue;
 			this.inherited  = inherited;
 		}
 
-		public Dalronia.Xml.n00D4.AttributeFactory Definition
+		public Dalronia.Xml.ElementTree.AttributeFactory Definition
 		{
 			get
 			{

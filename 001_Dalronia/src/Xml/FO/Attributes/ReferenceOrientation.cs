@@ -19,7 +19,7 @@ namespace Dalronia.Xml.FO.Attributes
         /// Removes every "deg" before parsing, so "90deg" parses as 90; the warning quotes the
         /// stripped text.
         /// </summary>
-        public static IAttributeValue ParseAngle( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseAngle( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             IAttributeValue result;
             switch( value)
@@ -38,7 +38,7 @@ namespace Dalronia.Xml.FO.Attributes
         /// <summary>
         /// Same as ParseAngle but without the auto keyword, so "auto" goes to the value parser.
         /// </summary>
-        public static IAttributeValue ParseAngleValue( AttributeName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, AttributeStore store, string value)
+        public static IAttributeValue ParseAngleValue( AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore store, string value)
         {
             IAttributeValue result;
             switch( value)

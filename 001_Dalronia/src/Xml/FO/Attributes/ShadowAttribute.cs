@@ -1,4 +1,4 @@
-using n22E1Attribute = Dalronia.Xml.n00D4.CompoundAttribute;
+using n22E1Attribute = Dalronia.Xml.ElementTree.CompoundAttribute;
 using ValueList = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using AttributeNameTable = Dalronia.Xml.NameTable;
@@ -10,7 +10,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Dalronia.Core;
 using System.Xml.Schema;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {

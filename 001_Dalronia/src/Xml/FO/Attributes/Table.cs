@@ -9,7 +9,7 @@ using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.IO;
 
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Xml.FO.Borders;
@@ -23,7 +23,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Maps enable to a zero length and disable to an infinite length; any other value is
 		/// parsed as a length. If that fails, a warning is raised and null is returned.
 		/// </summary>
-		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.n00D4.Factory factory, AttributeStore table, string value )
+		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 
 
@@ -59,7 +59,7 @@ namespace Dalronia.Xml.FO.Attributes
 	internal class VisibilityParser
 	{
 
-		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.n00D4.Factory factory, AttributeStore table, string value )
+		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -246,7 +246,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// The sub-property parsers write into the shared instance and always return null, so
 		/// nothing is stored under their own name.
 		/// </summary>
-		public static n1B74Attribute ParseLinefeedTreatment( AttributeName name, IXmlElement elt, Dalronia.Xml.n00D4.Factory factory, AttributeStore table, string value )
+		public static n1B74Attribute ParseLinefeedTreatment( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -283,7 +283,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 
 		
-		public static n1B74Attribute ParseWhiteSpaceTreatment( AttributeName name, IXmlElement elt, Dalronia.Xml.n00D4.Factory factory, AttributeStore table, string value )
+		public static n1B74Attribute ParseWhiteSpaceTreatment( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -327,7 +327,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 
 		
-		public static n1B74Attribute ParseWhiteSpaceCollapse( AttributeName name, IXmlElement elt, Dalronia.Xml.n00D4.Factory factory, AttributeStore table, string value )
+		public static n1B74Attribute ParseWhiteSpaceCollapse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -353,7 +353,7 @@ namespace Dalronia.Xml.FO.Attributes
 			return null;
 		}
 
-		public static n1B74Attribute ParseWrapOption( AttributeName name, IXmlElement elt, Dalronia.Xml.n00D4.Factory factory, AttributeStore table, string value )
+		public static n1B74Attribute ParseWrapOption( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -384,7 +384,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// get filled, so sub-properties set explicitly keep their values whatever the order of
 		/// parsing.
 		/// </summary>
-		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.n00D4.Factory factory, AttributeStore table, string value )
+		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 
 
@@ -492,7 +492,7 @@ namespace Dalronia.Xml.FO.Attributes
 	internal class WritingModeParser
 	{
 
-		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.n00D4.Factory factory, AttributeStore table, string value )
+		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{

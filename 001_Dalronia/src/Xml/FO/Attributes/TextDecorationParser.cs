@@ -5,7 +5,7 @@ using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Core;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using System.Xml.Schema;
 
 namespace Dalronia.Xml.FO.Attributes

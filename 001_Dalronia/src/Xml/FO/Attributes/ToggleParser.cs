@@ -30,7 +30,7 @@ internal class ToggleParser {
     /// </summary>
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -58,7 +58,7 @@ internal class ToggleParser {
     /// </summary>
     public static IAttributeValue ParseToggleOrAuto(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -89,7 +89,7 @@ internal class ToggleParser {
 /// Border codes share one numbering space: styles use 0 to 9, widths 10 to 12, and conditionality
 /// 13 and 14, so a code alone shows which component it belongs to.
 /// </summary>
-internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
+internal class BorderAttribute : Dalronia.Xml.ElementTree.CompoundAttribute {
     public const byte HiddenStyle = 9;
     public const byte DottedStyle       = 5;
     public const byte DashedStyle        = 6;
@@ -107,8 +107,8 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public const byte NoneStyle    = 0;
 
 
-    static Dalronia.Xml.n00D4.LengthContext lengthContext
-                          = new Dalronia.Xml.n00D4.LengthContext();
+    static Dalronia.Xml.ElementTree.LengthContext lengthContext
+                          = new Dalronia.Xml.ElementTree.LengthContext();
     
 
     internal static AttributeNameTable
@@ -214,7 +214,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseColor
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string              value)
     {
@@ -288,7 +288,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseStyle
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string                      value)
     {
@@ -317,7 +317,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseWidth
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string                      value)
     {
@@ -355,7 +355,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseConditionality
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string                      value)
     {
@@ -392,7 +392,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseColorList
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string                      value)
     {
@@ -407,7 +407,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
             = AttributeParser.ParseList(factory, value);
         
         for (int i = 0; i < values.Length; ++i) {
-            if (values[i].Type == Dalronia.Xml.n00D4.ValueKind.Name) {
+            if (values[i].Type == Dalronia.Xml.ElementTree.ValueKind.Name) {
                 values[i] = AttributeParser.ResolveColor(name
                                       , element
                                       , factory
@@ -437,7 +437,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseStyleList
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string                      value)
     {
@@ -474,7 +474,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseWidthList
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string                      value)
     {
@@ -535,7 +535,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseBorderShorthand
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string                      value)
     {
@@ -574,7 +574,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
         // colour.
         foreach(IAttributeValue pn in values) {
             switch(pn.Type) {
-            case Dalronia.Xml.n00D4.ValueKind.Name:
+            case Dalronia.Xml.ElementTree.ValueKind.Name:
                     string s = pn.ToString();
                     switch (s) 
                     {
@@ -681,7 +681,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
                           "Unknown value : " + value);
                     continue;
                     
-            case Dalronia.Xml.n00D4.ValueKind.Color:
+            case Dalronia.Xml.ElementTree.ValueKind.Color:
                 if (border.Color == null) 
                 {
                     border.Color = pn;
@@ -690,7 +690,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
                     
             // A function token is resolved through lengthContext as a width, and only when no
             // width is set yet.
-            case Dalronia.Xml.n00D4.ValueKind.Function:
+            case Dalronia.Xml.ElementTree.ValueKind.Function:
                 if (border.Width != null) 
                 {
                     continue;
@@ -733,7 +733,7 @@ internal class BorderCollapseParser {
     
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -760,7 +760,7 @@ internal class BorderCollapseParser {
     }
 }
 
-internal class DirectionAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
+internal class DirectionAttribute : Dalronia.Xml.ElementTree.CompoundAttribute {
 
     private static AttributeNameTable
                    properties = new AttributeNameTable();
@@ -809,7 +809,7 @@ internal class DirectionAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue Parse(
             AttributeName name
           , IXmlElement               element
-          , Dalronia.Xml.n00D4.Factory factory
+          , Dalronia.Xml.ElementTree.Factory factory
           , AttributeStore         store
           , string                      value)
     {      
@@ -850,7 +850,7 @@ internal class DirectionAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     public static IAttributeValue ParseDirectionProperty
                    (AttributeName name
                     , IXmlElement               element
-                    , Dalronia.Xml.n00D4.Factory factory
+                    , Dalronia.Xml.ElementTree.Factory factory
                     , AttributeStore         store
                     , string                      value)
     {
@@ -884,7 +884,7 @@ internal class PageBreakParser {
 
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement               element
-                                               , Dalronia.Xml.n00D4.Factory factory
+                                               , Dalronia.Xml.ElementTree.Factory factory
                                                , AttributeStore         store
                                                , string                      value)
     {
@@ -933,7 +933,7 @@ internal class DirectionalSideParser {
     
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -1086,13 +1086,13 @@ internal class SingleCharParser {
 
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory factory
+                                               , Dalronia.Xml.ElementTree.Factory factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
         // Exactly one character is required; empty and longer strings both warn and return null.
         if (value.Length == 1) {
-            return new Dalronia.Xml.n00D4.String(value);
+            return new Dalronia.Xml.ElementTree.String(value);
         };
                                 
         factory.OnWarning(
@@ -1175,7 +1175,7 @@ internal class ConditionalityParser
 
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -1226,8 +1226,8 @@ internal class ClipRectAttribute : IAttributeValue {
 
     public const byte AutoValue = 1;
 
-    static readonly Dalronia.Xml.n00D4.LengthContext
-                                               functionContext = new Dalronia.Xml.n00D4.LengthContext();
+    static readonly Dalronia.Xml.ElementTree.LengthContext
+                                               functionContext = new Dalronia.Xml.ElementTree.LengthContext();
     
 
     IAttributeValue[]
@@ -1250,7 +1250,7 @@ internal class ClipRectAttribute : IAttributeValue {
 
     int IAttributeValue.Type
     {
-        get { return Dalronia.Xml.n00D4.ValueKind.Rect; }
+        get { return Dalronia.Xml.ElementTree.ValueKind.Rect; }
     }
 
     /// <summary>
@@ -1310,7 +1310,7 @@ internal class ClipRectAttribute : IAttributeValue {
 
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -1328,7 +1328,7 @@ internal class ClipRectAttribute : IAttributeValue {
         // Only a function call named "rect" is accepted; other functions and plain values are
         // reported as unknown. The call is returned unevaluated.
         if (result != null 
-                && result.Type == Dalronia.Xml.n00D4.ValueKind.Function) 
+                && result.Type == Dalronia.Xml.ElementTree.ValueKind.Function) 
         {       
             FunctionCall call = result as FunctionCall;
             
@@ -1349,7 +1349,7 @@ internal class ClipRectAttribute : IAttributeValue {
 internal class ColorParser {
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement               element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -1377,7 +1377,7 @@ internal class NumberParser
 {
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -1413,7 +1413,7 @@ internal class ScaleParser
         
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement                 element
-                                               , Dalronia.Xml.n00D4.Factory  factory
+                                               , Dalronia.Xml.ElementTree.Factory  factory
                                                , AttributeStore                 store
                                                , string                      value)
     {
@@ -1463,7 +1463,7 @@ internal class VisibilityParser2
     /// </summary>
     public static IAttributeValue Parse(AttributeName name
                                                , IXmlElement               element
-                                               , Dalronia.Xml.n00D4.Factory factory
+                                               , Dalronia.Xml.ElementTree.Factory factory
                                                , AttributeStore         store
                                                , string                      value)
     {

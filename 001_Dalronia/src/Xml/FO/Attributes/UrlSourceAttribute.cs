@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Schema;
 using Dalronia.Core;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {
@@ -45,7 +45,7 @@ namespace Dalronia.Xml.FO.Attributes
 			{
 				value = value.Remove(0, 5);
 			}
-			return new Dalronia.Xml.n00D4.String(value);
+			return new Dalronia.Xml.ElementTree.String(value);
 		}
 
 		/// <summary>

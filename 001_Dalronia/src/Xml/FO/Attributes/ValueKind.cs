@@ -1,4 +1,4 @@
-namespace Dalronia.Xml.n00D4
+namespace Dalronia.Xml.ElementTree
 {
 	/// <summary>
 	/// Type codes of the attribute values the FO property parsers test for. Name and Color are the

@@ -3,7 +3,7 @@ using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Attributes;
 
 namespace Dalronia.Xml.FO.Attributes

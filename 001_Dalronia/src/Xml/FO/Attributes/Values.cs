@@ -1,5 +1,5 @@
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {

@@ -4,7 +4,7 @@ namespace Dalronia.Xml.FO.Attributes
 {
 	using Dalronia.Xml;
 	using ErrorLocation = Dalronia.Xml.FO.ErrorLocation;
-	using Dalronia.Xml.n00D4;
+	using Dalronia.Xml.ElementTree;
 	using Dalronia.Xml.FO.Formatting;
 
 	/// <summary>
@@ -40,7 +40,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Keywords map to fixed codes; anything else is parsed as a general value such as a length
 		/// or percentage. An unparseable value warns and returns null, so callers must accept null.
 		/// </summary>
-		public static IPropertyValue ParseAlignmentOrLookup(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseAlignmentOrLookup(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			IPropertyValue result;
 			#region Parse
@@ -114,7 +114,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Accepts keywords only. Any other value warns and returns null, with no fallback to
 		/// lengths.
 		/// </summary>
-		public static IPropertyValue ParseAlignmentStrict(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseAlignmentStrict(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			#region Parse
 			switch (value)
@@ -180,7 +180,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Accepts a different keyword set from the other parsers. The codes 17, 18 and 19 appear
 		/// only here, and edge keywords such as "before-edge" or "top" are rejected.
 		/// </summary>
-		public static IPropertyValue ParseAlignmentWithScript(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseAlignmentWithScript(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			#region Parse
 			switch (value)
@@ -283,7 +283,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// stored under the shorthand itself. "inherit" returns at once without setting any
 		/// longhand.
 		/// </summary>
-		public static IPropertyValue ParseBaselineShorthand(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseBaselineShorthand(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			IPropertyValue alignmentBaseline;
 			// Adjust and shift start at auto (1); only "sub", "super" and unrecognised values
@@ -378,7 +378,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Parses a list value. An "any" marker entry becomes code 1. If the list cannot be parsed
 		/// the method warns, but it still wraps the null array in a CompositeExpression.
 		/// </summary>
-		public static IPropertyValue Parse(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue Parse(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			if (value == "inherit")
 			{

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.FO.Attributes
 	
 	using Dalronia.Xml;
 	using ErrorLocation = Dalronia.Xml.FO.ErrorLocation;
-	using Dalronia.Xml.n00D4;
+	using Dalronia.Xml.ElementTree;
 
 	/// <summary>
 	/// Collects the background longhands into one compound stored under the shorthand's name. Each
@@ -161,7 +161,7 @@ namespace Dalronia.Xml.FO.Attributes
 		#endregion
 
 		#region public static IPropertyValue ParseAttachment (PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
-		public static IPropertyValue ParseAttachment(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseAttachment(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -182,7 +182,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 		#endregion
 		#region public static IPropertyValue ParseColor (PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
-		public static IPropertyValue ParseColor(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseColor(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			if (value == "inherit")
 			{
@@ -204,7 +204,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 		#endregion
 		#region public static IPropertyValue ParseImage (PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
-		public static IPropertyValue ParseImage(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseImage(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -229,7 +229,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 		#endregion
 		#region public static IPropertyValue ParseRepeat (PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
-		public static IPropertyValue ParseRepeat(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseRepeat(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -258,7 +258,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 		#endregion
 		#region public static IPropertyValue ParseHorizontalPosition (PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
-		public static IPropertyValue ParseHorizontalPosition(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseHorizontalPosition(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -291,7 +291,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 		#endregion
 		#region public static IPropertyValue ParseVerticalPosition (PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
-		public static IPropertyValue ParseVerticalPosition(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseVerticalPosition(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -329,7 +329,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// 100% horizontal and 50% vertical. A keyword picks its axis by meaning, and a non-keyword
 		/// picks it by position (first horizontal, second vertical).
 		/// </summary>
-		public static IPropertyValue ParsePosition(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParsePosition(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			IPropertyValue[] values = AttributeParser.ParseList(factory, value);
 			if (values != null && (values.Length == 1 || values.Length == 2))
@@ -406,7 +406,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// object, and the results are copied only into slots still empty, so explicit longhands
 		/// win.
 		/// </summary>
-		public static IPropertyValue ParseBackground(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue ParseBackground(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			BackgroundAttributes background = GetOrCreate(attributes, name);
 			if (value == "inherit")
@@ -556,9 +556,9 @@ namespace Dalronia.Xml.FO.Attributes
 								{
 									// A quoted keyword that parsed as a plain string is turned
 									// into a URL value here.
-									if (parsed.Image is Dalronia.Xml.n00D4.String)
+									if (parsed.Image is Dalronia.Xml.ElementTree.String)
 									{
-										parsed.Image = UrlSourceAttribute.ParseUrl(name, element, factory, attributes, (parsed.Image as Dalronia.Xml.n00D4.String).Value);
+										parsed.Image = UrlSourceAttribute.ParseUrl(name, element, factory, attributes, (parsed.Image as Dalronia.Xml.ElementTree.String).Value);
 									}
 									continue;
 								}

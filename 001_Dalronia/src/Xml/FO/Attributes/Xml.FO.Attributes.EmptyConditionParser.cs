@@ -3,7 +3,7 @@ namespace Dalronia.Xml.FO.Attributes
 {
 	using Dalronia.Xml;
 	using ErrorLocation = Dalronia.Xml.FO.ErrorLocation;
-	using Dalronia.Xml.n00D4;
+	using Dalronia.Xml.ElementTree;
 
 	internal class EmptyConditionParser
 	{
@@ -15,7 +15,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// Keyword-only parser for blank conditions. An unknown value warns and returns null.
 		/// </summary>
-		public static IPropertyValue Parse(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue Parse(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{

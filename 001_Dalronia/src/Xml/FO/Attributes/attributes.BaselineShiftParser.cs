@@ -3,7 +3,7 @@ namespace Dalronia.Xml.FO.Attributes
 {
 	using Dalronia.Xml;
 	using ErrorLocation = Dalronia.Xml.FO.ErrorLocation;
-	using Dalronia.Xml.n00D4;
+	using Dalronia.Xml.ElementTree;
 
 
 	/// <summary>
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.FO.Attributes
 		public const byte SuperValue = 3;	// super
 
 		#region public static IPropertyValue Parse (PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
-		public static IPropertyValue Parse(PropertyName name, IXmlElement element, Dalronia.Xml.n00D4.Factory factory, IAttributeCollection attributes, string value)
+		public static IPropertyValue Parse(PropertyName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string value)
 		{
 			IPropertyValue result;
 			#region Parse

@@ -3,7 +3,7 @@ using ResolveContext = Dalronia.Xml.IContext;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using Dalronia.Xml.FO.Formatting;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Formatting.Elements;
 namespace Dalronia.Xml.FO.Borders
 {

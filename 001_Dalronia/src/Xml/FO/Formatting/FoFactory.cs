@@ -13,7 +13,7 @@ namespace Dalronia.Xml.FO.Formatting
 	/// <summary>
 	/// Фабрика элементов FO-документа
 	/// </summary>
-	internal class FoFactory : Dalronia.Xml.n00D4.Factory
+	internal class FoFactory : Dalronia.Xml.ElementTree.Factory
 	{
 		public readonly System.Collections.Hashtable FlowObjectRegistry = new System.Collections.Hashtable();
 		private Dalronia.Drawing.Fonts.FontMatchCache _skf;
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.FO.Formatting
 			}
 
 			// Elements are bound to FlowRoot, which Parse sets before any child is read.
-			Dalronia.Xml.n00D4.Element element = new Dalronia.Xml.FO.Formatting.Elements.FoElement(name, parent, FlowRoot, lineInfo); 
+			Dalronia.Xml.ElementTree.Element element = new Dalronia.Xml.FO.Formatting.Elements.FoElement(name, parent, FlowRoot, lineInfo); 
 			return ParseElementContent(element, parent, state);
 		}
 

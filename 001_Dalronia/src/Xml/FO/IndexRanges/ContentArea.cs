@@ -576,7 +576,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     FoElement layer = this.Properties.Context.GetLayer(zIndex);
                     if (layer != null)
                     {
-                        string levelName = ((layer[XslFoSchema.LevelNameAttribute] as Dalronia.Xml.n00D4.String).Value);
+                        string levelName = ((layer[XslFoSchema.LevelNameAttribute] as Dalronia.Xml.ElementTree.String).Value);
                         ViewPrintAttribute showState = layer[XslFoSchema.ShowStateAttribute] as ViewPrintAttribute;
                         // Optional content groups are kept by level name, so layers that share a
                         // name reuse one group. When the show state is missing, the group is

@@ -24,8 +24,8 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   using Dalronia.Xml.FO.Layout.Markers;
   using Page = Dalronia.Xml.FO.Layout.Columns.Page;
   using Region = Dalronia.Xml.FO.Layout.Columns.Region;
-  using XmlName = Dalronia.Xml.n00D4.Name;
-  using XmlString = Dalronia.Xml.n00D4.String;
+  using XmlName = Dalronia.Xml.ElementTree.Name;
+  using XmlString = Dalronia.Xml.ElementTree.String;
   namespace Dalronia.Xml.FO.Core.PageMasters
   {
     /// <summary>

@@ -4,7 +4,7 @@ using ImageMarker = Dalronia.Xml.INamedAttribute;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using System.Collections;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Borders;

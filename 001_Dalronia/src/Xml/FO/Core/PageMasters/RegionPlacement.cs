@@ -1,5 +1,5 @@
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Borders;
 using Dalronia.Xml.FO.Formatting.Elements;
 

@@ -91,7 +91,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 	}
 
 	internal class FilterParser {
-		internal static Dalronia.Xml.n00D4.Factory Factory = new Dalronia.Xml.n00D4.Factory(null, null, null);
+		internal static Dalronia.Xml.ElementTree.Factory Factory = new Dalronia.Xml.ElementTree.Factory(null, null, null);
 
 		/// <summary>
 		/// Each branch leaves the reader past what it consumed, so callers can loop until an end

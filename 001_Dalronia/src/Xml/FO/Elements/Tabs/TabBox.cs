@@ -14,7 +14,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
     using Dalronia.Xml.FO.Formatting;
     using Dalronia.Xml.FO.Formatting.Elements;
     using Dalronia.Xml.FO.IndexRanges;
-    using Dalronia.Xml.n00D4;
+    using Dalronia.Xml.ElementTree;
 
     /// <summary>
     /// Layout area for a single tab. During formatting it locates the next stop past its own start;

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 {
     using System;
     using System.Xml;
-    using Dalronia.Xml.n00D4;
+    using Dalronia.Xml.ElementTree;
     using Dalronia.Xml.FO.Flow.Iterators;
     using Dalronia.Xml.FO.Attributes;
     using Dalronia.Xml.FO.Formatting.Elements;

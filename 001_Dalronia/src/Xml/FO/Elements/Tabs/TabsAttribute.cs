@@ -1,4 +1,4 @@
-using ParseHandler = Dalronia.Xml.n00D4.AttributeFactory;
+using ParseHandler = Dalronia.Xml.ElementTree.AttributeFactory;
 using ResolveContext = Dalronia.Xml.IContext;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementName = Dalronia.Xml.PropertyName;
@@ -7,7 +7,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 {
     using System.Collections;
     using System.Xml;
-    using Dalronia.Xml.n00D4;
+    using Dalronia.Xml.ElementTree;
     using Dalronia.Xml.FO.Flow.Iterators;
     using Dalronia.Xml.FO.Attributes;
     using Dalronia.Xml.FO.Formatting;

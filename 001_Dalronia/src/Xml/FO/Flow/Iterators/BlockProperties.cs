@@ -26,7 +26,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// used for "force" precedence below.
 		/// </summary>
 		private static readonly global::Dalronia.Core.FuzzyNumber DefaultLetterSpacing = global::Dalronia.Core.FuzzyNumber.Create(0, Int32.MaxValue, true);
-		private static readonly global::Dalronia.Xml.n00D4.LengthContext DefaultLengthContext = new global::Dalronia.Xml.n00D4.LengthContext();
+		private static readonly global::Dalronia.Xml.ElementTree.LengthContext DefaultLengthContext = new global::Dalronia.Xml.ElementTree.LengthContext();
 		private static readonly Hashtable FunctionFactories;
 		public static readonly PropertyName LabelEnd = BuiltinFunctions.FunctionNames.NameTable["label-end"];
 		public static readonly PropertyName BodyStart = BuiltinFunctions.FunctionNames.NameTable["body-start"];
@@ -162,7 +162,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					global::Dalronia.Xml.FO.Layout.Columns.Region region =
 						(global::Dalronia.Xml.FO.Layout.Columns.Region)current;
 
-					global::Dalronia.Xml.n00D4.Name name = args[0] as global::Dalronia.Xml.n00D4.Name;
+					global::Dalronia.Xml.ElementTree.Name name = args[0] as global::Dalronia.Xml.ElementTree.Name;
 					if(name != null)
 					{
 						switch(name.ToString()) {
@@ -186,7 +186,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if(CurrentNode != null && args.Length > 0)
 			{
-				global::Dalronia.Xml.n00D4.Name name = args[0] as global::Dalronia.Xml.n00D4.Name;
+				global::Dalronia.Xml.ElementTree.Name name = args[0] as global::Dalronia.Xml.ElementTree.Name;
 				if(name != null)
 				{
 					switch(name.ToString())

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Xml;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Core;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.FO.Attributes;

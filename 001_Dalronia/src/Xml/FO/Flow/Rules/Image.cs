@@ -20,7 +20,7 @@ using Dalronia.Xml.FO.Debug.Painting;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.FO.Formatting.Elements;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {

@@ -3,7 +3,7 @@ using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using Dalronia.Xml.FO.Attributes;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.IndexRanges;
 using Dalronia.Unicode;

@@ -8,7 +8,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements {
 	internal class ContainerElement : FoElement {
 		public ContainerElement(ElementType name, IXmlElement parent, ElementContext context, System.Xml.IXmlLineInfo lineInfo) : base(name, parent, context, lineInfo) {
 		}
-		public override void Load(System.Collections.IList results, Dalronia.Xml.n00D4.Element parent, object data, Dalronia.Xml.Parsing.IParserContext loader) {
+		public override void Load(System.Collections.IList results, Dalronia.Xml.ElementTree.Element parent, object data, Dalronia.Xml.Parsing.IParserContext loader) {
 			int i = results.Count;
 			if (contents != null) {
 				foreach (FoElement child in contents) {

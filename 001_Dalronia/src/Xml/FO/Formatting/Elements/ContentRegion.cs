@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
         }
 
-        public override void Load(IList list, Dalronia.Xml.n00D4.Element container, object data, DocumentFactory documentFactory)
+        public override void Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, DocumentFactory documentFactory)
         {
             FoElement element = container as FoElement;
             // The marker list is created lazily on the container, and markers are appended in load

@@ -36,7 +36,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 				ResetStyleState();
 				if (attributeSet == null) 
 				{
-					attributeSet = new Dalronia.Xml.n00D4.AttributeCollection2(XslFoSchema.AttributeTable);
+					attributeSet = new Dalronia.Xml.ElementTree.AttributeCollection2(XslFoSchema.AttributeTable);
 				}
 				attributeSet[XslFoSchema.KeepTogetherWithinLineAttribute] = new XmlEnum(2);
 

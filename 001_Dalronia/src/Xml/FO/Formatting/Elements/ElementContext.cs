@@ -4,7 +4,7 @@ using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementType = Dalronia.Xml.PropertyName;
 #pragma warning disable
 using System.Xml;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.Parsing;
 using System.Collections;
 
@@ -71,7 +71,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
 		IElementSelf IXmlElement.Owner { get { return this; } }
 
-        void IXmlElement.Load(IList list, Dalronia.Xml.n00D4.Element container, object data, DocumentFactory documentFactory)
+        void IXmlElement.Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, DocumentFactory documentFactory)
         {
 			base.Load(list, container, data, documentFactory);
         }

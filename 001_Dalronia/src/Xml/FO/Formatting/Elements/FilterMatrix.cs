@@ -4,7 +4,7 @@ using System.Collections;
 using System.Reflection;
 using System.IO;
 using Dalronia.Xml.FO.Attributes;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Flow.Iterators;
 using System.Xml;
 using Dalronia.Unicode;

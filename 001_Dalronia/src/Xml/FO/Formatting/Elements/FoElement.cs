@@ -5,7 +5,7 @@ using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using System.Collections;
 using System.Xml;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml;

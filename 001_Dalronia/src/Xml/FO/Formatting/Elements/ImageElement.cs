@@ -43,7 +43,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
         /// innerXml must already be set by Parse before Load runs, or the source is built from null
         /// markup.
         /// </summary>
-        public override void Load(System.Collections.IList list, Dalronia.Xml.n00D4.Element container, object data, Dalronia.Xml.Parsing.IParserContext documentFactory)
+        public override void Load(System.Collections.IList list, Dalronia.Xml.ElementTree.Element container, object data, Dalronia.Xml.Parsing.IParserContext documentFactory)
         {
             // The cast assumes the document factory is a ParserFactory. Any other factory makes
             // this line throw.
@@ -66,7 +66,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             FoElement IElementFactory.Parse(ElementType name, XmlReader reader, ParserFactory factory, FoElement parentElement, ElementContext context, IXmlLineInfo lineInfo)
             {
                 ImageElement item = new ImageElement(name, parentElement, context, lineInfo);
-                AttributeCollection2 attribs = new Dalronia.Xml.n00D4.AttributeCollection2(XslFoSchema.AttributeTable);
+                AttributeCollection2 attribs = new Dalronia.Xml.ElementTree.AttributeCollection2(XslFoSchema.AttributeTable);
 
                 // Each attribute is looked up by its reader name in the schema table. Attributes
                 // the parser rejects (null) are left out of the set.

@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
         }
 
-        public override void Load(IList list, Dalronia.Xml.n00D4.Element container, object data, DocumentFactory documentFactory)
+        public override void Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, DocumentFactory documentFactory)
         {
 			// The new node is named as a table and has this element as its source and an empty
 			// item list. Load is handed on to it, and base.Load is not called.

@@ -63,7 +63,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 			}
 			if (attributeSet == null) 
 			{
-				attributeSet = new Dalronia.Xml.n00D4.AttributeCollection2(XslFoSchema.AttributeTable);
+				attributeSet = new Dalronia.Xml.ElementTree.AttributeCollection2(XslFoSchema.AttributeTable);
 			}
 			// The whole reference is kept on one line.
 			attributeSet[XslFoSchema.KeepTogetherWithinLineAttribute] = new XmlEnum(2);

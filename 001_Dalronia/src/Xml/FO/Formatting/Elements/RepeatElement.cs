@@ -1,5 +1,5 @@
 using ExpressionAttribute = Dalronia.Xml.FO.IAttributeValue;
-using ParseHandler = Dalronia.Xml.n00D4.AttributeFactory;
+using ParseHandler = Dalronia.Xml.ElementTree.AttributeFactory;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementType = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
@@ -7,7 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Dalronia.Xml.FO.Attributes;
-using Dalronia.Xml.n00D4;
+using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Formatting.Elements {
 	internal class RepeatElement : ContainerElement {
@@ -36,10 +36,10 @@ namespace Dalronia.Xml.FO.Formatting.Elements {
 			YMaxName = XslFoSchema.AttributeTable["dalronia:y.max", new PropertyDescriptor2(new ParseHandler(AutoLengthParser.Parse), new LengthValue(0.0d, LengthValue.LengthUnit.None), true)];
 			YStepName = XslFoSchema.AttributeTable["dalronia:y.step", new PropertyDescriptor2(new ParseHandler(AutoLengthParser.Parse), new LengthValue(1.0d, LengthValue.LengthUnit.None), true)];
 		}
-		private void LoadBase(System.Collections.IList results, Dalronia.Xml.n00D4.Element parent, object data, Dalronia.Xml.Parsing.IParserContext loader) {
+		private void LoadBase(System.Collections.IList results, Dalronia.Xml.ElementTree.Element parent, object data, Dalronia.Xml.Parsing.IParserContext loader) {
 			base.Load(results, parent, data, loader);
 		}
-		public override void Load(System.Collections.IList results, Dalronia.Xml.n00D4.Element parent, object data, Dalronia.Xml.Parsing.IParserContext loader) {
+		public override void Load(System.Collections.IList results, Dalronia.Xml.ElementTree.Element parent, object data, Dalronia.Xml.Parsing.IParserContext loader) {
 			xMin = this[XMinName].ToLength((loader as ParserFactory).Resolver, double.NaN);
 			xMax = this[XMaxName].ToLength((loader as ParserFactory).Resolver, double.NaN);
 			xStep = this[XStepName].ToLength((loader as ParserFactory).Resolver, xMax.Value - xMin.Value);

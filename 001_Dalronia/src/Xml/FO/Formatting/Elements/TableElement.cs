@@ -104,7 +104,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             
         }
 
-        public static IXmlElement Create(ElementType name, XmlReader reader, Dalronia.Xml.n00D4.Factory factory, IXmlElement parentElement, IElementSelf context, IXmlLineInfo lineInfo)
+        public static IXmlElement Create(ElementType name, XmlReader reader, Dalronia.Xml.ElementTree.Factory factory, IXmlElement parentElement, IElementSelf context, IXmlLineInfo lineInfo)
 		{
             TableElement el = new TableElement(name, parentElement, context as ElementContext, lineInfo);
 			return factory.ParseElementContent(el, parentElement, null);
