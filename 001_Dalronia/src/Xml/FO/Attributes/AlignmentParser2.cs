@@ -1,4 +1,4 @@
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using Dalronia.Xml.ElementTree;
@@ -23,7 +23,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Unrecognised values are kept as a string instead of warning. "relative" is accepted only
 		/// by ParseWithRelative.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -49,7 +49,7 @@ namespace Dalronia.Xml.FO.Attributes
 			return new Dalronia.Xml.ElementTree.String(value);
 		}
 
-		public static n1B74Attribute ParseWithRelative(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue ParseWithRelative(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -81,7 +81,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Converts left, right, inside and outside to start (1), center (2) or end (3) for the
 		/// given orientation. Other codes pass through unchanged, and a null attribute means start.
 		/// </summary>
-		public static int MapAlignmentCode(n1B74Attribute attribute, Dalronia.Core.Orientation orientation, bool insideIsStart)
+		public static int MapAlignmentCode(IAttributeValue attribute, Dalronia.Core.Orientation orientation, bool insideIsStart)
 		{
 			if (attribute != null)
 			{
@@ -134,7 +134,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// When the alignment is "relative" (9), the code comes from the second attribute and
 		/// justify (4) is reduced to start (1).
 		/// </summary>
-		public static int MapAlignmentCodeFallback(n1B74Attribute alignment, n1B74Attribute attribute, Dalronia.Core.Orientation orientation, bool insideIsStart)
+		public static int MapAlignmentCodeFallback(IAttributeValue alignment, IAttributeValue attribute, Dalronia.Core.Orientation orientation, bool insideIsStart)
 		{
 			if (alignment != null && alignment.Type == 9)
 			{

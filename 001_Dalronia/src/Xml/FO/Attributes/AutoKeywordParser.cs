@@ -3,7 +3,7 @@ using ValueResolver = Dalronia.Xml.AttributeParser;
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Collections;
 using Dalronia.Xml.ElementTree;
@@ -28,7 +28,7 @@ namespace Dalronia.Xml.FO.Attributes
 			keywordContext.Attributes["auto"] = new XmlEnum(1);
 		}
 
-		public static n1B74Attribute ParseWithDefault(AttributeName name, IXmlElement element,
+		public static IAttributeValue ParseWithDefault(AttributeName name, IXmlElement element,
 			Factory factory, AttributeStore attributes, string value)
 		{
 			// The margin entry gets its default only when it is still empty, so a margin set
@@ -37,7 +37,7 @@ namespace Dalronia.Xml.FO.Attributes
 				attributes[PropertyIds.MarginAttribute] = new XmlEnum(100);
 			if (value == "inherit")
 				return Values.Inherit;
-			n1B74Attribute result = ValueResolver.ParseValue(factory, value);
+			IAttributeValue result = ValueResolver.ParseValue(factory, value);
 			// A parsed value is resolved against the keyword context, so "auto" becomes the enum
 			// value 1 here.
 			if (result != null)
@@ -53,7 +53,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public const byte AutoValue = 1;
 
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element,
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element,
 					   Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
@@ -61,7 +61,7 @@ namespace Dalronia.Xml.FO.Attributes
 			case "inherit":
 				return Values.Inherit;
 			default:
-				n1B74Attribute[] values = ValueResolver.ParseList(factory, value);
+				IAttributeValue[] values = ValueResolver.ParseList(factory, value);
 				if (values == null)
 				{
 					factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
@@ -69,7 +69,7 @@ namespace Dalronia.Xml.FO.Attributes
 				}
 				// Every item of the list is resolved as one value, so an "auto" inside the list
 				// maps to the same enum value as a lone "auto".
-				return ((n1B74Attribute)new ValueList(values)).Resolve(keywordContext);
+				return ((IAttributeValue)new ValueList(values)).Resolve(keywordContext);
 			}
 		}
 

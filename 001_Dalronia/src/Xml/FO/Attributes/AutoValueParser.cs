@@ -1,6 +1,6 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Xml.Schema;
 using Dalronia.Core;
@@ -11,15 +11,15 @@ namespace Dalronia.Xml.FO.Attributes
 	class AutoValueParser
 	{
 		public const byte Auto = 1;
-		public static readonly n1B74Attribute Inherit = Values.Inherit;
+		public static readonly IAttributeValue Inherit = Values.Inherit;
 
 		/// <summary>
 		/// Values other than "auto" and "inherit" go to the general value parser, and a warning is
 		/// raised only if that parser returns null.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
-			n1B74Attribute x;
+			IAttributeValue x;
 			switch (value)
 			{
 				case "auto":

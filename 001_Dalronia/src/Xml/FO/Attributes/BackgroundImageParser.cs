@@ -1,4 +1,4 @@
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.ElementTree;
 
@@ -6,10 +6,10 @@ namespace Dalronia.Xml.FO.Attributes
 {
 	sealed class BackgroundImageParser
 	{
-		public static readonly n1B74Attribute Inherit = Values.Inherit;
+		public static readonly IAttributeValue Inherit = Values.Inherit;
 		public const byte None = 1;
 
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{

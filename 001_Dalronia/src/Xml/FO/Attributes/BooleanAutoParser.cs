@@ -1,5 +1,5 @@
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Xml.Schema;
 using Dalronia.Xml.ElementTree;
@@ -16,7 +16,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// True and false are codes 2 and 3, not booleans, because 1 is taken by auto.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{

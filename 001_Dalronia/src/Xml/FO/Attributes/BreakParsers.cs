@@ -1,7 +1,7 @@
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.ElementTree;
 
@@ -13,11 +13,11 @@ namespace Dalronia.Xml.FO.Attributes
 		/// "avoid" sets keep-with-next within the page, and the break kinds 3, 4 and 5 go into the
 		/// entry named BreakAfterAttribute. Neither overwrites a value that is already there.
 		/// </summary>
-		public static n1B74Attribute ParseBreakBefore(AttributeName name, IXmlElement element, 
+		public static IAttributeValue ParseBreakBefore(AttributeName name, IXmlElement element, 
 			Factory factory, AttributeStore attributes, string value)
 		{
-			n1B74Attribute keepValue = null;
-			n1B74Attribute breakValue = null;
+			IAttributeValue keepValue = null;
+			IAttributeValue breakValue = null;
 			ConditionalSpacingSet keepSet;
 
 			switch(value)
@@ -70,11 +70,11 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Mirrors ParseBreakBefore: "avoid" fills keep-with-previous, and the break goes into the
 		/// entry named BreakBeforeAttribute.
 		/// </summary>
-		public static n1B74Attribute ParseBreakAfter(AttributeName name, IXmlElement element, 
+		public static IAttributeValue ParseBreakAfter(AttributeName name, IXmlElement element, 
 			Factory factory, AttributeStore attributes, string value)
 		{
-			n1B74Attribute keepValue = null;
-			n1B74Attribute breakValue = null;
+			IAttributeValue keepValue = null;
+			IAttributeValue breakValue = null;
 			ConditionalSpacingSet keepSet;
 
 			switch (value)
@@ -126,10 +126,10 @@ namespace Dalronia.Xml.FO.Attributes
 		/// "auto" is 1 and "avoid" is 2, both stored in the WithinPage part of keep-together and
 		/// never overwriting a value that is already there.
 		/// </summary>
-		public static n1B74Attribute ParseBreakInside(AttributeName name, IXmlElement element, 
+		public static IAttributeValue ParseBreakInside(AttributeName name, IXmlElement element, 
 			Factory factory, AttributeStore attributes, string value)
 		{
-			n1B74Attribute keepValue = null;
+			IAttributeValue keepValue = null;
 
 			switch(value)
 			{

@@ -5,7 +5,7 @@ using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using IResolveContext = Dalronia.Xml.IContext;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using Dalronia.Xml.ElementTree;
@@ -19,25 +19,25 @@ namespace Dalronia.Xml.FO.Attributes
 	/// the shared instance in the store and return null, so the caller gets nothing back for these
 	/// values.
 	/// </summary>
-	internal class ConditionalLength : n1B74Attribute, AttributeStore
+	internal class ConditionalLength : IAttributeValue, AttributeStore
 	{
 		public ConditionalLength()
 		{
 		}
 		
-		public ConditionalLength(n1B74Attribute length, n1B74Attribute condition)
+		public ConditionalLength(IAttributeValue length, IAttributeValue condition)
 		{
 			secondaryValue = condition;
 			primaryValue = length;
 		}
 
-		public n1B74Attribute Length
+		public IAttributeValue Length
 		{
 			get { return primaryValue; }
 			set { primaryValue = value; }
 		}
 
-	    public n1B74Attribute Secondary
+	    public IAttributeValue Secondary
 		{
 			get { return secondaryValue; }
 			set { secondaryValue = value; }
@@ -60,11 +60,11 @@ namespace Dalronia.Xml.FO.Attributes
 
 	    public static readonly AttributeName ConditionName = BorderAttribute.ConditionalityName;
 
-		protected n1B74Attribute secondaryValue;
+		protected IAttributeValue secondaryValue;
 
 		public const byte LengthSlot = 1;
 
-	    protected n1B74Attribute primaryValue;
+	    protected IAttributeValue primaryValue;
 
 		public const byte ConditionSlot = 2;
 
@@ -83,7 +83,7 @@ namespace Dalronia.Xml.FO.Attributes
 			return conditional;
 		}
         
-		public static n1B74Attribute ParseConditionalLength(AttributeName name, IXmlElement element, 
+		public static IAttributeValue ParseConditionalLength(AttributeName name, IXmlElement element, 
 			Factory factory, AttributeStore attributes, string value)
 		{
             // Marks the store as having paddings whenever any part is parsed, even when the value
@@ -100,7 +100,7 @@ namespace Dalronia.Xml.FO.Attributes
                     conditional.primaryValue = Values.Inherit;
                 break;
 			default:
-                n1B74Attribute parsed = ValueResolver.ParseValue(factory, value);
+                IAttributeValue parsed = ValueResolver.ParseValue(factory, value);
                 if (parsed != null)
                 {
                     if (conditional.primaryValue == null)
@@ -118,7 +118,7 @@ namespace Dalronia.Xml.FO.Attributes
 			return null;
 		}
 
-		public static n1B74Attribute ParseDiscardRetain(AttributeName name, IXmlElement element,
+		public static IAttributeValue ParseDiscardRetain(AttributeName name, IXmlElement element,
 			Factory factory, AttributeStore attributes, string value)
 		{
             attributes[PropertyIds.HasPaddingsAttribute] = Values.Inherit;
@@ -149,7 +149,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 			return null;
 		}
-        public static n1B74Attribute ParseLengthList(AttributeName name, IXmlElement element,
+        public static IAttributeValue ParseLengthList(AttributeName name, IXmlElement element,
     Factory factory, AttributeStore attributes, string value)
         {
             attributes[PropertyIds.HasPaddingsAttribute] = Values.Inherit;
@@ -179,12 +179,12 @@ namespace Dalronia.Xml.FO.Attributes
 			return MemberwiseClone() as ConditionalLength;
 		}
 
-		int n1B74Attribute.Type
+		int IAttributeValue.Type
 		{
 			get { return -1; }
 		}
 
-		n1B74Attribute n1B74Attribute.Resolve(IResolveContext context)
+		IAttributeValue IAttributeValue.Resolve(IResolveContext context)
 		{
 			// Resolves the parts in place and returns null, so callers must keep this instance and
 			// not use the result.
@@ -198,27 +198,27 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// These members give NaN with no unit because the object is not a single length.
 		/// </summary>
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, double reference)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, double reference)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		double n1B74Attribute.GetAbsolute(IResolveContext context, AttributeName reference)
+		double IAttributeValue.GetAbsolute(IResolveContext context, AttributeName reference)
 		{
 			return double.NaN;
 		}
 
-		bool n1B74Attribute.HasSameUnit(n1B74Attribute other)
+		bool IAttributeValue.HasSameUnit(IAttributeValue other)
 		{
 			return false;
 		}
@@ -227,7 +227,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// As a store, only ConditionName is kept, and it maps to the condition; any other name is
 		/// ignored.
 		/// </summary>
-		public void Add(AttributeName name, n1B74Attribute attribute)
+		public void Add(AttributeName name, IAttributeValue attribute)
 		{
 			if(name == ConditionName)
 				secondaryValue = attribute;
@@ -245,7 +245,7 @@ namespace Dalronia.Xml.FO.Attributes
 				secondaryValue = null;
 		}
 
-		public n1B74Attribute this[AttributeName name]
+		public IAttributeValue this[AttributeName name]
 		{
 			get 
 			{ 

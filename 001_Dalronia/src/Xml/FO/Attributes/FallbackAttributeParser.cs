@@ -1,6 +1,6 @@
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using IResolveContext = Dalronia.Xml.IContext;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml.Schema;
@@ -12,7 +12,7 @@ namespace Dalronia.Xml.FO.Attributes
 	{
 	}
 
-	class ViewPrintAttribute : n1B74Attribute
+	class ViewPrintAttribute : IAttributeValue
 	{
 		private bool view = true;
 		private bool print = true;
@@ -21,7 +21,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Accepts either "view:true;print:false" style pairs in any order or a bare "true"/"false"
 		/// that sets both flags. Both flags default to true when absent.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			ViewPrintAttribute x = new ViewPrintAttribute();
 
@@ -122,27 +122,27 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// This is not a length or number, so the resolvers return NaN. The reported type is -10.
 		/// </summary>
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, double reference)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, double reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		double n1B74Attribute.GetAbsolute(IResolveContext context, AttributeName reference)
+		double IAttributeValue.GetAbsolute(IResolveContext context, AttributeName reference)
 		{
 			return Double.NaN;
 		}
 
-		int n1B74Attribute.Type
+		int IAttributeValue.Type
 		{
 			get
 			{
@@ -150,12 +150,12 @@ namespace Dalronia.Xml.FO.Attributes
 			}
 		}
 
-		n1B74Attribute n1B74Attribute.Resolve(IResolveContext context)
+		IAttributeValue IAttributeValue.Resolve(IResolveContext context)
 		{
 			return this;
 		}
 
-		bool n1B74Attribute.HasSameUnit(n1B74Attribute other)
+		bool IAttributeValue.HasSameUnit(IAttributeValue other)
 		{
 			return false;
 		}

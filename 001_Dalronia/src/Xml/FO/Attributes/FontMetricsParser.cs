@@ -1,6 +1,6 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Xml.Schema;
 using Dalronia.Core;
@@ -12,9 +12,9 @@ namespace Dalronia.Xml.FO.Attributes
 	{
 		public const byte UseFontMetrics = 1;
 
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
-			n1B74Attribute x;
+			IAttributeValue x;
 			switch (value)
 			{
 				case "inherit":

@@ -1,4 +1,4 @@
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml.Schema;
@@ -14,7 +14,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// Every value except "inherit" is kept verbatim as a string. This parser never warns.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -27,7 +27,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// Like Parse, but "auto" becomes code 1 and any other text is kept as a string.
 		/// </summary>
-		public static n1B74Attribute ParseAutoOrText(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue ParseAutoOrText(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{

@@ -1,7 +1,7 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Attributes;
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public const byte AutoValue = 2;
 
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, 
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, 
 			Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
@@ -31,7 +31,7 @@ namespace Dalronia.Xml.FO.Attributes
 			default:
 				// Other text falls back to a general value, and only a failed parse gives a
 				// warning.
-				n1B74Attribute result = ValueResolver.ParseValue(factory, value);
+				IAttributeValue result = ValueResolver.ParseValue(factory, value);
 				if (result == null)
 					factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), 
 						"Unknown value : " + value);

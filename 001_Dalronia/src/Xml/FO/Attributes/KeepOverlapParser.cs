@@ -1,6 +1,6 @@
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.ElementTree;
@@ -26,7 +26,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public const byte LastEndingWithinPageValue = 4;
 
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, 
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, 
 			Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
@@ -51,7 +51,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// The table and page forms of each keyword map to the same value, so the two scopes cannot
 		/// be told apart after parsing.
 		/// </summary>
-		public static n1B74Attribute ParseWithinTable(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
+		public static IAttributeValue ParseWithinTable(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
 		{
 			switch(value)
 			{

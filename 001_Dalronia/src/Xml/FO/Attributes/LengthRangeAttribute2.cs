@@ -2,7 +2,7 @@ using ValueResolver = Dalronia.Xml.AttributeParser;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using IResolveContext = Dalronia.Xml.IContext;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml.Schema;
@@ -15,7 +15,7 @@ namespace Dalronia.Xml.FO.Attributes
 	/// Groups the components of a length range (minimum, optimum, maximum, precedence,
 	/// conditionality) in slots indexed by each component name's n0BA5.
 	/// </summary>
-	class LengthRangeAttribute2 : n1B74Attribute, IAttributeCollection
+	class LengthRangeAttribute2 : IAttributeValue, IAttributeCollection
 	{
 		#region Static members
 		static AttributeNameTable nameTable = new AttributeNameTable();
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.Attributes
 		public static readonly AttributeName MaximumName = nameTable["maximum"];
 		public static readonly AttributeName PrecedenceName = nameTable["precedence"];
 		public static readonly AttributeName ConditionalityName = nameTable["conditionality"];
-		public static readonly n1B74Attribute Inherit = Values.Inherit;
+		public static readonly IAttributeValue Inherit = Values.Inherit;
 		#endregion
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// would throw IndexOutOfRangeException.
 		/// </summary>
 		protected 
-			n1B74Attribute[] Slots = new n1B74Attribute[5];	// 5 - number of MinMaxOptimum attributes
+			IAttributeValue[] Slots = new IAttributeValue[5];	// 5 - number of MinMaxOptimum attributes
 
 		public const byte MinimumIndex = 1;
 		public const byte OptimumIndex = 2;
@@ -41,7 +41,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		#region Properties and interface members
 
-		public n1B74Attribute Minimum
+		public IAttributeValue Minimum
 		{
 			get
 			{
@@ -52,7 +52,7 @@ namespace Dalronia.Xml.FO.Attributes
 				Slots[MinimumName.Id] = value;
 			}
 		}
-		public n1B74Attribute Optimum
+		public IAttributeValue Optimum
 		{
 			get
 			{
@@ -63,7 +63,7 @@ namespace Dalronia.Xml.FO.Attributes
 				Slots[OptimumName.Id] = value;
 			}
 		}
-		public n1B74Attribute Maximum
+		public IAttributeValue Maximum
 		{
 			get
 			{
@@ -74,7 +74,7 @@ namespace Dalronia.Xml.FO.Attributes
 				Slots[MaximumName.Id] = value;
 			}
 		}
-		public n1B74Attribute Precedence
+		public IAttributeValue Precedence
 		{
 			get
 			{
@@ -85,7 +85,7 @@ namespace Dalronia.Xml.FO.Attributes
 				Slots[PrecedenceName.Id] = value;
 			}
 		}
-		public n1B74Attribute Conditionality
+		public IAttributeValue Conditionality
 		{
 			get
 			{
@@ -96,7 +96,7 @@ namespace Dalronia.Xml.FO.Attributes
 				Slots[ConditionalityName.Id] = value;
 			}
 		}
-		int n1B74Attribute.Type
+		int IAttributeValue.Type
 		{
 			get
 			{
@@ -107,7 +107,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// Resolves every non-null component in place and returns this same object.
 		/// </summary>
-		n1B74Attribute n1B74Attribute.Resolve(IResolveContext context)
+		IAttributeValue IAttributeValue.Resolve(IResolveContext context)
 		{
 			for (int i = 0; i < Slots.Length; i++)
 			{
@@ -119,27 +119,27 @@ namespace Dalronia.Xml.FO.Attributes
 			return this;
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, double reference)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, double reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		double n1B74Attribute.GetAbsolute(IResolveContext context, AttributeName reference)
+		double IAttributeValue.GetAbsolute(IResolveContext context, AttributeName reference)
 		{
 			return Double.NaN;
 		}
 
-		bool n1B74Attribute.HasSameUnit(n1B74Attribute other)
+		bool IAttributeValue.HasSameUnit(IAttributeValue other)
 		{
 			return false;
 		}
@@ -148,7 +148,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		#region IAttributeCollection Members
 
-		public void Add(AttributeName name, n1B74Attribute attribute)
+		public void Add(AttributeName name, IAttributeValue attribute)
 		{
 			Slots[name.Id] = attribute;
 		}
@@ -169,7 +169,7 @@ namespace Dalronia.Xml.FO.Attributes
 			Slots[name.Id] = null;
 		}
 
-		public n1B74Attribute this[AttributeName name]
+		public IAttributeValue this[AttributeName name]
 		{
 			get
 			{
@@ -210,14 +210,14 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Stores a single component in the shared range object under name.n2329 and returns null,
 		/// because the value lives in the range object and not under this attribute name.
 		/// </summary>
-		public static n1B74Attribute ParseIntoSlot(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue ParseIntoSlot(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			if (value == "inherit")
 			{
 				GetOrCreate(attributes, name)[name.Right] = Inherit;
 				return null;
 			}
-			n1B74Attribute x = ValueResolver.ParseValue(factory, value);
+			IAttributeValue x = ValueResolver.ParseValue(factory, value);
 			if (x != null)
 			{
 				GetOrCreate(attributes, name)[name.Right] = x;
@@ -231,9 +231,9 @@ namespace Dalronia.Xml.FO.Attributes
 		/// "force" is stored as XmlEnum(3). Any other non-inherit value must parse as a general
 		/// value or a warning is raised.
 		/// </summary>
-		public static n1B74Attribute ParsePrecedence(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue ParsePrecedence(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
-			n1B74Attribute x;
+			IAttributeValue x;
 			switch (value)
 			{
 				case "inherit":
@@ -257,7 +257,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// "discard" becomes 1 and "retain" becomes 2. Unknown values warn and leave the slot
 		/// unchanged.
 		/// </summary>
-		public static n1B74Attribute ParseConditionality(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue ParseConditionality(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{
@@ -281,7 +281,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// The shorthand fills only the components that are still null. A component set explicitly
 		/// earlier keeps its value, so results depend on the order in which attributes are parsed.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			if (value == "inherit")
 			{
@@ -300,7 +300,7 @@ namespace Dalronia.Xml.FO.Attributes
 				}
 				return null;
 			}
-			n1B74Attribute y = ValueResolver.ParseValue(factory, value);
+			IAttributeValue y = ValueResolver.ParseValue(factory, value);
 			if (y != null)
 			{
 				LengthRangeAttribute2 z = GetOrCreate(attributes, name);
@@ -332,7 +332,7 @@ namespace Dalronia.Xml.FO.Attributes
 			LengthRangeAttribute2 x = MemberwiseClone() as LengthRangeAttribute2;
 			if (Slots != null)
 			{
-				x.Slots = Slots.Clone() as n1B74Attribute[];
+				x.Slots = Slots.Clone() as IAttributeValue[];
 			}
 			return x;
 		}

@@ -1,6 +1,6 @@
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.ElementTree;
@@ -16,7 +16,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public const byte NoLinkValue = 2;
 
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element,
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element,
 			Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)

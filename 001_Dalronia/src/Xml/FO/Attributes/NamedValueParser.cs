@@ -1,7 +1,7 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.ElementTree;
 
@@ -13,10 +13,10 @@ namespace Dalronia.Xml.FO.Attributes
 	/// </summary>
 	internal class NamedValueParser
 	{
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, 
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, 
 			Factory factory, AttributeStore attributes, string value)
 		{
-			n1B74Attribute result = ValueResolver.ParseName(value, null, factory.NameTable);
+			IAttributeValue result = ValueResolver.ParseName(value, null, factory.NameTable);
 			if (result == null)
 				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), 
 					"Unknown value : " + value);

@@ -1,7 +1,7 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.ElementTree;
 
@@ -14,7 +14,7 @@ namespace Dalronia.Xml.FO.Attributes
 	{
 		public const byte NoLimitValue = 1;
 
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
 			{
@@ -23,7 +23,7 @@ namespace Dalronia.Xml.FO.Attributes
 			case "no-limit":
 				return new XmlEnum(1);
 			default:
-				n1B74Attribute result = ValueResolver.ParseValue(factory, value);
+				IAttributeValue result = ValueResolver.ParseValue(factory, value);
 				// A value that fails to parse is reported, and the null result still goes back to
 				// the caller.
 				if (result == null)

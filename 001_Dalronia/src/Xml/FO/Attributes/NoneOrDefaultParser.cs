@@ -1,5 +1,5 @@
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.ElementTree;
@@ -12,10 +12,10 @@ namespace Dalronia.Xml.FO.Attributes
 	/// </summary>
 	internal class NoneOrDefaultParser
 	{
-		public static readonly n1B74Attribute InheritValue = Values.Inherit;
+		public static readonly IAttributeValue InheritValue = Values.Inherit;
 
 		public const byte NoneValue = 1;
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
 		{
 			switch(value)
 			{

@@ -1,4 +1,4 @@
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
@@ -9,7 +9,7 @@ namespace Dalronia.Xml.FO.Attributes
 	/// </summary>
 	internal class PropertyDescriptor2
 	{
-		public delegate n1B74Attribute AttributeFactory( IXmlElement element );
+		public delegate IAttributeValue AttributeFactory( IXmlElement element );
 
 		private Dalronia.Xml.ElementTree.AttributeFactory name;
 		private object defaultValue;

@@ -1,4 +1,4 @@
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Attributes;
 
@@ -10,7 +10,7 @@ namespace Dalronia.Xml.FO.Attributes
 	/// </summary>
 	internal class RegionNameParser
 	{
-		public static n1B74Attribute GetRegionName(IXmlElement element)
+		public static IAttributeValue GetRegionName(IXmlElement element)
 		{				
 			switch (element.Name.Name)
 			{

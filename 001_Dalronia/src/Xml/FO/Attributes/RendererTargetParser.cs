@@ -1,5 +1,5 @@
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Xml.Schema;
 using Dalronia.Xml.ElementTree;
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Maps the target keywords to codes 1 to 4 as listed in the constants. Matching is
 		/// case-sensitive, so "FO" is reported as unknown.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{

@@ -1,7 +1,7 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using Dalronia.Xml.ElementTree;
@@ -14,14 +14,14 @@ namespace Dalronia.Xml.FO.Attributes
 	/// </summary>
 	internal class RotationParser
 	{
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
 			{
 			case "inherit":
 				return Values.Inherit;
 			default:
-				n1B74Attribute result = ValueResolver.ParseValue(factory, value);
+				IAttributeValue result = ValueResolver.ParseValue(factory, value);
 				if((result!=null)&&(result is LengthValue))
 				{
 					LengthValue rotation = (LengthValue)result;

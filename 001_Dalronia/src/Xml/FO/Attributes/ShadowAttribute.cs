@@ -3,7 +3,7 @@ using ValueList = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections;
@@ -28,7 +28,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public ShadowAttribute()
 		{
-			items = new n1B74Attribute[4];
+			items = new IAttributeValue[4];
 		}
 
 		#region IAttributeCollection Members
@@ -45,10 +45,10 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Each shadow must be a colour followed by two length offsets and an optional blur length.
 		/// Shadows are separated by commas, and any failure rejects the whole value.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			int position = 0;
-			n1B74Attribute token = null;
+			IAttributeValue token = null;
 			bool failed = false;
 			ArrayList shadows = new ArrayList();
 			switch (value)
@@ -129,7 +129,7 @@ namespace Dalronia.Xml.FO.Attributes
 				return null;
 			}
 			
-			n1B74Attribute[] result = new n1B74Attribute[shadows.Count];
+			IAttributeValue[] result = new IAttributeValue[shadows.Count];
 			shadows.CopyTo(result);
 			return new ValueList(result);
 		}

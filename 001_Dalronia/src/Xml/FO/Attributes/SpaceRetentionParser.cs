@@ -1,5 +1,5 @@
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Core;
 using Dalronia.Xml.ElementTree;
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Auto is 1, suppress is 2 and retain is 3. Any other keyword raises a warning and returns
 		/// null.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{

@@ -4,7 +4,7 @@ using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using IResolveContext = Dalronia.Xml.IContext;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.IO;
@@ -23,7 +23,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Maps enable to a zero length and disable to an infinite length; any other value is
 		/// parsed as a length. If that fails, a warning is raised and null is returned.
 		/// </summary>
-		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
+		public static IAttributeValue Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 
 
@@ -42,7 +42,7 @@ namespace Dalronia.Xml.FO.Attributes
 					return new LengthValue( double.PositiveInfinity, LengthValue.LengthUnit.Point );
 			}
 
-			n1B74Attribute lng = ValueResolver.ParseValue( factory, value );
+			IAttributeValue lng = ValueResolver.ParseValue( factory, value );
 
 			if ( lng != null )
 				return lng;
@@ -59,7 +59,7 @@ namespace Dalronia.Xml.FO.Attributes
 	internal class VisibilityParser
 	{
 
-		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
+		public static IAttributeValue Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -97,13 +97,13 @@ namespace Dalronia.Xml.FO.Attributes
 	/// stored in the property table under the shorthand's name, so all of its parsers share one
 	/// instance.
 	/// </summary>
-	internal class WhiteSpaceProperties : n1B74Attribute, AttributeStore
+	internal class WhiteSpaceProperties : IAttributeValue, AttributeStore
 	{
 
 		/// <summary>
 		/// Four slots; the names registered below must map to indexes 0 to 3.
 		/// </summary>
-		private n1B74Attribute[]	values = new n1B74Attribute[4];
+		private IAttributeValue[]	values = new IAttributeValue[4];
 
 		public WhiteSpaceProperties()
         {
@@ -116,31 +116,31 @@ namespace Dalronia.Xml.FO.Attributes
 		public static readonly AttributeName WhiteSpaceCollapse 	= names[ "white-space-collapse" ];
 		public static readonly AttributeName WrapOption 	= names[ "wrap-option" ];
 		
-		public n1B74Attribute LinefeedTreatmentValue
+		public IAttributeValue LinefeedTreatmentValue
 		{
 			get { return values[ LinefeedTreatment.Id ]; }
 			set { values[ LinefeedTreatment.Id ] = value; }
 		}
 
-		public n1B74Attribute WhiteSpaceTreatmentValue
+		public IAttributeValue WhiteSpaceTreatmentValue
 		{
 			get { return values[ WhiteSpaceTreatment.Id ]; }
 			set { values[ WhiteSpaceTreatment.Id ] = value; }
 		}
 
-		public n1B74Attribute WhiteSpaceCollapseValue
+		public IAttributeValue WhiteSpaceCollapseValue
 		{
 			get { return values[ WhiteSpaceCollapse.Id ]; }
 			set { values[ WhiteSpaceCollapse.Id ] = value; }
 		}
 
-		public n1B74Attribute WrapOptionValue
+		public IAttributeValue WrapOptionValue
 		{
 			get { return values[ WrapOption.Id ]; }
 			set { values[ WrapOption.Id ] = value; }
 		}
 
-		int n1B74Attribute.Type
+		int IAttributeValue.Type
 		{
 			get 
 			{
@@ -148,36 +148,36 @@ namespace Dalronia.Xml.FO.Attributes
 			}
 		}
 		
-		n1B74Attribute n1B74Attribute.Resolve( IResolveContext context ) 
+		IAttributeValue IAttributeValue.Resolve( IResolveContext context ) 
 		{
 			return this;
 		}
-		LengthValue n1B74Attribute.ToLength( IResolveContext context, double value )
+		LengthValue IAttributeValue.ToLength( IResolveContext context, double value )
 		{
 			return new LengthValue( double.NaN, LengthValue.LengthUnit.None );
 		}
-		LengthValue n1B74Attribute.ToLength( IResolveContext context, AttributeName value )
+		LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName value )
 		{
 			return new LengthValue( double.NaN, LengthValue.LengthUnit.None );
 		}
 		
-		LengthValue n1B74Attribute.ToLength( IResolveContext context, AttributeName param, AttributeName name )
+		LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName param, AttributeName name )
 		{
 			return new LengthValue( double.NaN, LengthValue.LengthUnit.None );
 		}
 
-		double n1B74Attribute.GetAbsolute( IResolveContext context, AttributeName key )
+		double IAttributeValue.GetAbsolute( IResolveContext context, AttributeName key )
 		{
 			return double.NaN;
 		} 
 
-		bool n1B74Attribute.HasSameUnit( n1B74Attribute other )
+		bool IAttributeValue.HasSameUnit( IAttributeValue other )
 		{
 			return false;
 		}
 
 
-		public void Add( AttributeName name, n1B74Attribute value )
+		public void Add( AttributeName name, IAttributeValue value )
 		{
 			values[ name.Id ] = value;
 		}
@@ -192,7 +192,7 @@ namespace Dalronia.Xml.FO.Attributes
      		values[ name.Id ] = null;
 		}
 			
-		public n1B74Attribute this[ AttributeName name ]
+		public IAttributeValue this[ AttributeName name ]
 		{
 			get 
 			{
@@ -220,7 +220,7 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			WhiteSpaceProperties o = this.MemberwiseClone() as WhiteSpaceProperties;
 			if ( this.values != null )
-				o.values = this.values.Clone() as n1B74Attribute[];
+				o.values = this.values.Clone() as IAttributeValue[];
 			return o;
 		}
 
@@ -246,7 +246,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// The sub-property parsers write into the shared instance and always return null, so
 		/// nothing is stored under their own name.
 		/// </summary>
-		public static n1B74Attribute ParseLinefeedTreatment( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
+		public static IAttributeValue ParseLinefeedTreatment( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -283,7 +283,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 
 		
-		public static n1B74Attribute ParseWhiteSpaceTreatment( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
+		public static IAttributeValue ParseWhiteSpaceTreatment( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -327,7 +327,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 
 		
-		public static n1B74Attribute ParseWhiteSpaceCollapse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
+		public static IAttributeValue ParseWhiteSpaceCollapse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -353,7 +353,7 @@ namespace Dalronia.Xml.FO.Attributes
 			return null;
 		}
 
-		public static n1B74Attribute ParseWrapOption( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
+		public static IAttributeValue ParseWrapOption( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -384,7 +384,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// get filled, so sub-properties set explicitly keep their values whatever the order of
 		/// parsing.
 		/// </summary>
-		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
+		public static IAttributeValue Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 
 
@@ -492,7 +492,7 @@ namespace Dalronia.Xml.FO.Attributes
 	internal class WritingModeParser
 	{
 
-		public static n1B74Attribute Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
+		public static IAttributeValue Parse( AttributeName name, IXmlElement elt, Dalronia.Xml.ElementTree.Factory factory, AttributeStore table, string value )
 		{
 			switch( value )
 			{
@@ -531,7 +531,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// Converts the writing-mode code to an orientation; null or unknown codes give RightUp.
 		/// </summary>
-		public static Dalronia.Core.Orientation Parse( n1B74Attribute instruction )
+		public static Dalronia.Core.Orientation Parse( IAttributeValue instruction )
 		{
 			if ( instruction != null)
 			{
@@ -548,7 +548,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 
 
-		public static Dalronia.Core.Orientation Parse( n1B74Attribute instruction, Dalronia.Core.Orientation @default )
+		public static Dalronia.Core.Orientation Parse( IAttributeValue instruction, Dalronia.Core.Orientation @default )
 		{
 			if ( instruction != null)
 			{

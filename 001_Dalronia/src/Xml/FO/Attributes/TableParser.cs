@@ -1,7 +1,7 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.ElementTree;
 using Dalronia.Xml.FO.Attributes;
@@ -24,7 +24,7 @@ namespace Dalronia.Xml.FO.Attributes
 		private static readonly LengthValue HeaderLevel = new LengthValue(1, LengthValue.LengthUnit.None);
 		private static readonly LengthValue FooterLevel = new LengthValue(0, LengthValue.LengthUnit.None);
 
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
 			{
@@ -33,7 +33,7 @@ namespace Dalronia.Xml.FO.Attributes
 			case "force":
 				return new XmlEnum(1);
 			default:
-				n1B74Attribute result = ValueResolver.ParseValue(factory, value);
+				IAttributeValue result = ValueResolver.ParseValue(factory, value);
 				if (result == null)
 				    factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
 				return result;
@@ -44,7 +44,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Only the element's local name is looked up; an element that is not a table part gives
 		/// null.
 		/// </summary>
-		public static n1B74Attribute GetTableLevel(IXmlElement element)
+		public static IAttributeValue GetTableLevel(IXmlElement element)
 		{
 			switch (element.Name.Name)
 			{

@@ -2,7 +2,7 @@ using ValueList = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Core;
 using Dalronia.Xml.ElementTree;
@@ -26,9 +26,9 @@ namespace Dalronia.Xml.FO.Attributes
 		/// The list items are parsed first. Only ImageMarker items are matched as keywords, and
 		/// other item types are kept unchanged.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
-			n1B74Attribute[] values = ValueResolver.ParseList(factory, value);
+			IAttributeValue[] values = ValueResolver.ParseList(factory, value);
 			if (values != null)
 			{
 				for (int i = 0; i < values.Length; i++)

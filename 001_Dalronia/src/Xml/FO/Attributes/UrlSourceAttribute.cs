@@ -1,5 +1,5 @@
 using IResolveContext = Dalronia.Xml.IContext;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {
-	class UrlSourceAttribute : n1B74Attribute
+	class UrlSourceAttribute : IAttributeValue
 	{
 		private Source source;
 		public Source Source
@@ -20,7 +20,7 @@ namespace Dalronia.Xml.FO.Attributes
 			}
 		}
 
-		public static n1B74Attribute ParseUrl(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue ParseUrl(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			if (value.StartsWith("url("))
 			{
@@ -52,7 +52,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// Parses the value relative to the current source and records the current line and
 		/// position.
 		/// </summary>
-		public static n1B74Attribute ParseSource(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue ParseSource(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			UrlSourceAttribute x = new UrlSourceAttribute();
 			x.source = Source.Parse(value, factory.CurrentSource, factory.LineInfo.LineNumber, factory.LineInfo.LinePosition);
@@ -61,7 +61,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		#region Interface members
 
-		int n1B74Attribute.Type
+		int IAttributeValue.Type
 		{
 			get
 			{
@@ -69,32 +69,32 @@ namespace Dalronia.Xml.FO.Attributes
 			}
 		}
 
-		n1B74Attribute n1B74Attribute.Resolve(IResolveContext context)
+		IAttributeValue IAttributeValue.Resolve(IResolveContext context)
 		{
 			return this;
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, double reference)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, double reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
+		LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		double n1B74Attribute.GetAbsolute(IResolveContext context, AttributeName reference)
+		double IAttributeValue.GetAbsolute(IResolveContext context, AttributeName reference)
 		{
 			return Double.NaN;
 		}
 
-		bool n1B74Attribute.HasSameUnit(n1B74Attribute other)
+		bool IAttributeValue.HasSameUnit(IAttributeValue other)
 		{
 			return false;
 		}

@@ -1,4 +1,4 @@
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
@@ -8,7 +8,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// A shared marker for inherit, using enum code 0.
 		/// </summary>
-		public static readonly n1B74Attribute Inherit = new XmlEnum( 0 );
+		public static readonly IAttributeValue Inherit = new XmlEnum( 0 );
 		
 		public Values()
 		{	

@@ -1,5 +1,5 @@
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.ElementTree;
 
@@ -14,7 +14,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// The codes 1, 2 and 3 match the All, None and Custom constants.
 		/// </summary>
-		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
 			switch (value)
 			{

@@ -1,7 +1,7 @@
 using AttributeNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ElementVisitor = Dalronia.Xml.FO.Flow.Iterators;
 using ResolveContext = Dalronia.Xml.IContext;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
@@ -181,7 +181,7 @@ namespace Dalronia.Xml.FO.Borders
 			}
 		}
 
-		protected n1B74Attribute StyleAttribute;
+		protected IAttributeValue StyleAttribute;
 
 		public void Init(FoOptions config, ResolveContext context)
 		{
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.FO.Borders
 			{
 			}
 
-			public NoneBorder(double length, int line_type, IColor color, n1B74Attribute width)
+			public NoneBorder(double length, int line_type, IColor color, IAttributeValue width)
 			{
 				LengthValue = length;
 				StyleCode = (byte)line_type;
@@ -424,7 +424,7 @@ namespace Dalronia.Xml.FO.Borders
 			{
 			}
 
-			public InsetBorder(double length, int line_type, IColor color, n1B74Attribute width)
+			public InsetBorder(double length, int line_type, IColor color, IAttributeValue width)
 			{
 				LengthValue = length;
 				StyleCode = (byte)line_type;
@@ -624,7 +624,7 @@ namespace Dalronia.Xml.FO.Borders
 			{
 			}
 
-			public LineBorder(double length, int line_type, IColor color, n1B74Attribute width)
+			public LineBorder(double length, int line_type, IColor color, IAttributeValue width)
 			{
 				LengthValue = length;
 				StyleCode = (byte)line_type;
@@ -632,7 +632,7 @@ namespace Dalronia.Xml.FO.Borders
 				StyleAttribute = width;
 			}
 
-			public LineBorder(double length, int line_type, IColor color, n1B74Attribute width, int ts)
+			public LineBorder(double length, int line_type, IColor color, IAttributeValue width, int ts)
 			{
 				LengthValue = length;
 				StyleCode = (byte)line_type;

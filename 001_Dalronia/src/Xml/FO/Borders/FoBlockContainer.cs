@@ -1,6 +1,6 @@
 using AttributeNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ResolveContext = Dalronia.Xml.IContext;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.ElementTree;
@@ -482,7 +482,7 @@ namespace Dalronia.Xml.FO.Borders
 		private class ConditionalBorder : BorderSpecification
 		{
 
-			public ConditionalBorder(double width, int style, Dalronia.Drawing.Colors.IColor color, n1B74Attribute widthValue)
+			public ConditionalBorder(double width, int style, Dalronia.Drawing.Colors.IColor color, IAttributeValue widthValue)
 				: base()
 			{
 				this.Width = width;
@@ -494,7 +494,7 @@ namespace Dalronia.Xml.FO.Borders
 			protected double Width;
 			protected byte StyleCode;
 			protected Dalronia.Drawing.Colors.IColor BorderColor;
-			protected n1B74Attribute WidthValue;
+			protected IAttributeValue WidthValue;
 
 			public override double Length
 			{
@@ -596,7 +596,7 @@ namespace Dalronia.Xml.FO.Borders
 		/// </summary>
 		private class FixedBorder : BorderSpecification.ConditionalBorder
 		{
-			public FixedBorder( double width, int style, Dalronia.Drawing.Colors.IColor color, n1B74Attribute widthValue)
+			public FixedBorder( double width, int style, Dalronia.Drawing.Colors.IColor color, IAttributeValue widthValue)
 				: base( width, style, color, widthValue ) {}
 
 

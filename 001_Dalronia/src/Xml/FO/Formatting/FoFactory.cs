@@ -1,5 +1,5 @@
 using ContentNode = Dalronia.Xml.IDocumentElement;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
@@ -52,7 +52,7 @@ namespace Dalronia.Xml.FO.Formatting
 			this.ParseContext.Warnings.Add(new Dalronia.Core.Warning(message, "FO", source));
 		}
 
-        public override n1B74Attribute ParseAttribute(ElementName name, IXmlElement element, IAttributeCollection attributes, string value)
+        public override IAttributeValue ParseAttribute(ElementName name, IXmlElement element, IAttributeCollection attributes, string value)
 		{
 			// Values are trimmed before any property parser sees them, so " 10pt " and "10pt"
 			// parse alike.

@@ -5,7 +5,7 @@ using LayoutConfig = Dalronia.Xml.FO.Formatting.FoOptions;
 using MasterReference = Dalronia.Xml.INamedAttribute;
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using SourceInfo = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   using System;
   using System.Collections;
@@ -348,7 +348,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
           int tail;
           FoElement child;
-          n1B74Attribute pagew;
+          IAttributeValue pagew;
           double pageW;
   
           for (tail = elem.Count(XslFoSchema.ZIndexToLayerAssignmentElement), y = 0; y < tail; y++)
@@ -417,7 +417,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
         bool odd = false;
         if (currentSequence != null)
         {
-          n1B74Attribute pgBk = currentSequence[XslFoSchema.ForcePageCountAttribute];
+          IAttributeValue pgBk = currentSequence[XslFoSchema.ForcePageCountAttribute];
           switch (pgBk.Type)
           {
             // Case 1 does not force a page here. It only notes that the new sequence's parity must
@@ -456,7 +456,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
         if (sequence != null)
         {
-          n1B74Attribute pngNr = sequence[XslFoSchema.InitialPageNumberAttribute];
+          IAttributeValue pngNr = sequence[XslFoSchema.InitialPageNumberAttribute];
           int nr;
   
           switch (pngNr.Type)
@@ -907,7 +907,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
           }
           Bookmark node = new Bookmark(ti, st);
 
-          n1B74Attribute ita = element[XslFoSchema.StartingStateAttribute];
+          IAttributeValue ita = element[XslFoSchema.StartingStateAttribute];
           switch (ita.Type)
           {
             case 2:

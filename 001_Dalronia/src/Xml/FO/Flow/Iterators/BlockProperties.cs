@@ -1,6 +1,6 @@
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ExpressionFunction = Dalronia.Xml.AttributeFunction;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Flow.Iterators
 {
@@ -51,7 +51,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// is columnUnit times the argument, e.g. unit 20 with proportional-column-width(3) gives
 		/// 60pt.
 		/// </summary>
-		private n1B74Attribute ProportionalColumnWidthFunction(params n1B74Attribute[] args)
+		private IAttributeValue ProportionalColumnWidthFunction(params IAttributeValue[] args)
 		{
 			if(CurrentNode != null && args.Length > 0)
 			{
@@ -106,7 +106,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// body-start() yields the nearest enclosing List's EndOffset, and NaN when there is no
 		/// List ancestor.
 		/// </summary>
-		private n1B74Attribute BodyStartFunction(params n1B74Attribute[] args) {
+		private IAttributeValue BodyStartFunction(params IAttributeValue[] args) {
 			if(CurrentNode != null) {
 				IArea current = CurrentNode.Parent;
 				while(current != null && (!(current is global::Dalronia.Xml.FO.IndexRanges.List))) {
@@ -126,7 +126,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// label-end() yields the nearest enclosing List's StartOffset, and NaN when there is no
 		/// List ancestor.
 		/// </summary>
-		private n1B74Attribute LabelEndFunction(params n1B74Attribute[] args)
+		private IAttributeValue LabelEndFunction(params IAttributeValue[] args)
 		{
 			if(CurrentNode != null)
 			{
@@ -149,7 +149,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// and reference-orientation are answered; any other name falls through to NaN with no
 		/// unit.
 		/// </summary>
-		private n1B74Attribute FromPageMasterRegionFunction(params n1B74Attribute[] args)
+		private IAttributeValue FromPageMasterRegionFunction(params IAttributeValue[] args)
 		{
 			if(CurrentNode != null && args.Length > 0)
 			{
@@ -182,7 +182,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// from-parent() for the property names listed below. An unknown name, or an argument that
 		/// is not a Name, gives NaN with no unit.
 		/// </summary>
-		private n1B74Attribute FromParentFunction(params n1B74Attribute[] args)
+		private IAttributeValue FromParentFunction(params IAttributeValue[] args)
 		{
 			if(CurrentNode != null && args.Length > 0)
 			{
@@ -369,7 +369,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			if(element == null)
 				return 0;
 
-			n1B74Attribute shift = CurrentNode.Element[XslFoSchema.BaselineShiftAttribute];
+			IAttributeValue shift = CurrentNode.Element[XslFoSchema.BaselineShiftAttribute];
 			switch(shift.Type)
 			{
 				default:
@@ -435,7 +435,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			if(element == null || current == null)
 				return font;
 
-			n1B74Attribute orientation = element[XslFoSchema.DominantBaselineAttribute];
+			IAttributeValue orientation = element[XslFoSchema.DominantBaselineAttribute];
 			global::Dalronia.Drawing.Fonts.MetricKey style =
 				global::Dalronia.Xml.FO.Attributes.AlignmentParser.ToVerticalAlignment(orientation);
 			if(style != global::Dalronia.Drawing.Fonts.MetricKey.None)
@@ -544,7 +544,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if(element != null)
 				{
 					double min, opt, max;
-					n1B74Attribute attribute = element[XslFoSchema.BlockProgressionDimensionMinimumAttribute];
+					IAttributeValue attribute = element[XslFoSchema.BlockProgressionDimensionMinimumAttribute];
 					if(attribute.Type == 1)
 					{
 						min = height;
@@ -647,7 +647,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if(element != null)
 				{
 					double min, opt, max;
-					n1B74Attribute attribute = element[XslFoSchema.InlineProgressionDimensionMinimumAttribute];
+					IAttributeValue attribute = element[XslFoSchema.InlineProgressionDimensionMinimumAttribute];
 
 					if(attribute.Type == 1)
 					{
@@ -770,7 +770,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		public double ResolveInlineProgressionDimension(ref bool isPercent)
 		{
 			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
-			n1B74Attribute attr =
+			IAttributeValue attr =
 				CurrentNode.BlockProgression.IsHorizontal ? CurrentNode.Element[XslFoSchema.Width] : CurrentNode.Element[XslFoSchema.Height];
 			double optimum = Double.NaN;
 			bool isHeight = false;
@@ -789,7 +789,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				double min, opt, max;
 				bool minIsPercent, optIsPercent, maxIsPercent;
-				n1B74Attribute attribute = element[XslFoSchema.InlineProgressionDimensionMinimumAttribute];
+				IAttributeValue attribute = element[XslFoSchema.InlineProgressionDimensionMinimumAttribute];
 				// A component that is not a plain LengthValue, such as an expression, is replaced
 				// by the width/height fallback rather than being evaluated.
 				if(attribute.Type == 1 ||
@@ -938,7 +938,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.Element[
+					IAttributeValue attribute = CurrentNode.Element[
 						XslFoSchema.Height];
 					if(attribute.Type == 1)
 						return Double.NaN;
@@ -969,7 +969,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.Element[
+					IAttributeValue attribute = CurrentNode.Element[
 						XslFoSchema.Width];
 					if(attribute.Type == 1)
 						return Double.NaN;
@@ -1000,7 +1000,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.LastLineEndIndentAttribute];
+					IAttributeValue attribute = CurrentNode.Element[XslFoSchema.LastLineEndIndentAttribute];
 					double value = ((LengthValue)attribute.ToLength(this, InlineProgressionDimOfParentBlock)).GetPoints();
 					if(Double.IsNaN(value))
 					{
@@ -1031,7 +1031,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				double sp = Configuration.NormalLineHeight * CurrentNode.FontSize;
 				if(element != null)
 				{
-					n1B74Attribute attrObj = element[
+					IAttributeValue attrObj = element[
 						XslFoSchema.LineHeightMinimumAttribute];
 
 					double min;
@@ -1220,7 +1220,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.TextIndentAttribute];
+					IAttributeValue attribute = CurrentNode.Element[XslFoSchema.TextIndentAttribute];
 					double indent =
 						((LengthValue)attribute.ToLength(this, WidthOfParentBlock)).GetPoints();
 					if(Double.IsNaN(indent))
@@ -1259,7 +1259,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 				if(element != null)
 				{
-					n1B74Attribute attr = element[XslFoSchema.LetterSpacingAttribute];
+					IAttributeValue attr = element[XslFoSchema.LetterSpacingAttribute];
 					if(attr != null && attr.Type != 1)
 					{
 						attr = element[XslFoSchema.LetterSpacingMinimumAttribute];
@@ -1369,7 +1369,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 			if(element != null)
 			{
-				n1B74Attribute attr = element[XslFoSchema.WordSpacingAttribute];
+				IAttributeValue attr = element[XslFoSchema.WordSpacingAttribute];
 				if(attr != null && attr.Type != 1)
 				{
 					attr = element[XslFoSchema.WordSpacingMinimumAttribute];
@@ -1567,7 +1567,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				// attribute's type is 11, and is otherwise cleared, not left as it was.
 				if(!CurrentNode.IsFloating)
 				{
-					n1B74Attribute breakPage = element[XslFoSchema.WrapOptionAttribute];
+					IAttributeValue breakPage = element[XslFoSchema.WrapOptionAttribute];
 
 					switch(breakPage.Type)
 					{
@@ -1611,7 +1611,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// numbers pass through. An invalid number produces a warning and then falls to -infinity
 		/// through the break.
 		/// </summary>
-		private float ResolveKeepStrength(n1B74Attribute attribute,
+		private float ResolveKeepStrength(IAttributeValue attribute,
 			string message)
 		{
 			if(attribute != null)
@@ -1674,7 +1674,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.OrphansAttribute];
+					IAttributeValue attribute = CurrentNode.Element[XslFoSchema.OrphansAttribute];
 					double value = attribute.ToLength(this, Double.NaN).ToNumber(this);
 					if(Double.IsNaN(value))
 					{
@@ -1700,7 +1700,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.WidowsAttribute];
+					IAttributeValue attribute = CurrentNode.Element[XslFoSchema.WidowsAttribute];
 					double value = attribute.ToLength(this, Double.NaN).ToNumber(this);
 					if(Double.IsNaN(value))
 					{
@@ -1865,7 +1865,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// </summary>
 		public double ResolveSpaceBeforeLength(ref bool isPercent)
 		{
-			n1B74Attribute attr = CurrentNode.Element[XslFoSchema.ColumnWidthAttribute];
+			IAttributeValue attr = CurrentNode.Element[XslFoSchema.ColumnWidthAttribute];
 			double val = Double.NaN;
 			isPercent = false;
 			if(attr is LengthValue)
@@ -1917,7 +1917,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if(CurrentNode.Element != null)
 			{
-				n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.TextAltitudeAttribute];
+				IAttributeValue attribute = CurrentNode.Element[XslFoSchema.TextAltitudeAttribute];
 
 				if(attribute.Type == 1)
 					return normalValue;
@@ -1943,7 +1943,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if(CurrentNode.Element != null)
 			{
-				n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.TextDepthAttribute];
+				IAttributeValue attribute = CurrentNode.Element[XslFoSchema.TextDepthAttribute];
 
 				if(attribute.Type == 1)
 					return normalValue;
@@ -2025,7 +2025,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.ZIndexAttribute];
+					IAttributeValue attribute = CurrentNode.Element[XslFoSchema.ZIndexAttribute];
 					if(attribute.Type == 1)
 						return Double.NaN;
 
@@ -2052,7 +2052,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		public int ResolveIntegerProperty(PropertyName name,
 			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element, int defaultValue, bool warn)
 		{
-			n1B74Attribute attribute = element[name];
+			IAttributeValue attribute = element[name];
 			if(attribute == null)
 				return defaultValue;
 
@@ -2326,7 +2326,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					return null;
 			}
 		}
-		public virtual n1B74Attribute
+		public virtual IAttributeValue
 			FindAttribute(ImageMarker name)
 		{ return DefaultLengthContext.ResolveAttribute(name); }
 		LengthValue IContext.Resolve(ref LengthValue value)

@@ -1,5 +1,5 @@
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
-using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
@@ -196,7 +196,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             if(!double.IsNaN(r))
                 return r;
                 
-		    n1B74Attribute fs = null;
+		    IAttributeValue fs = null;
 			if(attributeSet != null)
 			{
 				FontAttributeSet fa = attributeSet[XslFoSchema.Font] as FontAttributeSet;
@@ -277,13 +277,13 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             styleState.FontSize = value;
         }
         
-		public virtual n1B74Attribute this[ElementName key] { get { return this[key, null, null]; } }
+		public virtual IAttributeValue this[ElementName key] { get { return this[key, null, null]; } }
 
 		/// <summary>
 		/// Attributes with a sub-key are looked up inside their group attribute first, for example
 		/// a member of the font set.
 		/// </summary>
-		protected n1B74Attribute Get(ElementName key, IAttributeCollection collection)
+		protected IAttributeValue Get(ElementName key, IAttributeCollection collection)
 		{
 			if(collection != null)
 			{
@@ -328,11 +328,11 @@ namespace Dalronia.Xml.FO.Formatting.Elements
         /// "inherit", the source collection, the ancestors and the property default; otherwise only
         /// the default. A default can be a fixed attribute or a factory called with this element.
         /// </summary>
-        public virtual n1B74Attribute this[ElementName key, IAttributeCollection source, IContext context]
+        public virtual IAttributeValue this[ElementName key, IAttributeCollection source, IContext context]
         {
             get
             {
-                n1B74Attribute r = Get(key, attributeSet);
+                IAttributeValue r = Get(key, attributeSet);
 
                 bool inherit = false;
                 if (r != null)
@@ -353,7 +353,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                         r = (parent as FoElement)[key, null, context];
                     if (r == null && ao != null)
                     {
-                        r = ao.Default as n1B74Attribute;
+                        r = ao.Default as IAttributeValue;
                         if (r == null)
                         {
                             PropertyDescriptor2.AttributeFactory wf = ao.Default as PropertyDescriptor2.AttributeFactory;
@@ -367,7 +367,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                 {
                     if (ao != null)
                     {
-                        r = ao.Default as n1B74Attribute;
+                        r = ao.Default as IAttributeValue;
                         if (r == null)
                         {
                             PropertyDescriptor2.AttributeFactory wf = ao.Default as PropertyDescriptor2.AttributeFactory;
@@ -488,7 +488,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             else
                 r.n256D = (byte)((((av + 360.0) % 360.0) / 90.0));
 
-            n1B74Attribute angle2 = this[XslFoSchema.GlyphOrientationVerticalAttribute];
+            IAttributeValue angle2 = this[XslFoSchema.GlyphOrientationVerticalAttribute];
             // Type 1, or an angle that cannot be evaluated, is stored as 4, which HitTest resolves
             // per glyph.
             if (angle2.Type == 1)
@@ -502,7 +502,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                 else
                     r.n256F = (byte)((((av2 + 360.0) % 360.0) / 90.0));
             }
-            n1B74Attribute min = this[XslFoSchema.UseKerningAttribute];
+            IAttributeValue min = this[XslFoSchema.UseKerningAttribute];
             if (min != null)
                 r.n2571 = min.ToLength(null, double.NaN).GetPoints() <= r.FontSize;
 
@@ -601,16 +601,16 @@ namespace Dalronia.Xml.FO.Formatting.Elements
         /// <summary>
         /// This is used for arbitrary attribute storing into elements.
         /// </summary>
-        public class ObjectAttribute : n1B74Attribute
+        public class ObjectAttribute : IAttributeValue
         {
             public object Object;
-            n1B74Attribute n1B74Attribute.Resolve(IContext context){ return this; }
-            LengthValue n1B74Attribute.ToLength(IContext context, double baseValue){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
-            LengthValue n1B74Attribute.ToLength(IContext context, ElementName baseName, ElementName name){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
-            int n1B74Attribute.Type{ get{ return -10; } }
-            LengthValue n1B74Attribute.ToLength(IContext context, ElementName baseName){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
-            double n1B74Attribute.GetAbsolute(IContext context, ElementName baseName){ return double.NaN; }
-            bool n1B74Attribute.HasSameUnit(n1B74Attribute other){ return false; }
+            IAttributeValue IAttributeValue.Resolve(IContext context){ return this; }
+            LengthValue IAttributeValue.ToLength(IContext context, double baseValue){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
+            LengthValue IAttributeValue.ToLength(IContext context, ElementName baseName, ElementName name){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
+            int IAttributeValue.Type{ get{ return -10; } }
+            LengthValue IAttributeValue.ToLength(IContext context, ElementName baseName){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
+            double IAttributeValue.GetAbsolute(IContext context, ElementName baseName){ return double.NaN; }
+            bool IAttributeValue.HasSameUnit(IAttributeValue other){ return false; }
         }
         
 		/// <summary>
