@@ -4,7 +4,7 @@ using System.Runtime.Serialization.Formatters.Soap;
 using System.EnterpriseServices;
 using Dalronia.Xml;
 using ParseContext = Dalronia.Xml.XmlLoader;
-using n1B7AAttribute = Dalronia.Xml.StringAttribute;
+using StringAttribute = Dalronia.Xml.StringAttribute;
 
 namespace Dalronia.Xml
 {
@@ -50,7 +50,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-		  		TypeAttribute = new n1B7AAttribute( context, value );
+		  		TypeAttribute = new StringAttribute( context, value );
 		  	}
 		  }
 		  
@@ -60,7 +60,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		HrefAttribute = new n1B7AAttribute( context, value );
+           		HrefAttribute = new StringAttribute( context, value );
 		  	}
 		  }
            
@@ -70,7 +70,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		RoleAttribute = new n1B7AAttribute( context, value );
+           		RoleAttribute = new StringAttribute( context, value );
 		  	}
 		  }
 
@@ -80,7 +80,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		ArcroleAttribute = new n1B7AAttribute( context, value );
+           		ArcroleAttribute = new StringAttribute( context, value );
 		  	}
 		  }
  
@@ -90,7 +90,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		TitleAttribute = new n1B7AAttribute( context, value );
+           		TitleAttribute = new StringAttribute( context, value );
 		  	}
 		  }
 
@@ -100,7 +100,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		ShowAttribute = new n1B7AAttribute( context, value );
+           		ShowAttribute = new StringAttribute( context, value );
 		  	}
 		  }
 
@@ -110,7 +110,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		ActuateAttribute = new n1B7AAttribute( context, value );
+           		ActuateAttribute = new StringAttribute( context, value );
 		  	}
 		  }
 
@@ -120,7 +120,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		LabelAttribute = new n1B7AAttribute( context, value );
+           		LabelAttribute = new StringAttribute( context, value );
 		  	}
 		  }
 
@@ -130,7 +130,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		FromAttribute = new n1B7AAttribute( context, value );
+           		FromAttribute = new StringAttribute( context, value );
 		  	}
 		  }
 
@@ -140,7 +140,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		ToAttribute = new n1B7AAttribute( context, value );
+           		ToAttribute = new StringAttribute( context, value );
 		  	}
 		  }
 		}
@@ -151,19 +151,19 @@ namespace Dalronia.Xml
 		/// </summary>
 		protected override void InitDefaults( )
 		{
-			TypeAttribute = new n1B7AAttribute( context );
-			HrefAttribute = new n1B7AAttribute( context );
-			RoleAttribute = new n1B7AAttribute( context );
-			ArcroleAttribute = new n1B7AAttribute( context );
-			TitleAttribute = new n1B7AAttribute( context );
-			ShowAttribute = new n1B7AAttribute( context );
-			ActuateAttribute = new n1B7AAttribute( context );
-			LabelAttribute = new n1B7AAttribute( context );
-			FromAttribute = new n1B7AAttribute( context );
-			ToAttribute = new n1B7AAttribute( context );
+			TypeAttribute = new StringAttribute( context );
+			HrefAttribute = new StringAttribute( context );
+			RoleAttribute = new StringAttribute( context );
+			ArcroleAttribute = new StringAttribute( context );
+			TitleAttribute = new StringAttribute( context );
+			ShowAttribute = new StringAttribute( context );
+			ActuateAttribute = new StringAttribute( context );
+			LabelAttribute = new StringAttribute( context );
+			FromAttribute = new StringAttribute( context );
+			ToAttribute = new StringAttribute( context );
 		}
 		
-		public n1B7AAttribute Type
+		public StringAttribute Type
 		{
 			get
 			{
@@ -171,7 +171,7 @@ namespace Dalronia.Xml
 			}
 		}
 					
-		public n1B7AAttribute Href
+		public StringAttribute Href
 		{
 			get
 			{
@@ -179,7 +179,7 @@ namespace Dalronia.Xml
 			}
 		}
 		
-		public n1B7AAttribute Role
+		public StringAttribute Role
 		{
 			get
 			{
@@ -187,7 +187,7 @@ namespace Dalronia.Xml
 			}
 		}
 		
-		public n1B7AAttribute Arcrole
+		public StringAttribute Arcrole
 		{
 			get
 			{
@@ -195,7 +195,7 @@ namespace Dalronia.Xml
 			}
 		}
 		
-		public n1B7AAttribute Title
+		public StringAttribute Title
 		{
 			get
 			{
@@ -203,7 +203,7 @@ namespace Dalronia.Xml
 			}
 		}
 		
-		public n1B7AAttribute Show
+		public StringAttribute Show
 		{
 			get
 			{
@@ -211,7 +211,7 @@ namespace Dalronia.Xml
 			}
 		}
 		
-		public n1B7AAttribute Actuate
+		public StringAttribute Actuate
 		{
 			get
 			{
@@ -219,7 +219,7 @@ namespace Dalronia.Xml
 			}
 		}
 		
-		public n1B7AAttribute Label
+		public StringAttribute Label
 		{
 			get
 			{
@@ -227,7 +227,7 @@ namespace Dalronia.Xml
 			}
 		}
 		
-		public n1B7AAttribute From
+		public StringAttribute From
 		{
 			get
 			{
@@ -235,7 +235,7 @@ namespace Dalronia.Xml
 			}
 		}
 		
-		public n1B7AAttribute To
+		public StringAttribute To
 		{
 			get
 			{
@@ -297,24 +297,24 @@ namespace Dalronia.Xml
 			return text;
 		}
 
-		protected n1B7AAttribute TypeAttribute;
+		protected StringAttribute TypeAttribute;
 
-		protected n1B7AAttribute HrefAttribute;
+		protected StringAttribute HrefAttribute;
 
-		protected n1B7AAttribute RoleAttribute;
+		protected StringAttribute RoleAttribute;
 
-		protected n1B7AAttribute ArcroleAttribute;
+		protected StringAttribute ArcroleAttribute;
 
-		protected n1B7AAttribute TitleAttribute;
+		protected StringAttribute TitleAttribute;
 
-		protected n1B7AAttribute ShowAttribute;
+		protected StringAttribute ShowAttribute;
 
-		protected n1B7AAttribute ActuateAttribute;
+		protected StringAttribute ActuateAttribute;
 
-		protected n1B7AAttribute LabelAttribute;
+		protected StringAttribute LabelAttribute;
 
-		protected n1B7AAttribute FromAttribute;
+		protected StringAttribute FromAttribute;
 
-		protected n1B7AAttribute ToAttribute;
+		protected StringAttribute ToAttribute;
 	}
 }
