@@ -6,7 +6,7 @@ namespace Dalronia.Xml.ElementTree
 	using ElementName = Dalronia.Xml.PropertyName;
 	using ContentNode = Dalronia.Xml.IDocumentElement;
 	using ResolveContext = Dalronia.Xml.ElementTree.LengthContext;
-	using n25EF = Dalronia.Xml.ElementTree.ElementFactory;
+	using ElementCreator = Dalronia.Xml.ElementTree.ElementFactory;
 	using n243E = Dalronia.Xml.ElementTree.AttributeFactory;
 
 	/// <summary>
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.ElementTree
 					object o = this.ElementHandlers[key];
 					if (o != null) 
 					{
-						n25EF xf = o as n25EF;
+						ElementCreator xf = o as ElementCreator;
 						if (xf != null) 
 						{
 							return xf.Invoke(key, this.xmlReader, this, null, null, this.lineInfo) as ContentNode;
@@ -309,7 +309,7 @@ namespace Dalronia.Xml.ElementTree
 
 			if (fac != null) 
 			{
-				n25EF xf = fac as n25EF;
+				ElementCreator xf = fac as ElementCreator;
 				if (xf != null) 
 				{
 					return xf.Invoke(key, this.xmlReader, this, parent, this.Root, this.lineInfo); 
@@ -335,7 +335,7 @@ namespace Dalronia.Xml.ElementTree
 
 			if (fac != null) 
 			{
-				n25EF xf = fac as n25EF;
+				ElementCreator xf = fac as ElementCreator;
 				if (xf != null) 
 				{
                     return xf.Invoke(key, this.xmlReader, this, parent, this.Root, this.lineInfo);
