@@ -7,7 +7,7 @@ namespace Dalronia.Xml.ElementTree
 	using ContentNode = Dalronia.Xml.IDocumentElement;
 	using ResolveContext = Dalronia.Xml.ElementTree.LengthContext;
 	using ElementCreator = Dalronia.Xml.ElementTree.ElementFactory;
-	using n243E = Dalronia.Xml.ElementTree.AttributeFactory;
+	using AttributeCreator = Dalronia.Xml.ElementTree.AttributeFactory;
 
 	/// <summary>
 	/// Реализует базовый функционал создания и разбора элементов xml-документа
@@ -366,7 +366,7 @@ namespace Dalronia.Xml.ElementTree
 			if (this.AttributeHandlers != null) 
 			{
 			
-                n243E xf = this.AttributeHandlers[name] as n243E;
+                AttributeCreator xf = this.AttributeHandlers[name] as AttributeCreator;
 				if (xf != null) 
 				{
 					return xf.Invoke(name, element, this, attributes, value); 
