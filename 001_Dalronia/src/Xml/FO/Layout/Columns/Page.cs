@@ -1,4 +1,4 @@
-using n0F67 = Dalronia.Drawing.Document.Faces.PageParameter;
+using PageParameter = Dalronia.Drawing.Document.Faces.PageParameter;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Layout.Columns
@@ -87,7 +87,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// A changed item drops its whole entry no matter how many times it was registered, because
 		/// the old key no longer matches the item's name.
 		/// </summary>
-		private void OnNameChanged (n0F67 item)
+		private void OnNameChanged (PageParameter item)
 		{
 			if (nameCounts.ContainsKey (item.Name))
 			{
@@ -95,7 +95,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public void RegisterName (n0F67 item)
+		public void RegisterName (PageParameter item)
 		{
 			if (!nameCounts.ContainsKey (item.Name))
 			{
@@ -111,7 +111,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public void UnregisterName (n0F67 item)
+		public void UnregisterName (PageParameter item)
 		{
 			// Unregistering a name that was never registered, or was already removed by
 			// OnNameChanged, does nothing.
