@@ -1,4 +1,4 @@
-using n22E1Attribute = Dalronia.Xml.ElementTree.CompoundAttribute;
+using CompoundAttribute = Dalronia.Xml.ElementTree.CompoundAttribute;
 using ValueList = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using AttributeNameTable = Dalronia.Xml.NameTable;
@@ -14,7 +14,7 @@ using Dalronia.Xml.ElementTree;
 
 namespace Dalronia.Xml.FO.Attributes
 {
-	class ShadowAttribute : n22E1Attribute
+	class ShadowAttribute : CompoundAttribute
 	{
 		#region Static members
 		static AttributeNameTable nameTable = new AttributeNameTable();
