@@ -1,7 +1,7 @@
 namespace Dalronia.XML.Css {
     using Dalronia.Core;
     using System.Collections;
-    using n44B6Attribute = Dalronia.XML.UrlValue;
+    using UrlValue = Dalronia.XML.UrlValue;
 
     internal class ListStyle {
         public class Image {
@@ -112,7 +112,7 @@ namespace Dalronia.XML.Css {
             int length;
             // A length of zero or less means nothing was read, so the value is rejected.
             if ((length = CssValueParser.ReadUrlOrNumber(text, pos, ref tokenLength, inShorthand)) > 0) {
-                result = new n44B6Attribute(text.Substring(pos, length).ToString());
+                result = new UrlValue(text.Substring(pos, length).ToString());
                 pos += length;
                 return result;
             }
