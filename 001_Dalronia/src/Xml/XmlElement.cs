@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using n22D4 = Dalronia.Xml.LineInfo;
+using LineInfo = Dalronia.Xml.LineInfo;
 
 namespace Dalronia.Xml
 {
@@ -10,7 +10,7 @@ namespace Dalronia.Xml
 
 		protected string elementName;
 
-		protected n22D4 position;
+		protected LineInfo position;
 
 		protected int elementType;
 
@@ -28,7 +28,7 @@ namespace Dalronia.Xml
 		/// </summary>
 		public XmlElement(XmlReader reader, XmlLoader context)
 		{
-			position = n22D4.Create(reader);
+			position = LineInfo.Create(reader);
 			if (context != null)
 			{
 				// The name is recorded only when a loader is given, otherwise it stays null.
@@ -50,7 +50,7 @@ namespace Dalronia.Xml
 			}
 		}
 
-		public n22D4 Position
+		public LineInfo Position
 		{
 			get
 			{
