@@ -382,15 +382,15 @@ namespace Dalronia.Xml.FO.Borders
 		/// loses. Hidden beats everything, and none loses to any visible style. Otherwise the
 		/// greater width wins, and on equal widths the higher style code wins.
 		/// </summary>
-		public static bool operator >= ( BorderSpecification n0943, BorderSpecification n0944 )
+		public static bool operator >= ( BorderSpecification first, BorderSpecification n0944 )
 		{
 			if ( (object) n0944 == null )
 				return true;
 
-			if ( (object) n0943 == null )
+			if ( (object) first == null )
 				return false;
 
-			if ( n0943.Style == HiddenStyle )
+			if ( first.Style == HiddenStyle )
 				return true;
 
 			if ( n0944.Style == HiddenStyle )
@@ -398,53 +398,53 @@ namespace Dalronia.Xml.FO.Borders
 
 			// Two none borders with equal width count as not winning, so a none border does not
 			// beat its twin.
-			if ( n0943.Style == NoneStyle && 
+			if ( first.Style == NoneStyle && 
 				 n0944.Style == NoneStyle &&
-				 n0943.Length == n0944.Length	)
+				 first.Length == n0944.Length	)
 				return false;
 
-			if ( n0943.Style == NoneStyle &&
+			if ( first.Style == NoneStyle &&
 				 n0944.Style != NoneStyle )
 				return false;
 
 			if ( n0944.Style == NoneStyle &&
-				 n0943.Style != NoneStyle )
+				 first.Style != NoneStyle )
 				return true; 
 
-			if ( n0943.Length != n0944.Length )
-				return ( n0943.Length >= n0944.Length );
+			if ( first.Length != n0944.Length )
+				return ( first.Length >= n0944.Length );
 
-			return ( n0943.Style >= n0944.Style );
+			return ( first.Style >= n0944.Style );
 		}
 
 		/// <summary>
 		/// Counts as true when style and width are equal, or when the first border does not win.
 		/// </summary>
-		public static bool operator <= ( BorderSpecification n0943, BorderSpecification n0944 )
+		public static bool operator <= ( BorderSpecification first, BorderSpecification n0944 )
 		{
 			return  ( (
-					   ( n0943.Style == n0944.Style ) &&
-					   ( n0943.Length == n0944.Length )
+					   ( first.Style == n0944.Style ) &&
+					   ( first.Length == n0944.Length )
 					  )
 				      ||
-					  !( n0943 >= n0944 )
+					  !( first >= n0944 )
 					 );
 		}
 		/// <summary>
 		/// Equality compares only style and width, and both operands must be non-null. GetHashCode
 		/// also mixes in color, so borders that compare equal can still hash differently.
 		/// </summary>
-		public static bool operator == ( BorderSpecification n0943, BorderSpecification n0944 )
+		public static bool operator == ( BorderSpecification first, BorderSpecification n0944 )
 		{
 			return
-				n0943.Style == n0944.Style &&
-				n0943.Length == n0944.Length;
+				first.Style == n0944.Style &&
+				first.Length == n0944.Length;
 		}
-		public static bool operator != ( BorderSpecification n0943, BorderSpecification n0944 )
+		public static bool operator != ( BorderSpecification first, BorderSpecification n0944 )
 		{
 			return
-				n0943.Style != n0944.Style ||
-				n0943.Length != n0944.Length;
+				first.Style != n0944.Style ||
+				first.Length != n0944.Length;
 		}
 
 		/// <summary>
