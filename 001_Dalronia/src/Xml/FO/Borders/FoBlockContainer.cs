@@ -382,9 +382,9 @@ namespace Dalronia.Xml.FO.Borders
 		/// loses. Hidden beats everything, and none loses to any visible style. Otherwise the
 		/// greater width wins, and on equal widths the higher style code wins.
 		/// </summary>
-		public static bool operator >= ( BorderSpecification first, BorderSpecification n0944 )
+		public static bool operator >= ( BorderSpecification first, BorderSpecification second )
 		{
-			if ( (object) n0944 == null )
+			if ( (object) second == null )
 				return true;
 
 			if ( (object) first == null )
@@ -393,58 +393,58 @@ namespace Dalronia.Xml.FO.Borders
 			if ( first.Style == HiddenStyle )
 				return true;
 
-			if ( n0944.Style == HiddenStyle )
+			if ( second.Style == HiddenStyle )
 				return false;
 
 			// Two none borders with equal width count as not winning, so a none border does not
 			// beat its twin.
 			if ( first.Style == NoneStyle && 
-				 n0944.Style == NoneStyle &&
-				 first.Length == n0944.Length	)
+				 second.Style == NoneStyle &&
+				 first.Length == second.Length	)
 				return false;
 
 			if ( first.Style == NoneStyle &&
-				 n0944.Style != NoneStyle )
+				 second.Style != NoneStyle )
 				return false;
 
-			if ( n0944.Style == NoneStyle &&
+			if ( second.Style == NoneStyle &&
 				 first.Style != NoneStyle )
 				return true; 
 
-			if ( first.Length != n0944.Length )
-				return ( first.Length >= n0944.Length );
+			if ( first.Length != second.Length )
+				return ( first.Length >= second.Length );
 
-			return ( first.Style >= n0944.Style );
+			return ( first.Style >= second.Style );
 		}
 
 		/// <summary>
 		/// Counts as true when style and width are equal, or when the first border does not win.
 		/// </summary>
-		public static bool operator <= ( BorderSpecification first, BorderSpecification n0944 )
+		public static bool operator <= ( BorderSpecification first, BorderSpecification second )
 		{
 			return  ( (
-					   ( first.Style == n0944.Style ) &&
-					   ( first.Length == n0944.Length )
+					   ( first.Style == second.Style ) &&
+					   ( first.Length == second.Length )
 					  )
 				      ||
-					  !( first >= n0944 )
+					  !( first >= second )
 					 );
 		}
 		/// <summary>
 		/// Equality compares only style and width, and both operands must be non-null. GetHashCode
 		/// also mixes in color, so borders that compare equal can still hash differently.
 		/// </summary>
-		public static bool operator == ( BorderSpecification first, BorderSpecification n0944 )
+		public static bool operator == ( BorderSpecification first, BorderSpecification second )
 		{
 			return
-				first.Style == n0944.Style &&
-				first.Length == n0944.Length;
+				first.Style == second.Style &&
+				first.Length == second.Length;
 		}
-		public static bool operator != ( BorderSpecification first, BorderSpecification n0944 )
+		public static bool operator != ( BorderSpecification first, BorderSpecification second )
 		{
 			return
-				first.Style != n0944.Style ||
-				first.Length != n0944.Length;
+				first.Style != second.Style ||
+				first.Length != second.Length;
 		}
 
 		/// <summary>
