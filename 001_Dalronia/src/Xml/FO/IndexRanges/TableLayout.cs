@@ -2196,17 +2196,17 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			private void AddBody(int n1F13, FoElement n1DF5)
+			private void AddBody(int n1F13, FoElement rowGroup)
 			{
-				GridRowGroup group = new GridRowGroup(n1DF5, table, writingMode);
-				IList arraylist = n1DF5.Contents;
-				int rowCount = n1DF5.Count(XslFoSchema.TableRowElement);
-				int cellCount = n1DF5.Count(XslFoSchema.TableCellElement);
+				GridRowGroup group = new GridRowGroup(rowGroup, table, writingMode);
+				IList arraylist = rowGroup.Contents;
+				int rowCount = rowGroup.Count(XslFoSchema.TableRowElement);
+				int cellCount = rowGroup.Count(XslFoSchema.TableCellElement);
 				if(rowCount == 0 && cellCount == 0)
 				{
-					string empty = "Empty " + n1DF5.Name.Name + ". Element skipped.";
+					string empty = "Empty " + rowGroup.Name.Name + ". Element skipped.";
 					table.TableBox.Diagnostics.Warnings.Add(new
-					Warning(empty, "FO", ErrorLocation.Create(n1DF5)));
+					Warning(empty, "FO", ErrorLocation.Create(rowGroup)));
 					return;
 				}
 				rowGroups.Add(group);
@@ -2214,13 +2214,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 				if(rowCount * cellCount != 0)
 				{
 					string s = "Fo:table-rows and fo:table-cells int the "+
-					n1DF5.Name.Name + " at the same time.";
+					rowGroup.Name.Name + " at the same time.";
 					table.CellStyle.Diagnostics.Warnings.Add(new
-					Warning(s, "FO", ErrorLocation.Create(n1DF5)));
-					arraylist = GroupCellsIntoRows(n1F13, n1DF5);
+					Warning(s, "FO", ErrorLocation.Create(rowGroup)));
+					arraylist = GroupCellsIntoRows(n1F13, rowGroup);
 				} else if(rowCount == 0)
 				{
-					arraylist = GroupCellsIntoRows(n1F13, n1DF5);
+					arraylist = GroupCellsIntoRows(n1F13, rowGroup);
 				}
 				GridRow n6;
 				foreach(FoElement cellNode in arraylist)
@@ -2272,19 +2272,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return new GridRow(n0645, n1EEB, writingMode, 1);
 			}
 
-			private IList GroupCellsIntoRows(int n1F13, FoElement n1DF5)
+			private IList GroupCellsIntoRows(int n1F13, FoElement rowGroup)
 			{
 				bool rowbreak = false;
 
-				FoElement rownode = new FoElement(XslFoSchema.TableRowElement, n1DF5,
+				FoElement rownode = new FoElement(XslFoSchema.TableRowElement, rowGroup,
 				null, null);
 				rownode.Contents = new ArrayList();
 
 				ArrayList rows = new ArrayList();
 
-				for(int size = n1DF5.Count(XslFoSchema.TableCellElement), i = 0; i < size; i++)
+				for(int size = rowGroup.Count(XslFoSchema.TableCellElement), i = 0; i < size; i++)
 				{
-					FoElement tbcnode = n1DF5[i, XslFoSchema.TableCellElement];
+					FoElement tbcnode = rowGroup[i, XslFoSchema.TableCellElement];
 					if(tbcnode[XslFoSchema.StartsRowAttribute].Type == 1)
 					{
 						rowbreak = true;
@@ -2301,7 +2301,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							rows.Add(rownode);
 						}
-						rownode = new FoElement(XslFoSchema.TableRowElement, n1DF5,
+						rownode = new FoElement(XslFoSchema.TableRowElement, rowGroup,
 						null, null);
 						rownode.Contents = new ArrayList();
 						if(tbcnode[XslFoSchema.StartsRowAttribute].Type == 1)
@@ -3815,16 +3815,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				private bool visible = true;
 
-				public GridRow(FoElement n0645, GridRowGroup n1DF5,
-					byte n1F00, int n1F3E) : base(n0645, (IArea)n1DF5.Owner, n1F00)
+				public GridRow(FoElement n0645, GridRowGroup rowGroup,
+					byte n1F00, int n1F3E) : base(n0645, (IArea)rowGroup.Owner, n1F00)
 				{
 					if(n1F3E == 3 || n1F3E == 4)
 					{
 						cellRow = new Row
-							((IArea)n1DF5.Owner, element, n1DF5.Owner.Properties.Context);
+							((IArea)rowGroup.Owner, element, rowGroup.Owner.Properties.Context);
 						boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00, n1F3E);
 					}
-					group = n1DF5;
+					group = rowGroup;
 					group.Rows.Add(this);
 					cells = new ArrayList();
 					borderModel = n1F00;
@@ -3921,8 +3921,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				private ArrayList rows = new ArrayList();
 
-				public GridRowGroup(FoElement n1DF5, IArea n015A,
-					byte n1F00) : base(n1DF5, n015A, n1F00)
+				public GridRowGroup(FoElement rowGroup, IArea n015A,
+					byte n1F00) : base(rowGroup, n015A, n1F00)
 				{
 				}
 
