@@ -2196,7 +2196,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			private void AddBody(int n1F13, FoElement rowGroup)
+			private void AddBody(int rowIndex, FoElement rowGroup)
 			{
 				GridRowGroup group = new GridRowGroup(rowGroup, table, writingMode);
 				IList arraylist = rowGroup.Contents;
@@ -2217,10 +2217,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 					rowGroup.Name.Name + " at the same time.";
 					table.CellStyle.Diagnostics.Warnings.Add(new
 					Warning(s, "FO", ErrorLocation.Create(rowGroup)));
-					arraylist = GroupCellsIntoRows(n1F13, rowGroup);
+					arraylist = GroupCellsIntoRows(rowIndex, rowGroup);
 				} else if(rowCount == 0)
 				{
-					arraylist = GroupCellsIntoRows(n1F13, rowGroup);
+					arraylist = GroupCellsIntoRows(rowIndex, rowGroup);
 				}
 				GridRow n6;
 				foreach(FoElement cellNode in arraylist)
@@ -2229,21 +2229,21 @@ using Dalronia.Xml.FO.Layout.Markers;
 					cellNode[XslFoSchema.VisibilityAttribute].Type != 3)
 					{
 						n6 = null;
-						if(n1F13 >= RowCount)
+						if(rowIndex >= RowCount)
 						{
 							n6 = CreateRow(cellNode, group);
 							gridRows.Add(n6);
 						}
 						else
 						{
-							n6 = gridRows[n1F13];
+							n6 = gridRows[rowIndex];
 							if(n6.Element == null)
 							{
 								n6.SetElement(cellNode);
 							}
 						}
-						PlaceCells(n6, n1F13);
-						n1F13++;
+						PlaceCells(n6, rowIndex);
+						rowIndex++;
 					}
 				}
 
@@ -2272,7 +2272,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return new GridRow(n0645, n1EEB, writingMode, 1);
 			}
 
-			private IList GroupCellsIntoRows(int n1F13, FoElement rowGroup)
+			private IList GroupCellsIntoRows(int rowIndex, FoElement rowGroup)
 			{
 				bool rowbreak = false;
 
@@ -2322,7 +2322,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return rows;
 			}
 
-			private void PlaceCells(GridRow n0645, int n1F13)
+			private void PlaceCells(GridRow n0645, int rowIndex)
 			{
 				IList larraylist = n0645.Element.Contents;
 				if(larraylist != null)
@@ -2338,7 +2338,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							true);
 							if(j != -1)
 							{
-								PlaceCell(n1F13, j - 1, CreateCell(tn,
+								PlaceCell(rowIndex, j - 1, CreateCell(tn,
 								n0645.Owner, writingMode), n0645.Element);
 							}
 						}
@@ -2358,11 +2358,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 								exitLoop = false;
 								while(!exitLoop)
 								{
-									rowSpanCount = gridRows[n1F13].Count;
+									rowSpanCount = gridRows[rowIndex].Count;
 									if(colIndex >= rowSpanCount ||
-									gridRows[n1F13][colIndex] == null)
+									gridRows[rowIndex][colIndex] == null)
 									{
-										PlaceCell(n1F13, colIndex,
+										PlaceCell(rowIndex, colIndex,
 										CreateCell(tn, n0645.Owner, writingMode),
 										n0645.Element);
 										exitLoop = true;
