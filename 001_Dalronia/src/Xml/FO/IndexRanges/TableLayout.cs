@@ -2378,21 +2378,21 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			private void PlaceCell(int n1F28, int n1F29, GridCell n024C,
+			private void PlaceCell(int rowIndex, int n1F29, GridCell n024C,
 				FoElement n0645)
 			{
-				int i = gridRows[n1F28].Count;
+				int i = gridRows[rowIndex].Count;
 				if(n1F29 < i)
 				{
-					gridRows[n1F28][n1F29] = n024C;
+					gridRows[rowIndex][n1F29] = n024C;
 				} else
 				{
 					//Add blanks for this row (to cover any missing cells)
 					for(int k = i; k < n1F29; k++)
 					{
-						gridRows[n1F28].Add(null);
+						gridRows[rowIndex].Add(null);
 					}
-					gridRows[n1F28].Add(n024C);
+					gridRows[rowIndex].Add(n024C);
 				}
 
 				//Repeat any overlapping grid columns and row
@@ -2415,7 +2415,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					n024C.Owner.IsFixedWidth = (j > 1);
 					n024C.HasContentFlag = true;
 					n024C.IsLeading = true;
-					n024C.RowIndex = n1F28;
+					n024C.RowIndex = rowIndex;
 					if(j > 1)
 					{
 						n024C.Owner.IsFixedWidth = true;
@@ -2432,7 +2432,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						FoElement rowNode = null;
 						GridRow section;
-						if(n1F28 + i2 - 1 >= RowCount)
+						if(rowIndex + i2 - 1 >= RowCount)
 						{
 							if(i2 == 1)
 							{
@@ -2442,7 +2442,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						else if(i2 == 1)
 						{
-							section = gridRows[n1F28 + i2 - 1];
+							section = gridRows[rowIndex + i2 - 1];
 							if(section.Element == null && n0645 != null)
 							{
 								section.SetElement(n0645);
@@ -2455,7 +2455,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							copy.HasContentFlag = true;
 							copy.RowSpanValue -= i2 - 1;
 							copy.IsFirstRow = l == 1;
-							PlaceCell(n1F28 + i2 - 1, n1F29, copy, null);
+							PlaceCell(rowIndex + i2 - 1, n1F29, copy, null);
 							if(i2 == j)
 							{
 								copy.IsTrailing = true;
@@ -2464,7 +2464,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						for(int k = 2; k <= l; k++)
 						{
-							PlaceCell(n1F28 + i2 - 1, n1F29 + k - 1, copy, null);
+							PlaceCell(rowIndex + i2 - 1, n1F29 + k - 1, copy, null);
 							if(k == l)
 							{
 								copy.IsFirstRow = true;
