@@ -2378,17 +2378,17 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			private void PlaceCell(int rowIndex, int n1F29, GridCell n024C,
+			private void PlaceCell(int rowIndex, int columnIndex, GridCell n024C,
 				FoElement n0645)
 			{
 				int i = gridRows[rowIndex].Count;
-				if(n1F29 < i)
+				if(columnIndex < i)
 				{
-					gridRows[rowIndex][n1F29] = n024C;
+					gridRows[rowIndex][columnIndex] = n024C;
 				} else
 				{
 					//Add blanks for this row (to cover any missing cells)
-					for(int k = i; k < n1F29; k++)
+					for(int k = i; k < columnIndex; k++)
 					{
 						gridRows[rowIndex].Add(null);
 					}
@@ -2455,7 +2455,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							copy.HasContentFlag = true;
 							copy.RowSpanValue -= i2 - 1;
 							copy.IsFirstRow = l == 1;
-							PlaceCell(rowIndex + i2 - 1, n1F29, copy, null);
+							PlaceCell(rowIndex + i2 - 1, columnIndex, copy, null);
 							if(i2 == j)
 							{
 								copy.IsTrailing = true;
@@ -2464,7 +2464,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						for(int k = 2; k <= l; k++)
 						{
-							PlaceCell(rowIndex + i2 - 1, n1F29 + k - 1, copy, null);
+							PlaceCell(rowIndex + i2 - 1, columnIndex + k - 1, copy, null);
 							if(k == l)
 							{
 								copy.IsFirstRow = true;
