@@ -2378,13 +2378,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			private void PlaceCell(int rowIndex, int columnIndex, GridCell n024C,
+			private void PlaceCell(int rowIndex, int columnIndex, GridCell cell,
 				FoElement n0645)
 			{
 				int i = gridRows[rowIndex].Count;
 				if(columnIndex < i)
 				{
-					gridRows[rowIndex][columnIndex] = n024C;
+					gridRows[rowIndex][columnIndex] = cell;
 				} else
 				{
 					//Add blanks for this row (to cover any missing cells)
@@ -2392,40 +2392,40 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						gridRows[rowIndex].Add(null);
 					}
-					gridRows[rowIndex].Add(n024C);
+					gridRows[rowIndex].Add(cell);
 				}
 
 				//Repeat any overlapping grid columns and row
-				if(n024C.IsOrigin)
+				if(cell.IsOrigin)
 				{
-					int j = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberRowsSpannedAttribute, n024C.Element, 1,
+					int j = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberRowsSpannedAttribute, cell.Element, 1,
 					true);
 					if(j <= 0)
 					{
 						j = 1;
 					}
-					int l = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute, n024C.Element, 1,
+					int l = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute, cell.Element, 1,
 					true);
 					if(l <= 0)
 					{
 						l = 1;
 					}
-					n024C.RowSpanValue = j;
-					n024C.ColumnSpanValue = l;
-					n024C.Owner.IsFixedWidth = (j > 1);
-					n024C.HasContentFlag = true;
-					n024C.IsLeading = true;
-					n024C.RowIndex = rowIndex;
+					cell.RowSpanValue = j;
+					cell.ColumnSpanValue = l;
+					cell.Owner.IsFixedWidth = (j > 1);
+					cell.HasContentFlag = true;
+					cell.IsLeading = true;
+					cell.RowIndex = rowIndex;
 					if(j > 1)
 					{
-						n024C.Owner.IsFixedWidth = true;
+						cell.Owner.IsFixedWidth = true;
 					} else
 					{
-						n024C.IsTrailing = true;
+						cell.IsTrailing = true;
 					}
 					if(l > 1)
 					{
-						n024C.IsFirstRow = false;
+						cell.IsFirstRow = false;
 					}
 
 					for(int i2 = 1; i2 <= j; i2++)
@@ -2449,7 +2449,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							}
 						}
 
-						GridCell copy = n024C.Clone();
+						GridCell copy = cell.Clone();
 						if(i2 != 1)
 						{
 							copy.HasContentFlag = true;
@@ -2460,7 +2460,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							{
 								copy.IsTrailing = true;
 							}
-							copy = n024C.Clone();
+							copy = cell.Clone();
 						}
 						for(int k = 2; k <= l; k++)
 						{
@@ -2477,7 +2477,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							{
 								copy.IsTrailing = true;
 							}
-							copy = n024C.Clone();
+							copy = cell.Clone();
 						}
 					}
 				}
@@ -3681,8 +3681,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				protected bool isEditable = true;
 
-				public GridCell(FoElement n024C, IArea n015A,
-					byte n1F00) : base(n024C, n015A, n1F00)
+				public GridCell(FoElement cell, IArea n015A,
+					byte n1F00) : base(cell, n015A, n1F00)
 				{
 					isCellStart = true;
 				}
@@ -3908,9 +3908,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 				}
 
-				public void Add(GridCell n024C)
+				public void Add(GridCell cell)
 				{
-					cells.Add(n024C);
+					cells.Add(cell);
 				}
 			}
 
