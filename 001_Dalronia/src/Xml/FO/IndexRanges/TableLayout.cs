@@ -3542,10 +3542,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 				public BoxFlags flags = new BoxFlags();
 
 				public GridBox(FoElement n0E4A,
-					IArea parent, byte n1F00)
+					IArea parent, byte model)
 				{
 					element = n0E4A;
-					Init(parent, n1F00);
+					Init(parent, model);
 				}
 
 				public GridBox(FoElement n0E4A,
@@ -3554,10 +3554,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 					element = n0E4A;
 				}
 
-				public virtual void Init(IArea parent, byte n1F00)
+				public virtual void Init(IArea parent, byte model)
 				{
 					cellRow = new Row(parent, element, parent.Properties.Context);
-					boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00);
+					boxSpan = BoxSpacing.Create((IArea)cellRow, true, model);
 				}
 
 				public bool StartsHere
@@ -3682,15 +3682,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 				protected bool isEditable = true;
 
 				public GridCell(FoElement cell, IArea n015A,
-					byte n1F00) : base(cell, n015A, n1F00)
+					byte model) : base(cell, n015A, model)
 				{
 					isCellStart = true;
 				}
 
-				public override void Init(IArea parent,  byte n1F00)
+				public override void Init(IArea parent,  byte model)
 				{
 					ownerCell = new InlineArea(parent, element, parent.Properties.Context);
-					boxSpan = BoxSpacing.Create((IArea)ownerCell, true, n1F00);
+					boxSpan = BoxSpacing.Create((IArea)ownerCell, true, model);
 				}
 
 				public virtual GridCell Clone()
@@ -3816,18 +3816,18 @@ using Dalronia.Xml.FO.Layout.Markers;
 				private bool visible = true;
 
 				public GridRow(FoElement n0645, GridRowGroup rowGroup,
-					byte n1F00, int n1F3E) : base(n0645, (IArea)rowGroup.Owner, n1F00)
+					byte model, int n1F3E) : base(n0645, (IArea)rowGroup.Owner, model)
 				{
 					if(n1F3E == 3 || n1F3E == 4)
 					{
 						cellRow = new Row
 							((IArea)rowGroup.Owner, element, rowGroup.Owner.Properties.Context);
-						boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00, n1F3E);
+						boxSpan = BoxSpacing.Create((IArea)cellRow, true, model, n1F3E);
 					}
 					group = rowGroup;
 					group.Rows.Add(this);
 					cells = new ArrayList();
-					borderModel = n1F00;
+					borderModel = model;
 					rowKind = n1F3E;
 				}
 
@@ -3922,7 +3922,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				private ArrayList rows = new ArrayList();
 
 				public GridRowGroup(FoElement rowGroup, IArea n015A,
-					byte n1F00) : base(rowGroup, n015A, n1F00)
+					byte model) : base(rowGroup, n015A, model)
 				{
 				}
 
@@ -3943,10 +3943,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 				}
 
-				public override void Init(IArea parent, byte n1F00)
+				public override void Init(IArea parent, byte model)
 				{
 					owner = new RowGroup(parent, element, parent.Properties.Context);
-					boxSpan = BoxSpacing.Create((IArea)owner, true, n1F00);
+					boxSpan = BoxSpacing.Create((IArea)owner, true, model);
 				}
 			}
 
@@ -3958,7 +3958,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				private bool primary;
 
 				public GridColumnSpec(FoElement n09F7, IArea n015A, int n1F47,
-					byte n1F00) : base(n09F7, n015A, n1F00)
+					byte model) : base(n09F7, n015A, model)
 				{
 					span = n1F47;
 					primary = true;
