@@ -3816,19 +3816,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 				private bool visible = true;
 
 				public GridRow(FoElement n0645, GridRowGroup rowGroup,
-					byte model, int n1F3E) : base(n0645, (IArea)rowGroup.Owner, model)
+					byte model, int boxKind) : base(n0645, (IArea)rowGroup.Owner, model)
 				{
-					if(n1F3E == 3 || n1F3E == 4)
+					if(boxKind == 3 || boxKind == 4)
 					{
 						cellRow = new Row
 							((IArea)rowGroup.Owner, element, rowGroup.Owner.Properties.Context);
-						boxSpan = BoxSpacing.Create((IArea)cellRow, true, model, n1F3E);
+						boxSpan = BoxSpacing.Create((IArea)cellRow, true, model, boxKind);
 					}
 					group = rowGroup;
 					group.Rows.Add(this);
 					cells = new ArrayList();
 					borderModel = model;
-					rowKind = n1F3E;
+					rowKind = boxKind;
 				}
 
 				public bool isVisible
