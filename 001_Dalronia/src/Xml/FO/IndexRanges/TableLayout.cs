@@ -3541,17 +3541,17 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public BoxFlags flags = new BoxFlags();
 
-				public GridBox(FoElement n0E4A,
+				public GridBox(FoElement node,
 					IArea parent, byte model)
 				{
-					element = n0E4A;
+					element = node;
 					Init(parent, model);
 				}
 
-				public GridBox(FoElement n0E4A,
+				public GridBox(FoElement node,
 					IArea parent)
 				{
-					element = n0E4A;
+					element = node;
 				}
 
 				public virtual void Init(IArea parent, byte model)
