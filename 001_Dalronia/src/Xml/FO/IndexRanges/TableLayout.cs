@@ -3681,8 +3681,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				protected bool isEditable = true;
 
-				public GridCell(FoElement cell, IArea n015A,
-					byte model) : base(cell, n015A, model)
+				public GridCell(FoElement cell, IArea parent,
+					byte model) : base(cell, parent, model)
 				{
 					isCellStart = true;
 				}
@@ -3921,8 +3921,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				private ArrayList rows = new ArrayList();
 
-				public GridRowGroup(FoElement rowGroup, IArea n015A,
-					byte model) : base(rowGroup, n015A, model)
+				public GridRowGroup(FoElement rowGroup, IArea parent,
+					byte model) : base(rowGroup, parent, model)
 				{
 				}
 
@@ -3957,8 +3957,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				private bool primary;
 
-				public GridColumnSpec(FoElement n09F7, IArea n015A, int n1F47,
-					byte model) : base(n09F7, n015A, model)
+				public GridColumnSpec(FoElement n09F7, IArea parent, int n1F47,
+					byte model) : base(n09F7, parent, model)
 				{
 					span = n1F47;
 					primary = true;
