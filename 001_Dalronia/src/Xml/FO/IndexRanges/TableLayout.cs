@@ -3957,8 +3957,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				private bool primary;
 
-				public GridColumnSpec(FoElement n09F7, IArea parent, int n1F47,
-					byte model) : base(n09F7, parent, model)
+				public GridColumnSpec(FoElement node, IArea parent, int n1F47,
+					byte model) : base(node, parent, model)
 				{
 					span = n1F47;
 					primary = true;
