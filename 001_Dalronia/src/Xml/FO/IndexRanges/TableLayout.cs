@@ -3957,10 +3957,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				private bool primary;
 
-				public GridColumnSpec(FoElement node, IArea parent, int n1F47,
+				public GridColumnSpec(FoElement node, IArea parent, int spanCount,
 					byte model) : base(node, parent, model)
 				{
-					span = n1F47;
+					span = spanCount;
 					primary = true;
 				}
 
