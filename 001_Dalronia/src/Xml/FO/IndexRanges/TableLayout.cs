@@ -3511,14 +3511,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 				 * @param column the column from which the cell is wanted
 				 * @return the cell placed on (row, column)
 				 */
-				public GridCell this[int n01FE, int n0941]
+				public GridCell this[int index, int n0941]
 				{
 					get {
-						if(n01FE < 0 || n01FE >= Count)
+						if(index < 0 || index >= Count)
 						{
 							return null;
 						}
-						GridRow tn6 = this[n01FE];
+						GridRow tn6 = this[index];
 						if(n0941 < 0 || n0941 >= tn6.Cells.Count)
 						{
 							return null;
@@ -3526,7 +3526,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						return tn6.Cells[n0941] as GridCell;
 					}
 					set {
-						this[n01FE].Cells[n0941] = value;
+						this[index].Cells[n0941] = value;
 					}
 				}
 			}
@@ -3894,17 +3894,17 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 				}
 
-				public GridCell this[int n01FE]
+				public GridCell this[int index]
 				{
 					get {
-						if(n01FE >= cells.Count)
+						if(index >= cells.Count)
 						{
 							return null;
 						}
-						return cells[n01FE] as GridCell;
+						return cells[index] as GridCell;
 					}
 					set {
-						cells[n01FE] = value;
+						cells[index] = value;
 					}
 				}
 
