@@ -3511,7 +3511,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				 * @param column the column from which the cell is wanted
 				 * @return the cell placed on (row, column)
 				 */
-				public GridCell this[int index, int n0941]
+				public GridCell this[int index, int column]
 				{
 					get {
 						if(index < 0 || index >= Count)
@@ -3519,14 +3519,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 							return null;
 						}
 						GridRow tn6 = this[index];
-						if(n0941 < 0 || n0941 >= tn6.Cells.Count)
+						if(column < 0 || column >= tn6.Cells.Count)
 						{
 							return null;
 						}
-						return tn6.Cells[n0941] as GridCell;
+						return tn6.Cells[column] as GridCell;
 					}
 					set {
-						this[index].Cells[n0941] = value;
+						this[index].Cells[column] = value;
 					}
 				}
 			}
