@@ -3496,13 +3496,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 				}
 
-				new public GridRow this[int n0365]
+				new public GridRow this[int index]
 				{
 					get {
-						return base[n0365] as GridRow;
+						return base[index] as GridRow;
 					}
 					set {
-						base[n0365] = value;
+						base[index] = value;
 					}
 				}
 
