@@ -2483,11 +2483,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			public virtual void OnSplitRows(int n1F30)
+			public virtual void OnSplitRows(int rowIndex)
 			{
 			}
 
-			public virtual void OnSplit(int n1F30)
+			public virtual void OnSplit(int rowIndex)
 			{
 			}
 
