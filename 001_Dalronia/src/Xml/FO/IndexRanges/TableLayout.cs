@@ -760,7 +760,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				currentColumn = grid.HeaderRowIndex + 1;
 			}
 			LayoutState temp_initialftd = null;
-			ISplittable n9 = null, n0660 = null;
+			ISplittable n9 = null, previousGroup = null;
 
 			LayoutHelper.ColumnBalancer.Column[] acolumnmanager = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
 			for(int i = 0; i < grid.ColumnCountValue; i++)
@@ -903,8 +903,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 						span++;
 						if(span < grid.RowGroupList.Count)
 						{
-							n0660 = trgrp;
-							LayoutHelper.AddEndChildrenOnly(context, n0660);
+							previousGroup = trgrp;
+							LayoutHelper.AddEndChildrenOnly(context, previousGroup);
 							gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
 							trgrp = gridGroup.Owner.CloneWithParent(this);
 							trgrp.Init(contentStart, contentWidth);
@@ -976,10 +976,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 						else
 						{
 							if((object)context.Floats.Last == (object)con2)
-								context.Floats.Add(context.Run, n0660, null);
+								context.Floats.Add(context.Run, previousGroup, null);
 							else
 							{
-								context.Floats.Last.Source = n0660;
+								context.Floats.Last.Source = previousGroup;
 								context.Floats.Last.Constraint.Restore(
 								ref context.Run);
 
@@ -1089,9 +1089,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 			context.Floats.Last.Source = this;
 			context.Floats.Last.Destination = null;
 
-			if(n0660 != null)
+			if(previousGroup != null)
 			{
-				LayoutHelper.AddEndChildrenOnly(context, n0660);
+				LayoutHelper.AddEndChildrenOnly(context, previousGroup);
 			}
 
 			if(!omitFooterAtBreak || !areaIterator.IsFinished())
