@@ -2636,17 +2636,17 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return retval;
 			}
 
-			protected virtual double GetColumnWidth(LayoutState n23, LayoutPhase n0B92)
+			protected virtual double GetColumnWidth(LayoutState state, LayoutPhase n0B92)
 			{
 				return table.CellStyle.InlineProgressionLength;
 			}
 
-			public void ComputeColumnWidths(LayoutState n23, LayoutPhase n0B92)
+			public void ComputeColumnWidths(LayoutState state, LayoutPhase n0B92)
 			{
 				if(!widthsResolved)
 				{
 					columnOffsets = new double[columnCount + 1];
-					double d = GetColumnWidth(n23, n0B92);
+					double d = GetColumnWidth(state, n0B92);
 					bool flag2 = double.IsNaN(d) || d == 0d;
 					bool flag3 = flag2 ||
 					table.element[XslFoSchema.TableLayoutAttribute].Type == 1;
@@ -2660,7 +2660,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						else
 						{
-							remainingWidth = n23.Leading.MainExtent;
+							remainingWidth = state.Leading.MainExtent;
 						}
 					}
 
@@ -2718,7 +2718,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(flag3)
 					{
 						//Distribute left over space for unspecified widths.
-						DistributeWidths(n23, rd_width, flag2, n0B92);
+						DistributeWidths(state, rd_width, flag2, n0B92);
 					}
 					else
 					{
