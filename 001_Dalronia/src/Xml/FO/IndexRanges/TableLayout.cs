@@ -2856,13 +2856,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 			/**
 			 * Distributes the available width among the columns.
 			 */
-			protected virtual void DistributeWidths(LayoutState n1D30,
+			protected virtual void DistributeWidths(LayoutState state,
 				double[] tableDimensions, bool defaultdimensions, LayoutPhase n0B92)
 			{
 				IDictionary hashtable = table.BuildSpanTable();
 				double[] tarray7, tarray6;
 
-				LayoutState context = CreateWidthScope(n1D30);
+				LayoutState context = CreateWidthScope(state);
 				ArrayList list = new ArrayList();
 				for(int i = 0; i < columnCount; i++)
 				{
@@ -2977,14 +2977,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 					double flowWidth = 0d;
 
-					flowWidth = n1D30.Leading.MainExtent;
+					flowWidth = state.Leading.MainExtent;
 					if(agg <= flowWidth)
 					{
 						for(int i = 0; i < columnCount; i++)
 						{
 							columnOffsets[i] = tarray6[i];
 						}
-						remainingWidth = n1D30.Leading.MainExtent - agg;
+						remainingWidth = state.Leading.MainExtent - agg;
 						return;
 					}
 					double sum = remainingWidth / columnCount;
@@ -3028,11 +3028,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 			 * Creates a layout state that measures cells against an
 			 * unbounded width.
 			 */
-			protected LayoutState CreateWidthScope(LayoutState n1D30)
+			protected LayoutState CreateWidthScope(LayoutState state)
 			{
-				FlowBox extra = n1D30.Leading.Clone(
+				FlowBox extra = state.Leading.Clone(
 				table.BlockProgression);
-				FlowBox n1ct = n1D30.Trailing.Clone(
+				FlowBox n1ct = state.Trailing.Clone(
 				table.BlockProgression);
 				LayoutState bolc = new LayoutState(table.CellStyle.Context);
 				bolc.Initial = bolc.Working = bolc.Final =
