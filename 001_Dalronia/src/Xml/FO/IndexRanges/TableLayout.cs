@@ -2636,17 +2636,17 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return retval;
 			}
 
-			protected virtual double GetColumnWidth(LayoutState state, LayoutPhase n0B92)
+			protected virtual double GetColumnWidth(LayoutState state, LayoutPhase phase)
 			{
 				return table.CellStyle.InlineProgressionLength;
 			}
 
-			public void ComputeColumnWidths(LayoutState state, LayoutPhase n0B92)
+			public void ComputeColumnWidths(LayoutState state, LayoutPhase phase)
 			{
 				if(!widthsResolved)
 				{
 					columnOffsets = new double[columnCount + 1];
-					double d = GetColumnWidth(state, n0B92);
+					double d = GetColumnWidth(state, phase);
 					bool flag2 = double.IsNaN(d) || d == 0d;
 					bool flag3 = flag2 ||
 					table.element[XslFoSchema.TableLayoutAttribute].Type == 1;
@@ -2654,7 +2654,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 					if(double.IsNaN(remainingWidth))
 					{
-						if(n0B92 == LayoutPhase.Maximum)
+						if(phase == LayoutPhase.Maximum)
 						{
 							remainingWidth = double.PositiveInfinity;
 						}
@@ -2718,7 +2718,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(flag3)
 					{
 						//Distribute left over space for unspecified widths.
-						DistributeWidths(state, rd_width, flag2, n0B92);
+						DistributeWidths(state, rd_width, flag2, phase);
 					}
 					else
 					{
@@ -2857,7 +2857,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			 * Distributes the available width among the columns.
 			 */
 			protected virtual void DistributeWidths(LayoutState state,
-				double[] tableDimensions, bool defaultdimensions, LayoutPhase n0B92)
+				double[] tableDimensions, bool defaultdimensions, LayoutPhase phase)
 			{
 				IDictionary hashtable = table.BuildSpanTable();
 				double[] tarray7, tarray6;
