@@ -2268,8 +2268,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			protected virtual GridRow CreateRow(FoElement n0645, GridRowGroup n1EEB) {
-				return new GridRow(n0645, n1EEB, writingMode, 1);
+			protected virtual GridRow CreateRow(FoElement n0645, GridRowGroup rowGroup) {
+				return new GridRow(n0645, rowGroup, writingMode, 1);
 			}
 
 			private IList GroupCellsIntoRows(int rowIndex, FoElement rowGroup)
