@@ -3032,7 +3032,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				FlowBox extra = state.Leading.Clone(
 				table.BlockProgression);
-				FlowBox n1ct = state.Trailing.Clone(
+				FlowBox trailingBox = state.Trailing.Clone(
 				table.BlockProgression);
 				LayoutState bolc = new LayoutState(table.CellStyle.Context);
 				bolc.Initial = bolc.Working = bolc.Final =
@@ -3040,8 +3040,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 				bolc.Run = new FloatBounds(float.NegativeInfinity,
 				float.NegativeInfinity, float.NegativeInfinity);
 
-				FlowBox n1ct1 = n1ct.Clone();
-				FlowBox n1st2 = n1ct.Clone();
+				FlowBox n1ct1 = trailingBox.Clone();
+				FlowBox n1st2 = trailingBox.Clone();
 				n1ct1.End = double.PositiveInfinity;
 				bolc.Trailing = new ExpandableSpan(n1ct1,
 				n1st2);
