@@ -3041,10 +3041,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 				float.NegativeInfinity, float.NegativeInfinity);
 
 				FlowBox n1ct1 = trailingBox.Clone();
-				FlowBox n1st2 = trailingBox.Clone();
+				FlowBox content = trailingBox.Clone();
 				n1ct1.End = double.PositiveInfinity;
 				bolc.Trailing = new ExpandableSpan(n1ct1,
-				n1st2);
+				content);
 
 				bolc.Leading = new ExpandableSpan.FixedSpan(
 				bolc.Trailing as ExpandableSpan,
