@@ -2222,27 +2222,27 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					arraylist = GroupCellsIntoRows(rowIndex, rowGroup);
 				}
-				GridRow n6;
+				GridRow bodyRow;
 				foreach(FoElement cellNode in arraylist)
 				{
 					if(cellNode.Name == XslFoSchema.TableRowElement &&
 					cellNode[XslFoSchema.VisibilityAttribute].Type != 3)
 					{
-						n6 = null;
+						bodyRow = null;
 						if(rowIndex >= RowCount)
 						{
-							n6 = CreateRow(cellNode, group);
-							gridRows.Add(n6);
+							bodyRow = CreateRow(cellNode, group);
+							gridRows.Add(bodyRow);
 						}
 						else
 						{
-							n6 = gridRows[rowIndex];
-							if(n6.Element == null)
+							bodyRow = gridRows[rowIndex];
+							if(bodyRow.Element == null)
 							{
-								n6.SetElement(cellNode);
+								bodyRow.SetElement(cellNode);
 							}
 						}
-						PlaceCells(n6, rowIndex);
+						PlaceCells(bodyRow, rowIndex);
 						rowIndex++;
 					}
 				}
