@@ -3040,10 +3040,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 				bolc.Run = new FloatBounds(float.NegativeInfinity,
 				float.NegativeInfinity, float.NegativeInfinity);
 
-				FlowBox n1ct1 = trailingBox.Clone();
+				FlowBox outer = trailingBox.Clone();
 				FlowBox content = trailingBox.Clone();
-				n1ct1.End = double.PositiveInfinity;
-				bolc.Trailing = new ExpandableSpan(n1ct1,
+				outer.End = double.PositiveInfinity;
+				bolc.Trailing = new ExpandableSpan(outer,
 				content);
 
 				bolc.Leading = new ExpandableSpan.FixedSpan(
