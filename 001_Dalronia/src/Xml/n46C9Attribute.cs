@@ -8,17 +8,17 @@ namespace Dalronia.Xml
 	/// <summary>
 	/// Length attribute that may refer to label-end() and body-start().
 	/// </summary>	
-	internal class n46C9Attribute : n28B3Attribute
+	internal class ListItemLengthAttribute : n28B3Attribute
 	{
-		public n46C9Attribute( ParseContext context ) : base( context )
+		public ListItemLengthAttribute( ParseContext context ) : base( context )
 		{
 		}
 
-		public n46C9Attribute( ParseContext context, string value ) : base( context, value )
+		public ListItemLengthAttribute( ParseContext context, string value ) : base( context, value )
 		{
 		}
 
-		public n46C9Attribute( ParseContext context, string value, bool flag ) : base( context, value, flag )
+		public ListItemLengthAttribute( ParseContext context, string value, bool flag ) : base( context, value, flag )
 		{
 		}
 
