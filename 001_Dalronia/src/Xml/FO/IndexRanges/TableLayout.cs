@@ -3121,73 +3121,73 @@ using Dalronia.Xml.FO.Layout.Markers;
 					columnCount <= spanRows.Count ?
 					spanRows[columnCount - 1] as
 					GridColumnSpec : null;
-					foreach(GridRowGroup tn10 in rowGroups)
+					foreach(GridRowGroup rowGroup in rowGroups)
 					{
-						if(startsAtRowStart = !tn10.BoxSpan.Start.
+						if(startsAtRowStart = !rowGroup.BoxSpan.Start.
 						IsAtLeast(gridBox.Start))
 						{
-							tn10.BoxSpan.Start = gridBox.Start;
+							rowGroup.BoxSpan.Start = gridBox.Start;
 						}
 						if(luc0 != null)
 						{
-							if(luc0.StartsHere = !tn10.BoxSpan.Start.
+							if(luc0.StartsHere = !rowGroup.BoxSpan.Start.
 							IsAtLeast(luc0.BoxSpan.Start))
 							{
-								tn10.BoxSpan.Start = luc0.BoxSpan.Start;
+								rowGroup.BoxSpan.Start = luc0.BoxSpan.Start;
 							}
 						}
-						if(endsAtRowEnd = !tn10.BoxSpan.End
+						if(endsAtRowEnd = !rowGroup.BoxSpan.End
 						.IsAtLeast(gridBox.End))
 						{
-							tn10.BoxSpan.End = gridBox.End;
+							rowGroup.BoxSpan.End = gridBox.End;
 						}
 						if(lucLast != null)
 						{
-							if(lucLast.EndsHere = !tn10.BoxSpan.End
+							if(lucLast.EndsHere = !rowGroup.BoxSpan.End
 							.IsAtLeast(lucLast.BoxSpan.End))
 							{
-								tn10.BoxSpan.End = lucLast.BoxSpan.End;
+								rowGroup.BoxSpan.End = lucLast.BoxSpan.End;
 							}
 						}
 
 						GridRow edgeRow =
-							tn10.Rows.Count > 0 ?
-							tn10.Rows[0] as GridRow : null;
+							rowGroup.Rows.Count > 0 ?
+							rowGroup.Rows[0] as GridRow : null;
 						if(edgeRow != null)
 						{
-							if(tn10.StartAligned = !edgeRow.BoxSpan.Before
-							.IsAtLeast(tn10.BoxSpan.Before))
+							if(rowGroup.StartAligned = !edgeRow.BoxSpan.Before
+							.IsAtLeast(rowGroup.BoxSpan.Before))
 							{
 								edgeRow.BoxSpan.Before =
-								tn10.BoxSpan.Before;
+								rowGroup.BoxSpan.Before;
 							}
 						}
-						edgeRow = tn10.Rows.Count > 0 ?
-						tn10.Rows[tn10.Rows.Count -
+						edgeRow = rowGroup.Rows.Count > 0 ?
+						rowGroup.Rows[rowGroup.Rows.Count -
 						1] as GridRow : null;
 						if(edgeRow != null)
 						{
-							if(tn10.EndAligned = !edgeRow.BoxSpan.After
-							.IsAtLeast(tn10.BoxSpan.After))
+							if(rowGroup.EndAligned = !edgeRow.BoxSpan.After
+							.IsAtLeast(rowGroup.BoxSpan.After))
 							{
 								edgeRow.BoxSpan.After =
-								tn10.BoxSpan.After;
+								rowGroup.BoxSpan.After;
 							}
 						}
 						GridRow tn11 = null;
-						foreach(GridRow tn20 in tn10.Rows)
+						foreach(GridRow tn20 in rowGroup.Rows)
 						{
 							/* Starts. */
-							if(tn10.StartsHere = !tn20.BoxSpan.Start
-							.IsAtLeast(tn10.BoxSpan.Start))
+							if(rowGroup.StartsHere = !tn20.BoxSpan.Start
+							.IsAtLeast(rowGroup.BoxSpan.Start))
 							{
-								tn20.BoxSpan.Start = tn10.BoxSpan.Start;
+								tn20.BoxSpan.Start = rowGroup.BoxSpan.Start;
 							}
 							/* Ends. */
-							if(tn10.EndsHere = !tn20.BoxSpan.End
-							.IsAtLeast(tn10.BoxSpan.End))
+							if(rowGroup.EndsHere = !tn20.BoxSpan.End
+							.IsAtLeast(rowGroup.BoxSpan.End))
 							{
-								tn20.BoxSpan.End = tn10.BoxSpan.End;
+								tn20.BoxSpan.End = rowGroup.BoxSpan.End;
 							}
 
 							GridCell cell = tn20[0];
