@@ -3175,60 +3175,60 @@ using Dalronia.Xml.FO.Layout.Markers;
 							}
 						}
 						GridRow tn11 = null;
-						foreach(GridRow tn20 in rowGroup.Rows)
+						foreach(GridRow row in rowGroup.Rows)
 						{
 							/* Starts. */
-							if(rowGroup.StartsHere = !tn20.BoxSpan.Start
+							if(rowGroup.StartsHere = !row.BoxSpan.Start
 							.IsAtLeast(rowGroup.BoxSpan.Start))
 							{
-								tn20.BoxSpan.Start = rowGroup.BoxSpan.Start;
+								row.BoxSpan.Start = rowGroup.BoxSpan.Start;
 							}
 							/* Ends. */
-							if(rowGroup.EndsHere = !tn20.BoxSpan.End
+							if(rowGroup.EndsHere = !row.BoxSpan.End
 							.IsAtLeast(rowGroup.BoxSpan.End))
 							{
-								tn20.BoxSpan.End = rowGroup.BoxSpan.End;
+								row.BoxSpan.End = rowGroup.BoxSpan.End;
 							}
 
-							GridCell cell = tn20[0];
+							GridCell cell = row[0];
 							if(cell != null)
 							{
-								if(tn20.StartsHere = !cell.BoxSpan.Start.
-								IsAtLeast(tn20.BoxSpan.Start))
+								if(row.StartsHere = !cell.BoxSpan.Start.
+								IsAtLeast(row.BoxSpan.Start))
 								{
 									cell.BoxSpan.Start =
-									tn20.BoxSpan.Start.Clone();
+									row.BoxSpan.Start.Clone();
 								}
 							}
-							cell = tn20.Count == columnCount ?
-							tn20[tn20.Count - 1] : null;
+							cell = row.Count == columnCount ?
+							row[row.Count - 1] : null;
 							if(cell != null)
 							{
-								if(tn20.EndsHere = !cell.BoxSpan.End.
-								IsAtLeast(tn20.BoxSpan.End))
+								if(row.EndsHere = !cell.BoxSpan.End.
+								IsAtLeast(row.BoxSpan.End))
 								{
-									cell.BoxSpan.End = tn20.BoxSpan.End.Clone();
+									cell.BoxSpan.End = row.BoxSpan.End.Clone();
 								}
 							}
 							//Now with individual cells
-							for(int i = 0; i < tn20.Count; i++)
+							for(int i = 0; i < row.Count; i++)
 							{
-								cell = tn20[i];
+								cell = row[i];
 								if(cell != null)
 								{
-									if(tn20.StartAligned =
-									!cell.BoxSpan.Before.IsAtLeast(tn20.BoxSpan.Before))
+									if(row.StartAligned =
+									!cell.BoxSpan.Before.IsAtLeast(row.BoxSpan.Before))
 									{
-										cell.BoxSpan.Before = tn20.BoxSpan.Before;
+										cell.BoxSpan.Before = row.BoxSpan.Before;
 									}
-									if(tn20.EndAligned =
-									!cell.BoxSpan.After.IsAtLeast(tn20.BoxSpan.After))
+									if(row.EndAligned =
+									!cell.BoxSpan.After.IsAtLeast(row.BoxSpan.After))
 									{
-										cell.BoxSpan.After = tn20.BoxSpan.After;
+										cell.BoxSpan.After = row.BoxSpan.After;
 									}
 
-									GridCell tn22 = i + 1 < tn20.Count ?
-									tn20[i + 1] : null;
+									GridCell tn22 = i + 1 < row.Count ?
+									row[i + 1] : null;
 									if(cell != null && tn22 != null &&
 									tn22.IsOrigin)
 									{
@@ -3336,10 +3336,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 							{
 								for(int j = 0; j < columnCount; j++)
 								{
-									if(j < tn11.Count && j < tn20.Count)
+									if(j < tn11.Count && j < row.Count)
 									{
 										GridCell tn12 = tn11[j];
-										GridCell tn13 = tn20[j];
+										GridCell tn13 = row[j];
 										if(tn12 != null && tn13 != null &&
 											tn12.IsOrigin && tn13.IsOrigin && tn12.ColumnSpanValue == tn13.ColumnSpanValue)
 										{
@@ -3357,7 +3357,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 									}
 								}
 							}
-							tn11 = tn20;
+							tn11 = row;
 						}
 					}
 					if(startsAtRowStart && luc0 != null)
