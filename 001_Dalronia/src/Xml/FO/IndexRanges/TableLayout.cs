@@ -3174,7 +3174,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 								rowGroup.BoxSpan.After;
 							}
 						}
-						GridRow tn11 = null;
+						GridRow previousRow = null;
 						foreach(GridRow row in rowGroup.Rows)
 						{
 							/* Starts. */
@@ -3332,13 +3332,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 									}
 								}
 							}
-							if(tn11 != null)
+							if(previousRow != null)
 							{
 								for(int j = 0; j < columnCount; j++)
 								{
-									if(j < tn11.Count && j < row.Count)
+									if(j < previousRow.Count && j < row.Count)
 									{
-										GridCell tn12 = tn11[j];
+										GridCell tn12 = previousRow[j];
 										GridCell tn13 = row[j];
 										if(tn12 != null && tn13 != null &&
 											tn12.IsOrigin && tn13.IsOrigin && tn12.ColumnSpanValue == tn13.ColumnSpanValue)
@@ -3357,7 +3357,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 									}
 								}
 							}
-							tn11 = row;
+							previousRow = row;
 						}
 					}
 					if(startsAtRowStart && luc0 != null)
