@@ -3227,21 +3227,21 @@ using Dalronia.Xml.FO.Layout.Markers;
 										cell.BoxSpan.After = row.BoxSpan.After;
 									}
 
-									GridCell tn22 = i + 1 < row.Count ?
+									GridCell nextCell = i + 1 < row.Count ?
 									row[i + 1] : null;
-									if(cell != null && tn22 != null &&
-									tn22.IsOrigin)
+									if(cell != null && nextCell != null &&
+									nextCell.IsOrigin)
 									{
-										if(cell.RowSpanValue == tn22.RowSpanValue)
+										if(cell.RowSpanValue == nextCell.RowSpanValue)
 										{
-											if(cell.BoxSpan.End.IsAtLeast(tn22.BoxSpan.Start))
+											if(cell.BoxSpan.End.IsAtLeast(nextCell.BoxSpan.Start))
 											{
-												tn22.BoxSpan.Start = cell.BoxSpan.End;
-												tn22.StartsHere = false;
+												nextCell.BoxSpan.Start = cell.BoxSpan.End;
+												nextCell.StartsHere = false;
 											}
 											else
 											{
-												cell.BoxSpan.End = tn22.BoxSpan.Start;
+												cell.BoxSpan.End = nextCell.BoxSpan.Start;
 												cell.EndsHere = false;
 											}
 										}
@@ -3252,12 +3252,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 											if(luc2 != null && luc2.IsPrimary &&
 											luc2.StartsHere)
 											{
-												if(cell.RowSpanValue == tn22.RowSpanValue)
+												if(cell.RowSpanValue == nextCell.RowSpanValue)
 												{
 													if(!cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.Start))
 													{
 														cell.BoxSpan.End =
-														tn22.BoxSpan.Start =
+														nextCell.BoxSpan.Start =
 														luc2.BoxSpan.Start.Clone();
 													}
 													else
@@ -3276,9 +3276,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 													{
 														luc2.StartsHere = false;
 													}
-													if(!tn22.BoxSpan.Start.IsAtLeast(luc2.BoxSpan.Start))
+													if(!nextCell.BoxSpan.Start.IsAtLeast(luc2.BoxSpan.Start))
 													{
-														tn22.BoxSpan.Start =
+														nextCell.BoxSpan.Start =
 														luc2.BoxSpan.Start.Clone();
 													}
 													else
@@ -3292,12 +3292,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 												luc2 = spanRows[i] as GridColumnSpec;
 												if(luc2 != null)
 												{
-													if(cell.RowSpanValue == tn22.RowSpanValue)
+													if(cell.RowSpanValue == nextCell.RowSpanValue)
 													{
 														if(luc2.EndsHere = !cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.End))
 														{
 															cell.BoxSpan.End =
-															tn22.BoxSpan.Start =
+															nextCell.BoxSpan.Start =
 															luc2.BoxSpan.End.Clone();
 														}
 														else
@@ -3316,9 +3316,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 														{
 															luc2.EndsHere = false;
 														}
-														if(!tn22.BoxSpan.Start.IsAtLeast(luc2.BoxSpan.End))
+														if(!nextCell.BoxSpan.Start.IsAtLeast(luc2.BoxSpan.End))
 														{
-															tn22.BoxSpan.Start =
+															nextCell.BoxSpan.Start =
 															luc2.BoxSpan.End.Clone();
 														}
 														else
