@@ -3338,20 +3338,20 @@ using Dalronia.Xml.FO.Layout.Markers;
 								{
 									if(j < previousRow.Count && j < row.Count)
 									{
-										GridCell tn12 = previousRow[j];
+										GridCell upperCell = previousRow[j];
 										GridCell tn13 = row[j];
-										if(tn12 != null && tn13 != null &&
-											tn12.IsOrigin && tn13.IsOrigin && tn12.ColumnSpanValue == tn13.ColumnSpanValue)
+										if(upperCell != null && tn13 != null &&
+											upperCell.IsOrigin && tn13.IsOrigin && upperCell.ColumnSpanValue == tn13.ColumnSpanValue)
 										{
-											if(tn12.BoxSpan.After.IsAtLeast(tn13.BoxSpan.Before))
+											if(upperCell.BoxSpan.After.IsAtLeast(tn13.BoxSpan.Before))
 											{
-												tn13.BoxSpan.Before = tn12.BoxSpan.After;
+												tn13.BoxSpan.Before = upperCell.BoxSpan.After;
 												tn13.StartAligned = false;
 											}
 											else
 											{
-												tn12.BoxSpan.After = tn13.BoxSpan.Before;
-												tn12.EndAligned = false;
+												upperCell.BoxSpan.After = tn13.BoxSpan.Before;
+												upperCell.EndAligned = false;
 											}
 										}
 									}
