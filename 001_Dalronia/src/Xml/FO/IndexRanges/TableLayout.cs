@@ -3339,18 +3339,18 @@ using Dalronia.Xml.FO.Layout.Markers;
 									if(j < previousRow.Count && j < row.Count)
 									{
 										GridCell upperCell = previousRow[j];
-										GridCell tn13 = row[j];
-										if(upperCell != null && tn13 != null &&
-											upperCell.IsOrigin && tn13.IsOrigin && upperCell.ColumnSpanValue == tn13.ColumnSpanValue)
+										GridCell lowerCell = row[j];
+										if(upperCell != null && lowerCell != null &&
+											upperCell.IsOrigin && lowerCell.IsOrigin && upperCell.ColumnSpanValue == lowerCell.ColumnSpanValue)
 										{
-											if(upperCell.BoxSpan.After.IsAtLeast(tn13.BoxSpan.Before))
+											if(upperCell.BoxSpan.After.IsAtLeast(lowerCell.BoxSpan.Before))
 											{
-												tn13.BoxSpan.Before = upperCell.BoxSpan.After;
-												tn13.StartAligned = false;
+												lowerCell.BoxSpan.Before = upperCell.BoxSpan.After;
+												lowerCell.StartAligned = false;
 											}
 											else
 											{
-												upperCell.BoxSpan.After = tn13.BoxSpan.Before;
+												upperCell.BoxSpan.After = lowerCell.BoxSpan.Before;
 												upperCell.EndAligned = false;
 											}
 										}
