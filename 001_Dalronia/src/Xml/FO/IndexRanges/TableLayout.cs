@@ -4088,34 +4088,34 @@ using Dalronia.Xml.FO.Layout.Markers;
 							return row.Items[columnIndex]
 								as InlineArea;
 						}
-						foreach(InlineArea tn0 in row.Items)
+						foreach(InlineArea cellArea in row.Items)
 						{
-							if(tn0 != null && tn0.Owner.ColumnIndex == columnIndex)
+							if(cellArea != null && cellArea.Owner.ColumnIndex == columnIndex)
 							{
-								return tn0;
+								return cellArea;
 							}
 						}
 						if(matchEnd)
 						{
-							foreach(InlineArea tn0 in row.Items)
+							foreach(InlineArea cellArea in row.Items)
 							{
-								if(tn0 != null &&
-								tn0.Owner.ColumnIndex + tn0.Owner.ColumnSpanValue - 1 == columnIndex)
+								if(cellArea != null &&
+								cellArea.Owner.ColumnIndex + cellArea.Owner.ColumnSpanValue - 1 == columnIndex)
 								{
 									spanned = true;
-									return tn0;
+									return cellArea;
 								}
 							}
 						}
 						else if(row.SpannedCells != null)
 						{
-							foreach(InlineArea tn0 in row.SpannedCells)
+							foreach(InlineArea cellArea in row.SpannedCells)
 							{
-								if(tn0 != null &&
-								tn0.Owner.ColumnIndex == columnIndex)
+								if(cellArea != null &&
+								cellArea.Owner.ColumnIndex == columnIndex)
 								{
 									spanned = true;
-									return tn0;
+									return cellArea;
 								}
 							}
 						}
