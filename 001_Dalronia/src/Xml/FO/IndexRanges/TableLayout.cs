@@ -2743,15 +2743,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							if(columnOffsets[i] == -1d)
 							{
-								GridCell tn2 = gridRows[0][i];
-								if(tn2 != null)
+								GridCell firstRowCell = gridRows[0][i];
+								if(firstRowCell != null)
 								{
-									double d2 = tn2.Owner.Properties.InlineProgressionDimension.Optimum;
+									double d2 = firstRowCell.Owner.Properties.InlineProgressionDimension.Optimum;
 									if(!double.IsNaN(d2))
 									{
-										for(int j = 1; j <= tn2.ColumnSpanValue; j++)
+										for(int j = 1; j <= firstRowCell.ColumnSpanValue; j++)
 										{
-											columnOffsets[i + j - 1] = d2 / tn2.ColumnSpanValue;
+											columnOffsets[i + j - 1] = d2 / firstRowCell.ColumnSpanValue;
 										}
 										remainingWidth -= columnOffsets[i];
 										count++;
