@@ -2785,12 +2785,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 								{
 									if(i < spanRows.Count)
 									{
-										GridColumnSpec tn8 =
+										GridColumnSpec columnSpec =
 										spanRows[i] as GridColumnSpec;
-										if(columnOffsets[i] == 0d && tn8 !=
-										null && tn8.SpanCount == 1)
+										if(columnOffsets[i] == 0d && columnSpec !=
+										null && columnSpec.SpanCount == 1)
 										{
-											double d3 = tn8.Owner.Properties
+											double d3 = columnSpec.Owner.Properties
 											.SpaceBefore(0d);
 											if(double.IsNaN(d3))
 											{
