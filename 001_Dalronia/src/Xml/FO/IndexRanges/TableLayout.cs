@@ -1022,19 +1022,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 							for(; columnIterator < context.Floats.Count - 1;
 							columnIterator++)
 							{
-								LayoutItem con4 = context.Floats[columnIterator];
+								LayoutItem floatItem = context.Floats[columnIterator];
 								var bol3 = false;
 
-								if(con4.Destination is IArea)
+								if(floatItem.Destination is IArea)
 								{
 									if(k3 != -1)
 									{
 										bol3 = true;
 									}
-									var tableRow = con4.Destination as Row;
+									var tableRow = floatItem.Destination as Row;
 									if(tableRow == null)
 									{
-										var tableGroup = con4.Destination as RowGroup;
+										var tableGroup = floatItem.Destination as RowGroup;
 										if(tableGroup != null && tableGroup.Children.Count > 0)
 										{
 											tableRow = (tableGroup.Children as IList)[0] as Row;
@@ -1048,7 +1048,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 								}
 								else
 								{
-									var collector = con4.Destination as LayoutHelper.ColumnBalancer.SplitCollector;
+									var collector = floatItem.Destination as LayoutHelper.ColumnBalancer.SplitCollector;
 									if(collector != null)
 									{
 										bol3 = k3 != -1 && collector.splitIndex != k3;
@@ -1062,7 +1062,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 								if(!bol3 && k3 != -1 && grid.Rows3[k3].HasDynamicContent)
 								{
-									con4.IsResolved = true;
+									floatItem.IsResolved = true;
 								}
 							}
 						}
