@@ -926,7 +926,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 					if(tf3.IsSequenceComplete)
 					{
-						LayoutItem con2 = context.Floats.Last;
+						LayoutItem lastItem = context.Floats.Last;
 						int columnIterator = context.Floats.Count;
 						int pos = 0;
 						for (int j = 0; j < grid.ColumnCountValue; j++)
@@ -958,7 +958,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 						if (n9 == null || ((object)n9.Parent == (object)trgrp1.Parent && !flag))
 						{
-							if((object)context.Floats.Last == (object)con2)
+							if((object)context.Floats.Last == (object)lastItem)
 								context.Floats.Add(context.Run, n9, null);
 							else
 							{
@@ -975,7 +975,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						else
 						{
-							if((object)context.Floats.Last == (object)con2)
+							if((object)context.Floats.Last == (object)lastItem)
 								context.Floats.Add(context.Run, previousGroup, null);
 							else
 							{
