@@ -940,14 +940,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 						if (pos < grid.ColumnCountValue)
 						{
-							var hn6 = new LayoutHelper.ColumnBalancer.Column[pos];
+							var filledColumns = new LayoutHelper.ColumnBalancer.Column[pos];
 
 							for (int j = 0; j < pos; j++)
 							{
-								hn6[j] = acolumnmanager[j];
+								filledColumns[j] = acolumnmanager[j];
 							}
 
-							LayoutHelper.ColumnBalancer.BalanceColumns(hn6, context.Floats, false,
+							LayoutHelper.ColumnBalancer.BalanceColumns(filledColumns, context.Floats, false,
 							 this, true);
 						}
 						else
