@@ -3518,12 +3518,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							return null;
 						}
-						GridRow tn6 = this[index];
-						if(column < 0 || column >= tn6.Cells.Count)
+						GridRow row = this[index];
+						if(column < 0 || column >= row.Cells.Count)
 						{
 							return null;
 						}
-						return tn6.Cells[column] as GridCell;
+						return row.Cells[column] as GridCell;
 					}
 					set {
 						this[index].Cells[column] = value;
