@@ -503,17 +503,17 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				System.Collections.ArrayList lst = null;
 				if (area != null) {
-					DebugEntry ln0;
+					DebugEntry lineEntry;
 					FormattingObject ln = area as FormattingObject;
 					if (ln != null) {
 						lst = ln.GetLines("nominal" == this.table);
 					} else if (area is LineArea) {
 						lst = new System.Collections.ArrayList();
-						ln0 = new DebugEntry();
-						ln0.Box = area.ClipRange;
-						ln0.Y = 0;
-						ln0.Length = new ScaledLength(new TextDirection(0, area.BlockProgression), area.Font.Metrics, area.Font.Metrics.GetBox(BaselineMode.Latin, area.BlockProgression.IsVertical), area.FontSize);
-						lst.Add(ln0);
+						lineEntry = new DebugEntry();
+						lineEntry.Box = area.ClipRange;
+						lineEntry.Y = 0;
+						lineEntry.Length = new ScaledLength(new TextDirection(0, area.BlockProgression), area.Font.Metrics, area.Font.Metrics.GetBox(BaselineMode.Latin, area.BlockProgression.IsVertical), area.FontSize);
+						lst.Add(lineEntry);
 					}
 				}
 				if (lst != null) {
