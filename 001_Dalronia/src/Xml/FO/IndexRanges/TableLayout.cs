@@ -2567,9 +2567,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 						for(int l = 1; l <= repeated && columnIndex <
 						columnCount; l++)
 						{
-							GridColumnSpec luc =
+							GridColumnSpec spec =
 							new GridColumnSpec(n0645, table, spanned, writingMode);
-							spanRows[columnIndex] = luc;
+							spanRows[columnIndex] = spec;
 							columnIndex++;
 							for(int j1 = 2; j1 <= spanned; j1++)
 							{
@@ -2577,7 +2577,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 								{
 									break;
 								}
-								spanRows[columnIndex] = luc.Clone();
+								spanRows[columnIndex] = spec.Clone();
 								columnIndex++;
 							}
 						}
@@ -2605,13 +2605,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 								for(int k1 = k, j2 = 1; j2 <= l1 && k1 <
 								columnCount; j2++)
 								{
-									GridColumnSpec luc =
+									GridColumnSpec spec =
 									new GridColumnSpec(colNode, table, l2, writingMode);
-									spanRows[k1] = luc;
+									spanRows[k1] = spec;
 									k1++;
 									for(int l3 = 2; l3 <= l2 && k1 < columnCount; k1++, l3++)
 									{
-										spanRows[k1] = luc.Clone();
+										spanRows[k1] = spec.Clone();
 									}
 								}
 								flag = true;
@@ -2689,19 +2689,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							if(i < spanRows.Count)
 							{
-								GridColumnSpec luc = spanRows[i]
+								GridColumnSpec spec = spanRows[i]
 									as GridColumnSpec;
-								if(luc != null)
+								if(spec != null)
 								{
-									double d1 = luc.Owner.Properties
+									double d1 = spec.Owner.Properties
 										.SpaceBefore(remainingWidth);
-									if(double.IsNaN(d1) || luc.SpanCount > 1)
+									if(double.IsNaN(d1) || spec.SpanCount > 1)
 									{
 										d1 = -1d;
 									}
 									rd_width[i] = d1;
 									for(int j = 1;
-									j < Math.Min(luc.SpanCount,
+									j < Math.Min(spec.SpanCount,
 									rd_width.Length - i - 1);
 									i++, j++)
 									{
@@ -3078,22 +3078,22 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						for(int i = 0; i < spanRows.Count - 1; i++)
 						{
-							GridColumnSpec luc =
+							GridColumnSpec spec =
 							spanRows[i] as GridColumnSpec;
 							GridColumnSpec luc1 =
 							spanRows[i + 1] as GridColumnSpec;
-							if(luc != null && luc1 != null && luc1.IsPrimary)
+							if(spec != null && luc1 != null && luc1.IsPrimary)
 							{
-								if(luc.BoxSpan.End.
+								if(spec.BoxSpan.End.
 								IsAtLeast(luc1.BoxSpan.Start))
 								{
-									luc1.BoxSpan.Start = luc.BoxSpan.End;
+									luc1.BoxSpan.Start = spec.BoxSpan.End;
 									luc1.StartsHere = false;
 								}
 								else
 								{
-									luc.BoxSpan.End = luc1.BoxSpan.Start;
-									luc.EndsHere = false;
+									spec.BoxSpan.End = luc1.BoxSpan.Start;
+									spec.EndsHere = false;
 								}
 							}
 						}
@@ -3382,24 +3382,24 @@ using Dalronia.Xml.FO.Layout.Markers;
 						GridRow btr = gridRows[RowCount - 1];
 						for(int i = 0; i < spanRows.Count; i++)
 						{
-							GridColumnSpec luc = spanRows[i] as GridColumnSpec;
+							GridColumnSpec spec = spanRows[i] as GridColumnSpec;
 
-							if(luc != null && luc.IsPrimary)
+							if(spec != null && spec.IsPrimary)
 							{
 								GridCell ctr = ftr[i];
 								GridCell ctr1 = btr[i];
-								if(ctr != null && ctr.IsOrigin && ctr.ColumnSpanValue <= luc.SpanCount)
+								if(ctr != null && ctr.IsOrigin && ctr.ColumnSpanValue <= spec.SpanCount)
 								{
-									if(luc.StartAligned = !ctr.BoxSpan.Before.IsAtLeast(luc.BoxSpan.Before))
+									if(spec.StartAligned = !ctr.BoxSpan.Before.IsAtLeast(spec.BoxSpan.Before))
 									{
-										ctr.BoxSpan.Before = luc.BoxSpan.Before.Clone();
+										ctr.BoxSpan.Before = spec.BoxSpan.Before.Clone();
 									}
 								}
-								if(ctr1 != null && ctr1.IsOrigin && ctr1.ColumnSpanValue <= luc.SpanCount)
+								if(ctr1 != null && ctr1.IsOrigin && ctr1.ColumnSpanValue <= spec.SpanCount)
 								{
-									if(luc.EndAligned = !ctr1.BoxSpan.After.IsAtLeast(luc.BoxSpan.After))
+									if(spec.EndAligned = !ctr1.BoxSpan.After.IsAtLeast(spec.BoxSpan.After))
 									{
-										ctr1.BoxSpan.After = luc.BoxSpan.After.Clone();
+										ctr1.BoxSpan.After = spec.BoxSpan.After.Clone();
 									}
 								}
 							}
