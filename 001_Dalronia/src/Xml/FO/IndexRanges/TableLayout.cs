@@ -3080,19 +3080,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							GridColumnSpec spec =
 							spanRows[i] as GridColumnSpec;
-							GridColumnSpec luc1 =
+							GridColumnSpec nextSpec =
 							spanRows[i + 1] as GridColumnSpec;
-							if(spec != null && luc1 != null && luc1.IsPrimary)
+							if(spec != null && nextSpec != null && nextSpec.IsPrimary)
 							{
 								if(spec.BoxSpan.End.
-								IsAtLeast(luc1.BoxSpan.Start))
+								IsAtLeast(nextSpec.BoxSpan.Start))
 								{
-									luc1.BoxSpan.Start = spec.BoxSpan.End;
-									luc1.StartsHere = false;
+									nextSpec.BoxSpan.Start = spec.BoxSpan.End;
+									nextSpec.StartsHere = false;
 								}
 								else
 								{
-									spec.BoxSpan.End = luc1.BoxSpan.Start;
+									spec.BoxSpan.End = nextSpec.BoxSpan.Start;
 									spec.EndsHere = false;
 								}
 							}
