@@ -3114,7 +3114,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						gridBox.After;
 					}
 
-					GridColumnSpec luc0 = spanRows != null ?
+					GridColumnSpec firstSpec = spanRows != null ?
 					spanRows[0] as GridColumnSpec
 					: null;
 					GridColumnSpec lucLast = spanRows != null &&
@@ -3128,12 +3128,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							rowGroup.BoxSpan.Start = gridBox.Start;
 						}
-						if(luc0 != null)
+						if(firstSpec != null)
 						{
-							if(luc0.StartsHere = !rowGroup.BoxSpan.Start.
-							IsAtLeast(luc0.BoxSpan.Start))
+							if(firstSpec.StartsHere = !rowGroup.BoxSpan.Start.
+							IsAtLeast(firstSpec.BoxSpan.Start))
 							{
-								rowGroup.BoxSpan.Start = luc0.BoxSpan.Start;
+								rowGroup.BoxSpan.Start = firstSpec.BoxSpan.Start;
 							}
 						}
 						if(endsAtRowEnd = !rowGroup.BoxSpan.End
@@ -3360,11 +3360,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 							previousRow = row;
 						}
 					}
-					if(startsAtRowStart && luc0 != null)
+					if(startsAtRowStart && firstSpec != null)
 					{
-						if(startsAtRowStart = !luc0.BoxSpan.Start.IsAtLeast(gridBox.Start))
+						if(startsAtRowStart = !firstSpec.BoxSpan.Start.IsAtLeast(gridBox.Start))
 						{
-							luc0.StartsHere = false;
+							firstSpec.StartsHere = false;
 						}
 					}
 					if(endsAtRowEnd && lucLast != null)
