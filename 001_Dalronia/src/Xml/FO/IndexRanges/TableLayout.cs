@@ -3117,7 +3117,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					GridColumnSpec firstSpec = spanRows != null ?
 					spanRows[0] as GridColumnSpec
 					: null;
-					GridColumnSpec lucLast = spanRows != null &&
+					GridColumnSpec lastSpec = spanRows != null &&
 					columnCount <= spanRows.Count ?
 					spanRows[columnCount - 1] as
 					GridColumnSpec : null;
@@ -3141,12 +3141,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							rowGroup.BoxSpan.End = gridBox.End;
 						}
-						if(lucLast != null)
+						if(lastSpec != null)
 						{
-							if(lucLast.EndsHere = !rowGroup.BoxSpan.End
-							.IsAtLeast(lucLast.BoxSpan.End))
+							if(lastSpec.EndsHere = !rowGroup.BoxSpan.End
+							.IsAtLeast(lastSpec.BoxSpan.End))
 							{
-								rowGroup.BoxSpan.End = lucLast.BoxSpan.End;
+								rowGroup.BoxSpan.End = lastSpec.BoxSpan.End;
 							}
 						}
 
@@ -3367,11 +3367,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 							firstSpec.StartsHere = false;
 						}
 					}
-					if(endsAtRowEnd && lucLast != null)
+					if(endsAtRowEnd && lastSpec != null)
 					{
-						if(endsAtRowEnd = !lucLast.BoxSpan.End.IsAtLeast(gridBox.End))
+						if(endsAtRowEnd = !lastSpec.BoxSpan.End.IsAtLeast(gridBox.End))
 						{
-							lucLast.EndsHere = false;
+							lastSpec.EndsHere = false;
 						}
 					}
 
