@@ -3247,83 +3247,83 @@ using Dalronia.Xml.FO.Layout.Markers;
 										}
 										if(spanRows != null)
 										{
-											GridColumnSpec luc2 =
+											GridColumnSpec adjacentSpec =
 											spanRows[i + 1] as GridColumnSpec;
-											if(luc2 != null && luc2.IsPrimary &&
-											luc2.StartsHere)
+											if(adjacentSpec != null && adjacentSpec.IsPrimary &&
+											adjacentSpec.StartsHere)
 											{
 												if(cell.RowSpanValue == nextCell.RowSpanValue)
 												{
-													if(!cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.Start))
+													if(!cell.BoxSpan.End.IsAtLeast(adjacentSpec.BoxSpan.Start))
 													{
 														cell.BoxSpan.End =
 														nextCell.BoxSpan.Start =
-														luc2.BoxSpan.Start.Clone();
+														adjacentSpec.BoxSpan.Start.Clone();
 													}
 													else
 													{
-														luc2.StartsHere = false;
+														adjacentSpec.StartsHere = false;
 													}
 												}
 												else
 												{
-													if(!cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.Start))
+													if(!cell.BoxSpan.End.IsAtLeast(adjacentSpec.BoxSpan.Start))
 													{
 														cell.BoxSpan.End =
-														luc2.BoxSpan.Start.Clone();
+														adjacentSpec.BoxSpan.Start.Clone();
 													}
 													else
 													{
-														luc2.StartsHere = false;
+														adjacentSpec.StartsHere = false;
 													}
-													if(!nextCell.BoxSpan.Start.IsAtLeast(luc2.BoxSpan.Start))
+													if(!nextCell.BoxSpan.Start.IsAtLeast(adjacentSpec.BoxSpan.Start))
 													{
 														nextCell.BoxSpan.Start =
-														luc2.BoxSpan.Start.Clone();
+														adjacentSpec.BoxSpan.Start.Clone();
 													}
 													else
 													{
-														luc2.StartsHere = false;
+														adjacentSpec.StartsHere = false;
 													}
 												}
 											}
-											else if(luc2 == null || !luc2.StartsHere)
+											else if(adjacentSpec == null || !adjacentSpec.StartsHere)
 											{
-												luc2 = spanRows[i] as GridColumnSpec;
-												if(luc2 != null)
+												adjacentSpec = spanRows[i] as GridColumnSpec;
+												if(adjacentSpec != null)
 												{
 													if(cell.RowSpanValue == nextCell.RowSpanValue)
 													{
-														if(luc2.EndsHere = !cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.End))
+														if(adjacentSpec.EndsHere = !cell.BoxSpan.End.IsAtLeast(adjacentSpec.BoxSpan.End))
 														{
 															cell.BoxSpan.End =
 															nextCell.BoxSpan.Start =
-															luc2.BoxSpan.End.Clone();
+															adjacentSpec.BoxSpan.End.Clone();
 														}
 														else
 														{
-															luc2.EndsHere = false;
+															adjacentSpec.EndsHere = false;
 														}
 													}
 													else
 													{
-														if(!cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.End))
+														if(!cell.BoxSpan.End.IsAtLeast(adjacentSpec.BoxSpan.End))
 														{
 															cell.BoxSpan.End =
-															luc2.BoxSpan.End.Clone();
+															adjacentSpec.BoxSpan.End.Clone();
 														}
 														else
 														{
-															luc2.EndsHere = false;
+															adjacentSpec.EndsHere = false;
 														}
-														if(!nextCell.BoxSpan.Start.IsAtLeast(luc2.BoxSpan.End))
+														if(!nextCell.BoxSpan.Start.IsAtLeast(adjacentSpec.BoxSpan.End))
 														{
 															nextCell.BoxSpan.Start =
-															luc2.BoxSpan.End.Clone();
+															adjacentSpec.BoxSpan.End.Clone();
 														}
 														else
 														{
-															luc2.EndsHere = false;
+															adjacentSpec.EndsHere = false;
 														}
 													}
 												}
