@@ -514,10 +514,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 				int i = isHeader ? 0 : grid.FooterRowIndex;
 				int j = isHeader ? 0 : grid.RowGroupList.Count - 1;
 
-				var trgrp = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
-				trgrp.ColumnSpan = j;
-				trgrp.Init(contentStart, contentWidth);
-				Row fx = grid.Rows3[i].Owner.CreateForParent(trgrp);
+				var groupArea = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
+				groupArea.ColumnSpan = j;
+				groupArea.Init(contentStart, contentWidth);
+				Row fx = grid.Rows3[i].Owner.CreateForParent(groupArea);
 				fx.ColumnIndex = i;
 				double offset = 0d;
 				var oldSlotCursor = iterator.SlotCursor;
@@ -600,26 +600,26 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							offset += fx.Complete(contentStart, contentWidth);
 							fx.Placement.OuterArea.CrossEnd += ColumnExtent(currentColumn);
-							trgrp.Add(fx);
+							groupArea.Add(fx);
 							front = true;
 							offset += ColumnExtent(currentColumn);
 							if (iterator.SequenceStep + 1 <= lastRow)
 							{
-								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(trgrp);
+								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(groupArea);
 								fx.ColumnIndex = iterator.SequenceStep + 1;
-								fx.Offset = offset - trgrp.Offset;
+								fx.Offset = offset - groupArea.Offset;
 							}
 						}
 					}
 				}
-				trgrp.Complete();
+				groupArea.Complete();
 				if (isHeader)
 				{
-					headerGroup = trgrp;
+					headerGroup = groupArea;
 				}
 				else
 				{
-					footerGroup = trgrp;
+					footerGroup = groupArea;
 				}
 
 				iterator.SlotCursor = oldSlotCursor;
@@ -742,7 +742,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 
 			TableGrid.GridRowGroup gridGroup = null;
-			RowGroup trgrp = null;
+			RowGroup groupArea = null;
 			Row trgrp1 = null;
 			var span = tf3.Phase;
 
@@ -783,20 +783,20 @@ using Dalronia.Xml.FO.Layout.Markers;
 					gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
 					rowInGroup = gridGroup.Rows.IndexOf(grid.Rows3[currentColumn]);
 				}
-				trgrp = gridGroup.Owner.CloneWithParent(this);
-				trgrp.ColumnSpan = span;
-				trgrp.Init(contentStart, contentWidth);
+				groupArea = gridGroup.Owner.CloneWithParent(this);
+				groupArea.ColumnSpan = span;
+				groupArea.Init(contentStart, contentWidth);
 				if(rowInGroup == 0 && !tf3.HasChildEntries())
 				{
-					trgrp.CanBreak = true;
+					groupArea.CanBreak = true;
 				}
-				LayoutHelper.AddStartChildrenOnly(context, trgrp);
+				LayoutHelper.AddStartChildrenOnly(context, groupArea);
 
-				trgrp.Offset = offset;
+				groupArea.Offset = offset;
 
 				if(grid.RowCount > currentColumn)
 				{
-					trgrp1 = grid.Rows3[currentColumn].Owner.CreateForParent(trgrp);
+					trgrp1 = grid.Rows3[currentColumn].Owner.CreateForParent(groupArea);
 					trgrp1.ColumnIndex = currentColumn;
 					if(tf3.HasRemainingEntries)
 					{
@@ -890,7 +890,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					contentWidth);
 					trgrp1.Placement.OuterArea.CrossEnd +=
 					ColumnExtent(currentColumn);
-					trgrp.Add(trgrp1);
+					groupArea.Add(trgrp1);
 					flag6 = true;
 					offset += ColumnExtent(currentColumn);
 					rowInGroup++;
@@ -898,28 +898,28 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						flag = true;
 						rowInGroup = 0;
-						trgrp.Complete();
-						AddRowGroup(trgrp);
+						groupArea.Complete();
+						AddRowGroup(groupArea);
 						span++;
 						if(span < grid.RowGroupList.Count)
 						{
-							previousGroup = trgrp;
+							previousGroup = groupArea;
 							LayoutHelper.AddEndChildrenOnly(context, previousGroup);
 							gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
-							trgrp = gridGroup.Owner.CloneWithParent(this);
-							trgrp.Init(contentStart, contentWidth);
-							trgrp.ColumnSpan = span;
-							trgrp.Offset = offset;
-							trgrp.CanBreak = true;
-							LayoutHelper.AddStartChildrenOnly(context, trgrp);
+							groupArea = gridGroup.Owner.CloneWithParent(this);
+							groupArea.Init(contentStart, contentWidth);
+							groupArea.ColumnSpan = span;
+							groupArea.Offset = offset;
+							groupArea.CanBreak = true;
+							LayoutHelper.AddStartChildrenOnly(context, groupArea);
 						}
 					}
 					if(tf3.SequenceStep + 1 < grid.RowCount)
 					{
 						n9 = trgrp1;
-						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(trgrp);
+						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(groupArea);
 						trgrp1.ColumnIndex = tf3.SequenceStep + 1;
-						trgrp1.Offset = offset - trgrp.Offset;
+						trgrp1.Offset = offset - groupArea.Offset;
 						temp_initialftd = context.Clone();
 						trgrp1.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					}
@@ -987,7 +987,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							context.Floats.Last.ResolvedLength = context.Final.Add +
 							offset + context.Final.Value.Minimum;
 
-							context.Floats.Last.Destination = trgrp;
+							context.Floats.Last.Destination = groupArea;
 							context.Floats.Last.MaximumLength = context.Working.Add +
 							offset - context.Working.Value.Minimum;
 						}
@@ -1073,8 +1073,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 							breaks.Type = FormatResultType.Overflow;
 							if(!flag)
 							{
-								AddRowGroup(trgrp);
-								trgrp.ColumnSpan = span;
+								AddRowGroup(groupArea);
+								groupArea.ColumnSpan = span;
 							}
 							pageFull = true;
 						}
@@ -1146,10 +1146,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 			fullSpacing = TableBox.BorderSeparationInline / 2d;
 		}
 
-		private void AddRowGroup(RowGroup trgrp)
+		private void AddRowGroup(RowGroup groupArea)
 		{
-			_rows.Add(trgrp);
-			contentExtent += trgrp.Placement.PaddedArea.CrossExtent;
+			_rows.Add(groupArea);
+			contentExtent += groupArea.Placement.PaddedArea.CrossExtent;
 		}
 
 		protected void FinishArea(LayoutState context)
