@@ -743,7 +743,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			TableGrid.GridRowGroup gridGroup = null;
 			RowGroup groupArea = null;
-			Row trgrp1 = null;
+			Row rowArea = null;
 			var span = tf3.Phase;
 
 			if(span == -1)
@@ -796,18 +796,18 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				if(grid.RowCount > currentColumn)
 				{
-					trgrp1 = grid.Rows3[currentColumn].Owner.CreateForParent(groupArea);
-					trgrp1.ColumnIndex = currentColumn;
+					rowArea = grid.Rows3[currentColumn].Owner.CreateForParent(groupArea);
+					rowArea.ColumnIndex = currentColumn;
 					if(tf3.HasRemainingEntries)
 					{
-						trgrp1.CanBreak = false;
+						rowArea.CanBreak = false;
 					}
 					temp_initialftd = context.Clone();
-					trgrp1.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
+					rowArea.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					if(currentColumn == 0 || grid.Rows3[currentColumn - 1].IsRowEndMarked)
 					{
-						trgrp1.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
-						LayoutHelper.AddStartChildren(temp_initialftd, trgrp1);
+						rowArea.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
+						LayoutHelper.AddStartChildren(temp_initialftd, rowArea);
 					}
 				}
 			}
@@ -816,7 +816,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				var eo = tf3.Next(context);
 				currentColumn = tf3.SequenceStep;
-				lastRowGroup = trgrp1;
+				lastRowGroup = rowArea;
 				var cell = tf3.CurrentEntry;
 				if(cell != null)
 				{
@@ -825,13 +825,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 						var tn = cell.parentCell;
 						if(cell.HasContentFlag)
 						{
-							trgrp1.AddCell(tn, cell.IsTrailing);
+							rowArea.AddCell(tn, cell.IsTrailing);
 						}
 					}
 					else
 					{
 						//Spanning cell case
-						var tn = cell.Owner.CloneWithParent(trgrp1);
+						var tn = cell.Owner.CloneWithParent(rowArea);
 						cell.ColumnIndex = tf3.SlotCursor - 1;
 						tn.Owner = cell;
 						for(int k = 1; k < cell.RowSpanValue &&
@@ -867,7 +867,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						breaks = tn.Format(cellContext, eo);
 						if(breaks.Enabled)
 						{
-							trgrp1.Add(tn);
+							rowArea.Add(tn);
 
 							tn.LayoutContext = cellContext.Floats;
 							BreakChain.MultiWidthChain args1 = cellContext.Floats as BreakChain.MultiWidthChain;
@@ -886,11 +886,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 				bool pageFull = false;
 				if(tf3.IsExhausted)
 				{
-					offset += trgrp1.Complete(contentStart,
+					offset += rowArea.Complete(contentStart,
 					contentWidth);
-					trgrp1.Placement.OuterArea.CrossEnd +=
+					rowArea.Placement.OuterArea.CrossEnd +=
 					ColumnExtent(currentColumn);
-					groupArea.Add(trgrp1);
+					groupArea.Add(rowArea);
 					flag6 = true;
 					offset += ColumnExtent(currentColumn);
 					rowInGroup++;
@@ -916,12 +916,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 					if(tf3.SequenceStep + 1 < grid.RowCount)
 					{
-						n9 = trgrp1;
-						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(groupArea);
-						trgrp1.ColumnIndex = tf3.SequenceStep + 1;
-						trgrp1.Offset = offset - groupArea.Offset;
+						n9 = rowArea;
+						rowArea = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(groupArea);
+						rowArea.ColumnIndex = tf3.SequenceStep + 1;
+						rowArea.Offset = offset - groupArea.Offset;
 						temp_initialftd = context.Clone();
-						trgrp1.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
+						rowArea.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					}
 
 					if(tf3.IsSequenceComplete)
@@ -956,7 +956,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							 this, true);
 						}
 
-						if (n9 == null || ((object)n9.Parent == (object)trgrp1.Parent && !flag))
+						if (n9 == null || ((object)n9.Parent == (object)rowArea.Parent && !flag))
 						{
 							if((object)context.Floats.Last == (object)lastItem)
 								context.Floats.Add(context.Run, n9, null);
@@ -969,7 +969,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							context.Floats.Last.ResolvedLength = context.Final.Add +
 							offset + context.Final.Value.Minimum;
 
-							context.Floats.Last.Destination = trgrp1;
+							context.Floats.Last.Destination = rowArea;
 							context.Floats.Last.MaximumLength = context.Working.Add +
 							offset - context.Working.Value.Minimum;
 						}
@@ -1006,13 +1006,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						else
 						{
-							trgrp1.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
-							LayoutHelper.AddEndChildren(temp_initialftd, trgrp1);
+							rowArea.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
+							LayoutHelper.AddEndChildren(temp_initialftd, rowArea);
 						}
 						if(tf3.IsSequenceComplete)
 						{
-							trgrp1.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
-							LayoutHelper.AddStartChildren(temp_initialftd, trgrp1);
+							rowArea.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
+							LayoutHelper.AddStartChildren(temp_initialftd, rowArea);
 						}
 
 						if(columnIterator + 1 < context.Floats.Count)
