@@ -517,8 +517,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 				var groupArea = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
 				groupArea.ColumnSpan = j;
 				groupArea.Init(contentStart, contentWidth);
-				Row fx = grid.Rows3[i].Owner.CreateForParent(groupArea);
-				fx.ColumnIndex = i;
+				Row rowArea = grid.Rows3[i].Owner.CreateForParent(groupArea);
+				rowArea.ColumnIndex = i;
 				double offset = 0d;
 				var oldSlotCursor = iterator.SlotCursor;
 				var oldSequenceStep = iterator.SequenceStep;
@@ -549,12 +549,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 							InlineArea tn = cell.parentCell;
 							if (cell.HasContentFlag)
 							{
-								fx.AddCell(tn, cell.IsTrailing);
+								rowArea.AddCell(tn, cell.IsTrailing);
 							}
 						}
 						else
 						{
-							InlineArea tn1 = cell.Owner.CloneWithParent(fx);
+							InlineArea tn1 = cell.Owner.CloneWithParent(rowArea);
 							cell.ColumnIndex = iterator.SlotCursor - 1;
 							tn1.Owner = cell;
 							for (int k = 1; k < cell.RowSpanValue &&
@@ -593,21 +593,21 @@ using Dalronia.Xml.FO.Layout.Markers;
 							BreakFlag rowBreak = tn1.Format(cellContext, gn);
 							if (rowBreak.Enabled)
 							{
-								fx.Add(tn1);
+								rowArea.Add(tn1);
 							}
 						}
 						if (iterator.IsExhausted)
 						{
-							offset += fx.Complete(contentStart, contentWidth);
-							fx.Placement.OuterArea.CrossEnd += ColumnExtent(currentColumn);
-							groupArea.Add(fx);
+							offset += rowArea.Complete(contentStart, contentWidth);
+							rowArea.Placement.OuterArea.CrossEnd += ColumnExtent(currentColumn);
+							groupArea.Add(rowArea);
 							front = true;
 							offset += ColumnExtent(currentColumn);
 							if (iterator.SequenceStep + 1 <= lastRow)
 							{
-								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(groupArea);
-								fx.ColumnIndex = iterator.SequenceStep + 1;
-								fx.Offset = offset - groupArea.Offset;
+								rowArea = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(groupArea);
+								rowArea.ColumnIndex = iterator.SequenceStep + 1;
+								rowArea.Offset = offset - groupArea.Offset;
 							}
 						}
 					}
@@ -4018,9 +4018,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				if(group != null)
 				{
-					foreach(Row fx in group.Rows)
+					foreach(Row rowArea in group.Rows)
 					{
-						cellCount += fx.Items.Count;
+						cellCount += rowArea.Items.Count;
 					}
 				}
 				groups.Add(group);
@@ -4032,9 +4032,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					if(group != null)
 					{
-						foreach(Row fx in group.Rows)
+						foreach(Row rowArea in group.Rows)
 						{
-							cellCount += fx.Items.Count;
+							cellCount += rowArea.Items.Count;
 						}
 					}
 					groups.Insert(index, group);
@@ -4046,9 +4046,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				cellCount = 0;
 				foreach(RowGroup group in Groups)
 				{
-					foreach(Row fx in group.Rows)
+					foreach(Row rowArea in group.Rows)
 					{
-						cellCount += fx.Items.Count;
+						cellCount += rowArea.Items.Count;
 					}
 				}
 			}
