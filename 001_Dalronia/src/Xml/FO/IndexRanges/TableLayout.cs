@@ -636,16 +636,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 		public virtual BreakFlag Format(LayoutState context,
 			ContentCursor areaIterator)
 		{
-			var tf3 = areaIterator as SequenceIterator;
-			if (tf3 == null)
+			var sequence = areaIterator as SequenceIterator;
+			if (sequence == null)
 			{
 				return null;
 			}
 
-			isContinuation = !tf3.HasNext();
+			isContinuation = !sequence.HasNext();
 			if (!isContinuation)
 			{
-				grid.OnSplit(tf3.SequenceStep);
+				grid.OnSplit(sequence.SequenceStep);
 			}
 
 			BreakFlag breaks;
@@ -686,7 +686,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				if (isContinuation || !omitHeaderAtBreak)
 				{
-					FormatHeaderOrFooter(context1, tf3, true, false, stackStart,
+					FormatHeaderOrFooter(context1, sequence, true, false, stackStart,
 					stackEnd, stackBefore);
 				}
 			}
@@ -706,7 +706,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					stackBefore = new ItemList();
 					stackBefore.AddRange(context1.State.PendingItems, false);
 				}
-				FormatHeaderOrFooter(context1, tf3, false, flag, stackStart, stackEnd,
+				FormatHeaderOrFooter(context1, sequence, false, flag, stackStart, stackEnd,
 					stackBefore);
 			}
 			if (headerGroup != null) {
@@ -744,14 +744,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 			TableGrid.GridRowGroup gridGroup = null;
 			RowGroup groupArea = null;
 			Row rowArea = null;
-			var span = tf3.Phase;
+			var span = sequence.Phase;
 
 			if(span == -1)
 			{
 				span = grid.HeaderRowIndex > -1 ? 1 : 0;
 			}
-			currentColumn = tf3.SequenceStep;
-			if(tf3.SlotCursor == grid.ColumnCountValue)
+			currentColumn = sequence.SequenceStep;
+			if(sequence.SlotCursor == grid.ColumnCountValue)
 			{
 				currentColumn++;
 			}
@@ -786,7 +786,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				groupArea = gridGroup.Owner.CloneWithParent(this);
 				groupArea.ColumnSpan = span;
 				groupArea.Init(contentStart, contentWidth);
-				if(rowInGroup == 0 && !tf3.HasChildEntries())
+				if(rowInGroup == 0 && !sequence.HasChildEntries())
 				{
 					groupArea.CanBreak = true;
 				}
@@ -798,7 +798,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					rowArea = grid.Rows3[currentColumn].Owner.CreateForParent(groupArea);
 					rowArea.ColumnIndex = currentColumn;
-					if(tf3.HasRemainingEntries)
+					if(sequence.HasRemainingEntries)
 					{
 						rowArea.CanBreak = false;
 					}
@@ -812,12 +812,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			while(tf3.IsFinished())
+			while(sequence.IsFinished())
 			{
-				var eo = tf3.Next(context);
-				currentColumn = tf3.SequenceStep;
+				var eo = sequence.Next(context);
+				currentColumn = sequence.SequenceStep;
 				lastRowGroup = rowArea;
-				var cell = tf3.CurrentEntry;
+				var cell = sequence.CurrentEntry;
 				if(cell != null)
 				{
 					if(!cell.IsOrigin)
@@ -832,16 +832,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						//Spanning cell case
 						var tn = cell.Owner.CloneWithParent(rowArea);
-						cell.ColumnIndex = tf3.SlotCursor - 1;
+						cell.ColumnIndex = sequence.SlotCursor - 1;
 						tn.Owner = cell;
 						for(int k = 1; k < cell.RowSpanValue &&
 									(currentColumn + k) < grid.RowCount; k++)
 						{
-							grid.Rows3[currentColumn + k][tf3.SlotCursor - 1].parentCell = tn;
+							grid.Rows3[currentColumn + k][sequence.SlotCursor - 1].parentCell = tn;
 						}
 
-						double d5 = grid.columnPositions[tf3.SlotCursor - 1];
-						double d6 = grid.columnPositions[tf3.SlotCursor + cell.ColumnSpanValue - 1];
+						double d5 = grid.columnPositions[sequence.SlotCursor - 1];
+						double d6 = grid.columnPositions[sequence.SlotCursor + cell.ColumnSpanValue - 1];
 						var cellContext = temp_initialftd.Clone();
 						cellContext.Leading = cellContext.Leading.Clone();
 						double clampOfStart = CellStartOffset(cell);
@@ -877,14 +877,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 								acontext[j2] = args1[j2];
 							}
 
-							acolumnmanager[tf3.SlotCursor - 1].Add(0d, acontext);
+							acolumnmanager[sequence.SlotCursor - 1].Add(0d, acontext);
 						}
 					}
 				}
 
 				bool flag = false;
 				bool pageFull = false;
-				if(tf3.IsExhausted)
+				if(sequence.IsExhausted)
 				{
 					offset += rowArea.Complete(contentStart,
 					contentWidth);
@@ -914,25 +914,25 @@ using Dalronia.Xml.FO.Layout.Markers;
 							LayoutHelper.AddStartChildrenOnly(context, groupArea);
 						}
 					}
-					if(tf3.SequenceStep + 1 < grid.RowCount)
+					if(sequence.SequenceStep + 1 < grid.RowCount)
 					{
 						n9 = rowArea;
-						rowArea = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(groupArea);
-						rowArea.ColumnIndex = tf3.SequenceStep + 1;
+						rowArea = grid.Rows3[sequence.SequenceStep + 1].Owner.CreateForParent(groupArea);
+						rowArea.ColumnIndex = sequence.SequenceStep + 1;
 						rowArea.Offset = offset - groupArea.Offset;
 						temp_initialftd = context.Clone();
 						rowArea.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					}
 
-					if(tf3.IsSequenceComplete)
+					if(sequence.IsSequenceComplete)
 					{
 						LayoutItem lastItem = context.Floats.Last;
 						int columnIterator = context.Floats.Count;
 						int pos = 0;
 						for (int j = 0; j < grid.ColumnCountValue; j++)
 						{
-							if (grid[tf3.SequenceStep, j] != null &&
-									grid[tf3.SequenceStep, j].HasContentFlag)
+							if (grid[sequence.SequenceStep, j] != null &&
+									grid[sequence.SequenceStep, j].HasContentFlag)
 							{
 								pos++;
 							}
@@ -1009,7 +1009,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							rowArea.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
 							LayoutHelper.AddEndChildren(temp_initialftd, rowArea);
 						}
-						if(tf3.IsSequenceComplete)
+						if(sequence.IsSequenceComplete)
 						{
 							rowArea.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
 							LayoutHelper.AddStartChildren(temp_initialftd, rowArea);
