@@ -3034,24 +3034,24 @@ using Dalronia.Xml.FO.Layout.Markers;
 				table.BlockProgression);
 				FlowBox trailingBox = state.Trailing.Clone(
 				table.BlockProgression);
-				LayoutState bolc = new LayoutState(table.CellStyle.Context);
-				bolc.Initial = bolc.Working = bolc.Final =
+				LayoutState widthState = new LayoutState(table.CellStyle.Context);
+				widthState.Initial = widthState.Working = widthState.Final =
 				new SpaceSpecifier();
-				bolc.Run = new FloatBounds(float.NegativeInfinity,
+				widthState.Run = new FloatBounds(float.NegativeInfinity,
 				float.NegativeInfinity, float.NegativeInfinity);
 
 				FlowBox outer = trailingBox.Clone();
 				FlowBox content = trailingBox.Clone();
 				outer.End = double.PositiveInfinity;
-				bolc.Trailing = new ExpandableSpan(outer,
+				widthState.Trailing = new ExpandableSpan(outer,
 				content);
 
-				bolc.Leading = new ExpandableSpan.FixedSpan(
-				bolc.Trailing as ExpandableSpan,
-				bolc.Trailing as ExpandableSpan,
+				widthState.Leading = new ExpandableSpan.FixedSpan(
+				widthState.Trailing as ExpandableSpan,
+				widthState.Trailing as ExpandableSpan,
 				Dimension.None,
 				Dimension.None, extra.MainExtent);
-				return bolc;
+				return widthState;
 			}
 
 			public BoxSpacing Padding
