@@ -762,10 +762,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 			LayoutState temp_initialftd = null;
 			ISplittable n9 = null, previousGroup = null;
 
-			LayoutHelper.ColumnBalancer.Column[] acolumnmanager = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
+			LayoutHelper.ColumnBalancer.Column[] balancerColumns = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
 			for(int i = 0; i < grid.ColumnCountValue; i++)
 			{
-				acolumnmanager[i] = new LayoutHelper.ColumnBalancer.Column();
+				balancerColumns[i] = new LayoutHelper.ColumnBalancer.Column();
 			}
 
 			bool flag6 = false;
@@ -877,7 +877,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 								acontext[j2] = args1[j2];
 							}
 
-							acolumnmanager[sequence.SlotCursor - 1].Add(0d, acontext);
+							balancerColumns[sequence.SlotCursor - 1].Add(0d, acontext);
 						}
 					}
 				}
@@ -944,7 +944,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 							for (int j = 0; j < pos; j++)
 							{
-								filledColumns[j] = acolumnmanager[j];
+								filledColumns[j] = balancerColumns[j];
 							}
 
 							LayoutHelper.ColumnBalancer.BalanceColumns(filledColumns, context.Floats, false,
@@ -952,7 +952,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						else
 						{
-							LayoutHelper.ColumnBalancer.BalanceColumns(acolumnmanager, context.Floats, false,
+							LayoutHelper.ColumnBalancer.BalanceColumns(balancerColumns, context.Floats, false,
 							 this, true);
 						}
 
@@ -992,11 +992,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 							offset - context.Working.Value.Minimum;
 						}
 
-						acolumnmanager = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
+						balancerColumns = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
 
 						for (int j = 0; j < grid.ColumnCountValue; j++)
 						{
-							acolumnmanager[j] = new LayoutHelper.ColumnBalancer.Column();
+							balancerColumns[j] = new LayoutHelper.ColumnBalancer.Column();
 						}
 						if(n9 != null && currentColumn != grid.RowCount - 1)
 						{
