@@ -2324,12 +2324,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			private void PlaceCells(GridRow n0645, int rowIndex)
 			{
-				IList larraylist = n0645.Element.Contents;
-				if(larraylist != null)
+				IList rowContents = n0645.Element.Contents;
+				if(rowContents != null)
 				{
 					int j;
 
-					foreach(FoElement tn in larraylist)
+					foreach(FoElement tn in rowContents)
 					{
 						if(tn.Name ==
 						XslFoSchema.TableCellElement)
@@ -2347,7 +2347,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					bool exitLoop;
 					int rowSpanCount;
 					int colIndex = 0;
-					foreach(FoElement tn in larraylist)
+					foreach(FoElement tn in rowContents)
 					{
 						if(tn.Name == XslFoSchema.TableCellElement)
 						{
