@@ -554,13 +554,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						else
 						{
-							InlineArea tn1 = cell.Owner.CloneWithParent(rowArea);
+							InlineArea cellArea = cell.Owner.CloneWithParent(rowArea);
 							cell.ColumnIndex = iterator.SlotCursor - 1;
-							tn1.Owner = cell;
+							cellArea.Owner = cell;
 							for (int k = 1; k < cell.RowSpanValue &&
 									(i + k) < grid.RowCount; k++)
 							{
-								grid.Rows3[i + k][iterator.SlotCursor - 1].parentCell = tn1;
+								grid.Rows3[i + k][iterator.SlotCursor - 1].parentCell = cellArea;
 							}
 
 							double d5 = grid.columnPositions[iterator.SlotCursor - 1];
@@ -586,14 +586,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 							cellContext.Current = new SpaceSpecifier(ColumnOffset(currentColumn), !front ?
 							context.Current.IsConditional : false, FuzzyNumber.None);
 							cellContext.Floats = new BreakChain.ConstrainedChain(double.NaN, this);
-							cellContext.Floats.Add(context.Run, null, tn1);
+							cellContext.Floats.Add(context.Run, null, cellArea);
 
-							tn1.CreateInnerArea(cell.BoxSpan.Clone());
+							cellArea.CreateInnerArea(cell.BoxSpan.Clone());
 
-							BreakFlag rowBreak = tn1.Format(cellContext, gn);
+							BreakFlag rowBreak = cellArea.Format(cellContext, gn);
 							if (rowBreak.Enabled)
 							{
-								rowArea.Add(tn1);
+								rowArea.Add(cellArea);
 							}
 						}
 						if (iterator.IsExhausted)
