@@ -2268,8 +2268,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			protected virtual GridRow CreateRow(FoElement n0645, GridRowGroup rowGroup) {
-				return new GridRow(n0645, rowGroup, writingMode, 1);
+			protected virtual GridRow CreateRow(FoElement node, GridRowGroup rowGroup) {
+				return new GridRow(node, rowGroup, writingMode, 1);
 			}
 
 			private IList GroupCellsIntoRows(int rowIndex, FoElement rowGroup)
@@ -2322,9 +2322,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return rows;
 			}
 
-			private void PlaceCells(GridRow n0645, int rowIndex)
+			private void PlaceCells(GridRow node, int rowIndex)
 			{
-				IList rowContents = n0645.Element.Contents;
+				IList rowContents = node.Element.Contents;
 				if(rowContents != null)
 				{
 					int j;
@@ -2339,7 +2339,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							if(j != -1)
 							{
 								PlaceCell(rowIndex, j - 1, CreateCell(tn,
-								n0645.Owner, writingMode), n0645.Element);
+								node.Owner, writingMode), node.Element);
 							}
 						}
 					}
@@ -2363,8 +2363,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 									gridRows[rowIndex][colIndex] == null)
 									{
 										PlaceCell(rowIndex, colIndex,
-										CreateCell(tn, n0645.Owner, writingMode),
-										n0645.Element);
+										CreateCell(tn, node.Owner, writingMode),
+										node.Element);
 										exitLoop = true;
 									}
 									else
@@ -2379,7 +2379,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 
 			private void PlaceCell(int rowIndex, int columnIndex, GridCell cell,
-				FoElement n0645)
+				FoElement node)
 			{
 				int i = gridRows[rowIndex].Count;
 				if(columnIndex < i)
@@ -2436,16 +2436,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							if(i2 == 1)
 							{
-								rowNode = n0645;
+								rowNode = node;
 							}
 							gridRows.Add(CreateRow(rowNode, rowGroups[rowGroups.Count - 1] as GridRowGroup));
 						}
 						else if(i2 == 1)
 						{
 							section = gridRows[rowIndex + i2 - 1];
-							if(section.Element == null && n0645 != null)
+							if(section.Element == null && node != null)
 							{
-								section.SetElement(n0645);
+								section.SetElement(node);
 							}
 						}
 
@@ -2506,10 +2506,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						if(spanRows[k] != null)
 						{
-							FoElement n0645 = (spanRows[k] as GridColumnSpec).Element;
-							int idx = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute, n0645, 1,
+							FoElement node = (spanRows[k] as GridColumnSpec).Element;
+							int idx = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute, node, 1,
 							true);
-							if(n0645[XslFoSchema.VisibilityAttribute].Type != 1)
+							if(node[XslFoSchema.VisibilityAttribute].Type != 1)
 							{
 								for(int i2 = 0; i2 < RowCount; i2++)
 								{
@@ -2524,7 +2524,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 											if(n00 != null)
 											{
 												n00.Attributes[XslFoSchema.VisibilityAttribute] =
-												n0645[XslFoSchema.VisibilityAttribute];
+												node[XslFoSchema.VisibilityAttribute];
 											}
 										}
 									}
@@ -2552,23 +2552,23 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				for(int i = 0; i < j; i++)
 				{
-					FoElement n0645 = table.Element[i, XslFoSchema.TableColumnElement];
+					FoElement node = table.Element[i, XslFoSchema.TableColumnElement];
 
 					//add the specifics provided in the column markers
 					int tempFirstcolumn = table.CellStyle.ResolveIntegerProperty(XslFoSchema.ColumnNumberAttribute,
-					n0645, -1, true);
+					node, -1, true);
 					if(tempFirstcolumn != -1 && tempFirstcolumn <= columnCount)
 					{
 						int repeated = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsRepeatedAttribute,
-						n0645, -1, true);
+						node, -1, true);
 						int spanned = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute,
-						n0645, -1, true);
+						node, -1, true);
 						int columnIndex = tempFirstcolumn - 1;
 						for(int l = 1; l <= repeated && columnIndex <
 						columnCount; l++)
 						{
 							GridColumnSpec spec =
-							new GridColumnSpec(n0645, table, spanned, writingMode);
+							new GridColumnSpec(node, table, spanned, writingMode);
 							spanRows[columnIndex] = spec;
 							columnIndex++;
 							for(int j1 = 2; j1 <= spanned; j1++)
@@ -3815,8 +3815,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				private bool visible = true;
 
-				public GridRow(FoElement n0645, GridRowGroup rowGroup,
-					byte model, int boxKind) : base(n0645, (IArea)rowGroup.Owner, model)
+				public GridRow(FoElement node, GridRowGroup rowGroup,
+					byte model, int boxKind) : base(node, (IArea)rowGroup.Owner, model)
 				{
 					if(boxKind == 3 || boxKind == 4)
 					{
@@ -3861,9 +3861,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 				}
 
-				public void SetElement(FoElement n0645)
+				public void SetElement(FoElement node)
 				{
-					element = n0645;
+					element = node;
 					cellRow = new Row(cellRow.Parent, element,
 						cellRow.Parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)cellRow, true,
