@@ -538,7 +538,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				while (iterator.HasMoreContent(isHeader))
 				{
-					var gn = iterator.Next(context);
+					var cursor = iterator.Next(context);
 					var cell = iterator.CurrentEntry;
 					i = iterator.SequenceStep;
 					if (cell != null)
@@ -590,7 +590,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 							cellArea.CreateInnerArea(cell.BoxSpan.Clone());
 
-							BreakFlag rowBreak = cellArea.Format(cellContext, gn);
+							BreakFlag rowBreak = cellArea.Format(cellContext, cursor);
 							if (rowBreak.Enabled)
 							{
 								rowArea.Add(cellArea);
