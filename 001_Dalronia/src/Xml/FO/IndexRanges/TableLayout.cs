@@ -759,7 +759,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				currentColumn = grid.HeaderRowIndex + 1;
 			}
-			LayoutState temp_initialftd = null;
+			LayoutState rowContext = null;
 			ISplittable n9 = null, previousGroup = null;
 
 			LayoutHelper.ColumnBalancer.Column[] balancerColumns = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
@@ -802,12 +802,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						rowArea.CanBreak = false;
 					}
-					temp_initialftd = context.Clone();
-					rowArea.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
+					rowContext = context.Clone();
+					rowArea.Properties.ApplyKeepTogether(ref rowContext.Run);
 					if(currentColumn == 0 || grid.Rows3[currentColumn - 1].IsRowEndMarked)
 					{
-						rowArea.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
-						LayoutHelper.AddStartChildren(temp_initialftd, rowArea);
+						rowArea.Properties.ApplyKeepWithPrevious(ref rowContext.Run);
+						LayoutHelper.AddStartChildren(rowContext, rowArea);
 					}
 				}
 			}
@@ -842,7 +842,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 						double d5 = grid.columnPositions[sequence.SlotCursor - 1];
 						double d6 = grid.columnPositions[sequence.SlotCursor + cell.ColumnSpanValue - 1];
-						var cellContext = temp_initialftd.Clone();
+						var cellContext = rowContext.Clone();
 						cellContext.Leading = cellContext.Leading.Clone();
 						double clampOfStart = CellStartOffset(cell);
 						double clampOfEnd = clampOfStart + CellEndOffset(cell);
@@ -920,8 +920,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 						rowArea = grid.Rows3[sequence.SequenceStep + 1].Owner.CreateForParent(groupArea);
 						rowArea.ColumnIndex = sequence.SequenceStep + 1;
 						rowArea.Offset = offset - groupArea.Offset;
-						temp_initialftd = context.Clone();
-						rowArea.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
+						rowContext = context.Clone();
+						rowArea.Properties.ApplyKeepTogether(ref rowContext.Run);
 					}
 
 					if(sequence.IsSequenceComplete)
@@ -1000,19 +1000,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						if(n9 != null && currentColumn != grid.RowCount - 1)
 						{
-							n9.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
+							n9.Properties.ApplyKeepWithNext(ref rowContext.Run);
 							n9.Properties.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
-							LayoutHelper.AddEndChildren(temp_initialftd, n9);
+							LayoutHelper.AddEndChildren(rowContext, n9);
 						}
 						else
 						{
-							rowArea.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
-							LayoutHelper.AddEndChildren(temp_initialftd, rowArea);
+							rowArea.Properties.ApplyKeepWithNext(ref rowContext.Run);
+							LayoutHelper.AddEndChildren(rowContext, rowArea);
 						}
 						if(sequence.IsSequenceComplete)
 						{
-							rowArea.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
-							LayoutHelper.AddStartChildren(temp_initialftd, rowArea);
+							rowArea.Properties.ApplyKeepWithPrevious(ref rowContext.Run);
+							LayoutHelper.AddStartChildren(rowContext, rowArea);
 						}
 
 						if(columnIterator + 1 < context.Floats.Count)
