@@ -1,6 +1,6 @@
 namespace Dalronia.Xml
 {
-    using IG_Attribute = Dalronia.Xml.FO.IAttributeValue;
+    using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
     internal class AttributeParser
     {
         /// <summary>
@@ -25,7 +25,7 @@ namespace Dalronia.Xml
         /// <summary>
         /// Parses a whole attribute value, starting at the first character.
         /// </summary>
-        public static IG_Attribute ParseValue(Dalronia.Xml.ElementTree.Factory factory, string str)
+        public static IAttributeValue ParseValue(Dalronia.Xml.ElementTree.Factory factory, string str)
         {
             int pos = 0;
             return Read(ref str, ref pos, factory.Resolver, factory.NameTable);
@@ -34,10 +34,10 @@ namespace Dalronia.Xml
         /// Turns a colour value into a ColorAttribute. Function calls and ProfileColor values are
         /// passed through, and anything unrecognised gives null.
         /// </summary>
-        public static IG_Attribute ResolveColor(PropertyName property, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string str)
+        public static IAttributeValue ResolveColor(PropertyName property, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, IAttributeCollection attributes, string str)
         {
             int pos = 0;
-            IG_Attribute attr = AttributeParser.ReadII(ref str, ref pos, factory.Resolver, factory.NameTable);
+            IAttributeValue attr = AttributeParser.ReadII(ref str, ref pos, factory.Resolver, factory.NameTable);
             switch (attr.Type)
             {
                 case -10:
@@ -123,7 +123,7 @@ namespace Dalronia.Xml
         /// Other values are resolved against the current source's base directory, falling back to
         /// the raw text if they cannot be resolved. Any other exception gives null.
         /// </summary>
-        public static IG_Attribute ParseUrl(string str, Dalronia.Xml.ElementTree.Factory factory)
+        public static IAttributeValue ParseUrl(string str, Dalronia.Xml.ElementTree.Factory factory)
         {
             try
             {
@@ -152,7 +152,7 @@ namespace Dalronia.Xml
         /// Splits a value into items by reading until no input is left. Items may be null, for
         /// example where a ',' or ')' stops Read at once.
         /// </summary>
-        public static IG_Attribute[] ParseList(Dalronia.Xml.ElementTree.Factory factory, string str)
+        public static IAttributeValue[] ParseList(Dalronia.Xml.ElementTree.Factory factory, string str)
         {
             int pos = 0;
             while (pos < str.Length && char.IsWhiteSpace(str[pos])) pos++;
@@ -169,7 +169,7 @@ namespace Dalronia.Xml
                         pos++;
                 }
             }
-            IG_Attribute[] ret = new IG_Attribute[tmp.Count];
+            IAttributeValue[] ret = new IAttributeValue[tmp.Count];
             tmp.CopyTo(ret);
             return ret;
         }
@@ -177,7 +177,7 @@ namespace Dalronia.Xml
         /// Reads a name of letters, digits, '-' and '_' after leading whitespace. Stops at the
         /// first other character, and gives an empty name if there is none.
         /// </summary>
-        public static IG_Attribute ParseName(string str, IContext context, NameTable ns)
+        public static IAttributeValue ParseName(string str, IContext context, NameTable ns)
         {
             int pos = 0;
             while (	pos < str.Length && char.IsWhiteSpace(str[pos])) pos++;
@@ -454,7 +454,7 @@ namespace Dalronia.Xml
         /// null] after the first pass, then 1+(2*3). Any malformed sequence, such as an operator
         /// with no right operand, returns null.
         /// </summary>
-        private static IG_Attribute EatCurrentAttribute(IG_Attribute attribute, System.Collections.ArrayList attrs, IContext context)
+        private static IAttributeValue EatCurrentAttribute(IAttributeValue attribute, System.Collections.ArrayList attrs, IContext context)
         {
             if (attrs == null)
             {
@@ -469,7 +469,7 @@ namespace Dalronia.Xml
             // Process * and /
             for(int t = 1; t >= 0; t--)
             {
-                IG_Attribute current_operand = null;
+                IAttributeValue current_operand = null;
                 int current_operand_index = -1;
 
                 for(int i = 0; i < attrs.Count; i++)
@@ -489,13 +489,13 @@ namespace Dalronia.Xml
                                 case BinaryExpression.BinaryOperator.Modulo:
                                     if (current_operand != null)
                                     {
-                                        IG_Attribute other_operand = null;
+                                        IAttributeValue other_operand = null;
 
                                         int j;
                                         
                                         for(j = (i+1); j < attrs.Count; j++)
                                         {
-                                            other_operand = attrs[j] as IG_Attribute;
+                                            other_operand = attrs[j] as IAttributeValue;
 
                                             if (other_operand != null)
                                                 break;
@@ -527,13 +527,13 @@ namespace Dalronia.Xml
                                     if (t != 0)
                                         continue;
 
-                                    IG_Attribute operand_other = null;
+                                    IAttributeValue operand_other = null;
 
                                     int k;
                                         
                                     for(k = (i+1); k < attrs.Count; k++)
                                     {
-                                        operand_other = attrs[k] as IG_Attribute;
+                                        operand_other = attrs[k] as IAttributeValue;
 
                                         if (operand_other != null)
                                             break;
@@ -575,14 +575,14 @@ namespace Dalronia.Xml
                                     break;
                             }
                         }
-                        else if (attr is IG_Attribute)
+                        else if (attr is IAttributeValue)
                         {
                             // In the first pass operands are only tracked as possible left sides.
                             // In the second pass two operands with no operator between them make
                             // the whole expression invalid.
                             if (current_operand == null || t > 0)
                             {
-                                current_operand = (IG_Attribute) attr;
+                                current_operand = (IAttributeValue) attr;
                                 current_operand_index = i;
                             }
                             else
@@ -604,7 +604,7 @@ namespace Dalronia.Xml
         /// Reads a name, a '#' colour code, a quoted token or a function call. Letters, digits,
         /// '-', '_' and '#' form the token.
         /// </summary>
-        private static IG_Attribute ReadII(ref string str, ref int pos, IContext context, NameTable ns)
+        private static IAttributeValue ReadII(ref string str, ref int pos, IContext context, NameTable ns)
         {
             int start = pos;
             while (pos < str.Length && (str[pos] == '-' || str[pos] == '_' || char.IsLetterOrDigit(str[pos]) || str[pos] == '#'))
@@ -641,11 +641,11 @@ namespace Dalronia.Xml
                     {
                         case ')':
                             {
-                                IG_Attribute[] param = new IG_Attribute[parameters.Count];
+                                IAttributeValue[] param = new IAttributeValue[parameters.Count];
                                 parameters.CopyTo(param);
                                 pos++;
                                 FunctionCall func = new FunctionCall(BuiltinFunctions.FunctionNames.Table[function], param);
-                                return ((IG_Attribute)func).Resolve(context);
+                                return ((IAttributeValue)func).Resolve(context);
                             }
                         // Read stops on ',' and ')' without consuming them, so the separator is
                         // consumed here and the closing ')' is handled by the case above.
@@ -676,7 +676,7 @@ namespace Dalronia.Xml
                 // Without parentheses the token is a name, and its value comes from evaluating it
                 // in the context.
                 Dalronia.Xml.ElementTree.Name n = new Dalronia.Xml.ElementTree.Name(function, ns);
-                return ((IG_Attribute)n).Resolve(context);
+                return ((IAttributeValue)n).Resolve(context);
             }
             // Reached only when the string ends before the closing ')' of a function call.
             return null;
@@ -688,9 +688,9 @@ namespace Dalronia.Xml
         /// leaves pos there, so ParseList can split "1cm 2cm" into two items. The OP_* state
         /// records whether an operand or an operator was last seen.
         /// </summary>
-        public static IG_Attribute Read(ref string str, ref int pos, IContext context, NameTable ns)
+        public static IAttributeValue Read(ref string str, ref int pos, IContext context, NameTable ns)
         {
-            IG_Attribute attribute = null;
+            IAttributeValue attribute = null;
             System.Collections.ArrayList attrs = null;
             byte zeEnumerateOperatorState = OP_NONE;
 
@@ -938,9 +938,9 @@ namespace Dalronia.Xml
         /// first go into the list, and a second operand with no operator in between ends the
         /// expression.
         /// </summary>
-        public static IG_Attribute ReadExpression(ref string str, ref int pos, IContext context, NameTable ns)
+        public static IAttributeValue ReadExpression(ref string str, ref int pos, IContext context, NameTable ns)
         {
-            IG_Attribute attribute = null;
+            IAttributeValue attribute = null;
             System.Collections.ArrayList attrs = null;
             bool read_op = false;
 
@@ -1129,9 +1129,9 @@ namespace Dalronia.Xml
         /// operand ends the expression instead of extending it. So "1 -2" yields 1 and leaves "-2"
         /// for the caller.
         /// </summary>
-        public static IG_Attribute ReadExpression(ref string str, ref int pos, IContext context, NameTable ns, bool stalk_minus)
+        public static IAttributeValue ReadExpression(ref string str, ref int pos, IContext context, NameTable ns, bool stalk_minus)
         {
-            IG_Attribute attribute = null;
+            IAttributeValue attribute = null;
             System.Collections.ArrayList attrs = null;
             bool read_op = false;
 
