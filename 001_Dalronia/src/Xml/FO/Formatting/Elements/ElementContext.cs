@@ -1,4 +1,4 @@
-using AttributeCollection2 = Dalronia.Xml.IAttributeCollection;
+using IAttributeCollection = Dalronia.Xml.IAttributeCollection;
 using IElementSelf = Dalronia.Xml.IDocumentElement;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementType = Dalronia.Xml.PropertyName;
@@ -54,7 +54,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
         /// </summary>
         IXmlElement IXmlElement.Parent { get { return Parent; } } 
 
-		AttributeCollection2 IXmlElement.Attributes
+		IAttributeCollection IXmlElement.Attributes
 		{ 
 			get { return base.Attributes; } 
             set { base.Attributes = value; }

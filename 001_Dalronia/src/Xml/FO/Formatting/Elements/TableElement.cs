@@ -1,4 +1,4 @@
-using AttributeCollection2 = Dalronia.Xml.IAttributeCollection;
+using IAttributeCollection = Dalronia.Xml.IAttributeCollection;
 using IElementSelf = Dalronia.Xml.IDocumentElement;
 using ElementType = Dalronia.Xml.PropertyName;
 #pragma warning disable
@@ -21,7 +21,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
 		}
 
-		public override IXmlElement SetContents(AttributeCollection2 attributes, IList items, ProgressTracker tracker)
+		public override IXmlElement SetContents(IAttributeCollection attributes, IList items, ProgressTracker tracker)
 		{
 			IXmlElement el = base.SetContents(attributes, items, tracker);
 			int tableRowCount = Count(XslFoSchema.TableRowElement);
