@@ -1,7 +1,7 @@
 using System;
 
 namespace Dalronia.XML.Css {
-    using Element2 = Dalronia.XML.XmlTreeElement;
+    using XmlTreeElement = Dalronia.XML.XmlTreeElement;
 
     /// <summary>
     /// None is 1 rather than 0, so a zero value has no named member and a test for None must check
@@ -21,7 +21,7 @@ namespace Dalronia.XML.Css {
     /// </summary>
     internal interface ISelectorMatch {
         Combinator Combinator { get; }
-        bool Matches(Element2 element);
+        bool Matches(XmlTreeElement element);
     }
 
     internal enum Combinator {
