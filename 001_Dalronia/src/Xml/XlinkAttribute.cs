@@ -3,7 +3,7 @@ using System.Xml;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.EnterpriseServices;
 using Dalronia.Xml;
-using ParseContext = Dalronia.Xml.XmlLoader;
+using XmlLoader = Dalronia.Xml.XmlLoader;
 using StringAttribute = Dalronia.Xml.StringAttribute;
 
 namespace Dalronia.Xml
