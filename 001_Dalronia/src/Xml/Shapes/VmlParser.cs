@@ -6,7 +6,7 @@ using System.IO;
 using Dalronia.XML.Shapes;
 using NameTable = Dalronia.Collections.NameTable;
 using VmlArc = Dalronia.XML.Shapes.PathElement;
-using VmlOval = Dalronia.XML.Shapes.PathBuilder2;
+using PathBuilder2 = Dalronia.XML.Shapes.PathBuilder2;
 using VmlBinaryData = Dalronia.XML.Shapes.GradientSettings;
 
 namespace Dalronia.XML.Shapes
@@ -37,7 +37,7 @@ namespace Dalronia.XML.Shapes
 					element = new VmlArc(reader.Element, parent, info);
 					break;
 				case 0x8000000 + 449:
-					element = new VmlOval(reader.Element, parent, info);
+					element = new PathBuilder2(reader.Element, parent, info);
 					break;
 				case 0x8000000 + 150:
 					element = new CurveShape(reader.Element, parent, info);
