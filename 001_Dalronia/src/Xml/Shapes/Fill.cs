@@ -9,7 +9,7 @@ using Dalronia.XML.Vml.Drawing;
 
 namespace Dalronia.XML.Shapes
 {
-    using ColorValue = Dalronia.XML.RgbColorValue;
+    using RgbColorValue = Dalronia.XML.RgbColorValue;
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
@@ -41,13 +41,13 @@ namespace Dalronia.XML.Shapes
 
 		public FormulaShape Owner { get{return owner;} set{owner = value;} }
 
-		private ColorValue fillColor = new ColorValue(System.Drawing.Color.White);
+		private RgbColorValue fillColor = new RgbColorValue(System.Drawing.Color.White);
 
 		private double opacity = 1;
 
 		private bool fill = true;
 
-		private ColorValue lineColor = new ColorValue(System.Drawing.Color.White);
+		private RgbColorValue lineColor = new RgbColorValue(System.Drawing.Color.White);
         private double rotation;
         private double focus;
         private CoordinatePair startPoint = new CoordinatePair(new Coordinate(0), new Coordinate(0));
@@ -56,9 +56,9 @@ namespace Dalronia.XML.Shapes
 
 		public bool Fill { get {return fill; } set{fill = value; } } 
 		
-		public ColorValue FillColor {get {return fillColor; } set{fillColor = value; } }
+		public RgbColorValue FillColor {get {return fillColor; } set{fillColor = value; } }
 
-        public ColorValue LineColor { get { return lineColor; } set { lineColor = value; } }
+        public RgbColorValue LineColor { get { return lineColor; } set { lineColor = value; } }
 
         public double Rotation {get {return rotation; } set{rotation = value; } }
         public double Focus {
@@ -103,11 +103,11 @@ namespace Dalronia.XML.Shapes
 						break;
 
 					case 122: case 226:
-						fillColor = (ColorValue)entry.Value;
+						fillColor = (RgbColorValue)entry.Value;
 						break;
 
 					case 123:
-						lineColor = (ColorValue)entry.Value;
+						lineColor = (RgbColorValue)entry.Value;
 						break;
 
 					case 26:
@@ -148,10 +148,10 @@ namespace Dalronia.XML.Shapes
 				return;
 			}
 
-			ColorValue baseColor = 
+			RgbColorValue baseColor = 
 				VmlHelper.ApplyOpacity(FillColor, owner.Pattern, opacity);
 
-			ColorValue endColor = 
+			RgbColorValue endColor = 
 				VmlHelper.ApplyOpacity(LineColor, owner.Pattern, opacity);
 
 

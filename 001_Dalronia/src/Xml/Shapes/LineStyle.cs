@@ -6,7 +6,7 @@ using Dalronia.XML.Vml.Drawing;
 
 namespace Dalronia.XML.Shapes
 {
-    using ColorValue = Dalronia.XML.RgbColorValue;
+    using RgbColorValue = Dalronia.XML.RgbColorValue;
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
@@ -43,7 +43,7 @@ namespace Dalronia.XML.Shapes
 
         private FormulaShape context;
         private bool isEnabled = true;
-        private ColorValue lineColor;
+        private RgbColorValue lineColor;
 		private double lineWidth;
 		private double scale;
 
@@ -68,7 +68,7 @@ namespace Dalronia.XML.Shapes
 			get { return isEnabled; }
 			set { isEnabled = value; }
 		}
-		public ColorValue LineColor
+		public RgbColorValue LineColor
 		{
 			get { return lineColor; }
 			set { lineColor = value; }
@@ -144,7 +144,7 @@ namespace Dalronia.XML.Shapes
             isEnabled = true;
 			lineWidth = 1;
 			scale = 1;
-            lineColor = new ColorValue(System.Drawing.Color.Black);
+            lineColor = new RgbColorValue(System.Drawing.Color.Black);
 
 			startArrowType = DefaultArrowType;
 			startArrowWidth = DefaultArrowSize;
@@ -181,7 +181,7 @@ namespace Dalronia.XML.Shapes
 						if (((AttributeValue)entry.Value).Type == TrueToken) isEnabled = true; else isEnabled = false;
 						break;
                     case AttrColor:
-                    case AttrStrokeColor: lineColor = (ColorValue)entry.Value; break;
+                    case AttrStrokeColor: lineColor = (RgbColorValue)entry.Value; break;
                     // The opacity value is stored in scale and passed to ApplyOpacity as the
                     // opacity factor.
                     case AttrOpacity: scale = ((Coordinate)entry.Value).Value; break;

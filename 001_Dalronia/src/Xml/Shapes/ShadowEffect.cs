@@ -8,7 +8,7 @@ using Dalronia.XML.Vml.Drawing;
 
 namespace Dalronia.XML.Shapes
 {
-    using ColorValue = Dalronia.XML.RgbColorValue;
+    using RgbColorValue = Dalronia.XML.RgbColorValue;
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
@@ -55,8 +55,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			{
                 switch (((AttributeKey)entry.Key).Id)
 				{
-                    case AttrColor: color = (ColorValue)entry.Value; break;
-                    case AttrColor2: color2 = (ColorValue)entry.Value; break;
+                    case AttrColor: color = (RgbColorValue)entry.Value; break;
+                    case AttrColor2: color2 = (RgbColorValue)entry.Value; break;
                     case AttrOffset: offset = (CoordinatePair)entry.Value; break;
                     case AttrOffset2: offset2 = (CoordinatePair)entry.Value; break;
                     case AttrOn: if (((AttributeValue)entry.Value).Type == TrueToken) isOn = true; else isOn = false; break;
@@ -71,8 +71,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         /// on each axis, with full opacity.
         /// </summary>
         private AttributeValue type = new AttributeValue(SingleShadow, "single"); 
-        private ColorValue color = new ColorValue((System.Drawing.Color)new RgbColor(0x80 / 255d, 0x80 / 255d, 0x80 / 255d)); 
-        private ColorValue color2 = new ColorValue((System.Drawing.Color)new RgbColor(0xcb / 255d, 0xcb / 255d, 0xcb / 255d));
+        private RgbColorValue color = new RgbColorValue((System.Drawing.Color)new RgbColor(0x80 / 255d, 0x80 / 255d, 0x80 / 255d)); 
+        private RgbColorValue color2 = new RgbColorValue((System.Drawing.Color)new RgbColor(0xcb / 255d, 0xcb / 255d, 0xcb / 255d));
         private CoordinatePair offset = new CoordinatePair(new DoubleValue(2, LengthContext.Fraction), new DoubleValue(2, LengthContext.Fraction));
         private CoordinatePair offset2 = new CoordinatePair(new DoubleValue(0, LengthContext.Fraction), new DoubleValue(0, LengthContext.Fraction));
 		private double opacity=1;
@@ -118,7 +118,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			DrawShadow(doc, color2, offset2);
 		}
-		private void DrawShadow(ContentWriter doc, ColorValue fColor, CoordinatePair pos)
+		private void DrawShadow(ContentWriter doc, RgbColorValue fColor, CoordinatePair pos)
 		{
 			PathShape shape;
 			bool flag = usePath;
