@@ -7,7 +7,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 {
     using AreaKind = Dalronia.Xml.PropertyName;
     using LayoutItem = Dalronia.Xml.FO.Flow.Iterators.LayoutItem;
-    using LengthAttribute = Dalronia.Xml.FO.IAttributeValue;
+    using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 
 using System;
 using System.Collections;
@@ -39,7 +39,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		private bool isResolved;
 		private FuzzyNumber beforeSpace;
 		private FuzzyNumber afterSpace;
-		private LengthAttribute columnWidthsValue;
+		private IAttributeValue columnWidthsValue;
 		protected TableGrid grid;
 		private FlowBox savedLeading;
 		public int currentColumn;
@@ -137,7 +137,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		public LengthAttribute columnWidths
+		public IAttributeValue columnWidths
 		{
 			get
 			{
