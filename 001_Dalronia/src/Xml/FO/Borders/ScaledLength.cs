@@ -1,4 +1,4 @@
-using BaselineAttribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using Dalronia.Core;
 using Dalronia.Drawing.Fonts;
@@ -84,7 +84,7 @@ namespace Dalronia.Xml.FO.Borders
             }
         }
 		
-		public static ScaledLength Resolve(BaselineAttribute attribute, ScaledLength inherited, IFontMetrics metrics, TextDirection textDirection, Double scale, BaselineMode mode, Boolean reset, Boolean forceNew)
+		public static ScaledLength Resolve(IAttributeValue attribute, ScaledLength inherited, IFontMetrics metrics, TextDirection textDirection, Double scale, BaselineMode mode, Boolean reset, Boolean forceNew)
 		{
 			if (attribute != null)
 			{
