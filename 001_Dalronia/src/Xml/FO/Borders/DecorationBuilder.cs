@@ -1,4 +1,4 @@
-using EnumAttribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 namespace Dalronia.Xml.FO.Borders
 {
 using System;
@@ -27,9 +27,9 @@ using Dalronia.Xml.FO.Formatting.Elements;
         /// type of 0 counts as absent. Returns null at the root or when the next ancestor is
         /// inline-level.
         /// </summary>
-        public static EnumAttribute FindDecorationAttribute(IXmlElement element)
+        public static IAttributeValue FindDecorationAttribute(IXmlElement element)
         {
-            EnumAttribute attribute = null;
+            IAttributeValue attribute = null;
             bool climb;
             climb = false;
             do
@@ -73,7 +73,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
         /// </summary>
         public static CompositeExpression FindDecorationSet(IXmlElement element)
         {
-            EnumAttribute attribute = null;
+            IAttributeValue attribute = null;
             bool climb;
             climb = false;
             do
@@ -168,7 +168,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
             // Any explicit score-spaces value forces a new span for underline, overline and
             // strike. That way the old and new gap-filling modes never mix in one span.
             bool scoreChanged = false;
-            EnumAttribute scoreAttribute = FindDecorationAttribute(element);
+            IAttributeValue scoreAttribute = FindDecorationAttribute(element);
             if (scoreAttribute != null)
             switch (scoreAttribute.Type)
             {
@@ -184,7 +184,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
             CompositeExpression decorations;
             decorations = FindDecorationSet(element);
             if (decorations != null)
-            foreach (EnumAttribute item in decorations.Items)
+            foreach (IAttributeValue item in decorations.Items)
             {
                 if (item != null)
                 switch (item.Type)
@@ -345,7 +345,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
         public void SetupTracks(FoElement element, double start, double end, double offset, bool vertical)
         {
             solid = true;
-            EnumAttribute scoreAttribute = FindDecorationAttribute(element);
+            IAttributeValue scoreAttribute = FindDecorationAttribute(element);
             if (scoreAttribute != null)
                 switch (scoreAttribute.Type)
                 {
@@ -365,7 +365,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
             CompositeExpression decorations;
             decorations = FindDecorationSet(element);
             if (decorations != null)
-            foreach (EnumAttribute item in decorations.Items)
+            foreach (IAttributeValue item in decorations.Items)
             {
                 if (item != null)
                 switch (item.Type)

@@ -1,4 +1,4 @@
-using EnumAttribute = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
@@ -493,7 +493,7 @@ tracker.Diagnostics.Warnings.Add(new Dalronia.Core.Warning("Chracter value is no
 
 public override bool Adjust(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
 {
-EnumAttribute suppress = element[XslFoSchema.SuppressAtLineBreakAttribute];
+IAttributeValue suppress = element[XslFoSchema.SuppressAtLineBreakAttribute];
 // Type 0x02 drops the character only at a line break, and 0x03 always drops it. Type 0x01 keeps
 // normal fitting, and any other value warns and also keeps it.
 switch (suppress.Type)
