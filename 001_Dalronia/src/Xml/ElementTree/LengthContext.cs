@@ -2,7 +2,7 @@ using System.Collections;
 
 namespace Dalronia.Xml.ElementTree
 {
-	using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
+	using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 	using ImageMarker = Dalronia.Xml.INamedAttribute;
 	using ExpressionFunction = Dalronia.Xml.AttributeFunction;
 	/// <summary>
@@ -51,7 +51,7 @@ namespace Dalronia.Xml.ElementTree
 			functions[BuiltinFunctions.FunctionNames.NameTable[name]] = function;
 		}
 
-		public void SetAttribute( string name, AttributeValue value )
+		public void SetAttribute( string name, IAttributeValue value )
 		{
 			if( attributes == null )
 				attributes = new Hashtable();
@@ -126,10 +126,10 @@ namespace Dalronia.Xml.ElementTree
 		/// Returns the name itself when no matching attribute is stored, so an unresolved name
 		/// stays as it is.
 		/// </summary>
-		public AttributeValue ResolveAttribute( ImageMarker name )
+		public IAttributeValue ResolveAttribute( ImageMarker name )
 		{
 			if( attributes != null && attributes.ContainsKey( name.ToString() ) )
-				return ( attributes[name.ToString()] as AttributeValue ).Resolve( this );
+				return ( attributes[name.ToString()] as IAttributeValue ).Resolve( this );
 			return name;
 		}
 

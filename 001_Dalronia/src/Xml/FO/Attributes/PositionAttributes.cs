@@ -1,4 +1,4 @@
-using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using AttributeName = Dalronia.Xml.PropertyName;
@@ -12,12 +12,12 @@ namespace Dalronia.Xml.FO.Attributes
 		public const byte Auto = 1;
 		public const byte Absolute = 2;
 		public const byte Fixed = 3;
-		public static readonly AttributeValue Inherit = Values.Inherit;
+		public static readonly IAttributeValue Inherit = Values.Inherit;
 
 		/// <summary>
 		/// Maps a keyword to its position constant. Unknown values raise a warning and return null.
 		/// </summary>
-		public static AttributeValue Parse(AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore attributes, string value)
+		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
 			{
@@ -41,7 +41,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// value. inherit stores 0 in both; static gives Auto and 1, relative Auto and 2, absolute
 		/// Absolute and 1, fixed Fixed and 1.
 		/// </summary>
-		public static AttributeValue ParseOffsetPosition(AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore attributes, string value)
+		public static IAttributeValue ParseOffsetPosition(AttributeName name, IXmlElement element, Dalronia.Xml.ElementTree.Factory factory, AttributeStore attributes, string value)
 		{
 			switch (value)
 			{

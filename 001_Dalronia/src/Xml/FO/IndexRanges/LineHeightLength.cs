@@ -1,4 +1,4 @@
-using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 		}
 
-		public override AttributeValue FindAttribute( ImageMarker name ) {
+		public override IAttributeValue FindAttribute( ImageMarker name ) {
 			// The "line" name resolves to the font size, or to the content cross extent when the
 			// parent font size is in use.
 			if ( name != null && name.ToString() == "line" ) {
@@ -46,7 +46,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				// Fallback for any component that is normal or invalid.
 				Double normal = Configuration.NormalLineHeight*CurrentNode.FontSize;
 				if ( element != null ) {
-					AttributeValue attribute = element[XslFoSchema.LineHeightMinimumAttribute];
+					IAttributeValue attribute = element[XslFoSchema.LineHeightMinimumAttribute];
 					Double minimum;
 					if ( attribute.Type == AttributeValueType.Normal ) {
 						minimum = normal;

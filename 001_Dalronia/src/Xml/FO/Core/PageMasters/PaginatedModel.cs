@@ -1,4 +1,4 @@
-using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
+using IAttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using IPageMasterReference = Dalronia.Xml.FO.Core.PageMasters.IStepSource;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
@@ -315,8 +315,8 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 
 				sourceMaster = master;
 
-				AttributeValue oWidth = null;
-				AttributeValue oHeight = null;
+				IAttributeValue oWidth = null;
+				IAttributeValue oHeight = null;
 
 				// Size source order: the master's attributes, then pageArea, then config, then 21
 				// x 27.9 cm.
