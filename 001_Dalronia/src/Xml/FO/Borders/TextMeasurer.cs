@@ -1,4 +1,4 @@
-using FontAttribute = Dalronia.Xml.FO.Attributes.FontAttributeSet;
+using FontAttributeSet = Dalronia.Xml.FO.Attributes.FontAttributeSet;
 namespace Dalronia.Xml.FO.Borders
 {
 using System;
@@ -22,7 +22,7 @@ using Dalronia.Xml.FO;
 
         public Hashtable boxCache = new Hashtable();
         public Hashtable metricsCache = new Hashtable();
-        FontAttribute attribute;
+        FontAttributeSet attribute;
         public double LineHeight
         {
             get
@@ -93,7 +93,7 @@ using Dalronia.Xml.FO;
             else
                 return GetHeight(ch);
         }
-        public FontAttribute Attribute
+        public FontAttributeSet Attribute
         {
             get
             {
