@@ -1,4 +1,4 @@
-using ContainerBox = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using AreaBase = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		public abstract bool Stop {
 			get;
 		}
-		public abstract Split[] FindSplits(out float threshold, bool balance, ContainerBox container);
+		public abstract Split[] FindSplits(out float threshold, bool balance, AreaBase container);
 		public int Count {
 			get {
 				return (LastNode == null ? 0 : 1) + Children.Count;
@@ -151,7 +151,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					return false;
 				}
 			}
-			public override Split[] FindSplits(out float threshold, bool balance, ContainerBox container) {
+			public override Split[] FindSplits(out float threshold, bool balance, AreaBase container) {
 				threshold = float.NegativeInfinity;
 				if(Children.Count > 0) {
 					LayoutItem first = (Children[0] as LayoutItem);
@@ -283,7 +283,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			protected override LayoutItem CreateNode(FloatBounds constraint, object source, object destination) {
 				return new MultiWidthChain.Point(this, constraint, source, destination);
 			}
-			public override Split[] FindSplits(out float threshold, bool balance, ContainerBox container) {
+			public override Split[] FindSplits(out float threshold, bool balance, AreaBase container) {
 				threshold = float.NegativeInfinity;
 				if(Children.Count > 0) {
 					LayoutItem first = (Children[0] as LayoutItem);
@@ -421,7 +421,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				}
 				return result;
 			}
-			public override Split[] FindSplits(out float threshold, bool balance, ContainerBox container) {
+			public override Split[] FindSplits(out float threshold, bool balance, AreaBase container) {
 				System.Collections.ArrayList positioned = new System.Collections.ArrayList();
 				foreach(Dalronia.Xml.FO.Layout.Markers.LayoutItem option in Items) {
 					if(option.Type == 3) {
@@ -786,7 +786,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 						split.inner = Split.Create(this);
 					}
 					else {
-						split.inner = AreaSplit.Create(Source as ContainerBox, Destination as ContainerBox, null, Index);
+						split.inner = AreaSplit.Create(Source as AreaBase, Destination as AreaBase, null, Index);
 					}
 					split.Owner = split.inner.Owner;
 					split.SplitOrder = Index;
