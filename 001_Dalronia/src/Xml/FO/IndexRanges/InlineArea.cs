@@ -1,4 +1,4 @@
-using PageContext = Dalronia.Xml.FO.Flow.Iterators.BreakChain;
+using BreakChain = Dalronia.Xml.FO.Flow.Iterators.BreakChain;
 using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
@@ -22,7 +22,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 	internal class InlineArea : FlowContainer
 	{
 		private Offset segment;
-		private PageContext layoutContext;
+		private BreakChain layoutContext;
 		protected double stretch;
 		protected bool fixedWidth;
 		public TableLayout.TableGrid.GridCell Owner;
@@ -184,7 +184,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			offsets = Placement.Create(this, element, new_prop);
 		}
 
-		public PageContext LayoutContext
+		public BreakChain LayoutContext
 		{
 		  get { return layoutContext; }
 		  set { layoutContext = value; }

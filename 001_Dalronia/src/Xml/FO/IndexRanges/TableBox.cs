@@ -1,4 +1,4 @@
-using PageContext = Dalronia.Xml.FO.Flow.Iterators.BreakChain;
+using BreakChain = Dalronia.Xml.FO.Flow.Iterators.BreakChain;
 using AreaLayout = Dalronia.Xml.FO.Flow.Iterators.Placement;
 using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
@@ -378,7 +378,7 @@ internal class TableBox : ISplittable, Area {
                         tableState.Current = new SpaceState( 0, (captionSide == 1 ? false : isSplit), FuzzyNumber.None);
                         // The table gets a fresh float chain seeded with the outer run, so floats
                         // from the surrounding flow do not narrow it.
-                        tableState.Floats = new PageContext.MultiWidthChain(double.NaN);
+                        tableState.Floats = new BreakChain.MultiWidthChain(double.NaN);
                         tableState.Floats.Add( 
                             state.Run, 
                             null, 
