@@ -5,7 +5,7 @@ namespace Dalronia.Xml.FO
         namespace Cursors
         {
             using CursorItem = Dalronia.Xml.FO.Core.PageMasters.PageLayout;
-            using PageContext = Dalronia.Xml.FO.Borders.FlowBox;
+            using FlowBox = Dalronia.Xml.FO.Borders.FlowBox;
             using FormatConfig = Dalronia.Xml.FO.Formatting.FoOptions;
 
             internal interface ICursorSource
@@ -27,7 +27,7 @@ namespace Dalronia.Xml.FO
                 /// </summary>
                 bool MoveNext(bool option1, bool option2, bool option3, bool option4);
 
-                CursorItem Current(int index, PageContext context, FormatConfig config, Elements.FoElement element);
+                CursorItem Current(int index, FlowBox context, FormatConfig config, Elements.FoElement element);
             }
         }
     }
