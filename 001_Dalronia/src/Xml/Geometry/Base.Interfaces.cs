@@ -36,7 +36,7 @@ namespace Dalronia.Xml
 {
     using XmlContext = Dalronia.Xml.PropertyName;
     using Factory = Dalronia.Xml.ElementTree.Factory;
-    using ElementFactory = Dalronia.Xml.Parsing.IParserContext;
+    using IParserContext = Dalronia.Xml.Parsing.IParserContext;
     using IFoAttribute = Dalronia.Xml.FO.IAttributeValue;
 
     namespace Readers
@@ -50,13 +50,13 @@ namespace Dalronia.Xml
     {
         #region Delegates
 
-        internal delegate IXmlElement CreateElementHandler(XmlContext context, IXmlElement parent, ElementFactory factory, object state);
+        internal delegate IXmlElement CreateElementHandler(XmlContext context, IXmlElement parent, IParserContext factory, object state);
         #endregion Delegates
     }
 
     internal interface IFactoryElement : IXmlElement
     {
-        ElementFactory Factory { get; }
+        IParserContext Factory { get; }
     }
 
     internal interface IFactoryBooleanAttribute : IFoAttribute
