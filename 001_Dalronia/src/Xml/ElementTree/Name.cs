@@ -5,7 +5,7 @@ namespace Dalronia.Xml.ElementTree {
   using NameTable = Dalronia.Xml.NameTable;
   using FoTextAttribute = Dalronia.Xml.IStringAttribute;
   using ContentNode = Dalronia.Xml.IDocumentElement;
-  using IFactoryElement = Dalronia.Xml.Parsing.IParserContext;
+  using IParserContext = Dalronia.Xml.Parsing.IParserContext;
   using System.Xml;
 
   /// <summary>
@@ -198,9 +198,9 @@ namespace Dalronia.Xml.ElementTree {
   
   internal class FactoryElement : Element, ContentNode, IXmlElement
   {
-    private readonly IFactoryElement factory;
+    private readonly IParserContext factory;
 
-    public FactoryElement(PropertyName name, IXmlLineInfo lineInfo, IFactoryElement factory)
+    public FactoryElement(PropertyName name, IXmlLineInfo lineInfo, IParserContext factory)
       : base(name, null, null, lineInfo)
     {
       // The element acts as its own context, and it has no parent or content.
@@ -208,7 +208,7 @@ namespace Dalronia.Xml.ElementTree {
       this.factory = factory;
     }
     
-    public IFactoryElement Factory
+    public IParserContext Factory
     {
       get
       {
