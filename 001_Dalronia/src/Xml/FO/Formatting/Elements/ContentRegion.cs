@@ -12,7 +12,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.FO.Formatting.Elements
 {
-    using DocumentFactory = Dalronia.Xml.Parsing.IParserContext;
+    using IParserContext = Dalronia.Xml.Parsing.IParserContext;
     /// <summary>
     /// Handler for the marker element. On Load it registers itself with its container and flags the
     /// enclosing table, flow or static-content elements as having markers.
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
         }
 
-        public override void Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, DocumentFactory documentFactory)
+        public override void Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, IParserContext documentFactory)
         {
             FoElement element = container as FoElement;
             // The marker list is created lazily on the container, and markers are appended in load

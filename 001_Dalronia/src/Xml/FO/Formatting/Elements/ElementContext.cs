@@ -13,7 +13,7 @@ using Dalronia.Drawing.Fonts;
 
 namespace Dalronia.Xml.FO.Formatting.Elements
 {
-    using DocumentFactory = Dalronia.Xml.Parsing.IParserContext;
+    using IParserContext = Dalronia.Xml.Parsing.IParserContext;
     /// <summary>
     /// Root element of a parsed document. It holds the parser factory and tracker that descendants
     /// reach through their context.
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             factory = parserFactory;
         }
 
-        public new DocumentFactory Factory
+        public new IParserContext Factory
         {
             get
             {
@@ -71,7 +71,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
 		IElementSelf IXmlElement.Owner { get { return this; } }
 
-        void IXmlElement.Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, DocumentFactory documentFactory)
+        void IXmlElement.Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, IParserContext documentFactory)
         {
 			base.Load(list, container, data, documentFactory);
         }

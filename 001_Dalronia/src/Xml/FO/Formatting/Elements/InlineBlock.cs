@@ -12,7 +12,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.FO.Formatting.Elements
 {
-    using DocumentFactory = Dalronia.Xml.Parsing.IParserContext;
+    using IParserContext = Dalronia.Xml.Parsing.IParserContext;
     /// <summary>
     /// Handler for the table-and-caption element. On Load it is replaced by a table-and-caption
     /// node built around this element.
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
         }
 
-        public override void Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, DocumentFactory documentFactory)
+        public override void Load(IList list, Dalronia.Xml.ElementTree.Element container, object data, IParserContext documentFactory)
         {
 			// The new node is named as a table and has this element as its source and an empty
 			// item list. Load is handed on to it, and base.Load is not called.
