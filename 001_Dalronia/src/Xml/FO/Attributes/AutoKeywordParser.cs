@@ -1,4 +1,4 @@
-using ValueList = Dalronia.Xml.CompositeExpression;
+using CompositeExpression = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
@@ -69,7 +69,7 @@ namespace Dalronia.Xml.FO.Attributes
 				}
 				// Every item of the list is resolved as one value, so an "auto" inside the list
 				// maps to the same enum value as a lone "auto".
-				return ((IAttributeValue)new ValueList(values)).Resolve(keywordContext);
+				return ((IAttributeValue)new CompositeExpression(values)).Resolve(keywordContext);
 			}
 		}
 

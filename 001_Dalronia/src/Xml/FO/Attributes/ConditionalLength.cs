@@ -1,4 +1,4 @@
-using ValueList = Dalronia.Xml.CompositeExpression;
+using CompositeExpression = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using AttributeNameTable = Dalronia.Xml.NameTable;
@@ -165,8 +165,8 @@ namespace Dalronia.Xml.FO.Attributes
                     break;
                 default:
                     // This branch sends no warning, so the result of ParseList goes into the
-                    // ValueList even when the text is unknown.
-                    conditional.primaryValue = new ValueList(ValueResolver.ParseList(factory, value));
+                    // CompositeExpression even when the text is unknown.
+                    conditional.primaryValue = new CompositeExpression(ValueResolver.ParseList(factory, value));
                     break;
             }
 

@@ -1,4 +1,4 @@
-using ValueList = Dalronia.Xml.CompositeExpression;
+using CompositeExpression = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
@@ -462,7 +462,7 @@ namespace Dalronia.Xml.FO.Attributes
                     names.Add( ParseFamilyName( ref word));
             }
             if( names.Count > 0)
-                GetOrCreate( store, name, factory).Family = new ValueList( names.ToArray( typeof( IAttributeValue)) as IAttributeValue[]);
+                GetOrCreate( store, name, factory).Family = new CompositeExpression( names.ToArray( typeof( IAttributeValue)) as IAttributeValue[]);
             else
                 factory.OnWarning( ErrorFactory.Create( element, name, factory.LineInfo), "Unknown value : " + value);
             return null;
@@ -659,7 +659,7 @@ namespace Dalronia.Xml.FO.Attributes
                         families.Add( ParseFamilyName( ref word));
                 }
                 if( families.Count > 0)
-                    font.Family = new ValueList( (IAttributeValue[]) families.ToArray( typeof( IAttributeValue)));
+                    font.Family = new CompositeExpression( (IAttributeValue[]) families.ToArray( typeof( IAttributeValue)));
             }
             // The shorthand always resets size adjust to none.
             font.SizeAdjust = new XmlEnum(0x23);
@@ -738,7 +738,7 @@ namespace Dalronia.Xml.FO.Attributes
         {
             get
             {
-                ValueList family = Family as ValueList;
+                CompositeExpression family = Family as CompositeExpression;
                 Dalronia.Drawing.Fonts.FontFamily[] result = null;
                 if( family != null)
                 {

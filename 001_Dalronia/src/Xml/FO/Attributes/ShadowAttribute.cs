@@ -1,5 +1,5 @@
 using CompoundAttribute = Dalronia.Xml.ElementTree.CompoundAttribute;
-using ValueList = Dalronia.Xml.CompositeExpression;
+using CompositeExpression = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
@@ -131,7 +131,7 @@ namespace Dalronia.Xml.FO.Attributes
 			
 			IAttributeValue[] result = new IAttributeValue[shadows.Count];
 			shadows.CopyTo(result);
-			return new ValueList(result);
+			return new CompositeExpression(result);
 		}
 	}
 }

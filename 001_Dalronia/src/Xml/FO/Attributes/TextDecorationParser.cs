@@ -1,4 +1,4 @@
-using ValueList = Dalronia.Xml.CompositeExpression;
+using CompositeExpression = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
@@ -73,7 +73,7 @@ namespace Dalronia.Xml.FO.Attributes
 						}
 					}
 				}
-				return new ValueList(values);
+				return new CompositeExpression(values);
 			}
 			return null;
 		}

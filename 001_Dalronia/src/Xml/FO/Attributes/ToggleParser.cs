@@ -1,4 +1,4 @@
-using ValueList = Dalronia.Xml.CompositeExpression;
+using CompositeExpression = Dalronia.Xml.CompositeExpression;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ExpressionFunction = Dalronia.Xml.AttributeFunction;
 using AttributeNameTable = Dalronia.Xml.NameTable;
@@ -421,7 +421,7 @@ internal class BorderAttribute : Dalronia.Xml.ElementTree.CompoundAttribute {
         }
             
         if (values.Length <= 4) {
-            GetOrCreate(store, name).Color = new ValueList(values);
+            GetOrCreate(store, name).Color = new CompositeExpression(values);
         }
         else {
             factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
@@ -461,7 +461,7 @@ internal class BorderAttribute : Dalronia.Xml.ElementTree.CompoundAttribute {
         }
         
         if (values.Length <= 4) {
-            GetOrCreate(store, name).Style = new ValueList(values);
+            GetOrCreate(store, name).Style = new CompositeExpression(values);
         }
         else {
             factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
@@ -517,7 +517,7 @@ internal class BorderAttribute : Dalronia.Xml.ElementTree.CompoundAttribute {
         // At most four widths are accepted, one per side; a longer list warns and leaves the
         // stored width unchanged.
         if (values.Length <= 4) {
-            GetOrCreate(store, name).Width= new ValueList(values);
+            GetOrCreate(store, name).Width= new CompositeExpression(values);
         }
         else {
             factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
