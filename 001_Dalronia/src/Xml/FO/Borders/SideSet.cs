@@ -1,4 +1,4 @@
-using LengthList = Dalronia.Xml.CompositeExpression;
+using CompositeExpression = Dalronia.Xml.CompositeExpression;
 using ResolveContext = Dalronia.Xml.IContext;
 using Dalronia.Core;
 using Dalronia.Xml.FO.Attributes;
@@ -164,9 +164,9 @@ namespace Dalronia.Xml.FO.Borders
 					// A list follows the top, right, bottom, left order: "1 2" gives top and
 					// bottom 1 and left and right 2; "1 2 3" gives top 1, left and right 2, bottom
 					// 3. A list of any other length leaves all four empty.
-					if (padding.Length is LengthList)
+					if (padding.Length is CompositeExpression)
 					{
-						LengthList list = padding.Length as LengthList;
+						CompositeExpression list = padding.Length as CompositeExpression;
 						switch (list.Items.Length)
 						{
 							case 1:
