@@ -13,7 +13,7 @@ namespace Dalronia.XML.Shapes
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
-    using AttributeValue = Dalronia.XML.Token;
+    using Token = Dalronia.XML.Token;
     using DoubleValue = Dalronia.XML.UnitLength;
     using Coordinate = Dalronia.XML.NumberLength;
     /// <summary>
@@ -75,9 +75,9 @@ namespace Dalronia.XML.Shapes
         /// This defaults to solid (type 2), so a shape without a type attribute gets a plain
         /// colour.
         /// </summary>
-        private AttributeValue type = new AttributeValue(2, "solid");
+        private Token type = new Token(2, "solid");
 
-        public AttributeValue Type
+        public Token Type
         {
             get { return type; }
             set { type = value; }
@@ -99,7 +99,7 @@ namespace Dalronia.XML.Shapes
 					case 223: case 227: case 406: case 699:
                         // Only a value whose type is 2 keeps filling enabled. Any other type turns
                         // it off.
-                        fill = ((AttributeValue)entry.Value).Type == 2;
+                        fill = ((Token)entry.Value).Type == 2;
 						break;
 
 					case 122: case 226:
@@ -132,7 +132,7 @@ namespace Dalronia.XML.Shapes
 					case 384: 
 						method = (BlurOptionsParser)entry.Value;
 						break;
-					case 628: Type = (AttributeValue)entry.Value;
+					case 628: Type = (Token)entry.Value;
 						break;
 				}
 			}

@@ -10,7 +10,7 @@ namespace Dalronia.XML.Shapes
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
-    using AttributeValue = Dalronia.XML.Token;
+    using Token = Dalronia.XML.Token;
     using DoubleValue = Dalronia.XML.UnitLength;
     using Coordinate = Dalronia.XML.UnitLength;
     /// <summary>
@@ -47,8 +47,8 @@ namespace Dalronia.XML.Shapes
 		private double lineWidth;
 		private double scale;
 
-		private AttributeValue pattern;
-		private AttributeValue dashStyle;
+		private Token pattern;
+		private Token dashStyle;
 
 		private int startArrowType;
 		private int startArrowWidth;
@@ -83,7 +83,7 @@ namespace Dalronia.XML.Shapes
 			get { return scale; }
 			set { scale = value; }
 		}
-		public AttributeValue Pattern
+		public Token Pattern
 		{
 			get { return pattern; }
 			set { pattern = value; }
@@ -118,7 +118,7 @@ namespace Dalronia.XML.Shapes
 			get { return endArrowLength; }
 			set { endArrowLength = value; }
 		}
-		public AttributeValue DashStyle
+		public Token DashStyle
 		{
 			get { return dashStyle; }
 			set { dashStyle = value; }
@@ -178,22 +178,22 @@ namespace Dalronia.XML.Shapes
 					case AttrOn:
 					case AttrOnAlt:
 					case AttrOnAlt2:
-						if (((AttributeValue)entry.Value).Type == TrueToken) isEnabled = true; else isEnabled = false;
+						if (((Token)entry.Value).Type == TrueToken) isEnabled = true; else isEnabled = false;
 						break;
                     case AttrColor:
                     case AttrStrokeColor: lineColor = (RgbColorValue)entry.Value; break;
                     // The opacity value is stored in scale and passed to ApplyOpacity as the
                     // opacity factor.
                     case AttrOpacity: scale = ((Coordinate)entry.Value).Value; break;
-                    case AttrPattern: pattern = (AttributeValue)entry.Value; break;
-                    case AttrDashStyle: dashStyle = (AttributeValue)entry.Value; break;
+                    case AttrPattern: pattern = (Token)entry.Value; break;
+                    case AttrDashStyle: dashStyle = (Token)entry.Value; break;
                     // Setting either arrow type turns Arrow on, even if the type is the default.
-                    case AttrStartArrow: startArrowType = (((AttributeValue)entry.Value).Type); Arrow = true; break;
-                    case AttrStartArrowLength: startArrowLength = (((AttributeValue)entry.Value).Type); break;
-                    case AttrStartArrowWidth: startArrowWidth = (((AttributeValue)entry.Value).Type); break;
-                    case AttrEndArrow: endArrowType = (((AttributeValue)entry.Value).Type); Arrow = true; break;
-                    case AttrEndArrowLength: endArrowLength = (((AttributeValue)entry.Value).Type); break;
-                    case AttrEndArrowWidth: endArrowWidth = (((AttributeValue)entry.Value).Type); break;
+                    case AttrStartArrow: startArrowType = (((Token)entry.Value).Type); Arrow = true; break;
+                    case AttrStartArrowLength: startArrowLength = (((Token)entry.Value).Type); break;
+                    case AttrStartArrowWidth: startArrowWidth = (((Token)entry.Value).Type); break;
+                    case AttrEndArrow: endArrowType = (((Token)entry.Value).Type); Arrow = true; break;
+                    case AttrEndArrowLength: endArrowLength = (((Token)entry.Value).Type); break;
+                    case AttrEndArrowWidth: endArrowWidth = (((Token)entry.Value).Type); break;
                     case AttrWeight:
                     case AttrStrokeWeight: LineWidth = ((DoubleValue)entry.Value).GetLength(LengthContext.Fraction, context); break;
 				}

@@ -9,7 +9,7 @@ namespace Dalronia.XML.Shapes
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
-    using AttributeValue = Dalronia.XML.Token;
+    using Token = Dalronia.XML.Token;
     /// <summary>
     /// Draws one path element of a FormulaShape: Init reads the path data and flags, then Draw
     /// turns each path command into PDF path operators through the shape's transform.
@@ -107,10 +107,10 @@ namespace Dalronia.XML.Shapes
                     case AttrPathAlt: pathData = (PathData2)entry.Value; break;
                     // Attribute values count as true only when their token type equals TrueToken;
                     // any other type sets the flag false.
-                    case AttrStroked: context.Glow.IsEnabled = (((AttributeValue)entry.Value).Type == TrueToken); break;
-                    case AttrOn: isVisible = (((AttributeValue)entry.Value).Type == TrueToken); break;
-                    case AttrFilled: context.Fill.Fill = (((AttributeValue)entry.Value).Type == TrueToken); break;
-                    case AttrArrowOk: context.Glow.Arrow = (((AttributeValue)entry.Value).Type == TrueToken); break;
+                    case AttrStroked: context.Glow.IsEnabled = (((Token)entry.Value).Type == TrueToken); break;
+                    case AttrOn: isVisible = (((Token)entry.Value).Type == TrueToken); break;
+                    case AttrFilled: context.Fill.Fill = (((Token)entry.Value).Type == TrueToken); break;
+                    case AttrArrowOk: context.Glow.Arrow = (((Token)entry.Value).Type == TrueToken); break;
 				}
 			}
 		}

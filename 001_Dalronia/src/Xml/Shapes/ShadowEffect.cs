@@ -12,7 +12,7 @@ namespace Dalronia.XML.Shapes
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
-    using AttributeValue = Dalronia.XML.Token;
+    using Token = Dalronia.XML.Token;
     using DoubleValue = Dalronia.XML.UnitLength;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
@@ -59,8 +59,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     case AttrColor2: color2 = (RgbColorValue)entry.Value; break;
                     case AttrOffset: offset = (CoordinatePair)entry.Value; break;
                     case AttrOffset2: offset2 = (CoordinatePair)entry.Value; break;
-                    case AttrOn: if (((AttributeValue)entry.Value).Type == TrueToken) isOn = true; else isOn = false; break;
-                    case AttrType: type = (AttributeValue)entry.Value; break;
+                    case AttrOn: if (((Token)entry.Value).Type == TrueToken) isOn = true; else isOn = false; break;
+                    case AttrType: type = (Token)entry.Value; break;
                     case AttrOpacity: opacity = ((DoubleValue)entry.Value).Value; break;
 				}
 			}
@@ -70,7 +70,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         /// Defaults used when the attributes do not set them: a single shadow in grey, offset by 2
         /// on each axis, with full opacity.
         /// </summary>
-        private AttributeValue type = new AttributeValue(SingleShadow, "single"); 
+        private Token type = new Token(SingleShadow, "single"); 
         private RgbColorValue color = new RgbColorValue((System.Drawing.Color)new RgbColor(0x80 / 255d, 0x80 / 255d, 0x80 / 255d)); 
         private RgbColorValue color2 = new RgbColorValue((System.Drawing.Color)new RgbColor(0xcb / 255d, 0xcb / 255d, 0xcb / 255d));
         private CoordinatePair offset = new CoordinatePair(new DoubleValue(2, LengthContext.Fraction), new DoubleValue(2, LengthContext.Fraction));

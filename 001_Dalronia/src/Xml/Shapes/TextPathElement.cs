@@ -13,7 +13,7 @@ namespace Dalronia.XML.Shapes
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
-    using AttributeValue = Dalronia.XML.Token;
+    using Token = Dalronia.XML.Token;
     using DoubleValue = Dalronia.XML.UnitLength;
     using AttributeList = Dalronia.XML.ValueList;
 using Rectangle2 = Dalronia.Core.Rectangle2;
@@ -71,7 +71,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				switch (((AttributeKey)entry.Key).Id)
 				{
 				case 406:
-					if (((AttributeValue)entry.Value).Type == BooleanParser.KeywordTrue)
+					if (((Token)entry.Value).Type == BooleanParser.KeywordTrue)
 					{
 						enabled = true;
 					}
@@ -84,7 +84,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					text = ((StyleValue)entry.Value).String;
 					break;
 				case 232:
-					if (((AttributeValue)entry.Value).Type == BooleanParser.KeywordTrue)
+					if (((Token)entry.Value).Type == BooleanParser.KeywordTrue)
 					{
 						fitPath = true;
 					}
@@ -94,7 +94,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 					break;
 				case 233:
-					if (((AttributeValue)entry.Value).Type == BooleanParser.KeywordTrue)
+					if (((Token)entry.Value).Type == BooleanParser.KeywordTrue)
 					{
 						fitShape = true;
 					}
