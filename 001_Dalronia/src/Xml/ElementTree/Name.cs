@@ -45,7 +45,7 @@ namespace Dalronia.Xml.ElementTree {
     {
       get
       {
-        return -5;
+        return ObjectKind.Name;
       }
     }
 
@@ -63,7 +63,7 @@ namespace Dalronia.Xml.ElementTree {
 
         // Only a resolved length (Type -1) is converted. Anything else, or a missing context,
         // gives NaN with no unit.
-        if (resolved.Type == -1)
+        if (resolved.Type == ObjectKind.Length)
           return resolved.ToLength(context, reference);
       }
 
@@ -76,7 +76,7 @@ namespace Dalronia.Xml.ElementTree {
       {
         FO.IAttributeValue resolved = context.FindAttribute(this);
 
-        if (resolved.Type == -1)
+        if (resolved.Type == ObjectKind.Length)
           return resolved.ToLength(context, reference);
       }
 
@@ -89,7 +89,7 @@ namespace Dalronia.Xml.ElementTree {
       {
         FO.IAttributeValue resolved = context.FindAttribute(this);
 
-        if (resolved.Type == -1)
+        if (resolved.Type == ObjectKind.Length)
           return resolved.ToLength(context, reference, name);
       }
 
@@ -137,7 +137,7 @@ namespace Dalronia.Xml.ElementTree {
     int FO.IAttributeValue.Type{
       get 
       {
-        return -6;
+        return ObjectKind.String;
       }
     }
 
