@@ -75,30 +75,30 @@ namespace Dalronia.Xml.FO.Attributes
 				ShadowAttribute x = new ShadowAttribute();
 				switch (token.Type)
 				{
-					case -7:
+					case ObjectKind.Color:
 						x[Color] = token;
 						break;
-					case -5:
+					case ObjectKind.Name:
 						// Type -5 tokens are resolved as colour names. After this step only a type
 						// -7 result is accepted as a colour.
 						x[Color] = ValueResolver.ResolveColor(name, element, factory, attributes, token.ToString());
 						break;
 				}
-				if (x[Color] == null || x[Color].Type != -7)
+				if (x[Color] == null || x[Color].Type != ObjectKind.Color)
 				{
 					failed = true;
 					break;
 				}
 				token = ValueResolver.ReadExpression(ref value, ref position, factory.Resolver, factory.NameTable, false);
 				// Offsets must be type -1 tokens.
-				if (token == null || token.Type != -1)
+				if (token == null || token.Type != ObjectKind.Length)
 				{
 					failed = true;
 					break;
 				}
 				x[XOffset] = token;
 				token = ValueResolver.ReadExpression(ref value, ref position, factory.Resolver, factory.NameTable, false);
-				if (token == null || token.Type != -1)
+				if (token == null || token.Type != ObjectKind.Length)
 				{
 					failed = true;
 					break;
@@ -109,7 +109,7 @@ namespace Dalronia.Xml.FO.Attributes
 				token = ValueResolver.ReadExpression(ref value, ref position, factory.Resolver, factory.NameTable);
 				if (token != null)
 				{
-					if (token.Type == -1)
+					if (token.Type == ObjectKind.Length)
 					{
 						x[Blur] = token;
 						token = null;
