@@ -340,7 +340,7 @@ namespace Dalronia.Xml.FO.Attributes
 				for (int i = 0; i < values.Length; i++)
 				{
 					// Type -5 is a bare token.
-					if (values[i].Type == -5)
+					if (values[i].Type == ObjectKind.Name)
 					{
 						switch (values[i].ToString())
 						{
@@ -432,7 +432,7 @@ namespace Dalronia.Xml.FO.Attributes
 			{
 				switch (item.Type)
 				{
-					case -5:	// token
+					case ObjectKind.Name:	// token
 						{
 							string token;
 
@@ -525,7 +525,7 @@ namespace Dalronia.Xml.FO.Attributes
 							continue;
 						}
 					// Type -7 is a literal; the first one is taken as the color.
-					case -7:	// literal
+					case ObjectKind.Color:	// literal
 						if (parsed.Color == null)
 						{
 							parsed.Color = item;
@@ -534,7 +534,7 @@ namespace Dalronia.Xml.FO.Attributes
 						factory.OnWarning(ErrorLocation.Create(element, name, factory.LineInfo), "Unknown value : " + value);
 						continue;
 
-					case -6:	// keyword
+					case ObjectKind.String:	// keyword
 						{
 							string token;
 
@@ -581,7 +581,7 @@ namespace Dalronia.Xml.FO.Attributes
 				parsed.PositionVertical = CenterValue;
 				for (int i = 0; i < positions.Count; i++)
 				{
-					if ((positions[i] as IPropertyValue).Type == -5)
+					if ((positions[i] as IPropertyValue).Type == ObjectKind.Name)
 					{
 						switch (positions[i].ToString())
 						{
