@@ -49,7 +49,7 @@ namespace Dalronia.Xml
                     {
                         return null;
                     }
-                case -5:
+                case ObjectKind.Name:
                     {
                         string str_color = attr.ToString();
                         if (str_color.StartsWith("#"))
@@ -107,7 +107,7 @@ namespace Dalronia.Xml
                         }
                     }
                 // Profile colours are given the factory before they are returned.
-                case -7:
+                case ObjectKind.Color:
                     if (attr is ProfileColor)
                     {
                         ProfileColor color = (ProfileColor)attr;
