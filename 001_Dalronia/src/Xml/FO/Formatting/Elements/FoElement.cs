@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 					default:
 						// Expressions and em lengths are evaluated against the parent's size, so
 						// 1.5em under a 10pt parent gives 15.
-						if(fs is BinaryExpression || fs.Type == -1 && ((LengthValue)fs).Unit == LengthValue.LengthUnit.Em)
+						if(fs is BinaryExpression || fs.Type == ObjectKind.Length && ((LengthValue)fs).Unit == LengthValue.LengthUnit.Em)
 						{
 							LengthContext np = new LengthContext();
 							
