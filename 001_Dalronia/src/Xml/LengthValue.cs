@@ -52,7 +52,7 @@ namespace Dalronia.Xml {
     {
       get
       {
-        return -1;
+        return ObjectKind.Length;
       }
     }
 
