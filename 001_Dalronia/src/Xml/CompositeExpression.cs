@@ -40,7 +40,7 @@ namespace Dalronia.Xml {
         {
         
         	// Fixed type code -9 marks a compound value.
-        	get { return -9; }
+        	get { return ObjectKind.List; }
         
         }
 
