@@ -181,7 +181,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		int IAttributeValue.Type
 		{
-			get { return -1; }
+			get { return ObjectKind.Length; }
 		}
 
 		IAttributeValue IAttributeValue.Resolve(IResolveContext context)
