@@ -78,7 +78,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		public double Complete(double crossStart, double crossEnd)
 		{
 			TableLayout table = Parent.Parent as TableLayout;
-			TableLayout.TableGrid.GridRow gridRow = table.Grid.Rows3[ColumnIndex];
+			TableLayout.TableGrid.GridRow gridRow = table.Grid.GridRows[ColumnIndex];
 			double fixedExtent = gridRow.isVisible? tracker.BlockProgressionDimension.Value : double.NaN;
 			// In collapsed-border tables, each float's after edge is raised so its after-border
 			// width reaches the widest non-fixed cell's. Example: widths 2 and 5 raise the float

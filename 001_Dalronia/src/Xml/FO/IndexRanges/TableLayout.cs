@@ -185,7 +185,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				hashtable[spanCtr] = hashtable2;
 				for (var i = 0; i < grid.RowCount; i++)
 				{
-					TableGrid.GridCell eq = grid.Rows3[i][spanCtr];
+					TableGrid.GridCell eq = grid.GridRows[i][spanCtr];
 					if (eq != null && eq.IsFirstRow)
 					{
 						int colNumber =
@@ -441,7 +441,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			var offset = 0;
 			for(int j = 0; j < grid.ColumnCountValue; j++)
 			{
-				if (grid.Rows3[row.ColumnIndex][j] == null)
+				if (grid.GridRows[row.ColumnIndex][j] == null)
 				{
 					iterator.Slots.Add(null);
 					offset++;
@@ -517,7 +517,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				var groupArea = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
 				groupArea.ColumnSpan = j;
 				groupArea.Init(contentStart, contentWidth);
-				Row rowArea = grid.Rows3[i].Owner.CreateForParent(groupArea);
+				Row rowArea = grid.GridRows[i].Owner.CreateForParent(groupArea);
 				rowArea.ColumnIndex = i;
 				double offset = 0d;
 				var oldSlotCursor = iterator.SlotCursor;
@@ -560,7 +560,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							for (int k = 1; k < cell.RowSpanValue &&
 									(i + k) < grid.RowCount; k++)
 							{
-								grid.Rows3[i + k][iterator.SlotCursor - 1].parentCell = cellArea;
+								grid.GridRows[i + k][iterator.SlotCursor - 1].parentCell = cellArea;
 							}
 
 							double d5 = grid.columnPositions[iterator.SlotCursor - 1];
@@ -605,7 +605,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							offset += ColumnExtent(currentColumn);
 							if (iterator.SequenceStep + 1 <= lastRow)
 							{
-								rowArea = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(groupArea);
+								rowArea = grid.GridRows[iterator.SequenceStep + 1].Owner.CreateForParent(groupArea);
 								rowArea.ColumnIndex = iterator.SequenceStep + 1;
 								rowArea.Offset = offset - groupArea.Offset;
 							}
@@ -775,13 +775,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 			if(grid.RowGroupList.Count > 0)
 			{
 				gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
-				rowInGroup = gridGroup.Rows.IndexOf(grid.Rows3[currentColumn]);
+				rowInGroup = gridGroup.Rows.IndexOf(grid.GridRows[currentColumn]);
 
 				if(rowInGroup == -1)
 				{
 					span++;
 					gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
-					rowInGroup = gridGroup.Rows.IndexOf(grid.Rows3[currentColumn]);
+					rowInGroup = gridGroup.Rows.IndexOf(grid.GridRows[currentColumn]);
 				}
 				groupArea = gridGroup.Owner.CloneWithParent(this);
 				groupArea.ColumnSpan = span;
@@ -796,7 +796,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				if(grid.RowCount > currentColumn)
 				{
-					rowArea = grid.Rows3[currentColumn].Owner.CreateForParent(groupArea);
+					rowArea = grid.GridRows[currentColumn].Owner.CreateForParent(groupArea);
 					rowArea.ColumnIndex = currentColumn;
 					if(sequence.HasRemainingEntries)
 					{
@@ -804,7 +804,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 					rowContext = context.Clone();
 					rowArea.Properties.ApplyKeepTogether(ref rowContext.Run);
-					if(currentColumn == 0 || grid.Rows3[currentColumn - 1].IsRowEndMarked)
+					if(currentColumn == 0 || grid.GridRows[currentColumn - 1].IsRowEndMarked)
 					{
 						rowArea.Properties.ApplyKeepWithPrevious(ref rowContext.Run);
 						LayoutHelper.AddStartChildren(rowContext, rowArea);
@@ -837,7 +837,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						for(int k = 1; k < cell.RowSpanValue &&
 									(currentColumn + k) < grid.RowCount; k++)
 						{
-							grid.Rows3[currentColumn + k][sequence.SlotCursor - 1].parentCell = tn;
+							grid.GridRows[currentColumn + k][sequence.SlotCursor - 1].parentCell = tn;
 						}
 
 						double d5 = grid.columnPositions[sequence.SlotCursor - 1];
@@ -917,7 +917,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(sequence.SequenceStep + 1 < grid.RowCount)
 					{
 						n9 = rowArea;
-						rowArea = grid.Rows3[sequence.SequenceStep + 1].Owner.CreateForParent(groupArea);
+						rowArea = grid.GridRows[sequence.SequenceStep + 1].Owner.CreateForParent(groupArea);
 						rowArea.ColumnIndex = sequence.SequenceStep + 1;
 						rowArea.Offset = offset - groupArea.Offset;
 						rowContext = context.Clone();
@@ -1060,7 +1060,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 									}
 								}
 
-								if(!bol3 && k3 != -1 && grid.Rows3[k3].HasDynamicContent)
+								if(!bol3 && k3 != -1 && grid.GridRows[k3].HasDynamicContent)
 								{
 									floatItem.IsResolved = true;
 								}
@@ -1541,7 +1541,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						second.Offset -= nextRow.Offset - (second.Parent as ISplittable).Offset;
 						second.Parent = nextRow;
 						nextCells.Add(second);
-						grid.Rows3[nextRow.ColumnIndex][second.Owner.ColumnIndex].IsOrigin = true;
+						grid.GridRows[nextRow.ColumnIndex][second.Owner.ColumnIndex].IsOrigin = true;
 					}
 				}
 			}
@@ -1843,7 +1843,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							}
 							if(row.ColumnIndex < continuation.Grid.RowCount)
 							{
-								TableGrid.GridRow gridRow = continuation.Grid.Rows3[row.ColumnIndex];
+								TableGrid.GridRow gridRow = continuation.Grid.GridRows[row.ColumnIndex];
 								if(gridRow != null)
 								{
 									gridRow.isVisible = true;
@@ -2104,7 +2104,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			protected void RemoveEmptyRows()
 			{
-				for(int r = Rows3.Count - 1; r >= 0; r--)
+				for(int r = GridRows.Count - 1; r >= 0; r--)
 				{
 					bool rowused = false;
 					GridRow row = gridRows[r];
@@ -2159,8 +2159,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 			protected void TrimSpans()
 			{
 				int myCount = 0;
-				int n00 = Rows3.Count;
-				int[] tarray13 = new int[Rows3.Count];
+				int n00 = GridRows.Count;
+				int[] tarray13 = new int[GridRows.Count];
 				for(int i = 0; i < n00 && myCount < columnCount - 1; i++)
 				{
 					GridRow row = gridRows[i];
@@ -3420,7 +3420,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			public GridRowList Rows3
+			public GridRowList GridRows
 			{
 				get {
 					return gridRows;

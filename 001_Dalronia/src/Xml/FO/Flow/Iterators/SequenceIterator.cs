@@ -211,7 +211,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
             SequenceIndex++;
             SlotIndex = 0;
             SlotList.Clear();
-            for (int i = 0; i < SequenceModel.Rows3[SequenceIndex].Count; i++)
+            for (int i = 0; i < SequenceModel.GridRows[SequenceIndex].Count; i++)
               SlotList.Add(null);
           }
           else
@@ -341,7 +341,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			if (SlotList != null && SequenceModel != null && SequenceModel.RowCount > 0)
 			{
 				SlotList.Clear();
-				for (int i = 0; i < SequenceModel.Rows3[SequenceModel.HeaderRowIndex + 1].Count; i++)
+				for (int i = 0; i < SequenceModel.GridRows[SequenceModel.HeaderRowIndex + 1].Count; i++)
 					SlotList.Add(null);
 			}
 		}
@@ -385,7 +385,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					SequenceIndex++;
 					SlotIndex = 0;
 					SlotList.Clear();
-					for (int i = 0; i < SequenceModel.Rows3[SequenceIndex].Count; i++)
+					for (int i = 0; i < SequenceModel.GridRows[SequenceIndex].Count; i++)
 						SlotList.Add(null);
 				}
 				else
@@ -398,7 +398,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			if (be == null)
 			{
-				currentCell = SequenceModel.Rows3[SequenceIndex][SlotIndex];
+				currentCell = SequenceModel.GridRows[SequenceIndex][SlotIndex];
 				if (currentCell == null)
 				{
 					SlotIndex++;
@@ -423,7 +423,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 			else
 			{
-				currentCell = SequenceModel.Rows3[SequenceIndex][SlotIndex];
+				currentCell = SequenceModel.GridRows[SequenceIndex][SlotIndex];
 			}
 
 			SlotIndex++;
@@ -441,7 +441,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			SlotList = new ArrayList();
 			int count = 0;
-			while (count < SequenceModel.Rows3[header ? 0 : SequenceModel.FooterRowIndex].Count)
+			while (count < SequenceModel.GridRows[header ? 0 : SequenceModel.FooterRowIndex].Count)
 			{
 				SlotList.Add(null);
 				count++;
@@ -458,7 +458,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       {
         get
         {
-          return IsExhausted && SequenceModel.Rows3[SequenceIndex].IsRowEndMarked;
+          return IsExhausted && SequenceModel.GridRows[SequenceIndex].IsRowEndMarked;
         }
       }
 
@@ -492,7 +492,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
           if (SequenceModel.RowCount > 0)
           {
             SlotList = new ArrayList();
-            for (int i = 0; i < SequenceModel.Rows3[SequenceModel.HeaderRowIndex + 1].Count; i++)
+            for (int i = 0; i < SequenceModel.GridRows[SequenceModel.HeaderRowIndex + 1].Count; i++)
             {
               SlotList.Add(null);
             }
