@@ -80,7 +80,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         return;
       Point2D start = new Point2D(origin.X, origin.Y);
       // Enumerators are disposed in finally blocks, just as foreach would do.
-      IEnumerator groups = Rows2.Groups.GetEnumerator();
+      IEnumerator groups = RowAreas.Groups.GetEnumerator();
       try
       {
         while (groups.MoveNext())

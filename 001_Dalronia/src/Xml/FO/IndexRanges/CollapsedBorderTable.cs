@@ -62,7 +62,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             Point2D start = new Point2D(origin.X, origin.Y);
 
             // Background and borders.
-            foreach (RowGroup group in Rows2.Groups) {
+            foreach (RowGroup group in RowAreas.Groups) {
                 // Loop through break-columns.
                 Point2D groupStart = start + writingMode.EndVector * (group.Offset - areaLayout.BeforeEdge);
 

@@ -129,7 +129,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		public RowCollection Rows2
+		public RowCollection RowAreas
 		{
 			get
 			{

@@ -219,7 +219,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 		{
 			/* Cell Borders */
 
-			int rowCount = table.Rows2.RowCount();
+			int rowCount = table.RowAreas.RowCount();
 
 			int columnCount = table.Grid.ColumnCountValue;
 
@@ -247,12 +247,12 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				do
 				{
 					row++;
-					left = table.Rows2.FindCell(row, column, true, ref spanned);
+					left = table.RowAreas.FindCell(row, column, true, ref spanned);
 
 					if (left != null && !spanned && !left.Owner.IsFirstRow)
 						left = null;
 
-					right = table.Rows2.FindCell(row, column + 1, true, ref spanned);
+					right = table.RowAreas.FindCell(row, column + 1, true, ref spanned);
 					if (spanned)
 						right = null;
 				}
@@ -311,7 +311,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						while (row + span < rowCount)
 						{
 
-							next = table.Rows2.FindCell(row + span, column + ((forward) ? 0 : 1), true, ref spanned);
+							next = table.RowAreas.FindCell(row + span, column + ((forward) ? 0 : 1), true, ref spanned);
 
 							if (next != null && next.Owner.RowSpanValue == 0)
 								next = null;
@@ -389,7 +389,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			// header is merged across columns.
 			if (table.Grid.HeaderRowIndex != -1)
 			{
-				Row headerRow = table.Rows2.GetRow(table.Grid.HeaderRowIndex);
+				Row headerRow = table.RowAreas.GetRow(table.Grid.HeaderRowIndex);
 				if (headerRow != null)
 				{
 
@@ -403,7 +403,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 					do
 					{
 						column++;
-						previous = table.Rows2.FindCell(table.Grid.HeaderRowIndex, column, false, ref spanned);
+						previous = table.RowAreas.FindCell(table.Grid.HeaderRowIndex, column, false, ref spanned);
 
 						if (previous != null && !spanned && !previous.Owner.IsTrailing)
 							previous = null;
@@ -423,7 +423,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 						while (column + span < columnCount)
 						{
-							next = table.Rows2.FindCell(table.Grid.HeaderRowIndex, column + span, false, ref spanned);
+							next = table.RowAreas.FindCell(table.Grid.HeaderRowIndex, column + span, false, ref spanned);
 
 							if ((next != null && !spanned && !next.Owner.IsTrailing) || 
 								(next != null && next.Owner.ColumnSpanValue == 0))
@@ -499,12 +499,12 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				do
 				{
 					column++;
-					above = table.Rows2.FindCell(row, column, false, ref spanned);
+					above = table.RowAreas.FindCell(row, column, false, ref spanned);
 
 					if (above != null && !spanned && !above.Owner.IsTrailing)
 						above = null;
 
-					below = table.Rows2.FindCell(row + 1, column, false, ref spanned);
+					below = table.RowAreas.FindCell(row + 1, column, false, ref spanned);
 					if (spanned)
 						below = null;
 				}
@@ -557,7 +557,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						while (column + span < columnCount)
 						{
 																
-							next = table.Rows2.FindCell(row + ((forward) ? 0 : 1), column + span, false, ref spanned);
+							next = table.RowAreas.FindCell(row + ((forward) ? 0 : 1), column + span, false, ref spanned);
 							
 							if (next != null && next.Owner.ColumnSpanValue == 0)
 								next = null;
@@ -707,7 +707,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 			// The first row of the first group gives the table's left edge and the top of row
 			// zero. This needs at least one group with at least one row.
-			RowGroup group = table.Rows2.Groups[0] as RowGroup;
+			RowGroup group = table.RowAreas.Groups[0] as RowGroup;
 			Row row = group.Rows[0] as Row;
 
 			Rectangle2 bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
@@ -715,7 +715,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 			int groupIndex = 0;
 			int rowInGroup = 0;
-			int rowCount = table.Rows2.RowCount ();
+			int rowCount = table.RowAreas.RowCount ();
 			double[] rowTops = new double[rowCount + 1];
 
 			rowTops[0] = bounds.Top;
@@ -726,10 +726,10 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 			// When a header is repeated, the body starts at the first row of the second group, not
 			// at the header.
-			if (layout.HasHeader && table.Rows2.Count > 1)
-				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).ColumnIndex;
+			if (layout.HasHeader && table.RowAreas.Count > 1)
+				firstRow = ((table.RowAreas.Groups[1] as RowGroup).Rows[0] as Row).ColumnIndex;
 
-			int lastRow = table.Rows2.RowCount () + firstRow;
+			int lastRow = table.RowAreas.RowCount () + firstRow;
 			if (layout.HasHeader) 
 				lastRow -= layout.HeaderRowIndex + 1;
 
@@ -894,14 +894,14 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				
 				if (++rowInGroup >= group.Children.Count)
 				{
-					if (++groupIndex < table.Rows2.Groups.Count)
+					if (++groupIndex < table.RowAreas.Groups.Count)
 					{
-						group = table.Rows2.Groups[groupIndex] as RowGroup;
+						group = table.RowAreas.Groups[groupIndex] as RowGroup;
 						rowInGroup = 0;
 					}
 				}
 
-				if (groupIndex < table.Rows2.Groups.Count)
+				if (groupIndex < table.RowAreas.Groups.Count)
 				{
 					row = group.Rows[rowInGroup] as Row;
 						
@@ -1289,7 +1289,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 		{
 			SeparateTableArea.BorderGridBuilder layout = table.Grid;
 
-			RowGroup group = table.Rows2.Groups[0] as RowGroup;
+			RowGroup group = table.RowAreas.Groups[0] as RowGroup;
 			Row row = group.Rows[0] as Row;
 
 			Rectangle2 bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
@@ -1297,7 +1297,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 			int groupIndex = 0;
 			int rowInGroup = 0;
-			int rowCount = table.Rows2.RowCount ();
+			int rowCount = table.RowAreas.RowCount ();
 			double[] rowTops = new double[rowCount + 1];
 
 			rowTops[0] = bounds.Top;
@@ -1306,10 +1306,10 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 			int firstRow = row.ColumnIndex;
 
-			if (layout.HasHeader && table.Rows2.Count > 1)
-				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).ColumnIndex;
+			if (layout.HasHeader && table.RowAreas.Count > 1)
+				firstRow = ((table.RowAreas.Groups[1] as RowGroup).Rows[0] as Row).ColumnIndex;
 
-			int lastRow = table.Rows2.RowCount () + firstRow;
+			int lastRow = table.RowAreas.RowCount () + firstRow;
 			if (layout.HasHeader) 
 				lastRow -= layout.HeaderRowIndex + 1;
 
@@ -1460,14 +1460,14 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				
 				if (++rowInGroup >= group.Children.Count)
 				{
-					if (++groupIndex < table.Rows2.Groups.Count)
+					if (++groupIndex < table.RowAreas.Groups.Count)
 					{
-						group = table.Rows2.Groups[groupIndex] as RowGroup;
+						group = table.RowAreas.Groups[groupIndex] as RowGroup;
 						rowInGroup = 0;
 					}
 				}
 
-				if (groupIndex < table.Rows2.Groups.Count)
+				if (groupIndex < table.RowAreas.Groups.Count)
 				{
 					row = group.Rows[rowInGroup] as Row;
 						
