@@ -70,7 +70,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			public override AreaIterator Clone(AreaIterator parent)
 			{
 				PositionNodes.Position position = new Position(ContentElement);
-				position.Position3 = this.Position3;
+				position.ChildIndex = this.ChildIndex;
 				// The child iterator is cloned with the copy as its parent, so the copied child
 				// chain hangs under the copy rather than the original.
 				if (this.ChildIterator != null)

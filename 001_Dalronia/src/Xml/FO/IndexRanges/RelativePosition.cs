@@ -565,7 +565,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			/// </summary>
 			public override ContentCursor Clone(ContentCursor cursor) {
 				Position copy = new Position(ContentElement);
-				copy.Position3 = Position3;
+				copy.ChildIndex = ChildIndex;
 				if (ChildIterator != null) {
 					copy.ChildIterator = ChildIterator.Clone(copy);
 				}				

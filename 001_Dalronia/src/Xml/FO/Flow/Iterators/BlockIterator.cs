@@ -35,7 +35,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 
 		private BlockIterator(BlockIterator other, ContentIterator parent) : base(other.ContentElement) {
 			Breaker = other.Breaker;
-			Position3 = other.Position3;
+			ChildIndex = other.ChildIndex;
 			ChildIterator = other.ChildIterator == null ? null : other.ChildIterator.Clone(this);
 			Parent = parent == null ? other.Parent : parent;
 			startIndex = other.startIndex;
@@ -61,10 +61,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 
 			Parent = parent;
 
-			Position3 = 0;
-			startIndex = parent.Position3;
+			ChildIndex = 0;
+			startIndex = parent.ChildIndex;
 			FlowNodeList nodes = new FlowNodeList();
-			int index = parent.Position3;
+			int index = parent.ChildIndex;
 			bool onlyFlagged = true;
 			// The loop gathers consecutive inline-level children of the parent, starting at the
 			// parent's cursor, into one run of shaped text; it stops at the first child that is
@@ -163,17 +163,17 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			// With nothing to lay out, the iterator is placed at the end and EndIndex is one past
 			// the parent's cursor, so the parent skips just this child.
 			if (Breaker.Count == 0 || Breaker.Elements.Count == 0) {
-				Position3 = Breaker.Elements.Count;
-				EndIndex = parent.Position3 + 1;
+				ChildIndex = Breaker.Elements.Count;
+				EndIndex = parent.ChildIndex + 1;
 				return;
 			}
 
 			IFont font = Breaker[0].Font;
 			parent.Element.Font2 = font;
 			// The parent's cursor moves to the last gathered child; EndIndex records it.
-			EndIndex = parent.Position3 = index - 1;
+			EndIndex = parent.ChildIndex = index - 1;
 
-			ChildIterator = ((FoElement) Breaker.Elements[Position3]).CreateLayoutItem(state, this);
+			ChildIterator = ((FoElement) Breaker.Elements[ChildIndex]).CreateLayoutItem(state, this);
 		}
 
 		public override bool IsPositioned {
@@ -183,7 +183,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		}
 
 		public void Copy(BlockIterator other) {
-			Position3 = other.Position3;
+			ChildIndex = other.ChildIndex;
 			startIndex = other.startIndex;
 			if (other.ChildIterator != null) {
 				ChildIterator = other.ChildIterator.Clone(this);
@@ -199,12 +199,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 
 		public override void SetChild(ContentCursor cursor, FoElement element) {
 			if (element != null && ContentElement != null) {
-				Position3 = Breaker.Elements.IndexOf(element);
-				if (Position3 == -1)
+				ChildIndex = Breaker.Elements.IndexOf(element);
+				if (ChildIndex == -1)
 					if (cursor is LinkPosition)
-						Position3 = Breaker.Elements.IndexOf((cursor as LinkPosition).anchorElement);
+						ChildIndex = Breaker.Elements.IndexOf((cursor as LinkPosition).anchorElement);
 			} else {
-				Position3 = 0;
+				ChildIndex = 0;
 			}
 
 			ChildIterator = cursor;
@@ -321,16 +321,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				return false;
 			// A negative position means layout has not yet reached the first element, so there is
 			// still more to lay out.
-			if (Position3 < 0)
+			if (ChildIndex < 0)
 				return true;
 			if (ChildIterator != null) {
 				if (ChildIterator.IsFinished())
 					return true;
 				// The current element is finished, so more remains only if a later element exists.
-				return Position3 < Breaker.Elements.Count - 1;
+				return ChildIndex < Breaker.Elements.Count - 1;
 			}
 
-			return Position3 < Breaker.Elements.Count;
+			return ChildIndex < Breaker.Elements.Count;
 		}
 
 		public void RefreshFont(LayoutState state) {
@@ -339,13 +339,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			if (hasInitialPropertySet && StopCount > 0) {
 				Breaker = new TextShaper(originalNodes, Parent.Element.Measure(null, state.State.Config.Fonts.FontSize), state.Resources, state.Leading.WritingMode, new BidiRunResolver.RunFactory(CloneFlowNode), state.State.Config.Fonts.FontSize);
 				if (Breaker.Count == 0) {
-					Position3 = Breaker.Elements.Count;
+					ChildIndex = Breaker.Elements.Count;
 					return;
 				}
 
 				IFont font = Breaker[0].Font;
 				Parent.Element.Font2 = font;
-				ChildIterator.SetElement(Breaker.Elements[Position3] as FoElement);
+				ChildIterator.SetElement(Breaker.Elements[ChildIndex] as FoElement);
 				hasInitialPropertySet = false;
 				initialPropertySet = null;
 			}
@@ -356,11 +356,11 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			// last element this returns null.
 			if (ChildIterator != null && !ChildIterator.IsFinished()) {
 				ChildIterator = null;
-				Position3++;
+				ChildIndex++;
 			}
 
-			if (ChildIterator == null && Position3 < Breaker.Elements.Count)
-				ChildIterator = ((FoElement) Breaker.Elements[Position3]).CreateLayoutItem(state, this);
+			if (ChildIterator == null && ChildIndex < Breaker.Elements.Count)
+				ChildIterator = ((FoElement) Breaker.Elements[ChildIndex]).CreateLayoutItem(state, this);
 
 			return ChildIterator;
 		}

@@ -26,18 +26,18 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 
     protected ContentCursor		ChildIterator;
 
-    protected internal int		Position3;
+    protected internal int		ChildIndex;
 
     public ContentIterator(FoElement element) {
       ContentElement = element;
       ChildIterator = null;
-      Position3 = -1;
+      ChildIndex = -1;
     }
 
     protected ContentIterator(ContentIterator other) {
       ContentElement = other.ContentElement;
       
-      Position3 = other.Position3;
+      ChildIndex = other.ChildIndex;
       if  (other.ChildIterator != null) {
         // The child is cloned with this copy as parent so the two cursors advance independently.
         ChildIterator = other.ChildIterator.Clone(this);
@@ -54,16 +54,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
       // A block resumed across pages carries its own end index, so the position comes from it
       // rather than from searching Contents.
       if (child is BlockIterator) {
-        Position3 = (child as BlockIterator).EndIndex;
+        ChildIndex = (child as BlockIterator).EndIndex;
         ChildIterator = child.Clone(this);
         return;
       }
       if (element != null && ContentElement != null) {
         // IndexOf returns -1 when the element is not a direct child, which puts the cursor back in
         // the not-started state.
-        Position3 = ContentElement.Contents.IndexOf(element);
+        ChildIndex = ContentElement.Contents.IndexOf(element);
       } else {
-        Position3 = 0;
+        ChildIndex = 0;
       }
       ChildIterator = child;
     }
@@ -79,7 +79,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
         return false;
       }
 
-      if (Position3 < 0) {
+      if (ChildIndex < 0) {
         return true;
       }
 
@@ -87,12 +87,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
         if (ChildIterator.IsFinished()) {
           return true;
         }
-        // While a child is active, Position3 still points at that child, so only later siblings
+        // While a child is active, ChildIndex still points at that child, so only later siblings
         // count; without the minus one a finished last child would report more content.
-        return (Position3 < ContentElement.Contents.Count - 1);
+        return (ChildIndex < ContentElement.Contents.Count - 1);
       }
       
-      return (Position3 < ContentElement.Contents.Count);
+      return (ChildIndex < ContentElement.Contents.Count);
     }
 
     public void Reset() {
@@ -108,18 +108,18 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
       // once instead of being skipped before layout sees it.
       if (ChildIterator != null && ! ChildIterator.IsFinished() && ChildIterator.HasNext()) {
         ChildIterator = null;
-        Position3++;
+        ChildIndex++;
       }
 
-      // Position3 of -1 marks "not started"; the first call moves it to the first child.
-      if (Position3 < 0) {
-        Position3 = 0;
+      // ChildIndex of -1 marks "not started"; the first call moves it to the first child.
+      if (ChildIndex < 0) {
+        ChildIndex = 0;
       }
       
-      // With 3 contents and Position3 at 3, no item is created and the current child, possibly
+      // With 3 contents and ChildIndex at 3, no item is created and the current child, possibly
       // null, is returned.
-      if (ChildIterator == null && ContentElement.Contents != null && Position3 < ContentElement.Contents.Count) {
-        ChildIterator = (ContentElement.Contents[Position3] as FoElement).CreateLayoutItem(state, this);
+      if (ChildIterator == null && ContentElement.Contents != null && ChildIndex < ContentElement.Contents.Count) {
+        ChildIterator = (ContentElement.Contents[ChildIndex] as FoElement).CreateLayoutItem(state, this);
       }
       
 
@@ -143,26 +143,26 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
     public void SetElement(FoElement element) {
       ContentElement = element;
       if (ChildIterator != null) {
-        // Assumes Position3 is a valid index into the new element's Contents; -1 or past the end
+        // Assumes ChildIndex is a valid index into the new element's Contents; -1 or past the end
         // throws.
-        ChildIterator.SetElement(ContentElement.Contents[Position3] as FoElement);
+        ChildIterator.SetElement(ContentElement.Contents[ChildIndex] as FoElement);
       }
     }
 
     public virtual bool HasNext() {
       // Position 0 counts as advanced only once the first child itself has advanced.
-      return ((Position3 > 0) || (Position3 == 0 && ChildIterator != null &&ChildIterator.HasNext()));
+      return ((ChildIndex > 0) || (ChildIndex == 0 && ChildIterator != null &&ChildIterator.HasNext()));
     }
 
     public void Skip() {
       if (ChildIterator != null) {
         ChildIterator = null;
       }
-      if (Position3 < 0) {
-        Position3 = 0;
+      if (ChildIndex < 0) {
+        ChildIndex = 0;
       }
       // A not-started cursor skips the first child: -1 becomes 1, as does 0.
-      Position3++;
+      ChildIndex++;
     }
 
     public class BufferedContentIterator : ContentIterator {

@@ -470,7 +470,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 								// The shared sequence is rewound to the split point, and a copy of
 								// the split's pending list is taken. This lets the next page
 								// continue exactly where the content broke.
-								position.Sequence.SetChild( rest.Child, rest.Element.Contents[rest.Position3] as FoElement );
+								position.Sequence.SetChild( rest.Child, rest.Element.Contents[rest.ChildIndex] as FoElement );
 								position.Sequence.Pending = new System.Collections.ArrayList( rest.Pending );
 								// Floats carried by the content after the split are detached from
 								// their current parents, so they are not placed twice.
