@@ -119,7 +119,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
             this.CanBreak = !cursor.HasNext();
             state.IsPending = true;
-            this.Begin2(state);
+            this.Begin(state);
             this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;
             // The cross end is set before ResolveSizes so that sizes are resolved against the
             // space left after the block offset, padding and border.

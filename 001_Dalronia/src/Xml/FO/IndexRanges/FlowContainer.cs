@@ -189,7 +189,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             }
 		}
 
-		protected override FormatResult Begin2(LayoutState state) {
+		protected override FormatResult Begin(LayoutState state) {
 
 			FlowBox initial = FlowBox.Create(writingMode, 0, 0, 0, 0);
 			// Arranging a zero box first creates the resolved spacing and lengths that are read

@@ -235,9 +235,9 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 			get { return true; }
 		}
-		protected override FormatResult Begin2(LayoutState area) 
+		protected override FormatResult Begin(LayoutState area) 
 		{
-			FormatResult space_adj = base.Begin2(area);
+			FormatResult space_adj = base.Begin(area);
 
 			// The segment offset is the negation of the start and before edges, measured from the
 			// cell origin after base setup has fixed offsets.

@@ -36,7 +36,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 		}
 
-		protected override BreakFlag Begin2( LayoutState state ) {
+		protected override BreakFlag Begin( LayoutState state ) {
 			// A width pass runs on a cloned state with fresh spans, so the caller's state is left
 			// as it was before the base begin.
 			LayoutState copy = state.Clone();
@@ -47,7 +47,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			copy.Trailing = outer;
 			copy.Leading = inner;
 			Width( copy, element.CreateLayoutItem(state, null), true );
-			return base.Begin2(state);
+			return base.Begin(state);
 		}
 
 		public override bool Width( LayoutState state, AreaIterator items, bool force ) {

@@ -276,7 +276,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 			return FormatResult.Create(true, FormatResultType.Completed);
 		}
-		protected override FormatResult Begin2(FormatState state)
+		protected override FormatResult Begin(FormatState state)
 		{
 			return null;
 		}

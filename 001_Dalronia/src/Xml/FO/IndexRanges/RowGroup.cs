@@ -118,7 +118,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             return BreakFlag.Create(true, FormatResultType.Completed);
         }
 
-        protected override BreakFlag Begin2(FormatState state)
+        protected override BreakFlag Begin(FormatState state)
         {
             return null;
         }

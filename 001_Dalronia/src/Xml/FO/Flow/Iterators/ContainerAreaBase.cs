@@ -585,7 +585,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return position;
 		}
 
-		protected virtual BreakFlag Begin2(LayoutState state)
+		protected virtual BreakFlag Begin(LayoutState state)
 		{
 			// Offsets are first arranged against an empty origin box so the resolved lengths and
 			// spacing used below are available before any position exists.
@@ -690,12 +690,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		public virtual BreakFlag Format(LayoutState state, ContentCursor cursor)
 		{
-			// Content counts as present only once the cursor has advanced; Begin2 relies on this
+			// Content counts as present only once the cursor has advanced; Begin relies on this
 			// to choose conditionality.
 			CanBreak = !cursor.HasNext();
 			BreakFlag result;
 
-			if ((result = Begin2(state)) != null)
+			if ((result = Begin(state)) != null)
 			{
 				return result;
 			}

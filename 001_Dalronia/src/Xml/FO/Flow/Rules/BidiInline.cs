@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             blockLength = innerArea.blockDimension;
 		}
 
-		protected override BreakFlag Begin2(LayoutState layout)
+		protected override BreakFlag Begin(LayoutState layout)
 		{
 			var empty = FlowBox.Create(writingMode, 0, 0, 0, 0);
 			offsets.Arrange(empty, this);
@@ -326,7 +326,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		public override BreakFlag Format(LayoutState layout, ContentCursor cursor)
 		{
             BreakFlag result;
-            result = Begin2(layout);
+            result = Begin(layout);
             if (result != null)
                 return result;
 			this.shaper = layout.Breaker;

@@ -311,7 +311,7 @@ public override bool Width(LayoutState state, ContentCursor cursor, bool commit)
 {
 CanBreak = true;
 CanStretch = false;
-Begin2(state);
+Begin(state);
 tracker.ApplyKeepTogether(ref state.Run);
 LayoutItem last = null;
 Dalronia.Core.FloatBounds constraint;

@@ -217,9 +217,9 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             renderer.Render(this, position);
         }
 
-        protected override FormatResult Begin2(LayoutState state) {
+        protected override FormatResult Begin(LayoutState state) {
             state.IsPending = true;
-            FormatResult result = base.Begin2(state);
+            FormatResult result = base.Begin(state);
             // Translation undoes the start and before offsets so content is drawn from this
             // container's own origin.
             translation = new Offset(-this.offsets.Start, -this.offsets.BeforeEdge);

@@ -318,7 +318,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		}
 
 	
-		protected override BreakFlag Begin2( LayoutState state )
+		protected override BreakFlag Begin( LayoutState state )
 		{
 			return null;
 		}
