@@ -207,7 +207,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 				}
 			}
 		}
-		public bool IsResolved2
+		public bool IsResolved
 		{
 			get { return resolved; }
 			set { resolved = value; }

@@ -1882,7 +1882,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			double edge = before ? double.PositiveInfinity : 0d;
 			RowGroup group = _rows.Groups[first ? 0 : _rows.Groups.Count - 1] as RowGroup;
 			Row row = group.Rows[first ? 0 : group.Rows.Count - 1] as Row;
-			if(edge == 0d && !row.IsResolved2 && !double.IsNaN(row.Properties.BlockProgressionDimension.Optimum))
+			if(edge == 0d && !row.IsResolved && !double.IsNaN(row.Properties.BlockProgressionDimension.Optimum))
 			{
 				edge = row.Properties.BlockProgressionDimension.Optimum;
 			}
