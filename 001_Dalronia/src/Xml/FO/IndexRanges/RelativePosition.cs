@@ -52,7 +52,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// <summary>
 		/// Area reserved for floating content.
 		/// </summary>
-		public Dalronia.Xml.FO.Borders.FlowBox Bounds2 {
+		public Dalronia.Xml.FO.Borders.FlowBox FloatArea {
 			get {
 				// Widens the final area by the float's offset from the anchor on each side, so the
 				// result stays centred on the same point while covering the anchor-relative

@@ -930,7 +930,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 		/// </summary>
 		public void Apply(AlignmentContext area, double offset) {
 			(inner as RelativePosition).UpdateAnchor(area, offset);
-			FlowBox bounds = (inner as RelativePosition).Bounds2;
+			FlowBox bounds = (inner as RelativePosition).FloatArea;
 			range.CrossStart = bounds.CrossStart;
 			range.CrossEnd = bounds.CrossEnd;
 			range.Start = bounds.Start;

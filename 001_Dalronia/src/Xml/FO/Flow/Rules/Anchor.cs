@@ -375,7 +375,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                                             position.Format(state, new RelativePosition.Position(element), chain == null ? null : chain.Items);
                                             this.children.Add(position);
 
-                                            FlowBox bounds = position.Bounds2;
+                                            FlowBox bounds = position.FloatArea;
                                             // The box template is stored on the position so it can
                                             // be appended to the chain, which was defaulted to
                                             // state.Floats above.
