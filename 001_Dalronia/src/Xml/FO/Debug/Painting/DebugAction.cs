@@ -64,7 +64,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 		}
 
 		public bool Apply(AlignmentContext context, Dalronia.Core.Point2D origin, Dalronia.Drawing.Document.Faces.PageOutput output, DebugInfo info) {
-			if(filter == null || filter.Matches2(context)) {
+			if(filter == null || filter.Matches(context)) {
 				foreach(DebugNodeParser.IDebugElement action in elements) {
 					action.Apply(context, origin, output, info);
 				}
@@ -78,7 +78,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 		/// Same match as Apply, but each element gets Prepare instead of Apply.
 		/// </summary>
 		public bool ApplyWith(AlignmentContext context, Dalronia.Core.Point2D origin, Dalronia.Drawing.Document.Faces.PageOutput output, DebugInfo info) {
-			if(filter == null || filter.Matches2(context)) {
+			if(filter == null || filter.Matches(context)) {
 				foreach(DebugNodeParser.IDebugElement action in elements) {
 					action.Prepare(context, origin, output, info);
 				}

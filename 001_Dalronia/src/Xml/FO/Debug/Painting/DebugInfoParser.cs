@@ -124,7 +124,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 		}
 
 		public interface IFilter {
-			bool Matches2(AlignmentContext context);
+			bool Matches(AlignmentContext context);
 		}
 
 		private class OrFilter : IFilter {
@@ -144,9 +144,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 			/// <summary>
 			/// An empty or list matches nothing.
 			/// </summary>
-			bool IFilter.Matches2(AlignmentContext context) {
+			bool IFilter.Matches(AlignmentContext context) {
 				foreach(IFilter fltr in filters) {
-					if(fltr.Matches2(context)) return true;
+					if(fltr.Matches(context)) return true;
 				}
 				return false;
 			}
@@ -168,9 +168,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 			/// <summary>
 			/// An empty and list matches everything.
 			/// </summary>
-			bool IFilter.Matches2(AlignmentContext context) {
+			bool IFilter.Matches(AlignmentContext context) {
 				foreach(IFilter fltr in filters) {
-					if(fltr.Matches2(context) == false) return false;
+					if(fltr.Matches(context) == false) return false;
 				}
 				return true;
 			}
@@ -193,10 +193,10 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 			/// Every child is evaluated, with no early exit, because the count must be exactly one;
 			/// with three children, two matches give false.
 			/// </summary>
-			bool IFilter.Matches2(AlignmentContext context) {
+			bool IFilter.Matches(AlignmentContext context) {
 				int n = 0;
 				foreach(IFilter fltr in filters) {
-					if(fltr.Matches2(context)) n++;
+					if(fltr.Matches(context)) n++;
 				}
 				return n == 1;
 			}
@@ -217,8 +217,8 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.Read();
 			}
 
-			bool IFilter.Matches2(AlignmentContext context) {
-				return !inner.Matches2(context);
+			bool IFilter.Matches(AlignmentContext context) {
+				return !inner.Matches(context);
 			}
 		}
 
@@ -239,8 +239,8 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 			/// A null context is passed on as null, so the inner filter decides what a missing
 			/// parent means.
 			/// </summary>
-			bool IFilter.Matches2(AlignmentContext context) {
-				return inner.Matches2(context != null ? context.Parent : null);
+			bool IFilter.Matches(AlignmentContext context) {
+				return inner.Matches(context != null ? context.Parent : null);
 			}
 		}
 
@@ -257,13 +257,13 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.Read();
 			}
 
-			bool IFilter.Matches2(AlignmentContext context) {
+			bool IFilter.Matches(AlignmentContext context) {
 				// The area itself is never tested; the walk starts at its parent. The inner filter
 				// also sees the null past the root once before the loop ends.
 				for(;;) {
 					if(context == null) return false;
 					context = context.Parent;
-					if(inner.Matches2(context)) return true;
+					if(inner.Matches(context)) return true;
 				}
 			}
 		}
@@ -281,10 +281,10 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.Read();
 			}
 
-			bool IFilter.Matches2(AlignmentContext context) {
+			bool IFilter.Matches(AlignmentContext context) {
 				if(context == null || context.Children == null) return false;
 				foreach(AlignmentContext kid in context.Children) {
-					if(inner.Matches2(kid)) return true;
+					if(inner.Matches(kid)) return true;
 				}
 				return false;
 			}
@@ -308,7 +308,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 			/// only direct children.
 			/// </summary>
 			private bool MatchesSubtree(AlignmentContext context) {
-				if(inner.Matches2(context)) return true;
+				if(inner.Matches(context)) return true;
 				if(context.Children != null) {
 					foreach(AlignmentContext kid in context.Children) {
 						if(MatchesSubtree(kid)) return true;
@@ -320,7 +320,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 			/// <summary>
 			/// Only descendants are tested; the area itself is not.
 			/// </summary>
-			bool IFilter.Matches2(AlignmentContext context) {
+			bool IFilter.Matches(AlignmentContext context) {
 				if(context == null || context.Children == null) return false;
 				foreach(AlignmentContext kid in context.Children) {
 					if(MatchesSubtree(kid)) return true;
@@ -364,7 +364,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.Read();
 			}
 
-			public bool Matches2(AlignmentContext context) {
+			public bool Matches(AlignmentContext context) {
 				if(areaClass != null && context != null) {
 					Area areaName = context.Display;
 					bool contains = false;
