@@ -888,7 +888,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (this.path.IsDataValid()) {
                 this.path.Draw(writer);
             }
-            this.textBox.Paint2(writer);
+            this.textBox.Paint(writer);
             this.gradient.PaintImage(writer);
             writer.RestoreState();
         }

@@ -119,7 +119,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         /// Draws the content inside the padded bounds of the shape.
         /// </summary>
         /// <param name="writer"></param>
-        internal void Paint2(ContentWriter writer)
+        internal void Paint(ContentWriter writer)
         {
             // An empty or missing stream draws nothing and leaves the page size untouched.
             if (imageStream == null || imageStream.Length == 0)
