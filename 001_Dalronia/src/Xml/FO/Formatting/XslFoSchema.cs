@@ -619,7 +619,7 @@ namespace Dalronia.Xml.FO.Formatting {
             // Each table cell gets its own area and content iterator. This lets cell content be
             // laid out like a small flow.
             TableCellElement = Register("table-cell", true, false, new ElementHandler.AreaFilter(Dalronia.Xml.FO.IndexRanges.InlineArea.Create), new ElementHandler.InlineFilter(Dalronia.Xml.FO.Flow.Iterators.ContentIterator.Create));
-            ListBlockElement = Register("list-block", true, false, new ElementHandler.AreaFilter(Dalronia.Xml.FO.IndexRanges.List.Create2), new ElementHandler.InlineFilter(Dalronia.Xml.FO.Flow.Iterators.ContentIterator.Create));
+            ListBlockElement = Register("list-block", true, false, new ElementHandler.AreaFilter(Dalronia.Xml.FO.IndexRanges.List.Create), new ElementHandler.InlineFilter(Dalronia.Xml.FO.Flow.Iterators.ContentIterator.Create));
             ListItemElement = Register("list-item", true, false, new ElementHandler.AreaFilter(Dalronia.Xml.FO.IndexRanges.ListBlock.Create), new ElementHandler.InlineFilter(Dalronia.Xml.FO.IndexRanges.ListBlock.Position.Factory));
             // A null area filter means list-item-body creates no area of its own. Its content
             // iterator still runs, inside the area that the list-item handler creates.

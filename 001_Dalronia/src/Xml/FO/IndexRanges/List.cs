@@ -26,7 +26,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			labelSeparation = element[XslFoSchema.ProvisionalLabelSeparationAttribute].GetAbsolute(tracker, BlockProperties.InlineProgressionDimOfParentBlock);
 		}
 
-		public static Area Create2( Dalronia.Xml.FO.Formatting.Elements.FoElement listElement, Area parentArea, LayoutState state ) {
+		public static Area Create( Dalronia.Xml.FO.Formatting.Elements.FoElement listElement, Area parentArea, LayoutState state ) {
 			return new List( parentArea, listElement, state.State );
 		}
 
