@@ -2860,7 +2860,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				double[] tableDimensions, bool defaultdimensions, LayoutPhase phase)
 			{
 				IDictionary hashtable = table.BuildSpanTable();
-				double[] tarray7, tarray6;
+				double[] minimumWidths, tarray6;
 
 				LayoutState context = CreateWidthScope(state);
 				ArrayList list = new ArrayList();
@@ -2868,7 +2868,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					list.Add(0d);
 				}
-				table.ResolveColumnWidths(context, out tarray7, hashtable,
+				table.ResolveColumnWidths(context, out minimumWidths, hashtable,
 				list, TableLayout.MinimumCellWidth);
 				table.ResolveColumnWidths(context, out tarray6, hashtable,
 				list, TableLayout.MaximumCellWidth);
@@ -2887,9 +2887,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 					for(int i = 0; i < columnCount; i++)
 					{
 						if(tableDimensions[i] > 0d && tableDimensions[i] >=
-						tarray7[i])
+						minimumWidths[i])
 						{
-							tarray7[i] = tableDimensions[i];
+							minimumWidths[i] = tableDimensions[i];
 							tarray6[i] = tableDimensions[i];
 						}
 					}
@@ -2898,9 +2898,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				//Adjust the fixed if using separate borders
 				if(writingMode == 3)
 				{
-					for(int i = 0; i < tarray7.Length; i++)
+					for(int i = 0; i < minimumWidths.Length; i++)
 					{
-						tarray7[i] += table.FullSpacing * 2d;
+						minimumWidths[i] += table.FullSpacing * 2d;
 						tarray6[i] += table.FullSpacing * 2d;
 					}
 				}
@@ -2909,7 +2909,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				double d7 = 0d;
 				for(int i = 0; i < columnCount; i++)
 				{
-					d7 += tarray7[i];
+					d7 += minimumWidths[i];
 				}
 				remainingWidth -= d7;
 				if(Math.Abs(remainingWidth) < 0.0001)
@@ -2917,9 +2917,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 					remainingWidth = 0d;
 				}
 
-				for(int k = 0; k < tarray7.Length; k++)
+				for(int k = 0; k < minimumWidths.Length; k++)
 				{
-					columnOffsets[k] = tarray7[k];
+					columnOffsets[k] = minimumWidths[k];
 				}
 
 				if(!defaultdimensions)
@@ -2960,7 +2960,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 								if(tarray6[i] >
 								columnOffsets[i] || putme == columnCount)
 								{
-									columnOffsets[i] += d8 * (tarray7[i] / d7) - 0.001;
+									columnOffsets[i] += d8 * (minimumWidths[i] / d7) - 0.001;
 								}
 							}
 						}
