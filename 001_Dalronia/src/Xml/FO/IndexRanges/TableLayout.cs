@@ -2860,7 +2860,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				double[] tableDimensions, bool defaultdimensions, LayoutPhase phase)
 			{
 				IDictionary hashtable = table.BuildSpanTable();
-				double[] minimumWidths, tarray6;
+				double[] minimumWidths, maximumWidths;
 
 				LayoutState context = CreateWidthScope(state);
 				ArrayList list = new ArrayList();
@@ -2870,14 +2870,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 				table.ResolveColumnWidths(context, out minimumWidths, hashtable,
 				list, TableLayout.MinimumCellWidth);
-				table.ResolveColumnWidths(context, out tarray6, hashtable,
+				table.ResolveColumnWidths(context, out maximumWidths, hashtable,
 				list, TableLayout.MaximumCellWidth);
 
 				for(int i = 0; i < columnCount; i++)
 				{
-					if(double.IsPositiveInfinity(tarray6[i]))
+					if(double.IsPositiveInfinity(maximumWidths[i]))
 					{
-						tarray6[i] = remainingWidth;
+						maximumWidths[i] = remainingWidth;
 					}
 				}
 
@@ -2890,7 +2890,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						minimumWidths[i])
 						{
 							minimumWidths[i] = tableDimensions[i];
-							tarray6[i] = tableDimensions[i];
+							maximumWidths[i] = tableDimensions[i];
 						}
 					}
 				}
@@ -2901,7 +2901,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					for(int i = 0; i < minimumWidths.Length; i++)
 					{
 						minimumWidths[i] += table.FullSpacing * 2d;
-						tarray6[i] += table.FullSpacing * 2d;
+						maximumWidths[i] += table.FullSpacing * 2d;
 					}
 				}
 
@@ -2941,11 +2941,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 							{
 								double tempIPD = columnOffsets[i] +
 								remainingWidth * (columnOffsets[i] / d7) - 0.001;
-								if(tempIPD > tarray6[i])
+								if(tempIPD > maximumWidths[i])
 								{
-									columnOffsets[i] = tarray6[i];
+									columnOffsets[i] = maximumWidths[i];
 									putme++;
-									d8 += tempIPD - tarray6[i];
+									d8 += tempIPD - maximumWidths[i];
 								}
 								else
 								{
@@ -2957,7 +2957,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							for(int i = 0; i < columnCount; i++)
 							{
-								if(tarray6[i] >
+								if(maximumWidths[i] >
 								columnOffsets[i] || putme == columnCount)
 								{
 									columnOffsets[i] += d8 * (minimumWidths[i] / d7) - 0.001;
@@ -2973,7 +2973,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					double agg = 0d;
 					for(int i = 0; i < columnCount; i++)
 					{
-						agg += tarray6[i];
+						agg += maximumWidths[i];
 					}
 					double flowWidth = 0d;
 
@@ -2982,7 +2982,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						for(int i = 0; i < columnCount; i++)
 						{
-							columnOffsets[i] = tarray6[i];
+							columnOffsets[i] = maximumWidths[i];
 						}
 						remainingWidth = state.Leading.MainExtent - agg;
 						return;
@@ -2991,10 +2991,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 					int count = 0;
 					for(int i = 0; i < columnCount; i++)
 					{
-						if(columnOffsets[i] + sum >= tarray6[i])
+						if(columnOffsets[i] + sum >= maximumWidths[i])
 						{
-							remainingWidth -= tarray6[i] - columnOffsets[i];
-							columnOffsets[i] = tarray6[i];
+							remainingWidth -= maximumWidths[i] - columnOffsets[i];
+							columnOffsets[i] = maximumWidths[i];
 							count++;
 						}
 					}
@@ -3002,7 +3002,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						for(int i = 0; i < columnCount; i++)
 						{
-							sum = remainingWidth * (tarray6[i] / agg) - 0.001;
+							sum = remainingWidth * (maximumWidths[i] / agg) - 0.001;
 							columnOffsets[i] += sum;
 						}
 						remainingWidth = 0d;
@@ -3014,7 +3014,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						remainingWidth / (columnCount - count);
 						for(int i = 0; i < columnCount; i++)
 						{
-							if(columnOffsets[i] != tarray6[i])
+							if(columnOffsets[i] != maximumWidths[i])
 							{
 								columnOffsets[i] += sum;
 							}
