@@ -2160,7 +2160,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				int myCount = 0;
 				int n00 = GridRows.Count;
-				int[] tarray13 = new int[GridRows.Count];
+				int[] lastCellIndices = new int[GridRows.Count];
 				for(int i = 0; i < n00 && myCount < columnCount - 1; i++)
 				{
 					GridRow row = gridRows[i];
@@ -2170,14 +2170,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 						k--;
 					}
 					myCount = Math.Max(myCount, k);
-					tarray13[i] = k;
+					lastCellIndices[i] = k;
 				}
 				if(myCount < columnCount - 1)
 				{
 					for(int i = 0; i < n00 && myCount < columnCount - 1; i++)
 					{
 						GridRow row1 = gridRows[i];
-						int k1 = tarray13[i];
+						int k1 = lastCellIndices[i];
 						if(myCount < row1.Count)
 						{
 							row1.Cells.RemoveRange(myCount + 1, row1.Cells.Count -
