@@ -223,14 +223,14 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
         FoElement elem = root[0, XslFoSchema.DeclarationsElement];
         if (elem != null)
         {
-          FoElement elem2 = elem[0, XslFoSchema.DocumentPropertiesElement];
+          FoElement documentProperties = elem[0, XslFoSchema.DocumentPropertiesElement];
   
-          if (elem2 != null)
+          if (documentProperties != null)
           {
             FoElement temp;
             XmlString temp1;
   
-            if ((temp = elem2[0, XslFoSchema.DocumentTitleElement]) != null)
+            if ((temp = documentProperties[0, XslFoSchema.DocumentTitleElement]) != null)
             {
               if ((temp1 = temp[XslFoSchema.Value] as XmlString) != null)
               {
@@ -238,7 +238,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
               }
             }
   
-            if ((temp = elem2[0, XslFoSchema.AuthorElement]) != null)
+            if ((temp = documentProperties[0, XslFoSchema.AuthorElement]) != null)
             {
               if ((temp1 = temp[XslFoSchema.Value] as XmlString) != null)
               {
@@ -246,7 +246,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
               }
             }
   
-            if ((temp = elem2[0, XslFoSchema.SubjectElement]) != null)
+            if ((temp = documentProperties[0, XslFoSchema.SubjectElement]) != null)
             {
               if ((temp1 = temp[XslFoSchema.Value] as XmlString) != null)
               {
@@ -254,7 +254,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
               }
             }
   
-            if ((temp = elem2[0, XslFoSchema.KeywordsElement]) != null)
+            if ((temp = documentProperties[0, XslFoSchema.KeywordsElement]) != null)
             {
               if ((temp1 = temp[XslFoSchema.Value] as XmlString) != null)
               {
@@ -264,9 +264,9 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
             Hashtable custom = new Hashtable();
   
-            if (elem2.Contents != null)
+            if (documentProperties.Contents != null)
             {
-              foreach (FoElement custChild in elem2.Contents)
+              foreach (FoElement custChild in documentProperties.Contents)
               {
                 if (custChild.Name == XslFoSchema.CustomElement)
                 {
