@@ -228,37 +228,37 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
           if (documentProperties != null)
           {
             FoElement temp;
-            XmlString temp1;
+            XmlString propertyValue;
   
             if ((temp = documentProperties[0, XslFoSchema.DocumentTitleElement]) != null)
             {
-              if ((temp1 = temp[XslFoSchema.Value] as XmlString) != null)
+              if ((propertyValue = temp[XslFoSchema.Value] as XmlString) != null)
               {
-                attributes["title"] = temp1.Value;
+                attributes["title"] = propertyValue.Value;
               }
             }
   
             if ((temp = documentProperties[0, XslFoSchema.AuthorElement]) != null)
             {
-              if ((temp1 = temp[XslFoSchema.Value] as XmlString) != null)
+              if ((propertyValue = temp[XslFoSchema.Value] as XmlString) != null)
               {
-                attributes["author"] = temp1.Value;
+                attributes["author"] = propertyValue.Value;
               }
             }
   
             if ((temp = documentProperties[0, XslFoSchema.SubjectElement]) != null)
             {
-              if ((temp1 = temp[XslFoSchema.Value] as XmlString) != null)
+              if ((propertyValue = temp[XslFoSchema.Value] as XmlString) != null)
               {
-                attributes["subject"] = temp1.Value;
+                attributes["subject"] = propertyValue.Value;
               }
             }
   
             if ((temp = documentProperties[0, XslFoSchema.KeywordsElement]) != null)
             {
-              if ((temp1 = temp[XslFoSchema.Value] as XmlString) != null)
+              if ((propertyValue = temp[XslFoSchema.Value] as XmlString) != null)
               {
-                attributes["keywords"] = temp1.Value;
+                attributes["keywords"] = propertyValue.Value;
               }
             }
   
@@ -270,13 +270,13 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
               {
                 if (custChild.Name == XslFoSchema.CustomElement)
                 {
-                  temp1 = custChild[XslFoSchema.Value] as XmlString;
+                  propertyValue = custChild[XslFoSchema.Value] as XmlString;
                   XmlString n = custChild[XslFoSchema.Name] as XmlString;
                   // The first custom entry with a given name is kept and later duplicates are
                   // ignored. Entries missing a name or a value are dropped.
-                  if (n != null && temp1 != null && custom[n.Value] == null)
+                  if (n != null && propertyValue != null && custom[n.Value] == null)
                   {
-                    custom[n.Value] = temp1.Value;
+                    custom[n.Value] = propertyValue.Value;
                   }
                 }
               }
