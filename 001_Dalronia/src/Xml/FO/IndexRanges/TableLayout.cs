@@ -870,11 +870,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 							rowArea.Add(tn);
 
 							tn.LayoutContext = cellContext.Floats;
-							BreakChain.MultiWidthChain args1 = cellContext.Floats as BreakChain.MultiWidthChain;
-							LayoutItem[] acontext = new LayoutItem[args1.Count];
-							for(int j2 = 0; j2 < args1.Count; j2++)
+							BreakChain.MultiWidthChain widthChain = cellContext.Floats as BreakChain.MultiWidthChain;
+							LayoutItem[] acontext = new LayoutItem[widthChain.Count];
+							for(int j2 = 0; j2 < widthChain.Count; j2++)
 							{
-								acontext[j2] = args1[j2];
+								acontext[j2] = widthChain[j2];
 							}
 
 							balancerColumns[sequence.SlotCursor - 1].Add(0d, acontext);
