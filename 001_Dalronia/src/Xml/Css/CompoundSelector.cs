@@ -912,7 +912,7 @@ namespace Dalronia.XML.Css
 						return false;
 
 					// Hledám index i z opaèné strany: dále v kódu.
-					int ind1 = 0;
+					int siblingCount = 0;
 					int ind2 = 0;
 					foreach(IXmlNode item in element.Parent.Children)
 					{
@@ -920,15 +920,15 @@ namespace Dalronia.XML.Css
 						// null are skipped.
 						if (!object.ReferenceEquals(item.Name, null) && item.Name.LocalName == element.Name.LocalName)
 						{
-							ind1++;
+							siblingCount++;
 							if (object.ReferenceEquals(item, element))
-								ind2 = ind1;
+								ind2 = siblingCount;
 						}
 					}
-					// ind1 is the number of same-type siblings and ind2 is the element's 1-based
-					// position among them. So ind1 - ind2 + 1 is its position counted from the
+					// siblingCount is the number of same-type siblings and ind2 is the element's 1-based
+					// position among them. So siblingCount - ind2 + 1 is its position counted from the
 					// end.
-					if (this.MatchesIndex(ind1-ind2+1))
+					if (this.MatchesIndex(siblingCount-ind2+1))
 						return true;
 					else
 						return false;					
