@@ -913,7 +913,7 @@ namespace Dalronia.XML.Css
 
 					// Hledám index i z opaèné strany: dále v kódu.
 					int siblingCount = 0;
-					int ind2 = 0;
+					int siblingPosition = 0;
 					foreach(IXmlNode item in element.Parent.Children)
 					{
 						// Same-type siblings are counted by local name only. Nodes whose Name is
@@ -922,13 +922,13 @@ namespace Dalronia.XML.Css
 						{
 							siblingCount++;
 							if (object.ReferenceEquals(item, element))
-								ind2 = siblingCount;
+								siblingPosition = siblingCount;
 						}
 					}
-					// siblingCount is the number of same-type siblings and ind2 is the element's 1-based
-					// position among them. So siblingCount - ind2 + 1 is its position counted from the
+					// siblingCount is the number of same-type siblings and siblingPosition is the element's 1-based
+					// position among them. So siblingCount - siblingPosition + 1 is its position counted from the
 					// end.
-					if (this.MatchesIndex(siblingCount-ind2+1))
+					if (this.MatchesIndex(siblingCount-siblingPosition+1))
 						return true;
 					else
 						return false;					
