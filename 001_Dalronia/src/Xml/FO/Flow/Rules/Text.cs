@@ -828,13 +828,13 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				Cursor pos = (Cursor) child;
 
-				Text text0 = new Text(this.parent, element, characters.Shaper, properties.Context);
+				Text remainder = new Text(this.parent, element, characters.Shaper, properties.Context);
 
-				text0.Placement.ArrangeReversed(paddings.OuterArea.Clone(), text0);
+				remainder.Placement.ArrangeReversed(paddings.OuterArea.Clone(), remainder);
 				// The new run takes the glyphs from the cursor index onward. This run is cut down
 				// to end just before that index.
-				text0.characters.startIndex = pos.index;
-				text0.characters.endIndex = characters.endIndex;
+				remainder.characters.startIndex = pos.index;
+				remainder.characters.endIndex = characters.endIndex;
 
 				pos.lineBuilder.End();
 				characters.endIndex = pos.index - 1;
@@ -856,7 +856,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				#endregion
 
-				return text0;
+				return remainder;
 			}
 
 			return null;
