@@ -66,25 +66,25 @@ namespace Dalronia.XML.Css
                     StringBuilder builder = CssValueParser.ReadIdentifier(str, ref index);
                     if (builder != null)
                     {
-                        string str3 = builder.ToString();
-                        if (str3 != null)
+                        string word = builder.ToString();
+                        if (word != null)
                         {
-                            if (str3 == "underline")
+                            if (word == "underline")
                             {
                                 flag = true;
                                 continue;
                             }
-                            if (str3 == "overline")
+                            if (word == "overline")
                             {
                                 flag2 = true;
                                 continue;
                             }
-                            if (str3 == "line-through")
+                            if (word == "line-through")
                             {
                                 flag3 = true;
                                 continue;
                             }
-                            if (str3 == "blink")
+                            if (word == "blink")
                             {
                                 flag4 = true;
                                 continue;
