@@ -1017,7 +1017,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 						if(columnIterator + 1 < context.Floats.Count)
 						{
-							var k3 = -1;
+							var currentRowIndex = -1;
 
 							for(; columnIterator < context.Floats.Count - 1;
 							columnIterator++)
@@ -1027,7 +1027,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 								if(floatItem.Destination is IArea)
 								{
-									if(k3 != -1)
+									if(currentRowIndex != -1)
 									{
 										bol3 = true;
 									}
@@ -1043,7 +1043,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 									if(tableRow != null)
 									{
-										k3 = tableRow.ColumnIndex;
+										currentRowIndex = tableRow.ColumnIndex;
 									}
 								}
 								else
@@ -1051,16 +1051,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 									var collector = floatItem.Destination as LayoutHelper.ColumnBalancer.SplitCollector;
 									if(collector != null)
 									{
-										bol3 = k3 != -1 && collector.splitIndex != k3;
-										k3 = collector.splitIndex;
+										bol3 = currentRowIndex != -1 && collector.splitIndex != currentRowIndex;
+										currentRowIndex = collector.splitIndex;
 									}
 									else
 									{
-										k3 = -1;
+										currentRowIndex = -1;
 									}
 								}
 
-								if(!bol3 && k3 != -1 && grid.GridRows[k3].HasDynamicContent)
+								if(!bol3 && currentRowIndex != -1 && grid.GridRows[currentRowIndex].HasDynamicContent)
 								{
 									floatItem.IsResolved = true;
 								}
