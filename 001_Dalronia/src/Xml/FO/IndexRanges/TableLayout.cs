@@ -1023,13 +1023,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 							columnIterator++)
 							{
 								LayoutItem floatItem = context.Floats[columnIterator];
-								var bol3 = false;
+								var rowChanged = false;
 
 								if(floatItem.Destination is IArea)
 								{
 									if(currentRowIndex != -1)
 									{
-										bol3 = true;
+										rowChanged = true;
 									}
 									var tableRow = floatItem.Destination as Row;
 									if(tableRow == null)
@@ -1051,7 +1051,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 									var collector = floatItem.Destination as LayoutHelper.ColumnBalancer.SplitCollector;
 									if(collector != null)
 									{
-										bol3 = currentRowIndex != -1 && collector.splitIndex != currentRowIndex;
+										rowChanged = currentRowIndex != -1 && collector.splitIndex != currentRowIndex;
 										currentRowIndex = collector.splitIndex;
 									}
 									else
@@ -1060,7 +1060,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 									}
 								}
 
-								if(!bol3 && currentRowIndex != -1 && grid.GridRows[currentRowIndex].HasDynamicContent)
+								if(!rowChanged && currentRowIndex != -1 && grid.GridRows[currentRowIndex].HasDynamicContent)
 								{
 									floatItem.IsResolved = true;
 								}
