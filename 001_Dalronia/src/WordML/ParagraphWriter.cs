@@ -530,56 +530,56 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Author));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Author));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 13)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Title));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Title));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 14)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Subject));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Subject));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 15)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Keywords));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Keywords));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 16)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.description));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.description));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 17)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Creator));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Creator));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 18)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Company));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Company));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 19)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Manager));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Manager));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 20)
@@ -595,91 +595,91 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Revision));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Revision));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 22)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Generator));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Generator));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 23)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Language));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Language));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 24)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Culture));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Culture));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 25)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Category));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Category));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 26)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Version));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Version));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 27)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Publisher));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Publisher));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 28)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Copyright));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Copyright));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 29)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Remarks));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Remarks));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 30)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Status));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Status));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 31)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Identifier));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Identifier));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 34)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.Locale));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Locale));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 35)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(reader.GetNestingTracker().n3480()));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.GetNestingTracker().n3480()));
                                     }
                                 }
 
@@ -695,56 +695,56 @@ namespace Dalronia.WordML
                                         // field reads it as one argument. For example, a Title of
                                         // Sales Report adds "Sales Report" including the quotes.
                                         // Values at n3461() 2 are skipped.
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Author) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Author) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 13)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Title) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Title) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 14)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Subject) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Subject) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 15)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Keywords) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Keywords) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 16)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.description) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.description) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 17)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Creator) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Creator) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 18)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Company) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Company) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 19)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Manager) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Manager) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 20)
@@ -758,91 +758,91 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Revision) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Revision) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 22)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Generator) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Generator) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 23)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Language) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Language) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 24)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Culture) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Culture) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 25)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Category) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Category) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 26)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Version) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Version) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 27)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Publisher) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Publisher) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 28)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Copyright) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Copyright) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 29)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Remarks) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Remarks) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 30)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Status) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Status) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 31)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Identifier) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Identifier) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 34)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.Locale) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Locale) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 35)
                                 {
                                     if (reader.GetNestingTracker().n3461() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348F(reader.GetNestingTracker().n3480()) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.GetNestingTracker().n3480()) + "\"";
                                     }
                                 }
                             }
@@ -860,7 +860,7 @@ namespace Dalronia.WordML
                                             // depends on where the process runs.
                                             documentPath = Path.GetFullPath(documentPath);
                                         }
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348F(documentPath));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(documentPath));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 33)
@@ -898,7 +898,7 @@ namespace Dalronia.WordML
                                         }
                                         // Unlike property values, path and size are appended to
                                         // fieldCode without quotes.
-                                        fieldCode = fieldCode + reader.GetNestingTracker().n348F(pathText);
+                                        fieldCode = fieldCode + reader.GetNestingTracker().ApplyCase(pathText);
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 33)
