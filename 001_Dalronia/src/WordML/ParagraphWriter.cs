@@ -1862,17 +1862,17 @@ namespace Dalronia.WordML
                                         labelWidth = reader.defaultTwips.ToString();
                                     }
 
-                                    // A right-justified label gets no fixed width when both n3687
+                                    // A right-justified label gets no fixed width when both GetWidthBefore
                                     // and n3688 are set. A left, centred or unset label gets none
-                                    // when n3687 is set.
-                                    if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties().n3687() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
+                                    // when GetWidthBefore is set.
+                                    if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
                                     {
                                         labelWidth = null;
                                     }
 
                                     if (labelJustification.GetValue() == "left" || labelJustification.GetValue() == "center" || labelJustification.GetValue() == null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties().n3687() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null)
                                         {
                                             labelWidth = null;
                                         }
@@ -1929,7 +1929,7 @@ namespace Dalronia.WordML
 
                                     if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties() != null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties().n3687() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
                                         {
                                             // A right-justified label is pulled back by the start
                                             // indent less n3688. Without both tab values, it is
@@ -1942,9 +1942,9 @@ namespace Dalronia.WordML
                                         }
                                     }
 
-                                    if ((labelJustification.GetValue() == "left" || labelJustification.GetValue() == null) && (paragraphProperties.GetListProperties().GetTabProperties() != null && paragraphProperties.GetListProperties().GetTabProperties().n3687() != null))
+                                    if ((labelJustification.GetValue() == "left" || labelJustification.GetValue() == null) && (paragraphProperties.GetListProperties().GetTabProperties() != null && paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null))
                                     {
-                                        writer.WriteAttributeString("margin-right", paragraphProperties.GetListProperties().GetTabProperties().n3687() + "*0.05pt");
+                                        writer.WriteAttributeString("margin-right", paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() + "*0.05pt");
                                     }
                                 }
                                 else
@@ -1981,7 +1981,7 @@ namespace Dalronia.WordML
 
                                     if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties() != null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties().n3687() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
                                         {
                                             writer.WriteAttributeString("start-indent", "-(" + startIndent + " - " + paragraphProperties.GetListProperties().GetTabProperties().n3688() + "*0.05pt)");
                                         }
@@ -1993,9 +1993,9 @@ namespace Dalronia.WordML
 
                                     if (labelJustification.GetValue() == "left" || labelJustification.GetValue() == null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties() != null && paragraphProperties.GetListProperties().GetTabProperties().n3687() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties() != null && paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null)
                                         {
-                                            writer.WriteAttributeString("margin-right", paragraphProperties.GetListProperties().GetTabProperties().n3687() + "*0.05pt");
+                                            writer.WriteAttributeString("margin-right", paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() + "*0.05pt");
                                         }
                                     }
 
@@ -2025,7 +2025,7 @@ namespace Dalronia.WordML
 
                                     if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties() != null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties().n3687() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
                                         {
                                             writer.WriteAttributeString("start-indent", "-(" + startIndent + " - " + paragraphProperties.GetListProperties().GetTabProperties().n3688() + "*0.05pt)");
                                         }
@@ -2037,9 +2037,9 @@ namespace Dalronia.WordML
 
                                     if (labelJustification.GetValue() == "left" || labelJustification.GetValue() == null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties() != null && paragraphProperties.GetListProperties().GetTabProperties().n3687() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties() != null && paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null)
                                         {
-                                            writer.WriteAttributeString("margin-right", paragraphProperties.GetListProperties().GetTabProperties().n3687() + "*0.05pt");
+                                            writer.WriteAttributeString("margin-right", paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() + "*0.05pt");
                                         }
                                     }
 
