@@ -1863,9 +1863,9 @@ namespace Dalronia.WordML
                                     }
 
                                     // A right-justified label gets no fixed width when both GetWidthBefore
-                                    // and n3688 are set. A left, centred or unset label gets none
+                                    // and GetWidthAfter are set. A left, centred or unset label gets none
                                     // when GetWidthBefore is set.
-                                    if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
+                                    if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().GetWidthAfter() != null)
                                     {
                                         labelWidth = null;
                                     }
@@ -1929,12 +1929,12 @@ namespace Dalronia.WordML
 
                                     if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties() != null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().GetWidthAfter() != null)
                                         {
                                             // A right-justified label is pulled back by the start
-                                            // indent less n3688. Without both tab values, it is
+                                            // indent less GetWidthAfter. Without both tab values, it is
                                             // pulled back by defaultTwips instead.
-                                            writer.WriteAttributeString("start-indent", "-(" + startIndent + " - " + paragraphProperties.GetListProperties().GetTabProperties().n3688() + "*0.05pt)");
+                                            writer.WriteAttributeString("start-indent", "-(" + startIndent + " - " + paragraphProperties.GetListProperties().GetTabProperties().GetWidthAfter() + "*0.05pt)");
                                         }
                                         else
                                         {
@@ -1981,9 +1981,9 @@ namespace Dalronia.WordML
 
                                     if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties() != null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().GetWidthAfter() != null)
                                         {
-                                            writer.WriteAttributeString("start-indent", "-(" + startIndent + " - " + paragraphProperties.GetListProperties().GetTabProperties().n3688() + "*0.05pt)");
+                                            writer.WriteAttributeString("start-indent", "-(" + startIndent + " - " + paragraphProperties.GetListProperties().GetTabProperties().GetWidthAfter() + "*0.05pt)");
                                         }
                                         else
                                         {
@@ -2025,9 +2025,9 @@ namespace Dalronia.WordML
 
                                     if (labelJustification.GetValue() == "right" && paragraphProperties.GetListProperties().GetTabProperties() != null)
                                     {
-                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().n3688() != null)
+                                        if (paragraphProperties.GetListProperties().GetTabProperties().GetWidthBefore() != null && paragraphProperties.GetListProperties().GetTabProperties().GetWidthAfter() != null)
                                         {
-                                            writer.WriteAttributeString("start-indent", "-(" + startIndent + " - " + paragraphProperties.GetListProperties().GetTabProperties().n3688() + "*0.05pt)");
+                                            writer.WriteAttributeString("start-indent", "-(" + startIndent + " - " + paragraphProperties.GetListProperties().GetTabProperties().GetWidthAfter() + "*0.05pt)");
                                         }
                                         else
                                         {
