@@ -156,7 +156,7 @@ namespace Dalronia.WordML
                             {
                                 // A Hashtable returns null for a missing key, so a style id absent
                                 // from the sheet takes the defaults path instead of throwing.
-                                Style2 style = (Style2)reader.GetStyleSheet().n3628()[(object)mergedProperties.GetStyle().n33C8()];
+                                Style2 style = (Style2)reader.GetStyleSheet().GetStyles()[(object)mergedProperties.GetStyle().n33C8()];
                                 if (style != null)
                                 {
                                     // The based-on chain is kept for the list label check, which
@@ -294,12 +294,12 @@ namespace Dalronia.WordML
                             annotationRunProperties.MergeFrom(reader.GetParagraphStyle().GetRunFormatting());
                             if (paragraphProperties.GetStyle() != null
                                 && paragraphProperties.GetStyle().n33C8() != null
-                                && reader.GetStyleSheet().n3628().Contains(paragraphProperties.GetStyle().n33C8()))
+                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().n33C8()))
                             {
                                 // When the paragraph style exists in the sheet, its resolved run
                                 // formatting replaces the defaults built above.
                                 // inheritedRunProperties is merged on top in both cases.
-                                annotationRunProperties = ((Style2)reader.GetStyleSheet().n3628()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                annotationRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
                             annotationRunProperties.MergeFrom(inheritedRunProperties); 
                             AnnotationReader annotation = new AnnotationReader(reader, layoutWriter, contentWriter, paragraphProperties, annotationRunProperties, ref runIndex, ref runFontSize);
@@ -341,12 +341,12 @@ namespace Dalronia.WordML
                             currentRunProperties.MergeFrom(reader.runProperties);
                             if (paragraphProperties.GetStyle() != null
                                 && paragraphProperties.GetStyle().n33C8() != null
-                                && reader.GetStyleSheet().n3628().Contains(paragraphProperties.GetStyle().n33C8()))
+                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().n33C8()))
                             {
                                 // When the style is found, its resolved run formatting replaces
                                 // the merge of the default style and reader.runProperties built
                                 // above.
-                                currentRunProperties = ((Style2)reader.GetStyleSheet().n3628()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                currentRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
                             currentRunProperties.MergeFrom(inheritedRunProperties);
 
@@ -951,9 +951,9 @@ namespace Dalronia.WordML
                             fieldRunProperties.MergeFrom(reader.GetParagraphStyle().GetRunFormatting());
                             if (paragraphProperties.GetStyle() != null
                                 && paragraphProperties.GetStyle().n33C8() != null
-                                && reader.GetStyleSheet().n3628().Contains(paragraphProperties.GetStyle().n33C8()))
+                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().n33C8()))
                             {
-                                fieldRunProperties = ((Style2)reader.GetStyleSheet().n3628()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                fieldRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
 
                             fieldRunProperties.MergeFrom(inheritedRunProperties);
@@ -991,7 +991,7 @@ namespace Dalronia.WordML
                     resolvedProperties.GetStyle().n33C8() != null)
                 {
 
-                    Style2 resolvedStyle = (Style2)reader.GetStyleSheet().n3628()[(object)resolvedProperties.GetStyle().n33C8()];
+                    Style2 resolvedStyle = (Style2)reader.GetStyleSheet().GetStyles()[(object)resolvedProperties.GetStyle().n33C8()];
                     if (resolvedStyle != null)
                     {
                         basedOnStyles = resolvedStyle.GetBasedOnChain(reader.GetStyleSheet());
@@ -2058,7 +2058,7 @@ namespace Dalronia.WordML
                                         && paragraphProperties.GetStyle().n33C8() != null
                                     )
                                     {
-                                        Style2 labelStyle = (Style2)reader.GetStyleSheet().n3628()[(object)paragraphProperties.GetStyle().n33C8()];
+                                        Style2 labelStyle = (Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()];
                                         if (labelStyle != null)
                                         {
                                             RunProperties labelStyleRun = labelStyle.GetResolvedRunFormatting(reader.GetStyleSheet());
@@ -2513,9 +2513,9 @@ namespace Dalronia.WordML
                 blockRunProperties.MergeFrom(reader.GetParagraphStyle().GetRunFormatting());
                 blockRunProperties.MergeFrom(reader.runProperties);
 
-                if (paragraphProperties.GetStyle() != null && paragraphProperties.GetStyle().n33C8() != null && reader.GetStyleSheet().n3628().Contains((object)paragraphProperties.GetStyle().n33C8()))
+                if (paragraphProperties.GetStyle() != null && paragraphProperties.GetStyle().n33C8() != null && reader.GetStyleSheet().GetStyles().Contains((object)paragraphProperties.GetStyle().n33C8()))
                 {
-                    blockRunProperties.MergeFrom(((Style2)reader.GetStyleSheet().n3628()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet()));
+                    blockRunProperties.MergeFrom(((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet()));
 
                 }
                 if (blockRunProperties != null && blockRunProperties.GetFontSize() != null)
@@ -2723,7 +2723,7 @@ namespace Dalronia.WordML
                         if (level == null && definition.GetStyleLink() != null)
                         {
                             string styleName = definition.GetStyleLink().n33C8();
-                            Style2 linkedStyle = (Style2)reader.GetStyleSheet().n3628()[styleName];
+                            Style2 linkedStyle = (Style2)reader.GetStyleSheet().GetStyles()[styleName];
                             if (linkedStyle != null && linkedStyle.GetParagraphProperties().GetListProperties() != null)
                             {
                                 targetProperties.MergeListProperties(linkedStyle.GetParagraphProperties().GetListProperties());
