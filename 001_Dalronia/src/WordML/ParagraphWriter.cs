@@ -2539,7 +2539,7 @@ namespace Dalronia.WordML
                     // a next page, and it is cleared.
                     if (reader.GetSuppressNumbering())
                     {
-                        sectionProperties.GetSectionType().n33EE("next-page");
+                        sectionProperties.GetSectionType().SetValue("next-page");
                         reader.SetSuppressNumbering(false);
                     }
 
