@@ -152,11 +152,11 @@ namespace Dalronia.WordML
                             // inherited properties, reader.paragraphContext and the numbering
                             // before merging back into paragraphProperties.
                             mergedProperties = new ParagraphProperties(paragraphProperties.GetStyle(), paragraphProperties.GetListProperties());
-                            if (mergedProperties.GetStyle() != null && mergedProperties.GetStyle().n33C8() != null)
+                            if (mergedProperties.GetStyle() != null && mergedProperties.GetStyle().GetValue() != null)
                             {
                                 // A Hashtable returns null for a missing key, so a style id absent
                                 // from the sheet takes the defaults path instead of throwing.
-                                Style2 style = (Style2)reader.GetStyleSheet().GetStyles()[(object)mergedProperties.GetStyle().n33C8()];
+                                Style2 style = (Style2)reader.GetStyleSheet().GetStyles()[(object)mergedProperties.GetStyle().GetValue()];
                                 if (style != null)
                                 {
                                     // The based-on chain is kept for the list label check, which
@@ -207,17 +207,17 @@ namespace Dalronia.WordML
                             // fo:block and fill reader.imageRegistry, which is queued further down
                             // once complete. Convert.ToInt32 throws FormatException if the level
                             // is not an integer.
-                            if (paragraphProperties != null && paragraphProperties.GetOutlineLevel() != null && paragraphProperties.GetOutlineLevel().n33C8() != null) //generate id
+                            if (paragraphProperties != null && paragraphProperties.GetOutlineLevel() != null && paragraphProperties.GetOutlineLevel().GetValue() != null) //generate id
                             {
                                 paragraphId = reader.NextId();
                                 reader.isInNote = true;
                                 reader.imageRegistry.key = paragraphId;
-                                reader.imageRegistry.level = System.Convert.ToInt32(paragraphProperties.GetOutlineLevel().n33C8());
+                                reader.imageRegistry.level = System.Convert.ToInt32(paragraphProperties.GetOutlineLevel().GetValue());
                                 if (paragraphProperties.GetRunProperties() != null
                                     && paragraphProperties.GetRunProperties().GetFontFamily() != null
-                                    && paragraphProperties.GetRunProperties().GetFontFamily().n33C8() != null)
+                                    && paragraphProperties.GetRunProperties().GetFontFamily().GetValue() != null)
                                 {
-                                    reader.imageRegistry.note = paragraphProperties.GetRunProperties().GetFontFamily().n33C8();
+                                    reader.imageRegistry.note = paragraphProperties.GetRunProperties().GetFontFamily().GetValue();
                                 }
 
                             }
@@ -227,7 +227,7 @@ namespace Dalronia.WordML
 
                             // Any of these three values turns on reader.emitLinks, and the content
                             // is later wrapped in a right-to-left bidi-override.
-                            if (paragraphProperties.GetBidi() != null && (paragraphProperties.GetBidi().n33C8() == "on" || paragraphProperties.GetBidi().n33C8() == "HE" || paragraphProperties.GetBidi().n33C8() == "AR-SA"))
+                            if (paragraphProperties.GetBidi() != null && (paragraphProperties.GetBidi().GetValue() == "on" || paragraphProperties.GetBidi().GetValue() == "HE" || paragraphProperties.GetBidi().GetValue() == "AR-SA"))
                             {
                                 reader.emitLinks = true;
                             }
@@ -293,13 +293,13 @@ namespace Dalronia.WordML
                             RunProperties annotationRunProperties = new RunProperties();
                             annotationRunProperties.MergeFrom(reader.GetParagraphStyle().GetRunFormatting());
                             if (paragraphProperties.GetStyle() != null
-                                && paragraphProperties.GetStyle().n33C8() != null
-                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().n33C8()))
+                                && paragraphProperties.GetStyle().GetValue() != null
+                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().GetValue()))
                             {
                                 // When the paragraph style exists in the sheet, its resolved run
                                 // formatting replaces the defaults built above.
                                 // inheritedRunProperties is merged on top in both cases.
-                                annotationRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                annotationRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
                             annotationRunProperties.MergeFrom(inheritedRunProperties); 
                             AnnotationReader annotation = new AnnotationReader(reader, layoutWriter, contentWriter, paragraphProperties, annotationRunProperties, ref runIndex, ref runFontSize);
@@ -340,13 +340,13 @@ namespace Dalronia.WordML
                             currentRunProperties.MergeFrom(reader.GetParagraphStyle().GetRunFormatting());
                             currentRunProperties.MergeFrom(reader.runProperties);
                             if (paragraphProperties.GetStyle() != null
-                                && paragraphProperties.GetStyle().n33C8() != null
-                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().n33C8()))
+                                && paragraphProperties.GetStyle().GetValue() != null
+                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().GetValue()))
                             {
                                 // When the style is found, its resolved run formatting replaces
                                 // the merge of the default style and reader.runProperties built
                                 // above.
-                                currentRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                currentRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
                             currentRunProperties.MergeFrom(inheritedRunProperties);
 
@@ -950,10 +950,10 @@ namespace Dalronia.WordML
                             RunProperties fieldRunProperties = new RunProperties();
                             fieldRunProperties.MergeFrom(reader.GetParagraphStyle().GetRunFormatting());
                             if (paragraphProperties.GetStyle() != null
-                                && paragraphProperties.GetStyle().n33C8() != null
-                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().n33C8()))
+                                && paragraphProperties.GetStyle().GetValue() != null
+                                && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().GetValue()))
                             {
-                                fieldRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                fieldRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
 
                             fieldRunProperties.MergeFrom(inheritedRunProperties);
@@ -988,10 +988,10 @@ namespace Dalronia.WordML
             {
                 ParagraphProperties resolvedProperties = new ParagraphProperties(paragraphProperties.GetStyle(), paragraphProperties.GetListProperties());
                 if (resolvedProperties.GetStyle() != null &&
-                    resolvedProperties.GetStyle().n33C8() != null)
+                    resolvedProperties.GetStyle().GetValue() != null)
                 {
 
-                    Style2 resolvedStyle = (Style2)reader.GetStyleSheet().GetStyles()[(object)resolvedProperties.GetStyle().n33C8()];
+                    Style2 resolvedStyle = (Style2)reader.GetStyleSheet().GetStyles()[(object)resolvedProperties.GetStyle().GetValue()];
                     if (resolvedStyle != null)
                     {
                         basedOnStyles = resolvedStyle.GetBasedOnChain(reader.GetStyleSheet());
@@ -1036,17 +1036,17 @@ namespace Dalronia.WordML
                 paragraphProperties.Merge(resolvedProperties);
                 paragraphProperties.ClearTabsIfIndented();
 
-                if (paragraphProperties != null && paragraphProperties.GetOutlineLevel() != null && paragraphProperties.GetOutlineLevel().n33C8() != null) //generate id
+                if (paragraphProperties != null && paragraphProperties.GetOutlineLevel() != null && paragraphProperties.GetOutlineLevel().GetValue() != null) //generate id
                 {
                     paragraphId = reader.NextId();
                     reader.isInNote = true;
                     reader.imageRegistry.key = paragraphId;
-                    reader.imageRegistry.level = System.Convert.ToInt32(paragraphProperties.GetOutlineLevel().n33C8());
+                    reader.imageRegistry.level = System.Convert.ToInt32(paragraphProperties.GetOutlineLevel().GetValue());
                     if (paragraphProperties.GetRunProperties() != null
                         && paragraphProperties.GetRunProperties().GetFontFamily() != null
-                        && paragraphProperties.GetRunProperties().GetFontFamily().n33C8() != null)
+                        && paragraphProperties.GetRunProperties().GetFontFamily().GetValue() != null)
                     {
-                        reader.imageRegistry.note = paragraphProperties.GetRunProperties().GetFontFamily().n33C8();
+                        reader.imageRegistry.note = paragraphProperties.GetRunProperties().GetFontFamily().GetValue();
                     }
 
                 }
@@ -1110,7 +1110,7 @@ namespace Dalronia.WordML
             Boolean isRightToLeft = false;
             // Only "on" counts as right-to-left for alignment. "HE" and "AR-SA" get the override
             // without mirrored alignment.
-            if (paragraphProperties.GetBidi() != null && paragraphProperties.GetBidi().n33C8() == "on")
+            if (paragraphProperties.GetBidi() != null && paragraphProperties.GetBidi().GetValue() == "on")
             {
                 isRightToLeft = true;
             }
@@ -1138,7 +1138,7 @@ namespace Dalronia.WordML
                 // Without a run font size, the paragraph's own size value is written unchanged.
                 if (paragraphProperties.GetRunProperties() != null && paragraphProperties.GetRunProperties().GetFontSize() != null)
                 {
-                    writer.WriteAttributeString("font-size", paragraphProperties.GetRunProperties().GetFontSize().n33C8());
+                    writer.WriteAttributeString("font-size", paragraphProperties.GetRunProperties().GetFontSize().GetValue());
                 }
             }
 
@@ -1153,23 +1153,23 @@ namespace Dalronia.WordML
                     {
 
                         if (paragraphProperties.GetRunProperties().GetFontFamily() != null
-                            && paragraphProperties.GetRunProperties().GetFontFamily().n33C8() != null)
+                            && paragraphProperties.GetRunProperties().GetFontFamily().GetValue() != null)
                         {
-                            writer.WriteAttributeString("font-family", paragraphProperties.GetRunProperties().GetFontFamily().n33C8());
+                            writer.WriteAttributeString("font-family", paragraphProperties.GetRunProperties().GetFontFamily().GetValue());
                         }
 
                         if (paragraphProperties.GetRunProperties().GetFontSize() != null)
                         {
-                            if (paragraphProperties.GetRunProperties().GetFontSize().n33C8() != null)
+                            if (paragraphProperties.GetRunProperties().GetFontSize().GetValue() != null)
                             {
-                                writer.WriteAttributeString("font-size", paragraphProperties.GetRunProperties().GetFontSize().n33C8());
+                                writer.WriteAttributeString("font-size", paragraphProperties.GetRunProperties().GetFontSize().GetValue());
                             }
                             else
                             {
                                 RunProperties styleRun = reader.GetParagraphStyle().GetRunFormatting();
-                                if (styleRun != null && styleRun.GetFontSize() != null && styleRun.GetFontSize().n33C8() != null)
+                                if (styleRun != null && styleRun.GetFontSize() != null && styleRun.GetFontSize().GetValue() != null)
                                 {
-                                    writer.WriteAttributeString("font-size", styleRun.GetFontSize().n33C8());
+                                    writer.WriteAttributeString("font-size", styleRun.GetFontSize().GetValue());
                                 }
 
                             }
@@ -1177,17 +1177,17 @@ namespace Dalronia.WordML
                         else if (styleRunProperties != null)
                         {
                             if (styleRunProperties.GetFontFamily() != null
-                                && styleRunProperties.GetFontFamily().n33C8() != null)
+                                && styleRunProperties.GetFontFamily().GetValue() != null)
                             {
-                                writer.WriteAttributeString("font-family", styleRunProperties.GetFontFamily().n33C8());
+                                writer.WriteAttributeString("font-family", styleRunProperties.GetFontFamily().GetValue());
                             }
                         }
                         else
                         {
                             RunProperties fallbackRun = reader.GetParagraphStyle().GetRunFormatting();
-                            if (fallbackRun != null && fallbackRun.GetFontSize() != null && fallbackRun.GetFontSize().n33C8() != null)
+                            if (fallbackRun != null && fallbackRun.GetFontSize() != null && fallbackRun.GetFontSize().GetValue() != null)
                             {
-                                writer.WriteAttributeString("font-size", fallbackRun.GetFontSize().n33C8());
+                                writer.WriteAttributeString("font-size", fallbackRun.GetFontSize().GetValue());
                             }
 
                         }
@@ -1260,9 +1260,9 @@ namespace Dalronia.WordML
                             {
                                 writer.WriteAttributeString("border-top-width", borders.GetBetween().n3423());
                             }
-                            if (borders.GetBetween().n33C8() != null)
+                            if (borders.GetBetween().GetValue() != null)
                             {
-                                writer.WriteAttributeString("border-top-style", borders.GetBetween().n33C8());
+                                writer.WriteAttributeString("border-top-style", borders.GetBetween().GetValue());
                             }
                         }
 
@@ -1672,7 +1672,7 @@ namespace Dalronia.WordML
                     // leaves the default holder.
                     if (listProperties != null && listProperties.GetListInstance() != null && listProperties.GetLevelIndex() != null && contentBuffer.ToString() != null && contentBuffer.ToString().Length > 0)
                     {
-                        string listId = listProperties.GetListInstance().n33C8();
+                        string listId = listProperties.GetListInstance().GetValue();
                         NumberingLoader listContext = reader.GetListContext();
                         Hashtable definitions = listContext.GetResolvedListDefinitions();
                         if (listId != null)
@@ -1683,13 +1683,13 @@ namespace Dalronia.WordML
                                 string levelKey = null;
                                 // A single-level template with the list not enabled always reads
                                 // level "0".
-                                if (definition.GetTemplateCode() != null && definition.GetTemplateCode().n33C8() == "SingleLevel" && !listProperties.isEnabled)
+                                if (definition.GetTemplateCode() != null && definition.GetTemplateCode().GetValue() == "SingleLevel" && !listProperties.isEnabled)
                                 {
                                     levelKey = "0";
                                 }
                                 else
                                 {
-                                    levelKey = listProperties.GetLevelIndex().n33C8();
+                                    levelKey = listProperties.GetLevelIndex().GetValue();
                                 }
                                 Hashtable levels = definition.GetLevels();
                                 ListLevel level = levels[(object)levelKey] as ListLevel;
@@ -1750,7 +1750,7 @@ namespace Dalronia.WordML
                 ListProperties numbering = paragraphProperties.GetListProperties();
                 if (numbering != null && numbering.GetListInstance() != null && numbering.GetLevelIndex() != null)
                 {
-                    string numberingId = numbering.GetListInstance().n33C8();
+                    string numberingId = numbering.GetListInstance().GetValue();
                     NumberingLoader numberingContext = reader.GetListContext();
                     Hashtable numberingDefinitions = numberingContext.GetResolvedListDefinitions();
                     if (numberingId != null)
@@ -1759,13 +1759,13 @@ namespace Dalronia.WordML
                         if (numberingDefinition != null)
                         {
                             string numberingLevelKey = null;
-                            if (numberingDefinition.GetTemplateCode() != null && numberingDefinition.GetTemplateCode().n33C8() == "SingleLevel" && !numbering.isEnabled)
+                            if (numberingDefinition.GetTemplateCode() != null && numberingDefinition.GetTemplateCode().GetValue() == "SingleLevel" && !numbering.isEnabled)
                             {
                                 numberingLevelKey = "0";
                             }
                             else
                             {
-                                numberingLevelKey = numbering.GetLevelIndex().n33C8();
+                                numberingLevelKey = numbering.GetLevelIndex().GetValue();
                             }
                             Hashtable numberingLevels = numberingDefinition.GetLevels();
                             ListLevel numberingLevel = numberingLevels[(object)numberingLevelKey] as ListLevel;
@@ -1784,11 +1784,11 @@ namespace Dalronia.WordML
                             // level's paragraph style must equal the paragraph's style or appear
                             // in its based-on chain. When it is not enabled, no style check
                             // applies.
-                            if (numberingLevel != null && !isDeleted && ((numbering.isEnabled && paragraphProperties.GetStyle() != null && numberingLevel.GetParagraphStyle().n33C8() == paragraphProperties.GetStyle().n33C8()) || (basedOnStyles.Contains(numberingLevel.GetParagraphStyle().n33C8()) || !numbering.isEnabled)))
+                            if (numberingLevel != null && !isDeleted && ((numbering.isEnabled && paragraphProperties.GetStyle() != null && numberingLevel.GetParagraphStyle().GetValue() == paragraphProperties.GetStyle().GetValue()) || (basedOnStyles.Contains(numberingLevel.GetParagraphStyle().GetValue()) || !numbering.isEnabled)))
                             {
                                 // Counts are updated before the label number is read back through
                                 // GetOccurrenceIndex for the same id and level key.
-                                reader.UpdateBookmarkCounts(numberingId, numberingLevelKey, numberingLevel.GetStartValue().n33C8());
+                                reader.UpdateBookmarkCounts(numberingId, numberingLevelKey, numberingLevel.GetStartValue().GetValue());
                                 hasListLabel = true;
                                 // When a first tab stop exists, the label width is derived from
                                 // that tab. Otherwise the hanging indent, capped at defaultTwips,
@@ -1880,7 +1880,7 @@ namespace Dalronia.WordML
 
                                     if (paragraphProperties.GetBidi() != null)
                                     {
-                                        if (paragraphProperties.GetBidi().n33C8() == "on" || paragraphProperties.GetBidi().n33C8() == "HE" || paragraphProperties.GetBidi().n33C8() == "AR-SA")
+                                        if (paragraphProperties.GetBidi().GetValue() == "on" || paragraphProperties.GetBidi().GetValue() == "HE" || paragraphProperties.GetBidi().GetValue() == "AR-SA")
                                         {
 
                                             // The override is opened before the label so the
@@ -1951,7 +1951,7 @@ namespace Dalronia.WordML
                                 {
                                     if (paragraphProperties.GetBidi() != null)
                                     {
-                                        if (paragraphProperties.GetBidi().n33C8() == "on" || paragraphProperties.GetBidi().n33C8() == "HE" || paragraphProperties.GetBidi().n33C8() == "AR-SA")
+                                        if (paragraphProperties.GetBidi().GetValue() == "on" || paragraphProperties.GetBidi().GetValue() == "HE" || paragraphProperties.GetBidi().GetValue() == "AR-SA")
                                         {
 
                                             writer.WriteStartElement("fo:bidi-override");
@@ -2012,7 +2012,7 @@ namespace Dalronia.WordML
                                     writer.WriteAttributeString("text-indent", "0pt");
                                     // Picture bullets are centred on the line, while text labels
                                     // sit on the baseline.
-                                    if (numberingLevel.GetPictureBulletId().n33C8() != null && numberingContext.GetPictureBullets() != null && numberingContext.GetPictureBullets()[numberingLevel.GetPictureBulletId().n33C8()] != null)
+                                    if (numberingLevel.GetPictureBulletId().GetValue() != null && numberingContext.GetPictureBullets() != null && numberingContext.GetPictureBullets()[numberingLevel.GetPictureBulletId().GetValue()] != null)
                                     {
                                         writer.WriteAttributeString("alignment-adjust", "central");
                                         writer.WriteAttributeString("alignment-baseline", "central");
@@ -2050,15 +2050,15 @@ namespace Dalronia.WordML
                                 // Text labels take colour, font, size, weight and decorations from
                                 // the paragraph run properties, merged with the paragraph style.
                                 // Picture bullets skip this step.
-                                if (numberingLevel.GetPictureBulletId().n33C8() == null || numberingContext.GetPictureBullets() == null || numberingContext.GetPictureBullets()[numberingLevel.GetPictureBulletId().n33C8()] == null)
+                                if (numberingLevel.GetPictureBulletId().GetValue() == null || numberingContext.GetPictureBullets() == null || numberingContext.GetPictureBullets()[numberingLevel.GetPictureBulletId().GetValue()] == null)
                                 {
                                     RunProperties labelRunProperties = paragraphProperties.GetRunProperties();
                                     labelRunProperties.ApplyNumbering(reader.GetListContext(), paragraphProperties.GetStyle(), paragraphProperties.GetListProperties());
                                     if (paragraphProperties.GetStyle() != null
-                                        && paragraphProperties.GetStyle().n33C8() != null
+                                        && paragraphProperties.GetStyle().GetValue() != null
                                     )
                                     {
-                                        Style2 labelStyle = (Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()];
+                                        Style2 labelStyle = (Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()];
                                         if (labelStyle != null)
                                         {
                                             RunProperties labelStyleRun = labelStyle.GetResolvedRunFormatting(reader.GetStyleSheet());
@@ -2073,20 +2073,20 @@ namespace Dalronia.WordML
                                             }
                                         }
                                     }
-                                    if (labelRunProperties.GetColor() != null && labelRunProperties.GetColor().n33C8() != null)
+                                    if (labelRunProperties.GetColor() != null && labelRunProperties.GetColor().GetValue() != null)
                                     {
-                                        writer.WriteAttributeString("color", labelRunProperties.GetColor().n33C8());
+                                        writer.WriteAttributeString("color", labelRunProperties.GetColor().GetValue());
                                     }
-                                    if (labelRunProperties.GetFontFamily() != null && labelRunProperties.GetFontFamily().n33C8() != null)
+                                    if (labelRunProperties.GetFontFamily() != null && labelRunProperties.GetFontFamily().GetValue() != null)
                                     {
-                                        writer.WriteAttributeString("font-family", labelRunProperties.GetFontFamily().n33C8());
+                                        writer.WriteAttributeString("font-family", labelRunProperties.GetFontFamily().GetValue());
                                     }
-                                    if (labelRunProperties.GetFontSize() != null && labelRunProperties.GetFontSize().n33C8() != null)
+                                    if (labelRunProperties.GetFontSize() != null && labelRunProperties.GetFontSize().GetValue() != null)
                                     {
-                                        writer.WriteAttributeString("font-size", labelRunProperties.GetFontSize().n33C8());
+                                        writer.WriteAttributeString("font-size", labelRunProperties.GetFontSize().GetValue());
                                     }
                                     // Any bold value other than "off" counts as bold.
-                                    if (labelRunProperties.GetBold() != null && labelRunProperties.GetBold().n33C8() != null && labelRunProperties.GetBold().n33C8() != "off")
+                                    if (labelRunProperties.GetBold() != null && labelRunProperties.GetBold().GetValue() != null && labelRunProperties.GetBold().GetValue() != "off")
                                     {
                                         writer.WriteAttributeString("font-weight", "bold");
                                     }
@@ -2109,11 +2109,11 @@ namespace Dalronia.WordML
                                         }
                                     }
 
-                                    if (labelRunProperties.GetStrike() != null && labelRunProperties.GetStrike().n33C8() == "on")
+                                    if (labelRunProperties.GetStrike() != null && labelRunProperties.GetStrike().GetValue() == "on")
                                     {
                                         textDecoration = textDecoration + (textDecoration != null ? " " : "") + "line-through";
                                     }
-                                    if (labelRunProperties.GetDoubleStrike() != null && labelRunProperties.GetDoubleStrike().n33C8() == "on")
+                                    if (labelRunProperties.GetDoubleStrike() != null && labelRunProperties.GetDoubleStrike().GetValue() == "on")
                                     {
                                         textDecoration = textDecoration + (textDecoration != null ? " " : "") + "line-through-double";
                                     }
@@ -2130,15 +2130,15 @@ namespace Dalronia.WordML
 
                                 // For picture bullets, the label block is set to 1pt and the
                                 // bullet's prepared markup is copied raw.
-                                if (numberingLevel.GetPictureBulletId().n33C8() != null && numberingContext.GetPictureBullets() != null && numberingContext.GetPictureBullets()[numberingLevel.GetPictureBulletId().n33C8()] != null)
+                                if (numberingLevel.GetPictureBulletId().GetValue() != null && numberingContext.GetPictureBullets() != null && numberingContext.GetPictureBullets()[numberingLevel.GetPictureBulletId().GetValue()] != null)
                                 {
                                     writer.WriteAttributeString("font-size", "1pt");
-                                    ListPictureBullet pictureBullet = numberingContext.GetPictureBullets()[numberingLevel.GetPictureBulletId().n33C8()] as ListPictureBullet;
+                                    ListPictureBullet pictureBullet = numberingContext.GetPictureBullets()[numberingLevel.GetPictureBulletId().GetValue()] as ListPictureBullet;
                                     writer.WriteRaw(pictureBullet.GetWriter().ToString());
                                 }
                                 else
                                 {
-                                    String levelText = numberingLevel.GetLevelText().n33C8();
+                                    String levelText = numberingLevel.GetLevelText().GetValue();
                                     // Example: level text "%1." on level 1 splits into an empty
                                     // prefix and the suffix ".", so the third item prints "3.".
                                     // "(%2)" with placeholder %2 gives the prefix "(" and the
@@ -2149,9 +2149,9 @@ namespace Dalronia.WordML
                                         // A non-null value other than "?" from the list's tab
                                         // properties is written as the whole label, and no number
                                         // is computed.
-                                        if (numbering.GetTabProperties().n33C8() != null && numbering.GetTabProperties().n33C8() != "?")
+                                        if (numbering.GetTabProperties().GetValue() != null && numbering.GetTabProperties().GetValue() != "?")
                                         {
-                                            writer.WriteString(numbering.GetTabProperties().n33C8());
+                                            writer.WriteString(numbering.GetTabProperties().GetValue());
                                         }
                                         else
                                         {
@@ -2173,7 +2173,7 @@ namespace Dalronia.WordML
                                             }
                                             if (levelText.IndexOf(placeholder) != -1)
                                             {
-                                                string numberFormatCode = numberingLevel.GetNumberFormat().n33C8();
+                                                string numberFormatCode = numberingLevel.GetNumberFormat().GetValue();
                                                 // Numeric codes and names share cases, so "1" and
                                                 // "upperRoman" print the same.
                                                 switch (numberFormatCode)
@@ -2274,7 +2274,7 @@ namespace Dalronia.WordML
             Boolean bidiOpened = false;
             if (paragraphProperties.GetBidi() != null)
             {
-                if (paragraphProperties.GetBidi().n33C8() == "on" || paragraphProperties.GetBidi().n33C8() == "HE" || paragraphProperties.GetBidi().n33C8() == "AR-SA")
+                if (paragraphProperties.GetBidi().GetValue() == "on" || paragraphProperties.GetBidi().GetValue() == "HE" || paragraphProperties.GetBidi().GetValue() == "AR-SA")
                 {
                     if (!bidiWritten)
                     {
@@ -2513,14 +2513,14 @@ namespace Dalronia.WordML
                 blockRunProperties.MergeFrom(reader.GetParagraphStyle().GetRunFormatting());
                 blockRunProperties.MergeFrom(reader.runProperties);
 
-                if (paragraphProperties.GetStyle() != null && paragraphProperties.GetStyle().n33C8() != null && reader.GetStyleSheet().GetStyles().Contains((object)paragraphProperties.GetStyle().n33C8()))
+                if (paragraphProperties.GetStyle() != null && paragraphProperties.GetStyle().GetValue() != null && reader.GetStyleSheet().GetStyles().Contains((object)paragraphProperties.GetStyle().GetValue()))
                 {
-                    blockRunProperties.MergeFrom(((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().n33C8()]).GetResolvedRunFormatting(reader.GetStyleSheet()));
+                    blockRunProperties.MergeFrom(((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet()));
 
                 }
                 if (blockRunProperties != null && blockRunProperties.GetFontSize() != null)
                 {
-                    writer.WriteAttributeString("font-size", blockRunProperties.GetFontSize().n33C8());
+                    writer.WriteAttributeString("font-size", blockRunProperties.GetFontSize().GetValue());
                 }
 
                 writer.WriteAttributeString("white-space", "pre");
@@ -2547,7 +2547,7 @@ namespace Dalronia.WordML
                     // the reader's current width or height, start a plain page-sequence. A
                     // continuous section of the same size gets one marked with
                     // add_previous_with_preprevious_section, and the section counter advances.
-                    if (sectionProperties.GetSectionType().n33C8() != "continuous" || sectionProperties.GetSectionType().n33C8() == "continuous" && (reader.GetWidth() != sectionProperties.GetPageSize().n33E8() || reader.GetHeight() != sectionProperties.GetPageSize().n3584()))
+                    if (sectionProperties.GetSectionType().GetValue() != "continuous" || sectionProperties.GetSectionType().GetValue() == "continuous" && (reader.GetWidth() != sectionProperties.GetPageSize().n33E8() || reader.GetHeight() != sectionProperties.GetPageSize().n3584()))
                     {
 
                         PageLayoutWriter2.WritePageLayout(layoutWriter, writer, sectionProperties, reader);
@@ -2658,7 +2658,7 @@ namespace Dalronia.WordML
 			ListProperties listProperties = properties.GetListProperties();
 			if (listProperties != null && listProperties.GetListInstance() != null && listProperties.GetLevelIndex() != null)
 			{
-				String listId = listProperties.GetListInstance().n33C8();
+				String listId = listProperties.GetListInstance().GetValue();
 				NumberingLoader listContext = reader.GetListContext();
 				Hashtable definitions = listContext.GetResolvedListDefinitions();
 				if (listId != null)
@@ -2669,13 +2669,13 @@ namespace Dalronia.WordML
 						String levelKey = null;
 						// Same level-key rule as the label code: a single-level template with the
 						// list not enabled uses "0".
-						if (definition.GetTemplateCode() != null && definition.GetTemplateCode().n33C8() == "SingleLevel" && listProperties.isEnabled == false)
+						if (definition.GetTemplateCode() != null && definition.GetTemplateCode().GetValue() == "SingleLevel" && listProperties.isEnabled == false)
 						{
 							levelKey = "0";
 						}
 						else
 						{
-							levelKey = listProperties.GetLevelIndex().n33C8();
+							levelKey = listProperties.GetLevelIndex().GetValue();
 						}
 						Hashtable levels = definition.GetLevels();
 						ListLevel level = levels[levelKey] as ListLevel;
@@ -2703,26 +2703,26 @@ namespace Dalronia.WordML
                 ListProperties listProperties = properties.GetListProperties();
                 if (listProperties != null && listProperties.GetListInstance() != null && listProperties.GetLevelIndex() != null)
                 {
-                    string listId = listProperties.GetListInstance().n33C8();
+                    string listId = listProperties.GetListInstance().GetValue();
                     NumberingLoader listContext = reader.GetListContext();
                     Hashtable definitions = listContext.GetResolvedListDefinitions();
                     ListDefinition definition = definitions[listId] as ListDefinition;
                     if (definition != null)
                     {
                         string levelKey = null;
-                        if (definition.GetTemplateCode() != null && definition.GetTemplateCode().n33C8() == "SingleLevel" && listProperties.isEnabled == false)
+                        if (definition.GetTemplateCode() != null && definition.GetTemplateCode().GetValue() == "SingleLevel" && listProperties.isEnabled == false)
                         {
                             levelKey = "0";
                         }
                         else
                         {
-                            levelKey = listProperties.GetLevelIndex().n33C8();
+                            levelKey = listProperties.GetLevelIndex().GetValue();
                         }
                         Hashtable levels = definition.GetLevels();
                         ListLevel level = levels[levelKey] as ListLevel;
                         if (level == null && definition.GetStyleLink() != null)
                         {
-                            string styleName = definition.GetStyleLink().n33C8();
+                            string styleName = definition.GetStyleLink().GetValue();
                             Style2 linkedStyle = (Style2)reader.GetStyleSheet().GetStyles()[styleName];
                             if (linkedStyle != null && linkedStyle.GetParagraphProperties().GetListProperties() != null)
                             {
