@@ -358,7 +358,7 @@ namespace Dalronia.WordML
                             }
 
 
-                            if (reader.GetNestingTracker().n3461() == 0 || (reader.GetNestingTracker().n3461() == 1 && reader.openDepth > 0))
+                            if (reader.GetNestingTracker().GetState() == 0 || (reader.GetNestingTracker().GetState() == 1 && reader.openDepth > 0))
                             {
                                 if (reader.GetNestingTracker().GetType() == -1 && reader.GetNestingTracker().n3465 != null)
                                 {
@@ -385,10 +385,10 @@ namespace Dalronia.WordML
 
                             Boolean writeRun = true;
 
-                            // At n3461() 2 with one field open, the collected code is evaluated.
+                            // At GetState() 2 with one field open, the collected code is evaluated.
                             // openDepth is decremented here, so the depth tests later in this same
                             // run already treat the field as closed.
-                            if (reader.GetNestingTracker().n3461() == 2 && reader.openDepth == 1)
+                            if (reader.GetNestingTracker().GetState() == 2 && reader.openDepth == 1)
                             {
 
                                 if (reader.GetNestingTracker().GetType() == -1)
@@ -448,11 +448,11 @@ namespace Dalronia.WordML
 
 
 
-                            if (reader.GetNestingTracker().n3461() == 0)
+                            if (reader.GetNestingTracker().GetState() == 0)
                             {
                                 if (reader.GetNestingTracker().GetType() == 3 || reader.GetNestingTracker().GetType() == 6)
                                 {
-                                    if (reader.isInBookmark && reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.isInBookmark && reader.GetNestingTracker().GetState() != 2)
                                     {
                                         // The page number or citation is written once per
                                         // bookmark. reader.isInBookmark is cleared afterwards, so
@@ -471,18 +471,18 @@ namespace Dalronia.WordML
                                 }
 
                             }
-                            if (reader.GetNestingTracker().n3461() == 0)
+                            if (reader.GetNestingTracker().GetState() == 0)
                             {
                                 if (reader.GetNestingTracker().GetType() == 11)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledLabel(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348E(reader.defaultRunProperties));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 38)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         // Pre-increment: the counter lives on the reader, so these
                                         // fields print 1, 2, 3 across all paragraphs that share
@@ -493,7 +493,7 @@ namespace Dalronia.WordML
                             }
 
                             if (reader.GetNestingTracker().GetType() == 7)
-                                if (reader.GetNestingTracker().n3461() == 2)
+                                if (reader.GetNestingTracker().GetState() == 2)
                                 {
                                     // The flag is raised only while this run is read and lowered
                                     // straight afterwards.
@@ -510,11 +510,11 @@ namespace Dalronia.WordML
                                     reader.GetNestingTracker().n3466 = false;
                                 }
 
-                            if (reader.GetNestingTracker().n3461() == 0)
+                            if (reader.GetNestingTracker().GetState() == 0)
                             {
                                 if (reader.GetNestingTracker().GetType() == 36)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         MergeFieldResolver mergeFieldResolver = new MergeFieldResolver(reader.GetNestingTracker().n3482(), reader.GetNestingTracker().n3484());
                                         PageLayoutWriter2.WriteTable(contentWriter, reader.GetNestingTracker(), mergeFieldResolver);
@@ -524,67 +524,67 @@ namespace Dalronia.WordML
                             }
                             // At top level with one field open, document properties are written as
                             // styled spans.
-                            if (reader.GetNestingTracker().n3461() == 0 && reader.openDepth == 1)
+                            if (reader.GetNestingTracker().GetState() == 0 && reader.openDepth == 1)
                             {
                                 if (reader.GetNestingTracker().GetType() == 12)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Author));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 13)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Title));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 14)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Subject));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 15)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Keywords));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 16)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.description));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 17)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Creator));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 18)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Company));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 19)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Manager));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 20)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         // Template uses n348C with the paragraph run properties,
                                         // unlike the other properties.
@@ -593,91 +593,91 @@ namespace Dalronia.WordML
                                 }
                                 if (reader.GetNestingTracker().GetType() == 21)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Revision));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 22)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Generator));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 23)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Language));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 24)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Culture));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 25)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Category));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 26)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Version));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 27)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Publisher));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 28)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Copyright));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 29)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Remarks));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 30)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Status));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 31)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Identifier));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 34)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.Locale));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 35)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.GetNestingTracker().n3480()));
                                     }
@@ -688,169 +688,169 @@ namespace Dalronia.WordML
                             {
                                 if (reader.GetNestingTracker().GetType() == 12)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         // Inside an enclosing field, the property value is
                                         // appended to fieldCode in double quotes, so the enclosing
                                         // field reads it as one argument. For example, a Title of
                                         // Sales Report adds "Sales Report" including the quotes.
-                                        // Values at n3461() 2 are skipped.
+                                        // Values at GetState() 2 are skipped.
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Author) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 13)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Title) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 14)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Subject) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 15)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Keywords) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 16)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.description) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 17)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Creator) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 18)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Company) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 19)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Manager) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 20)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348C(paragraphProperties.GetRunProperties(), reader.Template) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 21)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Revision) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 22)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Generator) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 23)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Language) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 24)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Culture) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 25)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Category) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 26)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Version) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 27)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Publisher) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 28)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Copyright) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 29)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Remarks) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 30)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Status) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 31)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Identifier) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 34)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.Locale) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 35)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.GetNestingTracker().n3480()) + "\"";
                                     }
                                 }
                             }
-                            if (reader.GetNestingTracker().n3461() == 0 && reader.openDepth == 1)
+                            if (reader.GetNestingTracker().GetState() == 0 && reader.openDepth == 1)
                             {
                                 if (reader.GetNestingTracker().GetType() == 32)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         string documentPath = reader.config.n02E4;
                                         if (reader.GetNestingTracker().GetFullPath() && documentPath != null)
@@ -865,7 +865,7 @@ namespace Dalronia.WordML
                                 }
                                 if (reader.GetNestingTracker().GetType() == 33)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         long documentSize = reader.config.n34C5;
                                         // Integer division truncates. With n3474(), a size of
@@ -889,7 +889,7 @@ namespace Dalronia.WordML
                             {
                                 if (reader.GetNestingTracker().GetType() == 32)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         string pathText = reader.config.n02E4;
                                         if (reader.GetNestingTracker().GetFullPath() && pathText != null)
@@ -903,7 +903,7 @@ namespace Dalronia.WordML
                                 }
                                 if (reader.GetNestingTracker().GetType() == 33)
                                 {
-                                    if (reader.GetNestingTracker().n3461() != 2)
+                                    if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         long sizeValue = reader.config.n34C5;
                                         if (reader.GetNestingTracker().n3474())
