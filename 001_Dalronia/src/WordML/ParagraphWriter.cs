@@ -393,7 +393,7 @@ namespace Dalronia.WordML
 
                                 if (reader.GetNestingTracker().GetType() == -1)
                                 {
-                                    string fieldResult = reader.GetNestingTracker().n3467(fieldCode, reader);
+                                    string fieldResult = reader.GetNestingTracker().ResolveField(fieldCode, reader);
                                     reader.openDepth--;
 
                                     if (fieldResult != "")
