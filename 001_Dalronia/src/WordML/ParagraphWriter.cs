@@ -403,7 +403,7 @@ namespace Dalronia.WordML
                                             // A non-empty result is written in the default run
                                             // style only while reader.pendingEndCount is below 2.
                                             PageLayoutWriter2.WriteStyledText(contentWriter, reader.defaultRunProperties, fieldResult);
-                                            reader.GetNestingTracker().n346F(1000);
+                                            reader.GetNestingTracker().SetType(1000);
                                         }
                                     }
                                     else if (reader.GetNestingTracker().n3466)
