@@ -427,9 +427,9 @@ namespace Dalronia.WordML
                                 else if (reader.GetNestingTracker().GetType() == 5)
                                 {
                                     // Type 5 wraps the run in an fo:basic-link to the URL from
-                                    // n3470(). writeRun is cleared so the run is not read a second
+                                    // GetDestination(). writeRun is cleared so the run is not read a second
                                     // time below.
-                                    String url = reader.GetNestingTracker().n3470();
+                                    String url = reader.GetNestingTracker().GetDestination();
                                     contentWriter.WriteStartElement("fo:basic-link");
                                     contentWriter.WriteAttributeString("external-destination", url);
                                     RunReader linkRunReader = new RunReader(reader, layoutWriter, contentWriter, paragraphProperties, currentRunProperties, ref runIndex, ref runFontSize);
