@@ -868,11 +868,11 @@ namespace Dalronia.WordML
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         long documentSize = reader.config.n34C5;
-                                        // Integer division truncates. With n3474(), a size of
+                                        // Integer division truncates. With GetShowInKilobytes(), a size of
                                         // 3,500,000 prints 3417. With n3476(), the original value
                                         // is divided twice and prints 3. When both hold, the
                                         // second result wins.
-                                        if (reader.GetNestingTracker().n3474())
+                                        if (reader.GetNestingTracker().GetShowInKilobytes())
                                         {
                                             documentSize = (int)(reader.config.n34C5 / 1024);
                                         }
@@ -906,7 +906,7 @@ namespace Dalronia.WordML
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
                                         long sizeValue = reader.config.n34C5;
-                                        if (reader.GetNestingTracker().n3474())
+                                        if (reader.GetNestingTracker().GetShowInKilobytes())
                                         {
                                             sizeValue = (int)(reader.config.n34C5 / 1024);
                                         }
