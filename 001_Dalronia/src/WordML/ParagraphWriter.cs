@@ -869,14 +869,14 @@ namespace Dalronia.WordML
                                     {
                                         long documentSize = reader.config.n34C5;
                                         // Integer division truncates. With GetShowInKilobytes(), a size of
-                                        // 3,500,000 prints 3417. With n3476(), the original value
+                                        // 3,500,000 prints 3417. With GetShowInMegabytes(), the original value
                                         // is divided twice and prints 3. When both hold, the
                                         // second result wins.
                                         if (reader.GetNestingTracker().GetShowInKilobytes())
                                         {
                                             documentSize = (int)(reader.config.n34C5 / 1024);
                                         }
-                                        if (reader.GetNestingTracker().n3476())
+                                        if (reader.GetNestingTracker().GetShowInMegabytes())
                                         {
                                             documentSize = (int)(reader.config.n34C5 / 1024);
                                             documentSize = (int)(documentSize / 1024);
@@ -910,7 +910,7 @@ namespace Dalronia.WordML
                                         {
                                             sizeValue = (int)(reader.config.n34C5 / 1024);
                                         }
-                                        if (reader.GetNestingTracker().n3476())
+                                        if (reader.GetNestingTracker().GetShowInMegabytes())
                                         {
                                             sizeValue = (int)(reader.config.n34C5 / 1024);
                                             sizeValue = (int)(sizeValue / 1024);
