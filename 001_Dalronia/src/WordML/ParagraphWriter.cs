@@ -679,7 +679,7 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.GetNestingTracker().n3480()));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().ApplyCase(reader.GetNestingTracker().GetCommentText()));
                                     }
                                 }
 
@@ -842,7 +842,7 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.GetNestingTracker().n3480()) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().ApplyCase(reader.GetNestingTracker().GetCommentText()) + "\"";
                                     }
                                 }
                             }
