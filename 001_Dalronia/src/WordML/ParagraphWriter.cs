@@ -516,7 +516,7 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        MergeFieldResolver mergeFieldResolver = new MergeFieldResolver(reader.GetNestingTracker().n3482(), reader.GetNestingTracker().n3484());
+                                        MergeFieldResolver mergeFieldResolver = new MergeFieldResolver(reader.GetNestingTracker().GetConnectionString(), reader.GetNestingTracker().n3484());
                                         PageLayoutWriter2.WriteTable(contentWriter, reader.GetNestingTracker(), mergeFieldResolver);
                                     }
 
