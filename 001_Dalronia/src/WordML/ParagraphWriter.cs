@@ -516,7 +516,7 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        MergeFieldResolver mergeFieldResolver = new MergeFieldResolver(reader.GetNestingTracker().GetConnectionString(), reader.GetNestingTracker().n3484());
+                                        MergeFieldResolver mergeFieldResolver = new MergeFieldResolver(reader.GetNestingTracker().GetConnectionString(), reader.GetNestingTracker().GetSqlQuery());
                                         PageLayoutWriter2.WriteTable(contentWriter, reader.GetNestingTracker(), mergeFieldResolver);
                                     }
 
