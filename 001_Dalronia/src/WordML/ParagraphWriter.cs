@@ -586,9 +586,9 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        // Template uses n348C with the paragraph run properties,
+                                        // Template uses FormatDate with the paragraph run properties,
                                         // unlike the other properties.
-                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348C(paragraphProperties.GetRunProperties(), reader.Template));
+                                        PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().FormatDate(paragraphProperties.GetRunProperties(), reader.Template));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 21)
@@ -751,7 +751,7 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().n348C(paragraphProperties.GetRunProperties(), reader.Template) + "\"";
+                                        fieldCode = fieldCode + "\"" + reader.GetNestingTracker().FormatDate(paragraphProperties.GetRunProperties(), reader.Template) + "\"";
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 21)
