@@ -477,7 +477,7 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        PageLayoutWriter2.WriteStyledLabel(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().n348E(reader.defaultRunProperties));
+                                        PageLayoutWriter2.WriteStyledLabel(contentWriter, reader.defaultRunProperties, reader.GetNestingTracker().FormatNow(reader.defaultRunProperties));
                                     }
                                 }
                                 if (reader.GetNestingTracker().GetType() == 38)
