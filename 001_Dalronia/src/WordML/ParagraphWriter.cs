@@ -2302,7 +2302,7 @@ namespace Dalronia.WordML
             {
                 if (rowProperties != null && rowProperties.GetTrHeight() != null)
                 {
-                    if (rowProperties.GetTrHeight().n3690() == "exact")
+                    if (rowProperties.GetTrHeight().GetHRule() == "exact")
                     {
                         reader.WriteOpenBookmarks(writer, lineHeight);
                     }
@@ -2469,7 +2469,7 @@ namespace Dalronia.WordML
                 bool isExactRow = false;
                 if (rowProperties != null && rowProperties.GetTrHeight() != null)
                 {
-                    if (rowProperties.GetTrHeight().n3690() == "exact")
+                    if (rowProperties.GetTrHeight().GetHRule() == "exact")
                     {
                         isExactRow = true;
                     }
