@@ -418,7 +418,7 @@ namespace Dalronia.WordML
                                         }
                                         if (pendingRunReader.GetColor() != null && paragraphProperties.GetTabs() != null)
                                         {
-                                            paragraphProperties.GetTabs().n3643(pendingRunReader.GetColor());
+                                            paragraphProperties.GetTabs().SetTabLeader(pendingRunReader.GetColor());
                                         }
                                         reader.GetNestingTracker().n3466 = false;
                                     }
@@ -439,7 +439,7 @@ namespace Dalronia.WordML
                                     }
                                     if (linkRunReader.GetColor() != null && paragraphProperties.GetTabs() != null)
                                     {
-                                        paragraphProperties.GetTabs().n3643(linkRunReader.GetColor());
+                                        paragraphProperties.GetTabs().SetTabLeader(linkRunReader.GetColor());
                                     }
                                     contentWriter.WriteEndElement();
                                     writeRun = false;
@@ -505,7 +505,7 @@ namespace Dalronia.WordML
                                     }
                                     if (resultRunReader.GetColor() != null && paragraphProperties.GetTabs() != null)
                                     {
-                                        paragraphProperties.GetTabs().n3643(resultRunReader.GetColor());
+                                        paragraphProperties.GetTabs().SetTabLeader(resultRunReader.GetColor());
                                     }
                                     reader.GetNestingTracker().n3466 = false;
                                 }
@@ -923,7 +923,7 @@ namespace Dalronia.WordML
 
                             // Every run not already consumed as a link is read here. A line break
                             // found in it becomes the page break handled after the loop. A run
-                            // colour is passed to the tab stops through n3643.
+                            // colour is passed to the tab stops through SetTabLeader.
                             if (writeRun)
                             {
                                 RunReader runReader = new RunReader(reader, layoutWriter, contentWriter, paragraphProperties, currentRunProperties, ref runIndex, ref runFontSize);
@@ -933,7 +933,7 @@ namespace Dalronia.WordML
                                 }
                                 if (runReader.GetColor() != null && paragraphProperties.GetTabs() != null)
                                 {
-                                    paragraphProperties.GetTabs().n3643(runReader.GetColor());
+                                    paragraphProperties.GetTabs().SetTabLeader(runReader.GetColor());
                                 }
                             }
 
