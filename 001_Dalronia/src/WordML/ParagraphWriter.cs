@@ -2312,7 +2312,7 @@ namespace Dalronia.WordML
             {
                 if (paragraphProperties.GetTabs() != null)
                 {
-                    paragraphProperties.GetTabs().n3691();
+                    paragraphProperties.GetTabs().RemoveCleared();
                 }
 
                 // Only when reader.paragraphCount is 0 are tab offsets measured from the page
