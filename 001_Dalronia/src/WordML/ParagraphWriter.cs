@@ -1252,9 +1252,9 @@ namespace Dalronia.WordML
                         // paragraph built without isFirst is treated as the first.
                         if (!isFirstParagraph)
                         {
-                            if (borders.GetBetween().n2AE8() != null)
+                            if (borders.GetBetween().GetColor() != null)
                             {
-                                writer.WriteAttributeString("border-top-color", borders.GetBetween().n2AE8());
+                                writer.WriteAttributeString("border-top-color", borders.GetBetween().GetColor());
                             }
                             if (borders.GetBetween().n3423() != null)
                             {
