@@ -1256,9 +1256,9 @@ namespace Dalronia.WordML
                             {
                                 writer.WriteAttributeString("border-top-color", borders.GetBetween().GetColor());
                             }
-                            if (borders.GetBetween().n3423() != null)
+                            if (borders.GetBetween().GetWidth() != null)
                             {
-                                writer.WriteAttributeString("border-top-width", borders.GetBetween().n3423());
+                                writer.WriteAttributeString("border-top-width", borders.GetBetween().GetWidth());
                             }
                             if (borders.GetBetween().GetValue() != null)
                             {
