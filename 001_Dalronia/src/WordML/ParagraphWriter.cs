@@ -1801,7 +1801,7 @@ namespace Dalronia.WordML
                                         // Convert.ToInt32 throws FormatException for a non-integer
                                         // value such as "720.5", and returns 0 for a null string.
                                         int leftIndent = System.Convert.ToInt32(paragraphIndentation.GetLeft());
-                                        int firstTabPosition = System.Convert.ToInt32(paragraphProperties.GetTabs().GetListOrLeftTab().n33DE());
+                                        int firstTabPosition = System.Convert.ToInt32(paragraphProperties.GetTabs().GetListOrLeftTab().GetPosition());
                                         if (paragraphIndentation.GetHanging() != null || paragraphIndentation.GetFirstLine() != null)
                                         {
                                             if (paragraphIndentation.GetHanging() != null)
@@ -1854,7 +1854,7 @@ namespace Dalronia.WordML
                                         {
                                             // Without a hanging or first-line indent, the width is
                                             // the first tab minus the left indent.
-                                            labelWidth = "(" + paragraphProperties.GetTabs().GetListOrLeftTab().n33DE() + " - " + leftIndent + ")";
+                                            labelWidth = "(" + paragraphProperties.GetTabs().GetListOrLeftTab().GetPosition() + " - " + leftIndent + ")";
                                         }
                                     }
                                     else
