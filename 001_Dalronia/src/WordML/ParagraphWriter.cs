@@ -1793,7 +1793,7 @@ namespace Dalronia.WordML
                                 // When a first tab stop exists, the label width is derived from
                                 // that tab. Otherwise the hanging indent, capped at defaultTwips,
                                 // is used.
-                                if (paragraphProperties.GetTabs() != null && paragraphProperties.GetTabs().n3642() != null && paragraphProperties.GetTabs().GetListOrLeftTab() != null)
+                                if (paragraphProperties.GetTabs() != null && paragraphProperties.GetTabs().GetTabs() != null && paragraphProperties.GetTabs().GetListOrLeftTab() != null)
                                 {
                                     String labelWidth = null;
                                     if (paragraphIndentation != null && paragraphIndentation.GetLeft() != null)
@@ -2378,7 +2378,7 @@ namespace Dalronia.WordML
 
                     if (paragraphProperties != null && paragraphProperties.GetTabs() != null)
                     {
-                        ArrayList tabs = paragraphProperties.GetTabs().n3642();
+                        ArrayList tabs = paragraphProperties.GetTabs().GetTabs();
 
                         for (int tabIndex = 0; tabIndex < tabs.Count; tabIndex++)
                         {
@@ -2437,7 +2437,7 @@ namespace Dalronia.WordML
 
                     if (paragraphProperties != null && paragraphProperties.GetTabs() != null)
                     {
-                        ArrayList tabs = paragraphProperties.GetTabs().n3642();
+                        ArrayList tabs = paragraphProperties.GetTabs().GetTabs();
 
                         for (int tabIndex = 0; tabIndex < tabs.Count; tabIndex++)
                         {
