@@ -2547,7 +2547,7 @@ namespace Dalronia.WordML
                     // the reader's current width or height, start a plain page-sequence. A
                     // continuous section of the same size gets one marked with
                     // add_previous_with_preprevious_section, and the section counter advances.
-                    if (sectionProperties.GetSectionType().GetValue() != "continuous" || sectionProperties.GetSectionType().GetValue() == "continuous" && (reader.GetWidth() != sectionProperties.GetPageSize().n33E8() || reader.GetHeight() != sectionProperties.GetPageSize().GetHeight()))
+                    if (sectionProperties.GetSectionType().GetValue() != "continuous" || sectionProperties.GetSectionType().GetValue() == "continuous" && (reader.GetWidth() != sectionProperties.GetPageSize().GetWidth() || reader.GetHeight() != sectionProperties.GetPageSize().GetHeight()))
                     {
 
                         PageLayoutWriter2.WritePageLayout(layoutWriter, writer, sectionProperties, reader);
