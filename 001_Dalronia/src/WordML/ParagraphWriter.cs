@@ -360,24 +360,24 @@ namespace Dalronia.WordML
 
                             if (reader.GetNestingTracker().GetState() == 0 || (reader.GetNestingTracker().GetState() == 1 && reader.openDepth > 0))
                             {
-                                if (reader.GetNestingTracker().GetType() == -1 && reader.GetNestingTracker().n3465 != null)
+                                if (reader.GetNestingTracker().GetType() == -1 && reader.GetNestingTracker().RawInstruction != null)
                                 {
                                     // A MERGEFIELD nested more than one level deep is resolved
                                     // now, and its result replaces the instruction text. Example:
                                     // ' MERGEFIELD "Name" ' trims to 'MERGEFIELD "Name"'.
                                     // Remove(0, 10) drops the ten-letter keyword, and trimming
                                     // plus quote removal leave Name.
-                                    if (reader.GetNestingTracker().n3465 != null && reader.GetNestingTracker().n3465.Trim().StartsWith("MERGEFIELD") && reader.openDepth > 1)
+                                    if (reader.GetNestingTracker().RawInstruction != null && reader.GetNestingTracker().RawInstruction.Trim().StartsWith("MERGEFIELD") && reader.openDepth > 1)
                                     {
-                                        DocumentField mergeField = new DocumentField(reader.GetNestingTracker().n3465.Trim().Remove(0, 10).Trim().Replace("\"", ""), reader);
-                                        reader.GetNestingTracker().n3465 = mergeField.GetResult();
+                                        DocumentField mergeField = new DocumentField(reader.GetNestingTracker().RawInstruction.Trim().Remove(0, 10).Trim().Replace("\"", ""), reader);
+                                        reader.GetNestingTracker().RawInstruction = mergeField.GetResult();
                                     }
                                     // Appending null to a string is harmless in C#, so the first
                                     // piece starts a new code.
-                                    fieldCode = fieldCode + reader.GetNestingTracker().n3465;
+                                    fieldCode = fieldCode + reader.GetNestingTracker().RawInstruction;
                                     // Cleared so the next run does not append the same instruction
                                     // text again.
-                                    reader.GetNestingTracker().n3465 = null;
+                                    reader.GetNestingTracker().RawInstruction = null;
                                 }
 
 
