@@ -406,9 +406,9 @@ namespace Dalronia.WordML
                                             reader.GetNestingTracker().SetType(1000);
                                         }
                                     }
-                                    else if (reader.GetNestingTracker().n3466)
+                                    else if (reader.GetNestingTracker().Failed)
                                     {
-                                        // An empty result with n3466 set renders the current run
+                                        // An empty result with Failed set renders the current run
                                         // itself as the field result. The flag is then cleared so
                                         // the next run is not treated the same way.
                                         RunReader pendingRunReader = new RunReader(reader, layoutWriter, contentWriter, paragraphProperties, currentRunProperties, ref runIndex, ref runFontSize);
@@ -420,7 +420,7 @@ namespace Dalronia.WordML
                                         {
                                             paragraphProperties.GetTabs().SetTabLeader(pendingRunReader.GetColor());
                                         }
-                                        reader.GetNestingTracker().n3466 = false;
+                                        reader.GetNestingTracker().Failed = false;
                                     }
 
                                 }
@@ -497,7 +497,7 @@ namespace Dalronia.WordML
                                 {
                                     // The flag is raised only while this run is read and lowered
                                     // straight afterwards.
-                                    reader.GetNestingTracker().n3466 = true;
+                                    reader.GetNestingTracker().Failed = true;
                                     RunReader resultRunReader = new RunReader(reader, layoutWriter, contentWriter, paragraphProperties, currentRunProperties, ref runIndex, ref runFontSize);
                                     if (resultRunReader.LineBreak != null)
                                     {
@@ -507,7 +507,7 @@ namespace Dalronia.WordML
                                     {
                                         paragraphProperties.GetTabs().SetTabLeader(resultRunReader.GetColor());
                                     }
-                                    reader.GetNestingTracker().n3466 = false;
+                                    reader.GetNestingTracker().Failed = false;
                                 }
 
                             if (reader.GetNestingTracker().GetState() == 0)
