@@ -159,10 +159,7 @@ namespace Dalronia.WordML
 		// Other names: the style is the w:val, the size is the w:sz width expression.
 		public string GetValue() { return GetStyle(); }
 		public string GetSize() { return GetWidth(); }
-		public string n33C8() { return GetStyle(); }
 		public string GetState() { return GetStyle(); }
-		public string n2AE8() { return GetColor(); }
-		public string n3423() { return GetWidth(); }
 
 		public string GetDrawingWidth()
 		{
