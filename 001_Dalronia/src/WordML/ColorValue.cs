@@ -57,7 +57,6 @@ namespace Dalronia.WordML
 			return value;
 		}
 		// Other names of GetValue, as the writers call them.
-		public string n33C8() { return GetValue(); }
 		public string GetState() { return GetValue(); }
 
 		public bool IsDefault()
