@@ -62,24 +62,10 @@ namespace Dalronia.WordML
 		// Other name of GetState.
 		public int GetFieldState() { return GetState(); }
 		// The names the paragraph, run and table writers call.
-		public int n3461() { return GetState(); }
 		public int GetKind() { return GetState(); }
 		public int GetFieldDepth() { return GetNestingDepth(); }
 		public bool isNestedField { get { return nestingDepth > 1; } }
-		public string n3465 { get { return RawInstruction; } set { RawInstruction = value; } }
-		public bool n3466 { get { return Failed; } set { Failed = value; } }
 		public bool IsActive { get { return Failed; } }
-		public string n3467(string instruction, WordMlReader reader) { return ResolveField(instruction, reader); }
-		public void n346F(int fieldType) { SetType(fieldType); }
-		public string n3470() { return GetDestination(); }
-		public bool n3474() { return GetShowInKilobytes(); }
-		public bool n3476() { return GetShowInMegabytes(); }
-		public string n3480() { return GetCommentText(); }
-		public string n3482() { return GetConnectionString(); }
-		public string n3484() { return GetSqlQuery(); }
-		public string n348C(RunProperties runProperties, string text) { return FormatDate(runProperties, text); }
-		public string n348E(RunProperties runProperties) { return FormatNow(runProperties); }
-		public string n348F(string text) { return ApplyCase(text); }
 		public string GetReferenceId() { return GetTocBookmark(); }
 
 		public int GetNestingDepth(){
