@@ -90,7 +90,6 @@ namespace Dalronia.WordML
 		// Other name of GetAscii, the main font of a run.
 		public string GetValue() { return GetAscii(); }
 		// Other names of GetValue, as the writers call them.
-		public string n33C8() { return GetValue(); }
 		public string GetState() { return GetValue(); }
 
 		public void SetAscii(string value)
