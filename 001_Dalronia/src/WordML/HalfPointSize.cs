@@ -55,7 +55,6 @@ namespace Dalronia.WordML {
             return rawValue;
         }
         // Other names: the size expression, and the half-point count as read.
-        public string n33C8() { return GetValue(); }
         public string GetState() { return GetValue(); }
         public string GetIntValue() { return GetRawValue(); }
         protected void Initialize() {
