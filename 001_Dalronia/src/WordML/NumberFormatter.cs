@@ -176,8 +176,6 @@ namespace Dalronia.WordML
         }
         // Other name of GetState.
         public string GetValue() { return GetState(); }
-        // Other names of GetValue, as the writers call them.
-        public string n33C8() { return GetValue(); }
 
         protected void Reset()
         {
