@@ -90,7 +90,6 @@ namespace Dalronia.WordML
         }
         // Other name of GetHRule.
         public string GetRule() { return GetHRule(); }
-        public string n3690() { return GetHRule(); }
 
         protected void Initialize()
         {
