@@ -58,8 +58,6 @@ namespace Dalronia.WordML
 		{
 			return this.value;
 		}
-		// Other names of GetValue, as the writers call them.
-		public string n33C8() { return GetValue(); }
 
 		protected void InitDefaults()
 		{
