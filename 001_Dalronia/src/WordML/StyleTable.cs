@@ -39,7 +39,6 @@ namespace Dalronia.WordML {
 		public System.Collections.Hashtable GetStyles() {
 			return styles;
 		}
-		public System.Collections.Hashtable n3628() { return GetStyles(); }
 		protected void InitializeStyles() {
 			styles = new System.Collections.Hashtable();
 		}
