@@ -128,7 +128,6 @@ namespace Dalronia.WordML
         {
             return position;
         }
-        public string n33DE() { return GetPosition(); }
 
         public void SetPosition(string value)
         {
