@@ -84,11 +84,6 @@ namespace Dalronia.WordML
         {
             tabLeader = leader;
         }
-        // Other names, as the paragraph writer calls them.
-        public ArrayList n3642() { return GetTabs(); }
-        public void n3643(string leader) { SetTabLeader(leader); }
-        public TabStop n3684() { return GetListOrLeftTab(); }
-        public void n3691() { RemoveCleared(); }
 
 
         /// <summary>
