@@ -70,10 +70,6 @@ namespace Dalronia.WordML
 		{
 			return widthAfter;
 		}
-		// Other names, as the list label writer calls them.
-		public string n33C8() { return GetValue(); }
-		public string n3687() { return GetWidthBefore(); }
-		public string n3688() { return GetWidthAfter(); }
 		protected void ResetValues()
 		{
 			value = null;
