@@ -53,8 +53,6 @@ namespace Dalronia.WordML
 		public string GetValue(){
 			return value;
 		}
-		// Other names of GetValue, as the writers call them.
-		public string n33C8() { return GetValue(); }
 		// Other name of IsDefault: no w:val was read.
 		public bool IsEmpty { get { return IsDefault; } }
 
