@@ -55,9 +55,7 @@ namespace Dalronia.WordML
 			return value;
 		}
 		// Other names of GetValue, as the writers call them.
-		public string n33C8() { return GetValue(); }
 		public string GetState() { return GetValue(); }
-		public void n33EE(string text) { SetValue(text); }
 
 		public void SetValue(string text){ 
 			value = text;
