@@ -800,8 +800,6 @@ namespace Dalronia.WordML {
 		public string GetHeight() {
 			return height;
 		}
-		public string n33E8() { return GetWidth(); }
-		public string n3584() { return GetHeight(); }
 		public void SetHeight(string value) {
 			height=value;
 		}
