@@ -13,7 +13,7 @@ namespace Dalronia.Core {
 	internal class Circle:Point {
 		protected double radius;
 
-		public Circle(Point center, double radiusValue):base(center.n0170,center.n0171) {
+		public Circle(Point center, double radiusValue):base(center.X,center.n0171) {
 			radius = radiusValue;
 		}
 		public Circle(double x, double y, double radiusValue):base(x,y) {
@@ -32,10 +32,10 @@ namespace Dalronia.Core {
 		}
 
 		/// <summary>
-		/// Measured from (n0170, n0171); a point on the boundary counts as inside.
+		/// Measured from (X, n0171); a point on the boundary counts as inside.
 		/// </summary>
 		public bool Contains(double x, double y) {
-			return Radius*Radius>=(x-n0170)*(x-n0170)+(y-n0171)*(y-n0171);
+			return Radius*Radius>=(x-X)*(x-X)+(y-n0171)*(y-n0171);
 		}
 
 		/// <summary>
@@ -57,10 +57,10 @@ namespace Dalronia.Core {
 			if(partial) return false;
 			full = true;
 			partial = false; 
-			if(rect.Contains(n0170,n0171-Radius)) partial = true; else full = false;
-			if(rect.Contains(n0170,n0171+Radius)) partial = true; else full = false;
-			if(rect.Contains(n0170-Radius,n0171)) partial = true; else full = false;
-			if(rect.Contains(n0170+Radius,n0171)) partial = true; else full = false;
+			if(rect.Contains(X,n0171-Radius)) partial = true; else full = false;
+			if(rect.Contains(X,n0171+Radius)) partial = true; else full = false;
+			if(rect.Contains(X-Radius,n0171)) partial = true; else full = false;
+			if(rect.Contains(X+Radius,n0171)) partial = true; else full = false;
 			if(full) return false;
 			if(partial) return false;
 			return true;
@@ -71,11 +71,11 @@ namespace Dalronia.Core {
 			// defined.
 			if(Contains(x, y))
 				return double.NaN;
-			double r = Math.Sqrt((x-n0170)*(x-n0170)+(y-n0171)*(y-n0171));
+			double r = Math.Sqrt((x-X)*(x-X)+(y-n0171)*(y-n0171));
 			if(y>n0171) 
-				return Math.Acos((x-n0170)/r)+Math.Acos(Radius/r);
+				return Math.Acos((x-X)/r)+Math.Acos(Radius/r);
 			else
-				return 2*Math.PI-Math.Acos((x-n0170)/r)+Math.Acos(Radius/r);
+				return 2*Math.PI-Math.Acos((x-X)/r)+Math.Acos(Radius/r);
 		}
 
 		protected override int GetKind() {
@@ -86,7 +86,7 @@ namespace Dalronia.Core {
 			Circle other = obj as Circle;
 			// When other has a higher GetKind, its own Equals decides, so a subclass can compare
 			// its extra fields.
-			return other!=null && (other.GetKind()<=GetKind() ? other.n0170 == n0170 && other.n0171 == n0171 && other.Radius == Radius : other.Equals(this));
+			return other!=null && (other.GetKind()<=GetKind() ? other.X == X && other.n0171 == n0171 && other.Radius == Radius : other.Equals(this));
 		}
 
 		/// <summary>
@@ -94,7 +94,7 @@ namespace Dalronia.Core {
 		/// </summary>
 		public override int GetHashCode() {
 			double t;
-			t=n0170;
+			t=X;
 			return t.GetHashCode() ^ n0171.GetHashCode() ^ Radius.GetHashCode();
 		}
 

@@ -418,18 +418,18 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (!suppressOutput)
             {
                 foreach (BezierSegment pe in arcSegments)
-                    output.CurrentDocument.CurveTo(pe.n2F4B.n0170, pe.n2F4B.n0171, pe.n2F4C.n0170, pe.n2F4C.n0171, pe.n2F4D.n0170, pe.n2F4D.n0171);
+                    output.CurrentDocument.CurveTo(pe.n2F4B.X, pe.n2F4B.n0171, pe.n2F4C.X, pe.n2F4C.n0171, pe.n2F4D.X, pe.n2F4D.n0171);
             }
             else
             {
                 foreach (BezierSegment pe in arcSegments)
                 {
-                    IncludePoint(pe.n2F4B.n0170, pe.n2F4B.n0171, false);
+                    IncludePoint(pe.n2F4B.X, pe.n2F4B.n0171, false);
                     // Only the points passed with true go into Points. The other two only widen
                     // the bounds.
-                    IncludePoint(pe.n2F4E.n0170, pe.n2F4E.n0171, true);
-                    IncludePoint(pe.n2F4C.n0170, pe.n2F4C.n0171, false);
-                    IncludePoint(pe.n2F4D.n0170, pe.n2F4D.n0171, true);
+                    IncludePoint(pe.n2F4E.X, pe.n2F4E.n0171, true);
+                    IncludePoint(pe.n2F4C.X, pe.n2F4C.n0171, false);
+                    IncludePoint(pe.n2F4D.X, pe.n2F4D.n0171, true);
                 }
             }
 
@@ -1063,7 +1063,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             // This is the straight-line distance between the two end points.
             get
             {
-                double dx = (start.n0170 - end.n0170);
+                double dx = (start.X - end.X);
                 double dy = (start.n0171 - end.n0171);
                 return Math.Sqrt((dx * dx) + (dy * dy));
             }
@@ -1074,7 +1074,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public Dalronia.Core.Point PointAtDistance(double distance)
         {
 
-            double x = end.n0170 - ((end.n0170 - start.n0170) * distance / Length);
+            double x = end.X - ((end.X - start.X) * distance / Length);
             double y = end.n0171 - ((end.n0171 - start.n0171) * distance / Length);
             return new Dalronia.Core.Point(x, y);
         }

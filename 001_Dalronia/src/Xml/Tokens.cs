@@ -711,7 +711,7 @@ namespace Dalronia.XML
         public const int n0DA6 = 0x2a7;
         public const int n32BB = 680;
         public const int n4831 = 0x2a9;
-        public const int n0170 = 0x2aa;
+        public const int X = 0x2aa;
         public const int n0176 = 0x2ab;
         public const int n0178 = 0x2ac;
         public const int n4832 = 0x2ad;

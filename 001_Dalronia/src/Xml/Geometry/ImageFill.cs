@@ -86,7 +86,7 @@ namespace Dalronia.XML.Geometry
 			n0001.Point2D a = host.n0112.Transform(new n0001.Point2D(0.0, 0.0));
 			n0001.Point2D b = host.n0112.Transform(new n0001.Point2D(host.n31B3.n2E75()
 				, host.n31B3.n2E76()));
-			double w = Math.Abs(a.n0170 - b.n0170);
+			double w = Math.Abs(a.X - b.X);
 			double h = Math.Abs(a.n0171 - b.n0171);
 			// Only the exact string "vertical" turns the image; any other value or no value paints
 			// it upright.

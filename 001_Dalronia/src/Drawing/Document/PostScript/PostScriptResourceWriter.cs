@@ -493,10 +493,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				writer.WriteLine("/ShadingType 3");
 
 				writer.Write("/Coords [");
-				writer.Write(axialShader.Start.n0170.ToString().Replace(',', '.')); writer.Write(' ');
+				writer.Write(axialShader.Start.X.ToString().Replace(',', '.')); writer.Write(' ');
 				writer.Write(axialShader.Start.n0171.ToString().Replace(',', '.'));
 				writer.Write(" 0 ");
-				writer.Write(axialShader.End.n0170.ToString().Replace(',', '.')); writer.Write(' ');
+				writer.Write(axialShader.End.X.ToString().Replace(',', '.')); writer.Write(' ');
 				writer.Write(axialShader.End.n0171.ToString().Replace(',', '.')); writer.Write(' ');
 				writer.Write((axialShader.End as Circle).Radius.ToString().Replace(',', '.')); writer.WriteLine("] ");
 			}
@@ -505,9 +505,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				writer.WriteLine("/ShadingType 2");
 
 				writer.Write("/Coords [");
-				writer.Write(axialShader.Start.n0170.ToString().Replace(',', '.')); writer.Write(' ');
+				writer.Write(axialShader.Start.X.ToString().Replace(',', '.')); writer.Write(' ');
 				writer.Write(axialShader.Start.n0171.ToString().Replace(',', '.')); writer.Write(' ');
-				writer.Write(axialShader.End.n0170.ToString().Replace(',', '.')); writer.Write(' ');
+				writer.Write(axialShader.End.X.ToString().Replace(',', '.')); writer.Write(' ');
 				writer.Write(axialShader.End.n0171.ToString().Replace(',', '.')); writer.WriteLine("] ");
 			}
 
