@@ -13,7 +13,7 @@ namespace Dalronia.Core {
 	internal class Circle:Point {
 		protected double radius;
 
-		public Circle(Point center, double radiusValue):base(center.X,center.n0171) {
+		public Circle(Point center, double radiusValue):base(center.X,center.Y) {
 			radius = radiusValue;
 		}
 		public Circle(double x, double y, double radiusValue):base(x,y) {
@@ -32,10 +32,10 @@ namespace Dalronia.Core {
 		}
 
 		/// <summary>
-		/// Measured from (X, n0171); a point on the boundary counts as inside.
+		/// Measured from (X, Y); a point on the boundary counts as inside.
 		/// </summary>
 		public bool Contains(double x, double y) {
-			return Radius*Radius>=(x-X)*(x-X)+(y-n0171)*(y-n0171);
+			return Radius*Radius>=(x-X)*(x-X)+(y-Y)*(y-Y);
 		}
 
 		/// <summary>
@@ -57,10 +57,10 @@ namespace Dalronia.Core {
 			if(partial) return false;
 			full = true;
 			partial = false; 
-			if(rect.Contains(X,n0171-Radius)) partial = true; else full = false;
-			if(rect.Contains(X,n0171+Radius)) partial = true; else full = false;
-			if(rect.Contains(X-Radius,n0171)) partial = true; else full = false;
-			if(rect.Contains(X+Radius,n0171)) partial = true; else full = false;
+			if(rect.Contains(X,Y-Radius)) partial = true; else full = false;
+			if(rect.Contains(X,Y+Radius)) partial = true; else full = false;
+			if(rect.Contains(X-Radius,Y)) partial = true; else full = false;
+			if(rect.Contains(X+Radius,Y)) partial = true; else full = false;
 			if(full) return false;
 			if(partial) return false;
 			return true;
@@ -71,8 +71,8 @@ namespace Dalronia.Core {
 			// defined.
 			if(Contains(x, y))
 				return double.NaN;
-			double r = Math.Sqrt((x-X)*(x-X)+(y-n0171)*(y-n0171));
-			if(y>n0171) 
+			double r = Math.Sqrt((x-X)*(x-X)+(y-Y)*(y-Y));
+			if(y>Y) 
 				return Math.Acos((x-X)/r)+Math.Acos(Radius/r);
 			else
 				return 2*Math.PI-Math.Acos((x-X)/r)+Math.Acos(Radius/r);
@@ -86,7 +86,7 @@ namespace Dalronia.Core {
 			Circle other = obj as Circle;
 			// When other has a higher GetKind, its own Equals decides, so a subclass can compare
 			// its extra fields.
-			return other!=null && (other.GetKind()<=GetKind() ? other.X == X && other.n0171 == n0171 && other.Radius == Radius : other.Equals(this));
+			return other!=null && (other.GetKind()<=GetKind() ? other.X == X && other.Y == Y && other.Radius == Radius : other.Equals(this));
 		}
 
 		/// <summary>
@@ -95,7 +95,7 @@ namespace Dalronia.Core {
 		public override int GetHashCode() {
 			double t;
 			t=X;
-			return t.GetHashCode() ^ n0171.GetHashCode() ^ Radius.GetHashCode();
+			return t.GetHashCode() ^ Y.GetHashCode() ^ Radius.GetHashCode();
 		}
 
 		public Circle CopyFrom(Circle source) {

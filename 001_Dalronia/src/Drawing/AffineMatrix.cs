@@ -468,8 +468,8 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
 		public static Dalronia.Core.Point2D TransformPoint(Dalronia.Core.Point2D point, double[] matrix)
 		{
 			return new Dalronia.Core.Point2D(
-				 point.X * matrix[0] + point.n0171 * matrix[2] + matrix[4],
-				 point.X * matrix[1] + point.n0171 * matrix[3] + matrix[5]
+				 point.X * matrix[0] + point.Y * matrix[2] + matrix[4],
+				 point.X * matrix[1] + point.Y * matrix[3] + matrix[5]
 				 ); 
 		}
 
@@ -492,16 +492,16 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
 		public Dalronia.Core.Point2D Transform(Dalronia.Core.Point2D point)
 		{
 			return new Dalronia.Core.Point2D(
-                this.M11 * point.X + this.M21 * point.n0171 + this.OffsetX,
-                this.M12 * point.X + this.M22 * point.n0171 + this.OffsetY
+                this.M11 * point.X + this.M21 * point.Y + this.OffsetX,
+                this.M12 * point.X + this.M22 * point.Y + this.OffsetY
                 );
 		}
 		/// <summary>Transforms a Point using this matrix.</summary>
 		public Dalronia.Core.Point Transform(Dalronia.Core.Point point)
 		{
 			return new Dalronia.Core.Point(
-                this.M11 * point.X + this.M21 * point.n0171 + this.OffsetX,
-                this.M12 * point.X + this.M22 * point.n0171 + this.OffsetY
+                this.M11 * point.X + this.M21 * point.Y + this.OffsetX,
+                this.M12 * point.X + this.M22 * point.Y + this.OffsetY
                 );
 		}
 

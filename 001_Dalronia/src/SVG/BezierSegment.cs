@@ -124,8 +124,8 @@ namespace Dalronia.SVG
 		public ArrayList n2F52(BezierSegment segment, double tolerance)
 		{
 			ArrayList result = new ArrayList();
-			Flatten(segment.n2F4E.X, segment.n2F4E.n0171, segment.n2F4B.X, segment.n2F4B.n0171,
-				segment.n2F4C.X, segment.n2F4C.n0171, segment.n2F4D.X, segment.n2F4D.n0171,
+			Flatten(segment.n2F4E.X, segment.n2F4E.Y, segment.n2F4B.X, segment.n2F4B.Y,
+				segment.n2F4C.X, segment.n2F4C.Y, segment.n2F4D.X, segment.n2F4D.Y,
 				tolerance, 0, result);
 			return result;
 		}

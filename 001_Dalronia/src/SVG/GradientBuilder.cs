@@ -729,13 +729,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 											// 9.6 from the centre. Because Contains would
 											// otherwise test a point that lies outside, the focus
 											// is not left at the edge.
-											if (!(geometry.End as Circle).Contains(geometry.Start.X, geometry.Start.n0171))
+											if (!(geometry.End as Circle).Contains(geometry.Start.X, geometry.Start.Y))
 											{
-												double distance = Math.Sqrt((geometry.Start.X - geometry.End.X) * (geometry.Start.X - geometry.End.X) + (geometry.Start.n0171 - geometry.End.n0171) * (geometry.Start.n0171 - geometry.End.n0171));
+												double distance = Math.Sqrt((geometry.Start.X - geometry.End.X) * (geometry.Start.X - geometry.End.X) + (geometry.Start.Y - geometry.End.Y) * (geometry.Start.Y - geometry.End.Y));
 												geometry.Start = new Point
 												(
 													geometry.End.X + 0.96 * (geometry.End as Circle).Radius / distance * (geometry.Start.X - geometry.End.X),
-													geometry.End.n0171 + 0.96 * (geometry.End as Circle).Radius / distance * (geometry.Start.n0171 - geometry.End.n0171)
+													geometry.End.Y + 0.96 * (geometry.End as Circle).Radius / distance * (geometry.Start.Y - geometry.End.Y)
 												);
 											}
 											paint = new GradientFill(geometry, 1);

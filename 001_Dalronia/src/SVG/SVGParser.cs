@@ -418,18 +418,18 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (!suppressOutput)
             {
                 foreach (BezierSegment pe in arcSegments)
-                    output.CurrentDocument.CurveTo(pe.n2F4B.X, pe.n2F4B.n0171, pe.n2F4C.X, pe.n2F4C.n0171, pe.n2F4D.X, pe.n2F4D.n0171);
+                    output.CurrentDocument.CurveTo(pe.n2F4B.X, pe.n2F4B.Y, pe.n2F4C.X, pe.n2F4C.Y, pe.n2F4D.X, pe.n2F4D.Y);
             }
             else
             {
                 foreach (BezierSegment pe in arcSegments)
                 {
-                    IncludePoint(pe.n2F4B.X, pe.n2F4B.n0171, false);
+                    IncludePoint(pe.n2F4B.X, pe.n2F4B.Y, false);
                     // Only the points passed with true go into Points. The other two only widen
                     // the bounds.
-                    IncludePoint(pe.n2F4E.X, pe.n2F4E.n0171, true);
-                    IncludePoint(pe.n2F4C.X, pe.n2F4C.n0171, false);
-                    IncludePoint(pe.n2F4D.X, pe.n2F4D.n0171, true);
+                    IncludePoint(pe.n2F4E.X, pe.n2F4E.Y, true);
+                    IncludePoint(pe.n2F4C.X, pe.n2F4C.Y, false);
+                    IncludePoint(pe.n2F4D.X, pe.n2F4D.Y, true);
                 }
             }
 
@@ -1064,7 +1064,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             get
             {
                 double dx = (start.X - end.X);
-                double dy = (start.n0171 - end.n0171);
+                double dy = (start.Y - end.Y);
                 return Math.Sqrt((dx * dx) + (dy * dy));
             }
         }
@@ -1075,7 +1075,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         {
 
             double x = end.X - ((end.X - start.X) * distance / Length);
-            double y = end.n0171 - ((end.n0171 - start.n0171) * distance / Length);
+            double y = end.Y - ((end.Y - start.Y) * distance / Length);
             return new Dalronia.Core.Point(x, y);
         }
 

@@ -719,7 +719,7 @@ namespace Dalronia.XML
         public const int n30F4 = 0x2af;
         public const int n32E2 = 0x2b0;
         public const int n32FB = 0x2b1;
-        public const int n0171 = 690;
+        public const int Y = 690;
         public const int n0177 = 0x2b3;
         public const int n0179 = 0x2b4;
         public const int n4834 = 0x2b5;

@@ -87,7 +87,7 @@ namespace Dalronia.XML.Geometry
 			n0001.Point2D b = host.n0112.Transform(new n0001.Point2D(host.n31B3.n2E75()
 				, host.n31B3.n2E76()));
 			double w = Math.Abs(a.X - b.X);
-			double h = Math.Abs(a.n0171 - b.n0171);
+			double h = Math.Abs(a.Y - b.Y);
 			// Only the exact string "vertical" turns the image; any other value or no value paints
 			// it upright.
 			bool f = orientation != null && orientation.ToString() == "vertical";

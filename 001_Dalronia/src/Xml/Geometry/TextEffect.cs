@@ -178,7 +178,7 @@ namespace Dalronia.XML.Geometry
 				
 				// The vertical rise between the first two path points shears the text so its
 				// baseline follows that slope across the shape's width.
-				double offset = h - (b.n0171 - a.n0171);
+				double offset = h - (b.Y - a.Y);
 				
 				n0112.Multiply(new AffineMatrix(1, (h-offset)/w, 0, offset/h, 0, 0), AffineMatrix.n01A2.Append);
 			}

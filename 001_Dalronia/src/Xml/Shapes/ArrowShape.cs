@@ -106,14 +106,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			float headWidth = 1.8f;
 			float headLength = 4.32f;
 			// If from and to coincide, AB is 0 and the direction becomes NaN.
-			double AB = Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.n0171 - b.n0171) * (a.n0171 - b.n0171));
-			Point AC = new Point((b.X - a.X) / AB, (b.n0171 - a.n0171) / AB);
-			b = new Point(AC.X * headLength + a.X, AC.n0171 * headLength + a.n0171);
+			double AB = Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y));
+			Point AC = new Point((b.X - a.X) / AB, (b.Y - a.Y) / AB);
+			b = new Point(AC.X * headLength + a.X, AC.Y * headLength + a.Y);
 
 			// The perpendicular (-dy, dx) times headWidth places c and d on either side of the
 			// head's base.
-			Point c = new Point(b.X - AC.n0171 * headWidth, b.n0171 + AC.X * headWidth);
-			Point d = new Point(b.X + AC.n0171 * headWidth, b.n0171 - AC.X * headWidth);
+			Point c = new Point(b.X - AC.Y * headWidth, b.Y + AC.X * headWidth);
+			Point d = new Point(b.X + AC.Y * headWidth, b.Y - AC.X * headWidth);
 
 			AffineMatrix matrix = ParentGroup.Transform.Clone().Multiply(ComputeBounds());
 			a = matrix.Invert().Transform(a);
@@ -121,15 +121,15 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			d = matrix.Invert().Transform(d);
 
 			segments.Add(new PathSegment2(new NumberLength(a.X), PathCommand.MoveTo));
-			segments.Add(new PathSegment2(new NumberLength(a.n0171), PathCommand.None));
+			segments.Add(new PathSegment2(new NumberLength(a.Y), PathCommand.None));
 			segments.Add(new PathSegment2(new NumberLength(c.X), PathCommand.LineTo));
-			segments.Add(new PathSegment2(new NumberLength(c.n0171), PathCommand.None));
+			segments.Add(new PathSegment2(new NumberLength(c.Y), PathCommand.None));
 			segments.Add(new PathSegment2(new NumberLength(d.X), PathCommand.LineTo));
-			segments.Add(new PathSegment2(new NumberLength(d.n0171), PathCommand.None));
+			segments.Add(new PathSegment2(new NumberLength(d.Y), PathCommand.None));
 
 			// for filling
 			segments.Add(new PathSegment2(new NumberLength(a.X), PathCommand.LineTo));
-			segments.Add(new PathSegment2(new NumberLength(a.n0171), PathCommand.None));
+			segments.Add(new PathSegment2(new NumberLength(a.Y), PathCommand.None));
 			segments.Add(new PathSegment2(null, PathCommand.End));
 		}
 

@@ -65,11 +65,11 @@ namespace Dalronia.XML.Shapes{internal class LineSegment:PathSegment{private Poi
 /// </summary>
 private Point2D end;private double length;public LineSegment(Point2D start,Point2D end){this.start=start;
 this.end=end;length=Math.Pow(Math.Pow(start.X
--end.X,2)+Math.Pow(start.n0171-end.n0171,2),0.5);}public override double Length
+-end.X,2)+Math.Pow(start.Y-end.Y,2),0.5);}public override double Length
 {get{return length;}}public override Point2D GetPointAtDistance(double distance,out double slope)
 {if(distance>length){throw new Exception();}double x=start.X+(end.X-start.X
-)*distance/length;double y=start.n0171+(end.n0171-start.n0171)*distance/length;slope=(end
-.n0171-start.n0171)/(end.X-start.X);return new Point2D(x,y);}}}
+)*distance/length;double y=start.Y+(end.Y-start.Y)*distance/length;slope=(end
+.Y-start.Y)/(end.X-start.X);return new Point2D(x,y);}}}
 namespace Dalronia.XML.Shapes{internal class CubicCurveSegment:PathSegment{private Point2D p0;
 /// <summary>
 /// Length is cached at construction, because the closed-form estimate below is costly to evaluate.
@@ -79,8 +79,8 @@ double length;public CubicCurveSegment(Point2D p0,Point2D p1,Point2D p2,
 Point2D p3){this.p0=p0;this.p1=p1;this.p2=p2;this.p3=p3;
 // This is a fixed polynomial expression in the derivative coefficients a to e of the curve, scaled
 // by scale; it is not an iterative integration.
-length=GetLength(p0.X,p0.n0171,p1.X,p1.n0171,p2.X,p2.n0171
-,p3.X,p3.n0171);}private double GetLength(double x0,double y0,double
+length=GetLength(p0.X,p0.Y,p1.X,p1.Y,p2.X,p2.Y
+,p3.X,p3.Y);}private double GetLength(double x0,double y0,double
 x1,double y1,double x2,double y2,double x3,double y3){double a=
 Math.Pow(9*x1-3*x0-9*x2+3*x3,2)+Math.Pow(9*y1-3*y0-9*y2+3*y3
 ,2);double b=2*(6*y0-12*y1+6*y2)*(9*y1-3*y0-9*y2+3*y3)+2*(6*
@@ -118,11 +118,11 @@ if(distance>length){return default(Point2D);}Point2D q0=p0;Point2D q1=p1
 // target distance.
 Point2D m12,m23,m123;for(int i=0;i<100;i++){m01=.5*(q0+q1);m12=.5*(q1+q2);
 m23=.5*(q2+q3);m012=.5*(m01+m12);m123=.5*(m12+m23);split=.5*(m012+m123);double leftLength=GetLength(q0
-.X,q0.n0171,m01.X,m01.n0171,m012.X,m012.n0171,split.X,split.n0171);double
-rightLength=GetLength(split.X,split.n0171,m123.X,m123.n0171,m23.X,m23.n0171,q3.X,q3.n0171
-);double totalLength=GetLength(q0.X,q0.n0171,q1.X,q1.n0171,q2.X,q2.n0171,q3.X
-,q3.n0171);distance*=(leftLength+rightLength)/totalLength;if(Math.Abs(distance-leftLength)<Tolerance){slope=(split.n0171-m012.n0171)/
+.X,q0.Y,m01.X,m01.Y,m012.X,m012.Y,split.X,split.Y);double
+rightLength=GetLength(split.X,split.Y,m123.X,m123.Y,m23.X,m23.Y,q3.X,q3.Y
+);double totalLength=GetLength(q0.X,q0.Y,q1.X,q1.Y,q2.X,q2.Y,q3.X
+,q3.Y);distance*=(leftLength+rightLength)/totalLength;if(Math.Abs(distance-leftLength)<Tolerance){slope=(split.Y-m012.Y)/
 (split.X-m012.X);return split;}if(distance<leftLength){q1=m01;q2=m012;q3=split;}else{distance-=leftLength;
 // If the tolerance is never met within 100 halvings, the last split point is returned with the
 // slope of the final sub-curve's first handle.
-q0=split;q1=m123;q2=m23;}}slope=(q1.n0171-q0.n0171)/(q1.X-q0.X);return split;}}}
+q0=split;q1=m123;q2=m23;}}slope=(q1.Y-q0.Y)/(q1.X-q0.X);return split;}}}

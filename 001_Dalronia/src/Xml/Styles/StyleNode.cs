@@ -226,7 +226,7 @@ namespace Dalronia.XML.Geometry
         {
             this.start = start;
             this.end = end;
-            length = Math.Pow(Math.Pow(start.X - end.X, 2) + Math.Pow(start.n0171 - end.n0171, 2), 0.5);
+            length = Math.Pow(Math.Pow(start.X - end.X, 2) + Math.Pow(start.Y - end.Y, 2), 0.5);
         }
         public override double Length
         {
@@ -242,10 +242,10 @@ namespace Dalronia.XML.Geometry
                 throw new Exception();
             }
             double x = start.X + (end.X - start.X) * dist / length;
-            double y = start.n0171 + (end.n0171 - start.n0171) * dist / length;
+            double y = start.Y + (end.Y - start.Y) * dist / length;
             // The slope is dy/dx, so a vertical line gives an infinite value, and a zero-length
             // line gives NaN both here and in the coordinates above.
-            slope = (end.n0171 - start.n0171) / (end.X - start.X);
+            slope = (end.Y - start.Y) / (end.X - start.X);
             return new Dalronia.n0001.Point2D(x, y);
         }
     }
@@ -263,8 +263,8 @@ namespace Dalronia.XML.Geometry
             this.control1 = control1;
             this.control2 = control2;
             this.end = end;
-            length = GetLength(start.X, start.n0171, control1.X, control1.n0171, control2.X,
-                control2.n0171, end.X, end.n0171);
+            length = GetLength(start.X, start.Y, control1.X, control1.Y, control2.X,
+                control2.Y, end.X, end.Y);
         }
         private double GetLength(double x0, double y0, double x1, double y1,
             double x2, double y2, double x3, double y3)
@@ -364,12 +364,12 @@ namespace Dalronia.XML.Geometry
                 Dalronia.n0001.Point2D left2 = 0.5 * (mid01 + mid12);
                 Dalronia.n0001.Point2D right1 = 0.5 * (mid12 + mid23);
                 split = 0.5 * (left2 + right1);
-                double leftLength = GetLength(p0.X, p0.n0171, mid01.X, mid01.n0171,
-                    left2.X, left2.n0171, split.X, split.n0171);
-                double rightLength = GetLength(split.X, split.n0171, right1.X, right1.n0171, mid23.X,
-                    mid23.n0171, p3.X, p3.n0171);
-                double totalLength = GetLength(p0.X, p0.n0171, p1.X, p1.n0171, p2.X,
-                    p2.n0171, p3.X, p3.n0171);
+                double leftLength = GetLength(p0.X, p0.Y, mid01.X, mid01.Y,
+                    left2.X, left2.Y, split.X, split.Y);
+                double rightLength = GetLength(split.X, split.Y, right1.X, right1.Y, mid23.X,
+                    mid23.Y, p3.X, p3.Y);
+                double totalLength = GetLength(p0.X, p0.Y, p1.X, p1.Y, p2.X,
+                    p2.Y, p3.X, p3.Y);
                 // Rescales the remaining distance by the ratio of the two halves' estimated
                 // lengths to the whole estimate, so the error of the formula stays consistent as
                 // the curve is split.
@@ -379,7 +379,7 @@ namespace Dalronia.XML.Geometry
                 // distance into it when moving right.
                 if (Math.Abs(dist - leftLength) < Tolerance)
                 {
-                    slope = (split.n0171 - left2.n0171) / (split.X - left2.X);
+                    slope = (split.Y - left2.Y) / (split.X - left2.X);
                     return split;
                 }
                 if (dist < leftLength)
@@ -396,7 +396,7 @@ namespace Dalronia.XML.Geometry
                     p2 = mid23;
                 }
             }
-            slope = (p1.n0171 - p0.n0171) / (p1.X - p0.X);
+            slope = (p1.Y - p0.Y) / (p1.X - p0.X);
             return split;
         }
         private static readonly double Tolerance = 0.000000001;

@@ -1131,7 +1131,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				WriteKey(PdfNames.ShadingType, 3);
 				WriteKey(PdfNames.Coords);
 				BeginArray();
-				writer.Write(new double[] { geometry.Start.X, geometry.Start.n0171, 0, geometry.End.X, geometry.End.n0171, (geometry.End as Circle).Radius });
+				writer.Write(new double[] { geometry.Start.X, geometry.Start.Y, 0, geometry.End.X, geometry.End.Y, (geometry.End as Circle).Radius });
 				EndArray();
 			}
 			else
@@ -1139,7 +1139,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				WriteKey(PdfNames.ShadingType, 2);
 				WriteKey(PdfNames.Coords);
 				BeginArray();
-				writer.Write(new double[] { geometry.Start.X, geometry.Start.n0171, geometry.End.X, geometry.End.n0171 });
+				writer.Write(new double[] { geometry.Start.X, geometry.Start.Y, geometry.End.X, geometry.End.Y });
 				EndArray();
 			}
 

@@ -494,10 +494,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				writer.Write("/Coords [");
 				writer.Write(axialShader.Start.X.ToString().Replace(',', '.')); writer.Write(' ');
-				writer.Write(axialShader.Start.n0171.ToString().Replace(',', '.'));
+				writer.Write(axialShader.Start.Y.ToString().Replace(',', '.'));
 				writer.Write(" 0 ");
 				writer.Write(axialShader.End.X.ToString().Replace(',', '.')); writer.Write(' ');
-				writer.Write(axialShader.End.n0171.ToString().Replace(',', '.')); writer.Write(' ');
+				writer.Write(axialShader.End.Y.ToString().Replace(',', '.')); writer.Write(' ');
 				writer.Write((axialShader.End as Circle).Radius.ToString().Replace(',', '.')); writer.WriteLine("] ");
 			}
 			else
@@ -506,9 +506,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				writer.Write("/Coords [");
 				writer.Write(axialShader.Start.X.ToString().Replace(',', '.')); writer.Write(' ');
-				writer.Write(axialShader.Start.n0171.ToString().Replace(',', '.')); writer.Write(' ');
+				writer.Write(axialShader.Start.Y.ToString().Replace(',', '.')); writer.Write(' ');
 				writer.Write(axialShader.End.X.ToString().Replace(',', '.')); writer.Write(' ');
-				writer.Write(axialShader.End.n0171.ToString().Replace(',', '.')); writer.WriteLine("] ");
+				writer.Write(axialShader.End.Y.ToString().Replace(',', '.')); writer.WriteLine("] ");
 			}
 
 			IList list = axialShader.MergeStops();

@@ -339,12 +339,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                         ArrayList stops = geometry.MergeStops() as ArrayList;
 
                                         GraphicsPath path = new GraphicsPath();
-                                        Point2D center = new Point2D(circle.X, circle.n0171);
+                                        Point2D center = new Point2D(circle.X, circle.Y);
                                         // The start point becomes the path brush's center, so an
                                         // off-center start gives a focal point inside the circle.
-                                        Point2D focus = brushTransform.Transform(new Dalronia.Core.Point2D(geometry.Start.X, geometry.Start.n0171));
+                                        Point2D focus = brushTransform.Transform(new Dalronia.Core.Point2D(geometry.Start.X, geometry.Start.Y));
 
-                                        path.AddEllipse((float)(center.X - circle.Radius), (float)(center.n0171 - circle.Radius), (float)(2 * circle.Radius), (float)(2 * circle.Radius));
+                                        path.AddEllipse((float)(center.X - circle.Radius), (float)(center.Y - circle.Radius), (float)(2 * circle.Radius), (float)(2 * circle.Radius));
                                         path.CloseFigure();
 
                                         PathData pathData = path.PathData;
@@ -355,7 +355,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                                 pathData.Points[i] = (PointF)brushTransform.Transform((Point2D)pathData.Points[i]);
 
                                         PathGradientBrush brush = new PathGradientBrush(new GraphicsPath(pathData.Points, pathData.Types));
-                                        brush.CenterPoint = new PointF((float)focus.X, (float)focus.n0171);
+                                        brush.CenterPoint = new PointF((float)focus.X, (float)focus.Y);
 
                                         brush.InterpolationColors = BuildColorBlend(stops, true);
 
@@ -369,7 +369,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                         // the whole transform carries it to the device, so a
                                         // rotation turns the colour bands with the gradient and a
                                         // skew slants them with the shape.
-                                        LinearGradientBrush brush = new LinearGradientBrush(new PointF((float)geometry.Start.X, (float)geometry.Start.n0171), new PointF((float)geometry.End.X, (float)geometry.End.n0171), colorBlend.Colors[0], colorBlend.Colors[colorBlend.Colors.Length - 1]);
+                                        LinearGradientBrush brush = new LinearGradientBrush(new PointF((float)geometry.Start.X, (float)geometry.Start.Y), new PointF((float)geometry.End.X, (float)geometry.End.Y), colorBlend.Colors[0], colorBlend.Colors[colorBlend.Colors.Length - 1]);
 
                                         brush.MultiplyTransform((System.Drawing.Drawing2D.Matrix)brushTransform, System.Drawing.Drawing2D.MatrixOrder.Append);
 

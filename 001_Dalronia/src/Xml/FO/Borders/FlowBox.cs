@@ -113,7 +113,7 @@ namespace Dalronia.Xml.FO.Borders {
         /// 10, Right 20, Bottom 5 and Top 15 gives corners (90, 45) and (120, 65).
         /// </summary>
         public virtual Dalronia.Core.Rectangle2 GetBoundsAt(Dalronia.Core.Point2D point) {
-            return new Dalronia.Core.Rectangle2(point.X - this.Left, point.n0171 - this.Bottom, point.X + this.Right, point.n0171 + this.Top);
+            return new Dalronia.Core.Rectangle2(point.X - this.Left, point.Y - this.Bottom, point.X + this.Right, point.Y + this.Top);
         }
         /// <summary>
         /// The untyped interface member forwards to the typed Clone, so both return the same kind
