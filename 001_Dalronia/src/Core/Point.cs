@@ -1,23 +1,23 @@
 namespace Dalronia.Core {
 	/// <summary>
 	/// A point of the drawing code (paths, markers, gradients). A class, so a list of points can be
-	/// read back with 'as'. n0170 and n0171 are the coordinates that X and Y read and write.
+	/// read back with 'as'. xValue and n0171 are the coordinates that X and Y read and write.
 	/// </summary>
 	internal class Point {
-		public double n0170;
+		public double xValue;
 		public double n0171;
 
 		public Point() {
 		}
 
 		public Point(double x, double y) {
-			n0170 = x;
+			xValue = x;
 			n0171 = y;
 		}
 
 		public double X {
-			get { return n0170; }
-			set { n0170 = value; }
+			get { return xValue; }
+			set { xValue = value; }
 		}
 
 		public double Y {
@@ -45,7 +45,7 @@ namespace Dalronia.Core {
 		/// Takes the coordinates of the other point.
 		/// </summary>
 		public void n0026(Point source) {
-			n0170 = source.n0170;
+			xValue = source.xValue;
 			n0171 = source.n0171;
 		}
 	}
