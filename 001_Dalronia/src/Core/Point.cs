@@ -1,18 +1,18 @@
 namespace Dalronia.Core {
 	/// <summary>
 	/// A point of the drawing code (paths, markers, gradients). A class, so a list of points can be
-	/// read back with 'as'. xValue and n0171 are the coordinates that X and Y read and write.
+	/// read back with 'as'. xValue and yValue are the coordinates that X and Y read and write.
 	/// </summary>
 	internal class Point {
 		public double xValue;
-		public double n0171;
+		public double yValue;
 
 		public Point() {
 		}
 
 		public Point(double x, double y) {
 			xValue = x;
-			n0171 = y;
+			yValue = y;
 		}
 
 		public double X {
@@ -21,8 +21,8 @@ namespace Dalronia.Core {
 		}
 
 		public double Y {
-			get { return n0171; }
-			set { n0171 = value; }
+			get { return yValue; }
+			set { yValue = value; }
 		}
 
 		public static Point operator +(Point a, Point b) {
@@ -46,7 +46,7 @@ namespace Dalronia.Core {
 		/// </summary>
 		public void n0026(Point source) {
 			xValue = source.xValue;
-			n0171 = source.n0171;
+			yValue = source.yValue;
 		}
 	}
 }
