@@ -99,7 +99,7 @@ namespace Dalronia.Core {
 		}
 
 		public Circle CopyFrom(Circle source) {
-			base.n0026(source);
+			base.CopyFrom(source);
 			Radius = source.Radius;
 			return this;
 		}

@@ -44,7 +44,7 @@ namespace Dalronia.Core {
 		/// <summary>
 		/// Takes the coordinates of the other point.
 		/// </summary>
-		public void n0026(Point source) {
+		public void CopyFrom(Point source) {
 			xValue = source.xValue;
 			yValue = source.yValue;
 		}
