@@ -23,11 +23,6 @@ namespace Dalronia.Core {
 			X=x;
 			Y=y;
 		}
-		/// <summary>
-		/// Other names for X and Y.
-		/// </summary>
-		public double n0170 { get { return X; } set { X = value; } }
-		public double n0171 { get { return Y; } set { Y = value; } }
 		public static Point2D operator + (Point2D a, Point2D b) {
 			return new Point2D(a.X+b.X,a.Y+b.Y);
 		}
