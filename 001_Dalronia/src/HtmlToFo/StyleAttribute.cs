@@ -113,7 +113,7 @@ namespace Dalronia.HtmlToFo
 			CssStyle declarations = Parse(style);
 			foreach (string property in declarations.Keys)
 			{
-				if (!XhtmlBootstrap.n2930.Contains(property))
+				if (!XhtmlBootstrap.SupportedAttributes.Contains(property))
 					writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning(WarningMessages.UnsupportedStyleAttribute, WarningMessages.Source, WarningLocation.Create(writer, property)));
 				else if (deferredProperties != null)
 				{

@@ -27,7 +27,7 @@ namespace Dalronia.HtmlToFo
 		/// the property names Xml/FO/Formatting/XslFoSchema.cs registers, and those FoXmlWriter takes
 		/// by name. Any other property of a style gives an "unsupported attribute is used in css" warning.
 		/// </summary>
-		public static ArrayList n2930 = new ArrayList();
+		public static ArrayList SupportedAttributes = new ArrayList();
 
 		/// <summary>
 		/// Attributes FoXmlWriter drops without writing them (besides display, which it drops by
@@ -42,9 +42,9 @@ namespace Dalronia.HtmlToFo
 
 		public static void Init()
 		{
-			if (n2930.Count != 0)
+			if (SupportedAttributes.Count != 0)
 				return;
-			n2930.AddRange(new string[] {
+			SupportedAttributes.AddRange(new string[] {
 				"absolute-position", "active-state", "after", "alignment-adjust", "alignment-baseline", "allowed-height-scale",
 				"allowed-width-scale", "auto-restore", "azimuth", "background", "background-attachment", "background-color",
 				"background-image", "background-position", "background-position-horizontal", "background-position-vertical", "background-repeat", "baseline-shift",

@@ -98,7 +98,7 @@ if (style!=null) {
 // Supported properties are written as attributes. Every other key adds one warning that records
 // the property name and the writer's position.
 foreach (string property in style.Keys) {
-if (XhtmlBootstrap.n2930.Contains(property)) writer.WriteAttributeString(property,style[property]);
+if (XhtmlBootstrap.SupportedAttributes.Contains(property)) writer.WriteAttributeString(property,style[property]);
 else writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning("unsupported attribute is used in css",WarningMessages.Source,WarningLocation.Create(writer,property)));
 }
 }
@@ -109,7 +109,7 @@ reader.MoveToElement();
 Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
-if (XhtmlBootstrap.n2930.Contains(property)) {
+if (XhtmlBootstrap.SupportedAttributes.Contains(property)) {
 if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property,style[property]);
 } else writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning("unsupported attribute is used in css",WarningMessages.Source,WarningLocation.Create(writer,property)));
 }
@@ -121,7 +121,7 @@ reader.MoveToElement();
 Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
-if (XhtmlBootstrap.n2930.Contains(property)) {
+if (XhtmlBootstrap.SupportedAttributes.Contains(property)) {
 // An excluded property is not written directly but kept in deferredProperties. Only the first
 // value seen for a key is kept, so an existing entry is never overwritten.
 if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property,style[property]);
@@ -136,7 +136,7 @@ reader.MoveToElement();
 Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
-if (XhtmlBootstrap.n2930.Contains(property)) {
+if (XhtmlBootstrap.SupportedAttributes.Contains(property)) {
 if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property,style[property],true);
 } else writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning("unsupported attribute is used in css",WarningMessages.Source,WarningLocation.Create(writer,property)));
 }
@@ -148,7 +148,7 @@ reader.MoveToElement();
 Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
-if (XhtmlBootstrap.n2930.Contains(property)) {
+if (XhtmlBootstrap.SupportedAttributes.Contains(property)) {
 // Nothing is written here; every supported property is only collected, with the first value kept.
 if (!deferredProperties.Contains(property)) deferredProperties.Add(property,style[property]);
 } else writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning("unsupported attribute is used in css",WarningMessages.Source,WarningLocation.Create(writer,property)));
