@@ -16,7 +16,7 @@ namespace Dalronia.Cryptography
 		/// <summary>
 		/// The dotted text of an encoded object identifier.
 		/// </summary>
-		public static string n4E9F(Asn1Element element)
+		public static string DecodeObjectIdentifier(Asn1Element element)
 		{
 			byte[] data = element.Value;
 			StringBuilder text = new StringBuilder();

@@ -48,7 +48,7 @@ namespace Dalronia.Cryptography
 			{
 				throw new ArgumentException("Invalid contentType");
 			}
-			this.contentType = Asn1Strings.n4E9F(element[0]);
+			this.contentType = Asn1Strings.DecodeObjectIdentifier(element[0]);
 			if (element.Count > 1)
 			{
 				if (element[1].Tag != 160)

@@ -81,7 +81,7 @@ namespace Dalronia.Cryptography.Pkcs7
 		{
 			get
 			{
-				return Asn1Strings.n4E9F(this.asn[0]);
+				return Asn1Strings.DecodeObjectIdentifier(this.asn[0]);
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace Dalronia.Cryptography.Pkcs7
 		{
 			get
 			{
-				return Asn1Strings.n4E9F(this.asn[1]);
+				return Asn1Strings.DecodeObjectIdentifier(this.asn[1]);
 			}
 		}
 
