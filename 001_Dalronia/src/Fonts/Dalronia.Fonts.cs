@@ -465,7 +465,7 @@ namespace Dalronia.Fonts {
 		/// The index of the glyph with a standard name (a standard string, as the seac accents
 		/// are); 0 when the name is none or the charset lacks it.
 		/// </summary>
-		public int n1268(string name) {
+		public int FindGlyphByName(string name) {
 			int sid = Array.IndexOf(StandardStrings.Names, name);
 			if (sid < 0) return 0;
 			return FindIndex(sid);
