@@ -4,20 +4,20 @@ namespace Dalronia.SVG
 	using System.Collections;
 
 	/// <summary>
-	/// A cubic Bezier segment of a parsed path: n2F4E is the start point, n2F4B and n2F4C the two
+	/// A cubic Bezier segment of a parsed path: n2F4E is the start point, Control1 and n2F4C the two
 	/// control points, n2F4D the end point (the names the path parser reads them by).
 	/// </summary>
 	internal class BezierSegment
 	{
 		public Dalronia.Core.Point n2F4E;
-		public Dalronia.Core.Point n2F4B;
+		public Dalronia.Core.Point Control1;
 		public Dalronia.Core.Point n2F4C;
 		public Dalronia.Core.Point n2F4D;
 
 		public BezierSegment(Dalronia.Core.Point start, Dalronia.Core.Point control1, Dalronia.Core.Point control2, Dalronia.Core.Point end)
 		{
 			n2F4E = start;
-			n2F4B = control1;
+			Control1 = control1;
 			n2F4C = control2;
 			n2F4D = end;
 		}
@@ -124,7 +124,7 @@ namespace Dalronia.SVG
 		public ArrayList n2F52(BezierSegment segment, double tolerance)
 		{
 			ArrayList result = new ArrayList();
-			Flatten(segment.n2F4E.X, segment.n2F4E.Y, segment.n2F4B.X, segment.n2F4B.Y,
+			Flatten(segment.n2F4E.X, segment.n2F4E.Y, segment.Control1.X, segment.Control1.Y,
 				segment.n2F4C.X, segment.n2F4C.Y, segment.n2F4D.X, segment.n2F4D.Y,
 				tolerance, 0, result);
 			return result;

@@ -418,13 +418,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (!suppressOutput)
             {
                 foreach (BezierSegment pe in arcSegments)
-                    output.CurrentDocument.CurveTo(pe.n2F4B.X, pe.n2F4B.Y, pe.n2F4C.X, pe.n2F4C.Y, pe.n2F4D.X, pe.n2F4D.Y);
+                    output.CurrentDocument.CurveTo(pe.Control1.X, pe.Control1.Y, pe.n2F4C.X, pe.n2F4C.Y, pe.n2F4D.X, pe.n2F4D.Y);
             }
             else
             {
                 foreach (BezierSegment pe in arcSegments)
                 {
-                    IncludePoint(pe.n2F4B.X, pe.n2F4B.Y, false);
+                    IncludePoint(pe.Control1.X, pe.Control1.Y, false);
                     // Only the points passed with true go into Points. The other two only widen
                     // the bounds.
                     IncludePoint(pe.n2F4E.X, pe.n2F4E.Y, true);
