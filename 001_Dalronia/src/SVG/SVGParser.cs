@@ -418,7 +418,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (!suppressOutput)
             {
                 foreach (BezierSegment pe in arcSegments)
-                    output.CurrentDocument.CurveTo(pe.Control1.X, pe.Control1.Y, pe.n2F4C.X, pe.n2F4C.Y, pe.n2F4D.X, pe.n2F4D.Y);
+                    output.CurrentDocument.CurveTo(pe.Control1.X, pe.Control1.Y, pe.Control2.X, pe.Control2.Y, pe.n2F4D.X, pe.n2F4D.Y);
             }
             else
             {
@@ -428,7 +428,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     // Only the points passed with true go into Points. The other two only widen
                     // the bounds.
                     IncludePoint(pe.n2F4E.X, pe.n2F4E.Y, true);
-                    IncludePoint(pe.n2F4C.X, pe.n2F4C.Y, false);
+                    IncludePoint(pe.Control2.X, pe.Control2.Y, false);
                     IncludePoint(pe.n2F4D.X, pe.n2F4D.Y, true);
                 }
             }
