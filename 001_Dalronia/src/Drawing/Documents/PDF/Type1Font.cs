@@ -51,36 +51,36 @@ namespace Dalronia.Drawing.Documents.PDF
 				case PdfGlyphCode.Space: // Times-Roman
 					style = FontStyle.Normal; weight = 400;
 					familyScores[(byte)1] = 100;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Exclam: // Times-Bold
 					style = FontStyle.Normal; weight = 700;
 					familyScores[(byte)1] = 100;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Quote: // Times-Italic
 					style = FontStyle.Italic; weight = 400;
 					familyScores[(byte)1] = 100;
 					familyScores[(byte)3] = 100;
 					familyScores[(byte)4] = 30;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.NumberSign: // Times-BoldItalic
 					style = FontStyle.Italic; weight = 700;
 					familyScores[(byte)1] = 100;
 					familyScores[(byte)3] = 100;
 					familyScores[(byte)4] = 30;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Dollar: // Helvetica
 					style = FontStyle.Normal; weight = 400;
 					familyScores[(byte)2] = 100;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Percent: // Helvetica-Bold
 					style = FontStyle.Normal; weight = 700;
 					familyScores[(byte)2] = 100;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Ampersand: // Helvetica-Oblique
 					// The oblique faces get FontStyle.Bold rather than Italic; Compare relies on
@@ -89,38 +89,38 @@ namespace Dalronia.Drawing.Documents.PDF
 					familyScores[(byte)2] = 100;
 					familyScores[(byte)4] = 50;
 					familyScores[(byte)3] = 50;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Apostrophe:// Helvetica-BoldOblique
 					style = FontStyle.Bold; weight = 700;
 					familyScores[(byte)2] = 100;
 					familyScores[(byte)4] = 50;
 					familyScores[(byte)3] = 50;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.LeftParen: // Courier
 					style = FontStyle.Normal; weight = 400;
 					familyScores[(byte)5] = 100;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.RightParen: // Courier-Bold
 					style = FontStyle.Normal; weight = 700;
 					familyScores[(byte)5] = 100;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Asterisk: // Courier-Oblique
 					style = FontStyle.Bold; weight = 400;
 					familyScores[(byte)5] = 100;
 					familyScores[(byte)3] = 50;
 					familyScores[(byte)4] = 30;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Plus:// Courier-BoldOblique
 					style = FontStyle.Bold; weight = 700;
 					familyScores[(byte)5] = 100;
 					familyScores[(byte)3] = 50;
 					familyScores[(byte)4] = 30;
-					codes = FontTables.n06C1;
+					codes = FontTables.StandardCodes;
 					break;
 				case PdfGlyphCode.Comma: // Symbol
 					style = FontStyle.Normal; weight = 400;
