@@ -1352,18 +1352,18 @@ namespace Dalronia.Fonts
                     break;
                 case FontKind.Cff:
                     charStrings = (ArrayValue)((CffFontFile)m_Font)[PostScriptKeywords.CharStrings];
-                    cs1 = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.FindGlyphByName(StandardStrings.n1423[(int)baseChar])]);
-                    cs2 = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.FindGlyphByName(StandardStrings.n1423[(int)accentChar])]);
+                    cs1 = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
+                    cs2 = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
                     break;
                 case FontKind.TYPE1:
                     charStrings = ((MultipleMasterFont)m_Font)[PostScriptKeywords.CharStrings] as ArrayValue;
-                    cs1 = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.FindGlyphByName(StandardStrings.n1423[(int)baseChar])]);
-                    cs2 = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.FindGlyphByName(StandardStrings.n1423[(int)accentChar])]);
+                    cs1 = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
+                    cs2 = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
                     break;
                 case FontKind.Cff2:
                     charStrings = ((CffFont2)m_Font)[PostScriptKeywords.CharStrings] as ArrayValue;
-                    cs1 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.n1423[(int)baseChar])]);
-                    cs2 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.n1423[(int)accentChar])]);
+                    cs1 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
+                    cs2 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
                     break;
                 case FontKind.MultipleMaster:
                     cs1 = ((MultipleMasterFont2)m_Font).n134E((int)baseChar);
