@@ -852,7 +852,7 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        string documentPath = reader.config.n02E4;
+                                        string documentPath = reader.config.FileName;
                                         if (reader.GetNestingTracker().GetFullPath() && documentPath != null)
                                         {
                                             // Path.GetFullPath resolves a relative path against
@@ -891,7 +891,7 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        string pathText = reader.config.n02E4;
+                                        string pathText = reader.config.FileName;
                                         if (reader.GetNestingTracker().GetFullPath() && pathText != null)
                                         {
                                             pathText = Path.GetFullPath(pathText);
