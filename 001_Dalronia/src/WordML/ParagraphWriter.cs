@@ -867,18 +867,18 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        long documentSize = reader.config.n34C5;
+                                        long documentSize = reader.config.FileSize;
                                         // Integer division truncates. With GetShowInKilobytes(), a size of
                                         // 3,500,000 prints 3417. With GetShowInMegabytes(), the original value
                                         // is divided twice and prints 3. When both hold, the
                                         // second result wins.
                                         if (reader.GetNestingTracker().GetShowInKilobytes())
                                         {
-                                            documentSize = (int)(reader.config.n34C5 / 1024);
+                                            documentSize = (int)(reader.config.FileSize / 1024);
                                         }
                                         if (reader.GetNestingTracker().GetShowInMegabytes())
                                         {
-                                            documentSize = (int)(reader.config.n34C5 / 1024);
+                                            documentSize = (int)(reader.config.FileSize / 1024);
                                             documentSize = (int)(documentSize / 1024);
                                         }
                                         PageLayoutWriter2.WriteStyledSpan(contentWriter, reader.defaultRunProperties, (documentSize).ToString());
@@ -905,14 +905,14 @@ namespace Dalronia.WordML
                                 {
                                     if (reader.GetNestingTracker().GetState() != 2)
                                     {
-                                        long sizeValue = reader.config.n34C5;
+                                        long sizeValue = reader.config.FileSize;
                                         if (reader.GetNestingTracker().GetShowInKilobytes())
                                         {
-                                            sizeValue = (int)(reader.config.n34C5 / 1024);
+                                            sizeValue = (int)(reader.config.FileSize / 1024);
                                         }
                                         if (reader.GetNestingTracker().GetShowInMegabytes())
                                         {
-                                            sizeValue = (int)(reader.config.n34C5 / 1024);
+                                            sizeValue = (int)(reader.config.FileSize / 1024);
                                             sizeValue = (int)(sizeValue / 1024);
                                         }
                                         fieldCode = fieldCode + (sizeValue).ToString();
