@@ -239,7 +239,7 @@ namespace Dalronia.WordML
                     {
                         case ElementMatchRule.Skip:
                             return false;
-                        case ElementMatchRule.n21B9:
+                        case ElementMatchRule.Ignore:
                             i++;
                             continue;
                     }
@@ -251,7 +251,7 @@ namespace Dalronia.WordML
                     {
                         case ElementMatchRule.Skip:
                             return false;
-                        case ElementMatchRule.n21B9:
+                        case ElementMatchRule.Ignore:
                             j++;
                             continue;
                     }
@@ -271,7 +271,7 @@ namespace Dalronia.WordML
             {
                 if (rules.ContainsKey(secondChildren[k].LocalName))
                 {
-                    if ((ElementMatchRule)rules[secondChildren[k].LocalName] != ElementMatchRule.n21B9)
+                    if ((ElementMatchRule)rules[secondChildren[k].LocalName] != ElementMatchRule.Ignore)
                     {
                         return false;
                     }
@@ -297,7 +297,7 @@ namespace Dalronia.WordML
                 {
                     switch ((ElementMatchRule)rules[attribute.LocalName])
                     {
-                        case ElementMatchRule.n21B9:
+                        case ElementMatchRule.Ignore:
                             continue;
 
                         case ElementMatchRule.Skip:
