@@ -4,19 +4,19 @@ namespace Dalronia.SVG
 	using System.Collections;
 
 	/// <summary>
-	/// A cubic Bezier segment of a parsed path: n2F4E is the start point, Control1 and Control2 the two
+	/// A cubic Bezier segment of a parsed path: Start is the start point, Control1 and Control2 the two
 	/// control points, n2F4D the end point (the names the path parser reads them by).
 	/// </summary>
 	internal class BezierSegment
 	{
-		public Dalronia.Core.Point n2F4E;
+		public Dalronia.Core.Point Start;
 		public Dalronia.Core.Point Control1;
 		public Dalronia.Core.Point Control2;
 		public Dalronia.Core.Point n2F4D;
 
 		public BezierSegment(Dalronia.Core.Point start, Dalronia.Core.Point control1, Dalronia.Core.Point control2, Dalronia.Core.Point end)
 		{
-			n2F4E = start;
+			Start = start;
 			Control1 = control1;
 			Control2 = control2;
 			n2F4D = end;
@@ -124,7 +124,7 @@ namespace Dalronia.SVG
 		public ArrayList n2F52(BezierSegment segment, double tolerance)
 		{
 			ArrayList result = new ArrayList();
-			Flatten(segment.n2F4E.X, segment.n2F4E.Y, segment.Control1.X, segment.Control1.Y,
+			Flatten(segment.Start.X, segment.Start.Y, segment.Control1.X, segment.Control1.Y,
 				segment.Control2.X, segment.Control2.Y, segment.n2F4D.X, segment.n2F4D.Y,
 				tolerance, 0, result);
 			return result;

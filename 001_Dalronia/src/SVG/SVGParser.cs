@@ -427,7 +427,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     IncludePoint(pe.Control1.X, pe.Control1.Y, false);
                     // Only the points passed with true go into Points. The other two only widen
                     // the bounds.
-                    IncludePoint(pe.n2F4E.X, pe.n2F4E.Y, true);
+                    IncludePoint(pe.Start.X, pe.Start.Y, true);
                     IncludePoint(pe.Control2.X, pe.Control2.Y, false);
                     IncludePoint(pe.n2F4D.X, pe.n2F4D.Y, true);
                 }
