@@ -5,21 +5,21 @@ namespace Dalronia.SVG
 
 	/// <summary>
 	/// A cubic Bezier segment of a parsed path: Start is the start point, Control1 and Control2 the two
-	/// control points, n2F4D the end point (the names the path parser reads them by).
+	/// control points, End the end point (the names the path parser reads them by).
 	/// </summary>
 	internal class BezierSegment
 	{
 		public Dalronia.Core.Point Start;
 		public Dalronia.Core.Point Control1;
 		public Dalronia.Core.Point Control2;
-		public Dalronia.Core.Point n2F4D;
+		public Dalronia.Core.Point End;
 
 		public BezierSegment(Dalronia.Core.Point start, Dalronia.Core.Point control1, Dalronia.Core.Point control2, Dalronia.Core.Point end)
 		{
 			Start = start;
 			Control1 = control1;
 			Control2 = control2;
-			n2F4D = end;
+			End = end;
 		}
 
 		/// <summary>
@@ -125,7 +125,7 @@ namespace Dalronia.SVG
 		{
 			ArrayList result = new ArrayList();
 			Flatten(segment.Start.X, segment.Start.Y, segment.Control1.X, segment.Control1.Y,
-				segment.Control2.X, segment.Control2.Y, segment.n2F4D.X, segment.n2F4D.Y,
+				segment.Control2.X, segment.Control2.Y, segment.End.X, segment.End.Y,
 				tolerance, 0, result);
 			return result;
 		}

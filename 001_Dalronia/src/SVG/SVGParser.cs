@@ -418,7 +418,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (!suppressOutput)
             {
                 foreach (BezierSegment pe in arcSegments)
-                    output.CurrentDocument.CurveTo(pe.Control1.X, pe.Control1.Y, pe.Control2.X, pe.Control2.Y, pe.n2F4D.X, pe.n2F4D.Y);
+                    output.CurrentDocument.CurveTo(pe.Control1.X, pe.Control1.Y, pe.Control2.X, pe.Control2.Y, pe.End.X, pe.End.Y);
             }
             else
             {
@@ -429,7 +429,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     // the bounds.
                     IncludePoint(pe.Start.X, pe.Start.Y, true);
                     IncludePoint(pe.Control2.X, pe.Control2.Y, false);
-                    IncludePoint(pe.n2F4D.X, pe.n2F4D.Y, true);
+                    IncludePoint(pe.End.X, pe.End.Y, true);
                 }
             }
 
