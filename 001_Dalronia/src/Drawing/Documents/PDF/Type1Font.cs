@@ -126,7 +126,7 @@ namespace Dalronia.Drawing.Documents.PDF
 					style = FontStyle.Normal; weight = 400;
 					// Symbol and ZapfDingbats keep all family scores at zero and use their own
 					// code tables.
-					codes = FontTables.n06C8;
+					codes = FontTables.SymbolCodes;
 					break;
 				case PdfGlyphCode.Minus:// ZapfDingbats
 					style = FontStyle.Normal; weight = 400;
