@@ -130,7 +130,7 @@ namespace Dalronia.Drawing.Documents.PDF
 					break;
 				case PdfGlyphCode.Minus:// ZapfDingbats
 					style = FontStyle.Normal; weight = 400;
-					codes = FontTables.n06C7;
+					codes = FontTables.DingbatsCodes;
 					break;
 			}
 
