@@ -76,11 +76,6 @@ namespace Dalronia.Drawing.Documents.PDF
 			0x0000, 0x27B1, 0x27B2, 0x27B3, 0x27B4, 0x27B5, 0x27B6, 0x27B7, 0x27B8, 0x27B9, 0x27BA, 0x27BB, 0x27BC, 0x27BD, 0x27BE, 0x0000,
 		};
 
-		// The names Type1Font reads for the same three code tables.
-		public static readonly ushort[] n06C1 = StandardCodes;
-		public static readonly ushort[] n06C8 = SymbolCodes;
-		public static readonly ushort[] n06C7 = DingbatsCodes;
-
 		/// <summary>Advance width of each code of Times-Roman.</summary>
 		public static readonly short[] TimesRomanWidths = new short[] {
 			0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
