@@ -116,11 +116,7 @@ namespace Dalronia.WordML {
 		[Browsable(false)]
 		public string FileName { get { return sourceName; } }
 		[Browsable(false)]
-		public string n02E4 { get { return sourceName; } }
-		[Browsable(false)]
 		public long FileSize { get { return sourceLength; } }
-		[Browsable(false)]
-		public long n34C5 { get { return sourceLength; } }
 		[Browsable(false)]
 		public ConfigTarget FieldData { get { return units; } }
 		[Browsable(false)]
