@@ -7,8 +7,8 @@ namespace Dalronia.BinaryData {
         Begin = 0, Skip = 1, Finish = 2,
         /// <summary>
         /// The names the rule tables use: Ignore leaves an element out of a comparison, Disable
-        /// turns merging off for the whole document; n21B9 is another name of Ignore.
+        /// turns merging off for the whole document.
         /// </summary>
-        Ignore = Begin, Disable = Finish, n21B9 = Ignore
+        Ignore = Begin, Disable = Finish
     }
 }
