@@ -122,7 +122,7 @@ namespace Dalronia.WordML {
       WordOptions options = word as WordOptions;
       // The source name is the last segment of the source URI; this requires the word
       // configuration to be a WordOptions, otherwise options is null here.
-      options.sourceName = source.n0B32.Segments[ source.n0B32.Segments.Length - 1 ];
+      options.sourceName = source.Uri.Segments[ source.Uri.Segments.Length - 1 ];
 
       System.IO.Stream flattened = new System.IO.MemoryStream();
       XmlPackageFlattener flattener = new XmlPackageFlattener();
