@@ -126,7 +126,7 @@ namespace Dalronia.WordML {
 
       System.IO.Stream flattened = new System.IO.MemoryStream();
       XmlPackageFlattener flattener = new XmlPackageFlattener();
-      flattener.LoadStream( source.n0B3F( progress ), ref flattened );
+      flattener.LoadStream( source.OpenStream( progress ), ref flattened );
 
 
       WordMLConverter converter = new WordMLConverter();

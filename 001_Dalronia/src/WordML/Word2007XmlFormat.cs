@@ -111,7 +111,7 @@ namespace Dalronia.WordML {
 
       System.IO.Stream flattened = new System.IO.MemoryStream();
       XmlPackageFlattener flattener = new XmlPackageFlattener();
-      flattener.LoadBufferedStream(source.n0B3F(progress), ref flattened);
+      flattener.LoadBufferedStream(source.OpenStream(progress), ref flattened);
 
       WordMLConverter converter = new WordMLConverter();
       System.IO.Stream converted = converter.ConvertToStream(flattened, options, progress);
