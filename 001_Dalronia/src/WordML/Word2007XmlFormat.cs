@@ -64,7 +64,7 @@ namespace Dalronia.WordML {
 
         try {
           // DTDs are blocked while the source is probed.
-          source.n043F(new DtdBlockingResolver(), new System.Security.Policy.Evidence(), new ProgressTracker());
+          source.ReadRootElement(new DtdBlockingResolver(), new System.Security.Policy.Evidence(), new ProgressTracker());
           if ("http://schemas.microsoft.com/office/2006/xmlPackage".Equals(
             source.NamespaceURI) || "package".Equals(source.n0B3C)) {
               return true;
