@@ -66,7 +66,7 @@ namespace Dalronia.WordML {
           // DTDs are blocked while the source is probed.
           source.ReadRootElement(new DtdBlockingResolver(), new System.Security.Policy.Evidence(), new ProgressTracker());
           if ("http://schemas.microsoft.com/office/2006/xmlPackage".Equals(
-            source.NamespaceURI) || "package".Equals(source.n0B3C)) {
+            source.NamespaceURI) || "package".Equals(source.LocalName)) {
               return true;
           }
         } catch {
