@@ -78,7 +78,7 @@ namespace Dalronia.WordML {
 
           if (source is Source.FileSource) {
 
-            String fileExtension = new System.IO.FileInfo((source as Source.FileSource).n0025).Extension;
+            String fileExtension = new System.IO.FileInfo((source as Source.FileSource).FileName).Extension;
 
             foreach (string extension in extensions) {
               if (extension.ToLower().Equals(fileExtension.ToLower())) {
