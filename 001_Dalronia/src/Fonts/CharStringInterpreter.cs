@@ -1366,8 +1366,8 @@ namespace Dalronia.Fonts
                     cs2 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
                     break;
                 case FontKind.MultipleMaster:
-                    cs1 = ((MultipleMasterFont2)m_Font).n134E((int)baseChar);
-                    cs2 = ((MultipleMasterFont2)m_Font).n134E((int)accentChar);
+                    cs1 = ((MultipleMasterFont2)m_Font).GetCharString((int)baseChar);
+                    cs2 = ((MultipleMasterFont2)m_Font).GetCharString((int)accentChar);
                     break;
 
             }
