@@ -526,16 +526,11 @@ namespace Dalronia.Core
 		public string RootPrefix { get { return Prefix; } }
 		public string RootLocalName { get { return LocalName; } }
 		public string RootName { get { return LocalName; } }
-		public Uri n0B32 { get { return Uri; } }
 		// More of the names the format handlers and renderers call: the owner element is the
 		// opaque UserData, probing reads the root element, the root's prefix and local name.
 		public object Owner { get { return UserData; } set { UserData = value; } }
 		public Uri GetBaseUri() { return BaseUri; }
-		public Stream n0B3F(ProgressTracker tracker) { return OpenStream(tracker); }
-		public void n043F(XmlResolver resolver, Evidence evidence, ProgressTracker tracker) { ReadRootElement(resolver, evidence, tracker); }
 		public void Resolve(XmlResolver resolver, Evidence evidence, ProgressTracker tracker) { ReadRootElement(resolver, evidence, tracker); }
-		public string n0B39 { get { return Prefix; } }
-		public string n0B3C { get { return LocalName; } }
 
 		/// <summary>
 		/// Parser context value
@@ -726,7 +721,6 @@ namespace Dalronia.Core
 
 			// The local file path, as the image loaders and format detectors read it.
 			public string FileName { get { return localPath; } }
-			public string n0025 { get { return localPath; } }
 
 			public FileSource(string path, Source parent) : base(parent)
 			{
