@@ -439,7 +439,6 @@ namespace Dalronia.Fonts
 		// Other names, as the glyph renderer and the seac accents call them.
 		public int DrawGlyph(int index, CharStringSink sink) { return Render(index, sink); }
 		public int GetAdvanceWidth(int index) { return GetWidth(index); }
-		internal CharStringBase n134E(int index) { return GetCharString(index); }
 
 		internal CharStringBase GetCharString(int index)
 		{
