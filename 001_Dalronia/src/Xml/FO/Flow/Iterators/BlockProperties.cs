@@ -1552,7 +1552,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					element[XslFoSchema.KeepTogetherAttribute] as global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet;
 				if(keep != null)
 				{
-					constraints.n0A1A = Math.Max(constraints.n0A1A,
+					constraints.Line = Math.Max(constraints.Line,
 						ResolveKeepStrength(keep.WithinLine,
 						"Invalid keep-together.within-line value."));
 					constraints.Column = Math.Max(constraints.Column,
@@ -1593,7 +1593,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					element[XslFoSchema.KeepWithNextAttribute] as global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet;
 				if(keep != null)
 				{
-					constraints.n0A1A = Math.Max(constraints.n0A1A,
+					constraints.Line = Math.Max(constraints.Line,
 						ResolveKeepStrength(keep.WithinLine,
 						"Invalid keep-with-next.within-line value."));
 					constraints.Column = Math.Max(constraints.Column,
@@ -1652,7 +1652,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					element[XslFoSchema.KeepWithPreviousAttribute] as global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet;
 				if(keep != null)
 				{
-					constraints.n0A1A = Math.Max(constraints.n0A1A,
+					constraints.Line = Math.Max(constraints.Line,
 						ResolveKeepStrength(keep.WithinLine,
 						"Invalid keep-with-previous.within-line value."));
 					constraints.Column = Math.Max(constraints.Column,
