@@ -1563,7 +1563,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						"Invalid keep-together.within-page value."));
 				}
 
-				// n0A0D is only touched on areas where IsFloating is false. It is set exactly when the
+				// NoWrap is only touched on areas where IsFloating is false. It is set exactly when the
 				// attribute's type is 11, and is otherwise cleared, not left as it was.
 				if(!CurrentNode.IsFloating)
 				{
@@ -1572,10 +1572,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					switch(breakPage.Type)
 					{
 						case 11:
-							constraints.n0A0D = true;
+							constraints.NoWrap = true;
 							break;
 						default:
-							constraints.n0A0D = false;
+							constraints.NoWrap = false;
 							break;
 					}
 				}
