@@ -44,7 +44,7 @@ namespace Dalronia.Cryptography
 		/// <summary>
 		/// The ASN.1 element (tag 6) of an object identifier given as dotted text.
 		/// </summary>
-		public static Asn1Element n4015(string oid)
+		public static Asn1Element EncodeObjectIdentifier(string oid)
 		{
 			string[] parts = oid.Split('.');
 			if (parts.Length < 2) throw new ArgumentException("Invalid object identifier: " + oid);

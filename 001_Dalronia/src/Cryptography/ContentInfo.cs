@@ -82,7 +82,7 @@ namespace Dalronia.Cryptography
 		internal Asn1Element Encode()
 		{
 			Asn1Element element = new Asn1Element(48);
-			element.Add(Asn1Strings.n4015(this.contentType));
+			element.Add(Asn1Strings.EncodeObjectIdentifier(this.contentType));
 			if (this.content != null && this.content.Count > 0)
 			{
 				element.Add(this.content);
