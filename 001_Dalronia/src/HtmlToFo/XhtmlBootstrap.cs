@@ -8,14 +8,14 @@ namespace Dalronia.HtmlToFo
 	internal class XhtmlBootstrap
 	{
 		/// <summary>
-		/// How HtmlElementHelpers.GetDisplayType classes an element: n1D9E the inline elements
+		/// How HtmlElementHelpers.GetDisplayType classes an element: Inline the inline elements
 		/// (a, b, span, img ...), n1D02 the blocks (div, p, h1 ...), n1B62 the table elements
 		/// List the list elements, Text a text node.
 		/// </summary>
 		public enum DisplayType
 		{
 			Unknown,
-			n1D9E,
+			Inline,
 			n1D02,
 			n1B62,
 			List,

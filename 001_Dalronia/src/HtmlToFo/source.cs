@@ -44,7 +44,7 @@ case "sub":
 case "sup":
 case "tt":
 case "var":
-return XhtmlBootstrap.DisplayType.n1D9E;
+return XhtmlBootstrap.DisplayType.Inline;
 
 case "br":
 case "dd":
