@@ -9,14 +9,14 @@ namespace Dalronia.HtmlToFo
 	{
 		/// <summary>
 		/// How HtmlElementHelpers.GetDisplayType classes an element: Inline the inline elements
-		/// (a, b, span, img ...), n1D02 the blocks (div, p, h1 ...), n1B62 the table elements
+		/// (a, b, span, img ...), Block the blocks (div, p, h1 ...), n1B62 the table elements
 		/// List the list elements, Text a text node.
 		/// </summary>
 		public enum DisplayType
 		{
 			Unknown,
 			Inline,
-			n1D02,
+			Block,
 			n1B62,
 			List,
 			Text

@@ -61,7 +61,7 @@ case "h6":
 case "hr":
 case "p":
 case "pre":
-return XhtmlBootstrap.DisplayType.n1D02;
+return XhtmlBootstrap.DisplayType.Block;
 
 case "caption":
 case "col":
