@@ -9,7 +9,7 @@ namespace Dalronia.HtmlToFo
 	{
 		/// <summary>
 		/// How HtmlElementHelpers.GetDisplayType classes an element: Inline the inline elements
-		/// (a, b, span, img ...), Block the blocks (div, p, h1 ...), n1B62 the table elements
+		/// (a, b, span, img ...), Block the blocks (div, p, h1 ...), Table the table elements
 		/// List the list elements, Text a text node.
 		/// </summary>
 		public enum DisplayType
@@ -17,7 +17,7 @@ namespace Dalronia.HtmlToFo
 			Unknown,
 			Inline,
 			Block,
-			n1B62,
+			Table,
 			List,
 			Text
 		}

@@ -73,7 +73,7 @@ case "tfoot":
 case "th":
 case "thead":
 case "tr":
-return XhtmlBootstrap.DisplayType.n1B62;
+return XhtmlBootstrap.DisplayType.Table;
 
 case "li":
 case "ol":
