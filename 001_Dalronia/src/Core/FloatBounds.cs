@@ -234,9 +234,8 @@ namespace Dalronia.Core
         /// <summary>
         /// The names the FO layout uses. The forced breaks are the states of break-before/after
         /// codes 2 to 5 (column, page, even page, odd page); Extent/Width is the clamped line
-        /// limit (Minimum), LowerExtent and UpperExtent the column and page limits; n0A1A is the
-        /// keep-together.within-line value (the raw line limit), n0A0D wrap-option="no-wrap"
-        /// (the floating flag). Merge, Combine and Include take the larger constraints of both;
+        /// limit (Minimum), LowerExtent and UpperExtent the column and page limits. Merge, Combine and
+        /// Include take the larger constraints of both;
         /// a break is allowed, and the bounds bounded, while the floating flag is clear.
         /// </summary>
         public bool ColumnBreak
@@ -274,16 +273,6 @@ namespace Dalronia.Core
         public float UpperExtent
         {
             get { return PageLimit; }
-        }
-        public float n0A1A
-        {
-            get { return m_page; }
-            set { m_page = value; }
-        }
-        public bool n0A0D
-        {
-            get { return m_floating; }
-            set { m_floating = value; }
         }
         public bool Allowed
         {
