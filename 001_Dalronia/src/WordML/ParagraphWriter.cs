@@ -2589,7 +2589,7 @@ namespace Dalronia.WordML
                         writer.WriteStartElement("fo:flow");
                         writer.WriteAttributeString("flow-name", "xsl-region-body");
                         writer.WriteStartElement("fo:block");
-                        writer.WriteAttributeString("line-height", WordBootstrap.n1661);
+                        writer.WriteAttributeString("line-height", WordBootstrap.SectionLineHeight);
                         writer.WriteAttributeString("span", "custom");
                         writer.WriteStartAttribute("column-count", null);
                         writer.WriteEntityRef("column-count_" + reader.imageTotal);
@@ -2630,7 +2630,7 @@ namespace Dalronia.WordML
                         writer.WriteStartElement("fo:flow");
                         writer.WriteAttributeString("flow-name", "xsl-region-body");
                         writer.WriteStartElement("fo:block");
-                        writer.WriteAttributeString("line-height", WordBootstrap.n1661);
+                        writer.WriteAttributeString("line-height", WordBootstrap.SectionLineHeight);
                         writer.WriteAttributeString("span", "custom");
                         writer.WriteStartAttribute("column-count", null);
                         writer.WriteEntityRef("column-count_" + reader.imageTotal);

@@ -32,7 +32,7 @@ namespace Dalronia.WordML
 		/// </summary>
 		public static string LineHeight = null;
 		public static string DefaultLineHeight = null;
-		public static string n1661 = null;
+		public static string SectionLineHeight = null;
 
 		static WordBootstrap()
 		{
