@@ -33,7 +33,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public void Configure( Core.ConfigNode config, bool overwrite, string n01C7)
+		public void Configure( Core.ConfigNode config, bool overwrite, string section)
 		{
 		}
 
