@@ -28,7 +28,7 @@ namespace Dalronia.SVG
 		/// points give no segment; a zero radius gives the straight line as one segment. Radii too
 		/// small to reach the end point are scaled up.
 		/// </summary>
-		public static ArrayList n2F4A(double x1, double y1, double x2, double y2, double rx, double ry, int largeArcFlag, int sweepFlag, double xAxisRotation)
+		public static ArrayList FromArc(double x1, double y1, double x2, double y2, double rx, double ry, int largeArcFlag, int sweepFlag, double xAxisRotation)
 		{
 			ArrayList result = new ArrayList();
 			if (x1 == x2 && y1 == y2)

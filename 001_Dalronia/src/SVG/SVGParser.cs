@@ -409,7 +409,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					xAxisRotation = xAxisRotation + Math.Floor((xAxisRotation/360) ) * 360;
 			}
 			ArrayList arcSegments = new ArrayList();
-			arcSegments = BezierSegment.n2F4A(currentX, currentY, x,y, rx, ry, largeArcFlag,sweepFlag,xAxisRotation);
+			arcSegments = BezierSegment.FromArc(currentX, currentY, x,y, rx, ry, largeArcFlag,sweepFlag,xAxisRotation);
 
 			segments.AddRange(arcSegments);
 
