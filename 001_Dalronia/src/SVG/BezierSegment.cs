@@ -121,7 +121,7 @@ namespace Dalronia.SVG
 		/// Splits the segment into straight lines (LineSegment) in path order, halving it until
 		/// both control points lie within tolerance of the chord.
 		/// </summary>
-		public ArrayList n2F52(BezierSegment segment, double tolerance)
+		public ArrayList ToLines(BezierSegment segment, double tolerance)
 		{
 			ArrayList result = new ArrayList();
 			Flatten(segment.Start.X, segment.Start.Y, segment.Control1.X, segment.Control1.Y,

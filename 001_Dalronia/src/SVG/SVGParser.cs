@@ -1004,7 +1004,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		}
 
         /// <summary>
-        /// Returns segments in path order. Each Bezier is replaced by the pieces from n2F52 with
+        /// Returns segments in path order. Each Bezier is replaced by the pieces from ToLines with
         /// tolerance 0.001, and lines pass through unchanged.
         /// </summary>
         public ArrayList FlattenSegments()
@@ -1014,7 +1014,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             {
                 BezierSegment pe = segments[i] as BezierSegment;
                 if(pe!=null)
-                res.AddRange(pe.n2F52(pe, 0.001));
+                res.AddRange(pe.ToLines(pe, 0.001));
                 LineSegment line = segments[i] as LineSegment;
                 if (line != null)
                     res.Add(line);
