@@ -454,7 +454,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             TextFormat r;
             r = new TextFormat(baseSize);
 
-            r.n2566 = (byte)this[XslFoSchema.TextTransformAttribute].Type;
+            r.TextTransform = (byte)this[XslFoSchema.TextTransformAttribute].Type;
             r.n0E32 = Font;
             r.FontSize = ComputeFontSize(baseSize);
             r.n2567 = this[XslFoSchema.FontSizeAdjustAttribute].ToLength(null, double.NaN).ToNumber(null);
