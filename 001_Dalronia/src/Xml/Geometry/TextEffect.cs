@@ -97,7 +97,7 @@ namespace Dalronia.XML.Geometry
 
 			int hsize = 12;
             TextStyle houtput = new TextStyle(hsize);
-				houtput.n0E32 = new Dalronia.Drawing.FontDefaults.FontSpec(new Dalronia.Drawing.FontDefaults.FontFamily[] { new Dalronia.Drawing.FontDefaults.FontFamily(fontFamily) }
+				houtput.FontQuery = new Dalronia.Drawing.FontDefaults.FontSpec(new Dalronia.Drawing.FontDefaults.FontFamily[] { new Dalronia.Drawing.FontDefaults.FontFamily(fontFamily) }
 					, Dalronia.Drawing.FontDefaults.FontStyle.Normal, 400, 100);
 
                 layout = new TextLayout(hinput, houtput, host.n3287.Resources, Dalronia.n0001.Direction.n0BF3, null, hsize);

@@ -455,7 +455,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             r = new TextFormat(baseSize);
 
             r.TextTransform = (byte)this[XslFoSchema.TextTransformAttribute].Type;
-            r.n0E32 = Font;
+            r.FontQuery = Font;
             r.FontSize = ComputeFontSize(baseSize);
             r.n2567 = this[XslFoSchema.FontSizeAdjustAttribute].ToLength(null, double.NaN).ToNumber(null);
 
