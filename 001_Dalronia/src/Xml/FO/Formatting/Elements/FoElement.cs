@@ -457,7 +457,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             r.TextTransform = (byte)this[XslFoSchema.TextTransformAttribute].Type;
             r.FontQuery = Font;
             r.FontSize = ComputeFontSize(baseSize);
-            r.n2567 = this[XslFoSchema.FontSizeAdjustAttribute].ToLength(null, double.NaN).ToNumber(null);
+            r.FontSizeAdjust = this[XslFoSchema.FontSizeAdjustAttribute].ToLength(null, double.NaN).ToNumber(null);
 
             r.n2425 = (byte)this[XslFoSchema.LinefeedTreatmentAttribute].Type;
             r.n1B6F = Font2;
