@@ -459,7 +459,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             r.FontSize = ComputeFontSize(baseSize);
             r.FontSizeAdjust = this[XslFoSchema.FontSizeAdjustAttribute].ToLength(null, double.NaN).ToNumber(null);
 
-            r.n2425 = (byte)this[XslFoSchema.LinefeedTreatmentAttribute].Type;
+            r.LinefeedTreatment = (byte)this[XslFoSchema.LinefeedTreatmentAttribute].Type;
             r.n1B6F = Font2;
             r.n2568 = (byte)this[XslFoSchema.UnicodeBidiAttribute].Type;
             // Only the type code 8 disables collapsing.
