@@ -479,7 +479,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 
 					global::Dalronia.Drawing.Fonts.IFontMetrics style2 = null;
-					// Prefers the metrics of current.n1B6F and falls back to the metrics carried
+					// Prefers the metrics of current.Font2 and falls back to the metrics carried
 					// by the incoming font.
 					if(current.Font == null)
 					{

@@ -460,7 +460,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             r.FontSizeAdjust = this[XslFoSchema.FontSizeAdjustAttribute].ToLength(null, double.NaN).ToNumber(null);
 
             r.LinefeedTreatment = (byte)this[XslFoSchema.LinefeedTreatmentAttribute].Type;
-            r.n1B6F = Font2;
+            r.Font2 = Font2;
             r.n2568 = (byte)this[XslFoSchema.UnicodeBidiAttribute].Type;
             // Only the type code 8 disables collapsing.
             r.n2426 = this[XslFoSchema.WhiteSpaceCollapseAttribute].Type != 8;
