@@ -461,7 +461,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
             r.LinefeedTreatment = (byte)this[XslFoSchema.LinefeedTreatmentAttribute].Type;
             r.Font2 = Font2;
-            r.n2568 = (byte)this[XslFoSchema.UnicodeBidiAttribute].Type;
+            r.UnicodeBidi = (byte)this[XslFoSchema.UnicodeBidiAttribute].Type;
             // Only the type code 8 disables collapsing.
             r.n2426 = this[XslFoSchema.WhiteSpaceCollapseAttribute].Type != 8;
             // Any value other than 2 maps to 1.
