@@ -463,7 +463,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             r.Font2 = Font2;
             r.UnicodeBidi = (byte)this[XslFoSchema.UnicodeBidiAttribute].Type;
             // Only the type code 8 disables collapsing.
-            r.n2426 = this[XslFoSchema.WhiteSpaceCollapseAttribute].Type != 8;
+            r.WhiteSpaceCollapse = this[XslFoSchema.WhiteSpaceCollapseAttribute].Type != 8;
             // Any value other than 2 maps to 1.
             switch ((byte)this[XslFoSchema.WhiteSpaceTreatmentAttribute].Type)
             {
