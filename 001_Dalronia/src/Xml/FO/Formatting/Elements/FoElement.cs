@@ -468,15 +468,15 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             switch ((byte)this[XslFoSchema.WhiteSpaceTreatmentAttribute].Type)
             {
                 case 2:
-                    r.n1D90 = (byte)2;
+                    r.WhiteSpaceTreatment = (byte)2;
                     break;
 
                 case 1:
-                    r.n1D90 = (byte)1;
+                    r.WhiteSpaceTreatment = (byte)1;
                     break;
 
                 default:
-                    r.n1D90 = (byte)1;
+                    r.WhiteSpaceTreatment = (byte)1;
                     break;
             }
             // Maps an angle to quarter turns in the range 0 to 3. For example, -90 gives (270 %
