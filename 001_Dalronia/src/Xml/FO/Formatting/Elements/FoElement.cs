@@ -484,9 +484,9 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             LengthValue angle = this[XslFoSchema.GlyphOrientationHorizontalAttribute].ToLength(null, double.NaN);
             double av = angle.Value;
             if (double.IsNaN(av))
-                r.n256D = 0;
+                r.GlyphOrientationHorizontal = 0;
             else
-                r.n256D = (byte)((((av + 360.0) % 360.0) / 90.0));
+                r.GlyphOrientationHorizontal = (byte)((((av + 360.0) % 360.0) / 90.0));
 
             IAttributeValue angle2 = this[XslFoSchema.GlyphOrientationVerticalAttribute];
             // Type 1, or an angle that cannot be evaluated, is stored as 4, which HitTest resolves
@@ -575,7 +575,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
         public byte HitTest(Dalronia.Core.Orientation orientation, TextShaper.Glyph glyph)
         {
             if(orientation.IsHorizontal)
-                return glyph.Container.n256D;
+                return glyph.Container.GlyphOrientationHorizontal;
 
             // A stored value of 4 means the orientation is chosen per glyph: categories 3 and 4
             // give 0, and all others give 1.
