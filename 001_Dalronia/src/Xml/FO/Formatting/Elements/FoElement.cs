@@ -492,15 +492,15 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             // Type 1, or an angle that cannot be evaluated, is stored as 4, which HitTest resolves
             // per glyph.
             if (angle2.Type == 1)
-                r.n256F = 4;
+                r.GlyphOrientationVertical = 4;
             else
             {
                 LengthValue angle2n = angle2.ToLength(null, double.NaN);
                 double av2 = angle2n.Value;
                 if (double.IsNaN(av2))
-                    r.n256F = 4;
+                    r.GlyphOrientationVertical = 4;
                 else
-                    r.n256F = (byte)((((av2 + 360.0) % 360.0) / 90.0));
+                    r.GlyphOrientationVertical = (byte)((((av2 + 360.0) % 360.0) / 90.0));
             }
             IAttributeValue min = this[XslFoSchema.UseKerningAttribute];
             if (min != null)
@@ -579,14 +579,14 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
             // A stored value of 4 means the orientation is chosen per glyph: categories 3 and 4
             // give 0, and all others give 1.
-            if (glyph.Container.n256F == 4)
+            if (glyph.Container.GlyphOrientationVertical == 4)
             {
                 if (glyph.Category.GeneralCategory == 4 || glyph.Category.GeneralCategory == 3)
                     return 0;
                 return 1;
             }
             else
-                return glyph.Container.n256F;
+                return glyph.Container.GlyphOrientationVertical;
         }
         
         public virtual BidiClass Direction
