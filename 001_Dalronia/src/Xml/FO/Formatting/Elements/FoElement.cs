@@ -504,7 +504,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             }
             IAttributeValue min = this[XslFoSchema.UseKerningAttribute];
             if (min != null)
-                r.n2571 = min.ToLength(null, double.NaN).GetPoints() <= r.FontSize;
+                r.UseKerning = min.ToLength(null, double.NaN).GetPoints() <= r.FontSize;
 
             return r;
         }
