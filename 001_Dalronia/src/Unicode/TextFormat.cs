@@ -19,17 +19,17 @@ this.Kerning=source.Kerning;
 // by what they hold: LineHeight is the font-size-adjust factor (NaN: unset), Alignment the
 // linefeed treatment (3: treat as space), VerticalAlign the white-space treatment (5: ignore
 // around linefeeds), Wrap the white-space collapse, Font the resolved font.
-public IFontQuery FontFamily{get{return FontQuery;}set{FontQuery=value;}}public IFontQuery FontMatch{get{return FontQuery;}set{FontQuery=value;}}public IFontQuery Owner{get{return FontQuery;}set{FontQuery=value;}}public IFontQuery Renderer{get{return FontQuery;}set{FontQuery=value;}}public IFontQuery n0E32{get{return FontQuery;}set{FontQuery=value;}}
-public double FontSizeAdjust{get{return LineHeight;}set{LineHeight=value;}}public double HorizontalScaling{get{return LineHeight;}set{LineHeight=value;}}public double LineSpacing{get{return LineHeight;}set{LineHeight=value;}}public double n2567{get{return LineHeight;}set{LineHeight=value;}}
-public Byte LinefeedMode{get{return Alignment;}set{Alignment=value;}}public Byte LinefeedTreatment{get{return Alignment;}set{Alignment=value;}}public Byte LineMode{get{return Alignment;}set{Alignment=value;}}public Byte n2425{get{return Alignment;}set{Alignment=value;}}
-public Byte WhiteSpaceMode{get{return VerticalAlign;}set{VerticalAlign=value;}}public Byte WhiteSpaceTreatment{get{return VerticalAlign;}set{VerticalAlign=value;}}public Byte Flags{get{return VerticalAlign;}set{VerticalAlign=value;}}public Byte WrapMode{get{return VerticalAlign;}set{VerticalAlign=value;}}public Byte n1D90{get{return VerticalAlign;}set{VerticalAlign=value;}}
-public bool CollapseSpaces{get{return Wrap;}set{Wrap=value;}}public bool WhiteSpaceCollapse{get{return Wrap;}set{Wrap=value;}}public bool AutoSize{get{return Wrap;}set{Wrap=value;}}public bool Justify{get{return Wrap;}set{Wrap=value;}}public bool WordWrap{get{return Wrap;}set{Wrap=value;}}public bool n2426{get{return Wrap;}set{Wrap=value;}}
-public bool KerningEnabled{get{return Kerning;}set{Kerning=value;}}public bool UseKerning{get{return Kerning;}set{Kerning=value;}}public bool n2571{get{return Kerning;}set{Kerning=value;}}
-public IFont ResolvedFont{get{return Font;}set{Font=value;}}public IFont Font2{get{return Font;}set{Font=value;}}public IFont n1B6F{get{return Font;}set{Font=value;}}
+public IFontQuery FontFamily{get{return FontQuery;}set{FontQuery=value;}}public IFontQuery FontMatch{get{return FontQuery;}set{FontQuery=value;}}public IFontQuery Owner{get{return FontQuery;}set{FontQuery=value;}}public IFontQuery Renderer{get{return FontQuery;}set{FontQuery=value;}}
+public double FontSizeAdjust{get{return LineHeight;}set{LineHeight=value;}}public double HorizontalScaling{get{return LineHeight;}set{LineHeight=value;}}public double LineSpacing{get{return LineHeight;}set{LineHeight=value;}}
+public Byte LinefeedMode{get{return Alignment;}set{Alignment=value;}}public Byte LinefeedTreatment{get{return Alignment;}set{Alignment=value;}}public Byte LineMode{get{return Alignment;}set{Alignment=value;}}
+public Byte WhiteSpaceMode{get{return VerticalAlign;}set{VerticalAlign=value;}}public Byte WhiteSpaceTreatment{get{return VerticalAlign;}set{VerticalAlign=value;}}public Byte Flags{get{return VerticalAlign;}set{VerticalAlign=value;}}public Byte WrapMode{get{return VerticalAlign;}set{VerticalAlign=value;}}
+public bool CollapseSpaces{get{return Wrap;}set{Wrap=value;}}public bool WhiteSpaceCollapse{get{return Wrap;}set{Wrap=value;}}public bool AutoSize{get{return Wrap;}set{Wrap=value;}}public bool Justify{get{return Wrap;}set{Wrap=value;}}public bool WordWrap{get{return Wrap;}set{Wrap=value;}}
+public bool KerningEnabled{get{return Kerning;}set{Kerning=value;}}public bool UseKerning{get{return Kerning;}set{Kerning=value;}}
+public IFont ResolvedFont{get{return Font;}set{Font=value;}}public IFont Font2{get{return Font;}set{Font=value;}}
 public string Prefix;public string Suffix;
 // unicode-bidi (1 normal, 2 embed, 3 bidi-override); the SVG elements set it as Anchor, TextAnchor or VerticalAlignment.
-public Byte BidiOverride;public Byte UnicodeBidi{get{return BidiOverride;}set{BidiOverride=value;}}public Byte Anchor{get{return BidiOverride;}set{BidiOverride=value;}}public Byte TextAnchor{get{return BidiOverride;}set{BidiOverride=value;}}public Byte VerticalAlignment{get{return BidiOverride;}set{BidiOverride=value;}}public Byte n2568{get{return BidiOverride;}set{BidiOverride=value;}}
-public Byte TextTransform;public Byte Mode{get{return TextTransform;}set{TextTransform=value;}}public Byte HorizontalAlignment{get{return TextTransform;}set{TextTransform=value;}}public Byte n2566{get{return TextTransform;}set{TextTransform=value;}}
-public Byte GlyphOrientationHorizontal;public Byte n256D{get{return GlyphOrientationHorizontal;}set{GlyphOrientationHorizontal=value;}}public Byte GlyphOrientationVertical;public Byte n256F{get{return GlyphOrientationVertical;}set{GlyphOrientationVertical=value;}}public Byte DigitShaping;
+public Byte BidiOverride;public Byte UnicodeBidi{get{return BidiOverride;}set{BidiOverride=value;}}public Byte Anchor{get{return BidiOverride;}set{BidiOverride=value;}}public Byte TextAnchor{get{return BidiOverride;}set{BidiOverride=value;}}public Byte VerticalAlignment{get{return BidiOverride;}set{BidiOverride=value;}}
+public Byte TextTransform;public Byte Mode{get{return TextTransform;}set{TextTransform=value;}}public Byte HorizontalAlignment{get{return TextTransform;}set{TextTransform=value;}}
+public Byte GlyphOrientationHorizontal;public Byte GlyphOrientationVertical;public Byte DigitShaping;
 }
 }
