@@ -1,5 +1,5 @@
 using System.IO;
-using Dalronia.Filters.n0261;
+using Dalronia.Filters.Zip;
 using Dalronia.Pdf;
 ////
 // Encodes a stream with the Flate filter.

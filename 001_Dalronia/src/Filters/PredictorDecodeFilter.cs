@@ -1,5 +1,5 @@
 using Dalronia.Pdf;
-using Dalronia.Filters.n0261.n0757;
+using Dalronia.Filters.Zip.n0757;
 using System.IO;
 namespace Dalronia.Filters
 {

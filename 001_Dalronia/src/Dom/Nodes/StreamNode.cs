@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using Dalronia.Pdf;
-using Dalronia.Filters.n0261;
-using Dalronia.Filters.n0261.n0757;
+using Dalronia.Filters.Zip;
+using Dalronia.Filters.Zip.n0757;
 
 namespace Dalronia.Dom.Nodes
 {

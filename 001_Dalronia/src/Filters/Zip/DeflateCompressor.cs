@@ -1,4 +1,4 @@
-namespace Dalronia.Filters.n0261
+namespace Dalronia.Filters.Zip
 {
 	using System;
 	using System.IO;

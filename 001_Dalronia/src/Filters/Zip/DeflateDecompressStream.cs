@@ -1,4 +1,4 @@
-namespace Dalronia.Filters.n0261.n0757
+namespace Dalronia.Filters.Zip.n0757
 {
 	using System;
 	using System.IO;

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Dalronia.Filters.n0261;
+using Dalronia.Filters.Zip;
 
 namespace Dalronia.Pdf
 {

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 
-using Dalronia.Filters.n0261;
+using Dalronia.Filters.Zip;
 using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Pdf

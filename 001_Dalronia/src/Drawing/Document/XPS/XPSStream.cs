@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Dalronia.Core.Modes;
-using Dalronia.Filters.n0261;
+using Dalronia.Filters.Zip;
 
 namespace Dalronia.Drawing.Document.XPS {
   /// <summary>
