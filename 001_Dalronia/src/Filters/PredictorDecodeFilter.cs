@@ -1,5 +1,5 @@
 using Dalronia.Pdf;
-using Dalronia.Filters.Zip.n0757;
+using Dalronia.Filters.Zip.Streams;
 using System.IO;
 namespace Dalronia.Filters
 {

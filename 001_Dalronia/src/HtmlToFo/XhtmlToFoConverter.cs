@@ -3,7 +3,7 @@ namespace Dalronia.HtmlToFo
     using System;
     using System.IO;
     using System.Net;
-    using Dalronia.Filters.Zip.n0757;
+    using Dalronia.Filters.Zip.Streams;
     using GZipDecompressStream = Dalronia.Core.Modes.Zip.GZipDecompressStream;
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Dalronia.Pdf;
 using Dalronia.Filters.Zip;
-using Dalronia.Filters.Zip.n0757;
+using Dalronia.Filters.Zip.Streams;
 
 namespace Dalronia.Dom.Nodes
 {

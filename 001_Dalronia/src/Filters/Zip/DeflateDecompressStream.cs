@@ -1,4 +1,4 @@
-namespace Dalronia.Filters.Zip.n0757
+namespace Dalronia.Filters.Zip.Streams
 {
 	using System;
 	using System.IO;
