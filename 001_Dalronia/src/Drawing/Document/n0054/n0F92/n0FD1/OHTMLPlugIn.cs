@@ -1,4 +1,4 @@
-namespace Dalronia.Drawing.Document.n0054.n0F92.n0FD1
+namespace Dalronia.Drawing.Document.Rendering.n0F92.n0FD1
 {
     using System;
     using System.ComponentModel;
