@@ -1,4 +1,4 @@
-namespace Dalronia.Drawing.Document.Rendering.n0F92.n0FD1
+namespace Dalronia.Drawing.Document.Rendering.Preview.n0FD1
 {
     using System;
     using System.ComponentModel;
