@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using Dalronia.Core;
-using Dalronia.Drawing.Document.Rendering.Preview.n0FD1;
+using Dalronia.Drawing.Document.Rendering.Preview.ComponentModel;
 
 namespace Dalronia.Drawing.Document.Rendering.Preview {
 

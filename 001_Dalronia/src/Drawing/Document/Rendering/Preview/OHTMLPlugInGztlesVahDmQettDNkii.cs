@@ -4,7 +4,7 @@ namespace Dalronia.Drawing.Document.Rendering.Preview
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
-    using Dalronia.Drawing.Document.Rendering.Preview.n0FD1;
+    using Dalronia.Drawing.Document.Rendering.Preview.ComponentModel;
 
     internal class PreviewForm : Form
     {

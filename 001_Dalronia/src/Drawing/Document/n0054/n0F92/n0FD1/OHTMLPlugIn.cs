@@ -1,4 +1,4 @@
-namespace Dalronia.Drawing.Document.Rendering.Preview.n0FD1
+namespace Dalronia.Drawing.Document.Rendering.Preview.ComponentModel
 {
     using System;
     using System.ComponentModel;
