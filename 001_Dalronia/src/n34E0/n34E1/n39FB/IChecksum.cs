@@ -1,4 +1,4 @@
-namespace n34E0.n34E1.n39FB {
+namespace n34E0.n34E1.Checksums {
     /// <summary>
     /// Interface to compute a data checksum used by checked input/output streams.
     /// A data checksum can be updated by one byte or with a byte array. After each
