@@ -1,4 +1,4 @@
-namespace Dalronia.n00F8.Checksums {
+namespace Dalronia.Zip.Checksums {
     /// <summary>
     /// Interface to compute a data checksum used by checked input/output streams.
     /// A data checksum can be updated by one byte or with a byte array. After each
