@@ -736,7 +736,7 @@ namespace Dalronia.Compression.Levels
 
     #endregion Enums
 }
-namespace Dalronia.n00F8.n39D2
+namespace Dalronia.Zip.n39D2
 {
     #region Interfaces
 
