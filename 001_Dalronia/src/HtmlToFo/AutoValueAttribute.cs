@@ -2,8 +2,8 @@ using System;
 using Dalronia.Xml;
 
 namespace Dalronia.HtmlToFo {
-	using n28B5Attribute = Dalronia.Xml.LengthAttribute;
-	class AutoValueAttribute : n28B5Attribute {
+	using LengthAttribute = Dalronia.Xml.LengthAttribute;
+	class AutoValueAttribute : LengthAttribute {
 		protected bool isAuto;
 		private bool locked;
 		public bool isDefault;
@@ -92,7 +92,7 @@ namespace Dalronia.HtmlToFo {
 		/// <summary>
 		/// Takes the source's value and always clears auto, even if the source came from "auto".
 		/// </summary>
-		public void CopyFrom( n28B5Attribute val ) {
+		public void CopyFrom( LengthAttribute val ) {
 			NumericValue=val.Value;
 			Unit=val.UnitType;
 			isAuto=false;
