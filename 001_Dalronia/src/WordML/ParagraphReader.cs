@@ -156,7 +156,7 @@ namespace Dalronia.WordML
                             {
                                 // A Hashtable returns null for a missing key, so a style id absent
                                 // from the sheet takes the defaults path instead of throwing.
-                                Style2 style = (Style2)reader.GetStyleSheet().GetStyles()[(object)mergedProperties.GetStyle().GetValue()];
+                                Style2 style = (Style2)reader.GetStyleSheet().GetStyles()[mergedProperties.GetStyle().GetValue()];
                                 if (style != null)
                                 {
                                     // The based-on chain is kept for the list label check, which
@@ -299,7 +299,7 @@ namespace Dalronia.WordML
                                 // When the paragraph style exists in the sheet, its resolved run
                                 // formatting replaces the defaults built above.
                                 // inheritedRunProperties is merged on top in both cases.
-                                annotationRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                annotationRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
                             annotationRunProperties.MergeFrom(inheritedRunProperties); 
                             AnnotationReader annotation = new AnnotationReader(reader, layoutWriter, contentWriter, paragraphProperties, annotationRunProperties, ref runIndex, ref runFontSize);
@@ -346,7 +346,7 @@ namespace Dalronia.WordML
                                 // When the style is found, its resolved run formatting replaces
                                 // the merge of the default style and reader.runProperties built
                                 // above.
-                                currentRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                currentRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
                             currentRunProperties.MergeFrom(inheritedRunProperties);
 
@@ -953,7 +953,7 @@ namespace Dalronia.WordML
                                 && paragraphProperties.GetStyle().GetValue() != null
                                 && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().GetValue()))
                             {
-                                fieldRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
+                                fieldRunProperties = ((Style2)reader.GetStyleSheet().GetStyles()[paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet());
                             }
 
                             fieldRunProperties.MergeFrom(inheritedRunProperties);
@@ -991,7 +991,7 @@ namespace Dalronia.WordML
                     resolvedProperties.GetStyle().GetValue() != null)
                 {
 
-                    Style2 resolvedStyle = (Style2)reader.GetStyleSheet().GetStyles()[(object)resolvedProperties.GetStyle().GetValue()];
+                    Style2 resolvedStyle = (Style2)reader.GetStyleSheet().GetStyles()[resolvedProperties.GetStyle().GetValue()];
                     if (resolvedStyle != null)
                     {
                         basedOnStyles = resolvedStyle.GetBasedOnChain(reader.GetStyleSheet());
@@ -1677,7 +1677,7 @@ namespace Dalronia.WordML
                         Hashtable definitions = listContext.GetResolvedListDefinitions();
                         if (listId != null)
                         {
-                            ListDefinition definition = definitions[(object)listId] as ListDefinition;
+                            ListDefinition definition = definitions[listId] as ListDefinition;
                             if (definition != null)
                             {
                                 string levelKey = null;
@@ -1692,7 +1692,7 @@ namespace Dalronia.WordML
                                     levelKey = listProperties.GetLevelIndex().GetValue();
                                 }
                                 Hashtable levels = definition.GetLevels();
-                                ListLevel level = levels[(object)levelKey] as ListLevel;
+                                ListLevel level = levels[levelKey] as ListLevel;
                                 if (level != null)
                                 {
                                     levelJustification = level.GetJustification();
@@ -1755,7 +1755,7 @@ namespace Dalronia.WordML
                     Hashtable numberingDefinitions = numberingContext.GetResolvedListDefinitions();
                     if (numberingId != null)
                     {
-                        ListDefinition numberingDefinition = numberingDefinitions[(object)numberingId] as ListDefinition;
+                        ListDefinition numberingDefinition = numberingDefinitions[numberingId] as ListDefinition;
                         if (numberingDefinition != null)
                         {
                             string numberingLevelKey = null;
@@ -1768,7 +1768,7 @@ namespace Dalronia.WordML
                                 numberingLevelKey = numbering.GetLevelIndex().GetValue();
                             }
                             Hashtable numberingLevels = numberingDefinition.GetLevels();
-                            ListLevel numberingLevel = numberingLevels[(object)numberingLevelKey] as ListLevel;
+                            ListLevel numberingLevel = numberingLevels[numberingLevelKey] as ListLevel;
                             ValueHolder labelJustification = new ValueHolder();
                             if (numberingLevel != null)
                             {
@@ -2058,7 +2058,7 @@ namespace Dalronia.WordML
                                         && paragraphProperties.GetStyle().GetValue() != null
                                     )
                                     {
-                                        Style2 labelStyle = (Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()];
+                                        Style2 labelStyle = (Style2)reader.GetStyleSheet().GetStyles()[paragraphProperties.GetStyle().GetValue()];
                                         if (labelStyle != null)
                                         {
                                             RunProperties labelStyleRun = labelStyle.GetResolvedRunFormatting(reader.GetStyleSheet());
@@ -2513,9 +2513,9 @@ namespace Dalronia.WordML
                 blockRunProperties.MergeFrom(reader.GetParagraphStyle().GetRunFormatting());
                 blockRunProperties.MergeFrom(reader.runProperties);
 
-                if (paragraphProperties.GetStyle() != null && paragraphProperties.GetStyle().GetValue() != null && reader.GetStyleSheet().GetStyles().Contains((object)paragraphProperties.GetStyle().GetValue()))
+                if (paragraphProperties.GetStyle() != null && paragraphProperties.GetStyle().GetValue() != null && reader.GetStyleSheet().GetStyles().Contains(paragraphProperties.GetStyle().GetValue()))
                 {
-                    blockRunProperties.MergeFrom(((Style2)reader.GetStyleSheet().GetStyles()[(object)paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet()));
+                    blockRunProperties.MergeFrom(((Style2)reader.GetStyleSheet().GetStyles()[paragraphProperties.GetStyle().GetValue()]).GetResolvedRunFormatting(reader.GetStyleSheet()));
 
                 }
                 if (blockRunProperties != null && blockRunProperties.GetFontSize() != null)
@@ -2556,17 +2556,17 @@ namespace Dalronia.WordML
                         // fontIndex and numberingIndex. tableTotal keys noteIndex, commentIndex,
                         // hyperlinkIndex, fieldIndex and shapeIndex. listTotal keys frameIndex and
                         // anchorIndex.
-                        reader.fontIndex[(object)reader.imageTotal.ToString()] = (object)reader.GetColumnSpan();
-                        reader.numberingIndex[(object)reader.imageTotal.ToString()] = (object)reader.GetIndentTwips();
+                        reader.fontIndex[reader.imageTotal.ToString()] = reader.GetColumnSpan();
+                        reader.numberingIndex[reader.imageTotal.ToString()] = reader.GetIndentTwips();
                         reader.imageTotal++;
-                        reader.noteIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetBorderColor();
-                        reader.commentIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetBorderStyle();
-                        reader.hyperlinkIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetFontName();
-                        reader.fieldIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetBackgroundColor();
-                        reader.shapeIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetLineSpacing();
+                        reader.noteIndex[reader.tableTotal.ToString()] = reader.GetBorderColor();
+                        reader.commentIndex[reader.tableTotal.ToString()] = reader.GetBorderStyle();
+                        reader.hyperlinkIndex[reader.tableTotal.ToString()] = reader.GetFontName();
+                        reader.fieldIndex[reader.tableTotal.ToString()] = reader.GetBackgroundColor();
+                        reader.shapeIndex[reader.tableTotal.ToString()] = reader.GetLineSpacing();
                         reader.tableTotal++;
-                        reader.frameIndex[(object)reader.listTotal.ToString()] = (object)reader.GetWidth();
-                        reader.anchorIndex[(object)reader.listTotal.ToString()] = (object)reader.GetHeight();
+                        reader.frameIndex[reader.listTotal.ToString()] = reader.GetWidth();
+                        reader.anchorIndex[reader.listTotal.ToString()] = reader.GetHeight();
                         reader.listTotal++;
 
 
@@ -2602,17 +2602,17 @@ namespace Dalronia.WordML
                     {
 
                         PageLayoutWriter2.WritePageLayout(layoutWriter, writer, sectionProperties, reader);
-                        reader.fontIndex[(object)reader.imageTotal.ToString()] = (object)reader.GetColumnSpan();
-                        reader.numberingIndex[(object)reader.imageTotal.ToString()] = (object)reader.GetIndentTwips();
+                        reader.fontIndex[reader.imageTotal.ToString()] = reader.GetColumnSpan();
+                        reader.numberingIndex[reader.imageTotal.ToString()] = reader.GetIndentTwips();
                         reader.imageTotal++;
-                        reader.noteIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetBorderColor();
-                        reader.commentIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetBorderStyle();
-                        reader.hyperlinkIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetFontName();
-                        reader.fieldIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetBackgroundColor();
-                        reader.shapeIndex[(object)reader.tableTotal.ToString()] = (object)reader.GetLineSpacing();
+                        reader.noteIndex[reader.tableTotal.ToString()] = reader.GetBorderColor();
+                        reader.commentIndex[reader.tableTotal.ToString()] = reader.GetBorderStyle();
+                        reader.hyperlinkIndex[reader.tableTotal.ToString()] = reader.GetFontName();
+                        reader.fieldIndex[reader.tableTotal.ToString()] = reader.GetBackgroundColor();
+                        reader.shapeIndex[reader.tableTotal.ToString()] = reader.GetLineSpacing();
                         reader.tableTotal++;
-                        reader.frameIndex[(object)reader.listTotal.ToString()] = (object)reader.GetWidth();
-                        reader.anchorIndex[(object)reader.listTotal.ToString()] = (object)reader.GetHeight();
+                        reader.frameIndex[reader.listTotal.ToString()] = reader.GetWidth();
+                        reader.anchorIndex[reader.listTotal.ToString()] = reader.GetHeight();
                         reader.listTotal++;
 
 
