@@ -321,7 +321,7 @@ namespace Dalronia.HtmlToFo
                         if (!hidden)
                         {
                             writer.WriteString(reader.ReadString());
-                            children.Add((object)"text");
+                            children.Add("text");
                         }
                         else
                         {
@@ -339,7 +339,7 @@ namespace Dalronia.HtmlToFo
                             writer.WriteAttributeString("linefeed-treatment", "preserve");
                             writer.WriteString(Dalronia.HtmlToFo.HtmlEntityDecoder.DecodeEntities(reader.Name));
                             writer.WriteEndElement();
-                            children.Add((object)"text");
+                            children.Add("text");
                         }
                         else
                         {
@@ -363,60 +363,60 @@ namespace Dalronia.HtmlToFo
                     // through and are ignored.
                     switch (reader.LocalName.ToLower())
                     {
-                        case "abbr": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter.ConvertElement(reader, writer, children); children.Add((object)"abbr"); } else { Dalronia.HtmlToFo.ElementConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "acronym": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter2.ConvertElement(reader, writer, children); children.Add((object)"acronym"); } else { Dalronia.HtmlToFo.ElementConverter2.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "br": { if (!hidden) { Dalronia.HtmlToFo.BrConverter.Convert(reader, writer, children); children.Add((object)"br"); } else { Dalronia.HtmlToFo.BrConverter.Convert(reader, hiddenWriter, children); } break; }
-                        case "cite": { if (!hidden) { Dalronia.HtmlToFo.CiteConverter.WriteCite(reader, writer, children); children.Add((object)"cite"); } else { Dalronia.HtmlToFo.CiteConverter.WriteCite(reader, hiddenWriter, children); } break; }
-                        case "code": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter3.Convert(reader, writer, children); children.Add((object)"code"); } else { Dalronia.HtmlToFo.ElementConverter3.Convert(reader, hiddenWriter, children); } break; }
-                        case "dfn": { if (!hidden) { Dalronia.HtmlToFo.FoElementWriter.WriteElement(reader, writer, children); children.Add((object)"dfn"); } else { Dalronia.HtmlToFo.FoElementWriter.WriteElement(reader, hiddenWriter, children); } break; }
-                        case "em": { if (!hidden) { Dalronia.HtmlToFo.InlineTextConverter.ConvertElement(reader, writer, children); children.Add((object)"em"); } else { Dalronia.HtmlToFo.InlineTextConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "kbd": { if (!hidden) { Dalronia.HtmlToFo.KbdElement.ConvertKbd(reader, writer, children); children.Add((object)"kbd"); } else { Dalronia.HtmlToFo.KbdElement.ConvertKbd(reader, hiddenWriter, children); } break; }
-                        case "q": { if (!hidden) { Dalronia.HtmlToFo.HtmlToFoConverter.ConvertElement(reader, writer, children); children.Add((object)"q"); } else { Dalronia.HtmlToFo.HtmlToFoConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "samp": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter4.ConvertElement(reader, writer, children); children.Add((object)"samp"); } else { Dalronia.HtmlToFo.ElementConverter4.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "span": { if (!hidden) { Dalronia.HtmlToFo.StyledElementConverter.ConvertElement(reader, writer, children); children.Add((object)"span"); } else { Dalronia.HtmlToFo.StyledElementConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "strong": { if (!hidden) { Dalronia.HtmlToFo.BlockElementConverter.Convert(reader, writer, children); children.Add((object)"strong"); } else { Dalronia.HtmlToFo.BlockElementConverter.Convert(reader, hiddenWriter, children); } break; }
-                        case "var": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter5.Convert(reader, writer, children); children.Add((object)"var"); } else { Dalronia.HtmlToFo.ElementConverter5.Convert(reader, hiddenWriter, children); } break; }
-                        case "b": { if (!hidden) { Dalronia.HtmlToFo.BoldElementConverter.ConvertElement(reader, writer, children); children.Add((object)"b"); } else { Dalronia.HtmlToFo.BoldElementConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "big": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter6.ConvertElement(reader, writer, children); children.Add((object)"big"); } else { Dalronia.HtmlToFo.ElementConverter6.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "i": { if (!hidden) { Dalronia.HtmlToFo.BlockElementConverter2.Convert(reader, writer, children); children.Add((object)"i"); } else { Dalronia.HtmlToFo.BlockElementConverter2.Convert(reader, hiddenWriter, children); } break; }
-                        case "small": { if (!hidden) { Dalronia.HtmlToFo.SmallElement.Convert(reader, writer, children); children.Add((object)"small"); } else { Dalronia.HtmlToFo.SmallElement.Convert(reader, hiddenWriter, children); } break; }
-                        case "sub": { if (!hidden) { Dalronia.HtmlToFo.SubscriptConverter.ConvertElement(reader, writer, children); children.Add((object)"sub"); } else { Dalronia.HtmlToFo.SubscriptConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "sup": { if (!hidden) { Dalronia.HtmlToFo.SuperscriptConverter.ConvertElement(reader, writer, children); children.Add((object)"sup"); } else { Dalronia.HtmlToFo.SuperscriptConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "tt": { if (!hidden) { Dalronia.HtmlToFo.TeletypeConverter.RenderTeletype(reader, writer, children); children.Add((object)"tt"); } else { Dalronia.HtmlToFo.TeletypeConverter.RenderTeletype(reader, hiddenWriter, children); } break; }
-                        case "del": { if (!hidden) { Dalronia.HtmlToFo.DelElementConverter.ConvertDelElement(reader, writer, children); children.Add((object)"del"); } else { Dalronia.HtmlToFo.DelElementConverter.ConvertDelElement(reader, hiddenWriter, children); } break; }
-                        case "ins": { if (!hidden) { Dalronia.HtmlToFo.InsConverter.ConvertInlineElement(reader, writer, children); children.Add((object)"ins"); } else { Dalronia.HtmlToFo.InsConverter.ConvertInlineElement(reader, hiddenWriter, children); } break; }
-                        case "bdo": { if (!hidden) { Dalronia.HtmlToFo.BdoConverter.ConvertBdo(reader, writer, children); children.Add((object)"bdo"); } else { Dalronia.HtmlToFo.BdoConverter.ConvertBdo(reader, hiddenWriter, children); } break; }
-                        case "img": { if (!hidden) { Dalronia.HtmlToFo.ImageConverter.Convert(reader, writer, children); children.Add((object)"img"); } else { Dalronia.HtmlToFo.ImageConverter.Convert(reader, hiddenWriter, children); } break; }
-                        case "a": { if (!hidden) { Dalronia.HtmlToFo.AnchorConverter.Convert(reader, writer, children); children.Add((object)"a"); } else { Dalronia.HtmlToFo.AnchorConverter.Convert(reader, hiddenWriter, children); } break; }
-                        case "p": { if (!hidden) { Dalronia.HtmlToFo.ParagraphHandler.Convert(reader, writer, children); children.Add((object)"p"); } else { Dalronia.HtmlToFo.ParagraphHandler.Convert(reader, hiddenWriter, children); } break; }
-                        case "pre": { if (!hidden) { Dalronia.HtmlToFo.BlockConverter.ConvertElement(reader, writer, children); children.Add((object)"pre"); } else { Dalronia.HtmlToFo.BlockConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "div": { if (!hidden) { Dalronia.HtmlToFo.DivConverter.RenderBlock(reader, writer, children); children.Add((object)"div"); } else { Dalronia.HtmlToFo.DivConverter.RenderBlock(reader, hiddenWriter, children); } break; }
-                        case "blockquote": { if (!hidden) { Dalronia.HtmlToFo.BlockConverter2.ConvertBlock(reader, writer, children); children.Add((object)"blockquote"); } else { Dalronia.HtmlToFo.BlockConverter2.ConvertBlock(reader, hiddenWriter, children); } break; }
-                        case "address": { if (!hidden) { Dalronia.HtmlToFo.AddressConverter.ConvertElement(reader, writer, children); children.Add((object)"address"); } else { Dalronia.HtmlToFo.AddressConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "hr": { if (!hidden) { Dalronia.HtmlToFo.HorizontalRuleWriter.WriteHorizontalRule(reader, writer, children); children.Add((object)"hr"); } else { Dalronia.HtmlToFo.HorizontalRuleWriter.WriteHorizontalRule(reader, hiddenWriter, children); } break; }
-                        case "table": { if (!hidden) { Dalronia.HtmlToFo.TableConverter.ConvertElement(reader, writer, children); children.Add((object)"table"); } else { Dalronia.HtmlToFo.TableConverter.ConvertElement(reader, hiddenWriter, children); } break; }
-                        case "h1": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h1", children); children.Add((object)"h1"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h1", children); } break; }
-                        case "h2": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h2", children); children.Add((object)"h2"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h2", children); } break; }
-                        case "h3": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h3", children); children.Add((object)"h3"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h3", children); } break; }
-                        case "h4": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h4", children); children.Add((object)"h4"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h4", children); } break; }
-                        case "h5": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h5", children); children.Add((object)"h5"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h5", children); } break; }
-                        case "h6": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h6", children); children.Add((object)"h6"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h6", children); } break; }
-                        case "ol": { if (!hidden) { Dalronia.HtmlToFo.OrderedListHandler.Convert(reader, writer, children); children.Add((object)"ol"); } else { Dalronia.HtmlToFo.OrderedListHandler.Convert(reader, hiddenWriter, children); } break; }
-                        case "ul": { if (!hidden) { Dalronia.HtmlToFo.UnorderedListConverter.RenderUnorderedList(reader, writer, children); children.Add((object)"ul"); } else { Dalronia.HtmlToFo.UnorderedListConverter.RenderUnorderedList(reader, hiddenWriter, children); } break; }
-                        case "dl": { if (!hidden) { Dalronia.HtmlToFo.DefinitionListConverter.RenderDefinitionList(reader, writer, children); children.Add((object)"dl"); } else { Dalronia.HtmlToFo.DefinitionListConverter.RenderDefinitionList(reader, hiddenWriter, children); } break; }
+                        case "abbr": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter.ConvertElement(reader, writer, children); children.Add("abbr"); } else { Dalronia.HtmlToFo.ElementConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "acronym": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter2.ConvertElement(reader, writer, children); children.Add("acronym"); } else { Dalronia.HtmlToFo.ElementConverter2.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "br": { if (!hidden) { Dalronia.HtmlToFo.BrConverter.Convert(reader, writer, children); children.Add("br"); } else { Dalronia.HtmlToFo.BrConverter.Convert(reader, hiddenWriter, children); } break; }
+                        case "cite": { if (!hidden) { Dalronia.HtmlToFo.CiteConverter.WriteCite(reader, writer, children); children.Add("cite"); } else { Dalronia.HtmlToFo.CiteConverter.WriteCite(reader, hiddenWriter, children); } break; }
+                        case "code": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter3.Convert(reader, writer, children); children.Add("code"); } else { Dalronia.HtmlToFo.ElementConverter3.Convert(reader, hiddenWriter, children); } break; }
+                        case "dfn": { if (!hidden) { Dalronia.HtmlToFo.FoElementWriter.WriteElement(reader, writer, children); children.Add("dfn"); } else { Dalronia.HtmlToFo.FoElementWriter.WriteElement(reader, hiddenWriter, children); } break; }
+                        case "em": { if (!hidden) { Dalronia.HtmlToFo.InlineTextConverter.ConvertElement(reader, writer, children); children.Add("em"); } else { Dalronia.HtmlToFo.InlineTextConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "kbd": { if (!hidden) { Dalronia.HtmlToFo.KbdElement.ConvertKbd(reader, writer, children); children.Add("kbd"); } else { Dalronia.HtmlToFo.KbdElement.ConvertKbd(reader, hiddenWriter, children); } break; }
+                        case "q": { if (!hidden) { Dalronia.HtmlToFo.HtmlToFoConverter.ConvertElement(reader, writer, children); children.Add("q"); } else { Dalronia.HtmlToFo.HtmlToFoConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "samp": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter4.ConvertElement(reader, writer, children); children.Add("samp"); } else { Dalronia.HtmlToFo.ElementConverter4.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "span": { if (!hidden) { Dalronia.HtmlToFo.StyledElementConverter.ConvertElement(reader, writer, children); children.Add("span"); } else { Dalronia.HtmlToFo.StyledElementConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "strong": { if (!hidden) { Dalronia.HtmlToFo.BlockElementConverter.Convert(reader, writer, children); children.Add("strong"); } else { Dalronia.HtmlToFo.BlockElementConverter.Convert(reader, hiddenWriter, children); } break; }
+                        case "var": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter5.Convert(reader, writer, children); children.Add("var"); } else { Dalronia.HtmlToFo.ElementConverter5.Convert(reader, hiddenWriter, children); } break; }
+                        case "b": { if (!hidden) { Dalronia.HtmlToFo.BoldElementConverter.ConvertElement(reader, writer, children); children.Add("b"); } else { Dalronia.HtmlToFo.BoldElementConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "big": { if (!hidden) { Dalronia.HtmlToFo.ElementConverter6.ConvertElement(reader, writer, children); children.Add("big"); } else { Dalronia.HtmlToFo.ElementConverter6.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "i": { if (!hidden) { Dalronia.HtmlToFo.BlockElementConverter2.Convert(reader, writer, children); children.Add("i"); } else { Dalronia.HtmlToFo.BlockElementConverter2.Convert(reader, hiddenWriter, children); } break; }
+                        case "small": { if (!hidden) { Dalronia.HtmlToFo.SmallElement.Convert(reader, writer, children); children.Add("small"); } else { Dalronia.HtmlToFo.SmallElement.Convert(reader, hiddenWriter, children); } break; }
+                        case "sub": { if (!hidden) { Dalronia.HtmlToFo.SubscriptConverter.ConvertElement(reader, writer, children); children.Add("sub"); } else { Dalronia.HtmlToFo.SubscriptConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "sup": { if (!hidden) { Dalronia.HtmlToFo.SuperscriptConverter.ConvertElement(reader, writer, children); children.Add("sup"); } else { Dalronia.HtmlToFo.SuperscriptConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "tt": { if (!hidden) { Dalronia.HtmlToFo.TeletypeConverter.RenderTeletype(reader, writer, children); children.Add("tt"); } else { Dalronia.HtmlToFo.TeletypeConverter.RenderTeletype(reader, hiddenWriter, children); } break; }
+                        case "del": { if (!hidden) { Dalronia.HtmlToFo.DelElementConverter.ConvertDelElement(reader, writer, children); children.Add("del"); } else { Dalronia.HtmlToFo.DelElementConverter.ConvertDelElement(reader, hiddenWriter, children); } break; }
+                        case "ins": { if (!hidden) { Dalronia.HtmlToFo.InsConverter.ConvertInlineElement(reader, writer, children); children.Add("ins"); } else { Dalronia.HtmlToFo.InsConverter.ConvertInlineElement(reader, hiddenWriter, children); } break; }
+                        case "bdo": { if (!hidden) { Dalronia.HtmlToFo.BdoConverter.ConvertBdo(reader, writer, children); children.Add("bdo"); } else { Dalronia.HtmlToFo.BdoConverter.ConvertBdo(reader, hiddenWriter, children); } break; }
+                        case "img": { if (!hidden) { Dalronia.HtmlToFo.ImageConverter.Convert(reader, writer, children); children.Add("img"); } else { Dalronia.HtmlToFo.ImageConverter.Convert(reader, hiddenWriter, children); } break; }
+                        case "a": { if (!hidden) { Dalronia.HtmlToFo.AnchorConverter.Convert(reader, writer, children); children.Add("a"); } else { Dalronia.HtmlToFo.AnchorConverter.Convert(reader, hiddenWriter, children); } break; }
+                        case "p": { if (!hidden) { Dalronia.HtmlToFo.ParagraphHandler.Convert(reader, writer, children); children.Add("p"); } else { Dalronia.HtmlToFo.ParagraphHandler.Convert(reader, hiddenWriter, children); } break; }
+                        case "pre": { if (!hidden) { Dalronia.HtmlToFo.BlockConverter.ConvertElement(reader, writer, children); children.Add("pre"); } else { Dalronia.HtmlToFo.BlockConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "div": { if (!hidden) { Dalronia.HtmlToFo.DivConverter.RenderBlock(reader, writer, children); children.Add("div"); } else { Dalronia.HtmlToFo.DivConverter.RenderBlock(reader, hiddenWriter, children); } break; }
+                        case "blockquote": { if (!hidden) { Dalronia.HtmlToFo.BlockConverter2.ConvertBlock(reader, writer, children); children.Add("blockquote"); } else { Dalronia.HtmlToFo.BlockConverter2.ConvertBlock(reader, hiddenWriter, children); } break; }
+                        case "address": { if (!hidden) { Dalronia.HtmlToFo.AddressConverter.ConvertElement(reader, writer, children); children.Add("address"); } else { Dalronia.HtmlToFo.AddressConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "hr": { if (!hidden) { Dalronia.HtmlToFo.HorizontalRuleWriter.WriteHorizontalRule(reader, writer, children); children.Add("hr"); } else { Dalronia.HtmlToFo.HorizontalRuleWriter.WriteHorizontalRule(reader, hiddenWriter, children); } break; }
+                        case "table": { if (!hidden) { Dalronia.HtmlToFo.TableConverter.ConvertElement(reader, writer, children); children.Add("table"); } else { Dalronia.HtmlToFo.TableConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "h1": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h1", children); children.Add("h1"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h1", children); } break; }
+                        case "h2": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h2", children); children.Add("h2"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h2", children); } break; }
+                        case "h3": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h3", children); children.Add("h3"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h3", children); } break; }
+                        case "h4": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h4", children); children.Add("h4"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h4", children); } break; }
+                        case "h5": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h5", children); children.Add("h5"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h5", children); } break; }
+                        case "h6": { if (!hidden) { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, writer, "h6", children); children.Add("h6"); } else { Dalronia.HtmlToFo.BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h6", children); } break; }
+                        case "ol": { if (!hidden) { Dalronia.HtmlToFo.OrderedListHandler.Convert(reader, writer, children); children.Add("ol"); } else { Dalronia.HtmlToFo.OrderedListHandler.Convert(reader, hiddenWriter, children); } break; }
+                        case "ul": { if (!hidden) { Dalronia.HtmlToFo.UnorderedListConverter.RenderUnorderedList(reader, writer, children); children.Add("ul"); } else { Dalronia.HtmlToFo.UnorderedListConverter.RenderUnorderedList(reader, hiddenWriter, children); } break; }
+                        case "dl": { if (!hidden) { Dalronia.HtmlToFo.DefinitionListConverter.RenderDefinitionList(reader, writer, children); children.Add("dl"); } else { Dalronia.HtmlToFo.DefinitionListConverter.RenderDefinitionList(reader, hiddenWriter, children); } break; }
                         // A visible list item is wrapped in its own fo:list-block, because an item
                         // converted directly under a font has no list-block parent of its own. The
                         // hidden path leaves out the wrapper, since its output is discarded
                         // anyway.
-                        case "li": { if (!hidden) { writer.WriteStartElement("fo:list-block"); Dalronia.HtmlToFo.ListItemWriter.WriteListItem(reader, writer, true, 0, children); writer.WriteEndElement(); children.Add((object)"li"); } else { Dalronia.HtmlToFo.ListItemWriter.WriteListItem(reader, hiddenWriter, true, 0, children); } break; }
+                        case "li": { if (!hidden) { writer.WriteStartElement("fo:list-block"); Dalronia.HtmlToFo.ListItemWriter.WriteListItem(reader, writer, true, 0, children); writer.WriteEndElement(); children.Add("li"); } else { Dalronia.HtmlToFo.ListItemWriter.WriteListItem(reader, hiddenWriter, true, 0, children); } break; }
                         // Unlike the other converters, the script converter does not take the
                         // children list.
-                        case "script": { if (!hidden) { Dalronia.HtmlToFo.ScriptConverter.ConvertScript(reader, writer); children.Add((object)"script"); } else { Dalronia.HtmlToFo.ScriptConverter.ConvertScript(reader, hiddenWriter); } break; }
+                        case "script": { if (!hidden) { Dalronia.HtmlToFo.ScriptConverter.ConvertScript(reader, writer); children.Add("script"); } else { Dalronia.HtmlToFo.ScriptConverter.ConvertScript(reader, hiddenWriter); } break; }
                         // This recurses into this same method for a nested font element. A nested
                         // font inside a hidden font also writes to the hidden buffer, whatever its
                         // own display value.
-                        case "font": { if (!hidden) { Dalronia.HtmlToFo.FontConverter.Convert(reader, writer, children); children.Add((object)"font"); } else { Dalronia.HtmlToFo.FontConverter.Convert(reader, hiddenWriter, children); } break; }
-                        case "form": { if (!hidden) { Dalronia.HtmlToFo.HtmlElementConverter.ConvertElement(reader, writer, children); children.Add((object)"form"); } else { Dalronia.HtmlToFo.HtmlElementConverter.ConvertElement(reader, hiddenWriter, children); } break; }
+                        case "font": { if (!hidden) { Dalronia.HtmlToFo.FontConverter.Convert(reader, writer, children); children.Add("font"); } else { Dalronia.HtmlToFo.FontConverter.Convert(reader, hiddenWriter, children); } break; }
+                        case "form": { if (!hidden) { Dalronia.HtmlToFo.HtmlElementConverter.ConvertElement(reader, writer, children); children.Add("form"); } else { Dalronia.HtmlToFo.HtmlElementConverter.ConvertElement(reader, hiddenWriter, children); } break; }
                         case "input":
                             {
                                 if (!hidden)
@@ -436,7 +436,7 @@ namespace Dalronia.HtmlToFo
                                         writer.WriteString("Browse...");
                                         writer.WriteEndElement();
                                     }
-                                    children.Add((object)"input");
+                                    children.Add("input");
                                 }
                                 else
                                 {
@@ -449,8 +449,8 @@ namespace Dalronia.HtmlToFo
                                 break;
                             }
 
-                        case "label": { if (!hidden) { Dalronia.HtmlToFo.LabelElement.ConvertLabel(reader, writer, children); children.Add((object)"label"); } else { Dalronia.HtmlToFo.LabelElement.ConvertLabel(reader, hiddenWriter, children); } break; }
-                        case "textarea": { if (!hidden) { Dalronia.HtmlToFo.TextAreaConverter.Convert(reader, writer, children); children.Add((object)"textarea"); } else { Dalronia.HtmlToFo.TextAreaConverter.Convert(reader, hiddenWriter, children); } break; }
+                        case "label": { if (!hidden) { Dalronia.HtmlToFo.LabelElement.ConvertLabel(reader, writer, children); children.Add("label"); } else { Dalronia.HtmlToFo.LabelElement.ConvertLabel(reader, hiddenWriter, children); } break; }
+                        case "textarea": { if (!hidden) { Dalronia.HtmlToFo.TextAreaConverter.Convert(reader, writer, children); children.Add("textarea"); } else { Dalronia.HtmlToFo.TextAreaConverter.Convert(reader, hiddenWriter, children); } break; }
                     }
                 }
                 // This is called only after content has been read. An empty element skips both the
