@@ -163,7 +163,7 @@ namespace Dalronia.HtmlToFo
                             // catches.
                             writer.WriteString (reader.ReadString ());
                             // Consecutive text runs each add their own "text" entry.
-                            children.Add ((object)"text");
+                            children.Add ("text");
                         }
                         else
                             hiddenWriter.WriteString(reader.ReadString ());
@@ -181,7 +181,7 @@ namespace Dalronia.HtmlToFo
                             // layout.
                             writer.WriteString (HtmlEntityDecoder.DecodeEntities (reader.Name));
                             writer.WriteEndElement();
-                            children.Add ((object)"text");
+                            children.Add ("text");
                         }
                         else
                         {
@@ -208,7 +208,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 ElementConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"abbr");
+                                children.Add ("abbr");
                             }
                             else
                                 ElementConverter.ConvertElement(reader, hiddenWriter, children);
@@ -217,7 +217,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 ElementConverter2.ConvertElement(reader, writer, children);
-                                children.Add ((object)"acronym");
+                                children.Add ("acronym");
                             }
                             else
                                 ElementConverter2.ConvertElement(reader, hiddenWriter, children);
@@ -226,7 +226,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BrConverter.Convert(reader, writer, children);
-                                children.Add ((object)"br");
+                                children.Add ("br");
                             }
                             else
                                 BrConverter.Convert(reader, hiddenWriter, children);
@@ -235,7 +235,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 CiteConverter.WriteCite(reader, writer, children);
-                                children.Add ((object)"cite");
+                                children.Add ("cite");
                             }
                             else
                                 CiteConverter.WriteCite(reader, hiddenWriter, children);
@@ -244,7 +244,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 ElementConverter3.Convert(reader, writer, children);
-                                children.Add ((object)"code");
+                                children.Add ("code");
                             }
                             else
                                 ElementConverter3.Convert(reader, hiddenWriter, children);
@@ -253,7 +253,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 FoElementWriter.WriteElement(reader, writer, children);
-                                children.Add ((object)"dfn");
+                                children.Add ("dfn");
                             }
                             else
                                 FoElementWriter.WriteElement(reader, hiddenWriter, children);
@@ -262,7 +262,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 InlineTextConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"em");
+                                children.Add ("em");
                             }
                             else
                                 InlineTextConverter.ConvertElement(reader, hiddenWriter, children);
@@ -271,7 +271,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 KbdElement.ConvertKbd(reader, writer, children);
-                                children.Add ((object)"kbd");
+                                children.Add ("kbd");
                             }
                             else
                                 KbdElement.ConvertKbd(reader, hiddenWriter, children);
@@ -280,7 +280,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 HtmlToFoConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"q");
+                                children.Add ("q");
                             }
                             else
                                 HtmlToFoConverter.ConvertElement(reader, hiddenWriter, children);
@@ -292,7 +292,7 @@ namespace Dalronia.HtmlToFo
                                 // level keeps its own hidden flag and buffer, so visible content
                                 // inside a hidden parent still goes nowhere.
                                 ConvertElement(reader, writer, children);
-                                children.Add ((object)"samp");
+                                children.Add ("samp");
                             }
                             else
                                 ConvertElement(reader, hiddenWriter, children);
@@ -301,7 +301,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 StyledElementConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"span");
+                                children.Add ("span");
                             }
                             else
                                 StyledElementConverter.ConvertElement(reader, hiddenWriter, children);
@@ -310,7 +310,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockElementConverter.Convert(reader, writer, children);
-                                children.Add ((object)"strong");
+                                children.Add ("strong");
                             }
                             else
                                 BlockElementConverter.Convert(reader, hiddenWriter, children);
@@ -319,7 +319,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 ElementConverter5.Convert(reader, writer, children);
-                                children.Add ((object)"var");
+                                children.Add ("var");
                             }
                             else
                                 ElementConverter5.Convert(reader, hiddenWriter, children);
@@ -328,7 +328,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BoldElementConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"b");
+                                children.Add ("b");
                             }
                             else
                                 BoldElementConverter.ConvertElement(reader, hiddenWriter, children);
@@ -337,7 +337,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 ElementConverter6.ConvertElement(reader, writer, children);
-                                children.Add ((object)"big");
+                                children.Add ("big");
                             }
                             else
                                 ElementConverter6.ConvertElement(reader, hiddenWriter, children);
@@ -346,7 +346,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockElementConverter2.Convert(reader, writer, children);
-                                children.Add ((object)"i");
+                                children.Add ("i");
                             }
                             else
                                 BlockElementConverter2.Convert(reader, hiddenWriter, children);
@@ -355,7 +355,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 SmallElement.Convert(reader, writer, children);
-                                children.Add ((object)"small");
+                                children.Add ("small");
                             }
                             else
                                 SmallElement.Convert(reader, hiddenWriter, children);
@@ -364,7 +364,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 SubscriptConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"sub");
+                                children.Add ("sub");
                             }
                             else
                                 SubscriptConverter.ConvertElement(reader, hiddenWriter, children);
@@ -373,7 +373,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 SuperscriptConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"sup");
+                                children.Add ("sup");
                             }
                             else
                                 SuperscriptConverter.ConvertElement(reader, hiddenWriter, children);
@@ -382,7 +382,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 TeletypeConverter.RenderTeletype(reader, writer, children);
-                                children.Add ((object)"tt");
+                                children.Add ("tt");
                             }
                             else
                                 TeletypeConverter.RenderTeletype(reader, hiddenWriter, children);
@@ -391,7 +391,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 DelElementConverter.ConvertDelElement(reader, writer, children);
-                                children.Add ((object)"del");
+                                children.Add ("del");
                             }
                             else
                                 DelElementConverter.ConvertDelElement(reader, hiddenWriter, children);
@@ -400,7 +400,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 InsConverter.ConvertInlineElement(reader, writer, children);
-                                children.Add ((object)"ins");
+                                children.Add ("ins");
                             }
                             else
                                 InsConverter.ConvertInlineElement(reader, hiddenWriter, children);
@@ -409,7 +409,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BdoConverter.ConvertBdo(reader, writer, children);
-                                children.Add ((object)"bdo");
+                                children.Add ("bdo");
                             }
                             else
                                 BdoConverter.ConvertBdo(reader, hiddenWriter, children);
@@ -418,7 +418,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 ImageConverter.Convert(reader, writer, children);
-                                children.Add ((object)"img");
+                                children.Add ("img");
                             }
                             else
                                 ImageConverter.Convert(reader, hiddenWriter, children);
@@ -427,7 +427,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 AnchorConverter.Convert(reader, writer, children);
-                                children.Add ((object)"a");
+                                children.Add ("a");
                             }
                             else
                                 AnchorConverter.Convert(reader, hiddenWriter, children);
@@ -436,7 +436,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 ParagraphHandler.Convert(reader, writer, children);
-                                children.Add ((object)"p");
+                                children.Add ("p");
                             }
                             else
                                 ParagraphHandler.Convert(reader, hiddenWriter, children);
@@ -445,7 +445,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"pre");
+                                children.Add ("pre");
                             }
                             else
                                 BlockConverter.ConvertElement(reader, hiddenWriter, children);
@@ -454,7 +454,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 DivConverter.RenderBlock(reader, writer, children);
-                                children.Add ((object)"div");
+                                children.Add ("div");
                             }
                             else
                                 DivConverter.RenderBlock(reader, hiddenWriter, children);
@@ -463,7 +463,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockConverter2.ConvertBlock(reader, writer, children);
-                                children.Add ((object)"blockquote");
+                                children.Add ("blockquote");
                             }
                             else
                                 BlockConverter2.ConvertBlock(reader, hiddenWriter, children);
@@ -472,7 +472,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 AddressConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"address");
+                                children.Add ("address");
                             }
                             else
                                 AddressConverter.ConvertElement(reader, hiddenWriter, children);
@@ -481,7 +481,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 HorizontalRuleWriter.WriteHorizontalRule(reader, writer, children);
-                                children.Add ((object)"hr");
+                                children.Add ("hr");
                             }
                             else
                                 HorizontalRuleWriter.WriteHorizontalRule(reader, hiddenWriter, children);
@@ -490,7 +490,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 TableConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"table");
+                                children.Add ("table");
                             }
                             else
                                 TableConverter.ConvertElement(reader, hiddenWriter, children);
@@ -499,7 +499,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockElementWriter.WriteBlockElement(reader, writer, "h1", children);
-                                children.Add ((object)"h1");
+                                children.Add ("h1");
                             }
                             else
                                 BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h1", children);
@@ -508,7 +508,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockElementWriter.WriteBlockElement(reader, writer, "h2", children);
-                                children.Add ((object)"h2");
+                                children.Add ("h2");
                             }
                             else
                                 BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h2", children);
@@ -517,7 +517,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockElementWriter.WriteBlockElement(reader, writer, "h3", children);
-                                children.Add ((object)"h3");
+                                children.Add ("h3");
                             }
                             else
                                 BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h3", children);
@@ -526,7 +526,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockElementWriter.WriteBlockElement(reader, writer, "h4", children);
-                                children.Add ((object)"h4");
+                                children.Add ("h4");
                             }
                             else
                                 BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h4", children);
@@ -535,7 +535,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockElementWriter.WriteBlockElement(reader, writer, "h5", children);
-                                children.Add ((object)"h5");
+                                children.Add ("h5");
                             }
                             else
                                 BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h5", children);
@@ -544,7 +544,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 BlockElementWriter.WriteBlockElement(reader, writer, "h6", children);
-                                children.Add ((object)"h6");
+                                children.Add ("h6");
                             }
                             else
                                 BlockElementWriter.WriteBlockElement(reader, hiddenWriter, "h6", children);
@@ -553,7 +553,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 OrderedListHandler.Convert(reader, writer, children);
-                                children.Add ((object)"ol");
+                                children.Add ("ol");
                             }
                             else
                                 OrderedListHandler.Convert(reader, hiddenWriter, children);
@@ -562,7 +562,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 UnorderedListConverter.RenderUnorderedList(reader, writer, children);
-                                children.Add ((object)"ul");
+                                children.Add ("ul");
                             }
                             else
                                 UnorderedListConverter.RenderUnorderedList(reader, hiddenWriter, children);
@@ -571,7 +571,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 DefinitionListConverter.RenderDefinitionList(reader, writer, children);
-                                children.Add ((object)"dl");
+                                children.Add ("dl");
                             }
                             else
                                 DefinitionListConverter.RenderDefinitionList(reader, hiddenWriter, children);
@@ -585,7 +585,7 @@ namespace Dalronia.HtmlToFo
                                 writer.WriteStartElement ("fo:list-block");
                                 ListItemWriter.WriteListItem(reader, writer, true, 0, children);
                                 writer.WriteEndElement();
-                                children.Add ((object)"li");
+                                children.Add ("li");
                             }
                             else
                                 ListItemWriter.WriteListItem(reader, hiddenWriter, true, 0, children);
@@ -596,7 +596,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 ScriptConverter.ConvertScript(reader, writer);
-                                children.Add ((object)"script");
+                                children.Add ("script");
                             }
                             else
                                 ScriptConverter.ConvertScript(reader, hiddenWriter);
@@ -605,7 +605,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 FontConverter.Convert(reader, writer, children);
-                                children.Add ((object)"font");
+                                children.Add ("font");
                             }
                             else
                                 FontConverter.Convert(reader, hiddenWriter, children);
@@ -614,7 +614,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 HtmlElementConverter.ConvertElement(reader, writer, children);
-                                children.Add ((object)"form");
+                                children.Add ("form");
                             }
                             else
                                 HtmlElementConverter.ConvertElement(reader, hiddenWriter, children);
@@ -623,7 +623,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 LabelElement.ConvertLabel(reader, writer, children);
-                                children.Add ((object)"label");
+                                children.Add ("label");
                             }
                             else
                                 LabelElement.ConvertLabel(reader, hiddenWriter, children);
@@ -648,7 +648,7 @@ namespace Dalronia.HtmlToFo
                                     writer.WriteString ("Browse...");
                                     writer.WriteEndElement();
                                 }
-                                children.Add ((object)"input");
+                                children.Add ("input");
                             }
                             else
                             {
@@ -660,7 +660,7 @@ namespace Dalronia.HtmlToFo
                             if(hidden == false)
                             {
                                 TextAreaConverter.Convert(reader, writer, children);
-                                children.Add ((object)"textarea");
+                                children.Add ("textarea");
                             }
                             else
                                 TextAreaConverter.Convert(reader, hiddenWriter, children);
