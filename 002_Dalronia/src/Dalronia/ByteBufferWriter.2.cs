@@ -8,7 +8,7 @@ namespace Dalronia
 	/// </summary>
 	public class ByteBufferWriter
 	{
-		[n35D0.Tracked]
+		[CodeMarkers.Tracked]
 		byte[] buffer;
 		
 		int count;

@@ -15,7 +15,7 @@ namespace Dalronia {
     internal class ByteBufferWriter {
         public delegate void BufferFullHandler (ByteBufferWriter writer);
 
-        [n35D0.BufferAttribute]
+        [CodeMarkers.BufferAttribute]
         private byte[] data;
         private int len = 0;
 

@@ -2,7 +2,7 @@ namespace Dalronia
 {
     using Dalronia.Collections;
     using Dalronia.Core.Codes;
-    using Children = Dalronia.n35D0.UntrackedAttribute;
+    using Children = Dalronia.CodeMarkers.UntrackedAttribute;
     using Dalronia.Drawing;
     using Dalronia.Drawing.Colors;
     using Dalronia.Fonts;

@@ -6,7 +6,7 @@ namespace Dalronia
 	internal interface IBoxMetrics : ISideValues<double>
 	{
 		double GetValue(Side side);
-		BoundingBox GetBox(Vector origin, [n35D0.TrackedAttribute] LayoutContext context);
+		BoundingBox GetBox(Vector origin, [CodeMarkers.TrackedAttribute] LayoutContext context);
 		NodeBase GetPadding();
 	}
 }

@@ -6,7 +6,7 @@ using System.Globalization;
 using Dalronia.Core.Codes;
 
 namespace Dalronia.Publisher {
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
 
 	/// <summary>
 	/// The item number.

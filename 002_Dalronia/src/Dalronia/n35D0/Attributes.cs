@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalronia.n35D0
+namespace Dalronia.CodeMarkers
 {
     /// <summary>
     /// Attaches a free-text comment to a constructor or method; one per target.

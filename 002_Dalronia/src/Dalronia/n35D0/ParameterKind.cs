@@ -1,4 +1,4 @@
-namespace Dalronia.n35D0
+namespace Dalronia.CodeMarkers
 {
     /// <summary>
     /// The kind a ParameterKindAttribute records on a parameter. No value of it is named anywhere in

@@ -49,20 +49,20 @@ namespace Dalronia.Publisher.Paging
 		/// <summary>
 		/// Tags that will be considered as linking (HREF) points.
 		/// </summary>
-		[Dalronia.n35D0.Untracked]
+		[Dalronia.CodeMarkers.Untracked]
 		Dalronia.Collections.TagMap<Tag, Tag> Mappings
 		{
 			get;
 		}
 
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		Dalronia.Xml.QualifiedName[] Attachments
 		{
 			get;
 		}
 
-		[Dalronia.n35D0.Untracked]
-		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.n35D0.Untracked] Dalronia.Xml.Styles.StyleSheet styleSheet, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
+		[Dalronia.CodeMarkers.Untracked]
+		PageSet Process([Dalronia.CodeMarkers.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.CodeMarkers.Untracked] Dalronia.Xml.Styles.StyleSheet styleSheet, [Dalronia.CodeMarkers.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.CodeMarkers.Tracked] Log log, [Dalronia.CodeMarkers.Untracked] FormatterScope bounds);
 	}
 
 	internal interface IStreamProcessor : INamedItem
@@ -72,8 +72,8 @@ namespace Dalronia.Publisher.Paging
 			get;
 		}
 
-		[Dalronia.n35D0.Untracked]
-		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.IO.Resource source, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
+		[Dalronia.CodeMarkers.Untracked]
+		PageSet Process([Dalronia.CodeMarkers.Tracked] Dalronia.IO.Resource source, [Dalronia.CodeMarkers.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.CodeMarkers.Tracked] Log log, [Dalronia.CodeMarkers.Untracked] FormatterScope bounds);
 	}
 
 	internal interface IDestinationHolder
@@ -93,7 +93,7 @@ namespace Dalronia.Publisher.Paging
 	internal interface INamedItem
 	{
 		/// <summary>Returns friendly name of this source.</summary>
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		string Name
 		{
 			get;

@@ -8,7 +8,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Contents
 {
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
 	/// <summary>
 	/// Holds the state for building one content element: segments, formatter, tag map and
 	/// page-number style.

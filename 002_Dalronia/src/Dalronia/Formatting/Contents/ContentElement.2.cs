@@ -25,17 +25,17 @@ namespace Dalronia.Formatting.Contents
         public readonly int ElementId;
 
         /// <summary>Parsed xml element which is the source for element creation.</summary>
-        [Dalronia.n35D0.Untracked]
+        [Dalronia.CodeMarkers.Untracked]
         public Dalronia.Xml.IXmlNode SourceNode;
 
         /// <summary>Resources which is used to interpret the content markup.</summary>
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         public readonly ContentFormatter Tree;
 
         #region Basic properties
 
         /// <summary>Parent element.</summary>
-        [Dalronia.n35D0.Untracked]
+        [Dalronia.CodeMarkers.Untracked]
         public ContentElement ParentElement;
 
         /// <summary>Scopes child elements of this element.</summary>
@@ -78,7 +78,7 @@ namespace Dalronia.Formatting.Contents
         /// <param name="parentElement">Parent element in content tree.</param>
         /// <param name="children">Children in content tree.</param>
         /// <param name="kind">The type of a new content element.</param>
-        public ContentElement(Dalronia.Xml.IXmlNode sourceNode, [Dalronia.n35D0.Tracked] ContentFormatter tree, ContentElement parentElement, ICollection<ContentElement> children, Dalronia.Formatting.Layout.ElementKind kind, NodeFlags options)
+        public ContentElement(Dalronia.Xml.IXmlNode sourceNode, [Dalronia.CodeMarkers.Tracked] ContentFormatter tree, ContentElement parentElement, ICollection<ContentElement> children, Dalronia.Formatting.Layout.ElementKind kind, NodeFlags options)
         {
             this.SourceNode = sourceNode;
             this.Tree = tree;
@@ -93,7 +93,7 @@ namespace Dalronia.Formatting.Contents
         }
 
         /// <summary>Positions content element.</summary>
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         public Dalronia.Formatting.Contents.Positions.Position CreatePosition(Dalronia.Formatting.Contents.Positions.Position parent, LayoutState state)
         {
             switch (Kind)
@@ -349,7 +349,7 @@ namespace Dalronia.Formatting.Contents
 
         #region Internal members
 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public Dalronia.Text.TextFormat Run
         {
@@ -449,9 +449,9 @@ namespace Dalronia.Formatting.Contents
         /// exactly.
         /// </summary>
         private void ApplyLevel(
-            [Dalronia.n35D0.Tracked]
+            [Dalronia.CodeMarkers.Tracked]
             Dalronia.Text.TextCursor first,
-            [Dalronia.n35D0.Tracked]
+            [Dalronia.CodeMarkers.Tracked]
             Dalronia.Text.TextCursor last,
             int bidiLevel, TextBuffer buffer)
         {
@@ -548,9 +548,9 @@ namespace Dalronia.Formatting.Contents
 
         /// <summary>Splits (clones) this element into two.</summary>
         /// <remarks>New (clone) element contains everything after cursor, and this element after truncation contains everything before cursor.</remarks>
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         private ContentElement Split(
-            [Dalronia.n35D0.Tracked]
+            [Dalronia.CodeMarkers.Tracked]
             Dalronia.Text.TextCursor cursor)
         {
             // The copy gets a new ElementId. For text, Ranges holds the slice of the source text
@@ -595,9 +595,9 @@ namespace Dalronia.Formatting.Contents
         /// collections must be Lists.
         /// </summary>
         private void MoveChildrenAfter(
-            [Dalronia.n35D0.Tracked]
+            [Dalronia.CodeMarkers.Tracked]
             Dalronia.Text.TextCursor cursor,
-            [Dalronia.n35D0.Tracked]
+            [Dalronia.CodeMarkers.Tracked]
             ContentElement destination)
         {
             if (Children2 is List<ContentElement> sourceList && destination.Children2 is List<ContentElement> targetList)

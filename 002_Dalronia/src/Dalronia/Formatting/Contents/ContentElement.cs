@@ -15,8 +15,8 @@ namespace Dalronia.Formatting.Contents.Fo
 	using TableContentPosition = Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeCollection = Dalronia.Xml.Collections.AttributeCollection2;
     /// <summary>

@@ -23,7 +23,7 @@ namespace Dalronia.Formatting.Contents {
 		internal int columnIndex;
 		internal int pageNumber;
 		/// <exclude/>
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		protected internal readonly Dalronia.Publisher.Rendering.IProcessingContext Host;
 		/// <exclude/>
 		protected PageBounds Context;
@@ -36,7 +36,7 @@ namespace Dalronia.Formatting.Contents {
 		private bool isDeferring;
 		/// <exclude/>
 		protected LayoutPage currentPage;
-		[Dalronia.n35D0.Untracked]
+		[Dalronia.CodeMarkers.Untracked]
 		private Positions.CompositePosition deferredPosition;
 		/// <exclude/>
 		public readonly Dalronia.Publisher.DocumentPublisher Document3;
@@ -56,7 +56,7 @@ namespace Dalronia.Formatting.Contents {
 		/// <exclude/>
 		protected internal abstract void EnsureLayout();
 		/// <exclude/>
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		public abstract Dalronia.Formatting.Layout.CellLayout BuildLayout(ContentElement element, Dalronia.Formatting.Layout.CellLayout parent, LayoutContext context, Positions.Position position, Dalronia.Formatting.Layout.ElementKind kind);
 		/// <exclude/>
 		protected abstract Dalronia.Formatting.Layout.CellLayout CreateContext(ContentBuilder builder, ContentRegions regions);
@@ -74,7 +74,7 @@ namespace Dalronia.Formatting.Contents {
 		internal Dalronia.Collections.ChainedDictionary<string, LayoutPage> PagesByName = new Dalronia.Collections.ChainedDictionary<string, LayoutPage>();
 		internal Dalronia.Collections.ChainedDictionary<string, LayoutPage> StylesByName = new Dalronia.Collections.ChainedDictionary<string, LayoutPage>();
 		/// <exclude/>
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		protected List<ContentBuilder> sectionList = new List<ContentBuilder>();
 		private readonly List<LayoutPage> pendingPages = new List<LayoutPage>();
 		internal Dalronia.Text.Unicode.HyphenationWork Normalizer = new Dalronia.Text.Unicode.HyphenationWork();
@@ -98,7 +98,7 @@ namespace Dalronia.Formatting.Contents {
 			return new ContentElement((Dalronia.Xml.IXmlNode)null, this, parent, new List<ContentElement>(), Dalronia.Formatting.Layout.ElementKind.Row, ContentKind.Default);
 		}
 		/// <exclude/>
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		protected internal virtual ContentElement CopyNode(ContentElement source) {
 			return new ContentElement(source);
 		}
@@ -525,7 +525,7 @@ namespace Dalronia.Formatting.Contents {
 			}
 		}
 		/// <exclude/>
-		public void LayoutSection([Dalronia.n35D0.Tracked] ContentBuilder builder) {
+		public void LayoutSection([Dalronia.CodeMarkers.Tracked] ContentBuilder builder) {
 			Positions.CompositePosition position = builder.CreatePositions();
 			int pageCount = 0;
 			// Keeps taking pages while content remains, and also runs once when no page exists
@@ -621,7 +621,7 @@ namespace Dalronia.Formatting.Contents {
 			return null;
 		}
 		/// <exclude/>
-		public void ApplyRegions([Dalronia.n35D0.Tracked] Positions.CompositePosition position, [Dalronia.n35D0.Untracked] Positions.CompositePosition previous, [Dalronia.n35D0.Tracked] LayoutPage page) {
+		public void ApplyRegions([Dalronia.CodeMarkers.Tracked] Positions.CompositePosition position, [Dalronia.CodeMarkers.Untracked] Positions.CompositePosition previous, [Dalronia.CodeMarkers.Tracked] LayoutPage page) {
 			CurrentPage = page;
 			page.Regions.Normalize();
 			Positions.PositionInfo info, previousInfo;
@@ -666,8 +666,8 @@ namespace Dalronia.Formatting.Contents {
 			}
 		}
 		/// <exclude/>
-		[Dalronia.n35D0.Tracked]
-		protected LayoutPage NextPage([Dalronia.n35D0.Tracked] Positions.CompositePosition position, int index) {
+		[Dalronia.CodeMarkers.Tracked]
+		protected LayoutPage NextPage([Dalronia.CodeMarkers.Tracked] Positions.CompositePosition position, int index) {
 			LayoutPage page;
 			// A dirty builder or no open page closes the current one, then reuses the next page
 			// from Blocks if the first pass collected one, or builds a new one.
@@ -697,7 +697,7 @@ namespace Dalronia.Formatting.Contents {
 			// segments.
 			return builder.contentSegments[index, true][index, number, isLast, isLocked];
 		}
-		private void ApplyRegion([Dalronia.n35D0.Tracked] FormatContent region, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout root, ContentBuilder builder, [Dalronia.n35D0.Tracked] Positions.PositionInfo info, [Dalronia.n35D0.Untracked] Positions.PositionInfo previous, LayoutPage page) {
+		private void ApplyRegion([Dalronia.CodeMarkers.Tracked] FormatContent region, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Layout.CellLayout root, ContentBuilder builder, [Dalronia.CodeMarkers.Tracked] Positions.PositionInfo info, [Dalronia.CodeMarkers.Untracked] Positions.PositionInfo previous, LayoutPage page) {
 			// The first visit to a region creates its box, sized from the transformed region
 			// bounds less margin, border and padding on every side; later visits skip boxes that
 			// are complete or suspended.

@@ -19,7 +19,7 @@ namespace Dalronia.Formatting.Contents
         /// The owner is cast to PageBuilder, so a formatter that is not one throws here. Only this
         /// constructor sets the page-number source and regions; the public one leaves both null.
         /// </summary>
-        internal ContentItem([Dalronia.n35D0.Tracked] ContentFormatter owner, [Dalronia.n35D0.Tracked] PageBounds bounds, [Dalronia.n35D0.Tracked] Dalronia.Publisher.PageNumber source, ContentRegions layout)
+        internal ContentItem([Dalronia.CodeMarkers.Tracked] ContentFormatter owner, [Dalronia.CodeMarkers.Tracked] PageBounds bounds, [Dalronia.CodeMarkers.Tracked] Dalronia.Publisher.PageNumber source, ContentRegions layout)
             : base((PageBuilder)owner, bounds)
         {
             this.source = source;

@@ -6,7 +6,7 @@ using Dalronia.Publisher;
 using Dalronia.Text;
 using Dalronia.IO;
 using Dalronia.Formatting.Contents.Positions;
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 using Dalronia.Xml;
 using Dalronia.Xml.Collections;
 
@@ -17,8 +17,8 @@ namespace Dalronia.Formatting.Contents
 	using CellOffset = Dalronia.Vector;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
 	using HyphenationWork = Dalronia.Text.Unicode.HyphenationWork;
 	using Resource = Dalronia.IO.DataSource;
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
@@ -147,7 +147,7 @@ namespace Dalronia.Formatting.Contents
 
 #region .Collections and Constructor.......................................................................................
 
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		protected System.Collections.Generic.List<ContentGroups> sections = new System.Collections.Generic.List<ContentGroups>();
 
 		protected readonly System.Collections.Generic.List<FlowDirection2> deferredPages = new System.Collections.Generic.List<FlowDirection2>();

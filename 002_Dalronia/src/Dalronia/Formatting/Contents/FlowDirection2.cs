@@ -24,9 +24,9 @@ namespace Dalronia.Formatting.Contents
         /// The owner is cast to PageSet before the base call, so an owner that is not a PageSet
         /// throws InvalidCastException before any field is set.
         /// </summary>
-        internal FlowDirection2([Dalronia.n35D0.Tracked] ContentLayoutBase owner,
-                       [Dalronia.n35D0.Tracked] BoundingBox bounds,
-                       [Dalronia.n35D0.Tracked] Number number,
+        internal FlowDirection2([Dalronia.CodeMarkers.Tracked] ContentLayoutBase owner,
+                       [Dalronia.CodeMarkers.Tracked] BoundingBox bounds,
+                       [Dalronia.CodeMarkers.Tracked] Number number,
                        ContentPage page,
                        int index) : base((PageSet)owner, bounds)
         {

@@ -7,8 +7,8 @@ namespace Dalronia.Formatting.Contents {
 	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
-	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
+	using Children = Dalronia.CodeMarkers.UntrackedAttribute;
     /// <summary>
     /// Holds a content's margins and fill flags and derives the space left inside a parent area.
     /// </summary>

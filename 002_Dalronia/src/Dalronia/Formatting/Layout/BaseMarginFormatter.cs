@@ -4,7 +4,7 @@ using Dalronia.Core.Codes;
 
 namespace Dalronia.Formatting.Layout
 {
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
     public abstract class BaseMarginFormatter
     {
         protected internal bool AllowsText;

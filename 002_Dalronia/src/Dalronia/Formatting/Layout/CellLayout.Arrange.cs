@@ -15,8 +15,8 @@ namespace Dalronia.Formatting.Layout
 	using Axes = Dalronia.SideHelper;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using Edge = Dalronia.Side;
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
-	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
+	using Children = Dalronia.CodeMarkers.UntrackedAttribute;
 	using CellProperty = Dalronia.Formatting.Layout.DataKey;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using IRectangleGeometry = Dalronia.IBoxGeometry;

@@ -10,8 +10,8 @@ namespace Dalronia.Formatting.Layout
 	using Coordinate = Dalronia.Formatting.LengthConstraint;
 	using RangeUtil = Dalronia.TextData;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
-	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
+	using Children = Dalronia.CodeMarkers.UntrackedAttribute;
 	using CellProperty = Dalronia.Formatting.Layout.DataKey;
     public partial class CellLayout : Track.ITrackOwner
     {

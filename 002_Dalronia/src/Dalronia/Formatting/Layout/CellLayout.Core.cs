@@ -13,7 +13,7 @@ namespace Dalronia.Formatting.Layout {
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using ExpandableRange = Dalronia.FlowNode;
     public partial class CellLayout : Track.ITrackOwner {
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         internal SideMap<bool> Dirty = new SideMap<bool>();
 
         protected internal Position Origin = Dalronia.Vector.NaN;
@@ -24,7 +24,7 @@ namespace Dalronia.Formatting.Layout {
 
         protected double offset = -1;
 
-        protected internal CellLayout([Dalronia.n35D0.Tracked] CellLayout source) {
+        protected internal CellLayout([Dalronia.CodeMarkers.Tracked] CellLayout source) {
             Definition = source.Definition;
             style = source.style;
             Parent = source.Parent;
@@ -82,13 +82,13 @@ namespace Dalronia.Formatting.Layout {
         }
 
         protected internal CellLayout(
-            [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentFormatter style,
-            [Dalronia.n35D0.Tracked] BaseMarginFormatter definition,
-            [Dalronia.n35D0.Untracked] CellLayout parent,
-            [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentElement content,
-            [Dalronia.n35D0.Tracked] Dalronia.Xml.IXmlNode xmlSource,
-            [Dalronia.n35D0.Tracked] Span span,
-            [Dalronia.n35D0.Tracked] LayoutState state) {
+            [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.ContentFormatter style,
+            [Dalronia.CodeMarkers.Tracked] BaseMarginFormatter definition,
+            [Dalronia.CodeMarkers.Untracked] CellLayout parent,
+            [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.ContentElement content,
+            [Dalronia.CodeMarkers.Tracked] Dalronia.Xml.IXmlNode xmlSource,
+            [Dalronia.CodeMarkers.Tracked] Span span,
+            [Dalronia.CodeMarkers.Tracked] LayoutState state) {
             this.style = style;
             this.Definition = definition;
             this.Parent = parent;
@@ -137,7 +137,7 @@ namespace Dalronia.Formatting.Layout {
             return false;
         }
 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         public EmptyEnumerable ChildAreas {
             get { return childGrid; }
         }
@@ -147,7 +147,7 @@ namespace Dalronia.Formatting.Layout {
             get { return childGrid; }
         }
 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         public CellLayout Owner {
             get { return GetParent(ElementKind.Region); }
         }
@@ -205,7 +205,7 @@ namespace Dalronia.Formatting.Layout {
             return container;
         }
 
-        protected void ClearData([Dalronia.n35D0.Tracked] DataKey key) {
+        protected void ClearData([Dalronia.CodeMarkers.Tracked] DataKey key) {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index != -1) {
@@ -215,8 +215,8 @@ namespace Dalronia.Formatting.Layout {
             }
         }
 
-        [Dalronia.n35D0.Untracked]
-        protected T GetData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key, [Dalronia.n35D0.Untracked] T defaultValue) {
+        [Dalronia.CodeMarkers.Untracked]
+        protected T GetData<T>([Dalronia.CodeMarkers.Tracked] DataKey.Key<T> key, [Dalronia.CodeMarkers.Untracked] T defaultValue) {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index == -1) {
@@ -227,8 +227,8 @@ namespace Dalronia.Formatting.Layout {
             return (T)(cellMap.Entries[index].value ?? (object)defaultValue);
         }
 
-        [Dalronia.n35D0.Untracked]
-        protected T? GetNullableData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key) where T : struct {
+        [Dalronia.CodeMarkers.Untracked]
+        protected T? GetNullableData<T>([Dalronia.CodeMarkers.Tracked] DataKey.Key<T> key) where T : struct {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index == -1) {
@@ -239,7 +239,7 @@ namespace Dalronia.Formatting.Layout {
             return (T?)cellMap.Entries[index].value;
         }
 
-        public void SetData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key, [Dalronia.n35D0.Untracked] T value) {
+        public void SetData<T>([Dalronia.CodeMarkers.Tracked] DataKey.Key<T> key, [Dalronia.CodeMarkers.Untracked] T value) {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index == -1) {
@@ -251,7 +251,7 @@ namespace Dalronia.Formatting.Layout {
             cellMap.Entries[index].value = value;
         }
 
-        protected void SetNullableData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key, [Dalronia.n35D0.Untracked] T? value) where T : struct {
+        protected void SetNullableData<T>([Dalronia.CodeMarkers.Tracked] DataKey.Key<T> key, [Dalronia.CodeMarkers.Untracked] T? value) where T : struct {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index == -1) {
@@ -304,8 +304,8 @@ namespace Dalronia.Formatting.Layout {
             }
         }
 
-        [Dalronia.n35D0.Tracked]
-        protected internal virtual CellLayout CreateContinuation([Dalronia.n35D0.Tracked] StageRecord record) {
+        [Dalronia.CodeMarkers.Tracked]
+        protected internal virtual CellLayout CreateContinuation([Dalronia.CodeMarkers.Tracked] StageRecord record) {
             CellLayout area;
             switch (Definition.Kind) {
                 case ElementKind.Field:
@@ -363,7 +363,7 @@ namespace Dalronia.Formatting.Layout {
             set { this.SetData<double>(DataKey.MaxExtentKey, value); }
         }
 
-        protected internal virtual void ArrangePositions([Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.FormatContent content, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.Positions.PositionInfo start, [Dalronia.n35D0.Untracked] Dalronia.Formatting.Contents.Positions.PositionInfo end) {
+        protected internal virtual void ArrangePositions([Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.FormatContent content, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.Positions.PositionInfo start, [Dalronia.CodeMarkers.Untracked] Dalronia.Formatting.Contents.Positions.PositionInfo end) {
             TableContext context = RenderState;
             if (context == null) {
                 PassState = context = new TableContext();
@@ -643,7 +643,7 @@ namespace Dalronia.Formatting.Layout {
             return new CellLayout(this);
         }
 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         public virtual SideMap<Interval> AxisValues {
             get {
                 SideMap<Interval> values = this.GetData<SideMap<Interval>>(DataKey.AxisValues, null);

@@ -8,7 +8,7 @@ using Dalronia.Drawing.Graphics;
 using Dalronia.Publisher;
 using Dalronia.Text;
 using Dalronia.Fonts;
-using ChildrenOption = Dalronia.n35D0.UntrackedAttribute;
+using ChildrenOption = Dalronia.CodeMarkers.UntrackedAttribute;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
@@ -26,7 +26,7 @@ namespace Dalronia.Formatting.Layout
 		/// section per slot, and repeats the whole pass while any section reports an overflow.
 		/// Throws for any definition that is not a root, and also when the style yields no slots.
 		/// </summary>
-		protected virtual LayoutResult ArrangeCells([Dalronia.n35D0.Tracked] PositionInfo position, [Dalronia.n35D0.Untracked] PositionInfo limit)
+		protected virtual LayoutResult ArrangeCells([Dalronia.CodeMarkers.Tracked] PositionInfo position, [Dalronia.CodeMarkers.Untracked] PositionInfo limit)
 		{
 		    if (Definition.Kind != ElementKind.Root)
 		    {
@@ -662,9 +662,9 @@ public class PendingEntry
 
         protected internal class TextSpan : Track.ITrackOwner, ICloneable
         {
-            [Dalronia.n35D0.Tracked]
+            [Dalronia.CodeMarkers.Tracked]
             public TextCursor Start4;
-            [Dalronia.n35D0.Tracked]
+            [Dalronia.CodeMarkers.Tracked]
             public TextCursor End3;
             /// <summary>The line's first and last cursor under the names the block formatters read.</summary>
             public TextCursor Start { get { return Start4; } }
@@ -674,8 +674,8 @@ public class PendingEntry
             public Range Extent;
 
             public TextSpan(
-                [Dalronia.n35D0.Tracked] TextCursor start,
-                [Dalronia.n35D0.Tracked] TextCursor end)
+                [Dalronia.CodeMarkers.Tracked] TextCursor start,
+                [Dalronia.CodeMarkers.Tracked] TextCursor end)
             {
                 this.Start4 = start;
                 this.End3 = end;
@@ -780,20 +780,20 @@ public class PendingEntry
 		/// </summary>
 		protected internal class CellRenderContext
 		{
-			[Dalronia.n35D0.Tracked]
+			[Dalronia.CodeMarkers.Tracked]
 			public RangeUtil Fill2;
 			public RangeUtil Outline;
-			[Dalronia.n35D0.Untracked]
+			[Dalronia.CodeMarkers.Untracked]
 			public RangeUtil Anchor;
 
 			public TextBuffer.TextElement Style;
 
-			[Dalronia.n35D0.Tracked]
+			[Dalronia.CodeMarkers.Tracked]
 			public FilteredCursor Position;
 
-			[Dalronia.n35D0.Tracked]
+			[Dalronia.CodeMarkers.Tracked]
 			public TextCursor Origin;
-			[Dalronia.n35D0.Tracked]
+			[Dalronia.CodeMarkers.Tracked]
 			public TextCursor Limit;
 
 			[ChildrenOption()]
@@ -810,7 +810,7 @@ public class PendingEntry
 			public bool ShowTop;
 			public bool ShowBottom;
 
-			[Dalronia.n35D0.Tracked]
+			[Dalronia.CodeMarkers.Tracked]
 			public LayoutState Placement;
 			public TextCursor Text;
 			public bool IsPlaced = false;
@@ -826,10 +826,10 @@ public class PendingEntry
 			public bool Enabled = true;
 			public double Zoom = 1;
 
-			[Dalronia.n35D0.Tracked]
+			[Dalronia.CodeMarkers.Tracked]
 			public Track Owner;
 
-			public CellRenderContext([Dalronia.n35D0.Tracked] CellLayout layout, [Dalronia.n35D0.Tracked] LayoutState placement, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.Positions.BoundedPosition position, [ChildrenOption] Dalronia.Formatting.Contents.Positions.BoundedPosition limit)
+			public CellRenderContext([Dalronia.CodeMarkers.Tracked] CellLayout layout, [Dalronia.CodeMarkers.Tracked] LayoutState placement, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.Positions.BoundedPosition position, [ChildrenOption] Dalronia.Formatting.Contents.Positions.BoundedPosition limit)
 			{
 				this.Placement = placement;
 				this.Position = position.currentRange;

@@ -19,8 +19,8 @@ namespace Dalronia.Formatting.Layout {
 	using Axes = Dalronia.SideHelper;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using Edge = Dalronia.Side;
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
-	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
+	using Children = Dalronia.CodeMarkers.UntrackedAttribute;
 	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
 	using FillMode2 = Dalronia.Xml.Styles.BackgroundRepeatMode;
 	using ClipMode = Dalronia.Xml.Css.Region2;

@@ -18,8 +18,8 @@ namespace Dalronia.Formatting.Layout
 	using Axes = Dalronia.SideHelper;
 	using RangeUtil = Dalronia.TextData;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
-	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
+	using Children = Dalronia.CodeMarkers.UntrackedAttribute;
 	using ExpandableRange = Dalronia.FlowNode;
 	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
 	using Highlight2 = Dalronia.Formatting.BorderLinePainter;

@@ -10,7 +10,7 @@ namespace Dalronia.Formatting.Layout
 	using Edge = Dalronia.Side;
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using Axes = Dalronia.SideHelper;
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
     public partial class CellLayout : Track.ITrackOwner
     {
         /// <summary>

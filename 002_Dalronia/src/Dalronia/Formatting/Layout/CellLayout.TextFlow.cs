@@ -40,7 +40,7 @@ namespace Dalronia.Formatting.Layout
 			return tail;
 		}
 
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		public PageElement PageElement
 		{
 			get
@@ -74,7 +74,7 @@ namespace Dalronia.Formatting.Layout
 		/// </summary>
 		public bool IsAdjustable => this.Position.Value.Value % 2 == 1;
 
-		[Dalronia.n35D0.Untracked]
+		[Dalronia.CodeMarkers.Untracked]
 		protected internal virtual CellLayout.TextSpan CurrentLine
 		{
 			get
@@ -87,7 +87,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.n35D0.Untracked]
+		[Dalronia.CodeMarkers.Untracked]
 		protected internal virtual RangeUtil SpaceSpacing
 		{
 			get
@@ -100,7 +100,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.n35D0.Untracked]
+		[Dalronia.CodeMarkers.Untracked]
 		protected internal virtual RangeUtil HyphenSpacing
 		{
 			get
@@ -113,7 +113,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.n35D0.Untracked]
+		[Dalronia.CodeMarkers.Untracked]
 		protected internal virtual Dalronia.Text.TextSpan HyphenCache
 		{
 			get
@@ -126,7 +126,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		protected internal virtual RangeUtil GetEmptySpacing()
 		{
 			return RangeUtil.Empty;
@@ -139,7 +139,7 @@ namespace Dalronia.Formatting.Layout
 			return new RangeUtil.Data(size, size, this.Owner.Extents.baseValues.GetSize(this.Span.End), int.MaxValue);
 		}
 
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		protected internal virtual RangeUtil CreateSpacing(double size)
 		{
 			// The run's white-space treatment decides at which line edge a word space drops out: a
@@ -164,7 +164,7 @@ namespace Dalronia.Formatting.Layout
 			return RangeUtil.Create(this.CreateSpacingData(size), highDepth, lowDepth);
 		}
 
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		protected internal virtual Dalronia.Text.TextSpan GetHyphenator()
 		{
 			// The hyphenator is built once per layout from the run's character group and cached in
@@ -183,7 +183,7 @@ namespace Dalronia.Formatting.Layout
 			this.Canvas.Source.SetFillColor(Dalronia.Drawing.Colors.Colors.Black);
 		}
 
-		protected internal void ProcessChar([Dalronia.n35D0.Tracked] CellRenderContext context)
+		protected internal void ProcessChar([Dalronia.CodeMarkers.Tracked] CellRenderContext context)
 		{
 			// Characters without a glyph style add no width, but they can still trigger the
 			// soft-hyphen handling below.
@@ -250,7 +250,7 @@ namespace Dalronia.Formatting.Layout
 		/// it rebuilds the owner's content from Top then Left, and tries a flush, then an advance,
 		/// and finally marks the context placed and stops the loop.
 		/// </summary>
-		protected internal bool TryHandleBreak([Dalronia.n35D0.Tracked] CellRenderContext context)
+		protected internal bool TryHandleBreak([Dalronia.CodeMarkers.Tracked] CellRenderContext context)
 		{
 			if (context.Owner.EffectiveMode.IsLocked) return false;
 			// The owner's content is replaced before the CanBreak check, so Top and Left are
@@ -266,7 +266,7 @@ namespace Dalronia.Formatting.Layout
 			return true;
 		}
 
-		protected internal bool TryFlushSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
+		protected internal bool TryFlushSegment([Dalronia.CodeMarkers.Tracked] CellRenderContext context)
 		{
 			// Runs only once per context: a successful flush sets ShowBottom, and that makes every
 			// later call return false.
@@ -282,7 +282,7 @@ namespace Dalronia.Formatting.Layout
 			return true;
 		}
 
-		protected internal bool TryAdvanceSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
+		protected internal bool TryAdvanceSegment([Dalronia.CodeMarkers.Tracked] CellRenderContext context)
 		{
 			// Advances only when exactly one of Top and Left is pending. Returns false when both
 			// are set or both are empty, or when ShowTop or ShowRight is already set.
@@ -328,7 +328,7 @@ namespace Dalronia.Formatting.Layout
 		/// before the append is kept in Bottom and Label so that TryAdvanceSegment can roll back
 		/// one word.
 		/// </summary>
-		protected internal void CloseSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
+		protected internal void CloseSegment([Dalronia.CodeMarkers.Tracked] CellRenderContext context)
 		{
 			if (context.Left != null)
 			{
@@ -348,7 +348,7 @@ namespace Dalronia.Formatting.Layout
 			context.Left = null;
 		}
 
-		protected internal LayoutResult FinishSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
+		protected internal LayoutResult FinishSegment([Dalronia.CodeMarkers.Tracked] CellRenderContext context)
 		{
 			context.Placement.Kind.ActiveTrack.Content = new Range();
 			if (context.Top != null)
@@ -386,12 +386,12 @@ namespace Dalronia.Formatting.Layout
 			return LayoutResult.Stopped | LayoutResult.Handled;
 		}
 
-		protected internal bool IsSegmentDone([Dalronia.n35D0.Tracked] CellRenderContext context)
+		protected internal bool IsSegmentDone([Dalronia.CodeMarkers.Tracked] CellRenderContext context)
 		{
 			return context.ShowBottom;
 		}
 
-		protected internal virtual void EndSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
+		protected internal virtual void EndSegment([Dalronia.CodeMarkers.Tracked] CellRenderContext context)
 		{
 			if (context.Left != null)
 			{
@@ -413,8 +413,8 @@ namespace Dalronia.Formatting.Layout
 		/// its range marked NoBreak and Replaced. The node text is then inserted at the end
 		/// position as NoBreak elements, which is why WalkSegments skips Replaced characters.
 		/// </summary>
-		protected internal virtual LayoutResult FormatLine([Dalronia.n35D0.Tracked] LayoutState placement,
-			[Dalronia.n35D0.Tracked] BoundedPosition position, [Dalronia.n35D0.Untracked] BoundedPosition limit)
+		protected internal virtual LayoutResult FormatLine([Dalronia.CodeMarkers.Tracked] LayoutState placement,
+			[Dalronia.CodeMarkers.Tracked] BoundedPosition position, [Dalronia.CodeMarkers.Untracked] BoundedPosition limit)
 		{
 			bool collapse;
 			if (position.startPosition.Buffer.Extras != null && !object.ReferenceEquals(this.style.CurrentPage, position.startPosition.Buffer.UserData) && this.style.IsCollapsible(this.Content2, out collapse))
@@ -479,8 +479,8 @@ namespace Dalronia.Formatting.Layout
 			return this.FinishSegment(context);
 		}
 
-		protected internal virtual LayoutResult FormatBlock([Dalronia.n35D0.Tracked] LayoutState placement,
-			[Dalronia.n35D0.Tracked] BoundedPosition position, [Dalronia.n35D0.Untracked] BoundedPosition limit)
+		protected internal virtual LayoutResult FormatBlock([Dalronia.CodeMarkers.Tracked] LayoutState placement,
+			[Dalronia.CodeMarkers.Tracked] BoundedPosition position, [Dalronia.CodeMarkers.Untracked] BoundedPosition limit)
 		{
 			CellRenderContext context = new CellRenderContext(this, placement, position, limit);
 			context.ShowBottom = true;
@@ -518,8 +518,8 @@ namespace Dalronia.Formatting.Layout
 			return LayoutResult.Done;
 		}
 
-		protected internal virtual LayoutResult FormatSkip([Dalronia.n35D0.Tracked] LayoutState placement,
-			[Dalronia.n35D0.Tracked] BoundedPosition position, [Dalronia.n35D0.Untracked] BoundedPosition limit)
+		protected internal virtual LayoutResult FormatSkip([Dalronia.CodeMarkers.Tracked] LayoutState placement,
+			[Dalronia.CodeMarkers.Tracked] BoundedPosition position, [Dalronia.CodeMarkers.Untracked] BoundedPosition limit)
 		{
 			CellRenderContext context = new CellRenderContext(this, placement, position, limit);
 
@@ -546,8 +546,8 @@ namespace Dalronia.Formatting.Layout
 			return LayoutResult.Done;
 		}
 
-		public virtual LayoutResult Format([Dalronia.n35D0.Tracked] LayoutState placement, [Dalronia.n35D0.Tracked] BoundedPosition position,
-		[Dalronia.n35D0.Untracked] BoundedPosition limit)
+		public virtual LayoutResult Format([Dalronia.CodeMarkers.Tracked] LayoutState placement, [Dalronia.CodeMarkers.Tracked] BoundedPosition position,
+		[Dalronia.CodeMarkers.Untracked] BoundedPosition limit)
 		{
 			switch (placement.mode)
 			{

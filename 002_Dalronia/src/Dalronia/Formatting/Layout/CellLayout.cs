@@ -25,30 +25,30 @@ namespace Dalronia.Formatting.Layout
         private double lastWidth;
         protected internal double Offset2;
         protected internal readonly IXmlNode xmlSource;
-        [Dalronia.n35D0.Untracked]
+        [Dalronia.CodeMarkers.Untracked]
         protected internal CellLayout Parent;
         protected internal readonly ContentElement Content2;
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         protected internal readonly ContentFormatter style;
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         protected internal readonly ContentMargins Extents;
         private bool isDirty;
         private bool hasTrailingSpace;
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         protected internal readonly Span Span;
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         protected internal readonly BaseMarginFormatter Definition;
         public double Offset;
         private double minimumHeight;
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         private EmptyEnumerable childGrid;
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         private readonly ChainedDictionary<CellProperty, object> cellMap;
         protected object PassState;
 
         #region Properties
 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         protected CellGrid FormatState
         {
             get { return (CellGrid) childGrid; }
@@ -59,9 +59,9 @@ namespace Dalronia.Formatting.Layout
         #region Methods
 
         public LayoutResult Arrange(
-            [Dalronia.n35D0.Tracked] LayoutState processContext,
-            [Dalronia.n35D0.Tracked] TableContentPosition context,
-            [Dalronia.n35D0.Untracked] TableContentPosition originalContext)
+            [Dalronia.CodeMarkers.Tracked] LayoutState processContext,
+            [Dalronia.CodeMarkers.Tracked] TableContentPosition context,
+            [Dalronia.CodeMarkers.Untracked] TableContentPosition originalContext)
         {
             if (processContext.mode != 0)
             {

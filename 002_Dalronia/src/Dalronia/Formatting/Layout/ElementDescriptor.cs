@@ -1,10 +1,10 @@
 using System;
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 
 
 namespace Dalronia.Formatting.Layout
 {
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
 	/// <summary>
 	/// Describes how one kind of element is laid out: whether it takes children, whether it is
 	/// positioned, and its content kind.

@@ -1,10 +1,10 @@
 namespace Dalronia.Formatting.Layout
 {
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
 	using Measure = Dalronia.SideHelper;
 	using Sentinels = Dalronia.TextData;
     using Dalronia.Arabic;
-    using Dalronia.n35D0;
+    using Dalronia.CodeMarkers;
     using System;
     using System.Collections.Generic;
     /// <summary>

@@ -1,12 +1,12 @@
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 using Dalronia.Formatting.Contents;
 using Dalronia.Collections;
 
 
 namespace Dalronia.Formatting.Layout
 {
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
 	using Boundary = Dalronia.FlowNode;
 	using Sides = Dalronia.SideHelper;
 	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;

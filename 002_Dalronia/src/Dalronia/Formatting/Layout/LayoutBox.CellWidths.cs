@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using Dalronia.Fonts;
 using Dalronia.Formatting.Contents;
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout
 {
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
 	using Sentinels = Dalronia.TextData;
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
 	using TextSpan = Dalronia.Text.TextSpan;
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;

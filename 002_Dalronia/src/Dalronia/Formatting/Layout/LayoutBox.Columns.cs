@@ -170,7 +170,7 @@ namespace Dalronia.Formatting.Layout
 			return a;
 		}
 
-		[Dalronia.n35D0.Untracked]
+		[Dalronia.CodeMarkers.Untracked]
 		protected virtual Alignment Align {
 			get {
 				return GetData<Alignment>(DataKeys.BoxAlignment, null);
@@ -180,7 +180,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		protected virtual void PrepareEdges([Dalronia.n35D0.Tracked] ContextState context) {
+		protected virtual void PrepareEdges([Dalronia.CodeMarkers.Tracked] ContextState context) {
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
 			}
@@ -195,7 +195,7 @@ namespace Dalronia.Formatting.Layout
 		protected virtual int GetDisplayAlign2() { return -1; }
 
 
-		public ArrangeResult LayoutAligned([Dalronia.n35D0.Tracked] ContextState context, [Dalronia.n35D0.Tracked] ContentPosition start, [Dalronia.n35D0.Untracked] ContentPosition end) {
+		public ArrangeResult LayoutAligned([Dalronia.CodeMarkers.Tracked] ContextState context, [Dalronia.CodeMarkers.Tracked] ContentPosition start, [Dalronia.CodeMarkers.Untracked] ContentPosition end) {
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
 			}
@@ -288,7 +288,7 @@ namespace Dalronia.Formatting.Layout
 			return result;
 		}
 
-		protected virtual ArrangeResult DispatchLayout2([Dalronia.n35D0.Tracked] ContextState context, [Dalronia.n35D0.Tracked] ContentPosition start, [Dalronia.n35D0.Untracked] ContentPosition end) {
+		protected virtual ArrangeResult DispatchLayout2([Dalronia.CodeMarkers.Tracked] ContextState context, [Dalronia.CodeMarkers.Tracked] ContentPosition start, [Dalronia.CodeMarkers.Untracked] ContentPosition end) {
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
 			}
@@ -309,8 +309,8 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.n35D0.Tracked]
-		protected internal virtual LayoutBox CreateSegmentFor([Dalronia.n35D0.Tracked] SplitRequest request) {
+		[Dalronia.CodeMarkers.Tracked]
+		protected internal virtual LayoutBox CreateSegmentFor([Dalronia.CodeMarkers.Tracked] SplitRequest request) {
 			if(Style.Kind==Dalronia.Formatting.Layout.ContentKind.Inline) return SplitAt(request);
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
@@ -388,11 +388,11 @@ namespace Dalronia.Formatting.Layout
 
 		public ColumnData ExtraColumnData { get { return (ColumnData)CachedData; } }
 
-		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.n35D0.Tracked] PositionInfo start, [Dalronia.n35D0.Untracked] PositionInfo end) 
+		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.CodeMarkers.Tracked] PositionInfo start, [Dalronia.CodeMarkers.Untracked] PositionInfo end) 
 		{ 
 			return CreateLayoutInfo(start, end, null); 
 		}
-		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.n35D0.Tracked] PositionInfo start, [Dalronia.n35D0.Untracked] PositionInfo end, Solver solver) {
+		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.CodeMarkers.Tracked] PositionInfo start, [Dalronia.CodeMarkers.Untracked] PositionInfo end, Solver solver) {
 			if(Style.Kind!=Dalronia.Formatting.Layout.ContentKind.Cell) {
 				throw new InvalidOperationException();
 			}

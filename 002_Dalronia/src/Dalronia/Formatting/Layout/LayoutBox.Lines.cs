@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using Dalronia.Collections;
 using Dalronia.Drawing;
 using Dalronia.Formatting.Contents.Positions;
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 using Dalronia.Publisher.Events;
 using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout
 {
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
 	using Measure = Dalronia.SideHelper;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using Geometry = Dalronia.TextData;
 	using Boundary = Dalronia.FlowNode;

@@ -6,15 +6,15 @@ using Dalronia.Formatting;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Text;
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 
 namespace Dalronia.Formatting.Layout
 {
 	using CellOffset = Dalronia.Vector;
 	using Sentinels = Dalronia.TextData;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
 	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 	internal partial class LayoutBox: FormatNode.AreaBase
 	{

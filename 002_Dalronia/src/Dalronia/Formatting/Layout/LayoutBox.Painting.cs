@@ -14,7 +14,7 @@ namespace Dalronia.Formatting.Layout {
     internal partial class LayoutBox : FormatNode.AreaBase {
 
         #region Tree 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         internal ChildCollection Children {
             get { return (ChildCollection)children; }
         }
@@ -665,8 +665,8 @@ namespace Dalronia.Formatting.Layout {
         }
 
         public virtual ArrangeResult LayoutChildren(
-            [Dalronia.n35D0.Tracked] ArrangeContext context, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.Positions.ContainerPosition position,
-            [Dalronia.n35D0.Untracked] Dalronia.Formatting.Contents.Positions.ContainerPosition limit, bool aligned) {
+            [Dalronia.CodeMarkers.Tracked] ArrangeContext context, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.Positions.ContainerPosition position,
+            [Dalronia.CodeMarkers.Untracked] Dalronia.Formatting.Contents.Positions.ContainerPosition limit, bool aligned) {
             // Each step creates one child box and arranges it with the method that fits its style.
             // The largest offset reached is copied back into the parent context. Children are kept
             // only in a Normal-mode pass. A result with a Break bit (overflow, retry, ...) stops the loop
@@ -796,9 +796,9 @@ namespace Dalronia.Formatting.Layout {
         /// <param name="limit">BreakPosition.</param>
         /// <returns>Результат размещения.</returns>
         public virtual ArrangeResult LayoutBlock(
-            [Dalronia.n35D0.Tracked] ArrangeContext context,
-            [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.Positions.LeafContentPosition position,
-            [Dalronia.n35D0.Untracked] Dalronia.Formatting.Contents.Positions.LeafContentPosition limit) {
+            [Dalronia.CodeMarkers.Tracked] ArrangeContext context,
+            [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.Positions.LeafContentPosition position,
+            [Dalronia.CodeMarkers.Untracked] Dalronia.Formatting.Contents.Positions.LeafContentPosition limit) {
             if (position.IsBefore(limit)) {
                 var constraints = Constraints;
                 

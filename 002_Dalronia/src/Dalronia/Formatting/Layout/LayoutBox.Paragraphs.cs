@@ -64,7 +64,7 @@ namespace Dalronia.Formatting.Layout
             }
         }
 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         protected TableLayoutState Cells
         {
             get
@@ -76,7 +76,7 @@ namespace Dalronia.Formatting.Layout
         #endregion Properties
         #region Layout
 
-        protected internal virtual void Layout([Dalronia.n35D0.Tracked] ContentSource source, [Dalronia.n35D0.Tracked] PositionInfo start, [Dalronia.n35D0.Untracked] PositionInfo end)
+        protected internal virtual void Layout([Dalronia.CodeMarkers.Tracked] ContentSource source, [Dalronia.CodeMarkers.Tracked] PositionInfo start, [Dalronia.CodeMarkers.Untracked] PositionInfo end)
         {
             ParagraphState state = (ParagraphState)this.CachedData;
             if (state == null)
@@ -238,7 +238,7 @@ namespace Dalronia.Formatting.Layout
             return new KeepOptions();
         }
 
-        public virtual ArrangeResult SplitContent([Dalronia.n35D0.Tracked] ArrangeContext context, [Dalronia.n35D0.Tracked] LineContentPosition start, [Dalronia.n35D0.Untracked] LineContentPosition end)
+        public virtual ArrangeResult SplitContent([Dalronia.CodeMarkers.Tracked] ArrangeContext context, [Dalronia.CodeMarkers.Tracked] LineContentPosition start, [Dalronia.CodeMarkers.Untracked] LineContentPosition end)
         {
             KeepOptions keep = this.Wrap;
             // The anchor is the index of the last point before this paragraph's rows.
@@ -294,7 +294,7 @@ namespace Dalronia.Formatting.Layout
             }
         }
 
-        protected bool MarkOverflowPoints([Dalronia.n35D0.Tracked] FormatNode paragraphStage, [Dalronia.n35D0.Tracked] ArrangeContext context)
+        protected bool MarkOverflowPoints([Dalronia.CodeMarkers.Tracked] FormatNode paragraphStage, [Dalronia.CodeMarkers.Tracked] ArrangeContext context)
         {
             if (Style.Kind != NodeKind.Block2)
             {
@@ -348,7 +348,7 @@ namespace Dalronia.Formatting.Layout
             throw new InvalidOperationException();
         }
 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         public LayoutBox GetParent(NodeKind kind)
         {
             // This starts from the parent, so the box itself is never returned even when it has
@@ -361,7 +361,7 @@ namespace Dalronia.Formatting.Layout
             return resultStage;
         }
 
-        [Dalronia.n35D0.Tracked]
+        [Dalronia.CodeMarkers.Tracked]
         protected LayoutBox FindBlockParent()
         {
             return GetParent(NodeKind.Inline);

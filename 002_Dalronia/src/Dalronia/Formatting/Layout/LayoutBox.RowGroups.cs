@@ -15,7 +15,7 @@ namespace Dalronia.Formatting.Layout {
   /// records row heights, and when the style is breakable emits a SplitPlan for each point where
   /// the group may break.
   /// </summary>
-  public ArrangeResult ArrangeRows([Dalronia.n35D0.Tracked] ContextState context,TableContentPosition start,TableContentPosition end) {
+  public ArrangeResult ArrangeRows([Dalronia.CodeMarkers.Tracked] ContextState context,TableContentPosition start,TableContentPosition end) {
    int top=start.RowNumber;
    int bottom=start.RowNumber;
    var cells=start.ReadRowGroup(end);

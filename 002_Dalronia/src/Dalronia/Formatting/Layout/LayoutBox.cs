@@ -5,7 +5,7 @@ using Dalronia.Collections;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Xml;
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 
 namespace Dalronia.Formatting.Layout
 {
@@ -15,8 +15,8 @@ namespace Dalronia.Formatting.Layout
 	using Measure = Dalronia.SideHelper;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using RangeItem = Dalronia.Interval;
 	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;

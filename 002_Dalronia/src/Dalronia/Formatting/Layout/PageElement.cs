@@ -12,7 +12,7 @@ namespace Dalronia.Formatting.Layout
 		/// <summary>
 		/// Maps each Tag to its CellLayout.
 		/// </summary>
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		private Dalronia.Collections.ChainedDictionary<Tag, CellLayout> items;
 		#endregion
 		#region Создание объекта.
@@ -29,7 +29,7 @@ namespace Dalronia.Formatting.Layout
 		/// Возвращает итератор для перебора элементов коллекции.
 		/// </summary>
 		/// <returns>Итератор.</returns>
-		[Dalronia.n35D0.Tracked]
+		[Dalronia.CodeMarkers.Tracked]
 		public override IEnumerator<CellLayout> GetEnumerator()
 		{
 			// Enumeration yields only the layouts, not their tags.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Dalronia.Collections;
 namespace Dalronia.Formatting.Layout
 {
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
     /// <summary>
     /// Layout boxes for a page, looked up by tag; enumeration yields the stored boxes.
     /// </summary>

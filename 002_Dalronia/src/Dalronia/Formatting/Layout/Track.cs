@@ -9,7 +9,7 @@ namespace Dalronia.Formatting.Layout
 	using Coordinate = Dalronia.Formatting.LengthConstraint;
 	using Axes = Dalronia.SideHelper;
 	using RangeUtil = Dalronia.TextData;
-	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using Children = Dalronia.CodeMarkers.UntrackedAttribute;
 	using CellSplitMode = Dalronia.Formatting.Layout.ElementKind;
 	/// <summary>
 	/// Node in a tree of layout tracks; each track measures its owner's content plus the margins on

@@ -15,16 +15,16 @@ namespace Dalronia.Formatting.Presets
 	using static Dalronia.Drawing.Matrix2Geometry;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
-        protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
+        protected internal ContentBlock([Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
         {
         }
 
-        protected internal ContentBlock([Dalronia.n35D0.Tracked] ReportFormatter formatter, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.n35D0.Untracked] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentElement content, [Dalronia.n35D0.Tracked] SideNames span, [Dalronia.n35D0.Tracked] Dalronia.Formatting.LayoutState state)
+        protected internal ContentBlock([Dalronia.CodeMarkers.Tracked] ReportFormatter formatter, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.CodeMarkers.Untracked] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.ContentElement content, [Dalronia.CodeMarkers.Tracked] SideNames span, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.LayoutState state)
             : base((Dalronia.Formatting.Contents.ContentFormatter)formatter, definition, parent, content, (Dalronia.Xml.IXmlNode)content, span, state)
         {
         }
 
-        protected internal ContentBlock([Dalronia.n35D0.Tracked] ReportFormatter formatter, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.n35D0.Untracked] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentElement content, Dalronia.Xml.IXmlNode source, [Dalronia.n35D0.Tracked] SideNames span, [Dalronia.n35D0.Tracked] Dalronia.Formatting.LayoutState state)
+        protected internal ContentBlock([Dalronia.CodeMarkers.Tracked] ReportFormatter formatter, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.CodeMarkers.Untracked] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.Contents.ContentElement content, Dalronia.Xml.IXmlNode source, [Dalronia.CodeMarkers.Tracked] SideNames span, [Dalronia.CodeMarkers.Tracked] Dalronia.Formatting.LayoutState state)
             : base((Dalronia.Formatting.Contents.ContentFormatter)formatter, definition, parent, content, source, span, state)
         {
         }

@@ -47,8 +47,8 @@ namespace Dalronia.Layout.Formatting
     using ContentNode = Dalronia.Drawing.Layout.BookmarkItem;
     using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
     using AttributeName = Dalronia.Xml.AttributeFactory;
-    using Buffer = Dalronia.n35D0.TrackedAttribute;
-    using Include = Dalronia.n35D0.UntrackedAttribute;
+    using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
+    using Include = Dalronia.CodeMarkers.UntrackedAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using AlignmentInfo = Dalronia.Formatting.Layout.LayoutBox.AlignmentInfo;

@@ -3,11 +3,11 @@ using Dalronia.IO;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Paging;
 using Dalronia.Publisher.Rendering;
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 
 namespace Dalronia.Xml.Embedding
 {
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using Resource = Dalronia.IO.Resource;
 	/// <summary>

@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Embedding
 	{
 		#region Constructors
 
-		public XslFoPublisher([Dalronia.n35D0.Tracked] PublisherContext context)
+		public XslFoPublisher([Dalronia.CodeMarkers.Tracked] PublisherContext context)
 		{
             TagTable tags = context.Tags;
             options = new AltOptions(context);

@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Fo
 {
 	using FoLayoutBuilder = Dalronia.Xml.Layout.Formatting.XslFoFormatter;
 	using PageBounds = Dalronia.BoundingBox;
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
     /// <summary>
     /// Transform step for XSL-FO input. It handles documents whose root is the schema's root
     /// element and does not export.

@@ -15,8 +15,8 @@ namespace Dalronia.Xml.Formatting
 	using TextSpan = Dalronia.Text.TextSpan;
 	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
 	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
-	using Buffer = Dalronia.n35D0.TrackedAttribute;
-	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Buffer = Dalronia.CodeMarkers.TrackedAttribute;
+	using Include = Dalronia.CodeMarkers.UntrackedAttribute;
     using System;
     using System.Collections.Generic;
     using Dalronia.Drawing.Colors;
@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Formatting
     using Dalronia.Formatting.Layout;
     using Dalronia.Formatting.Layout.Nodes;
     using Dalronia.IO;
-    using Dalronia.n35D0;
+    using Dalronia.CodeMarkers;
     using Dalronia.Publisher.Paging;
     using Dalronia.Publisher.Rendering;
     using Dalronia.Text;

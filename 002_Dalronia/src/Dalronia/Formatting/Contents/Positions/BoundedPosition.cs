@@ -8,8 +8,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Contents.Positions
 {
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
-	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
+	using Children = Dalronia.CodeMarkers.UntrackedAttribute;
 	/// <summary>
 	/// Position over a fixed text span from start to end; the current cursor marks how far the span
 	/// has been consumed.

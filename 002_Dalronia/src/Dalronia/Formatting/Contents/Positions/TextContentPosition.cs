@@ -1,14 +1,14 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Dalronia.n35D0;
+using Dalronia.CodeMarkers;
 using Dalronia.Text;
 
 namespace Dalronia.Formatting.Contents.Positions
 {
 	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using LayoutState = Dalronia.Formatting.ContextState;
-	using BufferAttribute = Dalronia.n35D0.TrackedAttribute;
-	using IncludeAttribute = Dalronia.n35D0.UntrackedAttribute;
+	using BufferAttribute = Dalronia.CodeMarkers.TrackedAttribute;
+	using IncludeAttribute = Dalronia.CodeMarkers.UntrackedAttribute;
     [SuppressMessage("ReSharper", "MemberCanBePrivate.Global")]
     internal class TextContentPosition: Fo.ContentPosition
     {

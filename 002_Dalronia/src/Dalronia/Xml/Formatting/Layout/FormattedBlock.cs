@@ -29,8 +29,8 @@ namespace Dalronia.Xml.Formatting.Layout
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
-	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
-	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using FieldMarker = Dalronia.CodeMarkers.TrackedAttribute;
+	using Children = Dalronia.CodeMarkers.UntrackedAttribute;
 	using Alignment = Dalronia.Formatting.Alignment;
 	using Vector = Dalronia.Formatting.EdgeValues;
 	using PointD = Dalronia.Vector;
