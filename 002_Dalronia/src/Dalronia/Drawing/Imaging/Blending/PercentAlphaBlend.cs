@@ -1,6 +1,6 @@
 using System;
 using Dalronia.Drawing.Pixels;
-using Dalronia.Drawing.n1DBA.n1DBC;
+using Dalronia.Drawing.n1DBA.Formats;
 
 namespace Dalronia.Drawing.Imaging.Blending
 {

@@ -1,5 +1,5 @@
 using System;
-using Dalronia.Drawing.n1DBA.n1DBC;
+using Dalronia.Drawing.n1DBA.Formats;
 
 namespace Dalronia.Drawing.Pixels.Processing
 {

@@ -1,6 +1,6 @@
 using Dalronia.Drawing.Pixels;
 
-namespace Dalronia.Drawing.n1DBA.n1DBC
+namespace Dalronia.Drawing.n1DBA.Formats
 {
 	internal class Format32bppRgb : PixelFormatBase
 	{
