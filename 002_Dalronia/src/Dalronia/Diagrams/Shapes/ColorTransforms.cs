@@ -3,7 +3,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Pixels;
-using Dalronia.Drawing.n1DBA.Formats;
+using Dalronia.Drawing.Pixels.Formats;
 using Dalronia.Drawing.Imaging.HueModels;
 
 namespace Dalronia.Diagrams.Shapes {

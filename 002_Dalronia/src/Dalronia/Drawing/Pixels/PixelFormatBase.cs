@@ -3,7 +3,7 @@
 using System;
 using System.Drawing.Imaging;
 using Dalronia.Drawing.Imaging.ColorSpaces;
-using Dalronia.Drawing.n1DBA.Formats;
+using Dalronia.Drawing.Pixels.Formats;
 
 #endregion
 

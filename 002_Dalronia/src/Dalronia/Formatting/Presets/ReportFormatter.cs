@@ -62,7 +62,7 @@ namespace Dalronia.Formatting.Presets {
 	using DecorationItem = Dalronia.Xml.Styles.StyleLayer;
 	using HslConverter = Dalronia.Drawing.Imaging.HueModels.HslConverter;
 	using HslFormat = Dalronia.Drawing.Imaging.HueModels.HslFormat;
-	using Format32bppArgb = Dalronia.Drawing.n1DBA.Formats.Format32bppArgb;
+	using Format32bppArgb = Dalronia.Drawing.Pixels.Formats.Format32bppArgb;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
         internal DecorationNode.ElementStyleBuilder styleSheet;

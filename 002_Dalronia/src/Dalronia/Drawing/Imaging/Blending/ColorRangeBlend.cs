@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using Dalronia.Drawing.Pixels;
-using Dalronia.Drawing.n1DBA.Formats;
+using Dalronia.Drawing.Pixels.Formats;
 
 namespace Dalronia.Drawing.Imaging.Blending
 {

@@ -1,6 +1,6 @@
 using System;
 using Dalronia.Drawing.Pixels;
-using Dalronia.Drawing.n1DBA.Formats;
+using Dalronia.Drawing.Pixels.Formats;
 
 namespace Dalronia.Drawing.Imaging.Blending
 {

@@ -1,5 +1,5 @@
 using System;
-using Dalronia.Drawing.n1DBA.Formats;
+using Dalronia.Drawing.Pixels.Formats;
 
 namespace Dalronia.Drawing.Pixels.Processing
 {

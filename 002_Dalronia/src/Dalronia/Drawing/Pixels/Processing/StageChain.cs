@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Dalronia.Drawing.n1DBA.Formats;
+using Dalronia.Drawing.Pixels.Formats;
 
 namespace Dalronia.Drawing.Pixels.Processing
 {

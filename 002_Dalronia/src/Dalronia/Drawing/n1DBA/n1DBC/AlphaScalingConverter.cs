@@ -1,7 +1,7 @@
 using Dalronia.Drawing.Pixels;
 using ConverterKind = Dalronia.Drawing.Pixels.PixelFormat2;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
 	/// <summary>
 	/// Works on alpha-premultiplied colour: decode divides the channels by alpha and encode

@@ -3,7 +3,7 @@ using System.Drawing;
 using Dalronia.Drawing.Pixels;
 using ConverterKind = Dalronia.Drawing.Pixels.PixelFormat2;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
     /// <summary>
     /// Converter for formats that carry alpha. Decode and Encode map colour to and from a single

@@ -1,6 +1,6 @@
 using Dalronia.Drawing.Pixels;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
     /// <summary>
     /// Two pixels share each 32-bit word. The pixel at an even word offset sits in bits 0-15 and

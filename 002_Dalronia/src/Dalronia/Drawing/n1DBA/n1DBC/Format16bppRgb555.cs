@@ -1,6 +1,6 @@
 using Dalronia.Drawing.Pixels;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
     /// <summary>
     /// Same packing as 1555 but with no alpha: ColorMask stays at its default and the top bit of

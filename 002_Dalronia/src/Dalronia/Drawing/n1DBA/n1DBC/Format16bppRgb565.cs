@@ -1,6 +1,6 @@
 using Dalronia.Drawing.Pixels;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
     /// <summary>
     /// Red and blue have 5 bits and green has 6. Two pixels share each 32-bit word, one per

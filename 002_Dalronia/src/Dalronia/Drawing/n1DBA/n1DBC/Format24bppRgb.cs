@@ -1,7 +1,7 @@
 using System;
 using Dalronia.Drawing.Pixels;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
     /// <summary>
     /// Pixels are packed end to end with no padding, so a pixel can start at bit 0, 8, 16 or 24 of

@@ -1,6 +1,6 @@
 using Dalronia.Drawing.Pixels;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
     /// <summary>
     /// One pixel per word, with alpha in the top byte, then red, green and blue. Its 255 maximum in

@@ -1,4 +1,4 @@
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
     /// <summary>
     /// Same 32-bit layout as Format32bppArgb, but pixels convert through AlphaScalingConverter

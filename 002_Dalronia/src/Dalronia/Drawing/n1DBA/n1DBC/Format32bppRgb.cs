@@ -1,6 +1,6 @@
 using Dalronia.Drawing.Pixels;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
 	internal class Format32bppRgb : PixelFormatBase
 	{

@@ -1,7 +1,7 @@
 using Dalronia.Drawing.Pixels;
 using ConverterKind = Dalronia.Drawing.Pixels.PixelFormat2;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
 	/// <summary>
 	/// Plain converter with no alpha: grey output is always given full opacity and ARGB alpha is

@@ -1,7 +1,7 @@
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics.Backend;
 
-namespace Dalronia.Drawing.n1DBA.Formats
+namespace Dalronia.Drawing.Pixels.Formats
 {
     /// <summary>
     /// Holds no state; only the shared Instance is used since the constructor is private.
