@@ -24,7 +24,7 @@ namespace Dalronia.Drawing.Codes
         public override void Activate()
         {
             // CreateColor takes the low byte as red, the next as green, the third as blue.
-            Dalronia.Drawing.Colors.ColorValue fillColor = Dalronia.Drawing.n1F14.Utils.DrawingHelpers.CreateColor(color);
+            Dalronia.Drawing.Colors.ColorValue fillColor = Dalronia.Drawing.Metafiles.Utils.DrawingHelpers.CreateColor(color);
             // Any mode other than Opaque or Transparent leaves the alpha CreateColor gave.
             switch (Mode)
             {
@@ -61,8 +61,8 @@ namespace Dalronia.Drawing.Codes
         {
             // Size is in parser units and becomes points: with twipsPerInch 1440, size 20 gives 20
             // / 1440 * 72 = 1 point.
-            parser.Canvas.SetLineWidth(Dalronia.Drawing.n1F14.Utils.DrawingHelpers.ToPoints(Size, parser.twipsPerInch));
-            Dalronia.Drawing.Colors.ColorValue strokeColor = Dalronia.Drawing.n1F14.Utils.DrawingHelpers.CreateColor(color);
+            parser.Canvas.SetLineWidth(Dalronia.Drawing.Metafiles.Utils.DrawingHelpers.ToPoints(Size, parser.twipsPerInch));
+            Dalronia.Drawing.Colors.ColorValue strokeColor = Dalronia.Drawing.Metafiles.Utils.DrawingHelpers.CreateColor(color);
             switch (Mode)
             {
                 case OpacityMode.Opaque:

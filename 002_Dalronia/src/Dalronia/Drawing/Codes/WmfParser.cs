@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Dalronia.Drawing;
-using Dalronia.Drawing.n1F14.Utils;
+using Dalronia.Drawing.Metafiles.Utils;
 using Dalronia.Text;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;

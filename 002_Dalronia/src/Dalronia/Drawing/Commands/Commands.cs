@@ -29,7 +29,7 @@ namespace Dalronia.Drawing.Commands
 		public override void Execute()
 		{
 			// Only Index reaches the canvas; Channel and Flags are stored and not used here.
-			parser.Canvas.SetFillColor(Dalronia.Drawing.n1F14.Utils.DrawingHelpers.CreateColor(Index));
+			parser.Canvas.SetFillColor(Dalronia.Drawing.Metafiles.Utils.DrawingHelpers.CreateColor(Index));
 		}
 	}
 	public class PositionCommand : Selectable
@@ -49,8 +49,8 @@ namespace Dalronia.Drawing.Commands
 		{
 			// The pen width is converted from metafile units to points before the colour
 			// becomes the stroke colour.
-			parser.Canvas.SetLineWidth(Dalronia.Drawing.n1F14.Utils.DrawingHelpers.ToPoints(FontSize, parser.UnitsPerInch));
-			parser.Canvas.SetStrokeColor(Dalronia.Drawing.n1F14.Utils.DrawingHelpers.CreateColor(Index));
+			parser.Canvas.SetLineWidth(Dalronia.Drawing.Metafiles.Utils.DrawingHelpers.ToPoints(FontSize, parser.UnitsPerInch));
+			parser.Canvas.SetStrokeColor(Dalronia.Drawing.Metafiles.Utils.DrawingHelpers.CreateColor(Index));
 		}
 	}
 	public class DrawTextCommand : Selectable

@@ -12,7 +12,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Drawing.Commands
 {
-    using MetafileUnits = Dalronia.Drawing.n1F14.Utils.DrawingHelpers;
+    using MetafileUnits = Dalronia.Drawing.Metafiles.Utils.DrawingHelpers;
     using Point2 = Dalronia.PointD;
     using Point2D = Dalronia.BoundingBox;
     public class WmfParser

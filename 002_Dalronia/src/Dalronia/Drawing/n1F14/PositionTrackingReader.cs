@@ -3,7 +3,7 @@ using System.Text;
 using Dalronia.Fonts;
 using Dalronia.Fonts.n2154;
 
-namespace Dalronia.Drawing.n1F14
+namespace Dalronia.Drawing.Metafiles
 {
     /// <summary>
     /// Counts the bytes consumed, so record parsers can measure how far they read without a

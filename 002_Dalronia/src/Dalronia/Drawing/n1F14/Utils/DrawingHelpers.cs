@@ -1,4 +1,4 @@
-namespace Dalronia.Drawing.n1F14.Utils
+namespace Dalronia.Drawing.Metafiles.Utils
 {
     internal class DrawingHelpers
     {
