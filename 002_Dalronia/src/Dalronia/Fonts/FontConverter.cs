@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Dalronia.Fonts.n2154;
+using Dalronia.Fonts.Conversion;
 
 namespace Dalronia.Fonts
 {

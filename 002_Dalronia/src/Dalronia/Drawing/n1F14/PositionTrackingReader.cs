@@ -1,7 +1,7 @@
 using System.IO;
 using System.Text;
 using Dalronia.Fonts;
-using Dalronia.Fonts.n2154;
+using Dalronia.Fonts.Conversion;
 
 namespace Dalronia.Drawing.Metafiles
 {

@@ -1,7 +1,7 @@
 using System;
 using Dalronia.Fonts;
 
-namespace Dalronia.Fonts.n2154
+namespace Dalronia.Fonts.Conversion
 {
 	internal static class FontTypeConverter 
     {
