@@ -70,8 +70,8 @@ namespace Dalronia.Text
 		Hyphenate = HyphenBreak,
 		// The character type of a run as the text span's length rules switch on it (LayoutBox.CellStyle; twin
 		// TextFlags.Choice/TypeMask): a choice point (nothing sets it yet) and the type mask (Space or choice).
-		n4E51 = 1 << 26,
-		n4E52 = Space | n4E51,
+		Choice = 1 << 26,
+		n4E52 = Space | Choice,
 	}
 
 	/// <summary>

@@ -151,7 +151,7 @@ namespace Dalronia.Formatting.Layout
 						case TextOptions.Space:
 							lengthSpec.Flags=3;
 							break;
-						case TextOptions.n4E51:
+						case TextOptions.Choice:
 							// float.MaxValue lets the length take any available space.
 							lengthSpec.ComputedLength=float.MaxValue;
 							break;
@@ -170,7 +170,7 @@ namespace Dalronia.Formatting.Layout
 						case TextOptions.Space:
 							lengthSpec.Flags=3;
 							break;
-						case TextOptions.n4E51:
+						case TextOptions.Choice:
 							lengthSpec.ComputedLength=float.MaxValue;
 							break;
 						default:
