@@ -71,7 +71,7 @@ namespace Dalronia.Text
 		// The character type of a run as the text span's length rules switch on it (LayoutBox.CellStyle; twin
 		// TextFlags.Choice/TypeMask): a choice point (nothing sets it yet) and the type mask (Space or choice).
 		Choice = 1 << 26,
-		n4E52 = Space | Choice,
+		TypeMask = Space | Choice,
 	}
 
 	/// <summary>

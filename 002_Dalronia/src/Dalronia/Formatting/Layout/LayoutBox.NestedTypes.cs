@@ -146,7 +146,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				if(Start3.Index!=End2.Index)
 				{
-					switch(End2.Line.Runs.Items[End2.Index].Flags&TextOptions.n4E52)
+					switch(End2.Line.Runs.Items[End2.Index].Flags&TextOptions.TypeMask)
 					{
 						case TextOptions.Space:
 							lengthSpec.Flags=3;
@@ -165,7 +165,7 @@ namespace Dalronia.Formatting.Layout
 				// A position of -2 is never used to index the character list.
 				if(Start3.Index!=End2.Index && Start3.Index!=-2)
 				{
-					switch(Start3.Line.Runs.Items[Start3.Index].Flags&TextOptions.n4E52)
+					switch(Start3.Line.Runs.Items[Start3.Index].Flags&TextOptions.TypeMask)
 					{
 						case TextOptions.Space:
 							lengthSpec.Flags=3;
