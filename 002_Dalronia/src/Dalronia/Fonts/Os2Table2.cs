@@ -25,7 +25,7 @@ namespace Dalronia.Fonts
 
          // Subscript, superscript and strikeout values are kept in ScriptMetrics, and the named
          // properties below map onto its fields in read order.
-         metrics.Left = (int)BigEndianReader.ReadInt16(data, 10);
+         metrics.ySubscriptXSize = (int)BigEndianReader.ReadInt16(data, 10);
          metrics.n2030 = (int)BigEndianReader.ReadInt16(data, 12);
          metrics.n2031 = (int)BigEndianReader.ReadInt16(data, 14);
          metrics.n2032 = (int)BigEndianReader.ReadInt16(data, 16);
@@ -172,11 +172,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.Left;
+            return this.metrics.ySubscriptXSize;
          }
          set
          {
-            this.metrics.Left = value;
+            this.metrics.ySubscriptXSize = value;
          }
       }
       
@@ -590,7 +590,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteUInt16(stream, (uint)this.weightClass);
          BigEndianWriter.WriteUInt16(stream, (uint)this.widthClass);
          BigEndianWriter.WriteInt16(stream, this.embeddingType.EmbeddingFlags);
-         BigEndianWriter.WriteInt16(stream, this.metrics.Left);
+         BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptXSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2030);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2031);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2032);

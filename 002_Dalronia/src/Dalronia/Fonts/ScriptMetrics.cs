@@ -8,7 +8,7 @@ namespace Dalronia.Fonts
 	public struct ScriptMetrics
 	{
 		/// <summary>ySubscriptXSize</summary>
-		public int Left;
+		public int ySubscriptXSize;
 		/// <summary>ySubscriptYSize</summary>
 		public int n2030;
 		/// <summary>ySubscriptXOffset</summary>
@@ -30,8 +30,8 @@ namespace Dalronia.Fonts
 
 		public int SubscriptXSize
 		{
-			get { return Left; }
-			set { Left = value; }
+			get { return ySubscriptXSize; }
+			set { ySubscriptXSize = value; }
 		}
 
 		public int SubscriptYSize
