@@ -26,7 +26,7 @@ namespace Dalronia.Fonts
          // Subscript, superscript and strikeout values are kept in ScriptMetrics, and the named
          // properties below map onto its fields in read order.
          metrics.ySubscriptXSize = (int)BigEndianReader.ReadInt16(data, 10);
-         metrics.n2030 = (int)BigEndianReader.ReadInt16(data, 12);
+         metrics.ySubscriptYSize = (int)BigEndianReader.ReadInt16(data, 12);
          metrics.n2031 = (int)BigEndianReader.ReadInt16(data, 14);
          metrics.n2032 = (int)BigEndianReader.ReadInt16(data, 16);
          metrics.n2033 = (int)BigEndianReader.ReadInt16(data, 18);
@@ -185,11 +185,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2030;
+            return this.metrics.ySubscriptYSize;
          }
          set
          {
-            this.metrics.n2030 = value;
+            this.metrics.ySubscriptYSize = value;
          }
       }
       
@@ -591,7 +591,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteUInt16(stream, (uint)this.widthClass);
          BigEndianWriter.WriteInt16(stream, this.embeddingType.EmbeddingFlags);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptXSize);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2030);
+         BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptYSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2031);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2032);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2033);

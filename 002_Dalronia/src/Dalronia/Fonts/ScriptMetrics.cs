@@ -10,7 +10,7 @@ namespace Dalronia.Fonts
 		/// <summary>ySubscriptXSize</summary>
 		public int ySubscriptXSize;
 		/// <summary>ySubscriptYSize</summary>
-		public int n2030;
+		public int ySubscriptYSize;
 		/// <summary>ySubscriptXOffset</summary>
 		public int n2031;
 		/// <summary>ySubscriptYOffset</summary>
@@ -36,8 +36,8 @@ namespace Dalronia.Fonts
 
 		public int SubscriptYSize
 		{
-			get { return n2030; }
-			set { n2030 = value; }
+			get { return ySubscriptYSize; }
+			set { ySubscriptYSize = value; }
 		}
 
 		public int SuperscriptXSize
@@ -54,8 +54,8 @@ namespace Dalronia.Fonts
 
 		public int SubscriptSize
 		{
-			get { return n2030; }
-			set { n2030 = value; }
+			get { return ySubscriptYSize; }
+			set { ySubscriptYSize = value; }
 		}
 
 		public int SuperscriptSize

@@ -766,7 +766,7 @@ namespace Dalronia.Formatting.Presets
                         {
                             if (raised.Value)
                             {
-                                var scale = font.CharMap.n2030 * 1 / font.UnitsPerEm;
+                                var scale = font.CharMap.ySubscriptYSize * 1 / font.UnitsPerEm;
                                 state.Offset = -size * font.CharMap.n2032 * scale / font.UnitsPerEm;
                             }
                             else
