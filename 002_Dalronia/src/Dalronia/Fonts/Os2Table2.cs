@@ -27,7 +27,7 @@ namespace Dalronia.Fonts
          // properties below map onto its fields in read order.
          metrics.ySubscriptXSize = (int)BigEndianReader.ReadInt16(data, 10);
          metrics.ySubscriptYSize = (int)BigEndianReader.ReadInt16(data, 12);
-         metrics.n2031 = (int)BigEndianReader.ReadInt16(data, 14);
+         metrics.ySubscriptXOffset = (int)BigEndianReader.ReadInt16(data, 14);
          metrics.n2032 = (int)BigEndianReader.ReadInt16(data, 16);
          metrics.n2033 = (int)BigEndianReader.ReadInt16(data, 18);
          metrics.n2034 = (int)BigEndianReader.ReadInt16(data, 20);
@@ -198,11 +198,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2031;
+            return this.metrics.ySubscriptXOffset;
          }
          set
          {
-            this.metrics.n2031 = value;
+            this.metrics.ySubscriptXOffset = value;
          }
       }
       
@@ -592,7 +592,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteInt16(stream, this.embeddingType.EmbeddingFlags);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptXSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptYSize);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2031);
+         BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptXOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2032);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2033);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2034);

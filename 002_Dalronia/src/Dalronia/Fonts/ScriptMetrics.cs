@@ -12,7 +12,7 @@ namespace Dalronia.Fonts
 		/// <summary>ySubscriptYSize</summary>
 		public int ySubscriptYSize;
 		/// <summary>ySubscriptXOffset</summary>
-		public int n2031;
+		public int ySubscriptXOffset;
 		/// <summary>ySubscriptYOffset</summary>
 		public int n2032;
 		/// <summary>ySuperscriptXSize</summary>
@@ -66,8 +66,8 @@ namespace Dalronia.Fonts
 
 		public int SubscriptXOffset
 		{
-			get { return n2031; }
-			set { n2031 = value; }
+			get { return ySubscriptXOffset; }
+			set { ySubscriptXOffset = value; }
 		}
 
 		public int SubscriptYOffset
