@@ -28,7 +28,7 @@ namespace Dalronia.Fonts
          metrics.ySubscriptXSize = (int)BigEndianReader.ReadInt16(data, 10);
          metrics.ySubscriptYSize = (int)BigEndianReader.ReadInt16(data, 12);
          metrics.ySubscriptXOffset = (int)BigEndianReader.ReadInt16(data, 14);
-         metrics.n2032 = (int)BigEndianReader.ReadInt16(data, 16);
+         metrics.ySubscriptYOffset = (int)BigEndianReader.ReadInt16(data, 16);
          metrics.n2033 = (int)BigEndianReader.ReadInt16(data, 18);
          metrics.n2034 = (int)BigEndianReader.ReadInt16(data, 20);
          metrics.n2035 = (int)BigEndianReader.ReadInt16(data, 22);
@@ -211,11 +211,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2032;
+            return this.metrics.ySubscriptYOffset;
          }
          set
          {
-            this.metrics.n2032 = value;
+            this.metrics.ySubscriptYOffset = value;
          }
       }
       
@@ -593,7 +593,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptXSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptYSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptXOffset);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2032);
+         BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptYOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2033);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2034);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2035);

@@ -14,7 +14,7 @@ namespace Dalronia.Fonts
 		/// <summary>ySubscriptXOffset</summary>
 		public int ySubscriptXOffset;
 		/// <summary>ySubscriptYOffset</summary>
-		public int n2032;
+		public int ySubscriptYOffset;
 		/// <summary>ySuperscriptXSize</summary>
 		public int n2033;
 		/// <summary>ySuperscriptYSize</summary>
@@ -72,8 +72,8 @@ namespace Dalronia.Fonts
 
 		public int SubscriptYOffset
 		{
-			get { return n2032; }
-			set { n2032 = value; }
+			get { return ySubscriptYOffset; }
+			set { ySubscriptYOffset = value; }
 		}
 
 		public int SuperscriptXOffset

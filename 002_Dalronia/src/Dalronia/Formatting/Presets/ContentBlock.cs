@@ -760,14 +760,14 @@ namespace Dalronia.Formatting.Presets
                         state.WidthLimit = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
                         state.HeightLimit = -size * font.Descent2 / font.UnitsPerEm;
                         System.Nullable<bool> raised = ((ElementNode)Content2.SourceNode.Parent).style.Get<System.Nullable<bool>>(Dalronia.Document.Styling.Keys.Flag);
-                        // An unset flag leaves the shift at 0. True shifts by the negated n2032
+                        // An unset flag leaves the shift at 0. True shifts by the negated ySubscriptYOffset
                         // metric and false by the n2036 metric, each scaled twice by UnitsPerEm.
                         if (raised.HasValue)
                         {
                             if (raised.Value)
                             {
                                 var scale = font.CharMap.ySubscriptYSize * 1 / font.UnitsPerEm;
-                                state.Offset = -size * font.CharMap.n2032 * scale / font.UnitsPerEm;
+                                state.Offset = -size * font.CharMap.ySubscriptYOffset * scale / font.UnitsPerEm;
                             }
                             else
                             {
