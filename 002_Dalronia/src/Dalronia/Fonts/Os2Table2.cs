@@ -29,7 +29,7 @@ namespace Dalronia.Fonts
          metrics.ySubscriptYSize = (int)BigEndianReader.ReadInt16(data, 12);
          metrics.ySubscriptXOffset = (int)BigEndianReader.ReadInt16(data, 14);
          metrics.ySubscriptYOffset = (int)BigEndianReader.ReadInt16(data, 16);
-         metrics.n2033 = (int)BigEndianReader.ReadInt16(data, 18);
+         metrics.ySuperscriptXSize = (int)BigEndianReader.ReadInt16(data, 18);
          metrics.n2034 = (int)BigEndianReader.ReadInt16(data, 20);
          metrics.n2035 = (int)BigEndianReader.ReadInt16(data, 22);
          metrics.n2036 = (int)BigEndianReader.ReadInt16(data, 24);
@@ -224,11 +224,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2033;
+            return this.metrics.ySuperscriptXSize;
          }
          set
          {
-            this.metrics.n2033 = value;
+            this.metrics.ySuperscriptXSize = value;
          }
       }
       
@@ -594,7 +594,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptYSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptXOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptYOffset);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2033);
+         BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptXSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2034);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2035);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2036);

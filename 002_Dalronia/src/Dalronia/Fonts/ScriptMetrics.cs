@@ -16,7 +16,7 @@ namespace Dalronia.Fonts
 		/// <summary>ySubscriptYOffset</summary>
 		public int ySubscriptYOffset;
 		/// <summary>ySuperscriptXSize</summary>
-		public int n2033;
+		public int ySuperscriptXSize;
 		/// <summary>ySuperscriptYSize</summary>
 		public int n2034;
 		/// <summary>ySuperscriptXOffset</summary>
@@ -42,8 +42,8 @@ namespace Dalronia.Fonts
 
 		public int SuperscriptXSize
 		{
-			get { return n2033; }
-			set { n2033 = value; }
+			get { return ySuperscriptXSize; }
+			set { ySuperscriptXSize = value; }
 		}
 
 		public int SuperscriptYSize
