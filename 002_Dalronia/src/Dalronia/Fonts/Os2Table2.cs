@@ -30,7 +30,7 @@ namespace Dalronia.Fonts
          metrics.ySubscriptXOffset = (int)BigEndianReader.ReadInt16(data, 14);
          metrics.ySubscriptYOffset = (int)BigEndianReader.ReadInt16(data, 16);
          metrics.ySuperscriptXSize = (int)BigEndianReader.ReadInt16(data, 18);
-         metrics.n2034 = (int)BigEndianReader.ReadInt16(data, 20);
+         metrics.ySuperscriptYSize = (int)BigEndianReader.ReadInt16(data, 20);
          metrics.n2035 = (int)BigEndianReader.ReadInt16(data, 22);
          metrics.n2036 = (int)BigEndianReader.ReadInt16(data, 24);
          metrics.n2037 = (int)BigEndianReader.ReadInt16(data, 26);
@@ -237,11 +237,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2034;
+            return this.metrics.ySuperscriptYSize;
          }
          set
          {
-            this.metrics.n2034 = value;
+            this.metrics.ySuperscriptYSize = value;
          }
       }
       
@@ -595,7 +595,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptXOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptYOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptXSize);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2034);
+         BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptYSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2035);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2036);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2037);

@@ -18,7 +18,7 @@ namespace Dalronia.Fonts
 		/// <summary>ySuperscriptXSize</summary>
 		public int ySuperscriptXSize;
 		/// <summary>ySuperscriptYSize</summary>
-		public int n2034;
+		public int ySuperscriptYSize;
 		/// <summary>ySuperscriptXOffset</summary>
 		public int n2035;
 		/// <summary>ySuperscriptYOffset</summary>
@@ -48,8 +48,8 @@ namespace Dalronia.Fonts
 
 		public int SuperscriptYSize
 		{
-			get { return n2034; }
-			set { n2034 = value; }
+			get { return ySuperscriptYSize; }
+			set { ySuperscriptYSize = value; }
 		}
 
 		public int SubscriptSize
@@ -60,8 +60,8 @@ namespace Dalronia.Fonts
 
 		public int SuperscriptSize
 		{
-			get { return n2034; }
-			set { n2034 = value; }
+			get { return ySuperscriptYSize; }
+			set { ySuperscriptYSize = value; }
 		}
 
 		public int SubscriptXOffset

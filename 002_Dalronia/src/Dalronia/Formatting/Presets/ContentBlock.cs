@@ -771,7 +771,7 @@ namespace Dalronia.Formatting.Presets
                             }
                             else
                             {
-                                var scale = font.CharMap.n2034 * 1 / font.UnitsPerEm;
+                                var scale = font.CharMap.ySuperscriptYSize * 1 / font.UnitsPerEm;
                                 state.Offset = size * font.CharMap.n2036 * scale / font.UnitsPerEm;
                             }
                         }
