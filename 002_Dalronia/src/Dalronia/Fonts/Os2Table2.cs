@@ -31,7 +31,7 @@ namespace Dalronia.Fonts
          metrics.ySubscriptYOffset = (int)BigEndianReader.ReadInt16(data, 16);
          metrics.ySuperscriptXSize = (int)BigEndianReader.ReadInt16(data, 18);
          metrics.ySuperscriptYSize = (int)BigEndianReader.ReadInt16(data, 20);
-         metrics.n2035 = (int)BigEndianReader.ReadInt16(data, 22);
+         metrics.ySuperscriptXOffset = (int)BigEndianReader.ReadInt16(data, 22);
          metrics.n2036 = (int)BigEndianReader.ReadInt16(data, 24);
          metrics.n2037 = (int)BigEndianReader.ReadInt16(data, 26);
          metrics.n2038 = (int)BigEndianReader.ReadInt16(data, 28);
@@ -250,11 +250,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2035;
+            return this.metrics.ySuperscriptXOffset;
          }
          set
          {
-            this.metrics.n2035 = value;
+            this.metrics.ySuperscriptXOffset = value;
          }
       }
       
@@ -596,7 +596,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteInt16(stream, this.metrics.ySubscriptYOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptXSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptYSize);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2035);
+         BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptXOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2036);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2037);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2038);

@@ -20,7 +20,7 @@ namespace Dalronia.Fonts
 		/// <summary>ySuperscriptYSize</summary>
 		public int ySuperscriptYSize;
 		/// <summary>ySuperscriptXOffset</summary>
-		public int n2035;
+		public int ySuperscriptXOffset;
 		/// <summary>ySuperscriptYOffset</summary>
 		public int n2036;
 		/// <summary>yStrikeoutSize</summary>
@@ -78,8 +78,8 @@ namespace Dalronia.Fonts
 
 		public int SuperscriptXOffset
 		{
-			get { return n2035; }
-			set { n2035 = value; }
+			get { return ySuperscriptXOffset; }
+			set { ySuperscriptXOffset = value; }
 		}
 
 		public int SuperscriptYOffset
