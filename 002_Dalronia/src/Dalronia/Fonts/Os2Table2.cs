@@ -32,7 +32,7 @@ namespace Dalronia.Fonts
          metrics.ySuperscriptXSize = (int)BigEndianReader.ReadInt16(data, 18);
          metrics.ySuperscriptYSize = (int)BigEndianReader.ReadInt16(data, 20);
          metrics.ySuperscriptXOffset = (int)BigEndianReader.ReadInt16(data, 22);
-         metrics.n2036 = (int)BigEndianReader.ReadInt16(data, 24);
+         metrics.ySuperscriptYOffset = (int)BigEndianReader.ReadInt16(data, 24);
          metrics.n2037 = (int)BigEndianReader.ReadInt16(data, 26);
          metrics.n2038 = (int)BigEndianReader.ReadInt16(data, 28);
         familyClass = (int)BigEndianReader.ReadInt16(data, 30);
@@ -263,11 +263,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2036;
+            return this.metrics.ySuperscriptYOffset;
          }
          set
          {
-            this.metrics.n2036 = value;
+            this.metrics.ySuperscriptYOffset = value;
          }
       }
       
@@ -597,7 +597,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptXSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptYSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptXOffset);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2036);
+         BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptYOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2037);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2038);
         BigEndianWriter.WriteInt16(stream, this.familyClass);

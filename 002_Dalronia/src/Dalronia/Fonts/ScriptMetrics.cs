@@ -22,7 +22,7 @@ namespace Dalronia.Fonts
 		/// <summary>ySuperscriptXOffset</summary>
 		public int ySuperscriptXOffset;
 		/// <summary>ySuperscriptYOffset</summary>
-		public int n2036;
+		public int ySuperscriptYOffset;
 		/// <summary>yStrikeoutSize</summary>
 		public int n2037;
 		/// <summary>yStrikeoutPosition</summary>
@@ -84,8 +84,8 @@ namespace Dalronia.Fonts
 
 		public int SuperscriptYOffset
 		{
-			get { return n2036; }
-			set { n2036 = value; }
+			get { return ySuperscriptYOffset; }
+			set { ySuperscriptYOffset = value; }
 		}
 	}
 }

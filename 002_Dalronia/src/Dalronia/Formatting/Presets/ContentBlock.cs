@@ -761,7 +761,7 @@ namespace Dalronia.Formatting.Presets
                         state.HeightLimit = -size * font.Descent2 / font.UnitsPerEm;
                         System.Nullable<bool> raised = ((ElementNode)Content2.SourceNode.Parent).style.Get<System.Nullable<bool>>(Dalronia.Document.Styling.Keys.Flag);
                         // An unset flag leaves the shift at 0. True shifts by the negated ySubscriptYOffset
-                        // metric and false by the n2036 metric, each scaled twice by UnitsPerEm.
+                        // metric and false by the ySuperscriptYOffset metric, each scaled twice by UnitsPerEm.
                         if (raised.HasValue)
                         {
                             if (raised.Value)
@@ -772,7 +772,7 @@ namespace Dalronia.Formatting.Presets
                             else
                             {
                                 var scale = font.CharMap.ySuperscriptYSize * 1 / font.UnitsPerEm;
-                                state.Offset = size * font.CharMap.n2036 * scale / font.UnitsPerEm;
+                                state.Offset = size * font.CharMap.ySuperscriptYOffset * scale / font.UnitsPerEm;
                             }
                         }
                         state.TrailingOffset = parentAlignment.TrailingOffset + state.Offset;
