@@ -33,7 +33,7 @@ namespace Dalronia.Fonts
          metrics.ySuperscriptYSize = (int)BigEndianReader.ReadInt16(data, 20);
          metrics.ySuperscriptXOffset = (int)BigEndianReader.ReadInt16(data, 22);
          metrics.ySuperscriptYOffset = (int)BigEndianReader.ReadInt16(data, 24);
-         metrics.n2037 = (int)BigEndianReader.ReadInt16(data, 26);
+         metrics.yStrikeoutSize = (int)BigEndianReader.ReadInt16(data, 26);
          metrics.n2038 = (int)BigEndianReader.ReadInt16(data, 28);
         familyClass = (int)BigEndianReader.ReadInt16(data, 30);
 
@@ -276,11 +276,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2037;
+            return this.metrics.yStrikeoutSize;
          }
          set
          {
-            this.metrics.n2037 = value;
+            this.metrics.yStrikeoutSize = value;
          }
       }
       
@@ -598,7 +598,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptYSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptXOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptYOffset);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2037);
+         BigEndianWriter.WriteInt16(stream, this.metrics.yStrikeoutSize);
          BigEndianWriter.WriteInt16(stream, this.metrics.n2038);
         BigEndianWriter.WriteInt16(stream, this.familyClass);
          // Always writes exactly 10 bytes, so GetValue must return at least 10.

@@ -24,7 +24,7 @@ namespace Dalronia.Fonts
 		/// <summary>ySuperscriptYOffset</summary>
 		public int ySuperscriptYOffset;
 		/// <summary>yStrikeoutSize</summary>
-		public int n2037;
+		public int yStrikeoutSize;
 		/// <summary>yStrikeoutPosition</summary>
 		public int n2038;
 
