@@ -34,7 +34,7 @@ namespace Dalronia.Fonts
          metrics.ySuperscriptXOffset = (int)BigEndianReader.ReadInt16(data, 22);
          metrics.ySuperscriptYOffset = (int)BigEndianReader.ReadInt16(data, 24);
          metrics.yStrikeoutSize = (int)BigEndianReader.ReadInt16(data, 26);
-         metrics.n2038 = (int)BigEndianReader.ReadInt16(data, 28);
+         metrics.yStrikeoutPosition = (int)BigEndianReader.ReadInt16(data, 28);
         familyClass = (int)BigEndianReader.ReadInt16(data, 30);
 
         byte[] panoseBytes = new byte[10];
@@ -289,11 +289,11 @@ namespace Dalronia.Fonts
       {
          get
          {
-            return this.metrics.n2038;
+            return this.metrics.yStrikeoutPosition;
          }
          set
          {
-            this.metrics.n2038 = value;
+            this.metrics.yStrikeoutPosition = value;
          }
       }
       
@@ -599,7 +599,7 @@ namespace Dalronia.Fonts
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptXOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.ySuperscriptYOffset);
          BigEndianWriter.WriteInt16(stream, this.metrics.yStrikeoutSize);
-         BigEndianWriter.WriteInt16(stream, this.metrics.n2038);
+         BigEndianWriter.WriteInt16(stream, this.metrics.yStrikeoutPosition);
         BigEndianWriter.WriteInt16(stream, this.familyClass);
          // Always writes exactly 10 bytes, so GetValue must return at least 10.
          stream.Write(this.panose.GetValue(), 0, 10);

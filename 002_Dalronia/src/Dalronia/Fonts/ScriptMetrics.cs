@@ -26,7 +26,7 @@ namespace Dalronia.Fonts
 		/// <summary>yStrikeoutSize</summary>
 		public int yStrikeoutSize;
 		/// <summary>yStrikeoutPosition</summary>
-		public int n2038;
+		public int yStrikeoutPosition;
 
 		public int SubscriptXSize
 		{
