@@ -59,7 +59,7 @@ namespace Dalronia
         }
 
         /// <summary>The next side going counter-clockwise round the box (y up): Right, Top, Left, Bottom; with a side it names the corner they share.</summary>
-        public static Side n2B0F(Side side)
+        public static Side NextCounterClockwise(Side side)
         {
             switch (side)
             {

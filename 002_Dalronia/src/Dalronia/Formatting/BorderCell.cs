@@ -60,7 +60,7 @@ SideFlags present = SideFlags.None;
 int i;
 // Walks the four sides from Left in BorderSides.NextClockwise order, comparing each non-null edge with the
 // current leader.
-for (i = 0; i < 4; side = BorderSides.n2B0F(side), i++)
+for (i = 0; i < 4; side = BorderSides.NextCounterClockwise(side), i++)
 {
 if (winners[0] != side && resolvedBorders[side] != null)
 {
@@ -77,7 +77,7 @@ case -1:
 // A stronger side clears every earlier tied winner only if it is the first challenger or it ties
 // with the side after it; otherwise it is itself dropped.
 if (winners.Count < 2
-|| resolvedBorders[side].CompareTo(resolvedBorders[BorderSides.n2B0F(side)]) == 0)
+|| resolvedBorders[side].CompareTo(resolvedBorders[BorderSides.NextCounterClockwise(side)]) == 0)
 {
 for (int j = 0; j < winners.Count; j++)
 { resolvedBorders[winners[j]] = null; }
@@ -165,7 +165,7 @@ foreach (BorderSide edgeSide in
 BorderSides.All)
 {
 BorderSide opposite = BorderSides.Opposite(edgeSide);
-BorderSide next = BorderSides.n2B0F(edgeSide);
+BorderSide next = BorderSides.NextCounterClockwise(edgeSide);
 BorderSide nextOpposite = BorderSides.Opposite(next);
 BorderDrawing.BorderEdge border = borders[edgeSide];
 if (border != null && resolvedBorders[edgeSide] == null && border.style.SortOrder != 0.0)
@@ -205,7 +205,7 @@ in border.nodes)
 void ResolveSingle(BorderSide side)
 {
 BorderSide opposite = BorderSides.Opposite(side);
-BorderSide next = BorderSides.n2B0F(side);
+BorderSide next = BorderSides.NextCounterClockwise(side);
 BorderSide previous = BorderSides.Opposite(next);
 
 if (borders[opposite] == null
@@ -250,7 +250,7 @@ node.links[opposite] = new BorderDrawing.BorderLink(new SideOffset(limit, side))
 }
 void LinkOpposite(BorderSide side)
 {
-BorderSide next = BorderSides.n2B0F(side);
+BorderSide next = BorderSides.NextCounterClockwise(side);
 BorderSide opposite = BorderSides.Opposite(side);
 // Both edges must hold the same number of nodes, because node i on one side is paired with node i
 // on the other.
@@ -262,7 +262,7 @@ resolvedBorders[opposite].nodes[i, next], side, opposite);
 }
 void LinkCorner(BorderSide side)
 {
-BorderSide next = BorderSides.n2B0F(side);
+BorderSide next = BorderSides.NextCounterClockwise(side);
 int count = resolvedBorders[side].nodes.Count;
 
 for (int i = 0; i < count; i++)
@@ -276,7 +276,7 @@ resolvedBorders[next].nodes[i, side], side, next);
 /// </summary>
 void ResolveThree(BorderSide side)
 {
-BorderSide next = BorderSides.n2B0F(side);
+BorderSide next = BorderSides.NextCounterClockwise(side);
 BorderSide opposite = BorderSides.Opposite(side);
 BorderSide previous = BorderSides.Opposite(next);
 BorderSide crossSide = next;
@@ -303,7 +303,7 @@ Link(resolvedBorders[next].nodes.First(mainSide), resolvedBorders[opposite].node
 /// </summary>
 void ResolveAll(BorderSide side)
 {
-BorderSide next = BorderSides.n2B0F(side);
+BorderSide next = BorderSides.NextCounterClockwise(side);
 BorderSide opposite = BorderSides.Opposite(side);
 BorderSide previous = BorderSides.Opposite(next);
 BorderSide current = next;
@@ -323,7 +323,7 @@ if (count > 1)
 {
 for (int i = 0; i < 4; i++)
 {
-current = BorderSides.n2B0F(from);
+current = BorderSides.NextCounterClockwise(from);
 Link(resolvedBorders[from].nodes.Last(current), resolvedBorders[current].nodes.Last(from), from, current);
 from = current;
 }
@@ -533,7 +533,7 @@ this.width = width;
 this.position = position;
 this.visited = false;
 this.links =
-new Dalronia.Arabic.ValueSidePair<BorderLink>(null, null, BorderSides.n2B0F(position.side));
+new Dalronia.Arabic.ValueSidePair<BorderLink>(null, null, BorderSides.NextCounterClockwise(position.side));
 }
 internal SideOffset position;
 internal double width;

@@ -51,7 +51,7 @@ namespace Dalronia.Formatting
 				winners.Add(Side.Left);
 				var current = Side.Left;
 				var flags = SideFlags.None;
-				for (int i = 0; i < 4; i++, current = Measure.n2B0F(current))
+				for (int i = 0; i < 4; i++, current = Measure.NextCounterClockwise(current))
 				{
 					if (winners[0] == current || resolved[current] == null) 
 						continue;
@@ -67,7 +67,7 @@ namespace Dalronia.Formatting
 								// A stronger side replaces all current winners, unless two already
 								// tie and it does not tie with its next side, in which case it is
 								// dropped instead.
-								if (winners.Count < 2 || resolved[current].CompareTo(resolved[Measure.n2B0F(current)]) == 0)
+								if (winners.Count < 2 || resolved[current].CompareTo(resolved[Measure.NextCounterClockwise(current)]) == 0)
 								{
 									for (int j = 0; j < winners.Count; j++)
 										resolved[winners[j]] = null;
@@ -118,7 +118,7 @@ namespace Dalronia.Formatting
 					foreach (Side side in Measure.All)
 					{
 						var opposite = Measure.Opposite(side);
-						var next = Measure.n2B0F(side);
+						var next = Measure.NextCounterClockwise(side);
 						var nextOpposite = Measure.Opposite(next);
 						var border = borders[side];
 						if (border != null && resolved[side] == null && border.style.SortOrder != 0)
@@ -153,7 +153,7 @@ namespace Dalronia.Formatting
 		private void JoinSingle(Side side)
 		{
 			var opposite = Measure.Opposite(side);
-			var next = Measure.n2B0F(side);
+			var next = Measure.NextCounterClockwise(side);
 			var nextOpposite = Measure.Opposite(next);
 			// A lone border with an empty opposite side may take in a perpendicular side of the
 			// same line count, turning the end into a corner.
@@ -192,7 +192,7 @@ namespace Dalronia.Formatting
 
 		private void JoinOpposite(Side side)
 		{
-			var next = Measure.n2B0F(side);
+			var next = Measure.NextCounterClockwise(side);
 			var opposite = Measure.Opposite(side);
 			// Straight runs link joint i to joint i, so both sides must have the same number of
 			// joints.
@@ -202,14 +202,14 @@ namespace Dalronia.Formatting
 
 		private void JoinCorner(Side side)
 		{
-			var next = Measure.n2B0F(side);
+			var next = Measure.NextCounterClockwise(side);
 			for (int i = 0; i < resolved[side].joints.Count; i++)
 				Link(resolved[side].joints[i, next], resolved[next].joints[i, side], side, next);
 		}
 
 		private void JoinThree(Side side)
 		{
-			var next = Measure.n2B0F(side);
+			var next = Measure.NextCounterClockwise(side);
 			var opposite = Measure.Opposite(side);
 			var nextOpposite = Measure.Opposite(next);
 			var axis = next;
@@ -234,7 +234,7 @@ namespace Dalronia.Formatting
 
 		private void JoinAll(Side side)
 		{
-			var next = Measure.n2B0F(side);
+			var next = Measure.NextCounterClockwise(side);
 			var opposite = Measure.Opposite(side);
 			var nextOpposite = Measure.Opposite(next);
 			var axis = next;
@@ -251,7 +251,7 @@ namespace Dalronia.Formatting
 			if (count > 1)
 				for (int i = 0; i < 4; i++)
 				{
-					axis = Measure.n2B0F(current);
+					axis = Measure.NextCounterClockwise(current);
 					Link(resolved[current].joints.Last(axis), resolved[axis].joints.Last(current), current, axis);
 					current = axis;
 				}

@@ -27,7 +27,7 @@ namespace Dalronia.Formatting
 		{
 			get
 			{
-				Side crossSide = Measure.n2B0F (side);
+				Side crossSide = Measure.NextCounterClockwise (side);
 
 				// The offsets of the side and of its neighbour on the other axis are scaled
 				// separately (as in OffsetCoordinates), so the point is their corner. For example,

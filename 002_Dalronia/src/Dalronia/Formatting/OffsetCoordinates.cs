@@ -28,7 +28,7 @@ namespace Dalronia.Formatting
 			get
 			{
 				// The neighbouring side on the other axis, so the two components name a corner.
-				Side adjacent = SideHelper.n2B0F(side);
+				Side adjacent = SideHelper.NextCounterClockwise(side);
 
 				// The factors scale the offsets separately: 0 takes the bare base coordinate, 1
 				// the full offset. With base 10, offset 4 and factor 0.5 the side is at 12.

@@ -2652,7 +2652,7 @@ namespace Dalronia.Formatting.Presets
 
                     foreach (Side side in SideHelper.n2B09)
                     {
-                        var nextSide = SideHelper.n2B0F(side);
+                        var nextSide = SideHelper.NextCounterClockwise(side);
 
                         // Each corner lies half the border offset inward from the base edge on
                         // both adjoining sides. The corner is therefore centred on the border line
