@@ -471,7 +471,7 @@ namespace Dalronia.Formatting.Layout {
       var edges = new SideMap<BorderDrawing.BorderEdge>();
       // Only sides that have a non-empty border get an edge. The other sides stay unset in the
       // map.
-      foreach (Edge i in Axes.n2B09) {
+      foreach (Edge i in Axes.All) {
         if (!Border.IsNullOrEmpty(Extents.GetInsets(i))) {
           // the end edges may be drawn on the mirrored side
           if (i == Span.End || i == Span.After)
@@ -485,7 +485,7 @@ namespace Dalronia.Formatting.Layout {
       // retrieve the size
       var coordinates = (OffsetCoordinates)Extents.BaseValues;
       // now distribute each
-      foreach (Edge edge1 in Axes.n2B09) {
+      foreach (Edge edge1 in Axes.All) {
         // retrieve the point from the corresponding pair
         var edge2 = Span.Orthogonal(edge1);
         // retrieve the corresponding point

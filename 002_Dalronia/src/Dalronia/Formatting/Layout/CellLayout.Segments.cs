@@ -690,7 +690,7 @@ namespace Dalronia.Formatting.Layout
             if (Definition.IsInline || Span.After != Parent.Span.After || Definition.IsAbsolute)
             {
                 SideMap<Interval> extents = AxisValues;
-                foreach (Edge side in Axes.n2B09)
+                foreach (Edge side in Axes.All)
                 {
                     Extents[side] = state.currentRun[side];
                 }

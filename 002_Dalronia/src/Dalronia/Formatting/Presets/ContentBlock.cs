@@ -1708,7 +1708,7 @@ namespace Dalronia.Formatting.Presets
                             {
                                 horizontal = GetParent(Dalronia.Formatting.Layout.ElementKind.Container);
 
-                                foreach (Side side in SideHelper.n2B09)
+                                foreach (Side side in SideHelper.All)
                                 {
                                     // Inside a Container, negative offsets are clamped to 0. This
                                     // keeps the shape from starting before the container.
@@ -2637,7 +2637,7 @@ namespace Dalronia.Formatting.Presets
 
                     var childEdges = new SideMap<Dalronia.Formatting.BorderDrawing.BorderEdge>();
 
-                    foreach (Side side in SideHelper.n2B09)
+                    foreach (Side side in SideHelper.All)
                     {
                         if (!Dalronia.Formatting.Border.IsNullOrEmpty(child.Extents.GetInsets(side)))
                         {
@@ -2650,7 +2650,7 @@ namespace Dalronia.Formatting.Presets
 
                     var childOrigin = child.ComputeOrigin(origin, SideNames.Create(0, Span.Axis), Span);
 
-                    foreach (Side side in SideHelper.n2B09)
+                    foreach (Side side in SideHelper.All)
                     {
                         var nextSide = SideHelper.NextCounterClockwise(side);
 
