@@ -224,7 +224,7 @@ namespace Dalronia.Formatting.Layout {
 			// from the parent's. Otherwise arranging goes straight to the general path.
 			if (Behavior.n61D5 || Bounds.n24EC != Parent.Bounds.n24EC || Behavior.n6357) {
 				SideList<BoundaryEntry> limits = BoundaryValues;
-				System.Collections.Generic.IEnumerable<Edge> sequence = EdgeHelper.n2B58;
+				System.Collections.Generic.IEnumerable<Edge> sequence = EdgeHelper.All;
                 foreach (var item in sequence)
                 {
                     Edges[item] = context.n24B6[item];
