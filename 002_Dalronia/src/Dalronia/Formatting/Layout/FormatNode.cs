@@ -38,7 +38,7 @@ namespace Dalronia.Formatting.Layout
             this.Depth = (parent == null) ? 0 : (parent.Depth + 1);
             this.Content = new MetricNode();
             this.Total = new MetricNode();
-            this.Total.Add(this.Get(Measure.n37AB(flowSide), false), true);
+            this.Total.Add(this.Get(Measure.Opposite(flowSide), false), true);
             if (parent == null)
             {
                 this.Preceding = new MetricNode();
@@ -87,8 +87,8 @@ namespace Dalronia.Formatting.Layout
             this.Content.Scale(scale, flag, flag2);
             this.Get(this.FlowSide, true).Scale(scale, flag, flag2);
             this.Get(this.FlowSide, false).Scale(scale, flag, flag2);
-            this.Get(Measure.n37AB(this.FlowSide), true).Scale(scale, flag, flag2);
-            this.Get(Measure.n37AB(this.FlowSide), false).Scale(scale, flag, flag2);
+            this.Get(Measure.Opposite(this.FlowSide), true).Scale(scale, flag, flag2);
+            this.Get(Measure.Opposite(this.FlowSide), false).Scale(scale, flag, flag2);
             this.Area.SetScaleHint(scale);
         }
 
@@ -162,12 +162,12 @@ namespace Dalronia.Formatting.Layout
         {
             if (this.Parent != null)
             {
-                MetricNode n = this.Get(Measure.n37AB(this.Parent.FlowSide), false);
+                MetricNode n = this.Get(Measure.Opposite(this.Parent.FlowSide), false);
                 MetricNode n2 = this.Get(this.Parent.FlowSide, false);
-                MetricNode.Data data = before[edges[Measure.n37AB(this.Parent.FlowSide)], ((edges[this.Parent.FlowSide] && n.IsFixed) && this.Content.IsFixed) && n2.IsFixed];
-                MetricNode.Data data2 = this.Get(Measure.n37AB(this.Parent.FlowSide), false)[edges[this.Parent.FlowSide] && (this.Content.IsFixed && n2.IsFixed), edges[Measure.n37AB(this.Parent.FlowSide)] && before.IsFixed];
-                MetricNode.Data data3 = this.Content[edges[Measure.n37AB(this.Parent.FlowSide)] && (before.IsFixed && n.IsFixed), edges[this.Parent.FlowSide] && n2.IsFixed];
-                MetricNode.Data data4 = this.Get(this.Parent.FlowSide, false)[(edges[Measure.n37AB(this.Parent.FlowSide)] && before.IsFixed) && (n.IsFixed && this.Content.IsFixed), edges[this.Parent.FlowSide]];
+                MetricNode.Data data = before[edges[Measure.Opposite(this.Parent.FlowSide)], ((edges[this.Parent.FlowSide] && n.IsFixed) && this.Content.IsFixed) && n2.IsFixed];
+                MetricNode.Data data2 = this.Get(Measure.Opposite(this.Parent.FlowSide), false)[edges[this.Parent.FlowSide] && (this.Content.IsFixed && n2.IsFixed), edges[Measure.Opposite(this.Parent.FlowSide)] && before.IsFixed];
+                MetricNode.Data data3 = this.Content[edges[Measure.Opposite(this.Parent.FlowSide)] && (before.IsFixed && n.IsFixed), edges[this.Parent.FlowSide] && n2.IsFixed];
+                MetricNode.Data data4 = this.Get(this.Parent.FlowSide, false)[(edges[Measure.Opposite(this.Parent.FlowSide)] && before.IsFixed) && (n.IsFixed && this.Content.IsFixed), edges[this.Parent.FlowSide]];
                 // Recorded before the merges below, so an edge that only becomes fixed during them
                 // can be detected.
                 bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.SpaceBefore : data3.SpaceAfter) != Sentinels.EmptyData;
@@ -227,14 +227,14 @@ namespace Dalronia.Formatting.Layout
                     }
                     box.Place(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.FlowSide, scale);
                 }
-                edges[Measure.n37AB(this.Parent.FlowSide)] &= before.IsFixed;
+                edges[Measure.Opposite(this.Parent.FlowSide)] &= before.IsFixed;
                 if ((this.Parent != null) && (box != null))
                 {
                     box.Flags[this.FlowSide] = edges[this.FlowSide] & box.Offsets.IsConditional(this.FlowSide);
-                    box.Flags[Measure.n37AB(this.FlowSide)] = edges[Measure.n37AB(this.FlowSide)] & box.Offsets.IsConditional(Measure.n37AB(this.FlowSide));
+                    box.Flags[Measure.Opposite(this.FlowSide)] = edges[Measure.Opposite(this.FlowSide)] & box.Offsets.IsConditional(Measure.Opposite(this.FlowSide));
                     box.ResolveSpans();
                 }
-                edges[Measure.n37AB(this.Parent.FlowSide)] &= n.IsFixed;
+                edges[Measure.Opposite(this.Parent.FlowSide)] &= n.IsFixed;
                 edges[this.Parent.FlowSide] &= n2.IsFixed;
                 // Children start with fresh preceding metrics; if this node's edge was closed by
                 // the merges, a large fixed value is added to block further collapsing.
@@ -265,7 +265,7 @@ namespace Dalronia.Formatting.Layout
                         }
                     }
                 }
-                ValueSidePair<bool> childEdges = new ValueSidePair<bool>(false, edges[Measure.n37AB(this.FlowSide)], this.FlowSide);
+                ValueSidePair<bool> childEdges = new ValueSidePair<bool>(false, edges[Measure.Opposite(this.FlowSide)], this.FlowSide);
                 for (int j = 0; j < this.Children.Count; j++)
                 {
                     if (j == index)
@@ -298,7 +298,7 @@ namespace Dalronia.Formatting.Layout
                 this.Total = new MetricNode();
                 // The root uses its own flow side because it has no parent.
                 Side n = (this.Parent ?? this).FlowSide;
-                this.Total.Add(this.Get(Measure.n37AB(n), false), true);
+                this.Total.Add(this.Get(Measure.Opposite(n), false), true);
                 this.Total.Add(this.Content, this.FlowSide != n);
                 this.Total.Add(this.Get(n, false), false);
             }

@@ -223,8 +223,8 @@ namespace Dalronia.Formatting.Layout
 				context.document.Suspended=true;
 				box.GetWritable(axisRef, true).Prepend(0d);
 				box.GetWritable(axisRef, false).Prepend(0d);
-				box.GetWritable(Sides.n37AB(axisRef), true).Prepend(0d);
-				box.GetWritable(Sides.n37AB(axisRef), false).Prepend(0d);
+				box.GetWritable(Sides.Opposite(axisRef), true).Prepend(0d);
+				box.GetWritable(Sides.Opposite(axisRef), false).Prepend(0d);
 			}
 
 			ArrangeResult result = DispatchLayout2(context, start, end);
