@@ -425,8 +425,8 @@ namespace Dalronia.Formatting.Layout
                 state.Kind.Locked = true;
                 track.GetWritable(side, true).Prepend(0);
                 track.GetWritable(side, false).Prepend(0);
-                track.GetWritable(Axes.n2684(side), true).Prepend(0);
-                track.GetWritable(Axes.n2684(side), false).Prepend(0);
+                track.GetWritable(Axes.Opposite(side), true).Prepend(0);
+                track.GetWritable(Axes.Opposite(side), false).Prepend(0);
             }
 
             LayoutResult result = ArrangeByKind(state, start, end);
@@ -894,8 +894,8 @@ namespace Dalronia.Formatting.Layout
                     state.Kind.Locked = true;
                     track.GetWritable(side, true).Prepend(0);
                     track.GetWritable(side, false).Prepend(0);
-                    track.GetWritable(Axes.n2684(side), true).Prepend(0);
-                    track.GetWritable(Axes.n2684(side), false).Prepend(0);
+                    track.GetWritable(Axes.Opposite(side), true).Prepend(0);
+                    track.GetWritable(Axes.Opposite(side), false).Prepend(0);
                 }
             }
             else

@@ -205,7 +205,7 @@ namespace Dalronia.Formatting.Layout {
     /// </summary>
     private void FitEdge(FillMode2 mode, LayoutContent target, LayoutContent source, Edge side) {
       // opposite is the far edge that pairs with side on the same axis.
-      var opposite = Axes.n2684(side);
+      var opposite = Axes.Opposite(side);
       switch (mode) {
         // leave as is
         default: return;
@@ -475,7 +475,7 @@ namespace Dalronia.Formatting.Layout {
         if (!Border.IsNullOrEmpty(Extents.GetInsets(i))) {
           // the end edges may be drawn on the mirrored side
           if (i == Span.End || i == Span.After)
-            edges[i] = new BorderDrawing.BorderEdge(Extents.GetInsets(i), 0, IsMirrored ? Axes.n2684(i) : i, Span, i);
+            edges[i] = new BorderDrawing.BorderEdge(Extents.GetInsets(i), 0, IsMirrored ? Axes.Opposite(i) : i, Span, i);
           else
             edges[i] = new BorderDrawing.BorderEdge(Extents.GetInsets(i), 0, i, Span, i);
         }
@@ -493,8 +493,8 @@ namespace Dalronia.Formatting.Layout {
         // create the data matrix
         var corner = new SideMap<BorderDrawing.BorderEdge>();
         // assign into proper values
-        corner[Axes.n2684(edge1)] = edges[edge2];
-        corner[Axes.n2684(edge2)] = edges[edge1];
+        corner[Axes.Opposite(edge1)] = edges[edge2];
+        corner[Axes.Opposite(edge2)] = edges[edge1];
         // assign into corresponding place
         if (edge1 == Span.End) cells[0, 1] = new BorderCell(point, corner);
         else if (edge1 == Span.Before) cells[0, 0] = new BorderCell(point, corner);
@@ -658,7 +658,7 @@ namespace Dalronia.Formatting.Layout {
       // are restacked after the changed one.
       while (buff.Parent != null && buff.IsResolved) {
         buff.Extent = new Range(buff.Content, buff.OwnSide != buff.Parent.OwnSide);
-        buff.Extent.Prepend(buff.Get(Axes.n2684(buff.Parent.OwnSide), false), true);
+        buff.Extent.Prepend(buff.Get(Axes.Opposite(buff.Parent.OwnSide), false), true);
         buff.Extent.Append(buff.Get(buff.Parent.OwnSide, false), false);
         var offset = new Range(buff.Offset, false);
         offset.Append(buff.Extent, false);

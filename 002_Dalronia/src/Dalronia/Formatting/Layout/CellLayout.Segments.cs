@@ -699,20 +699,20 @@ namespace Dalronia.Formatting.Layout
                 {
                     if (state.mode != LayoutAction.Format)
                     {
-                        ((ExpandableRange)state.currentRun).Expand(extents[end].n1D19 - Extents[Axes.n2684(end)], Span.End);
+                        ((ExpandableRange)state.currentRun).Expand(extents[end].n1D19 - Extents[Axes.Opposite(end)], Span.End);
                     }
                     // A set end value wins over the natural size, and otherwise the maximum caps
                     // it. Either way, the far edge is subtracted so that Extents hold lengths
                     // relative to that edge.
-                    Extents[end] = extents[end].n1D19 - Extents[Axes.n2684(end)];
+                    Extents[end] = extents[end].n1D19 - Extents[Axes.Opposite(end)];
                 }
                 else if (extents[end].n09DA < Extents.baseValues.GetSize(end))
                 {
                     if (state.mode != LayoutAction.Format)
                     {
-                        ((ExpandableRange)state.currentRun).Expand(extents[end].n09DA - Extents[Axes.n2684(end)], Span.End);
+                        ((ExpandableRange)state.currentRun).Expand(extents[end].n09DA - Extents[Axes.Opposite(end)], Span.End);
                     }
-                    Extents[end] = extents[end].n09DA - Extents[Axes.n2684(end)];
+                    Extents[end] = extents[end].n09DA - Extents[Axes.Opposite(end)];
                 }
 
                 LayoutState inner = new LayoutState();
