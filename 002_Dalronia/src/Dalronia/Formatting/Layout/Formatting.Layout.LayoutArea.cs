@@ -233,12 +233,12 @@ namespace Dalronia.Formatting.Layout {
 					Edge edge = Bounds.End; 
 					if (!double.IsNaN(limits[edge].n1CF4)) {
 						if (context.n0C21 != MarginMode.n65C0)
-							((ExpandableExtents)context.n24B6).Expand(limits[edge].n1CF4 - Edges[EdgeHelper.n26D1(edge)], Bounds.End);
-						Edges[edge] = limits[edge].n1CF4 - Edges[EdgeHelper.n26D1(edge)];
+							((ExpandableExtents)context.n24B6).Expand(limits[edge].n1CF4 - Edges[EdgeHelper.Opposite(edge)], Bounds.End);
+						Edges[edge] = limits[edge].n1CF4 - Edges[EdgeHelper.Opposite(edge)];
 					} else if (limits[edge].max < Edges.n618B.n24B1(edge)) {
 						if (context.n0C21 != MarginMode.n65C0)
-							((ExpandableExtents)context.n24B6).Expand(limits[edge].max - Edges[EdgeHelper.n26D1(edge)], Bounds.End);
-						Edges[edge] = limits[edge].max - Edges[EdgeHelper.n26D1(edge)];
+							((ExpandableExtents)context.n24B6).Expand(limits[edge].max - Edges[EdgeHelper.Opposite(edge)], Bounds.End);
+						Edges[edge] = limits[edge].max - Edges[EdgeHelper.Opposite(edge)];
 					}
 					{
 						LayoutOptions measure = new LayoutOptions();
@@ -504,8 +504,8 @@ namespace Dalronia.Formatting.Layout {
 					// measured extent starts empty; the free space spread after arranging is then
 					// the whole difference between the limits and what the content used.
 					node.n824B(edge, false).n24D3(0d, false);
-					node.n824B(EdgeHelper.n26D1(edge), true).n24D3(0d, false);
-					node.n824B(EdgeHelper.n26D1(edge), false).n24D3(0d, false);
+					node.n824B(EdgeHelper.Opposite(edge), true).n24D3(0d, false);
+					node.n824B(EdgeHelper.Opposite(edge), false).n24D3(0d, false);
 				}
 			} else if (context.n24B6.n24B1(Bounds.End) < 0d)
 				((ExpandableExtents)context.n24B6).Expand(-context.n24B6.n24B1(Bounds.End), Bounds.End);
