@@ -111,7 +111,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 return this.GetWritable(side, inner, ref this.flowOuter);
             }
-            if (!Measure.n1CBD(side, this.FlowSide))
+            if (!Measure.IsOpposite(side, this.FlowSide))
             {
                 throw new ArgumentException("Invalid side", "side");
             }
@@ -314,7 +314,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 return this.Get(side, inner, ref this.flowOuter);
             }
-            if (!Measure.n1CBD(side, this.FlowSide))
+            if (!Measure.IsOpposite(side, this.FlowSide))
             {
                 throw new ArgumentException("Invalid side", "side");
             }

@@ -204,7 +204,7 @@ namespace Dalronia.Formatting.Layout
 			IsDeferred=(start.IsAtStart==false);
 			int b = context.document.Points.Count;
 			Side axisRef = context.document.RootStage.FlowSide;
-			FormatNode box = context.document.Begin(this, (Edges.End!=axisRef && Sides.n1CBD(Edges.End, axisRef)==false) ? axisRef : Edges.End);
+			FormatNode box = context.document.Begin(this, (Edges.End!=axisRef && Sides.IsOpposite(Edges.End, axisRef)==false) ? axisRef : Edges.End);
 			PrepareEdges(context);
 
 			bool last__ = context.document.Suspended;
@@ -214,7 +214,7 @@ namespace Dalronia.Formatting.Layout
 			// The width fitting below runs only when there is a constraint on the reference axis,
 			// the end side lines up with that axis, and the display align is 0, 1 or 2. The base
 			// class returns -1, which turns it off.
-			if(tableMin[axisRef].IsNaN || (Edges.End!=axisRef && Sides.n1CBD(Edges.End, axisRef)==false) || displayAlign==-1) {
+			if(tableMin[axisRef].IsNaN || (Edges.End!=axisRef && Sides.IsOpposite(Edges.End, axisRef)==false) || displayAlign==-1) {
 				tableMin=null;
 			}
 			// Document updates stay suspended and both axes are zeroed while the fitting runs, and
