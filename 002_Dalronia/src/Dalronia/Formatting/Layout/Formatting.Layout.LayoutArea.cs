@@ -409,7 +409,7 @@ namespace Dalronia.Formatting.Layout {
 
 		Edge ResolveEdgeFor(AreaCursor cursor, bool forInline) {
 			Edge edge = forInline ? Bounds.n24EC : Bounds.End;
-			if (cursor.n0BA3 == null || edge == cursor.n0BA3.n7CA0 || EdgeHelper.n1CB5(edge, cursor.n0BA3.n7CA0))
+			if (cursor.n0BA3 == null || edge == cursor.n0BA3.n7CA0 || EdgeHelper.IsOpposite(edge, cursor.n0BA3.n7CA0))
 				return edge;
 			else
 				return cursor.n03A7.n7CA0;
@@ -495,7 +495,7 @@ namespace Dalronia.Formatting.Layout {
 				// Alignment spacing applies only when the edge has a boundary value, lies along
 				// the inline direction or its pair, and the alignment is known; otherwise limits
 				// is nulled and the spacing pass below is skipped.
-				if (limits[edge].IsNaN || (Bounds.n24EC != edge && !EdgeHelper.n1CB5(Bounds.n24EC, edge) || alignment == -1))
+				if (limits[edge].IsNaN || (Bounds.n24EC != edge && !EdgeHelper.IsOpposite(Bounds.n24EC, edge) || alignment == -1))
 					limits = null;
 				if (limits != null) {
 					context.n67F1.n6870 = true;
