@@ -275,11 +275,11 @@ namespace Dalronia.Formatting.Layout
                 if (index >= 0)
                 {
                     current = current.Parent.ChildSegments.items[index];
-                    return current.Origin + Axes.n2B11(current.Span.End, current.Extents[current.Span.End]) + Axes.n2B11(page.Span.Before, page.Extents[page.Span.Before]);
+                    return current.Origin + Axes.ToPoint(current.Span.End, current.Extents[current.Span.End]) + Axes.ToPoint(page.Span.Before, page.Extents[page.Span.Before]);
                 }
                 current = current.Parent;
             }
-            return current.Origin + Axes.n2B11(current.Span.Start, current.Extents[current.Span.Start]) + Axes.n2B11(page.Span.Before, page.Extents[page.Span.Before]);
+            return current.Origin + Axes.ToPoint(current.Span.Start, current.Extents[current.Span.Start]) + Axes.ToPoint(page.Span.Before, page.Extents[page.Span.Before]);
         }
 
         /// <summary>

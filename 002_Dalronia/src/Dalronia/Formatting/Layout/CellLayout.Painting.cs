@@ -489,7 +489,7 @@ namespace Dalronia.Formatting.Layout {
         // retrieve the point from the corresponding pair
         var edge2 = Span.Orthogonal(edge1);
         // retrieve the corresponding point
-        var point = location + Axes.n2B11(edge1, coordinates.baseCoordinates[edge1] + 0.5d * coordinates.offsets[edge1]) + Axes.n2B11(edge2, coordinates.baseCoordinates[edge2] + 0.5d * coordinates.offsets[edge2]);
+        var point = location + Axes.ToPoint(edge1, coordinates.baseCoordinates[edge1] + 0.5d * coordinates.offsets[edge1]) + Axes.ToPoint(edge2, coordinates.baseCoordinates[edge2] + 0.5d * coordinates.offsets[edge2]);
         // create the data matrix
         var corner = new SideMap<BorderDrawing.BorderEdge>();
         // assign into proper values
@@ -520,10 +520,10 @@ namespace Dalronia.Formatting.Layout {
       if (Definition.IsInline) {
         // The child's offset is measured from the parent's start inset, so that inset is
         // subtracted.
-        result += Axes.n2B11(cursor.End, Offset + this.minimumHeight - this.Parent.Extents[parentSpan.Start]);
+        result += Axes.ToPoint(cursor.End, Offset + this.minimumHeight - this.Parent.Extents[parentSpan.Start]);
         var alignment = Align;
         if (alignment != null) {
-          result += Axes.n2B11(cursor.Before, alignment.Offset);
+          result += Axes.ToPoint(cursor.Before, alignment.Offset);
         }
       }
       if (Definition.IsFloat) {
@@ -535,7 +535,7 @@ namespace Dalronia.Formatting.Layout {
         result = CellSpec.Cell.Origin;
       }
       if (Definition.IsBlock) {
-        result += Axes.n2B11(cursor.After, Offset + minimumHeight - Parent.Extents[parentSpan.Before]);
+        result += Axes.ToPoint(cursor.After, Offset + minimumHeight - Parent.Extents[parentSpan.Before]);
       }
       // return the calculated position
       return result;
@@ -708,7 +708,7 @@ namespace Dalronia.Formatting.Layout {
               // Use normal char
               var leaderChar = ChildSegments[0].CurrentLine.ToString()[0];
               // Create start point
-              var startPoint = this.Origin + Axes.n2B11(Span.Start, Extents[Span.Start] - (currPos - two));
+              var startPoint = this.Origin + Axes.ToPoint(Span.Start, Extents[Span.Start] - (currPos - two));
               // Starting group
               var leaderText = new System.Text.StringBuilder();
               // Form chars
@@ -759,9 +759,9 @@ namespace Dalronia.Formatting.Layout {
           // The Fixed mode draws a single rule between two corner cells along the Before side.
           var cells = new BorderCell[1, 2];
           var edge = new BorderDrawing.BorderEdge(new Border(behavior.BorderWidth, behavior.BorderColor, behavior.BorderStyle, false), 0, Span.Before, Span, Span.Before);
-          var start = this.Origin + Axes.n2B11(Span.Start, Extents[Span.Start]);
+          var start = this.Origin + Axes.ToPoint(Span.Start, Extents[Span.Start]);
           cells[0, 0] = new BorderCell(start, SideMap<BorderDrawing.BorderEdge>.FromStartEnd(Span, null, null, null, edge));
-          var end = this.Origin + Axes.n2B11(Span.End, Extents[Span.End]);
+          var end = this.Origin + Axes.ToPoint(Span.End, Extents[Span.End]);
           cells[0, 1] = new BorderCell(end, SideMap<BorderDrawing.BorderEdge>.FromStartEnd(Span, null, null, edge, null));
           BorderCell.Paint(cells, Span, Canvas.Source);
           break;

@@ -607,7 +607,7 @@ namespace Dalronia.Formatting.Layout
                 component.Process(Origin, Span.Create(0, Span.Axis));
             if (!style.IsFirstPass)
             {
-                bufferProcess.Paint(Canvas.Source, Origin + Axes.n2B11(Span.Start, Extents[Span.Start]), Span);
+                bufferProcess.Paint(Canvas.Source, Origin + Axes.ToPoint(Span.Start, Extents[Span.Start]), Span);
             }
         }
 

@@ -596,7 +596,7 @@ namespace Dalronia.Formatting.Layout {
             // rows.
             int rowCount = table.HeaderRows + grid.RowCount + table.FooterRows;
             BorderCell[,] borderCells = new BorderCell[rowCount + 1, table.Columns + 1];
-            Position topLeft = origin + Axes.n2B11(Span.Start, Extents.ContentValues[Span.Start]) + Axes.n2B11(Span.Before, Extents.ContentValues[Span.Before]) + Axes.n2B11(Span.Before, table.TableLayoutContentData.Extent);
+            Position topLeft = origin + Axes.ToPoint(Span.Start, Extents.ContentValues[Span.Start]) + Axes.ToPoint(Span.Before, Extents.ContentValues[Span.Before]) + Axes.ToPoint(Span.Before, table.TableLayoutContentData.Extent);
             int columnCount = table.Columns;
             int[] rowIndices = new int[rowCount];
             int i;

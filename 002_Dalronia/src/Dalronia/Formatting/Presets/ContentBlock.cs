@@ -2657,7 +2657,7 @@ namespace Dalronia.Formatting.Presets
                         // Each corner lies half the border offset inward from the base edge on
                         // both adjoining sides. The corner is therefore centred on the border line
                         // rather than on its outer edge.
-                        var corner = childOrigin + SideHelper.n2B11(side, coordinates.Base[side] + 0.5 * coordinates.Offset[side]) + SideHelper.n2B11(nextSide, coordinates.Base[nextSide] + 0.5 * coordinates.Offset[nextSide]);
+                        var corner = childOrigin + SideHelper.ToPoint(side, coordinates.Base[side] + 0.5 * coordinates.Offset[side]) + SideHelper.ToPoint(nextSide, coordinates.Base[nextSide] + 0.5 * coordinates.Offset[nextSide]);
 
                         if (side == Span.Right)
                         {
