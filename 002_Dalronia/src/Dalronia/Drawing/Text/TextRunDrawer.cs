@@ -320,7 +320,7 @@ namespace Dalronia.Drawing.Text
 			// is placed by its own width on the proper side.
 			if (edge == Edge.Left)
 			{
-				Location offset = EdgeHelper.n2B60(edge, currentRun.RunWidth);
+				Location offset = EdgeHelper.ToPoint(edge, currentRun.RunWidth);
 				transform = transform.Multiply(1.0, 0.0, 0.0, 1.0, offset.X, offset.Y);
 			}
 			if (runFlushed != null)
@@ -329,7 +329,7 @@ namespace Dalronia.Drawing.Text
 			}
 			if (edge == Edge.Right)
 			{
-				Location offset2 = EdgeHelper.n2B60(edge, currentRun.RunWidth);
+				Location offset2 = EdgeHelper.ToPoint(edge, currentRun.RunWidth);
 				transform = transform.Multiply(1.0, 0.0, 0.0, 1.0, offset2.X, offset2.Y);
 			}
 			currentRun.Text.Length = 0;

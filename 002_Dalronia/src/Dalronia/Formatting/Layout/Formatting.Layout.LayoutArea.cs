@@ -34,10 +34,10 @@ namespace Dalronia.Formatting.Layout {
 				if (draw && frames.n0623.n2D01 != frames.n0EB6.n2D01) {
 					n2406 first = new n2406((n1F21)frames.n0623.Clone());
 					n2406 last = new n2406((n1F21)frames.n0EB6.Clone());
-					Location position = Origin + EdgeHelper.n2B60(Bounds.Start, Edges[Bounds.Start]);
+					Location position = Origin + EdgeHelper.ToPoint(Bounds.Start, Edges[Bounds.Start]);
 					double width = Edges.n618B.n24B1(Bounds.End);
 					if (Options.n60F5.Dest.n3C88) {
-						position += EdgeHelper.n2B60(Bounds.Start, (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale));
+						position += EdgeHelper.ToPoint(Bounds.Start, (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale));
 						width += (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale);
 					} else {
 						MarginStack leading = null;
@@ -53,7 +53,7 @@ namespace Dalronia.Formatting.Layout {
 							leading = leading ?? GetData<MarginStack>(AreaPropertyKeys.n846A, null);
 							if (leading != null && !ReferenceEquals(leading[true, false], MarginStack.EmptyData)) {
 								first.n3D5B(null, 65535);
-								position += EdgeHelper.n2B60(LayoutFrame.Create(0, Bounds.n241D).Start, (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale));
+								position += EdgeHelper.ToPoint(LayoutFrame.Create(0, Bounds.n241D).Start, (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale));
 								width += (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale);
 								break;
 							}
