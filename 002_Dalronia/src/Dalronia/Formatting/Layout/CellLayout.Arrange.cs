@@ -403,8 +403,8 @@ namespace Dalronia.Formatting.Layout
             int pointCount = state.Kind.Points.Count;
             Edge side = state.Kind.RootStage.OwnSide;
             // The track is opened on Span.End only when that edge matches the root stage side or
-            // the n1CD9 test passes. Otherwise it falls back to the root stage side.
-            Track track = state.Kind.Begin(this, Span.End != side && !Axes.n1CD9(Span.End, side) ? side : Span.End);
+            // the IsOpposite test passes. Otherwise it falls back to the root stage side.
+            Track track = state.Kind.Begin(this, Span.End != side && !Axes.IsOpposite(Span.End, side) ? side : Span.End);
             PrepareContainer(state);
             bool locked = state.Kind.Locked;
             SideMap<Interval> values = AxisValues;
@@ -413,7 +413,7 @@ namespace Dalronia.Formatting.Layout
             // Alignment applies only when the interval on this side is not NaN, the axes agree and
             // GetDisplayAlign returns something other than -1. With values null, every alignment
             // step below is skipped.
-            if (values[side].IsNaN || (Span.End != side && !Axes.n1CD9(Span.End, side)) || displayAlign == -1)
+            if (values[side].IsNaN || (Span.End != side && !Axes.IsOpposite(Span.End, side)) || displayAlign == -1)
             {
                 values = null;
             }
@@ -765,7 +765,7 @@ namespace Dalronia.Formatting.Layout
         private Edge PickEdge(StageStack stack, bool primary)
         {
             var side = primary ? Span.After : Span.End;
-            if (stack.RootStage == null || side == stack.RootStage.OwnSide || Axes.n1CD9(side, stack.RootStage.OwnSide))
+            if (stack.RootStage == null || side == stack.RootStage.OwnSide || Axes.IsOpposite(side, stack.RootStage.OwnSide))
             {
                 return side;
             }
@@ -884,7 +884,7 @@ namespace Dalronia.Formatting.Layout
                 values = AxisValues;
                 displayAlign = GetAlignKind();
 
-                if (values[side].IsNaN || (Span.After != side && !Axes.n1CD9(Span.After, side)) || displayAlign == -1)
+                if (values[side].IsNaN || (Span.After != side && !Axes.IsOpposite(Span.After, side)) || displayAlign == -1)
                 {
                     values = null;
                 }
