@@ -57,7 +57,7 @@ namespace Dalronia.Formatting.Layout
                     range.n1D19 -= range.n1804;
                     range.n1804 = 0;
                     double desiredLength = offset - step.Measure.RootStage.Extent[true, true].n1D19;
-                    double actualLength = Interval.n1D1A(desiredLength, 0, range.n1D19 - range.n1804, range.n09DA - range.n1804);
+                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, range.n1D19 - range.n1804, range.n09DA - range.n1804);
                     ShiftTabs(step.Measure.RootStage, actualLength);
                 }
 
@@ -74,7 +74,7 @@ namespace Dalronia.Formatting.Layout
                     if (len < 0 && style.IsLayoutDirty)
                     {
                         Range.Data ranges = step.Measure.RootStage.Extent[true, true];
-                        step.Measure.Trim(Interval.n1D1A(step.Offsets.GetSize(Span.End), ranges.GetLength(-1), ranges.GetLength(0), ranges.GetLength(1)));
+                        step.Measure.Trim(Interval.ToSignedRatio(step.Offsets.GetSize(Span.End), ranges.GetLength(-1), ranges.GetLength(0), ranges.GetLength(1)));
                     }
                     else
                         switch (stepType)
@@ -108,7 +108,7 @@ namespace Dalronia.Formatting.Layout
                                 break;
                             case 3:
                                 Range.Data rons = step.Measure.RootStage.Extent[true, true];
-                                step.Measure.Trim(Interval.n1D1A(step.Offsets.GetSize(Span.End), rons.GetLength(-1), rons.GetLength(0), rons.GetLength(1)));
+                                step.Measure.Trim(Interval.ToSignedRatio(step.Offsets.GetSize(Span.End), rons.GetLength(-1), rons.GetLength(0), rons.GetLength(1)));
                                 break;
                         }
 
@@ -153,7 +153,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     Range.Data rrr = row[true, true];
                     double desiredLength = len;
-                    double actualLength = Interval.n1D1A(desiredLength, 0, rrr.n1D19 - rrr.n1804, rrr.n09DA - rrr.n1804);
+                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, rrr.n1D19 - rrr.n1804, rrr.n09DA - rrr.n1804);
                     // The second walk retraces the same path as the first. It scales the same
                     // sibling sets by the clamped length, then recalculates each parent so the
                     // content size stays in step with the scaling.
