@@ -74,29 +74,19 @@ namespace Dalronia
         // The names the layout files call these by (Measure, Axes, EdgeHelper and Sides are this
         // class under other names there).
         public static readonly Side[] AllSides = All;
-        public static readonly Side[] n2B09 = All;
-        public static readonly Side[] n2B58 = All;
 
-        public static Side n37AB(Side side) { return Opposite(side); }
-        public static Side n2684(Side side) { return Opposite(side); }
         public static Side Normal(Side side) { return Opposite(side); }
-        public static Side n26D1(Side side) { return Opposite(side); }
 
         public static bool AreOpposite(Side first, Side second) { return IsOpposite(first, second); }
-        public static bool n1CBD(Side first, Side second) { return IsOpposite(first, second); }
-        public static bool n1CD9(Side first, Side second) { return IsOpposite(first, second); }
-        public static bool n1CB5(Side first, Side second) { return IsOpposite(first, second); }
 
         public static bool AreParallel(Side first, Side second) { return IsSameAxis(first, second); }
         public static bool IsParallel(Side first, Side second) { return IsSameAxis(first, second); }
 
         public static Vector Along(Side side, double length) { return ToPoint(side, length); }
-        public static Vector n2B11(Side side, double length) { return ToPoint(side, length); }
         public static Vector ToVector(Side side, double length) { return ToPoint(side, length); }
         public static Vector ToOffset(Side side, double length) { return ToPoint(side, length); }
         public static Vector FromSide(Side side, double length) { return ToPoint(side, length); }
         public static Vector Vector(Side side, double length) { return ToPoint(side, length); }
-        public static Vector n2B60(Side side, double length) { return ToPoint(side, length); }
 
         /// <summary>
         /// The side an edge names: an edge holds every side bit but its opposite's (Edges.Left = 15 ^ Side.Right).
