@@ -51,10 +51,6 @@ namespace Dalronia {
 			return 1;
 		}
 
-		public static double n1D1A(double x, double min, double value, double max) {
-			return ToSignedRatio(x, min, value, max);
-		}
-
 		public void Add(Extents.Data data) {
 			min += data.min;
 			Value += data.Value;
