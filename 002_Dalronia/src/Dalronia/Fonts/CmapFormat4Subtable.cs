@@ -62,7 +62,7 @@ namespace Dalronia.Fonts
 		public override void Save(Stream output)
 		{
 			Load();
-			FontWriter.n2206(output, 6);
+			FontWriter.WriteUInt16(output, 6);
 			// Writing always starts at code 0, so a run read from code 32 is written back with 32
 			// leading zero entries.
 			int firstCode = GetFirstCode();
@@ -72,13 +72,13 @@ namespace Dalronia.Fonts
 			if (entryCount > 65536/2-6)
 				throw new System.Exception("Incorrect CMAP Subtable.");
 			int length = 10+entryCount*2;
-			FontWriter.n2206(output, (uint)length);
+			FontWriter.WriteUInt16(output, (uint)length);
 
-			FontWriter.n2206(output, (uint)language);
-			FontWriter.n2206(output, (uint)firstCode);
-			FontWriter.n2206(output, (uint)entryCount);
+			FontWriter.WriteUInt16(output, (uint)language);
+			FontWriter.WriteUInt16(output, (uint)firstCode);
+			FontWriter.WriteUInt16(output, (uint)entryCount);
 			for(int i = 0; i < entryCount; i++)
-				FontWriter.n2206(output, (uint)GetGlyphIndex(firstCode+i));
+				FontWriter.WriteUInt16(output, (uint)GetGlyphIndex(firstCode+i));
 		}
 	}
 }

@@ -181,8 +181,8 @@ namespace Dalronia.Fonts
 						cFlags |= 8;
 				if (components.Count != i + 1)
 					cFlags |= 32;
-				FontWriter.n2206(stream, cFlags);
-				FontWriter.n2206(stream, (uint)component.GlyphIndex);
+				FontWriter.WriteUInt16(stream, cFlags);
+				FontWriter.WriteUInt16(stream, (uint)component.GlyphIndex);
 				switch (cFlags & 3)
 				{
 				case 0:
@@ -190,8 +190,8 @@ namespace Dalronia.Fonts
 					stream.WriteByte((byte)transfVals[5]);
 					break;
 				case 1:
-					FontWriter.n2206(stream, (uint)transfVals[4]);
-					FontWriter.n2206(stream, (uint)transfVals[5]);
+					FontWriter.WriteUInt16(stream, (uint)transfVals[4]);
+					FontWriter.WriteUInt16(stream, (uint)transfVals[5]);
 					break;
 				case 2:
 					stream.WriteByte((byte)transfVals[4]);

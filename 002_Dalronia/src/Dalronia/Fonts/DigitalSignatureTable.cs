@@ -67,8 +67,8 @@ namespace Dalronia.Fonts
         public void Save(Stream stream, IFontStamp stamp)
         {
             FontWriter.n4901(stream, (uint)version);
-            FontWriter.n2206(stream, (uint)signatureCount);
-            FontWriter.n2206(stream, (uint)flags);
+            FontWriter.WriteUInt16(stream, (uint)signatureCount);
+            FontWriter.WriteUInt16(stream, (uint)flags);
             uint offset = (uint)(8 + signatureCount * 12);
             for (int i = 0; i < signatureCount; i++)
             {
@@ -84,8 +84,8 @@ namespace Dalronia.Fonts
             for (int i = 0; i < signatureCount; i++)
             {
                 var table = signatures[i];
-                FontWriter.n2206(stream, (uint)table.Reserved1);
-                FontWriter.n2206(stream, (uint)table.Reserved2);
+                FontWriter.WriteUInt16(stream, (uint)table.Reserved1);
+                FontWriter.WriteUInt16(stream, (uint)table.Reserved2);
                 FontWriter.n4901(stream, (uint)table.SignatureLength);
                 stream.Write(table.Sign, 0, table.SignatureLength);
             }

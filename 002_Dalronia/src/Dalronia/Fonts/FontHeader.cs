@@ -139,12 +139,12 @@ namespace Dalronia.Fonts
 
 			FontWriter.n4B26(stream, version);
 			FontWriter.n4901(stream, (uint)dataLength);
-			FontWriter.n2206(stream, (uint)flags);
-			FontWriter.n2206(stream, (uint)xHeight);
-			FontWriter.n2206(stream, (uint)style);
-			FontWriter.n2206(stream, (uint)weight);
-			FontWriter.n2206(stream, (uint)capHeight);
-			FontWriter.n2206(stream, (uint)leading);
+			FontWriter.WriteUInt16(stream, (uint)flags);
+			FontWriter.WriteUInt16(stream, (uint)xHeight);
+			FontWriter.WriteUInt16(stream, (uint)style);
+			FontWriter.WriteUInt16(stream, (uint)weight);
+			FontWriter.WriteUInt16(stream, (uint)capHeight);
+			FontWriter.WriteUInt16(stream, (uint)leading);
 			byte[] aBytes = Utils.n2103(fontName);
 			stream.Write(aBytes, 0, aBytes.Length);
 			aBytes = Utils.n2103(fontCode);

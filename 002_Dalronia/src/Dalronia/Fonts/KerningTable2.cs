@@ -91,24 +91,24 @@ namespace Dalronia.Fonts
 
         public void Save(Stream stream, IFontStamp stamp)
         {
-            FontWriter.n2206(stream, (uint)version);
+            FontWriter.WriteUInt16(stream, (uint)version);
             int[] numbers = pairs.GetFontIds();
             int count = numbers.Length;
-            FontWriter.n2206(stream, (uint)count);
+            FontWriter.WriteUInt16(stream, (uint)count);
             for (int i = 0; i < count; i++)
             {
-                FontWriter.n2206(stream, 0u);
+                FontWriter.WriteUInt16(stream, 0u);
                 int pairCount = pairs.GetFontTable(numbers[i]).Count;
                 int length = 14 + pairCount * 6;
-                FontWriter.n2206(stream, (uint)length);
-                FontWriter.n2206(stream, (uint)numbers[i]);
-                FontWriter.n2206(stream, (uint)pairCount);
+                FontWriter.WriteUInt16(stream, (uint)length);
+                FontWriter.WriteUInt16(stream, (uint)numbers[i]);
+                FontWriter.WriteUInt16(stream, (uint)pairCount);
                 int entrySelector = (int)(Math.Log(pairCount)/Math.Log(2));
                 int searchRange = (int)(6*Math.Pow(2, entrySelector));
                 int rangeShift = pairCount*6 - searchRange;
-                FontWriter.n2206(stream, (uint)searchRange);
-                FontWriter.n2206(stream, (uint)entrySelector);
-                FontWriter.n2206(stream, (uint)rangeShift);
+                FontWriter.WriteUInt16(stream, (uint)searchRange);
+                FontWriter.WriteUInt16(stream, (uint)entrySelector);
+                FontWriter.WriteUInt16(stream, (uint)rangeShift);
                 System.Collections.Generic.SortedList<int, int> difference = pairs.GetFontTable(numbers[i]).GetPairs();
                 foreach (System.Collections.Generic.KeyValuePair<int, int> gg in difference)
                 {

@@ -56,8 +56,8 @@ namespace Dalronia.Fonts
 
         public void Save(Stream stream, IFontStamp stamp)
         {
-            FontWriter.n2206(stream, (uint)version);
-            FontWriter.n2206(stream, (uint)yPels.Length);
+            FontWriter.WriteUInt16(stream, (uint)version);
+            FontWriter.WriteUInt16(stream, (uint)yPels.Length);
             stream.Write(yPels, 0, yPels.Length);
         }
         #endregion

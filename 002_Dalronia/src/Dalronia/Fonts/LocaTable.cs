@@ -67,7 +67,7 @@ namespace Dalronia.Fonts
 				case 0:
 					for (int i = 0; i < offsets.Count; i++)
 					{
-						FontWriter.n2206(stream, (uint)(offsets[i] / 2));
+						FontWriter.WriteUInt16(stream, (uint)(offsets[i] / 2));
 					}
 					break;
 

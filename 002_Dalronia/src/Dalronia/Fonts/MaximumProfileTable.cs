@@ -227,22 +227,22 @@ namespace Dalronia.Fonts
         public void Save(Stream stream, IFontStamp stamp)
         {
             FontWriter.n4B26(stream, (float)version);
-            FontWriter.n2206(stream, (uint)numberOfGlyphs);
+            FontWriter.WriteUInt16(stream, (uint)numberOfGlyphs);
             if (version == 1)
             {
-                FontWriter.n2206(stream, (uint)maxPoints);
-                FontWriter.n2206(stream, (uint)maxContours);
-                FontWriter.n2206(stream, (uint)maxCompositePoints);
-                FontWriter.n2206(stream, (uint)maxCompositeContours);
-                FontWriter.n2206(stream, (uint)maxZones);
-                FontWriter.n2206(stream, (uint)maxTwilightPoints);
-                FontWriter.n2206(stream, (uint)maxStorage);
-                FontWriter.n2206(stream, (uint)maxFunctionDefs);
-                FontWriter.n2206(stream, (uint)maxInstructionDefs);
-                FontWriter.n2206(stream, (uint)maxStackElements);
-                FontWriter.n2206(stream, (uint)maxSizeOfInstructions);
-                FontWriter.n2206(stream, (uint)maxComponentElements);
-                FontWriter.n2206(stream, (uint)maxComponentDepth);
+                FontWriter.WriteUInt16(stream, (uint)maxPoints);
+                FontWriter.WriteUInt16(stream, (uint)maxContours);
+                FontWriter.WriteUInt16(stream, (uint)maxCompositePoints);
+                FontWriter.WriteUInt16(stream, (uint)maxCompositeContours);
+                FontWriter.WriteUInt16(stream, (uint)maxZones);
+                FontWriter.WriteUInt16(stream, (uint)maxTwilightPoints);
+                FontWriter.WriteUInt16(stream, (uint)maxStorage);
+                FontWriter.WriteUInt16(stream, (uint)maxFunctionDefs);
+                FontWriter.WriteUInt16(stream, (uint)maxInstructionDefs);
+                FontWriter.WriteUInt16(stream, (uint)maxStackElements);
+                FontWriter.WriteUInt16(stream, (uint)maxSizeOfInstructions);
+                FontWriter.WriteUInt16(stream, (uint)maxComponentElements);
+                FontWriter.WriteUInt16(stream, (uint)maxComponentDepth);
             }
         }
         #endregion

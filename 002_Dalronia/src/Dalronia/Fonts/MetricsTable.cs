@@ -90,7 +90,7 @@ namespace Dalronia.Fonts
             CompactMetrics();
             for (int i = 0; i < numberOfHMetrics; i++)
             {
-                FontWriter.n2206(stream, (uint)advanceWidths[i]);
+                FontWriter.WriteUInt16(stream, (uint)advanceWidths[i]);
                 FontWriter.n21BD(stream, leftSideBearings[i]);
             }
             for (int i = numberOfHMetrics; i < numberOfGlyphs; i++)

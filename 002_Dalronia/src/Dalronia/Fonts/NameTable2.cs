@@ -369,8 +369,8 @@ namespace Dalronia.Fonts
         {
             int count = Records.Count;
             FontWriter.n21BD(stream, 0);
-            FontWriter.n2206(stream, (uint)count);
-            FontWriter.n2206(stream, (uint)(6 + 12 * count));
+            FontWriter.WriteUInt16(stream, (uint)count);
+            FontWriter.WriteUInt16(stream, (uint)(6 + 12 * count));
             NameRecord record;
 
             for (int i = 0; i < count - 1; i++)
@@ -464,7 +464,7 @@ namespace Dalronia.Fonts
                 }
 
                 FontWriter.n21BD(stream, buffer.Length);
-                FontWriter.n2206(stream, (uint)offsets[i]);
+                FontWriter.WriteUInt16(stream, (uint)offsets[i]);
             }
             int size = (int)memory.Length;
             byte[] buff = new byte[size];

@@ -409,10 +409,10 @@ namespace Dalronia.Fonts
 
 		public void Save(Stream stream, IFontStamp stamp)
 		{
-			FontWriter.n2206(stream, (UInt32)version);
+			FontWriter.WriteUInt16(stream, (UInt32)version);
 			FontWriter.n21BD(stream, avgCharWidth);
-			FontWriter.n2206(stream, (uint)weightClass);
-			FontWriter.n2206(stream, (uint)widthClass);
+			FontWriter.WriteUInt16(stream, (uint)weightClass);
+			FontWriter.WriteUInt16(stream, (uint)widthClass);
 			FontWriter.n21BD(stream, embedding.Permissions);
 			FontWriter.n21BD(stream, metrics.n208F);
 			FontWriter.n21BD(stream, metrics.n2090);
@@ -431,9 +431,9 @@ namespace Dalronia.Fonts
 			FontWriter.n4901(stream, unicodeRanges[2]);
 			FontWriter.n4901(stream, unicodeRanges[3]);
 			stream.Write(vendor.IdBytes, 0, 4);
-			FontWriter.n2206(stream, (uint)typoAscender);
-			FontWriter.n2206(stream, (uint)typoDescender);
-			FontWriter.n2206(stream, (uint)typoLineGap);
+			FontWriter.WriteUInt16(stream, (uint)typoAscender);
+			FontWriter.WriteUInt16(stream, (uint)typoDescender);
+			FontWriter.WriteUInt16(stream, (uint)typoLineGap);
 			if (version == 0) return;
 			FontWriter.n21BD(stream, winAscent);
 			FontWriter.n21BD(stream, winDescent);

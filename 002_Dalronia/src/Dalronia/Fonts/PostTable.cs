@@ -272,7 +272,7 @@ namespace Dalronia.Fonts
 				}
 			if (version == 2.5)
 			{
-				FontWriter.n2206(stream, (uint)count);
+				FontWriter.WriteUInt16(stream, (uint)count);
 				for (int i = 0; i < count; i++)
 				{
 					stream.WriteByte((byte)(list.IndexOf(names[i]) - i));
@@ -282,18 +282,18 @@ namespace Dalronia.Fonts
 			if (version == 2)
 			{
 				ArrayList dop = new ArrayList();
-				FontWriter.n2206(stream, (uint)count);
+				FontWriter.WriteUInt16(stream, (uint)count);
 				int ind = 258;
 				int sum = 0;
 				for (int i = 0; i < count; i++)
 				{
 					if (list.Contains(names[i]))
 					{
-						FontWriter.n2206(stream, (uint)list.IndexOf(names[i]));
+						FontWriter.WriteUInt16(stream, (uint)list.IndexOf(names[i]));
 					}
 					else
 					{
-						FontWriter.n2206(stream, (uint)ind);
+						FontWriter.WriteUInt16(stream, (uint)ind);
 						int maxn = names[i].Length;
 						sum += maxn + 1;
 						byte[] bts = new byte[maxn + 1];
