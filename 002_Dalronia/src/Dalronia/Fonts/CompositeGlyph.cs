@@ -161,11 +161,11 @@ namespace Dalronia.Fonts
 		public override void Save(Stream stream)
 		{
 			Load();
-			FontWriter.n21BD(stream, -1);
-			FontWriter.n21BD(stream, bounds.Left);
-			FontWriter.n21BD(stream, bounds.Top);
-			FontWriter.n21BD(stream, bounds.Right);
-			FontWriter.n21BD(stream, bounds.Bottom);
+			FontWriter.WriteInt16(stream, -1);
+			FontWriter.WriteInt16(stream, bounds.Left);
+			FontWriter.WriteInt16(stream, bounds.Top);
+			FontWriter.WriteInt16(stream, bounds.Right);
+			FontWriter.WriteInt16(stream, bounds.Bottom);
 			for (int i = 0; i < components.Count; i++)
 			{
 				Component component = (Component)components[i];
@@ -198,8 +198,8 @@ namespace Dalronia.Fonts
 					stream.WriteByte((byte)transfVals[5]);
 					break;
 				default:
-					FontWriter.n21BD(stream, (Int32)transfVals[4]);
-					FontWriter.n21BD(stream, (Int32)transfVals[5]);
+					FontWriter.WriteInt16(stream, (Int32)transfVals[4]);
+					FontWriter.WriteInt16(stream, (Int32)transfVals[5]);
 					break;
 				}
 				//матрица симметрична, три случая:

@@ -99,15 +99,15 @@ namespace Dalronia.Fonts
         public void Save(Stream stream, IFontStamp stamp)
         {
             FontWriter.n4B26(stream, version);
-            FontWriter.n21BD(stream, ascender);
-            FontWriter.n21BD(stream, descender);
-            FontWriter.n21BD(stream, lineGap);
-            FontWriter.n21BD(stream, advanceWidthMax);
-            FontWriter.n21BD(stream, minLeftSideBearing);
-            FontWriter.n21BD(stream, minRightSideBearing);
-            FontWriter.n21BD(stream, xMaxExtent);
-            FontWriter.n21BD(stream, caretSlopeRise);
-            FontWriter.n21BD(stream, caretSlopeRun);
+            FontWriter.WriteInt16(stream, ascender);
+            FontWriter.WriteInt16(stream, descender);
+            FontWriter.WriteInt16(stream, lineGap);
+            FontWriter.WriteInt16(stream, advanceWidthMax);
+            FontWriter.WriteInt16(stream, minLeftSideBearing);
+            FontWriter.WriteInt16(stream, minRightSideBearing);
+            FontWriter.WriteInt16(stream, xMaxExtent);
+            FontWriter.WriteInt16(stream, caretSlopeRise);
+            FontWriter.WriteInt16(stream, caretSlopeRun);
         }
 
         public double Version

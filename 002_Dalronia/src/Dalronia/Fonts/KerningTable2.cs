@@ -113,7 +113,7 @@ namespace Dalronia.Fonts
                 foreach (System.Collections.Generic.KeyValuePair<int, int> gg in difference)
                 {
                     FontWriter.n4901(stream, (uint)gg.Key);
-                    FontWriter.n21BD(stream, (short)gg.Value);
+                    FontWriter.WriteInt16(stream, (short)gg.Value);
                 }
             }
         }

@@ -91,11 +91,11 @@ namespace Dalronia.Fonts
             for (int i = 0; i < numberOfHMetrics; i++)
             {
                 FontWriter.WriteUInt16(stream, (uint)advanceWidths[i]);
-                FontWriter.n21BD(stream, leftSideBearings[i]);
+                FontWriter.WriteInt16(stream, leftSideBearings[i]);
             }
             for (int i = numberOfHMetrics; i < numberOfGlyphs; i++)
             {
-                FontWriter.n21BD(stream, leftSideBearings[i]);
+                FontWriter.WriteInt16(stream, leftSideBearings[i]);
             }
         }
         #endregion

@@ -368,7 +368,7 @@ namespace Dalronia.Fonts
         public void Save(Stream stream, IFontStamp stamp)
         {
             int count = Records.Count;
-            FontWriter.n21BD(stream, 0);
+            FontWriter.WriteInt16(stream, 0);
             FontWriter.WriteUInt16(stream, (uint)count);
             FontWriter.WriteUInt16(stream, (uint)(6 + 12 * count));
             NameRecord record;
@@ -423,10 +423,10 @@ namespace Dalronia.Fonts
             for (int i = 0; i < count; i++)
             {
                 nameRecord = Records[i];
-                FontWriter.n21BD(stream, nameRecord.platformId);
-                FontWriter.n21BD(stream, nameRecord.encodingId);
-                FontWriter.n21BD(stream, nameRecord.languageId);
-                FontWriter.n21BD(stream, (int)nameRecord.nameId);
+                FontWriter.WriteInt16(stream, nameRecord.platformId);
+                FontWriter.WriteInt16(stream, nameRecord.encodingId);
+                FontWriter.WriteInt16(stream, nameRecord.languageId);
+                FontWriter.WriteInt16(stream, (int)nameRecord.nameId);
                 if (nameRecord.platformId == 3 && nameRecord.encodingId == 4 && nameRecord.languageId == 0x404)
                 {
                     byte[] big5 = System.Text.Encoding.GetEncoding(950).GetBytes(nameRecord.value);
@@ -463,7 +463,7 @@ namespace Dalronia.Fonts
                     }
                 }
 
-                FontWriter.n21BD(stream, buffer.Length);
+                FontWriter.WriteInt16(stream, buffer.Length);
                 FontWriter.WriteUInt16(stream, (uint)offsets[i]);
             }
             int size = (int)memory.Length;

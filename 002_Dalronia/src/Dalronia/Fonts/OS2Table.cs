@@ -410,21 +410,21 @@ namespace Dalronia.Fonts
 		public void Save(Stream stream, IFontStamp stamp)
 		{
 			FontWriter.WriteUInt16(stream, (UInt32)version);
-			FontWriter.n21BD(stream, avgCharWidth);
+			FontWriter.WriteInt16(stream, avgCharWidth);
 			FontWriter.WriteUInt16(stream, (uint)weightClass);
 			FontWriter.WriteUInt16(stream, (uint)widthClass);
-			FontWriter.n21BD(stream, embedding.Permissions);
-			FontWriter.n21BD(stream, metrics.n208F);
-			FontWriter.n21BD(stream, metrics.n2090);
-			FontWriter.n21BD(stream, metrics.n2091);
-			FontWriter.n21BD(stream, metrics.n2092);
-			FontWriter.n21BD(stream, metrics.n2093);
-			FontWriter.n21BD(stream, metrics.n2094);
-			FontWriter.n21BD(stream, metrics.n2095);
-			FontWriter.n21BD(stream, metrics.n2096);
-			FontWriter.n21BD(stream, metrics.n2097);
-			FontWriter.n21BD(stream, metrics.n2098);
-			FontWriter.n21BD(stream, familyClass);
+			FontWriter.WriteInt16(stream, embedding.Permissions);
+			FontWriter.WriteInt16(stream, metrics.n208F);
+			FontWriter.WriteInt16(stream, metrics.n2090);
+			FontWriter.WriteInt16(stream, metrics.n2091);
+			FontWriter.WriteInt16(stream, metrics.n2092);
+			FontWriter.WriteInt16(stream, metrics.n2093);
+			FontWriter.WriteInt16(stream, metrics.n2094);
+			FontWriter.WriteInt16(stream, metrics.n2095);
+			FontWriter.WriteInt16(stream, metrics.n2096);
+			FontWriter.WriteInt16(stream, metrics.n2097);
+			FontWriter.WriteInt16(stream, metrics.n2098);
+			FontWriter.WriteInt16(stream, familyClass);
 			stream.Write(panose.GetValue(), 0, 10);
 			FontWriter.n4901(stream, unicodeRanges[0]); ;
 			FontWriter.n4901(stream, unicodeRanges[1]);
@@ -435,19 +435,19 @@ namespace Dalronia.Fonts
 			FontWriter.WriteUInt16(stream, (uint)typoDescender);
 			FontWriter.WriteUInt16(stream, (uint)typoLineGap);
 			if (version == 0) return;
-			FontWriter.n21BD(stream, winAscent);
-			FontWriter.n21BD(stream, winDescent);
-			FontWriter.n21BD(stream, codePageLow);
-			FontWriter.n21BD(stream, codePageHigh);
-			FontWriter.n21BD(stream, lastCharIndex);
+			FontWriter.WriteInt16(stream, winAscent);
+			FontWriter.WriteInt16(stream, winDescent);
+			FontWriter.WriteInt16(stream, codePageLow);
+			FontWriter.WriteInt16(stream, codePageHigh);
+			FontWriter.WriteInt16(stream, lastCharIndex);
 			FontWriter.n4901(stream, codePageRanges[0]);
 			FontWriter.n4901(stream, codePageRanges[1]);
 			if (version == 1) return;
-			FontWriter.n21BD(stream, xHeight);
-			FontWriter.n21BD(stream, capHeight);
-			FontWriter.n21BD(stream, defaultChar);
-			FontWriter.n21BD(stream, breakChar);
-			FontWriter.n21BD(stream, maxContext);
+			FontWriter.WriteInt16(stream, xHeight);
+			FontWriter.WriteInt16(stream, capHeight);
+			FontWriter.WriteInt16(stream, defaultChar);
+			FontWriter.WriteInt16(stream, breakChar);
+			FontWriter.WriteInt16(stream, maxContext);
 		}
 
 		public class VendorId

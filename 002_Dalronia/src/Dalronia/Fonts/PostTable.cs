@@ -257,8 +257,8 @@ namespace Dalronia.Fonts
 			if (version == 0) version = 2;
 			FontWriter.n4B26(stream, version);
 			FontWriter.n4B26(stream, italicAngle);
-			FontWriter.n21BD(stream, underlinePosition);
-			FontWriter.n21BD(stream, underlineThickness);
+			FontWriter.WriteInt16(stream, underlinePosition);
+			FontWriter.WriteInt16(stream, underlineThickness);
 			FontWriter.n4901(stream, (uint)isFixedPitch);
 			FontWriter.n4901(stream, (uint)minMemType42);
 			FontWriter.n4901(stream, (uint)maxMemType42);
