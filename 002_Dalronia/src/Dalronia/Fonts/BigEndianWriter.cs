@@ -209,13 +209,6 @@ namespace Dalronia.Fonts {
             }
             while (streamLength > src.Position);
         }
-        // The names the sfnt table writers call.
-        public static void n21BD(Stream stream, int value) {
-            WriteInt16(stream, value);
-        }
-        public static void n2206(Stream stream, uint value) {
-            WriteUInt16(stream, value);
-        }
     }
 }
 
