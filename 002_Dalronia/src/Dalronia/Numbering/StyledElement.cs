@@ -106,7 +106,7 @@ namespace Dalronia.Numbering
 			return FindChild(nameKey);
 		}
 
-		public StyledElement n60B2(int nameKey)
+		public StyledElement GetChildByKey(int nameKey)
 		{
 			return FindChild(nameKey);
 		}
