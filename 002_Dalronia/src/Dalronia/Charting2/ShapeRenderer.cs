@@ -475,7 +475,7 @@ namespace Dalronia.Charting2 {
 
         public void DrawImageNode() {
             if (mode == RenderMode2.Skip) return;
-            ElementBase image = element.n759C(117443164);
+            ElementBase image = element.FindChildByKey(117443164);
             if (image == null) return;
             Dalronia.Publisher.Paging.PageSet pageSet = null;
             Begin(image);
@@ -495,7 +495,7 @@ namespace Dalronia.Charting2 {
             }
             box = transformStack.n44B6(box);
             box = canvas.State.n4D6B.Transform(box).BBox;
-            ElementBase textBox = Element.n759C(117445980);
+            ElementBase textBox = Element.FindChildByKey(117445980);
             if (textBox != null) {
                 // A missing inset attribute falls back to the shared default. The insets move each
                 // edge inward, with top lowered and bottom raised because y points up.
@@ -504,7 +504,7 @@ namespace Dalronia.Charting2 {
                     box.Left + inset[0].GetLength(Xml.Attributes.AttributeKind.Scale, this, Drawing.ViewportBase.n44E4.X),
                     box.Top - inset[1].GetLength(Xml.Attributes.AttributeKind.Scale, this, Drawing.ViewportBase.n44E4.Y),
                     box.Right - inset[2].GetLength(Xml.Attributes.AttributeKind.Scale, this, Drawing.ViewportBase.n44E4.X),
-                    box.Bottom + inset[3].GetLength(Xml.Attributes.AttributeKind.Scale, this, Drawing.ViewportBase.n44E4.Y)), textBox.n759C(486544947)));
+                    box.Bottom + inset[3].GetLength(Xml.Attributes.AttributeKind.Scale, this, Drawing.ViewportBase.n44E4.Y)), textBox.FindChildByKey(486544947)));
                 // The first text box on a page with unset (infinite) bounds supplies the canvas
                 // and page bounds.
                 if (double.IsInfinity(canvas.BBox.Left) || double.IsInfinity(canvas.BBox.Top)) {

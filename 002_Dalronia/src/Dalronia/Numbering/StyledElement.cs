@@ -111,7 +111,7 @@ namespace Dalronia.Numbering
 			return FindChild(nameKey);
 		}
 
-		public StyledElement n759C(int nameKey)
+		public StyledElement FindChildByKey(int nameKey)
 		{
 			return FindChild(nameKey);
 		}

@@ -150,7 +150,7 @@ namespace Dalronia.Charting2
                 Grid.Load(renderer, this);
 
             // A renderer assigned before Load is kept. Otherwise one is looked up and loaded.
-            Renderer = Renderer ?? n759C(117446019) as ElementRenderer;
+            Renderer = Renderer ?? FindChildByKey(117446019) as ElementRenderer;
             if (Renderer != null)
                 Renderer.Load(renderer);
         }
@@ -159,7 +159,7 @@ namespace Dalronia.Charting2
 
         protected virtual void LoadStyles(ShapeRenderer renderer)
         {
-            var style = n759C(117444484);
+            var style = FindChildByKey(117444484);
             if (style != null)
             {
                 Offset = style.Attributes.Get(3041) as PointAttribute;

@@ -108,9 +108,9 @@ namespace Dalronia.Diagrams.Shapes {
 			// the render context stays balanced.
 			if (renderContext.Source != null) {
 
-				var drawingElement = sourceXML.n759C(268438181) ?? sourceXML.n759C(268435618);
+				var drawingElement = sourceXML.FindChildByKey(268438181) ?? sourceXML.FindChildByKey(268435618);
 
-				var anchorEl = drawingElement != null ? drawingElement.n759C(268437376) : null;
+				var anchorEl = drawingElement != null ? drawingElement.FindChildByKey(268437376) : null;
 
 				if (anchorEl != null) {
 
@@ -125,11 +125,11 @@ namespace Dalronia.Diagrams.Shapes {
 					var bbox = new BoundingBox(0, 0, w, h);
 					renderContext.Source.Bounds = bbox;
 
-					var graphicEl = drawingElement.n759C(620759355);
+					var graphicEl = drawingElement.FindChildByKey(620759355);
 
 					if (graphicEl != null) {
 
-						var shapeEl = graphicEl.n759C(620759356);
+						var shapeEl = graphicEl.FindChildByKey(620759356);
 
 						if (shapeEl != null) {
 

@@ -30,7 +30,7 @@ namespace Dalronia.Diagrams.Shapes {
 			// last element.
 			foreach (StyledElement childElement in guideElements.Keys) {
 
-				numAttr = childElement.n759C(436211818).Attributes[4136] as NumberAttribute;
+				numAttr = childElement.FindChildByKey(436211818).Attributes[4136] as NumberAttribute;
 
 				if (numAttr != null) {
 					number = (int)numAttr.Number;
@@ -40,7 +40,7 @@ namespace Dalronia.Diagrams.Shapes {
 
 			foreach (StyledElement childElement in pathElements.Keys) {
 
-				numAttr = childElement.n759C(436211818).Attributes[4136] as NumberAttribute;
+				numAttr = childElement.FindChildByKey(436211818).Attributes[4136] as NumberAttribute;
 
 				if (numAttr != null) {
 					number = (int)numAttr.Number;

@@ -36,11 +36,11 @@ namespace Dalronia.Diagrams.Shapes {
 			context.guideValues.Add("h", layoutH);
 
 			StyledElement shapeType = null;
-			var cnvPr = element.n759C(436212675);
+			var cnvPr = element.FindChildByKey(436212675);
 
 			if (cnvPr != null) {
 
-				var cNvSpPr = cnvPr.n759C(620761198);
+				var cNvSpPr = cnvPr.FindChildByKey(620761198);
 
 				if (cNvSpPr != null) {
 					// A preset name on the element takes priority over the context's node type; an
@@ -52,7 +52,7 @@ namespace Dalronia.Diagrams.Shapes {
 			shapeType = shapeType ?? drawingML.NodeMap[context.NodeType];
 
 
-			var avLst = shapeType.n759C(620757346);
+			var avLst = shapeType.FindChildByKey(620757346);
 
 			// Adjust values are stored first and guide formulas second, so a guide with the same
 			// name overwrites an adjust value and may read values stored before it.
@@ -64,7 +64,7 @@ namespace Dalronia.Diagrams.Shapes {
 				}
 			}
 
-			avLst = shapeType.n759C(620759315);
+			avLst = shapeType.FindChildByKey(620759315);
 
 			if (avLst != null) {
 				//save each shape component position

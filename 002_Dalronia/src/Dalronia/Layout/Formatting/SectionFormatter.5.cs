@@ -40,7 +40,7 @@ namespace Dalronia.Layout.Formatting
             }
 
             ElementNode lastText = second.n7C44(5302);
-            ElementNode firstText = first.n759C(486544566);
+            ElementNode firstText = first.FindChildByKey(486544566);
             if (lastText == null || firstText == null)
             {
                 return false;
@@ -48,7 +48,7 @@ namespace Dalronia.Layout.Formatting
 
             // Steps one level further into each run to reach the text node whose characters are
             // compared. Both lookups must succeed or the runs are treated as not joinable.
-            firstText = firstText.n759C(1);
+            firstText = firstText.FindChildByKey(1);
             lastText = lastText.n7C44(1);
 
             if (lastText == null || firstText == null)
@@ -69,8 +69,8 @@ namespace Dalronia.Layout.Formatting
 
         private bool ChildrenMatch(ElementNode first, ElementNode second)
         {
-            ElementNode firstProperties = first.n759C(486543774);
-            ElementNode secondProperties = second.n759C(486543774);
+            ElementNode firstProperties = first.FindChildByKey(486543774);
+            ElementNode secondProperties = second.FindChildByKey(486543774);
 
             // Two runs with no property block both count as matching. Exactly one missing counts
             // as a mismatch.

@@ -124,7 +124,7 @@ namespace Dalronia.PageLayout.Formatting
 
 		protected override void BuildTable(ContentElement element, TableContent table)
 		{
-			var columns = ((XmlElement)element.SourceNode).n759C(620762412);
+			var columns = ((XmlElement)element.SourceNode).FindChildByKey(620762412);
 			if (columns != null)
 			{
 				tableBuilder.n7A89(columns, ((XmlElement)element.SourceNode).Style);
@@ -479,7 +479,7 @@ namespace Dalronia.PageLayout.Formatting
 					XmlElement outlineElement = null;
 					if (container != null)
 					{
-						outlineElement = container.n759C(620757506);
+						outlineElement = container.FindChildByKey(620757506);
 					}
 
 					n1CC6Attribute outlineAttribute = null;
