@@ -139,14 +139,14 @@ namespace Dalronia.Numbering
 		/// The first descendant (depth first, the element itself not counted) whose local name has the given code, or null
 		/// (older twin FormatElement.FindDescendant, BorderResolver.cs:121 -- the run's text at the seam of two runs).
 		/// </summary>
-		public StyledElement n7C44(int localNameId)
+		public StyledElement FindDescendant(int localNameId)
 		{
 			foreach (IXmlNode child in Children)
 			{
 				if (child.Name.LocalName.Id == localNameId && child is StyledElement)
 					return (StyledElement)child;
 				StyledElement element = child as StyledElement;
-				StyledElement found = element == null ? null : element.n7C44(localNameId);
+				StyledElement found = element == null ? null : element.FindDescendant(localNameId);
 				if (found != null)
 					return found;
 			}

@@ -39,7 +39,7 @@ namespace Dalronia.Layout.Formatting
                 return false;
             }
 
-            ElementNode lastText = second.n7C44(5302);
+            ElementNode lastText = second.FindDescendant(5302);
             ElementNode firstText = first.FindChildByKey(486544566);
             if (lastText == null || firstText == null)
             {
@@ -49,7 +49,7 @@ namespace Dalronia.Layout.Formatting
             // Steps one level further into each run to reach the text node whose characters are
             // compared. Both lookups must succeed or the runs are treated as not joinable.
             firstText = firstText.FindChildByKey(1);
-            lastText = lastText.n7C44(1);
+            lastText = lastText.FindDescendant(1);
 
             if (lastText == null || firstText == null)
             {
