@@ -53,7 +53,7 @@ namespace Dalronia {
 		/// The four physical sides named through the direction's mapping, bottom and left first
 		/// (the caller's order), each with its opposite.
 		/// </summary>
-		public static SideMap<T> n35E0(SideNames direction, T bottom, T left, T top, T right) {
+		public static SideMap<T> FromBottomLeft(SideNames direction, T bottom, T left, T top, T right) {
 			SideMap<T> bounds = new SideMap<T>();
 			bounds.SetSides(direction.Left, left, right);
 			bounds.SetSides(direction.Top, top, bottom);

@@ -338,7 +338,7 @@ namespace Dalronia.PageLayout.Formatting
 			right = double.IsNaN(right) ? 0 : right;
 			top = double.IsNaN(top) ? 0 : top;
 
-			return SideMap<Padding>.n35E0(formatElement.Parent.Edges, new Padding(bottom, true), new Padding(left, false), new Padding(top, true), new Padding(right, false));
+			return SideMap<Padding>.FromBottomLeft(formatElement.Parent.Edges, new Padding(bottom, true), new Padding(left, false), new Padding(top, true), new Padding(right, false));
 		}
 
 		private BoxModel BuildPositionedBox(ContentElement element, FormatElement formatElement, bool isFirst, bool isLast, bool keepStart, bool keepEnd, bool isBreak, ContextState state)
