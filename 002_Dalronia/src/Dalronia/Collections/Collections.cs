@@ -1359,12 +1359,6 @@ namespace Dalronia.Collections
 			: base(initialCapacity)
 		{
 		}
-
-		/// <summary>Stores the value under the key, replacing one already there (Cache.Set; the column layout carries spans in so).</summary>
-		public void n1CB6(int key, TValue value)
-		{
-			Set(key, value);
-		}
 	}
 
 	/// <summary>
