@@ -22,7 +22,7 @@ namespace Dalronia.Fonts
 		Backward = 10,
 		TextBefore = TextBeforeEdge,
 		TextAfter = TextAfterEdge,
-		n2F7F = 13,
+		Center = 13,
 		n2F83 = 14
 	}
 }

@@ -707,7 +707,7 @@ namespace Dalronia.Formatting.Presets
                                 break;
 
                             case Dalronia.Document.Styling.TextAlign.Center:
-                                state.Anchor = Dalronia.Fonts.FontLocale.n2F7F;
+                                state.Anchor = Dalronia.Fonts.FontLocale.Center;
                                 break;
 
                             case Dalronia.Document.Styling.TextAlign.Auto:
@@ -877,7 +877,7 @@ namespace Dalronia.Formatting.Presets
 
                             break;
 
-                        case Dalronia.Fonts.FontLocale.n2F7F:
+                        case Dalronia.Fonts.FontLocale.Center:
 
                             // Centring moves the block by half the difference between its own span
                             // and the parent's span.
@@ -932,7 +932,7 @@ namespace Dalronia.Formatting.Presets
 
                             break;
 
-                        case Dalronia.Fonts.FontLocale.n2F7F:
+                        case Dalronia.Fonts.FontLocale.Center:
 
                             state.Offset -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;
                             state.TrailingOffset -= (state.AboveMax - state.BelowMax) / 2 - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2;

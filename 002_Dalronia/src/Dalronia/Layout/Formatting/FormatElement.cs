@@ -979,7 +979,7 @@ namespace Dalronia.Layout.Formatting
                                 alignment.Anchor = FontLocale.Forward;
                                 break;
                             case TextAlign.Center:
-                                alignment.Anchor = FontLocale.n2F7F;
+                                alignment.Anchor = FontLocale.Center;
                                 break;
                             case TextAlign.Auto:
                                 alignment.Anchor = FontLocale.n2F83;
@@ -1208,7 +1208,7 @@ namespace Dalronia.Layout.Formatting
                             alignment.TrailingOffset += alignment.BelowMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case FontLocale.n2F7F:
+                        case FontLocale.Center:
                             // Central anchoring lines up the centres of the child and parent
                             // extents. Example: a child with above 10 and below 2 in a parent with
                             // above 8 and below 4 shifts by (8/2) - (2/2) = 3.
@@ -1248,7 +1248,7 @@ namespace Dalronia.Layout.Formatting
                             alignment.TrailingOffset += alignment.BelowMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case FontLocale.n2F7F:
+                        case FontLocale.Center:
                             alignment.Offset -= (alignment.AboveMax - alignment.BelowMax) / 2d - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2d;
                             alignment.TrailingOffset -= (alignment.AboveMax - alignment.BelowMax) / 2d - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2d;
                             break;
