@@ -23,6 +23,6 @@ namespace Dalronia.Fonts
 		TextBefore = TextBeforeEdge,
 		TextAfter = TextAfterEdge,
 		Center = 13,
-		n2F83 = 14
+		Auto = 14
 	}
 }

@@ -695,7 +695,7 @@ namespace Dalronia.Formatting.Presets
                         switch (textAlign)
                         {
                             case Dalronia.Document.Styling.TextAlign.Baseline:
-                                state.Anchor = Dalronia.Fonts.FontLocale.n2F83;
+                                state.Anchor = Dalronia.Fonts.FontLocale.Auto;
                                 break;
 
                             case Dalronia.Document.Styling.TextAlign.Bottom:
@@ -712,7 +712,7 @@ namespace Dalronia.Formatting.Presets
 
                             case Dalronia.Document.Styling.TextAlign.Auto:
 
-                                state.Anchor = Dalronia.Fonts.FontLocale.n2F83;
+                                state.Anchor = Dalronia.Fonts.FontLocale.Auto;
 
                                 break;
                         }

@@ -970,7 +970,7 @@ namespace Dalronia.Layout.Formatting
                         switch (ElementStyle.Get<TextAlign>(Keys.Justification))
                         {
                             case TextAlign.Baseline:
-                                alignment.Anchor = FontLocale.n2F83;
+                                alignment.Anchor = FontLocale.Auto;
                                 break;
                             case TextAlign.Bottom:
                                 alignment.Anchor = FontLocale.Backward;
@@ -982,7 +982,7 @@ namespace Dalronia.Layout.Formatting
                                 alignment.Anchor = FontLocale.Center;
                                 break;
                             case TextAlign.Auto:
-                                alignment.Anchor = FontLocale.n2F83;
+                                alignment.Anchor = FontLocale.Auto;
                                 break;
                         }
                         alignment.Metrics = parentAlignment.Metrics;
