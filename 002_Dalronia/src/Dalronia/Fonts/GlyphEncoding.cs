@@ -54,7 +54,7 @@ namespace Dalronia.Fonts
 					if (((PsName)this.encodingObject).Value != "StandardEncoding")
 						throw new Exception("Incorrect Encoding");
 					for (code = 0; code < 256; code++)
-						Add(code, CffTables.n3411[code]);
+						Add(code, CffTables.StandardEncodingNames[code]);
 					break;
 
 				case PdfObjectType.Array:

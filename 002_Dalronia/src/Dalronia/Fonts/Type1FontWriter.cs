@@ -182,7 +182,7 @@ namespace Dalronia.Fonts
                     // hold at least 255 names or the index throws.
                     for (int i = 0; i < 255; i++)
                     {
-                        if ((names[i] as PsName).Value != CffTables.n3411[i])
+                        if ((names[i] as PsName).Value != CffTables.StandardEncodingNames[i])
                         {
                             same = false;
                             break;
