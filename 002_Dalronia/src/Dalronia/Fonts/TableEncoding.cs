@@ -280,26 +280,26 @@ namespace Dalronia.Fonts
         /// <summary>
         /// Rebuilds the encoding for the given subset of glyphs
         /// </summary>
-        public void Subset(List<int> n33C1)
+        public void Subset(List<int> glyphIndexes)
         {
             Load();
 
             // After subsetting, the table is treated as custom data and Save writes it out
             // explicitly.
             predifined = -1;
-            encodingCount = n33C1.Count;
+            encodingCount = glyphIndexes.Count;
             // The list gives old glyph indexes in new order, so new glyph i takes the code of old
             // glyph list[i]; a list of 0, 5, 9 yields three glyphs.
-            used = new bool[n33C1.Count];
+            used = new bool[glyphIndexes.Count];
             inverse = new Dictionary<int, int>();
 
             int[] newEnc = new int[encodingCount];
 
-            for (int i = 0; i < n33C1.Count; i++)
+            for (int i = 0; i < glyphIndexes.Count; i++)
             {
                 int j = i;
                 // Every entry must be a valid old glyph index, or the array access throws.
-                int enc = encoding[n33C1[j]];
+                int enc = encoding[glyphIndexes[j]];
                 if (!used[j])
                 {
                     newEnc[j] = enc;
