@@ -430,7 +430,7 @@ namespace Dalronia.Fonts {
 		/// The height of the bounding box in font units (TextPathElement centres a glyph between two
 		/// paths by half of it).
 		/// </summary>
-		public int n2060 {
+		public int BoundingBoxHeight {
 			get {
 				return boundingBox.Height;
 			}

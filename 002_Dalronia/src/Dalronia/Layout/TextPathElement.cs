@@ -144,8 +144,8 @@ namespace Dalronia.Layout {
 						y = point.Y + (System.Math.Sin(tangent) * transform.M22 * advance / 2);
 						tangent = -tangent;
 						if(fitBetweenPaths.GetValueOrDefault() && fitBetweenPaths!=null) {
-							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
-							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
+							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.BoundingBoxHeight / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
+							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.BoundingBoxHeight / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
 						} else {
 							x += System.Math.Sin(tangent) * transform.M11 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
 							y += -System.Math.Cos(tangent) * transform.M22 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
