@@ -144,11 +144,11 @@ namespace Dalronia.Layout {
 						y = point.Y + (System.Math.Sin(tangent) * transform.M22 * advance / 2);
 						tangent = -tangent;
 						if(fitBetweenPaths.GetValueOrDefault() && fitBetweenPaths!=null) {
-							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.BoundingBoxHeight / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
-							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.BoundingBoxHeight / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
+							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.BoundingBoxHeight / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.UnitsPerEm;
+							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.BoundingBoxHeight / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.UnitsPerEm;
 						} else {
-							x += System.Math.Sin(tangent) * transform.M11 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
-							y += -System.Math.Cos(tangent) * transform.M22 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
+							x += System.Math.Sin(tangent) * transform.M11 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.UnitsPerEm / 2;
+							y += -System.Math.Cos(tangent) * transform.M22 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.UnitsPerEm / 2;
 						}
 						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Sin(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction), -System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction)) + new Vector(x, y));
 						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Cos(tangent) * advance - cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetEndValue(direction), System.Math.Sin(tangent) * advance + cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetEndValue(direction)) + new Vector(x, y));
