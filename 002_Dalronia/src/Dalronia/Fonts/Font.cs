@@ -437,15 +437,6 @@ namespace Dalronia.Fonts {
 		}
 
 		/// <summary>
-		/// The font units per em that TextPathElement divides the font-unit metrics by (UnitsPerEm).
-		/// </summary>
-		public int n2069 {
-			get {
-				return unitsPerEm;
-			}
-		}
-
-		/// <summary>
 		/// Retrieves a max number of bytes required for one character
 		/// </summary>
 		[FontMetadata(FontEncodingKind.Family, 22)]
