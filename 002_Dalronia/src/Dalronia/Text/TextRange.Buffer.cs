@@ -4,7 +4,7 @@ namespace Dalronia.Text
 {
     /// <summary>
     /// The names the writers give a range of a <see cref="TextBuffer"/> (Start/End, start/end,
-    /// Cursor, Characters); the range itself is TextRange.2.cs's startCursor/endCursor.
+    /// Cursor, Characters); the range itself is TextRange.Cursors.cs's startCursor/endCursor.
     /// </summary>
     internal partial struct TextRange
     {
