@@ -30,7 +30,7 @@ namespace Dalronia.Drawing.Layout3
 
 		protected override void LoadView(SvgRenderer renderer)
 		{
-			ClipPath<n2EEEAttribute> r_dgp = new ClipPath<n2EEEAttribute>();
+			ClipPath<n2EEEAttribute> path = new ClipPath<n2EEEAttribute>();
 			
 
 			double r_d_l = renderer.GetLength(renderer.ViewBox.Left, 0.0d) + renderer.GetLength(renderer.ViewBox.MarginLeft, 0.0d);
@@ -52,13 +52,13 @@ namespace Dalronia.Drawing.Layout3
 			n2EEEAttribute end = Attributes.Get(renderer.AttributeNames.EndAngle) as n2EEEAttribute ?? new LengthValue(90.0d, AttributeKind.Degree);
 			double a = start.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
 			double b = end.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
-			r_dgp.SetOrigin(new LengthValue(r_d_l + 0.5d * u_d_l * (1.0d + System.Math.Cos(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2), new LengthValue(r_d_m + 0.5d * u_d_m * (1.0d + System.Math.Sin(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2));
-			r_dgp.EllipticArc(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, new LengthValue(a, AttributeKind.Degree), new LengthValue(b, AttributeKind.Degree), false);
+			path.SetOrigin(new LengthValue(r_d_l + 0.5d * u_d_l * (1.0d + System.Math.Cos(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2), new LengthValue(r_d_m + 0.5d * u_d_m * (1.0d + System.Math.Sin(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2));
+			path.EllipticArc(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, new LengthValue(a, AttributeKind.Degree), new LengthValue(b, AttributeKind.Degree), false);
 
 			
 
 
-			overflow = new n2EEFAttribute(new PathDataAttribute(r_dgp, PenStyle.Default2));
+			overflow = new n2EEFAttribute(new PathDataAttribute(path, PenStyle.Default2));
 		}
 
 		protected override void DefineGeometry(SvgRenderer renderer)

@@ -33,7 +33,7 @@ namespace Dalronia.Drawing.Layout3
 
 		protected override void LoadView(SvgRenderer renderer)
 		{
-			ClipPath<n2EEEAttribute> r_dgp = new ClipPath<n2EEEAttribute>();
+			ClipPath<n2EEEAttribute> path = new ClipPath<n2EEEAttribute>();
 			
 
 			// Each coordinate is the sum of two lengths, each 0 when absent; width and height
@@ -57,11 +57,11 @@ namespace Dalronia.Drawing.Layout3
 			// With the 55 by 55 defaults: 0.5 * 0.2 * 55 = 5.5.
 			u_da = 0.5d * r_g_8 * (n2EEEAttribute)new Dalronia.Xml.Attributes.Functions.Min(u_d_l.X, u_d_l.Y);
 
-			r_dgp.RoundedRect(r_d_l.X, r_d_l.Y, u_d_l.X + r_d_l.X, u_d_l.Y + r_d_l.Y, u_da, u_da);
+			path.RoundedRect(r_d_l.X, r_d_l.Y, u_d_l.X + r_d_l.X, u_d_l.Y + r_d_l.Y, u_da, u_da);
 			
 
 
-			overflow = new n2EEFAttribute(new PathDataAttribute(r_dgp,  PenStyle.Default2));
+			overflow = new n2EEFAttribute(new PathDataAttribute(path,  PenStyle.Default2));
 		}
 
 		protected override void DefineGeometry(SvgRenderer renderer)
