@@ -69,8 +69,8 @@ namespace Dalronia.Drawing.Layout3
 			double r_d_m = y;
 			// The right and bottom edges are the resolved position plus the resolved size, so the
 			// viewport covers the full ellipse box whatever the arc's angles.
-			LayoutRect r_bds = new LayoutRect(x, y, r_d_l + size.X.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius), r_d_m + size.Y.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius));
-			renderer.SetViewport(r_bds.Left, r_bds.Bottom, r_bds.Width, r_bds.Height);
+			LayoutRect bounds = new LayoutRect(x, y, r_d_l + size.X.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius), r_d_m + size.Y.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius));
+			renderer.SetViewport(bounds.Left, bounds.Bottom, bounds.Width, bounds.Height);
 		}
 
 	}

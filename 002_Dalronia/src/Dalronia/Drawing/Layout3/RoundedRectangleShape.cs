@@ -67,8 +67,8 @@ namespace Dalronia.Drawing.Layout3
 		protected override void DefineGeometry(SvgRenderer renderer)
 		{
 			// Built from the fields Measure caches; until Measure runs they are all 0.
-			LayoutRect r_bds = new LayoutRect(x, y, x + width, y + height);
-			renderer.SetViewport(r_bds.Left, r_bds.Bottom, r_bds.Width, r_bds.Height);
+			LayoutRect bounds = new LayoutRect(x, y, x + width, y + height);
+			renderer.SetViewport(bounds.Left, bounds.Bottom, bounds.Width, bounds.Height);
 		}
 
 	}
