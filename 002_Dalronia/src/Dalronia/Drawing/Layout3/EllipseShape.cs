@@ -36,12 +36,12 @@ namespace Dalronia.Drawing.Layout3
 			double left = renderer.GetLength(renderer.ViewBox.Left, 0.0d) + renderer.GetLength(renderer.ViewBox.MarginLeft, 0.0d);
 			double top = renderer.GetLength(renderer.ViewBox.Top, 0.0d) + renderer.GetLength(renderer.ViewBox.MarginTop, 0.0d);
 			double width = renderer.GetLength(renderer.ViewBox.Width, 55.0d);
-			double u_d_m = renderer.GetLength(renderer.ViewBox.Height, 55.0d);
+			double height = renderer.GetLength(renderer.ViewBox.Height, 55.0d);
 
 			// Kept as absolute lengths so DefineGeometry can resolve them through the renderer
 			// later.
 			position = new LengthPair(new LengthValue(left, AttributeKind.Absolute2), new LengthValue(top, AttributeKind.Absolute2));
-			size = new LengthPair(new LengthValue(width, AttributeKind.Absolute2), new LengthValue(u_d_m, AttributeKind.Absolute2));
+			size = new LengthPair(new LengthValue(width, AttributeKind.Absolute2), new LengthValue(height, AttributeKind.Absolute2));
 
 			// The centre is the position plus half the size, and the radii are half the size. At
 			// the origin with defaults, the centre is (27.5, 27.5) and both radii are 27.5. When
@@ -52,7 +52,7 @@ namespace Dalronia.Drawing.Layout3
 			n2EEEAttribute end = Attributes.Get(renderer.AttributeNames.EndAngle) as n2EEEAttribute ?? new LengthValue(90.0d, AttributeKind.Degree);
 			double a = start.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
 			double b = end.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
-			path.SetOrigin(new LengthValue(left + 0.5d * width * (1.0d + System.Math.Cos(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2), new LengthValue(top + 0.5d * u_d_m * (1.0d + System.Math.Sin(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2));
+			path.SetOrigin(new LengthValue(left + 0.5d * width * (1.0d + System.Math.Cos(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2), new LengthValue(top + 0.5d * height * (1.0d + System.Math.Sin(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2));
 			path.EllipticArc(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, new LengthValue(a, AttributeKind.Degree), new LengthValue(b, AttributeKind.Degree), false);
 
 			
