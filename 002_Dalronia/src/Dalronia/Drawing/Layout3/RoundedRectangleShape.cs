@@ -47,7 +47,7 @@ namespace Dalronia.Drawing.Layout3
 
 
 
-			LengthPair r_d_l = new LengthPair(new LengthValue(x, AttributeKind.Absolute2), new LengthValue(y, AttributeKind.Absolute2));
+			LengthPair origin = new LengthPair(new LengthValue(x, AttributeKind.Absolute2), new LengthValue(y, AttributeKind.Absolute2));
 			LengthPair u_d_l = new LengthPair(new LengthValue(width, AttributeKind.Absolute2), new LengthValue(height, AttributeKind.Absolute2));
 			n2EEEAttribute u_da = Attributes.Get(renderer.AttributeNames.n7436) as n2EEEAttribute;
 			// The corner fraction defaults to 0.2 when the attribute is missing.
@@ -57,7 +57,7 @@ namespace Dalronia.Drawing.Layout3
 			// With the 55 by 55 defaults: 0.5 * 0.2 * 55 = 5.5.
 			u_da = 0.5d * r_g_8 * (n2EEEAttribute)new Dalronia.Xml.Attributes.Functions.Min(u_d_l.X, u_d_l.Y);
 
-			path.RoundedRect(r_d_l.X, r_d_l.Y, u_d_l.X + r_d_l.X, u_d_l.Y + r_d_l.Y, u_da, u_da);
+			path.RoundedRect(origin.X, origin.Y, u_d_l.X + origin.X, u_d_l.Y + origin.Y, u_da, u_da);
 			
 
 
