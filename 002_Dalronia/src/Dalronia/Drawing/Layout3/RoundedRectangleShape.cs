@@ -51,11 +51,11 @@ namespace Dalronia.Drawing.Layout3
 			LengthPair extent = new LengthPair(new LengthValue(width, AttributeKind.Absolute2), new LengthValue(height, AttributeKind.Absolute2));
 			n2EEEAttribute cornerRadius = Attributes.Get(renderer.AttributeNames.n7436) as n2EEEAttribute;
 			// The corner fraction defaults to 0.2 when the attribute is missing.
-			double r_g_8 = (cornerRadius == null ? 0.2d : cornerRadius.GetLength(AttributeKind.None, null, 1));
+			double arcSize = (cornerRadius == null ? 0.2d : cornerRadius.GetLength(AttributeKind.None, null, 1));
 
 			// The corner radius is half the fraction times the smaller side, used for both radii.
 			// With the 55 by 55 defaults: 0.5 * 0.2 * 55 = 5.5.
-			cornerRadius = 0.5d * r_g_8 * (n2EEEAttribute)new Dalronia.Xml.Attributes.Functions.Min(extent.X, extent.Y);
+			cornerRadius = 0.5d * arcSize * (n2EEEAttribute)new Dalronia.Xml.Attributes.Functions.Min(extent.X, extent.Y);
 
 			path.RoundedRect(origin.X, origin.Y, extent.X + origin.X, extent.Y + origin.Y, cornerRadius, cornerRadius);
 			
