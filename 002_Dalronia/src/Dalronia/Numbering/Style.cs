@@ -133,25 +133,25 @@ namespace Dalronia.Numbering
 					if (style.values.TryGetValue(Keys.Importance.number, out val))
 					{
 						ff = (int)val;
-						foreach (Style st_f in resolvedStyles)
+						foreach (Style candidate in resolvedStyles)
 						{
-							foreach (KeyValuePair<int, Style> kvp in st_f.Layers)
+							foreach (KeyValuePair<int, Style> kvp in candidate.Layers)
 							{
 								// Layer k maps to bit 12 - k, so layer 1 is bit 11 (2048) and
 								// layer 12 is bit 0; with the default mask 255 only layers 5 to 12
 								// can match.
-								if ((ff & aw & 1 << 12 - kvp.Key) == 1 << 12 - kvp.Key && st_f.TryGetLayer(key, kvp.Key, out v)) return true;
+								if ((ff & aw & 1 << 12 - kvp.Key) == 1 << 12 - kvp.Key && candidate.TryGetLayer(key, kvp.Key, out v)) return true;
 							}
 						}
 					}
 					if (style.values.TryGetValue(Keys.Priority.number, out val))
 					{
 						fw = (int)val;
-						foreach (Style st_f in resolvedStyles)
+						foreach (Style candidate in resolvedStyles)
 						{
-							foreach (KeyValuePair<int, Style> kvp in st_f.Layers)
+							foreach (KeyValuePair<int, Style> kvp in candidate.Layers)
 							{
-								if ((fw & aw & 1 << 12 - kvp.Key) == 1 << 12 - kvp.Key && st_f.TryGetLayer(key, kvp.Key, out v)) return true;
+								if ((fw & aw & 1 << 12 - kvp.Key) == 1 << 12 - kvp.Key && candidate.TryGetLayer(key, kvp.Key, out v)) return true;
 							}
 						}
 					}
@@ -554,25 +554,25 @@ namespace Dalronia.Numbering
 					// Unlike Style.Get, the first style in the chain that sets a mask wins, and
 					// Priority uses a default mask of 240 instead of 255.
 					aw = 255;
-					foreach (Style st_f in resolvedStyles)
+					foreach (Style candidate in resolvedStyles)
 					{
-						if (st_f.values.TryGetValue(Keys.SpecificityMask.number, out v))
+						if (candidate.values.TryGetValue(Keys.SpecificityMask.number, out v))
 						{
 							aw = (int)v;
 							break;
 						}
 					}
-					foreach (Style st_f in resolvedStyles)
+					foreach (Style candidate in resolvedStyles)
 					{
 						T v2;
 						for (i = 1; i <= 12; i++)
 						{
-							if ((ff & aw & 1 << 12 - i) == 1 << 12 - i && st_f.Layers.ContainsKey(i) && st_f.TryGetLayer(key, i, out v2))
+							if ((ff & aw & 1 << 12 - i) == 1 << 12 - i && candidate.Layers.ContainsKey(i) && candidate.TryGetLayer(key, i, out v2))
 							{
 								return v2;
 							}
 						}
-						if (st_f.Layers.ContainsKey(13) && st_f.TryGetLayer(key, 13, out v2))
+						if (candidate.Layers.ContainsKey(13) && candidate.TryGetLayer(key, 13, out v2))
 						{
 							return v2;
 						}
@@ -583,25 +583,25 @@ namespace Dalronia.Numbering
 					fw = (int)v;
 					// With 240, only layers 5 to 8 (bits 7 down to 4) pass before a mask is set.
 					aw = 240;
-					foreach (Style st_f in resolvedStyles)
+					foreach (Style candidate in resolvedStyles)
 					{
-						if (st_f.values.TryGetValue(Keys.SpecificityMask.number, out v))
+						if (candidate.values.TryGetValue(Keys.SpecificityMask.number, out v))
 						{
 							aw = (int)v;
 							break;
 						}
 					}
-					foreach (Style st_f in resolvedStyles)
+					foreach (Style candidate in resolvedStyles)
 					{
 						T v2;
 						for (i = 1; i <= 12; i++)
 						{
-							if ((fw & aw & 1 << 12 - i) == 1 << 12 - i && st_f.Layers.ContainsKey(i) && st_f.TryGetLayer(key, i, out v2))
+							if ((fw & aw & 1 << 12 - i) == 1 << 12 - i && candidate.Layers.ContainsKey(i) && candidate.TryGetLayer(key, i, out v2))
 							{
 								return v2;
 							}
 						}
-						if (st_f.Layers.ContainsKey(13) && st_f.TryGetLayer(key, 13, out v2))
+						if (candidate.Layers.ContainsKey(13) && candidate.TryGetLayer(key, 13, out v2))
 						{
 							return v2;
 						}
@@ -753,20 +753,20 @@ namespace Dalronia.Numbering
 				if (st.values.TryGetValue(Keys.Importance.number, out o))
 				{
 					int ff = (int)o, aw = 255;
-					foreach (Style st_f in style.ResolvedStyles)
+					foreach (Style candidate in style.ResolvedStyles)
 					{
-						if (st_f.values.TryGetValue(Keys.SpecificityMask.number, out o))
+						if (candidate.values.TryGetValue(Keys.SpecificityMask.number, out o))
 						{
 							aw = (int)o;
 							break;
 						}
 					}
-					foreach (Style st_f in style.ResolvedStyles)
+					foreach (Style candidate in style.ResolvedStyles)
 					{
-						foreach (KeyValuePair<int, Style> kvp in st_f.Layers)
+						foreach (KeyValuePair<int, Style> kvp in candidate.Layers)
 						{
 							bool v2;
-							if ((ff & aw & 1 << 12 - kvp.Key) == 1 << 12 - kvp.Key && st_f.TryGetLayer(this, kvp.Key, out v2))
+							if ((ff & aw & 1 << 12 - kvp.Key) == 1 << 12 - kvp.Key && candidate.TryGetLayer(this, kvp.Key, out v2))
 							{
 								// A matching masked layer stops the walk and returns the inverted
 								// running value, whatever value the layer holds.
@@ -778,20 +778,20 @@ namespace Dalronia.Numbering
 				if (st.values.TryGetValue(Keys.Priority.number, out o))
 				{
 					int fw = (int)o, aw = 240;
-					foreach (Style st_f in style.ResolvedStyles)
+					foreach (Style candidate in style.ResolvedStyles)
 					{
-						if (st_f.values.TryGetValue(Keys.SpecificityMask.number, out o))
+						if (candidate.values.TryGetValue(Keys.SpecificityMask.number, out o))
 						{
 							aw = (int)o;
 							break;
 						}
 					}
-					foreach (Style st_f in style.ResolvedStyles)
+					foreach (Style candidate in style.ResolvedStyles)
 					{
-						foreach (KeyValuePair<int, Style> kvp in st_f.Layers)
+						foreach (KeyValuePair<int, Style> kvp in candidate.Layers)
 						{
 							bool v2;
-							if ((fw & aw & 1 << 12 - kvp.Key) == 1 << 12 - kvp.Key && st_f.TryGetLayer(this, kvp.Key, out v2))
+							if ((fw & aw & 1 << 12 - kvp.Key) == 1 << 12 - kvp.Key && candidate.TryGetLayer(this, kvp.Key, out v2))
 							{
 								return !tr;
 							}
