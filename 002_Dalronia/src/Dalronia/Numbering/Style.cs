@@ -449,25 +449,25 @@ namespace Dalronia.Numbering
 		/// <summary>
 		/// Returns false when either style has no Margin, even if both lack one.
 		/// </summary>
-		public bool HasSameBounds(Style st_m)
+		public bool HasSameBounds(Style otherStyle)
 		{
 			Box st = Get(Keys.Margin);
-			Box sim = st_m.Get(Keys.Margin);
+			Box sim = otherStyle.Get(Keys.Margin);
 			if (sim == null || st == null) return false;
 			return
 			st.Left == sim.Left &&
 			st.Right == sim.Right &&
 			st.Top == sim.Top &&
 			st.Bottom == sim.Bottom &&
-			Get(Keys.OffsetX) == st_m.Get(Keys.OffsetX) &&
-			Get(Keys.OffsetY) == st_m.Get(Keys.OffsetY)
+			Get(Keys.OffsetX) == otherStyle.Get(Keys.OffsetX) &&
+			Get(Keys.OffsetY) == otherStyle.Get(Keys.OffsetY)
 			;
 		}
 
-		public bool HasSameBox(Style st_m)
+		public bool HasSameBox(Style otherStyle)
 		{
 			Box st = Get(Keys.Padding);
-			Box sim = st_m.Get(Keys.Padding);
+			Box sim = otherStyle.Get(Keys.Padding);
 			if (sim == null || st == null) return false;
 			return
 			st.Left == sim.Left &&
