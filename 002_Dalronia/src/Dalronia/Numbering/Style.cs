@@ -309,7 +309,7 @@ namespace Dalronia.Numbering
 				}
 			}
 			{
-				List<Style> l_sim = new List<Style>();
+				List<Style> otherStyles = new List<Style>();
 				{
 					List<Style> l_doc = new List<Style>();
 					foreach (Style s in resolvedStyles)
@@ -323,14 +323,14 @@ namespace Dalronia.Numbering
 							{
 								if (! l_doc.Contains(s)) l_doc.Add(s);
 							}
-							else if (! l_sim.Contains(s))
+							else if (! otherStyles.Contains(s))
 							{
-								l_sim.Add(s);
+								otherStyles.Add(s);
 							}
 						}
 					}
 					resolvedStyles.Clear();
-					foreach (Style s in l_sim)
+					foreach (Style s in otherStyles)
 					{
 						resolvedStyles.Add(s);
 					}
