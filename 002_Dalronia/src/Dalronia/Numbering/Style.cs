@@ -311,7 +311,7 @@ namespace Dalronia.Numbering
 			{
 				List<Style> otherStyles = new List<Style>();
 				{
-					List<Style> l_doc = new List<Style>();
+					List<Style> documentStyles = new List<Style>();
 					foreach (Style s in resolvedStyles)
 					{
 						// An explicit style with the same scope as the parent, other than the
@@ -321,7 +321,7 @@ namespace Dalronia.Numbering
 						{
 							if (s.Type == ContentScope.Document)
 							{
-								if (! l_doc.Contains(s)) l_doc.Add(s);
+								if (! documentStyles.Contains(s)) documentStyles.Add(s);
 							}
 							else if (! otherStyles.Contains(s))
 							{
@@ -334,7 +334,7 @@ namespace Dalronia.Numbering
 					{
 						resolvedStyles.Add(s);
 					}
-					foreach (Style s in l_doc)
+					foreach (Style s in documentStyles)
 					{
 						resolvedStyles.Add(s);
 					}
