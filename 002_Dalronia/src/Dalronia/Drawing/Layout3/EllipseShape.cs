@@ -9,7 +9,7 @@ using Dalronia.Layout;
 
 namespace Dalronia.Drawing.Layout3
 {
-	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using LayoutRect = Dalronia.BoundingBox;
@@ -30,7 +30,7 @@ namespace Dalronia.Drawing.Layout3
 
 		protected override void LoadView(SvgRenderer renderer)
 		{
-			ClipPath<n2EEEAttribute> path = new ClipPath<n2EEEAttribute>();
+			ClipPath<LengthAttribute> path = new ClipPath<LengthAttribute>();
 			
 
 			double left = renderer.GetLength(renderer.ViewBox.Left, 0.0d) + renderer.GetLength(renderer.ViewBox.MarginLeft, 0.0d);
@@ -48,8 +48,8 @@ namespace Dalronia.Drawing.Layout3
 			// the attribute is absent the angles fall back to 0 and 90 degrees. VML measures them
 			// clockwise from the top, the arc from the right (y down): each is turned back by 90
 			// degrees, and the arc, started at the point of its start angle, runs clockwise.
-			n2EEEAttribute start = Attributes.Get(renderer.AttributeNames.StartAngle) as n2EEEAttribute ?? new LengthValue(0.0d, AttributeKind.Degree);
-			n2EEEAttribute end = Attributes.Get(renderer.AttributeNames.EndAngle) as n2EEEAttribute ?? new LengthValue(90.0d, AttributeKind.Degree);
+			LengthAttribute start = Attributes.Get(renderer.AttributeNames.StartAngle) as LengthAttribute ?? new LengthValue(0.0d, AttributeKind.Degree);
+			LengthAttribute end = Attributes.Get(renderer.AttributeNames.EndAngle) as LengthAttribute ?? new LengthValue(90.0d, AttributeKind.Degree);
 			double a = start.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
 			double b = end.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
 			path.SetOrigin(new LengthValue(left + 0.5d * width * (1.0d + System.Math.Cos(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2), new LengthValue(top + 0.5d * height * (1.0d + System.Math.Sin(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2));

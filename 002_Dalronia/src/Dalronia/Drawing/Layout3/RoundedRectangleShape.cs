@@ -10,7 +10,7 @@ using Dalronia.Layout;
 
 namespace Dalronia.Drawing.Layout3
 {
-	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using LayoutRect = Dalronia.BoundingBox;
@@ -33,7 +33,7 @@ namespace Dalronia.Drawing.Layout3
 
 		protected override void LoadView(SvgRenderer renderer)
 		{
-			ClipPath<n2EEEAttribute> path = new ClipPath<n2EEEAttribute>();
+			ClipPath<LengthAttribute> path = new ClipPath<LengthAttribute>();
 			
 
 			// Each coordinate is the sum of two lengths, each 0 when absent; width and height
@@ -49,13 +49,13 @@ namespace Dalronia.Drawing.Layout3
 
 			LengthPair origin = new LengthPair(new LengthValue(x, AttributeKind.Absolute2), new LengthValue(y, AttributeKind.Absolute2));
 			LengthPair extent = new LengthPair(new LengthValue(width, AttributeKind.Absolute2), new LengthValue(height, AttributeKind.Absolute2));
-			n2EEEAttribute cornerRadius = Attributes.Get(renderer.AttributeNames.n7436) as n2EEEAttribute;
+			LengthAttribute cornerRadius = Attributes.Get(renderer.AttributeNames.n7436) as LengthAttribute;
 			// The corner fraction defaults to 0.2 when the attribute is missing.
 			double arcSize = (cornerRadius == null ? 0.2d : cornerRadius.GetLength(AttributeKind.None, null, 1));
 
 			// The corner radius is half the fraction times the smaller side, used for both radii.
 			// With the 55 by 55 defaults: 0.5 * 0.2 * 55 = 5.5.
-			cornerRadius = 0.5d * arcSize * (n2EEEAttribute)new Dalronia.Xml.Attributes.Functions.Min(extent.X, extent.Y);
+			cornerRadius = 0.5d * arcSize * (LengthAttribute)new Dalronia.Xml.Attributes.Functions.Min(extent.X, extent.Y);
 
 			path.RoundedRect(origin.X, origin.Y, extent.X + origin.X, extent.Y + origin.Y, cornerRadius, cornerRadius);
 			
