@@ -10,7 +10,7 @@ using Dalronia.Layout;
 namespace Dalronia.Drawing.Layout3
 {
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using LayoutRect = Dalronia.BoundingBox;
 	internal class EllipseShape : ShapeBase
@@ -58,7 +58,7 @@ namespace Dalronia.Drawing.Layout3
 			
 
 
-			overflow = new n2EEFAttribute(new PathDataAttribute(path, PenStyle.Default2));
+			overflow = new ListAttribute(new PathDataAttribute(path, PenStyle.Default2));
 		}
 
 		protected override void DefineGeometry(SvgRenderer renderer)
