@@ -231,13 +231,13 @@ namespace Dalronia.Charting2 {
                 double targetTop = GetLength(FrameAttributes.n05BE, 0d) + GetLength(FrameAttributes.n5124, 0d);
                 target = new BoundingBox(targetLeft, targetTop, targetLeft + GetLength(FrameAttributes.n0549, 55d), targetTop + GetLength(FrameAttributes.n054D, 55d));
             }
-            Xml.Attributes.n4087Attribute cropLeftAttribute = current.element.Attributes.Get(1162) as Xml.Attributes.n4087Attribute;
+            Xml.Attributes.LengthAttribute cropLeftAttribute = current.element.Attributes.Get(1162) as Xml.Attributes.LengthAttribute;
             double cropLeft = cropLeftAttribute == null ? 0d : cropLeftAttribute.GetLength(Xml.Attributes.AttributeKind.None, null, 1d);
-            Xml.Attributes.n4087Attribute cropTopAttribute = current.element.Attributes.Get(1165) as Xml.Attributes.n4087Attribute;
+            Xml.Attributes.LengthAttribute cropTopAttribute = current.element.Attributes.Get(1165) as Xml.Attributes.LengthAttribute;
             double cropTop = cropTopAttribute == null ? 0d : cropTopAttribute.GetLength(Xml.Attributes.AttributeKind.None, null, 1d);
-            Xml.Attributes.n4087Attribute cropRightAttribute = current.element.Attributes.Get(1164) as Xml.Attributes.n4087Attribute;
+            Xml.Attributes.LengthAttribute cropRightAttribute = current.element.Attributes.Get(1164) as Xml.Attributes.LengthAttribute;
             double cropRight = cropRightAttribute == null ? 0d : cropRightAttribute.GetLength(Xml.Attributes.AttributeKind.None, null, 1d);
-            Xml.Attributes.n4087Attribute cropBottomAttribute = current.element.Attributes.Get(1161) as Xml.Attributes.n4087Attribute;
+            Xml.Attributes.LengthAttribute cropBottomAttribute = current.element.Attributes.Get(1161) as Xml.Attributes.LengthAttribute;
             double cropBottom = cropBottomAttribute == null ? 0d : cropBottomAttribute.GetLength(Xml.Attributes.AttributeKind.None, null, 1d);
             // Crop values are fractions of the page size. For example, cropLeft 0.1 on a 600-wide
             // page moves the left edge in by 60. Top is reduced and bottom is raised, because the
@@ -263,7 +263,7 @@ namespace Dalronia.Charting2 {
         }
 
         public double GetLength(Xml.AttributeName name, double defaultValue) {
-            Xml.Attributes.n4087Attribute attribute = current.element.Attributes.Get(name) as Xml.Attributes.n4087Attribute;
+            Xml.Attributes.LengthAttribute attribute = current.element.Attributes.Get(name) as Xml.Attributes.LengthAttribute;
             if (attribute != null) {
                 double length = attribute.GetLength(Xml.Attributes.AttributeKind.Scale, this, Drawing.ViewportBase.n44E4.R);
                 if (!double.IsNaN(length)) {
@@ -300,8 +300,8 @@ namespace Dalronia.Charting2 {
 
         public void ApplyRotationAndFlip() {
             if (mode == RenderMode2.Skip) return;
-            Xml.Attributes.n4087Attribute rotation = current.element.Attributes.Get(4474) as Xml.Attributes.n4087Attribute
-                ?? current.element.Attributes.Get((Xml.AttributeName)FrameAttributes.n519D) as Xml.Attributes.n4087Attribute;
+            Xml.Attributes.LengthAttribute rotation = current.element.Attributes.Get(4474) as Xml.Attributes.LengthAttribute
+                ?? current.element.Attributes.Get((Xml.AttributeName)FrameAttributes.n519D) as Xml.Attributes.LengthAttribute;
             if (rotation != null) {
                 double angle = rotation.GetLength(Xml.Attributes.AttributeKind.n40A7, this, Drawing.ViewportBase.n44E4.n44E5);
                 // Mirrored elements rotate the opposite way.
@@ -353,7 +353,7 @@ namespace Dalronia.Charting2 {
             n7B2E.n80A2 line;
             System.Collections.Generic.Dictionary<Xml.Attributes.NumberAttribute, double> offsets;
             double angle;
-            Drawing.Graphics.ClipPath<Xml.Attributes.n4087Attribute> offsetPath;
+            Drawing.Graphics.ClipPath<Xml.Attributes.LengthAttribute> offsetPath;
             foreach (Dalronia.Charting.Attributes.VmlPathAttribute item in element.Style.Items) {
                 // Bit 1 marks stroking. The stroke width feeds the bounds only when both the item
                 // and the current flags stroke; otherwise the points add no stroke width to the
@@ -413,7 +413,7 @@ namespace Dalronia.Charting2 {
                                     // The angle is measured against the x axis, so Sin(angle) and
                                     // Cos(angle) shift each end point sideways, across the line.
                                     angle = Xml.UnitMath.SignedAngleBetween(line.n933D - line.n933B, line.n933E - line.n933C, 1d, 0d);
-                                    offsetPath = new Drawing.Graphics.ClipPath<Xml.Attributes.n4087Attribute>();
+                                    offsetPath = new Drawing.Graphics.ClipPath<Xml.Attributes.LengthAttribute>();
                                     offsetPath.MoveTo(CreateLength(line.n933B) + System.Math.Sin(angle) * offset.Key, CreateLength(line.n933C) + System.Math.Cos(angle) * offset.Key);
                                     offsetPath.LineTo(CreateLength(line.n933D) + System.Math.Sin(angle) * offset.Key, CreateLength(line.n933E) + System.Math.Cos(angle) * offset.Key);
                                     outline = new Drawing.Graphics.ClipPath<double>();
@@ -632,7 +632,7 @@ namespace Dalronia.Charting2 {
             return new Point2(transformStack.MapMoveTo(x), transformStack.MapLineTo(y));
         }
 
-        public override double ConvertLength(Xml.Attributes.n4087Attribute length) {
+        public override double ConvertLength(Xml.Attributes.LengthAttribute length) {
             double result = n44E2.MapClose(length.GetLength(Xml.Attributes.AttributeKind.n40A7, this, Drawing.ViewportBase.n44E4.n44E5));
             return result;
         }

@@ -88,7 +88,7 @@ namespace Dalronia.Charting2
             return new ChartElement(element, parent, text);
         }
 
-        protected double GetRadius(n4087Attribute attribute, ShapeRenderer renderer)
+        protected double GetRadius(LengthAttribute attribute, ShapeRenderer renderer)
         {
             return attribute.GetLength(AttributeKind.Scale, renderer, ViewportBase.n44E4.R);
         }

@@ -8,18 +8,18 @@ using System.Collections.Generic;
 namespace Dalronia.Charting.Attributes
 {
     using n1CC6Attribute = Dalronia.Xml.IAttribute;
-    using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+    using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     #region PointAttribute
 
     internal class PointAttribute : n1CC6Attribute, IEquatable<n1CC6Attribute>
     {
-        public readonly n4087Attribute X, Y;
+        public readonly LengthAttribute X, Y;
 
         public PointAttribute()
         {}
 
-        public PointAttribute(n4087Attribute p0, n4087Attribute p1)
+        public PointAttribute(LengthAttribute p0, LengthAttribute p1)
         {
             X = p0;
             Y = p1;

@@ -8,7 +8,7 @@ namespace Dalronia.Charting.Attributes {
 	using  Dalronia.Charting2;
 	using  System.Text;
 	
-	internal class ShapeValueAttribute : Dalronia.Xml.Attributes.n4087Attribute {
+	internal class ShapeValueAttribute : Dalronia.Xml.Attributes.LengthAttribute {
 		public const int Adjust = 1;
 		public const int EmuHeight = 2;
 		public const int EmuHeight2 = 3;
@@ -161,7 +161,7 @@ namespace Dalronia.Charting.Attributes {
 		/// <summary>
 		/// On '#' without a number the index is stepped back so other parsers see the '#' again.
 		/// </summary>
-		private static Dalronia.Xml.Attributes.n4087Attribute ParseAdjustReference(CompositeFormat value, ref int index) {
+		private static Dalronia.Xml.Attributes.LengthAttribute ParseAdjustReference(CompositeFormat value, ref int index) {
 			if (value[index] == '#') {
 				index++;
 				int number;
@@ -175,7 +175,7 @@ namespace Dalronia.Charting.Attributes {
 			return null;
 		}
 
-		private static Dalronia.Xml.Attributes.n4087Attribute ParseReference(CompositeFormat value, ref int index) {
+		private static Dalronia.Xml.Attributes.LengthAttribute ParseReference(CompositeFormat value, ref int index) {
 			if (value[index] == '@') {
 				index++;
 				int IndexNumber;
@@ -193,7 +193,7 @@ namespace Dalronia.Charting.Attributes {
 		/// Consumes the word at index even when it is not in the table, so a failed keyword does
 		/// not rewind.
 		/// </summary>
-		private static Dalronia.Xml.Attributes.n4087Attribute ParseKeyword(CompositeFormat value, ref int index, Dalronia.Collections.TagTable table, int position) {
+		private static Dalronia.Xml.Attributes.LengthAttribute ParseKeyword(CompositeFormat value, ref int index, Dalronia.Collections.TagTable table, int position) {
 			int length;
 			System.Text.StringBuilder sb = new System.Text.StringBuilder(value.ToString(index, length = value.n3449(index)));
 			if (sb != null) {
@@ -207,14 +207,14 @@ namespace Dalronia.Charting.Attributes {
 			return null;
 		}
 
-		internal static Dalronia.Xml.Attributes.n4087Attribute ParseValue(CompositeFormat value, ref int index) {
+		internal static Dalronia.Xml.Attributes.LengthAttribute ParseValue(CompositeFormat value, ref int index) {
 			value.n3448(ref index);
 			double angle;
 			if (value.n3447(ref index, out angle)) {
 				return new Dalronia.Xml.Attributes.NumberAttribute(angle);
 			}
 
-			Dalronia.Xml.Attributes.n4087Attribute s9;
+			Dalronia.Xml.Attributes.LengthAttribute s9;
 			if ((s9 = ParseAdjustReference(value, ref index)) != null) {
 				return s9;
 			}
@@ -233,14 +233,14 @@ namespace Dalronia.Charting.Attributes {
 		/// <summary>
 		/// Path arguments accept only numbers and @ references, not adjust values or keywords.
 		/// </summary>
-		internal static Dalronia.Xml.Attributes.n4087Attribute ParseSimpleValue(CompositeFormat value, ref int index) {
+		internal static Dalronia.Xml.Attributes.LengthAttribute ParseSimpleValue(CompositeFormat value, ref int index) {
 			value.n3448(ref index);
 			double angle;
 			if (value.n3447(ref index, out angle)) {
 				return new Dalronia.Xml.Attributes.NumberAttribute(angle);
 			}
 
-			Dalronia.Xml.Attributes.n4087Attribute s9;
+			Dalronia.Xml.Attributes.LengthAttribute s9;
 			if ((s9 = ParseReference(value, ref index)) != null) {
 				return s9;
 			}
@@ -248,14 +248,14 @@ namespace Dalronia.Charting.Attributes {
 			return null;
 		}
 
-		private static Dalronia.Xml.Attributes.n4087Attribute ParsePointValue(CompositeFormat value, ref int index, int position) {
+		private static Dalronia.Xml.Attributes.LengthAttribute ParsePointValue(CompositeFormat value, ref int index, int position) {
 			value.n3448(ref index);
 			double angle;
 			if (value.n3447(ref index, out angle)) {
 				return new Dalronia.Xml.Attributes.NumberAttribute(angle);
 			}
 
-			Dalronia.Xml.Attributes.n4087Attribute s9;
+			Dalronia.Xml.Attributes.LengthAttribute s9;
 			if ((s9 = ParseAdjustReference(value, ref index)) != null) {
 				return s9;
 			}
@@ -277,10 +277,10 @@ namespace Dalronia.Charting.Attributes {
 		/// </summary>
 		internal static PointAttribute ParsePointPair(CompositeFormat value, ref int index) {
 			int startIndex = index;
-			Dalronia.Xml.Attributes.n4087Attribute s9;
+			Dalronia.Xml.Attributes.LengthAttribute s9;
 			s9 = ParsePointValue(value, ref index, 0);
 			if (s9 != null) {
-				Dalronia.Xml.Attributes.n4087Attribute s9Copy = null;
+				Dalronia.Xml.Attributes.LengthAttribute s9Copy = null;
 				if (value.n3C5D(',', ref index)) {
 					s9Copy = ParsePointValue(value, ref index, 1);
 				}

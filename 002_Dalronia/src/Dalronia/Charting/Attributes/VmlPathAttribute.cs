@@ -13,18 +13,18 @@ namespace Dalronia.Charting.Attributes {
 	/// or both.
 	/// </summary>
 	internal class VmlPathAttribute : Dalronia.Xml.n1CC6Attribute {
-		private readonly Dalronia.Drawing.Graphics.ClipPath<Dalronia.Xml.Attributes.n4087Attribute> path;
+		private readonly Dalronia.Drawing.Graphics.ClipPath<Dalronia.Xml.Attributes.LengthAttribute> path;
 		private readonly Dalronia.Drawing.PaintMode fillMode;
 
 		public VmlPathAttribute() {
 		}
 
-		internal VmlPathAttribute(ClipPath<n4087Attribute> path, PaintMode fillMode) {
+		internal VmlPathAttribute(ClipPath<LengthAttribute> path, PaintMode fillMode) {
 			this.path = path;
 			this.fillMode = fillMode;
 		}
 
-		public ClipPath<n4087Attribute> Path {
+		public ClipPath<LengthAttribute> Path {
 			get {
 				return this.path;
 			}
@@ -42,7 +42,7 @@ namespace Dalronia.Charting.Attributes {
 		/// read of a command reports a short count as a parsing error; later reads just end the
 		/// repeat loop.
 		/// </summary>
-		private static bool ReadArguments(CompositeFormat value, ref int index, int expected, n4087Attribute[] args, ref bool isFirstRead, ref bool parsingError) {
+		private static bool ReadArguments(CompositeFormat value, ref int index, int expected, LengthAttribute[] args, ref bool isFirstRead, ref bool parsingError) {
 			value.n3448(ref index);
 			int read = 0;
 			while (read < expected) {
@@ -75,17 +75,17 @@ namespace Dalronia.Charting.Attributes {
 		public static n4088Attribute Parse(CompositeFormat value, ref int index) {
 			bool parsingError = false;
 			int initialIndex = index;
-			n4087Attribute[] args = new n4087Attribute[] { null, null, null, null, null, null, null, null, null };
+			LengthAttribute[] args = new LengthAttribute[] { null, null, null, null, null, null, null, null, null };
 			n4088Attribute result = new n4088Attribute();
-			ClipPath<n4087Attribute> pointList = new ClipPath<n4087Attribute>();
+			ClipPath<LengthAttribute> pointList = new ClipPath<LengthAttribute>();
             // Counts segments drawn since the last moveto; more than one is treated as a closed
             // outline when deciding fill at 'm' or 'e'.
             int exact15AbsPointCount = 0;
 			PaintMode command = PaintMode.StrokeAndFill;
-			n4087Attribute x = new NumberAttribute(0);
-			n4087Attribute y = new NumberAttribute(0);
-			n4087Attribute prevX = new NumberAttribute(0);
-			n4087Attribute prevY = new NumberAttribute(0);
+			LengthAttribute x = new NumberAttribute(0);
+			LengthAttribute y = new NumberAttribute(0);
+			LengthAttribute prevX = new NumberAttribute(0);
+			LengthAttribute prevY = new NumberAttribute(0);
 			bool hadClose = false;
 			while (value.n3448(ref index)) {
 				bool readAllArgumentsSuccesfully = true;
@@ -143,7 +143,7 @@ namespace Dalronia.Charting.Attributes {
 						// A fresh point list and paint mode follow, so nf or ns only affect the
 						// subpath they appear in.
 						result.Items.Add(new VmlPathAttribute(pointList, command));
-						pointList = new ClipPath<n4087Attribute>();
+						pointList = new ClipPath<LengthAttribute>();
 						exact15AbsPointCount = 0;
 						command = PaintMode.StrokeAndFill;
 						break;
@@ -267,8 +267,8 @@ namespace Dalronia.Charting.Attributes {
 								}
 
 								++exact15AbsPointCount;
-								n4087Attribute controlX = args[0];
-								n4087Attribute controlY = args[1];
+								LengthAttribute controlX = args[0];
+								LengthAttribute controlY = args[1];
 								pointList.n220D(controlX, controlY, x = args[2], y = args[3]);
 								while (ReadArguments(value, ref index, 2, args, ref readAllArgumentsSuccesfully, ref parsingError)) {
 									++exact15AbsPointCount;
@@ -326,23 +326,23 @@ namespace Dalronia.Charting.Attributes {
 		/// args 4,5 meets it and ending on the ray toward args 6,7. The rays are normalised to the
 		/// unit circle first, so the ellipse width and height may differ.
 		/// </summary>
-		private static void AppendArc(n4087Attribute[] args, ClipPath<n4087Attribute> path, out n4087Attribute endX, out n4087Attribute endY, bool lineToStart, bool clockwise, ref bool firstSegment) {
-			n4087Attribute wr = args[2] - args[0];
-			n4087Attribute hr = args[3] - args[1];
-			n4087Attribute xc = 0.5 * (args[0] + args[2]);
-			n4087Attribute yc = 0.5 * (args[1] + args[3]);
-			n4087Attribute sta = args[4];
-			n4087Attribute so = args[5];
-			n4087Attribute start = args[6];
-			n4087Attribute sweep = args[7];
+		private static void AppendArc(LengthAttribute[] args, ClipPath<LengthAttribute> path, out LengthAttribute endX, out LengthAttribute endY, bool lineToStart, bool clockwise, ref bool firstSegment) {
+			LengthAttribute wr = args[2] - args[0];
+			LengthAttribute hr = args[3] - args[1];
+			LengthAttribute xc = 0.5 * (args[0] + args[2]);
+			LengthAttribute yc = 0.5 * (args[1] + args[3]);
+			LengthAttribute sta = args[4];
+			LengthAttribute so = args[5];
+			LengthAttribute start = args[6];
+			LengthAttribute sweep = args[7];
             // Maps the start point into unit-circle space, e.g. a point at the right edge of the
             // box gives 1.
-            n4087Attribute sta9 = 2 * (sta - xc) / wr;
-            n4087Attribute so8 = 2 * (so - yc) / hr;
-            n4087Attribute start2 = 2 * (start - xc) / wr;
-            n4087Attribute sweep3 = 2 * (sweep - yc) / hr;
-            n4087Attribute r = UnitMath.Magnitude(sta9, so8);
-            n4087Attribute r2 = UnitMath.Magnitude(start2, sweep3);
+            LengthAttribute sta9 = 2 * (sta - xc) / wr;
+            LengthAttribute so8 = 2 * (so - yc) / hr;
+            LengthAttribute start2 = 2 * (start - xc) / wr;
+            LengthAttribute sweep3 = 2 * (sweep - yc) / hr;
+            LengthAttribute r = UnitMath.Magnitude(sta9, so8);
+            LengthAttribute r2 = UnitMath.Magnitude(start2, sweep3);
 			// With lineToStart the arc joins the current point with a line; otherwise only the
 			// first arc of a group moves there and later ones connect with a line.
 			if (lineToStart) {
@@ -363,15 +363,15 @@ namespace Dalronia.Charting.Attributes {
 		/// Draws part of an ellipse centred at args 0,1 with size args 2,3; args 4 and 5 are the
 		/// start angle and sweep in 1/65536 units, negated, e.g. 5898240 becomes -90.
 		/// </summary>
-		private static void AppendAngleEllipse(n4087Attribute[] args, ClipPath<n4087Attribute> path, out n4087Attribute endX, out n4087Attribute endY, bool lineToStart, ref bool firstSegment) {
-			n4087Attribute wr = args[2];
-			n4087Attribute hr = args[3];
-			n4087Attribute xc = args[0];
-			n4087Attribute yc = args[1];
-			n4087Attribute sta = -0.0000152587890625 * args[4];
-			n4087Attribute so = -0.0000152587890625 * args[5];
+		private static void AppendAngleEllipse(LengthAttribute[] args, ClipPath<LengthAttribute> path, out LengthAttribute endX, out LengthAttribute endY, bool lineToStart, ref bool firstSegment) {
+			LengthAttribute wr = args[2];
+			LengthAttribute hr = args[3];
+			LengthAttribute xc = args[0];
+			LengthAttribute yc = args[1];
+			LengthAttribute sta = -0.0000152587890625 * args[4];
+			LengthAttribute so = -0.0000152587890625 * args[5];
 			// End angle of the arc, start plus sweep.
-			n4087Attribute r = so + sta;
+			LengthAttribute r = so + sta;
 			if (lineToStart) {
 				path.n1F7E(xc + 0.5 * Dalronia.Xml.UnitMath.Cos(sta) * wr, 0.5 * Dalronia.Xml.UnitMath.Sin(sta) * hr + yc);
 			} else if(firstSegment) {
@@ -391,13 +391,13 @@ namespace Dalronia.Charting.Attributes {
 		/// xFirst is set, else along y. 0.552 places the cubic control points for a close
 		/// quarter-circle approximation.
 		/// </summary>
-		private static void AppendQuadrant(n4087Attribute[] args, ClipPath<n4087Attribute> path, ref n4087Attribute currentX, ref n4087Attribute currentY, ref bool xFirst) {
-			n4087Attribute x = args[0];
-			n4087Attribute y = args[1];
-			n4087Attribute xpc;
-			n4087Attribute ypc;
-			n4087Attribute xl;
-			n4087Attribute yl;
+		private static void AppendQuadrant(LengthAttribute[] args, ClipPath<LengthAttribute> path, ref LengthAttribute currentX, ref LengthAttribute currentY, ref bool xFirst) {
+			LengthAttribute x = args[0];
+			LengthAttribute y = args[1];
+			LengthAttribute xpc;
+			LengthAttribute ypc;
+			LengthAttribute xl;
+			LengthAttribute yl;
 			if (xFirst) {
 				xpc = x;
 				ypc = currentY;
@@ -424,7 +424,7 @@ namespace Dalronia.Charting.Attributes {
 		public void ToString(TextBuilder builder) {
 			builder.Append("vml:v" + fillMode);
 			if (this.path != null) {
-				foreach (Dalronia.Drawing.IPathEffect<global::Dalronia.Xml.Attributes.n4087Attribute> i in this.path.n3EE1) {
+				foreach (Dalronia.Drawing.IPathEffect<global::Dalronia.Xml.Attributes.LengthAttribute> i in this.path.n3EE1) {
 					builder.Append(i.ToString());
 				}
 			}
