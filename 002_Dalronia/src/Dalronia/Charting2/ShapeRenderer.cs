@@ -321,7 +321,7 @@ namespace Dalronia.Charting2 {
                     page.ClipBounds = rotate.Transform(page.ClipBounds).BBox;
                 }
             }
-            Xml.n1CC6Attribute flip = current.element.Attributes.Get(2117)
+            Xml.IAttribute flip = current.element.Attributes.Get(2117)
                 ?? current.element.Attributes.Get((Xml.AttributeName)FrameAttributes.n3193);
             if (flip == null) return;
             switch (flip.Type) {

@@ -7,12 +7,12 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Attributes
 {
-    using n1CC6Attribute = Dalronia.Xml.IAttribute;
+    using IAttribute = Dalronia.Xml.IAttribute;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     #region PointAttribute
 
-    internal class PointAttribute : n1CC6Attribute, IEquatable<n1CC6Attribute>
+    internal class PointAttribute : IAttribute, IEquatable<IAttribute>
     {
         public readonly LengthAttribute X, Y;
 
@@ -65,7 +65,7 @@ namespace Dalronia.Charting.Attributes
             stringBuilder.Append(Y.ToString());
         }
 
-        public bool Equals(n1CC6Attribute o)
+        public bool Equals(IAttribute o)
         {
             PointAttribute y = o as PointAttribute;
             if (y == null) return false;

@@ -13,7 +13,7 @@ namespace Dalronia.Charting.Attributes {
 	internal class TextSpacingAttribute : XmlAttributeNode {
 		public const int Tightening = 2;
 		public const int Tracking = 3;
-		private readonly Dalronia.Collections.KeywordMap<Dalronia.Xml.n1CC6Attribute> keywords = Dalronia.Xml.AttributeName.n40CE(new object[] {
+		private readonly Dalronia.Collections.KeywordMap<Dalronia.Xml.IAttribute> keywords = Dalronia.Xml.AttributeName.n40CE(new object[] {
 			2,
 			"tightening",
 			3,

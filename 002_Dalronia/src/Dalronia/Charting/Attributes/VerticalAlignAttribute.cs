@@ -21,7 +21,7 @@ namespace Dalronia.Charting.Attributes {
 		public const int BottomBaseline = 9;
 		public const int TopCenterBaseline = 10;
 		public const int BottomCenterBaseline = 11;
-		private readonly Dalronia.Collections.KeywordMap<Dalronia.Xml.n1CC6Attribute> keywords = Dalronia.Xml.AttributeName.n40CE(new object[] {
+		private readonly Dalronia.Collections.KeywordMap<Dalronia.Xml.IAttribute> keywords = Dalronia.Xml.AttributeName.n40CE(new object[] {
 			2,
 			"top",
 			3,

@@ -12,7 +12,7 @@ namespace Dalronia.Charting.Attributes {
 	/// One parsed subpath of a path command string: its outline plus whether it is filled, stroked
 	/// or both.
 	/// </summary>
-	internal class VmlPathAttribute : Dalronia.Xml.n1CC6Attribute {
+	internal class VmlPathAttribute : Dalronia.Xml.IAttribute {
 		private readonly Dalronia.Drawing.Graphics.ClipPath<Dalronia.Xml.Attributes.LengthAttribute> path;
 		private readonly Dalronia.Drawing.PaintMode fillMode;
 
