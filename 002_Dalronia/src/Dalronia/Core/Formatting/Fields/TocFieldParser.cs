@@ -11,7 +11,7 @@ namespace Dalronia.Core.Formatting.Fields
     using ParseResult = Dalronia.Core.Formatting.Fields.FieldExpression;
     using ParserOptions = Dalronia.Components.ComponentGroup;
     using ElementNode = Dalronia.Components.ElementNode;
-    using n1CE3Attribute = Dalronia.Xml.IAttribute;
+    using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Rebuilds field codes from begin, separator and end markers spread over the sibling
     /// containers of one row, then writes each parsed result into the field's display text.
@@ -383,7 +383,7 @@ namespace Dalronia.Core.Formatting.Fields
                 switch (child.Name.LocalName.Id)
                 {
                     case 3642:
-                        n1CE3Attribute atr = child.Attributes[options.n5F63];
+                        IAttribute atr = child.Attributes[options.n5F63];
                         if (atr != null)
                         {
                             switch (atr.Type)
