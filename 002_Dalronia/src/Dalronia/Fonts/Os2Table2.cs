@@ -17,7 +17,7 @@ namespace Dalronia.Fonts
          stream.Read(data, 0, 32);
 
          version = (double)BigEndianReader.ReadUInt16(data, 0);
-         avgCharWidth = (int)BigEndianReader.ReadInt16(data, 2);
+         avgCharWidth = BigEndianReader.ReadInt16(data, 2);
          weightClass = (int)BigEndianReader.ReadUInt16(data, 4);
          widthClass = (int)BigEndianReader.ReadUInt16(data, 6);
 
@@ -25,17 +25,17 @@ namespace Dalronia.Fonts
 
          // Subscript, superscript and strikeout values are kept in ScriptMetrics, and the named
          // properties below map onto its fields in read order.
-         metrics.ySubscriptXSize = (int)BigEndianReader.ReadInt16(data, 10);
-         metrics.ySubscriptYSize = (int)BigEndianReader.ReadInt16(data, 12);
-         metrics.ySubscriptXOffset = (int)BigEndianReader.ReadInt16(data, 14);
-         metrics.ySubscriptYOffset = (int)BigEndianReader.ReadInt16(data, 16);
-         metrics.ySuperscriptXSize = (int)BigEndianReader.ReadInt16(data, 18);
-         metrics.ySuperscriptYSize = (int)BigEndianReader.ReadInt16(data, 20);
-         metrics.ySuperscriptXOffset = (int)BigEndianReader.ReadInt16(data, 22);
-         metrics.ySuperscriptYOffset = (int)BigEndianReader.ReadInt16(data, 24);
-         metrics.yStrikeoutSize = (int)BigEndianReader.ReadInt16(data, 26);
-         metrics.yStrikeoutPosition = (int)BigEndianReader.ReadInt16(data, 28);
-        familyClass = (int)BigEndianReader.ReadInt16(data, 30);
+         metrics.ySubscriptXSize = BigEndianReader.ReadInt16(data, 10);
+         metrics.ySubscriptYSize = BigEndianReader.ReadInt16(data, 12);
+         metrics.ySubscriptXOffset = BigEndianReader.ReadInt16(data, 14);
+         metrics.ySubscriptYOffset = BigEndianReader.ReadInt16(data, 16);
+         metrics.ySuperscriptXSize = BigEndianReader.ReadInt16(data, 18);
+         metrics.ySuperscriptYSize = BigEndianReader.ReadInt16(data, 20);
+         metrics.ySuperscriptXOffset = BigEndianReader.ReadInt16(data, 22);
+         metrics.ySuperscriptYOffset = BigEndianReader.ReadInt16(data, 24);
+         metrics.yStrikeoutSize = BigEndianReader.ReadInt16(data, 26);
+         metrics.yStrikeoutPosition = BigEndianReader.ReadInt16(data, 28);
+        familyClass = BigEndianReader.ReadInt16(data, 30);
 
         byte[] panoseBytes = new byte[10];
          // The 10 PANOSE bytes sit between familyClass and the Unicode ranges, so this read has to
@@ -65,11 +65,11 @@ namespace Dalronia.Fonts
 
             return;
          }
-        typoAscender = (int)BigEndianReader.ReadInt16(data, 6);
-        typoDescender = (int)BigEndianReader.ReadInt16(data, 8);
-        typoLineGap = (int)BigEndianReader.ReadInt16(data, 10);
-        winAscent = (int)BigEndianReader.ReadInt16(data, 12);
-        winDescent = (int)BigEndianReader.ReadInt16(data, 14);
+        typoAscender = BigEndianReader.ReadInt16(data, 6);
+        typoDescender = BigEndianReader.ReadInt16(data, 8);
+        typoLineGap = BigEndianReader.ReadInt16(data, 10);
+        winAscent = BigEndianReader.ReadInt16(data, 12);
+        winDescent = BigEndianReader.ReadInt16(data, 14);
         codePageRanges[0] = (uint)BigEndianReader.ReadUInt32(data, 16);
         codePageRanges[1] = (uint)BigEndianReader.ReadUInt32(data, 20);
          // Version 1 ends after the code page ranges. Any version other than 0 or 1 parses the
@@ -79,11 +79,11 @@ namespace Dalronia.Fonts
 
             return;
          }
-        xHeight = (int)BigEndianReader.ReadInt16(data, 24);
-        capHeight = (int)BigEndianReader.ReadInt16(data, 26);
-        defaultChar = (int)BigEndianReader.ReadInt16(data, 28);
-        breakChar = (int)BigEndianReader.ReadInt16(data, 30);
-        maxContext = (int)BigEndianReader.ReadInt16(data, 32);
+        xHeight = BigEndianReader.ReadInt16(data, 24);
+        capHeight = BigEndianReader.ReadInt16(data, 26);
+        defaultChar = BigEndianReader.ReadInt16(data, 28);
+        breakChar = BigEndianReader.ReadInt16(data, 30);
+        maxContext = BigEndianReader.ReadInt16(data, 32);
       }
       
       public Os2Table2()
