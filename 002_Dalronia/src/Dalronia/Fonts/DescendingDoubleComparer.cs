@@ -40,21 +40,21 @@ namespace Dalronia.Fonts
         /// </summary>
         public static string ToString( double stretch)
         {
-            if ((double)stretch <= (double)0.5*(UltraCondensed + ExtraCondensed))
+            if (stretch <= 0.5*(UltraCondensed + ExtraCondensed))
                 return "UltraCondensed";
-            if ((double)stretch <= (double)0.5*(ExtraCondensed + Condensed))
+            if (stretch <= 0.5*(ExtraCondensed + Condensed))
                 return "ExtraCondensed";
-            if ((double)stretch <= (double)0.5*(Condensed + SemiCondensed))
+            if (stretch <= 0.5*(Condensed + SemiCondensed))
                 return "Condensed";
-            if ((double)stretch <= (double)0.5*(SemiCondensed + Normal))
+            if (stretch <= 0.5*(SemiCondensed + Normal))
                 return "SemiCondensed";
-            if ((double)stretch <= (double)0.5*(Normal + SemiExpanded))
+            if (stretch <= 0.5*(Normal + SemiExpanded))
                 return "Normal";
-            if ((double)stretch <= (double)0.5*(SemiExpanded + Expanded))
+            if (stretch <= 0.5*(SemiExpanded + Expanded))
                 return "SemiExpanded";
-            if ((double)stretch <= (double)0.5*(Expanded + ExtraExpanded))
+            if (stretch <= 0.5*(Expanded + ExtraExpanded))
                 return "Expanded";
-            if ((double)stretch <= (double)0.5*(ExtraExpanded + UltraExpanded))
+            if (stretch <= 0.5*(ExtraExpanded + UltraExpanded))
                 return "ExtraExpanded";
             return "UltraExpanded";
         }
