@@ -64,12 +64,10 @@ namespace Dalronia.Drawing.Layout3
 		protected override void DefineGeometry(SvgRenderer renderer)
 		{
 			double x = position.X.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius);
-			double left = x;
 			double y = position.Y.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius);
-			double top = y;
 			// The right and bottom edges are the resolved position plus the resolved size, so the
 			// viewport covers the full ellipse box whatever the arc's angles.
-			LayoutRect bounds = new LayoutRect(x, y, left + size.X.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius), top + size.Y.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius));
+			LayoutRect bounds = new LayoutRect(x, y, x + size.X.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius), y + size.Y.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius));
 			renderer.SetViewport(bounds.Left, bounds.Bottom, bounds.Width, bounds.Height);
 		}
 
