@@ -152,8 +152,8 @@ namespace Dalronia
 	internal enum Edges
 	{
 		/// <summary>
-		/// Each edge holds every Side bit except its own; for example Left = 0x0F without 0x04...
-		/// wait no: Left = 0x01|0x02|0x08 = 11, which is 0x0F without Right's bit 0x04.
+		/// Each edge holds every Side bit except its opposite's; for example Left = 0x01|0x02|0x08 = 11,
+		/// which is 0x0F without Right's bit 0x04.
 		/// </summary>
 		Left = 0x01 | 0x02 | 0x08,
 		Bottom = 0x01 | 0x02 | 0x04,
