@@ -2,7 +2,7 @@ namespace Dalronia
 {
     using Dalronia.Collections;
     using Dalronia.Core.Codes;
-    using Children = Dalronia.CodeMarkers.UntrackedAttribute;
+    using Untracked = Dalronia.CodeMarkers.UntrackedAttribute;
     using Dalronia.Drawing;
     using Dalronia.Drawing.Colors;
     using Dalronia.Fonts;
@@ -260,8 +260,8 @@ namespace Dalronia
             return source.Clone();
         }
 
-        [Children]
-        public static ChainedDictionary<TKey, V> Clone<TKey, V>([Children] ChainedDictionary<TKey, V> source) where V : ICloneable
+        [Untracked]
+        public static ChainedDictionary<TKey, V> Clone<TKey, V>([Untracked] ChainedDictionary<TKey, V> source) where V : ICloneable
         {
             if (source == null)
             {
@@ -275,7 +275,7 @@ namespace Dalronia
             return result;
         }
 
-        [Children]
+        [Untracked]
         public static Set<T> Clone<T>(Set<T> source)
         {
             if (source == null)
