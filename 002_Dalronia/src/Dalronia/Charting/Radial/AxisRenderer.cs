@@ -10,7 +10,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Charting.Radial {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
 
     /// <summary>
@@ -32,11 +32,11 @@ namespace Dalronia.Charting.Radial {
         /// </summary>
         /// <param name="node">Specifies the axis node.</param>
         /// <param name="owner">Specifies the axis owner.</param>
-        public AxisRenderer(ConfigNode node, ChartArea owner)
+        public AxisRenderer(StyledElement node, ChartArea owner)
             : base(node, owner) {
             // The grid colour is read only when this child exists, so a grid without its own
             // colour is drawn in mutGridDefColor.
-            ConfigNode gridNode = node.SelectSingleNode(new int[] { 318770326, 318772163, 620760123, 620761939 });
+            StyledElement gridNode = node.SelectSingleNode(new int[] { 318770326, 318772163, 620760123, 620761939 });
 
             if (gridNode != null) {
                 mutGridColor = owner.Host.ExtractColor(gridNode);
@@ -292,7 +292,7 @@ namespace Dalronia.Charting.Radial {
             mutStep = tmp * Math.Pow(10, exp);
 
             if (mutAxisNode != null) {
-                ConfigNode majorNode = mutAxisNode.FindChild(318770329);
+                StyledElement majorNode = mutAxisNode.FindChild(318770329);
 
                 // An explicit step overrides the computed one. Percent charts treat it as a
                 // fraction and scale it by 100.
@@ -341,7 +341,7 @@ namespace Dalronia.Charting.Radial {
             }
 
 
-            ConfigNode minMaxNode = null;
+            StyledElement minMaxNode = null;
             if (mutAxisNode != null) {
                 minMaxNode = mutAxisNode.FindChild(318771691);
             }
@@ -349,7 +349,7 @@ namespace Dalronia.Charting.Radial {
             // Explicit min and max are applied after all rounding, so they are used exactly as
             // given. In percent mode they are scaled by 100.
             if (minMaxNode != null) {
-                ConfigNode minNode = minMaxNode.FindChild(318770496);
+                StyledElement minNode = minMaxNode.FindChild(318770496);
                 if (minNode != null && minNode.Attributes[5856] != null) {
                     mutMinRange = ((LengthAttribute)minNode.Attributes[5856]).GetLength(AttributeKind.None, null, null);
                     if (settings.Shading == DefaultMode.PercentArea) {
@@ -359,7 +359,7 @@ namespace Dalronia.Charting.Radial {
             }
 
             if (minMaxNode != null) {
-                ConfigNode maxNode = minMaxNode.FindChild(318770407);
+                StyledElement maxNode = minMaxNode.FindChild(318770407);
                 if (maxNode != null && maxNode.Attributes[5856] != null) {
                     mutMaxRange = ((LengthAttribute)maxNode.Attributes[5856]).GetLength(AttributeKind.None, null, null);
                     if (settings.Shading == DefaultMode.PercentArea) {

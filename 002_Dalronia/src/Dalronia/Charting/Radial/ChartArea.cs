@@ -1,7 +1,7 @@
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
     using Bounds = Dalronia.BoundingBox;
@@ -35,9 +35,9 @@ namespace Dalronia.Charting.Radial
         private double height;
         private double width;
         private Dictionary<string, ChartPart> parts = new Dictionary<string, ChartPart>();
-        private ConfigNode node;
+        private StyledElement node;
 
-        public ChartArea(ConfigNode areaNode, StateTrackingCanvas canvas, List<Series> rows, LegendPainter legend, ChartHost host)
+        public ChartArea(StyledElement areaNode, StateTrackingCanvas canvas, List<Series> rows, LegendPainter legend, ChartHost host)
         {
             this.Renderers = new List<ElementRenderer>();
             this.node = areaNode;
@@ -48,7 +48,7 @@ namespace Dalronia.Charting.Radial
             this.style = (rows.Count != 0) ? rows[0].ChartStyle : ElementStyle.Default;
             this.CreateParts();
             this.ComputeDefaultLayout(legend);
-            ConfigNode layoutNode = areaNode.FindChild(0x13000b81);
+            StyledElement layoutNode = areaNode.FindChild(0x13000b81);
             this.ReadLayout(layoutNode);
             this.ScaleToCanvas();
         }
@@ -62,15 +62,15 @@ namespace Dalronia.Charting.Radial
                 {
                     case 740:
                     case 0x557:
-                        part = new CategoryAxisRenderer(child as ConfigNode, this);
+                        part = new CategoryAxisRenderer(child as StyledElement, this);
                         break;
 
                     case 0x16e2:
-                        part = new AxisRenderer(child as ConfigNode, this);
+                        part = new AxisRenderer(child as StyledElement, this);
                         break;
 
                     case 0x125f:
-                        part = new SeriesAxisRenderer(child as ConfigNode, this);
+                        part = new SeriesAxisRenderer(child as StyledElement, this);
                         break;
                 }
                 if (part != null)
@@ -82,7 +82,7 @@ namespace Dalronia.Charting.Radial
             }
         }
 
-        private void ReadLayout(ConfigNode layoutNode)
+        private void ReadLayout(StyledElement layoutNode)
         {
             OffsetCalculator.ComputeOffsets(layoutNode, out this.offsetX, out this.offsetY, out this.width, out this.height, this.defaultLeft, this.defaultTop, this.defaultWidth, this.defaultHeight);
         }

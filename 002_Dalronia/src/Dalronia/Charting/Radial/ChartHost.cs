@@ -5,7 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Charting.Radial
 {
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
 
     /// <summary>
     /// Style sheet of one chart: the number of decimals its values are shown with, the theme of
@@ -52,13 +52,13 @@ namespace Dalronia.Charting.Radial
         /// Colour of a fill node (solidFill): the first of its children that names a colour, with
         /// that child's colour effects applied; null when none does.
         /// </summary>
-        public ColorValue ResolveColor( ConfigNode fill )
+        public ColorValue ResolveColor( StyledElement fill )
         {
             if ( fill == null )
                 return null;
             foreach ( IXmlNode child in fill.Children )
             {
-                ConfigNode element = child as ConfigNode;
+                StyledElement element = child as StyledElement;
                 if ( element == null )
                     continue;
                 ColorValue color = Dalronia.Layout.Formatting.ContentFormatter.GetColor( element, colors );
@@ -82,12 +82,12 @@ namespace Dalronia.Charting.Radial
             return GetColor( index, count );
         }
 
-        public ColorValue ParseColor( ConfigNode fill )
+        public ColorValue ParseColor( StyledElement fill )
         {
             return ResolveColor( fill );
         }
 
-        public ColorValue ExtractColor( ConfigNode fill )
+        public ColorValue ExtractColor( StyledElement fill )
         {
             return ResolveColor( fill );
         }

@@ -7,7 +7,7 @@ using Dalronia.Xml;
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
 
     /// <summary>
     /// One axis of a chart area (catAx, valAx, dateAx, serAx): its id, the side it sits on, whether
@@ -16,7 +16,7 @@ namespace Dalronia.Charting.Radial
     internal class ChartPart
     {
         protected ChartArea Owner;
-        protected ConfigNode mutAxisNode;
+        protected StyledElement mutAxisNode;
         protected string startAxisPosition;
         protected bool isDeleted;
         protected ColorValue mutAxisColor;
@@ -24,7 +24,7 @@ namespace Dalronia.Charting.Radial
         protected List<Series> mutPoints = new List<Series>();
         private string id;
 
-        public ChartPart( ConfigNode node, ChartArea owner )
+        public ChartPart( StyledElement node, ChartArea owner )
         {
             this.Owner = owner;
             this.mutAxisNode = node;
@@ -36,10 +36,10 @@ namespace Dalronia.Charting.Radial
                 else if ( child.Name.LocalName.Name == "axPos" )
                     this.startAxisPosition = PresentationHelpers.ReadAttributeText( child, 5856 );
                 else if ( child.Name.LocalName.Name == "delete" )
-                    this.isDeleted = PresentationHelpers.ReadToggle( child as ConfigNode );
+                    this.isDeleted = PresentationHelpers.ReadToggle( child as StyledElement );
             }
             // spPr/ln/solidFill: the colour of the axis line.
-            ConfigNode lineNode = node.SelectSingleNode( new int[] { 318772163, 620760123, 620761939 } );
+            StyledElement lineNode = node.SelectSingleNode( new int[] { 318772163, 620760123, 620761939 } );
             if ( lineNode != null )
                 this.mutAxisColor = owner.Host.ExtractColor( lineNode );
         }

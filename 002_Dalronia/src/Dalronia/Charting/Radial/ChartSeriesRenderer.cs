@@ -1,6 +1,6 @@
 namespace Dalronia.Charting.Radial {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using System;
     using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace Dalronia.Charting.Radial {
         
         private FillMode2 fillMode;
         
-        public ChartSeriesRenderer(System.Collections.Generic.List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, ConfigNode config, ElementStyle style) : 
+        public ChartSeriesRenderer(System.Collections.Generic.List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style) : 
                 base(rows, owner, canvas, config, style) {
             fillMode = style.Fill;
             floatingBars = new FloatingBarRenderer(config, Spec);

@@ -1,6 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
-	using ConfigNode = Dalronia.Numbering.StyledElement;
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Adds no members, so only its type sets it apart from ConnectionAdapter.
 	/// </summary>
@@ -8,7 +8,7 @@ namespace Dalronia.Charting.Radial
 	{
 
 		#region constructor
-		public ConnectionWrapper(ConfigNode node, ChartArea area):base(node, area)
+		public ConnectionWrapper(StyledElement node, ChartArea area):base(node, area)
 		{
 		}
 		#endregion

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Abstract form class that serves as base class for charts
     /// </summary>
@@ -18,7 +18,7 @@ namespace Dalronia.Charting.Radial
         protected int RowCount;
         protected StateTrackingCanvas Canvas;
         protected ChartArea Owner;
-        protected ConfigNode Config;
+        protected StyledElement Config;
         protected ElementStyle Spec;
         protected bool UsesSharedScale;
         protected ChartPart FirstSeries;
@@ -32,7 +32,7 @@ namespace Dalronia.Charting.Radial
         /// <param name="canvas">Form context</param>
         /// <param name="config">Chart settings</param>
         /// <param name="style">Field to store the style parameters</param>
-        protected ElementRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, ConfigNode config, ElementStyle style )
+        protected ElementRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style )
         {
             this.Spec = style;
             this.Rows = rows;
@@ -106,7 +106,7 @@ namespace Dalronia.Charting.Radial
         /// <param name="canvas">Form context</param>
         /// <param name="config">Chart settings</param>
         /// <returns>Returns created form</returns>
-        public static ElementRenderer Create( ElementStyle spec, List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, ConfigNode config )
+        public static ElementRenderer Create( ElementStyle spec, List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config )
         {
             switch ( spec.Kind )
             {

@@ -1,7 +1,7 @@
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     using Dalronia.Charting;
     using Dalronia.Publisher.Rendering;
     using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace Dalronia.Charting.Radial
     /// </summary>
     internal class EmptySeriesRenderer : ElementRenderer
     {
-        public EmptySeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, ConfigNode config, ElementStyle style) : base(rows, owner, canvas, config, style)
+        public EmptySeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
         {
         }
 

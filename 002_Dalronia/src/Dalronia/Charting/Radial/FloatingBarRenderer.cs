@@ -5,7 +5,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Настройки для Higher-Lower графика.
 	/// </summary>
@@ -15,7 +15,7 @@ namespace Dalronia.Charting.Radial {
 		/// Per-direction fills default to the style's up and down colours; strokes stay null unless
 		/// they are configured, and are then drawn in black.
 		/// </summary>
-		public FloatingBarRenderer(ConfigNode config, ElementStyle spec) {
+		public FloatingBarRenderer(StyledElement config, ElementStyle spec) {
 			HasCustomStyle = false;
 			this.spec = spec;
 			var barsNode = config.SelectSingleNode(
@@ -33,10 +33,10 @@ namespace Dalronia.Charting.Radial {
 					new[] {
 						318772864, 318768789,
 						318772163 });
-			ConfigNode risingFillNode = null;
-			ConfigNode risingLineNode = null;
-			ConfigNode fallingLineNode = null;
-			ConfigNode fallingFillNode = null;
+			StyledElement risingFillNode = null;
+			StyledElement risingLineNode = null;
+			StyledElement fallingLineNode = null;
+			StyledElement fallingFillNode = null;
 			if (risingC != null) {
 				risingFillNode = risingC.GetChild(620761939);
 				risingLineNode =

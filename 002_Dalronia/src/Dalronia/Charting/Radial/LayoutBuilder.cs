@@ -10,7 +10,7 @@ using System.Collections.Generic;
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Provides methods to process chart metamarks from the 'setting' XML.
     /// </summary>
@@ -23,12 +23,12 @@ namespace Dalronia.Charting.Radial
         /// <param name="theme">A <see cref="ThemeColors"/> instance associated with <paramref name="target"/>.</param>
         /// <param name="colors">The collection of colors to use</param>
         /// <param name="target">Contains the form context to process the form.</param>
-        public static void Process( ConfigNode settings, ThemeColors theme, Dictionary<string, Dalronia.Drawing.Colors.ColorValue> colors, StateTrackingCanvas target )
+        public static void Process( StyledElement settings, ThemeColors theme, Dictionary<string, Dalronia.Drawing.Colors.ColorValue> colors, StateTrackingCanvas target )
         {
             int decimals = 2; // total number of decimal numbers to render with
 
             // at first we set any number of decimal numbers to render
-            ConfigNode r = settings.SelectSingleNode( new int[] { 838860945, 838862769, 318772307 } );
+            StyledElement r = settings.SelectSingleNode( new int[] { 838860945, 838862769, 318772307 } );
             if ( r != null && r.Attributes.Get( 5856 ) != null &&
                  !Int32.TryParse( r.Attributes.Get( 5856 ).ToString(), out decimals ) )
                 decimals = 2;
@@ -47,10 +47,10 @@ namespace Dalronia.Charting.Radial
                          new Dalronia.Drawing.Colors.ColorValue( Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 0.5, 0.5, 0.5 } ) );
 
             // get metamark for the values
-            ConfigNode plotArea = settings.FindChild( 318767927 );
+            StyledElement plotArea = settings.FindChild( 318767927 );
 
             // trying to access the series groups
-            ConfigNode groups = ( plotArea != null ) ? plotArea.FindChild( 318771175 ) : null;
+            StyledElement groups = ( plotArea != null ) ? plotArea.FindChild( 318771175 ) : null;
 
             if ( groups != null )
             {
@@ -66,7 +66,7 @@ namespace Dalronia.Charting.Radial
                         }
 
                 // holds the legend data
-                ConfigNode legendNode = plotArea.FindChild( 318770104 );
+                StyledElement legendNode = plotArea.FindChild( 318770104 );
 
                 // create the legend and the chart area
                 LegendPainter legend = new LegendPainter( legendNode, target, series );
@@ -79,11 +79,11 @@ namespace Dalronia.Charting.Radial
 
                 foreach ( IXmlNode item in groups.Children )
                 {
-                    ElementStyle style = new ElementStyle( item as ConfigNode, host );
+                    ElementStyle style = new ElementStyle( item as StyledElement, host );
 
                     if ( style.Kind != AxisKind.None2 )
                     {
-                        var rows = ReadSeries( item as ConfigNode, host );
+                        var rows = ReadSeries( item as StyledElement, host );
                         var bounds = new BoundingBox( 0, 0, area.Width, area.Height );
 
                         // Each renderer gets its own canvas over the plot area and a clone of the
@@ -108,7 +108,7 @@ namespace Dalronia.Charting.Radial
                             canvas.ConcatMatrix( Dalronia.Drawing.Matrix2.Translation( canvas.Bounds.Width, 0 ) );
                         }
 
-                        ElementRenderer renderer = ElementRenderer.Create( style, rows, area, canvas, item as ConfigNode );
+                        ElementRenderer renderer = ElementRenderer.Create( style, rows, area, canvas, item as StyledElement );
 
                         renderers.Add( renderer );
                     }
@@ -161,12 +161,12 @@ namespace Dalronia.Charting.Radial
 
             // at first build the style, so we can create an event handler
             // for each data item before the item collection has been built
-            ElementStyle style = new ElementStyle( node as ConfigNode, host );
+            ElementStyle style = new ElementStyle( node as StyledElement, host );
 
             // Only series child nodes are read; every series in a group shares one style object.
             foreach ( IXmlNode item in node.Children )
                 if ( item.Name.LocalName.Code == 4702 )
-                    items.Add( new Series( item as ConfigNode, host, style ) );
+                    items.Add( new Series( item as StyledElement, host, style ) );
 
             return items;
         }

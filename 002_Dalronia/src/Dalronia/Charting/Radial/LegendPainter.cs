@@ -1,6 +1,6 @@
 namespace Dalronia.Charting.Radial {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
     using Bounds = Dalronia.BoundingBox;
     using System;
@@ -50,7 +50,7 @@ namespace Dalronia.Charting.Radial {
         
         private int seriesCount;
 
-        private ConfigNode node;
+        private StyledElement node;
         
         private const double Margin = 5;
         
@@ -67,7 +67,7 @@ namespace Dalronia.Charting.Radial {
         /// calculation. A null node still gets a measured layout, but it leaves the legend marked
         /// visible and disabled, so Draw paints nothing.
         /// </summary>
-        public LegendPainter(ConfigNode node, StateTrackingCanvas canvas, System.Collections.Generic.List<Series> series) {
+        public LegendPainter(StyledElement node, StateTrackingCanvas canvas, System.Collections.Generic.List<Series> series) {
             this.canvas = canvas;
             this.series = series;
             this.node = node;
@@ -82,14 +82,14 @@ namespace Dalronia.Charting.Radial {
             // series draws an unstacked line or bar symbol.
             this.SymbolWidth = 5;
             if ((node != null)) {
-                ConfigNode visibilityNode;
+                StyledElement visibilityNode;
                 visibilityNode = node.FindChild(318770972);
                 if ((visibilityNode != null)) {
                     this.ReadVisibility(visibilityNode);
                 }
             }
             if ((node != null)) {
-                ConfigNode positionNode;
+                StyledElement positionNode;
                 positionNode = node.FindChild(318770109);
                 if ((positionNode != null)) {
                     this.ReadPosition(positionNode);
@@ -101,7 +101,7 @@ namespace Dalronia.Charting.Radial {
             this.CollectLabels();
             this.ComputeDefaultLayout();
             if ((node != null)) {
-                ConfigNode layoutNode;
+                StyledElement layoutNode;
                 layoutNode = node.FindChild(318770049);
                 // ReadLayout runs even when the child is missing. The null node goes to
                 // OffsetCalculator together with the defaults, so the default fractions can still
@@ -138,7 +138,7 @@ namespace Dalronia.Charting.Radial {
         /// "false", compared without regard to case. An unknown value also counts as on. Without
         /// this node, visible keeps its default of false.
         /// </summary>
-        private void ReadVisibility(ConfigNode visibilityNode) {
+        private void ReadVisibility(StyledElement visibilityNode) {
             if ((visibilityNode != null)) {
                 this.visible = true;
             }
@@ -176,13 +176,13 @@ namespace Dalronia.Charting.Radial {
         /// not parse is ignored, and a repeated index is added again, which does no harm because
         /// only Contains reads the list.
         /// </summary>
-        private void ReadHiddenEntries(ConfigNode parent) {
+        private void ReadHiddenEntries(StyledElement parent) {
             foreach (IXmlNode child in parent.Children) {
-                ConfigNode entry;
-                entry = (child as ConfigNode);
+                StyledElement entry;
+                entry = (child as StyledElement);
                 if (((entry != null) 
                             && (entry.Name.LocalName.Id == 3002))) {
-                    ConfigNode setting;
+                    StyledElement setting;
                     setting = entry.FindChild(318769731);
                     if (((setting != null) 
                                 && (setting.Attributes[5856] != null))) {
@@ -209,7 +209,7 @@ namespace Dalronia.Charting.Radial {
         /// Reads an edge code without regard to case. An unknown code falls back to Right. A
         /// missing value leaves position at its default.
         /// </summary>
-        private void ReadPosition(ConfigNode positionNode) {
+        private void ReadPosition(StyledElement positionNode) {
             if (((positionNode != null) 
                         && (positionNode.Attributes[5856] != null))) {
                 string value;
@@ -235,7 +235,7 @@ namespace Dalronia.Charting.Radial {
             }
         }
         
-        private void ReadLayout(ConfigNode layoutNode) {
+        private void ReadLayout(StyledElement layoutNode) {
             OffsetCalculator.ComputeOffsets(layoutNode, out left, out top, out width, out height, defaultLeft, defaultTop, defaultWidth, defaultHeight);
         }
         

@@ -5,7 +5,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Radar chart form (AxisKind.Line; its axis draws the polar grid): each series is a closed
     /// polygon around the centre of the area, one corner per category. The corners follow the
@@ -14,7 +14,7 @@ namespace Dalronia.Charting.Radial
     /// </summary>
     internal class LineChartRenderer : ElementRenderer
     {
-        public LineChartRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, ConfigNode config, ElementStyle style )
+        public LineChartRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style )
             : base( rows, owner, canvas, config, style )
         {
         }

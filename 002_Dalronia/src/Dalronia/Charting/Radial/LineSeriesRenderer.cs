@@ -1,7 +1,7 @@
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using Dalronia.Drawing.Colors;
     using Dalronia.Publisher.Rendering;
@@ -24,10 +24,10 @@ namespace Dalronia.Charting.Radial
         private FloatingBarRenderer floatingBars;
         private ColorValue White = new ColorValue(SRgbColorSpace.Instance, new double[] { 1.0, 1.0, 1.0 });
 
-        public LineSeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, ConfigNode config, ElementStyle style) : base(rows, owner, canvas, config, style)
+        public LineSeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
         {
             this.floatingBars = new FloatingBarRenderer(config, style);
-            ConfigNode node = null;
+            StyledElement node = null;
             node = config.SelectSingleNode(new int[] { 0x130009db, 0x130013c3, 0x25000c3b, 0x25001353 });
             if (node != null)
             {

@@ -2,7 +2,7 @@ using System.Globalization;
 using Dalronia.Xml;
 
 namespace Dalronia.Charting.Radial {
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
 	internal class OffsetCalculator {
 		private static EdgeMode ReadEdgeMode(IXmlNode node) {
 			EdgeMode mode = EdgeMode.Standard;
@@ -16,7 +16,7 @@ namespace Dalronia.Charting.Radial {
 		/// <summary>
 		/// Without a layout child the base rectangle is returned as is.
 		/// </summary>
-		public static void ComputeOffsets(ConfigNode layoutNode, out double x, out double y, out double width, out double height, double baseX, double baseY, double baseWidth, double baseHeight) {
+		public static void ComputeOffsets(StyledElement layoutNode, out double x, out double y, out double width, out double height, double baseX, double baseY, double baseWidth, double baseHeight) {
 			x = baseX;
 			y = baseY;
 			width = baseWidth;
@@ -31,8 +31,8 @@ namespace Dalronia.Charting.Radial {
 			EdgeMode yMode = ReadEdgeMode(layoutNode.FindChild(318773206));
 			EdgeMode widthMode = ReadEdgeMode(layoutNode.FindChild(318773109));
 			EdgeMode heightMode = ReadEdgeMode(layoutNode.FindChild(318769638));
-			ConfigNode xNode = layoutNode.FindChild(318773161);
-			ConfigNode valueNode = xNode;
+			StyledElement xNode = layoutNode.FindChild(318773161);
+			StyledElement valueNode = xNode;
 			if (xNode != null && valueNode.Attributes[5856] != null) {
 				// If the parse fails, TryParse sets x to 0, so the result becomes baseX in
 				// Standard mode.
@@ -43,7 +43,7 @@ namespace Dalronia.Charting.Radial {
 				// mode uses the value as given.
 				x += baseX;
 			}
-			ConfigNode yNode = layoutNode.FindChild(318773195);
+			StyledElement yNode = layoutNode.FindChild(318773195);
 			valueNode = yNode;
 			if (yNode != null && valueNode.Attributes[5856] != null) {
 				double.TryParse((valueNode.Attributes[5856]).ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out y);
@@ -51,7 +51,7 @@ namespace Dalronia.Charting.Radial {
 			if (yMode == EdgeMode.Standard) {
 				y += baseY;
 			}
-			ConfigNode widthNode = layoutNode.FindChild(318773074);
+			StyledElement widthNode = layoutNode.FindChild(318773074);
 			valueNode = widthNode;
 			if (widthNode != null && valueNode.Attributes[5856] != null) {
 				double.TryParse((valueNode.Attributes[5856]).ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out width);
@@ -61,7 +61,7 @@ namespace Dalronia.Charting.Radial {
 			if (widthMode == EdgeMode.Edge) {
 				width -= x;
 			}
-			ConfigNode heightNode = layoutNode.FindChild(318769527);
+			StyledElement heightNode = layoutNode.FindChild(318769527);
 			valueNode = heightNode;
 			if (heightNode != null && valueNode.Attributes[5856] != null) {
 				double.TryParse((valueNode.Attributes[5856]).ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out height);

@@ -1,7 +1,7 @@
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
     using Dalronia.Drawing.Colors;
     using Dalronia.Publisher.Rendering;
     using Dalronia.Xml;
@@ -31,10 +31,10 @@ namespace Dalronia.Charting.Radial
         /// </summary>
         private double angle = 1.5707963267948966;
 
-        public PolarSeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, ConfigNode config, ElementStyle style) : base(rows, owner, canvas, config, style)
+        public PolarSeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
         {
             this.layout = style.Align;
-            ConfigNode holeSizeNode = null;
+            StyledElement holeSizeNode = null;
             if (config != null)
             {
                 holeSizeNode = config.FindChild(0x130009e8);
@@ -46,7 +46,7 @@ namespace Dalronia.Charting.Radial
                 this.holeSize = 50.0;
             }
             this.holeSize /= 100.0;
-            ConfigNode firstSliceAngleNode = null;
+            StyledElement firstSliceAngleNode = null;
             if (config != null)
             {
                 firstSliceAngleNode = config.FindChild(0x1300082f);
@@ -60,7 +60,7 @@ namespace Dalronia.Charting.Radial
             // 0.
             this.firstSliceAngle = -3.1415926535897931 * (this.firstSliceAngle / 180.0);
             this.firstSliceAngle += 1.5707963267948966;
-            ConfigNode gapWidthNode = null;
+            StyledElement gapWidthNode = null;
             if (config != null)
             {
                 gapWidthNode = config.FindChild(0x13000910);
@@ -72,7 +72,7 @@ namespace Dalronia.Charting.Radial
                 this.gapWidth = 100.0;
             }
             this.gapWidth /= 100.0;
-            ConfigNode secondPieSizeNode = null;
+            StyledElement secondPieSizeNode = null;
             if (config != null)
             {
                 secondPieSizeNode = config.FindChild(0x13001226);
@@ -84,7 +84,7 @@ namespace Dalronia.Charting.Radial
                 this.secondPieSize = 75.0;
             }
             this.secondPieSize /= 100.0;
-            ConfigNode splitPositionNode = null;
+            StyledElement splitPositionNode = null;
             if (config != null)
             {
                 splitPositionNode = config.FindChild(0x130013bf);

@@ -10,7 +10,7 @@ using Dalronia.Xml;
 namespace Dalronia.Charting.Radial
 {
     using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using StyledElement = Dalronia.Numbering.StyledElement;
 
     /// <summary>
     /// One series of a chart group (ser): its index, name, values (val or yVal), categories (cat),
@@ -32,7 +32,7 @@ namespace Dalronia.Charting.Radial
         private readonly Dictionary<int, double> sizes = new Dictionary<int, double>();
         private readonly Dictionary<int, string> labels = new Dictionary<int, string>();
         private readonly Dictionary<int, string> levelTexts = new Dictionary<int, string>();
-        private readonly Dictionary<int, ConfigNode> points = new Dictionary<int, ConfigNode>();
+        private readonly Dictionary<int, StyledElement> points = new Dictionary<int, StyledElement>();
         private int count;
         private int index;
         private int explosion;
@@ -44,13 +44,13 @@ namespace Dalronia.Charting.Radial
         private SeriesMarker marker;
         private Trendline decorator;
 
-        public Series( ConfigNode node, ChartHost host, ElementStyle style )
+        public Series( StyledElement node, ChartHost host, ElementStyle style )
         {
             this.host = host;
             this.appearance = style;
             this.index = PresentationHelpers.ReadIntAttribute( Child( node, "idx" ), 0 );
 
-            ConfigNode valueNode = Child( node, "val" ) ?? Child( node, "yVal" );
+            StyledElement valueNode = Child( node, "val" ) ?? Child( node, "yVal" );
             count = ReadPoints( valueNode, values, null );
             count = Math.Max( count, ReadPoints( Child( node, "xVal" ), xValues, null ) );
             count = Math.Max( count, ReadPoints( Child( node, "bubbleSize" ), sizes, null ) );
@@ -58,7 +58,7 @@ namespace Dalronia.Charting.Radial
             ReadLevels( Child( node, "cat" ) );
 
             // The name: tx holds a cached string reference or the text itself.
-            ConfigNode name = Child( node, "tx" );
+            StyledElement name = Child( node, "tx" );
             if ( name != null )
             {
                 Dictionary<int, string> names = new Dictionary<int, string>();
@@ -71,34 +71,34 @@ namespace Dalronia.Charting.Radial
             if ( text == null )
                 text = "Series " + ( index + 1 ).ToString( CultureInfo.InvariantCulture );
 
-            ConfigNode shape = Child( node, "spPr" );
+            StyledElement shape = Child( node, "spPr" );
             color = ReadFill( shape, out fillHidden );
             lineColor = ReadLine( shape, out lineHidden );
             explosion = PresentationHelpers.ReadIntAttribute( Child( node, "explosion" ), 0 );
 
             foreach ( IXmlNode child in node.Children )
             {
-                ConfigNode point = child as ConfigNode;
+                StyledElement point = child as StyledElement;
                 if ( point != null && point.Name.LocalName.Name == "dPt" )
                     points[PresentationHelpers.ReadIntAttribute( Child( point, "idx" ), 0 )] = point;
             }
 
             marker = new SeriesMarker( this, Child( node, "marker" ) );
 
-            ConfigNode trend = Child( node, "trendline" );
+            StyledElement trend = Child( node, "trendline" );
             if ( trend != null )
                 decorator = new Trendline( trend, this );
         }
 
         #region Reading
 
-        internal static ConfigNode Child( IXmlNode node, string localName )
+        internal static StyledElement Child( IXmlNode node, string localName )
         {
             if ( node == null )
                 return null;
             foreach ( IXmlNode child in node.Children )
-                if ( child is ConfigNode && child.Name.LocalName.Name == localName )
-                    return (ConfigNode)child;
+                if ( child is StyledElement && child.Name.LocalName.Name == localName )
+                    return (StyledElement)child;
             return null;
         }
 
@@ -131,7 +131,7 @@ namespace Dalronia.Charting.Radial
             int result = 0;
             foreach ( IXmlNode child in node.Children )
             {
-                ConfigNode element = child as ConfigNode;
+                StyledElement element = child as StyledElement;
                 if ( element == null )
                     continue;
                 switch ( element.Name.LocalName.Name )
@@ -173,10 +173,10 @@ namespace Dalronia.Charting.Radial
         {
             if ( node == null )
                 return;
-            ConfigNode last = null;
+            StyledElement last = null;
             foreach ( IXmlNode child in node.Children )
             {
-                ConfigNode element = child as ConfigNode;
+                StyledElement element = child as StyledElement;
                 if ( element == null )
                     continue;
                 if ( element.Name.LocalName.Name == "lvl" )
@@ -195,7 +195,7 @@ namespace Dalronia.Charting.Radial
         /// Colour of the fill of a shape properties node: solidFill resolved through the host,
         /// null with noFill (hidden set) or when no fill is named.
         /// </summary>
-        private ColorValue ReadFill( ConfigNode shape, out bool hidden )
+        private ColorValue ReadFill( StyledElement shape, out bool hidden )
         {
             hidden = Child( shape, "noFill" ) != null;
             if ( shape == null || hidden || host == null )
@@ -203,9 +203,9 @@ namespace Dalronia.Charting.Radial
             return host.ResolveColor( Child( shape, "solidFill" ) );
         }
 
-        private ColorValue ReadLine( ConfigNode shape, out bool hidden )
+        private ColorValue ReadLine( StyledElement shape, out bool hidden )
         {
-            ConfigNode line = Child( shape, "ln" );
+            StyledElement line = Child( shape, "ln" );
             return ReadFill( line, out hidden );
         }
 
@@ -384,17 +384,17 @@ namespace Dalronia.Charting.Radial
 
         #region Data points
 
-        internal ConfigNode GetPoint( int column )
+        internal StyledElement GetPoint( int column )
         {
-            ConfigNode point;
+            StyledElement point;
             return points.TryGetValue( column, out point ) ? point : null;
         }
 
         /// <summary>The explosion of a data point; -1 when the point sets none.</summary>
         public int GetPointExplosion( int column )
         {
-            ConfigNode point = GetPoint( column );
-            ConfigNode node = Child( point, "explosion" );
+            StyledElement point = GetPoint( column );
+            StyledElement node = Child( point, "explosion" );
             return node == null ? -1 : PresentationHelpers.ReadIntAttribute( node, -1 );
         }
 
@@ -428,7 +428,7 @@ namespace Dalronia.Charting.Radial
         /// <summary>Whether the point draws nothing: neither its fill nor its line shows.</summary>
         public bool IsHidden( int column )
         {
-            ConfigNode shape = Child( GetPoint( column ), "spPr" );
+            StyledElement shape = Child( GetPoint( column ), "spPr" );
             bool fill, line;
             ReadFill( shape, out fill );
             ReadLine( shape, out line );
@@ -514,9 +514,9 @@ namespace Dalronia.Charting.Radial
         private readonly Series series;
         private readonly string symbol;
         private readonly double size;
-        private readonly ConfigNode shape;
+        private readonly StyledElement shape;
 
-        public SeriesMarker( Series series, ConfigNode node )
+        public SeriesMarker( Series series, StyledElement node )
         {
             this.series = series;
             this.symbol = PresentationHelpers.ReadAttributeText( Series.Child( node, "symbol" ), 5856 );
@@ -549,7 +549,7 @@ namespace Dalronia.Charting.Radial
 
         public void Draw( double x, double y, int column, int row, StateTrackingCanvas canvas, int count )
         {
-            ConfigNode own = Series.Child( series.GetPoint( column ), "marker" );
+            StyledElement own = Series.Child( series.GetPoint( column ), "marker" );
             Draw( x, y, column, row, canvas, count, PresentationHelpers.ReadDoubleAttribute( Series.Child( own, "size" ), size ) );
         }
 
@@ -560,14 +560,14 @@ namespace Dalronia.Charting.Radial
         /// </summary>
         public void Draw( double x, double y, int column, int row, StateTrackingCanvas canvas, int count, double size )
         {
-            ConfigNode own = Series.Child( series.GetPoint( column ), "marker" );
+            StyledElement own = Series.Child( series.GetPoint( column ), "marker" );
             string kind = PresentationHelpers.ReadAttributeText( Series.Child( own, "symbol" ), 5856 ) ?? symbol;
             if ( kind == null || kind == "auto" )
                 kind = HasAutoSymbols( series.Appearance ) ? AutoSymbols[Math.Abs( row ) % AutoSymbols.Length] : "none";
             if ( kind == "none" || kind == "picture" )
                 return;
 
-            ConfigNode properties = Series.Child( own, "spPr" ) ?? shape;
+            StyledElement properties = Series.Child( own, "spPr" ) ?? shape;
             ColorValue fallback = series.Style != null ? series.Style.GetColor( series.Index, count ) : null;
             ColorValue fill = null, line = null;
             if ( properties != null && series.Style != null )

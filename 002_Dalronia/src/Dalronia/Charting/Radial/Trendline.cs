@@ -5,7 +5,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial {
 	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
-	using ConfigNode = Dalronia.Numbering.StyledElement;
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
 	using TextElement = Dalronia.Charting.XmlText;
 	/// <summary>
@@ -15,7 +15,7 @@ namespace Dalronia.Charting.Radial {
 		#region Private Fields
 		private const int DefaultPeriod = 2;
 		private const int DefaultOrder = 2;
-		private ConfigNode config;
+		private StyledElement config;
 		private Series series;
 		private bool displayRSquared;
 		private bool displayEquation;
@@ -39,7 +39,7 @@ namespace Dalronia.Charting.Radial {
 		/// ReadShape needs a type node to be present; with an unknown type the shape is left at its
 		/// default value.
 		/// </summary>
-		public Trendline(ConfigNode config, Series series) {
+		public Trendline(StyledElement config, Series series) {
 			this.config = config;
 			this.series = series;
 			ReadShape();
