@@ -9,7 +9,7 @@ using Dalronia.Text;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Charting.Radial {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
 
@@ -401,7 +401,7 @@ namespace Dalronia.Charting.Radial {
         /// Draws radar rings, one polygon per step, plus spokes from the centre. The ring radius
         /// runs over half the height, hence the factor of 2.
         /// </summary>
-        private void DrawPolarGrid(StateTrackingCanvas output) {
+        private void DrawPolarGrid(GraphicsContext output) {
             int tmp = output.SaveState();
             output.SetLineWidth(0.7);
             output.SetStrokeColor(mutGridColor ?? this.mutGridDefColor);
@@ -464,7 +464,7 @@ namespace Dalronia.Charting.Radial {
         /// direction true draws horizontal grid lines spaced over the height, and false draws
         /// vertical ones over the width. Grid lines appear only when the grid child exists.
         /// </summary>
-        private void DrawGrid(StateTrackingCanvas output, bool direction) {
+        private void DrawGrid(GraphicsContext output, bool direction) {
             int state = output.SaveState();
             output.SetLineWidth(0.7);
             if (mutAxisNode.FindChild(318770326) != null) {
@@ -517,7 +517,7 @@ namespace Dalronia.Charting.Radial {
         /// Draws the label for tick i, whose value is mutMinRange + i * mutStep. A percent sign is
         /// added in percent mode.
         /// </summary>
-        private void DrawValues(StateTrackingCanvas output, ElementRenderer tev, int i, double offsetx, double offsety, bool direction, bool prepend) {
+        private void DrawValues(GraphicsContext output, ElementRenderer tev, int i, double offsetx, double offsety, bool direction, bool prepend) {
             double positionStep = mutStep / (mutMaxRange - mutMinRange) * (direction ? Owner.Height : Owner.Width);
 
             // Radar labels run along a radius of half the height, so the spacing is halved to
@@ -548,7 +548,7 @@ namespace Dalronia.Charting.Radial {
         }
 
 
-        private void DrawHorStandardAxis(StateTrackingCanvas output, ElementRenderer chartTextAttributes) {
+        private void DrawHorStandardAxis(GraphicsContext output, ElementRenderer chartTextAttributes) {
             int state = output.SaveState();
             // This draws floor(range / step) + 1 labels, the same tick count as the grid.
             for (int i = (int)((mutMaxRange - mutMinRange) / mutStep), j = 0; j <= i; ++j) {
@@ -573,7 +573,7 @@ namespace Dalronia.Charting.Radial {
 
             output.RestoreTo(state);
         }
-        private void DrawPolarStandardAxis(StateTrackingCanvas output, ElementRenderer chartTextAttributes) {
+        private void DrawPolarStandardAxis(GraphicsContext output, ElementRenderer chartTextAttributes) {
             int state = output.SaveState();
             for (int i = (int)((mutMaxRange - mutMinRange) / mutStep), j = 0; j <= i; ++j) {
                 // Radar labels start at the chart centre and climb one step per ring.
@@ -583,7 +583,7 @@ namespace Dalronia.Charting.Radial {
             output.RestoreTo(state);
         }
 
-        public override void PaintGrid(StateTrackingCanvas output) {
+        public override void PaintGrid(GraphicsContext output) {
             base.PaintGrid(output);
             if (NoData)
                 return;
@@ -608,7 +608,7 @@ namespace Dalronia.Charting.Radial {
 
         }
 
-        public override void PaintLabels(StateTrackingCanvas output) {
+        public override void PaintLabels(GraphicsContext output) {
             base.PaintLabels(output);
             if (NoData)
                 return;

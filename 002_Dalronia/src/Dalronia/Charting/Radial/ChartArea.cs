@@ -1,6 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
@@ -23,7 +23,7 @@ namespace Dalronia.Charting.Radial
     internal class ChartArea
     {
         private List<Series> rows;
-        private StateTrackingCanvas canvas;
+        private GraphicsContext canvas;
         private ChartHost host;
         private ElementStyle style;
         private double defaultTop;
@@ -37,7 +37,7 @@ namespace Dalronia.Charting.Radial
         private Dictionary<string, ChartPart> parts = new Dictionary<string, ChartPart>();
         private StyledElement node;
 
-        public ChartArea(StyledElement areaNode, StateTrackingCanvas canvas, List<Series> rows, LegendPainter legend, ChartHost host)
+        public ChartArea(StyledElement areaNode, GraphicsContext canvas, List<Series> rows, LegendPainter legend, ChartHost host)
         {
             this.Renderers = new List<ElementRenderer>();
             this.node = areaNode;

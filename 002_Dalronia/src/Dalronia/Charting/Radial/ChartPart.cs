@@ -6,7 +6,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
 
     /// <summary>
@@ -68,11 +68,11 @@ namespace Dalronia.Charting.Radial
             this.mutPoints.AddRange( axis.Data );
         }
 
-        public virtual void PaintGrid( StateTrackingCanvas canvas )
+        public virtual void PaintGrid( GraphicsContext canvas )
         {
         }
 
-        public virtual void PaintLabels( StateTrackingCanvas canvas )
+        public virtual void PaintLabels( GraphicsContext canvas )
         {
         }
     }

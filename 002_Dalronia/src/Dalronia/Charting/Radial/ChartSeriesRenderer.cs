@@ -1,5 +1,5 @@
 namespace Dalronia.Charting.Radial {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using System;
@@ -21,7 +21,7 @@ namespace Dalronia.Charting.Radial {
         
         private FillMode2 fillMode;
         
-        public ChartSeriesRenderer(System.Collections.Generic.List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style) : 
+        public ChartSeriesRenderer(System.Collections.Generic.List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style) : 
                 base(rows, owner, canvas, config, style) {
             fillMode = style.Fill;
             floatingBars = new FloatingBarRenderer(config, Spec);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Column chart form that handles a simple column chart.
@@ -27,7 +27,7 @@ namespace Dalronia.Charting.Radial
         /// <param name="owner">Chart area</param>
         /// <param name="canvas">Form context</param>
         /// <param name="config">Underlying node that defines this control</param>
-        public ColumnRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style )
+        public ColumnRenderer( List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style )
             : base( rows, owner, canvas, config, style )
         {
             // Each lookup may return null; the matching setting then keeps its field default.

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Abstract form class that serves as base class for charts
@@ -16,7 +16,7 @@ namespace Dalronia.Charting.Radial
         protected List<Series> Rows;
         protected int ColumnCount;
         protected int RowCount;
-        protected StateTrackingCanvas Canvas;
+        protected GraphicsContext Canvas;
         protected ChartArea Owner;
         protected StyledElement Config;
         protected ElementStyle Spec;
@@ -32,7 +32,7 @@ namespace Dalronia.Charting.Radial
         /// <param name="canvas">Form context</param>
         /// <param name="config">Chart settings</param>
         /// <param name="style">Field to store the style parameters</param>
-        protected ElementRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style )
+        protected ElementRenderer( List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style )
         {
             this.Spec = style;
             this.Rows = rows;
@@ -106,7 +106,7 @@ namespace Dalronia.Charting.Radial
         /// <param name="canvas">Form context</param>
         /// <param name="config">Chart settings</param>
         /// <returns>Returns created form</returns>
-        public static ElementRenderer Create( ElementStyle spec, List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config )
+        public static ElementRenderer Create( ElementStyle spec, List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config )
         {
             switch ( spec.Kind )
             {
@@ -150,7 +150,7 @@ namespace Dalronia.Charting.Radial
         /// <summary>
         /// Gets the form context
         /// </summary>
-        public StateTrackingCanvas Form
+        public GraphicsContext Form
         { get { return Canvas; } }
 
         /// <summary>

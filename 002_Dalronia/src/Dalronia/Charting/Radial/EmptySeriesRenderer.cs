@@ -1,6 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     using Dalronia.Charting;
     using Dalronia.Publisher.Rendering;
@@ -13,7 +13,7 @@ namespace Dalronia.Charting.Radial
     /// </summary>
     internal class EmptySeriesRenderer : ElementRenderer
     {
-        public EmptySeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
+        public EmptySeriesRenderer(List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
         {
         }
 

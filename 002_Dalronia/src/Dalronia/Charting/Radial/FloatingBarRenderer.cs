@@ -4,7 +4,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Настройки для Higher-Lower графика.
@@ -87,7 +87,7 @@ namespace Dalronia.Charting.Radial {
 		#region Public Methods
 		public void Draw(List<double> highs,
 			List<double> lows,
-			StateTrackingCanvas canvas, int columnCount) {
+			GraphicsContext canvas, int columnCount) {
 			var w = canvas.Bounds.Width / columnCount;
 			// The half-width of a bar: a 60-point slot with a gap of 1.5 gives 60 / (2·2.5) = 12,
 			// so the bar is 24 points wide.

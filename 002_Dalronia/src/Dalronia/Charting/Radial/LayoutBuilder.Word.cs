@@ -1,6 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     // The chart entry of the Word page layouts (their ContentFormatter), moved unchanged from LayoutBuilder.cs into a part
     // of its own so that the chart renderers do not need the Word layout ring (DECISION 2's technique); it stays out with that ring.
@@ -12,7 +12,7 @@ namespace Dalronia.Charting.Radial
         /// <param name="settings">Setting XML of the chart.</param>
         /// <param name="formatter">A formatter whose template is associated with <paramref name="canvas"/>.</param>
         /// <param name="canvas">Contains the form context to process the form.</param>
-        public static void Process( StyledElement settings, Dalronia.Layout.Formatting.ContentFormatter formatter, StateTrackingCanvas canvas )
+        public static void Process( StyledElement settings, Dalronia.Layout.Formatting.ContentFormatter formatter, GraphicsContext canvas )
         {
             Process( settings, formatter.Template, formatter.Template.colors, canvas );
         }

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Provides methods to process chart metamarks from the 'setting' XML.
@@ -23,7 +23,7 @@ namespace Dalronia.Charting.Radial
         /// <param name="theme">A <see cref="ThemeColors"/> instance associated with <paramref name="target"/>.</param>
         /// <param name="colors">The collection of colors to use</param>
         /// <param name="target">Contains the form context to process the form.</param>
-        public static void Process( StyledElement settings, ThemeColors theme, Dictionary<string, Dalronia.Drawing.Colors.ColorValue> colors, StateTrackingCanvas target )
+        public static void Process( StyledElement settings, ThemeColors theme, Dictionary<string, Dalronia.Drawing.Colors.ColorValue> colors, GraphicsContext target )
         {
             int decimals = 2; // total number of decimal numbers to render with
 
@@ -88,7 +88,7 @@ namespace Dalronia.Charting.Radial
 
                         // Each renderer gets its own canvas over the plot area and a clone of the
                         // target state, so settings do not leak between chart groups.
-                        var canvas = new StateTrackingCanvas( target.Host, bounds, target.State.Clone() );
+                        var canvas = new GraphicsContext( target.Host, bounds, target.State.Clone() );
 
                         // if the chart is rotated, rotate it's content prior to output
                         if ( style.Flow == AxisOrientation.Rotated )

@@ -1,5 +1,5 @@
 namespace Dalronia.Charting.Radial {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
     using Bounds = Dalronia.BoundingBox;
@@ -16,7 +16,7 @@ namespace Dalronia.Charting.Radial {
     
     internal class LegendPainter {
         
-        private StateTrackingCanvas canvas;
+        private GraphicsContext canvas;
 
         private System.Collections.Generic.List<Series> series;
 
@@ -67,7 +67,7 @@ namespace Dalronia.Charting.Radial {
         /// calculation. A null node still gets a measured layout, but it leaves the legend marked
         /// visible and disabled, so Draw paints nothing.
         /// </summary>
-        public LegendPainter(StyledElement node, StateTrackingCanvas canvas, System.Collections.Generic.List<Series> series) {
+        public LegendPainter(StyledElement node, GraphicsContext canvas, System.Collections.Generic.List<Series> series) {
             this.canvas = canvas;
             this.series = series;
             this.node = node;

@@ -4,7 +4,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Radar chart form (AxisKind.Line; its axis draws the polar grid): each series is a closed
@@ -14,7 +14,7 @@ namespace Dalronia.Charting.Radial
     /// </summary>
     internal class LineChartRenderer : ElementRenderer
     {
-        public LineChartRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style )
+        public LineChartRenderer( List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style )
             : base( rows, owner, canvas, config, style )
         {
         }

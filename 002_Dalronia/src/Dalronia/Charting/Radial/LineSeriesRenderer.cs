@@ -1,6 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using Dalronia.Drawing.Colors;
@@ -24,7 +24,7 @@ namespace Dalronia.Charting.Radial
         private FloatingBarRenderer floatingBars;
         private ColorValue White = new ColorValue(SRgbColorSpace.Instance, new double[] { 1.0, 1.0, 1.0 });
 
-        public LineSeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
+        public LineSeriesRenderer(List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
         {
             this.floatingBars = new FloatingBarRenderer(config, style);
             StyledElement node = null;

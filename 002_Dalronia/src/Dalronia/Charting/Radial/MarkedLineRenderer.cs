@@ -4,7 +4,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Scatter chart form (AxisKind.LineMarked; its axes read the X and Y values): each point is
@@ -16,7 +16,7 @@ namespace Dalronia.Charting.Radial
         private AxisRenderer horizontalAxis;
         private AxisRenderer verticalAxis;
 
-        public MarkedLineRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style )
+        public MarkedLineRenderer( List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style )
             : base( rows, owner, canvas, config, style )
         {
             this.horizontalAxis = this.FirstSeries as AxisRenderer;

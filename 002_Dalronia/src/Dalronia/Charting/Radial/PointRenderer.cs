@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Bubble chart form that handles a simple bubble chart.
@@ -22,7 +22,7 @@ namespace Dalronia.Charting.Radial
         /// <param name="owner">Chart area.</param>
         /// <param name="canvas">Form context.</param>
         /// <param name="config">The underlying node that defines this chart.</param>
-        public PointRenderer( List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style )
+        public PointRenderer( List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style )
             : base( rows, owner, canvas, config, style )
         {
             // Bubbles take x from the first axis and y from the second; Render needs both to be

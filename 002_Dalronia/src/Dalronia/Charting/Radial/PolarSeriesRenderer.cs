@@ -1,6 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
     using Dalronia.Drawing.Colors;
     using Dalronia.Publisher.Rendering;
@@ -31,7 +31,7 @@ namespace Dalronia.Charting.Radial
         /// </summary>
         private double angle = 1.5707963267948966;
 
-        public PolarSeriesRenderer(List<Series> rows, ChartArea owner, StateTrackingCanvas canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
+        public PolarSeriesRenderer(List<Series> rows, ChartArea owner, GraphicsContext canvas, StyledElement config, ElementStyle style) : base(rows, owner, canvas, config, style)
         {
             this.layout = style.Align;
             StyledElement holeSizeNode = null;

@@ -9,7 +9,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Charting.Radial
 {
-    using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+    using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
     using StyledElement = Dalronia.Numbering.StyledElement;
 
     /// <summary>
@@ -547,7 +547,7 @@ namespace Dalronia.Charting.Radial
             }
         }
 
-        public void Draw( double x, double y, int column, int row, StateTrackingCanvas canvas, int count )
+        public void Draw( double x, double y, int column, int row, GraphicsContext canvas, int count )
         {
             StyledElement own = Series.Child( series.GetPoint( column ), "marker" );
             Draw( x, y, column, row, canvas, count, PresentationHelpers.ReadDoubleAttribute( Series.Child( own, "size" ), size ) );
@@ -558,7 +558,7 @@ namespace Dalronia.Charting.Radial
         /// symbol cycles through the symbols by row where the chart kind marks its points
         /// (HasAutoSymbols) and is none elsewhere.
         /// </summary>
-        public void Draw( double x, double y, int column, int row, StateTrackingCanvas canvas, int count, double size )
+        public void Draw( double x, double y, int column, int row, GraphicsContext canvas, int count, double size )
         {
             StyledElement own = Series.Child( series.GetPoint( column ), "marker" );
             string kind = PresentationHelpers.ReadAttributeText( Series.Child( own, "symbol" ), 5856 ) ?? symbol;

@@ -4,7 +4,7 @@ using Dalronia.PresentationExport;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial {
-	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
+	using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
 	using StyledElement = Dalronia.Numbering.StyledElement;
 	using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
 	using TextElement = Dalronia.Charting.XmlText;
@@ -66,7 +66,7 @@ namespace Dalronia.Charting.Radial {
 		/// Fits the chosen curve to the series and strokes it inside a saved canvas state, so the
 		/// stroke settings do not leak out.
 		/// </summary>
-		public void Draw(ElementRenderer renderer, StateTrackingCanvas canvas) {
+		public void Draw(ElementRenderer renderer, GraphicsContext canvas) {
 			var x = new Double[series.LastIndex + 1];
 			var y = new Double[series.LastIndex + 1];
 
@@ -625,7 +625,7 @@ namespace Dalronia.Charting.Radial {
 		/// The stroke colour changes only when a colour parses; the line style is applied even when
 		/// lineNode is null.
 		/// </summary>
-		private void ApplyStroke(ElementRenderer renderer, StateTrackingCanvas canvas) {
+		private void ApplyStroke(ElementRenderer renderer, GraphicsContext canvas) {
 			var lineNode = config.SelectSingleNode(new[] { 318772163, 620760123 });
 			var color = renderer.Style.Style.ParseColor(
 				lineNode != null ? lineNode.GetChild(620761939) : null);
