@@ -2,7 +2,7 @@ namespace Dalronia.Spreadsheet.Layout.Formatting
 {
     using Dalronia.Styling;
     using TextAlignment = Dalronia.Numbering.Alignment2;
-    using VerticalAlignment = Dalronia.Numbering.Underline2;
+    using Underline2 = Dalronia.Numbering.Underline2;
 
     /// <summary>
     /// Cell text placement. Values are stored as given, with no clamping or validation here.
@@ -12,7 +12,7 @@ namespace Dalronia.Spreadsheet.Layout.Formatting
         // Fields
         private TextAlignment horizontal;
 
-        private VerticalAlignment vertical;
+        private Underline2 vertical;
 
         private int indent;
 
@@ -33,7 +33,7 @@ namespace Dalronia.Spreadsheet.Layout.Formatting
         public Alignment()
         {
             horizontal = TextAlignment.Left;
-            vertical = VerticalAlignment.Bottom;
+            vertical = Underline2.Bottom;
             indent = 0;
             leftMargin = 0;
             rightMargin = 0;
@@ -70,7 +70,7 @@ namespace Dalronia.Spreadsheet.Layout.Formatting
             }
         }
 
-        public VerticalAlignment Vertical
+        public Underline2 Vertical
         {
             get
             {
