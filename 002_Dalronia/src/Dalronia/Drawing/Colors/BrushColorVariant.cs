@@ -1,6 +1,6 @@
 using System;
 using Dalronia.Publisher.Rendering;
-using Point2D = Dalronia.BoundingBox;
+using BoundingBox = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing.Colors
 {
@@ -69,11 +69,11 @@ namespace Dalronia.Drawing.Colors
     public class TileBrushColor : ColorSpace
     {
         private readonly GraphicsContext visual;
-        private readonly Point2D bounds;
+        private readonly BoundingBox bounds;
         private readonly TileMode mode;
 
         private readonly Matrix2 transform;
-        public TileBrushColor(GraphicsContext visual, Point2D bounds, TileMode mode, Matrix2 transform) :
+        public TileBrushColor(GraphicsContext visual, BoundingBox bounds, TileMode mode, Matrix2 transform) :
             base(new double[]{})
         {
             this.visual = visual;
@@ -87,7 +87,7 @@ namespace Dalronia.Drawing.Colors
             get { return visual; }
         }
 
-        public Point2D Bounds
+        public BoundingBox Bounds
         {
             get { return bounds; }
         }

@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using IPoint = Dalronia.IBoxGeometry;
-using Point2D = Dalronia.BoundingBox;
+using BoundingBox = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing.Colors
 {
@@ -205,7 +205,7 @@ namespace Dalronia.Drawing.Colors
     /// <param name="color">Преобразование цвета</param>
     /// <param name="blend">Дополнительная информация для создания Blend</param>
     /// <returns>Градиент</returns>
-    public ColorGradient Apply(Point2D area, ColorGradient.ColorMapper color, out Blend blend)
+    public ColorGradient Apply(BoundingBox area, ColorGradient.ColorMapper color, out Blend blend)
     {
       return _animation.Apply(area, color, out blend);
     }
@@ -276,7 +276,7 @@ namespace Dalronia.Drawing.Colors
     /// <summary>
     /// Покрывает ли градиент до конечной точки всю область
     /// </summary>
-    private static bool Covers(GradientPoint start, GradientPoint end, IPoint area, Point2D bounds)
+    private static bool Covers(GradientPoint start, GradientPoint end, IPoint area, BoundingBox bounds)
     {
       double startRadius = 0d;
       if (start.IsRadial) {
@@ -368,7 +368,7 @@ namespace Dalronia.Drawing.Colors
       /// </summary>
       private readonly double _alpha;
       private readonly GradientBrush _brush;
-      private Point2D _bounds;
+      private BoundingBox _bounds;
       private GradientPoint _start;
       private GradientPoint _end;
       private double _startSteps;
@@ -407,7 +407,7 @@ namespace Dalronia.Drawing.Colors
         return CreateGradient();
       }
 
-      public ColorGradient Apply(Point2D bounds, ColorGradient.ColorMapper mapper, out Blend blend)
+      public ColorGradient Apply(BoundingBox bounds, ColorGradient.ColorMapper mapper, out Blend blend)
       {
         _stops.Clear();
         _factors.Clear();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Dalronia.Drawing.Commands
 {
 	using Point2 = Dalronia.PointD;
-	using Point2D = Dalronia.BoundingBox;
+	using BoundingBox = Dalronia.BoundingBox;
 	/// <summary>
 	/// IList over a fixed array where null marks a free slot. RemoveAt never shifts items, so the
 	/// indices of other entries stay valid.
@@ -171,7 +171,7 @@ namespace Dalronia.Drawing.Commands
 		int scanCount;
 		int maxScan;
 
-		Point2D boundingBox;
+		BoundingBox boundingBox;
 
 		List<PolygonPart> Polygons;
 
@@ -188,7 +188,7 @@ namespace Dalronia.Drawing.Commands
 			scanCount = reader.Reader.ReadInt16();
 			Polygons = new List<PolygonPart>(scanCount);
 			maxScan = reader.Reader.ReadInt16();
-			boundingBox = new Point2D(reader.Reader.ReadInt16(), reader.Reader.ReadInt16(), reader.Reader.ReadInt16(), reader.Reader.ReadInt16());
+			boundingBox = new BoundingBox(reader.Reader.ReadInt16(), reader.Reader.ReadInt16(), reader.Reader.ReadInt16(), reader.Reader.ReadInt16());
 
 			for (int i = 0; i < scanCount; ++i)
 			{
@@ -247,7 +247,7 @@ namespace Dalronia.Drawing.Commands
 		{
 			for (int i = 0; i < count / 2; ++i)
 			{
-				canvas.AddRectangle(new Point2D(Points[i].X, top, Points[i].Y, bottom));
+				canvas.AddRectangle(new BoundingBox(Points[i].X, top, Points[i].Y, bottom));
 				// Each rectangle is filled on its own rather than as one combined path.
 				canvas.FillPath();
 			}

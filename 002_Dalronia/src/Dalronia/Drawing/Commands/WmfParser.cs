@@ -14,7 +14,7 @@ namespace Dalronia.Drawing.Commands
 {
     using MetafileUnits = Dalronia.Drawing.Metafiles.Utils.DrawingHelpers;
     using Point2 = Dalronia.PointD;
-    using Point2D = Dalronia.BoundingBox;
+    using BoundingBox = Dalronia.BoundingBox;
     public class WmfParser
     {
         /// <summary>
@@ -319,7 +319,7 @@ namespace Dalronia.Drawing.Commands
             UnitsPerInch = unitsPerInch;
             Point2 topLeft = ToPoints(left, top);
             Point2 bottomRight = ToPoints(right, bottom);
-            Canvas.Bounds = new Point2D(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
+            Canvas.Bounds = new BoundingBox(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
         }
 
 
