@@ -19,7 +19,7 @@ namespace Dalronia.Drawing.Fonts
 	using AffineMatrix = Dalronia.Drawing.Matrix2;
 	using Bounds = Dalronia.BoundingBox;
 	using PageSettings = System.Drawing.Printing.PageSettings;
-	using Point2D = Dalronia.Vector;
+	using Vector = Dalronia.Vector;
 	internal class GdiPageRenderer : PathBuilder, IDisposable
 	{
 		private readonly ColorSpaceConverter colorSpace = new ColorSpaceConverter();
@@ -62,7 +62,7 @@ namespace Dalronia.Drawing.Fonts
 				return;
 
 			int mode = 250;
-			Point2D origin = CurrentTransform.Transform(0, 0);
+			Vector origin = CurrentTransform.Transform(0, 0);
 			if (text.Fill != null)
 				blackBrush = CreateBrush(text.Fill.Color, new Bounds(origin.X, origin.Y, text.Width, 0));
 			else
@@ -93,7 +93,7 @@ namespace Dalronia.Drawing.Fonts
 
 			Matrix state = SetTransform(transform, CurrentTransform, CurrentTransform);
 
-			Point2D leftBottom = CurrentTransform.Transform(0, 0);
+			Vector leftBottom = CurrentTransform.Transform(0, 0);
 			// Ascent in device units is the full line height scaled by ascent over line spacing.
 			// For example, a height of 20, an ascent of 1854 and a line spacing of 2355 give about
 			// 15.7.
@@ -283,7 +283,7 @@ namespace Dalronia.Drawing.Fonts
 					// colour, since only the gradient brush path needs them.
 					if (fill != null && fill.color is ColorValue2 || stroke != null && stroke.color is ColorValue2)
 						foreach (var pp in gp.PathPoints)
-							bounds.Include(new Point2D(pp.X, pp.Y));
+							bounds.Include(new Vector(pp.X, pp.Y));
 
 					if (fill != null)
 					{
@@ -564,7 +564,7 @@ namespace Dalronia.Drawing.Fonts
 		public override void LineTo(double x, double y)
 		{
 			// The start point is read before the base call advances the current position.
-			Point2D start = CurrentTransform.Transform(currentX, currentY);
+			Vector start = CurrentTransform.Transform(currentX, currentY);
 			base.LineTo(x, y);
 			CurrentTransform.Transform(ref x, ref y);
 			gp.AddLine((float)start.X, (float)start.Y, (float)x, (float)y);
@@ -572,7 +572,7 @@ namespace Dalronia.Drawing.Fonts
 
 		public override void CurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			Point2D start = CurrentTransform.Transform(currentX, currentY);
+			Vector start = CurrentTransform.Transform(currentX, currentY);
 			base.CurveTo(x1, y1, x2, y2, x3, y3);
 			CurrentTransform.Transform(ref x1, ref y1);
 			CurrentTransform.Transform(ref x2, ref y2);

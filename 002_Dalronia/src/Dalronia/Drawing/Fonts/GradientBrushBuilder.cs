@@ -9,7 +9,7 @@ namespace Dalronia.Drawing.Fonts {
 	using AffineMatrix = Dalronia.Drawing.Matrix2;
 	using Bounds = Dalronia.BoundingBox;
 	using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
-	using Point2D = Dalronia.Vector;
+	using Vector = Dalronia.Vector;
 	internal class GradientBrushBuilder {
 		private readonly System.Drawing.Drawing2D.Blend blend;
 		private readonly StitchingFunction function;
@@ -115,13 +115,13 @@ namespace Dalronia.Drawing.Fonts {
 				ColorTriple circle = function.UpperBound;
 				IList<ColorStop> stops = function.MergeStops();
 				System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath();
-				Point2D center = new Point2D(circle.X, circle.Y);
-				Point2D focus = combined.Transform(new Point2D(function.LowerBound.X, function.LowerBound.Y));
+				Vector center = new Vector(circle.X, circle.Y);
+				Vector focus = combined.Transform(new Vector(function.LowerBound.X, function.LowerBound.Y));
 				path.AddEllipse((float) (center.X - circle.R), (float) (center.Y - circle.R), (float) (2 * circle.R), (float) (2 * circle.R));
 				path.CloseFigure();
 				System.Drawing.Drawing2D.PathData data = path.PathData;
 				for (int i = 0; i < path.PathPoints.Length; i++) {
-					Point2D point = new Point2D(data.Points[i].X, data.Points[i].Y);
+					Vector point = new Vector(data.Points[i].X, data.Points[i].Y);
 					point = combined.Transform(point);
 					data.Points[i] = new System.Drawing.PointF((float) point.X, (float) point.Y);
 				}
@@ -131,9 +131,9 @@ namespace Dalronia.Drawing.Fonts {
 					InterpolationColors = BuildColorBlend(stops, true)
 				};
 			} else {
-				Point2D start = combined.Transform(new Point2D(function.LowerBound.X, function.LowerBound.Y));
-				Point2D end = combined.Transform(new Point2D(function.UpperBound.X, function.UpperBound.Y));
-				combined.Transform(new Point2D(function.LowerBound.X + function.UpperBound.Y - function.LowerBound.Y, function.LowerBound.Y - (function.UpperBound.X - function.LowerBound.X)));
+				Vector start = combined.Transform(new Vector(function.LowerBound.X, function.LowerBound.Y));
+				Vector end = combined.Transform(new Vector(function.UpperBound.X, function.UpperBound.Y));
+				combined.Transform(new Vector(function.LowerBound.X + function.UpperBound.Y - function.LowerBound.Y, function.LowerBound.Y - (function.UpperBound.X - function.LowerBound.X)));
 				ColorBlend colorBlend = BuildColorBlend(function.MergeStops(), false);
 				System.Drawing.Drawing2D.LinearGradientBrush brush = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.PointF((float) start.X, (float) start.Y), new System.Drawing.PointF((float) end.X, (float) end.Y), colorBlend.Colors[0], colorBlend.Colors[colorBlend.Colors.Length - 1]);
 				if (colorBlend.Colors.Length > 2 && blend == null) {
@@ -178,7 +178,7 @@ namespace Dalronia.Drawing.Fonts {
 			}
 		}
 
-		private static float GetAngle(Point2D vector) {
+		private static float GetAngle(Vector vector) {
 			double angle = System.Math.Acos(vector.X / System.Math.Sqrt(vector.X * vector.X + vector.Y * vector.Y));
 			if (vector.Y < 0) {
 				angle = 2 * System.Math.PI - angle;

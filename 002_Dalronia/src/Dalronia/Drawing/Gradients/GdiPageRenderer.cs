@@ -20,7 +20,7 @@ namespace Dalronia.Drawing.Gradients
     using DrawingOptions = Dalronia.Drawing.OptionalContent.VisibilityContext;
     using LineCapStyle = Dalronia.Drawing.LineCap2;
     using PageSettings = System.Drawing.Printing.PageSettings;
-    using Point2D = Dalronia.Vector;
+    using Vector = Dalronia.Vector;
     using PositionVector = Dalronia.IBoxGeometry;
     using Rect2D = Dalronia.BoundingBox;
     using StringFormat = System.Drawing.StringFormat;
@@ -71,7 +71,7 @@ namespace Dalronia.Drawing.Gradients
 			length = 250;
 			// Transformed origin of the current matrix, used as the left edge of the gradient
 			// bounds; the height of zero gives a bounds with no vertical extent.
-			Point2D matrixLeftOffset = this.CurrentMatrix.Transform(0, 0);
+			Vector matrixLeftOffset = this.CurrentMatrix.Transform(0, 0);
 
             if (text.Fill != null)
                 this.fillBrush = this.GetBrush(text.Fill.Color, new Rect2D(matrixLeftOffset.X, matrixLeftOffset.Y, text.Width, 0));
@@ -273,7 +273,7 @@ namespace Dalronia.Drawing.Gradients
                 // other fills get an empty rectangle.
                 if((fill != null && fill.FillColor is ColorGradient) || (stroke != null && stroke.color is ColorGradient))
                     foreach (System.Drawing.PointF point in this.path.PathPoints)
-                        rect.Include(new Point2D(point.X, point.Y));
+                        rect.Include(new Vector(point.X, point.Y));
 
                 if (fill != null)
                     using (brush = this.GetBrush(fill.Color, rect))
@@ -548,7 +548,7 @@ namespace Dalronia.Drawing.Gradients
         {
             // Despite the name, this adds a straight line from the last point to the new one, both
             // in device space.
-            Point2D oldPoint = CurrentMatrix.Transform(lastX, lastY);
+            Vector oldPoint = CurrentMatrix.Transform(lastX, lastY);
             base.MoveTo(x, y);
             CurrentMatrix.Transform(ref x, ref y);
             path.AddLine((float)oldPoint.X, (float)oldPoint.Y, (float)x, (float)y);
@@ -557,7 +557,7 @@ namespace Dalronia.Drawing.Gradients
 
         public override void SetLastPoint(double ctrlx1, double ctrly1, double ctrlx2, double ctrly2, double x, double y)
         {
-            Point2D oldPoint = CurrentMatrix.Transform(lastX, lastY);
+            Vector oldPoint = CurrentMatrix.Transform(lastX, lastY);
             base.SetLastPoint(ctrlx1, ctrly1, ctrlx2, ctrly2, x, y);
             CurrentMatrix.Transform(ref ctrlx1, ref ctrly1);
             CurrentMatrix.Transform(ref ctrlx2, ref ctrly2);

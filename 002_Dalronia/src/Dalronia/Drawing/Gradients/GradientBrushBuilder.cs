@@ -10,7 +10,7 @@ namespace Dalronia.Drawing.Gradients
 {
   using AffineMatrix = Dalronia.Drawing.Matrix2;
   using Graphics = System.Drawing.Graphics;
-  using Point2D = Dalronia.Vector;
+  using Vector = Dalronia.Vector;
   using PositionVector = Dalronia.IBoxGeometry;
   using Rect2D = Dalronia.BoundingBox;
   /// <summary>
@@ -156,8 +156,8 @@ namespace Dalronia.Drawing.Gradients
         // matrix, so skews and non-uniform scales come out as ellipses.
         GraphicsPath gp = new GraphicsPath();
         
-        Point2D aa = new Point2D (end.X, end.Y);
-        Point2D forward = norm.Transform (new Point2D (_paint.StartPoint.X, _paint.StartPoint.Y));
+        Vector aa = new Vector (end.X, end.Y);
+        Vector forward = norm.Transform (new Vector (_paint.StartPoint.X, _paint.StartPoint.Y));
         
         gp.AddEllipse ((float)(aa.X - end.R), (float)(aa.Y - end.R),
                        (float)(2 * end.R), (float)(2 * end.R));
@@ -165,7 +165,7 @@ namespace Dalronia.Drawing.Gradients
         gp.CloseFigure ();
         PathData cpath = gp.PathData;
         for (int i = 0; i < gp.PathPoints.Length; i++) {
-          Point2D trpoint = new Point2D (cpath.Points[i].X, cpath.Points[i].Y);
+          Vector trpoint = new Vector (cpath.Points[i].X, cpath.Points[i].Y);
           // Each point of the ellipse is mapped through the combined matrix (Transform returns the
           // mapped point; the vector itself is a value).
           trpoint = norm.Transform(trpoint);
@@ -179,11 +179,11 @@ namespace Dalronia.Drawing.Gradients
       }
 
 
-      Point2D p1 = norm.Transform (new Point2D (_paint.StartPoint.X, _paint.StartPoint.Y));
-      Point2D p2 = norm.Transform (new Point2D (_paint.EndPoint.X, _paint.EndPoint.Y));
+      Vector p1 = norm.Transform (new Vector (_paint.StartPoint.X, _paint.StartPoint.Y));
+      Vector p2 = norm.Transform (new Vector (_paint.EndPoint.X, _paint.EndPoint.Y));
       // p3 is the start point offset by the start-to-end vector turned a quarter turn. Its angle
       // after transforming gives the brush rotation.
-      Point2D p3 = norm.Transform (new Point2D (_paint.StartPoint.X + (_paint.EndPoint.Y - _paint.StartPoint.Y), _paint.StartPoint.Y - (_paint.EndPoint.X - _paint.StartPoint.X)));
+      Vector p3 = norm.Transform (new Vector (_paint.StartPoint.X + (_paint.EndPoint.Y - _paint.StartPoint.Y), _paint.StartPoint.Y - (_paint.EndPoint.X - _paint.StartPoint.X)));
       ColorBlend colors = GetColors (_paint.GetNormalizedStops(), false);
 
       System.Drawing.Drawing2D.LinearGradientBrush lgb = new System.Drawing.Drawing2D.LinearGradientBrush (
@@ -194,7 +194,7 @@ namespace Dalronia.Drawing.Gradients
       
       // Dot returns an angle in radians, and a quarter turn is subtracted before it is passed as
       // the rotation.
-      lgb.RotateTransform (Dot (new Point2D (p3.X - p1.X, p3.Y - p1.Y)) - (float)Math.PI * 0.5f, MatrixOrder.Append);
+      lgb.RotateTransform (Dot (new Vector (p3.X - p1.X, p3.Y - p1.Y)) - (float)Math.PI * 0.5f, MatrixOrder.Append);
       // With more than two colours the blend factors are resampled into colours. At each factor,
       // the colour is found or linearly interpolated between the two neighbouring stops in ARGB.
       if (colors.Colors.Length > 2) {
@@ -247,7 +247,7 @@ namespace Dalronia.Drawing.Gradients
     /// Angle of the vector from the +X axis in [0, 2π). acos alone gives [0, π], so negative Y is
     /// mirrored. (1,0) gives 0, and (0,-1) gives 3π/2.
     /// </summary>
-    private static float Dot (Point2D side)
+    private static float Dot (Vector side)
     {
       double s = Math.Acos (side.X / Math.Sqrt (side.X * side.X + side.Y * side.Y));
       if (side.Y < 0)
