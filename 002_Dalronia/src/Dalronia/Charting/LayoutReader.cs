@@ -3,7 +3,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Charting
 {
-	using XmlElement = Dalronia.Numbering.StyledElement;
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	class LayoutReader
 	{
         public int ColumnSpan
@@ -55,7 +55,7 @@ namespace Dalronia.Charting
 				{
 					case 5441:
 						{
-							foreach (XmlElement le in e.Children)
+							foreach (StyledElement le in e.Children)
 							{
 								switch (le.Name.LocalName.Id)
 								{

@@ -9,7 +9,7 @@ using Dalronia.Layout.Formatting;
 
 namespace Dalronia.Charting.Xlsx.Formatting
 {
-	using XmlElement = Dalronia.Numbering.StyledElement;
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Represents a worksheet
@@ -478,7 +478,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 
 					if (content[row, breakColumn] != null && content[row, breakColumn].ColumnSpan != 1 && pageColumn != columnBreaks.Count - 1 && content[row, breakColumn].Position.Column + content[row, breakColumn].ColumnSpan - 1 != breakColumn)
 					{
-						var element = new XmlElement(content[row, breakColumn].Content.Name, content[row, breakColumn].Content.Parent, content[row, breakColumn].Content.Tree);
+						var element = new StyledElement(content[row, breakColumn].Content.Name, content[row, breakColumn].Content.Parent, content[row, breakColumn].Content.Tree);
 						var splitCell = new Cell(new Cell.CellPosition { Column = breakColumn + 1, Row = content[row, breakColumn].Position.Row }, element)
 													{
 														RowSpan = content[row, breakColumn].RowSpan,
@@ -504,7 +504,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 
 					if (content[breakRow, column] != null && content[breakRow, column].RowSpan != 1 && pageRow != rowBreaks.Count - 1 && content[breakRow, column].Position.Row + content[breakRow, column].RowSpan - 1 != breakRow)
 					{
-						var element = new XmlElement(content[breakRow, column].Content.Name, content[breakRow, column].Content.Parent, content[breakRow, column].Content.Tree);
+						var element = new StyledElement(content[breakRow, column].Content.Name, content[breakRow, column].Content.Parent, content[breakRow, column].Content.Tree);
 						var splitCell = new Cell(new Cell.CellPosition { Column = content[breakRow, column].Position.Column, Row = breakRow + 1 }, element)
 													{
 														RowSpan = content[breakRow, column].RowSpan - breakRow + content[breakRow, column].Position.Row - 1,
@@ -812,7 +812,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 			if (drawingPart == null)
 				return;
 
-			foreach (XmlElement anchor in drawingPart.XmlContent.Children)
+			foreach (StyledElement anchor in drawingPart.XmlContent.Children)
 			{
 				switch (anchor.Name.LocalNameId)
 				{
@@ -954,7 +954,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 			return index;
 		}
 
-		private void GetAnchorPosition(XmlElement columnElement, XmlElement rowElement, XmlElement columnOffsetElement, XmlElement rowOffsetElement, out double x, out double y)
+		private void GetAnchorPosition(StyledElement columnElement, StyledElement rowElement, StyledElement columnOffsetElement, StyledElement rowOffsetElement, out double x, out double y)
 		{
 			var column = ReadNumber(columnElement);
 			var row = ReadNumber(rowElement);
@@ -987,7 +987,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 			y += rowOffset / 12700d;
 		}
 
-		private static int ReadNumber(XmlElement element)
+		private static int ReadNumber(StyledElement element)
 		{
 			var text = element.FindChild(1) as XmlText;
 
@@ -1159,7 +1159,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 		{
 			if (content[position.Row, position.Column] == null)
 			{
-				var element = new XmlElement(workbook.Settings.CellName, null, part.XmlContent.Content);
+				var element = new StyledElement(workbook.Settings.CellName, null, part.XmlContent.Content);
 
 				element.Attributes[workbook.Settings.StyleKey] = new NumberAttribute(1.0d);
 				content[position.Row, position.Column] = new Cell(position, element);
