@@ -1,6 +1,6 @@
 using FontWeightParser = Dalronia.Fonts.FontWeight;
 using AsciiHelper = Dalronia.Core.CodecUtils;
-using FontWeightKind = Dalronia.Fonts.CharStringType;
+using CharStringType = Dalronia.Fonts.CharStringType;
 using IFontInfo = Dalronia.Fonts.IFontStamp;
 namespace Dalronia.Fonts {
     using System;
@@ -74,7 +74,7 @@ namespace Dalronia.Fonts {
         private int weightSid = -1;
         private int underlinePosition = -100;
         private int underlineThickness = 50;
-        private FontWeightKind kind = FontWeightKind.Type2;
+        private CharStringType kind = CharStringType.Type2;
         private bool isFixedPitch = false;
         private double italicAngle;
         private int paintType;
@@ -172,7 +172,7 @@ namespace Dalronia.Fonts {
                     isFixedPitch = dic[CffTables.CffOperator.IsFixedPitch][0] != 0;
                 }
                 if (dic.ContainsKey(CffTables.CffOperator.CharstringType)) {
-                    kind = (FontWeightKind)((int)dic[CffTables.CffOperator.CharstringType][0]);
+                    kind = (CharStringType)((int)dic[CffTables.CffOperator.CharstringType][0]);
                 }
                 if (dic.ContainsKey(CffTables.CffOperator.FontBBox)) {
                     List<double> values = dic[CffTables.CffOperator.FontBBox];
@@ -491,7 +491,7 @@ namespace Dalronia.Fonts {
             }
 
         [SinceVersion(FontEncodingTable.TopDict)]
-        public FontWeightKind Kind {
+        public CharStringType Kind {
             get {
                 return kind;
             }
@@ -931,7 +931,7 @@ namespace Dalronia.Fonts {
             if (fdSelect != null) {
                 count = fdSubrs[fdSelect[glyph]].Count;
             }
-            if (kind == FontWeightKind.Type1) {
+            if (kind == CharStringType.Type1) {
                 i = 0;
             } else if (count < 1240) {
                 i = 107;
@@ -979,7 +979,7 @@ namespace Dalronia.Fonts {
         }
 
         private byte[] ReadGlobalSubr(int index) {
-            if (kind == FontWeightKind.Type1) {
+            if (kind == CharStringType.Type1) {
                 throw new Exception("Type1 Charstring doesn't contain Global SubRoutine");
             }
             Stream s = globalSubrs[index];
@@ -1000,11 +1000,11 @@ namespace Dalronia.Fonts {
             } else if (count < 33900) {
                 i = 1131;
             }
-            return CharStringDecoder.Create(FontWeightKind.Type2, ReadGlobalSubr(index + i), 0, parent);
+            return CharStringDecoder.Create(CharStringType.Type2, ReadGlobalSubr(index + i), 0, parent);
         }
 
         public CharStringDecoder GetGlobalSubr(int index) {
-            return CharStringDecoder.Create(FontWeightKind.Type2, ReadGlobalSubr(index), 0, this);
+            return CharStringDecoder.Create(CharStringType.Type2, ReadGlobalSubr(index), 0, this);
         }
 
         public int GetGlyphAdvance(int glyphIndex) {

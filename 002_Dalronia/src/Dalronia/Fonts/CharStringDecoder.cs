@@ -1,4 +1,4 @@
-using FontWeightKind = Dalronia.Fonts.CharStringType;
+using CharStringType = Dalronia.Fonts.CharStringType;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -922,26 +922,26 @@ namespace Dalronia.Fonts
 			InitializeOperators();
 		}
 
-		public static CharStringDecoder Create(FontWeightKind kind, byte[] data, int subroutineIndex, CharStringDecoder parent)
+		public static CharStringDecoder Create(CharStringType kind, byte[] data, int subroutineIndex, CharStringDecoder parent)
 		{
 			switch (kind)
 			{
-				case FontWeightKind.Integer:
+				case CharStringType.Integer:
 					return new IntegerOperandReader(data, subroutineIndex, parent);
-				case FontWeightKind.Fixed:
+				case CharStringType.Fixed:
 					return new FixedOperandReader(data, subroutineIndex, parent);
 				default:
 					return null;
 			}
 		}
-		public static CharStringDecoder Create(FontWeightKind kind, byte[] data, int subroutineIndex, IGlyphMetrics charStrings)
+		public static CharStringDecoder Create(CharStringType kind, byte[] data, int subroutineIndex, IGlyphMetrics charStrings)
 		{
-			FontWeightKind selectedKind = kind;
+			CharStringType selectedKind = kind;
 			switch (selectedKind)
 			{
-				case FontWeightKind.Integer:
+				case CharStringType.Integer:
 					return new IntegerOperandReader(data, subroutineIndex, charStrings);
-				case FontWeightKind.Fixed:
+				case CharStringType.Fixed:
 					return new FixedOperandReader(data, subroutineIndex, charStrings);
 				default:
 					return null;
