@@ -1,7 +1,7 @@
 using Dalronia.Drawing.Colors;
 using Dalronia.Xml.Attributes;
 using System;
-using UriAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Numbering
 {
@@ -111,7 +111,7 @@ namespace Dalronia.Numbering
 		public static Key<bool> IsCompact = new Key<bool>();
 		public static Key<int> ColumnCount = new Key<int>();
 		public static Key<int> RowCount = new Key<int>();
-		public static Key<UriAttribute> Decorator = new Key<UriAttribute>();
+		public static Key<LengthAttribute> Decorator = new Key<LengthAttribute>();
 		public static Key<bool> Collapsed = new Key<bool>(false);
 		public static Key<BorderLine> EdgeTop = new Key<BorderLine>();
 		public static Key<BorderLine> EdgeRight = new Key<BorderLine>();
@@ -172,7 +172,7 @@ namespace Dalronia.Numbering
 		public static Key<double> BottomOffset = new Key<double>(double.NaN);
 		public static Key<double> LeftOffset = new Key<double>(double.NaN);
 		public static Key<bool> Animated = new Key<bool>();
-		public static Key<UriAttribute> ImageAttribute = new Key<UriAttribute>();
+		public static Key<LengthAttribute> ImageAttribute = new Key<LengthAttribute>();
 		public static Key<Underline2> VerticalDock = new Key<Underline2>(Underline2.Top);
 		public static Key<bool> Flipped = new Key<bool>();
 		public static Key<CollapseMode> ListStyle = new Key<CollapseMode>(CollapseMode.Default);
