@@ -7,7 +7,7 @@ using System.Threading;
 using Dalronia.Config.Formatting;
 
 namespace Dalronia.Workstation {
-    using ElementEventKind = Dalronia.Publisher.Events.LogSeverity;
+    using LogSeverity = Dalronia.Publisher.Events.LogSeverity;
     using TextMeasureHandler = Dalronia.StyleSetHandler;
     using PositionHandler = Dalronia.PairedValueHandler;
     using ObjectEventHandler = Dalronia.PublisherCallback;
@@ -105,7 +105,7 @@ namespace Dalronia.Workstation {
             }
         }
 
-        private void OnElementEvent(ElementEventKind kind, string message, object data) {
+        private void OnElementEvent(LogSeverity kind, string message, object data) {
             messageQueue.Enqueue(new LogMessage(message, LogMessage.MessageType.Information));
         }
 

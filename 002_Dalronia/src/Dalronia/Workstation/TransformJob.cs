@@ -5,7 +5,7 @@ using Dalronia.Publisher;
 using Dalronia.Publisher.Events;
 
 namespace Dalronia.Workstation {
-    using ElementEventKind = Dalronia.Publisher.Events.LogSeverity;
+    using LogSeverity = Dalronia.Publisher.Events.LogSeverity;
     using TextMeasureHandler = Dalronia.StyleSetHandler;
     using PositionHandler = Dalronia.PairedValueHandler;
     using ObjectEventHandler = Dalronia.PublisherCallback;
@@ -49,7 +49,7 @@ namespace Dalronia.Workstation {
         /// <summary>
         /// Element events are ignored for transforms.
         /// </summary>
-        private void OnElementEvent(ElementEventKind kind, string message, object data) {
+        private void OnElementEvent(LogSeverity kind, string message, object data) {
         }
 
         private void OnProgress(string text, double progress, double ratio) {
