@@ -15,7 +15,7 @@ namespace Dalronia.Text
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
-	using CollectionAction = Dalronia.Xml.Attributes.FillRule;
+	using FillRule = Dalronia.Xml.Attributes.FillRule;
 
 	partial class TextStyle
 	{
@@ -871,7 +871,7 @@ namespace Dalronia.Text
 				return num * UnitMath.GetFactor(min, max);
 			}
 
-			double IAttributeEvaluator.GetOperandValue(AttributeKind min, AttributeKind max, CollectionAction action, out AttributeKind effectiveMaxDirection, object state)
+			double IAttributeEvaluator.GetOperandValue(AttributeKind min, AttributeKind max, FillRule action, out AttributeKind effectiveMaxDirection, object state)
 			{
 				return UnitMath.ConvertFallback(min, max, action, out effectiveMaxDirection, this, state);
 			}
@@ -913,7 +913,7 @@ namespace Dalronia.Text
 					}
 				}
 
-				public double GetOperandValue(AttributeKind min, AttributeKind max, CollectionAction action, out AttributeKind effectiveMaxDirection, object state)
+				public double GetOperandValue(AttributeKind min, AttributeKind max, FillRule action, out AttributeKind effectiveMaxDirection, object state)
 				{
 					return UnitMath.Convert(min, max, action, out effectiveMaxDirection, this.resolver, null);
 				}
