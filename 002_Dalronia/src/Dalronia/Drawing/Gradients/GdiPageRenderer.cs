@@ -17,7 +17,7 @@ using Dalronia.Text;
 namespace Dalronia.Drawing.Gradients
 {
     using AffineMatrix = Dalronia.Drawing.Matrix2;
-    using DrawingOptions = Dalronia.Drawing.OptionalContent.VisibilityContext;
+    using VisibilityContext = Dalronia.Drawing.OptionalContent.VisibilityContext;
     using LineCapStyle = Dalronia.Drawing.LineCap2;
     using PageSettings = System.Drawing.Printing.PageSettings;
     using Vector = Dalronia.Vector;
@@ -31,7 +31,7 @@ namespace Dalronia.Drawing.Gradients
     /// </summary>
     public class GdiPageRenderer : PathBuilder, IDisposable
     {
-		protected DrawingOptions Options; 
+		protected VisibilityContext Options; 
 		protected FormattingContext ImageSettings;
 		protected System.Drawing.Graphics Canvas;
 		protected Stream OutputStream;
@@ -55,7 +55,7 @@ namespace Dalronia.Drawing.Gradients
             this.ImageSettings = (FormattingContext)document.configuration[PageSetting.RenderSettingKey];
 			this.Document = document;
 			this.textRenderer.RunDrawn += new TextRunRenderer.RunDrawHandler(this.DrawText);
-			this.Options = new DrawingOptions(document.Selections.Default);
+			this.Options = new VisibilityContext(document.Selections.Default);
 		}
 
 		private void DrawText(TextGraphic text)
