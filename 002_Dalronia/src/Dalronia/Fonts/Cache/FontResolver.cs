@@ -5,7 +5,7 @@ using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Fonts.Cache
 {
-    using FontKind = Dalronia.Fonts.FontTableTag;
+    using FontTableTag = Dalronia.Fonts.FontTableTag;
     using NameKey = Dalronia.Fonts.StyleKey;
 
 	internal class FontResolver
@@ -66,7 +66,7 @@ namespace Dalronia.Fonts.Cache
                 Font font;
                 if (!resolvedFonts.TryGetValue(candidate.Record, out font))
                 {
-                    if (candidate.Font.Kind2 == FontKind.OpenType)
+                    if (candidate.Font.Kind2 == FontTableTag.OpenType)
                     {
                         font = candidate.Font;
                     }
@@ -103,9 +103,9 @@ namespace Dalronia.Fonts.Cache
                 foreach (FontFace face in cache.AllFaces)
                 {
                     if (settings.UsePostScriptFonts ||
-                        ((face.Font.Kind2 != FontKind.Type1) &&
-                        (face.Font.Kind2 != FontKind.Type3) &&
-                        (face.Font.Kind2 != FontKind.OpenType)))
+                        ((face.Font.Kind2 != FontTableTag.Type1) &&
+                        (face.Font.Kind2 != FontTableTag.Type3) &&
+                        (face.Font.Kind2 != FontTableTag.OpenType)))
                     {
                         FontCandidate candidate;
                         double score = 10 * face.Generic[lowerCasedFamily.Generic] - dr;
@@ -176,9 +176,9 @@ namespace Dalronia.Fonts.Cache
                     if (font != null)
                     {
                         if (settings.UsePostScriptFonts ||
-                            (((font.Kind2 != FontKind.Type1) &&
-                            (font.Kind2 != FontKind.Type3)) &&
-                            (font.Kind2 != FontKind.OpenType)))
+                            (((font.Kind2 != FontTableTag.Type1) &&
+                            (font.Kind2 != FontTableTag.Type3)) &&
+                            (font.Kind2 != FontTableTag.OpenType)))
                         {
                             FontCandidate candidate = new FontCandidate(1000 * entry.Rank
                                 / f - dr,
@@ -243,9 +243,9 @@ namespace Dalronia.Fonts.Cache
                 foreach (FontFace face in cache.AllFaces)
                 {
                     if (settings.UsePostScriptFonts ||
-                        (((face.Font.Kind2 != FontKind.Type1) &&
-                        (face.Font.Kind2 != FontKind.Cff)) &&
-                        (face.Font.Kind2 != FontKind.OpenType)))
+                        (((face.Font.Kind2 != FontTableTag.Type1) &&
+                        (face.Font.Kind2 != FontTableTag.Cff)) &&
+                        (face.Font.Kind2 != FontTableTag.OpenType)))
                     {
                         double score;
                         if (baseScores.TryGetValue(face, out score))
@@ -307,8 +307,8 @@ namespace Dalronia.Fonts.Cache
         {
             switch (font.Kind2)
             {
-                case FontKind.Type1:
-                case FontKind.TrueType:
+                case FontTableTag.Type1:
+                case FontTableTag.TrueType:
                     return font.Selection.EmbeddingAllowed;
                 default:
                     return false;
@@ -317,17 +317,17 @@ namespace Dalronia.Fonts.Cache
 
         public static bool IsPreferredFont(Font font)
         {
-            return (font.Kind2 == FontKind.OpenType) || font.Selection.EmbeddingAllowed;
+            return (font.Kind2 == FontTableTag.OpenType) || font.Selection.EmbeddingAllowed;
         }
 
         public static bool IsPreferredOrUsable(Font font)
         {
-            return (font.Kind2 == FontKind.OpenType) || font.Selection.EmbeddingAllowed;
+            return (font.Kind2 == FontTableTag.OpenType) || font.Selection.EmbeddingAllowed;
         }
 
         public static bool IsOpenTypeFont(Font font)
         {
-            return font.Kind2 == FontKind.OpenType;
+            return font.Kind2 == FontTableTag.OpenType;
         }
 
         /// <summary>
