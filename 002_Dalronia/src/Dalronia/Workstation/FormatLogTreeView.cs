@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace Dalronia.Workstation {
     using LogGroup = Dalronia.LogStage;
-    using LogError = Dalronia.ExceptionEntry;
+    using ExceptionEntry = Dalronia.ExceptionEntry;
     /// <summary>
     /// Shows a formatting log as a tree; every node draws its icon from one image list, looked up
     /// by file-name key.
@@ -100,8 +100,8 @@ namespace Dalronia.Workstation {
         /// </summary>
         private void AddLogItems(TreeNode parent, LogGroup group) {
             foreach (IXmlPersistable item in group.Items) {
-                if (item is LogError) {
-                    TreeNode errorNode = new TreeNode((item as LogError).Exception.Message);
+                if (item is ExceptionEntry) {
+                    TreeNode errorNode = new TreeNode((item as ExceptionEntry).Exception.Message);
                     errorNode.ImageKey = "error_20.png";
                     errorNode.SelectedImageKey = errorNode.ImageKey;
                     parent.Nodes.Add(errorNode);
