@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Dalronia.Text;
 using Dalronia.Binary;
-using TextSpan = Dalronia.Text.StringSlice;
+using StringSlice = Dalronia.Text.StringSlice;
 
 namespace Dalronia.Fonts
 {
@@ -46,7 +46,7 @@ namespace Dalronia.Fonts
         /// Shared by every key and guarded by locking ids. A new word gets the next id, ids.Count,
         /// which is never negative, so style words stay apart from family words.
         /// </summary>
-        private static Dictionary<TextSpan,int> ids=new Dictionary<TextSpan,int>();
+        private static Dictionary<StringSlice,int> ids=new Dictionary<StringSlice,int>();
         /// <summary>
         /// Maps each id to the character length of its word. IndexFont uses these lengths to weight
         /// partial matches.
@@ -217,7 +217,7 @@ namespace Dalronia.Fonts
                 bit <<= 1;
             }
         }
-        private static int GetId(TextSpan span)
+        private static int GetId(StringSlice span)
         {
             int id;
             lock(ids)
@@ -243,7 +243,7 @@ namespace Dalronia.Fonts
         {
             lock(ids)
             {
-                TextSpan key=new TextSpan(text);
+                StringSlice key=new StringSlice(text);
                 int existing;
                 if(!ids.TryGetValue(key,out existing)||id!=existing)
                 {
@@ -298,11 +298,11 @@ namespace Dalronia.Fonts
         /// </summary>
         public static int GetId(string text,int start,int end)
         {
-            return GetId(new TextSpan(text,start,end));
+            return GetId(new StringSlice(text,start,end));
         }
         public static int GetId(string text)
         {
-            return GetId(new TextSpan(text));
+            return GetId(new StringSlice(text));
         }
         /// <summary>
         /// Throws KeyNotFoundException for an id that was never assigned.
