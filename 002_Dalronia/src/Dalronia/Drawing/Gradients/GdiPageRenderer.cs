@@ -24,7 +24,7 @@ namespace Dalronia.Drawing.Gradients
     using PositionVector = Dalronia.IBoxGeometry;
     using Rect2D = Dalronia.BoundingBox;
     using StringFormat = System.Drawing.StringFormat;
-    using ImageSource = Dalronia.Drawing.IImageResource;
+    using IImageResource = Dalronia.Drawing.IImageResource;
     /// <summary>
     /// Renders recorded page graphics through GDI+; as a PathBuilder it receives path segments and
     /// appends them to the GraphicsPath currently held in the path field.
@@ -296,7 +296,7 @@ namespace Dalronia.Drawing.Gradients
 		private void DrawImage(BitmapDrawOp image)
 		{
             Rect2D target = this.CurrentMatrix.Transform((PositionVector)image.Position).BBox;
-			ImageSource bitmap = image.Bitmap as ImageSource;
+			IImageResource bitmap = image.Bitmap as IImageResource;
 			if (bitmap != null)
 			{
                 System.Drawing.Image drawImage = image.Bitmap.ToImage();
