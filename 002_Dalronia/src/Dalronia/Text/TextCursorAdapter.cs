@@ -1,7 +1,7 @@
 namespace Dalronia.Text {
     using Dalronia.Fonts;
     using System;
-    using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
+    using GlyphLayout = Dalronia.Fonts.GlyphLayout;
 
     /// <summary>
     /// Exposes a TextEnumerator bounded by source, so callers can step through it and read layout
@@ -44,7 +44,7 @@ namespace Dalronia.Text {
             this.enumerator.SetCursor(textCursor);
         }
 
-        public GlyphMetrics Style { 
+        public GlyphLayout Style { 
             get {
                 return enumerator.Current.Glyph;
             }

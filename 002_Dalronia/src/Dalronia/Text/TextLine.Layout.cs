@@ -1,6 +1,6 @@
 namespace Dalronia.Text
 {
-    using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
+    using GlyphLayout = Dalronia.Fonts.GlyphLayout;
 
     /// <summary>
     /// The parts of the line that need the font layer: the glyph of each run and the line's cursor adapter.
@@ -26,15 +26,15 @@ namespace Dalronia.Text
         public partial struct TextRun
         {
             /// <summary>The glyph the run is drawn with (its font and glyph index), set when fonts are chosen.</summary>
-            internal GlyphMetrics Glyph;
+            internal GlyphLayout Glyph;
 
             /// <summary>The run's glyph under the names the layout boxes read its font by (Format.Font, FontInfo.Font).</summary>
-            internal GlyphMetrics Format
+            internal GlyphLayout Format
             {
                 get { return Glyph; }
             }
 
-            internal GlyphMetrics FontInfo
+            internal GlyphLayout FontInfo
             {
                 get { return Glyph; }
             }

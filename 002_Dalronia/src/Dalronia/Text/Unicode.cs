@@ -6,7 +6,7 @@ using Dalronia.Fonts;
 
 namespace Dalronia.Text
 {
-  using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
+  using GlyphLayout = Dalronia.Fonts.GlyphLayout;
 
   /// <summary>
   /// Break and bidi tables are built once, by the static initialiser (BuildTables), and only read afterwards, so
@@ -930,7 +930,7 @@ namespace Dalronia.Text
         if (mirrorDelta != 0)
         { 
           line.Runs.Items[index].CharCode -= mirrorDelta;
-          GlyphMetrics glyph = line.Runs.Items[index].Glyph;
+          GlyphLayout glyph = line.Runs.Items[index].Glyph;
           int glyphId = glyph.font.Encoding.GetCodeByUnicode(line.Runs.Items[index].CharCode);
           if (glyphId > 0) line.Runs.Items[index].Glyph = glyph.font.GetGlyphCell(glyphId);
         }
