@@ -7,7 +7,7 @@ using Dalronia.Layout;
 
 namespace Dalronia.Drawing.Layout3
 {
-	using CoordinateAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Clip shape given by two corner points, StartPoint and EndPoint. LoadView stores the corner
@@ -54,7 +54,7 @@ namespace Dalronia.Drawing.Layout3
 		/// </summary>
 		protected override void LoadView(SvgRenderer context)
 		{
-			ClipPath<CoordinateAttribute> path = new ClipPath<CoordinateAttribute>();
+			ClipPath<LengthAttribute> path = new ClipPath<LengthAttribute>();
 
 			LengthPair locationAttribute = this.Attributes.Get(context.AttributeNames.StartPoint) as LengthPair;
 			LengthPair sizeAttribute = this.Attributes.Get(context.AttributeNames.EndPoint) as LengthPair;
