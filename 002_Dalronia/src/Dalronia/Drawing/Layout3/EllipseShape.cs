@@ -11,7 +11,7 @@ namespace Dalronia.Drawing.Layout3
 {
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using LayoutRect = Dalronia.BoundingBox;
 	internal class EllipseShape : ShapeBase
 	{
@@ -40,20 +40,20 @@ namespace Dalronia.Drawing.Layout3
 
 			// Kept as absolute lengths so DefineGeometry can resolve them through the renderer
 			// later.
-			position = new LengthPair(new LengthValue(left, AttributeKind.Absolute2), new LengthValue(top, AttributeKind.Absolute2));
-			size = new LengthPair(new LengthValue(width, AttributeKind.Absolute2), new LengthValue(height, AttributeKind.Absolute2));
+			position = new LengthPair(new NumberAttribute(left, AttributeKind.Absolute2), new NumberAttribute(top, AttributeKind.Absolute2));
+			size = new LengthPair(new NumberAttribute(width, AttributeKind.Absolute2), new NumberAttribute(height, AttributeKind.Absolute2));
 
 			// The centre is the position plus half the size, and the radii are half the size. At
 			// the origin with defaults, the centre is (27.5, 27.5) and both radii are 27.5. When
 			// the attribute is absent the angles fall back to 0 and 90 degrees. VML measures them
 			// clockwise from the top, the arc from the right (y down): each is turned back by 90
 			// degrees, and the arc, started at the point of its start angle, runs clockwise.
-			LengthAttribute start = Attributes.Get(renderer.AttributeNames.StartAngle) as LengthAttribute ?? new LengthValue(0.0d, AttributeKind.Degree);
-			LengthAttribute end = Attributes.Get(renderer.AttributeNames.EndAngle) as LengthAttribute ?? new LengthValue(90.0d, AttributeKind.Degree);
+			LengthAttribute start = Attributes.Get(renderer.AttributeNames.StartAngle) as LengthAttribute ?? new NumberAttribute(0.0d, AttributeKind.Degree);
+			LengthAttribute end = Attributes.Get(renderer.AttributeNames.EndAngle) as LengthAttribute ?? new NumberAttribute(90.0d, AttributeKind.Degree);
 			double a = start.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
 			double b = end.GetLength(AttributeKind.Degree, renderer, UnitResolverBase.LengthProperty.Auto) - 90.0d;
-			path.SetOrigin(new LengthValue(left + 0.5d * width * (1.0d + System.Math.Cos(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2), new LengthValue(top + 0.5d * height * (1.0d + System.Math.Sin(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2));
-			path.EllipticArc(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, new LengthValue(a, AttributeKind.Degree), new LengthValue(b, AttributeKind.Degree), false);
+			path.SetOrigin(new NumberAttribute(left + 0.5d * width * (1.0d + System.Math.Cos(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2), new NumberAttribute(top + 0.5d * height * (1.0d + System.Math.Sin(a * System.Math.PI / 180.0d)), AttributeKind.Absolute2));
+			path.EllipticArc(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, new NumberAttribute(a, AttributeKind.Degree), new NumberAttribute(b, AttributeKind.Degree), false);
 
 			
 

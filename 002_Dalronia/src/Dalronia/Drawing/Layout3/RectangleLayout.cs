@@ -8,7 +8,7 @@ using Dalronia.Layout;
 namespace Dalronia.Drawing.Layout3
 {
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
-	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Clip shape given by two corner points, StartPoint and EndPoint. LoadView stores the corner
 	/// and size in fields that DefineGeometry reads later, so LoadView must run first.
@@ -80,8 +80,8 @@ namespace Dalronia.Drawing.Layout3
 				h = sizeAttribute.GetYLength(context) - y1;
 			}
 
-			path.SetOrigin(new LengthValue(x1, AttributeKind.Absolute2), new LengthValue(y1, AttributeKind.Absolute2));
-			path.LineTo(new LengthValue(x1 + w, AttributeKind.Absolute2), new LengthValue(y1 + h, AttributeKind.Absolute2));
+			path.SetOrigin(new NumberAttribute(x1, AttributeKind.Absolute2), new NumberAttribute(y1, AttributeKind.Absolute2));
+			path.LineTo(new NumberAttribute(x1 + w, AttributeKind.Absolute2), new NumberAttribute(y1 + h, AttributeKind.Absolute2));
 
 			this.overflow = new Dalronia.Xml.Attributes.ListAttribute(new PathDataAttribute(path, PenStyle.Default2));
 		}

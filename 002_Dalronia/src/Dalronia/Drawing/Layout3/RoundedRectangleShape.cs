@@ -12,7 +12,7 @@ namespace Dalronia.Drawing.Layout3
 {
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using LayoutRect = Dalronia.BoundingBox;
 	internal class RoundedRectangleShape : ShapeBase
 	{
@@ -47,8 +47,8 @@ namespace Dalronia.Drawing.Layout3
 
 
 
-			LengthPair origin = new LengthPair(new LengthValue(x, AttributeKind.Absolute2), new LengthValue(y, AttributeKind.Absolute2));
-			LengthPair extent = new LengthPair(new LengthValue(width, AttributeKind.Absolute2), new LengthValue(height, AttributeKind.Absolute2));
+			LengthPair origin = new LengthPair(new NumberAttribute(x, AttributeKind.Absolute2), new NumberAttribute(y, AttributeKind.Absolute2));
+			LengthPair extent = new LengthPair(new NumberAttribute(width, AttributeKind.Absolute2), new NumberAttribute(height, AttributeKind.Absolute2));
 			LengthAttribute cornerRadius = Attributes.Get(renderer.AttributeNames.n7436) as LengthAttribute;
 			// The corner fraction defaults to 0.2 when the attribute is missing.
 			double arcSize = (cornerRadius == null ? 0.2d : cornerRadius.GetLength(AttributeKind.None, null, 1));
