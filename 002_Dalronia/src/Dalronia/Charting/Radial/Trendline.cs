@@ -7,7 +7,7 @@ namespace Dalronia.Charting.Radial {
 	using GraphicsContext = Dalronia.Publisher.Rendering.GraphicsContext;
 	using StyledElement = Dalronia.Numbering.StyledElement;
 	using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
-	using TextElement = Dalronia.Charting.XmlText;
+	using XmlText = Dalronia.Charting.XmlText;
 	/// <summary>
 	/// Тренды на графиках.
 	/// </summary>
@@ -54,7 +54,7 @@ namespace Dalronia.Charting.Radial {
 				NodeHelper.ReadIntAttribute(config.GetChild(318770932),
 					DefaultOrder);
 			var nameNode =
-				config.GetChild(318770641) as TextElement;
+				config.GetChild(318770641) as XmlText;
 			if (nameNode != null) {
 				Name = nameNode.Text;
 			}
