@@ -7,7 +7,7 @@ using System.Xml;
 #pragma warning disable 1591
 
 namespace Dalronia.Fonts.Cache {
-  using NameKey = Dalronia.Fonts.StyleKey;
+  using StyleKey = Dalronia.Fonts.StyleKey;
   using Encoding = System.Text.Encoding;
   internal class FontCache : ICloneable<FontCache>, ICloneable {
 
@@ -21,11 +21,11 @@ namespace Dalronia.Fonts.Cache {
 
     private List<FontFace> allFaces = new List<FontFace>();
 
-    private readonly Dictionary<NameKey, List<FontCandidate>> entries = new
-        Dictionary<NameKey, List<FontCandidate>>();
+    private readonly Dictionary<StyleKey, List<FontCandidate>> entries = new
+        Dictionary<StyleKey, List<FontCandidate>>();
 
-    internal Dictionary<NameKey, List<FontCandidate>> LookupCache = new
-        Dictionary<NameKey, List<FontCandidate>>();
+    internal Dictionary<StyleKey, List<FontCandidate>> LookupCache = new
+        Dictionary<StyleKey, List<FontCandidate>>();
 
     /// <summary>
     /// The reader is left on the last node of the skipped item, so the caller's next Read moves
@@ -58,22 +58,22 @@ namespace Dalronia.Fonts.Cache {
 
     private
         void RemoveFaceEntries(FontFace face) {
-      NameKey nameKey = new NameKey(face.Name);
+      StyleKey nameKey = new StyleKey(face.Name);
       // Part values 1 and 2 also indexed the face under the other value's key; those entries
       // are removed here as well.
       if (!string.IsNullOrEmpty(face.Name)) {
-        NameKey crossKey = new NameKey(face.Name, false);
-        NameKey.StyleResolver normalizer = new NameKey.StyleResolver(crossKey);
+        StyleKey crossKey = new StyleKey(face.Name, false);
+        StyleKey.StyleResolver normalizer = new StyleKey.StyleResolver(crossKey);
         if (!object.ReferenceEquals(crossKey.Parts, normalizer.Parts)) {
           crossKey.Set(normalizer.Parts);
         }
         foreach (int part in crossKey.Parts) {
           switch (part) {
             case 1:
-              RemoveEntry(new NameKey(2), face);
+              RemoveEntry(new StyleKey(2), face);
               break;
             case 2:
-              RemoveEntry(new NameKey(1), face);
+              RemoveEntry(new StyleKey(1), face);
               break;
           }
         }
@@ -82,7 +82,7 @@ namespace Dalronia.Fonts.Cache {
       // under 2^n - 1 keys; all of them are visited here.
       for (int count = 1 << nameKey.Count, mask = 1; mask < count;
            mask++) {
-        NameKey key = new NameKey(nameKey, mask);
+        StyleKey key = new StyleKey(nameKey, mask);
         List < FontCandidate > list;
         if (entries.TryGetValue(key, out list)) {
           // The last matching candidate is removed, and only one per key, mirroring the single
@@ -100,7 +100,7 @@ namespace Dalronia.Fonts.Cache {
       }
     }
 
-    private void RemoveEntry(NameKey key, FontFace face) {
+    private void RemoveEntry(StyleKey key, FontFace face) {
       List < FontCandidate > list;
       if (entries.TryGetValue(key, out list)) {
         int found = -1;
@@ -115,7 +115,7 @@ namespace Dalronia.Fonts.Cache {
       }
     }
 
-    private void AddEntry(NameKey key, int score, FontFace face) {
+    private void AddEntry(StyleKey key, int score, FontFace face) {
       List < FontCandidate > list;
       if (!entries.TryGetValue(key, out list)) {
         entries[key] = list = new List<FontCandidate>();
@@ -128,15 +128,15 @@ namespace Dalronia.Fonts.Cache {
       if (string.IsNullOrEmpty(face.Name)) {
         return;
       }
-      NameKey nameKey = new NameKey(face.Name, false);
-      NameKey.StyleResolver normalizer = new NameKey.StyleResolver(nameKey);
+      StyleKey nameKey = new StyleKey(face.Name, false);
+      StyleKey.StyleResolver normalizer = new StyleKey.StyleResolver(nameKey);
       if (!object.ReferenceEquals(nameKey.Parts, normalizer.Parts)) {
         nameKey.Set(normalizer.Parts);
       }
       int totalLength = 0;
       int[] lengths = new int[nameKey.Count];
       for (int i = 0; i < lengths.Length; i++) {
-        lengths[i] = NameKey.GetLength(nameKey.Parts[i]);
+        lengths[i] = StyleKey.GetLength(nameKey.Parts[i]);
         totalLength += lengths[i];
       }
       // Part values 1 and 2 also index the face under the other value's key, with a low score of
@@ -144,16 +144,16 @@ namespace Dalronia.Fonts.Cache {
       foreach (int part in nameKey.Parts) {
         switch (part) {
           case 1:
-            AddEntry(new NameKey(2), 80 / totalLength, face);
+            AddEntry(new StyleKey(2), 80 / totalLength, face);
             break;
           case 2:
-            AddEntry(new NameKey(1), 80 / totalLength, face);
+            AddEntry(new StyleKey(1), 80 / totalLength, face);
             break;
         }
       }
       for (int count = 1 << lengths.Length, mask = 1; mask < count;
            mask++) {
-        NameKey subKey = new NameKey(nameKey, mask);
+        StyleKey subKey = new StyleKey(nameKey, mask);
         int length = 0;
         int bit = 1;
         for (int j = 0; j < lengths.Length; j++) {
@@ -172,7 +172,7 @@ namespace Dalronia.Fonts.Cache {
     /// Results are memoised in LookupCache per key; adding, removing or refreshing folders clears
     /// it.
     /// </summary>
-    internal List<FontCandidate> GetEntries(NameKey key) {
+    internal List<FontCandidate> GetEntries(StyleKey key) {
       lock (this) {
         List < FontCandidate > list;
         if (LookupCache.TryGetValue(key, out list)) {
@@ -184,7 +184,7 @@ namespace Dalronia.Fonts.Cache {
         if (count > 2) {
           Dictionary < FontFace, double > scores = new Dictionary<FontFace, double>();
           for (int mask = 1; mask < count; mask++) {
-            NameKey subKey = new NameKey(key, mask);
+            StyleKey subKey = new StyleKey(key, mask);
             List < FontCandidate > candidates;
             if (entries.TryGetValue(subKey, out candidates)) {
               foreach (var candidate in candidates) {

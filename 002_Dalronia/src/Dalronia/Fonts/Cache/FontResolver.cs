@@ -6,7 +6,7 @@ using Dalronia.Publisher.Configuration;
 namespace Dalronia.Fonts.Cache
 {
     using FontTableTag = Dalronia.Fonts.FontTableTag;
-    using NameKey = Dalronia.Fonts.StyleKey;
+    using StyleKey = Dalronia.Fonts.StyleKey;
 
 	internal class FontResolver
     {
@@ -155,8 +155,8 @@ namespace Dalronia.Fonts.Cache
             }
             else
             {
-                NameKey key = new NameKey(lowerCasedFamily.FamilyName);
-                NameKey.ExtractStyle(key, ref weight,
+                StyleKey key = new StyleKey(lowerCasedFamily.FamilyName);
+                StyleKey.ExtractStyle(key, ref weight,
                     ref style, ref stretch);
 
                 // The divisor doubles for each extra name part, so that 1000 * rank / f scales the
