@@ -11,7 +11,7 @@ namespace Dalronia.Text
 	using BoxFrame = Dalronia.TextData.SimpleFuzzy;
 	using BoxDataBuilder = Dalronia.TextData.Data.TriangularBuilder;
 	using Bounds = Dalronia.Text.CharacterGroup;
-	using StyleAttribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
@@ -225,14 +225,14 @@ namespace Dalronia.Text
 				// set. Otherwise the builder keeps whatever ApplyInherited gave it.
 				if (node != null && (node.Depth & 4) != 0)
 				{
-					StyleAttribute minimum = null, optimum = null, maximum = null;
+					IAttribute minimum = null, optimum = null, maximum = null;
 					AttributeName lineHeightName = null;
 					AttributeHandler handler;
 					// The line-height parts are only collected inside the loop. They are applied
 					// once after it, so a font shorthand and separate minimum, optimum or maximum
 					// entries combine no matter what order the attributes come in. A later entry
 					// overwrites an earlier one.
-					foreach (KeyValuePair<AttributeName, StyleAttribute> pair in node.Attributes)
+					foreach (KeyValuePair<AttributeName, IAttribute> pair in node.Attributes)
 					{
 						switch (pair.Key.Id)
 						{
@@ -343,7 +343,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			public void ApplyFontGroup(StyleAttribute font, ref StyleAttribute minimum, ref StyleAttribute optimum, ref StyleAttribute maximum)
+			public void ApplyFontGroup(IAttribute font, ref IAttribute minimum, ref IAttribute optimum, ref IAttribute maximum)
 			{
 				if (font != null)
 				{
@@ -380,12 +380,12 @@ namespace Dalronia.Text
 				}
 			}
 
-			public void ApplyFlags(StyleAttribute attributeValue)
+			public void ApplyFlags(IAttribute attributeValue)
 			{
 				if (attributeValue != null && attributeValue.Type == -5)
 				{
 					ListAttribute list = (ListAttribute) attributeValue;
-					foreach (StyleAttribute item in list.Items)
+					foreach (IAttribute item in list.Items)
 					{
 						switch (item.Type)
 						{
@@ -425,7 +425,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			public void ApplyFontSize(StyleAttribute attributeValue)
+			public void ApplyFontSize(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -482,7 +482,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			public void ApplyFontStyle(StyleAttribute attributeValue)
+			public void ApplyFontStyle(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -508,7 +508,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			public void ApplyFontVariant(StyleAttribute attributeValue)
+			public void ApplyFontVariant(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -528,7 +528,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			public void ApplyFontWeight(StyleAttribute attributeValue)
+			public void ApplyFontWeight(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -565,7 +565,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			public void ApplyFontFamilies(StyleAttribute attributeValue)
+			public void ApplyFontFamilies(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -582,7 +582,7 @@ namespace Dalronia.Text
 					// type are skipped. The generic keywords (1 serif, 2 sans-serif, 3 cursive, 4 fantasy, 5 monospace)
 					// go in as the FontCharset values TextFormat.StyleBuilder gives them.
 					FontDescriptor.Families.Reset();
-					foreach (StyleAttribute family in ((ListAttribute) attributeValue).Items)
+					foreach (IAttribute family in ((ListAttribute) attributeValue).Items)
 					{
 						switch (family.Type)
 						{
@@ -616,7 +616,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			private void ApplyLineHeight(StyleAttribute minimum, StyleAttribute optimum, StyleAttribute maximum, IXmlNode node, AttributeName lineHeightName)
+			private void ApplyLineHeight(IAttribute minimum, IAttribute optimum, IAttribute maximum, IXmlNode node, AttributeName lineHeightName)
 			{
 				BoxDataBuilder data = LayoutData.Data;
 				if (minimum == null && optimum == null && maximum == null)
@@ -708,7 +708,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			private void ApplyExplicitLength(StyleAttribute attributeValue)
+			private void ApplyExplicitLength(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -729,7 +729,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			private void ApplyFontStretch(StyleAttribute attributeValue)
+			private void ApplyFontStretch(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -776,7 +776,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			private void ApplyTextMode(StyleAttribute attributeValue)
+			private void ApplyTextMode(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -810,7 +810,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			private void ApplyDecoration(StyleAttribute attributeValue)
+			private void ApplyDecoration(IAttribute attributeValue)
 			{
 				if (attributeValue != null)
 				{
@@ -876,7 +876,7 @@ namespace Dalronia.Text
 				return UnitMath.ConvertFallback(min, max, action, out effectiveMaxDirection, this, state);
 			}
 
-			StyleAttribute IAttributeEvaluator.SelectAttribute(StyleAttribute[] array, Tag owner, object state)
+			IAttribute IAttributeEvaluator.SelectAttribute(IAttribute[] array, Tag owner, object state)
 			{
 				return null;
 			}
@@ -918,13 +918,13 @@ namespace Dalronia.Text
 					return UnitMath.Convert(min, max, action, out effectiveMaxDirection, this.resolver, null);
 				}
 
-				public StyleAttribute SelectAttribute(StyleAttribute[] array, Tag owner, object state)
+				public IAttribute SelectAttribute(IAttribute[] array, Tag owner, object state)
 				{
 					return UnitMath.EvaluateFunction(array, owner, this, state);
 				}
 			}
 
-			public delegate void AttributeHandler(StyleBuilder builder, KeyValuePair<AttributeName, StyleAttribute> pair, IXmlNode node);
+			public delegate void AttributeHandler(StyleBuilder builder, KeyValuePair<AttributeName, IAttribute> pair, IXmlNode node);
 
 			private enum LengthContext
 			{
