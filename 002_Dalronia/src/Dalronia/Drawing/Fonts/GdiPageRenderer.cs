@@ -16,7 +16,7 @@ using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Drawing.Fonts
 {
-	using AffineMatrix = Dalronia.Drawing.Matrix2;
+	using Matrix2 = Dalronia.Drawing.Matrix2;
 	using Bounds = Dalronia.BoundingBox;
 	using PageSettings = System.Drawing.Printing.PageSettings;
 	using Vector = Dalronia.Vector;
@@ -33,7 +33,7 @@ namespace Dalronia.Drawing.Fonts
 		protected VisibilityContext optionalContent;
 
 		protected readonly Document2 Document;
-		protected AffineMatrix CurrentTransform;
+		protected Matrix2 CurrentTransform;
 		protected System.Drawing.Graphics Canvas;
 		private Pen tempPen;
 		private bool tempPenInPathGraphics = false;
@@ -87,7 +87,7 @@ namespace Dalronia.Drawing.Fonts
 				blackBrush.Dispose();
 		}
 
-		private void DrawText(AffineMatrix transform, TextRenderer2.TextDrawStyle style)
+		private void DrawText(Matrix2 transform, TextRenderer2.TextDrawStyle style)
 		{
 			Font font = fontCreator.GetFont(style);
 
@@ -130,9 +130,9 @@ namespace Dalronia.Drawing.Fonts
 			Brush brush;
 			if (color.ColorSpace is StitchingFunction)
 			{
-				var pattern = new GradientBrushBuilder((ColorValue2)color, AffineMatrix.Identity, bounds);
+				var pattern = new GradientBrushBuilder((ColorValue2)color, Matrix2.Identity, bounds);
 				Matrix matrix = Canvas.Transform;
-				brush = pattern.CreateBrush(Canvas, new AffineMatrix(matrix.Elements[0], matrix.Elements[1], matrix.Elements[2], matrix.Elements[3], matrix.Elements[4], matrix.Elements[5]));
+				brush = pattern.CreateBrush(Canvas, new Matrix2(matrix.Elements[0], matrix.Elements[1], matrix.Elements[2], matrix.Elements[3], matrix.Elements[4], matrix.Elements[5]));
 			}
 			else if (color.ColorSpace is PatternColorSpace)
 			{
@@ -148,11 +148,11 @@ namespace Dalronia.Drawing.Fonts
 				System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap((int)(shadingPattern.Matrix.Width * Scale), (int)(shadingPattern.Matrix.Height * Scale));
 				System.Drawing.Graphics tempGraphics = Canvas;
 				Canvas = System.Drawing.Graphics.FromImage(bitmap);
-				AffineMatrix t = CurrentTransform;
+				Matrix2 t = CurrentTransform;
 				// The cell is drawn with y flipped about its own height, so its content lands
 				// upright in the bitmap.
-				CurrentTransform = new AffineMatrix(1, 0, 0, -1, 0, shadingPattern.Matrix.Height);
-				Canvas.MultiplyTransform((Matrix)new AffineMatrix(Scale, 0, 0, Scale, 0, 0));
+				CurrentTransform = new Matrix2(1, 0, 0, -1, 0, shadingPattern.Matrix.Height);
+				Canvas.MultiplyTransform((Matrix)new Matrix2(Scale, 0, 0, Scale, 0, 0));
 				Canvas.TranslateTransform((float)shadingPattern.Pattern.BBox.Left, (float)shadingPattern.Pattern.BBox.Bottom);
 				RenderLayer(shadingPattern.Pattern.CurrentLayer);
 				Canvas = tempGraphics;
@@ -174,7 +174,7 @@ namespace Dalronia.Drawing.Fonts
 						break;
 				}
 				brush = new TextureBrush(bitmap, wm);
-				((TextureBrush)brush).Transform = (Matrix)new AffineMatrix(1d / Scale, 0, 0, 1d / Scale, 0, 0);
+				((TextureBrush)brush).Transform = (Matrix)new Matrix2(1d / Scale, 0, 0, 1d / Scale, 0, 0);
 				// This disposes any path left by the cell rendering before the caller's path is
 				// put back.
 				if (gp != null)
@@ -304,9 +304,9 @@ namespace Dalronia.Drawing.Fonts
 			var nShift = CurrentTransform.Transform((BoundsSpace)pi.Form.page.BBox).BBox;
 			// The form is drawn with y flipped about the top of its transformed box.
 			// CurrentTransform is swapped for the duration and restored afterwards.
-			AffineMatrix cs = new AffineMatrix(1, 0, 0, -1, 0, nShift.Bottom + nShift.Height);
-			AffineMatrix gl = CurrentTransform;
-			Matrix state = SetTransform(AffineMatrix.Span(pi.Form.Parent.BBox, pi.Position), CurrentTransform, cs);
+			Matrix2 cs = new Matrix2(1, 0, 0, -1, 0, nShift.Bottom + nShift.Height);
+			Matrix2 gl = CurrentTransform;
+			Matrix state = SetTransform(Matrix2.Span(pi.Form.Parent.BBox, pi.Position), CurrentTransform, cs);
 			CurrentTransform = cs;
 			RenderLayer(pi.Form);
 			if (state != null)
@@ -419,16 +419,16 @@ namespace Dalronia.Drawing.Fonts
 		/// <param name="g0">Current global transformation matrix</param>
 		/// <param name="g1">Global transformation matrix whose inverse is applied</param>
 		/// <returns>Returns the previous transformation if the transformation matrix was changed, otherwise null</returns>
-		private Matrix SetTransform(AffineMatrix l, AffineMatrix g0, AffineMatrix g1)
+		private Matrix SetTransform(Matrix2 l, Matrix2 g0, Matrix2 g1)
 		{
 			// An identity local matrix leaves the canvas untouched and returns null. Callers
 			// restore the transform only when they get a non-null result.
-			if (!AffineMatrix.IsIdentity(l))
+			if (!Matrix2.IsIdentity(l))
 			{
 				Matrix state = Canvas.Transform.Clone();
 				// The local matrix is applied between the inverse of g1 and g0, so it acts in the
 				// coordinate space g1 maps to.
-				AffineMatrix combined = g0.Multiply(l.Multiply(g1.Invert()));
+				Matrix2 combined = g0.Multiply(l.Multiply(g1.Invert()));
 				Canvas.MultiplyTransform((Matrix)combined);
 
 				return state;
@@ -465,7 +465,7 @@ namespace Dalronia.Drawing.Fonts
 					Canvas.PageUnit = unit;
 					// Page coordinates grow upward. This matrix flips y and offsets by the page's
 					// left and top, so the top edge maps to the bitmap's first row.
-					CurrentTransform = new AffineMatrix(1, 0, 0, -1, page.BBox.Left, page.BBox.Top);
+					CurrentTransform = new Matrix2(1, 0, 0, -1, page.BBox.Left, page.BBox.Top);
 					// These formats have no usable alpha, so the page is pre-filled with white.
 					// Otherwise transparent areas would not come out white.
 					if (format == ImageFormat.Jpeg || format == ImageFormat.Gif || format == ImageFormat.Tiff)
@@ -503,7 +503,7 @@ namespace Dalronia.Drawing.Fonts
 					using (Canvas = System.Drawing.Graphics.FromImage(metafile))
 					{
 						Canvas.PageUnit = GraphicsUnit.Point;
-						CurrentTransform = new AffineMatrix(1, 0, 0, -1, Document.Pages[0].BBox.Left, Document.Pages[0].BBox.Top);
+						CurrentTransform = new Matrix2(1, 0, 0, -1, Document.Pages[0].BBox.Left, Document.Pages[0].BBox.Top);
 						Canvas.CompositingQuality = CompositingQuality.HighQuality;
 						if (settings.AntiAliasing)
 							Canvas.SmoothingMode = SmoothingMode.HighQuality;
@@ -547,9 +547,9 @@ namespace Dalronia.Drawing.Fonts
 			// The supplied surface belongs to the caller and is not disposed here.
 			Canvas = graphics;
 			Canvas.PageUnit = GraphicsUnit.Point;
-			CurrentTransform = new AffineMatrix(1, 0, 0, -1, 0, page.BBox.Bottom + page.BBox.Top);
+			CurrentTransform = new Matrix2(1, 0, 0, -1, 0, page.BBox.Bottom + page.BBox.Top);
 			double ratio = 0.75;
-			Canvas.Transform = (Matrix)AffineMatrix.Span(page.BBox, new Bounds(rect.Left * ratio, rect.Bottom * ratio, rect.Right * ratio, rect.Top * ratio));
+			Canvas.Transform = (Matrix)Matrix2.Span(page.BBox, new Bounds(rect.Left * ratio, rect.Bottom * ratio, rect.Right * ratio, rect.Top * ratio));
 			Canvas.CompositingQuality = CompositingQuality.HighQuality;
 			RenderContent((StateTrackingCanvas)page);
 		}

@@ -6,7 +6,7 @@ using Dalronia.Drawing;
 using Dalronia.Collections;
 
 namespace Dalronia.Drawing.Fonts {
-	using AffineMatrix = Dalronia.Drawing.Matrix2;
+	using Matrix2 = Dalronia.Drawing.Matrix2;
 	using Bounds = Dalronia.BoundingBox;
 	using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
 	using Vector = Dalronia.Vector;
@@ -14,9 +14,9 @@ namespace Dalronia.Drawing.Fonts {
 		private readonly System.Drawing.Drawing2D.Blend blend;
 		private readonly StitchingFunction function;
 		private readonly double alpha;
-		private readonly AffineMatrix matrix;
+		private readonly Matrix2 matrix;
 		private readonly ColorSpaceConverter converter = new ColorSpaceConverter();
-		public GradientBrushBuilder(ColorValue2 color, AffineMatrix matrix, Bounds bounds) {
+		public GradientBrushBuilder(ColorValue2 color, Matrix2 matrix, Bounds bounds) {
 			if (bounds != null) {
 				if (((StitchingFunction) color.ColorSpace).UpperBound.HasSeparation) {
 					color = color.FitToBounds((BoundsSpace) bounds, ColorValue2.DefaultMode);
@@ -103,10 +103,10 @@ namespace Dalronia.Drawing.Fonts {
 			return result;
 		}
 
-		public System.Drawing.Brush CreateBrush(System.Drawing.Graphics graphics, AffineMatrix pageMatrix) {
-			AffineMatrix combined = AffineMatrix.Identity;
+		public System.Drawing.Brush CreateBrush(System.Drawing.Graphics graphics, Matrix2 pageMatrix) {
+			Matrix2 combined = Matrix2.Identity;
 			float[] elements = graphics.Transform.Elements;
-			AffineMatrix deviceMatrix = new AffineMatrix(elements[0], elements[1], elements[2], elements[3], elements[4], elements[5]);
+			Matrix2 deviceMatrix = new Matrix2(elements[0], elements[1], elements[2], elements[3], elements[4], elements[5]);
 			combined = combined.Multiply(deviceMatrix.Invert());
 			combined = combined.Multiply(pageMatrix);
 			combined = combined.Multiply(matrix);

@@ -16,7 +16,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Drawing.Gradients
 {
-    using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using Matrix2 = Dalronia.Drawing.Matrix2;
     using VisibilityContext = Dalronia.Drawing.OptionalContent.VisibilityContext;
     using LineCapStyle = Dalronia.Drawing.LineCap2;
     using PageSettings = System.Drawing.Printing.PageSettings;
@@ -36,7 +36,7 @@ namespace Dalronia.Drawing.Gradients
 		protected System.Drawing.Graphics Canvas;
 		protected Stream OutputStream;
 		protected readonly PublishingContext Document;
-		protected AffineMatrix CurrentMatrix;
+		protected Matrix2 CurrentMatrix;
 		private Pen outlinePen;
 		private bool isOutlining = false;
 		protected ImageFormat Format;
@@ -96,14 +96,14 @@ namespace Dalronia.Drawing.Gradients
             }
 		}
 
-        private void DrawText(AffineMatrix ctm, TextRunRenderer.RunState decor)
+        private void DrawText(Matrix2 ctm, TextRunRenderer.RunState decor)
         {
 			// Applies the run's matrix onto the canvas; the returned matrix is the earlier canvas
 			// transform, put back once the run is drawn.
 			Matrix backward = this.GetConvertForward(ctm, this.CurrentMatrix, this.CurrentMatrix);
             // The glyphs are drawn from the engine's own outlines (font units, y up, the baseline
             // on the run's origin), each one its advance after the last.
-            AffineMatrix runMatrix = this.CurrentMatrix;
+            Matrix2 runMatrix = this.CurrentMatrix;
             GraphicsPath runPath = this.path;
             this.path = new GraphicsPath(FillMode.Winding);
             double advance = 0;
@@ -134,9 +134,9 @@ namespace Dalronia.Drawing.Gradients
             // matrix and then mapped through the canvas's own transform.
             if (fill.ColorSpace is GradientBrush)
             {
-                GradientBrushBuilder helper = new GradientBrushBuilder((ColorGradient)fill, AffineMatrix.Identity, bounds);
+                GradientBrushBuilder helper = new GradientBrushBuilder((ColorGradient)fill, Matrix2.Identity, bounds);
                 Matrix matrix = Canvas.Transform;
-                return helper.CreateBrush(this.Canvas, new AffineMatrix(matrix.Elements[0], matrix.Elements[1], matrix.Elements[2], matrix.Elements[3], matrix.Elements[4], matrix.Elements[5]));
+                return helper.CreateBrush(this.Canvas, new Matrix2(matrix.Elements[0], matrix.Elements[1], matrix.Elements[2], matrix.Elements[3], matrix.Elements[4], matrix.Elements[5]));
             }
             else if (fill.ColorSpace is TileBrushColor)
             {
@@ -150,11 +150,11 @@ namespace Dalronia.Drawing.Gradients
                 System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap((int)(tileBrush.Bounds.Width * Scale), (int)(tileBrush.Bounds.Height * Scale));
                 System.Drawing.Graphics oldGraph = this.Canvas;
                 this.Canvas = System.Drawing.Graphics.FromImage(bitmap);
-                AffineMatrix oldCTM = this.CurrentMatrix;
+                Matrix2 oldCTM = this.CurrentMatrix;
                 // Flips y within the tile so that template coordinates with y pointing up land
                 // right side up in the bitmap.
-                this.CurrentMatrix = new AffineMatrix(1, 0, 0, -1, 0, tileBrush.Bounds.Height);
-                Canvas.MultiplyTransform((Matrix)new AffineMatrix(Scale, 0, 0, Scale, 0, 0));
+                this.CurrentMatrix = new Matrix2(1, 0, 0, -1, 0, tileBrush.Bounds.Height);
+                Canvas.MultiplyTransform((Matrix)new Matrix2(Scale, 0, 0, Scale, 0, 0));
                 Canvas.TranslateTransform((float)tileBrush.Resource.Bounds.Left, (float)tileBrush.Resource.Bounds.Bottom);
                 ProcessTemplate(tileBrush.Resource.Current);
                 Canvas = oldGraph;
@@ -169,7 +169,7 @@ namespace Dalronia.Drawing.Gradients
                 TextureBrush textureBrush = new TextureBrush(bitmap, mode);
                 // Shrinks the texture by 1/Scale so a tile rendered at Scale pixels per unit
                 // covers one unit per unit.
-                textureBrush.Transform = (Matrix)new AffineMatrix(1.0 / Scale, 0, 0, 1.0 / Scale, 0, 0);
+                textureBrush.Transform = (Matrix)new Matrix2(1.0 / Scale, 0, 0, 1.0 / Scale, 0, 0);
                 if (path != null)
                     path.Dispose();
                 this.path = _oldPath;
@@ -395,12 +395,12 @@ namespace Dalronia.Drawing.Gradients
         /// Returns null and leaves the canvas alone when oldCTM is the identity; otherwise it
         /// returns a copy of the earlier canvas transform so the caller can restore it.
         /// </summary>
-        private Matrix GetConvertForward(AffineMatrix oldCTM, AffineMatrix oldTemplateCtm, AffineMatrix nodeCTM)
+        private Matrix GetConvertForward(Matrix2 oldCTM, Matrix2 oldTemplateCtm, Matrix2 nodeCTM)
 		{
-            if (AffineMatrix.IsIdentity(oldCTM))
+            if (Matrix2.IsIdentity(oldCTM))
                 return null;
             Matrix matrix = this.Canvas.Transform.Clone();
-            AffineMatrix ctm1 = oldTemplateCtm.Multiply(oldCTM.Multiply(nodeCTM.Invert()));
+            Matrix2 ctm1 = oldTemplateCtm.Multiply(oldCTM.Multiply(nodeCTM.Invert()));
             Canvas.MultiplyTransform((Matrix)ctm1);
             return matrix;
 		}
@@ -409,9 +409,9 @@ namespace Dalronia.Drawing.Gradients
 		{
             // Flips y about the vertical midline of the form's parent bounds, mapping bottom to
             // top.
-            AffineMatrix ctm2 = new AffineMatrix(1, 0, 0, -1, 0, temp.Form.parent.Bounds.Bottom + temp.Form.parent.Bounds.Top);
-			AffineMatrix oldCTM = this.CurrentMatrix;
-            Matrix convertForward = GetConvertForward(AffineMatrix.FromRectangles(temp.Form.Parent.Bounds, temp.Position), this.CurrentMatrix, ctm2);
+            Matrix2 ctm2 = new Matrix2(1, 0, 0, -1, 0, temp.Form.parent.Bounds.Bottom + temp.Form.parent.Bounds.Top);
+			Matrix2 oldCTM = this.CurrentMatrix;
+            Matrix convertForward = GetConvertForward(Matrix2.FromRectangles(temp.Form.Parent.Bounds, temp.Position), this.CurrentMatrix, ctm2);
             this.CurrentMatrix = ctm2;
             ProcessTemplate(temp.Form);
             if (convertForward != null)
@@ -451,7 +451,7 @@ namespace Dalronia.Drawing.Gradients
                     this.Canvas.PageUnit = unit;
 					// Page coordinates have y pointing up, so y is flipped and the page's left and
 					// top are taken as the origin.
-					this.CurrentMatrix = new AffineMatrix(1, 0, 0, -1, page.Bounds.Left, page.Bounds.Top);
+					this.CurrentMatrix = new Matrix2(1, 0, 0, -1, page.Bounds.Left, page.Bounds.Top);
                     this.Canvas.FillRectangle(Brushes.White, bm.GetBounds(ref unit));
                     Canvas.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
                     DrawChildren(page);
@@ -489,7 +489,7 @@ namespace Dalronia.Drawing.Gradients
                         this.Canvas.PageUnit = GraphicsUnit.Point;
                         // Both output paths render only the first page.
                         Page page = Document.Pages[0];
-                        this.CurrentMatrix = new AffineMatrix(1, 0, 0, -1, page.Bounds.Left, page.Bounds.Top);
+                        this.CurrentMatrix = new Matrix2(1, 0, 0, -1, page.Bounds.Left, page.Bounds.Top);
                         this.Canvas.FillRectangle(Brushes.White, 0f, 0f, (float)page.Bounds.Width, (float)page.Bounds.Height);
                         Canvas.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
                         DrawChildren(page);
@@ -527,12 +527,12 @@ namespace Dalronia.Drawing.Gradients
 			var newPage = Document.Pages[pageIndex];
             this.Canvas = grap;
             this.Canvas.PageUnit = GraphicsUnit.Point;
-            this.CurrentMatrix = new AffineMatrix(1, 0, 0, -1, 0, newPage.Bounds.Bottom + newPage.Bounds.Top);
+            this.CurrentMatrix = new Matrix2(1, 0, 0, -1, 0, newPage.Bounds.Bottom + newPage.Bounds.Top);
             // Scales the caller's clip rectangle by 0.75, the ratio between points and pixels at
             // 96 dpi, since the page unit is points.
             double doubleMultiplayer = 0.75;
 			
-			this.Canvas.Transform = (Matrix)AffineMatrix.FromRectangles(newPage.Bounds,
+			this.Canvas.Transform = (Matrix)Matrix2.FromRectangles(newPage.Bounds,
 				new Rect2D(clip.Left * doubleMultiplayer, clip.Bottom * doubleMultiplayer, clip.Right * doubleMultiplayer, clip.Top * doubleMultiplayer));
             Canvas.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
 			this.DrawChildren(newPage);

@@ -8,7 +8,7 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Drawing.Gradients
 {
-  using AffineMatrix = Dalronia.Drawing.Matrix2;
+  using Matrix2 = Dalronia.Drawing.Matrix2;
   using Graphics = System.Drawing.Graphics;
   using Vector = Dalronia.Vector;
   using PositionVector = Dalronia.IBoxGeometry;
@@ -19,7 +19,7 @@ namespace Dalronia.Drawing.Gradients
   /// </summary>
   public class GradientBrushBuilder
   {
-    public GradientBrushBuilder (ColorGradient p, AffineMatrix transform, Rect2D first)
+    public GradientBrushBuilder (ColorGradient p, Matrix2 transform, Rect2D first)
     {
       // With a first rectangle the gradient is fitted to it; radial paints take it as a position
       // vector, linear ones also yield the blend used later by CreateBrush.
@@ -39,7 +39,7 @@ namespace Dalronia.Drawing.Gradients
     private readonly Blend _blend;
     private readonly GradientBrush _paint;
     private readonly double _opacity;
-    private readonly AffineMatrix _matrix;
+    private readonly Matrix2 _matrix;
 
     private readonly ColorMapper colorResolver = new ColorMapper();
 
@@ -135,14 +135,14 @@ namespace Dalronia.Drawing.Gradients
       return colors;
     }
     
-    public Brush CreateBrush (Graphics graphics, AffineMatrix transform)
+    public Brush CreateBrush (Graphics graphics, Matrix2 transform)
     {
       // Order matters: undo the device transform, then apply the caller's, the builder's and the
       // paint's own transforms.
-      AffineMatrix norm = AffineMatrix.Identity;
+      Matrix2 norm = Matrix2.Identity;
       
       float[] elements = graphics.Transform.Elements;
-      AffineMatrix gdi = new AffineMatrix (elements[0], elements[1], elements[2], elements[3], elements[4], elements[5]);
+      Matrix2 gdi = new Matrix2 (elements[0], elements[1], elements[2], elements[3], elements[4], elements[5]);
       
       norm = norm.Multiply (gdi.Invert());
       norm = norm.Multiply (transform);
