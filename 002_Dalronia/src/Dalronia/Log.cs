@@ -10,7 +10,7 @@ using Dalronia.Publisher;
 using Dalronia.Publisher.Events;
 using Dalronia.Xml;
 using CompositeFormat = Dalronia.Xml.ParseContext;
-using AttributeName = Dalronia.Xml.AttributeFactory;
+using AttributeFactory = Dalronia.Xml.AttributeFactory;
 
 
 namespace Dalronia
@@ -256,7 +256,7 @@ namespace Dalronia
         }
 
         public void Warning(LogLevel level, string message, IXmlNode node,
-            IXmlLineInfo lineInfo, CompositeFormat value, AttributeName attribute)
+            IXmlLineInfo lineInfo, CompositeFormat value, AttributeFactory attribute)
         {
 
             if (IsWarningEnabled(level) && attribute != null && node != null)

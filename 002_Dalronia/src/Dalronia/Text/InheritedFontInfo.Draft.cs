@@ -12,7 +12,7 @@ namespace Dalronia.Text
 	using BoxDataBuilder = Dalronia.TextData.Data.TriangularBuilder;
 	using Bounds = Dalronia.Text.CharacterGroup;
 	using IAttribute = Dalronia.Xml.IAttribute;
-	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using AttributeFactory = Dalronia.Xml.AttributeFactory;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using FillRule = Dalronia.Xml.Attributes.FillRule;
@@ -226,13 +226,13 @@ namespace Dalronia.Text
 				if (node != null && (node.Depth & 4) != 0)
 				{
 					IAttribute minimum = null, optimum = null, maximum = null;
-					AttributeName lineHeightName = null;
+					AttributeFactory lineHeightName = null;
 					AttributeHandler handler;
 					// The line-height parts are only collected inside the loop. They are applied
 					// once after it, so a font shorthand and separate minimum, optimum or maximum
 					// entries combine no matter what order the attributes come in. A later entry
 					// overwrites an earlier one.
-					foreach (KeyValuePair<AttributeName, IAttribute> pair in node.Attributes)
+					foreach (KeyValuePair<AttributeFactory, IAttribute> pair in node.Attributes)
 					{
 						switch (pair.Key.Id)
 						{
@@ -616,7 +616,7 @@ namespace Dalronia.Text
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			private void ApplyLineHeight(IAttribute minimum, IAttribute optimum, IAttribute maximum, IXmlNode node, AttributeName lineHeightName)
+			private void ApplyLineHeight(IAttribute minimum, IAttribute optimum, IAttribute maximum, IXmlNode node, AttributeFactory lineHeightName)
 			{
 				BoxDataBuilder data = LayoutData.Data;
 				if (minimum == null && optimum == null && maximum == null)
@@ -924,7 +924,7 @@ namespace Dalronia.Text
 				}
 			}
 
-			public delegate void AttributeHandler(StyleBuilder builder, KeyValuePair<AttributeName, IAttribute> pair, IXmlNode node);
+			public delegate void AttributeHandler(StyleBuilder builder, KeyValuePair<AttributeFactory, IAttribute> pair, IXmlNode node);
 
 			private enum LengthContext
 			{

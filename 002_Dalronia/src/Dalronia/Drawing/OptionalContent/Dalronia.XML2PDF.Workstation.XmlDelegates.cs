@@ -1,8 +1,8 @@
 using QualifiedName = Dalronia.Xml.QualifiedName;
-using AttributeName = Dalronia.Xml.AttributeFactory;
+using AttributeFactory = Dalronia.Xml.AttributeFactory;
 namespace Dalronia.Xml
 {
 	internal delegate IXmlNode NodeTransformer(QualifiedName definition, IXmlNode node, XmlTree tree, string name, bool deep);
 
-	internal delegate AttributeName TagComparer(Tag left, Tag right);
+	internal delegate AttributeFactory TagComparer(Tag left, Tag right);
 }
