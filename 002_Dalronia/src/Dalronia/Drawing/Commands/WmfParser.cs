@@ -12,7 +12,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Drawing.Commands
 {
-    using MetafileUnits = Dalronia.Drawing.Metafiles.Utils.DrawingHelpers;
+    using DrawingHelpers = Dalronia.Drawing.Metafiles.Utils.DrawingHelpers;
     using Point2 = Dalronia.PointD;
     using BoundingBox = Dalronia.BoundingBox;
     public class WmfParser
@@ -293,13 +293,13 @@ namespace Dalronia.Drawing.Commands
 
         private Point2 ToPoints(int x, int y)
         {
-            return new Point2(MetafileUnits.ToPoints(x, UnitsPerInch), MetafileUnits.ToPoints(y, UnitsPerInch));
+            return new Point2(DrawingHelpers.ToPoints(x, UnitsPerInch), DrawingHelpers.ToPoints(y, UnitsPerInch));
         }
 
 
         public double ToPoints(int value)
         {
-            return MetafileUnits.ToPoints(value, UnitsPerInch);
+            return DrawingHelpers.ToPoints(value, UnitsPerInch);
         }
 
 
@@ -1190,7 +1190,7 @@ namespace Dalronia.Drawing.Commands
             int y = Reader.ReadInt16();
             int x = Reader.ReadInt16();
             int iState = Canvas.SaveState();
-            Canvas.SetFillColor(MetafileUnits.CreateColor(textColor));
+            Canvas.SetFillColor(DrawingHelpers.CreateColor(textColor));
             Dalronia.Text.TextFormat iFont = Font;
             Dalronia.Text.TextLayout iText = new Dalronia.Text.TextLayout();
 
