@@ -1,5 +1,5 @@
 using FontReader = Dalronia.Fonts.BigEndianReader;
-using FontWriter = Dalronia.Fonts.BigEndianWriter;
+using BigEndianWriter = Dalronia.Fonts.BigEndianWriter;
 using System.IO;
 
 namespace Dalronia.Fonts
@@ -56,8 +56,8 @@ namespace Dalronia.Fonts
 
         public void Save(Stream stream, IFontStamp stamp)
         {
-            FontWriter.WriteUInt16(stream, (uint)version);
-            FontWriter.WriteUInt16(stream, (uint)yPels.Length);
+            BigEndianWriter.WriteUInt16(stream, (uint)version);
+            BigEndianWriter.WriteUInt16(stream, (uint)yPels.Length);
             stream.Write(yPels, 0, yPels.Length);
         }
         #endregion

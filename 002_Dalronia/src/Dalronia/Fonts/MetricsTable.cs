@@ -1,5 +1,5 @@
 using FontReader = Dalronia.Fonts.BigEndianReader;
-using FontWriter = Dalronia.Fonts.BigEndianWriter;
+using BigEndianWriter = Dalronia.Fonts.BigEndianWriter;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,12 +90,12 @@ namespace Dalronia.Fonts
             CompactMetrics();
             for (int i = 0; i < numberOfHMetrics; i++)
             {
-                FontWriter.WriteUInt16(stream, (uint)advanceWidths[i]);
-                FontWriter.WriteInt16(stream, leftSideBearings[i]);
+                BigEndianWriter.WriteUInt16(stream, (uint)advanceWidths[i]);
+                BigEndianWriter.WriteInt16(stream, leftSideBearings[i]);
             }
             for (int i = numberOfHMetrics; i < numberOfGlyphs; i++)
             {
-                FontWriter.WriteInt16(stream, leftSideBearings[i]);
+                BigEndianWriter.WriteInt16(stream, leftSideBearings[i]);
             }
         }
         #endregion
