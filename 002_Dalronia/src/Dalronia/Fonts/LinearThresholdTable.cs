@@ -1,4 +1,4 @@
-using FontReader = Dalronia.Fonts.BigEndianReader;
+using BigEndianReader = Dalronia.Fonts.BigEndianReader;
 using BigEndianWriter = Dalronia.Fonts.BigEndianWriter;
 using System.IO;
 
@@ -22,9 +22,9 @@ namespace Dalronia.Fonts
 
         public LinearThresholdTable(Stream stream)
         {
-            version = (int)FontReader.ReadUInt16(stream);
+            version = (int)BigEndianReader.ReadUInt16(stream);
             if (version != 0) throw new System.Exception("Unknown LTSH table format");
-            numberOfGlyphs = (int)FontReader.ReadUInt16(stream);
+            numberOfGlyphs = (int)BigEndianReader.ReadUInt16(stream);
             yPels = new byte[numberOfGlyphs];
 
             stream.Read(yPels, 0, yPels.Length);

@@ -1,4 +1,4 @@
-using FontReader = Dalronia.Fonts.BigEndianReader;
+using BigEndianReader = Dalronia.Fonts.BigEndianReader;
 using BigEndianWriter = Dalronia.Fonts.BigEndianWriter;
 using System;
 using System.Collections.Generic;
@@ -29,8 +29,8 @@ namespace Dalronia.Fonts
 
             for (int i = 0; i < numberOfHMetrics; i++)
             {
-                advanceWidths.Add((int)FontReader.ReadUInt16(width, i * 4));
-                leftSideBearings.Add(FontReader.ReadInt16(width, i * 4 + 2));
+                advanceWidths.Add((int)BigEndianReader.ReadUInt16(width, i * 4));
+                leftSideBearings.Add(BigEndianReader.ReadInt16(width, i * 4 + 2));
             }
 
             if (numberOfHMetrics > 0) lastAdvanceWidth = advanceWidths[numberOfHMetrics - 1];
@@ -40,7 +40,7 @@ namespace Dalronia.Fonts
             stream.Read(width, 0, count * 2);
             for (int by = 0; by < count; by++)
             {
-                leftSideBearings.Add(FontReader.ReadInt16(width, by * 2));
+                leftSideBearings.Add(BigEndianReader.ReadInt16(width, by * 2));
                 advanceWidths.Add(lastAdvanceWidth);
             }
         }
