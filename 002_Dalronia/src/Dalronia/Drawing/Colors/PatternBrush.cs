@@ -1,6 +1,6 @@
 using Dalronia.Publisher.Documents;
 using AffineTransform = Dalronia.Drawing.Matrix2;
-using ExportOptions = Dalronia.BoundingBox;
+using BoundingBox = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing.Colors
 {
@@ -20,7 +20,7 @@ namespace Dalronia.Drawing.Colors
 
 		private readonly Form2 owner;
 
-		private readonly ExportOptions resourceKey;
+		private readonly BoundingBox resourceKey;
 
 		private readonly TileMode tiling;
 
@@ -34,7 +34,7 @@ namespace Dalronia.Drawing.Colors
 			}
 		}
 
-		public ExportOptions ResourceKey
+		public BoundingBox ResourceKey
 		{
 			get
 			{
@@ -77,7 +77,7 @@ namespace Dalronia.Drawing.Colors
 		/// <summary>
 		/// An empty component array because a pattern carries no colour values.
 		/// </summary>
-		public PatternBrush(Form2 owner, ExportOptions resourceKey, TileMode tiling, AffineTransform transform)
+		public PatternBrush(Form2 owner, BoundingBox resourceKey, TileMode tiling, AffineTransform transform)
 			: base(new double[0])
 		{
 			this.owner = owner;
