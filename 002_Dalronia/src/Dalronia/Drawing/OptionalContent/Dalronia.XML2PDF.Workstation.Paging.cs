@@ -1,6 +1,6 @@
 namespace Dalronia.Publisher.Paging
 {
-	using FormatterScope = Dalronia.BoundingBox;
+	using BoundingBox = Dalronia.BoundingBox;
 	/// <summary>
 	/// This enum has no explicit values, so it counts from 0 in declaration order; inserting a
 	/// member shifts every later value, and its numbers do not match LegacyFormat (for example Xaml
@@ -62,7 +62,7 @@ namespace Dalronia.Publisher.Paging
 		}
 
 		[Dalronia.CodeMarkers.Untracked]
-		PageSet Process([Dalronia.CodeMarkers.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.CodeMarkers.Untracked] Dalronia.Xml.Styles.StyleSheet styleSheet, [Dalronia.CodeMarkers.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.CodeMarkers.Tracked] Log log, [Dalronia.CodeMarkers.Untracked] FormatterScope bounds);
+		PageSet Process([Dalronia.CodeMarkers.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.CodeMarkers.Untracked] Dalronia.Xml.Styles.StyleSheet styleSheet, [Dalronia.CodeMarkers.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.CodeMarkers.Tracked] Log log, [Dalronia.CodeMarkers.Untracked] BoundingBox bounds);
 	}
 
 	internal interface IStreamProcessor : INamedItem
@@ -73,7 +73,7 @@ namespace Dalronia.Publisher.Paging
 		}
 
 		[Dalronia.CodeMarkers.Untracked]
-		PageSet Process([Dalronia.CodeMarkers.Tracked] Dalronia.IO.Resource source, [Dalronia.CodeMarkers.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.CodeMarkers.Tracked] Log log, [Dalronia.CodeMarkers.Untracked] FormatterScope bounds);
+		PageSet Process([Dalronia.CodeMarkers.Tracked] Dalronia.IO.Resource source, [Dalronia.CodeMarkers.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.CodeMarkers.Tracked] Log log, [Dalronia.CodeMarkers.Untracked] BoundingBox bounds);
 	}
 
 	internal interface IDestinationHolder
@@ -84,7 +84,7 @@ namespace Dalronia.Publisher.Paging
 			set;
 		}
 
-		FormatterScope BBox
+		BoundingBox BBox
 		{
 			get;
 		}
