@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
-using IPoint = Dalronia.IBoxGeometry;
+using IBoxGeometry = Dalronia.IBoxGeometry;
 using BoundingBox = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing.Colors
@@ -184,14 +184,14 @@ namespace Dalronia.Drawing.Colors
     }
     #endregion //public override int GetHashCode()
 
-    #region public ColorGradient Apply(IPoint area, ColorMapper color)
+    #region public ColorGradient Apply(IBoxGeometry area, ColorMapper color)
     /// <summary>
     /// Получить градиент, покрывающий заданную область
     /// </summary>
     /// <param name="area">Область</param>
     /// <param name="color">Преобразование цвета</param>
     /// <returns>Градиент</returns>
-    public ColorGradient Apply(IPoint area, ColorGradient.ColorMapper color)
+    public ColorGradient Apply(IBoxGeometry area, ColorGradient.ColorMapper color)
     {
       // The builder is reused across calls and its stop list is cleared on each call, so the
       // returned gradient must not be built concurrently on the same instance.
@@ -209,7 +209,7 @@ namespace Dalronia.Drawing.Colors
     {
       return _animation.Apply(area, color, out blend);
     }
-    #endregion //public ColorGradient Apply(IPoint area, ColorMapper color)
+    #endregion //public ColorGradient Apply(IBoxGeometry area, ColorMapper color)
 
     #region private static ColorValue NormalNet(ColorValue drawingColor)
     /// <summary>
@@ -276,7 +276,7 @@ namespace Dalronia.Drawing.Colors
     /// <summary>
     /// Покрывает ли градиент до конечной точки всю область
     /// </summary>
-    private static bool Covers(GradientPoint start, GradientPoint end, IPoint area, BoundingBox bounds)
+    private static bool Covers(GradientPoint start, GradientPoint end, IBoxGeometry area, BoundingBox bounds)
     {
       double startRadius = 0d;
       if (start.IsRadial) {
@@ -376,7 +376,7 @@ namespace Dalronia.Drawing.Colors
       private double _maxOffset;
       private double _minOffset;
       private double _offsetRange;
-      private IPoint _area;
+      private IBoxGeometry _area;
       private ColorGradient.ColorMapper _mapper;
       private readonly List<float> _factors = new List<float>();
       private readonly List<float> _positions = new List<float>();
@@ -388,7 +388,7 @@ namespace Dalronia.Drawing.Colors
         this._alpha = alpha;
       }
 
-      public ColorGradient Apply(IPoint area, ColorGradient.ColorMapper mapper)
+      public ColorGradient Apply(IBoxGeometry area, ColorGradient.ColorMapper mapper)
       {
         _stops.Clear();
         _mapper = mapper;
@@ -413,7 +413,7 @@ namespace Dalronia.Drawing.Colors
         _factors.Clear();
         _positions.Clear();
         _mapper = mapper;
-        _area = _brush.Transform.Invert().Transform((IPoint) bounds);
+        _area = _brush.Transform.Invert().Transform((IBoxGeometry) bounds);
         _bounds = _area.BBox;
         ComputeOffsetRange();
         if (0d < _offsetRange) {
