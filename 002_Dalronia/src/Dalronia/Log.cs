@@ -9,7 +9,7 @@ using Dalronia.Collections;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Events;
 using Dalronia.Xml;
-using CompositeFormat = Dalronia.Xml.ParseContext;
+using ParseContext = Dalronia.Xml.ParseContext;
 using AttributeFactory = Dalronia.Xml.AttributeFactory;
 
 
@@ -256,7 +256,7 @@ namespace Dalronia
         }
 
         public void Warning(LogLevel level, string message, IXmlNode node,
-            IXmlLineInfo lineInfo, CompositeFormat value, AttributeFactory attribute)
+            IXmlLineInfo lineInfo, ParseContext value, AttributeFactory attribute)
         {
 
             if (IsWarningEnabled(level) && attribute != null && node != null)
