@@ -1,7 +1,7 @@
 using System;
 using Dalronia.LineInfo;
 using Dalronia.Publisher.Helpers;
-using TokenReader = Dalronia.Xml.ParseContext;
+using ParseContext = Dalronia.Xml.ParseContext;
 using Formatter = Dalronia.StringFormatter;
 
 namespace Dalronia
@@ -20,7 +20,7 @@ namespace Dalronia
 			this.x2 = x2; this.y2 = y2;
 		}
 
-		public static bool TryParse(TokenReader reader, out Rectangle2 result)
+		public static bool TryParse(ParseContext reader, out Rectangle2 result)
 		{
 			result = null;
 
