@@ -1,6 +1,6 @@
 namespace Dalronia
 {
-	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using ParseContext = Dalronia.Xml.ParseContext;
 
 	/// <summary>
 	/// Byte-per-character output buffer for numbers, hex and templates; characters are truncated to
@@ -273,7 +273,7 @@ namespace Dalronia
 			// Reserves for the whole remaining template since each character adds at most one
 			// byte.
 			EnsureCapacity(format.Length);
-			var parser = new FormatTemplate.CssReader(format);
+			var parser = new ParseContext.CssReader(format);
 			
 			while (position < format.Length)
 			{

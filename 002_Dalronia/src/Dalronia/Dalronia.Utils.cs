@@ -14,7 +14,7 @@ namespace Dalronia
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Xml;
-    using FormatTemplate = Dalronia.Xml.ParseContext;
+    using ParseContext = Dalronia.Xml.ParseContext;
     using FontStyle = Dalronia.Fonts.FontStyle;
 
     internal static partial class Utils
@@ -648,7 +648,7 @@ namespace Dalronia
 
         public static double ReadDouble(string text)
         {
-            FormatTemplate parser = (FormatTemplate) text;
+            ParseContext parser = (ParseContext) text;
             double result;
             int position = 0;
             if (!parser.TryReadDouble(ref position, out result))
@@ -660,7 +660,7 @@ namespace Dalronia
 
         public static int ParseInt(string text)
         {
-            FormatTemplate parser = (FormatTemplate) text;
+            ParseContext parser = (ParseContext) text;
             int result;
             int position = 0;
             if (!parser.TryReadInteger(ref position, out result))
@@ -678,7 +678,7 @@ namespace Dalronia
         {
             List<double> values = new List<double>();
             int position = 0;
-            FormatTemplate parser = (FormatTemplate) text;
+            ParseContext parser = (ParseContext) text;
             do
             {
                 double value;
@@ -696,7 +696,7 @@ namespace Dalronia
         /// Skips white space, then the character if it is there; true only when it was, so a list
         /// that ends in a separator still asks for another item.
         /// </summary>
-        public static bool TrySkipChar(this FormatTemplate text, char separator, ref int position)
+        public static bool TrySkipChar(this ParseContext text, char separator, ref int position)
         {
             if (!text.SkipWhitespace(ref position) || text.CharAt(position) != separator)
             {
