@@ -20,7 +20,7 @@ namespace Dalronia.Numbering
     using SuffixKind = Dalronia.Document.Styling.TabKind;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using LevelCounter = Dalronia.Components.LevelCounter;
-    using SpacedContent = Dalronia.Charting.XmlText;
+    using XmlText = Dalronia.Charting.XmlText;
     // Style dictionary holder
     internal class StyleReader
     {
@@ -1327,10 +1327,10 @@ namespace Dalronia.Numbering
             switch (suffixKind)
             {
                 case SuffixKind.Space:
-                    suffix = new SpacedContent(context.TextName, group, paragraph.Content, " ", FormatDefaults.ScriptKind.Ascii);
+                    suffix = new XmlText(context.TextName, group, paragraph.Content, " ", FormatDefaults.ScriptKind.Ascii);
                     break;
                 case SuffixKind.Nothing:
-                    suffix = new SpacedContent(context.TextName, group, paragraph.Content, "", FormatDefaults.ScriptKind.Ascii);
+                    suffix = new XmlText(context.TextName, group, paragraph.Content, "", FormatDefaults.ScriptKind.Ascii);
                     break;
                 case SuffixKind.Tab:
                 default:
