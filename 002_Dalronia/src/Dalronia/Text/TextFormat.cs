@@ -1,5 +1,5 @@
 namespace Dalronia.Text {
-	using Layout2 = Dalronia.TextData;
+	using TextData = Dalronia.TextData;
 	using FillRule = Dalronia.Xml.Attributes.FillRule;
 	/// <summary>
 	/// Defines the current text state.
@@ -13,13 +13,13 @@ namespace Dalronia.Text {
 		private readonly Dalronia.Fonts.FontSpec font;
 		private double size;
 		private bool isDecorationActive;
-		private readonly Layout2.SimpleFuzzy element;
+		private readonly TextData.SimpleFuzzy element;
 		private CharacterGroup pen;
 		private TextMarkers flags;
 		private double spacing = double.NaN;
 		private bool isAutoLeading = true;
 	
-		private TextFormat(Layout2.SimpleFuzzy element, Dalronia.Fonts.FontSpec font) {
+		private TextFormat(TextData.SimpleFuzzy element, Dalronia.Fonts.FontSpec font) {
 			this.element = element;
 			this.font = font;
 		}
@@ -34,7 +34,7 @@ namespace Dalronia.Text {
 			this.size = size;
 		}
 	
-		private TextFormat(TextFormat val, Layout2.SimpleFuzzy element, Dalronia.Fonts.FontSpec font) {
+		private TextFormat(TextFormat val, TextData.SimpleFuzzy element, Dalronia.Fonts.FontSpec font) {
 			decoration = val.decoration;
 			script = val.script;
 			isScriptActive = val.isScriptActive;
@@ -152,7 +152,7 @@ namespace Dalronia.Text {
 		/// <summary>
 		/// Gets the layout element.
 		/// </summary>
-		public Layout2.SimpleFuzzy Element {
+		public TextData.SimpleFuzzy Element {
 			get {
 				return element;
 			}
@@ -245,7 +245,7 @@ namespace Dalronia.Text {
 			/// The constructor resets from the template straight away, so the builder starts in the
 			/// default state. A null item set turns off caching in Create.
 			/// </summary>
-			public StyleBuilder(Dalronia.Collections.Set<TextFormat> items, TextFormat templ, Layout2.SimpleFuzzy.SimpleBuilder element, Dalronia.Fonts.FontSpec.FontBuilder font, Dalronia.Publisher.Configuration.FontSettings fontSettings, double rootFontSize)
+			public StyleBuilder(Dalronia.Collections.Set<TextFormat> items, TextFormat templ, TextData.SimpleFuzzy.SimpleBuilder element, Dalronia.Fonts.FontSpec.FontBuilder font, Dalronia.Publisher.Configuration.FontSettings fontSettings, double rootFontSize)
 			: base(element, font) {
 				this.items = items;
 				this.fontSettings = fontSettings;
@@ -430,9 +430,9 @@ namespace Dalronia.Text {
 			/// <summary>
 			/// Gets the layout element.
 			/// </summary>
-			public new Layout2.SimpleFuzzy.SimpleBuilder Element {
+			public new TextData.SimpleFuzzy.SimpleBuilder Element {
 				get {
-					return (Layout2.SimpleFuzzy.SimpleBuilder)element;
+					return (TextData.SimpleFuzzy.SimpleBuilder)element;
 				}
 			}
 	
@@ -887,7 +887,7 @@ namespace Dalronia.Text {
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			private void ApplyLineMetrics(Dalronia.Xml.IAttribute top, Dalronia.Xml.IAttribute middle, Dalronia.Xml.IAttribute bottom, Dalronia.Xml.IXmlNode node, Dalronia.Xml.AttributeFactory factory) {
-				Layout2.Data.TriangularBuilder metrics = Element.Data;
+				TextData.Data.TriangularBuilder metrics = Element.Data;
 				if (top == null && middle == null && bottom == null) {
 					// With no line metric given the nearest ancestor's line-height is inherited: a
 					// number times Size, a length as the parent computed it. With none, or normal,
