@@ -1,6 +1,6 @@
 using Margins = Dalronia.Formatting.EdgeValues;
 using BoxSide = Dalronia.Formatting.Layout.Direction;
-using Edge = Dalronia.Side;
+using Side = Dalronia.Side;
 using System;
 using System.Drawing;
 namespace Dalronia.Fonts
@@ -24,7 +24,7 @@ Rectangle rectangle = font.GetBounds(glyphIndex);
 // Left and top are negated so that every margin is measured outward from the glyph origin.
 this.margins = new Margins((-rectangle.Left) / scale, (-rectangle.Top) / scale, rectangle.Right / scale, rectangle.Bottom / scale);
 this.width = ((double) font.Width(glyphIndex)) / scale;
-this.height = ((this.margins.GetValue(Edge.Top)) + ((double) font.CollectionIndex) / scale);
+this.height = ((this.margins.GetValue(Side.Top)) + ((double) font.CollectionIndex) / scale);
 }
 
 public Font Font
@@ -42,13 +42,13 @@ public double Width(BoxSide side)
 	// The horizontal ends return the advance and the vertical ends return the height.
 	switch (side.End)
 	{
-		case Edge.Left : 
-		case Edge.Right : 
+		case Side.Left : 
+		case Side.Right : 
 		{
 			return this.width;
 		}
-		case Edge.Bottom : 
-		case Edge.Top : 
+		case Side.Bottom : 
+		case Side.Top : 
 		{
 			return this.height;
 		}
