@@ -6,7 +6,7 @@ using Dalronia.Fonts;
 
 namespace Dalronia.Text
 {
-    using Extent2 = Dalronia.Formatting.Layout.Direction;
+    using Direction = Dalronia.Formatting.Layout.Direction;
     using LayoutResult = Dalronia.Text.CharacterRun;
 
     public partial class TextBuffer : IResettable, IDisposable
@@ -54,7 +54,7 @@ namespace Dalronia.Text
         internal Dalronia.Collections.GrowableList<double> Baselines;
         internal Dalronia.Collections.GrowableList<double> Descents;
         internal Dalronia.Collections.GrowableList<double> Leadings;
-        internal Dalronia.Collections.GrowableList<Extent2> Styles;
+        internal Dalronia.Collections.GrowableList<Direction> Styles;
         internal Dalronia.Collections.GrowableList<double> Spacings;
 
         public void MarkHidden(int index)
@@ -88,7 +88,7 @@ namespace Dalronia.Text
             this.Elements = elements;
         }
 
-        public TextBuffer(Dalronia.Collections.GrowableList<TextElement> elements, Dalronia.Collections.GrowableList<double> advances, Dalronia.Collections.GrowableList<double> baselines, Dalronia.Collections.GrowableList<double> heights, Dalronia.Collections.GrowableList<double> descents, Dalronia.Collections.GrowableList<double> leadings, Dalronia.Collections.GrowableList<int> markers, Dalronia.Collections.GrowableList<Extent2> styles, Dalronia.Collections.GrowableList<double> spacings)
+        public TextBuffer(Dalronia.Collections.GrowableList<TextElement> elements, Dalronia.Collections.GrowableList<double> advances, Dalronia.Collections.GrowableList<double> baselines, Dalronia.Collections.GrowableList<double> heights, Dalronia.Collections.GrowableList<double> descents, Dalronia.Collections.GrowableList<double> leadings, Dalronia.Collections.GrowableList<int> markers, Dalronia.Collections.GrowableList<Direction> styles, Dalronia.Collections.GrowableList<double> spacings)
         {
             this.Elements = elements;
             Advances = advances;
