@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Drawing.Commands
 {
-	using Point2 = Dalronia.PointD;
+	using PointD = Dalronia.PointD;
 	using BoundingBox = Dalronia.BoundingBox;
 	/// <summary>
 	/// IList over a fixed array where null marks a free slot. RemoveAt never shifts items, so the
@@ -225,19 +225,19 @@ namespace Dalronia.Drawing.Commands
 		double top;
 		double bottom;
 
-		List<Point2> Points;
+		List<PointD> Points;
 		int trailingCount;
 
 		public PolygonPart(WmfParser reader)
 		{
 			count = reader.Reader.ReadInt16();
-			Points = new List<Point2>(count / 2);
+			Points = new List<PointD>(count / 2);
 			top = reader.ToPoints(reader.Reader.ReadInt16());
 			bottom = reader.ToPoints(reader.Reader.ReadInt16());
 
 			for (int i = 0; i < count / 2; ++i)
 			{
-				Points.Add(new Point2(reader.ToPoints(reader.Reader.ReadInt16()), reader.ToPoints(reader.Reader.ReadInt16())));
+				Points.Add(new PointD(reader.ToPoints(reader.Reader.ReadInt16()), reader.ToPoints(reader.Reader.ReadInt16())));
 			}
 
 			trailingCount = reader.Reader.ReadInt16();

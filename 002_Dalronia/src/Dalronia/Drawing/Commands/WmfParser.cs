@@ -13,7 +13,7 @@ using Dalronia.Text;
 namespace Dalronia.Drawing.Commands
 {
     using DrawingHelpers = Dalronia.Drawing.Metafiles.Utils.DrawingHelpers;
-    using Point2 = Dalronia.PointD;
+    using PointD = Dalronia.PointD;
     using BoundingBox = Dalronia.BoundingBox;
     public class WmfParser
     {
@@ -291,9 +291,9 @@ namespace Dalronia.Drawing.Commands
         }
 
 
-        private Point2 ToPoints(int x, int y)
+        private PointD ToPoints(int x, int y)
         {
-            return new Point2(DrawingHelpers.ToPoints(x, UnitsPerInch), DrawingHelpers.ToPoints(y, UnitsPerInch));
+            return new PointD(DrawingHelpers.ToPoints(x, UnitsPerInch), DrawingHelpers.ToPoints(y, UnitsPerInch));
         }
 
 
@@ -317,8 +317,8 @@ namespace Dalronia.Drawing.Commands
             Reader.ReadUInt32();
             Reader.ReadUInt16();
             UnitsPerInch = unitsPerInch;
-            Point2 topLeft = ToPoints(left, top);
-            Point2 bottomRight = ToPoints(right, bottom);
+            PointD topLeft = ToPoints(left, top);
+            PointD bottomRight = ToPoints(right, bottom);
             Canvas.Bounds = new BoundingBox(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
         }
 
@@ -761,10 +761,10 @@ namespace Dalronia.Drawing.Commands
         private void OnPolygon()
         {
             int count = Reader.ReadInt16();
-            Point2[] points = new Point2[count];
+            PointD[] points = new PointD[count];
             for (int i = 0; i < count; i++)
             {
-                points[i] = new Point2(ToPoints(Reader.ReadInt16()), ToPoints(Reader.ReadInt16()));
+                points[i] = new PointD(ToPoints(Reader.ReadInt16()), ToPoints(Reader.ReadInt16()));
             }
             Canvas.MoveTo(points[0]);
             for (int i = 1; i < count; i++)
@@ -782,10 +782,10 @@ namespace Dalronia.Drawing.Commands
         private void OnPolyline()
         {
             int count = Reader.ReadInt16();
-            Point2[] points = new Point2[count];
+            PointD[] points = new PointD[count];
             for (int i = 0; i < count; i++)
             {
-                points[i] = new Point2(ToPoints(Reader.ReadInt16()), ToPoints(Reader.ReadInt16()));
+                points[i] = new PointD(ToPoints(Reader.ReadInt16()), ToPoints(Reader.ReadInt16()));
             }
             Canvas.MoveTo(points[0]);
             for (int i = 1; i < count; i++)
@@ -806,7 +806,7 @@ namespace Dalronia.Drawing.Commands
             {
                 throw new System.Exception("WMF parse error");
             }
-            Point2[][] polygons = new Point2[polygonCount][];
+            PointD[][] polygons = new PointD[polygonCount][];
             long pointCount = 0;
             for (int i = 0; i < polygons.Length; i++)
             {
@@ -816,14 +816,14 @@ namespace Dalronia.Drawing.Commands
                 {
                     throw new System.Exception("WMF parse error");
                 }
-                polygons[i] = new Point2[count];
+                polygons[i] = new PointD[count];
             }
 
             for (int i = 0; i < polygons.Length; i++)
             {
                 for (int j = 0; j < polygons[i].Length; j++)
                 {
-                    polygons[i][j] = new Point2(ToPoints(Reader.ReadInt16()), ToPoints(Reader.ReadInt16()));
+                    polygons[i][j] = new PointD(ToPoints(Reader.ReadInt16()), ToPoints(Reader.ReadInt16()));
                 }
             }
             for (int i = 0; i < polygons.Length; i++)
