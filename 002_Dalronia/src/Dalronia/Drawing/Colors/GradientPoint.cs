@@ -1,5 +1,5 @@
 using System;
-using Point2 = Dalronia.Vector;
+using Vector = Dalronia.Vector;
 
 namespace Dalronia.Drawing.Colors
 {
@@ -27,7 +27,7 @@ namespace Dalronia.Drawing.Colors
             isRadial = true;
         }
 
-        public GradientPoint(Point2 point) : this(point.X, point.Y)
+        public GradientPoint(Vector point) : this(point.X, point.Y)
         {
         }
 
