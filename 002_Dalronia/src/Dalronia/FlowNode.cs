@@ -5,9 +5,9 @@ using System.Xml.XPath;
 
 namespace Dalronia
 {
-    using NodeBase = Dalronia.Formatting.EdgeValues;
+    using EdgeValues = Dalronia.Formatting.EdgeValues;
     using Sides = Dalronia.SideHelper;
-    internal class FlowNode : NodeBase
+    internal class FlowNode : EdgeValues
     {
         private readonly FlowNode parent;
         public readonly SideMap<Link2> sides;
@@ -109,7 +109,7 @@ namespace Dalronia
             return link.target;
         }
 
-        public override NodeBase Clone()
+        public override EdgeValues Clone()
         {
             // The clone is a child of this node, with zero-capacity links back to this node on the
             // side opposite to any existing Right link.

@@ -2,11 +2,11 @@ using System;
 
 namespace Dalronia
 {
-	using NodeBase = Dalronia.Formatting.EdgeValues;
+	using EdgeValues = Dalronia.Formatting.EdgeValues;
 	internal interface IBoxMetrics : ISideValues<double>
 	{
 		double GetValue(Side side);
 		BoundingBox GetBox(Vector origin, [CodeMarkers.TrackedAttribute] LayoutContext context);
-		NodeBase GetPadding();
+		EdgeValues GetPadding();
 	}
 }
