@@ -21,7 +21,7 @@ namespace Dalronia.Drawing.Gradients
     using LineCapStyle = Dalronia.Drawing.LineCap2;
     using PageSettings = System.Drawing.Printing.PageSettings;
     using Vector = Dalronia.Vector;
-    using PositionVector = Dalronia.IBoxGeometry;
+    using IBoxGeometry = Dalronia.IBoxGeometry;
     using Rect2D = Dalronia.BoundingBox;
     using StringFormat = System.Drawing.StringFormat;
     using IImageResource = Dalronia.Drawing.IImageResource;
@@ -295,7 +295,7 @@ namespace Dalronia.Drawing.Gradients
 
 		private void DrawImage(BitmapDrawOp image)
 		{
-            Rect2D target = this.CurrentMatrix.Transform((PositionVector)image.Position).BBox;
+            Rect2D target = this.CurrentMatrix.Transform((IBoxGeometry)image.Position).BBox;
 			IImageResource bitmap = image.Bitmap as IImageResource;
 			if (bitmap != null)
 			{

@@ -11,7 +11,7 @@ namespace Dalronia.Drawing.Gradients
   using Matrix2 = Dalronia.Drawing.Matrix2;
   using Graphics = System.Drawing.Graphics;
   using Vector = Dalronia.Vector;
-  using PositionVector = Dalronia.IBoxGeometry;
+  using IBoxGeometry = Dalronia.IBoxGeometry;
   using Rect2D = Dalronia.BoundingBox;
   /// <summary>
   /// Builds a GDI+ brush from a gradient paint, either a linear brush or an elliptical path brush
@@ -25,7 +25,7 @@ namespace Dalronia.Drawing.Gradients
       // vector, linear ones also yield the blend used later by CreateBrush.
       if (first != null) {
         if (((GradientBrush)p.ColorSpace).EndPoint.IsRadial) {
-          p = p.Apply ((PositionVector)first, ColorGradient.DefaultMapper);
+          p = p.Apply ((IBoxGeometry)first, ColorGradient.DefaultMapper);
         } else {
           p = p.Apply (first, ColorGradient.DefaultMapper, out _blend);
         }
