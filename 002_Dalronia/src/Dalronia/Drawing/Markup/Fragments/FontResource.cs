@@ -1,10 +1,10 @@
 namespace Dalronia.Drawing.Markup.Fragments {
     using Dalronia.Drawing.Layout;
     using Dalronia.Publisher.Layout;
-    using ReferenceBase = Dalronia.Drawing.Layout.IStyled;
+    using IStyled = Dalronia.Drawing.Layout.IStyled;
     using Fragment = Dalronia.Drawing.Layout.ShapeBase;
 
-    public class FontResource : ReferenceBase
+    public class FontResource : IStyled
     {
         private readonly Fragment scope;
         private readonly bool isPublic;

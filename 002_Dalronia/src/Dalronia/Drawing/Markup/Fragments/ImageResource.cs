@@ -1,11 +1,11 @@
 using System;
 using Dalronia.Publisher.Layout;
-using ReferenceBase = Dalronia.Drawing.Layout.IStyled;
+using IStyled = Dalronia.Drawing.Layout.IStyled;
 using Fragment = Dalronia.Drawing.Layout.ShapeBase;
 
 namespace Dalronia.Drawing.Markup.Fragments
 {
-    public class ImageResource : ReferenceBase
+    public class ImageResource : IStyled
     {
         private readonly Fragment fragment;
         private readonly PageBuilder owner;
