@@ -307,11 +307,11 @@ namespace Dalronia.Text
 						case FontFamilyKind.Subscript: 
 							// Scales by the font's subscript size in em units; e.g. 650 of 1000
 							// units turns 10pt into 6.5pt.
-							size *= (double)font.ScriptMetrics.SubscriptSize * 1.0 / (double)font.UnitsPerEm; 
+							size *= (double)font.ScriptMetrics.SubscriptSize / font.UnitsPerEm; 
 							break;
 						
 						case FontFamilyKind.Superscript: 
-							size *= (double)font.ScriptMetrics.SuperscriptSize * 1.0 / (double)font.UnitsPerEm; 
+							size *= (double)font.ScriptMetrics.SuperscriptSize / font.UnitsPerEm; 
 							break;
 					}
 				}
