@@ -260,10 +260,10 @@ namespace Dalronia.Text {
 					}
 					switch (propertyList[index].Font.Kind) {
 						case FontQuality.Superscript:
-							size *= (double) font.CharMap.SuperscriptSize * 1d / (double) font.UnitsPerEm;
+							size *= (double) font.CharMap.SuperscriptSize / font.UnitsPerEm;
 							break;
 						case FontQuality.Subscript:
-							size *= (double) font.CharMap.SubscriptSize * 1d / (double) font.UnitsPerEm;
+							size *= (double) font.CharMap.SubscriptSize / font.UnitsPerEm;
 							break;
 					}
 				}
