@@ -463,14 +463,14 @@ namespace Dalronia.Formatting.Layout
 						if(data.Columns[j-1].Footers!=null) foreach(int idx in data.Columns[j-1].Footers.Keys) inheritedRowSpans.Add(idx, data.Columns[j-1].Footers[idx]);
 						if(inheritedRowSpans.Count!=0) {
 							if(data.Columns[j].Footers!=null) {
-								foreach(int key in inheritedRowSpans.Keys) data.Columns[j].Footers.n1CB6(key, inheritedRowSpans[key]);
+								foreach(int key in inheritedRowSpans.Keys) data.Columns[j].Footers.Set(key, inheritedRowSpans[key]);
 							} else {
 								data.Columns[j].Footers = inheritedRowSpans;
 							}
 
 							var selfRows = childBox.GetData<Dalronia.Collections.BoundsMap<EdgeValues>>(DataKeys.PreviousDeferredBounds, null);
 							if(selfRows!=null) {
-								foreach(int key in inheritedRowSpans.Keys) selfRows.n1CB6(key, inheritedRowSpans[key]);
+								foreach(int key in inheritedRowSpans.Keys) selfRows.Set(key, inheritedRowSpans[key]);
 								childBox.SetData(DataKeys.PreviousDeferredBounds, selfRows);
 							} else {
 								childBox.SetData(DataKeys.PreviousDeferredBounds, inheritedRowSpans);
