@@ -5,7 +5,7 @@ using FormatTemplate = Dalronia.Xml.ParseContext;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
-using n1CE3Attribute = Dalronia.Xml.IAttribute;
+using IAttribute = Dalronia.Xml.IAttribute;
 using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 using n2F4BAttribute = Dalronia.Xml.Attributes.ColorAttribute;
@@ -105,14 +105,14 @@ namespace Dalronia.Components
         {
             char[] separators = new char[] { ' ' };
             string[] parts = text.ToString().Split(separators);
-            System.Collections.Generic.List<n1CE3Attribute> items = new System.Collections.Generic.List<n1CE3Attribute>();
+            System.Collections.Generic.List<IAttribute> items = new System.Collections.Generic.List<IAttribute>();
             foreach (string part in parts)
                 items.Add(new StringAttribute(part));
             node.Attributes[this] = new n2EEFAttribute(items.ToArray());
             return true;
         }
 
-        protected bool TryReadTableList(FormatTemplate text, IXmlNode node, Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> table)
+        protected bool TryReadTableList(FormatTemplate text, IXmlNode node, Dalronia.Collections.StringKeyDictionary<IAttribute> table)
         {
             int position = 0;
 
@@ -144,7 +144,7 @@ namespace Dalronia.Components
             return false;
         }
 
-        protected override n1CE3Attribute ReadColorValue(FormatTemplate text,
+        protected override IAttribute ReadColorValue(FormatTemplate text,
                                       ref int position,
                                       ref int endPosition,
                                       IXmlNode node,

@@ -26,7 +26,7 @@ namespace Dalronia.Layout
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
 	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using MatrixMapping = Dalronia.Xml.Svg.MatrixMapping;
 	internal class SvgRenderer : UnitResolverBase
 	{
@@ -434,8 +434,8 @@ namespace Dalronia.Layout
 					page.Value = mat1.Transform((IRectangleGeometry)page.Value).BBox;
 				}
 			}
-			var af2 = state.Element.Attributes.Get(AttributeNames.n7607) as n1CE3Attribute;
-			af2 = af2 == null ? state.Element.Attributes.Get(ViewBox.Flip) as n1CE3Attribute : af2;
+			var af2 = state.Element.Attributes.Get(AttributeNames.n7607) as IAttribute;
+			af2 = af2 == null ? state.Element.Attributes.Get(ViewBox.Flip) as IAttribute : af2;
 			if (af2 == null)
 				return;
 			switch (af2.Type)

@@ -3,7 +3,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using ValueWriter = Dalronia.TextBuilder;
 	/// <summary>
@@ -76,7 +76,7 @@ namespace Dalronia.Xml
 			if (elementName.Namespace == null || !prefixes.TryGetValue(elementName.Namespace.Name, out prefix))
 				prefix = "";
 			writer.WriteStartElement(prefix, elementName.LocalName.Name, elementName.Namespace == null ? null : elementName.Namespace.Name);
-			foreach(KeyValuePair<AttributeFactory, n1CE3Attribute> pair in attributeMap)
+			foreach(KeyValuePair<AttributeFactory, IAttribute> pair in attributeMap)
 			{
 				ValueWriter builder = new ValueWriter();
 				pair.Value.ToString(builder);

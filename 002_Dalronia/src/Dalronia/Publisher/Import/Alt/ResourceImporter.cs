@@ -28,7 +28,7 @@ namespace Dalronia.Publisher.Import.Alt
 
 		string GetAttribute(Dalronia.Xml.ElementNode element, Dalronia.Xml.AttributeFactory attributeName)
 		{
-			Dalronia.Xml.n1CE3Attribute attribute = element.Attributes[attributeName];
+			Dalronia.Xml.IAttribute attribute = element.Attributes[attributeName];
 			if (attribute == null)
 			{
                 return null;
@@ -431,7 +431,7 @@ namespace Dalronia.Publisher.Import.Alt
 		Dalronia.Publisher.Graphics.PathItem ReadPath(Dalronia.Xml.ElementNode pathElement)
 		{
 			
-			Dalronia.Xml.n1CE3Attribute data = pathElement.Attributes[schema.PathData];
+			Dalronia.Xml.IAttribute data = pathElement.Attributes[schema.PathData];
 			if (data == null)
 			{
 				return null;
@@ -440,8 +440,8 @@ namespace Dalronia.Publisher.Import.Alt
 			Dalronia.Drawing.Graphics.ClipPath<Double> graphicsPath = ParsePathData((FormatTemplate)data.ToString());
 			Dalronia.Publisher.Graphics.StrokeOptions graphicsState = ParseStroke(pathElement);
 			Dalronia.Publisher.Graphics.FillOptions stroke = null;
-			Dalronia.Xml.n1CE3Attribute fillOpacity = pathElement.Attributes[schema.FillOpacity];
-			Dalronia.Xml.n1CE3Attribute fill = pathElement.Attributes[schema.Fill];
+			Dalronia.Xml.IAttribute fillOpacity = pathElement.Attributes[schema.FillOpacity];
+			Dalronia.Xml.IAttribute fill = pathElement.Attributes[schema.Fill];
 			if (fill != null)
 			{
 				stroke = new Dalronia.Publisher.Graphics.FillOptions(ParseColor((FormatTemplate)fill.ToString(), fillOpacity == null ? 1 : Utils.ReadDouble(fillOpacity.ToString())));
@@ -465,8 +465,8 @@ namespace Dalronia.Publisher.Import.Alt
 				writingMode = (PathCommandKind)(Int32.Parse(str));
 			}
 			Dalronia.Publisher.Graphics.FillOptions stroke = new Dalronia.Publisher.Graphics.FillOptions();
-			Dalronia.Xml.n1CE3Attribute fillOpacity = textElement.Attributes[schema.FillOpacity];
-			Dalronia.Xml.n1CE3Attribute fill = textElement.Attributes[schema.Fill];
+			Dalronia.Xml.IAttribute fillOpacity = textElement.Attributes[schema.FillOpacity];
+			Dalronia.Xml.IAttribute fill = textElement.Attributes[schema.Fill];
 			if (fill != null)
 			{
 				stroke.FillColor = ParseColor((FormatTemplate)fill.ToString(), fillOpacity == null ? 1 : Utils.ReadDouble(fillOpacity.ToString()));
@@ -847,7 +847,7 @@ namespace Dalronia.Publisher.Import.Alt
 			this.context = context;
 			foreach (Dalronia.Xml.ElementNode resource in resources.Children)
 			{
-				Dalronia.Xml.n1CE3Attribute idAttribute = resource.Attributes[schema.Id];
+				Dalronia.Xml.IAttribute idAttribute = resource.Attributes[schema.Id];
 				string id = idAttribute.ToString();
 				string uri = null;
 				string data = null;

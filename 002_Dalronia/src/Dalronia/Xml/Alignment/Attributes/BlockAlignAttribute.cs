@@ -5,7 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 namespace Dalronia.Xml.Alignment.Attributes
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts exactly one of the five keywords below, and any other input is passed to n2F0C.
 	/// </summary>
@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const int Top = 4;
 		public const int Middle = 5;
 		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Left, "left", Right, "right", Bottom, "bottom", Top, "top", Middle, "middle");
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(Left, "left", Right, "right", Bottom, "bottom", Top, "top", Middle, "middle");
 		
 
 		public BlockAlignAttribute(Tag ownerTag, Tag tag):base(ownerTag, tag) { }

@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	public class SizeAttribute : CssValueParser
 	{
 		internal SizeAttribute(Tag tag, Tag ownerTag)
@@ -36,7 +36,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 				}
 			}
 
-			n1CE3Attribute item;
+			IAttribute item;
 			if ((item = ReadInteger(value, ref position, node)) != null)
 			{
 				list.Items.Add(item);

@@ -5,7 +5,7 @@ using Dalronia.Xml.Layout.Attributes;
 namespace Dalronia.Xml.Alignment.Attributes
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Maps CSS text-align keywords; the numbers follow ParagraphAlignAttribute for center and
 	/// justify but not for left and right.
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const int Left = 5;
 		public const int Right = 6;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Center, "center",
 			Justify, "justify",
 			Left, "left",

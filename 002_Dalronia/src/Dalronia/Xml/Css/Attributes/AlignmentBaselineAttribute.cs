@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	public class AlignmentBaselineAttribute : ValueListProperty
 	{
 		public const int None = 0;
@@ -53,25 +53,25 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// A keyword is tried first, and a length only when no keyword matches.
 		/// </summary>
-		protected internal override bool Read(ParseContext source, ref int position, ref int end, bool important, ElementNode element, out n1CE3Attribute value)
+		protected internal override bool Read(ParseContext source, ref int position, ref int end, bool important, ElementNode element, out IAttribute value)
 		{
 			return ReadKeyword(source, ref position, ref end, important, out value, this.keywords)
 				|| ReadLengthValue(source, ref position, ref end, important, out value);
 		}
 
-		public override n1CE3Attribute GetEffectiveValue(ElementNode element)
+		public override IAttribute GetEffectiveValue(ElementNode element)
 		{
 			// Without flag bit 128 on the element, the property is ignored and falls back to auto.
 			if (element == null || (element.Depth & 128) == 0)
 				return this.fallback;
 
-			n1CE3Attribute value = element.Attributes.Get((AttributeName)this);
+			IAttribute value = element.Attributes.Get((AttributeName)this);
 			if (value != null)
 				return value;
 
 			// Another property's value is used only when its type is -1; any other value falls
 			// back to auto.
-			n1CE3Attribute inherited = element.Attributes.Get(854);
+			IAttribute inherited = element.Attributes.Get(854);
 			if (inherited == null)
 				return this.fallback;
 			if (inherited.Type == -1)

@@ -3,7 +3,7 @@ using Dalronia.Xml.Styles;
 namespace Dalronia.Xml.Css.Attributes
 {
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	public class BaselineShiftAttribute : ValueListProperty
 	{
 		public BaselineShiftAttribute(Tag tag, Tag relatedTag)
@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 		}
 
-		protected internal override bool Read(ParseContext source, ref int position, ref int end, bool important, ElementNode element, out n1CE3Attribute value)
+		protected internal override bool Read(ParseContext source, ref int position, ref int end, bool important, ElementNode element, out IAttribute value)
 		{
 			// Only lengths are accepted here; keywords are not tried.
 			return ReadLengthValue(source, ref position, ref end, important, out value);

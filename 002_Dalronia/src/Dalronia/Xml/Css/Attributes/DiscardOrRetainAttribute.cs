@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents a property with the discard or retain value.
 	/// </summary>
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes {
 			keywords.Add("retain", 2);
 		}
 
-		protected internal override Boolean Read(ParseContext context, ref Int32 position, ref Int32 end, Boolean strict, ElementNode element, out n1CE3Attribute value) {
+		protected internal override Boolean Read(ParseContext context, ref Int32 position, ref Int32 end, Boolean strict, ElementNode element, out IAttribute value) {
 			// Accepts only the two keywords; the element argument is not used.
 			return ReadKeyword(context, ref position, ref end, strict, out value, keywords);
 		}

@@ -3,7 +3,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents a property with a length value.
 	/// </summary>
@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes {
 			: base(name, alias, false, KeywordMode.Length | KeywordMode.Margins) {
 		}
 
-		protected internal override Boolean Read(ParseContext context, ref Int32 position, ref Int32 end, Boolean strict, ElementNode element, out n1CE3Attribute value) {
+		protected internal override Boolean Read(ParseContext context, ref Int32 position, ref Int32 end, Boolean strict, ElementNode element, out IAttribute value) {
 			return ReadLengthValue(context, ref position, ref end, strict, out value);
 		}
 	}

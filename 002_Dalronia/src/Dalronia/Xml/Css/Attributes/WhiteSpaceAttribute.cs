@@ -6,7 +6,7 @@ using Dalronia.Xml.Styles;
 namespace Dalronia.Xml.Css.Attributes {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents the white-space property.
 	/// </summary>
@@ -31,12 +31,12 @@ namespace Dalronia.Xml.Css.Attributes {
 		/// </summary>
 		public const int Discard = 3;
 
-		private readonly n1CE3Attribute defaultValue;
+		private readonly IAttribute defaultValue;
 		/// <summary>
 		/// Keyword values 0 to 3 match the Preserve, Collapse, PreserveBreaks and Discard
 		/// constants.
 		/// </summary>
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			0, "preserve",
 			1, "collapse",
 			2, "preserve-breaks",
@@ -65,7 +65,7 @@ namespace Dalronia.Xml.Css.Attributes {
 			element.Depth |= 4;
 		}
 
-		protected override n1CE3Attribute DefaultValue {
+		protected override IAttribute DefaultValue {
 			get { return defaultValue; }
 		}
 	}

@@ -5,7 +5,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Layout.Attributes
 {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// The default is the integer 2, and Inherited is set. inherit is checked before an integer, and
 	/// n2F0C is reached only when both fail.
@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int False = 1;
 		public const int True = 2;
 		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
 		
 		internal FlagAttribute(Tag ownerTag, Tag tag, bool useValue, bool exchangeWithParent) : base(ownerTag, tag)
 		{

@@ -2,7 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /*************************************************************/
     /* Values: */
     /*	 none | hidden | dotted | dashed | solid | double | groove | */
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// Groove and ridge are given as the literals 7 and 8, which equal the Groove and Ridge
         /// constants.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
             AttributeFactory.CreateAttributeMap(
             None, "none",
             Hidden, "hidden",

@@ -2,7 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /*************************************************************/
     public class ZeroLength : AttributeBase
     {
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes
             owner.Depth |= 8;
         }
 
-        public override n1CE3Attribute GetEffectiveValue(IXmlNode owner, n1CE3Attribute baseAttribute)
+        public override IAttribute GetEffectiveValue(IXmlNode owner, IAttribute baseAttribute)
         {
             // A value of type 0 normalises to null; every other value is returned unchanged.
             if (baseAttribute.Type == 0)

@@ -2,7 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /*************************************************************/
     /* Values: inherit | uniform | non-uniform */
     /* Initial: uniform */
@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// Maps each accepted keyword to its attribute value; lookups are by the exact keyword
         /// text, so a spelling not listed here is not matched as a keyword.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
             AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Uniform, "uniform",
@@ -57,7 +57,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int LastStarting = 3;
         public const int LastEnding = 4;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
             AttributeFactory.CreateAttributeMap(
             FirstStarting, "first-starting",
             FirstIncludingCarryover, "first-including-carryover",
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int PageSequence = 2;
         public const int Document = 3;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
             AttributeFactory.CreateAttributeMap(
             Page, "page",
             PageSequence, "page-sequence",
@@ -119,7 +119,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Static = 1;
         public const int Relative = 2;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
             AttributeFactory.CreateAttributeMap(
             Inherit, "inherit", 
             Static, "static",
@@ -162,7 +162,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Normal = 2;
         public const int NonBlank = 3;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
             AttributeFactory.CreateAttributeMap(
             Inherit, "inherit", 
             All, "all", 

@@ -4,13 +4,13 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	public class HyphenationLadderCountAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
 		public const int NoLimit = 1;
 		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", NoLimit, "no-limit");
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", NoLimit, "no-limit");
 
 		internal HyphenationLadderCountAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{

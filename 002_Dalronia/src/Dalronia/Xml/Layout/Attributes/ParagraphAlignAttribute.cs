@@ -5,7 +5,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Defaults to start; Parse accepts a keyword or any text before falling back to the error
   /// handler.
@@ -23,7 +23,7 @@ namespace Dalronia.Xml.Layout.Attributes
     public const int Left = 7;
     public const int Right = 8;
 
-    private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+    private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
       Inherit, "inherit",
       Start, "start",
       Center, "center",
@@ -53,7 +53,7 @@ namespace Dalronia.Xml.Layout.Attributes
     /// Reduces the value to Start, End or Center; inside and outside depend on whether the owning
     /// layout is adjustable.
     /// </summary>
-    static public int GetEffectiveAlignment(n1CE3Attribute attribute, CellLayout cell)
+    static public int GetEffectiveAlignment(IAttribute attribute, CellLayout cell)
     {
       switch (attribute.Type)
       {

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Either one of the fixed keywords, or a list of identifiers that must cover the whole text;
 	/// defaults to any.
@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public const int Following = 2;
 		public const int Any = 3;
 
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
 			(1, "xsl-preceding",
 			 2, "xsl-following",
 			 3, "xsl-any");
@@ -62,7 +62,7 @@ namespace Dalronia.Xml.Layout.Attributes {
         public const int FontHeight = 2;
         public const int MaxHeight = 3;
 
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
 			(0, "inherit",
 			 1, "line-height",
 			 2, "font-height",
@@ -86,7 +86,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 	/// </summary>
 	public class RotationAttribute : AttributeBase {
 		public const int Inherit = 0;
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			 0, "inherit",
 			new IntegerValue(0), "0",
 			 new IntegerValue(90), "90",

@@ -5,7 +5,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// The keyword codes 0 to 16 match the constants above one to one. Changing either side means
 	/// changing both.
@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int Rl = 15;
 		public const int Tb = 16;
 
-		readonly StringKeyDictionary<n1CE3Attribute> values = 
+		readonly StringKeyDictionary<IAttribute> values = 
 			AttributeFactory.CreateAttributeMap(
 				0, "inherit",
 				1, "lr-tb",

@@ -4,12 +4,12 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	public class TextExtentAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
 		public const int UseFontMetrics = 1;
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", UseFontMetrics, "use-font-metrics");
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", UseFontMetrics, "use-font-metrics");
 
 		internal TextExtentAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{

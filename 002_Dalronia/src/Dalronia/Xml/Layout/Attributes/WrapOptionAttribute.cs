@@ -3,14 +3,14 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	public class WrapOptionAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
 		public const int NoWrap = 1;
 		public const int Wrap = 2;
 		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", NoWrap, "no-wrap", Wrap, "wrap");
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", NoWrap, "no-wrap", Wrap, "wrap");
 		
 		internal WrapOptionAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{

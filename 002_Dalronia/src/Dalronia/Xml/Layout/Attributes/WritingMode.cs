@@ -7,7 +7,7 @@ using Dalronia.Formatting.Layout;
 namespace Dalronia.Xml.Layout.Attributes
 {
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	public class NormalStylesheetAttribute : AttributeBase
 	{
 		public const int UseNormalStylesheet = 1;
@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// There is a single keyword. It is also the default set in the constructor.
 		/// </summary>
-		readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(1, "use-normal-stylesheet");
+		readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(1, "use-normal-stylesheet");
 
 		internal NormalStylesheetAttribute(Tag tag, Tag owner) : base(tag, owner)
 		{
@@ -43,7 +43,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// The default is "none" (code 1), not "inherit".
 		/// </summary>
-		readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "none");
+		readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "none");
 
 		internal ItemListAttribute(Tag tag, Tag owner) : base(tag, owner)
 		{
@@ -59,7 +59,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			// index.
 			n2EEFAttribute value = new n2EEFAttribute();
 			int index = 0;
-			n1CE3Attribute attribute;
+			IAttribute attribute;
 			// The loop stops at the end of the text or at the first item that cannot be read.
 			while (index < text.Length && (attribute = AttributeBase.ParseValue(text, ref index, context)) != null)
 				value.Items.Add(attribute);

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using Dalronia.Xml.Svg;
 
 	class AutoInheritAttribute : StyleAttributeBase
@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		public const int Inherit = 0;
 		public const int Auto = 1;
 
-		readonly StringKeyDictionary<n1CE3Attribute> values = StyleKey.CreateAttributeMap(0, "inherit", 1, "auto");
+		readonly StringKeyDictionary<IAttribute> values = StyleKey.CreateAttributeMap(0, "inherit", 1, "auto");
 
 		internal AutoInheritAttribute(Tag tag, Tag owner)
 			: base(tag, owner)

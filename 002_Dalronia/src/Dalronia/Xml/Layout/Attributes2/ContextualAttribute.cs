@@ -3,14 +3,14 @@ using System.Xml;
 namespace Dalronia.Xml.Layout.Attributes2 {
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Attribute whose fallback depends on the element it is resolved for.
 	/// </summary>
 	internal class ContextualAttribute : StyleAttributeBase {
-        protected readonly n1CE3Attribute defaultValue;
+        protected readonly IAttribute defaultValue;
 
-		internal ContextualAttribute(Tag localName, Tag namespaceName, n1CE3Attribute defaultValue)
+		internal ContextualAttribute(Tag localName, Tag namespaceName, IAttribute defaultValue)
 			: base(localName, namespaceName) {
             this.defaultValue = defaultValue;
 		}
@@ -24,8 +24,8 @@ namespace Dalronia.Xml.Layout.Attributes2 {
             }
 		}
 
-		public override n1CE3Attribute GetEffectiveValue(ElementNode element) {
-			n1CE3Attribute attribute = element.Attributes.Get(this);
+		public override IAttribute GetEffectiveValue(ElementNode element) {
+			IAttribute attribute = element.Attributes.Get(this);
 
 			if (attribute == null) {
                 // For these two attribute names on these two element names, the fallback is a

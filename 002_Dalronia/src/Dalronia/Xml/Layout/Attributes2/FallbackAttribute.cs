@@ -2,7 +2,7 @@ using System.Xml;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using DefaultAttribute = Dalronia.Xml.Svg.Attributes.DefaultAttribute;
 	/// <summary>
@@ -12,13 +12,13 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 	internal class FallbackAttribute : ContextualAttribute {
         private readonly DefaultAttribute defaultProvider;
 
-		internal FallbackAttribute(Tag localName, Tag namespaceName, n1CE3Attribute defaultValue, DefaultAttribute defaultProvider)
+		internal FallbackAttribute(Tag localName, Tag namespaceName, IAttribute defaultValue, DefaultAttribute defaultProvider)
 			: base(localName, namespaceName, defaultValue) {
             this.defaultProvider = defaultProvider;
 		}
 
-		public override n1CE3Attribute GetEffectiveValue(ElementNode element) {
-			n1CE3Attribute attribute = element.Attributes.Get(this);
+		public override IAttribute GetEffectiveValue(ElementNode element) {
+			IAttribute attribute = element.Attributes.Get(this);
 
 			// The provider is consulted only for content elements; others fall straight to the
 			// default.

@@ -4,7 +4,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Parses the stroke-width or userSpaceOnUse keyword; text that matches neither goes to the
 	/// fallback handler.
@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		/// <summary>
 		/// Unset attributes take the strokeWidth entry.
 		/// </summary>
-		protected override n1CE3Attribute DefaultValue
+		protected override IAttribute DefaultValue
 		{
 			get { return values["strokeWidth"]; }
 		}
@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
 		public const int StrokeWidth = 1;
 		public const int UserSpaceOnUse = 2;
-		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			StrokeWidth, "strokeWidth",
 			UserSpaceOnUse, "userSpaceOnUse");
 

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 using System.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Svg;
@@ -20,7 +20,7 @@ CssValueParser
     {
     }
 
-    protected static n1CE3Attribute ParseNumberList(ParseContext context,ref int position,ElementNode node)
+    protected static IAttribute ParseNumberList(ParseContext context,ref int position,ElementNode node)
     {
         context.SkipWhitespace(ref position);
         // A failed parse rewinds to here, after n22CB has run, not to the caller's starting
@@ -43,7 +43,7 @@ CssValueParser
         return null;
     }
 
-    protected static n1CE3Attribute ParseAttributeList(ParseContext context, ref int position, ElementNode node)
+    protected static IAttribute ParseAttributeList(ParseContext context, ref int position, ElementNode node)
     {
         context.SkipWhitespace(ref position);
         int start = position;

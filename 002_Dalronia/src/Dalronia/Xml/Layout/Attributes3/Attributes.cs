@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 {
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	#region VerticalAlignAttribute
 	public class VerticalAlignAttribute: CssValueParser
 	{
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public const int Baseline = 4;
 		public const int Axis = 5;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Top, "top",
 			Bottom, "bottom",
 			Center, "center",
@@ -45,7 +45,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			ReportInvalidValue(context, node, lineInfo, tree);
 		}
 
-		protected override n1CE3Attribute DefaultValue
+		protected override IAttribute DefaultValue
 		{
 			// Unset vertical alignment takes the baseline entry.
 			get { return values["baseline"]; }
@@ -64,7 +64,7 @@ namespace Dalronia.Xml.Layout.Attributes3
     public const int Infix = 2;
     public const int FunctionModel = 3;
 
-    private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
+    private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
       Prefix, "prefix",
       Infix, "infix",
       FunctionModel, "function-model");
@@ -85,7 +85,7 @@ namespace Dalronia.Xml.Layout.Attributes3
     /// <summary>
     /// Unset form takes the function-model entry.
     /// </summary>
-    protected override n1CE3Attribute DefaultValue
+    protected override IAttribute DefaultValue
     {
       get { return values["function-model"]; }
     }

@@ -7,7 +7,7 @@ using Dalronia.Formatting.Layout;
 namespace Dalronia.Xml.Layout.Attributes3
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// This accepts only the four keywords. Anything else goes to n2F0C.
     /// </summary>
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public const int LeftOverlap = 3;
 		public const int RightOverlap = 4;
 
-		readonly StringKeyDictionary<n1CE3Attribute> values =
+		readonly StringKeyDictionary<IAttribute> values =
 			AttributeFactory.CreateAttributeMap(
 				1, "left",
 				2, "right",
@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			ReportInvalidValue(text, context, info, source);
 		}
 
-		protected override n1CE3Attribute DefaultValue
+		protected override IAttribute DefaultValue
 		{
 			// The default is "left", the entry with code 1 (Left) in the table.
 			get	{ return values["left"]; }
@@ -58,7 +58,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public const int Baseline = 4;
 		public const int Axis = 5;
 
-		readonly StringKeyDictionary<n1CE3Attribute> values =
+		readonly StringKeyDictionary<IAttribute> values =
 			AttributeFactory.CreateAttributeMap(
 				1, "top",
 				2, "bottom",
@@ -79,7 +79,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			ReportInvalidValue(text, context, info, source);
 		}
 
-		protected override n1CE3Attribute DefaultValue
+		protected override IAttribute DefaultValue
 		{
 			// The default is "baseline", which is code 4 (Baseline), not "top".
 			get	{ return values["baseline"]; }

@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 	using LengthValue = Dalronia.Xml.Attributes.LengthAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Reads a list of lengths and the keywords namedspace, auto and fit into one list value. With
 	/// no value the default is auto.
@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public const int Auto = 2;
 		public const int Fit = 3;
 
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Namedspace, "namedspace", Auto, "auto", Fit, "fit");
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(Namedspace, "namedspace", Auto, "auto", Fit, "fit");
 
 		internal ColumnWidthAttributeType(Tag ownerTag, Tag tag)
 			: base(ownerTag, tag)
@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			while (offset < data.Length)
 			{
 				LengthValue lengthValue = ReadLength (data, ref offset);
-				n1CE3Attribute item = lengthValue;
+				IAttribute item = lengthValue;
 				// A length is tried first, and a keyword only when no length is found. When
 				// neither matches, the loop ends with offset at the unmatched input.
 				if (lengthValue == null)
@@ -59,7 +59,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			ReportInvalidValue(data, context, line, tree);
 		}
 
-		protected override n1CE3Attribute DefaultValue
+		protected override IAttribute DefaultValue
 		{
 			get { return keywords["auto"]; }
 		}

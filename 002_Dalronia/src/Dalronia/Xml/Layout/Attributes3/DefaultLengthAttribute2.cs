@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Collections = Dalronia.Collections;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Length parser with a fixed default; text that does not read as a number goes to the fallback
     /// handler.
@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
             this.defaultValue = defaultValue;
 		}
 
-        protected override n1CE3Attribute DefaultValue {
+        protected override IAttribute DefaultValue {
             get { return defaultValue; }
         }
 
@@ -43,7 +43,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
             this.defaultValue = defaultValue;
         }
 
-        protected override n1CE3Attribute DefaultValue {
+        protected override IAttribute DefaultValue {
             get { return defaultValue; }
         }
 
@@ -65,7 +65,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         public const int DecimalPoint = 4;
 
         private readonly n2EEFAttribute defaultValue;
-        private readonly Collections.StringKeyDictionary<n1CE3Attribute> keywords =
+        private readonly Collections.StringKeyDictionary<IAttribute> keywords =
 			AttributeFactory.CreateAttributeMap(1, "left",2, "right",3, "center",4, "decimalpoint");
 
         public AlignmentAttribute2(Tag localName, Tag namespaceName)
@@ -75,7 +75,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
             defaultValue.Items.Add(keywords["left"]);
         }
 
-        protected override n1CE3Attribute DefaultValue {
+        protected override IAttribute DefaultValue {
             get { return defaultValue; }
         }
 
@@ -115,7 +115,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public const int Solid = 2;
 		public const int Dashed = 3;
 
-		private readonly Collections.StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
+		private readonly Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
 			(1, "none", 
 			 2, "solid",
 			 3, "dashed");
@@ -124,7 +124,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			: base(localName, namespaceName) {
         }
 
-		protected override n1CE3Attribute DefaultValue {
+		protected override IAttribute DefaultValue {
 			get { return keywords["none"]; }
 		}
 

@@ -7,14 +7,14 @@ namespace Dalronia.Xml.Layout.Attributes3
 {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts only an integer, and anything else goes to n2F0C. With no value the default is the
 	/// integer 1.
 	/// </summary>
 	public class SpanAttributeType : CssValueParser
 	{
-		private readonly n1CE3Attribute defaultValue = new IntegerValue(1);
+		private readonly IAttribute defaultValue = new IntegerValue(1);
 
 		internal SpanAttributeType(Tag ownerTag, Tag tag) : base(ownerTag, tag) { }
 		
@@ -26,7 +26,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			}
 		}
 
-		protected override n1CE3Attribute DefaultValue
+		protected override IAttribute DefaultValue
 		{
 			get { return defaultValue; }
 		}

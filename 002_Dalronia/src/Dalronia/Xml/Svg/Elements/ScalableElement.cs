@@ -8,7 +8,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Svg.Elements
 {
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Text-bearing element that can be stretched to a target length; scales flow from parent to
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Svg.Elements
 		protected double VerticalScale = 1;
 		protected bool HasExplicitScale;
 
-		public static double Get(n1CE3Attribute attribute, RenderContext context, object property)
+		public static double Get(IAttribute attribute, RenderContext context, object property)
 		{
 			return ((n2EEEAttribute) attribute).GetLength(AttributeKind.Absolute2, context, property);
 		}
@@ -135,14 +135,14 @@ namespace Dalronia.Xml.Svg.Elements
 		/// </summary>
 		protected double GetLeadingSpace(RenderContext context)
 		{
-			n1CE3Attribute attribute = Attributes[Schema.WordSpacing];
+			IAttribute attribute = Attributes[Schema.WordSpacing];
 			if (attribute == null || attribute.Type == 1)
 				return 0;
 			return ((n2EEEAttribute) attribute).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
 		}
 		protected double GetTrailingSpace(RenderContext context)
 		{
-			n1CE3Attribute attribute = Attributes[Schema.LetterSpacing];
+			IAttribute attribute = Attributes[Schema.LetterSpacing];
 			if (attribute == null || attribute.Type == 1)
 				return 0;
 			return ((n2EEEAttribute) attribute).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);

@@ -3,7 +3,7 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Same keyword parsing as the other attributes, but flag setting is passed on to the wrapped
@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 
         private readonly Dalronia.Xml.Css.Attributes.CssAttributeParser inner;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
             AttributeFactory.CreateAttributeMap(
             Discard, "discard",
             Retain, "retain");

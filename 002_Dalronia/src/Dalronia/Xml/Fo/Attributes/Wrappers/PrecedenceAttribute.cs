@@ -7,7 +7,7 @@ using Dalronia.Xml.Layout.Attributes;
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Accepts an integer or the keyword force. On success it applies the wrapped source parser to
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 		public const int Force = 1;
 		
 		private readonly CssValueParser source;		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Force, "force");
+		private readonly StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(Force, "force");
 		
 		internal PrecedenceAttribute(Tag ownerTag, Tag tag, CssValueParser source) : base(ownerTag, tag)
 		{
