@@ -1,6 +1,6 @@
 namespace Dalronia.Formatting.CustomXml
 {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using NameTable = System.Xml.NameTable;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using DocumentFormat = Dalronia.Components.ComponentGroup;
@@ -106,7 +106,7 @@ namespace Dalronia.Formatting.CustomXml
                         }
                         // Prefix mappings arrive as one string of xmlns:prefix='uri' pairs
                         // separated by whitespace.
-                        n1CC6Attribute prefixMappings = child.Attributes[486543371];
+                        IAttribute prefixMappings = child.Attributes[486543371];
                         if (prefixMappings != null)
                         {
                             this.namespaceManager = new XmlNamespaceManager(new NameTable());

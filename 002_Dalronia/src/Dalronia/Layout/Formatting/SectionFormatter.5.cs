@@ -20,7 +20,7 @@ namespace Dalronia.Layout.Formatting
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
-    using n1CC6Attribute = Dalronia.Xml.IAttribute;
+    using IAttribute = Dalronia.Xml.IAttribute;
     using ElementDefinition = Dalronia.Xml.QualifiedName;
     internal partial class SectionFormatter : ContentFormatter
     {
@@ -130,7 +130,7 @@ namespace Dalronia.Layout.Formatting
                 return true;
             }
 
-            foreach (KeyValuePair<AttributeName, n1CC6Attribute> attribute in left.Attributes)
+            foreach (KeyValuePair<AttributeName, IAttribute> attribute in left.Attributes)
             {
                 if (right.Attributes[attribute.Key] == null)
                 {
@@ -147,7 +147,7 @@ namespace Dalronia.Layout.Formatting
             return false;
         }
 
-        private bool AttributesDiffer(n1CC6Attribute left, n1CC6Attribute right)
+        private bool AttributesDiffer(IAttribute left, IAttribute right)
         {
             if (left.Type != right.Type)
             {

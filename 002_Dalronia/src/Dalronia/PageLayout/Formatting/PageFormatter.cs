@@ -24,7 +24,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
-    using n1CC6Attribute = Dalronia.Xml.IAttribute;
+    using IAttribute = Dalronia.Xml.IAttribute;
     using Border2 = Dalronia.Xml.Styles.Style;
     using n7AE6 = Dalronia.Formatting.Contents.FlowDirection2;
     using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
@@ -482,7 +482,7 @@ namespace Dalronia.PageLayout.Formatting
 						outlineElement = container.FindChildByKey(620757506);
 					}
 
-					n1CC6Attribute outlineAttribute = null;
+					IAttribute outlineAttribute = null;
 					if (outlineElement != null)
 					{
 						outlineAttribute = outlineElement.Attributes[6029];

@@ -17,7 +17,7 @@ namespace Dalronia.Shapes.Attributes
 		{
 		}
 
-		protected override Dalronia.Xml.n1CC6Attribute DefaultValue => DefaultValues;
+		protected override Dalronia.Xml.IAttribute DefaultValue => DefaultValues;
 
 		public override void Parse(TokenReader text, Dalronia.Xml.XmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext context)
 		{
@@ -52,6 +52,6 @@ namespace Dalronia.Shapes.Attributes
 			node.Attributes[this] = items;
 		}
 
-		internal static Dalronia.Xml.Attributes.n4079Attribute DefaultValues = new Dalronia.Xml.Attributes.n4079Attribute(new Dalronia.Xml.n1CC6Attribute[] { new Dalronia.Xml.Attributes.LengthValue(0.254, Dalronia.Xml.Attributes.LengthUnit.n36C8), new Dalronia.Xml.Attributes.LengthValue(0.127, Dalronia.Xml.Attributes.LengthUnit.n36C8), new Dalronia.Xml.Attributes.LengthValue(0.254, Dalronia.Xml.Attributes.LengthUnit.n36C8), new Dalronia.Xml.Attributes.LengthValue(0.127, Dalronia.Xml.Attributes.LengthUnit.n36C8) });
+		internal static Dalronia.Xml.Attributes.n4079Attribute DefaultValues = new Dalronia.Xml.Attributes.n4079Attribute(new Dalronia.Xml.IAttribute[] { new Dalronia.Xml.Attributes.LengthValue(0.254, Dalronia.Xml.Attributes.LengthUnit.n36C8), new Dalronia.Xml.Attributes.LengthValue(0.127, Dalronia.Xml.Attributes.LengthUnit.n36C8), new Dalronia.Xml.Attributes.LengthValue(0.254, Dalronia.Xml.Attributes.LengthUnit.n36C8), new Dalronia.Xml.Attributes.LengthValue(0.127, Dalronia.Xml.Attributes.LengthUnit.n36C8) });
 	}
 }

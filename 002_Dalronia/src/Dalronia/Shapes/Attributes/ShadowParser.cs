@@ -21,7 +21,7 @@ namespace Dalronia.Shapes.Attributes
 		{
 			int index = 0;
 			int index2 = -1;
-			Dalronia.Xml.n1CC6Attribute colorFromName;
+			Dalronia.Xml.IAttribute colorFromName;
 			if ((colorFromName = n508D(text, ref index, ref index2, node, Dalronia.Xml.Styles.PropertyGroup.n40D2)) != null)
 			{
 				node.Attributes[this] = colorFromName;

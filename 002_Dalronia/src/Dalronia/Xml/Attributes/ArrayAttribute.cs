@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Xml.Attributes {
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	
 	
 	
@@ -10,18 +10,18 @@ namespace Dalronia.Xml.Attributes {
 	/// A space-separated sequence of attributes, optionally carrying the source text it was parsed
 	/// from.
 	/// </summary>
-	internal class ArrayAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute> {
+	internal class ArrayAttribute : IAttribute, System.IEquatable<IAttribute> {
 		
-		private readonly List<n1CC6Attribute> items;
+		private readonly List<IAttribute> items;
 		
 		private string value;
 		
 		public ArrayAttribute(int capacity) {
-			items = new List<n1CC6Attribute>(capacity);
+			items = new List<IAttribute>(capacity);
 		}
 		
 		public ArrayAttribute(int capacity, ParseInput value) {
-			items = new List<n1CC6Attribute>(capacity);
+			items = new List<IAttribute>(capacity);
 			this.value = value.ToString();
 		}
 		
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Attributes {
 		/// The given list is stored as is, not copied, so later changes by the caller show through
 		/// Items.
 		/// </summary>
-		public ArrayAttribute(List<n1CC6Attribute> items, ParseInput value) {
+		public ArrayAttribute(List<IAttribute> items, ParseInput value) {
 			this.items = items;
 			this.value = value.ToString();
 		}
@@ -41,13 +41,13 @@ namespace Dalronia.Xml.Attributes {
 		/// <summary>
 		/// The params array is copied into a new list.
 		/// </summary>
-		public ArrayAttribute(params n1CC6Attribute[] items) {
-			this.items = new List<n1CC6Attribute>(items);
+		public ArrayAttribute(params IAttribute[] items) {
+			this.items = new List<IAttribute>(items);
 		}
 
 		#region Public Properties
 		
-		public List<n1CC6Attribute> Items {
+		public List<IAttribute> Items {
 			get {
 				return items;
 			}
@@ -116,7 +116,7 @@ namespace Dalronia.Xml.Attributes {
 		
 		public override int GetHashCode() {
 			int hash = 0;
-			foreach(n1CC6Attribute attr in items)
+			foreach(IAttribute attr in items)
 				hash ^= ReferenceEquals(attr, null) ? 0 : attr.GetHashCode();
 			return hash;
 		}
@@ -131,7 +131,7 @@ namespace Dalronia.Xml.Attributes {
 			return sb.ToString();
 		}
 		
-		public bool Equals(n1CC6Attribute other) {
+		public bool Equals(IAttribute other) {
 			return this.Equals(other as ArrayAttribute);
 		}
 		#endregion

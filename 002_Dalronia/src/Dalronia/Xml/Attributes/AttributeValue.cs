@@ -1,14 +1,14 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	
 	
 	
 	/// <summary>
 	/// Holds a text value tagged with a caller-supplied type code.
 	/// </summary>
-	public class AttributeValue : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<AttributeValue> {
+	public class AttributeValue : IAttribute, System.IEquatable<IAttribute>, System.IEquatable<AttributeValue> {
 		
 		private readonly int type;
 		
@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Attributes {
 			builder.Append(text);
 		}
 		
-		public bool Equals(n1CC6Attribute other) {
+		public bool Equals(IAttribute other) {
 			return this.Equals(other as AttributeValue);
 		}
 		

@@ -1,7 +1,7 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
@@ -180,7 +180,7 @@ namespace Dalronia.Xml.Attributes {
 			}
 			// Utils.Equals is used for the left side because it may be null in unary forms. The
 			// right side is never null.
-			return Utils.Equals<n1CC6Attribute>(left, other.left) 
+			return Utils.Equals<IAttribute>(left, other.left) 
 					&& operation.Equals(other.operation) 
 					&& right.Equals(other.right);
 		}

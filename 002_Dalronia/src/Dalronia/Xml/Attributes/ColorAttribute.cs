@@ -1,5 +1,5 @@
 namespace Dalronia.Xml.Attributes {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	
 	
 	
@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Attributes {
 	/// Holds a parsed color together with the text it came from, so output repeats the source
 	/// spelling.
 	/// </summary>
-	internal class ColorAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute> {
+	internal class ColorAttribute : IAttribute, System.IEquatable<IAttribute> {
 		
 		private readonly Dalronia.Drawing.Colors.ColorValue value;
 		
@@ -52,7 +52,7 @@ namespace Dalronia.Xml.Attributes {
 			return value.Equals(color.value) && text.Equals(color.text);
 		}
 		
-		public bool Equals(n1CC6Attribute other) {
+		public bool Equals(IAttribute other) {
 			return this.Equals(other as ColorAttribute);
 		}
 		

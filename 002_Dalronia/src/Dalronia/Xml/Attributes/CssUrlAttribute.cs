@@ -1,14 +1,14 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 
 	/// <summary>
 	/// A url(...) value: the address as written, the base address of the document it was read
 	/// from (to resolve it against) and where in the source it stands ("#line#position").
 	/// Its type code is -7.
 	/// </summary>
-	public class CssUrlAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<CssUrlAttribute> {
+	public class CssUrlAttribute : IAttribute, System.IEquatable<IAttribute>, System.IEquatable<CssUrlAttribute> {
 
 		private readonly string value;
 
@@ -52,7 +52,7 @@ namespace Dalronia.Xml.Attributes {
 			builder.Append(")");
 		}
 
-		public bool Equals(n1CC6Attribute other) {
+		public bool Equals(IAttribute other) {
 			return this.Equals(other as CssUrlAttribute);
 		}
 

@@ -1,14 +1,14 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	
 	
 	
 	/// <summary>
 	/// Holds a plain integer value with no unit.
 	/// </summary>
-	internal class IntegerAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<IntegerAttribute> {
+	internal class IntegerAttribute : IAttribute, System.IEquatable<IAttribute>, System.IEquatable<IntegerAttribute> {
 		
 		private readonly int value;
 		
@@ -37,7 +37,7 @@ namespace Dalronia.Xml.Attributes {
 		#region Equals
 
 		
-		public bool Equals(n1CC6Attribute other) {
+		public bool Equals(IAttribute other) {
 			return this.Equals(other as IntegerAttribute);
 		}
 		

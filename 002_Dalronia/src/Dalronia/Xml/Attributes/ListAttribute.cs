@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Xml.Attributes {
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
@@ -11,18 +11,18 @@ namespace Dalronia.Xml.Attributes {
 	/// A space-separated sequence of attributes, optionally carrying the source text it was parsed
 	/// from.
 	/// </summary>
-	public class ListAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute> {
+	public class ListAttribute : IAttribute, System.IEquatable<IAttribute> {
 		
-		private readonly List<n1CC6Attribute> items;
+		private readonly List<IAttribute> items;
 		
 		private string value;
 		
 		public ListAttribute(int capacity) {
-			items = new List<n1CC6Attribute>(capacity);
+			items = new List<IAttribute>(capacity);
 		}
 		
 		public ListAttribute(int capacity, ParseInput value) {
-			items = new List<n1CC6Attribute>(capacity);
+			items = new List<IAttribute>(capacity);
 			this.value = value.ToString();
 		}
 		
@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Attributes {
 		/// The given list is stored as is, not copied, so later changes by the caller show through
 		/// Items.
 		/// </summary>
-		public ListAttribute(List<n1CC6Attribute> items, ParseInput value) {
+		public ListAttribute(List<IAttribute> items, ParseInput value) {
 			this.items = items;
 			this.value = value.ToString();
 		}
@@ -42,13 +42,13 @@ namespace Dalronia.Xml.Attributes {
 		/// <summary>
 		/// The params array is copied into a new list.
 		/// </summary>
-		public ListAttribute(params n1CC6Attribute[] items) {
-			this.items = new List<n1CC6Attribute>(items);
+		public ListAttribute(params IAttribute[] items) {
+			this.items = new List<IAttribute>(items);
 		}
 
 		#region Public Properties
 		
-		public List<n1CC6Attribute> Items {
+		public List<IAttribute> Items {
 			get {
 				return items;
 			}
@@ -91,7 +91,7 @@ namespace Dalronia.Xml.Attributes {
 			}
 			
 			bool isBegin = false;
-			foreach (n1CC6Attribute item in items)
+			foreach (IAttribute item in items)
 			{
 				// Null items are skipped, and a single space goes between each pair of written
 				// items.
@@ -127,7 +127,7 @@ namespace Dalronia.Xml.Attributes {
 		
 		public override int GetHashCode() {
 			int hash = 0;
-			foreach(n1CC6Attribute attr in items)
+			foreach(IAttribute attr in items)
 				hash ^= ReferenceEquals(attr, null) ? 0 : attr.GetHashCode();
 			return hash;
 		}
@@ -138,7 +138,7 @@ namespace Dalronia.Xml.Attributes {
 			return sb.ToString();
 		}
 		
-		public bool Equals(n1CC6Attribute other) {
+		public bool Equals(IAttribute other) {
 			return this.Equals(other as ListAttribute);
 		}
 

@@ -3,12 +3,12 @@ using System;
 
 namespace Dalronia.Xml.Attributes
 {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// An attribute value that remembers where it was read (line and column). Identity depends on
     /// the text alone.
     /// </summary>
-    internal class PositionedValueAttribute : n1CC6Attribute, IEquatable<n1CC6Attribute>, IEquatable<PositionedValueAttribute>
+    internal class PositionedValueAttribute : IAttribute, IEquatable<IAttribute>, IEquatable<PositionedValueAttribute>
     { // class PositionedValueAttribute
         private readonly string value;
         private readonly int lineNumber;
@@ -68,9 +68,9 @@ namespace Dalronia.Xml.Attributes
 
 
         /// <summary>
-        /// Other n1CC6Attribute kinds fail the cast and compare unequal.
+        /// Other IAttribute kinds fail the cast and compare unequal.
         /// </summary>
-        public bool Equals(n1CC6Attribute other)
+        public bool Equals(IAttribute other)
         {
             return this.Equals(other as PositionedValueAttribute);
         }

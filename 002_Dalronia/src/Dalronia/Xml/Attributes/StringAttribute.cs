@@ -1,11 +1,11 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	
 	
 	
-	public class StringAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<StringAttribute> {
+	public class StringAttribute : IAttribute, System.IEquatable<IAttribute>, System.IEquatable<StringAttribute> {
 		
 		private readonly string value;
 		
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Attributes {
 			builder.Append(value);
 		}
 		
-		public bool Equals(n1CC6Attribute other) {
+		public bool Equals(IAttribute other) {
 			return this.Equals(other as StringAttribute);
 		}
 		

@@ -5,7 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css
 {
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Immutable from outside: only Set and the nested Builder write these fields, so a finished
     /// state can be used as a key in hashed collections.
@@ -190,9 +190,9 @@ namespace Dalronia.Xml.Css
             if(rightEdge != other.rightEdge)
                 return false;
 
-            if(!Utils.Equals<n1CC6Attribute>(leftAttribute, other.leftAttribute))
+            if(!Utils.Equals<IAttribute>(leftAttribute, other.leftAttribute))
                 return false;
-            if(!Utils.Equals<n1CC6Attribute>(rightAttribute, other.rightAttribute))
+            if(!Utils.Equals<IAttribute>(rightAttribute, other.rightAttribute))
                 return false;
             if(alignment != other.alignment)
                 return false;
@@ -200,9 +200,9 @@ namespace Dalronia.Xml.Css
                 return false;
             if(overflow != other.overflow)
                 return false;
-            if(!Utils.Equals<n1CC6Attribute>(topAttribute, other.topAttribute))
+            if(!Utils.Equals<IAttribute>(topAttribute, other.topAttribute))
                 return false;
-            if(!Utils.Equals<n1CC6Attribute>(bottomAttribute, other.bottomAttribute))
+            if(!Utils.Equals<IAttribute>(bottomAttribute, other.bottomAttribute))
                 return false;
             if(isEnabled != other.isEnabled)
                 return false;

@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	class AlignAttribute : CssAttributeParser
 	{
 
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Baseline = 4;
 		public const int Axis = 5;
 		
-		Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
+		Dalronia.Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
 				Top, "top"
 				, Bottom, "bottom"
 				, Center, "center"
@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		{
 		}
 		
-		protected override n1CC6Attribute DefaultValue
+		protected override IAttribute DefaultValue
 		{
 			get
 			{
@@ -50,7 +50,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		{
 			int position = 0;
 			
-			n1CC6Attribute v1 = ReadKeyedValue(input, ref position, node, keywords);
+			IAttribute v1 = ReadKeyedValue(input, ref position, node, keywords);
 			
 			if(v1 == null)
 			{
@@ -69,7 +69,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 			var seq = new Dalronia.Xml.Attributes.ListAttribute(2);
 			seq.Items.Add(v1);
 			
-			n1CC6Attribute v2 = ReadInteger(input, ref position, node);
+			IAttribute v2 = ReadInteger(input, ref position, node);
 			
 			if(v2 == null)
 			{

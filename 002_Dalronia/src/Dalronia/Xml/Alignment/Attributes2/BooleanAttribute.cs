@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	class BooleanAttribute : CssAttributeParser
 	{
 		
@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int False = 1;
 		public const int True = 2;
 
-		Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
+		Dalronia.Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
 		
 		public BooleanAttribute()
 		{

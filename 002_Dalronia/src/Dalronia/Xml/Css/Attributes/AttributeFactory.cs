@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using TextCursor = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using LengthUnit = Dalronia.Xml.Attributes.AttributeKind;
 	using PropertyGroup = Dalronia.Xml.Styles.CssColorTable;
@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const int Inherit = 0, Link = 1, Visited = 2, Active = 3, Hover = 4, Focus = 5;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Link, "link", Visited, "visited", Active, "active", Hover, "hover", Focus, "focus");
 
 		internal LinkStateAttribute(Tag tag, Tag aliasTag)
@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Auto = 1, Column = 2, Page = 3, EvenPage = 4, OddPage = 5;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Auto, "auto", Column, "column", Page, "page", EvenPage, "even-page", OddPage, "odd-page");
 
 		internal BreakBeforeAttribute(Tag tag, Tag aliasTag)
@@ -75,7 +75,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Before = 1, After = 2, Start = 3, End = 4, Top = 5, Bottom = 6, Left = 7, Right = 8;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Before, "before", After, "after", Start, "start", End, "end", Top, "top",
 			Bottom, "bottom", Left, "left", Right, "right");
 
@@ -102,7 +102,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public const Int32 Start = 1, End = 2, Left = 3, Right = 4, Inside = 5, Outside = 6, Alternate = 7;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Start, "start", End, "end", Left, "left", Right, "right", Inside, "inside", Outside, "outside",
 			Alternate, "alternate");
 
@@ -127,7 +127,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public const Int32 None = 1, Hidden = 2, Dotted = 3, Dashed = 4, Solid = 5, Double = 6, Groove = 7, Ridge = 8, Inset = 9, Outset = 10;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			None, "none", Hidden, "hidden", Dotted, "dotted", Dashed, "dashed", Solid, "solid", Double, "double",
 			Groove, "groove", Ridge, "ridge", Inset, "inset", Outset, "outset");
 
@@ -149,7 +149,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Thin = 1, Medium = 2, Thick = 3;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values =
+		private readonly StringKeyDictionary<IAttribute> values =
 			AttributeFactory.CreateAttributeMap(Thin, "thin", Medium, "medium", Thick, "thick");
 
 		internal BorderWidthAttribute(Tag tag, Tag aliasTag)
@@ -219,7 +219,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Start = 1, End = 2, Left = 3, Right = 4, Inside = 5, Outside = 6, Both = 7, None = 8;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Start, "start", End, "end", Left, "left", Right, "right", Inside, "inside",
 			Outside, "outside", Both, "both", None, "none");
 

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     // per CSS2.1
     // <margin-width> = <length> | <percentage> | auto
     internal class AutoOrLengthProperty : AttributeValueParser
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
             DefaultValue2 = keywords.Add("auto", Auto);
         }
 
-        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value)
+        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out IAttribute value)
         {
             // The keyword is tried before ReadFunction.
             return ReadFromTable(text, ref position, ref index, isNew, out value, keywords)

@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using TextCursor = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Base for style attributes: holds the default value and whether lookup may climb to parent
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// </summary>
 	public class CssAttribute : AttributeBase
 	{
-		public n1CC6Attribute DefaultValue;
+		public IAttribute DefaultValue;
 		protected bool inheritsFromParent;
 
 		protected CssAttribute(Tag tag, Tag aliasTag)
@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
 		protected bool TryParseValue(TextCursor value, XmlNode node)
 		{
 			int position = 0;
-			n1CC6Attribute result;
+			IAttribute result;
 			// Only url(...) and quoted values go through ParseValue. Anything else is stored whole
 			// as one keyword, spaces included.
 			if (value.StartsWith("url(", position) || value[position] == '\'' || value[position] == '"')
@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
 			return true;
 		}
 
-		protected internal static n1CC6Attribute ParseValue(TextCursor value, ref int position, XmlNode node)
+		protected internal static IAttribute ParseValue(TextCursor value, ref int position, XmlNode node)
 		{
 			value.SkipWhitespace(ref position);
 			int start = position;
@@ -116,13 +116,13 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Walks up the parents while a value is missing or has Type 0 (treated as inherit). If
 		/// inheritance is off, an absent value stops the walk at once.
 		/// </summary>
-		public override n1CC6Attribute GetEffectiveValue(XmlNode node)
+		public override IAttribute GetEffectiveValue(XmlNode node)
 		{
 			do
 			{
 				if (node.Attributes != null)
 				{
-					n1CC6Attribute value = node.Attributes.Get(this);
+					IAttribute value = node.Attributes.Get(this);
 					// Type 0 values are skipped rather than returned, and the walk moves to the
 					// parent.
 					if (value != null && value.Type != 0)
@@ -146,7 +146,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Same as above, but starts from a value the caller already has for this node.
 		/// </summary>
-		public override n1CC6Attribute GetEffectiveValue(XmlNode node, n1CC6Attribute value)
+		public override IAttribute GetEffectiveValue(XmlNode node, IAttribute value)
 		{
 			while (true)
 			{
@@ -171,7 +171,7 @@ namespace Dalronia.Xml.Css.Attributes
 			return GetDefaultValue(node);
 		}
 
-		protected virtual n1CC6Attribute GetDefaultValue(XmlNode node)
+		protected virtual IAttribute GetDefaultValue(XmlNode node)
 		{
 			return DefaultValue;
 		}
@@ -185,7 +185,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Only "any" is a keyword here; the Inherit code is declared but not in the table.
 		/// </summary>
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Any, "any");
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(Any, "any");
 
 		internal ValueListAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -205,7 +205,7 @@ namespace Dalronia.Xml.Css.Attributes
 			int index = 0;
 			while (index < value.Length)
 			{
-				n1CC6Attribute item;
+				IAttribute item;
 				// Each item is read as a percentage first, then as a keyword; if neither matches, the
 				// loop stops.
 				if ((item = ReadPercentage(value, ref index, node)) == null)
@@ -226,7 +226,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Blank = 1, NotBlank = 2, Any = 3;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Blank, "blank", NotBlank, "not-blank", Any, "any");
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Blank, "blank", NotBlank, "not-blank", Any, "any");
 
 		internal BlankStateAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -249,7 +249,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 False = 1, True = 2;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
 
 		/// <summary>
 		/// The caller decides both the default and whether the value is inherited.
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public const Int32 Inherit = 0, False = 1, True = 2;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", False, "false", True, "true");
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", False, "false", True, "true");
 
 		internal TriStateBooleanAttribute(Tag tag, Tag aliasTag, Boolean defaultValue, Boolean inherits)
 			: base(tag, aliasTag)
@@ -300,7 +300,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Collapse = 1, CollapseWithPrecedence = 2, Separate = 3;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Collapse, "collapse", CollapseWithPrecedence, "collapse-with-precedence", Separate, "separate");
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Collapse, "collapse", CollapseWithPrecedence, "collapse-with-precedence", Separate, "separate");
 
 		internal BorderCollapseAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -320,7 +320,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Force = 1;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Force, "force");
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Force, "force");
 
 		internal KeepTogetherAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -359,7 +359,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Auto = 1, ScaleToFit = 2, ScaleDownToFit = 3, ScaleUpToFit = 4;
 
-		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Auto, "auto", ScaleToFit, "scale-to-fit", ScaleDownToFit, "scale-down-to-fit", ScaleUpToFit, "scale-up-to-fit");
 
 		internal ImageScalingAttribute(Tag tag, Tag aliasTag)

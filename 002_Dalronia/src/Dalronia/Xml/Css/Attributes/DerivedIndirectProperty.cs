@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Like IndirectProperty, but with flag n50C1 and with the inner parser taken from names.n50C3.
     /// </summary>
@@ -16,13 +16,13 @@ namespace Dalronia.Xml.Css.Attributes
             innerParser = (AttributeValueParser)names.n50C3;
         }
 
-        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value)
+        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out IAttribute value)
         {
             // At most four values, each read by the inner parser.
             return ReadOrderedValues(text, ref position, ref index, isNew, node, out value, 4);
         }
 
-        protected override bool ReadIndexedValue(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value, int itemIndex)
+        protected override bool ReadIndexedValue(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out IAttribute value, int itemIndex)
         {
             return innerParser.Read(text, ref position, ref index, true, node, out value);
         }

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads float as inherit, none or a bare number; bit 4 is set once one of them is read.
     /// </summary>
@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int None = 1;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             None, "none"

@@ -2,14 +2,14 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads font-size as a length or a size keyword; also used as one part of a compound value
     /// through Read.
     /// </summary>
     public class FontSizeProperty : CssAttributeParser, CompoundReader
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             XxSmall, "xx-small",
@@ -66,9 +66,9 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// For a length, index is set to -1; for a keyword it is left to ReadKeyedValue.
         /// </summary>
-        public n1CC6Attribute Read(ParseInput text, ref int position, ref int index, IXmlNode node)
+        public IAttribute Read(ParseInput text, ref int position, ref int index, IXmlNode node)
         {
-            n1CC6Attribute lv = ReadNumberOrLength(text, ref position);
+            IAttribute lv = ReadNumberOrLength(text, ref position);
             if (lv == null)
                 return CssAttributeParser.ReadKeyedValue(text, ref position, ref index, node, keywords);
 

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads font-stretch from its keyword list; bit 4 is set only after a value is read.
     /// </summary>
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int ExtraExpanded = 10;
         public const int UltraExpanded = 11;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal",
             Wider, "wider",

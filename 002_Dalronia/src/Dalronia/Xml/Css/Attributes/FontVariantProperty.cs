@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     // per CSS2.1
     // normal | small-caps | inherit
     public class FontVariantProperty : CssAttributeParser, CompoundReader
@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Normal = 1;
         public const int SmallCaps = 2;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
 									Inherit, "inherit",
 									Normal, "normal",
 									SmallCaps, "small-caps"
@@ -42,7 +42,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// In compound reading ApplyFlags is not called here.
         /// </summary>
-        public n1CC6Attribute Read(ParseInput text, ref int position, ref int index, IXmlNode node)
+        public IAttribute Read(ParseInput text, ref int position, ref int index, IXmlNode node)
         {
             return ReadKeyedValue(text, ref position, ref index, node, keywords);
         }

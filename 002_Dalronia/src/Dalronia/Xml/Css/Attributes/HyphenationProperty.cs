@@ -2,13 +2,13 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads hyphenation from its keyword list; the default is normal.
     /// </summary>
     internal class HyphenationProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal",
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Css.Attributes
             Suppress, "suppress"
             );
 
-        private readonly n1CC6Attribute defaultValue;
+        private readonly IAttribute defaultValue;
         public const int Inherit = 0;
         public const int Normal = 1;
         public const int None = 2;
@@ -38,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes
                 ReportInvalidValue(text, node, lineInfo, tree);
         }
 
-        protected override n1CC6Attribute DefaultValue
+        protected override IAttribute DefaultValue
         {
             get { return defaultValue; }
         }

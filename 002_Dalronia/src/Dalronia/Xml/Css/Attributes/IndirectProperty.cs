@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads up to four values in order, each read by the parser held in names.n50BE.
     /// </summary>
@@ -18,13 +18,13 @@ namespace Dalronia.Xml.Css.Attributes
             innerParser = (AttributeValueParser)names.n50BE;
         }
 
-        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value)
+        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out IAttribute value)
         {
             // The 4 is the most values read in order; each of them goes through ReadIndexedValue.
             return base.ReadOrderedValues(text, ref position, ref index, isNew, node, out value, 4);
         }
 
-        protected override bool ReadIndexedValue(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value, int itemIndex)
+        protected override bool ReadIndexedValue(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out IAttribute value, int itemIndex)
         {
             return innerParser.Read(text, ref position, ref index, true, node, out value);
         }

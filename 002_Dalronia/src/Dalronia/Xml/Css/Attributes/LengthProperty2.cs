@@ -1,7 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads its value only through ReadFunction; there are no keywords.
     /// </summary>
@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Css.Attributes
         public LengthProperty2(Tag tag, Tag alternateTag)
             : base(tag, alternateTag, false, AttributeFlags.n50C1) { }
 
-        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value)
+        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out IAttribute value)
         {
             return ReadFunction(text, ref position, ref index, isNew, out value);
         }

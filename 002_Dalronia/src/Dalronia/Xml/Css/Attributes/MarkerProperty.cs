@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -12,13 +12,13 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class MarkerProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "none" 
             );
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             markerKeywords = AttributeFactory.CreateAttributeMap(
             2, "accent",
             3, "dot",
@@ -26,7 +26,7 @@ namespace Dalronia.Xml.Css.Attributes
             5, "disc" 
             );
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             positionKeywords = AttributeFactory.CreateAttributeMap(
             6, "before",
             7, "after"

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads page-break-before; the default is auto and bit 32 is set in node.Depth.
     /// </summary>
@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Left = 4;
         public const int Right = 5;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             Always, "always",
@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Css.Attributes
             Right, "right"
             );
 
-        private readonly n1CC6Attribute defaultValue;
+        private readonly IAttribute defaultValue;
 
         public PageBreakBeforeProperty(Tag tag, Tag alternateTag)
             : base(tag, alternateTag)
@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Css.Attributes
             defaultValue = keywords["auto"];
         }
 
-        protected override n1CC6Attribute DefaultValue
+        protected override IAttribute DefaultValue
         {
             get { return defaultValue; }
         }

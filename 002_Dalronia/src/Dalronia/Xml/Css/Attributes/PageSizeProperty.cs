@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// The paper names are matched in upper case as written here, such as "A4".
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
@@ -54,7 +54,7 @@ namespace Dalronia.Xml.Css.Attributes
             {
                 n4088Attribute list = new n4088Attribute();
                 int i = 0;
-                n1CC6Attribute item;
+                IAttribute item;
 
                 // Numbers are read until one fails to read or the end of the text is reached.
                 while ((i < text.Length) && (item =

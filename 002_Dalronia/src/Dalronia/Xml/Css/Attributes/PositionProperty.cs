@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     // per CSS2.1
     // static | relative | absolute | fixed | inherit
     internal class PositionProperty : CssAttributeParser
@@ -13,9 +13,9 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Absolute = 3;
         public const int Fixed = 4;
 
-        private readonly n1CC6Attribute defaultValue;
+        private readonly IAttribute defaultValue;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Static, "static",
@@ -43,7 +43,7 @@ namespace Dalronia.Xml.Css.Attributes
             node.Depth |= 64;
         }
 
-        protected override n1CC6Attribute DefaultValue
+        protected override IAttribute DefaultValue
         {
             get { return defaultValue; }
         }

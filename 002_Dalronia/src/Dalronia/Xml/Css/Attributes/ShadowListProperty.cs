@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
     using Dalronia.Xml.Attributes;
 
@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class ShadowListProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             None, "none");
@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
                 while (!text.SkipWhitespace(ref i))
                 {
                     n4087Attribute length;
-                    n1CC6Attribute color;
+                    IAttribute color;
 
                     // An entry that does not start with a number must be a colour followed by a
                     // comma or by the end of the text.

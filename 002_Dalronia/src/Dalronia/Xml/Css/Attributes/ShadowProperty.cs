@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class ShadowProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute>
             keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             None, "none"
@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
             int i = 0;
             // The colour is tried first; when absent it is tried again after the numbers, so both
             // "red 2px 2px" and "2px 2px red" are read.
-            n1CC6Attribute color = ReadColorValue(text, ref i, node, null);
+            IAttribute color = ReadColorValue(text, ref i, node, null);
             n4088Attribute list = ReadNumericList(text, ref i, node);
 
             if (color == null)

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     // per CSS2.1
     // <table-layout> = auto | fixed | inherit 
 
@@ -12,9 +12,9 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Auto = 1;
         public const int Fixed = 2;
 
-        private readonly n1CC6Attribute defaultValue;
+        private readonly IAttribute defaultValue;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             Fixed, "fixed"
@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes
                 ReportInvalidValue(text, node, lineInfo, tree);
         }
 
-        protected override n1CC6Attribute DefaultValue
+        protected override IAttribute DefaultValue
         {
             get { return defaultValue; }
         }

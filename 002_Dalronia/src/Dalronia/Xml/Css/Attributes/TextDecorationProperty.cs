@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     using Dalronia.Xml.Attributes;
 
     // none | [ underline || overline || line-through || blink ]
@@ -32,11 +32,11 @@ namespace Dalronia.Xml.Css.Attributes
             // The default is a one-item list holding none, so callers reading DefaultValue get the
             // same list shape a parsed value has, not a single keyword.
             defaultValue = new n4088Attribute(
-                                                       new n1CC6Attribute[] { new AttributeValue(TextDecorationProperty.None, "none") }
+                                                       new IAttribute[] { new AttributeValue(TextDecorationProperty.None, "none") }
                                         );
         }
 
-        protected override n1CC6Attribute DefaultValue
+        protected override IAttribute DefaultValue
         {
             get
             {
@@ -53,14 +53,14 @@ namespace Dalronia.Xml.Css.Attributes
             }
         }
 
-        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value)
+        protected internal override bool Read(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out IAttribute value)
         {
             // Each item of the sequence is read by ReadItem below; the sequence is read with a
             // null character as its separator argument.
             return ReadList(text, ref position, ref index, isNew, node, out value, '\0');
         }
 
-        protected override bool ReadItem(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value)
+        protected override bool ReadItem(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out IAttribute value)
         {
             // Each item must be one of the table keywords; there are no numeric or colour items in
             // this property.

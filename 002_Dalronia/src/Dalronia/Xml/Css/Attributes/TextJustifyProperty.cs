@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     // auto
     //| inter - word
     //| newspaper
@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
     //| kashida
     internal class TextJustifyProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             InterWord, "inter-word",

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     // per CSS1:
     // [ capitalize | uppercase | lowercase | none ]
     internal class TextTransformProperty : CssAttributeParser
@@ -13,9 +13,9 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Lowercase = 3;
         public const int None = 4;
 
-        private readonly n1CC6Attribute defaultValue;
+        private readonly IAttribute defaultValue;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Capitalize, "capitalize",
             Uppercase, "uppercase",
@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
             }
         }
 
-        protected override n1CC6Attribute DefaultValue
+        protected override IAttribute DefaultValue
         {
             get { return defaultValue; }
         }

@@ -3,7 +3,7 @@ namespace Dalronia.Xml.XPath.Attributes
 	using n34BA = Dalronia.Xml.XmlTree;
 	using n340C = Dalronia.Xml.IXmlNode;
 	using n1CC5 = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using System;
 	using System.Xml;
     using Dalronia.Collections;
@@ -39,7 +39,7 @@ namespace Dalronia.Xml.XPath.Attributes
         /// Pairs each alignment constant with its keyword; Parse and DefaultValue both look values
         /// up through this map, so a keyword added or renamed here changes what input is accepted.
         /// </summary>
-        private readonly StringKeyDictionary<n1CC6Attribute> valueMap = AttributeFactory.CreateAttributeMap(
+        private readonly StringKeyDictionary<IAttribute> valueMap = AttributeFactory.CreateAttributeMap(
             Top, "top",
             Bottom, "bottom",
             Center, "center",
@@ -84,7 +84,7 @@ namespace Dalronia.Xml.XPath.Attributes
 			{
                 // Keyed by this attribute instance, so a second parse for the same target replaces
                 // the earlier value.
-                target.Attributes[this] = (n1CC6Attribute)result;
+                target.Attributes[this] = (IAttribute)result;
 				return;
 			}
 			ReportInvalidValue(source, target, lineInfo, context);
@@ -93,7 +93,7 @@ namespace Dalronia.Xml.XPath.Attributes
         /// <summary>
         /// returns default value
         /// </summary>
-        protected override n1CC6Attribute DefaultValue
+        protected override IAttribute DefaultValue
         {
             get
             {                
