@@ -33,7 +33,7 @@ namespace Dalronia.Rendering {
         void LoadNamedColors() {
             SpreadsheetElement colorsElement = ((SpreadsheetElement)n51D0.n60FB).n60B2(536871654);
             if (colorsElement != null) {
-                foreach (KeyValuePair<AttributeName, n1CBEAttribute> attribute in colorsElement.Attributes) {
+                foreach (KeyValuePair<AttributeName, IAttribute> attribute in colorsElement.Attributes) {
                     // Add throws on a repeated attribute key; each value is resolved through a
                     // colour lookup keyed by its text.
                     namedColors.Add(attribute.Key.ToString(), n62E7.n06A7.n0765[attribute.Value.ToString()]);

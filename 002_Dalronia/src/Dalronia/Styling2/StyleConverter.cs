@@ -539,7 +539,7 @@ namespace Dalronia.Styling2
         /// <summary>
         /// Non-numeric attributes yield 0. Numbers are divided by the context unit factor.
         /// </summary>
-        private double convert(n1CBEAttribute value)
+        private double convert(IAttribute value)
         {
             if (value is NumberAttribute == false)
                 return 0d;
@@ -582,7 +582,7 @@ namespace Dalronia.Styling2
         public void ReadTextDecorations(DocNode node, Style style)
         {
             int flags = 0;
-            n1CBEAttribute attribute = null;
+            IAttribute attribute = null;
 
             if ((attribute = node.Attributes[1631]) != null)
             {

@@ -334,8 +334,8 @@ namespace Dalronia.Layout.Tables
 			{
 				foreach(Dalronia.Xml.XmlNode mergeNode in mergesNode.n22F9)
 				{
-					Dalronia.Xml.n1CBEAttribute reference=
-						(Dalronia.Xml.n1CBEAttribute)mergeNode.Attributes[3406]; // ref
+					Dalronia.Xml.IAttribute reference=
+						(Dalronia.Xml.IAttribute)mergeNode.Attributes[3406]; // ref
 					GridCell.CellAddress from,to;
 					if(reference!=null && GridCell.n6094(reference.ToString(),out from,out to))
 					{
@@ -377,8 +377,8 @@ namespace Dalronia.Layout.Tables
 					if(rowNode.n22F9 == null || rowNode.n22F9.Count == 0) continue;
 					foreach(Dalronia.Xml.XmlNode cellNode in rowNode.n22F9)
 					{
-						Dalronia.Xml.n1CBEAttribute v=
-							(Dalronia.Xml.n1CBEAttribute)cellNode.Attributes.Get(3354);
+						Dalronia.Xml.IAttribute v=
+							(Dalronia.Xml.IAttribute)cellNode.Attributes.Get(3354);
 						GridCell.CellAddress o=GridCell.n6091(v.ToString());
 						if(rowIndex!=-1 && rowIndex!=o.n4D93)
 						{
@@ -492,7 +492,7 @@ namespace Dalronia.Layout.Tables
 			#region drawing
 			if(drawingNode!=null)
 			{
-				Dalronia.Xml.n1CBEAttribute reference=drawingNode.Attributes[285214721];
+				Dalronia.Xml.IAttribute reference=drawingNode.Attributes[285214721];
 				if(reference!=null)
 				{
 					LoadDrawing(reference.ToString());
@@ -713,13 +713,13 @@ namespace Dalronia.Layout.Tables
 					{
 						formula=child.n22F9[0].ToString();
 					}
-					Dalronia.Xml.n1CBEAttribute typeAttribute=child.Attributes[4207];
+					Dalronia.Xml.IAttribute typeAttribute=child.Attributes[4207];
 					Dalronia.Xml.Attributes.NumberAttribute indexAttribute=
 						child.Attributes[3861] as Dalronia.Xml.Attributes.NumberAttribute;
 					if(typeAttribute!=null && typeAttribute.Type==PublicApi.n521D.String &&
 						indexAttribute!=null)
 					{
-						Dalronia.Xml.n1CBEAttribute referenceAttribute=
+						Dalronia.Xml.IAttribute referenceAttribute=
 							child.Attributes[3406];
 						if(referenceAttribute!=null)
 						{

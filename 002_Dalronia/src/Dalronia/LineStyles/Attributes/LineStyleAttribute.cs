@@ -25,7 +25,7 @@ namespace Dalronia.LineStyles.Attributes
         public const System.Int32 LongDashDot = 56;
         public const System.Int32 LongDashDotDot = 57;
 
-        private readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n23A9(new System.Object[]
+        private readonly ChoiceCollection<IAttribute> choices = AttributeName.n23A9(new System.Object[]
         {
             Solid, "solid",
             Dot, "dot",
@@ -43,7 +43,7 @@ namespace Dalronia.LineStyles.Attributes
         {
             System.Int32 index = 0;
 
-            n1CBEAttribute keyword;
+            IAttribute keyword;
             n2FA0Attribute pattern = new n2FA0Attribute();
 
             // A keyword wins over a number list. If the text does not match a choice, parsing

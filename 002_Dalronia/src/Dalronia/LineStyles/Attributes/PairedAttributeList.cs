@@ -77,7 +77,7 @@ namespace Dalronia.LineStyles.Attributes
 			int lastIndex = -1;
 
 			// Reads exactly one colour from the start, with a fresh lastIndex.
-			Dalronia.Xml.n1CBEAttribute result = this.n3FBA(text, ref position, ref lastIndex, e, Dalronia.Xml.Formatting.NamedColors.n2FF9);
+			Dalronia.Xml.IAttribute result = this.n3FBA(text, ref position, ref lastIndex, e, Dalronia.Xml.Formatting.NamedColors.n2FF9);
 
 			if (result != null)
 			{

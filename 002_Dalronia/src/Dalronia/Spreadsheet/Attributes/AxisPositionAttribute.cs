@@ -12,7 +12,7 @@ namespace Dalronia.Spreadsheet.Attributes {
     class AxisPositionAttribute : EnumAttributeBase {
         public const int Bottom = 0;
         public const int Top = 1;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "bot", 1, "top" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "bot", 1, "top" });
         public AxisPositionAttribute() {
 
         }

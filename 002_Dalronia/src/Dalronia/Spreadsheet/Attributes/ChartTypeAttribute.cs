@@ -12,7 +12,7 @@ namespace Dalronia.Spreadsheet.Attributes {
     class ChartTypeAttribute : EnumAttributeBase {
         public const int Bar = 0;
         public const int Pie = 1;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "bar", 1, "pie" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "bar", 1, "pie" });
         public ChartTypeAttribute() {
 
         }

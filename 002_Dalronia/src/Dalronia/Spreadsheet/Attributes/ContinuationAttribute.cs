@@ -12,7 +12,7 @@ namespace Dalronia.Spreadsheet.Attributes {
     class ContinuationAttribute : EnumAttributeBase {
         public const int Continue = 0;
         public const int Restart = 1;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "continue", 1, "restart" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "continue", 1, "restart" });
         public ContinuationAttribute() {
 
         }

@@ -25,7 +25,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         /// "orgchart" is all lower case, while "oneCell" and "twoCell" use camel case; the matching
         /// keeps these spellings exactly.
         /// </summary>
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 7, "bullseye", 1, "canvas", 2, "cycle", 3, "orgchart", 4, "radial", 5, "stacked", 6, "venn", 8, "absolute", 9, "oneCell", 10, "twoCell" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 7, "bullseye", 1, "canvas", 2, "cycle", 3, "orgchart", 4, "radial", 5, "stacked", 6, "venn", 8, "absolute", 9, "oneCell", 10, "twoCell" });
         public DiagramTypeAttribute() {
 
         }

@@ -15,7 +15,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         public const int Dot = 2;
         public const int None = 3;
         public const int UnderDot = 4;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "circle", 1, "comma", 2, "dot", 3, "none", 4, "underDot" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "circle", 1, "comma", 2, "dot", 3, "none", 4, "underDot" });
         public EmphasisMarkAttribute() {
 
         }

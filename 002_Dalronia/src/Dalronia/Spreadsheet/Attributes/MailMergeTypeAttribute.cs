@@ -16,7 +16,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         public const int Fax = 3;
         public const int FormLetters = 4;
         public const int MailingLabels = 5;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "catalog", 1, "email", 2, "envelopes", 3, "fax", 4, "formLetters", 5, "mailingLabels" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "catalog", 1, "email", 2, "envelopes", 3, "fax", 4, "formLetters", 5, "mailingLabels" });
         public MailMergeTypeAttribute() {
 
         }

@@ -94,6 +94,6 @@ namespace Dalronia.Spreadsheet.Attributes
         /// <summary>
         /// An array of valid attribute values and corresponding values of a current enumeration member.
         /// </summary>
-        public static readonly ChoiceCollection<n1CBEAttribute> ScopeValues = AttributeName.n2FE6(new object[] { 0, "all", 1, "asst", 2, "doc", 3, "node", 4, "nonAsst", 5, "nonNorm", 6, "norm", 7, "parTrans", 8, "pres", 9, "sibTrans" });
+        public static readonly ChoiceCollection<IAttribute> ScopeValues = AttributeName.n2FE6(new object[] { 0, "all", 1, "asst", 2, "doc", 3, "node", 4, "nonAsst", 5, "nonNorm", 6, "norm", 7, "parTrans", 8, "pres", 9, "sibTrans" });
     }
 }

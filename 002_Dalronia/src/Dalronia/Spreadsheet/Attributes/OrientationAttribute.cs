@@ -12,7 +12,7 @@ namespace Dalronia.Spreadsheet.Attributes {
     class OrientationAttribute : EnumAttributeBase {
         public const int Landscape = 0;
         public const int Portrait = 1;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "landscape", 1, "portrait" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "landscape", 1, "portrait" });
         public OrientationAttribute() {
 
         }

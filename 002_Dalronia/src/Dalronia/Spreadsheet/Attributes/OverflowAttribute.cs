@@ -12,7 +12,7 @@ namespace Dalronia.Spreadsheet.Attributes {
     class OverflowAttribute : EnumAttributeBase {
         public const int Clip = 0;
         public const int Overflow = 1;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "clip", 1, "overflow" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "clip", 1, "overflow" });
         public OverflowAttribute() {
 
         }

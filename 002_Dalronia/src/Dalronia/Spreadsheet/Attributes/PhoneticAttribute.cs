@@ -13,7 +13,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         public const int None = 0;
         public const int PinYin = 1;
         public const int Stroke = 2;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "none", 1, "pinYin", 2, "stroke" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "none", 1, "pinYin", 2, "stroke" });
         public PhoneticAttribute() {
 
         }

@@ -23,7 +23,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         /// Keyword spelling is case sensitive as written, e.g. "percentOfCol"; each keyword must
         /// stay paired with its constant.
         /// </summary>
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "difference", 1, "index", 2, "normal", 3, "percent", 4, "percentDiff", 5, "percentOfCol", 6, "percentOfRow", 7, "percentOfTotal", 8, "runTotal" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "difference", 1, "index", 2, "normal", 3, "percent", 4, "percentDiff", 5, "percentOfCol", 6, "percentOfRow", 7, "percentOfTotal", 8, "runTotal" });
         public PivotShowDataAttribute() {
 
         }

@@ -14,7 +14,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         public const int None = 1;
         public const int Prompt = 2;
         public const int Stored = 3;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "integrated", 1, "none", 2, "prompt", 3, "stored" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "integrated", 1, "none", 2, "prompt", 3, "stored" });
         public ProtectionModeAttribute() {
 
         }

@@ -18,7 +18,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         /// <summary>
         /// Each code here must match the constant of the same name.
         /// </summary>
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "all", 1, "column", 2, "none", 3, "row" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "all", 1, "column", 2, "none", 3, "row" });
         public SelectionTypeAttribute() {
 
         }

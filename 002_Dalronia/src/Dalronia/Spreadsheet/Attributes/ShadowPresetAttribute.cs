@@ -34,7 +34,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         /// <summary>
         /// Reordering these pairs would change which preset each stored code means.
         /// </summary>
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "shdw1", 1, "shdw10", 2, "shdw11", 3, "shdw12", 4, "shdw13", 5, "shdw14", 6, "shdw15", 7, "shdw16", 8, "shdw17", 9, "shdw18", 10, "shdw19", 11, "shdw2", 12, "shdw20", 13, "shdw3", 14, "shdw4", 15, "shdw5", 16, "shdw6", 17, "shdw7", 18, "shdw8", 19, "shdw9" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "shdw1", 1, "shdw10", 2, "shdw11", 3, "shdw12", 4, "shdw13", 5, "shdw14", 6, "shdw15", 7, "shdw16", 8, "shdw17", 9, "shdw18", 10, "shdw19", 11, "shdw2", 12, "shdw20", 13, "shdw3", 14, "shdw4", 15, "shdw5", 16, "shdw6", 17, "shdw7", 18, "shdw8", 19, "shdw9" });
         public ShadowPresetAttribute() {
 
         }

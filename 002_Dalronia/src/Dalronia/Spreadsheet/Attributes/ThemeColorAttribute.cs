@@ -31,7 +31,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         /// The markup uses short keywords such as "bg1", "dk1", "folHlink" and "phClr"; each code
         /// must equal the constant of the same name.
         /// </summary>
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 17, "accent1", 1, "accent2", 2, "accent3", 3, "accent4", 4, "accent5", 5, "accent6", 6, "bg1", 7, "bg2", 8, "dk1", 9, "dk2", 10, "folHlink", 11, "hlink", 12, "lt1", 13, "lt2", 14, "phClr", 15, "tx1", 16, "tx2" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 17, "accent1", 1, "accent2", 2, "accent3", 3, "accent4", 4, "accent5", 5, "accent6", 6, "bg1", 7, "bg2", 8, "dk1", 9, "dk2", 10, "folHlink", 11, "hlink", 12, "lt1", 13, "lt2", 14, "phClr", 15, "tx1", 16, "tx2" });
         public ThemeColorAttribute() {
 
         }

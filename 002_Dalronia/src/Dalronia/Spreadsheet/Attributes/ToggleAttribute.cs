@@ -13,7 +13,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         public const int Default = 0;
         public const int Off = 1;
         public const int On = 2;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "def", 1, "off", 2, "on" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "def", 1, "off", 2, "on" });
         public ToggleAttribute() {
 
         }

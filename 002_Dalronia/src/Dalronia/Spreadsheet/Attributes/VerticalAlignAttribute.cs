@@ -17,7 +17,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         /// <summary>
         /// Keywords may be listed in any order; each one pairs with its constant above.
         /// </summary>
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 4, "both", 1, "bottom", 2, "center", 3, "top" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 4, "both", 1, "bottom", 2, "center", 3, "top" });
         public VerticalAlignAttribute() {
 
         }

@@ -16,7 +16,7 @@ namespace Dalronia.Spreadsheet.Attributes {
         public const int NotBeside = 3;
         public const int Through = 4;
         public const int Tight = 5;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "around", 1, "auto", 2, "none", 3, "notBeside", 4, "through", 5, "tight" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "around", 1, "auto", 2, "none", 3, "notBeside", 4, "through", 5, "tight" });
         public WrapTextAttribute() {
 
         }

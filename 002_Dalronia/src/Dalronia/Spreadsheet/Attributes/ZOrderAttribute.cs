@@ -12,7 +12,7 @@ namespace Dalronia.Spreadsheet.Attributes {
     class ZOrderAttribute : EnumAttributeBase {
         public const int Back = 0;
         public const int Front = 1;
-        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "back", 1, "front" });
+        readonly ChoiceCollection<IAttribute> choices = AttributeName.n2FE6(new object[] { 0, "back", 1, "front" });
         public ZOrderAttribute() {
 
         }

@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Attributes
 		/// </summary>
 		protected internal override bool Read
 		(
-			ParseContext context, ref int position, ref int end, bool flag, ReadSettings settings, out n1CBEAttribute value
+			ParseContext context, ref int position, ref int end, bool flag, ReadSettings settings, out IAttribute value
 		)
 		{
 			return n3002(context, ref position, ref end, flag, out value);

@@ -16,13 +16,13 @@ namespace Dalronia.Xml.Attributes
 		/// Maps each position code to its keyword; the default below looks up "start", so that key
 		/// must stay.
 		/// </summary>
-		private readonly ChoiceCollection<n1CBEAttribute> values =
+		private readonly ChoiceCollection<IAttribute> values =
 				global::DictionaryBuilder.n23A9(
 						Start, "start",
 						Middle, "middle",
 						End, "end");
 
-		protected override n1CBEAttribute DefaultValue
+		protected override IAttribute DefaultValue
 		{
 			get
 			{

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Attributes
 {
 	using ReadSettings = Dalronia.Xml.IXmlNode;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CBEAttribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
     internal class StrokeDashoffsetProperty : AttributeDefinition
     {
         public StrokeDashoffsetProperty(Tag tag, Tag inheritedTag)
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Attributes
         /// <summary>
         /// Each read builds a new zero, so callers never share one default instance.
         /// </summary>
-        protected override n1CBEAttribute DefaultValue
+        protected override IAttribute DefaultValue
         {
             get
             {

@@ -2,9 +2,9 @@ using System;
 
 namespace Dalronia.Xml.Attributes2
 {
-	using n1CBEAttribute = Dalronia.Xml.IAttribute;
+	using IAttribute = Dalronia.Xml.IAttribute;
 	using n1CB7 = Dalronia.TextBuilder;
-    internal class BorderStyleAttribute : n1CBEAttribute, IEquatable<n1CBEAttribute>, IEquatable<BorderStyleAttribute>
+    internal class BorderStyleAttribute : IAttribute, IEquatable<IAttribute>, IEquatable<BorderStyleAttribute>
     {
         private readonly int type;
         private readonly string value;
@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Attributes2
         /// <summary>
         /// Any other attribute kind casts to null and compares unequal.
         /// </summary>
-        public bool Equals(n1CBEAttribute rest)
+        public bool Equals(IAttribute rest)
         {
             return Equals(rest as BorderStyleAttribute);
         }

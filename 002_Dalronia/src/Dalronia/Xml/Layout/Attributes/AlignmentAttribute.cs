@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
     readonly n2FA0Attribute defaultValue;
 
-    readonly ChoiceCollection<n1CBEAttribute> choices = DictionaryBuilder.n23A9(
+    readonly ChoiceCollection<IAttribute> choices = DictionaryBuilder.n23A9(
       Left, "left",
       Right, "right",
       Center, "center",
@@ -72,7 +72,7 @@ namespace Dalronia.Xml.Layout.Attributes
       n23AB(position, element, lineInfo, info);
     }
 
-    protected override n1CBEAttribute DefaultValue
+    protected override IAttribute DefaultValue
     {
       get { return defaultValue; }
     }
