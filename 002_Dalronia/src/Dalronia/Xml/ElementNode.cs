@@ -3,7 +3,6 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using ValueWriter = Dalronia.TextBuilder;
 	/// <summary>
