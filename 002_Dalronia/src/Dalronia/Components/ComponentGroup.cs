@@ -264,7 +264,7 @@ namespace Dalronia.Components
         // SectionProperties, PageSize, Width, Height, PageMargins, MarginTop/Right/Bottom/Left, HeaderDistance, FooterDistance, Gutter,
         // Columns, ColumnSpace, DocumentGrid, LinePitch); where a named field holds the same name (ReportFormatter reads pgSz/pgMar/cols by
         // WidthAttribute/HeightAttribute, Top/Right/Bottom/LeftAttribute, HeaderAttribute, ColumnsName/SpaceAttribute) the code is joined to it.
-        internal Dalronia.Xml.QualifiedName n7D0B { get { return SectionPropertiesName; } }
+        internal Dalronia.Xml.QualifiedName SectionPropertiesElement { get { return SectionPropertiesName; } }
         internal readonly Dalronia.Xml.QualifiedName n7D0C;
         internal Dalronia.Xml.AttributeFactory n785A { get { return WidthAttribute; } }
         internal Dalronia.Xml.AttributeFactory n785B { get { return HeightAttribute; } }
