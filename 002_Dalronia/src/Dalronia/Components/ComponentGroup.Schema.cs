@@ -116,7 +116,7 @@ namespace Dalronia.Components
             TextRunContainer type = Element("type", 0, SectionTypeValueAttribute);
             TextRunContainer sectPr = Element("sectPr", 1331, pgSz, pgMar, cols, type, Element("titlePg", 3991, TitlePageAttribute));
             SectionPropertiesName = sectPr;
-            n7D0C = pgSz;
+            PageSizeElement = pgSz;
             n7D0D = pgMar;
             ColumnsName = cols;
             SectionTypeName = type;

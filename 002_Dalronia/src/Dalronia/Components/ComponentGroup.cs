@@ -265,7 +265,7 @@ namespace Dalronia.Components
         // Columns, ColumnSpace, DocumentGrid, LinePitch); where a named field holds the same name (ReportFormatter reads pgSz/pgMar/cols by
         // WidthAttribute/HeightAttribute, Top/Right/Bottom/LeftAttribute, HeaderAttribute, ColumnsName/SpaceAttribute) the code is joined to it.
         internal Dalronia.Xml.QualifiedName SectionPropertiesElement { get { return SectionPropertiesName; } }
-        internal readonly Dalronia.Xml.QualifiedName n7D0C;
+        internal readonly Dalronia.Xml.QualifiedName PageSizeElement;
         internal Dalronia.Xml.AttributeFactory n785A { get { return WidthAttribute; } }
         internal Dalronia.Xml.AttributeFactory n785B { get { return HeightAttribute; } }
         internal readonly Dalronia.Xml.QualifiedName n7D0D;

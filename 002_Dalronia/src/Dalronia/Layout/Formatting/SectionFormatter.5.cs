@@ -807,7 +807,7 @@ namespace Dalronia.Layout.Formatting
             else if (body.Children.Count > 0 && body.Children[body.Children.Count - 1].Name.Key != 4654 && body.Children[body.Children.Count - 1].Name.LocalName.ToString() != "sect")
             {
                 ElementNode sectionProperties = new ElementNode(StructureNames.SectionPropertiesElement, body, body.Tree);
-                ElementNode pageSize = new ElementNode(StructureNames.n7D0C, sectionProperties, body.Tree);
+                ElementNode pageSize = new ElementNode(StructureNames.PageSizeElement, sectionProperties, body.Tree);
                 pageSize.Attributes[StructureNames.n785A] = new NumberAttribute(12240);
                 pageSize.Attributes[StructureNames.n785B] = new NumberAttribute(15840);
 
