@@ -266,7 +266,7 @@ namespace Dalronia.Components
         // WidthAttribute/HeightAttribute, Top/Right/Bottom/LeftAttribute, HeaderAttribute, ColumnsName/SpaceAttribute) the code is joined to it.
         internal Dalronia.Xml.QualifiedName SectionPropertiesElement { get { return SectionPropertiesName; } }
         internal readonly Dalronia.Xml.QualifiedName PageSizeElement;
-        internal Dalronia.Xml.AttributeFactory n785A { get { return WidthAttribute; } }
+        internal Dalronia.Xml.AttributeFactory PageWidthAttribute { get { return WidthAttribute; } }
         internal Dalronia.Xml.AttributeFactory n785B { get { return HeightAttribute; } }
         internal readonly Dalronia.Xml.QualifiedName n7D0D;
         internal Dalronia.Xml.AttributeFactory n7D0E { get { return TopAttribute; } }
