@@ -267,7 +267,7 @@ namespace Dalronia.Components
         internal Dalronia.Xml.QualifiedName SectionPropertiesElement { get { return SectionPropertiesName; } }
         internal readonly Dalronia.Xml.QualifiedName PageSizeElement;
         internal Dalronia.Xml.AttributeFactory PageWidthAttribute { get { return WidthAttribute; } }
-        internal Dalronia.Xml.AttributeFactory n785B { get { return HeightAttribute; } }
+        internal Dalronia.Xml.AttributeFactory PageHeightAttribute { get { return HeightAttribute; } }
         internal readonly Dalronia.Xml.QualifiedName n7D0D;
         internal Dalronia.Xml.AttributeFactory n7D0E { get { return TopAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D0F { get { return RightAttribute; } }

@@ -809,7 +809,7 @@ namespace Dalronia.Layout.Formatting
                 ElementNode sectionProperties = new ElementNode(StructureNames.SectionPropertiesElement, body, body.Tree);
                 ElementNode pageSize = new ElementNode(StructureNames.PageSizeElement, sectionProperties, body.Tree);
                 pageSize.Attributes[StructureNames.PageWidthAttribute] = new NumberAttribute(12240);
-                pageSize.Attributes[StructureNames.n785B] = new NumberAttribute(15840);
+                pageSize.Attributes[StructureNames.PageHeightAttribute] = new NumberAttribute(15840);
 
                 ElementNode pageMargins;
                 // A separator note found earlier stands in for the page margins. Otherwise fixed
