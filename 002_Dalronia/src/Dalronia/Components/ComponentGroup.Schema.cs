@@ -117,7 +117,7 @@ namespace Dalronia.Components
             TextRunContainer sectPr = Element("sectPr", 1331, pgSz, pgMar, cols, type, Element("titlePg", 3991, TitlePageAttribute));
             SectionPropertiesName = sectPr;
             PageSizeElement = pgSz;
-            n7D0D = pgMar;
+            PageMarginsElement = pgMar;
             ColumnsName = cols;
             SectionTypeName = type;
 

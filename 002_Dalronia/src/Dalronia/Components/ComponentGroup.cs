@@ -268,7 +268,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName PageSizeElement;
         internal Dalronia.Xml.AttributeFactory PageWidthAttribute { get { return WidthAttribute; } }
         internal Dalronia.Xml.AttributeFactory PageHeightAttribute { get { return HeightAttribute; } }
-        internal readonly Dalronia.Xml.QualifiedName n7D0D;
+        internal readonly Dalronia.Xml.QualifiedName PageMarginsElement;
         internal Dalronia.Xml.AttributeFactory n7D0E { get { return TopAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D0F { get { return RightAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D10 { get { return BottomAttribute; } }

@@ -820,7 +820,7 @@ namespace Dalronia.Layout.Formatting
                 }
                 else
                 {
-                    pageMargins = new ElementNode(StructureNames.n7D0D, sectionProperties, body.Tree);
+                    pageMargins = new ElementNode(StructureNames.PageMarginsElement, sectionProperties, body.Tree);
                     pageMargins.Attributes[StructureNames.n7D0E] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.n7D0F] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.n7D10] = new NumberAttribute(1440);
