@@ -269,7 +269,7 @@ namespace Dalronia.Components
         internal Dalronia.Xml.AttributeFactory PageWidthAttribute { get { return WidthAttribute; } }
         internal Dalronia.Xml.AttributeFactory PageHeightAttribute { get { return HeightAttribute; } }
         internal readonly Dalronia.Xml.QualifiedName PageMarginsElement;
-        internal Dalronia.Xml.AttributeFactory n7D0E { get { return TopAttribute; } }
+        internal Dalronia.Xml.AttributeFactory MarginTopAttribute { get { return TopAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D0F { get { return RightAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D10 { get { return BottomAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D11 { get { return LeftAttribute; } }

@@ -821,7 +821,7 @@ namespace Dalronia.Layout.Formatting
                 else
                 {
                     pageMargins = new ElementNode(StructureNames.PageMarginsElement, sectionProperties, body.Tree);
-                    pageMargins.Attributes[StructureNames.n7D0E] = new NumberAttribute(1440);
+                    pageMargins.Attributes[StructureNames.MarginTopAttribute] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.n7D0F] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.n7D10] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.n7D11] = new NumberAttribute(1440);
