@@ -271,7 +271,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName PageMarginsElement;
         internal Dalronia.Xml.AttributeFactory MarginTopAttribute { get { return TopAttribute; } }
         internal Dalronia.Xml.AttributeFactory MarginRightAttribute { get { return RightAttribute; } }
-        internal Dalronia.Xml.AttributeFactory n7D10 { get { return BottomAttribute; } }
+        internal Dalronia.Xml.AttributeFactory MarginBottomAttribute { get { return BottomAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D11 { get { return LeftAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D12 { get { return HeaderAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D13 { get { return FooterAttribute; } }
