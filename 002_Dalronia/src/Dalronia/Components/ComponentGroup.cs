@@ -272,7 +272,7 @@ namespace Dalronia.Components
         internal Dalronia.Xml.AttributeFactory MarginTopAttribute { get { return TopAttribute; } }
         internal Dalronia.Xml.AttributeFactory MarginRightAttribute { get { return RightAttribute; } }
         internal Dalronia.Xml.AttributeFactory MarginBottomAttribute { get { return BottomAttribute; } }
-        internal Dalronia.Xml.AttributeFactory n7D11 { get { return LeftAttribute; } }
+        internal Dalronia.Xml.AttributeFactory MarginLeftAttribute { get { return LeftAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D12 { get { return HeaderAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D13 { get { return FooterAttribute; } }
         internal readonly Dalronia.Xml.AttributeFactory n7D14;

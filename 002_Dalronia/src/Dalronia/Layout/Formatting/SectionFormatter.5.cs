@@ -824,7 +824,7 @@ namespace Dalronia.Layout.Formatting
                     pageMargins.Attributes[StructureNames.MarginTopAttribute] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.MarginRightAttribute] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.MarginBottomAttribute] = new NumberAttribute(1440);
-                    pageMargins.Attributes[StructureNames.n7D11] = new NumberAttribute(1440);
+                    pageMargins.Attributes[StructureNames.MarginLeftAttribute] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.n7D12] = new NumberAttribute(720);
                     pageMargins.Attributes[StructureNames.n7D13] = new NumberAttribute(720);
                     pageMargins.Attributes[StructureNames.n7D14] = new NumberAttribute(0);
