@@ -273,7 +273,7 @@ namespace Dalronia.Components
         internal Dalronia.Xml.AttributeFactory MarginRightAttribute { get { return RightAttribute; } }
         internal Dalronia.Xml.AttributeFactory MarginBottomAttribute { get { return BottomAttribute; } }
         internal Dalronia.Xml.AttributeFactory MarginLeftAttribute { get { return LeftAttribute; } }
-        internal Dalronia.Xml.AttributeFactory n7D12 { get { return HeaderAttribute; } }
+        internal Dalronia.Xml.AttributeFactory HeaderDistanceAttribute { get { return HeaderAttribute; } }
         internal Dalronia.Xml.AttributeFactory n7D13 { get { return FooterAttribute; } }
         internal readonly Dalronia.Xml.AttributeFactory n7D14;
         internal Dalronia.Xml.QualifiedName n7D15 { get { return ColumnsName; } }
