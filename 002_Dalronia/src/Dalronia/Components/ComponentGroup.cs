@@ -274,7 +274,7 @@ namespace Dalronia.Components
         internal Dalronia.Xml.AttributeFactory MarginBottomAttribute { get { return BottomAttribute; } }
         internal Dalronia.Xml.AttributeFactory MarginLeftAttribute { get { return LeftAttribute; } }
         internal Dalronia.Xml.AttributeFactory HeaderDistanceAttribute { get { return HeaderAttribute; } }
-        internal Dalronia.Xml.AttributeFactory n7D13 { get { return FooterAttribute; } }
+        internal Dalronia.Xml.AttributeFactory FooterDistanceAttribute { get { return FooterAttribute; } }
         internal readonly Dalronia.Xml.AttributeFactory n7D14;
         internal Dalronia.Xml.QualifiedName n7D15 { get { return ColumnsName; } }
         internal Dalronia.Xml.AttributeFactory n7D16 { get { return SpaceAttribute; } }

@@ -826,7 +826,7 @@ namespace Dalronia.Layout.Formatting
                     pageMargins.Attributes[StructureNames.MarginBottomAttribute] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.MarginLeftAttribute] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.HeaderDistanceAttribute] = new NumberAttribute(720);
-                    pageMargins.Attributes[StructureNames.n7D13] = new NumberAttribute(720);
+                    pageMargins.Attributes[StructureNames.FooterDistanceAttribute] = new NumberAttribute(720);
                     pageMargins.Attributes[StructureNames.n7D14] = new NumberAttribute(0);
                 }
 
