@@ -48,7 +48,7 @@ namespace Dalronia.Components
             LeftAttribute = OpacityValue = new StrictAttributeParser(w, Name("left"));
             HeaderAttribute = new StrictAttributeParser(w, Name("header"));
             FooterAttribute = new StrictAttributeParser(w, Name("footer"));
-            n7D14 = new StrictAttributeParser(w, Name("gutter"));
+            GutterAttribute = new StrictAttributeParser(w, Name("gutter"));
             CountAttribute = new StrictAttributeParser(w, tags.Register("num", 1258));
             SpaceAttribute = BorderSpace = new StrictAttributeParser(w, Name("space"));
             BorderSize = new StrictAttributeParser(w, Name("sz"));
@@ -111,7 +111,7 @@ namespace Dalronia.Components
             RunPropertiesName = RunProperties = RPr = rPr;
 
             TextRunContainer pgSz = Element("pgSz", 3834, WidthAttribute, HeightAttribute);
-            TextRunContainer pgMar = Element("pgMar", 3831, TopAttribute, RightAttribute, BottomAttribute, LeftAttribute, HeaderAttribute, FooterAttribute, n7D14);
+            TextRunContainer pgMar = Element("pgMar", 3831, TopAttribute, RightAttribute, BottomAttribute, LeftAttribute, HeaderAttribute, FooterAttribute, GutterAttribute);
             TextRunContainer cols = Element("cols", 0, EqualWidthAttribute, CountAttribute, SpaceAttribute, Element("col", 0, WidthAttribute, SpaceAttribute));
             TextRunContainer type = Element("type", 0, SectionTypeValueAttribute);
             TextRunContainer sectPr = Element("sectPr", 1331, pgSz, pgMar, cols, type, Element("titlePg", 3991, TitlePageAttribute));

@@ -275,7 +275,7 @@ namespace Dalronia.Components
         internal Dalronia.Xml.AttributeFactory MarginLeftAttribute { get { return LeftAttribute; } }
         internal Dalronia.Xml.AttributeFactory HeaderDistanceAttribute { get { return HeaderAttribute; } }
         internal Dalronia.Xml.AttributeFactory FooterDistanceAttribute { get { return FooterAttribute; } }
-        internal readonly Dalronia.Xml.AttributeFactory n7D14;
+        internal readonly Dalronia.Xml.AttributeFactory GutterAttribute;
         internal Dalronia.Xml.QualifiedName n7D15 { get { return ColumnsName; } }
         internal Dalronia.Xml.AttributeFactory n7D16 { get { return SpaceAttribute; } }
         internal readonly Dalronia.Xml.QualifiedName n7D17;

@@ -827,7 +827,7 @@ namespace Dalronia.Layout.Formatting
                     pageMargins.Attributes[StructureNames.MarginLeftAttribute] = new NumberAttribute(1440);
                     pageMargins.Attributes[StructureNames.HeaderDistanceAttribute] = new NumberAttribute(720);
                     pageMargins.Attributes[StructureNames.FooterDistanceAttribute] = new NumberAttribute(720);
-                    pageMargins.Attributes[StructureNames.n7D14] = new NumberAttribute(0);
+                    pageMargins.Attributes[StructureNames.GutterAttribute] = new NumberAttribute(0);
                 }
 
                 ElementNode columns = new ElementNode(StructureNames.n7D15, sectionProperties, body.Tree);
