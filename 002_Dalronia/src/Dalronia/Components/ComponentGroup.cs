@@ -276,7 +276,7 @@ namespace Dalronia.Components
         internal Dalronia.Xml.AttributeFactory HeaderDistanceAttribute { get { return HeaderAttribute; } }
         internal Dalronia.Xml.AttributeFactory FooterDistanceAttribute { get { return FooterAttribute; } }
         internal readonly Dalronia.Xml.AttributeFactory GutterAttribute;
-        internal Dalronia.Xml.QualifiedName n7D15 { get { return ColumnsName; } }
+        internal Dalronia.Xml.QualifiedName ColumnsElement { get { return ColumnsName; } }
         internal Dalronia.Xml.AttributeFactory n7D16 { get { return SpaceAttribute; } }
         internal readonly Dalronia.Xml.QualifiedName n7D17;
         internal readonly Dalronia.Xml.AttributeFactory n7D18;

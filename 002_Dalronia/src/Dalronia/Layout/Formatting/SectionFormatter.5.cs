@@ -830,7 +830,7 @@ namespace Dalronia.Layout.Formatting
                     pageMargins.Attributes[StructureNames.GutterAttribute] = new NumberAttribute(0);
                 }
 
-                ElementNode columns = new ElementNode(StructureNames.n7D15, sectionProperties, body.Tree);
+                ElementNode columns = new ElementNode(StructureNames.ColumnsElement, sectionProperties, body.Tree);
                 columns.Attributes[StructureNames.n7D16] = new NumberAttribute(720);
 
                 ElementNode grid = new ElementNode(StructureNames.n7D17, sectionProperties, body.Tree);
