@@ -831,7 +831,7 @@ namespace Dalronia.Layout.Formatting
                 }
 
                 ElementNode columns = new ElementNode(StructureNames.ColumnsElement, sectionProperties, body.Tree);
-                columns.Attributes[StructureNames.n7D16] = new NumberAttribute(720);
+                columns.Attributes[StructureNames.ColumnSpaceAttribute] = new NumberAttribute(720);
 
                 ElementNode grid = new ElementNode(StructureNames.n7D17, sectionProperties, body.Tree);
                 grid.Attributes[StructureNames.n7D18] = new NumberAttribute(360);
