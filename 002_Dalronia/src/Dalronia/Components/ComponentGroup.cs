@@ -278,7 +278,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory GutterAttribute;
         internal Dalronia.Xml.QualifiedName ColumnsElement { get { return ColumnsName; } }
         internal Dalronia.Xml.AttributeFactory ColumnSpaceAttribute { get { return SpaceAttribute; } }
-        internal readonly Dalronia.Xml.QualifiedName n7D17;
+        internal readonly Dalronia.Xml.QualifiedName DocumentGridElement;
         internal readonly Dalronia.Xml.AttributeFactory n7D18;
         // The names SectionFormatter.3/.6/.7 build generated nodes with (field/checkbox content, the empty-row filler, the synthetic table row and cell).
         internal readonly Dalronia.Xml.AttributeFactory CheckboxValue;

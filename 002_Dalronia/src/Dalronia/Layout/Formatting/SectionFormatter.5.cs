@@ -833,7 +833,7 @@ namespace Dalronia.Layout.Formatting
                 ElementNode columns = new ElementNode(StructureNames.ColumnsElement, sectionProperties, body.Tree);
                 columns.Attributes[StructureNames.ColumnSpaceAttribute] = new NumberAttribute(720);
 
-                ElementNode grid = new ElementNode(StructureNames.n7D17, sectionProperties, body.Tree);
+                ElementNode grid = new ElementNode(StructureNames.DocumentGridElement, sectionProperties, body.Tree);
                 grid.Attributes[StructureNames.n7D18] = new NumberAttribute(360);
 
                 sectionProperties.Children.Add(pageSize);
