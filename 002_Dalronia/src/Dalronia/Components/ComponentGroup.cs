@@ -279,7 +279,7 @@ namespace Dalronia.Components
         internal Dalronia.Xml.QualifiedName ColumnsElement { get { return ColumnsName; } }
         internal Dalronia.Xml.AttributeFactory ColumnSpaceAttribute { get { return SpaceAttribute; } }
         internal readonly Dalronia.Xml.QualifiedName DocumentGridElement;
-        internal readonly Dalronia.Xml.AttributeFactory n7D18;
+        internal readonly Dalronia.Xml.AttributeFactory LinePitchAttribute;
         // The names SectionFormatter.3/.6/.7 build generated nodes with (field/checkbox content, the empty-row filler, the synthetic table row and cell).
         internal readonly Dalronia.Xml.AttributeFactory CheckboxValue;
         internal readonly Dalronia.Xml.QualifiedName FieldContent;

@@ -834,7 +834,7 @@ namespace Dalronia.Layout.Formatting
                 columns.Attributes[StructureNames.ColumnSpaceAttribute] = new NumberAttribute(720);
 
                 ElementNode grid = new ElementNode(StructureNames.DocumentGridElement, sectionProperties, body.Tree);
-                grid.Attributes[StructureNames.n7D18] = new NumberAttribute(360);
+                grid.Attributes[StructureNames.LinePitchAttribute] = new NumberAttribute(360);
 
                 sectionProperties.Children.Add(pageSize);
                 sectionProperties.Children.Add(pageMargins);
