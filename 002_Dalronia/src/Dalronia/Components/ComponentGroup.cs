@@ -66,7 +66,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName ThemeElements;
         internal readonly Dalronia.Xml.QualifiedName Url;
         internal readonly Dalronia.Xml.QualifiedName WrapElementName;
-        internal readonly Dalronia.Xml.QualifiedName n5ED9;
+        internal readonly Dalronia.Xml.QualifiedName AnchorName;
         internal readonly Dalronia.Xml.QualifiedName n6027;
         internal readonly Dalronia.Xml.QualifiedName n6091;
         internal readonly Dalronia.Xml.QualifiedName n6092;

@@ -1890,7 +1890,7 @@ namespace Dalronia.Formatting.Presets
 
                 case 1901:
                     {
-                        var anchor = node.FindChild(names.n5ED9);
+                        var anchor = node.FindChild(names.AnchorName);
 
                         var horizontalNode = anchor.FindChild(names.n6091);
 
@@ -2346,7 +2346,7 @@ namespace Dalronia.Formatting.Presets
                 {
                     case 1901:
                         {
-                            var anchor = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n5ED9 });
+                            var anchor = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName });
 
                             if (anchor != null)
                             {
@@ -2366,7 +2366,7 @@ namespace Dalronia.Formatting.Presets
                                     placement.Offset[Span.Bottom] + (double.IsNaN(bottom) ? 0 : bottom);
                             }
 
-                            var effectExtent = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n5ED9, names.n60B1 });
+                            var effectExtent = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName, names.n60B1 });
 
                             if (effectExtent != null)
                             {
@@ -2480,13 +2480,13 @@ namespace Dalronia.Formatting.Presets
 
                         var names = ((ReportFormatter)style).FormatNames;
 
-                        if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n5ED9 }) != null)
+                        if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }) != null)
                         {
-                            var relativeHeight = node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n5ED9 }).Attributes[names.n60BF];
+                            var relativeHeight = node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.n60BF];
 
-                            if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n5ED9 }).Attributes[names.n60C0] != null)
+                            if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.n60C0] != null)
                             {
-                                if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n5ED9 }).Attributes[names.n60C0].Type == 4)
+                                if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.n60C0].Type == 4)
                                 {
                                     shift = -2;
                                 }
@@ -2535,7 +2535,7 @@ namespace Dalronia.Formatting.Presets
             {
                 case 1901:
 
-                    node = ((ElementNode)Content2.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n5ED9 });
+                    node = ((ElementNode)Content2.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName });
 
                     foreach (ElementNode child in node.Children)
                     {
