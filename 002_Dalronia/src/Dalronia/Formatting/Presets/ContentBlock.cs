@@ -1892,7 +1892,7 @@ namespace Dalronia.Formatting.Presets
                     {
                         var anchor = node.FindChild(names.AnchorName);
 
-                        var horizontalNode = anchor.FindChild(names.n6091);
+                        var horizontalNode = anchor.FindChild(names.HorizontalPositionName);
 
                         var verticalNode = anchor.FindChild(names.n6092);
 
