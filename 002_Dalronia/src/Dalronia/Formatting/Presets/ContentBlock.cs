@@ -1894,7 +1894,7 @@ namespace Dalronia.Formatting.Presets
 
                         var horizontalNode = anchor.FindChild(names.HorizontalPositionName);
 
-                        var verticalNode = anchor.FindChild(names.n6092);
+                        var verticalNode = anchor.FindChild(names.VerticalPositionName);
 
                         if (horizontalNode.FindChild(names.n6093) != null)
                         {
