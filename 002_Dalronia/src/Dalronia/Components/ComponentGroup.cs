@@ -70,7 +70,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName n6027;
         internal readonly Dalronia.Xml.QualifiedName HorizontalPositionName;
         internal readonly Dalronia.Xml.QualifiedName VerticalPositionName;
-        internal readonly Dalronia.Xml.QualifiedName n6093;
+        internal readonly Dalronia.Xml.QualifiedName PositionOffsetName;
         internal readonly Dalronia.Xml.QualifiedName n6096;
         internal readonly Dalronia.Xml.QualifiedName n6097;
         internal readonly Dalronia.Xml.QualifiedName n6098;

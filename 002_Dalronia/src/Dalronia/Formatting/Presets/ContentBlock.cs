@@ -1896,16 +1896,16 @@ namespace Dalronia.Formatting.Presets
 
                         var verticalNode = anchor.FindChild(names.VerticalPositionName);
 
-                        if (horizontalNode.FindChild(names.n6093) != null)
+                        if (horizontalNode.FindChild(names.PositionOffsetName) != null)
                         {
                             // These offsets are divided by 12700, so a value of 127000 gives 10.
                             // double.Parse uses the current culture here.
-                            offsets[Side.Left] = double.Parse(((TextNode)horizontalNode.FindChild(names.n6093).Children[0]).Text) / 12700;
+                            offsets[Side.Left] = double.Parse(((TextNode)horizontalNode.FindChild(names.PositionOffsetName).Children[0]).Text) / 12700;
                         }
 
-                        if (verticalNode.FindChild(names.n6093) != null)
+                        if (verticalNode.FindChild(names.PositionOffsetName) != null)
                         {
-                            offsets[Side.Top] = double.Parse(((TextNode)verticalNode.FindChild(names.n6093).Children[0]).Text) / 12700;
+                            offsets[Side.Top] = double.Parse(((TextNode)verticalNode.FindChild(names.PositionOffsetName).Children[0]).Text) / 12700;
                         }
 
                         // The horizontal and vertical nodes and their attributes are read without
