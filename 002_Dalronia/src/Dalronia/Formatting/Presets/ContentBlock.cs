@@ -1910,7 +1910,7 @@ namespace Dalronia.Formatting.Presets
 
                         // The horizontal and vertical nodes and their attributes are read without
                         // null checks, so both must be present.
-                        switch (horizontalNode.Attributes[names.n6094].Type)
+                        switch (horizontalNode.Attributes[names.HorizontalRelativeFromAttribute].Type)
                         {
                             case 3:
                             case 6:
