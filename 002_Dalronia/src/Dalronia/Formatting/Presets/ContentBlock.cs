@@ -1967,7 +1967,7 @@ namespace Dalronia.Formatting.Presets
                                 break;
                         }
 
-                        switch (verticalNode.Attributes[names.n6095].Type)
+                        switch (verticalNode.Attributes[names.VerticalRelativeFromAttribute].Type)
                         {
                             case 5:
                             case 7:
