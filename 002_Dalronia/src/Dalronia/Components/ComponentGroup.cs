@@ -71,7 +71,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName HorizontalPositionName;
         internal readonly Dalronia.Xml.QualifiedName VerticalPositionName;
         internal readonly Dalronia.Xml.QualifiedName PositionOffsetName;
-        internal readonly Dalronia.Xml.QualifiedName n6096;
+        internal readonly Dalronia.Xml.QualifiedName HorizontalAlignName;
         internal readonly Dalronia.Xml.QualifiedName n6097;
         internal readonly Dalronia.Xml.QualifiedName n6098;
         internal readonly Dalronia.Xml.QualifiedName n6099;

@@ -2036,9 +2036,9 @@ namespace Dalronia.Formatting.Presets
                                 break;
                         }
 
-                        if (horizontalNode.FindChild(names.n6096) != null)
+                        if (horizontalNode.FindChild(names.HorizontalAlignName) != null)
                         {
-                            switch (((TextNode)horizontalNode.FindChild(names.n6096).Children[0]).Text)
+                            switch (((TextNode)horizontalNode.FindChild(names.HorizontalAlignName).Children[0]).Text)
                             {
                                 case "left":
 
