@@ -2060,9 +2060,9 @@ namespace Dalronia.Formatting.Presets
                             }
                         }
 
-                        if (verticalNode.FindChild(names.n6097) != null)
+                        if (verticalNode.FindChild(names.VerticalAlignName) != null)
                         {
-                            switch (((TextNode)verticalNode.FindChild(names.n6097).Children[0]).Text)
+                            switch (((TextNode)verticalNode.FindChild(names.VerticalAlignName).Children[0]).Text)
                             {
                                 case "top":
 
