@@ -74,7 +74,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName HorizontalAlignName;
         internal readonly Dalronia.Xml.QualifiedName VerticalAlignName;
         internal readonly Dalronia.Xml.QualifiedName TablePropertiesName;
-        internal readonly Dalronia.Xml.QualifiedName n6099;
+        internal readonly Dalronia.Xml.QualifiedName TablePositionPropertiesName;
         internal readonly Dalronia.Xml.QualifiedName n60B1;
         internal readonly Dalronia.Xml.QualifiedName n60BA;
         internal readonly Dalronia.Xml.QualifiedName n6116;

@@ -2089,7 +2089,7 @@ namespace Dalronia.Formatting.Presets
 
                 case 2876:
                     {
-                        var frame = node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.TablePropertiesName, names.n6099 });
+                        var frame = node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.TablePropertiesName, names.TablePositionPropertiesName });
 
                         if (frame != null)
                         {
@@ -2309,7 +2309,7 @@ namespace Dalronia.Formatting.Presets
 
             if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Fixed)
             {
-                var frame = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.TablePropertiesName, names.n6099 });
+                var frame = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.TablePropertiesName, names.TablePositionPropertiesName });
 
                 left = frame.GetLength(names.n60A3) / 20;
 
