@@ -221,7 +221,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n6090;
         internal readonly Dalronia.Xml.AttributeFactory HorizontalRelativeFromAttribute;
         internal readonly Dalronia.Xml.AttributeFactory VerticalRelativeFromAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n609A;
+        internal readonly Dalronia.Xml.AttributeFactory TablePositionXAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n609B;
         internal readonly Dalronia.Xml.AttributeFactory n609C;
         internal readonly Dalronia.Xml.AttributeFactory n609E;

@@ -2093,10 +2093,10 @@ namespace Dalronia.Formatting.Presets
 
                         if (frame != null)
                         {
-                            if (!double.IsNaN(frame.GetLength(names.n609A)))
+                            if (!double.IsNaN(frame.GetLength(names.TablePositionXAttribute)))
                             {
                                 // Frame offsets are divided by 20, so a value of 1440 gives 72.
-                                offsets[Side.Left] = frame.GetLength(names.n609A) / 20;
+                                offsets[Side.Left] = frame.GetLength(names.TablePositionXAttribute) / 20;
                             }
 
                             if (!double.IsNaN(frame.GetLength(names.n609B)))
