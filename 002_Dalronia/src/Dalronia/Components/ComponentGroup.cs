@@ -222,7 +222,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory HorizontalRelativeFromAttribute;
         internal readonly Dalronia.Xml.AttributeFactory VerticalRelativeFromAttribute;
         internal readonly Dalronia.Xml.AttributeFactory TablePositionXAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n609B;
+        internal readonly Dalronia.Xml.AttributeFactory TablePositionYAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n609C;
         internal readonly Dalronia.Xml.AttributeFactory n609E;
         internal readonly Dalronia.Xml.AttributeFactory n609F;

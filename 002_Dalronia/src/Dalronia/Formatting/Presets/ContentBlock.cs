@@ -2099,9 +2099,9 @@ namespace Dalronia.Formatting.Presets
                                 offsets[Side.Left] = frame.GetLength(names.TablePositionXAttribute) / 20;
                             }
 
-                            if (!double.IsNaN(frame.GetLength(names.n609B)))
+                            if (!double.IsNaN(frame.GetLength(names.TablePositionYAttribute)))
                             {
-                                offsets[Side.Top] = frame.GetLength(names.n609B) / 20;
+                                offsets[Side.Top] = frame.GetLength(names.TablePositionYAttribute) / 20;
                             }
 
                             // Under a parent of this kind, a frame may not start above its
