@@ -2117,9 +2117,9 @@ namespace Dalronia.Formatting.Presets
                             result[Side.Bottom] = vertical.Extents.ContentValues[Side.Bottom];
                             origin[Side.Top] = vertical.Origin[Side.Top];
 
-                            if (frame.Attributes[names.n609C] != null)
+                            if (frame.Attributes[names.VerticalAnchorAttribute] != null)
                             {
-                                switch (frame.Attributes[names.n609C].Type)
+                                switch (frame.Attributes[names.VerticalAnchorAttribute].Type)
                                 {
                                     case 1:
 
