@@ -2161,14 +2161,14 @@ namespace Dalronia.Formatting.Presets
                                 }
                             }
 
-                            if (frame.Attributes[names.n609E] != null)
+                            if (frame.Attributes[names.TablePositionYSpecAttribute] != null)
                             {
                                 // The free height is the vertical reference base value minus this
                                 // block's computed top margin. The center option uses half of it.
                                 double freeHeight = vertical.Extents.baseValues.GetValue(Side.Top) -
                                                     Extents.ComputedMargins.GetValue(Span.Top);
 
-                                switch (frame.Attributes[names.n609E].Type)
+                                switch (frame.Attributes[names.TablePositionYSpecAttribute].Type)
                                 {
                                     case 5:
 
