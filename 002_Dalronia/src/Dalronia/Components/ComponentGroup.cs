@@ -225,7 +225,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory TablePositionYAttribute;
         internal readonly Dalronia.Xml.AttributeFactory VerticalAnchorAttribute;
         internal readonly Dalronia.Xml.AttributeFactory TablePositionYSpecAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n609F;
+        internal readonly Dalronia.Xml.AttributeFactory HorizontalAnchorAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60A0;
         internal readonly Dalronia.Xml.AttributeFactory n60A3;
         internal readonly Dalronia.Xml.AttributeFactory n60A4;

@@ -2203,9 +2203,9 @@ namespace Dalronia.Formatting.Presets
                             result[Side.Right] = horizontal.Extents.ContentValues[Side.Right];
                             origin[Side.Left] = horizontal.Origin[Side.Left];
 
-                            if (frame.Attributes[names.n609F] != null)
+                            if (frame.Attributes[names.HorizontalAnchorAttribute] != null)
                             {
-                                switch (frame.Attributes[names.n609F].Type)
+                                switch (frame.Attributes[names.HorizontalAnchorAttribute].Type)
                                 {
                                     case 1:
 
