@@ -2239,12 +2239,12 @@ namespace Dalronia.Formatting.Presets
                                 }
                             }
 
-                            if (frame.Attributes[names.n60A0] != null)
+                            if (frame.Attributes[names.TablePositionXSpecAttribute] != null)
                             {
                                 double freeWidth = horizontal.Extents.baseValues.GetValue(Side.Left) -
                                                    Extents.ComputedMargins.GetValue(Span.Left);
 
-                                switch (frame.Attributes[names.n60A0].Type)
+                                switch (frame.Attributes[names.TablePositionXSpecAttribute].Type)
                                 {
                                     case 2:
 
