@@ -2311,7 +2311,7 @@ namespace Dalronia.Formatting.Presets
             {
                 var frame = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.TablePropertiesName, names.TablePositionPropertiesName });
 
-                left = frame.GetLength(names.n60A3) / 20;
+                left = frame.GetLength(names.LeftFromTextAttribute) / 20;
 
                 right = frame.GetLength(names.n60A4) / 20;
 
