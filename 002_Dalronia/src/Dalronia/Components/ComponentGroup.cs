@@ -228,7 +228,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory HorizontalAnchorAttribute;
         internal readonly Dalronia.Xml.AttributeFactory TablePositionXSpecAttribute;
         internal readonly Dalronia.Xml.AttributeFactory LeftFromTextAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60A4;
+        internal readonly Dalronia.Xml.AttributeFactory RightFromTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60A5;
         internal readonly Dalronia.Xml.AttributeFactory n60A6;
         internal readonly Dalronia.Xml.AttributeFactory n60AC;

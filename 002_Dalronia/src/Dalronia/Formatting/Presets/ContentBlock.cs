@@ -2313,7 +2313,7 @@ namespace Dalronia.Formatting.Presets
 
                 left = frame.GetLength(names.LeftFromTextAttribute) / 20;
 
-                right = frame.GetLength(names.n60A4) / 20;
+                right = frame.GetLength(names.RightFromTextAttribute) / 20;
 
                 top = frame.GetLength(names.n60A5) / 20;
 
