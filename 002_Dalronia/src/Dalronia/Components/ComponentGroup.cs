@@ -229,7 +229,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory TablePositionXSpecAttribute;
         internal readonly Dalronia.Xml.AttributeFactory LeftFromTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory RightFromTextAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60A5;
+        internal readonly Dalronia.Xml.AttributeFactory TopFromTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60A6;
         internal readonly Dalronia.Xml.AttributeFactory n60AC;
         internal readonly Dalronia.Xml.AttributeFactory n60AD;

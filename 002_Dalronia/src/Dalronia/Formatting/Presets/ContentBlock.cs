@@ -2315,7 +2315,7 @@ namespace Dalronia.Formatting.Presets
 
                 right = frame.GetLength(names.RightFromTextAttribute) / 20;
 
-                top = frame.GetLength(names.n60A5) / 20;
+                top = frame.GetLength(names.TopFromTextAttribute) / 20;
 
                 bottom = frame.GetLength(names.n60A6) / 20;
 
