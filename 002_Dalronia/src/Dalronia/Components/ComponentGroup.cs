@@ -231,7 +231,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory RightFromTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory TopFromTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60A6;
-        internal readonly Dalronia.Xml.AttributeFactory n60AC;
+        internal readonly Dalronia.Xml.AttributeFactory DistanceLeftAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60AD;
         internal readonly Dalronia.Xml.AttributeFactory n60AE;
         internal readonly Dalronia.Xml.AttributeFactory n60AF;
