@@ -2353,7 +2353,7 @@ namespace Dalronia.Formatting.Presets
                                 // Anchor distances and effect extents are both divided by 12700
                                 // and added together into the placement offset.
                                 left = anchor.GetLength(names.DistanceLeftAttribute) / 12700;
-                                right = anchor.GetLength(names.n60AD) / 12700;
+                                right = anchor.GetLength(names.DistanceRightAttribute) / 12700;
                                 top = anchor.GetLength(names.n60AE) / 12700;
                                 bottom = anchor.GetLength(names.n60AF) / 12700;
 
