@@ -233,7 +233,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n60A6;
         internal readonly Dalronia.Xml.AttributeFactory DistanceLeftAttribute;
         internal readonly Dalronia.Xml.AttributeFactory DistanceRightAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60AE;
+        internal readonly Dalronia.Xml.AttributeFactory DistanceTopAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60AF;
         internal readonly Dalronia.Xml.AttributeFactory n60B2;
         internal readonly Dalronia.Xml.AttributeFactory n60B3;

@@ -2354,7 +2354,7 @@ namespace Dalronia.Formatting.Presets
                                 // and added together into the placement offset.
                                 left = anchor.GetLength(names.DistanceLeftAttribute) / 12700;
                                 right = anchor.GetLength(names.DistanceRightAttribute) / 12700;
-                                top = anchor.GetLength(names.n60AE) / 12700;
+                                top = anchor.GetLength(names.DistanceTopAttribute) / 12700;
                                 bottom = anchor.GetLength(names.n60AF) / 12700;
 
                                 placement.Offset[Span.Top] = placement.Offset[Span.Top] + (double.IsNaN(top) ? 0 : top);
