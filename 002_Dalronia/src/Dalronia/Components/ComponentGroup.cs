@@ -75,7 +75,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName VerticalAlignName;
         internal readonly Dalronia.Xml.QualifiedName TablePropertiesName;
         internal readonly Dalronia.Xml.QualifiedName TablePositionPropertiesName;
-        internal readonly Dalronia.Xml.QualifiedName n60B1;
+        internal readonly Dalronia.Xml.QualifiedName EffectExtentName;
         internal readonly Dalronia.Xml.QualifiedName n60BA;
         internal readonly Dalronia.Xml.QualifiedName n6116;
         internal readonly Dalronia.Xml.QualifiedName Div;

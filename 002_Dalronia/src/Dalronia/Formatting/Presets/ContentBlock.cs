@@ -2366,7 +2366,7 @@ namespace Dalronia.Formatting.Presets
                                     placement.Offset[Span.Bottom] + (double.IsNaN(bottom) ? 0 : bottom);
                             }
 
-                            var effectExtent = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName, names.n60B1 });
+                            var effectExtent = ((ElementNode)content.SourceNode).SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName, names.EffectExtentName });
 
                             if (effectExtent != null)
                             {
