@@ -236,7 +236,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory DistanceTopAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60AF;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentLeftAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60B3;
+        internal readonly Dalronia.Xml.AttributeFactory EffectExtentRightAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60B4;
         internal readonly Dalronia.Xml.AttributeFactory n60B5;
         internal readonly Dalronia.Xml.AttributeFactory n60BB;

@@ -2371,7 +2371,7 @@ namespace Dalronia.Formatting.Presets
                             if (effectExtent != null)
                             {
                                 left = effectExtent.GetLength(names.EffectExtentLeftAttribute) / 12700;
-                                right = effectExtent.GetLength(names.n60B3) / 12700;
+                                right = effectExtent.GetLength(names.EffectExtentRightAttribute) / 12700;
                                 top = effectExtent.GetLength(names.n60B4) / 12700;
                                 bottom = effectExtent.GetLength(names.n60B5) / 12700;
 
