@@ -237,7 +237,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n60AF;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentLeftAttribute;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentRightAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60B4;
+        internal readonly Dalronia.Xml.AttributeFactory EffectExtentTopAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60B5;
         internal readonly Dalronia.Xml.AttributeFactory n60BB;
         internal readonly Dalronia.Xml.AttributeFactory n60BF;
