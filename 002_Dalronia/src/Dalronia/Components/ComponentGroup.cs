@@ -238,7 +238,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentLeftAttribute;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentRightAttribute;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentTopAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60B5;
+        internal readonly Dalronia.Xml.AttributeFactory EffectExtentBottomAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60BB;
         internal readonly Dalronia.Xml.AttributeFactory n60BF;
         internal readonly Dalronia.Xml.AttributeFactory n60C0;

@@ -2373,7 +2373,7 @@ namespace Dalronia.Formatting.Presets
                                 left = effectExtent.GetLength(names.EffectExtentLeftAttribute) / 12700;
                                 right = effectExtent.GetLength(names.EffectExtentRightAttribute) / 12700;
                                 top = effectExtent.GetLength(names.EffectExtentTopAttribute) / 12700;
-                                bottom = effectExtent.GetLength(names.n60B5) / 12700;
+                                bottom = effectExtent.GetLength(names.EffectExtentBottomAttribute) / 12700;
 
                                 placement.Offset[Span.Top] = placement.Offset[Span.Top] + (double.IsNaN(top) ? 0 : top);
                                 placement.Offset[Span.Left] =
