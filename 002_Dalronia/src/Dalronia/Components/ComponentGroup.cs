@@ -240,7 +240,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentTopAttribute;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentBottomAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60BB;
-        internal readonly Dalronia.Xml.AttributeFactory n60BF;
+        internal readonly Dalronia.Xml.AttributeFactory RelativeHeightAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60C0;
         internal readonly Dalronia.Xml.AttributeFactory n60C5;
         internal readonly Dalronia.Xml.AttributeFactory n60E6;

@@ -2482,7 +2482,7 @@ namespace Dalronia.Formatting.Presets
 
                         if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }) != null)
                         {
-                            var relativeHeight = node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.n60BF];
+                            var relativeHeight = node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.RelativeHeightAttribute];
 
                             if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.n60C0] != null)
                             {
