@@ -242,7 +242,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n60BB;
         internal readonly Dalronia.Xml.AttributeFactory RelativeHeightAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60C0;
-        internal readonly Dalronia.Xml.AttributeFactory n60C5;
+        internal readonly Dalronia.Xml.AttributeFactory WrapTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60E6;
         internal readonly Dalronia.Xml.AttributeFactory n6117;
         internal readonly Dalronia.Xml.AttributeFactory Id;

@@ -2545,7 +2545,7 @@ namespace Dalronia.Formatting.Presets
                             case 4029:
                             case 4030:
 
-                                var wrapText = child.Attributes[names.n60C5];
+                                var wrapText = child.Attributes[names.WrapTextAttribute];
 
                                 // The wrapText attribute is read without a null check, so these
                                 // wrap elements must carry it.
