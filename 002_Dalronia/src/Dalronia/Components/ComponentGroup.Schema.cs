@@ -80,7 +80,7 @@ namespace Dalronia.Components
             // The VML attributes the formatter reads on v:rect (stroked, o:hr) and v:line (from, to); the shapes do not declare
             // them (Layout/Vml/VmlSettings), so they read as absent.
             StrokedAttribute = new LaxAttributeParser(null, Name("stroked"));
-            n607F = new LaxAttributeParser(tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24), Name("hr"));
+            HorizontalRuleAttribute = new LaxAttributeParser(tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24), Name("hr"));
             n608F = new LaxAttributeParser(null, Name("from"));
             n6090 = new LaxAttributeParser(null, Name("to"));
 

@@ -1525,7 +1525,7 @@ namespace Dalronia.Formatting.Presets
             {
                 if (node.Name.LocalName.Code == 631)
                 {
-                    var sizeMode = node.Attributes[((ReportFormatter)style).FormatNames.n607F];
+                    var sizeMode = node.Attributes[((ReportFormatter)style).FormatNames.HorizontalRuleAttribute];
 
                     if (sizeMode != null && sizeMode.Type == 2)
                     {
