@@ -81,7 +81,7 @@ namespace Dalronia.Components
             // them (Layout/Vml/VmlSettings), so they read as absent.
             StrokedAttribute = new LaxAttributeParser(null, Name("stroked"));
             HorizontalRuleAttribute = new LaxAttributeParser(tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24), Name("hr"));
-            n608F = new LaxAttributeParser(null, Name("from"));
+            FromAttribute = new LaxAttributeParser(null, Name("from"));
             n6090 = new LaxAttributeParser(null, Name("to"));
 
             // Text-holding elements are the only ones that read character data.

@@ -217,7 +217,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n6028;
         internal readonly Dalronia.Xml.AttributeFactory n6065;
         internal readonly Dalronia.Xml.AttributeFactory HorizontalRuleAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n608F;
+        internal readonly Dalronia.Xml.AttributeFactory FromAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n6090;
         internal readonly Dalronia.Xml.AttributeFactory HorizontalRelativeFromAttribute;
         internal readonly Dalronia.Xml.AttributeFactory VerticalRelativeFromAttribute;

@@ -1872,7 +1872,7 @@ namespace Dalronia.Formatting.Presets
 
                         if (node.Name.LocalName.Code == 442)
                         {
-                            var from = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n608F) as Dalronia.Layout.Attributes.LengthPair;
+                            var from = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.FromAttribute) as Dalronia.Layout.Attributes.LengthPair;
 
                             var to = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n6090) as Dalronia.Layout.Attributes.LengthPair;
 
