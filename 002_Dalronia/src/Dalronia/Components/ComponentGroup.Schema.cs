@@ -82,7 +82,7 @@ namespace Dalronia.Components
             StrokedAttribute = new LaxAttributeParser(null, Name("stroked"));
             HorizontalRuleAttribute = new LaxAttributeParser(tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24), Name("hr"));
             FromAttribute = new LaxAttributeParser(null, Name("from"));
-            n6090 = new LaxAttributeParser(null, Name("to"));
+            ToAttribute = new LaxAttributeParser(null, Name("to"));
 
             // Text-holding elements are the only ones that read character data.
             TextRunContainer t = Element("t", 1378, new TextRunContainer(null, tags.Register("#PCDATA", 1), null));

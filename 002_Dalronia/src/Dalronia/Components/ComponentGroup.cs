@@ -218,7 +218,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n6065;
         internal readonly Dalronia.Xml.AttributeFactory HorizontalRuleAttribute;
         internal readonly Dalronia.Xml.AttributeFactory FromAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n6090;
+        internal readonly Dalronia.Xml.AttributeFactory ToAttribute;
         internal readonly Dalronia.Xml.AttributeFactory HorizontalRelativeFromAttribute;
         internal readonly Dalronia.Xml.AttributeFactory VerticalRelativeFromAttribute;
         internal readonly Dalronia.Xml.AttributeFactory TablePositionXAttribute;

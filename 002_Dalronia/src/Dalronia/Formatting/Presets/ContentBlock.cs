@@ -1874,7 +1874,7 @@ namespace Dalronia.Formatting.Presets
                         {
                             var from = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.FromAttribute) as Dalronia.Layout.Attributes.LengthPair;
 
-                            var to = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n6090) as Dalronia.Layout.Attributes.LengthPair;
+                            var to = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.ToAttribute) as Dalronia.Layout.Attributes.LengthPair;
 
                             if (from != null && to != null)
                             {
