@@ -172,8 +172,8 @@ namespace Dalronia.Components
             // w:numFmt (a keyword) and w:nfc (a number) are one definition: its parser reads either.
             NumberFormat = new NumberFormatAttribute(w, Name("val"));
             tags.Register("numFmt", 1261);
-            // The mark InsertSectionContent puts on a list label's tab, which ContentBlock.CreateTabState tests (n6065).
-            TabWidth = n6065 = WidthAttribute;
+            // The mark InsertSectionContent puts on a list label's tab, which ContentBlock.CreateTabState tests (ListTabMarkAttribute).
+            TabWidth = ListTabMarkAttribute = WidthAttribute;
             // A list label is text: the formatter takes its font and size from its run (CreateOutput's w:t case).
             ListLabel = t;
             TextRunContainer lvl = Element("lvl", 1210, LevelIndex, Element("start", 743, Value), Element("nfc", 1261, NumberFormat),

@@ -215,7 +215,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n5FCA;
         internal readonly Dalronia.Xml.AttributeFactory n6022;
         internal readonly Dalronia.Xml.AttributeFactory n6028;
-        internal readonly Dalronia.Xml.AttributeFactory n6065;
+        internal readonly Dalronia.Xml.AttributeFactory ListTabMarkAttribute;
         internal readonly Dalronia.Xml.AttributeFactory HorizontalRuleAttribute;
         internal readonly Dalronia.Xml.AttributeFactory FromAttribute;
         internal readonly Dalronia.Xml.AttributeFactory ToAttribute;

@@ -1331,7 +1331,7 @@ namespace Dalronia.Formatting.Presets
 
             var tab = new Dalronia.Formatting.Layout.CellLayout.Behavior2();
             var stops = ((ElementNode)Content2.SourceNode).CurrentStyle.Get<Dalronia.Document.Styling.TabStopList>(Dalronia.Document.Styling.Keys.Anchor);
-            bool isListItem = Content2.SourceNode.Attributes[((ReportFormatter)style).FormatNames.n6065] != null;
+            bool isListItem = Content2.SourceNode.Attributes[((ReportFormatter)style).FormatNames.ListTabMarkAttribute] != null;
             tab.Extent = state.Kind.MeasureSpan()[true, false].GetLength(-1d);
             // A non-zero value under this key adds an extra leading stop at that value times 20.
             // With a value of 18, the stop lands at 360. Sorting afterwards keeps the stop list in
