@@ -212,7 +212,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n5EF6;
         internal readonly Dalronia.Xml.AttributeFactory n5FB7;
         internal readonly Dalronia.Xml.AttributeFactory n5FBA;
-        internal readonly Dalronia.Xml.AttributeFactory n5FCA;
+        internal readonly Dalronia.Xml.AttributeFactory BackgroundColorAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n6022;
         internal readonly Dalronia.Xml.AttributeFactory n6028;
         internal readonly Dalronia.Xml.AttributeFactory ListTabMarkAttribute;

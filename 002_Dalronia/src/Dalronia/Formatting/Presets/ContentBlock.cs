@@ -411,9 +411,9 @@ namespace Dalronia.Formatting.Presets
                 builder[0].n2FF7(fill, 0);
             }
 
-            if (background.Attributes[names.n5FCA] != null)
+            if (background.Attributes[names.BackgroundColorAttribute] != null)
             {
-                builder.SetColor(((Dalronia.Xml.Attributes.ColorAttribute)background.Attributes[names.n5FCA]).Color, 1);
+                builder.SetColor(((Dalronia.Xml.Attributes.ColorAttribute)background.Attributes[names.BackgroundColorAttribute]).Color, 1);
             }
 
             builder.SetOrigin(Dalronia.Xml.Css.Region2.Margin, 0);
