@@ -230,7 +230,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory LeftFromTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory RightFromTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory TopFromTextAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60A6;
+        internal readonly Dalronia.Xml.AttributeFactory BottomFromTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory DistanceLeftAttribute;
         internal readonly Dalronia.Xml.AttributeFactory DistanceRightAttribute;
         internal readonly Dalronia.Xml.AttributeFactory DistanceTopAttribute;

@@ -2317,7 +2317,7 @@ namespace Dalronia.Formatting.Presets
 
                 top = frame.GetLength(names.TopFromTextAttribute) / 20;
 
-                bottom = frame.GetLength(names.n60A6) / 20;
+                bottom = frame.GetLength(names.BottomFromTextAttribute) / 20;
 
                 // Any missing frame spacing counts as 0. A negative margin on the left or right is
                 // added back to the offset, which removes the overhang.
