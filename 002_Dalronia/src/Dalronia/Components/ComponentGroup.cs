@@ -234,7 +234,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory DistanceLeftAttribute;
         internal readonly Dalronia.Xml.AttributeFactory DistanceRightAttribute;
         internal readonly Dalronia.Xml.AttributeFactory DistanceTopAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60AF;
+        internal readonly Dalronia.Xml.AttributeFactory DistanceBottomAttribute;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentLeftAttribute;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentRightAttribute;
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentTopAttribute;

@@ -2355,7 +2355,7 @@ namespace Dalronia.Formatting.Presets
                                 left = anchor.GetLength(names.DistanceLeftAttribute) / 12700;
                                 right = anchor.GetLength(names.DistanceRightAttribute) / 12700;
                                 top = anchor.GetLength(names.DistanceTopAttribute) / 12700;
-                                bottom = anchor.GetLength(names.n60AF) / 12700;
+                                bottom = anchor.GetLength(names.DistanceBottomAttribute) / 12700;
 
                                 placement.Offset[Span.Top] = placement.Offset[Span.Top] + (double.IsNaN(top) ? 0 : top);
                                 placement.Offset[Span.Left] =
