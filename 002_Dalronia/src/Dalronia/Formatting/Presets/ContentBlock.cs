@@ -193,7 +193,7 @@ namespace Dalronia.Formatting.Presets
                 switch (Content2.SourceNode.Parent.Name.LocalName.Code)
                 {
                     case 1172:
-                        var relation = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.n5FB7];
+                        var relation = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.RelationIdAttribute];
 
                         if (relation != null && !style.IsFirstPass)
                         {
