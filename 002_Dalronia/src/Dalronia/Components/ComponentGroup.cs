@@ -209,7 +209,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory WidthAttribute;
         internal readonly Dalronia.Xml.AttributeFactory WidthValue;
         internal readonly Dalronia.Xml.AttributeFactory WrapTypeAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n5EF6;
+        internal readonly Dalronia.Xml.AttributeFactory HyperlinkAnchorAttribute;
         internal readonly Dalronia.Xml.AttributeFactory RelationIdAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n5FBA;
         internal readonly Dalronia.Xml.AttributeFactory BackgroundColorAttribute;

@@ -216,7 +216,7 @@ namespace Dalronia.Formatting.Presets
                             Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(bounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Page, Canvas.Source.Host.Fonts.CreateFont(target, null, true, Content2.Tree), null));
                         }
 
-                        var anchor = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.n5EF6];
+                        var anchor = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.HyperlinkAnchorAttribute];
 
                         if (anchor != null && !style.IsFirstPass)
                         {
@@ -237,7 +237,7 @@ namespace Dalronia.Formatting.Presets
                         return;
 
                     case 3067:
-                        var link = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.n5EF6];
+                        var link = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.HyperlinkAnchorAttribute];
 
                         if (link != null && !style.IsFirstPass)
                         {
