@@ -315,7 +315,7 @@ namespace Dalronia.Layout
 			var hrefAttribute = state.Element.Attributes.Get(AttributeNames.n795A) as StringAttribute;
 			if (hrefAttribute == null)
 			{
-				hrefAttribute = state.Element.Attributes.Get(AttributeNames.n5FB7) as StringAttribute;
+				hrefAttribute = state.Element.Attributes.Get(AttributeNames.HrefAttribute) as StringAttribute;
 			}
 			if (hrefAttribute == null)
 				return;

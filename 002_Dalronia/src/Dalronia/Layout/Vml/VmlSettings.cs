@@ -38,7 +38,7 @@ namespace Dalronia.Layout
             Tag o = tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24);
             DefaultStyles = names.CssData;
             n795A = new LaxAttributeParser(null, Name("src"));
-            n5FB7 = new LaxAttributeParser(o, Name("href"));
+            HrefAttribute = new LaxAttributeParser(o, Name("href"));
             n829E = Element(v, "imagedata", 0, null, n795A);
             FillTag = Element(v, "fill", 0, null);
             StrokeTag = Element(v, "stroke", 0, null);
@@ -247,7 +247,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory Color2;
         internal readonly AttributeFactory Matrix;
         internal readonly AttributeFactory n795A;
-        internal readonly AttributeFactory n5FB7;
+        internal readonly AttributeFactory HrefAttribute;
         internal readonly AttributeFactory n7500;
         internal readonly AttributeFactory n7503;
         internal readonly AttributeFactory n7502;
