@@ -256,7 +256,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory Embed;
         internal readonly Dalronia.Xml.AttributeFactory SkipName;
         internal readonly Dalronia.Xml.AttributeFactory GroupAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n5F63;
+        internal readonly Dalronia.Xml.AttributeFactory FieldCharTypeAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n5F67;
         internal readonly Dalronia.Xml.AttributeFactory n7F2D;
         internal readonly Dalronia.Xml.AttributeFactory StyleKey;

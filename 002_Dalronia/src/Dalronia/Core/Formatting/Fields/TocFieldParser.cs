@@ -77,18 +77,18 @@ namespace Dalronia.Core.Formatting.Fields
 
         public bool ProcessFieldChar(IXmlNode node)
         {
-            // Only nodes carrying the n5F63 attribute are field markers: type 1 is begin, 2 is
+            // Only nodes carrying the FieldCharTypeAttribute attribute are field markers: type 1 is begin, 2 is
             // end, 3 is separator.
-            if (node.Attributes[options.n5F63] == null)
+            if (node.Attributes[options.FieldCharTypeAttribute] == null)
                 return false;
-            if (node.Attributes[options.n5F63].Type == 2)
+            if (node.Attributes[options.FieldCharTypeAttribute].Type == 2)
             {
                 // An end marker drops the newest entry. An end with no earlier begin makes
                 // RemoveAt(-1) throw.
                 headings.RemoveAt(headings.Count - 1);
                 return false;
             }
-            else if (node.Attributes[options.n5F63].Type == 1)
+            else if (node.Attributes[options.FieldCharTypeAttribute].Type == 1)
             {
                 ParseResult result = ParseFieldCode(node);
                 ApplyResultAfterBegin(node, result.type, result.fieldFlags);
@@ -169,9 +169,9 @@ namespace Dalronia.Core.Formatting.Fields
             }
 
             // Returns null unless the chosen element is a begin marker (type 1).
-            if (node.Attributes[options.n5F63] == null)
+            if (node.Attributes[options.FieldCharTypeAttribute] == null)
                 return null;
-            if (node.Attributes[options.n5F63].Type != 1)
+            if (node.Attributes[options.FieldCharTypeAttribute].Type != 1)
                 return null;
             return node;
         }
@@ -383,7 +383,7 @@ namespace Dalronia.Core.Formatting.Fields
                 switch (child.Name.LocalName.Id)
                 {
                     case 3642:
-                        IAttribute atr = child.Attributes[options.n5F63];
+                        IAttribute atr = child.Attributes[options.FieldCharTypeAttribute];
                         if (atr != null)
                         {
                             switch (atr.Type)
