@@ -99,7 +99,7 @@ namespace Dalronia.Core.Formatting.Fields
 
         public bool ProcessSimpleField(IXmlNode node)
         {
-            if (node.Attributes[options.n5F67] == null)
+            if (node.Attributes[options.FieldInstructionAttribute] == null)
                 return false;
             ParseResult result = ParseSimpleFieldCode(node);
             if (result.type != null)
@@ -142,7 +142,7 @@ namespace Dalronia.Core.Formatting.Fields
 
         private ParseResult ParseSimpleFieldCode(IXmlNode node)
         {
-            string txt = node.Attributes[options.n5F67].ToString();
+            string txt = node.Attributes[options.FieldInstructionAttribute].ToString();
             FieldCodeParser parser = new FieldCodeParser(txt.ToString(), Result);
             ParseResult result = parser.ParseField();
             return result;
