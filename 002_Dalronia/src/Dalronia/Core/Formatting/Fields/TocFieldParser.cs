@@ -154,13 +154,13 @@ namespace Dalronia.Core.Formatting.Fields
             if (node == null)
                 return null;
 
-            // When node is not itself the n5F6E element, its first child with that name is used
+            // When node is not itself the FieldCharName element, its first child with that name is used
             // instead.
-            if (node.Name.LocalName != options.n5F6E.LocalName)
+            if (node.Name.LocalName != options.FieldCharName.LocalName)
             {
                 for (int i1 = 0; i1 < node.Children.Count; i1++)
                 {
-                    if (node.Children[i1].Name.LocalName == options.n5F6E.LocalName)
+                    if (node.Children[i1].Name.LocalName == options.FieldCharName.LocalName)
                     {
                         node = node.Children[i1];
                         break;
