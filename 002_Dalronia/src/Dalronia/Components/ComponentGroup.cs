@@ -97,7 +97,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName Object;
         internal readonly Dalronia.Xml.QualifiedName GroupName;
         internal readonly Dalronia.Xml.QualifiedName FieldCharName;
-        internal readonly Dalronia.Xml.QualifiedName n5F7B;
+        internal readonly Dalronia.Xml.QualifiedName FieldTextName;
         internal readonly Dalronia.Xml.QualifiedName n6703;
         internal readonly Dalronia.Xml.QualifiedName n7ABC;
         internal readonly Dalronia.Xml.QualifiedName n7ACA;

@@ -350,7 +350,7 @@ namespace Dalronia.Core.Formatting.Fields
                         }
                         return false;
                     }
-                    textNode = new TextNode(options.n5F7B,
+                    textNode = new TextNode(options.FieldTextName,
                                                    child,
                                                    child.Content,
                                                    text,
@@ -361,8 +361,8 @@ namespace Dalronia.Core.Formatting.Fields
 
                 }
             }
-            ElementNode anchor = new ElementNode(options.n5F7B, target, target.Content);
-            TextNode anchorText = new TextNode(options.n5F7B,
+            ElementNode anchor = new ElementNode(options.FieldTextName, target, target.Content);
+            TextNode anchorText = new TextNode(options.FieldTextName,
                                                   anchor,
                                                   anchor.Content,
                                                   text,
