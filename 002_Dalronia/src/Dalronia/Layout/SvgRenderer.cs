@@ -543,7 +543,7 @@ namespace Dalronia.Layout
 		{
 			if (this.mode == RenderMode2.Skip)
 				return;
-			var backgroundNode = this.currentElement.FindChild(this.AttributeNames.n829E);
+			var backgroundNode = this.currentElement.FindChild(this.AttributeNames.ImageDataTag);
 			if (backgroundNode == null)
 				return;
 			PageBuilder image = null;

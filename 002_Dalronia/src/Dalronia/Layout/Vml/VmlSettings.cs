@@ -39,7 +39,7 @@ namespace Dalronia.Layout
             DefaultStyles = names.CssData;
             n795A = new LaxAttributeParser(null, Name("src"));
             HrefAttribute = new LaxAttributeParser(o, Name("href"));
-            n829E = Element(v, "imagedata", 0, null, n795A);
+            ImageDataTag = Element(v, "imagedata", 0, null, n795A);
             FillTag = Element(v, "fill", 0, null);
             StrokeTag = Element(v, "stroke", 0, null);
             PathTag = View = Element(v, "path", 0, null);
@@ -47,7 +47,7 @@ namespace Dalronia.Layout
             Transform = Element(v, "textpath", 0, null);
             n8508 = Element(names.Component01.Namespace, "txbxContent", 1431, null, names.P);
             n82A9 = Element(v, "textbox", 0, null, n8508);
-            ShapeTag = Element(v, "shape", 696, Dalronia.Layout.TextPaths.ReferencedShape.Create, DefaultStyles, n829E, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
+            ShapeTag = Element(v, "shape", 696, Dalronia.Layout.TextPaths.ReferencedShape.Create, DefaultStyles, ImageDataTag, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
             GroupTag = Element(v, "group", 2058, BoundsLayout.Create, DefaultStyles);
             LineTag = Element(v, "line", 442, Dalronia.Drawing.Layout3.RectangleLayout.Create, DefaultStyles);
             RectTag = Element(v, "rect", 631, VmlRect.Create, DefaultStyles);
@@ -199,7 +199,7 @@ namespace Dalronia.Layout
         internal readonly QualifiedName Shadow;
         internal readonly QualifiedName Transform;
         internal readonly QualifiedName View;
-        internal readonly QualifiedName n829E;
+        internal readonly QualifiedName ImageDataTag;
         internal readonly QualifiedName n82A9;
         internal readonly QualifiedName n8508;
 
