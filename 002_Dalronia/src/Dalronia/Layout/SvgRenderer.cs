@@ -568,7 +568,7 @@ namespace Dalronia.Layout
 			textBounds = Transform.TransformPoint(textBounds);
 			textBounds = canvas.State.EndArrow2.Transform(textBounds).BBox;
 
-			var textAreaNode = CurrentElement.FindChild(AttributeNames.n82A9);
+			var textAreaNode = CurrentElement.FindChild(AttributeNames.TextboxTag);
 			if (textAreaNode != null)
 			{
 				var insets = textAreaNode.Attributes[AttributeNames.n76C8] as n2EEFAttribute;

@@ -46,8 +46,8 @@ namespace Dalronia.Layout
             Shadow = Element(v, "shadow", 0, null);
             Transform = Element(v, "textpath", 0, null);
             n8508 = Element(names.Component01.Namespace, "txbxContent", 1431, null, names.P);
-            n82A9 = Element(v, "textbox", 0, null, n8508);
-            ShapeTag = Element(v, "shape", 696, Dalronia.Layout.TextPaths.ReferencedShape.Create, DefaultStyles, ImageDataTag, FillTag, StrokeTag, PathTag, Shadow, Transform, n82A9);
+            TextboxTag = Element(v, "textbox", 0, null, n8508);
+            ShapeTag = Element(v, "shape", 696, Dalronia.Layout.TextPaths.ReferencedShape.Create, DefaultStyles, ImageDataTag, FillTag, StrokeTag, PathTag, Shadow, Transform, TextboxTag);
             GroupTag = Element(v, "group", 2058, BoundsLayout.Create, DefaultStyles);
             LineTag = Element(v, "line", 442, Dalronia.Drawing.Layout3.RectangleLayout.Create, DefaultStyles);
             RectTag = Element(v, "rect", 631, VmlRect.Create, DefaultStyles);
@@ -200,7 +200,7 @@ namespace Dalronia.Layout
         internal readonly QualifiedName Transform;
         internal readonly QualifiedName View;
         internal readonly QualifiedName ImageDataTag;
-        internal readonly QualifiedName n82A9;
+        internal readonly QualifiedName TextboxTag;
         internal readonly QualifiedName n8508;
 
         // Attributes the style readers read.
