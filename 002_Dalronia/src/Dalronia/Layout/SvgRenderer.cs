@@ -576,7 +576,7 @@ namespace Dalronia.Layout
 				// added, matching the Y-up box.
 				this.page.textBoxes.Add(new TextBox(new BoundingBox(textBounds.Left + insets[0].GetLength(AttributeKind.Absolute2, this, LengthProperty.X), textBounds.Top - insets[1].GetLength(AttributeKind.Absolute2, this, LengthProperty.Y),
 					textBounds.Right - insets[2].GetLength(AttributeKind.Absolute2, this, LengthProperty.X), textBounds.Bottom + insets[3].GetLength(AttributeKind.Absolute2, this, LengthProperty.Y)),
-					textAreaNode.FindChild(AttributeNames.n8508)));
+					textAreaNode.FindChild(AttributeNames.TextboxContentTag)));
 				// The first text box gives the canvas bounds when none are set yet (infinite
 				// edges).
 				if (Double.IsInfinity(canvas.Bounds.Left) || Double.IsInfinity(canvas.Bounds.Top))

@@ -45,8 +45,8 @@ namespace Dalronia.Layout
             PathTag = View = Element(v, "path", 0, null);
             Shadow = Element(v, "shadow", 0, null);
             Transform = Element(v, "textpath", 0, null);
-            n8508 = Element(names.Component01.Namespace, "txbxContent", 1431, null, names.P);
-            TextboxTag = Element(v, "textbox", 0, null, n8508);
+            TextboxContentTag = Element(names.Component01.Namespace, "txbxContent", 1431, null, names.P);
+            TextboxTag = Element(v, "textbox", 0, null, TextboxContentTag);
             ShapeTag = Element(v, "shape", 696, Dalronia.Layout.TextPaths.ReferencedShape.Create, DefaultStyles, ImageDataTag, FillTag, StrokeTag, PathTag, Shadow, Transform, TextboxTag);
             GroupTag = Element(v, "group", 2058, BoundsLayout.Create, DefaultStyles);
             LineTag = Element(v, "line", 442, Dalronia.Drawing.Layout3.RectangleLayout.Create, DefaultStyles);
@@ -201,7 +201,7 @@ namespace Dalronia.Layout
         internal readonly QualifiedName View;
         internal readonly QualifiedName ImageDataTag;
         internal readonly QualifiedName TextboxTag;
-        internal readonly QualifiedName n8508;
+        internal readonly QualifiedName TextboxContentTag;
 
         // Attributes the style readers read.
         internal readonly AttributeFactory OnAttribute;
