@@ -42,7 +42,7 @@ namespace Dalronia.Layout {
 		}
 
 		public void Load(SvgRenderer renderer) {
-			enabled= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n77BD);
+			enabled= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.TextPathOn);
 			// This flag is read from the parent element, not from this one.
 			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.n79B6);
 			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7600);

@@ -61,7 +61,7 @@ namespace Dalronia.Layout
             names.R.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag, ShapeTypeTag);
             GroupTag.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
 
-            OnAttribute = On = n77BD = Flag("on");
+            OnAttribute = On = TextPathOn = Flag("on");
             n79B6 = StyleAttribute("fitshape");
             n7600 = StyleAttribute("fitpath");
             n7601 = StyleAttribute("trim");
@@ -225,7 +225,7 @@ namespace Dalronia.Layout
         internal readonly AttributeNode Type;
         internal readonly AttributeNode Opacity;
         internal readonly AttributeFactory Color;
-        internal readonly AttributeFactory n77BD;
+        internal readonly AttributeFactory TextPathOn;
         internal readonly AttributeNode n79B6;
         internal readonly AttributeNode n7600;
         internal readonly AttributeNode n7601;
