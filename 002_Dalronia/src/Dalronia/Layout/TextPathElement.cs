@@ -44,7 +44,7 @@ namespace Dalronia.Layout {
 		public void Load(SvgRenderer renderer) {
 			enabled= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.TextPathOn);
 			// This flag is read from the parent element, not from this one.
-			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.n79B6);
+			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.FitShape);
 			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7600);
 			fitBetweenPaths= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7601);
 			Dalronia.Xml.Attributes.StringAttribute stringAttribute = this.Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;

@@ -62,7 +62,7 @@ namespace Dalronia.Layout
             GroupTag.AddChildren(GroupTag, ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag);
 
             OnAttribute = On = TextPathOn = Flag("on");
-            n79B6 = StyleAttribute("fitshape");
+            FitShape = StyleAttribute("fitshape");
             n7600 = StyleAttribute("fitpath");
             n7601 = StyleAttribute("trim");
             FilledAttribute = Flag("filled");
@@ -226,7 +226,7 @@ namespace Dalronia.Layout
         internal readonly AttributeNode Opacity;
         internal readonly AttributeFactory Color;
         internal readonly AttributeFactory TextPathOn;
-        internal readonly AttributeNode n79B6;
+        internal readonly AttributeNode FitShape;
         internal readonly AttributeNode n7600;
         internal readonly AttributeNode n7601;
 
