@@ -45,7 +45,7 @@ namespace Dalronia.Layout {
 			enabled= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.TextPathOn);
 			// This flag is read from the parent element, not from this one.
 			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.FitShape);
-			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7600);
+			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.FitPath);
 			fitBetweenPaths= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7601);
 			Dalronia.Xml.Attributes.StringAttribute stringAttribute = this.Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;
 			// Text stays null when the attribute is absent or is not a string attribute.

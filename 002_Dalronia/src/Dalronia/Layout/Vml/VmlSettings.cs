@@ -63,7 +63,7 @@ namespace Dalronia.Layout
 
             OnAttribute = On = TextPathOn = Flag("on");
             FitShape = StyleAttribute("fitshape");
-            n7600 = StyleAttribute("fitpath");
+            FitPath = StyleAttribute("fitpath");
             n7601 = StyleAttribute("trim");
             FilledAttribute = Flag("filled");
             FillOkAttribute = Flag("fillok");
@@ -227,7 +227,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory Color;
         internal readonly AttributeFactory TextPathOn;
         internal readonly AttributeNode FitShape;
-        internal readonly AttributeNode n7600;
+        internal readonly AttributeNode FitPath;
         internal readonly AttributeNode n7601;
 
         // Attributes read as values.
