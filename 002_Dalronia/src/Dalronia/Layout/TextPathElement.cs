@@ -46,7 +46,7 @@ namespace Dalronia.Layout {
 			// This flag is read from the parent element, not from this one.
 			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.FitShape);
 			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.FitPath);
-			fitBetweenPaths= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7601);
+			fitBetweenPaths= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.Trim);
 			Dalronia.Xml.Attributes.StringAttribute stringAttribute = this.Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;
 			// Text stays null when the attribute is absent or is not a string attribute.
 			text= stringAttribute == null ? null : stringAttribute.ToString();

@@ -64,7 +64,7 @@ namespace Dalronia.Layout
             OnAttribute = On = TextPathOn = Flag("on");
             FitShape = StyleAttribute("fitshape");
             FitPath = StyleAttribute("fitpath");
-            n7601 = StyleAttribute("trim");
+            Trim = StyleAttribute("trim");
             FilledAttribute = Flag("filled");
             FillOkAttribute = Flag("fillok");
             FillColorAttribute = ColorValue("fillcolor");
@@ -228,7 +228,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory TextPathOn;
         internal readonly AttributeNode FitShape;
         internal readonly AttributeNode FitPath;
-        internal readonly AttributeNode n7601;
+        internal readonly AttributeNode Trim;
 
         // Attributes read as values.
         internal readonly AttributeFactory ColorsAttribute;
