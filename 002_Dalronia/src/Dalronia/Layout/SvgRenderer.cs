@@ -312,7 +312,7 @@ namespace Dalronia.Layout
 
 		public void DrawImage(ref PageBuilder image, BoundingBox bounds)
 		{
-			var hrefAttribute = state.Element.Attributes.Get(AttributeNames.n795A) as StringAttribute;
+			var hrefAttribute = state.Element.Attributes.Get(AttributeNames.SourceAttribute) as StringAttribute;
 			if (hrefAttribute == null)
 			{
 				hrefAttribute = state.Element.Attributes.Get(AttributeNames.HrefAttribute) as StringAttribute;

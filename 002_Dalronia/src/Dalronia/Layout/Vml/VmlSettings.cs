@@ -37,9 +37,9 @@ namespace Dalronia.Layout
             Tag v = tags.Register("urn:schemas-microsoft-com:vml", 30 << 24);
             Tag o = tags.Register("urn:schemas-microsoft-com:office:office", 31 << 24);
             DefaultStyles = names.CssData;
-            n795A = new LaxAttributeParser(null, Name("src"));
+            SourceAttribute = new LaxAttributeParser(null, Name("src"));
             HrefAttribute = new LaxAttributeParser(o, Name("href"));
-            ImageDataTag = Element(v, "imagedata", 0, null, n795A);
+            ImageDataTag = Element(v, "imagedata", 0, null, SourceAttribute);
             FillTag = Element(v, "fill", 0, null);
             StrokeTag = Element(v, "stroke", 0, null);
             PathTag = View = Element(v, "path", 0, null);
@@ -246,7 +246,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory Origin;
         internal readonly AttributeFactory Color2;
         internal readonly AttributeFactory Matrix;
-        internal readonly AttributeFactory n795A;
+        internal readonly AttributeFactory SourceAttribute;
         internal readonly AttributeFactory HrefAttribute;
         internal readonly AttributeFactory n7500;
         internal readonly AttributeFactory n7503;
