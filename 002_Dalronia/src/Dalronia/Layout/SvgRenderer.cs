@@ -337,7 +337,7 @@ namespace Dalronia.Layout
 				bounds = new BoundingBox(GetLength(ViewBox.Left, 0.0) + GetLength(ViewBox.MarginLeft, 0.0), GetLength(ViewBox.Top, 0.0) + GetLength(ViewBox.MarginTop, 0.0), GetLength(ViewBox.Width, 55.0), GetLength(ViewBox.Height, 55.0));
 			}
 
-			var af = state.Element.Attributes.Get(AttributeNames.n7500) as n2EEEAttribute;
+			var af = state.Element.Attributes.Get(AttributeNames.CropLeft) as n2EEEAttribute;
 			var cropLeft = af == null ? 0.0 : af.GetLength(AttributeKind.None, null, 1.0);
 			var af2 = state.Element.Attributes.Get(AttributeNames.n7503) as n2EEEAttribute;
 			var cropTop = af2 == null ? 0.0 : af2.GetLength(AttributeKind.None, null, 1.0);

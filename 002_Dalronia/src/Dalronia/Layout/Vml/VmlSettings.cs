@@ -96,7 +96,7 @@ namespace Dalronia.Layout
             Origin = Value("origin");
             Color2 = Value("color2");
             Matrix = Value("matrix");
-            n7500 = Value("cropleft");
+            CropLeft = Value("cropleft");
             n7503 = Value("croptop");
             n7502 = Value("cropright");
             n74FF = Value("cropbottom");
@@ -248,7 +248,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory Matrix;
         internal readonly AttributeFactory SourceAttribute;
         internal readonly AttributeFactory HrefAttribute;
-        internal readonly AttributeFactory n7500;
+        internal readonly AttributeFactory CropLeft;
         internal readonly AttributeFactory n7503;
         internal readonly AttributeFactory n7502;
         internal readonly AttributeFactory n74FF;
