@@ -339,7 +339,7 @@ namespace Dalronia.Layout
 
 			var af = state.Element.Attributes.Get(AttributeNames.CropLeft) as n2EEEAttribute;
 			var cropLeft = af == null ? 0.0 : af.GetLength(AttributeKind.None, null, 1.0);
-			var af2 = state.Element.Attributes.Get(AttributeNames.n7503) as n2EEEAttribute;
+			var af2 = state.Element.Attributes.Get(AttributeNames.CropTop) as n2EEEAttribute;
 			var cropTop = af2 == null ? 0.0 : af2.GetLength(AttributeKind.None, null, 1.0);
 			var af3 = state.Element.Attributes.Get(AttributeNames.n7502) as n2EEEAttribute;
 			var cropRight = af3 == null ? 0.0 : af3.GetLength(AttributeKind.None, null, 1.0);

@@ -97,7 +97,7 @@ namespace Dalronia.Layout
             Color2 = Value("color2");
             Matrix = Value("matrix");
             CropLeft = Value("cropleft");
-            n7503 = Value("croptop");
+            CropTop = Value("croptop");
             n7502 = Value("cropright");
             n74FF = Value("cropbottom");
             n7891 = Value("rotation");
@@ -249,7 +249,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory SourceAttribute;
         internal readonly AttributeFactory HrefAttribute;
         internal readonly AttributeFactory CropLeft;
-        internal readonly AttributeFactory n7503;
+        internal readonly AttributeFactory CropTop;
         internal readonly AttributeFactory n7502;
         internal readonly AttributeFactory n74FF;
         internal readonly AttributeFactory n7891;
