@@ -341,7 +341,7 @@ namespace Dalronia.Layout
 			var cropLeft = af == null ? 0.0 : af.GetLength(AttributeKind.None, null, 1.0);
 			var af2 = state.Element.Attributes.Get(AttributeNames.CropTop) as n2EEEAttribute;
 			var cropTop = af2 == null ? 0.0 : af2.GetLength(AttributeKind.None, null, 1.0);
-			var af3 = state.Element.Attributes.Get(AttributeNames.n7502) as n2EEEAttribute;
+			var af3 = state.Element.Attributes.Get(AttributeNames.CropRight) as n2EEEAttribute;
 			var cropRight = af3 == null ? 0.0 : af3.GetLength(AttributeKind.None, null, 1.0);
 			var af4 = state.Element.Attributes.Get(AttributeNames.n74FF) as n2EEEAttribute;
 			var cropBottom = af4 == null ? 0.0 : af4.GetLength(AttributeKind.None, null, 1.0);

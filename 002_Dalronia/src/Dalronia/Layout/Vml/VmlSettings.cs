@@ -98,7 +98,7 @@ namespace Dalronia.Layout
             Matrix = Value("matrix");
             CropLeft = Value("cropleft");
             CropTop = Value("croptop");
-            n7502 = Value("cropright");
+            CropRight = Value("cropright");
             n74FF = Value("cropbottom");
             n7891 = Value("rotation");
             n7607 = Value("flip");
@@ -250,7 +250,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory HrefAttribute;
         internal readonly AttributeFactory CropLeft;
         internal readonly AttributeFactory CropTop;
-        internal readonly AttributeFactory n7502;
+        internal readonly AttributeFactory CropRight;
         internal readonly AttributeFactory n74FF;
         internal readonly AttributeFactory n7891;
         internal readonly AttributeFactory n7607;
