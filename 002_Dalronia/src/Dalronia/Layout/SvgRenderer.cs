@@ -343,7 +343,7 @@ namespace Dalronia.Layout
 			var cropTop = af2 == null ? 0.0 : af2.GetLength(AttributeKind.None, null, 1.0);
 			var af3 = state.Element.Attributes.Get(AttributeNames.CropRight) as n2EEEAttribute;
 			var cropRight = af3 == null ? 0.0 : af3.GetLength(AttributeKind.None, null, 1.0);
-			var af4 = state.Element.Attributes.Get(AttributeNames.n74FF) as n2EEEAttribute;
+			var af4 = state.Element.Attributes.Get(AttributeNames.CropBottom) as n2EEEAttribute;
 			var cropBottom = af4 == null ? 0.0 : af4.GetLength(AttributeKind.None, null, 1.0);
 
 			// Crop fractions trim each side by that fraction of the image size. Top is reduced and

@@ -99,7 +99,7 @@ namespace Dalronia.Layout
             CropLeft = Value("cropleft");
             CropTop = Value("croptop");
             CropRight = Value("cropright");
-            n74FF = Value("cropbottom");
+            CropBottom = Value("cropbottom");
             n7891 = Value("rotation");
             n7607 = Value("flip");
             n7977 = Value("string");
@@ -251,7 +251,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory CropLeft;
         internal readonly AttributeFactory CropTop;
         internal readonly AttributeFactory CropRight;
-        internal readonly AttributeFactory n74FF;
+        internal readonly AttributeFactory CropBottom;
         internal readonly AttributeFactory n7891;
         internal readonly AttributeFactory n7607;
         internal readonly AttributeFactory n7977;
