@@ -47,7 +47,7 @@ namespace Dalronia.Layout {
 			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.FitShape);
 			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.FitPath);
 			fitBetweenPaths= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.Trim);
-			Dalronia.Xml.Attributes.StringAttribute stringAttribute = this.Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;
+			Dalronia.Xml.Attributes.StringAttribute stringAttribute = this.Attributes.Get(renderer.AttributeNames.TextPathString) as Dalronia.Xml.Attributes.StringAttribute;
 			// Text stays null when the attribute is absent or is not a string attribute.
 			text= stringAttribute == null ? null : stringAttribute.ToString();
 		}

@@ -102,7 +102,7 @@ namespace Dalronia.Layout
             CropBottom = Value("cropbottom");
             n7891 = Value("rotation");
             n7607 = Value("flip");
-            n7977 = Value("string");
+            TextPathString = Value("string");
             // v:roundrect's arcsize, not declared: Word writes it in 16.16 ("10923f"), which the null evaluator
             // RoundedRectangleShape reads it with gives as NaN.
             n7436 = StyleAttribute("arcsize");
@@ -254,7 +254,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory CropBottom;
         internal readonly AttributeFactory n7891;
         internal readonly AttributeFactory n7607;
-        internal readonly AttributeFactory n7977;
+        internal readonly AttributeFactory TextPathString;
         internal readonly AttributeFactory n76C8;
         internal readonly AttributeFactory n7436;
         internal readonly AttributeFactory StartPoint;
