@@ -571,7 +571,7 @@ namespace Dalronia.Layout
 			var textAreaNode = CurrentElement.FindChild(AttributeNames.TextboxTag);
 			if (textAreaNode != null)
 			{
-				var insets = textAreaNode.Attributes[AttributeNames.n76C8] as n2EEFAttribute;
+				var insets = textAreaNode.Attributes[AttributeNames.InsetAttribute] as n2EEFAttribute;
 				// Insets are applied as left, top, right, bottom; top is subtracted and bottom
 				// added, matching the Y-up box.
 				this.page.textBoxes.Add(new TextBox(new BoundingBox(textBounds.Left + insets[0].GetLength(AttributeKind.Absolute2, this, LengthProperty.X), textBounds.Top - insets[1].GetLength(AttributeKind.Absolute2, this, LengthProperty.Y),

@@ -119,7 +119,7 @@ namespace Dalronia.Layout
             PolylineTag.AddAnnotation(Points);
             ArcTag.AddAnnotations(StartAngle, EndAngle);
             // A text box's inset when it gives none: 0.1in 0.05in 0.1in 0.05in (left, top, right, bottom).
-            n76C8 = new LaxAttributeParser(null, Name("inset")) { InitialValue = new Dalronia.Xml.Attributes.ListAttribute(Inset(7.2), Inset(3.6), Inset(7.2), Inset(3.6)) };
+            InsetAttribute = new LaxAttributeParser(null, Name("inset")) { InitialValue = new Dalronia.Xml.Attributes.ListAttribute(Inset(7.2), Inset(3.6), Inset(7.2), Inset(3.6)) };
             // The shapes' size (coordsize, coordorigin), path, fill and stroke, and those of their v:fill, v:stroke and v:path.
             GroupTag.AddAnnotations(Size, Position);
             foreach (QualifiedName shape in new QualifiedName[] { ShapeTag, LineTag, RectTag, RoundRectTag, ArcTag, PolylineTag, OvalTag, ImageTag })
@@ -255,7 +255,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory n7891;
         internal readonly AttributeFactory n7607;
         internal readonly AttributeFactory TextPathString;
-        internal readonly AttributeFactory n76C8;
+        internal readonly AttributeFactory InsetAttribute;
         internal readonly AttributeFactory n7436;
         internal readonly AttributeFactory StartPoint;
         internal readonly AttributeFactory EndPoint;
