@@ -49,7 +49,7 @@ namespace Dalronia.Drawing.Layout3
 
 			LengthPair origin = new LengthPair(new NumberAttribute(x, AttributeKind.Absolute2), new NumberAttribute(y, AttributeKind.Absolute2));
 			LengthPair extent = new LengthPair(new NumberAttribute(width, AttributeKind.Absolute2), new NumberAttribute(height, AttributeKind.Absolute2));
-			LengthAttribute cornerRadius = Attributes.Get(renderer.AttributeNames.n7436) as LengthAttribute;
+			LengthAttribute cornerRadius = Attributes.Get(renderer.AttributeNames.ArcSize) as LengthAttribute;
 			// The corner fraction defaults to 0.2 when the attribute is missing.
 			double arcSize = (cornerRadius == null ? 0.2d : cornerRadius.GetLength(AttributeKind.None, null, 1));
 

@@ -105,7 +105,7 @@ namespace Dalronia.Layout
             TextPathString = Value("string");
             // v:roundrect's arcsize, not declared: Word writes it in 16.16 ("10923f"), which the null evaluator
             // RoundedRectangleShape reads it with gives as NaN.
-            n7436 = StyleAttribute("arcsize");
+            ArcSize = StyleAttribute("arcsize");
             // v:line's ends, v:polyline's points (numbers, two a point), v:arc's angles.
             StartPoint = new LengthPairAttribute(null, Name("from"));
             EndPoint = new LengthPairAttribute(null, Name("to"));
@@ -256,7 +256,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory n7607;
         internal readonly AttributeFactory TextPathString;
         internal readonly AttributeFactory InsetAttribute;
-        internal readonly AttributeFactory n7436;
+        internal readonly AttributeFactory ArcSize;
         internal readonly AttributeFactory StartPoint;
         internal readonly AttributeFactory EndPoint;
         internal readonly AttributeFactory Points;
