@@ -412,7 +412,7 @@ namespace Dalronia.Layout
 		{
 			if (mode == RenderMode2.Skip)
 				return;
-			var af = state.Element.Attributes.Get(AttributeNames.n7891) as n2EEEAttribute;
+			var af = state.Element.Attributes.Get(AttributeNames.Rotation) as n2EEEAttribute;
 			af = af == null ? state.Element.Attributes.Get(ViewBox.Rotation) as n2EEEAttribute : af;
 			if (af != null)
 			{

@@ -100,7 +100,7 @@ namespace Dalronia.Layout
             CropTop = Value("croptop");
             CropRight = Value("cropright");
             CropBottom = Value("cropbottom");
-            n7891 = Value("rotation");
+            Rotation = Value("rotation");
             n7607 = Value("flip");
             TextPathString = Value("string");
             // v:roundrect's arcsize, not declared: Word writes it in 16.16 ("10923f"), which the null evaluator
@@ -252,7 +252,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory CropTop;
         internal readonly AttributeFactory CropRight;
         internal readonly AttributeFactory CropBottom;
-        internal readonly AttributeFactory n7891;
+        internal readonly AttributeFactory Rotation;
         internal readonly AttributeFactory n7607;
         internal readonly AttributeFactory TextPathString;
         internal readonly AttributeFactory InsetAttribute;
