@@ -434,7 +434,7 @@ namespace Dalronia.Layout
 					page.Value = mat1.Transform((IRectangleGeometry)page.Value).BBox;
 				}
 			}
-			var af2 = state.Element.Attributes.Get(AttributeNames.n7607) as IAttribute;
+			var af2 = state.Element.Attributes.Get(AttributeNames.Flip) as IAttribute;
 			af2 = af2 == null ? state.Element.Attributes.Get(ViewBox.Flip) as IAttribute : af2;
 			if (af2 == null)
 				return;

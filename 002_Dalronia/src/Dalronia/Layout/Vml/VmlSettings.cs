@@ -101,7 +101,7 @@ namespace Dalronia.Layout
             CropRight = Value("cropright");
             CropBottom = Value("cropbottom");
             Rotation = Value("rotation");
-            n7607 = Value("flip");
+            Flip = Value("flip");
             TextPathString = Value("string");
             // v:roundrect's arcsize, not declared: Word writes it in 16.16 ("10923f"), which the null evaluator
             // RoundedRectangleShape reads it with gives as NaN.
@@ -253,7 +253,7 @@ namespace Dalronia.Layout
         internal readonly AttributeFactory CropRight;
         internal readonly AttributeFactory CropBottom;
         internal readonly AttributeFactory Rotation;
-        internal readonly AttributeFactory n7607;
+        internal readonly AttributeFactory Flip;
         internal readonly AttributeFactory TextPathString;
         internal readonly AttributeFactory InsetAttribute;
         internal readonly AttributeFactory ArcSize;
