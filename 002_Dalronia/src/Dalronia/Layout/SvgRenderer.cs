@@ -417,7 +417,7 @@ namespace Dalronia.Layout
 			if (af != null)
 			{
 				var angle = af.GetLength(AttributeKind.Radian, this, LengthProperty.Auto);
-				if (CurrentElement is n85A2)
+				if (CurrentElement is MirroredElement)
 					angle = -angle;
 				var leftRight = (Viewport.Left + Viewport.Right) / 2.0;
 				var topBottom = (Viewport.Top + Viewport.Bottom) / 2.0;

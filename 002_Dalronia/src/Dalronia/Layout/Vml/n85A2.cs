@@ -7,9 +7,9 @@ namespace Dalronia.Layout
     /// (twin: the Charting2 renderer's MirroredElement, which stands nowhere either); no caller
     /// names more of it than the type.
     /// </summary>
-    internal class n85A2 : LayoutBox
+    internal class MirroredElement : LayoutBox
     {
-        public n85A2(QualifiedName name, IXmlNode parent, XmlTree content) : base(name, parent, content)
+        public MirroredElement(QualifiedName name, IXmlNode parent, XmlTree content) : base(name, parent, content)
         {
         }
     }
