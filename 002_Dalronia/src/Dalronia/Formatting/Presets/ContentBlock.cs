@@ -408,7 +408,7 @@ namespace Dalronia.Formatting.Presets
 
             if (fill != null)
             {
-                builder[0].n2FF7(fill, 0);
+                builder[0].SetInlineImage(fill, 0);
             }
 
             if (background.Attributes[names.BackgroundColorAttribute] != null)

@@ -256,7 +256,7 @@ namespace Dalronia.Xml.Styles
 			/// Sets the inline graphic of the layer (the Word page background's fill, ContentBlock);
 			/// it stands for the layer's image, so it shares the image's priority.
 			/// </summary>
-			internal void n2FF7(Dalronia.Xml.IXmlNode value, int priority)
+			internal void SetInlineImage(Dalronia.Xml.IXmlNode value, int priority)
 			{
 				if (priority < imageCount) return;
 				inlineImage = value;
