@@ -56,7 +56,7 @@ namespace Dalronia.Components
         }
 
         /// <summary>The coded advance of a level (PageFormatter.GetNumberLabel reads the count, then advances it): Increment.</summary>
-        public void n7AD7(int level)
+        public void Advance(int level)
         {
             Increment(level);
         }

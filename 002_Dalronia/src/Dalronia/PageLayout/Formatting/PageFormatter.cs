@@ -899,7 +899,7 @@ namespace Dalronia.PageLayout.Formatting
 				// The per-level counter is read before it is advanced, and the label shows that
 				// value plus one. The first item at a level therefore gets 1, provided the counter
 				// starts at zero.
-				shapeDocument.Resources.n7AD7(index);
+				shapeDocument.Resources.Advance(index);
 
 				return generator.GetString(count + 1);
 			}
