@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// Groove and ridge are given as the literals 7 and 8, which equal the Groove and Ridge
         /// constants.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords =
             AttributeFactory.CreateAttributeMap(
             None, "none",
             Hidden, "hidden",
@@ -42,14 +42,14 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Default is none, numbered 1.
-            InitialValue = n2F27["none"];
+            InitialValue = keywords["none"];
             Inherited = true;
         }
 
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadKeyword(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, keywords))
                 ReportInvalidValue(baseUri, owner, info, parser);
         }
     }

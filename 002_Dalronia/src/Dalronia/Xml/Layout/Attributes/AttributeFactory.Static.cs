@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// Maps each accepted keyword to its attribute value; lookups are by the exact keyword
         /// text, so a spelling not listed here is not matched as a keyword.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords =
             AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Uniform, "uniform",
@@ -31,14 +31,14 @@ namespace Dalronia.Xml.Layout.Attributes
         {
             // The initial value is taken from the same map Parse reads, so the default and a
             // parsed "uniform" are the same entry.
-            InitialValue = n2F27["uniform"];
+            InitialValue = keywords["uniform"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
             // A keyword found in the map is taken as it stands; anything else goes to n2F0C with
             // the line info for handling there.
-            if (!TryReadKeyword(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, keywords))
                 ReportInvalidValue(baseUri, owner, info, parser);
         }
     }
@@ -57,7 +57,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int LastStarting = 3;
         public const int LastEnding = 4;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords =
             AttributeFactory.CreateAttributeMap(
             FirstStarting, "first-starting",
             FirstIncludingCarryover, "first-including-carryover",
@@ -68,12 +68,12 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Default is first-starting, the first entry of the map.
-            InitialValue = n2F27["first-starting"];
+            InitialValue = keywords["first-starting"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadKeyword(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, keywords))
                 ReportInvalidValue(baseUri, owner, info, parser);
         }
     }
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int PageSequence = 2;
         public const int Document = 3;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords =
             AttributeFactory.CreateAttributeMap(
             Page, "page",
             PageSequence, "page-sequence",
@@ -100,12 +100,12 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Default scope is page-sequence, not page.
-            InitialValue = n2F27["page-sequence"];
+            InitialValue = keywords["page-sequence"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadKeyword(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, keywords))
                 ReportInvalidValue(baseUri, owner, info, parser);
         }
     }
@@ -119,7 +119,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Static = 1;
         public const int Relative = 2;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords =
             AttributeFactory.CreateAttributeMap(
             Inherit, "inherit", 
             Static, "static",
@@ -128,14 +128,14 @@ namespace Dalronia.Xml.Layout.Attributes
         internal PositionType(Tag parent, Tag element)
             : base(parent, element)
         {
-            InitialValue = n2F27["static"];
+            InitialValue = keywords["static"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
             // Only a recognised keyword reaches ApplyFlags; a value sent to n2F0C leaves the
             // owner's Depth bits untouched.
-            if (!TryReadKeyword(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, keywords))
             {
                 ReportInvalidValue(baseUri, owner, info, parser);
                 return;
@@ -162,7 +162,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Normal = 2;
         public const int NonBlank = 3;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords =
             AttributeFactory.CreateAttributeMap(
             Inherit, "inherit", 
             All, "all", 
@@ -173,12 +173,12 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Default is all, the entry numbered 1.
-            InitialValue = n2F27["all"];
+            InitialValue = keywords["all"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadKeyword(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, keywords))
                 ReportInvalidValue(baseUri, owner, info, parser);
         }
     }

@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 
         private readonly Dalronia.Xml.Css.Attributes.CssAttributeParser inner;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> n2F27 =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttribute> keywords =
             AttributeFactory.CreateAttributeMap(
             Discard, "discard",
             Retain, "retain");
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadKeyword(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, keywords))
             {
                 ReportInvalidValue(baseUri, owner, info, parser);
                 return;
