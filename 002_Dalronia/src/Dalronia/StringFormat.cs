@@ -6,7 +6,7 @@ namespace Dalronia {
 	internal static class StringFormat
 	{
 		public static string Format<A>(string format, A a) {
-			n1CB7 builder = new n1CB7();
+			TextBuilder builder = new TextBuilder();
 			builder.Append<A>(format, a);
 			return builder.ToString();
 		}
@@ -15,43 +15,43 @@ namespace Dalronia {
 		/// Matches Format but calls n3BF0 on the builder instead of Append.
 		/// </summary>
 		public static string FormatDirect<A>(string format, A a) {
-			n1CB7 builder = new n1CB7();
+			TextBuilder builder = new TextBuilder();
 			builder.n3BF0<A>(format, a);
 			return builder.ToString();
 		}
 
 		public static string Format<A, B>(string format, A a, B b) {
-			n1CB7 builder = new n1CB7();
+			TextBuilder builder = new TextBuilder();
 			builder.Append<A, B>(format, a, b);
 			return builder.ToString();
 		}
 
 		public static string FormatDirect<A, B>(string format, A a, B b) {
-			n1CB7 builder = new n1CB7();
+			TextBuilder builder = new TextBuilder();
 			builder.n3BF0<A, B>(format, a, b);
 			return builder.ToString();
 		}
 
 		public static string Format<A, B, C>(string format, A a, B b, C c) {
-			n1CB7 builder = new n1CB7();
+			TextBuilder builder = new TextBuilder();
 			builder.Append<A, B, C>(format, a, b, c);
 			return builder.ToString();
 		}
 
 		public static string FormatDirect<A, B, C>(string format, A a, B b, C c) {
-			n1CB7 builder = new n1CB7();
+			TextBuilder builder = new TextBuilder();
 			builder.n3BF0<A, B, C>(format, a, b, c);
 			return builder.ToString();
 		}
 
 		public static string Format<A, B, C, D>(string format, A a, B b, C c, D d) {
-			n1CB7 builder = new n1CB7();
+			TextBuilder builder = new TextBuilder();
 			builder.Append<A, B, C, D>(format, a, b, c, d);
 			return builder.ToString();
 		}
 
 		public static string FormatDirect<A, B, C, D>(string format, A a, B b, C c, D d) {
-			n1CB7 builder = new n1CB7();
+			TextBuilder builder = new TextBuilder();
 			builder.n3BF0<A, B, C, D>(format, a, b, c, d);
 			return builder.ToString();
 		}

@@ -40,7 +40,7 @@ namespace Dalronia.Drawing.Text
 
 			public List<LayoutFrame> Tags = new List<LayoutFrame>();
 
-			public readonly n1CB7 Text = new n1CB7();
+			public readonly TextBuilder Text = new TextBuilder();
 		}
 
 		public delegate bool FontPredicate(Font font);

@@ -3,7 +3,7 @@ using System;
 namespace Dalronia.Xml.Attributes2
 {
 	using IAttribute = Dalronia.Xml.IAttribute;
-	using n1CB7 = Dalronia.TextBuilder;
+	using TextBuilder = Dalronia.TextBuilder;
     internal class BorderStyleAttribute : IAttribute, IEquatable<IAttribute>, IEquatable<BorderStyleAttribute>
     {
         private readonly int type;
@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Attributes2
             get { return type; }
         }
 
-        public void ToString(n1CB7 builder)
+        public void ToString(TextBuilder builder)
         {
             builder.Append(value);
         }
