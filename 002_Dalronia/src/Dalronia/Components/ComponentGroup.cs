@@ -241,7 +241,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory EffectExtentBottomAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60BB;
         internal readonly Dalronia.Xml.AttributeFactory RelativeHeightAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n60C0;
+        internal readonly Dalronia.Xml.AttributeFactory BehindDocumentAttribute;
         internal readonly Dalronia.Xml.AttributeFactory WrapTextAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n60E6;
         internal readonly Dalronia.Xml.AttributeFactory n6117;

@@ -2484,9 +2484,9 @@ namespace Dalronia.Formatting.Presets
                         {
                             var relativeHeight = node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.RelativeHeightAttribute];
 
-                            if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.n60C0] != null)
+                            if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.BehindDocumentAttribute] != null)
                             {
-                                if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.n60C0].Type == 4)
+                                if (node.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.AnchorName }).Attributes[names.BehindDocumentAttribute].Type == 4)
                                 {
                                     shift = -2;
                                 }
@@ -2494,7 +2494,7 @@ namespace Dalronia.Formatting.Presets
 
                             if (relativeHeight != null)
                             {
-                                // The relative height is scaled the same way. The n60C0 type 4
+                                // The relative height is scaled the same way. The BehindDocumentAttribute type 4
                                 // flag places the shape below the others.
                                 return IResourceSet.Create(((Dalronia.Xml.Attributes.LengthAttribute)relativeHeight).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) / 2147483647.0 + shift);
                             }
