@@ -28,7 +28,7 @@ namespace Dalronia.Diagrams.Shapes {
 	using ConverterContext = Dalronia.Components.ComponentGroup;
 	using StyleSheet = Dalronia.Xml.Styles.StyleSheet;
 	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
-	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Turns a drawing or picture element into a one-page PageSet, looking up shape geometry in the
@@ -116,10 +116,10 @@ namespace Dalronia.Diagrams.Shapes {
 
 					// Anchor extents are scaled by AngleScale before they become the bounding box;
 					// the cast throws if either attribute is missing or of another type.
-					var w = ((n4087Attribute)anchorEl.Attributes.Get(1278)).GetLength(AttributeKind.None,null,null);
+					var w = ((LengthAttribute)anchorEl.Attributes.Get(1278)).GetLength(AttributeKind.None,null,null);
 					w *= AngleScale;
 
-					var h = ((n4087Attribute)anchorEl.Attributes.Get(1284)).GetLength(AttributeKind.None,null,null);
+					var h = ((LengthAttribute)anchorEl.Attributes.Get(1284)).GetLength(AttributeKind.None,null,null);
 					h *= AngleScale;
 
 					var bbox = new BoundingBox(0, 0, w, h);
@@ -263,7 +263,7 @@ namespace Dalronia.Diagrams.Shapes {
 									// The amount is read in thousandths and divided by 1000 with
 									// integer division, so 50000 gives 50; values outside 0..100
 									// are ignored.
-									var opacity = (int)((n4087Attribute)amtAttr).GetLength(AttributeKind.None,null,null) / 1000;
+									var opacity = (int)((LengthAttribute)amtAttr).GetLength(AttributeKind.None,null,null) / 1000;
 
 									if (opacity >= 0 && opacity <= 100) {
 
@@ -281,7 +281,7 @@ namespace Dalronia.Diagrams.Shapes {
 
 								// Both adjustments accept only -100..100 after dividing by 1000;
 								// each runs independently, hue first and then saturation.
-								var lum = (int)((n4087Attribute)hueAttr).GetLength(AttributeKind.None,null,null) / 1000;
+								var lum = (int)((LengthAttribute)hueAttr).GetLength(AttributeKind.None,null,null) / 1000;
 
 								if (lum >= -100 && lum <= 100) {
 
@@ -293,7 +293,7 @@ namespace Dalronia.Diagrams.Shapes {
 							var satAttr = clrBarEl.Attributes[1103];
 							if (satAttr != null && satAttr.Type == -1) {
 
-								var lum = (int)((n4087Attribute)satAttr).GetLength(AttributeKind.None,null,null) / 1000;
+								var lum = (int)((LengthAttribute)satAttr).GetLength(AttributeKind.None,null,null) / 1000;
 
 								if (lum >= -100 && lum <= 100) {
 									new BitmapConverter().Process(

@@ -27,7 +27,7 @@ namespace Dalronia.PageLayout.Formatting
     using IAttribute = Dalronia.Xml.IAttribute;
     using Border2 = Dalronia.Xml.Styles.Style;
     using n7AE6 = Dalronia.Formatting.Contents.FlowDirection2;
-    using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+    using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using ContentFormatter = Dalronia.Layout.Formatting.ContentFormatter;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
@@ -219,7 +219,7 @@ namespace Dalronia.PageLayout.Formatting
 			{
 				width += columnWidths[table.n7A91 + i];
 			}
-			cellSource.Style.Set<n4087Attribute>(Keys.ImageAttribute, new NumberAttribute(width, AttributeKind.Scale));
+			cellSource.Style.Set<LengthAttribute>(Keys.ImageAttribute, new NumberAttribute(width, AttributeKind.Scale));
 			table.n783F(cell, rowSpan, columnSpan);
 		}
 
@@ -617,9 +617,9 @@ namespace Dalronia.PageLayout.Formatting
 			var source = (XmlElement)element.SourceNode;
 			if (source != null && source.TokenId == 5436)
 			{
-				if (source.Style.ContainsKey<n4087Attribute>(Keys.ImageAttribute))
+				if (source.Style.ContainsKey<LengthAttribute>(Keys.ImageAttribute))
 				{
-					extents[Side.Left].Value = (source.Style.Get<n4087Attribute>(Keys.ImageAttribute) as NumberAttribute).Number;
+					extents[Side.Left].Value = (source.Style.Get<LengthAttribute>(Keys.ImageAttribute) as NumberAttribute).Number;
 				}
 
 				while (source != null && source.Name.LocalName.Id != 5633)

@@ -2,7 +2,7 @@ using System;
 
 namespace Dalronia.Xml.Attributes {
 	using IAttribute = Dalronia.Xml.IAttribute;
-	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
@@ -10,15 +10,15 @@ namespace Dalronia.Xml.Attributes {
 	/// Arithmetic on length expressions. Replace subtracts, Add adds, Clear takes the remainder,
 	/// Remove multiplies and Move divides.
 	/// </summary>
-	internal class BinaryOperation : n4087Attribute {
+	internal class BinaryOperation : LengthAttribute {
 		
 		private readonly CollectionAction operation;
 		
-		private readonly n4087Attribute left;
+		private readonly LengthAttribute left;
 		
-		private readonly n4087Attribute right;
+		private readonly LengthAttribute right;
 		
-		public BinaryOperation(n4087Attribute left, CollectionAction operation, n4087Attribute right) {
+		public BinaryOperation(LengthAttribute left, CollectionAction operation, LengthAttribute right) {
 			// A null left side is allowed only for unary minus (Replace) and unary plus (Add).
 			// Every other operation needs both operands.
 			if (ReferenceEquals(left, null))
@@ -185,7 +185,7 @@ namespace Dalronia.Xml.Attributes {
 					&& right.Equals(other.right);
 		}
 		
-		public override bool Equals(n4087Attribute other) {
+		public override bool Equals(LengthAttribute other) {
 			return this.Equals(other as BinaryOperation);
 		}
 		

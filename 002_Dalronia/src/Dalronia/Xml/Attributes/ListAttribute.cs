@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Dalronia.Xml.Attributes {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using IAttribute = Dalronia.Xml.IAttribute;
-	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
@@ -55,11 +55,11 @@ namespace Dalronia.Xml.Attributes {
 		}
 		
 		/// <summary>
-		/// Returns null for items that are not n4087Attribute.
+		/// Returns null for items that are not LengthAttribute.
 		/// </summary>
-		public n4087Attribute this[int index] {
+		public LengthAttribute this[int index] {
 			get {
-				return items[index] as n4087Attribute;
+				return items[index] as LengthAttribute;
 			}
 		}
 		

@@ -1,14 +1,14 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
 	/// <summary>
 	/// A number with a unit. Conversion to other units happens only when a length is requested.
 	/// </summary>
-	public class NumberAttribute : n4087Attribute, System.IEquatable<NumberAttribute> {
+	public class NumberAttribute : LengthAttribute, System.IEquatable<NumberAttribute> {
 		
 		private readonly double number;
 		
@@ -104,7 +104,7 @@ namespace Dalronia.Xml.Attributes {
 			return number.Equals(other.number) && unit.Equals(other.unit);
 		}
 		
-		public override bool Equals(n4087Attribute other) {
+		public override bool Equals(LengthAttribute other) {
 			return this.Equals(other as NumberAttribute);
 		}
 		

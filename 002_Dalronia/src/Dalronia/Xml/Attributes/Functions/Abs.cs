@@ -1,7 +1,7 @@
 using System;
 
 namespace Dalronia.Xml.Attributes.Functions {
-	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
@@ -9,11 +9,11 @@ namespace Dalronia.Xml.Attributes.Functions {
 	/// Absolute value of a length expression. The sign is dropped after unit conversion, and the
 	/// unit comes from the operand.
 	/// </summary>
-	internal class Abs : n4087Attribute {
+	internal class Abs : LengthAttribute {
 		
-		private readonly n4087Attribute operand;
+		private readonly LengthAttribute operand;
 		
-		public Abs(n4087Attribute operand) {
+		public Abs(LengthAttribute operand) {
 			this.operand = operand;
 		}
 		
@@ -50,7 +50,7 @@ namespace Dalronia.Xml.Attributes.Functions {
 			return this.Equals(obj as Abs);
 		}
 		
-		public override bool Equals(n4087Attribute other) {
+		public override bool Equals(LengthAttribute other) {
 			return this.Equals(other as Abs);
 		}
 		

@@ -1,7 +1,7 @@
 using System;
 
 namespace Dalronia.Xml.Attributes.Functions {
-	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
@@ -9,13 +9,13 @@ namespace Dalronia.Xml.Attributes.Functions {
 	/// Larger of two length expressions. Both sides are brought into one unit before they are
 	/// compared.
 	/// </summary>
-	internal class Max : n4087Attribute {
+	internal class Max : LengthAttribute {
 		
-		private readonly n4087Attribute first;
+		private readonly LengthAttribute first;
 		
-		private readonly n4087Attribute second;
+		private readonly LengthAttribute second;
 		
-		public Max(n4087Attribute first, n4087Attribute second) {
+		public Max(LengthAttribute first, LengthAttribute second) {
 			this.first = first;
 			this.second = second;
 		}
@@ -49,7 +49,7 @@ namespace Dalronia.Xml.Attributes.Functions {
 			return first.Equals(Max.first) && second.Equals(Max.second);
 		}
 		
-		public override bool Equals(n4087Attribute other) {
+		public override bool Equals(LengthAttribute other) {
 			return this.Equals(other as Max);
 		}
 		

@@ -1,5 +1,5 @@
 namespace Dalronia.Xml.Attributes.Functions {
-	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
@@ -7,9 +7,9 @@ namespace Dalronia.Xml.Attributes.Functions {
 	/// Applies a unary delegate to a unitless operand value. The name is used for output and for
 	/// equality.
 	/// </summary>
-	internal class NamedFunction : n4087Attribute {
+	internal class NamedFunction : LengthAttribute {
 		
-		private readonly n4087Attribute operand;
+		private readonly LengthAttribute operand;
 		
 		private readonly NamedFunction.UnaryOperation operation;
 		
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Attributes.Functions {
 		
 		private readonly object state;
 		
-		public NamedFunction(n4087Attribute operand, NamedFunction.UnaryOperation operation, string name, object state) {
+		public NamedFunction(LengthAttribute operand, NamedFunction.UnaryOperation operation, string name, object state) {
 			this.operand = operand;
 			this.operation = operation;
 			this.name = name;
@@ -65,7 +65,7 @@ namespace Dalronia.Xml.Attributes.Functions {
 			return this.Equals(obj as NamedFunction);
 		}
 		
-		public override bool Equals(n4087Attribute other) {
+		public override bool Equals(LengthAttribute other) {
 			return this.Equals(other as NamedFunction);
 		}
 		

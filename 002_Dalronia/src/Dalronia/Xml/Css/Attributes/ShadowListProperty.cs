@@ -4,7 +4,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using IAttribute = Dalronia.Xml.IAttribute;
-	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Css.Attributes
 
                 while (!text.SkipWhitespace(ref i))
                 {
-                    n4087Attribute length;
+                    LengthAttribute length;
                     IAttribute color;
 
                     // An entry that does not start with a number must be a colour followed by a
