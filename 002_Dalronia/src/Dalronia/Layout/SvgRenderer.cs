@@ -24,7 +24,7 @@ namespace Dalronia.Layout
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using Layout2 = Dalronia.TextData;
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
-	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IAttribute = Dalronia.Xml.IAttribute;
 	using MatrixMapping = Dalronia.Xml.Svg.MatrixMapping;
@@ -337,13 +337,13 @@ namespace Dalronia.Layout
 				bounds = new BoundingBox(GetLength(ViewBox.Left, 0.0) + GetLength(ViewBox.MarginLeft, 0.0), GetLength(ViewBox.Top, 0.0) + GetLength(ViewBox.MarginTop, 0.0), GetLength(ViewBox.Width, 55.0), GetLength(ViewBox.Height, 55.0));
 			}
 
-			var af = state.Element.Attributes.Get(AttributeNames.CropLeft) as n2EEEAttribute;
+			var af = state.Element.Attributes.Get(AttributeNames.CropLeft) as LengthAttribute;
 			var cropLeft = af == null ? 0.0 : af.GetLength(AttributeKind.None, null, 1.0);
-			var af2 = state.Element.Attributes.Get(AttributeNames.CropTop) as n2EEEAttribute;
+			var af2 = state.Element.Attributes.Get(AttributeNames.CropTop) as LengthAttribute;
 			var cropTop = af2 == null ? 0.0 : af2.GetLength(AttributeKind.None, null, 1.0);
-			var af3 = state.Element.Attributes.Get(AttributeNames.CropRight) as n2EEEAttribute;
+			var af3 = state.Element.Attributes.Get(AttributeNames.CropRight) as LengthAttribute;
 			var cropRight = af3 == null ? 0.0 : af3.GetLength(AttributeKind.None, null, 1.0);
-			var af4 = state.Element.Attributes.Get(AttributeNames.CropBottom) as n2EEEAttribute;
+			var af4 = state.Element.Attributes.Get(AttributeNames.CropBottom) as LengthAttribute;
 			var cropBottom = af4 == null ? 0.0 : af4.GetLength(AttributeKind.None, null, 1.0);
 
 			// Crop fractions trim each side by that fraction of the image size. Top is reduced and
@@ -374,7 +374,7 @@ namespace Dalronia.Layout
 
 		public Double GetLength(AttributeFactory attribute, Double defaultValue)
 		{
-			var af = state.Element.Attributes.Get(attribute) as n2EEEAttribute;
+			var af = state.Element.Attributes.Get(attribute) as LengthAttribute;
 			if (af != null)
 			{
 				var length = af.GetLength(AttributeKind.Absolute2, this, LengthProperty.Radius);
@@ -412,8 +412,8 @@ namespace Dalronia.Layout
 		{
 			if (mode == RenderMode2.Skip)
 				return;
-			var af = state.Element.Attributes.Get(AttributeNames.Rotation) as n2EEEAttribute;
-			af = af == null ? state.Element.Attributes.Get(ViewBox.Rotation) as n2EEEAttribute : af;
+			var af = state.Element.Attributes.Get(AttributeNames.Rotation) as LengthAttribute;
+			af = af == null ? state.Element.Attributes.Get(ViewBox.Rotation) as LengthAttribute : af;
 			if (af != null)
 			{
 				var angle = af.GetLength(AttributeKind.Radian, this, LengthProperty.Auto);
@@ -780,7 +780,7 @@ namespace Dalronia.Layout
 			return new PointD(Transform.MapX(x), Transform.MapY(y));
 		}
 
-		public override Double MapNegate(n2EEEAttribute value)
+		public override Double MapNegate(LengthAttribute value)
 		{
 			// The angles a VML path maps are an elliptic arc's, whose vertical radius takes the flip
 			// (MapDeltaY): they pass unchanged.

@@ -11,7 +11,7 @@ namespace Dalronia.Layout.Attributes
 	/// Evaluates one shape formula. function selects the operation and first, second and third are
 	/// its arguments, evaluated again on every call.
 	/// </summary>
-	public class FormulaAttribute : n2EEEAttribute
+	public class FormulaAttribute : LengthAttribute
 	{
 		public const int Val = 2;
 		public const int Sum = 3;
@@ -38,13 +38,13 @@ namespace Dalronia.Layout.Attributes
 		/// </summary>
 		private readonly double angleUnit = 0.017453292519943295 / Math.Pow(2, 16);
 		
-		private readonly n2EEEAttribute first;
-		private readonly n2EEEAttribute second;
-		private readonly n2EEEAttribute third;
+		private readonly LengthAttribute first;
+		private readonly LengthAttribute second;
+		private readonly LengthAttribute third;
 		private readonly int function;
 		
 
-		public FormulaAttribute(n2EEEAttribute first, n2EEEAttribute second, n2EEEAttribute third, int function)
+		public FormulaAttribute(LengthAttribute first, LengthAttribute second, LengthAttribute third, int function)
 		{
 			this.first = first;
 			this.second = second;
@@ -249,7 +249,7 @@ namespace Dalronia.Layout.Attributes
 			return (int) (value + 0.5);
 		}
 
-		public override bool Equals(n2EEEAttribute other)
+		public override bool Equals(LengthAttribute other)
 		{
 			FormulaAttribute formula = other as FormulaAttribute;
 			if (formula == null)

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Svg.Elements
 {
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IAttribute = Dalronia.Xml.IAttribute;
-	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Text-bearing element that can be stretched to a target length; scales flow from parent to
 	/// children.
@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Svg.Elements
 
 		public static double Get(IAttribute attribute, RenderContext context, object property)
 		{
-			return ((n2EEEAttribute) attribute).GetLength(AttributeKind.Absolute2, context, property);
+			return ((LengthAttribute) attribute).GetLength(AttributeKind.Absolute2, context, property);
 		}
 
 		/// <summary>
@@ -113,7 +113,7 @@ namespace Dalronia.Xml.Svg.Elements
 					TextBuffer.TextElement r = dr.Element;
 					if (r.IsRenderable)
 					{
-						table[dr.Index].Rotate = ((n2EEEAttribute) values.Items[n]).GetLength(AttributeKind.Radian, context, Drawing.UnitResolverBase.LengthProperty.Auto);
+						table[dr.Index].Rotate = ((LengthAttribute) values.Items[n]).GetLength(AttributeKind.Radian, context, Drawing.UnitResolverBase.LengthProperty.Auto);
 						// A single rotate value applies to every character; with several, each
 						// character takes the next one and any characters left over keep no value.
 						if (values.Items.Count > 1)
@@ -138,14 +138,14 @@ namespace Dalronia.Xml.Svg.Elements
 			IAttribute attribute = Attributes[Schema.WordSpacing];
 			if (attribute == null || attribute.Type == 1)
 				return 0;
-			return ((n2EEEAttribute) attribute).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
+			return ((LengthAttribute) attribute).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
 		}
 		protected double GetTrailingSpace(RenderContext context)
 		{
 			IAttribute attribute = Attributes[Schema.LetterSpacing];
 			if (attribute == null || attribute.Type == 1)
 				return 0;
-			return ((n2EEEAttribute) attribute).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
+			return ((LengthAttribute) attribute).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
 		}
 		/// <summary>
 		/// Sums lengths that do not scale into fixedWidth; a child with its own length attribute
@@ -157,7 +157,7 @@ namespace Dalronia.Xml.Svg.Elements
 			if (widths != null)
 				for (int i = 0; i < widths.Items.Count; ++i)
 				{
-					fixedWidth += ((n2EEEAttribute) widths.Items[i]).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
+					fixedWidth += ((LengthAttribute) widths.Items[i]).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
 				}
 
 			if (Children != null)
@@ -166,7 +166,7 @@ namespace Dalronia.Xml.Svg.Elements
 					ScalableElement element = child as ScalableElement;
 					if (element != null)
 					{
-						n2EEEAttribute length = element.Attributes[Schema.TextLength] as n2EEEAttribute;
+						LengthAttribute length = element.Attributes[Schema.TextLength] as LengthAttribute;
 						if (length == null)
 							element.MeasureSpacing(ref spacing, ref textWidth, ref fixedWidth, context);
 						else
@@ -204,7 +204,7 @@ namespace Dalronia.Xml.Svg.Elements
 		/// </summary>
 		protected virtual void PropagateScale(double verticalScale, double horizontalScale, RenderContext context)
 		{
-			n2EEEAttribute lengthAttribute = Attributes[Schema.TextLength] as n2EEEAttribute;
+			LengthAttribute lengthAttribute = Attributes[Schema.TextLength] as LengthAttribute;
 			if (lengthAttribute == null)
 			{
 				VerticalScale = verticalScale;
