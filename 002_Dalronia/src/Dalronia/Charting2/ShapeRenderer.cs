@@ -499,7 +499,7 @@ namespace Dalronia.Charting2 {
             if (textBox != null) {
                 // A missing inset attribute falls back to the shared default. The insets move each
                 // edge inward, with top lowered and bottom raised because y points up.
-                Xml.Attributes.n4088Attribute inset = textBox.Attributes[2746] as Xml.Attributes.n4088Attribute ?? Dalronia.Charting.Attributes.n80B9.n92F5;
+                Xml.Attributes.ListAttribute inset = textBox.Attributes[2746] as Xml.Attributes.ListAttribute ?? Dalronia.Charting.Attributes.n80B9.n92F5;
                 page.Blocks.Add(new Dalronia.Publisher.Paging.TextBox(new BoundingBox(
                     box.Left + inset[0].GetLength(Xml.Attributes.AttributeKind.Scale, this, Drawing.ViewportBase.n44E4.X),
                     box.Top - inset[1].GetLength(Xml.Attributes.AttributeKind.Scale, this, Drawing.ViewportBase.n44E4.Y),

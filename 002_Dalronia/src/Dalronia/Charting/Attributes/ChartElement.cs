@@ -19,15 +19,15 @@ namespace Dalronia.Charting2
         protected internal GradientFill Labels;
         protected internal ShapeEffect Grid;
         protected internal ElementRenderer Renderer;
-        protected internal n4088Attribute Style;
+        protected internal ListAttribute Style;
         protected bool Loaded;
         protected internal double?[] Values;
         protected internal PointAttribute Offset;
         protected internal BoundingBox Bounds;
-        protected internal n4088Attribute Border;
+        protected internal ListAttribute Border;
 
         public double BaseWidth, BaseHeight;
-        private n4088Attribute items;
+        private ListAttribute items;
         public Stack<int> VisitStack;
 
         public ChartElement(ElementDefinition element, IXmlNode parent, XmlTree text) : base(element, parent, text)
@@ -47,7 +47,7 @@ namespace Dalronia.Charting2
             // Evaluate.
             BaseWidth = 100;
             BaseHeight = 100;
-            items = new n4088Attribute();
+            items = new ListAttribute();
             VisitStack = new Stack<int>();
 
             Labels = new GradientFill();
@@ -125,7 +125,7 @@ namespace Dalronia.Charting2
                 else Bounds = new BoundingBox(mod.ComputeX(renderer), mod.ComputeY(renderer), mod.ComputeX(renderer) + 1000, mod.ComputeY(renderer) + 1000);
             }
 
-            var adjustments = Attributes.Get(61) as n4088Attribute;
+            var adjustments = Attributes.Get(61) as ListAttribute;
             if (adjustments != null)
             {
                 // Extra adjustment values beyond the eight slots are ignored. Missing ones keep
@@ -163,19 +163,19 @@ namespace Dalronia.Charting2
             if (style != null)
             {
                 Offset = style.Attributes.Get(3041) as PointAttribute;
-                Style = style.Attributes.Get(5854) as n4088Attribute;
-                Border = style.Attributes.Get(5470) as n4088Attribute;
+                Style = style.Attributes.Get(5854) as ListAttribute;
+                Border = style.Attributes.Get(5470) as ListAttribute;
             }
             // The element's own attribute is used only when the style node supplied none.
-            Style = Style ?? Attributes.Get(3972) as n4088Attribute;
+            Style = Style ?? Attributes.Get(3972) as ListAttribute;
         }
 
         #region public virtual void Prepare(ShapeRenderer renderer)
         public virtual void Prepare(ShapeRenderer renderer) { }
         #endregion
 
-        #region public n4088Attribute Items
-        public n4088Attribute Items
+        #region public ListAttribute Items
+        public ListAttribute Items
         {
             get { return items; }
             set { items = value; }

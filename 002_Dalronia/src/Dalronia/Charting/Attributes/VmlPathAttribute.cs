@@ -72,11 +72,11 @@ namespace Dalronia.Charting.Attributes {
 		/// Parses the whole command string into one VmlPathAttribute per 'e'; any unknown command
 		/// or a short first argument list rewinds index to where it started and returns null.
 		/// </summary>
-		public static n4088Attribute Parse(CompositeFormat value, ref int index) {
+		public static ListAttribute Parse(CompositeFormat value, ref int index) {
 			bool parsingError = false;
 			int initialIndex = index;
 			LengthAttribute[] args = new LengthAttribute[] { null, null, null, null, null, null, null, null, null };
-			n4088Attribute result = new n4088Attribute();
+			ListAttribute result = new ListAttribute();
 			ClipPath<LengthAttribute> pointList = new ClipPath<LengthAttribute>();
             // Counts segments drawn since the last moveto; more than one is treated as a closed
             // outline when deciding fill at 'm' or 'e'.

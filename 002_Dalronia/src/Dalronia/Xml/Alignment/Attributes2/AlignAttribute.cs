@@ -4,7 +4,7 @@ using Dalronia.Xml;
 using Dalronia.Collections;
 namespace Dalronia.Xml.Alignment.Attributes2
 {
-	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using IAttribute = Dalronia.Xml.IAttribute;

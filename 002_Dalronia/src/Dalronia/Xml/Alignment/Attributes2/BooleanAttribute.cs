@@ -5,7 +5,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml;
 namespace Dalronia.Xml.Alignment.Attributes2
 {
-	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using IAttribute = Dalronia.Xml.IAttribute;
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		{
 			int position = 0;
 			
-			n4088Attribute v1 = ReadKeyedList(input, ref position, node, keywords);
+			ListAttribute v1 = ReadKeyedList(input, ref position, node, keywords);
 			
 			// The value is stored only when the whole input is a list of true or false keywords
 			// with nothing left over.

@@ -1,6 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using IAttribute = Dalronia.Xml.IAttribute;
@@ -50,7 +50,7 @@ namespace Dalronia.Xml.Css.Attributes
                 return;
 
             // The list is created with the code of Accent and the whole text.
-            n4088Attribute list = new n4088Attribute(Accent, text);
+            ListAttribute list = new ListAttribute(Accent, text);
 
             int i = 0;
 

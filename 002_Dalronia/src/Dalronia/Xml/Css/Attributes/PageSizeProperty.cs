@@ -1,6 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using IAttribute = Dalronia.Xml.IAttribute;
@@ -52,7 +52,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             if (!TryReadKeyword(text, node, keywords))
             {
-                n4088Attribute list = new n4088Attribute();
+                ListAttribute list = new ListAttribute();
                 int i = 0;
                 IAttribute item;
 

@@ -1,6 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using IAttribute = Dalronia.Xml.IAttribute;
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
             if (!TryReadKeyword(text, node, keywords))
             {
                 int i = 0;
-                n4088Attribute shadow = new n4088Attribute();
+                ListAttribute shadow = new ListAttribute();
 
                 while (!text.SkipWhitespace(ref i))
                 {

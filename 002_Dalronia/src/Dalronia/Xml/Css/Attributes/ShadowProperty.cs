@@ -1,6 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using IAttribute = Dalronia.Xml.IAttribute;
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Css.Attributes
             // The colour is tried first; when absent it is tried again after the numbers, so both
             // "red 2px 2px" and "2px 2px red" are read.
             IAttribute color = ReadColorValue(text, ref i, node, null);
-            n4088Attribute list = ReadNumericList(text, ref i, node);
+            ListAttribute list = ReadNumericList(text, ref i, node);
 
             if (color == null)
                 color = ReadColorValue(text, ref i, node, null);

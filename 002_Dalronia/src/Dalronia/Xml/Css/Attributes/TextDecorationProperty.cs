@@ -1,6 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using IAttribute = Dalronia.Xml.IAttribute;
@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes
     // none | [ underline || overline || line-through || blink ]
     internal class TextDecorationProperty : ValueListProperty
     {
-        private n4088Attribute defaultValue;
+        private ListAttribute defaultValue;
 
         private readonly Xml.Collections.KeywordValueCollection keywords = new Xml.Collections.KeywordValueCollection();
 
@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
 
             // The default is a one-item list holding none, so callers reading DefaultValue get the
             // same list shape a parsed value has, not a single keyword.
-            defaultValue = new n4088Attribute(
+            defaultValue = new ListAttribute(
                                                        new IAttribute[] { new AttributeValue(TextDecorationProperty.None, "none") }
                                         );
         }
