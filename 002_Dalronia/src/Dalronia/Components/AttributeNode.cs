@@ -7,7 +7,7 @@ using Dalronia.Xml.Css.Attributes;
 using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 using IAttribute = Dalronia.Xml.IAttribute;
 using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 using n2F4BAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 
 namespace Dalronia.Components
@@ -108,7 +108,7 @@ namespace Dalronia.Components
             System.Collections.Generic.List<IAttribute> items = new System.Collections.Generic.List<IAttribute>();
             foreach (string part in parts)
                 items.Add(new StringAttribute(part));
-            node.Attributes[this] = new n2EEFAttribute(items.ToArray());
+            node.Attributes[this] = new ListAttribute(items.ToArray());
             return true;
         }
 
@@ -116,7 +116,7 @@ namespace Dalronia.Components
         {
             int position = 0;
 
-            n2EEFAttribute list = ReadKeyedList(text, ref position, node, table);
+            ListAttribute list = ReadKeyedList(text, ref position, node, table);
 
             // The value counts only if the reader consumed the entire text. A trailing remainder
             // rejects it.
@@ -132,7 +132,7 @@ namespace Dalronia.Components
         {
             int position = 0;
 
-            n2EEFAttribute list = ReadNumericList(text, ref position, node);
+            ListAttribute list = ReadNumericList(text, ref position, node);
 
             // As above, the whole text must be consumed.
             if (position == text.Length && list != null)

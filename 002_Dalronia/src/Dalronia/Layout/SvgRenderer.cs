@@ -25,7 +25,7 @@ namespace Dalronia.Layout
 	using Layout2 = Dalronia.TextData;
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IAttribute = Dalronia.Xml.IAttribute;
 	using MatrixMapping = Dalronia.Xml.Svg.MatrixMapping;
 	internal class SvgRenderer : UnitResolverBase
@@ -571,7 +571,7 @@ namespace Dalronia.Layout
 			var textAreaNode = CurrentElement.FindChild(AttributeNames.TextboxTag);
 			if (textAreaNode != null)
 			{
-				var insets = textAreaNode.Attributes[AttributeNames.InsetAttribute] as n2EEFAttribute;
+				var insets = textAreaNode.Attributes[AttributeNames.InsetAttribute] as ListAttribute;
 				// Insets are applied as left, top, right, bottom; top is subtracted and bottom
 				// added, matching the Y-up box.
 				this.page.textBoxes.Add(new TextBox(new BoundingBox(textBounds.Left + insets[0].GetLength(AttributeKind.Absolute2, this, LengthProperty.X), textBounds.Top - insets[1].GetLength(AttributeKind.Absolute2, this, LengthProperty.Y),

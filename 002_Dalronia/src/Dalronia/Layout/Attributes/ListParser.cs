@@ -20,7 +20,7 @@ namespace Dalronia.Layout.Attributes {
 			int colorState = -1;
 			LengthValue length;
 			n2F4BAttribute color;
-			n2EEFAttribute list= new n2EEFAttribute();
+			ListAttribute list= new ListAttribute();
 			while(text.n2B4E(',', ref position)) {
 				if ((length= ParseNumber(text, ref position)) == null) {
 					break;

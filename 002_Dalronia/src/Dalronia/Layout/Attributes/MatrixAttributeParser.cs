@@ -21,7 +21,7 @@ namespace Dalronia.Layout.Attributes
 
         public override void Parse(FormatTemplate value, Dalronia.Xml.IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            n2EEFAttribute matrix = new n2EEFAttribute(6);
+            ListAttribute matrix = new ListAttribute(6);
             int idx = 0, pos = 0;
             double val;
             FormatTemplate _source = value.Trim();

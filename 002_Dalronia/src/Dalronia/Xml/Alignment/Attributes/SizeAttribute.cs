@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 
 		public override void Parse(ParseContext value, TreeNode2 node, IXmlLineInfo lineInfo, LineInfo location)
 		{
-			n2EEFAttribute list = new n2EEFAttribute();
+			ListAttribute list = new ListAttribute();
 
 			int position = 0;
 			if (value.SkipWhitespace(ref position))

@@ -5,7 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 			if (TryReadKeyword(value, element, keywords))
 				return;
 
-			n2EEFAttribute list = new n2EEFAttribute();
+			ListAttribute list = new ListAttribute();
 
 			int index = 0;
 			while (index < value.Length) {

@@ -6,7 +6,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IAttribute = Dalronia.Xml.IAttribute;
 	public class NormalStylesheetAttribute : AttributeBase
 	{
@@ -57,7 +57,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 			// Otherwise the text is read as a list of items, each parsed in turn from the current
 			// index.
-			n2EEFAttribute value = new n2EEFAttribute();
+			ListAttribute value = new ListAttribute();
 			int index = 0;
 			IAttribute attribute;
 			// The loop stops at the end of the text or at the first item that cannot be read.

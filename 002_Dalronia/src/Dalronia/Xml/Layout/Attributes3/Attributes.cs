@@ -4,7 +4,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using IAttribute = Dalronia.Xml.IAttribute;
 	#region VerticalAlignAttribute
@@ -36,7 +36,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			int position = 0;
-			n2EEFAttribute list = ReadKeyedList(context, ref position, node, values);
+			ListAttribute list = ReadKeyedList(context, ref position, node, values);
 			if (!context.SkipWhitespace(ref position))
 			{
 				node.Attributes[this] = list;

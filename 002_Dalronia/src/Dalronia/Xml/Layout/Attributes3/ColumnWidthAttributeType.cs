@@ -6,7 +6,7 @@ using Dalronia.Xml.Css.Attributes;
 namespace Dalronia.Xml.Layout.Attributes3
 {
 	using LengthValue = Dalronia.Xml.Attributes.LengthAttribute;
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
 		{
 			int offset = 0;
-			n2EEFAttribute value = new n2EEFAttribute(10);
+			ListAttribute value = new ListAttribute(10);
 			while (offset < data.Length)
 			{
 				LengthValue lengthValue = ReadLength (data, ref offset);

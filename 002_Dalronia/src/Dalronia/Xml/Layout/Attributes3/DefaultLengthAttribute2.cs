@@ -4,7 +4,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Collections = Dalronia.Collections;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
@@ -64,14 +64,14 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         public const int Center = 3;
         public const int DecimalPoint = 4;
 
-        private readonly n2EEFAttribute defaultValue;
+        private readonly ListAttribute defaultValue;
         private readonly Collections.StringKeyDictionary<IAttribute> keywords =
 			AttributeFactory.CreateAttributeMap(1, "left",2, "right",3, "center",4, "decimalpoint");
 
         public AlignmentAttribute2(Tag localName, Tag namespaceName)
             : base(localName, namespaceName) {
             // Default is a one-item list holding the left keyword.
-            defaultValue = new n2EEFAttribute(1);
+            defaultValue = new ListAttribute(1);
             defaultValue.Items.Add(keywords["left"]);
         }
 
@@ -89,7 +89,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			}
 
 			position++;
-			n2EEFAttribute list = ReadKeyedList(value, ref position, element, keywords);
+			ListAttribute list = ReadKeyedList(value, ref position, element, keywords);
 			value.SkipWhitespace(ref position);
 			// After the list, whitespace is skipped and a closing brace is required.
 			if (value[position] != '}') {
@@ -130,7 +130,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
 			int position = 0;
-			n2EEFAttribute list = ReadKeyedList(value, ref position, element, keywords);
+			ListAttribute list = ReadKeyedList(value, ref position, element, keywords);
 			if (list != null && !value.SkipWhitespace(ref position))
 				element.Attributes[this] = list;
 			else

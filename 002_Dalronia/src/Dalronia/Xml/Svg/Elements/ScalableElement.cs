@@ -7,7 +7,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Svg.Elements
 {
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IAttribute = Dalronia.Xml.IAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
@@ -42,7 +42,7 @@ namespace Dalronia.Xml.Svg.Elements
 		{
 			FilteredCursor dr = new FilteredCursor(SourceText);
 
-			n2EEFAttribute values = Attributes[Schema.XList] as n2EEFAttribute;
+			ListAttribute values = Attributes[Schema.XList] as ListAttribute;
 			int n;
 			// Values are consumed only by renderable characters; extra characters or extra values
 			// are ignored.
@@ -58,7 +58,7 @@ namespace Dalronia.Xml.Svg.Elements
 					}
 				}
 
-			values = Attributes[Schema.YList] as n2EEFAttribute;
+			values = Attributes[Schema.YList] as ListAttribute;
 			if (values != null)
 			{
 				n = 0;
@@ -76,7 +76,7 @@ namespace Dalronia.Xml.Svg.Elements
 				}
 			}
 
-			if ((values = Attributes[Schema.Dx] as n2EEFAttribute) != null)
+			if ((values = Attributes[Schema.Dx] as ListAttribute) != null)
 			{
 				n = 0;
 				dr.SetTo(SourceText);
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.Svg.Elements
 					}
 				}
 			}
-			if ((values = Attributes[Schema.Dy] as n2EEFAttribute) != null)
+			if ((values = Attributes[Schema.Dy] as ListAttribute) != null)
 			{
 				n = 0;
 				dr.SetTo(SourceText);
@@ -104,7 +104,7 @@ namespace Dalronia.Xml.Svg.Elements
 					}
 				}
 			}
-			if ((values = Attributes[Schema.Rotate] as n2EEFAttribute) != null)
+			if ((values = Attributes[Schema.Rotate] as ListAttribute) != null)
 			{
 				n = 0;
 				dr.SetTo(SourceText);
@@ -153,7 +153,7 @@ namespace Dalronia.Xml.Svg.Elements
 		/// </summary>
 		protected virtual void MeasureSpacing(ref double spacing, ref double textWidth, ref double fixedWidth, RenderContext context)
 		{
-			n2EEFAttribute widths = Attributes[Schema.Dx] as n2EEFAttribute;
+			ListAttribute widths = Attributes[Schema.Dx] as ListAttribute;
 			if (widths != null)
 				for (int i = 0; i < widths.Items.Count; ++i)
 				{
