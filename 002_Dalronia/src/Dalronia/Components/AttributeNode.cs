@@ -8,7 +8,7 @@ using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 using IAttribute = Dalronia.Xml.IAttribute;
 using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
-using n2F4BAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 
 namespace Dalronia.Components
 {
@@ -179,13 +179,13 @@ namespace Dalronia.Components
                 // text is the four characters ending at position: the one before the digits plus
                 // the three digits.
                 position = start;
-                return new n2F4BAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance,
+                return new ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance,
                                                                   new double[] { Red1 / 15.0, Green1 / 15.0, Blue1 / 15.0 }),
                                  text.ToString(position - 4, 4));
             }
             // Long form: digits pair up as RR GG BB. For example "ff8000" gives 255/255, 128/255,
             // 0/255.
-            return new n2F4BAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance,
+            return new ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance,
                                                               new double[] { ((Red1 << 4) + Green1) / 255.0, ((Blue1 << 4) + Red2) / 255.0, ((Green2 << 4) + Blue2) / 255.0 }),
                              text.ToString(position - 6, 6));
         }

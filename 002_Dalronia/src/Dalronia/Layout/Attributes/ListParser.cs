@@ -19,7 +19,7 @@ namespace Dalronia.Layout.Attributes {
 			// round.
 			int colorState = -1;
 			LengthValue length;
-			n2F4BAttribute color;
+			ColorAttribute color;
 			ListAttribute list= new ListAttribute();
 			while(text.n2B4E(',', ref position)) {
 				if ((length= ParseNumber(text, ref position)) == null) {
