@@ -2,7 +2,6 @@ using System;
 
 namespace Dalronia.Xml.Attributes {
 	using IAttribute = Dalronia.Xml.IAttribute;
-	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
