@@ -3,7 +3,6 @@ using System.Collections.Generic;
 namespace Dalronia.Xml.Attributes {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using IAttribute = Dalronia.Xml.IAttribute;
-	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
