@@ -1,7 +1,6 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
