@@ -258,7 +258,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory GroupAttribute;
         internal readonly Dalronia.Xml.AttributeFactory FieldCharTypeAttribute;
         internal readonly Dalronia.Xml.AttributeFactory FieldInstructionAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n7F2D;
+        internal readonly Dalronia.Xml.AttributeFactory InlineImageKeyAttribute;
         internal readonly Dalronia.Xml.AttributeFactory StyleKey;
         // The default section properties SectionFormatter.EnsureSpacingRun builds (older twin BorderResolver.cs:720-750 names them:
         // SectionProperties, PageSize, Width, Height, PageMargins, MarginTop/Right/Bottom/Left, HeaderDistance, FooterDistance, Gutter,

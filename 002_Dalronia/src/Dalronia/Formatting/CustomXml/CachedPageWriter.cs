@@ -191,7 +191,7 @@ namespace Dalronia.Formatting.CustomXml
                                 }
                                 if (flag)
                                 {
-                                    target.Attributes[this.format.n7F2D] = new StringAttribute(key);
+                                    target.Attributes[this.format.InlineImageKeyAttribute] = new StringAttribute(key);
                                     ElementNode inlineNode = new ElementNode(this.format.n7AE0, null, node.Content);
                                     inlineNode.Children.Add(new XmlText(this.format.n7ABC, inlineNode, inlineNode.Content, data, FormatDefaults.ScriptKind.Ascii));
                                     // Any failure here, including a duplicate key in Add, is
