@@ -1,7 +1,7 @@
 using Dalronia.Xml.Attributes;
 using BorderStyleAttribute = Dalronia.Xml.Attributes2.BorderStyleAttribute;
 
-namespace Dalronia.Styling2
+namespace Dalronia.Styling
 {
     /// <summary>
     /// Mutable value type, so copies taken from a style do not change the stored one.

@@ -10,7 +10,7 @@ using Dalronia.Styling;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 
-namespace Dalronia.Styling2
+namespace Dalronia.Styling
 {
     /// <summary>
     /// Reads slide formatting nodes and writes the matching keys into a Style. Colour names resolve

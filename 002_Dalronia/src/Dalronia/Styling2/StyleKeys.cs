@@ -3,7 +3,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Styling;
 using Dalronia.Numbering;
 
-namespace Dalronia.Styling2
+namespace Dalronia.Styling
 {
     /// <summary>
     /// Класс содержит параметры, связанные с настройкой текста
