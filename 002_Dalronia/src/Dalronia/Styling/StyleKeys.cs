@@ -1,6 +1,5 @@
 using System;
 using Dalronia.Drawing.Colors;
-using Dalronia.Styling;
 using Dalronia.Numbering;
 
 namespace Dalronia.Styling
