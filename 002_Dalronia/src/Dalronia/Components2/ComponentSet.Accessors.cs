@@ -1,6 +1,6 @@
 using ElementSlot = Dalronia.Xml.QualifiedName;
 
-namespace Dalronia.Components2 {
+namespace Dalronia.Components {
   public partial class ComponentSet {
     /// <summary>
     /// Builds a new one-element array on every get; never cached.

@@ -1,6 +1,6 @@
 using Dalronia.Collections;
 
-namespace Dalronia.Components2 {
+namespace Dalronia.Components {
   public partial class ComponentSet {
     /// <summary>
     /// The Word 2003 XML document's root, w:wordDocument. Its namespace shares the code of the Word 2007 main

@@ -2,7 +2,7 @@ using ElementSlot = Dalronia.Xml.QualifiedName;
 
 using System.Windows.Forms;
 
-namespace Dalronia.Components2 {
+namespace Dalronia.Components {
 	public partial class ComponentSet {
 		/// <summary>
 		/// Every field below except the tag fields is readonly, so it can be assigned only by a

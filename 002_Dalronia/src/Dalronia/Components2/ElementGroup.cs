@@ -1,4 +1,4 @@
-namespace Dalronia.Components2 {
+namespace Dalronia.Components {
   //==============================================================================
   using System;
   using System.Xml;

@@ -2,7 +2,7 @@ using Dalronia.Collections;
 using Dalronia.Components;
 using Dalronia.Xml;
 
-namespace Dalronia.Components2
+namespace Dalronia.Components
 {
     using ElementNode = Dalronia.Components.ElementNode;
     public class ElementHandle : QualifiedName

@@ -65,7 +65,7 @@ namespace Dalronia.Publisher
 					DocumentFormat math = new DocumentFormat( w.Processor.NodeCache );
 					if( ( options & 0x0008 ) != 0 )
 					{
-						w.Processor.RegisterXmlFormat( (IProcessor) new Office2003XmlPublisher( w.Processor, math, new global::Dalronia.Components2.ComponentSet( w.Processor.NodeCache, math ) ) );
+						w.Processor.RegisterXmlFormat( (IProcessor) new Office2003XmlPublisher( w.Processor, math, new global::Dalronia.Components.ComponentSet( w.Processor.NodeCache, math ) ) );
 						w.Processor.RegisterFormat( (IStreamProcessor) new WordDocXPublisher( w.Processor, math ) );
 					}
 					if( ( options & 0x1000 ) != 0 )

@@ -6,7 +6,7 @@ using Dalronia.Publisher.Layout;
 using Dalronia.Publisher.Rendering;
 using Dalronia.IO;
 using Dalronia.Collections;
-using Dalronia.Components2;
+using Dalronia.Components;
 using Tag = Dalronia.Tag;
 
 namespace Dalronia.Formatting.Presets

@@ -1,7 +1,7 @@
 using System;
 
 using Dalronia.Components;
-using Dalronia.Components2;
+using Dalronia.Components;
 using Dalronia.Xml;
 using Dalronia.Xml.Value;
 
