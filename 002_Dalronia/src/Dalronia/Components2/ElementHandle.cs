@@ -1,10 +1,8 @@
 using Dalronia.Collections;
-using Dalronia.Components;
 using Dalronia.Xml;
 
 namespace Dalronia.Components
 {
-    using ElementNode = Dalronia.Components.ElementNode;
     public class ElementHandle : QualifiedName
     {
         public ElementHandle(Tag tag, Tag parentTag, Cache<AttributeFactory> attributeCache) : base(tag, parentTag, attributeCache) { }
