@@ -1,7 +1,6 @@
 using System;
 
 using Dalronia.Components;
-using Dalronia.Components;
 using Dalronia.Xml;
 using Dalronia.Xml.Value;
 
