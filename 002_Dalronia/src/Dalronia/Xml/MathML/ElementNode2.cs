@@ -1,7 +1,7 @@
 using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml2PDF;
-using Dalronia.Xml.Layout.Attributes2;
+using Dalronia.Xml.Layout.SvgAttributes;
 
 namespace Dalronia.Xml.MathMl
 {

@@ -12,7 +12,7 @@ using Dalronia.Publisher.Rendering;
 using Dalronia.Text;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
-using Dalronia.Xml.Layout.Attributes2;
+using Dalronia.Xml.Layout.SvgAttributes;
 using Dalronia.Xml.Markup.Core;
 using Dalronia.Xml.PathFlattening;
 using Dalronia.Xml.Svg.Elements;
@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Svg
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using TransformAttribute = Dalronia.Xml.Layout.Attributes2.TransformAttribute;
+	using TransformAttribute = Dalronia.Xml.Layout.SvgAttributes.TransformAttribute;
 	using LineCap2 = Dalronia.Drawing.LineCap2;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;

@@ -1,24 +1,24 @@
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
-using Dalronia.Xml.Layout.Attributes2;
+using Dalronia.Xml.Layout.SvgAttributes;
 using Dalronia.Xml.Styles;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg {
 	using AttributeType = Dalronia.Xml.Attributes.AttributeType;
-	using ColorAttribute = Dalronia.Xml.Layout.Attributes2.ColorAttribute;
+	using ColorAttribute = Dalronia.Xml.Layout.SvgAttributes.ColorAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ElementHandler = Dalronia.Xml.QualifiedName;
-	using ContextualAttribute = Dalronia.Xml.Layout.Attributes2.ContextualAttribute;
-	using ListAttribute = Dalronia.Xml.Layout.Attributes2.ListAttribute;
+	using ContextualAttribute = Dalronia.Xml.Layout.SvgAttributes.ContextualAttribute;
+	using ListAttribute = Dalronia.Xml.Layout.SvgAttributes.ListAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
-	using TransformAttribute = Dalronia.Xml.Layout.Attributes2.TransformAttribute;
+	using TransformAttribute = Dalronia.Xml.Layout.SvgAttributes.TransformAttribute;
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
 	using FontSizeAttribute = Dalronia.Xml.Css.Attributes.FontSizeProperty;
 	using IdAttribute = Dalronia.Xml.Svg.Attributes.IdAttribute;
-	using OpacityAttribute = Dalronia.Xml.Layout.Attributes2.OpacityValueAttribute;
+	using OpacityAttribute = Dalronia.Xml.Layout.SvgAttributes.OpacityValueAttribute;
 	using NamedColorValue = Dalronia.Xml.Attributes.ColorAttribute;
 	using ArabicFormAttribute = Dalronia.Xml.Svg.Attributes.ArabicFormAttribute;
 	using MarkerReferenceAttribute = Dalronia.Xml.Svg.Attributes.InheritedNoneAttribute;
@@ -583,7 +583,7 @@ namespace Dalronia.Xml.Svg {
             K4 = new CssValueParser(null, _NameTable.Register("k4", 396));
             KernelMatrix = new CssValueParser(null, _NameTable.Register("kernelMatrix", 408));
             KernelUnitLength = new CssValueParser(null, _NameTable.Register("kernelUnitLength", 409));
-            Kerning = new Dalronia.Xml.Layout.Attributes2.AutoInheritAttribute(null, _NameTable.Register("kerning", 410));
+            Kerning = new Dalronia.Xml.Layout.SvgAttributes.AutoInheritAttribute(null, _NameTable.Register("kerning", 410));
             KeyPoints = new CssValueParser(null, _NameTable.Register("keyPoints", 411));
             KeySplines = new CssValueParser(null, _NameTable.Register("keySplines", 412));
             KeyTimes = new CssValueParser(null, _NameTable.Register("keyTimes", 413));

@@ -5,7 +5,7 @@ using Dalronia.Xml2PDF;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;

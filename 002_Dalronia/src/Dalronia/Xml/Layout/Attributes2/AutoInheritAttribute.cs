@@ -1,7 +1,7 @@
 using System.Xml;
 using Dalronia.Collections;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using ParseSettings = Dalronia.Xml.XmlTree;

@@ -1,4 +1,4 @@
-namespace Dalronia.Xml.Layout.Attributes2 {
+namespace Dalronia.Xml.Layout.SvgAttributes {
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     using Dalronia.Xml.Svg;

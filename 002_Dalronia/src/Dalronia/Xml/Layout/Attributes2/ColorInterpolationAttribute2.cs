@@ -1,6 +1,6 @@
 using Dalronia.Collections;
 
-namespace Dalronia.Xml.Layout.Attributes2 {
+namespace Dalronia.Xml.Layout.SvgAttributes {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Named values for the colour-interpolation attribute; the constants match the numbers in the

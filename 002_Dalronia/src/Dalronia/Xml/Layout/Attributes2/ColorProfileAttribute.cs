@@ -1,6 +1,6 @@
 using System.Xml;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using KeywordAttribute = Dalronia.Xml.IAttribute;
     class ColorProfileAttribute : StyleAttributeBase

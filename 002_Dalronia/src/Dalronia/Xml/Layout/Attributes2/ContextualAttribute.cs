@@ -1,6 +1,6 @@
 using System.Xml;
 
-namespace Dalronia.Xml.Layout.Attributes2 {
+namespace Dalronia.Xml.Layout.SvgAttributes {
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using IAttribute = Dalronia.Xml.IAttribute;

@@ -1,7 +1,7 @@
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes2 {
+namespace Dalronia.Xml.Layout.SvgAttributes {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	internal class OpacityValueAttribute : StyleAttributeBase {

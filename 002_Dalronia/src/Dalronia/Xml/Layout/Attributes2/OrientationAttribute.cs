@@ -3,7 +3,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Svg;
 using Tag = Dalronia.Tag;
 
-namespace Dalronia.Xml.Layout.Attributes2 {
+namespace Dalronia.Xml.Layout.SvgAttributes {
 	using KeywordValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// The class-handler of an orientation attribute with the values "h" and "v".

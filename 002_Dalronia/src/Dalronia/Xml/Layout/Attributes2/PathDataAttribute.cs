@@ -1,4 +1,4 @@
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using PathDataAttribute2 = Dalronia.Xml.Svg.Attributes.PathDataAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;

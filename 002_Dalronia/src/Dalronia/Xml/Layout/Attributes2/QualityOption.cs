@@ -1,6 +1,6 @@
 using Dalronia.Xml.Svg;
 
-namespace Dalronia.Xml.Layout.Attributes2 {
+namespace Dalronia.Xml.Layout.SvgAttributes {
 	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using Collections = Dalronia.Collections;
 	using AttributeValue = Dalronia.Xml.IAttribute;

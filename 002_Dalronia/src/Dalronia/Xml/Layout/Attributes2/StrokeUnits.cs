@@ -2,7 +2,7 @@ using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Layout.Attributes;
 using Dalronia.Formatting.Layout;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>

@@ -1,4 +1,4 @@
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;

@@ -2,7 +2,7 @@ using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml.Svg;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using KeywordValueAttribute = Dalronia.Xml.IAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;

@@ -3,7 +3,7 @@ using Dalronia.Collections;
 using Dalronia;
 using Dalronia.Xml.Svg;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using KeywordValueAttribute = Dalronia.Xml.IAttribute;
 	using StyleKey = Dalronia.Xml.AttributeFactory;

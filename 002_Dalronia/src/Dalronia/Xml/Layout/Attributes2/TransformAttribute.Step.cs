@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using IAttributeValue = Dalronia.Xml.IAttribute;
 

@@ -3,7 +3,7 @@ using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using IAttributeValue = Dalronia.Xml.IAttribute;

@@ -1,7 +1,7 @@
 using System.Xml;
 using Dalronia.Xml.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes2
+namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

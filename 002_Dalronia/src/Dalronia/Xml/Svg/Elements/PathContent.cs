@@ -1,4 +1,4 @@
-using Dalronia.Xml.Layout.Attributes2;
+using Dalronia.Xml.Layout.SvgAttributes;
 using Dalronia.Xml.Markup.Core;
 
 namespace Dalronia.Xml.Svg.Elements

@@ -1,7 +1,7 @@
 using System;
 using Dalronia.Text;
 using Dalronia.Formatting;
-using Dalronia.Xml.Layout.Attributes2;
+using Dalronia.Xml.Layout.SvgAttributes;
 using Dalronia.Xml.Svg;
 using Dalronia.Xml.Attributes;
 
