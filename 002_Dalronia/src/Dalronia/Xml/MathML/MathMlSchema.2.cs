@@ -3,7 +3,7 @@ using Dalronia.Xml.Styles;
 using Dalronia.Xml.Markup.Attributes;
 using Dalronia.Xml.Attributes;
 using d = Dalronia.Xml.Css.Attributes;
-using a = Dalronia.Xml.Layout.Attributes3;
+using a = Dalronia.Xml.Layout.MathAttributes;
 
 namespace Dalronia.Xml.MathMl
 {

@@ -56,7 +56,7 @@ namespace Dalronia.Xml.Layout.SvgAttributes
     }
 }
 
-namespace Dalronia.Xml.Layout.Attributes3
+namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using ReportAttribute = Dalronia.Xml.IAttribute;
     public class NamedSpaceAttribute2 : Dalronia.Xml.Css.Attributes.CssAttributeParser

@@ -4,7 +4,7 @@ using Dalronia.Xml.Css.Attributes;
 using Dalronia.Collections;
 using Dalronia.Formatting.Layout;
 
-namespace Dalronia.Xml.Layout.Attributes3
+namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using IAttribute = Dalronia.Xml.IAttribute;

@@ -1,6 +1,6 @@
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes3 {
+namespace Dalronia.Xml.Layout.MathAttributes {
 	using Collections = Dalronia.Collections;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;

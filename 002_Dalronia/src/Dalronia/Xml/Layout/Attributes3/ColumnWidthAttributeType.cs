@@ -3,7 +3,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes3
+namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using LengthValue = Dalronia.Xml.Attributes.LengthAttribute;
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;

@@ -2,7 +2,7 @@ using System.Xml;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes3 {
+namespace Dalronia.Xml.Layout.MathAttributes {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;

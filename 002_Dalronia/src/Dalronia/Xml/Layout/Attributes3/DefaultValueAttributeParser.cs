@@ -2,7 +2,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 using System.Xml;
 
-namespace Dalronia.Xml.Layout.Attributes3 {
+namespace Dalronia.Xml.Layout.MathAttributes {
 	using StyleAttribute = Dalronia.Xml.IAttribute;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;

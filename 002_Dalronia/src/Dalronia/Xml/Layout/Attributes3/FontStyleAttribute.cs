@@ -1,7 +1,7 @@
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes3 {
+namespace Dalronia.Xml.Layout.MathAttributes {
 	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Keyword values for math font style; each name maps to the constant with the same number.

@@ -1,7 +1,7 @@
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes3 {
+namespace Dalronia.Xml.Layout.MathAttributes {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using Collections = Dalronia.Collections;
 	using AttributeValue = Dalronia.Xml.IAttribute;

@@ -1,4 +1,4 @@
-namespace Dalronia.Xml.Layout.Attributes3
+namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Xml;

@@ -4,7 +4,7 @@ using Dalronia.Xml2PDF;
 using Dalronia.Xml.MathMl;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes3
+namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using AttributeValueBase = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;

@@ -5,7 +5,7 @@ using System.Xml;
 using Dalronia.Xml.Svg;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes3 {
+namespace Dalronia.Xml.Layout.MathAttributes {
 	using KeywordValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>

@@ -1,8 +1,8 @@
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Layout.Attributes3;
+using Dalronia.Xml.Layout.MathAttributes;
 
-namespace Dalronia.Xml.Layout.Attributes3
+namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using ValueListAttribute = Dalronia.Xml.Attributes.ListAttribute;

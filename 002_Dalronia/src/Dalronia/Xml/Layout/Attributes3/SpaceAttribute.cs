@@ -5,7 +5,7 @@ using System.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Collections;
 
-namespace Dalronia.Xml.Layout.Attributes3 {
+namespace Dalronia.Xml.Layout.MathAttributes {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	  /// <summary>

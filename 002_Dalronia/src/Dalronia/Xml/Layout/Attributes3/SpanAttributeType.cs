@@ -3,7 +3,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Layout.Attributes3
+namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;

@@ -1,4 +1,4 @@
-namespace Dalronia.Xml.Layout.Attributes3 {
+namespace Dalronia.Xml.Layout.MathAttributes {
 	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts one of five keywords, optionally followed by one integer.
