@@ -3,7 +3,7 @@ using System.Text;
 using Dalronia.Xml;
 using Dalronia.Charting;
 
-namespace Dalronia.Xml.Attributes3
+namespace Dalronia.Xml.AttributeParsers
 {
 	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using CompositeFormat = Dalronia.Xml.ParseContext;

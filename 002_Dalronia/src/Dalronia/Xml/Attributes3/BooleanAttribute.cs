@@ -1,4 +1,4 @@
-namespace Dalronia.Xml.Attributes3
+namespace Dalronia.Xml.AttributeParsers
 {
 	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using CompositeFormat = Dalronia.Xml.ParseContext;

@@ -1,6 +1,6 @@
 using Dalronia.Charting;
 
-namespace Dalronia.Xml.Attributes3
+namespace Dalronia.Xml.AttributeParsers
 {
 	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using CompositeFormat = Dalronia.Xml.ParseContext;
