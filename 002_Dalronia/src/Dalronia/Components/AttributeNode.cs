@@ -5,7 +5,6 @@ using FormatTemplate = Dalronia.Xml.ParseContext;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
-using IAttribute = Dalronia.Xml.IAttribute;
 using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
