@@ -20,7 +20,6 @@ namespace Dalronia.Layout.Formatting
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
-    using IAttribute = Dalronia.Xml.IAttribute;
     using ElementDefinition = Dalronia.Xml.QualifiedName;
     internal partial class SectionFormatter : ContentFormatter
     {
