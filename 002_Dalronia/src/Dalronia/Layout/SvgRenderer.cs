@@ -26,7 +26,6 @@ namespace Dalronia.Layout
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using MatrixMapping = Dalronia.Xml.Svg.MatrixMapping;
 	internal class SvgRenderer : UnitResolverBase
 	{
