@@ -24,7 +24,6 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
-    using IAttribute = Dalronia.Xml.IAttribute;
     using Border2 = Dalronia.Xml.Styles.Style;
     using n7AE6 = Dalronia.Formatting.Contents.FlowDirection2;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
