@@ -5,7 +5,6 @@ using Dalronia.Xml.Css.Attributes;
 namespace Dalronia.Xml.Alignment.Attributes
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts exactly one of the five keywords below, and any other input is passed to n2F0C.
 	/// </summary>
