@@ -10,7 +10,6 @@ namespace Dalronia.Xml.Alignment.Attributes
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	public class SizeAttribute : CssValueParser
 	{
 		internal SizeAttribute(Tag tag, Tag ownerTag)
