@@ -5,7 +5,6 @@ using Dalronia.Xml.Layout.Attributes;
 namespace Dalronia.Xml.Alignment.Attributes
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Maps CSS text-align keywords; the numbers follow ParagraphAlignAttribute for center and
 	/// justify but not for left and right.
