@@ -8,7 +8,6 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	class BooleanAttribute : CssAttributeParser
 	{
 		
