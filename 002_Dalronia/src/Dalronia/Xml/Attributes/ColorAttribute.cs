@@ -1,5 +1,4 @@
 namespace Dalronia.Xml.Attributes {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	
 	
 	
