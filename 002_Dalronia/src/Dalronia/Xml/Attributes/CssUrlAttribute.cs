@@ -1,7 +1,6 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using IAttribute = Dalronia.Xml.IAttribute;
 
 	/// <summary>
 	/// A url(...) value: the address as written, the base address of the document it was read
