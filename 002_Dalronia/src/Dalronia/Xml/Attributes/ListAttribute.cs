@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 namespace Dalronia.Xml.Attributes {
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	
 	
 	
