@@ -3,7 +3,6 @@ using System;
 
 namespace Dalronia.Xml.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// An attribute value that remembers where it was read (line and column). Identity depends on
     /// the text alone.
