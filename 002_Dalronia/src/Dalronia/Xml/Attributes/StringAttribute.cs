@@ -1,7 +1,6 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	
 	
 	
