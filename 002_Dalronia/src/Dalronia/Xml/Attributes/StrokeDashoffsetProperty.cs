@@ -6,7 +6,6 @@ namespace Dalronia.Xml.Attributes
 {
 	using ReadSettings = Dalronia.Xml.IXmlNode;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
     internal class StrokeDashoffsetProperty : AttributeDefinition
     {
         public StrokeDashoffsetProperty(Tag tag, Tag inheritedTag)
