@@ -2,7 +2,6 @@ using System;
 
 namespace Dalronia.Xml.Attributes2
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using TextBuilder = Dalronia.TextBuilder;
     internal class BorderStyleAttribute : IAttribute, IEquatable<IAttribute>, IEquatable<BorderStyleAttribute>
     {
