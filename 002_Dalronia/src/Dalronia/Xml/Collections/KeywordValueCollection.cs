@@ -1,6 +1,5 @@
 namespace Dalronia.Xml.Collections
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	public class KeywordValueCollection : Dalronia.Collections.StringKeyDictionary<IAttribute>
 	{
 		/// <summary>
