@@ -6,7 +6,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	public class AlignmentBaselineAttribute : ValueListProperty
 	{
 		public const int None = 0;
