@@ -10,7 +10,6 @@ namespace Dalronia.Xml.Css.Attributes
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using TextCursor = Dalronia.Xml.ParseContext;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using LengthUnit = Dalronia.Xml.Attributes.AttributeKind;
 	using PropertyGroup = Dalronia.Xml.Styles.CssColorTable;
