@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using IAttribute = Dalronia.Xml.IAttribute;
     // per CSS2.1
     // <margin-width> = <length> | <percentage> | auto
     internal class AutoOrLengthProperty : AttributeValueParser
