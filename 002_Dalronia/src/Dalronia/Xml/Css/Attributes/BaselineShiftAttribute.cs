@@ -3,7 +3,6 @@ using Dalronia.Xml.Styles;
 namespace Dalronia.Xml.Css.Attributes
 {
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	public class BaselineShiftAttribute : ValueListProperty
 	{
 		public BaselineShiftAttribute(Tag tag, Tag relatedTag)
