@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Like IndirectProperty, but with flag n50C1 and with the inner parser taken from names.n50C3.
     /// </summary>
