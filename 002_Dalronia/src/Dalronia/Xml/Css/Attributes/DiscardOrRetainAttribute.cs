@@ -6,7 +6,6 @@ using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents a property with the discard or retain value.
 	/// </summary>
