@@ -3,7 +3,6 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents a property with a length value.
 	/// </summary>
