@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads font-size as a length or a size keyword; also used as one part of a compound value
     /// through Read.
