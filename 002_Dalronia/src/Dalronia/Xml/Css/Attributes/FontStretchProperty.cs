@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads font-stretch from its keyword list; bit 4 is set only after a value is read.
     /// </summary>
