@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads up to four values in order, each read by the parser held in names.n50BE.
     /// </summary>
