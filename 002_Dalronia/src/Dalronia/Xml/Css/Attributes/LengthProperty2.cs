@@ -1,7 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads its value only through ReadFunction; there are no keywords.
     /// </summary>
