@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads page-break-before; the default is auto and bit 32 is set in node.Depth.
     /// </summary>
