@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads resize as a length or as auto or none; bit 4096 is set in node.Depth.
     /// </summary>
