@@ -3,7 +3,6 @@ namespace Dalronia.Xml.Css.Attributes
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using IAttribute = Dalronia.Xml.IAttribute;
     using Dalronia.Xml.Attributes;
 
     // none | [ underline || overline || line-through || blink ]
