@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads text-indent from a fixed keyword list only; numbers and lengths are not accepted here.
     /// </summary>
