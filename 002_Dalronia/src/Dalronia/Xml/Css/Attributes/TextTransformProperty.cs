@@ -2,7 +2,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttribute;
     // per CSS1:
     // [ capitalize | uppercase | lowercase | none ]
     internal class TextTransformProperty : CssAttributeParser
