@@ -6,7 +6,6 @@ using Dalronia.Xml.Styles;
 namespace Dalronia.Xml.Css.Attributes {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents the white-space property.
 	/// </summary>
