@@ -5,7 +5,6 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Immutable from outside: only Set and the nested Builder write these fields, so a finished
     /// state can be used as a key in hashed collections.
