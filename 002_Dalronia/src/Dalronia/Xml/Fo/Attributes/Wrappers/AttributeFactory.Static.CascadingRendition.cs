@@ -3,7 +3,6 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Same keyword parsing as the other attributes, but flag setting is passed on to the wrapped
