@@ -7,7 +7,6 @@ using Dalronia.Xml.Layout.Attributes;
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Accepts an integer or the keyword force. On success it applies the wrapped source parser to
