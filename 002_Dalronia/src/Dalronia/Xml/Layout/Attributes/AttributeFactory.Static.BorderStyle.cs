@@ -2,7 +2,6 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
     /*************************************************************/
     /* Values: */
     /*	 none | hidden | dotted | dashed | solid | double | groove | */
