@@ -2,7 +2,6 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
     /*************************************************************/
     public class ZeroLength : AttributeBase
     {
