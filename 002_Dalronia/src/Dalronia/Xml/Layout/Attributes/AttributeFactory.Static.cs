@@ -2,7 +2,6 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
     /*************************************************************/
     /* Values: inherit | uniform | non-uniform */
     /* Initial: uniform */
