@@ -5,7 +5,6 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Layout.Attributes
 {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// The default is the integer 2, and Inherited is set. inherit is checked before an integer, and
 	/// n2F0C is reached only when both fail.
