@@ -5,7 +5,6 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Defaults to start; Parse accepts a keyword or any text before falling back to the error
   /// handler.
