@@ -9,7 +9,6 @@ namespace Dalronia.Xml.Layout.Attributes {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Either one of the fixed keywords, or a list of identifiers that must cover the whole text;
 	/// defaults to any.
