@@ -5,7 +5,6 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// The keyword codes 0 to 16 match the constants above one to one. Changing either side means
 	/// changing both.
