@@ -4,7 +4,6 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	public class TextExtentAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
