@@ -3,7 +3,6 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	public class WrapOptionAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
