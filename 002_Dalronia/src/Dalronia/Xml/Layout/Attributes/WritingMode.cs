@@ -7,7 +7,6 @@ using Dalronia.Formatting.Layout;
 namespace Dalronia.Xml.Layout.Attributes
 {
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	public class NormalStylesheetAttribute : AttributeBase
 	{
 		public const int UseNormalStylesheet = 1;
