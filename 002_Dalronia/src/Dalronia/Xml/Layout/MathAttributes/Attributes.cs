@@ -6,7 +6,6 @@ namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	#region VerticalAlignAttribute
 	public class VerticalAlignAttribute: CssValueParser
 	{
