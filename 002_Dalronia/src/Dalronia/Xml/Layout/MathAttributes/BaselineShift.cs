@@ -7,7 +7,6 @@ using Dalronia.Formatting.Layout;
 namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// This accepts only the four keywords. Anything else goes to n2F0C.
     /// </summary>
