@@ -8,7 +8,6 @@ namespace Dalronia.Xml.Layout.MathAttributes
 	using LengthValue = Dalronia.Xml.Attributes.LengthAttribute;
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Reads a list of lengths and the keywords namedspace, auto and fit into one list value. With
 	/// no value the default is auto.
