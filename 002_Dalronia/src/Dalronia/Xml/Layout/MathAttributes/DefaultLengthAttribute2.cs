@@ -8,7 +8,6 @@ namespace Dalronia.Xml.Layout.MathAttributes {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Collections = Dalronia.Collections;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Length parser with a fixed default; text that does not read as a number goes to the fallback
     /// handler.
