@@ -7,7 +7,6 @@ namespace Dalronia.Xml.Layout.MathAttributes
 {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts only an integer, and anything else goes to n2F0C. With no value the default is the
 	/// integer 1.
