@@ -6,7 +6,6 @@ namespace Dalronia.Xml.Layout.SvgAttributes
 	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using Dalronia.Xml.Svg;
 
 	class AutoInheritAttribute : StyleAttributeBase
