@@ -3,7 +3,6 @@ using System.Xml;
 namespace Dalronia.Xml.Layout.SvgAttributes {
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Attribute whose fallback depends on the element it is resolved for.
 	/// </summary>
