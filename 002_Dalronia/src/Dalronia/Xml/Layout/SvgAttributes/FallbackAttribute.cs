@@ -2,7 +2,6 @@ using System.Xml;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Layout.SvgAttributes {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using DefaultAttribute = Dalronia.Xml.Svg.Attributes.DefaultAttribute;
 	/// <summary>
