@@ -4,7 +4,6 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.SvgAttributes
 {
-	using IAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Parses the stroke-width or userSpaceOnUse keyword; text that matches neither goes to the
 	/// fallback handler.
