@@ -6,7 +6,6 @@ namespace Dalronia.Xml.Layout.SvgAttributes
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using IAttribute = Dalronia.Xml.IAttribute;
 using System.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Svg;
