@@ -8,7 +8,6 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Svg.Elements
 {
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Text-bearing element that can be stretched to a target length; scales flow from parent to
