@@ -3,7 +3,6 @@ namespace Dalronia.Xml.XPath.Attributes
 	using n34BA = Dalronia.Xml.XmlTree;
 	using n340C = Dalronia.Xml.IXmlNode;
 	using n1CC5 = Dalronia.Xml.ParseContext;
-	using IAttribute = Dalronia.Xml.IAttribute;
 	using System;
 	using System.Xml;
     using Dalronia.Collections;
