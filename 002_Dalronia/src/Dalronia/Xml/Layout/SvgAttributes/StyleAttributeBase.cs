@@ -1,7 +1,7 @@
 namespace Dalronia.Xml.Layout.SvgAttributes
 {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
-	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using XmlListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
@@ -25,7 +25,7 @@ CssValueParser
         // A failed parse rewinds to here, after n22CB has run, not to the caller's starting
         // position.
         int start = position;
-        var list = new n2EEFAttribute();
+        var list = new XmlListAttribute();
         while (context.SkipOptionalSeparator(',',ref position))
         {
             double value;
@@ -46,7 +46,7 @@ CssValueParser
     {
         context.SkipWhitespace(ref position);
         int start = position;
-        var list = new n2EEFAttribute();
+        var list = new XmlListAttribute();
         while (context.SkipOptionalSeparator(',', ref position))
         {
             var value = ReadIdentifier(context, ref position, node);
