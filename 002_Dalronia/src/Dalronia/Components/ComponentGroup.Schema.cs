@@ -57,7 +57,7 @@ namespace Dalronia.Components
             TypeAttribute = new LaxAttributeParser(w, Name("type"));
             MeasureType = new WidthType(w, Name("type"));
             StyleType = new Dalronia.Formatting.Attributes.StyleType(w, Name("type"));
-            BreakTypeAttribute = n6022 = new Dalronia.Formatting.Attributes.BreakTypeAttribute(w, Name("type"));
+            BreakTypeAttribute = BreakType = new Dalronia.Formatting.Attributes.BreakTypeAttribute(w, Name("type"));
             SizeUnit = new LineSpacingRule(w, Name("hRule"));
             StyleId = new LaxAttributeParser(w, Name("styleId"));
             StyleName = new LaxAttributeParser(w, Name("name"));

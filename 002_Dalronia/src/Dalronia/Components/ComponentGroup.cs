@@ -213,7 +213,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory RelationIdAttribute;
         internal readonly Dalronia.Xml.AttributeFactory n5FBA;
         internal readonly Dalronia.Xml.AttributeFactory BackgroundColorAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n6022;
+        internal readonly Dalronia.Xml.AttributeFactory BreakType;
         internal readonly Dalronia.Xml.AttributeFactory n6028;
         internal readonly Dalronia.Xml.AttributeFactory ListTabMarkAttribute;
         internal readonly Dalronia.Xml.AttributeFactory HorizontalRuleAttribute;

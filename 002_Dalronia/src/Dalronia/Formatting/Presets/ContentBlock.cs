@@ -1021,9 +1021,9 @@ namespace Dalronia.Formatting.Presets
 
             if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && Definition.IsBlock && Content2.SourceNode != null)
             {
-                if (((ElementNode)Content2.SourceNode).NameId == 128 && ((ElementNode)Content2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n6022] != null)
+                if (((ElementNode)Content2.SourceNode).NameId == 128 && ((ElementNode)Content2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.BreakType] != null)
                 {
-                    switch (((ElementNode)Content2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n6022].Type)
+                    switch (((ElementNode)Content2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.BreakType].Type)
                     {
                         case 1:
                             constraint.IsProportional = true;
