@@ -211,7 +211,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory WrapTypeAttribute;
         internal readonly Dalronia.Xml.AttributeFactory HyperlinkAnchorAttribute;
         internal readonly Dalronia.Xml.AttributeFactory RelationIdAttribute;
-        internal readonly Dalronia.Xml.AttributeFactory n5FBA;
+        internal readonly Dalronia.Xml.AttributeFactory BookmarkNameAttribute;
         internal readonly Dalronia.Xml.AttributeFactory BackgroundColorAttribute;
         internal readonly Dalronia.Xml.AttributeFactory BreakType;
         internal readonly Dalronia.Xml.AttributeFactory n6028;

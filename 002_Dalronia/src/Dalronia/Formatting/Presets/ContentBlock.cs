@@ -265,7 +265,7 @@ namespace Dalronia.Formatting.Presets
                 {
                     if (child.NameId == 3472)
                     {
-                        var attribute = child.Attributes[formatter.FormatNames.n5FBA];
+                        var attribute = child.Attributes[formatter.FormatNames.BookmarkNameAttribute];
 
                         // None of these link or target steps run in the first pass.
                         if (attribute != null && !style.IsFirstPass)
