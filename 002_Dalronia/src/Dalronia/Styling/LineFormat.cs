@@ -1,5 +1,5 @@
 using Dalronia.Xml.Attributes;
-using BorderStyleAttribute = Dalronia.Xml.Attributes2.BorderStyleAttribute;
+using BorderStyleAttribute = Dalronia.Xml.ValueParsers.BorderStyleAttribute;
 
 namespace Dalronia.Styling
 {

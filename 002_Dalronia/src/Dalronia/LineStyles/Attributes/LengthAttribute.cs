@@ -1,7 +1,7 @@
 namespace Dalronia.LineStyles.Attributes
 {
     using Dalronia.Xml;
-    using Dalronia.Xml.Attributes2;
+    using Dalronia.Xml.ValueParsers;
 
     internal class LengthAttribute : AttributeBase
     {

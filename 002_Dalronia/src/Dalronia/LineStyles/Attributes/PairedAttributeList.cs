@@ -1,5 +1,5 @@
 using System.Xml;
-using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.ValueParsers;
 
 namespace Dalronia.LineStyles.Attributes
 {

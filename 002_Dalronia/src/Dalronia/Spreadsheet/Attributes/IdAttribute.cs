@@ -21,7 +21,7 @@ namespace Dalronia.Spreadsheet.Attributes
 		{
 			// Read position shared by the value parse and the trailing-data check.
 			int i = 0;
-			Dalronia.Xml.Attributes2.StringAttribute val = Dalronia.Xml.Attributes.AttributeDefinition.ParseStringValue (cursor, ref i, node);
+			Dalronia.Xml.ValueParsers.StringAttribute val = Dalronia.Xml.Attributes.AttributeDefinition.ParseStringValue (cursor, ref i, node);
 			
 			// Bad or trailing input is dropped silently, so neither the attribute nor the
 			// identifier entry gets recorded.

@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Attributes
 		/// <summary>
 		/// Returns default value of the attribute.
 		/// </summary>
-		protected override AttributeValue DefaultValue => new Attributes2.NumberAttribute(1d);
+		protected override AttributeValue DefaultValue => new ValueParsers.NumberAttribute(1d);
 
 		/// <summary>
 		/// Gets whether attribute value is inherited along the node hierarchy.

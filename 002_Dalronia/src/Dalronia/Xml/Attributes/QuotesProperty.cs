@@ -1,5 +1,5 @@
 using Dalronia.Xml;
-using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.ValueParsers;
 using Dalronia.Xml.Formatting;
 namespace Dalronia.Xml.Attributes
 {
@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Attributes
     public override void Parse(ParseContext cursor, ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
     {
       int index = 0;
-      Dalronia.Xml.Attributes2.ListAttribute quotes = new Dalronia.Xml.Attributes2.ListAttribute(4);
+      Dalronia.Xml.ValueParsers.ListAttribute quotes = new Dalronia.Xml.ValueParsers.ListAttribute(4);
       while (index < cursor.Length)
       {
         // Reading stops at the first token that doesn't open with a quote character.

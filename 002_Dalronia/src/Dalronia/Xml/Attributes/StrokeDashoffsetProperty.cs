@@ -1,5 +1,5 @@
 using System.Xml;
-using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.ValueParsers;
 using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Attributes

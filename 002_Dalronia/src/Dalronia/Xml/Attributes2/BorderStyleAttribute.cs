@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalronia.Xml.Attributes2
+namespace Dalronia.Xml.ValueParsers
 {
 	using TextBuilder = Dalronia.TextBuilder;
     internal class BorderStyleAttribute : IAttribute, IEquatable<IAttribute>, IEquatable<BorderStyleAttribute>

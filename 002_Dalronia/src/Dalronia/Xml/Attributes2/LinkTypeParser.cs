@@ -2,7 +2,7 @@ using System.Xml;
 using Dalronia.Collections;
 using Dalronia.IO;
 
-namespace Dalronia.Xml.Attributes2
+namespace Dalronia.Xml.ValueParsers
 {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;

@@ -1,6 +1,6 @@
 using Dalronia.Xml.Attributes;
 
-namespace Dalronia.Xml.Attributes2
+namespace Dalronia.Xml.ValueParsers
 {
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;

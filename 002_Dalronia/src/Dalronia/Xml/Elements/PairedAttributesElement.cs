@@ -1,4 +1,4 @@
-using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.ValueParsers;
 
 namespace Dalronia.Xml.Elements
 {

@@ -14,8 +14,8 @@ namespace Dalronia.Xml.MathMl
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ClosureAttributeType = Dalronia.Xml.Layout.Attributes.PageBoundaryAttribute;
 	using AlignAttribute = Dalronia.Xml.Alignment.Attributes.EdgeAttribute;
-	using MinLabelSpacingAttributeType = Dalronia.Xml.Alignment.Attributes2.SpaceWidthAttribute;
-	using XlinkTypeAttributeType = Dalronia.Xml.Attributes2.LinkTypeParser;
+	using MinLabelSpacingAttributeType = Dalronia.Xml.Alignment.ValueParsers.SpaceWidthAttribute;
+	using XlinkTypeAttributeType = Dalronia.Xml.ValueParsers.LinkTypeParser;
     public class MathMlSchema
     {
         #region Fields

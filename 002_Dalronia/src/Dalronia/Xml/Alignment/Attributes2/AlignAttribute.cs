@@ -2,7 +2,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml;
 using Dalronia.Collections;
-namespace Dalronia.Xml.Alignment.Attributes2
+namespace Dalronia.Xml.Alignment.ValueParsers
 {
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;

@@ -1,7 +1,7 @@
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Alignment.Attributes2
+namespace Dalronia.Xml.Alignment.ValueParsers
 {
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;

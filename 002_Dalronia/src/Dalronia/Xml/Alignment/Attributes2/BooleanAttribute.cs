@@ -3,7 +3,7 @@ using Dalronia.Xml.Css.Attributes;
 
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml;
-namespace Dalronia.Xml.Alignment.Attributes2
+namespace Dalronia.Xml.Alignment.ValueParsers
 {
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;

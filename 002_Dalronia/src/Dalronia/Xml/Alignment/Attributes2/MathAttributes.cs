@@ -3,7 +3,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Alignment.Attributes2
+namespace Dalronia.Xml.Alignment.ValueParsers
 {
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

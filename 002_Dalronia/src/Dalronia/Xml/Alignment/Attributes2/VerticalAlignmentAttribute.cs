@@ -2,7 +2,7 @@ using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml.Css.Attributes;
 
-namespace Dalronia.Xml.Alignment.Attributes2 {
+namespace Dalronia.Xml.Alignment.ValueParsers {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using KeywordAttribute = Dalronia.Xml.IAttribute;

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using Dalronia.Xml;
-using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.ValueParsers;
 using Dalronia.Xml.Elements;
 
 namespace Dalronia.Xml.Core.Attributes
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Core.Attributes
 		//--------------------
 		public override void Parse( ParseContext sb , ElementScope e , IXmlLineInfo info , ErrorSink errors )
 		{
-			Dalronia.Xml.Attributes2.StringAttribute attribute = new Dalronia.Xml.Attributes2.StringAttribute( sb.ToString() );
+			Dalronia.Xml.ValueParsers.StringAttribute attribute = new Dalronia.Xml.ValueParsers.StringAttribute( sb.ToString() );
 			e.Attributes[ this ] = attribute;
 
 			// A repeated id overwrites the earlier entry under "#" plus the value, so the last

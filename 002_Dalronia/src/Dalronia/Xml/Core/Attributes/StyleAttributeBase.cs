@@ -1,5 +1,5 @@
 using System;
-using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.ValueParsers;
 namespace Dalronia.Xml.Core.Attributes {
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;

@@ -1,5 +1,5 @@
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.ValueParsers;
 
 namespace Dalronia.Xml.Literal.Attributes {
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;

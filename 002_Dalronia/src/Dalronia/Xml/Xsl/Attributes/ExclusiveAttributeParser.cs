@@ -1,4 +1,4 @@
-using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.ValueParsers;
 using System.Xml;
 
 namespace Dalronia.Xml.Xsl.Attributes
