@@ -2,7 +2,6 @@ using System;
 
 namespace Dalronia.Xml.ValueParsers
 {
-	using TextBuilder = Dalronia.TextBuilder;
     internal class BorderStyleAttribute : IAttribute, IEquatable<IAttribute>, IEquatable<BorderStyleAttribute>
     {
         private readonly int type;
