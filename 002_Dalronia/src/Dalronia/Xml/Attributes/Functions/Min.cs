@@ -1,7 +1,6 @@
 using System;
 
 namespace Dalronia.Xml.Attributes.Functions {
-	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
