@@ -1,5 +1,4 @@
 namespace Dalronia.Xml.Attributes.Functions {
-	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
