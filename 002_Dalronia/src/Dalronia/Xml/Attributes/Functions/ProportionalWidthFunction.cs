@@ -4,7 +4,6 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Attributes.Functions
 {
-	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// A proportional-column-width(...) call. Its value can only be worked out at evaluation time,
