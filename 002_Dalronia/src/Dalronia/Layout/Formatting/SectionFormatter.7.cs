@@ -27,7 +27,7 @@ namespace Dalronia.Layout.Formatting
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using TextElement = Dalronia.Numbering.ParagraphContent;
     using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
-    // The table's default top and bottom borders kept on its content element (LayoutBox.6 LayoutTable reads them with
+    // The table's default top and bottom borders kept on its content element (LayoutBox.Paragraphs LayoutTable reads them with
     // TableBorderFactory.GetTopBorder/GetBottomBorder; gen A keeps the bottom line under Keys.BorderLeft, as FormatElement reads it).
     using LineStyle = Dalronia.Formatting.TableBorderInfo;
     using TableBorders = Dalronia.Formatting.TableBorderFactory;
