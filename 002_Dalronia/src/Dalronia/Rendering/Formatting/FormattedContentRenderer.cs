@@ -20,7 +20,6 @@ using Dalronia.Rendering.Formatting.Fonts;
 using Dalronia.Spreadsheet;
 using Dalronia.Spreadsheet.Attributes;
 using Dalronia.Styling;
-using Dalronia.Styling;
 using Dalronia.Text;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
