@@ -41,10 +41,10 @@ namespace Dalronia.Fonts
             }
             if ((glyph.Font != null) && (glyph.Font.GetTable("prep") != null))
             {
-                System.IO.Stream stream2 = glyph.Font.GetTable("prep");
-                prepProgram = new byte[(int) stream2.Length];
-                stream2.Position = 0L;
-                stream2.Read(prepProgram, 0, (int) stream2.Length);
+                System.IO.Stream prepStream = glyph.Font.GetTable("prep");
+                prepProgram = new byte[(int) prepStream.Length];
+                prepStream.Position = 0L;
+                prepStream.Read(prepProgram, 0, (int) prepStream.Length);
             }
             else
             {
@@ -265,9 +265,9 @@ namespace Dalronia.Fonts
 
             public void AddValues()
             {
-                double num = HintingInterpreter.stack.PopF26Dot6();
-                double num2 = HintingInterpreter.stack.PopF26Dot6();
-                HintingInterpreter.stack.PushF2Dot14(num2 + num);
+                double n1 = HintingInterpreter.stack.PopF26Dot6();
+                double n2 = HintingInterpreter.stack.PopF26Dot6();
+                HintingInterpreter.stack.PushF2Dot14(n2 + n1);
                 HintingInterpreter.instructionPointer++;
             }
 
@@ -285,9 +285,9 @@ namespace Dalronia.Fonts
 
             public void LogicalAnd()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if ((num != 0) && (num2 != 0))
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if ((e2 != 0) && (e1 != 0))
                 {
                     HintingInterpreter.stack.Push(1u);
                 }
@@ -303,12 +303,12 @@ namespace Dalronia.Fonts
                 uint index = HintingInterpreter.stack.PopRaw();
                 byte[] buffer = (byte[]) HintingInterpreter.functions[index];
                 int savedPointer = HintingInterpreter.instructionPointer;
-                byte[] buffer2 = HintingInterpreter.instructions;
+                byte[] savedInstructions = HintingInterpreter.instructions;
                 HintingInterpreter.instructions = buffer;
                 HintingInterpreter.instructionPointer = 0;
                 new InstructionSet(0).RunInstructions();
                 HintingInterpreter.instructionPointer = savedPointer + 1;
-                HintingInterpreter.instructions = buffer2;
+                HintingInterpreter.instructions = savedInstructions;
             }
 
             public void RoundUp()
@@ -320,21 +320,21 @@ namespace Dalronia.Fonts
 
             public void ReverseStack()
             {
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num2 > HintingInterpreter.stack.Count)
+                uint count = HintingInterpreter.stack.PopRaw();
+                if (count > HintingInterpreter.stack.Count)
                 {
                     throw new InvalidOperationException("Stack underflow.");
                 }
-                uint[] numArray = new uint[num2];
-                for (int i = 0; i < num2; i++)
+                uint[] numArray = new uint[count];
+                for (int i = 0; i < count; i++)
                 {
                     numArray[i] = HintingInterpreter.stack.PopRaw();
                 }
-                for (int j = 0; j < num2; j++)
+                for (int j = 0; j < count; j++)
                 {
-                    HintingInterpreter.stack.Push(numArray[(int) ((num2 - 1) - j)]);
+                    HintingInterpreter.stack.Push(numArray[(int) ((count - 1) - j)]);
                 }
-                HintingInterpreter.stack.Push(numArray[num2 - 1]);
+                HintingInterpreter.stack.Push(numArray[count - 1]);
                 HintingInterpreter.instructionPointer++;
             }
 
@@ -367,9 +367,9 @@ namespace Dalronia.Fonts
 
             public void MultiplyThenDivide()
             {
-                double num = HintingInterpreter.stack.PopF26Dot6();
-                double num2 = HintingInterpreter.stack.PopF26Dot6();
-                HintingInterpreter.stack.PushF2Dot14((num2 * 64.0) / num);
+                double n1 = HintingInterpreter.stack.PopF26Dot6();
+                double n2 = HintingInterpreter.stack.PopF26Dot6();
+                HintingInterpreter.stack.PushF2Dot14((n2 * 64.0) / n1);
                 HintingInterpreter.instructionPointer++;
             }
 
@@ -402,9 +402,9 @@ namespace Dalronia.Fonts
 
             public void IsEqual()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num == num2)
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if (e2 == e1)
                 {
                     HintingInterpreter.stack.Push(1u);
                 }
@@ -478,9 +478,9 @@ namespace Dalronia.Fonts
 
             public void IsGreater()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num2 > num)
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if (e1 > e2)
                 {
                     HintingInterpreter.stack.Push(1u);
                 }
@@ -493,9 +493,9 @@ namespace Dalronia.Fonts
 
             public void IsGreaterOrEqual()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num2 >= num)
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if (e1 >= e2)
                 {
                     HintingInterpreter.stack.Push(1u);
                 }
@@ -547,10 +547,10 @@ namespace Dalronia.Fonts
             public void JumpIfFalse()
             {
                 uint num = HintingInterpreter.stack.PopRaw();
-                int num2 = HintingInterpreter.stack.PopInt();
+                int offset = HintingInterpreter.stack.PopInt();
                 if (num == 0)
                 {
-                    HintingInterpreter.instructionPointer += num2;
+                    HintingInterpreter.instructionPointer += offset;
                 }
                 else
                 {
@@ -561,10 +561,10 @@ namespace Dalronia.Fonts
             public void JumpIfTrue()
             {
                 uint num = HintingInterpreter.stack.PopRaw();
-                int num2 = HintingInterpreter.stack.PopInt();
+                int offset = HintingInterpreter.stack.PopInt();
                 if (num != 0)
                 {
-                    HintingInterpreter.instructionPointer += num2;
+                    HintingInterpreter.instructionPointer += offset;
                 }
                 else
                 {
@@ -574,9 +574,9 @@ namespace Dalronia.Fonts
 
             public void IsLess()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num2 < num)
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if (e1 < e2)
                 {
                     HintingInterpreter.stack.Push(1u);
                 }
@@ -589,9 +589,9 @@ namespace Dalronia.Fonts
 
             public void IsLessOrEqual()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num2 <= num)
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if (e1 <= e2)
                 {
                     HintingInterpreter.stack.Push(1u);
                 }
@@ -604,15 +604,15 @@ namespace Dalronia.Fonts
 
             public void TakeMaximum()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num2 > num)
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if (e1 > e2)
                 {
-                    HintingInterpreter.stack.Push(num2);
+                    HintingInterpreter.stack.Push(e1);
                 }
                 else
                 {
-                    HintingInterpreter.stack.Push(num);
+                    HintingInterpreter.stack.Push(e2);
                 }
                 HintingInterpreter.instructionPointer++;
             }
@@ -624,36 +624,36 @@ namespace Dalronia.Fonts
 
             public void TakeMinimum()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num2 < num)
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if (e1 < e2)
                 {
-                    HintingInterpreter.stack.Push(num2);
+                    HintingInterpreter.stack.Push(e1);
                 }
                 else
                 {
-                    HintingInterpreter.stack.Push(num);
+                    HintingInterpreter.stack.Push(e2);
                 }
                 HintingInterpreter.instructionPointer++;
             }
 
             public void ReverseTopValues()
             {
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num2 > HintingInterpreter.stack.Count)
+                uint count = HintingInterpreter.stack.PopRaw();
+                if (count > HintingInterpreter.stack.Count)
                 {
                     throw new InvalidOperationException("Stack underflow.");
                 }
-                uint[] numArray = new uint[num2];
-                for (int i = 0; i < num2; i++)
+                uint[] numArray = new uint[count];
+                for (int i = 0; i < count; i++)
                 {
                     numArray[i] = HintingInterpreter.stack.PopRaw();
                 }
-                for (int j = 0; j < (num2 - 1); j++)
+                for (int j = 0; j < (count - 1); j++)
                 {
-                    HintingInterpreter.stack.Push(numArray[(int) ((num2 - 2) - j)]);
+                    HintingInterpreter.stack.Push(numArray[(int) ((count - 2) - j)]);
                 }
-                HintingInterpreter.stack.Push(numArray[num2 - 1]);
+                HintingInterpreter.stack.Push(numArray[count - 1]);
                 HintingInterpreter.instructionPointer++;
             }
 
@@ -670,9 +670,9 @@ namespace Dalronia.Fonts
 
             public void ScaleValue()
             {
-                double num = HintingInterpreter.stack.PopF26Dot6();
-                double num2 = HintingInterpreter.stack.PopF26Dot6();
-                HintingInterpreter.stack.PushF2Dot14((num2 * num) / 64.0);
+                double n1 = HintingInterpreter.stack.PopF26Dot6();
+                double n2 = HintingInterpreter.stack.PopF26Dot6();
+                HintingInterpreter.stack.PushF2Dot14((n2 * n1) / 64.0);
                 HintingInterpreter.instructionPointer++;
             }
 
@@ -685,9 +685,9 @@ namespace Dalronia.Fonts
 
             public void IsNotEqual()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if (num != num2)
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if (e2 != e1)
                 {
                     HintingInterpreter.stack.Push(1u);
                 }
@@ -715,8 +715,8 @@ namespace Dalronia.Fonts
             public void PushBytes()
             {
                 HintingInterpreter.instructionPointer++;
-                int num2 = HintingInterpreter.instructions[HintingInterpreter.instructionPointer];
-                for (int i = 0; i < num2; i++)
+                int count = HintingInterpreter.instructions[HintingInterpreter.instructionPointer];
+                for (int i = 0; i < count; i++)
                 {
                     HintingInterpreter.instructionPointer++;
                     HintingInterpreter.stack.Push((uint) HintingInterpreter.instructions[HintingInterpreter.instructionPointer]);
@@ -727,18 +727,18 @@ namespace Dalronia.Fonts
             public void PushWords()
             {
                 HintingInterpreter.instructionPointer++;
-                int num2 = HintingInterpreter.instructions[HintingInterpreter.instructionPointer];
-                for (int i = 0; i < num2; i++)
+                int count = HintingInterpreter.instructions[HintingInterpreter.instructionPointer];
+                for (int i = 0; i < count; i++)
                 {
                     HintingInterpreter.instructionPointer += 2;
-                    ushort num3 = Convert.ToUInt16((int) ((HintingInterpreter.instructions[HintingInterpreter.instructionPointer - 1] * 0x100) + HintingInterpreter.instructions[HintingInterpreter.instructionPointer]));
-                    if ((num3 >> 15) == 0)
+                    ushort word = Convert.ToUInt16((int) ((HintingInterpreter.instructions[HintingInterpreter.instructionPointer - 1] * 0x100) + HintingInterpreter.instructions[HintingInterpreter.instructionPointer]));
+                    if ((word >> 15) == 0)
                     {
-                        HintingInterpreter.stack.Push((uint) num3);
+                        HintingInterpreter.stack.Push((uint) word);
                     }
                     else
                     {
-                        HintingInterpreter.stack.Push(uint.MaxValue & num3);
+                        HintingInterpreter.stack.Push(uint.MaxValue & word);
                     }
                 }
                 HintingInterpreter.instructionPointer++;
@@ -746,9 +746,9 @@ namespace Dalronia.Fonts
 
             public void LogicalOr()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                if ((num != 0) || (num2 != 0))
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                if ((e2 != 0) || (e1 != 0))
                 {
                     HintingInterpreter.stack.Push(1u);
                 }
@@ -780,14 +780,14 @@ namespace Dalronia.Fonts
                 HintingInterpreter.instructionPointer++;
                 for (int i = 0; i < (this.variant + 1); i++)
                 {
-                    ushort num2 = Convert.ToUInt16((int) ((HintingInterpreter.instructions[HintingInterpreter.instructionPointer] * 0x100) + HintingInterpreter.instructions[HintingInterpreter.instructionPointer + 1]));
-                    if ((num2 >> 15) == 0)
+                    ushort word = Convert.ToUInt16((int) ((HintingInterpreter.instructions[HintingInterpreter.instructionPointer] * 0x100) + HintingInterpreter.instructions[HintingInterpreter.instructionPointer + 1]));
+                    if ((word >> 15) == 0)
                     {
-                        HintingInterpreter.stack.Push((uint) num2);
+                        HintingInterpreter.stack.Push((uint) word);
                     }
                     else
                     {
-                        HintingInterpreter.stack.Push(uint.MaxValue & num2);
+                        HintingInterpreter.stack.Push(uint.MaxValue & word);
                     }
                     HintingInterpreter.instructionPointer += 2;
                 }
@@ -807,12 +807,12 @@ namespace Dalronia.Fonts
 
             public void RollTopThree()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                uint num3 = HintingInterpreter.stack.PopRaw();
-                HintingInterpreter.stack.Push(num2);
-                HintingInterpreter.stack.Push(num);
-                HintingInterpreter.stack.Push(num3);
+                uint a = HintingInterpreter.stack.PopRaw();
+                uint b = HintingInterpreter.stack.PopRaw();
+                uint c = HintingInterpreter.stack.PopRaw();
+                HintingInterpreter.stack.Push(b);
+                HintingInterpreter.stack.Push(a);
+                HintingInterpreter.stack.Push(c);
                 HintingInterpreter.instructionPointer++;
             }
 
@@ -978,9 +978,9 @@ namespace Dalronia.Fonts
 
             public void SubtractValues()
             {
-                double num = HintingInterpreter.stack.PopF26Dot6();
-                double num2 = HintingInterpreter.stack.PopF26Dot6();
-                HintingInterpreter.stack.PushF2Dot14(num2 - num);
+                double n1 = HintingInterpreter.stack.PopF26Dot6();
+                double n2 = HintingInterpreter.stack.PopF26Dot6();
+                HintingInterpreter.stack.PushF2Dot14(n2 - n1);
                 HintingInterpreter.instructionPointer++;
             }
 
@@ -1005,10 +1005,10 @@ namespace Dalronia.Fonts
 
             public void SwapTopTwo()
             {
-                uint num = HintingInterpreter.stack.PopRaw();
-                uint num2 = HintingInterpreter.stack.PopRaw();
-                HintingInterpreter.stack.Push(num);
-                HintingInterpreter.stack.Push(num2);
+                uint e2 = HintingInterpreter.stack.PopRaw();
+                uint e1 = HintingInterpreter.stack.PopRaw();
+                HintingInterpreter.stack.Push(e2);
+                HintingInterpreter.stack.Push(e1);
                 HintingInterpreter.instructionPointer++;
             }
 
