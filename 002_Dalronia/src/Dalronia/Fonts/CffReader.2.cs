@@ -61,15 +61,15 @@ namespace Dalronia.Fonts {
             // nibble 15.
             bool flag = false;
             byte[] buffer = new byte[2];
-            int num2 = 1;
-            bool flag2 = false;
-            bool flag3 = false;
-            bool flag4 = false;
+            int sign = 1;
+            bool inFraction = false;
+            bool inExponent = false;
+            bool inNegativeExponent = false;
             double d = 0.0;
-            double num4 = 0.0;
-            double num5 = 0.0;
-            double num6 = 0.0;
-            double num7 = 0.0;
+            double fraction = 0.0;
+            double exponent = 0.0;
+            double negativeExponent = 0.0;
+            double fractionDigits = 0.0;
             while (!flag)
             {
                 num = (byte) src.ReadByte();
@@ -79,21 +79,21 @@ namespace Dalronia.Fonts {
                 {
                     if ((buffer[i] >= 0) && (buffer[i] <= 9))
                     {
-                        if (flag3)
+                        if (inExponent)
                         {
-                            num5 *= 10.0;
-                            num5 += (double) buffer[i];
+                            exponent *= 10.0;
+                            exponent += (double) buffer[i];
                         }
-                        else if (flag4)
+                        else if (inNegativeExponent)
                         {
-                            num6 *= 10.0;
-                            num6 += (double) buffer[i];
+                            negativeExponent *= 10.0;
+                            negativeExponent += (double) buffer[i];
                         }
-                        else if (flag2)
+                        else if (inFraction)
                         {
-                            num4 *= 10.0;
-                            num4 += (double) buffer[i];
-                            num7 += 1.0;
+                            fraction *= 10.0;
+                            fraction += (double) buffer[i];
+                            fractionDigits += 1.0;
                         }
                         else
                         {
@@ -105,19 +105,19 @@ namespace Dalronia.Fonts {
                     switch (buffer[i])
                     {
                         case 10:
-                            flag2 = true;
+                            inFraction = true;
                             continue;
 
                         case 11:
-                            flag3 = true;
+                            inExponent = true;
                             continue;
 
                         case 12:
-                            flag4 = true;
+                            inNegativeExponent = true;
                             continue;
 
                         case 14:
-                            num2 = -1;
+                            sign = -1;
                             continue;
 
                         case 15:
@@ -127,7 +127,7 @@ namespace Dalronia.Fonts {
                 }
             }
             // For example "1.5E+2" gives (1 + 5/10) * 10^(2-0) = 150.
-            return (num2 * ((d + (num4 / System.Math.Pow(10.0, num7))) * System.Math.Pow(10.0, num5 - num6)));
+            return (sign * ((d + (fraction / System.Math.Pow(10.0, fractionDigits))) * System.Math.Pow(10.0, exponent - negativeExponent)));
         }
 
         /// <summary>
@@ -139,10 +139,10 @@ namespace Dalronia.Fonts {
             CffReader.src = stream;
             NumericTableMap dict = new NumericTableMap();
             int position = (int) CffReader.src.Position;
-            int num2 = (int) (CffReader.src.Length - position);
+            int length = (int) (CffReader.src.Length - position);
             List<double> operandStack = new List<double>();
             // A repeated operator replaces the earlier entry's operands.
-            while ((num2 + position) > CffReader.src.Position)
+            while ((length + position) > CffReader.src.Position)
             {
                 if (CffReader.IsOperator())
                 {
@@ -166,32 +166,32 @@ namespace Dalronia.Fonts {
             CffReader.src = stream;
             StreamList streams = new StreamList();
             int position = (int) CffReader.src.Position;
-            int num2 = (int) BigEndianReader.ReadUInt16(CffReader.src);
-            if (num2 == 0)
+            int count = (int) BigEndianReader.ReadUInt16(CffReader.src);
+            if (count == 0)
             {
                 return streams;
             }
-            int num3 = CffReader.src.ReadByte();
-            if ((num3 < 0) || (num3 > 4))
+            int offSize = CffReader.src.ReadByte();
+            if ((offSize < 0) || (offSize > 4))
             {
                 throw new Exception("Unknown CFF offsets format");
             }
-            long[] numArray = new long[num2 + 1];
-            for (int i = 0; i < (num2 + 1); i++)
+            long[] numArray = new long[count + 1];
+            for (int i = 0; i < (count + 1); i++)
             {
-                numArray[i] = CffReader.ReadOffset(num3);
+                numArray[i] = CffReader.ReadOffset(offSize);
             }
-            for (int j = 0; j < num2; j++)
+            for (int j = 0; j < count; j++)
             {
                 // Offsets are relative to the byte before the data, because the first offset is 1.
                 // The data starts at position+2+(count+1)*offSize.
-                streams.Add(Dalronia.IO.SubStream.Create(CffReader.src, (int) ((position + 2) + ((num2 + 1) * num3)) + ((int) numArray[j]), (int) (numArray[j + 1] - numArray[j])));
+                streams.Add(Dalronia.IO.SubStream.Create(CffReader.src, (int) ((position + 2) + ((count + 1) * offSize)) + ((int) numArray[j]), (int) (numArray[j + 1] - numArray[j])));
             }
             // Leaves the stream just past the index data, clamped to the stream end.
-            long num5 = (position + numArray[num2]) + 2L + ((num2 + 1) * num3);
-            if (num5 < CffReader.src.Length)
+            long endPosition = (position + numArray[count]) + 2L + ((count + 1) * offSize);
+            if (endPosition < CffReader.src.Length)
             {
-                CffReader.src.Seek(num5, SeekOrigin.Begin);
+                CffReader.src.Seek(endPosition, SeekOrigin.Begin);
             }
             else
             {
