@@ -1133,11 +1133,10 @@ namespace Dalronia.Fonts
                 }
                 else
                 {
-                    string str2 = operand.AsDouble.ToString();
-                    str = str2;
+                    str = operand.AsDouble.ToString();
                     byte[] nibbles = new byte[2];
                     int position = 0;
-                    int length = str2.Length;
+                    int length = str.Length;
                     for (int end = (length + 2) - (length % 2); position < end; position++)
                     {
                         if (position >= length)
