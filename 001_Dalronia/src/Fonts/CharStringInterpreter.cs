@@ -1063,16 +1063,16 @@ namespace Dalronia.Fonts
             if (!m_Font.GetType().Equals(typeof(MultipleMasterFont)))
                 throw new FontErrorException("Error : FCharstringObjectFactory::OperatorPUT()");
 
-            int n, startindex2, startindex1, index;
+            int n, coordinateStart, matrixStart, index;
 
             index = (int)(double)m_Stack.Pop();
-            startindex2 = (int)(double)m_Stack.Pop();
-            startindex1 = (int)(double)m_Stack.Pop();
+            coordinateStart = (int)(double)m_Stack.Pop();
+            matrixStart = (int)(double)m_Stack.Pop();
             n = (int)(double)m_Stack.Pop();
 
             for (int i = 0; i < index; i++)
             {
-                ((MultipleMasterFont)(m_Font)).BlendMatrix[n, startindex1 + i] = ((MultipleMasterFont)(m_Font)).DesignCoordinates[startindex2 + i];
+                ((MultipleMasterFont)(m_Font)).BlendMatrix[n, matrixStart + i] = ((MultipleMasterFont)(m_Font)).DesignCoordinates[coordinateStart + i];
             }
 
         }
@@ -1084,16 +1084,16 @@ namespace Dalronia.Fonts
                 throw new FontErrorException("Error : FCharstringObjectFactory::OperatorPUT()");
 
 
-            int n, index, startindex1;
+            int n, index, start;
 
 
             index = (int)((double)m_Stack.Pop());
-            startindex1 = (int)((double)m_Stack.Pop());
+            start = (int)((double)m_Stack.Pop());
             n = (int)((double)m_Stack.Pop());
 
             for (int i = 0; i < index; i++)
             {
-                ((MultipleMasterFont)(m_Font)).DesignCoordinates[startindex1 + i] = ((MultipleMasterFont)(m_Font)).BlendMatrix[n, startindex1 + i];
+                ((MultipleMasterFont)(m_Font)).DesignCoordinates[start + i] = ((MultipleMasterFont)(m_Font)).BlendMatrix[n, start + i];
             }
         }
 
@@ -1141,16 +1141,16 @@ namespace Dalronia.Fonts
 
         private void OperatorIFELSE()
         {
-            double arg2 = (double)m_Stack.Pop();
-            double arg1 = (double)m_Stack.Pop();
+            double v2 = (double)m_Stack.Pop();
+            double v1 = (double)m_Stack.Pop();
 
-            double arrg1;
-            double arrg2 = (double)m_Stack.Pop();
-            arrg1 = (double)m_Stack.Pop();
-            if (arg1 <= arg2)
-                m_Stack.Push(arrg1);
+            double s1;
+            double s2 = (double)m_Stack.Pop();
+            s1 = (double)m_Stack.Pop();
+            if (v1 <= v2)
+                m_Stack.Push(s1);
             else
-                m_Stack.Push(arrg2);
+                m_Stack.Push(s2);
         }
 
         #endregion
@@ -1341,33 +1341,33 @@ namespace Dalronia.Fonts
             double x = (double)m_Stack.Pop();
             MoveTo(0, 0);
             m_XLast = m_YLast = 0;
-            CharStringBase cs1 = null;
-            CharStringBase cs2 = null;
+            CharStringBase baseCharString = null;
+            CharStringBase accentCharString = null;
             ArrayValue charStrings;
             switch (m_Font.Kind)
             {
                 case FontKind.CompactFontFormat:
-                    cs1 = ((Programs.Type1Font)m_Font).GetCharString((int)baseChar);
-                    cs2 = ((Programs.Type1Font)m_Font).GetCharString((int)accentChar);
+                    baseCharString = ((Programs.Type1Font)m_Font).GetCharString((int)baseChar);
+                    accentCharString = ((Programs.Type1Font)m_Font).GetCharString((int)accentChar);
                     break;
                 case FontKind.Cff:
                     charStrings = (ArrayValue)((CffFontFile)m_Font)[PostScriptKeywords.CharStrings];
-                    cs1 = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
-                    cs2 = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
+                    baseCharString = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
+                    accentCharString = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
                     break;
                 case FontKind.TYPE1:
                     charStrings = ((MultipleMasterFont)m_Font)[PostScriptKeywords.CharStrings] as ArrayValue;
-                    cs1 = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
-                    cs2 = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
+                    baseCharString = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
+                    accentCharString = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
                     break;
                 case FontKind.Cff2:
                     charStrings = ((CffFont2)m_Font)[PostScriptKeywords.CharStrings] as ArrayValue;
-                    cs1 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
-                    cs2 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
+                    baseCharString = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)baseChar])]);
+                    accentCharString = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.FindGlyphByName(StandardStrings.StandardEncodingNames[(int)accentChar])]);
                     break;
                 case FontKind.MultipleMaster:
-                    cs1 = ((MultipleMasterFont2)m_Font).GetCharString((int)baseChar);
-                    cs2 = ((MultipleMasterFont2)m_Font).GetCharString((int)accentChar);
+                    baseCharString = ((MultipleMasterFont2)m_Font).GetCharString((int)baseChar);
+                    accentCharString = ((MultipleMasterFont2)m_Font).GetCharString((int)accentChar);
                     break;
 
             }
@@ -1377,8 +1377,8 @@ namespace Dalronia.Fonts
             byte savedHstems = m_Flags[1];
             m_Flags[1] = 0;
 
-            if (cs1 != null)
-                ExecuteNested(cs1);
+            if (baseCharString != null)
+                ExecuteNested(baseCharString);
 
             if (m_AccentLevel == 0)
             {
@@ -1389,8 +1389,8 @@ namespace Dalronia.Fonts
             m_Flags[1] = 0;
 
             ++m_AccentLevel;
-            if (cs2 != null)
-                ExecuteNested(cs2);
+            if (accentCharString != null)
+                ExecuteNested(accentCharString);
             --m_AccentLevel;
 
             if (bits == 0)
