@@ -38,16 +38,16 @@ namespace Dalronia.Fonts
             return a.X * a.X + a.Y * a.Y;
         }
 
-        private static PointF Subtract(ref PointF a, ref PointF pointF, ref PointF pointF3)
+        private static PointF Subtract(ref PointF a, ref PointF b, ref PointF result)
         {
-            pointF3.X = a.X - pointF.X;
-            pointF3.Y = a.Y - pointF.Y;
-            return pointF3;
+            result.X = a.X - b.X;
+            result.Y = a.Y - b.Y;
+            return result;
         }
 
-        private static double Dot(PointF a, PointF pointF)
+        private static double Dot(PointF a, PointF b)
         {
-            return a.X * pointF.X + a.Y * pointF.Y;
+            return a.X * b.X + a.Y * b.Y;
         }
 
         #endregion
@@ -335,16 +335,12 @@ namespace Dalronia.Fonts
             double distMax, distMin; 			/*  Distances of points from the line	*/
 
             /* Find the perpendicular distance from each interior control point to the line connecting V[0] and V[degree]	*/
-            PointF pointF = V[0];
-            PointF pointF2 = V[degree];
+            PointF first = V[0];
+            PointF last = V[degree];
             // a·x + b·y + c = 0 is the line through V[0] and V[degree].
-            double a = pointF.Y - pointF2.Y; 	/*  Compute values for line		                                        */
-            PointF pointF3 = V[degree];
-            PointF pointF4 = V[0];
-            double b = pointF3.X - pointF4.X;
-            pointF = V[0];
-            pointF2 = V[degree];
-            double c = pointF.X * pointF2.Y - pointF2.X * pointF.Y;
+            double a = first.Y - last.Y; 	/*  Compute values for line		                                        */
+            double b = last.X - first.X;
+            double c = first.X * last.Y - last.X * first.Y;
 
             /* Compute a squared-length unit vector from V[0] to V[degree]	*/
             double abSquared = (a * a) + (b * b);
@@ -532,9 +528,9 @@ namespace Dalronia.Fonts
             double t = (a + b) / 2.0;
             x = ((ax * t + bx) * t + cx) * t + dx;
             y = ((ay * t + by) * t + cy) * t + dy;
-            double dist2 = (x1 + 2.0 * x2 + x3) / 4.0;
-            double dist1 = (y1 + 2.0 * y2 + y3) / 4.0;
-            if ((x - dist2) * (x - dist2) + (y - dist1) * (y - dist1) < tolerance * tolerance)
+            double midX = (x1 + 2.0 * x2 + x3) / 4.0;
+            double midY = (y1 + 2.0 * y2 + y3) / 4.0;
+            if ((x - midX) * (x - midX) + (y - midY) * (y - midY) < tolerance * tolerance)
             {
                 return true;
             }
