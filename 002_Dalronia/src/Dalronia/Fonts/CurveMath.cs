@@ -362,7 +362,7 @@ namespace Dalronia.Fonts{
 			double a1 = dy1;
 			double b1 = -dx1;
 			double c1 = (dx1 * y1) - (dy1 * x1);
-			double u0, u1;
+			double controlX, controlY;
 			if (side == -1) {
 				a0 = lineA;
 				b0 = lineB;
@@ -375,10 +375,10 @@ namespace Dalronia.Fonts{
 			det = (a0 * b1) - (b0 * a1);
 			if (det != 0.0) {
 				// Cramer's rule gives the intersection of the two tangent lines.
-				u0 = ((b0 * c1) - (c0 * b1)) / det;
-				u1 = ((c0 * a1) - (a0 * c1)) / det;
-				if (IsCloseEnough(t0, t1, x0, y0, u0, u1, x1, y1)) {
-					segments.Add(new CurveSegment(x0, y0, u0, u1, x1, y1));
+				controlX = ((b0 * c1) - (c0 * b1)) / det;
+				controlY = ((c0 * a1) - (a0 * c1)) / det;
+				if (IsCloseEnough(t0, t1, x0, y0, controlX, controlY, x1, y1)) {
+					segments.Add(new CurveSegment(x0, y0, controlX, controlY, x1, y1));
 					return;
 				}
 			}
