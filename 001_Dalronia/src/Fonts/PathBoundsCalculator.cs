@@ -70,8 +70,8 @@ namespace Dalronia.Fonts
 
         public override void RCurveTo(int dx1, int dy1, int dx2, int dy2, int dx3, int dy3)
         {
-            double x1, x2;
-            double a, b, c, q, t1, temp2;
+            double root1, root2;
+            double a, b, c, q, t, extremum;
 
             if (collecting)
             {
@@ -92,8 +92,8 @@ namespace Dalronia.Fonts
                 int py2 = CurrentY + dy1 + dy2;
                 int py3 = CurrentY + dy1 + dy2 + dy3;
 
-                int tempx0 = (int)Math.Min(px, px3);
-                int tempx1 = (int)Math.Max(px, px3);
+                int minX = Math.Min(px, px3);
+                int maxX = Math.Max(px, px3);
 
                 // a, b and c come from the derivative of the cubic, divided by 3: a·t² + b·t + c.
                 // The zeros that fall inside 0 < t < 1 are the interior extrema, and they are
@@ -107,14 +107,14 @@ namespace Dalronia.Fonts
                 {
                     if (b != 0)
                     {
-                        t1 = -c / b;
-                        if (0 < t1 && t1 < 1)
+                        t = -c / b;
+                        if (0 < t && t < 1)
                         {
                             // The point is evaluated only for a zero strictly inside the curve.
-                            // The endpoints are already covered by tempx0 and tempx1.
-                            temp2 = 3 * (b * t1 / 2 + c) * t1 + px;
-                            tempx0 = (int)Math.Min(tempx0, temp2);
-                            tempx1 = (int)Math.Max(tempx1, temp2);
+                            // The endpoints are already covered by minX and maxX.
+                            extremum = 3 * (b * t / 2 + c) * t + px;
+                            minX = (int)Math.Min(minX, extremum);
+                            maxX = (int)Math.Max(maxX, extremum);
                         }
                     }
                 }
@@ -123,25 +123,25 @@ namespace Dalronia.Fonts
                     q = b * b - 4 * a * c;
                     if (q >= 0)
                     {
-                        x1 = (-b + Math.Sqrt(q)) / (2 * a);
-                        x2 = (-b - Math.Sqrt(q)) / (2 * a);
+                        root1 = (-b + Math.Sqrt(q)) / (2 * a);
+                        root2 = (-b - Math.Sqrt(q)) / (2 * a);
 
-                        t1 = x1;
+                        t = root1;
                         for (int k1 = 0; k1 < 2; k1++)
                         {
-                            if (0 < t1 && t1 < 1)
+                            if (0 < t && t < 1)
                             {
-                                temp2 = ((a * t1 + 3 * b / 2) * t1 + 3 * c) * t1 + px;
-                                tempx0 = (int)Math.Min(tempx0, temp2);
-                                tempx1 = (int)Math.Max(tempx1, temp2);
+                                extremum = ((a * t + 3 * b / 2) * t + 3 * c) * t + px;
+                                minX = (int)Math.Min(minX, extremum);
+                                maxX = (int)Math.Max(maxX, extremum);
                             }
-                            t1 = x2;
+                            t = root2;
                         }
                     }
                 }
 
-                int tempy0 = (int)Math.Min(py, py3);
-                int tempy1 = (int)Math.Max(py, py3);
+                int minY = Math.Min(py, py3);
+                int maxY = Math.Max(py, py3);
 
                 a = 3 * py1 - py - 3 * py2 + py3;
                 b = 2 * (py - 2 * py1 + py2);
@@ -151,12 +151,12 @@ namespace Dalronia.Fonts
                 {
                     if (b != 0)
                     {
-                        t1 = -c / b;
-                        if (0 < t1 && t1 < 1)
+                        t = -c / b;
+                        if (0 < t && t < 1)
                         {
-                            temp2 = 3 * (b * t1 / 2 + c) * t1 + py;
-                            tempy0 = (int)Math.Min(tempy0, temp2);
-                            tempy1 = (int)Math.Max(tempy1, temp2);
+                            extremum = 3 * (b * t / 2 + c) * t + py;
+                            minY = (int)Math.Min(minY, extremum);
+                            maxY = (int)Math.Max(maxY, extremum);
                         }
                     }
                 }
@@ -165,29 +165,29 @@ namespace Dalronia.Fonts
                     q = b * b - 4 * a * c;
                     if (q >= 0)
                     {
-                        x1 = (-b + Math.Sqrt(q)) / (2 * a);
-                        x2 = (-b - Math.Sqrt(q)) / (2 * a);
+                        root1 = (-b + Math.Sqrt(q)) / (2 * a);
+                        root2 = (-b - Math.Sqrt(q)) / (2 * a);
 
-                        t1 = x1;
+                        t = root1;
                         for (int k1 = 0; k1 < 2; k1++)
                         {
-                            if (0 < t1 && t1 < 1)
+                            if (0 < t && t < 1)
                             {
-                                temp2 = ((a * t1 + 3 * b / 2) * t1 + 3 * c) * t1 + py;
-                                tempy0 = (int)Math.Min(tempy0, temp2);
-                                tempy1 = (int)Math.Max(tempy1, temp2);
+                                extremum = ((a * t + 3 * b / 2) * t + 3 * c) * t + py;
+                                minY = (int)Math.Min(minY, extremum);
+                                maxY = (int)Math.Max(maxY, extremum);
                             }
-                            t1 = x2;
+                            t = root2;
                         }
                     }
                 }
 
                 // The double extrema are truncated toward zero by the int casts, so negative
                 // extrema can round inward by less than one unit.
-                bounds[0] = bounds[0] < tempx0 ? bounds[0] : tempx0;
-                bounds[1] = bounds[1] < tempy0 ? bounds[1] : tempy0;
-                bounds[2] = bounds[2] > tempx1 ? bounds[2] : tempx1;
-                bounds[3] = bounds[3] > tempy1 ? bounds[3] : tempy1;
+                bounds[0] = bounds[0] < minX ? bounds[0] : minX;
+                bounds[1] = bounds[1] < minY ? bounds[1] : minY;
+                bounds[2] = bounds[2] > maxX ? bounds[2] : maxX;
+                bounds[3] = bounds[3] > maxY ? bounds[3] : maxY;
             }
 
             CurrentX += dx1 + dx2 + dx3;
@@ -196,7 +196,7 @@ namespace Dalronia.Fonts
 
         public override void CurveTo(int dx1, int dy1, int dx2, int dy2)
         {
-            double x1, y1;
+            double t, extremum;
             double c;
 
             if (collecting)
@@ -216,39 +216,39 @@ namespace Dalronia.Fonts
                 int py1 = CurrentY + dy1;
                 int py2 = CurrentY + dy1 + dy2;
 
-                int tempx0 = (int)Math.Min(px, px2);
-                int tempx1 = (int)Math.Max(px, px2);
+                int minX = Math.Min(px, px2);
+                int maxX = Math.Max(px, px2);
                 // For a quadratic, the derivative is zero at t = (p0 - p1) / (p0 - 2p1 + p2).
                 c = px - 2 * px1 + px2;
                 if (c != 0)
                 {
-                    x1 = (px - px1) / c;
-                    if (0 < x1 && x1 < 1)
+                    t = (px - px1) / c;
+                    if (0 < t && t < 1)
                     {
-                        y1 = (c * x1 + 2 * (px1 - px)) * x1 + px;
-                        tempx0 = (int)Math.Min(tempx0, y1);
-                        tempx1 = (int)Math.Max(tempx1, y1);
+                        extremum = (c * t + 2 * (px1 - px)) * t + px;
+                        minX = (int)Math.Min(minX, extremum);
+                        maxX = (int)Math.Max(maxX, extremum);
                     }
                 }
 
-                int tempy0 = (int)Math.Min(py, py2);
-                int tempy1 = (int)Math.Max(py, py2);
+                int minY = Math.Min(py, py2);
+                int maxY = Math.Max(py, py2);
                 c = py - 2 * py1 + py2;
                 if (c != 0)
                 {
-                    x1 = (py - py1) / c;
-                    if (0 < x1 && x1 < 1)
+                    t = (py - py1) / c;
+                    if (0 < t && t < 1)
                     {
-                        y1 = (c * x1 + 2 * (py1 - py)) * x1 + py;
-                        tempy0 = (int)Math.Min(tempy0, y1);
-                        tempy1 = (int)Math.Max(tempy1, y1);
+                        extremum = (c * t + 2 * (py1 - py)) * t + py;
+                        minY = (int)Math.Min(minY, extremum);
+                        maxY = (int)Math.Max(maxY, extremum);
                     }
                 }
 
-                bounds[0] = bounds[0] < tempx0 ? bounds[0] : tempx0;
-                bounds[1] = bounds[1] < tempy0 ? bounds[1] : tempy0;
-                bounds[2] = bounds[2] > tempx1 ? bounds[2] : tempx1;
-                bounds[3] = bounds[3] > tempy1 ? bounds[3] : tempy1;
+                bounds[0] = bounds[0] < minX ? bounds[0] : minX;
+                bounds[1] = bounds[1] < minY ? bounds[1] : minY;
+                bounds[2] = bounds[2] > maxX ? bounds[2] : maxX;
+                bounds[3] = bounds[3] > maxY ? bounds[3] : maxY;
             }
 
             CurrentX += dx1 + dx2;
