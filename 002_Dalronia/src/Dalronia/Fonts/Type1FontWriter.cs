@@ -230,7 +230,7 @@ namespace Dalronia.Fonts
             // Flush is required because the subroutines below bypass the writer and write raw
             // bytes to the stream.
             writer.Flush();
-            string s, s2;
+            string s, prefixText;
             byte[] data;
             byte[] prefix;
             // Each subroutine ends with " |" and CR LF.
@@ -241,8 +241,8 @@ namespace Dalronia.Fonts
                 data = AsciiHelper.StringToBytes(s);
                 // Each entry reads "dup <index> <byte count> -| " followed by the raw bytes; the
                 // count must be the byte length of the data.
-                s2 = "dup " + i + " " + data.Length + " -| ";
-                prefix = AsciiHelper.StringToBytes(s2);
+                prefixText = "dup " + i + " " + data.Length + " -| ";
+                prefix = AsciiHelper.StringToBytes(prefixText);
                 stream.Write(prefix, 0, prefix.Length);
                 stream.Write(data, 0, data.Length);
                 stream.Write(terminator, 0, terminator.Length);
@@ -252,7 +252,7 @@ namespace Dalronia.Fonts
 
         void WriteCharStrings(PsDictionary dictionary)
         {
-            string s, s3;
+            string s, prefixText;
             int ss = dictionary.Count;
             s = ss + " dict dup begin";
             writer.WriteLine(s);
@@ -266,8 +266,8 @@ namespace Dalronia.Fonts
             {
                 s = (kv.Value as PsString).Value;
                 byte[] data = AsciiHelper.StringToBytes(s);
-                s3 = "/" + kv.Key.Value + " " + data.Length + " -| ";
-                byte[] prefix = AsciiHelper.StringToBytes(s3);
+                prefixText = "/" + kv.Key.Value + " " + data.Length + " -| ";
+                byte[] prefix = AsciiHelper.StringToBytes(prefixText);
                 stream.Write(prefix, 0, prefix.Length);
                 stream.Write(data, 0, data.Length);
                 stream.Write(terminator, 0, terminator.Length);
@@ -321,7 +321,6 @@ namespace Dalronia.Fonts
             clearText.WriteByte((byte)0xd);
             int i;
             byte[] data;
-            byte[] data2;
             if ((flags & FontFlags.Pfb) != 0)//0x80, 0x1
             {
                 stream.Write(new byte[] { 0x80, 0x1 }, 0, 2);
