@@ -446,44 +446,44 @@ namespace Dalronia.Fonts {
 			}
 
 			public int GetKerning(int leftGlyph, int rightGlyph) {
-				Programs.Glyph csd1 = GetGlyph(leftGlyph);
-				Programs.Glyph csd2 = GetGlyph(rightGlyph);
+				Programs.Glyph leftOutline = GetGlyph(leftGlyph);
+				Programs.Glyph rightOutline = GetGlyph(rightGlyph);
 				PathRecorder ss = new PathRecorder();
-				csd1.Draw(ss, glyphs, leftGlyph);
-				System.Collections.ArrayList seg1 = ss.Figures;
-				csd2.Draw(ss, glyphs, rightGlyph);
-				System.Collections.ArrayList seg2 = ss.Figures;
+				leftOutline.Draw(ss, glyphs, leftGlyph);
+				System.Collections.ArrayList leftFigures = ss.Figures;
+				rightOutline.Draw(ss, glyphs, rightGlyph);
+				System.Collections.ArrayList rightFigures = ss.Figures;
 
 				if(!metricsLoaded) {
 					LoadMetrics();
 					metricsLoaded = true;
 				}
-				HorizontalMetric fbd1 = metrics.Get(leftGlyph);
-				HorizontalMetric fbd2 = metrics.Get(rightGlyph);
-				int[] bbox1 = new int[4];
-				int[] bbox2 = new int[4];
+				HorizontalMetric leftMetric = metrics.Get(leftGlyph);
+				HorizontalMetric rightMetric = metrics.Get(rightGlyph);
+				int[] leftBounds = new int[4];
+				int[] rightBounds = new int[4];
 
-				GetBounds(leftGlyph, bbox1);
-				GetBounds(rightGlyph, bbox2);
+				GetBounds(leftGlyph, leftBounds);
+				GetBounds(rightGlyph, rightBounds);
 
 				int resultWidth = int.MaxValue;
-				for(int i = 0; i < seg1.Count; i++) {
-					CffStemRange s1 = (CffStemRange)seg1[i];
-					for(int j = 0; j < seg2.Count; j++) {
-						CffStemRange s2 = (CffStemRange)seg2[j];
-						int b = s1.Bottom;
-						if(s2.Bottom > b) {
-							b = s2.Bottom;
+				for(int i = 0; i < leftFigures.Count; i++) {
+					CffStemRange leftRange = (CffStemRange)leftFigures[i];
+					for(int j = 0; j < rightFigures.Count; j++) {
+						CffStemRange rightRange = (CffStemRange)rightFigures[j];
+						int b = leftRange.Bottom;
+						if(rightRange.Bottom > b) {
+							b = rightRange.Bottom;
 						}
-						int t = s1.Top;
-						if(s2.Top < t) {
-							t = s2.Top;
+						int t = leftRange.Top;
+						if(rightRange.Top < t) {
+							t = rightRange.Top;
 						}
 						if(b <= t) {
 							for(int y = b; y <= t; y += 5) {
-								int x1 = CurveIntersector.FindExtremeX(s1, y, true);
-								int x2 = CurveIntersector.FindExtremeX(s2, y, false);
-								int width = x2 - bbox2[0] + fbd2.LeftSideBearing + fbd1.AdvanceWidth - fbd1.LeftSideBearing + bbox1[0] - x1;
+								int x1 = CurveIntersector.FindExtremeX(leftRange, y, true);
+								int x2 = CurveIntersector.FindExtremeX(rightRange, y, false);
+								int width = x2 - rightBounds[0] + rightMetric.LeftSideBearing + leftMetric.AdvanceWidth - leftMetric.LeftSideBearing + leftBounds[0] - x1;
 								if(width < resultWidth)
 									resultWidth = width;
 							}
@@ -491,7 +491,7 @@ namespace Dalronia.Fonts {
 					}
 				}
 				if(resultWidth == int.MaxValue) {
-					resultWidth = fbd1.AdvanceWidth - fbd1.LeftSideBearing - bbox1[2] + bbox1[0] + fbd2.LeftSideBearing;
+					resultWidth = leftMetric.AdvanceWidth - leftMetric.LeftSideBearing - leftBounds[2] + leftBounds[0] + rightMetric.LeftSideBearing;
 				}
 				return resultWidth;
 			}
@@ -511,10 +511,10 @@ namespace Dalronia.Fonts {
 
 				for(int i = 0; i < l.Count; i++) {
 					for(int j = 0; j < l.Count; j++) {
-						int k1 = (int)l[i];
-						int k2 = (int)l[j];
-						int width = baseWidth - GetKerning(k1, k2);
-						f.SetValue((uint)k1 * 65536 + (uint)k2, width, 1);
+						int leftGlyph = (int)l[i];
+						int rightGlyph = (int)l[j];
+						int width = baseWidth - GetKerning(leftGlyph, rightGlyph);
+						f.SetValue((uint)leftGlyph * 65536 + (uint)rightGlyph, width, 1);
 					}
 				}
 
@@ -913,11 +913,11 @@ namespace Dalronia.Fonts {
 					}
 				}
 
-				System.Random random1 = new System.Random();
+				System.Random random = new System.Random();
 				char[] tagChars = new char[6];
 				if(requestedTag.Length == 0) {
 					for(i = 0; i < 6; i++) {
-						tagChars[i] = (char)('A' + random1.Next(25));
+						tagChars[i] = (char)('A' + random.Next(25));
 					}
 					tag = new string(tagChars);
 				}
