@@ -321,8 +321,7 @@ namespace Dalronia.Fonts
 								System.Collections.DictionaryEntry den = (System.Collections.DictionaryEntry)en.Current;
 								if (den.Key.ToString() == "FontDirectory")
 									continue;
-								System.Collections.DictionaryEntry den2 = (System.Collections.DictionaryEntry)en.Current;
-								Stream table = den2.Value as Stream;
+								Stream table = den.Value as Stream;
 								size = (int)table.Length;
 								dict[((System.Collections.DictionaryEntry)en.Current).Key] = i;
 								i += ((int)(((double)size) / 4.0 + 0.9)) * 4;
@@ -538,8 +537,7 @@ namespace Dalronia.Fonts
 								System.Collections.DictionaryEntry den = (System.Collections.DictionaryEntry)en.Current;
 								if (den.Key.ToString() == "FontDirectory")
 									continue;
-								System.Collections.DictionaryEntry den2 = (System.Collections.DictionaryEntry)en.Current;
-								Stream table = den2.Value as Stream;
+								Stream table = den.Value as Stream;
 								if ((size = (int)table.Length) != 0)
 								{
 									offsets[i] = ((System.Collections.DictionaryEntry)en.Current).Key;
@@ -553,26 +551,26 @@ namespace Dalronia.Fonts
 				keys.Add(s);
 			}
 
-			byte[] temp1 = null;
-			byte[] temp2 = null;
+			byte[] tagBytes = null;
+			byte[] nextTagBytes = null;
 			// Bubble sort on the first 4 raw bytes of each tag. This gives the byte-wise ascending
 			// tag order that the binary-search header assumes.
 			for(int count1 = 0; count1 < tables.Count-1; count1++)
 			{
 				for(int count2 = 0; count2 < tables.Count-1; count2++)
 				{
-					temp1 = Dalronia.Core.CodecUtils.StringToBytes((string)keys[count2]);
-					temp2 = Dalronia.Core.CodecUtils.StringToBytes((string)keys[count2+1]);
+					tagBytes = Dalronia.Core.CodecUtils.StringToBytes((string)keys[count2]);
+					nextTagBytes = Dalronia.Core.CodecUtils.StringToBytes((string)keys[count2+1]);
 
 					bool neq = false;
 					bool dbl = false;
 
 					for(int k = 0; k < 4 && neq == false; k++)
 					{
-						if(temp1[k] != temp2[k])
+						if(tagBytes[k] != nextTagBytes[k])
 						{
 							neq = true;
-							dbl = temp1[k] > temp2[k];
+							dbl = tagBytes[k] > nextTagBytes[k];
 						}
 					}
 
@@ -739,12 +737,12 @@ namespace Dalronia.Fonts
 							// Asking for more bytes than remain is allowed; the padding bytes of
 							// the freshly allocated buffer stay zero.
 							stream.Read(buffer, 0, (int)words * 4);
-							uint i1 = 0;
+							uint offset = 0;
 
 							while (words-- > 0)
 							{
-								sum += ((uint)buffer[i1]) << 24 | ((uint)buffer[i1 + 1]) << 16 | ((uint)buffer[i1 + 2]) << 8 | (uint)buffer[i1 + 3];
-								i1 += 4;
+								sum += ((uint)buffer[offset]) << 24 | ((uint)buffer[offset + 1]) << 16 | ((uint)buffer[offset + 2]) << 8 | (uint)buffer[offset + 3];
+								offset += 4;
 							}
 							return sum;
 		}
