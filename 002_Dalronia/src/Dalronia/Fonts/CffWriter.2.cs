@@ -60,10 +60,10 @@ namespace Dalronia.Fonts {
         private void WriteOperator(CffTables.CffOperator oper)
         {
             int num = (int) oper;
-            byte num2 = (byte) (num / 0x100);
-            if (num2 != 12)
+            byte firstByte = (byte) (num / 0x100);
+            if (firstByte != 12)
             {
-                this.dest.WriteByte(num2);
+                this.dest.WriteByte(firstByte);
             }
             else
             {
@@ -269,10 +269,10 @@ namespace Dalronia.Fonts {
             if (this.offsetLocations[oper] != null)
             {
                 int position = (int) this.offsetLocations[oper];
-                long num2 = this.dest.Position;
+                long savedPosition = this.dest.Position;
                 this.dest.Seek((long) position, SeekOrigin.Begin);
                 BigEndianWriter.WriteInt32(this.dest, offset);
-                this.dest.Seek(num2, SeekOrigin.Begin);
+                this.dest.Seek(savedPosition, SeekOrigin.Begin);
             }
         }
 
@@ -285,12 +285,12 @@ namespace Dalronia.Fonts {
             if (this.offsetLocations[CffTables.CffOperator.Private] != null)
             {
                 int position = (int) this.offsetLocations[CffTables.CffOperator.Private];
-                long num2 = this.dest.Position;
+                long savedPosition = this.dest.Position;
                 this.dest.Seek((long) position, SeekOrigin.Begin);
                 BigEndianWriter.WriteInt32(this.dest, size);
                 this.dest.WriteByte(0x1d);
                 BigEndianWriter.WriteInt32(this.dest, offset);
-                this.dest.Seek(num2, SeekOrigin.Begin);
+                this.dest.Seek(savedPosition, SeekOrigin.Begin);
             }
         }
 
