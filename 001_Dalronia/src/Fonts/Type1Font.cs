@@ -1000,7 +1000,7 @@ namespace Dalronia.Fonts.Programs
 
             //Write off private dictionary.
             var meo = new MemoryStream();
-            PostScriptWriter writer2 = new PostScriptWriter(meo);
+            PostScriptWriter privateWriter = new PostScriptWriter(meo);
 
 
             if (format != SaveFormat.Plain)
@@ -1022,7 +1022,7 @@ namespace Dalronia.Fonts.Programs
             }
 
             meo.Write(CodecUtils.ToBytes("dup /Private "), 0, 13);
-            writer2.WriteInteger(priv.Count + 3);
+            privateWriter.WriteInteger(priv.Count + 3);
             meo.Write(CodecUtils.ToBytes("dict dup begin\n"), 0, 15);
             meo.Write(CodecUtils.ToBytes("/-|{string currentfile exch readstring pop}executeonly def\n"), 0, 59);
             meo.Write(CodecUtils.ToBytes("/|-{noaccess def}executeonly def\n"), 0, 33);
@@ -1035,7 +1035,7 @@ namespace Dalronia.Fonts.Programs
             priv.Remove("RD");
             priv.Remove("NP");
 
-            writer2.WriteDictionary(priv, false);
+            privateWriter.WriteDictionary(priv, false);
 
             meo.Write(CodecUtils.ToBytes("/OtherSubrs\n"), 0, 12);
             meo.Write(CodecUtils.ToBytes("[ {} {} {}\n"), 0, 11);
@@ -1057,15 +1057,15 @@ namespace Dalronia.Fonts.Programs
                 var maxcount = subrs.Count;
 
                 meo.Write(CodecUtils.ToBytes("/Subrs "), 0, 7);
-                writer2.WriteInteger(maxcount);
+                privateWriter.WriteInteger(maxcount);
                 meo.Write(CodecUtils.ToBytes("array\n"), 0, 6);
 
                 for (var x = 0; x < maxcount; x++)
                 {
                     meo.Write(CodecUtils.ToBytes("dup "), 0, 4);
-                    writer2.WriteInteger(x);
+                    privateWriter.WriteInteger(x);
                     var rawSource = subrs[x] as StringValue;
-                    writer2.WriteInteger(rawSource.Value.Length);
+                    privateWriter.WriteInteger(rawSource.Value.Length);
                     meo.Write(CodecUtils.ToBytes("-| "), 0, 3);
                     wrt = rawSource.Value + " |\n";
                     meo.Write(CodecUtils.ToBytes(wrt), 0, wrt.Length);
@@ -1078,7 +1078,7 @@ namespace Dalronia.Fonts.Programs
 
             meo.Write(CodecUtils.ToBytes("2 index /CharStrings "), 0, 21);
 
-            writer2.WriteInteger(cstring.Count);
+            privateWriter.WriteInteger(cstring.Count);
             meo.Write(CodecUtils.ToBytes("dict dup begin\n"), 0, 15);
 
             var ie = cstring.Keys.GetEnumerator();
@@ -1088,7 +1088,7 @@ namespace Dalronia.Fonts.Programs
                 wrt = "/" + key + ' ';
                 meo.Write(CodecUtils.ToBytes(wrt), 0, wrt.Length);
                 var rawSource = cstring[ie.Current as NameValue] as StringValue;
-                writer2.WriteInteger(rawSource.Value.Length);
+                privateWriter.WriteInteger(rawSource.Value.Length);
 
                 wrt = "-| " + rawSource.Value + " |-\n";
                 meo.Write(CodecUtils.ToBytes(wrt), 0, wrt.Length);
@@ -1155,19 +1155,19 @@ namespace Dalronia.Fonts.Programs
             const UInt32 C2 = 22719;
             for (var x = 0; x < cur; x++)
             {
-                byte c1;
-                c1 = (byte)(bob[x] ^ (R >> 8));
-                R = unchecked((c1 + R)*C1 + C2);
+                byte cipher;
+                cipher = (byte)(bob[x] ^ (R >> 8));
+                R = unchecked((cipher + R)*C1 + C2);
 
                 if (format == SaveFormat.Binary || format == SaveFormat.PfbBinary)
                 {
-                    mru.WriteByte(c1);
+                    mru.WriteByte(cipher);
                 }
                 else
                 {
                     byte[] cob = new byte[2];
-                    cob[0] = (byte)(c1 / 16);
-                    cob[1] = (byte)(c1 % 16);
+                    cob[0] = (byte)(cipher / 16);
+                    cob[1] = (byte)(cipher % 16);
 
                     foreach (var c in cob)
                     {
@@ -1421,7 +1421,7 @@ namespace Dalronia.Fonts.Programs
             }
 
             Stream mso = new MemoryStream();
-            Stream mg2 = new MemoryStream();
+            Stream charsetStream = new MemoryStream();
 
             var charset = new ArrayValue();
             var encoding = dictionary[PostScriptKeywords.EncodingKey];
@@ -1442,15 +1442,15 @@ namespace Dalronia.Fonts.Programs
                     CharStringBase cS;
                     GlyphPathBuffer lo = new GlyphPathBuffer();
                     {
-                        PathRecorder2 t2 = new PathRecorder2();
-                        t2.Commands = new PathCommandList();
+                        PathRecorder2 pathRecorder = new PathRecorder2();
+                        pathRecorder.Commands = new PathCommandList();
                         charset.Add(new SubStream2(mem)); //notdef
 
                         charstringsTemp.Remove(".notdef");
                         charstringsTemp.Remove("NUL");
                         var temp = new byte[2];
                         temp[0] = 0;
-                        mg2.Write(temp, 0, 1);
+                        charsetStream.Write(temp, 0, 1);
                         var flag = false;
 
                         {
@@ -1502,11 +1502,11 @@ namespace Dalronia.Fonts.Programs
                                                                     new Type2CharString(
                                                                         CharStringWriter.DecryptString(charstrings[ch].ToString(), ts));
                                                                 lo.Clear();
-                                                                cS.Execute(t2, lo, this);
+                                                                cS.Execute(pathRecorder, lo, this);
 
-                                                                t2.Commands.Normalize();
-                                                                t2.Commands.Replay(stw);
-                                                                t2.Commands.Reset();
+                                                                pathRecorder.Commands.Normalize();
+                                                                pathRecorder.Commands.Replay(stw);
+                                                                pathRecorder.Commands.Reset();
 
                                                                 charset.Add(new SubStream2(mem));
                                                                 charstringsTemp.Remove(ch);
@@ -1515,7 +1515,7 @@ namespace Dalronia.Fonts.Programs
                                                                 temp[0] = (byte) (ix/256);
                                                                 temp[1] = (byte) (ix%256);
 
-                                                                mg2.Write(temp, 0, 2);
+                                                                charsetStream.Write(temp, 0, 2);
                                                             }
                                                         }
                                                     }
@@ -1538,11 +1538,11 @@ namespace Dalronia.Fonts.Programs
                                                                             .ToString(),
                                                                         ts));
                                                                 lo.Clear();
-                                                                cS.Execute(t2, lo, this);
+                                                                cS.Execute(pathRecorder, lo, this);
 
-                                                                t2.Commands.Normalize();
-                                                                t2.Commands.Replay(stw);
-                                                                t2.Commands.Reset();
+                                                                pathRecorder.Commands.Normalize();
+                                                                pathRecorder.Commands.Replay(stw);
+                                                                pathRecorder.Commands.Reset();
 
                                                                 charset.Add(new SubStream2(mem));
                                                                 charstringsTemp.Remove(
@@ -1550,7 +1550,7 @@ namespace Dalronia.Fonts.Programs
 
                                                                 temp[0] = (byte) (StandardStrings.EncodingSids[x]/256);
                                                                 temp[1] = (byte) (StandardStrings.EncodingSids[x]%256);
-                                                                mg2.Write(temp, 0, 2);
+                                                                charsetStream.Write(temp, 0, 2);
                                                             }
                                                         }
                                                     }
@@ -1568,18 +1568,18 @@ namespace Dalronia.Fonts.Programs
                                                                 cS = new Type2CharString(
                                                                     CharStringWriter.DecryptString(charstrings[(string) key.Key].ToString(), ts));
                                                                 lo.Clear();
-                                                                cS.Execute(t2, lo, this);
+                                                                cS.Execute(pathRecorder, lo, this);
 
-                                                                t2.Commands.Normalize();
-                                                                t2.Commands.Replay(stw);
-                                                                t2.Commands.Reset();
+                                                                pathRecorder.Commands.Normalize();
+                                                                pathRecorder.Commands.Replay(stw);
+                                                                pathRecorder.Commands.Reset();
 
                                                                 charset.Add(new SubStream2(mem));
 
                                                                 var ix = PostScriptHelper.GetNameIndex(key.Key.ToString(), stringTable);
                                                                 temp[0] = (byte) (ix/256);
                                                                 temp[1] = (byte) (ix%256);
-                                                                mg2.Write(temp, 0, 2);
+                                                                charsetStream.Write(temp, 0, 2);
                                                             }
 
                                                             fontDictionary[PostScriptKeywords.CharStrings] = charset;
@@ -1587,17 +1587,17 @@ namespace Dalronia.Fonts.Programs
                                                             {
                                                                 fontDictionary[PostScriptKeywords.EncodingKey] = new SubStream2(mso);
                                                             }
-                                                            if (mg2.Position != 299 || flag)
+                                                            if (charsetStream.Position != 299 || flag)
                                                             {
-                                                                fontDictionary[PostScriptKeywords.Charset] = new SubStream2(mg2);
+                                                                fontDictionary[PostScriptKeywords.Charset] = new SubStream2(charsetStream);
                                                             }
 
                                                             {
                                                                 {
                                                                     {
-                                                                        var mFontFile2 = new CffFontFile(true);
-                                                                        mFontFile2.AddGlyph(Dictionary[PostScriptKeywords.FontName].ToString(), fontDictionary);
-                                                                        mFontFile2.Data.GlobalSubrs = new ArrayValue();
+                                                                        var cffFile = new CffFontFile(true);
+                                                                        cffFile.AddGlyph(Dictionary[PostScriptKeywords.FontName].ToString(), fontDictionary);
+                                                                        cffFile.Data.GlobalSubrs = new ArrayValue();
                                                                         {
                                                                             var encs = new ArrayValue();
                                                                             {
@@ -1606,16 +1606,16 @@ namespace Dalronia.Fonts.Programs
                                                                                     encs.Add(new SubStream2((string)stringTable[x]));
                                                                                 }
 
-                                                                                mFontFile2.Data.CustomStrings = encs;
+                                                                                cffFile.Data.CustomStrings = encs;
 
                                                                                 var par = new ArrayValue();
                                                                                 par.Add(new IntegerValue(1));
                                                                                 par.Add(new IntegerValue(0));
                                                                                 par.Add(new IntegerValue(4));
                                                                                 par.Add(new IntegerValue(2));
-                                                                                mFontFile2.Data.Header = par;
+                                                                                cffFile.Data.Header = par;
 
-                                                                                return mFontFile2.Save(output);
+                                                                                return cffFile.Save(output);
                                                                             }
                                                                         }
                                                                     }
