@@ -49,23 +49,23 @@ namespace Dalronia.Fonts
 				f.Read(tablesDir, 0, 6);
 				string checkTT = ((char)0).ToString() + ((char)1).ToString() + ((char)0).ToString() + ((char)0).ToString();
 				string checkOTF = "OTTO";
-				bool check1 = true;
-				bool check2 = true;
+				bool isTrueType = true;
+				bool isCff = true;
 				for (int i=0; i < 4; i++)
 				{
 					if (tablesDir[i] != checkTT[i])
 					{
-						check1 = false;
+						isTrueType = false;
 					}
 				}
 				for (int i=0; i < 4; i++)
 				{
 					if (tablesDir[i] != checkOTF[i])
 					{
-						check2 = false;
+						isCff = false;
 					}
 				}
-				if (check2 || check1)
+				if (isCff || isTrueType)
 				{
 					int numTables = (tablesDir[4] << 8) + tablesDir[5];
 
@@ -81,7 +81,7 @@ namespace Dalronia.Fonts
 						sizes[tableName] = (Tables[16*i+12] << 24 | Tables[16*i+13] << 16 | Tables[16*i+14] << 8 | Tables[16*i+15]);
 					}
 					
-					if (check1)
+					if (isTrueType)
 					{
 						if (!offsets.ContainsKey("glyf") || !offsets.ContainsKey("loca") ||
 							!offsets.ContainsKey("cmap") || !offsets.ContainsKey("name") || !offsets.ContainsKey("hmtx"))
@@ -90,7 +90,7 @@ namespace Dalronia.Fonts
 							return null;
 						}
 					}
-					if (check2)
+					if (isCff)
 					{
 						if (!offsets.ContainsKey("CFF ") || !offsets.ContainsKey("cmap") || !offsets.ContainsKey("name") || !offsets.ContainsKey("hmtx"))
 						{
@@ -522,13 +522,13 @@ namespace Dalronia.Fonts
 		
 		public bool MapCodeToGlyphs(int glyph, ArrayList symbs)
 		{
-			ArrayList list2 = new ArrayList();
+			ArrayList codes = new ArrayList();
 			foreach (int code in symbs)
 			{
-				list2.Add(encodingMap.Translate(code));
+				codes.Add(encodingMap.Translate(code));
 			}
 
-			ReverseGlyphMap[glyph] = list2;
+			ReverseGlyphMap[glyph] = codes;
 
 			if (!GlyphIndexMap.ContainsKey(glyph))
 			{
