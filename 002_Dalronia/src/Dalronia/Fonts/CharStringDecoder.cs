@@ -666,8 +666,8 @@ namespace Dalronia.Fonts
 		{
 			currentPoint.X = (int)operandStack.PopBottom();
 			currentPoint.Y = (int)operandStack.PopBottom();
-			int dx6 = (int)operandStack.PopBottom();
-			SetSideBearing(new Point((int)operandStack.PopBottom(), dx6));
+			int wx = (int)operandStack.PopBottom();
+			SetSideBearing(new Point((int)operandStack.PopBottom(), wx));
 			widthPending = false;
 			if (hasFlex)
 				return;
