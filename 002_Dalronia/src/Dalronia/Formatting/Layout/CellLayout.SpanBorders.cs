@@ -24,7 +24,7 @@ namespace Dalronia.Formatting.Layout {
 				// Une seule ligne dans la hauteur
 				BorderCell[,] cells = new BorderCell[2, 2]; // Cellules de stockage
 				double h;	// Ordonnées des lignes
-				Border b0;
+				Border bottomBorder;
 				BorderDrawing.BorderEdge pr = null;
 				// The top ordinate starts at p.Y and is moved inward by half the stamp border
 				// width and the row's first stop, then back by half the border's own length, so a
@@ -43,18 +43,18 @@ namespace Dalronia.Formatting.Layout {
 				}
 				// Only the height of cell.Row is subtracted here, which suffices because this
 				// branch is reached only when cell.Height is 1.
-				double pos2 = p.Y - rowGrid.GetHeight(cell.Row); // Ordonnée suivante
-				b0 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
-				BorderDrawing.BorderEdge pr2 = null;
-				if (!object.ReferenceEquals(b0, Border.Empty)) {
-					pos2 += grid.Rows[cell.Row + k].DividerHeight / 2;
-					pos2 += grid.Metrics.Stops[cell.Row + k].Second;
-					pos2 -= b0.Length / 2;
-					pr2 = new BorderDrawing.BorderEdge(b0, 0, Edge.Bottom, Span, Edge.Bottom);
+				double bottomY = p.Y - rowGrid.GetHeight(cell.Row); // Ordonnée suivante
+				bottomBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
+				BorderDrawing.BorderEdge bottomEdge = null;
+				if (!object.ReferenceEquals(bottomBorder, Border.Empty)) {
+					bottomY += grid.Rows[cell.Row + k].DividerHeight / 2;
+					bottomY += grid.Metrics.Stops[cell.Row + k].Second;
+					bottomY -= bottomBorder.Length / 2;
+					bottomEdge = new BorderDrawing.BorderEdge(bottomBorder, 0, Edge.Bottom, Span, Edge.Bottom);
 				} else if (cell.Row + k + cell.Height == grid.Metrics.SelectedIndex) {
-					pos2 -= grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
+					bottomY -= grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
-						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
+						bottomY -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
 				double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
 				// The first column takes the full stamp column width and the frame's left border,
@@ -68,10 +68,10 @@ namespace Dalronia.Formatting.Layout {
 					w += grid.Rows[cell.Row + k].DividerWidth / 2;
 				}
 				BorderDrawing.BorderEdge pl = null;
-				Border b1 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
-				if (!object.ReferenceEquals(b1, Border.Empty)) {
-					w += b1.Length / 2;
-					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
+				Border leftBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
+				if (!object.ReferenceEquals(leftBorder, Border.Empty)) {
+					w += leftBorder.Length / 2;
+					pl = new BorderDrawing.BorderEdge(leftBorder, 0, Edge.Left, Span, Edge.Left);
 				}
 				// Samples holds cumulative column abscissas, so Samples[Column + Width] is the
 				// right edge of the span; for Column 1 and Width 2 it reads Samples[3].
@@ -79,19 +79,19 @@ namespace Dalronia.Formatting.Layout {
 				// Every column, the last one too, ends half the divider before its sample: the
 				// table's width holds the other half past the last column.
 				wf -= grid.Rows[cell.Row + k].DividerWidth / 2;
-				Border b2 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
-				BorderDrawing.BorderEdge pr3 = null;
-				if (!object.ReferenceEquals(b2, Border.Empty)) {
-					wf -= b2.Length / 2;
-					pr3 = new BorderDrawing.BorderEdge (b2, 0, Edge.Right, Span, Edge.Right);
+				Border rightBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
+				BorderDrawing.BorderEdge rightEdge = null;
+				if (!object.ReferenceEquals(rightBorder, Border.Empty)) {
+					wf -= rightBorder.Length / 2;
+					rightEdge = new BorderDrawing.BorderEdge (rightBorder, 0, Edge.Right, Span, Edge.Right);
 				}
 				// The four crossings form a 2×2 grid: row 0 is the top line and row 1 the bottom,
 				// column 0 the left and column 1 the right. A null slot in a SideMap means no
 				// line leaves the crossing that way.
 				cells[0, 0] = new BorderCell(new Position(w, h), new SideMap<BorderDrawing.BorderEdge>(null, pl, pr, null));
-				cells[0, 1] = new BorderCell (new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, pr3, null, null));
-				cells[1, 0] = new BorderCell (new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
-				cells[1, 1] = new BorderCell (new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+				cells[0, 1] = new BorderCell (new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, rightEdge, null, null));
+				cells[1, 0] = new BorderCell (new Position(w, bottomY), new SideMap<BorderDrawing.BorderEdge>(null, null, bottomEdge, pl));
+				cells[1, 1] = new BorderCell (new Position(wf, bottomY), new SideMap<BorderDrawing.BorderEdge>(bottomEdge, null, null, rightEdge));
 				// Estampille
 				BorderCell.Paint(cells, Span, Canvas.Source);
 				// The return keeps the single-row case from also running the multi-row code below.
@@ -118,8 +118,8 @@ namespace Dalronia.Formatting.Layout {
 					if (grid.FrameBorders[Edge.Top] != null)
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
-				double pos2 = p.Y;
-				pos2 -= rowGrid.GetHeight(cell.Row);
+				double bottomY = p.Y;
+				bottomY -= rowGrid.GetHeight(cell.Row);
 				double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
 				if (cell.Column == 0) {
 					w += grid.Rows[cell.Row + k].DividerWidth;
@@ -129,25 +129,25 @@ namespace Dalronia.Formatting.Layout {
 					w += grid.Rows[cell.Row + k].DividerWidth / 2;
 				}
 				BorderDrawing.BorderEdge pl = null;
-				Border b1 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
-				if (!object.ReferenceEquals(b1, Border.Empty)) {
-					w += b1.Length / 2;
-					pl = new BorderDrawing.BorderEdge (b1, 0, Edge.Left, Span, Edge.Left);
+				Border leftBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
+				if (!object.ReferenceEquals(leftBorder, Border.Empty)) {
+					w += leftBorder.Length / 2;
+					pl = new BorderDrawing.BorderEdge (leftBorder, 0, Edge.Left, Span, Edge.Left);
 				}
 				double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
 				wf -= grid.Rows[cell.Row + k].DividerWidth / 2;
-				Border b2 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
-				BorderDrawing.BorderEdge pr3 = null;
-				if (!object.ReferenceEquals(b2, Border.Empty)) {
-					wf -= b2.Length / 2;
-					pr3 = new BorderDrawing.BorderEdge (b2, 0, Edge.Right, Span, Edge.Right);
+				Border rightBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
+				BorderDrawing.BorderEdge rightEdge = null;
+				if (!object.ReferenceEquals(rightBorder, Border.Empty)) {
+					wf -= rightBorder.Length / 2;
+					rightEdge = new BorderDrawing.BorderEdge (rightBorder, 0, Edge.Right, Span, Edge.Right);
 				}
 				rectsFirst[0, 0] = new BorderCell(new Position(w, h), new SideMap<BorderDrawing.BorderEdge>(null, pl, pr, null));
-				rectsFirst[0, 1] = new BorderCell (new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, pr3, null, null));
+				rectsFirst[0, 1] = new BorderCell (new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, rightEdge, null, null));
 				// The lower corners carry only the vertical lines, leaving the first row open at
 				// the bottom so the line runs on into the next row.
-				rectsFirst[1, 0] = new BorderCell (new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pl));
-				rectsFirst[1, 1] = new BorderCell (new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pr3));
+				rectsFirst[1, 0] = new BorderCell (new Position(w, bottomY), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pl));
+				rectsFirst[1, 1] = new BorderCell (new Position(wf, bottomY), new SideMap<BorderDrawing.BorderEdge>(null, null, null, rightEdge));
 				BorderCell.Paint(rectsFirst, Span, Canvas.Source);
 			}
 			// The last row's flag is read at cell.Row + k + cell.Height - 1, but the borders below
@@ -160,18 +160,18 @@ namespace Dalronia.Formatting.Layout {
 				for (int i = cell.Row; i < cell.Row + cell.Height - 1; i++) {
 					h -= rowGrid.GetHeight(i);
 				}
-				double pos2 = h - rowGrid.GetHeight(cell.Row + cell.Height - 1); // Ordonnée de la position de fin
-				Border b0 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
-				BorderDrawing.BorderEdge pr2 = null;
-				if (!object.ReferenceEquals(b0, Border.Empty)) {
-					pos2 += grid.Rows[cell.Row + k].DividerHeight / 2;
-					pos2 += grid.Metrics.Stops[cell.Row + k].Second;
-					pos2 -= b0.Length / 2;
-					pr2 = new BorderDrawing.BorderEdge (b0, 0, Edge.Bottom, Span, Edge.Bottom);
+				double bottomY = h - rowGrid.GetHeight(cell.Row + cell.Height - 1); // Ordonnée de la position de fin
+				Border bottomBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
+				BorderDrawing.BorderEdge bottomEdge = null;
+				if (!object.ReferenceEquals(bottomBorder, Border.Empty)) {
+					bottomY += grid.Rows[cell.Row + k].DividerHeight / 2;
+					bottomY += grid.Metrics.Stops[cell.Row + k].Second;
+					bottomY -= bottomBorder.Length / 2;
+					bottomEdge = new BorderDrawing.BorderEdge (bottomBorder, 0, Edge.Bottom, Span, Edge.Bottom);
 				} else if (cell.Row + k + cell.Height == grid.Metrics.SelectedIndex) {
-					pos2 -= grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
+					bottomY -= grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
-						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
+						bottomY -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
 				double w = p.X + grid.Metrics.Samples[cell.Column];			// Abscisses des colonnes
 				if (cell.Column == 0) {
@@ -181,26 +181,26 @@ namespace Dalronia.Formatting.Layout {
 				} else {
 					w += grid.Rows[cell.Row + k].DividerWidth / 2;
 				}
-				Border b1 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
+				Border leftBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
 				BorderDrawing.BorderEdge pl = null;
-				if (!object.ReferenceEquals(b1, Border.Empty)) {
-					w += b1.Length / 2;
-					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
+				if (!object.ReferenceEquals(leftBorder, Border.Empty)) {
+					w += leftBorder.Length / 2;
+					pl = new BorderDrawing.BorderEdge(leftBorder, 0, Edge.Left, Span, Edge.Left);
 				}
 				double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
 				wf -= grid.Rows[cell.Row + k].DividerWidth / 2;
-				Border b2 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
-				BorderDrawing.BorderEdge pr3 = null;
-				if (!object.ReferenceEquals(b2, Border.Empty)) {
-					wf -= b2.Length / 2;
-					pr3 = new BorderDrawing.BorderEdge(b2, 0, Edge.Right, Span, Edge.Right);
+				Border rightBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
+				BorderDrawing.BorderEdge rightEdge = null;
+				if (!object.ReferenceEquals(rightBorder, Border.Empty)) {
+					wf -= rightBorder.Length / 2;
+					rightEdge = new BorderDrawing.BorderEdge(rightBorder, 0, Edge.Right, Span, Edge.Right);
 				}
 				// The upper corners carry only the verticals, so the last row joins the piece
 				// above and closes only at its bottom.
 				rectsLast[0, 0] = new BorderCell(new Position(w, h), new SideMap<BorderDrawing.BorderEdge>(null, pl, null, null));
-				rectsLast[0, 1] = new BorderCell(new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(null, pr3, null, null));
-				rectsLast[1, 0] = new BorderCell(new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
-				rectsLast[1, 1] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+				rectsLast[0, 1] = new BorderCell(new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(null, rightEdge, null, null));
+				rectsLast[1, 0] = new BorderCell(new Position(w, bottomY), new SideMap<BorderDrawing.BorderEdge>(null, null, bottomEdge, pl));
+				rectsLast[1, 1] = new BorderCell(new Position(wf, bottomY), new SideMap<BorderDrawing.BorderEdge>(bottomEdge, null, null, rightEdge));
 				BorderCell.Paint(rectsLast, Span, Canvas.Source);
 			}
 			// Remplissage lignes intermédiaires
@@ -210,7 +210,7 @@ namespace Dalronia.Formatting.Layout {
 			// heights row by row, ending one row's range where the next begins.
 			for (int i = cell.Row + 1; i < cell.Row + cell.Height - 1; i++) {
 				double posh = hf;	// Valeur haute de la hauteur traitée
-				double pos2 = hf - rowGrid.GetHeight(i);  // Valeur basse de la hauteur traitée
+				double bottomY = hf - rowGrid.GetHeight(i);  // Valeur basse de la hauteur traitée
 				// Each middle row is tested for its own IsDividerRow flag, so a run of rows can show gaps
 				// in its vertical lines.
 				if (grid.Rows[i + k].IsDividerRow) {
@@ -222,31 +222,31 @@ namespace Dalronia.Formatting.Layout {
 					} else {
 						w += grid.Rows[i + k].DividerWidth / 2;
 					}
-					Border b1 = grid.CellBorders[i + k, cell.Column].Sides[Edge.Left];
+					Border leftBorder = grid.CellBorders[i + k, cell.Column].Sides[Edge.Left];
 					BorderDrawing.BorderEdge pl = null;
-					if (!object.ReferenceEquals(b1, Border.Empty)) {
-						w += b1.Length / 2;
-						pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
+					if (!object.ReferenceEquals(leftBorder, Border.Empty)) {
+						w += leftBorder.Length / 2;
+						pl = new BorderDrawing.BorderEdge(leftBorder, 0, Edge.Left, Span, Edge.Left);
 					}
 					double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
 					wf -= grid.Rows[i + k].DividerWidth / 2;
-					Border b2 = grid.CellBorders[i + k, cell.Column].Sides[Edge.Right];
-					BorderDrawing.BorderEdge pr3 = null;
-					if (!object.ReferenceEquals(b2, Border.Empty)) {
-						wf -= b2.Length / 2;
-						pr3 = new BorderDrawing.BorderEdge(b2, 0, Edge.Right, Span, Edge.Right);
+					Border rightBorder = grid.CellBorders[i + k, cell.Column].Sides[Edge.Right];
+					BorderDrawing.BorderEdge rightEdge = null;
+					if (!object.ReferenceEquals(rightBorder, Border.Empty)) {
+						wf -= rightBorder.Length / 2;
+						rightEdge = new BorderDrawing.BorderEdge(rightBorder, 0, Edge.Right, Span, Edge.Right);
 					}
 					rectsMiddle[0, 0] = new BorderCell(new Position(w, posh), new SideMap<BorderDrawing.BorderEdge>(null, pl, null, null));
-					rectsMiddle[1, 0] = new BorderCell(new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pl));
+					rectsMiddle[1, 0] = new BorderCell(new Position(w, bottomY), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pl));
 					// rectsMiddle is a 2×1 grid that is filled and painted once for the left line
 					// and then overwritten for the right line, so each Paint call must come before
 					// the array is refilled.
 					BorderCell.Paint(rectsMiddle, Span, Canvas.Source);
-					rectsMiddle[0, 0] = new BorderCell(new Position(wf, posh), new SideMap<BorderDrawing.BorderEdge>(null, pr3, null, null));
-					rectsMiddle[1, 0] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pr3));
+					rectsMiddle[0, 0] = new BorderCell(new Position(wf, posh), new SideMap<BorderDrawing.BorderEdge>(null, rightEdge, null, null));
+					rectsMiddle[1, 0] = new BorderCell(new Position(wf, bottomY), new SideMap<BorderDrawing.BorderEdge>(null, null, null, rightEdge));
 					BorderCell.Paint(rectsMiddle, Span, Canvas.Source);
 				}
-				hf = pos2;
+				hf = bottomY;
 			}
 		}
 
@@ -278,18 +278,18 @@ namespace Dalronia.Formatting.Layout {
 				h -= b.Length / 2;
 				pr = new BorderDrawing.BorderEdge(b, 0, Edge.Top, Span, Edge.Top);
 			}
-			double pos2 = p.Y;	// Ordonnée suivante
+			double bottomY = p.Y;	// Ordonnée suivante
 			// Summing all cell.Height rows gives the cell's full vertical extent; for row heights
-			// 10 and 12 pos2 is p.Y - 22.
+			// 10 and 12 bottomY is p.Y - 22.
 			for (int i = cell.Row; i < cell.Row + cell.Height; i++) {
-				pos2 -= rowGrid.GetHeight(i);
+				bottomY -= rowGrid.GetHeight(i);
 			}
-			pos2 += grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
+			bottomY += grid.Rows[cell.Row + k + cell.Height - 1].DividerHeight / 2;
 			b = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Bottom];
-			BorderDrawing.BorderEdge pr2 = null;
+			BorderDrawing.BorderEdge bottomEdge = null;
 			if (!object.ReferenceEquals(b, Border.Empty)) {
-				pos2 += b.Length / 2;
-				pr2 = new BorderDrawing.BorderEdge(b, 0, Edge.Bottom, Span, Edge.Bottom);
+				bottomY += b.Length / 2;
+				bottomEdge = new BorderDrawing.BorderEdge(b, 0, Edge.Bottom, Span, Edge.Bottom);
 			}
 			// The left abscissa starts from the span's own column sample, not from p.X alone as in
 			// the spanned case.
@@ -304,23 +304,23 @@ namespace Dalronia.Formatting.Layout {
 				w += grid.Rows[cell.Row + k].DividerWidth / 2;
 			}
 			BorderDrawing.BorderEdge pl = null;
-			Border b1 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
-			if (!object.ReferenceEquals(b1, Border.Empty)) {
-				w += b1.Length / 2;
-				pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
+			Border leftBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Left];
+			if (!object.ReferenceEquals(leftBorder, Border.Empty)) {
+				w += leftBorder.Length / 2;
+				pl = new BorderDrawing.BorderEdge(leftBorder, 0, Edge.Left, Span, Edge.Left);
 			}
 			double wf = p.X + grid.Metrics.Samples[cell.Column + cell.ColSpan]; // 2e abscisse
 			wf -= grid.Rows[cell.Row + k].DividerWidth / 2;
-			Border b2 = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
-			BorderDrawing.BorderEdge pr3 = null;
-			if (!object.ReferenceEquals(b2, Border.Empty)) {
-				wf -= b2.Length / 2;
-				pr3 = new BorderDrawing.BorderEdge(b2, 0, Edge.Right, Span, Edge.Right);
+			Border rightBorder = grid.CellBorders[cell.Row + k, cell.Column].Sides[Edge.Right];
+			BorderDrawing.BorderEdge rightEdge = null;
+			if (!object.ReferenceEquals(rightBorder, Border.Empty)) {
+				wf -= rightBorder.Length / 2;
+				rightEdge = new BorderDrawing.BorderEdge(rightBorder, 0, Edge.Right, Span, Edge.Right);
 			}
 			cells[0, 0] = new BorderCell(new Position(w, h), new SideMap<BorderDrawing.BorderEdge>(null, pl, pr, null));
-			cells[0, 1] = new BorderCell(new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, pr3, null, null));
-			cells[1, 0] = new BorderCell(new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
-			cells[1, 1] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+			cells[0, 1] = new BorderCell(new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, rightEdge, null, null));
+			cells[1, 0] = new BorderCell(new Position(w, bottomY), new SideMap<BorderDrawing.BorderEdge>(null, null, bottomEdge, pl));
+			cells[1, 1] = new BorderCell(new Position(wf, bottomY), new SideMap<BorderDrawing.BorderEdge>(bottomEdge, null, null, rightEdge));
 			// Estampille
 			BorderCell.Paint(cells, Span, Canvas.Source);
 		}
