@@ -591,9 +591,9 @@ namespace Dalronia.Xml.Styles
 										else
 										{
 											start = position;
-											int num2 = styleInput.FindFirstIndex(')', position);
-											len = num2 - start;
-											position = num2 + 1;
+											int closeParen = styleInput.FindFirstIndex(')', position);
+											len = closeParen - start;
+											position = closeParen + 1;
 										}
 
 										this.stylesheetImportUrl = styleInput.Substring(start, len);
@@ -628,19 +628,19 @@ namespace Dalronia.Xml.Styles
 							}
 						}
 
-						int num3 = styleInput.FindFirstIndex(';', position);
+						int mediaEnd = styleInput.FindFirstIndex(';', position);
 						// If no ';' is found, the media text runs one position further, up to the
 						// returned index.
-						num3 = (styleInput[num3] == ';') ? num3 : (num3 + 1);
+						mediaEnd = (styleInput[mediaEnd] == ';') ? mediaEnd : (mediaEnd + 1);
 						// ReadMedia pushes the current media type and sets the import's media,
 						// which then applies to every rule read from the import.
-						if (!ReadMedia(styleInput.Substring(position, num3 - position)))
+						if (!ReadMedia(styleInput.Substring(position, mediaEnd - position)))
 						{
 							position = styleInput.FindFirstIndex(';', position) + 1;
 							continue;
 						}
 
-						position = num3 + 1;
+						position = mediaEnd + 1;
 						parserState = ParseState.ImportRule;
 						return true;
 					}
@@ -762,14 +762,14 @@ namespace Dalronia.Xml.Styles
 					if (!this.SkipComments(ref position))
 					{
 						int end = styleInput.FindFirstIndex(';', position);
-						int end2 = styleInput.FindFirstIndex('}', position);
-						if (end < end2)
+						int braceEnd = styleInput.FindFirstIndex('}', position);
+						if (end < braceEnd)
 						{
 							position = end + 1;
 						}
 						else
 						{
-							position = end2;
+							position = braceEnd;
 						}
 					}
 					continue;
@@ -791,14 +791,14 @@ namespace Dalronia.Xml.Styles
 				if (styleInput[position] != ':')
 				{
 					int end = styleInput.FindFirstIndex(';', position);
-					int end2 = styleInput.FindFirstIndex('}', position);
-					if (end < end2)
+					int braceEnd = styleInput.FindFirstIndex('}', position);
+					if (end < braceEnd)
 					{
 						position = end + 1;
 						continue;
 					}
 
-					position = end2 + 1;
+					position = braceEnd + 1;
 					break;
 				}
 
@@ -1275,35 +1275,35 @@ namespace Dalronia.Xml.Styles
 		/// </summary>
 		private void ReadToEndOfBlock(ref int index)
 		{
-			int temp = this.styleInput.FindFirstIndex(';', index);
-			int temp2 = this.styleInput.FindFirstIndex('{', index);
+			int semicolon = this.styleInput.FindFirstIndex(';', index);
+			int openBrace = this.styleInput.FindFirstIndex('{', index);
 
-			if (temp2 > temp)
+			if (openBrace > semicolon)
 			{
-				index = temp + 1;
+				index = semicolon + 1;
 				return;
 			}
 
-			index = temp2 + 1;
+			index = openBrace + 1;
 
 			//find first '{'
-			temp2 = this.styleInput.FindFirstIndex('{', index);
+			openBrace = this.styleInput.FindFirstIndex('{', index);
 
 			//find first '}'
-			int temp3 = this.styleInput.FindFirstIndex('}', index);
+			int closeBrace = this.styleInput.FindFirstIndex('}', index);
 			for (int count = 1; count != 0;)
 			{
-				if (temp2 < temp3)
+				if (openBrace < closeBrace)
 				{
 					count += 1;
-					index = temp2 + 1;
-					temp2 = this.styleInput.FindFirstIndex('{', index);
+					index = openBrace + 1;
+					openBrace = this.styleInput.FindFirstIndex('{', index);
 				}
-				else if (temp2 > temp3)
+				else if (openBrace > closeBrace)
 				{
 					count -= 1;
-					index = temp3 + 1;
-					temp3 = this.styleInput.FindFirstIndex('}', index);
+					index = closeBrace + 1;
+					closeBrace = this.styleInput.FindFirstIndex('}', index);
 				}
 				else
 				{
@@ -1351,14 +1351,14 @@ namespace Dalronia.Xml.Styles
 		/// </summary>
 		private void SkipToSelectorEnding(ref int index)
 		{
-			int firstIndex = styleInput.FindFirstIndex(',', index);
-			int firstIndex2 = styleInput.FindFirstIndex('{', index);
-			if (firstIndex < firstIndex2)
+			int comma = styleInput.FindFirstIndex(',', index);
+			int openBrace = styleInput.FindFirstIndex('{', index);
+			if (comma < openBrace)
 			{
-				index = firstIndex + 1;
+				index = comma + 1;
 				return;
 			}
-			index = firstIndex2;
+			index = openBrace;
 		}
 
 		/// <summary>
@@ -2151,13 +2151,13 @@ namespace Dalronia.Xml.Styles
 
 			// An unquoted value must be one identifier; for example "[lang=en]" gives "en".
 			length = styleInput.IsIdentifier(index);
-			string text1 = styleInput.Substring(index, length).ToString();
+			string unquotedValue = styleInput.Substring(index, length).ToString();
 
 			index += length;
 			if (styleInput[index] == ']')
 			{
 				index += 1;
-				return new AttributeSelector(nodeTag, text1, type);
+				return new AttributeSelector(nodeTag, unquotedValue, type);
 			}
 
 			return null;
