@@ -385,14 +385,14 @@ namespace Dalronia.Formatting.Layout {
 
                             Cells.Header = LayoutPart(
                                 Dalronia.Formatting.Contents.ContentLayout.Header, position, Cells.Context, out headerHeight);
-                            var value0 = previous.GetEnumerator();
-                            var value1 = Cells.Header.GetEnumerator();
-                            value0.MoveNext();
-                            while (value1.MoveNext()) {
-                                value1.Current.Offsets.content[Edges.Before] = value0.Current.Offsets.content[Edges.Before];
-                                value1.Current.Offsets.content[Edges.After] = value0.Current.Offsets.content[Edges.After];
-                                value1.Current.ExtraSpacing = value0.Current.ExtraSpacing;
-                                value0.MoveNext();
+                            var previousRows = previous.GetEnumerator();
+                            var newRows = Cells.Header.GetEnumerator();
+                            previousRows.MoveNext();
+                            while (newRows.MoveNext()) {
+                                newRows.Current.Offsets.content[Edges.Before] = previousRows.Current.Offsets.content[Edges.Before];
+                                newRows.Current.Offsets.content[Edges.After] = previousRows.Current.Offsets.content[Edges.After];
+                                newRows.Current.ExtraSpacing = previousRows.Current.ExtraSpacing;
+                                previousRows.MoveNext();
                             }
                         }
                         foreach (var postnote in Cells.Header) {
@@ -414,14 +414,14 @@ namespace Dalronia.Formatting.Layout {
 
                             Cells.Footer = LayoutPart(
                                 Dalronia.Formatting.Contents.ContentLayout.Footer, position, Cells.Context, out footerHeight);
-                            var value0 = previous.GetEnumerator();
-                            var value1 = Cells.Footer.GetEnumerator();
-                            value0.MoveNext();
-                            while (value1.MoveNext()) {
-                                value1.Current.Offsets.content[Edges.Before] = value0.Current.Offsets.content[Edges.Before];
-                                value1.Current.Offsets.content[Edges.After] = value0.Current.Offsets.content[Edges.After];
-                                value1.Current.ExtraSpacing = value0.Current.ExtraSpacing;
-                                value0.MoveNext();
+                            var previousRows = previous.GetEnumerator();
+                            var newRows = Cells.Footer.GetEnumerator();
+                            previousRows.MoveNext();
+                            while (newRows.MoveNext()) {
+                                newRows.Current.Offsets.content[Edges.Before] = previousRows.Current.Offsets.content[Edges.Before];
+                                newRows.Current.Offsets.content[Edges.After] = previousRows.Current.Offsets.content[Edges.After];
+                                newRows.Current.ExtraSpacing = previousRows.Current.ExtraSpacing;
+                                previousRows.MoveNext();
                             }
                         }
 
