@@ -119,9 +119,9 @@ namespace Dalronia.Formatting.Contents
                     return new Dalronia.Formatting.Contents.Positions.LeafPosition(this);
 
                 case ElementKind.Text:
-                    var line0 = GetStartPosition(state.textStyle);
-                    var line1 = GetEndPosition(state.textStyle);
-                    return new Dalronia.Formatting.Contents.Positions.BoundedPosition(this, line0, line1, new FilteredCursor(line0));
+                    var startPosition = GetStartPosition(state.textStyle);
+                    var endPosition = GetEndPosition(state.textStyle);
+                    return new Dalronia.Formatting.Contents.Positions.BoundedPosition(this, startPosition, endPosition, new FilteredCursor(startPosition));
 
                 case ElementKind.Fixed:
                     return new Dalronia.Formatting.Contents.Positions.TableContentPosition(this);
@@ -178,15 +178,15 @@ namespace Dalronia.Formatting.Contents
             // given or nothing is found, the font is resolved from Run.
             if (buffer != null)
             {
-                var line0 = GetStartPosition(buffer);
-                var line1 = GetEndPosition(buffer);
-                if (line0 != null && line1 != null && line0.Status != line1.Status)
+                var startPosition = GetStartPosition(buffer);
+                var endPosition = GetEndPosition(buffer);
+                if (startPosition != null && endPosition != null && startPosition.Status != endPosition.Status)
                 {
-                    for (int index0 = line0.Status; index0 != line1.Status; )
+                    for (int elementIndex = startPosition.Status; elementIndex != endPosition.Status; )
                     {
-                        index0 = line0.Buffer.Elements.NextIndex(index0);
-                        if (line0.Buffer.Elements[index0].Style != null)
-                            return line0.Buffer.Elements[index0].Style.Font;
+                        elementIndex = startPosition.Buffer.Elements.NextIndex(elementIndex);
+                        if (startPosition.Buffer.Elements[elementIndex].Style != null)
+                            return startPosition.Buffer.Elements[elementIndex].Style.Font;
                     }
                 }
 
@@ -461,20 +461,20 @@ namespace Dalronia.Formatting.Contents
                 cycle = false;
 
                 // try to find smallest element holding [first, last) interval
-                var parent0 = current.Kind == ElementKind.Text ||
+                var children = current.Kind == ElementKind.Text ||
                     current.Kind == ElementKind.Image ||
                     current.Kind == ElementKind.Container ||
                     current.Kind == ElementKind.Inline ||
                     current.Kind == ElementKind.Tab
                     ? null : current.Children2 as List<ContentElement>;
 
-                if (parent0 != null)
+                if (children != null)
                 {
                     // find
-                    for (var index0 = 0; index0 < parent0.Count; ++index0)
-                        if (parent0[index0].GetStartPosition(buffer).Status <= first.Status && parent0[index0].GetEndPosition(buffer).Status >= last.Status)
+                    for (var childIndex = 0; childIndex < children.Count; ++childIndex)
+                        if (children[childIndex].GetStartPosition(buffer).Status <= first.Status && children[childIndex].GetEndPosition(buffer).Status >= last.Status)
                         {
-                            current = parent0[index0];
+                            current = children[childIndex];
                             cycle = true;
                             break;
                         }
@@ -496,20 +496,20 @@ namespace Dalronia.Formatting.Contents
                     // split
                     if (current.Children2 != null && current.Kind != ElementKind.Text)
                     {
-                        var new0 = Tree.CreateNode(current);
+                        var newElement = Tree.CreateNode(current);
 
                         // The new node's cursors are set before any children move, because
                         // GetStartPosition and GetEndPosition on it must return the interval
                         // bounds.
-                        buffer.ResolvedCursors.Set(new0.ElementId, first);
-                        buffer.PendingCursors.Set(new0.ElementId, last);
+                        buffer.ResolvedCursors.Set(newElement.ElementId, first);
+                        buffer.PendingCursors.Set(newElement.ElementId, last);
 
-                        current.MoveChildrenAfter(first, new0);
+                        current.MoveChildrenAfter(first, newElement);
                         var parent = (current.Children2 as List<ContentElement>);
-                        parent.Add(new0);
+                        parent.Add(newElement);
 
-                        new0.MoveChildrenAfter(last, current);
-                        current = new0;
+                        newElement.MoveChildrenAfter(last, current);
+                        current = newElement;
                     }
                     else
                     {
@@ -520,20 +520,20 @@ namespace Dalronia.Formatting.Contents
                         if (coll != null)
                         {
                             // parent's children are sequential
-                            var index0 = coll.IndexOf(current);
+                            var currentIndex = coll.IndexOf(current);
                             // Cutting at first leaves the head in place. The inserted tail becomes
                             // current, and the index advances so the next cut is inserted right
                             // after it.
                             if (current.GetStartPosition(buffer).Status < first.Status)
                             {
                                 // cut-out first element
-                                coll.Insert(++index0, current = current.Split(first));
+                                coll.Insert(++currentIndex, current = current.Split(first));
                             }
 
                             if (current.GetEndPosition(buffer).Status > last.Status)
                             {
                                 // cut-out last element
-                                coll.Insert(++index0, current.Split(last));
+                                coll.Insert(++currentIndex, current.Split(last));
                             }
                         }
                         else
@@ -618,10 +618,10 @@ namespace Dalronia.Formatting.Contents
                         }
 
                         // move: only end part from move to
-                        for (int index2 = index; index2 < sourceList.Count; ++index2)
+                        for (int i = index; i < sourceList.Count; ++i)
                         {
-                            sourceList[index2].ParentElement = destination;
-                            targetList.Add(sourceList[index2]);
+                            sourceList[i].ParentElement = destination;
+                            targetList.Add(sourceList[i]);
                         }
 
                         // The children were already appended to targetList above, so removing them
