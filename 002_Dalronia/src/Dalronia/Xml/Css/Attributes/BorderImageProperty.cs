@@ -43,62 +43,62 @@ namespace Dalronia.Xml.Css.Attributes
             {
                 return true;
             }
-            int num = position;
+            int valueStart = position;
             List<AttributeValue> items = new List<AttributeValue>();
             if (this.ReadRawValue(text, ref position, ref itemIndex, true, out value, node))
             {
                 items.Add(value);
-                List<AttributeValue> list2 = new List<AttributeValue>();
-                int num2 = position;
+                List<AttributeValue> sliceValues = new List<AttributeValue>();
+                int groupStart = position;
                 // Exactly four lengths are required. If any one fails, position is rewound to the
                 // start of the value and the read fails.
                 for (int i = 0; i < 4; i++)
                 {
                     if (!this.ReadLengthValue(text, ref position, ref itemIndex, true, out value))
                     {
-                        position = num;
+                        position = valueStart;
                         value = null;
                         return false;
                     }
-                    list2.Add(value);
+                    sliceValues.Add(value);
                 }
                 // Each group keeps the source text it was read from, which runs from its own start
                 // to the current position.
-                items.Add(new ValueGroup(list2, text.Substring(num2, position - num2)));
-                List<AttributeValue> list3 = new List<AttributeValue>();
+                items.Add(new ValueGroup(sliceValues, text.Substring(groupStart, position - groupStart)));
+                List<AttributeValue> widthValues = new List<AttributeValue>();
                 // The widths section is optional. Once a "/" is present, all four widths are
                 // required, and a shortfall rewinds the whole value.
                 if (text.SkipSeparator('/', ref position))
                 {
-                    num2 = position;
+                    groupStart = position;
                     for (int j = 0; j < 4; j++)
                     {
                         if (!this.widthReader.Read(text, ref position, ref itemIndex, true, node, out value))
                         {
-                            position = num;
+                            position = valueStart;
                             value = null;
                             return false;
                         }
-                        list3.Add(value);
+                        widthValues.Add(value);
                     }
-                    items.Add(new ValueGroup(list3, text.Substring(num2, position - num2)));
+                    items.Add(new ValueGroup(widthValues, text.Substring(groupStart, position - groupStart)));
                 }
                 else
                 {
                     items.Add(null);
                 }
-                List<AttributeValue> list4 = new List<AttributeValue>();
-                num2 = position;
+                List<AttributeValue> repeatValues = new List<AttributeValue>();
+                groupStart = position;
                 // Each of the two repeat keywords is optional, so this group may be empty.
                 for (int k = 0; k < 2; k++)
                 {
                     if (this.ReadKeyword(text, ref position, ref itemIndex, true, out value, this.repeatKeywords))
                     {
-                        list4.Add(value);
+                        repeatValues.Add(value);
                     }
                 }
-                items.Add(new ValueGroup(list4, text.Substring(num2, position - num2)));
-                value = new ListValue(items, text.Substring(num, position - num));
+                items.Add(new ValueGroup(repeatValues, text.Substring(groupStart, position - groupStart)));
+                value = new ListValue(items, text.Substring(valueStart, position - valueStart));
                 return true;
             }
             value = null;
