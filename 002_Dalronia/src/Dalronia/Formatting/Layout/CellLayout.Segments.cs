@@ -318,19 +318,19 @@ namespace Dalronia.Formatting.Layout
                     Extents.marginValues[Span.After].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.CenteredLabels:
-                    RangeUtil.SimpleFuzzy result0 = ScaleCentered(result.Source, pos);
-                    Extents.marginValues[Span.Before].Content = result0;
-                    Extents.marginValues[Span.After].Content = result0;
+                    RangeUtil.SimpleFuzzy centeredScale = ScaleCentered(result.Source, pos);
+                    Extents.marginValues[Span.Before].Content = centeredScale;
+                    Extents.marginValues[Span.After].Content = centeredScale;
                     break;
                 case ScaleMode.StartLabels:
-                    RangeUtil.SimpleFuzzy result1 = ScaleFull(result.Source, pos);
-                    Extents.marginValues[Span.Before].Content = result1;
+                    RangeUtil.SimpleFuzzy startScale = ScaleFull(result.Source, pos);
+                    Extents.marginValues[Span.Before].Content = startScale;
                     Extents.marginValues[Span.After].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.EndLabels:
-                    RangeUtil.SimpleFuzzy result2 = ScaleFull(result.Source, pos);
+                    RangeUtil.SimpleFuzzy endScale = ScaleFull(result.Source, pos);
                     Extents.marginValues[Span.Before].Content = RangeUtil.Empty;
-                    Extents.marginValues[Span.After].Content = result2;
+                    Extents.marginValues[Span.After].Content = endScale;
                     break;
                 case ScaleMode.ClipLabels:
                     RangeUtil.SimpleFuzzy.SimpleBuilder borderResult = style.Options;
@@ -502,14 +502,14 @@ namespace Dalronia.Formatting.Layout
                     inner.fillRun = flow;
                     inner.textStyle = state.textStyle;
                     inner.Kind.Begin(this, Span.End);
-                    LayoutResult r2 = ProcessSegments(inner, position, limit, true);
+                    LayoutResult flowResult = ProcessSegments(inner, position, limit, true);
                     inner.Kind.End(this);
 
-                    if ((r2 & LayoutResult.Stopped) != 0)
+                    if ((flowResult & LayoutResult.Stopped) != 0)
                     {
-                        CellLayout r1 = inner.Kind.SelectSegment();
-                        if (r1 != null)
-                            position.Apply(r1.GetPosition(state));
+                        CellLayout selectedSegment = inner.Kind.SelectSegment();
+                        if (selectedSegment != null)
+                            position.Apply(selectedSegment.GetPosition(state));
                     }
 
 
@@ -527,7 +527,7 @@ namespace Dalronia.Formatting.Layout
 
                     // A BreakLoop result stops filling further flows and marks the entries so they
                     // are arranged as needing to be filled.
-                    if ((r2 & LayoutResult.BreakLoop) != 0)
+                    if ((flowResult & LayoutResult.BreakLoop) != 0)
                     {
                         needToBeFilled = true;
                         break;
