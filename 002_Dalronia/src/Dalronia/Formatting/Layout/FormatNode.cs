@@ -58,8 +58,8 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         public void SetScale(double scale, bool atStart, bool atEnd)
         {
-            bool flag = atStart;
-            bool flag2 = atEnd;
+            bool nodeAtStart = atStart;
+            bool nodeAtEnd = atEnd;
             if (this.Children != null)
             {
                 for (int i = 0; i < this.Children.Count; i++)
@@ -71,24 +71,24 @@ namespace Dalronia.Formatting.Layout
                     }
                     else
                     {
-                        atEnd = flag2;
+                        atEnd = nodeAtEnd;
                     }
                     this.Children[i].SetScale(scale, atStart, atEnd);
                     if (i == 1)
                     {
-                        atStart = flag;
+                        atStart = nodeAtStart;
                     }
                     this.Children[i].Preceding.Scale(scale, atStart, atEnd);
                     // After the first child, following children are not at the start.
                     atStart = false;
                 }
             }
-            this.Total.Scale(scale, flag, flag2);
-            this.Content.Scale(scale, flag, flag2);
-            this.Get(this.FlowSide, true).Scale(scale, flag, flag2);
-            this.Get(this.FlowSide, false).Scale(scale, flag, flag2);
-            this.Get(Measure.Opposite(this.FlowSide), true).Scale(scale, flag, flag2);
-            this.Get(Measure.Opposite(this.FlowSide), false).Scale(scale, flag, flag2);
+            this.Total.Scale(scale, nodeAtStart, nodeAtEnd);
+            this.Content.Scale(scale, nodeAtStart, nodeAtEnd);
+            this.Get(this.FlowSide, true).Scale(scale, nodeAtStart, nodeAtEnd);
+            this.Get(this.FlowSide, false).Scale(scale, nodeAtStart, nodeAtEnd);
+            this.Get(Measure.Opposite(this.FlowSide), true).Scale(scale, nodeAtStart, nodeAtEnd);
+            this.Get(Measure.Opposite(this.FlowSide), false).Scale(scale, nodeAtStart, nodeAtEnd);
             this.Area.SetScaleHint(scale);
         }
 
@@ -162,70 +162,70 @@ namespace Dalronia.Formatting.Layout
         {
             if (this.Parent != null)
             {
-                MetricNode n = this.Get(Measure.Opposite(this.Parent.FlowSide), false);
-                MetricNode n2 = this.Get(this.Parent.FlowSide, false);
-                MetricNode.Data data = before[edges[Measure.Opposite(this.Parent.FlowSide)], ((edges[this.Parent.FlowSide] && n.IsFixed) && this.Content.IsFixed) && n2.IsFixed];
-                MetricNode.Data data2 = this.Get(Measure.Opposite(this.Parent.FlowSide), false)[edges[this.Parent.FlowSide] && (this.Content.IsFixed && n2.IsFixed), edges[Measure.Opposite(this.Parent.FlowSide)] && before.IsFixed];
-                MetricNode.Data data3 = this.Content[edges[Measure.Opposite(this.Parent.FlowSide)] && (before.IsFixed && n.IsFixed), edges[this.Parent.FlowSide] && n2.IsFixed];
-                MetricNode.Data data4 = this.Get(this.Parent.FlowSide, false)[(edges[Measure.Opposite(this.Parent.FlowSide)] && before.IsFixed) && (n.IsFixed && this.Content.IsFixed), edges[this.Parent.FlowSide]];
+                MetricNode oppositeOuter = this.Get(Measure.Opposite(this.Parent.FlowSide), false);
+                MetricNode parentFlowOuter = this.Get(this.Parent.FlowSide, false);
+                MetricNode.Data precedingData = before[edges[Measure.Opposite(this.Parent.FlowSide)], ((edges[this.Parent.FlowSide] && oppositeOuter.IsFixed) && this.Content.IsFixed) && parentFlowOuter.IsFixed];
+                MetricNode.Data oppositeData = this.Get(Measure.Opposite(this.Parent.FlowSide), false)[edges[this.Parent.FlowSide] && (this.Content.IsFixed && parentFlowOuter.IsFixed), edges[Measure.Opposite(this.Parent.FlowSide)] && before.IsFixed];
+                MetricNode.Data contentData = this.Content[edges[Measure.Opposite(this.Parent.FlowSide)] && (before.IsFixed && oppositeOuter.IsFixed), edges[this.Parent.FlowSide] && parentFlowOuter.IsFixed];
+                MetricNode.Data flowData = this.Get(this.Parent.FlowSide, false)[(edges[Measure.Opposite(this.Parent.FlowSide)] && before.IsFixed) && (oppositeOuter.IsFixed && this.Content.IsFixed), edges[this.Parent.FlowSide]];
                 // Recorded before the merges below, so an edge that only becomes fixed during them
                 // can be detected.
-                bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.SpaceBefore : data3.SpaceAfter) != Sentinels.EmptyData;
-                if (data.Exact != null)
+                bool hadContentSpace = ((this.FlowSide == this.Parent.FlowSide) ? contentData.SpaceBefore : contentData.SpaceAfter) != Sentinels.EmptyData;
+                if (precedingData.Exact != null)
                 {
-                    data.SpaceAfter = data.Exact;
-                    data.SpaceBefore = null;
+                    precedingData.SpaceAfter = precedingData.Exact;
+                    precedingData.SpaceBefore = null;
                 }
-                if (data2.Exact != null)
+                if (oppositeData.Exact != null)
                 {
-                    data2.SpaceBefore = data2.Exact;
-                    data2.SpaceAfter = null;
-                    Sentinels.Data.Normalize(ref data.SpaceAfter, ref data2.SpaceBefore);
+                    oppositeData.SpaceBefore = oppositeData.Exact;
+                    oppositeData.SpaceAfter = null;
+                    Sentinels.Data.Normalize(ref precedingData.SpaceAfter, ref oppositeData.SpaceBefore);
                 }
                 else
                 {
-                    Sentinels.Data.Normalize(ref data.SpaceAfter, ref data2.SpaceAfter);
+                    Sentinels.Data.Normalize(ref precedingData.SpaceAfter, ref oppositeData.SpaceAfter);
                 }
-                if (data4.Exact != null)
+                if (flowData.Exact != null)
                 {
-                    data4.SpaceBefore = data4.Exact;
-                    data4.SpaceAfter = null;
+                    flowData.SpaceBefore = flowData.Exact;
+                    flowData.SpaceAfter = null;
                 }
                 if (this.FlowSide == this.Parent.FlowSide)
                 {
-                    if ((data2.SpaceBefore == Sentinels.EmptyData) && (data2.SpaceAfter == null))
+                    if ((oppositeData.SpaceBefore == Sentinels.EmptyData) && (oppositeData.SpaceAfter == null))
                     {
-                        Sentinels.Data.Normalize(ref data3.SpaceBefore, ref data.SpaceAfter);
+                        Sentinels.Data.Normalize(ref contentData.SpaceBefore, ref precedingData.SpaceAfter);
                     }
                     else
                     {
-                        Sentinels.Data.Normalize(ref data3.SpaceBefore, ref data2.SpaceBefore);
+                        Sentinels.Data.Normalize(ref contentData.SpaceBefore, ref oppositeData.SpaceBefore);
                     }
-                    Sentinels.Data.Normalize(ref data3.SpaceAfter, ref data4.SpaceBefore);
+                    Sentinels.Data.Normalize(ref contentData.SpaceAfter, ref flowData.SpaceBefore);
                 }
                 else
                 {
-                    if ((data2.SpaceBefore == Sentinels.EmptyData) && (data2.SpaceAfter == null))
+                    if ((oppositeData.SpaceBefore == Sentinels.EmptyData) && (oppositeData.SpaceAfter == null))
                     {
-                        Sentinels.Data.Normalize(ref data3.SpaceAfter, ref data.SpaceAfter);
+                        Sentinels.Data.Normalize(ref contentData.SpaceAfter, ref precedingData.SpaceAfter);
                     }
                     else
                     {
-                        Sentinels.Data.Normalize(ref data3.SpaceAfter, ref data2.SpaceBefore);
+                        Sentinels.Data.Normalize(ref contentData.SpaceAfter, ref oppositeData.SpaceBefore);
                     }
-                    Sentinels.Data.Normalize(ref data3.SpaceBefore, ref data4.SpaceBefore);
+                    Sentinels.Data.Normalize(ref contentData.SpaceBefore, ref flowData.SpaceBefore);
                 }
                 LayoutBox box = this.Area as LayoutBox;
-                data.Add(data2, true);
+                precedingData.Add(oppositeData, true);
                 if (box != null)
                 {
                     if (box.Style.Kind == ContentKind.Text)
                     {
-                        data.Add(data3.SpaceBefore);
-                        data3.SpaceBefore = Sentinels.EmptyData;
-                        data3.SpaceAfter = Sentinels.EmptyData;
+                        precedingData.Add(contentData.SpaceBefore);
+                        contentData.SpaceBefore = Sentinels.EmptyData;
+                        contentData.SpaceAfter = Sentinels.EmptyData;
                     }
-                    box.Place(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.FlowSide, scale);
+                    box.Place(precedingData.GetLength(scale), 0.0, contentData.GetLength(scale), this.Parent.FlowSide, scale);
                 }
                 edges[Measure.Opposite(this.Parent.FlowSide)] &= before.IsFixed;
                 if ((this.Parent != null) && (box != null))
@@ -234,12 +234,12 @@ namespace Dalronia.Formatting.Layout
                     box.Flags[Measure.Opposite(this.FlowSide)] = edges[Measure.Opposite(this.FlowSide)] & box.Offsets.IsConditional(Measure.Opposite(this.FlowSide));
                     box.ResolveSpans();
                 }
-                edges[Measure.Opposite(this.Parent.FlowSide)] &= n.IsFixed;
-                edges[this.Parent.FlowSide] &= n2.IsFixed;
+                edges[Measure.Opposite(this.Parent.FlowSide)] &= oppositeOuter.IsFixed;
+                edges[this.Parent.FlowSide] &= parentFlowOuter.IsFixed;
                 // Children start with fresh preceding metrics; if this node's edge was closed by
                 // the merges, a large fixed value is added to block further collapsing.
                 before = new MetricNode();
-                if (flag && (((this.FlowSide == this.Parent.FlowSide) ? data3.SpaceBefore : data3.SpaceAfter) == Sentinels.EmptyData))
+                if (hadContentSpace && (((this.FlowSide == this.Parent.FlowSide) ? contentData.SpaceBefore : contentData.SpaceAfter) == Sentinels.EmptyData))
                 {
                     before.Add(Sentinels.Create(0.0, 0x7fffffff, false), false);
                 }
@@ -400,10 +400,10 @@ namespace Dalronia.Formatting.Layout
             {
                 foreach (FormatNode n in this.Children)
                 {
-                    FormatNode n2 = n.Find(area);
-                    if (n2 != null)
+                    FormatNode found = n.Find(area);
+                    if (found != null)
                     {
-                        return n2;
+                        return found;
                     }
                 }
             }
