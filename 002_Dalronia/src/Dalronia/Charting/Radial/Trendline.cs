@@ -172,10 +172,10 @@ namespace Dalronia.Charting.Radial {
 							#region Экспоненциальная
 							// Fits ln(y) = ln(a) + b·x by least squares; values of y at or below
 							// zero give NaN or -Infinity from Math.Log.
-							var a =
+							var expA =
 								Math.Exp(Intercept(LogOf(y),
 									x));
-							var b1 =
+							var expB =
 								Slope(LogOf(y), x);
 							switch (
 								renderer.Style.Kind) {
@@ -204,12 +204,12 @@ namespace Dalronia.Charting.Radial {
 												t +
 												step;
 											var yn =
-												a *
-												Math.Exp(b1 *
+												expA *
+												Math.Exp(expB *
 													t);
 											var yt =
-												a *
-												Math.Exp(b1 *
+												expA *
+												Math.Exp(expB *
 													tn);
 											canvas.SetOrigin(
 												hor.ValueToX(t),
@@ -225,20 +225,20 @@ namespace Dalronia.Charting.Radial {
 								case AxisKind.Column:
 								case AxisKind.Bar:
 								case AxisKind.BarOutlined:
-									var from1 = 1d;
-									double to1 = series.LastIndex + 1;
-									var step1 = (to1 - from1) / 100;
-									for (var t = from1;
-										step1 > 0 && t + step1 <= to1;
-										t += step1) {
+									var firstCategory = 1d;
+									double lastCategory = series.LastIndex + 1;
+									var categoryStep = (lastCategory - firstCategory) / 100;
+									for (var t = firstCategory;
+										categoryStep > 0 && t + categoryStep <= lastCategory;
+										t += categoryStep) {
 										var tn =
-											t + step1;
+											t + categoryStep;
 										var yn =
-											a *
-											Math.Exp(b1 *
+											expA *
+											Math.Exp(expB *
 												t);
-										var yt = a *
-											Math.Exp(b1 *
+										var yt = expA *
+											Math.Exp(expB *
 												tn);
 										// Category t maps to the slot centre Left +
 										// (Width/n)/2·(2t - 1); for example, t = 1 gives the
@@ -268,21 +268,21 @@ namespace Dalronia.Charting.Radial {
 							#region Логарифмическая
 							// Fits y = a·ln(x) + b, so x must be positive. Category positions
 							// start at 1 and meet this rule.
-							var a2 = Slope(y,
+							var logA = Slope(y,
 								LogOf(x));
-							var b2 = Intercept(y,
+							var logB = Intercept(y,
 								LogOf(x));
 							switch (
 								renderer.Style.Kind) {
 								case AxisKind.LineMarked:
 								case AxisKind.Marker:
-									var from2 =
+									var from =
 										series.MinX;
-									var to2 =
+									var to =
 										series.MaxX;
-									var step2 =
-										(to2 -
-											from2)
+									var step =
+										(to -
+											from)
 											/
 											100;
 									var hor =
@@ -293,26 +293,26 @@ namespace Dalronia.Charting.Radial {
 											AxisRenderer;
 									if (hor != null && vert != null) {
 										for (var t =
-												from2;
-											step2 > 0 &&
-											t + step2
+												from;
+											step > 0 &&
+											t + step
 												<=
-												to2;
-											t += step2)
+												to;
+											t += step)
 										{
 											var tn =
 												t +
-												step2;
+												step;
 											var yn =
-												a2 *
+												logA *
 												Math.Log(
 													t) +
-												b2;
+												logB;
 											var yt =
-												a2 *
+												logA *
 												Math.Log(
 													tn) +
-												b2;
+												logB;
 											canvas.SetOrigin(
 												hor.ValueToX(t),
 												vert.ValueToY(yn));
@@ -327,22 +327,22 @@ namespace Dalronia.Charting.Radial {
 								case AxisKind.Column:
 								case AxisKind.Bar:
 								case AxisKind.BarOutlined:
-									var from3 = 1d;
-									double to3 = series.LastIndex + 1;
-									var step3 = (to3 - from3) / 100;
-									for (var t = from3;
-										step3 > 0 && t + step3 <= to3;
-										t += step3) {
+									var firstCategory = 1d;
+									double lastCategory = series.LastIndex + 1;
+									var categoryStep = (lastCategory - firstCategory) / 100;
+									for (var t = firstCategory;
+										categoryStep > 0 && t + categoryStep <= lastCategory;
+										t += categoryStep) {
 										var tn =
-											t + step3;
+											t + categoryStep;
 										var yn =
-											a2 *
+											logA *
 											Math.Log(t) +
-											b2;
+											logB;
 										var yt =
-											a2 *
+											logA *
 											Math.Log(tn) +
-											b2;
+											logB;
 										canvas.SetOrigin(
 											canvas.Bounds.Left +
 												canvas.Bounds.Width /
@@ -367,22 +367,22 @@ namespace Dalronia.Charting.Radial {
 						case ShapeKind.Power:
 							#region Степенная
 							// Fits ln(y) = ln(a) + b·ln(x), so both x and y must be positive.
-							var a3 =
+							var powerA =
 								Math.Exp(Intercept(LogOf(y),
 									LogOf(x)));
-							var b3 =
+							var powerB =
 								Slope(LogOf(y), LogOf(x));
 							switch (
 								renderer.Style.Kind) {
 								case AxisKind.LineMarked:
 								case AxisKind.Marker:
-									var from4 =
+									var from =
 										series.MinX;
-									var to4 =
+									var to =
 										series.MaxX;
-									var step4 =
-										(to4 -
-											from4)
+									var step =
+										(to -
+											from)
 											/
 											100;
 									var hor =
@@ -393,26 +393,26 @@ namespace Dalronia.Charting.Radial {
 											AxisRenderer;
 									if (hor != null && vert != null) {
 										for (var t =
-												from4;
-											step4 > 0 &&
-											t + step4
+												from;
+											step > 0 &&
+											t + step
 												<=
-												to4;
-											t += step4)
+												to;
+											t += step)
 										{
 											var tn =
 												t +
-												step4;
+												step;
 											var yn =
-												a3 *
+												powerA *
 												Math.Pow(
 													t,
-													b3);
+													powerB);
 											var yt =
-												a3 *
+												powerA *
 												Math.Pow(
 													tn,
-													b3);
+													powerB);
 											canvas.SetOrigin(
 												hor.ValueToX(t),
 												vert.ValueToY(yn));
@@ -427,22 +427,22 @@ namespace Dalronia.Charting.Radial {
 								case AxisKind.Column:
 								case AxisKind.Bar:
 								case AxisKind.BarOutlined:
-									var from5 = 1d;
-									double to5 = series.LastIndex + 1;
-									var step5 = (to5 - from5) / 100;
-									for (var t = from5;
-										step5 > 0 && t + step5 <= to5;
-										t += step5) {
+									var firstCategory = 1d;
+									double lastCategory = series.LastIndex + 1;
+									var categoryStep = (lastCategory - firstCategory) / 100;
+									for (var t = firstCategory;
+										categoryStep > 0 && t + categoryStep <= lastCategory;
+										t += categoryStep) {
 										var tn =
-											t + step5;
+											t + categoryStep;
 										var yn =
-											a3 *
+											powerA *
 											Math.Pow(t,
-												b3);
+												powerB);
 										var yt =
-											a3 *
+											powerA *
 											Math.Pow(tn,
-												b3);
+												powerB);
 										canvas.SetOrigin(
 											canvas.Bounds.Left +
 												canvas.Bounds.Width /
