@@ -26,26 +26,26 @@ namespace Dalronia.Xml.Svg
 
 			// Column 0 seeds each row; the loop derives the rest as ratios, e.g. row 2 over row 1
 			// gives 38.08/3.808 = 10.
-			for (int n = 1; n < 11; n++)
+			for (int row = 1; row < 11; row++)
 			{
-				ConversionTable[n][n] = 1.0;
-				for (int n2 = (n + 1); n2 < 11; n2++)
+				ConversionTable[row][row] = 1.0;
+				for (int column = (row + 1); column < 11; column++)
 				{
 					// Only rows and columns on the same side of index 8 get a ratio, so units from
 					// the two groups never convert into each other.
-					if (n < 8 /* не проценты */ && n2 < 8 /* дефолтный с not a number*/)
+					if (row < 8 /* не проценты */ && column < 8 /* дефолтный с not a number*/)
 					{
-						ConversionTable[n ][n2] = ConversionTable[n][0] / ConversionTable[n2][0];
+						ConversionTable[row ][column] = ConversionTable[row][0] / ConversionTable[column][0];
 					}
-					else if (n >= 8 && n2 >= 8)
+					else if (row >= 8 && column >= 8)
 					{
-						ConversionTable[n][n2] = ConversionTable[n][0] / ConversionTable[n2][0];
+						ConversionTable[row][column] = ConversionTable[row][0] / ConversionTable[column][0];
 					}
 					// Each mirror cell is the reciprocal, so the table stays symmetric in the
 					// sense that [a][b] times [b][a] is 1.
-					ConversionTable[n2][n] = 1.0 / ConversionTable[n][n2];
+					ConversionTable[column][row] = 1.0 / ConversionTable[row][column];
 				}
-				ConversionTable[0][n] = 1.0 / ConversionTable[n][0];
+				ConversionTable[0][row] = 1.0 / ConversionTable[row][0];
 			}
 		}
 		public static double[][] ConversionTable;
