@@ -329,9 +329,9 @@ namespace Dalronia.Text {
                     }
                 }
                 string nextValues = values.Substring(i + 1);
-                int index2 = nextValues.IndexOf(';');
+                int upperEnd = nextValues.IndexOf(';');
 
-                string upperCase = nextValues.Substring(0, index2);
+                string upperCase = nextValues.Substring(0, upperEnd);
                 if (string.IsNullOrEmpty(upperCase)) {
                     table[code].lowerDelta = 0;
                 } else {
@@ -341,16 +341,16 @@ namespace Dalronia.Text {
                     table[code].lowerDelta = (short)(ParseHex(upperCase, 4) - code);
                 }
 
-                int index3 = nextValues.IndexOf(';', index2 + 1);
+                int lowerEnd = nextValues.IndexOf(';', upperEnd + 1);
 
-                string lowerCase = nextValues.Substring(index2 + 1, index3 - index2 - 1);
+                string lowerCase = nextValues.Substring(upperEnd + 1, lowerEnd - upperEnd - 1);
                 if (string.IsNullOrEmpty(lowerCase)) {
                     table[code].upperDelta = 0;
                 } else {
                     table[code].upperDelta = (short)(ParseHex(lowerCase, 4) - code);
                 }
 
-                string titleCase = nextValues.Substring(index3 + 1);
+                string titleCase = nextValues.Substring(lowerEnd + 1);
                 int caseDelta;
                 if (!string.IsNullOrEmpty(titleCase)) {
                     caseDelta = ParseHex(titleCase, 4) - code;
@@ -589,16 +589,16 @@ namespace Dalronia.Text {
         /// first byte that is not a hex digit, so the caller can look at the separator.
         /// </summary>
         private static int ReadHexNumber(Stream stream, ref int current) {
-            int num = 0;
+            int value = 0;
             while(true) {
-                int num2 = Utils.HexDigitValue(current);
-                if(num2 < 0) {
+                int digit = Utils.HexDigitValue(current);
+                if(digit < 0) {
                     break;
                 }
-                num = (16 * num) + num2;
+                value = (16 * value) + digit;
                 current = stream.ReadByte();
             }
-            return num;
+            return value;
         }
 
         /// <summary>
