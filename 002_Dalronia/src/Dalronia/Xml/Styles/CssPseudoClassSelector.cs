@@ -100,7 +100,7 @@ namespace Dalronia.Xml.Styles
 				{
 					return false;
 				}
-				int num2 = 0;
+				int sameNameCount = 0;
 				int val = 0;
 				foreach (IXmlNode child in node.Parent.Children)
 				{
@@ -109,16 +109,16 @@ namespace Dalronia.Xml.Styles
 					// node.Name is assumed to be non-null.
 					if (!ReferenceEquals(child.Name, null) && ReferenceEquals(child.Name.LocalName, node.Name.LocalName))
 					{
-						num2++;
+						sameNameCount++;
 						if (ReferenceEquals(child, node))
 						{
-							val = num2;
+							val = sameNameCount;
 						}
 					}
 				}
-				// val is the node's 1-based position among same-named siblings, and num2 is their
+				// val is the node's 1-based position among same-named siblings, and sameNameCount is their
 				// total. With 4 such siblings and the node second, 4 - 2 + 1 = 3 from the end.
-				return this.IsMatchingIndex(num2 - val + 1);
+				return this.IsMatchingIndex(sameNameCount - val + 1);
 			case PseudoState.NthOfType:
 			{
 				if (ReferenceEquals(node.Parent, null))
@@ -370,16 +370,15 @@ namespace Dalronia.Xml.Styles
 					// Every hyphen-separated part of the attribute value must occur in the
 					// selector's language as a whole hyphen-separated segment. For example, parts
 					// "en" and "us" both occur in "en-us".
-					string[] array = current.Value.ToString().Split(new char[]
+					string[] parts = current.Value.ToString().Split(new char[]
 					{
 						'-'
 					});
-					if (array.Length > 0)
+					if (parts.Length > 0)
 					{
-						string[] array2 = array;
-						for (int i = 0; i < array2.Length; i++)
+						for (int i = 0; i < parts.Length; i++)
 						{
-							string pattern = array2[i];
+							string pattern = parts[i];
 							System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(string.Format("(^{0}-)|(-{0}-)|(-{0}$)|(^{0}$)", System.Text.RegularExpressions.Regex.Escape(pattern)));
 							if (!regex.IsMatch(this.language))
 							{
