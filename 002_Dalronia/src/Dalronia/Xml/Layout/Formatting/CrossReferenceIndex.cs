@@ -227,13 +227,13 @@ namespace Dalronia.Xml.Layout.Formatting
                     contentReferences = new Dalronia.Collections.BoundsMap<CrossReference>();
                     // Scopes 1 and 3 merge every content whose Id is not after the current one. A
                     // duplicate element Id across contents keeps the last reference seen.
-                    foreach (KeyValuePair<int, Dalronia.Collections.BoundsMap<CrossReference>> @value in referencesByContent)
+                    foreach (KeyValuePair<int, Dalronia.Collections.BoundsMap<CrossReference>> contentEntry in referencesByContent)
                     {
-                        foreach (KeyValuePair<int, CrossReference> @value2 in @value.Value)
+                        foreach (KeyValuePair<int, CrossReference> elementEntry in contentEntry.Value)
                         {
-                            if (IsInScope(@value2.Key, pageIndex, @value.Key, contentIndex, scope))
+                            if (IsInScope(elementEntry.Key, pageIndex, contentEntry.Key, contentIndex, scope))
                             {
-                                contentReferences[@value2.Key] = @value2.Value;
+                                contentReferences[elementEntry.Key] = elementEntry.Value;
                             }
                         }
                     }
@@ -296,16 +296,16 @@ namespace Dalronia.Xml.Layout.Formatting
 		{
 			// Content Ids are compared by order, so only contents up to and including the current
 			// one count.
-			bool flag= contentId<=currentContentId;
-			bool flag2 = true;
+			bool contentInScope= contentId<=currentContentId;
+			bool registeredOnPage = true;
 			if (scope == 3)
 			{
 				// Scope 3 also requires that the element is registered on the given page.
-				flag2 = referencesByPage.ContainsKey(pageIndex) && referencesByPage[pageIndex].ContainsKey(elementId);
+				registeredOnPage = referencesByPage.ContainsKey(pageIndex) && referencesByPage[pageIndex].ContainsKey(elementId);
 			}
-			if (flag)
+			if (contentInScope)
 			{
-				return flag2;
+				return registeredOnPage;
 			}
 			return false;
 		}
