@@ -44,18 +44,18 @@ namespace Dalronia.Xml.Css.Attributes {
 				// line height, 5 family.
 				for (int i = 0; i < 6; i++) attr.Items.Add(null);
 				int n = 0;
-				int n1 = -1;
+				int itemIndex = -1;
 				while (source.TrimStart(ref n)) {
 					// Until a size is read, each token is tried against the leading parsers in
 					// order; a slot already filled is skipped, so each leading part is accepted at
 					// most once.
 					if (attr.Items[3] == null) {
-						if (attr.Items[0] == null && (attr.Items[0] = attributeParsers[0].Read(source, ref n, ref n1, treeNode)) != null) continue;
-						if (attr.Items[1] == null && (attr.Items[1] = attributeParsers[1].Read(source, ref n, ref n1, treeNode)) != null) continue;
-						if (attr.Items[2] == null && (attr.Items[2] = attributeParsers[2].Read(source, ref n, ref n1, treeNode)) != null) continue;
+						if (attr.Items[0] == null && (attr.Items[0] = attributeParsers[0].Read(source, ref n, ref itemIndex, treeNode)) != null) continue;
+						if (attr.Items[1] == null && (attr.Items[1] = attributeParsers[1].Read(source, ref n, ref itemIndex, treeNode)) != null) continue;
+						if (attr.Items[2] == null && (attr.Items[2] = attributeParsers[2].Read(source, ref n, ref itemIndex, treeNode)) != null) continue;
 						// A token that fits no leading part must be the size; if it is not, the
 						// whole value is rejected.
-						if ((attr.Items[3] = attributeParsers[3].Read(source, ref n, ref n1, treeNode)) == null) {
+						if ((attr.Items[3] = attributeParsers[3].Read(source, ref n, ref itemIndex, treeNode)) == null) {
 							ReportInvalidValue(source, treeNode, lineInfo, attrErrors);
 							return;
 						}
@@ -66,7 +66,7 @@ namespace Dalronia.Xml.Css.Attributes {
 					} else {
 						// Once a size is set, every further token is read as the family; a
 						// repeated family token overwrites slot 5.
-						if ((attr.Items[5] = attributeParsers[4].Read(source, ref n, ref n1, treeNode)) == null) {
+						if ((attr.Items[5] = attributeParsers[4].Read(source, ref n, ref itemIndex, treeNode)) == null) {
 							ReportInvalidValue(source, treeNode, lineInfo, attrErrors);
 							return;
 						}
