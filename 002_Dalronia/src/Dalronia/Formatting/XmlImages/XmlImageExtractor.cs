@@ -183,15 +183,14 @@ namespace Dalronia.Formatting.XmlImages
                         // reference rather than base64 data, and the picture is left untouched.
                         if (str.Length < 100)
                         {
-                            string[] array = new string[]
+                            string[] extensions = new string[]
                             {
                                 ".png", ".jpg", ".gif", ".wmf", ".emf", ".wmz", ".emz", ".tiff"
                             };
-                            string[] array2 = array;
-                            for (int index = 0; index < array2.Length; index++)
+                            for (int index = 0; index < extensions.Length; index++)
                             {
-                                string arg = array2[index];
-                                if (str.IndexOf(arg) != -1)
+                                string extension = extensions[index];
+                                if (str.IndexOf(extension) != -1)
                                 {
                                     return;
                                 }
@@ -220,7 +219,7 @@ namespace Dalronia.Formatting.XmlImages
                             {
                                 // Decoding comes first: invalid base64 throws before the embed
                                 // attribute changes, so the old image reference stays.
-                                byte[] array3 = Convert.FromBase64String(str);
+                                byte[] imageBytes = Convert.FromBase64String(str);
                                 // The same store item and XPath always gives the same key, so
                                 // repeated controls share one stream and the bytes are added only
                                 // once.
@@ -228,7 +227,7 @@ namespace Dalronia.Formatting.XmlImages
                                 imageNode.Attributes[names.Embed] = new StringAttribute(text);
                                 if (!ImageStreams.ContainsKey(text))
                                 {                                    
-                                    stream.Write(array3, 0, array3.Length);
+                                    stream.Write(imageBytes, 0, imageBytes.Length);
                                     // The stream is rewound so readers start from the first image
                                     // byte.
                                     stream.Position = 0L;
