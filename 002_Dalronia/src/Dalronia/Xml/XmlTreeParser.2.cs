@@ -130,33 +130,33 @@ namespace Dalronia.Xml
 						case XmlNodeType.Element:
 						{
 							Tag localName = tags.Intern(reader.LocalName);
-							Tag tag2 = tags.Intern(reader.NamespaceURI);
+							Tag namespaceTag = tags.Intern(reader.NamespaceURI);
 							// The default namespace state is saved here and restored after the
 							// child, so a namespace found inside one child does not carry over to
 							// its siblings.
-							bool flag2 = hasDefaultNamespace;
+							bool savedHasDefaultNamespace = hasDefaultNamespace;
 							Tag savedNamespace = currentDefaultNamespace;
 							if (hasDefaultNamespace)
 							{
-								tag2 = ResolveNamespace(localName, tag2);
+								namespaceTag = ResolveNamespace(localName, namespaceTag);
 							}
-							QualifiedName child = definition.FindChild(localName, tag2);
+							QualifiedName child = definition.FindChild(localName, namespaceTag);
 							if (child != null)
 							{
 								flag = this.ParseElement(child, node);
 							}
 							else
 							{
-								QualifiedName unknown = new QualifiedName(tag2, localName, null);
+								QualifiedName unknown = new QualifiedName(namespaceTag, localName, null);
 								// Counts each unknown child per parent definition; for example,
 								// two unknown x under p give elementChildCounts[x][p] = 2.
 								if (!elementChildCounts.TryGetValue(unknown, out var value))
 								{
 									elementChildCounts.Add(unknown, value = new Dictionary<QualifiedName, int>());
 								}
-								if (value.TryGetValue(definition, out var value2))
+								if (value.TryGetValue(definition, out var count))
 								{
-									value[definition] = value2 + 1;
+									value[definition] = count + 1;
 								}
 								else
 								{
@@ -175,7 +175,7 @@ namespace Dalronia.Xml
 								Skip();
 								flag = reader.Read();
 							}
-							hasDefaultNamespace = flag2;
+							hasDefaultNamespace = savedHasDefaultNamespace;
 							currentDefaultNamespace = savedNamespace;
 							break;
 						}
@@ -332,14 +332,14 @@ namespace Dalronia.Xml
 			}
 			tree = new XmlTree(source, this.log, NameComparer.GetLineInfo(reader));
 			Tag tag = tags.Intern(reader.LocalName);
-			Tag tag2 = tags.Intern(reader.NamespaceURI);
-			int key = tag.Id + tag2.Id;
+			Tag namespaceTag = tags.Intern(reader.NamespaceURI);
+			int key = tag.Id + namespaceTag.Id;
 			// When the root is not found under its literal namespace, or has no prefix, the
 			// namespace is resolved again through the defaults and the lookup is retried.
 			if (!rootNodes.TryGetValue(key, out var value) || string.IsNullOrEmpty(reader.Prefix))
 			{
-				tag2 = ResolveNamespace(tag, tag2);
-				key = tag.Id + tag2.Id;
+				namespaceTag = ResolveNamespace(tag, namespaceTag);
+				key = tag.Id + namespaceTag.Id;
 				rootNodes.TryGetValue(key, out value);
 			}
 			if (value == null)
@@ -426,12 +426,12 @@ namespace Dalronia.Xml
 				return null;
 			}
 			Tag tag = tags.Intern(reader.LocalName);
-			Tag tag2 = tags.Intern(reader.NamespaceURI);
-			int key = tag.Id + tag2.Id;
+			Tag namespaceTag = tags.Intern(reader.NamespaceURI);
+			int key = tag.Id + namespaceTag.Id;
 			if (!rootNodes.TryGetValue(key, out var value) || string.IsNullOrEmpty(reader.Prefix))
 			{
-				tag2 = ResolveNamespace(tag, tag2);
-				key = tag.Id + tag2.Id;
+				namespaceTag = ResolveNamespace(tag, namespaceTag);
+				key = tag.Id + namespaceTag.Id;
 				if (!rootNodes.TryGetValue(key, out value))
 				{
 					Close();
