@@ -65,13 +65,13 @@ namespace Dalronia.Xml.Css.Attributes
             ValueGroup attribute = new ValueGroup();
             while (position < length)
             {
-                AttributeValue attribute2;
+                AttributeValue familyName;
                 // If one name fails, the whole list fails and null is returned.
-                if ((attribute2 = this.ReadFamilyName(text, ref position)) == null)
+                if ((familyName = this.ReadFamilyName(text, ref position)) == null)
                 {
                     return null;
                 }
-                attribute.Items.Add(attribute2);
+                attribute.Items.Add(familyName);
                 text.SkipSeparator(',', ref position);
             }
             // Input holding only whitespace yields no items and is treated as invalid.
@@ -93,7 +93,7 @@ namespace Dalronia.Xml.Css.Attributes
             }
             StringBuilder builder = new StringBuilder();
             int length = text.Length;
-            int num2 = position;
+            int nameStart = position;
             // Quoted names are kept exactly as written and never looked up as keywords. This way
             // 'serif' in quotes stays a family name.
             if (text[position] == '\'')
@@ -103,7 +103,7 @@ namespace Dalronia.Xml.Css.Attributes
                 {
                     if (position >= length)
                     {
-                        position = num2;
+                        position = nameStart;
                         return null;
                     }
                     builder.Append(text[position++]);
@@ -113,12 +113,12 @@ namespace Dalronia.Xml.Css.Attributes
                 // text may come.
                 if (text.SkipWhitespace(ref position) && (text[position] != ','))
                 {
-                    position = num2;
+                    position = nameStart;
                     return null;
                 }
                 return new StringAttribute(builder.ToString());
             }
-            bool flag = false;
+            bool afterSpace = false;
             char ch;
             // In an unquoted name, runs of whitespace collapse to one space. For example, "Times
             // New  Roman" becomes "Times New Roman".
@@ -126,26 +126,26 @@ namespace Dalronia.Xml.Css.Attributes
             {
                 if (char.IsWhiteSpace(ch))
                 {
-                    if (!flag)
+                    if (!afterSpace)
                     {
                         builder.Append(ch);
                     }
-                    flag = true;
+                    afterSpace = true;
                 }
                 else
                 {
                     builder.Append(ch);
-                    flag = false;
+                    afterSpace = false;
                 }
                 position++;
             }
             if (builder.Length == 0)
             {
-                position = num2;
+                position = nameStart;
                 return null;
             }
             // The name ended with a collapsed space, so that space is dropped.
-            if (flag)
+            if (afterSpace)
             {
                 builder.Length--;
             }
