@@ -376,11 +376,11 @@ namespace Dalronia.Pdf
 			byte[] bytes;
 			if (wide)
 			{
-				byte[] text16 = Encoding.BigEndianUnicode.GetBytes(text);
-				bytes = new byte[text16.Length + 2];
+				byte[] utf16Bytes = Encoding.BigEndianUnicode.GetBytes(text);
+				bytes = new byte[utf16Bytes.Length + 2];
 				bytes[0] = 0xFE;
 				bytes[1] = 0xFF;
-				System.Array.Copy(text16, 0, bytes, 2, text16.Length);
+				System.Array.Copy(utf16Bytes, 0, bytes, 2, utf16Bytes.Length);
 			}
 			else
 			{
