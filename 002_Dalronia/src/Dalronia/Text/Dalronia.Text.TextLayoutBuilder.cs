@@ -688,10 +688,10 @@ namespace Dalronia.Text
                         throw new Exception("Invalid surrogate");
                     }
                     i++;
-                    char ch2 = text[i];
-                    if (ch2 >= LowSurrogateStart && ch2 <= LowSurrogateEnd)
+                    char lowSurrogate = text[i];
+                    if (lowSurrogate >= LowSurrogateStart && lowSurrogate <= LowSurrogateEnd)
                     {
-                        AddCharacter((ch << 10) + ch2 - SurrogateOffset, descriptor);
+                        AddCharacter((ch << 10) + lowSurrogate - SurrogateOffset, descriptor);
                     }
                     else
                     {
