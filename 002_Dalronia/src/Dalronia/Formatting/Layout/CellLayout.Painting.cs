@@ -228,9 +228,9 @@ namespace Dalronia.Formatting.Layout {
           } else {
             // When fewer than one copy fits, the target is centred on the source and then capped
             // to it.
-            var widthDiv2 = source.GetValue(Span.Left);
-            target[side] = (widthDiv2 + (target[side] - target[opposite])) / 2d;
-            target[opposite] = widthDiv2 - source[side];
+            var sourceWidth = source.GetValue(Span.Left);
+            target[side] = (sourceWidth + (target[side] - target[opposite])) / 2d;
+            target[opposite] = sourceWidth - source[side];
             target[side] = Math.Min(source[side], target[side]);
             target[opposite] = Math.Min(source[opposite], target[opposite]);
           }
@@ -485,21 +485,21 @@ namespace Dalronia.Formatting.Layout {
       // retrieve the size
       var coordinates = (OffsetCoordinates)Extents.BaseValues;
       // now distribute each
-      foreach (Edge edge1 in Axes.All) {
+      foreach (Edge edge in Axes.All) {
         // retrieve the point from the corresponding pair
-        var edge2 = Span.Orthogonal(edge1);
+        var crossEdge = Span.Orthogonal(edge);
         // retrieve the corresponding point
-        var point = location + Axes.ToPoint(edge1, coordinates.baseCoordinates[edge1] + 0.5d * coordinates.offsets[edge1]) + Axes.ToPoint(edge2, coordinates.baseCoordinates[edge2] + 0.5d * coordinates.offsets[edge2]);
+        var point = location + Axes.ToPoint(edge, coordinates.baseCoordinates[edge] + 0.5d * coordinates.offsets[edge]) + Axes.ToPoint(crossEdge, coordinates.baseCoordinates[crossEdge] + 0.5d * coordinates.offsets[crossEdge]);
         // create the data matrix
         var corner = new SideMap<BorderDrawing.BorderEdge>();
         // assign into proper values
-        corner[Axes.Opposite(edge1)] = edges[edge2];
-        corner[Axes.Opposite(edge2)] = edges[edge1];
+        corner[Axes.Opposite(edge)] = edges[crossEdge];
+        corner[Axes.Opposite(crossEdge)] = edges[edge];
         // assign into corresponding place
-        if (edge1 == Span.End) cells[0, 1] = new BorderCell(point, corner);
-        else if (edge1 == Span.Before) cells[0, 0] = new BorderCell(point, corner);
-        else if (edge1 == Span.Start) cells[1, 0] = new BorderCell(point, corner);
-        else if (edge1 == Span.After) cells[1, 1] = new BorderCell(point, corner);
+        if (edge == Span.End) cells[0, 1] = new BorderCell(point, corner);
+        else if (edge == Span.Before) cells[0, 0] = new BorderCell(point, corner);
+        else if (edge == Span.Start) cells[1, 0] = new BorderCell(point, corner);
+        else if (edge == Span.After) cells[1, 1] = new BorderCell(point, corner);
         else throw new InvalidOperationException();
       }
       // paint the table
@@ -634,25 +634,25 @@ namespace Dalronia.Formatting.Layout {
     protected virtual void AlignTabs(
       LayoutState state) {
       // calculate indent
-      double widthDiv2;
+      double indent;
       switch (Behavior.Alignment) {
         default:
           return;
         case Alignment2.Center:
           // Centre alignment places the midpoint of the following content at Start2. For Start2
           // 120, measured content 40 and Extent 10, the indent is 120 - 20 - 5 = 95.
-          widthDiv2 = Behavior.Start2 - state.Kind.MeasureSpan(0d) / 2d - Behavior.Extent / 2d;
+          indent = Behavior.Start2 - state.Kind.MeasureSpan(0d) / 2d - Behavior.Extent / 2d;
           break;
         case Alignment2.End:
           // End alignment makes the following content end at Start2.
-          widthDiv2 = Behavior.Start2 - state.Kind.MeasureSpan(0d);
+          indent = Behavior.Start2 - state.Kind.MeasureSpan(0d);
           break;
         case Alignment2.Fill:
           return;
       }
       // we have the indent, no need in checks
       var owner = Behavior.Owner;
-      owner.Content.Append(widthDiv2, false);
+      owner.Content.Append(indent, false);
       var buff = owner;
       // The new size bubbles up through every resolved ancestor. At each level, the later siblings
       // are restacked after the changed one.
