@@ -93,11 +93,11 @@ namespace Dalronia.Text {
                 {
                     // If no resource matches, the parse is given an empty name.
                     string str = string.Empty;
-                    foreach (string str2 in Assembly.GetExecutingAssembly().GetManifestResourceNames())
+                    foreach (string resourceName in Assembly.GetExecutingAssembly().GetManifestResourceNames())
                     {
-                        if (str2.EndsWith(this.unicodeMappingKey.Substring(1)))
+                        if (resourceName.EndsWith(this.unicodeMappingKey.Substring(1)))
                         {
-                            str = str2;
+                            str = resourceName;
                             break;
                         }
                     }
