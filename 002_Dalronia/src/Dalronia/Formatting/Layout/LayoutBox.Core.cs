@@ -626,15 +626,15 @@ namespace Dalronia.Formatting.Layout
 								for (int r = cell.Row; r < cell.Row + cell.RowSpan; ++r)
 									height += area.GetRowHeight(r);
 								// Expand
-								double height2 = GetSpacingOffset(cell, height - s.RootStage.Extent.GetLength());
+								double alignmentSpace = GetSpacingOffset(cell, height - s.RootStage.Extent.GetLength());
 								// Vertical alignment space goes to children that accept children,
 								// which moves their content down.
-								if (height2 > 0)
+								if (alignmentSpace > 0)
 								{
 									foreach (LayoutBox kid in cell.Item.Kids)
 									{
 										if (kid.Style.AcceptsChildren)
-											kid.ExtraSpacing += height2;
+											kid.ExtraSpacing += alignmentSpace;
 									}											
 								}
 								if (cell.Item.Edges.After == Edges.After)
@@ -772,10 +772,10 @@ namespace Dalronia.Formatting.Layout
 						}
 						else
 						{
-							TableContent.ColumnEntry c1 = a.ColumnEntries[c + i];
-							if (c1 != null)
+							TableContent.ColumnEntry columnEntry = a.ColumnEntries[c + i];
+							if (columnEntry != null)
 							{
-								b = c1.CreateXmlContent(Options);
+								b = columnEntry.CreateXmlContent(Options);
 								if (b != null)
 								{
 									cell.Item.PaintBackground(rec, b);
