@@ -283,39 +283,39 @@ namespace Ui.Rendering {
 			bool bottom, bool bottomSelected, 
 			bool center, bool centerSelected) {
 
-			Color c1;
-			Color c2;
+			Color activeColor;
+			Color inactiveColor;
 			// The three Office 2007 styles take their two colours from StyleColors. Every other
 			// style uses the system caption colours.
 			switch (visualStyle) {
 				case VisualStyle.Office2007Blue:
 				case VisualStyle.Office2007Silver:
 				case VisualStyle.Office2007Black:
-					c1 = StyleColors.ActiveCaptionColor(visualStyle);
-					c2 = StyleColors.InactiveCaptionColor(visualStyle);
+					activeColor = StyleColors.ActiveCaptionColor(visualStyle);
+					inactiveColor = StyleColors.InactiveCaptionColor(visualStyle);
 					break;
 
 				default:
-					c1 = SystemColors.ActiveCaption;
-					c2 = SystemColors.InactiveCaption;
+					activeColor = SystemColors.ActiveCaption;
+					inactiveColor = SystemColors.InactiveCaption;
 					break;
 			}
 			// The background must be painted first, because the tabs are drawn on top of it.
 			DrawDragBackground(g, emptyScreen);
 			if (left) {
-				DrawLeft2(g, c1, c2, leftSelected);
+				DrawLeft2(g, activeColor, inactiveColor, leftSelected);
 			}
 			if (right) {
-				DrawRight2(g, c1, c2, rightSelected);
+				DrawRight2(g, activeColor, inactiveColor, rightSelected);
 			}
 			if (top) {
-				DrawTop2(g, c1, c2, topSelected);
+				DrawTop2(g, activeColor, inactiveColor, topSelected);
 			}
 			if (bottom) {
-				DrawBottom2(g, c1, c2, bottomSelected);
+				DrawBottom2(g, activeColor, inactiveColor, bottomSelected);
 			}
 			if (center) {
-				DrawCenter2(g, c1, c2, centerSelected);
+				DrawCenter2(g, activeColor, inactiveColor, centerSelected);
 			}
 		}
 
@@ -331,47 +331,47 @@ namespace Ui.Rendering {
 			SmoothingMode sm = g.SmoothingMode;
 			g.SmoothingMode = SmoothingMode.AntiAlias;
 
-			Color c1, c2, textColor;
+			Color activeColor, inactiveColor, textColor;
 			switch (visualStyle) {
 				case VisualStyle.Office2007Blue:
 				case VisualStyle.Office2007Silver:
 				case VisualStyle.Office2007Black:
-					c1 = StyleColors.ActiveCaptionColor(visualStyle);
-					c2 = StyleColors.InactiveCaptionColor(visualStyle);
-					textColor = c1;
+					activeColor = StyleColors.ActiveCaptionColor(visualStyle);
+					inactiveColor = StyleColors.InactiveCaptionColor(visualStyle);
+					textColor = activeColor;
 					break;
 
 				default:
-					c1 = SystemColors.ActiveCaption;
-					c2 = SystemColors.InactiveCaption;
+					activeColor = SystemColors.ActiveCaption;
+					inactiveColor = SystemColors.InactiveCaption;
 					textColor = SystemColors.ActiveCaptionText;
 					break;
 			}
 
 			// The target offsets below are fixed positions inside the 105 x 105 client area. The
-			// selected target takes c1 and the others take c2.
+			// selected target takes activeColor and the others take inactiveColor.
 			if (emptyScreen) {
 				DrawDiamondBackground(g, 0, 0);
 			}
 
 			if (left) {
-				DrawLeft(g, leftSelected ? c1 : c2, 0, 31, textColor);
+				DrawLeft(g, leftSelected ? activeColor : inactiveColor, 0, 31, textColor);
 			}
 
 			if (right) {
-				DrawRight(g, rightSelected ? c1 : c2, 58, 31, textColor);
+				DrawRight(g, rightSelected ? activeColor : inactiveColor, 58, 31, textColor);
 			}
 
 			if (top) {
-				DrawTop(g, topSelected ? c1 : c2, 29, 0, textColor);
+				DrawTop(g, topSelected ? activeColor : inactiveColor, 29, 0, textColor);
 			}
 
 			if (bottom) {
-				DrawBottom(g, bottomSelected ? c1 : c2, 29, 62, textColor);
+				DrawBottom(g, bottomSelected ? activeColor : inactiveColor, 29, 62, textColor);
 			}
 
 			if (center) {
-				DrawCenter(g, centerSelected ? c1 : c2, 34, 36, textColor);
+				DrawCenter(g, centerSelected ? activeColor : inactiveColor, 34, 36, textColor);
 			}
 
 			// Restores the caller's smoothing mode so later painting on the same Graphics is
@@ -657,27 +657,27 @@ namespace Ui.Rendering {
 		/// Large left tab, drawn as a small window with its left half shaded and an arrow pointing
 		/// left. When highlighted, the outer edges of the left arm are traced.
 		/// </summary>
-		private void DrawLeft2(Graphics g, Color c1, Color c2, bool highLight) {
-			Color colorFill = ControlPaint.Dark(c1);
+		private void DrawLeft2(Graphics g, Color activeColor, Color inactiveColor, bool highLight) {
+			Color colorFill = ControlPaint.Dark(activeColor);
 			Color colorGradientLight = Color.FromArgb(190, 190, 190);
 			Color colorGradientDark = Color.FromArgb(218, 218, 218);
-			using (Pen penBorder1 = new Pen(colorFill))
+			using (Pen penBorder = new Pen(colorFill))
 			using (Pen penDashedLine = new Pen(colorFill))
-			using (Pen penBorder2 = new Pen(colorGradientLight))
-			using (Pen penBorder3 = new Pen(colorGradientDark))
-			using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(4, 33, 23, 1), ControlPaint.LightLight(c2), c1, 0.0f))
-			using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(4, 34, 23, 1), ControlPaint.Light(c1), c1, 0.0f))
-			using (LinearGradientBrush brushTabBottom = new LinearGradientBrush(new Rectangle(4, 35, 11, 1), Color.FromArgb(160, c2), Color.FromArgb(64, c2), 0.0f))
+			using (Pen penInnerShadow = new Pen(colorGradientLight))
+			using (Pen penOuterShadow = new Pen(colorGradientDark))
+			using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(4, 33, 23, 1), ControlPaint.LightLight(inactiveColor), activeColor, 0.0f))
+			using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(4, 34, 23, 1), ControlPaint.Light(activeColor), activeColor, 0.0f))
+			using (LinearGradientBrush brushTabBottom = new LinearGradientBrush(new Rectangle(4, 35, 11, 1), Color.FromArgb(160, inactiveColor), Color.FromArgb(64, inactiveColor), 0.0f))
 			using (LinearGradientBrush brushTriangle = new LinearGradientBrush(new Rectangle(18, 40, 5, 8), colorFill, Color.FromArgb(175, colorFill), 0.0f)) {
 				// draw the tab
-				g.DrawLine(penBorder1, 4, 33, 4, 53);
-				g.DrawLine(penBorder1, 27, 33, 27, 53);
-				g.DrawLine(penBorder1, 4, 53, 27, 53);
-				g.DrawLine(penBorder1, 4, 33, 27, 33);
-				g.DrawLine(penBorder2, 5, 54, 28, 54);
-				g.DrawLine(penBorder2, 28, 34, 28, 54);
-				g.DrawLine(penBorder3, 6, 55, 29, 55);
-				g.DrawLine(penBorder3, 29, 35, 29, 55);
+				g.DrawLine(penBorder, 4, 33, 4, 53);
+				g.DrawLine(penBorder, 27, 33, 27, 53);
+				g.DrawLine(penBorder, 4, 53, 27, 53);
+				g.DrawLine(penBorder, 4, 33, 27, 33);
+				g.DrawLine(penInnerShadow, 5, 54, 28, 54);
+				g.DrawLine(penInnerShadow, 28, 34, 28, 54);
+				g.DrawLine(penOuterShadow, 6, 55, 29, 55);
+				g.DrawLine(penOuterShadow, 29, 35, 29, 55);
 				// fill the background
 				g.FillRectangle(brushTab, 5, 34, 22, 1);
 				g.FillRectangle(brushTabTop, 5, 35, 22, 1);
@@ -690,9 +690,9 @@ namespace Ui.Rendering {
 				g.DrawLine(penDashedLine, 15, 37, 15, 52);
 				g.FillPolygon(brushTriangle, new Point[] { new Point(19, 44), new Point(23, 40), new Point(23, 48), new Point(19, 44) });
 				if (highLight) {
-					g.DrawLine(penBorder1, 0, 29, 23, 29);
-					g.DrawLine(penBorder1, 0, 57, 23, 57);
-					g.DrawLine(penBorder1, 0, 29, 0, 57);
+					g.DrawLine(penBorder, 0, 29, 23, 29);
+					g.DrawLine(penBorder, 0, 57, 23, 57);
+					g.DrawLine(penBorder, 0, 29, 0, 57);
 				}
 			}
 			// Only the first paint sets the rectangle. Without a centre target the rectangle is 3
@@ -711,27 +711,27 @@ namespace Ui.Rendering {
 		/// Mirror of DrawLeft2 for the right arm. Its gradients run at 180 degrees so the shading
 		/// faces right.
 		/// </summary>
-		private void DrawRight2(Graphics g, Color c1, Color c2, bool highLight) {
-			Color colorFill = ControlPaint.Dark(c1);
+		private void DrawRight2(Graphics g, Color activeColor, Color inactiveColor, bool highLight) {
+			Color colorFill = ControlPaint.Dark(activeColor);
 			Color colorGradientLight = Color.FromArgb(190, 190, 190);
 			Color colorGradientDark = Color.FromArgb(218, 218, 218);
-			using (Pen penBorder1 = new Pen(colorFill))
+			using (Pen penBorder = new Pen(colorFill))
 			using (Pen penDashedLine = new Pen(colorFill))
-			using (Pen penBorder2 = new Pen(colorGradientLight))
-			using (Pen penBorder3 = new Pen(colorGradientDark))
-			using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(60, 33, 23, 1), ControlPaint.LightLight(c2), c1, 0.0f))
-			using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(60, 34, 23, 1), ControlPaint.Light(c1), c1, 0.0f))
-			using (LinearGradientBrush brushTabBottom = new LinearGradientBrush(new Rectangle(71, 35, 11, 1), Color.FromArgb(160, c2), Color.FromArgb(64, c2), 180.0f))
+			using (Pen penInnerShadow = new Pen(colorGradientLight))
+			using (Pen penOuterShadow = new Pen(colorGradientDark))
+			using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(60, 33, 23, 1), ControlPaint.LightLight(inactiveColor), activeColor, 0.0f))
+			using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(60, 34, 23, 1), ControlPaint.Light(activeColor), activeColor, 0.0f))
+			using (LinearGradientBrush brushTabBottom = new LinearGradientBrush(new Rectangle(71, 35, 11, 1), Color.FromArgb(160, inactiveColor), Color.FromArgb(64, inactiveColor), 180.0f))
 			using (LinearGradientBrush brushTriangle = new LinearGradientBrush(new Rectangle(68, 40, 5, 8), colorFill, Color.FromArgb(175, colorFill), 180.0f)) {
 				// draw the tab
-				g.DrawLine(penBorder1, 60, 33, 60, 53);
-				g.DrawLine(penBorder1, 83, 33, 83, 53);
-				g.DrawLine(penBorder1, 60, 53, 83, 53);
-				g.DrawLine(penBorder1, 60, 33, 83, 33);
-				g.DrawLine(penBorder2, 61, 54, 84, 54);
-				g.DrawLine(penBorder2, 84, 34, 84, 54);
-				g.DrawLine(penBorder3, 62, 55, 85, 55);
-				g.DrawLine(penBorder3, 85, 35, 85, 55);
+				g.DrawLine(penBorder, 60, 33, 60, 53);
+				g.DrawLine(penBorder, 83, 33, 83, 53);
+				g.DrawLine(penBorder, 60, 53, 83, 53);
+				g.DrawLine(penBorder, 60, 33, 83, 33);
+				g.DrawLine(penInnerShadow, 61, 54, 84, 54);
+				g.DrawLine(penInnerShadow, 84, 34, 84, 54);
+				g.DrawLine(penOuterShadow, 62, 55, 85, 55);
+				g.DrawLine(penOuterShadow, 85, 35, 85, 55);
 				// fill the background
 				g.FillRectangle(brushTab, 61, 34, 22, 1);
 				g.FillRectangle(brushTabTop, 61, 35, 22, 1);
@@ -742,9 +742,9 @@ namespace Ui.Rendering {
 				g.DrawLine(penDashedLine, 72, 37, 72, 52);
 				g.FillPolygon(brushTriangle, new Point[] { new Point(69, 44), new Point(65, 40), new Point(65, 48), new Point(69, 44) });
 				if (highLight) {
-					g.DrawLine(penBorder1, 87, 29, 63, 29);
-					g.DrawLine(penBorder1, 87, 57, 63, 57);
-					g.DrawLine(penBorder1, 87, 29, 87, 57);
+					g.DrawLine(penBorder, 87, 29, 63, 29);
+					g.DrawLine(penBorder, 87, 57, 63, 57);
+					g.DrawLine(penBorder, 87, 29, 87, 57);
 				}
 			}
 			// With a centre target the rectangle starts at 59 and does not overlap the centre.
@@ -761,27 +761,27 @@ namespace Ui.Rendering {
 		/// <summary>
 		/// Top tab: the same pattern as the left tab, turned so the shaded band is at the top.
 		/// </summary>
-		private void DrawTop2(Graphics g, Color c1, Color c2, bool highLight) {
-			Color colorFill = ControlPaint.Dark(c1);
+		private void DrawTop2(Graphics g, Color activeColor, Color inactiveColor, bool highLight) {
+			Color colorFill = ControlPaint.Dark(activeColor);
 			Color colorGradientLight = Color.FromArgb(190, 190, 190);
 			Color colorGradientDark = Color.FromArgb(218, 218, 218);
-			using (Pen penBorder1 = new Pen(colorFill))
+			using (Pen penBorder = new Pen(colorFill))
 			using (Pen penDashedLine = new Pen(colorFill))
-			using (Pen penBorder2 = new Pen(colorGradientLight))
-			using (Pen penBorder3 = new Pen(colorGradientDark))
-			using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(33, 5, WindowIndent, 1), ControlPaint.LightLight(c2), c1, 0.0f))
-			using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(33, 6, WindowIndent, 1), ControlPaint.Light(c1), c1, 0.0f))
-			using (LinearGradientBrush brushTabBottom = new LinearGradientBrush(new Rectangle(34, 6, 19, GripPadding), Color.FromArgb(160, c2), Color.FromArgb(64, c2), 90.0f))
+			using (Pen penInnerShadow = new Pen(colorGradientLight))
+			using (Pen penOuterShadow = new Pen(colorGradientDark))
+			using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(33, 5, WindowIndent, 1), ControlPaint.LightLight(inactiveColor), activeColor, 0.0f))
+			using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(33, 6, WindowIndent, 1), ControlPaint.Light(activeColor), activeColor, 0.0f))
+			using (LinearGradientBrush brushTabBottom = new LinearGradientBrush(new Rectangle(34, 6, 19, GripPadding), Color.FromArgb(160, inactiveColor), Color.FromArgb(64, inactiveColor), 90.0f))
 			using (LinearGradientBrush brushTriangle = new LinearGradientBrush(new Rectangle(39, 40, 8, 4), colorFill, Color.FromArgb(175, colorFill), 90.0f)) {
 				// draw the tab
-				g.DrawLine(penBorder1, 33, 4, 53, 4);
-				g.DrawLine(penBorder1, 53, 4, 53, 27);
-				g.DrawLine(penBorder1, 53, 27, 33, 27);
-				g.DrawLine(penBorder1, 33, 27, 33, 4);
-				g.DrawLine(penBorder2, 34, 28, 54, 28);
-				g.DrawLine(penBorder2, 54, 5, 54, 28);
-				g.DrawLine(penBorder3, 35, 29, 55, 29);
-				g.DrawLine(penBorder3, 55, 6, 55, 29);
+				g.DrawLine(penBorder, 33, 4, 53, 4);
+				g.DrawLine(penBorder, 53, 4, 53, 27);
+				g.DrawLine(penBorder, 53, 27, 33, 27);
+				g.DrawLine(penBorder, 33, 27, 33, 4);
+				g.DrawLine(penInnerShadow, 34, 28, 54, 28);
+				g.DrawLine(penInnerShadow, 54, 5, 54, 28);
+				g.DrawLine(penOuterShadow, 35, 29, 55, 29);
+				g.DrawLine(penOuterShadow, 55, 6, 55, 29);
 				// fill the background
 				g.FillRectangle(brushTab, 34, 5, 19, 1);
 				g.FillRectangle(brushTabTop, 34, 6, 19, 1);
@@ -792,9 +792,9 @@ namespace Ui.Rendering {
 				g.DrawLine(penDashedLine, 35, 15, 53, 15);
 				g.FillPolygon(brushTriangle, new Point[] { new Point(43, 18), new Point(47, 23), new Point(39, 23), new Point(43, 18) });
 				if (highLight) {
-					g.DrawLine(penBorder1, 29, 0, 29, 23);
-					g.DrawLine(penBorder1, 57, 0, 57, 23);
-					g.DrawLine(penBorder1, 29, 0, 57, 0);
+					g.DrawLine(penBorder, 29, 0, 29, 23);
+					g.DrawLine(penBorder, 57, 0, 57, 23);
+					g.DrawLine(penBorder, 29, 0, 57, 0);
 				}
 			}
 			// Without a centre target the top rectangle grows down to Indent (32) pixels high.
@@ -811,27 +811,27 @@ namespace Ui.Rendering {
 		/// Bottom tab. Its shaded band and arrow point downward, with the gradient running at 270
 		/// degrees.
 		/// </summary>
-		private void DrawBottom2(Graphics g, Color c1, Color c2, bool highLight) {
-			Color colorFill = ControlPaint.Dark(c1);
+		private void DrawBottom2(Graphics g, Color activeColor, Color inactiveColor, bool highLight) {
+			Color colorFill = ControlPaint.Dark(activeColor);
 			Color colorGradientLight = Color.FromArgb(190, 190, 190);
 			Color colorGradientDark = Color.FromArgb(218, 218, 218);
-			using (Pen penBorder1 = new Pen(colorFill))
+			using (Pen penBorder = new Pen(colorFill))
 			using (Pen penDashedLine = new Pen(colorFill))
-			using (Pen penBorder2 = new Pen(colorGradientLight))
-			using (Pen penBorder3 = new Pen(colorGradientDark))
-			using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(33, 61, WindowIndent, 1), ControlPaint.LightLight(c2), c1, 0.0f))
-			using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(33, 62, WindowIndent, 1), ControlPaint.Light(c1), c1, 0.0f))
-			using (LinearGradientBrush brushTabBottom = new LinearGradientBrush(new Rectangle(34, 72, 19, 11), Color.FromArgb(160, c2), Color.FromArgb(64, c2), 270.0f))
+			using (Pen penInnerShadow = new Pen(colorGradientLight))
+			using (Pen penOuterShadow = new Pen(colorGradientDark))
+			using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(33, 61, WindowIndent, 1), ControlPaint.LightLight(inactiveColor), activeColor, 0.0f))
+			using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(33, 62, WindowIndent, 1), ControlPaint.Light(activeColor), activeColor, 0.0f))
+			using (LinearGradientBrush brushTabBottom = new LinearGradientBrush(new Rectangle(34, 72, 19, 11), Color.FromArgb(160, inactiveColor), Color.FromArgb(64, inactiveColor), 270.0f))
 			using (LinearGradientBrush brushTriangle = new LinearGradientBrush(new Rectangle(39, 66, 8, 4), colorFill, Color.FromArgb(175, colorFill), 270.0f)) {
 				// draw the tab
-				g.DrawLine(penBorder1, 33, 60, 53, 60);
-				g.DrawLine(penBorder1, 53, 60, 53, 83);
-				g.DrawLine(penBorder1, 53, 83, 33, 83);
-				g.DrawLine(penBorder1, 33, 83, 33, 60);
-				g.DrawLine(penBorder2, 34, 84, 54, 84);
-				g.DrawLine(penBorder2, 54, 61, 54, 84);
-				g.DrawLine(penBorder3, 35, 85, 55, 85);
-				g.DrawLine(penBorder3, 55, 61, 55, 85);
+				g.DrawLine(penBorder, 33, 60, 53, 60);
+				g.DrawLine(penBorder, 53, 60, 53, 83);
+				g.DrawLine(penBorder, 53, 83, 33, 83);
+				g.DrawLine(penBorder, 33, 83, 33, 60);
+				g.DrawLine(penInnerShadow, 34, 84, 54, 84);
+				g.DrawLine(penInnerShadow, 54, 61, 54, 84);
+				g.DrawLine(penOuterShadow, 35, 85, 55, 85);
+				g.DrawLine(penOuterShadow, 55, 61, 55, 85);
 				// fill the background
 				g.FillRectangle(brushTab, 34, 61, 19, 1);
 				g.FillRectangle(brushTabTop, 34, 62, 19, 1);
@@ -842,9 +842,9 @@ namespace Ui.Rendering {
 				g.DrawLine(penDashedLine, 35, 73, 53, 73);
 				g.FillPolygon(brushTriangle, new Point[] { new Point(43, 71), new Point(47, 67), new Point(40, 67), new Point(43, 71) });
 				if (highLight) {
-					g.DrawLine(penBorder1, 29, 63, 29, 87);
-					g.DrawLine(penBorder1, 57, 63, 57, 87);
-					g.DrawLine(penBorder1, 29, 87, 57, 87);
+					g.DrawLine(penBorder, 29, 63, 29, 87);
+					g.DrawLine(penBorder, 57, 63, 57, 87);
+					g.DrawLine(penBorder, 29, 87, 57, 87);
 				}
 			}
 			// Without a centre target the bottom rectangle starts at 56 and is 31 high, which
@@ -862,32 +862,32 @@ namespace Ui.Rendering {
 		/// Centre tab: a document-like icon with a notched bottom edge. When highlighted, the four
 		/// diagonal notch edges of the octagon are traced.
 		/// </summary>
-		private void DrawCenter2(Graphics g, Color c1, Color c2, bool highLight) {
-			Color colorFill = ControlPaint.Dark(c1);
+		private void DrawCenter2(Graphics g, Color activeColor, Color inactiveColor, bool highLight) {
+			Color colorFill = ControlPaint.Dark(activeColor);
 			Color colorGradientLight = Color.FromArgb(190, 190, 190);
 			Color colorGradientDark = Color.FromArgb(218, 218, 218);
-			using (Pen penBorder1 = new Pen(colorFill))
+			using (Pen penBorder = new Pen(colorFill))
 			using (Pen penDashedLine = new Pen(colorFill))
-			using (Pen penBorder2 = new Pen(colorGradientLight))
-			using (Pen penBorder3 = new Pen(colorGradientDark)) {
-				using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(Indent, 34, 21, 1), ControlPaint.LightLight(c2), c1, 0.0f))
-				using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(Indent, 35, 21, 1), ControlPaint.Light(c1), c1, 0.0f)) {
+			using (Pen penInnerShadow = new Pen(colorGradientLight))
+			using (Pen penOuterShadow = new Pen(colorGradientDark)) {
+				using (LinearGradientBrush brushTab = new LinearGradientBrush(new Rectangle(Indent, 34, 21, 1), ControlPaint.LightLight(inactiveColor), activeColor, 0.0f))
+				using (LinearGradientBrush brushTabTop = new LinearGradientBrush(new Rectangle(Indent, 35, 21, 1), ControlPaint.Light(activeColor), activeColor, 0.0f)) {
 					// draw the outline
-					g.DrawLine(penBorder1, 32, 32, 54, 32);
-					g.DrawLine(penBorder1, 32, 32, 32, 53);
-					g.DrawLine(penBorder1, 32, 53, 33, 54);
-					g.DrawLine(penBorder1, 33, 54, 41, 54);
-					g.DrawLine(penBorder1, 41, 54, 42, 52);
-					g.DrawLine(penBorder1, 42, 52, 42, 50);
-					g.DrawLine(penBorder1, 42, 50, 54, 50);
-					g.DrawLine(penBorder1, 54, 32, 54, 53);
-					g.DrawLine(penBorder1, 54, 53, 53, 54);
-					g.DrawLine(penBorder1, 53, 54, 49, 54);
-					g.DrawLine(penBorder1, 49, 54, 48, 53);
-					g.DrawLine(penBorder1, 48, 53, 48, 50);
-					g.DrawLine(penBorder1, 48, 53, 47, 54);
-					g.DrawLine(penBorder1, 47, 54, 43, 54);
-					g.DrawLine(penBorder1, 43, 54, 42, 53);
+					g.DrawLine(penBorder, 32, 32, 54, 32);
+					g.DrawLine(penBorder, 32, 32, 32, 53);
+					g.DrawLine(penBorder, 32, 53, 33, 54);
+					g.DrawLine(penBorder, 33, 54, 41, 54);
+					g.DrawLine(penBorder, 41, 54, 42, 52);
+					g.DrawLine(penBorder, 42, 52, 42, 50);
+					g.DrawLine(penBorder, 42, 50, 54, 50);
+					g.DrawLine(penBorder, 54, 32, 54, 53);
+					g.DrawLine(penBorder, 54, 53, 53, 54);
+					g.DrawLine(penBorder, 53, 54, 49, 54);
+					g.DrawLine(penBorder, 49, 54, 48, 53);
+					g.DrawLine(penBorder, 48, 53, 48, 50);
+					g.DrawLine(penBorder, 48, 53, 47, 54);
+					g.DrawLine(penBorder, 47, 54, 43, 54);
+					g.DrawLine(penBorder, 43, 54, 42, 53);
 					// fill the background
 					g.FillRectangle(brushTab, 33, 33, 21, 1);
 					g.FillRectangle(brushTabTop, 33, 34, 21, 1);
@@ -897,7 +897,7 @@ namespace Ui.Rendering {
 					g.FillRectangle(SystemBrushes.Window, 43, 51, 5, 3);
 					g.FillRectangle(SystemBrushes.Window, 49, 51, 5, 3);
 					// fill the tabs
-					using (SolidBrush brush = new SolidBrush(Color.FromArgb(64, c2))) {
+					using (SolidBrush brush = new SolidBrush(Color.FromArgb(64, inactiveColor))) {
 						g.FillRectangle(brush, 34, 36, 19, 13);
 						g.FillRectangle(brush, 34, 49, 7, 3);
 						g.FillRectangle(brush, 35, 52, 5, 1);
@@ -912,18 +912,18 @@ namespace Ui.Rendering {
 					g.DrawLine(penDashedLine, 52, 47, 52, 36);
 					g.DrawLine(penDashedLine, 35, 36, 52, 36);
 					// draw the shadow
-					g.DrawLine(penBorder2, 55, 33, 55, 53);
-					g.DrawLine(penBorder3, 56, 34, 56, 53);
-					g.DrawLine(penBorder2, 33, 55, 53, 55);
-					g.DrawLine(penBorder2, 53, 55, 55, 53);
-					g.DrawLine(penBorder3, 34, 56, 53, 56);
-					g.DrawLine(penBorder3, 53, 56, 56, 53);
+					g.DrawLine(penInnerShadow, 55, 33, 55, 53);
+					g.DrawLine(penOuterShadow, 56, 34, 56, 53);
+					g.DrawLine(penInnerShadow, 33, 55, 53, 55);
+					g.DrawLine(penInnerShadow, 53, 55, 55, 53);
+					g.DrawLine(penOuterShadow, 34, 56, 53, 56);
+					g.DrawLine(penOuterShadow, 53, 56, 56, 53);
 				}
 				if (highLight) {
-					g.DrawLine(penBorder1, 23, 29, 29, 23);
-					g.DrawLine(penBorder1, 57, 23, 63, 29);
-					g.DrawLine(penBorder1, 63, 57, 57, 63);
-					g.DrawLine(penBorder1, 23, 57, 29, 63);
+					g.DrawLine(penBorder, 23, 29, 29, 23);
+					g.DrawLine(penBorder, 57, 23, 63, 29);
+					g.DrawLine(penBorder, 63, 57, 57, 63);
+					g.DrawLine(penBorder, 23, 57, 29, 63);
 				}
 			}
 			// The centre rectangle covers the whole octagon, 23 to 63 on both axes. Its corners
@@ -938,59 +938,59 @@ namespace Ui.Rendering {
 		/// Compact centre target: a circle Indent (32) pixels across with the centre icon inset by
 		/// 9 pixels.
 		/// </summary>
-		private void DrawCenter(Graphics g, Color c1, int x, int y, Color textColor) {
+		private void DrawCenter(Graphics g, Color baseColor, int x, int y, Color textColor) {
 			using (SolidBrush brushFill = new SolidBrush(Color.FromArgb(128, textColor))) {
-				DrawCircle(g, c1, x, y, Indent, Indent);
+				DrawCircle(g, baseColor, x, y, Indent, Indent);
 				DrawCenterIcon(g, Pens.White, brushFill, x + 9, y + 9);
 			}
 		}
 
-		private void DrawLeft(Graphics g, Color c1, int x, int y, Color textColor) {
+		private void DrawLeft(Graphics g, Color baseColor, int x, int y, Color textColor) {
 			using (SolidBrush brushFill = new SolidBrush(Color.FromArgb(128, textColor))) {
-				DrawLeftShape(g, c1, x, y, InnerRadius, InnerRadius);
+				DrawLeftShape(g, baseColor, x, y, InnerRadius, InnerRadius);
 				// The arrow icon is placed about OuterRectWidth (14) pixels inside the 42-pixel
 				// shape. The small -1 offset moves it left so it looks centred.
 				DrawLeftArrow(g, Pens.White, brushFill, x - 1 + OuterRectWidth, y + OuterRectWidth);
 			}
 		}
 
-		private void DrawRight(Graphics g, Color c1, int x, int y, Color textColor) {
+		private void DrawRight(Graphics g, Color baseColor, int x, int y, Color textColor) {
 			using (SolidBrush brushFill = new SolidBrush(Color.FromArgb(128, textColor))) {
-				DrawRightShape(g, c1, x, y, InnerRadius, InnerRadius);
+				DrawRightShape(g, baseColor, x, y, InnerRadius, InnerRadius);
 				DrawRightArrow(g, Pens.White, brushFill, x + 3 + OuterRectWidth, y + OuterRectWidth);
 			}
 		}
 
-		private void DrawTop(Graphics g, Color c1, int x, int y, Color textColor) {
+		private void DrawTop(Graphics g, Color baseColor, int x, int y, Color textColor) {
 			using (SolidBrush brushFill = new SolidBrush(Color.FromArgb(128, textColor))) {
-				DrawTopShape(g, c1, x, y, InnerRadius, InnerRadius);
+				DrawTopShape(g, baseColor, x, y, InnerRadius, InnerRadius);
 				DrawTopArrow(g, Pens.White, brushFill, x + OuterRectWidth, y + OuterRectWidth);
 			}
 		}
 
-		private void DrawBottom(Graphics g, Color c1, int x, int y, Color textColor) {
+		private void DrawBottom(Graphics g, Color baseColor, int x, int y, Color textColor) {
 			using (SolidBrush brushFill = new SolidBrush(Color.FromArgb(128, textColor))) {
-				DrawBottomShape(g, c1, x, y, InnerRadius, InnerRadius);
+				DrawBottomShape(g, baseColor, x, y, InnerRadius, InnerRadius);
 				DrawBottomArrow(g, Pens.White, brushFill, x + OuterRectWidth, y + 2 + OuterRectWidth);
 			}
 		}
 
 		/// <summary>
-		/// The outer ring fades from a lighter to a darker shade of c1, and a solid c1 disc inset
+		/// The outer ring fades from a lighter to a darker shade of baseColor, and a solid baseColor disc inset
 		/// by 3 pixels sits on top. This gives a bevelled look.
 		/// </summary>
-		private void DrawCircle(Graphics g, Color c1, int x, int y, int width, int height) {
+		private void DrawCircle(Graphics g, Color baseColor, int x, int y, int width, int height) {
 			// Each channel is shifted by ColorShift and clamped to 0..255. Example: R=240 gives
 			// 255 for the light shade and 205 for the dark one, and R=20 gives 55 and 0.
-			Color colorLight = Color.FromArgb(System.Math.Min(255, c1.R + ColorShift), System.Math.Min(255, c1.G + ColorShift), System.Math.Min(255, c1.B + ColorShift));
-			Color colorDark = Color.FromArgb(System.Math.Max(0, c1.R - ColorShift), System.Math.Max(0, c1.G - ColorShift), System.Math.Max(0, c1.B - ColorShift));
-			using (LinearGradientBrush brush2 = new LinearGradientBrush(new Rectangle(x, y, width, height), colorLight, colorDark, 45.0f)) {
-				g.FillEllipse(brush2, x, y, width, height);
+			Color colorLight = Color.FromArgb(System.Math.Min(255, baseColor.R + ColorShift), System.Math.Min(255, baseColor.G + ColorShift), System.Math.Min(255, baseColor.B + ColorShift));
+			Color colorDark = Color.FromArgb(System.Math.Max(0, baseColor.R - ColorShift), System.Math.Max(0, baseColor.G - ColorShift), System.Math.Max(0, baseColor.B - ColorShift));
+			using (LinearGradientBrush ringBrush = new LinearGradientBrush(new Rectangle(x, y, width, height), colorLight, colorDark, 45.0f)) {
+				g.FillEllipse(ringBrush, x, y, width, height);
 			}
-			using (SolidBrush brush3 = new SolidBrush(c1)) {
-				g.FillEllipse(brush3, x + 3, y + 3, width - 6, height - 6);
+			using (SolidBrush discBrush = new SolidBrush(baseColor)) {
+				g.FillEllipse(discBrush, x + 3, y + 3, width - 6, height - 6);
 			}
-			using (Pen penBorder = new Pen(c1)) {
+			using (Pen penBorder = new Pen(baseColor)) {
 				g.DrawEllipse(penBorder, x, y, width, height);
 			}
 
@@ -1008,9 +1008,9 @@ namespace Ui.Rendering {
 		/// Arrow-shaped compact target pointing left. A concave arc on its inner side fits around
 		/// the centre circle. Its bounding box becomes the left drop rectangle.
 		/// </summary>
-		private void DrawLeftShape(Graphics g, Color c1, int x, int y, int width, int height) {
-			Color colorLight = Color.FromArgb(System.Math.Min(255, c1.R + ColorShift), System.Math.Min(255, c1.G + ColorShift), System.Math.Min(255, c1.B + ColorShift));
-			Color colorDark = Color.FromArgb(System.Math.Max(0, c1.R - ColorShift), System.Math.Max(0, c1.G - ColorShift), System.Math.Max(0, c1.B - ColorShift));
+		private void DrawLeftShape(Graphics g, Color baseColor, int x, int y, int width, int height) {
+			Color colorLight = Color.FromArgb(System.Math.Min(255, baseColor.R + ColorShift), System.Math.Min(255, baseColor.G + ColorShift), System.Math.Min(255, baseColor.B + ColorShift));
+			Color colorDark = Color.FromArgb(System.Math.Max(0, baseColor.R - ColorShift), System.Math.Max(0, baseColor.G - ColorShift), System.Math.Max(0, baseColor.B - ColorShift));
 			// Integer halves. Example: with InnerRadius 42, both halves are 21.
 			int halfHeight = height / 2;
 			int halfWidth = width / 2;
@@ -1025,31 +1025,31 @@ namespace Ui.Rendering {
 				path.AddLine(x + width - GripPadding, y + halfHeight + 1 + GripPadding, x + halfWidth, y + height + 1);
 				path.AddLine(x + halfWidth, y + height + 1, x, y + halfHeight + 1);
 
-				using (SolidBrush brush = new SolidBrush(c1)) {
+				using (SolidBrush brush = new SolidBrush(baseColor)) {
 					g.FillPath(brush, path);
 				}
 				// Light bevel on the upper-left edges and dark bevel on the lower-right edges.
 				// They are painted over the solid fill and under the outline.
-				using (LinearGradientBrush brush1 = new LinearGradientBrush(new Rectangle(x - 1, y - 1, 4, 4), colorLight, c1, 45.0f))
-				using (LinearGradientBrush brush2 = new LinearGradientBrush(new Rectangle(x + width + 1, y + height + 1, 5, 5), c1, colorDark, 45.0f))
-				using (GraphicsPath pathGradient1 = new GraphicsPath())
-				using (GraphicsPath pathGradient2 = new GraphicsPath()) {
-					pathGradient1.AddLine(x, y + halfHeight + 1, x, y + halfHeight);
-					pathGradient1.AddLine(x, y + halfHeight, x + halfWidth, y);
-					pathGradient1.AddLine(x + halfWidth, y, x + halfWidth + 3, y + 4);
-					pathGradient1.AddLine(x + halfWidth + 4, y + 4, x + 4, y + halfHeight + 4);
+				using (LinearGradientBrush lightBevelBrush = new LinearGradientBrush(new Rectangle(x - 1, y - 1, 4, 4), colorLight, baseColor, 45.0f))
+				using (LinearGradientBrush darkBevelBrush = new LinearGradientBrush(new Rectangle(x + width + 1, y + height + 1, 5, 5), baseColor, colorDark, 45.0f))
+				using (GraphicsPath lightBevelPath = new GraphicsPath())
+				using (GraphicsPath darkBevelPath = new GraphicsPath()) {
+					lightBevelPath.AddLine(x, y + halfHeight + 1, x, y + halfHeight);
+					lightBevelPath.AddLine(x, y + halfHeight, x + halfWidth, y);
+					lightBevelPath.AddLine(x + halfWidth, y, x + halfWidth + 3, y + 4);
+					lightBevelPath.AddLine(x + halfWidth + 4, y + 4, x + 4, y + halfHeight + 4);
 
-					pathGradient2.AddLine(x + halfWidth, y + height, x + width - GripPadding, y + halfHeight + 1 + GripPadding);
-					pathGradient2.AddLine(x + width - GripPadding, y + halfHeight + 1 + GripPadding, x + width - GripPadding - 2, y + halfHeight + 1 + GripPadding - 6);
-					pathGradient2.AddLine(x + width - GripPadding - 2, y + halfHeight + 1 + GripPadding - 6, x + halfWidth - 4, y + height - 3);
-					pathGradient2.AddLine(x + halfWidth - 4, y + height - 3, x + halfWidth, y + height);
+					darkBevelPath.AddLine(x + halfWidth, y + height, x + width - GripPadding, y + halfHeight + 1 + GripPadding);
+					darkBevelPath.AddLine(x + width - GripPadding, y + halfHeight + 1 + GripPadding, x + width - GripPadding - 2, y + halfHeight + 1 + GripPadding - 6);
+					darkBevelPath.AddLine(x + width - GripPadding - 2, y + halfHeight + 1 + GripPadding - 6, x + halfWidth - 4, y + height - 3);
+					darkBevelPath.AddLine(x + halfWidth - 4, y + height - 3, x + halfWidth, y + height);
 
-					g.FillPath(brush1, pathGradient1);
-					g.FillPath(brush2, pathGradient2);
+					g.FillPath(lightBevelBrush, lightBevelPath);
+					g.FillPath(darkBevelBrush, darkBevelPath);
 				}
 
 				// The outline is drawn last so the bevel fills do not cover it.
-				DrawPath(g, c1, path);
+				DrawPath(g, baseColor, path);
 				// The float bounds are truncated to whole pixels. Like the other drop rectangles,
 				// this one is set only on the first paint.
 				if (leftDropRect.IsEmpty) {
@@ -1063,9 +1063,9 @@ namespace Ui.Rendering {
 		/// Mirror of DrawLeftShape. The arc is centred to the left of the shape, so the cut-out is
 		/// on its inner (left) side.
 		/// </summary>
-		private void DrawRightShape(Graphics g, Color c1, int x, int y, int width, int height) {
-			Color colorLight = Color.FromArgb(System.Math.Min(255, c1.R + ColorShift), System.Math.Min(255, c1.G + ColorShift), System.Math.Min(255, c1.B + ColorShift));
-			Color colorDark = Color.FromArgb(System.Math.Max(0, c1.R - ColorShift), System.Math.Max(0, c1.G - ColorShift), System.Math.Max(0, c1.B - ColorShift));
+		private void DrawRightShape(Graphics g, Color baseColor, int x, int y, int width, int height) {
+			Color colorLight = Color.FromArgb(System.Math.Min(255, baseColor.R + ColorShift), System.Math.Min(255, baseColor.G + ColorShift), System.Math.Min(255, baseColor.B + ColorShift));
+			Color colorDark = Color.FromArgb(System.Math.Max(0, baseColor.R - ColorShift), System.Math.Max(0, baseColor.G - ColorShift), System.Math.Max(0, baseColor.B - ColorShift));
 			int halfHeight = height / 2;
 			int halfWidth = width / 2;
 
@@ -1077,27 +1077,27 @@ namespace Ui.Rendering {
 				path.AddLine(x + GripPadding, y + halfHeight + 1 + GripPadding, x + width - halfWidth, y + height);
 				path.AddLine(x + width - halfWidth, y + height + 1, x + width, y + halfHeight + 1);
 
-				using (SolidBrush brush = new SolidBrush(c1)) {
+				using (SolidBrush brush = new SolidBrush(baseColor)) {
 					g.FillPath(brush, path);
 				}
-				using (LinearGradientBrush brush1 = new LinearGradientBrush(new Rectangle(x - 1, y - 1, 4, 4), colorLight, c1, 45.0f))
-				using (LinearGradientBrush brush2 = new LinearGradientBrush(new Rectangle(x + width + 1, y + height + 1, 5, 5), c1, colorDark, 45.0f))
-				using (GraphicsPath pathGradient1 = new GraphicsPath())
-				using (GraphicsPath pathGradient2 = new GraphicsPath()) {
-					pathGradient1.AddLine(x + GripPadding, y + halfHeight - GripPadding, x + width - halfWidth, y);
-					pathGradient1.AddLine(x + width - halfWidth, y, x + width - halfWidth + 4, y + 4);
-					pathGradient1.AddLine(x + width - halfWidth + 4, y + 4, x + GripPadding + 3, y + halfHeight - GripPadding + 4);
-					pathGradient1.AddLine(x + GripPadding + 3, y + halfHeight - GripPadding + 4, x + GripPadding, y + halfHeight - GripPadding);
+				using (LinearGradientBrush lightBevelBrush = new LinearGradientBrush(new Rectangle(x - 1, y - 1, 4, 4), colorLight, baseColor, 45.0f))
+				using (LinearGradientBrush darkBevelBrush = new LinearGradientBrush(new Rectangle(x + width + 1, y + height + 1, 5, 5), baseColor, colorDark, 45.0f))
+				using (GraphicsPath lightBevelPath = new GraphicsPath())
+				using (GraphicsPath darkBevelPath = new GraphicsPath()) {
+					lightBevelPath.AddLine(x + GripPadding, y + halfHeight - GripPadding, x + width - halfWidth, y);
+					lightBevelPath.AddLine(x + width - halfWidth, y, x + width - halfWidth + 4, y + 4);
+					lightBevelPath.AddLine(x + width - halfWidth + 4, y + 4, x + GripPadding + 3, y + halfHeight - GripPadding + 4);
+					lightBevelPath.AddLine(x + GripPadding + 3, y + halfHeight - GripPadding + 4, x + GripPadding, y + halfHeight - GripPadding);
 
-					pathGradient2.AddLine(x + width - halfWidth, y + height, x + width, y + halfHeight + 1);
-					pathGradient2.AddLine(x + width, y + halfHeight + 1, x + width - 4, y + halfHeight - 3);
-					pathGradient2.AddLine(x + width - 4, y + halfHeight - 3, x + width - halfWidth - 4, y + height - 4);
-					pathGradient2.AddLine(x + width - halfWidth - 4, y + height - 4, x + width - halfWidth, y + height);
+					darkBevelPath.AddLine(x + width - halfWidth, y + height, x + width, y + halfHeight + 1);
+					darkBevelPath.AddLine(x + width, y + halfHeight + 1, x + width - 4, y + halfHeight - 3);
+					darkBevelPath.AddLine(x + width - 4, y + halfHeight - 3, x + width - halfWidth - 4, y + height - 4);
+					darkBevelPath.AddLine(x + width - halfWidth - 4, y + height - 4, x + width - halfWidth, y + height);
 
-					g.FillPath(brush1, pathGradient1);
-					g.FillPath(brush2, pathGradient2);
+					g.FillPath(lightBevelBrush, lightBevelPath);
+					g.FillPath(darkBevelBrush, darkBevelPath);
 				}
-				DrawPath(g, c1, path);
+				DrawPath(g, baseColor, path);
 				if (rightDropRect.IsEmpty) {
 					RectangleF rectf = path.GetBounds();
 					rightDropRect = new Rectangle((int)rectf.Left, (int)rectf.Top, (int)rectf.Width, (int)rectf.Height);
@@ -1108,9 +1108,9 @@ namespace Ui.Rendering {
 		/// <summary>
 		/// Upward-pointing compact target. The concave arc at its bottom faces the centre circle.
 		/// </summary>
-		private void DrawTopShape(Graphics g, Color c1, int x, int y, int width, int height) {
-			Color colorLight = Color.FromArgb(System.Math.Min(255, c1.R + ColorShift), System.Math.Min(255, c1.G + ColorShift), System.Math.Min(255, c1.B + ColorShift));
-			Color colorDark = Color.FromArgb(System.Math.Max(0, c1.R - ColorShift), System.Math.Max(0, c1.G - ColorShift), System.Math.Max(0, c1.B - ColorShift));
+		private void DrawTopShape(Graphics g, Color baseColor, int x, int y, int width, int height) {
+			Color colorLight = Color.FromArgb(System.Math.Min(255, baseColor.R + ColorShift), System.Math.Min(255, baseColor.G + ColorShift), System.Math.Min(255, baseColor.B + ColorShift));
+			Color colorDark = Color.FromArgb(System.Math.Max(0, baseColor.R - ColorShift), System.Math.Max(0, baseColor.G - ColorShift), System.Math.Max(0, baseColor.B - ColorShift));
 			int halfHeight = height / 2;
 			int halfWidth = width / 2;
 
@@ -1122,27 +1122,27 @@ namespace Ui.Rendering {
 				path.AddLine(x + GripPadding, y + height - GripPadding, x, y + halfHeight);
 				path.AddLine(x, y + halfHeight, x + halfWidth - 1, y + 1);
 
-				using (SolidBrush brush = new SolidBrush(c1)) {
+				using (SolidBrush brush = new SolidBrush(baseColor)) {
 					g.FillPath(brush, path);
 				}
-				using (LinearGradientBrush brush1 = new LinearGradientBrush(new Rectangle(x - 1, y - 1, 4, 4), colorLight, c1, 45.0f))
-				using (LinearGradientBrush brush2 = new LinearGradientBrush(new Rectangle(x + width + 1, y + height + 1, 5, 5), c1, colorDark, 45.0f))
-				using (GraphicsPath pathGradient1 = new GraphicsPath())
-				using (GraphicsPath pathGradient2 = new GraphicsPath()) {
-					pathGradient1.AddLine(x, y + halfHeight + 1, x, y + halfHeight);
-					pathGradient1.AddLine(x, y + halfHeight, x + halfWidth, y);
-					pathGradient1.AddLine(x + halfWidth, y, x + halfWidth + 3, y + 4);
-					pathGradient1.AddLine(x + halfWidth + 4, y + 4, x + 4, y + halfHeight + 4);
+				using (LinearGradientBrush lightBevelBrush = new LinearGradientBrush(new Rectangle(x - 1, y - 1, 4, 4), colorLight, baseColor, 45.0f))
+				using (LinearGradientBrush darkBevelBrush = new LinearGradientBrush(new Rectangle(x + width + 1, y + height + 1, 5, 5), baseColor, colorDark, 45.0f))
+				using (GraphicsPath lightBevelPath = new GraphicsPath())
+				using (GraphicsPath darkBevelPath = new GraphicsPath()) {
+					lightBevelPath.AddLine(x, y + halfHeight + 1, x, y + halfHeight);
+					lightBevelPath.AddLine(x, y + halfHeight, x + halfWidth, y);
+					lightBevelPath.AddLine(x + halfWidth, y, x + halfWidth + 3, y + 4);
+					lightBevelPath.AddLine(x + halfWidth + 4, y + 4, x + 4, y + halfHeight + 4);
 
-					pathGradient2.AddLine(x + width, y + halfHeight, x + width - GripPadding - 3, y + height - GripPadding + 3);
-					pathGradient2.AddLine(x + width - GripPadding - 3, y + height - GripPadding + 3, x + width - GripPadding - 7, y + height - GripPadding - 1);
-					pathGradient2.AddLine(x + width - GripPadding - 7, y + height - GripPadding - 1, x + width - 4, y + halfHeight - 4);
-					pathGradient2.AddLine(x + width - 4, y + halfHeight - 4, x + width, y + halfHeight);
+					darkBevelPath.AddLine(x + width, y + halfHeight, x + width - GripPadding - 3, y + height - GripPadding + 3);
+					darkBevelPath.AddLine(x + width - GripPadding - 3, y + height - GripPadding + 3, x + width - GripPadding - 7, y + height - GripPadding - 1);
+					darkBevelPath.AddLine(x + width - GripPadding - 7, y + height - GripPadding - 1, x + width - 4, y + halfHeight - 4);
+					darkBevelPath.AddLine(x + width - 4, y + halfHeight - 4, x + width, y + halfHeight);
 
-					g.FillPath(brush1, pathGradient1);
-					g.FillPath(brush2, pathGradient2);
+					g.FillPath(lightBevelBrush, lightBevelPath);
+					g.FillPath(darkBevelBrush, darkBevelPath);
 				}
-				DrawPath(g, c1, path);
+				DrawPath(g, baseColor, path);
 				if (topDropRect.IsEmpty) {
 					RectangleF rectf = path.GetBounds();
 					topDropRect = new Rectangle((int)rectf.Left, (int)rectf.Top, (int)rectf.Width, (int)rectf.Height);
@@ -1154,9 +1154,9 @@ namespace Ui.Rendering {
 		/// Downward-pointing compact target. The arc is placed above y so the cut-out faces up
 		/// toward the centre.
 		/// </summary>
-		private void DrawBottomShape(Graphics g, Color c1, int x, int y, int width, int height) {
-			Color colorLight = Color.FromArgb(System.Math.Min(255, c1.R + ColorShift), System.Math.Min(255, c1.G + ColorShift), System.Math.Min(255, c1.B + ColorShift));
-			Color colorDark = Color.FromArgb(System.Math.Max(0, c1.R - ColorShift), System.Math.Max(0, c1.G - ColorShift), System.Math.Max(0, c1.B - ColorShift));
+		private void DrawBottomShape(Graphics g, Color baseColor, int x, int y, int width, int height) {
+			Color colorLight = Color.FromArgb(System.Math.Min(255, baseColor.R + ColorShift), System.Math.Min(255, baseColor.G + ColorShift), System.Math.Min(255, baseColor.B + ColorShift));
+			Color colorDark = Color.FromArgb(System.Math.Max(0, baseColor.R - ColorShift), System.Math.Max(0, baseColor.G - ColorShift), System.Math.Max(0, baseColor.B - ColorShift));
 			int halfHeight = height / 2;
 			int halfWidth = width / 2;
 
@@ -1168,27 +1168,27 @@ namespace Ui.Rendering {
 				path.AddLine(x + GripPadding, y + GripPadding, x, y + height - halfHeight);
 				path.AddLine(x, y + height - halfHeight, x + halfWidth - 1, y + height - 1);
 
-				using (SolidBrush brush = new SolidBrush(c1)) {
+				using (SolidBrush brush = new SolidBrush(baseColor)) {
 					g.FillPath(brush, path);
 				}
-				using (LinearGradientBrush brush1 = new LinearGradientBrush(new Rectangle(x - 1, y - 1, 4, 4), colorLight, c1, 45.0f))
-				using (LinearGradientBrush brush2 = new LinearGradientBrush(new Rectangle(x + width, y + height, 5, 5), c1, colorDark, 45.0f))
-				using (GraphicsPath pathGradient1 = new GraphicsPath())
-				using (GraphicsPath pathGradient2 = new GraphicsPath()) {
-					pathGradient1.AddLine(x, y + height - halfHeight, x + GripPadding + 3, y + GripPadding - 1);
-					pathGradient1.AddLine(x + GripPadding + 3, y + GripPadding - 1, x + GripPadding + 7, y + GripPadding + 2);
-					pathGradient1.AddLine(x + GripPadding + 7, y + GripPadding + 2, x + 4, y + height - halfHeight + 4);
-					pathGradient1.AddLine(x + 4, y + height - halfHeight + 4, x, y + height - halfHeight);
+				using (LinearGradientBrush lightBevelBrush = new LinearGradientBrush(new Rectangle(x - 1, y - 1, 4, 4), colorLight, baseColor, 45.0f))
+				using (LinearGradientBrush darkBevelBrush = new LinearGradientBrush(new Rectangle(x + width, y + height, 5, 5), baseColor, colorDark, 45.0f))
+				using (GraphicsPath lightBevelPath = new GraphicsPath())
+				using (GraphicsPath darkBevelPath = new GraphicsPath()) {
+					lightBevelPath.AddLine(x, y + height - halfHeight, x + GripPadding + 3, y + GripPadding - 1);
+					lightBevelPath.AddLine(x + GripPadding + 3, y + GripPadding - 1, x + GripPadding + 7, y + GripPadding + 2);
+					lightBevelPath.AddLine(x + GripPadding + 7, y + GripPadding + 2, x + 4, y + height - halfHeight + 4);
+					lightBevelPath.AddLine(x + 4, y + height - halfHeight + 4, x, y + height - halfHeight);
 
-					pathGradient2.AddLine(x + halfWidth, y + height - 1, x + width, y + height - halfHeight);
-					pathGradient2.AddLine(x + width, y + height - halfHeight, x + width - 4, y + height - halfHeight - 4);
-					pathGradient2.AddLine(x + width - 4, y + height - halfHeight - 4, x + halfWidth - 4, y + height - 4);
-					pathGradient2.AddLine(x + halfWidth - 4, y + height - 4, x + halfWidth, y + height - 1);
+					darkBevelPath.AddLine(x + halfWidth, y + height - 1, x + width, y + height - halfHeight);
+					darkBevelPath.AddLine(x + width, y + height - halfHeight, x + width - 4, y + height - halfHeight - 4);
+					darkBevelPath.AddLine(x + width - 4, y + height - halfHeight - 4, x + halfWidth - 4, y + height - 4);
+					darkBevelPath.AddLine(x + halfWidth - 4, y + height - 4, x + halfWidth, y + height - 1);
 
-					g.FillPath(brush1, pathGradient1);
-					g.FillPath(brush2, pathGradient2);
+					g.FillPath(lightBevelBrush, lightBevelPath);
+					g.FillPath(darkBevelBrush, darkBevelPath);
 				}
-				DrawPath(g, c1, path);
+				DrawPath(g, baseColor, path);
 				if (bottomDropRect.IsEmpty) {
 					RectangleF rectf = path.GetBounds();
 					bottomDropRect = new Rectangle((int)rectf.Left, (int)rectf.Top, (int)rectf.Width, (int)rectf.Height);
