@@ -133,8 +133,8 @@ namespace Ui.Controls
         /// </summary>
         private void ToggleNodeSelection(TreeNode2 node)
         {
-            bool flag = false;
-            bool flag2 = false;
+            bool nodeAdded = false;
+            bool nodeRemoved = false;
             if (node.Observer.CanSelect(this, node))
             {
                 if (!this.selectedNodes.ContainsKey(node))
@@ -144,27 +144,27 @@ namespace Ui.Controls
                     if (this.RaiseNodeExpanding(node))
                     {
                         this.selectedNodes.Add(node, node);
-                        flag = true;
+                        nodeAdded = true;
                     }
                 }
                 else
                 {
                     this.selectedNodes.Remove(node);
-                    flag2 = true;
+                    nodeRemoved = true;
                 }
                 this.anchorNode = node;
                 this.InvalidateNode(node);
             }
             this.SetFocusedNode(node);
-            if (flag)
+            if (nodeAdded)
             {
                 this.RaiseNodeExpanded(node);
             }
-            if (flag2)
+            if (nodeRemoved)
             {
                 this.RaiseNodeCollapsed(node);
             }
-            if (flag || flag2)
+            if (nodeAdded || nodeRemoved)
             {
                 this.OnSettingsChanged();
             }
@@ -272,8 +272,8 @@ namespace Ui.Controls
         /// </summary>
         private void SelectSingleNode(TreeNode2 node)
         {
-            bool flag = false;
-            bool flag2 = false;
+            bool raiseAdded = false;
+            bool othersRemoved = false;
             bool wasSelected = this.selectedNodes.ContainsKey(node);
             Hashtable previous = (Hashtable) this.selectedNodes.Clone();
             // The selection is cleared before CanSelect is checked. A node that refuses selection
@@ -288,15 +288,15 @@ namespace Ui.Controls
                     this.InvalidateNode(node);
                     if (!wasSelected)
                     {
-                        flag = true;
+                        raiseAdded = true;
                     }
                     else if (this.focusedNode != node)
                     {
-                        flag = true;
+                        raiseAdded = true;
                     }
                 }
             }
-            if (flag)
+            if (raiseAdded)
             {
                 this.SetFocusedNode(node);
             }
@@ -310,13 +310,13 @@ namespace Ui.Controls
                 {
                     this.RaiseNodeCollapsed(removedNode);
                 }
-                flag2 = true;
+                othersRemoved = true;
             }
-            if (flag)
+            if (raiseAdded)
             {
                 this.RaiseNodeExpanded(node);
             }
-            if (flag || flag2)
+            if (raiseAdded || othersRemoved)
             {
                 this.OnSettingsChanged();
             }
@@ -635,11 +635,11 @@ namespace Ui.Controls
                 // Children are laid out directly below the node's own row. The node's bounds grow
                 // to cover its whole subtree, which lets painting skip a collapsed branch by
                 // bounds alone.
-                Rectangle rectangle2 = this.LayoutNodeCollection(graphics, node.Nodes, new Point(bounds.Left, bounds.Bottom));
-                bounds.Height += rectangle2.Height;
-                if (bounds.Width < rectangle2.Width)
+                Rectangle childBounds = this.LayoutNodeCollection(graphics, node.Nodes, new Point(bounds.Left, bounds.Bottom));
+                bounds.Height += childBounds.Height;
+                if (bounds.Width < childBounds.Width)
                 {
-                    bounds.Width = rectangle2.Width;
+                    bounds.Width = childBounds.Width;
                 }
             }
             controller.SetNodeBounds(this, node, bounds);
@@ -671,39 +671,39 @@ namespace Ui.Controls
         {
             if (!this.layoutValid)
             {
-                Size size;
+                Size contentSize;
                 Size viewSize;
                 if (this.ScrollGranularity == ScrollUnit.Item)
                 {
                     this.ComputeVisibleCounts();
                     Rectangle bounds = this.Nodes.Context.Bounds;
-                    Size size2 = bounds.Size;
+                    Size boundsSize = bounds.Size;
                     // Item mode scrolls by whole items. The content height is the number of
                     // visible nodes and the view height is how many items fit, so one scroll step
                     // is one node.
-                    size = new Size(size2.Width, this.visibleNodes.Count);
+                    contentSize = new Size(boundsSize.Width, this.visibleNodes.Count);
                     viewSize = new Size(this.clientBounds.Size.Width, this.visibleItemCount);
                 }
                 else
                 {
-                    size = this.Nodes.Context.Bounds.Size;
+                    contentSize = this.Nodes.Context.Bounds.Size;
                     viewSize = this.clientBounds.Size;
                 }
-                bool flag = false;
-                bool flag2 = false;
-                bool flag3 = false;
-                bool flag4 = false;
-                bool flag5 = this.VerticalScrollBarVisibility == ScrollBarVisibility.Always;
-                bool flag6 = this.VerticalScrollBarVisibility == ScrollBarVisibility.Never;
-                bool flag7 = this.HorizontalScrollBarVisibility == ScrollBarVisibility.Always;
-                bool flag8 = this.HorizontalScrollBarVisibility == ScrollBarVisibility.Never;
+                bool showVertical = false;
+                bool showHorizontal = false;
+                bool verticalEnabled = false;
+                bool horizontalEnabled = false;
+                bool verticalAlways = this.VerticalScrollBarVisibility == ScrollBarVisibility.Always;
+                bool verticalNever = this.VerticalScrollBarVisibility == ScrollBarVisibility.Never;
+                bool horizontalAlways = this.HorizontalScrollBarVisibility == ScrollBarVisibility.Always;
+                bool horizontalNever = this.HorizontalScrollBarVisibility == ScrollBarVisibility.Never;
                 // A bar that is forced on always takes its width or height from the view, whether
                 // or not the content overflows.
-                if (flag5)
+                if (verticalAlways)
                 {
                     viewSize.Width -= SystemInformation.VerticalScrollBarWidth;
                 }
-                if (flag7)
+                if (horizontalAlways)
                 {
                     // In Item mode a horizontal bar does not subtract pixels. It limits the view
                     // to the items that fit fully above the bar's height, as counted by
@@ -720,22 +720,22 @@ namespace Ui.Controls
                 Point location = Point.Empty;
                 // The vertical check runs first. A vertical bar narrows the view, and that can
                 // make the content overflow horizontally.
-                if (size.Height > viewSize.Height)
+                if (contentSize.Height > viewSize.Height)
                 {
-                    flag = true;
-                    flag3 = true;
+                    showVertical = true;
+                    verticalEnabled = true;
                     // The width is only subtracted for Auto. Always has already subtracted it, and
                     // Never reserves no space.
-                    if (!flag5 && !flag6)
+                    if (!verticalAlways && !verticalNever)
                     {
                         viewSize.Width -= SystemInformation.VerticalScrollBarWidth;
                     }
                 }
-                if (size.Width > viewSize.Width)
+                if (contentSize.Width > viewSize.Width)
                 {
-                    flag2 = true;
-                    flag4 = true;
-                    if (!flag7 && !flag8)
+                    showHorizontal = true;
+                    horizontalEnabled = true;
+                    if (!horizontalAlways && !horizontalNever)
                     {
                         if (this.ScrollGranularity == ScrollUnit.Item)
                         {
@@ -752,22 +752,22 @@ namespace Ui.Controls
                     // overflow at first. Then the width overflows once the view width is reduced,
                     // the height drops by the bar height, and 300 > 310 - 17 now needs a vertical
                     // bar.
-                    if (!flag && (size.Height > viewSize.Height))
+                    if (!showVertical && (contentSize.Height > viewSize.Height))
                     {
-                        flag = true;
-                        flag3 = true;
-                        if (!flag5 && !flag6)
+                        showVertical = true;
+                        verticalEnabled = true;
+                        if (!verticalAlways && !verticalNever)
                         {
                             viewSize.Width -= SystemInformation.VerticalScrollBarWidth;
                         }
                     }
                 }
-                if (flag)
+                if (showVertical)
                 {
                     // This is the largest scroll offset, so that the last content touches the
                     // view's bottom. Example: content 500, view 200, maximum offset 300. An offset
                     // beyond it is clamped so shrinking content never leaves blank space.
-                    location.Y = size.Height - viewSize.Height;
+                    location.Y = contentSize.Height - viewSize.Height;
                     if (this.scrollOffset.Y > location.Y)
                     {
                         this.scrollOffset.Y = location.Y;
@@ -779,9 +779,9 @@ namespace Ui.Controls
                     this.scrollOffset.Y = 0;
                     location.Y = 0;
                 }
-                if (flag2)
+                if (showHorizontal)
                 {
-                    location.X = size.Width - viewSize.Width;
+                    location.X = contentSize.Width - viewSize.Width;
                     if (this.scrollOffset.X > location.X)
                     {
                         this.scrollOffset.X = location.X;
@@ -792,28 +792,28 @@ namespace Ui.Controls
                     this.scrollOffset.X = 0;
                     location.X = 0;
                 }
-                Size empty = Size.Empty;
-                Size size4 = Size.Empty;
-                if (flag)
+                Size verticalBarSize = Size.Empty;
+                Size horizontalBarSize = Size.Empty;
+                if (showVertical)
                 {
                     // A range of one unit or less cannot be scrolled. The bar is zeroed and
                     // treated as not needed, though Always below can still show it.
-                    if ((size.Height > 1) && (viewSize.Height > 1))
+                    if ((contentSize.Height > 1) && (viewSize.Height > 1))
                     {
-                        int num = 1;
+                        int verticalSmallChange = 1;
                         if (this.ScrollGranularity == ScrollUnit.Pixel)
                         {
-                            num = this.ScrollButtonAmount;
+                            verticalSmallChange = this.ScrollButtonAmount;
                         }
                         // SmallChange is capped at one page so a button click never jumps further
                         // than LargeChange.
-                        num = Math.Min(num, viewSize.Height);
+                        verticalSmallChange = Math.Min(verticalSmallChange, viewSize.Height);
                         this.verticalScrollBar.Minimum = 0;
                         // In Windows Forms the reachable Value is Maximum - LargeChange + 1. With
-                        // Maximum = size - 1 and LargeChange = view, the top offset ranges over 0
-                        // to size - view, which matches location.Y above.
-                        this.verticalScrollBar.Maximum = size.Height - 1;
-                        this.verticalScrollBar.SmallChange = num;
+                        // Maximum = contentSize - 1 and LargeChange = view, the top offset ranges over 0
+                        // to contentSize - view, which matches location.Y above.
+                        this.verticalScrollBar.Maximum = contentSize.Height - 1;
+                        this.verticalScrollBar.SmallChange = verticalSmallChange;
                         this.verticalScrollBar.LargeChange = viewSize.Height;
                         // Value is set after Minimum, Maximum and LargeChange. Setting it earlier
                         // could fall outside the old range and throw.
@@ -824,22 +824,22 @@ namespace Ui.Controls
                         this.verticalScrollBar.Minimum = 0;
                         this.verticalScrollBar.Maximum = 0;
                         this.verticalScrollBar.Value = 0;
-                        flag = false;
+                        showVertical = false;
                     }
                 }
-                if (flag2)
+                if (showHorizontal)
                 {
-                    if ((size.Width > 1) && (viewSize.Width > 1))
+                    if ((contentSize.Width > 1) && (viewSize.Width > 1))
                     {
-                        int num2 = 1;
+                        int horizontalSmallChange = 1;
                         if (this.ScrollGranularity == ScrollUnit.Pixel)
                         {
-                            num2 = this.ScrollButtonAmount;
+                            horizontalSmallChange = this.ScrollButtonAmount;
                         }
-                        num2 = Math.Min(num2, viewSize.Width);
+                        horizontalSmallChange = Math.Min(horizontalSmallChange, viewSize.Width);
                         this.horizontalScrollBar.Minimum = 0;
-                        this.horizontalScrollBar.Maximum = size.Width - 1;
-                        this.horizontalScrollBar.SmallChange = num2;
+                        this.horizontalScrollBar.Maximum = contentSize.Width - 1;
+                        this.horizontalScrollBar.SmallChange = horizontalSmallChange;
                         this.horizontalScrollBar.LargeChange = viewSize.Width;
                         this.horizontalScrollBar.Value = this.scrollOffset.X;
                     }
@@ -848,81 +848,81 @@ namespace Ui.Controls
                         this.horizontalScrollBar.Minimum = 0;
                         this.horizontalScrollBar.Maximum = 0;
                         this.horizontalScrollBar.Value = 0;
-                        flag2 = false;
+                        showHorizontal = false;
                     }
                 }
                 // Visibility overrides are applied after the ranges are set. A Never bar still
-                // gets its range set, and an Always bar may show up disabled. flag3 and flag4 keep
+                // gets its range set, and an Always bar may show up disabled. verticalEnabled and horizontalEnabled keep
                 // the real overflow state for Enabled.
                 switch (this.VerticalScrollBarVisibility)
                 {
                     case ScrollBarVisibility.Never:
-                        flag = false;
+                        showVertical = false;
                         break;
 
                     case ScrollBarVisibility.Always:
-                        flag = true;
+                        showVertical = true;
                         break;
                 }
                 switch (this.HorizontalScrollBarVisibility)
                 {
                     case ScrollBarVisibility.Never:
-                        flag2 = false;
+                        showHorizontal = false;
                         break;
 
                     case ScrollBarVisibility.Always:
-                        flag2 = true;
+                        showHorizontal = true;
                         break;
                 }
-                if (flag)
+                if (showVertical)
                 {
                     this.verticalScrollBar.Location = new Point((this.Width - this.verticalScrollBar.Width) - this.borderSize.Width, this.borderSize.Height);
-                    empty = new Size(this.verticalScrollBar.Width, this.Height - (this.borderSize.Height * 2));
+                    verticalBarSize = new Size(this.verticalScrollBar.Width, this.Height - (this.borderSize.Height * 2));
                 }
-                if (flag2)
+                if (showHorizontal)
                 {
                     this.horizontalScrollBar.Location = new Point(this.borderSize.Width, (this.Height - this.horizontalScrollBar.Height) - this.borderSize.Height);
-                    size4 = new Size(this.Width - (this.borderSize.Width * 2), this.horizontalScrollBar.Height);
+                    horizontalBarSize = new Size(this.Width - (this.borderSize.Width * 2), this.horizontalScrollBar.Height);
                     // When both bars show, each stops short of the other, leaving the square that
                     // scrollCorner fills.
-                    if (flag)
+                    if (showVertical)
                     {
-                        empty.Height -= this.horizontalScrollBar.Height;
-                        size4.Width -= this.verticalScrollBar.Width;
+                        verticalBarSize.Height -= this.horizontalScrollBar.Height;
+                        horizontalBarSize.Width -= this.verticalScrollBar.Width;
                     }
                 }
-                if (empty != Size.Empty)
+                if (verticalBarSize != Size.Empty)
                 {
-                    this.verticalScrollBar.Size = empty;
+                    this.verticalScrollBar.Size = verticalBarSize;
                 }
-                if (size4 != Size.Empty)
+                if (horizontalBarSize != Size.Empty)
                 {
-                    this.horizontalScrollBar.Size = size4;
+                    this.horizontalScrollBar.Size = horizontalBarSize;
                 }
-                if (this.verticalScrollBar.Enabled != flag3)
+                if (this.verticalScrollBar.Enabled != verticalEnabled)
                 {
-                    this.verticalScrollBar.Enabled = flag3;
+                    this.verticalScrollBar.Enabled = verticalEnabled;
                 }
-                if (this.horizontalScrollBar.Enabled != flag4)
+                if (this.horizontalScrollBar.Enabled != horizontalEnabled)
                 {
-                    this.horizontalScrollBar.Enabled = flag4;
+                    this.horizontalScrollBar.Enabled = horizontalEnabled;
                 }
-                if (flag && flag2)
+                if (showVertical && showHorizontal)
                 {
                     this.scrollCorner.Size = new Size(this.verticalScrollBar.Width, this.horizontalScrollBar.Height);
                     this.scrollCorner.Location = new Point(this.verticalScrollBar.Left, this.horizontalScrollBar.Top);
                 }
-                this.scrollCorner.Visible = flag && flag2;
+                this.scrollCorner.Visible = showVertical && showHorizontal;
                 // Changing a bar's visibility changes the usable viewport, so the viewport is
                 // marked stale and a repaint is queued. The next paint then recomputes it.
-                if (this.verticalScrollBar.Visible != flag)
+                if (this.verticalScrollBar.Visible != showVertical)
                 {
-                    this.verticalScrollBar.Visible = flag;
+                    this.verticalScrollBar.Visible = showVertical;
                     this.InvalidateScrollBars();
                 }
-                if (this.horizontalScrollBar.Visible != flag2)
+                if (this.horizontalScrollBar.Visible != showHorizontal)
                 {
-                    this.horizontalScrollBar.Visible = flag2;
+                    this.horizontalScrollBar.Visible = showHorizontal;
                     this.InvalidateScrollBars();
                 }
                 this.layoutValid = true;
@@ -1155,14 +1155,14 @@ namespace Ui.Controls
                                         break;
                                 }
                                 this.tooltip = new ContextPopup(style, node.GetBaseFont());
-                                Rectangle rectangle2 = node.Observer.GetTextBounds(this, node);
-                                rectangle2 = this.ToDisplayRectangle(rectangle2);
-                                rectangle2 = this.RectangleToScreen(rectangle2);
-                                this.tooltip.ItemHeight = rectangle2.Height;
+                                Rectangle textBounds = node.Observer.GetTextBounds(this, node);
+                                textBounds = this.ToDisplayRectangle(textBounds);
+                                textBounds = this.RectangleToScreen(textBounds);
+                                this.tooltip.ItemHeight = textBounds.Height;
                                 this.tooltip.Caption = node.Text;
                                 // The popup is shifted 3 pixels left so its text lines up over the
                                 // node's text.
-                                this.tooltip.ShowAt(new Point(rectangle2.X - 3, rectangle2.Y));
+                                this.tooltip.ShowAt(new Point(textBounds.X - 3, textBounds.Y));
                             }
                         }
                     }
@@ -1181,7 +1181,7 @@ namespace Ui.Controls
             if (this.ScrollGranularity == ScrollUnit.Item)
             {
                 int height = this.clientBounds.Size.Height;
-                int num2 = height - SystemInformation.HorizontalScrollBarHeight;
+                int heightWithHorizontalBar = height - SystemInformation.HorizontalScrollBarHeight;
                 this.visibleItemCount = 0;
                 this.fullyVisibleCount = 0;
                 if (this.visibleNodes.Count > 0)
@@ -1193,8 +1193,8 @@ namespace Ui.Controls
                         TreeNode2 node = this.visibleNodes[i] as TreeNode2;
                         // This is the distance from the node's top to the content bottom, which is
                         // the height needed to show this node and everything below it.
-                        int num4 = bottom - node.Context.Bounds.Top;
-                        if (num2 >= num4)
+                        int neededHeight = bottom - node.Context.Bounds.Top;
+                        if (heightWithHorizontalBar >= neededHeight)
                         {
                             this.fullyVisibleCount++;
                             this.visibleItemCount++;
@@ -1203,7 +1203,7 @@ namespace Ui.Controls
                         {
                             // Once even the full height cannot hold the rest, no higher node can
                             // fit either, so the loop stops.
-                            if (height < num4)
+                            if (height < neededHeight)
                             {
                                 break;
                             }
