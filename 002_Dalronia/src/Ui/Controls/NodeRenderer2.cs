@@ -75,23 +75,23 @@ namespace Ui.Controls
 			if(node.Context.IsInTreeView)
 			{
 				Size s = MeasureContent(tree, node, gfx);
-				Size si = GetCheckBoxSize(tree, node);
-				if(si != Size.Empty)
+				Size checkBoxSize = GetCheckBoxSize(tree, node);
+				if(checkBoxSize != Size.Empty)
 				{
 					// This width step must match the offsets in DrawNode, MouseDown,
 					// HandleMouseDoubleClick and GetTextRectangle, or hit-testing will drift from
 					// what is painted.
-					s.Width += tree.CheckIndent + si.Width + tree.ImageGap;
-					if(s.Height < si.Height)
-						s.Height = si.Height;
+					s.Width += tree.CheckIndent + checkBoxSize.Width + tree.ImageGap;
+					if(s.Height < checkBoxSize.Height)
+						s.Height = checkBoxSize.Height;
 				}
 
-				Size si2 = GetImageSize(tree, node);
-				if(si2 != Size.Empty)
+				Size imageSize = GetImageSize(tree, node);
+				if(imageSize != Size.Empty)
 				{
-					s.Width += tree.ImageStartOffset + si2.Width + tree.ImageTextGap;
-					if(s.Height < si2.Height)
-						s.Height = si2.Height;
+					s.Width += tree.ImageStartOffset + imageSize.Width + tree.ImageTextGap;
+					if(s.Height < imageSize.Height)
+						s.Height = imageSize.Height;
 				}
 
 				node.Context.Size = s;
@@ -103,8 +103,8 @@ namespace Ui.Controls
 			if(sz.Height > tree.NodeMaxHeight)
 				node.Context.Size = new Size(node.Context.Size.Width, tree.NodeMaxHeight);
 
-			Size si3 = node.Context.Size;
-			if(si3.Height < tree.CustomFontHeight)
+			Size limitedSize = node.Context.Size;
+			if(limitedSize.Height < tree.CustomFontHeight)
 				node.Context.Size = new Size(node.Context.Size.Width, tree.CustomFontHeight);
 
 			return node.Context.Size;
@@ -134,9 +134,9 @@ namespace Ui.Controls
 		{
 			if(useClientRect)
 			{
-				Rectangle r1 = node.Context.ItemBounds;
+				Rectangle itemBounds = node.Context.ItemBounds;
 
-                return r1.IntersectsWith(r);
+                return itemBounds.IntersectsWith(r);
 			}
 			else
 			{
@@ -166,13 +166,13 @@ namespace Ui.Controls
 			}
 
 			// draw a checkbox
-			Size si = GetCheckBoxSize(tree, node);
-			if(si != Size.Empty)
+			Size checkBoxSize = GetCheckBoxSize(tree, node);
+			if(checkBoxSize != Size.Empty)
 			{
-				Rectangle r3 = GetCheckBoxRectangle(tree, si, r);
-				DrawCheckBox(tree, node, gfx, r3);
+				Rectangle checkBoxRect = GetCheckBoxRectangle(tree, checkBoxSize, r);
+				DrawCheckBox(tree, node, gfx, checkBoxRect);
 
-				int n = tree.CheckIndent + si.Width + tree.ImageGap;
+				int n = tree.CheckIndent + checkBoxSize.Width + tree.ImageGap;
 				r.X += n;
 				r.Width -= n;
 			}
@@ -180,20 +180,20 @@ namespace Ui.Controls
 			// Left edge taken before the image offset, so the hover test in DrawText also covers
 			// the image.
 			int u = r.Left;
-			Size si2 = GetImageSize(tree, node);
-			if(si2 != Size.Empty)
+			Size imageSize = GetImageSize(tree, node);
+			if(imageSize != Size.Empty)
 			{
-				int off = 0, draw_sz = si2.Height;
+				int off = 0, draw_sz = imageSize.Height;
 				// An image taller than the row is squeezed to the row height at the top. A shorter
 				// image keeps its size and is centered.
-				if(si2.Height > r.Height)
+				if(imageSize.Height > r.Height)
 					draw_sz = r.Height;
 				else
                     // center vertical
-					off = (r.Height - si2.Height) / 2;
-				DrawImage(tree, node, gfx, r.X + tree.ImageStartOffset, r.Y + off, si2.Width, draw_sz);
+					off = (r.Height - imageSize.Height) / 2;
+				DrawImage(tree, node, gfx, r.X + tree.ImageStartOffset, r.Y + off, imageSize.Width, draw_sz);
 
-				int n = tree.ImageStartOffset + si2.Width + tree.ImageTextGap;
+				int n = tree.ImageStartOffset + imageSize.Width + tree.ImageTextGap;
 				r.X += n;
 				r.Width -= n;
 			}
@@ -234,15 +234,15 @@ namespace Ui.Controls
 			r.Inflate(-tree.CheckBorderWidth, -tree.CheckBorderWidth);
 			if(bXP)
 			{
-				Rectangle r1 = r;
+				Rectangle gradientRect = r;
 				// The gradient rectangle is one pixel larger than the fill area, so the end colors
 				// sit just outside the painted area. Its size is checked because
 				// LinearGradientBrush throws on an empty rectangle.
-				r1.Inflate(1, 1);
-				if(r1.Width > 0 && r1.Height > 0)
+				gradientRect.Inflate(1, 1);
+				if(gradientRect.Width > 0 && gradientRect.Height > 0)
 				{
 					using(Brush lgb = 
-						new System.Drawing.Drawing2D.LinearGradientBrush(r1, 
+						new System.Drawing.Drawing2D.LinearGradientBrush(gradientRect, 
 						is_over ? tree.CheckHotFillColor : tree.CheckFillColor,
 						tree.BackColor, 45f))
 					{
@@ -639,8 +639,8 @@ namespace Ui.Controls
 				o = (node_rect.Height - cb_sz.Height)/2;
 
 			// The checkbox is kept square, using the smaller of its clipped height and its width.
-			int s2 = s < cb_sz.Width ? s : cb_sz.Width;
-			return new Rectangle(node_rect.X + tree.CheckIndent, node_rect.Y + o, s2, s2);
+			int side = s < cb_sz.Width ? s : cb_sz.Width;
+			return new Rectangle(node_rect.X + tree.CheckIndent, node_rect.Y + o, side, side);
 		}
 
 		/// <summary>
@@ -674,16 +674,16 @@ namespace Ui.Controls
 		/// </summary>
 		public virtual bool MouseDown(NodeTreeControl tree, TreeNode2 node, MouseButtons buttons, Point location)
 		{
-			Rectangle r1 = node.Context.Bounds;
+			Rectangle hitBounds = node.Context.Bounds;
 
 			// try to hit the checkbox
-			Size si = GetCheckBoxSize(tree, node);
-			if(si != Size.Empty)
+			Size checkBoxSize = GetCheckBoxSize(tree, node);
+			if(checkBoxSize != Size.Empty)
 			{
 				// hit the checkbox
-				Rectangle r3 = GetCheckBoxRectangle(tree, si, r1);
+				Rectangle checkBoxRect = GetCheckBoxRectangle(tree, checkBoxSize, hitBounds);
 
-				if(buttons == MouseButtons.Left && r3.Contains(location))
+				if(buttons == MouseButtons.Left && checkBoxRect.Contains(location))
 				{
 					CheckBoxStyle ct = GetCheckShape(tree, node);
 					// Circle checkboxes act like radio buttons: a click only checks them.
@@ -728,12 +728,12 @@ namespace Ui.Controls
 				}
 
 				// offset rectangle, further calculations
-				int n = tree.CheckIndent + si.Width + tree.ImageGap;
-				r1.X += n;
-				r1.Width -= n;
+				int n = tree.CheckIndent + checkBoxSize.Width + tree.ImageGap;
+				hitBounds.X += n;
+				hitBounds.Width -= n;
 			}
 
-			if(ContainsPoint(tree, node, r1, location))
+			if(ContainsPoint(tree, node, hitBounds, location))
 			{
 				// try to open/close
 				if(buttons == MouseButtons.Left)
@@ -788,9 +788,9 @@ namespace Ui.Controls
 		/// </summary>
 		public virtual bool HandleMouseUp(NodeTreeControl tree, TreeNode2 node, MouseButtons buttons, Point location)
 		{
-			Rectangle r2 = node.Context.Bounds;
+			Rectangle hitBounds = node.Context.Bounds;
 
-			if(ContainsPoint(tree, node, r2, location))
+			if(ContainsPoint(tree, node, hitBounds, location))
 			{
 					if(buttons == MouseButtons.Left && tree.SelectionBehavior != TreeToggleFocusMode.None)
 					{
@@ -840,17 +840,17 @@ namespace Ui.Controls
 			// Set before the hit test, so a double-click outside the node still stops editing on
 			// the following release.
 			_WasTwice = true;
-			Rectangle r1 = node.Context.Bounds;
+			Rectangle hitBounds = node.Context.Bounds;
 			// offset rectangle, further calculations
-			Size si = GetCheckBoxSize(tree, node);
-			if(si != Size.Empty)
+			Size checkBoxSize = GetCheckBoxSize(tree, node);
+			if(checkBoxSize != Size.Empty)
 			{
-				int n = tree.CheckIndent + si.Width + tree.ImageGap;
-				r1.X += n;
-				r1.Width -= n;
+				int n = tree.CheckIndent + checkBoxSize.Width + tree.ImageGap;
+				hitBounds.X += n;
+				hitBounds.Width -= n;
 			}
 
-			if(ContainsPoint(tree, node, r1, location))
+			if(ContainsPoint(tree, node, hitBounds, location))
 			{
 				NodeExpandAction do_clk = GetDoubleClickAction(tree, node);
 				switch(do_clk)
@@ -1024,7 +1024,7 @@ namespace Ui.Controls
 		{
 			if(tree.NodeLabelsEditable && tree.RaiseNodeBeforeEdit(node) && tree.ScrollNodeIntoView(node))
 			{
-				Rectangle r1 = GetTextRectangle(tree, node);
+				Rectangle editBounds = GetTextRectangle(tree, node);
 				Font font = GetNodeFont(tree, node);
 
 				using(Graphics gfx = tree.CreateGraphics())
@@ -1036,17 +1036,17 @@ namespace Ui.Controls
 						fontSize.Width = lineSize.Width;
 
 					// decrement height
-					if(lineSize.Height < r1.Height)
+					if(lineSize.Height < editBounds.Height)
 					{
 						// The editor is shrunk to one text line and centered, one pixel lower.
-						int cy = r1.Height - (int)lineSize.Height;
-						r1.Height -= cy;
-						r1.Y += 1 + (cy/2);
+						int cy = editBounds.Height - (int)lineSize.Height;
+						editBounds.Height -= cy;
+						editBounds.Y += 1 + (cy/2);
 					} // if
 
-					r1.Width = (int)fontSize.Width + SystemInformation.BorderSize.Width * 2;
+					editBounds.Width = (int)fontSize.Width + SystemInformation.BorderSize.Width * 2;
 
-					tree.BeginInlineEdit(node, r1);
+					tree.BeginInlineEdit(node, editBounds);
 				}
 			}
 		}
@@ -1057,27 +1057,27 @@ namespace Ui.Controls
 		public virtual Rectangle GetTextRectangle(NodeTreeControl tree, TreeNode2 node)
 		{
 			// size of text
-			Rectangle r1 = node.Context.Bounds;
+			Rectangle textBounds = node.Context.Bounds;
 
 			// offset rectangle, further calculations
-			Size si = GetCheckBoxSize(tree, node);
-			if(si != Size.Empty)
+			Size checkBoxSize = GetCheckBoxSize(tree, node);
+			if(checkBoxSize != Size.Empty)
 			{
-				int n = tree.CheckIndent + si.Width + tree.ImageGap;
-				r1.X += n;
-				r1.Width -= n;
+				int n = tree.CheckIndent + checkBoxSize.Width + tree.ImageGap;
+				textBounds.X += n;
+				textBounds.Width -= n;
 			}
 
 			// offset rectangle, further calculations
-			Size sz = GetImageSize(tree, node);
-			if(sz != Size.Empty)
+			Size imageSize = GetImageSize(tree, node);
+			if(imageSize != Size.Empty)
 			{
-				int n = tree.ImageStartOffset + sz.Width + tree.ImageTextGap;
-				r1.X += n;
-				r1.Width -= n;
+				int n = tree.ImageStartOffset + imageSize.Width + tree.ImageTextGap;
+				textBounds.X += n;
+				textBounds.Width -= n;
 			}
 
-			return r1;
+			return textBounds;
 		}
 
 		public virtual void OnLayoutChanged(NodeTreeControl tree)
