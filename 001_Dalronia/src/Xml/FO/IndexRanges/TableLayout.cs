@@ -181,8 +181,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 			var hashtable = new Hashtable();
 			for (var spanCtr = 0; spanCtr < grid.ColumnCountValue; spanCtr++)
 			{
-				var hashtable2 = new Hashtable();
-				hashtable[spanCtr] = hashtable2;
+				var cellsByStartColumn = new Hashtable();
+				hashtable[spanCtr] = cellsByStartColumn;
 				for (var i = 0; i < grid.RowCount; i++)
 				{
 					TableGrid.GridCell eq = grid.GridRows[i][spanCtr];
@@ -190,12 +190,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						int colNumber =
 							spanCtr - eq.ColumnSpanValue + 1;
-						var arrayList = hashtable2[colNumber]
+						var arrayList = cellsByStartColumn[colNumber]
 							as ArrayList;
 						if (arrayList == null)
 						{
 							arrayList = new ArrayList();
-							hashtable2[colNumber] = arrayList;
+							cellsByStartColumn[colNumber] = arrayList;
 						}
 
 						arrayList.Add(eq);
@@ -222,9 +222,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 			Spacing pm;
 			FlowBox unbounded;
 
-			var cond = borderSpecs.Start.Type;
+			var startType = borderSpecs.Start.Type;
 
-			if (cond == Dimension.DimensionType.Indent)
+			if (startType == Dimension.DimensionType.Indent)
 			{
 				context.Leading.Start = context.Trailing.Start - borderSpecs.Start.Length;
 				eo.Start = context.Leading.Start + br.Start.Width +
@@ -236,9 +236,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				eo.Start -= bt.Minimum;
 				context.Leading.Start -= bt.Minimum + br.Start.Width + cn.Start.Length;
 			}
-			var cond1 = borderSpecs.End.Type;
+			var endType = borderSpecs.End.Type;
 
-			if (cond1 == Dimension.DimensionType.Indent)
+			if (endType == Dimension.DimensionType.Indent)
 			{
 				context.Leading.End = context.Trailing.End - borderSpecs.End.Length;
 				eo.End = context.Leading.End + br.End.Width +
@@ -563,15 +563,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 								grid.GridRows[i + k][iterator.SlotCursor - 1].parentCell = cellArea;
 							}
 
-							double d5 = grid.columnPositions[iterator.SlotCursor - 1];
-							double d6 = grid.columnPositions[iterator.SlotCursor +
+							double columnStart = grid.columnPositions[iterator.SlotCursor - 1];
+							double columnEnd = grid.columnPositions[iterator.SlotCursor +
 							cell.ColumnSpanValue - 1];
 
 							LayoutState cellContext = context.Clone();
 							double startOffset = CellStartOffset(cell);
 							double offsets = startOffset + CellEndOffset(cell);
-							cellContext.Leading.Start -= d5 + startOffset;
-							cellContext.Leading.End = d6 - cellContext.Leading.Start - d5 - offsets;
+							cellContext.Leading.Start -= columnStart + startOffset;
+							cellContext.Leading.End = columnEnd - cellContext.Leading.Start - columnStart - offsets;
 							cellContext.Leading.CrossStart -= offset;
 
 							cellContext.Initial = new SpaceSpecifier(context.Initial);
@@ -667,16 +667,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 			contentWidth = grid.columnPositions[grid.ColumnCountValue] -
 			areaLayout.BorderArea.Start;
 
-			LayoutState context1 = context.Clone();
-			context1.Initial = context1.Working = context1.Final =
+			LayoutState headerFooterContext = context.Clone();
+			headerFooterContext.Initial = headerFooterContext.Working = headerFooterContext.Final =
 			new SpaceSpecifier(0d, false, FuzzyNumber.None);
-			context1.Current = new SpaceSpecifier(0d, false, FuzzyNumber.None);
-			context1.Floats = new BreakChain.MultiWidthChain(double.NaN);
+			headerFooterContext.Current = new SpaceSpecifier(0d, false, FuzzyNumber.None);
+			headerFooterContext.Floats = new BreakChain.MultiWidthChain(double.NaN);
 
 			omitHeaderAtBreak = element[XslFoSchema.TableOmitHeaderAtBreakAttribute].Type == 1;
 			omitFooterAtBreak = element[XslFoSchema.TableOmitFooterAtBreakAttribute].Type == 1;
-			context1.Run.Column = 2f;
-			CellStyle.ApplyKeepTogether(ref context1.Run);
+			headerFooterContext.Run.Column = 2f;
+			CellStyle.ApplyKeepTogether(ref headerFooterContext.Run);
 
 			ItemList stackStart = null;
 			ItemList stackEnd = null;
@@ -686,7 +686,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				if (isContinuation || !omitHeaderAtBreak)
 				{
-					FormatHeaderOrFooter(context1, sequence, true, false, stackStart,
+					FormatHeaderOrFooter(headerFooterContext, sequence, true, false, stackStart,
 					stackEnd, stackBefore);
 				}
 			}
@@ -701,12 +701,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					stackStart = new ItemList();
 					stackEnd = new ItemList();
-					stackEnd.AddRange(context1.State.CarriedItems, false);
-					stackEnd.AddRange(context1.State.PendingItems, false);
+					stackEnd.AddRange(headerFooterContext.State.CarriedItems, false);
+					stackEnd.AddRange(headerFooterContext.State.PendingItems, false);
 					stackBefore = new ItemList();
-					stackBefore.AddRange(context1.State.PendingItems, false);
+					stackBefore.AddRange(headerFooterContext.State.PendingItems, false);
 				}
-				FormatHeaderOrFooter(context1, sequence, false, flag, stackStart, stackEnd,
+				FormatHeaderOrFooter(headerFooterContext, sequence, false, flag, stackStart, stackEnd,
 					stackBefore);
 			}
 			if (headerGroup != null) {
@@ -760,7 +760,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				currentColumn = grid.HeaderRowIndex + 1;
 			}
 			LayoutState rowContext = null;
-			ISplittable n9 = null, previousGroup = null;
+			ISplittable previousRow = null, previousGroup = null;
 
 			LayoutHelper.ColumnBalancer.Column[] balancerColumns = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
 			for(int i = 0; i < grid.ColumnCountValue; i++)
@@ -768,7 +768,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				balancerColumns[i] = new LayoutHelper.ColumnBalancer.Column();
 			}
 
-			bool flag6 = false;
+			bool rowAdded = false;
 			lastColumn = currentColumn;
 			int rowInGroup = 0;
 
@@ -840,14 +840,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 							grid.GridRows[currentColumn + k][sequence.SlotCursor - 1].parentCell = tn;
 						}
 
-						double d5 = grid.columnPositions[sequence.SlotCursor - 1];
-						double d6 = grid.columnPositions[sequence.SlotCursor + cell.ColumnSpanValue - 1];
+						double columnStart = grid.columnPositions[sequence.SlotCursor - 1];
+						double columnEnd = grid.columnPositions[sequence.SlotCursor + cell.ColumnSpanValue - 1];
 						var cellContext = rowContext.Clone();
 						cellContext.Leading = cellContext.Leading.Clone();
 						double clampOfStart = CellStartOffset(cell);
 						double clampOfEnd = clampOfStart + CellEndOffset(cell);
-						cellContext.Leading.Start -= d5 + clampOfStart;
-						cellContext.Leading.End = d6 - cellContext.Leading.Start - d5 - clampOfEnd;
+						cellContext.Leading.Start -= columnStart + clampOfStart;
+						cellContext.Leading.End = columnEnd - cellContext.Leading.Start - columnStart - clampOfEnd;
 						cellContext.Leading.CrossStart -= offset;
 
 						cellContext.Initial = new SpaceSpecifier(context.Initial);
@@ -857,7 +857,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						cellContext.Final = new SpaceSpecifier(context.Final);
 						cellContext.Final.Add += cellContext.Final.ConsumeLength(-1d) + offset;
 						cellContext.Current = new SpaceSpecifier(ColumnOffset(currentColumn),
-							!flag6 ?
+							!rowAdded ?
 							context.Current.IsConditional : false, FuzzyNumber.None);
 						cellContext.Floats = new BreakChain.ConstrainedChain(double.NaN, this);
 						cellContext.Floats.Add(context.Run, null, tn);
@@ -872,9 +872,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 							tn.LayoutContext = cellContext.Floats;
 							BreakChain.MultiWidthChain widthChain = cellContext.Floats as BreakChain.MultiWidthChain;
 							LayoutItem[] acontext = new LayoutItem[widthChain.Count];
-							for(int j2 = 0; j2 < widthChain.Count; j2++)
+							for(int itemIndex = 0; itemIndex < widthChain.Count; itemIndex++)
 							{
-								acontext[j2] = widthChain[j2];
+								acontext[itemIndex] = widthChain[itemIndex];
 							}
 
 							balancerColumns[sequence.SlotCursor - 1].Add(0d, acontext);
@@ -891,7 +891,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					rowArea.Placement.OuterArea.CrossEnd +=
 					ColumnExtent(currentColumn);
 					groupArea.Add(rowArea);
-					flag6 = true;
+					rowAdded = true;
 					offset += ColumnExtent(currentColumn);
 					rowInGroup++;
 					if(rowInGroup >= gridGroup.Rows.Count)
@@ -916,7 +916,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 					if(sequence.SequenceStep + 1 < grid.RowCount)
 					{
-						n9 = rowArea;
+						previousRow = rowArea;
 						rowArea = grid.GridRows[sequence.SequenceStep + 1].Owner.CreateForParent(groupArea);
 						rowArea.ColumnIndex = sequence.SequenceStep + 1;
 						rowArea.Offset = offset - groupArea.Offset;
@@ -956,13 +956,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 							 this, true);
 						}
 
-						if (n9 == null || ((object)n9.Parent == (object)rowArea.Parent && !flag))
+						if (previousRow == null || ((object)previousRow.Parent == (object)rowArea.Parent && !flag))
 						{
 							if((object)context.Floats.Last == (object)lastItem)
-								context.Floats.Add(context.Run, n9, null);
+								context.Floats.Add(context.Run, previousRow, null);
 							else
 							{
-								context.Floats.Last.Source = n9;
+								context.Floats.Last.Source = previousRow;
 								context.Floats.Last.Constraint.Restore(
 								ref context.Run);
 							}
@@ -998,11 +998,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							balancerColumns[j] = new LayoutHelper.ColumnBalancer.Column();
 						}
-						if(n9 != null && currentColumn != grid.RowCount - 1)
+						if(previousRow != null && currentColumn != grid.RowCount - 1)
 						{
-							n9.Properties.ApplyKeepWithNext(ref rowContext.Run);
-							n9.Properties.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
-							LayoutHelper.AddEndChildren(rowContext, n9);
+							previousRow.Properties.ApplyKeepWithNext(ref rowContext.Run);
+							previousRow.Properties.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
+							LayoutHelper.AddEndChildren(rowContext, previousRow);
 						}
 						else
 						{
@@ -1196,14 +1196,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 		bool flag1, LayoutState context)
 		{
 			space = new SpaceSpecifier(space);
-			var flag2 = false;
+			var discardable = false;
 
 			if(flag1)
 			{
 				space.Add += Offset -
 				areaLayout.ResolvedOuterArea.CrossStart -
 				space.Combine(areaLayout.ResolvedSpacing.BlockBefore,
-				areaLayout.ResolvedLengths.Before, beforeSpace, flag2);
+				areaLayout.ResolvedLengths.Before, beforeSpace, discardable);
 				value = space.Add - space.Value.Minimum;
 				if(flag)
 				{
@@ -1222,7 +1222,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				space.Add += Offset -
 				areaLayout.ResolvedOuterArea.CrossStart + space.Combine(areaLayout.ResolvedSpacing.BlockAfter,
 				areaLayout.ResolvedLengths.After, afterSpace,
-				flag2);
+				discardable);
 				value = space.Add + areaLayout.OuterArea.CrossExtent + space.Value.Minimum;
 				if(flag)
 				{
@@ -1683,12 +1683,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 				position.X, position.Y);
 			foreach(RowGroup group in _rows.Groups)
 			{
-				Point2D vector1 = vector + writingMode.EndVector * (group.Offset - areaLayout.BeforeEdge);
-				painter.PaintBackground(vector1, group.Placement.BorderArea, group.Element);
+				Point2D groupPosition = vector + writingMode.EndVector * (group.Offset - areaLayout.BeforeEdge);
+				painter.PaintBackground(groupPosition, group.Placement.BorderArea, group.Element);
 				foreach(Row row in group.Rows)
 				{
-					Point2D vector2 = vector1 + writingMode.EndVector * (row.Offset - group.Placement.BeforeEdge);
-					painter.PaintBackground(vector2, row.Placement.BorderArea, row.Element);
+					Point2D rowPosition = groupPosition + writingMode.EndVector * (row.Offset - group.Placement.BeforeEdge);
+					painter.PaintBackground(rowPosition, row.Placement.BorderArea, row.Element);
 				}
 			}
 		}
@@ -1780,19 +1780,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 		FlowBox IArea.ToOuter(FlowBox box)
 		{
-			var n00 = blockOffset - parent.FlowRange.CrossStart;
+			var shift = blockOffset - parent.FlowRange.CrossStart;
 			box = box.Clone();
-			box.CrossStart += n00;
-			box.CrossEnd -= n00;
+			box.CrossStart += shift;
+			box.CrossEnd -= shift;
 			return box;
 		}
 
 		FlowBox IArea.ToInner(FlowBox box)
 		{
-			double n00 = blockOffset - parent.FlowRange.CrossStart;
+			double shift = blockOffset - parent.FlowRange.CrossStart;
 			box = box.Clone();
-			box.CrossStart -= n00;
-			box.CrossEnd += n00;
+			box.CrossStart -= shift;
+			box.CrossEnd += shift;
 			return box;
 		}
 
@@ -2072,9 +2072,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				bool noBody = i == rowGroups.Count;
 				if(noBody)
 				{
-					string s2 = "There is no valid fo:table-body in fo:table.";
+					string message = "There is no valid fo:table-body in fo:table.";
 					table.TableBox.Diagnostics.Warnings.Add(new
-					Warning(s2, "FO", ErrorLocation.Create(table.element)));
+					Warning(message, "FO", ErrorLocation.Create(table.element)));
 					headerIndex = -1;
 				}
 
@@ -2093,9 +2093,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 				if(rowGroups.Count == 0)
 				{
-					string s3 = "There is no valid contents in fo:table.";
+					string message = "There is no valid contents in fo:table.";
 					table.TableBox.Diagnostics.Warnings.Add(new
-					Warning(s3, "FO", ErrorLocation.Create(table.element)));
+					Warning(message, "FO", ErrorLocation.Create(table.element)));
 					return;
 				}
 				columnCount = MaxCellCount();
@@ -2159,9 +2159,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 			protected void TrimSpans()
 			{
 				int myCount = 0;
-				int n00 = GridRows.Count;
+				int rowCount = GridRows.Count;
 				int[] lastCellIndices = new int[GridRows.Count];
-				for(int i = 0; i < n00 && myCount < columnCount - 1; i++)
+				for(int i = 0; i < rowCount && myCount < columnCount - 1; i++)
 				{
 					GridRow row = gridRows[i];
 					int k = row.Cells.Count - 1;
@@ -2174,21 +2174,21 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 				if(myCount < columnCount - 1)
 				{
-					for(int i = 0; i < n00 && myCount < columnCount - 1; i++)
+					for(int i = 0; i < rowCount && myCount < columnCount - 1; i++)
 					{
-						GridRow row1 = gridRows[i];
-						int k1 = lastCellIndices[i];
-						if(myCount < row1.Count)
+						GridRow row = gridRows[i];
+						int lastCellIndex = lastCellIndices[i];
+						if(myCount < row.Count)
 						{
-							row1.Cells.RemoveRange(myCount + 1, row1.Cells.Count -
+							row.Cells.RemoveRange(myCount + 1, row.Cells.Count -
 							myCount - 1);
-							if(row1[myCount] != null && row1[myCount].ColumnSpanValue > 1)
+							if(row[myCount] != null && row[myCount].ColumnSpanValue > 1)
 							{
-								row1[myCount].IsFirstRow = true;
+								row[myCount].IsFirstRow = true;
 
-								for(int n9 = myCount - k1 + 1, l = 0; l < n9; l++)
+								for(int spanCount = myCount - lastCellIndex + 1, l = 0; l < spanCount; l++)
 								{
-									row1[k1 + l].ColumnSpanValue = n9;
+									row[lastCellIndex + l].ColumnSpanValue = spanCount;
 								}
 							}
 						}
@@ -2428,21 +2428,21 @@ using Dalronia.Xml.FO.Layout.Markers;
 						cell.IsFirstRow = false;
 					}
 
-					for(int i2 = 1; i2 <= j; i2++)
+					for(int spanRow = 1; spanRow <= j; spanRow++)
 					{
 						FoElement rowNode = null;
 						GridRow section;
-						if(rowIndex + i2 - 1 >= RowCount)
+						if(rowIndex + spanRow - 1 >= RowCount)
 						{
-							if(i2 == 1)
+							if(spanRow == 1)
 							{
 								rowNode = node;
 							}
 							gridRows.Add(CreateRow(rowNode, rowGroups[rowGroups.Count - 1] as GridRowGroup));
 						}
-						else if(i2 == 1)
+						else if(spanRow == 1)
 						{
-							section = gridRows[rowIndex + i2 - 1];
+							section = gridRows[rowIndex + spanRow - 1];
 							if(section.Element == null && node != null)
 							{
 								section.SetElement(node);
@@ -2450,13 +2450,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 
 						GridCell copy = cell.Clone();
-						if(i2 != 1)
+						if(spanRow != 1)
 						{
 							copy.HasContentFlag = true;
-							copy.RowSpanValue -= i2 - 1;
+							copy.RowSpanValue -= spanRow - 1;
 							copy.IsFirstRow = l == 1;
-							PlaceCell(rowIndex + i2 - 1, columnIndex, copy, null);
-							if(i2 == j)
+							PlaceCell(rowIndex + spanRow - 1, columnIndex, copy, null);
+							if(spanRow == j)
 							{
 								copy.IsTrailing = true;
 							}
@@ -2464,16 +2464,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						for(int k = 2; k <= l; k++)
 						{
-							PlaceCell(rowIndex + i2 - 1, columnIndex + k - 1, copy, null);
+							PlaceCell(rowIndex + spanRow - 1, columnIndex + k - 1, copy, null);
 							if(k == l)
 							{
 								copy.IsFirstRow = true;
 							}
-							if(i2 == 1)
+							if(spanRow == 1)
 							{
 								copy.IsLeading = true;
 							}
-							if(i2 == j)
+							if(spanRow == j)
 							{
 								copy.IsTrailing = true;
 							}
@@ -2511,19 +2511,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 							true);
 							if(node[XslFoSchema.VisibilityAttribute].Type != 1)
 							{
-								for(int i2 = 0; i2 < RowCount; i2++)
+								for(int row = 0; row < RowCount; row++)
 								{
-									ArrayList alist = gridRows[i2].Cells;
-									if(alist != null && i2 < alist.Count)
+									ArrayList alist = gridRows[row].Cells;
+									if(alist != null && row < alist.Count)
 									{
-										for(int k1 = k; k1 < k + idx && k1 <
-										alist.Count; k1++)
+										for(int column = k; column < k + idx && column <
+										alist.Count; column++)
 										{
-											FoElement n00 = alist[k1]
+											FoElement cellElement = alist[column]
 												as FoElement;
-											if(n00 != null)
+											if(cellElement != null)
 											{
-												n00.Attributes[XslFoSchema.VisibilityAttribute] =
+												cellElement.Attributes[XslFoSchema.VisibilityAttribute] =
 												node[XslFoSchema.VisibilityAttribute];
 											}
 										}
@@ -2571,7 +2571,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							new GridColumnSpec(node, table, spanned, writingMode);
 							spanRows[columnIndex] = spec;
 							columnIndex++;
-							for(int j1 = 2; j1 <= spanned; j1++)
+							for(int spannedColumn = 2; spannedColumn <= spanned; spannedColumn++)
 							{
 								if(columnIndex >= columnCount)
 								{
@@ -2598,20 +2598,20 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							if(spanRows[k] == null)
 							{
-								int l1 = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsRepeatedAttribute,
+								int repeated = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsRepeatedAttribute,
 								colNode, -1, true);
-								int l2 = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute,
+								int spanned = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute,
 								colNode, -1, true);
-								for(int k1 = k, j2 = 1; j2 <= l1 && k1 <
-								columnCount; j2++)
+								for(int columnIndex = k, l = 1; l <= repeated && columnIndex <
+								columnCount; l++)
 								{
 									GridColumnSpec spec =
-									new GridColumnSpec(colNode, table, l2, writingMode);
-									spanRows[k1] = spec;
-									k1++;
-									for(int l3 = 2; l3 <= l2 && k1 < columnCount; k1++, l3++)
+									new GridColumnSpec(colNode, table, spanned, writingMode);
+									spanRows[columnIndex] = spec;
+									columnIndex++;
+									for(int spannedColumn = 2; spannedColumn <= spanned && columnIndex < columnCount; columnIndex++, spannedColumn++)
 									{
-										spanRows[k1] = spec.Clone();
+										spanRows[columnIndex] = spec.Clone();
 									}
 								}
 								flag = true;
@@ -2647,8 +2647,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					columnOffsets = new double[columnCount + 1];
 					double d = GetColumnWidth(state, phase);
-					bool flag2 = double.IsNaN(d) || d == 0d;
-					bool flag3 = flag2 ||
+					bool widthUndefined = double.IsNaN(d) || d == 0d;
+					bool autoLayout = widthUndefined ||
 					table.element[XslFoSchema.TableLayoutAttribute].Type == 1;
 					remainingWidth = d;
 
@@ -2666,7 +2666,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 					double[] rd_width = null;
 
-					FlowBox cliprect, cliprect1;
+					FlowBox cliprect, narrowedRect;
 					if(table.FlowRange == null)
 					{
 						cliprect = FlowBox.Create(table.BlockProgression, 0d, 0d,
@@ -2675,12 +2675,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 					}
 					else if(remainingWidth < table.FlowRange.MainExtent)
 					{
-						cliprect1 = FlowBox.Create(table.BlockProgression,
+						narrowedRect = FlowBox.Create(table.BlockProgression,
 						table.FlowRange.CrossStart,
 						table.FlowRange.CrossEnd,
 						table.FlowRange.Start,
 						remainingWidth - table.FlowRange.Start);
-						table.Placement.Arrange(cliprect1, table);
+						table.Placement.Arrange(narrowedRect, table);
 					}
 					if(spanRows != null)
 					{
@@ -2693,19 +2693,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 									as GridColumnSpec;
 								if(spec != null)
 								{
-									double d1 = spec.Owner.Properties
+									double columnWidth = spec.Owner.Properties
 										.SpaceBefore(remainingWidth);
-									if(double.IsNaN(d1) || spec.SpanCount > 1)
+									if(double.IsNaN(columnWidth) || spec.SpanCount > 1)
 									{
-										d1 = -1d;
+										columnWidth = -1d;
 									}
-									rd_width[i] = d1;
+									rd_width[i] = columnWidth;
 									for(int j = 1;
 									j < Math.Min(spec.SpanCount,
 									rd_width.Length - i - 1);
 									i++, j++)
 									{
-										rd_width[i + j] = d1;
+										rd_width[i + j] = columnWidth;
 									}
 								}
 								else
@@ -2715,10 +2715,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 							}
 						}
 					}
-					if(flag3)
+					if(autoLayout)
 					{
 						//Distribute left over space for unspecified widths.
-						DistributeWidths(state, rd_width, flag2, phase);
+						DistributeWidths(state, rd_width, widthUndefined, phase);
 					}
 					else
 					{
@@ -2746,12 +2746,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 								GridCell firstRowCell = gridRows[0][i];
 								if(firstRowCell != null)
 								{
-									double d2 = firstRowCell.Owner.Properties.InlineProgressionDimension.Optimum;
-									if(!double.IsNaN(d2))
+									double cellWidth = firstRowCell.Owner.Properties.InlineProgressionDimension.Optimum;
+									if(!double.IsNaN(cellWidth))
 									{
 										for(int j = 1; j <= firstRowCell.ColumnSpanValue; j++)
 										{
-											columnOffsets[i + j - 1] = d2 / firstRowCell.ColumnSpanValue;
+											columnOffsets[i + j - 1] = cellWidth / firstRowCell.ColumnSpanValue;
 										}
 										remainingWidth -= columnOffsets[i];
 										count++;
@@ -2790,14 +2790,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 										if(columnOffsets[i] == 0d && columnSpec !=
 										null && columnSpec.SpanCount == 1)
 										{
-											double d3 = columnSpec.Owner.Properties
+											double columnWidth = columnSpec.Owner.Properties
 											.SpaceBefore(0d);
-											if(double.IsNaN(d3))
+											if(double.IsNaN(columnWidth))
 											{
-												d3 = 0d;
+												columnWidth = 0d;
 											}
-											columnOffsets[i] = d3;
-											remainingWidth -= d3;
+											columnOffsets[i] = columnWidth;
+											remainingWidth -= columnWidth;
 										}
 									} else
 									{
@@ -2831,7 +2831,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 					}
 
-					double d4 = 0d;
+					double runningOffset = 0d;
 
 					/*
 					 * Replace each column width with the offset of the column
@@ -2844,11 +2844,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							columnOffsets[i] = 0d;
 						}
-						double d1 = d4;
-						d4 += columnOffsets[i];
-						columnOffsets[i] = d1;
+						double columnStart = runningOffset;
+						runningOffset += columnOffsets[i];
+						columnOffsets[i] = columnStart;
 					}
-					columnOffsets[columnCount] = d4;
+					columnOffsets[columnCount] = runningOffset;
 					widthsResolved = true;
 				}
 			}
@@ -2906,12 +2906,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 
 				//Subtract the minimum from the available width
-				double d7 = 0d;
+				double totalMinimumWidth = 0d;
 				for(int i = 0; i < columnCount; i++)
 				{
-					d7 += minimumWidths[i];
+					totalMinimumWidth += minimumWidths[i];
 				}
-				remainingWidth -= d7;
+				remainingWidth -= totalMinimumWidth;
 				if(Math.Abs(remainingWidth) < 0.0001)
 				{
 					remainingWidth = 0d;
@@ -2926,9 +2926,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					if(remainingWidth > 0d)
 					{
-						double d8 = 0d;
+						double excessWidth = 0d;
 						int putme = 0;
-						if(d7 == 0d)
+						if(totalMinimumWidth == 0d)
 						{
 							for(int i = 0; i < columnCount; i++)
 							{
@@ -2940,27 +2940,27 @@ using Dalronia.Xml.FO.Layout.Markers;
 							for(int i = 0; i < columnCount; i++)
 							{
 								double tempIPD = columnOffsets[i] +
-								remainingWidth * (columnOffsets[i] / d7) - 0.001;
+								remainingWidth * (columnOffsets[i] / totalMinimumWidth) - 0.001;
 								if(tempIPD > maximumWidths[i])
 								{
 									columnOffsets[i] = maximumWidths[i];
 									putme++;
-									d8 += tempIPD - maximumWidths[i];
+									excessWidth += tempIPD - maximumWidths[i];
 								}
 								else
 								{
-									columnOffsets[i] += remainingWidth * (columnOffsets[i] / d7) - 0.001;
+									columnOffsets[i] += remainingWidth * (columnOffsets[i] / totalMinimumWidth) - 0.001;
 								}
 							}
 						}
-						if(d8 > 0d)
+						if(excessWidth > 0d)
 						{
 							for(int i = 0; i < columnCount; i++)
 							{
 								if(maximumWidths[i] >
 								columnOffsets[i] || putme == columnCount)
 								{
-									columnOffsets[i] += d8 * (minimumWidths[i] / d7) - 0.001;
+									columnOffsets[i] += excessWidth * (minimumWidths[i] / totalMinimumWidth) - 0.001;
 								}
 							}
 						}
@@ -3386,20 +3386,20 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 							if(spec != null && spec.IsPrimary)
 							{
-								GridCell ctr = ftr[i];
-								GridCell ctr1 = btr[i];
-								if(ctr != null && ctr.IsOrigin && ctr.ColumnSpanValue <= spec.SpanCount)
+								GridCell firstRowCell = ftr[i];
+								GridCell lastRowCell = btr[i];
+								if(firstRowCell != null && firstRowCell.IsOrigin && firstRowCell.ColumnSpanValue <= spec.SpanCount)
 								{
-									if(spec.StartAligned = !ctr.BoxSpan.Before.IsAtLeast(spec.BoxSpan.Before))
+									if(spec.StartAligned = !firstRowCell.BoxSpan.Before.IsAtLeast(spec.BoxSpan.Before))
 									{
-										ctr.BoxSpan.Before = spec.BoxSpan.Before.Clone();
+										firstRowCell.BoxSpan.Before = spec.BoxSpan.Before.Clone();
 									}
 								}
-								if(ctr1 != null && ctr1.IsOrigin && ctr1.ColumnSpanValue <= spec.SpanCount)
+								if(lastRowCell != null && lastRowCell.IsOrigin && lastRowCell.ColumnSpanValue <= spec.SpanCount)
 								{
-									if(spec.EndAligned = !ctr1.BoxSpan.After.IsAtLeast(spec.BoxSpan.After))
+									if(spec.EndAligned = !lastRowCell.BoxSpan.After.IsAtLeast(spec.BoxSpan.After))
 									{
-										ctr1.BoxSpan.After = spec.BoxSpan.After.Clone();
+										lastRowCell.BoxSpan.After = spec.BoxSpan.After.Clone();
 									}
 								}
 							}
@@ -4136,13 +4136,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 				int temp = 0;
 				for(; i < Groups.Count; i++)
 				{
-					RowGroup s1 =
+					RowGroup group =
 					Groups[i] as RowGroup;
-					if(rowIndex < temp + s1.Rows.Count)
+					if(rowIndex < temp + group.Rows.Count)
 					{
-						return s1.Rows[rowIndex - temp] as Row;
+						return group.Rows[rowIndex - temp] as Row;
 					}
-					temp += s1.Rows.Count;
+					temp += group.Rows.Count;
 				}
 				return null;
 			}
@@ -4198,9 +4198,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				int i;
 				bool started = false;
-				ArrayList tfa0 = groups.Clone() as ArrayList;
+				ArrayList originalGroups = groups.Clone() as ArrayList;
 
-				foreach(RowGroup group in tfa0)
+				foreach(RowGroup group in originalGroups)
 				{
 					if((i = group.Rows.IndexOf(splitRow)) != -1)
 					{
