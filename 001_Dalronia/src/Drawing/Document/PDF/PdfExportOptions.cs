@@ -39,117 +39,117 @@ namespace Dalronia.Drawing.Document.PDF
         /// </summary>
         protected override void Load(ConfigNode.ConfigElement element)
         {
-            ConfigNode.ConfigElement n = element.GetSection("pdf-output", false);
-            if (n != null)
+            ConfigNode.ConfigElement section = element.GetSection("pdf-output", false);
+            if (section != null)
             {
-                ConfigNode.ConfigElement n2 = n.GetPropertyGroup("fonts", false);
-                if (n2 != null)
+                ConfigNode.ConfigElement group = section.GetPropertyGroup("fonts", false);
+                if (group != null)
                 {
-                    string str = n2["type1"];
-                    if ((str != null) && (str.Length > 0))
+                    string value = group["type1"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
-                            this.type1Fonts = UnitConverter.Parse2(str);
+                            this.type1Fonts = UnitConverter.Parse2(value);
                         }
                         catch
                         {
                         }
                     }
-                    str = n2["type1-only"];
-                    if ((str != null) && (str.Length > 0))
+                    value = group["type1-only"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
-                            this.onlyType1Fonts = UnitConverter.Parse2(str);
+                            this.onlyType1Fonts = UnitConverter.Parse2(value);
                         }
                         catch
                         {
                         }
                     }
-                    str = n2["subsets"];
-                    if ((str != null) && (str.Length > 0))
+                    value = group["subsets"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
-                            this.makeSubsets = UnitConverter.Parse2(str);
+                            this.makeSubsets = UnitConverter.Parse2(value);
                         }
                         catch
                         {
                         }
                     }
-                    str = n2["embed"];
-                    if ((str != null) && (str.Length > 0))
+                    value = group["embed"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
-                            this.embedSystemFonts = UnitConverter.Parse2(str);
+                            this.embedSystemFonts = UnitConverter.Parse2(value);
                         }
                         catch
                         {
                         }
                     }
-                    str = n2["embed-always"];
-                    if ((str != null) && (str.Length > 0))
+                    value = group["embed-always"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
-                            this.embedSystemFontsAlways = UnitConverter.Parse2(str);
+                            this.embedSystemFontsAlways = UnitConverter.Parse2(value);
                         }
                         catch
                         {
                         }
                     }
                 }
-                n2 = n.GetPropertyGroup("conformance", false);
-                if (n2 != null)
+                group = section.GetPropertyGroup("conformance", false);
+                if (group != null)
                 {
-                    string str2 = n2["level"];
-                    if ((str2 != null) && (str2.Length > 0))
+                    string value = group["level"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
-                            this.conformance = ConformanceHandler.ParseConformance(str2);
+                            this.conformance = ConformanceHandler.ParseConformance(value);
                         }
                         catch
                         {
                         }
                     }
-                    str2 = n2["output-condition"];
-                    if ((str2 != null) && (str2.Length > 0))
+                    value = group["output-condition"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
                             // The condition name is taken as it is, without checking it against
                             // the ICC store. Lookups elsewhere therefore test ContainsKey before
                             // reading an entry.
-                            this.outputCondition = str2;
+                            this.outputCondition = value;
                         }
                         catch
                         {
                         }
                     }
-                    str2 = n2["output-profile"];
-                    if ((str2 != null) && (str2.Length > 0))
+                    value = group["output-profile"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
-                            this.outputProfile = str2;
+                            this.outputProfile = value;
                         }
                         catch
                         {
                         }
                     }
                 }
-                n2 = n.GetPropertyGroup("images", false);
-                if (n2 != null)
+                group = section.GetPropertyGroup("images", false);
+                if (group != null)
                 {
-                    string str3 = n2["ignore-opacity"];
-                    if ((str3 != null) && (str3.Length > 0))
+                    string value = group["ignore-opacity"];
+                    if ((value != null) && (value.Length > 0))
                     {
                         try
                         {
-                            this.ignoreImageOpacity = UnitConverter.Parse2(str3);
+                            this.ignoreImageOpacity = UnitConverter.Parse2(value);
                         }
                         catch
                         {
@@ -222,13 +222,13 @@ namespace Dalronia.Drawing.Document.PDF
             // the level's color-space rule is listed, in registry order.
             ArrayList list = new ArrayList();
             list.Add("(custom)");
-            foreach (IccStore.IccRegistry n in this.iccStore.registries)
+            foreach (IccStore.IccRegistry registry in this.iccStore.registries)
             {
-                foreach (IccStore.IccProfileEntry n2 in n.profiles)
+                foreach (IccStore.IccProfileEntry profile in registry.profiles)
                 {
-                    if (this.IsColorSpaceAllowed(n2.model))
+                    if (this.IsColorSpaceAllowed(profile.model))
                     {
-                        list.Add(n2.name);
+                        list.Add(profile.name);
                     }
                 }
             }
@@ -285,11 +285,11 @@ namespace Dalronia.Drawing.Document.PDF
             // Each axis is clamped to MaxImageResolution on its own. For example, 600x300 with a
             // maximum of 300 becomes 300x300 and the method returns true. The result is true only
             // if at least one value was lowered.
-            double num = Math.Min((double) this.imageSettings.MaxImageResolution, horizontalResolution);
-            double num2 = Math.Min((double) this.imageSettings.MaxImageResolution, verticalResolution);
-            bool flag = ((num != horizontalResolution) || (num2 != verticalResolution)) ? true : false;
-            horizontalResolution = num;
-            verticalResolution = num2;
+            double clampedHorizontal = Math.Min((double) this.imageSettings.MaxImageResolution, horizontalResolution);
+            double clampedVertical = Math.Min((double) this.imageSettings.MaxImageResolution, verticalResolution);
+            bool flag = ((clampedHorizontal != horizontalResolution) || (clampedVertical != verticalResolution)) ? true : false;
+            horizontalResolution = clampedHorizontal;
+            verticalResolution = clampedVertical;
             return flag;
         }
 
