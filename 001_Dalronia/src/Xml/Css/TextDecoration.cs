@@ -30,15 +30,15 @@ namespace Dalronia.XML.Css
         /// </summary>
         private static void Parse(XmlReaderBase source, ElementInfo context, IXmlNode node)
         {
-            TextSlice str = source.AttributeValue.Trim();
-            string str2 = str.ToString();
-            if (str2 != null)
+            TextSlice value = source.AttributeValue.Trim();
+            string text = value.ToString();
+            if (text != null)
             {
                 // Inherit and none are matched against the whole trimmed value, so they cannot be
                 // combined with other keywords.
-                if (!(str2 == "inherit"))
+                if (!(text == "inherit"))
                 {
-                    if (str2 == "none")
+                    if (text == "none")
                     {
                         node.Attributes.Add(source.CurrentAttributeTag, new TextDecoration(false, false, false, false));
                         return;
@@ -53,17 +53,17 @@ namespace Dalronia.XML.Css
             // An empty value skips the loop and stores a decoration with all flags false, the same
             // as "none".
             int index = 0;
-            bool flag = false;
-            bool flag2 = false;
-            bool flag3 = false;
-            bool flag4 = false;
+            bool underline = false;
+            bool overline = false;
+            bool lineThrough = false;
+            bool blink = false;
             while (true)
             {
-                if (index < str.Length)
+                if (index < value.Length)
                 {
                     // Reads one identifier from index and advances it; null means no identifier
                     // starts there.
-                    StringBuilder builder = CssValueParser.ReadIdentifier(str, ref index);
+                    StringBuilder builder = CssValueParser.ReadIdentifier(value, ref index);
                     if (builder != null)
                     {
                         string word = builder.ToString();
@@ -71,22 +71,22 @@ namespace Dalronia.XML.Css
                         {
                             if (word == "underline")
                             {
-                                flag = true;
+                                underline = true;
                                 continue;
                             }
                             if (word == "overline")
                             {
-                                flag2 = true;
+                                overline = true;
                                 continue;
                             }
                             if (word == "line-through")
                             {
-                                flag3 = true;
+                                lineThrough = true;
                                 continue;
                             }
                             if (word == "blink")
                             {
-                                flag4 = true;
+                                blink = true;
                                 continue;
                             }
                         }
@@ -97,9 +97,9 @@ namespace Dalronia.XML.Css
                     }
                 }
                 // Leftover text that is not an identifier also rejects the value.
-                if (index >= str.Length)
+                if (index >= value.Length)
                 {
-                    node.Attributes.Add(source.CurrentAttributeTag, new TextDecoration(flag, flag2, flag3, flag4));
+                    node.Attributes.Add(source.CurrentAttributeTag, new TextDecoration(underline, overline, lineThrough, blink));
                 }
                 else
                 {
