@@ -278,35 +278,35 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				offsets.Sort();
 
 				uint currentPos = 0;
-				int j2 = 0;
+				int cutIndex = 0;
 				ttf.Position = 0;
 				// A sentinel beyond the end lets the final run reach the last byte of the file.
 				offsets.Add((uint)(ttf.Length + 1));
 
-				while (j2 < offsets.Count)
+				while (cutIndex < offsets.Count)
 				{
-					// Advances j2 to the first cut point more than chunkSize past the current
-					// position; j2 - 1 is then the furthest one that fits.
-					while (j2 < offsets.Count)
+					// Advances cutIndex to the first cut point more than chunkSize past the current
+					// position; cutIndex - 1 is then the furthest one that fits.
+					while (cutIndex < offsets.Count)
 					{
-						if ((uint)offsets[j2] - currentPos > chunkSize)
+						if ((uint)offsets[cutIndex] - currentPos > chunkSize)
 							break;
-						++j2;
+						++cutIndex;
 					}
 
-					if ((uint)offsets[j2 - 1] == currentPos)
-						++j2;
+					if ((uint)offsets[cutIndex - 1] == currentPos)
+						++cutIndex;
 
 					// A single span longer than chunkSize cannot be cut, so it is written whole
 					// as one string.
-					if ((uint)offsets[j2 - 1] - currentPos > chunkSize)
+					if ((uint)offsets[cutIndex - 1] - currentPos > chunkSize)
 					{
-						int spanLen = (int)((uint)offsets[j2 - 1] - currentPos);
+						int spanLen = (int)((uint)offsets[cutIndex - 1] - currentPos);
 						if (spanLen > buf.Length)
 							buf = new byte[spanLen];
 						readLen = ttf.Read(buf, 0, spanLen);
-						currentPos = (uint)offsets[j2 - 1];
-						++j2;
+						currentPos = (uint)offsets[cutIndex - 1];
+						++cutIndex;
 						writer.Write('<');
 						for (int k = 0; k < readLen; k++)
 						{
@@ -323,8 +323,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 					else
 					{
-						readLen = ttf.Read(buf, 0, (int)((uint)offsets[j2 - 1] - currentPos));
-						currentPos = (uint)offsets[j2 - 1];
+						readLen = ttf.Read(buf, 0, (int)((uint)offsets[cutIndex - 1] - currentPos));
+						currentPos = (uint)offsets[cutIndex - 1];
 						writer.Write('<');
 						for (int k = 0; k < readLen; k++)
 						{
@@ -383,16 +383,16 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			writer.Write("%%Pages: ");
 			writer.WriteLine(PageCount.ToString());
 			writer.Flush();
-			Stream str = null;
+			Stream procSet = null;
 			foreach (string name in Assembly.GetExecutingAssembly().GetManifestResourceNames())
 				if (name.EndsWith("ProcSet.txt"))
 				{
-					str = Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
+					procSet = Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
 					break;
 				}
 			byte[] b = new byte[3000];
-			int _number = str.Read(b, 0, b.Length);
-			stream.Write(b, 0, _number);
+			int bytesRead = procSet.Read(b, 0, b.Length);
+			stream.Write(b, 0, bytesRead);
 		}
 		#endregion
 
@@ -641,13 +641,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public string NextImageName()
 		{
 			imageCount++;
-			string text1;
+			string numberText;
 			if (imageCount < 10)
-				text1 = '0' + imageCount.ToString();
+				numberText = '0' + imageCount.ToString();
 			else
-				text1 = imageCount.ToString();
+				numberText = imageCount.ToString();
 
-			string name = "PS_FormImage" + text1;
+			string name = "PS_FormImage" + numberText;
 			imageCount--;
 			return name;
 		}
@@ -657,13 +657,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public string NextFormName()
 		{
 			formCount++;
-			string text1;
+			string numberText;
 			if (formCount < 10)
-				text1 = '0' + formCount.ToString();
+				numberText = '0' + formCount.ToString();
 			else
-				text1 = formCount.ToString();
+				numberText = formCount.ToString();
 
-			string name = "PS_Form" + text1;
+			string name = "PS_Form" + numberText;
 			formCount--;
 			return name;
 		}
@@ -687,13 +687,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public string NextFontName()
 		{
 			fontCount++;
-			string text1;
+			string numberText;
 			if (fontCount < 10)
-				text1 = '0' + fontCount.ToString();
+				numberText = '0' + fontCount.ToString();
 			else
-				text1 = fontCount.ToString();
+				numberText = fontCount.ToString();
 
-			string name = "PS_F" + text1;
+			string name = "PS_F" + numberText;
 			fontCount--;
 			return name;
 		}
