@@ -123,26 +123,26 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			i = (int)((Math.Abs(value - i)) * 1000);
 			if (i > 0)
 			{
-				byte b0 = (byte)((i / 100) + 48); i %= 100;
-				byte b1 = (byte)((i / 10) + 48); i %= 10;
-				byte b2 = (byte)(i + 48);
+				byte tenths = (byte)((i / 100) + 48); i %= 100;
+				byte hundredths = (byte)((i / 10) + 48); i %= 10;
+				byte thousandths = (byte)(i + 48);
 				// Trailing zeros are dropped: 1.5 gives 500 and writes "1.5 ", 1.05 gives 50 and
 				// writes "1.05 ". When all three decimals are zero, only the integer part is
 				// written.
-				if (b2 == 48)
+				if (thousandths == 48)
 				{
-					if (b1 == 48)
+					if (hundredths == 48)
 					{
-						if (b0 != 48) { Output.WriteByte(DotByte); Output.WriteByte(b0); }
+						if (tenths != 48) { Output.WriteByte(DotByte); Output.WriteByte(tenths); }
 					}
 					else
 					{
-						Output.WriteByte(DotByte); Output.WriteByte(b0); Output.WriteByte(b1);
+						Output.WriteByte(DotByte); Output.WriteByte(tenths); Output.WriteByte(hundredths);
 					}
 				}
 				else
 				{
-					Output.WriteByte(DotByte); Output.WriteByte(b0); Output.WriteByte(b1); Output.WriteByte(b2);
+					Output.WriteByte(DotByte); Output.WriteByte(tenths); Output.WriteByte(hundredths); Output.WriteByte(thousandths);
 				}
 			}
 			Output.WriteByte(SpaceByte);
