@@ -74,12 +74,12 @@ namespace Dalronia.Css {
                     {
                         // Only the first url( in a value is rewritten, and a missing ")" makes
                         // Substring throw.
-                        int index1 = s[1].IndexOf("url(");
-                        int index2 = s[1].IndexOf(")", index1);
-                        string sURL = s[1].Substring(index1 + 4, index2 - index1 - 4).Trim().Trim('"', '\'');
-                        s[1] = s[1].Remove(index1 + 4, index2 - index1 - 4);
+                        int urlStart = s[1].IndexOf("url(");
+                        int urlEnd = s[1].IndexOf(")", urlStart);
+                        string sURL = s[1].Substring(urlStart + 4, urlEnd - urlStart - 4).Trim().Trim('"', '\'');
+                        s[1] = s[1].Remove(urlStart + 4, urlEnd - urlStart - 4);
                         string newURI = ToAbsoluteUrl(baseURI, sURL);
-                        s[1] = s[1].Insert(index1 + 4, newURI);
+                        s[1] = s[1].Insert(urlStart + 4, newURI);
                         this[s[0].Trim()] = s[1].Trim();
                     }
                 }				
