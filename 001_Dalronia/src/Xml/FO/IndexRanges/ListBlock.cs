@@ -147,9 +147,9 @@ namespace Dalronia.Xml.FO.IndexRanges
                             // Every in-flow label child is pulled back by it, so the first child
                             // that does not fit starts at zero.
                             double value = item.Offset - item.ContentArea.CrossStart - item.Edges.BeforeEdge.Space.Minimum;
-                            foreach (Area item2 in _elements.Label)
+                            foreach (Area child in _elements.Label)
                             {
-                                ISplittable tmp = item2 as ISplittable;
+                                ISplittable tmp = child as ISplittable;
                                 if (tmp != null && tmp.Behavior.IsBlock)
                                 {
                                     tmp.Offset -= value;
@@ -173,12 +173,12 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // The body column is walked the same way as the label column. "left" and "stop"
                 // carry over, so the result covers both columns.
-                int index1 = before ? 0 : _elements.Body.Count - 1;
+                int bodyIndex = before ? 0 : _elements.Body.Count - 1;
                 {
                     {
-                        while (before ? index1 < _elements.Body.Count : index1 > -1)
+                        while (before ? bodyIndex < _elements.Body.Count : bodyIndex > -1)
                         {
-                            ISplittable item = _elements.Body[index1] as ISplittable;
+                            ISplittable item = _elements.Body[bodyIndex] as ISplittable;
                             if (item != null && item.Behavior.IsBlock)
                             {
                                 item.ApplySpace(position, before);
@@ -193,9 +193,9 @@ namespace Dalronia.Xml.FO.IndexRanges
                                     if (before)
                                     {
                                         double value = item.Offset - item.ContentArea.CrossStart - item.Edges.BeforeEdge.Space.Minimum;
-                                        foreach (Area item2 in _elements.Body)
+                                        foreach (Area child in _elements.Body)
                                         {
-                                            ISplittable tmp = item2 as ISplittable;
+                                            ISplittable tmp = child as ISplittable;
                                             if (tmp != null && tmp.Behavior.IsBlock)
                                             {
                                                 tmp.Offset -= value;
@@ -211,7 +211,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                     break;
                                 }
                             }
-                            index1 += (before ? 1 : -1);
+                            bodyIndex += (before ? 1 : -1);
                         }
 
                         // A child that does not fit was found. The item keeps content from that
