@@ -127,23 +127,22 @@ namespace Dalronia.XML
 		{
 			MeasureToken(value, index, ref length);
 			int count = 0;
-			char ch2 = value[index];
-			char c1 = ch2;
-			if (c1 == '"' || c1 == '\'')
+			char ch = value[index];
+			if (ch == '"' || ch == '\'')
 			{
-				count = value.FindMatchingChar(ch2, index);
+				count = value.FindMatchingChar(ch, index);
 			}
 			else
 			{
 				if (length > 0)
 				{
 					count = length;
-					ch2 = value[index + count];
+					ch = value[index + count];
 				}
-				while (char.IsLetterOrDigit(ch2))
+				while (char.IsLetterOrDigit(ch))
 				{
 					count++;
-					ch2 = value[index + count];
+					ch = value[index + count];
 				}
 			}
 			return count;
