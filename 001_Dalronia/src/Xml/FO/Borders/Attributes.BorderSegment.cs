@@ -344,14 +344,14 @@ namespace Dalronia.Xml.FO.Borders
 
 			public static bool operator == (NoneBorder a, NoneBorder b)
 			{
-				bool a1 = a as object == null;
-				bool b1 = b as object == null;
+				bool aIsNull = a as object == null;
+				bool bIsNull = b as object == null;
 
-				if (a1 || b1)
+				if (aIsNull || bIsNull)
 				{
-					if (a1)
+					if (aIsNull)
 					{
-						return b1;
+						return bIsNull;
 					}
 					return false;
 				}
@@ -574,14 +574,14 @@ namespace Dalronia.Xml.FO.Borders
 
 			public static bool operator == (InsetBorder a, InsetBorder b)
 			{
-				bool a1 = a as object == null;
-				bool b1 = b as object == null;
+				bool aIsNull = a as object == null;
+				bool bIsNull = b as object == null;
 
-				if (a1 || b1)
+				if (aIsNull || bIsNull)
 				{
-					if (a1)
+					if (aIsNull)
 					{
-						return b1;
+						return bIsNull;
 					}
 					return false;
 				}
