@@ -460,8 +460,8 @@ namespace Dalronia.Drawing.Documents.PDF
 		{
       // Only the low byte of each code is used, so codes above 255 alias lower ones. For example,
       // 65 and 86 form key 16726, and a stored value of -80 returns -0.08.
-      byte ch1 = (byte)first, ch2 = (byte)second;
-      Int32 position = kerningPairs.BinarySearch((UInt16)(ch1 * 256 + ch2));
+      byte firstByte = (byte)first, secondByte = (byte)second;
+      Int32 position = kerningPairs.BinarySearch((UInt16)(firstByte * 256 + secondByte));
 			if (position >= 0)
         return (Int16)kerningValues[position] / unitsPerEm;
 			else
