@@ -662,7 +662,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			// leave the gaps between words unpainted.
 			if(!context.IsSolid && !context.IsIdle)
 			{
-				double position0 = -1;
+				double segmentStart = -1;
 				SpaceSpecifier lword = new SpaceSpecifier(0d, false, FuzzyNumber.None);
 				LineBuilder charIterator = new LineBuilder(this, lword, direction.IsVertical, pos);
 
@@ -670,10 +670,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				{
 					if(item.CodePoint == 32)
 					{
-						if(position0 >= 0)
+						if(segmentStart >= 0)
 						{
-							context.RecordSegments(position0 * sign + absPos, charIterator.MeasureFrom(lword, pos) * sign + absPos);
-							position0 = -1;
+							context.RecordSegments(segmentStart * sign + absPos, charIterator.MeasureFrom(lword, pos) * sign + absPos);
+							segmentStart = -1;
 						}
 
 						charIterator.Append(item);
@@ -682,18 +682,18 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					{
 						charIterator.Append(item);
 
-						if(position0 < 0)
+						if(segmentStart < 0)
 						{
 							// The segment begins at the left edge of the first glyph after a gap,
 							// which is the pen position minus that glyph's width.
-							position0 = charIterator.MeasureFrom(lword, pos) - item.Width(direction.IsVertical);
+							segmentStart = charIterator.MeasureFrom(lword, pos) - item.Width(direction.IsVertical);
 						}
 					}
 				}
 
-				if (position0 >= 0)
+				if (segmentStart >= 0)
 				{
-					context.RecordSegments(position0 * sign + absPos, charIterator.MeasureFrom(lword, pos) * sign + absPos);
+					context.RecordSegments(segmentStart * sign + absPos, charIterator.MeasureFrom(lword, pos) * sign + absPos);
 				}
 			}
 
@@ -1109,13 +1109,13 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		public BreakFlag Format(LayoutState context, ContentCursor position)
 		{
-			Position position0 = position as Position;
+			Position textPosition = position as Position;
 
-			if(position0 != null && position0.IsFinished())
+			if(textPosition != null && textPosition.IsFinished())
 			{
 				// split is given the full level, mark splitting only when there is overflow, and
 				// permission to overflow unless the layout is splitting.
-				this.split(context, position0, float.MaxValue, context.HasOverflow, !context.IsSplitting);
+				this.split(context, textPosition, float.MaxValue, context.HasOverflow, !context.IsSplitting);
 				
 				if(CanStretch)
 				{
@@ -1127,7 +1127,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Completed);
 				}
 
-				TextShaper.Glyph item = context.Breaker.Get(position0.Index);
+				TextShaper.Glyph item = context.Breaker.Get(textPosition.Index);
 
 				// A glyph with flags equal to 3 at the resume position forces a break after this
 				// run.
@@ -1160,15 +1160,15 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		public bool Width(LayoutState context, ContentCursor position, bool unlimited)
 		{
 			bool resultMask = true;
-			Position position0 = position as Position;
+			Position textPosition = position as Position;
 
-			if(position0 != null && position0.IsFinished())
+			if(textPosition != null && textPosition.IsFinished())
 			{
 				int backUp = context.Floats.Count;
 
 				// A level of negative infinity accepts no break point, so the width is measured
 				// without breaking unless the caller asks for unlimited.
-				this.split(context, position0, unlimited ? float.MaxValue : float.NegativeInfinity, true, false);
+				this.split(context, textPosition, unlimited ? float.MaxValue : float.NegativeInfinity, true, false);
 
 				BreakChain.SingleWidthChain chain = context.Floats as BreakChain.SingleWidthChain;
 
