@@ -59,14 +59,14 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 		{
 			this.contents = contents;
 			// Only the first flow-source-list child is read; any further ones are ignored.
-			FoElement element = base[0, XslFoSchema.FlowSourceListElement];
-			if (element == null || element.Contents == null || element.Contents.Count == 0)
+			FoElement sourceList = base[0, XslFoSchema.FlowSourceListElement];
+			if (sourceList == null || sourceList.Contents == null || sourceList.Contents.Count == 0)
 			{
 				progress.Warnings.Add(new Warning("Fo:flow-source-list with at least one fo:flow-name-specifier is required.", "FO", ErrorLocation.Create(this)));
 				return null;
 			}
-			FoElement element2 = base[0, XslFoSchema.FlowTargetListElement];
-			if (element2 == null || element2.Contents == null || element2.Contents.Count == 0)
+			FoElement targetList = base[0, XslFoSchema.FlowTargetListElement];
+			if (targetList == null || targetList.Contents == null || targetList.Contents.Count == 0)
 			{
 				progress.Warnings.Add(new Warning("Fo:flow-target-list with at least one fo:region-name-specifier  is required.", "FO", ErrorLocation.Create(this)));
 				return null;
@@ -74,13 +74,13 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			this.flowNames = new ArrayList();
 			// A specifier without a name reference only adds a warning and is skipped, so a list
 			// with some bad entries still yields the good names.
-			foreach (object obj in element.Contents)
+			foreach (object obj in sourceList.Contents)
 			{
-				FoElement element3 = (FoElement)obj;
-				ImageMarker reference = element3[XslFoSchema.FlowNameReferenceAttribute] as ImageMarker;
+				FoElement specifier = (FoElement)obj;
+				ImageMarker reference = specifier[XslFoSchema.FlowNameReferenceAttribute] as ImageMarker;
 				if (reference == null)
 				{
-					progress.Warnings.Add(new Warning("Flow-name-reference required.", "FO", ErrorLocation.Create(element3)));
+					progress.Warnings.Add(new Warning("Flow-name-reference required.", "FO", ErrorLocation.Create(specifier)));
 				}
 				else
 				{
@@ -88,17 +88,17 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 				}
 			}
 			this.regionNames = new ArrayList();
-			foreach (object obj2 in element2.Contents)
+			foreach (object obj in targetList.Contents)
 			{
-				FoElement element4 = (FoElement)obj2;
-				ImageMarker reference2 = element4[XslFoSchema.RegionNameReferenceAttribute] as ImageMarker;
-				if (reference2 == null)
+				FoElement specifier = (FoElement)obj;
+				ImageMarker reference = specifier[XslFoSchema.RegionNameReferenceAttribute] as ImageMarker;
+				if (reference == null)
 				{
-					progress.Warnings.Add(new Warning("Region-name-reference required.", "FO", ErrorLocation.Create(element4)));
+					progress.Warnings.Add(new Warning("Region-name-reference required.", "FO", ErrorLocation.Create(specifier)));
 				}
 				else
 				{
-					((ArrayList)this.regionNames).Add(reference2.Name);
+					((ArrayList)this.regionNames).Add(reference.Name);
 				}
 			}
 			// Runs after both loops because every specifier may have been skipped, which leaves an
