@@ -317,8 +317,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					dic["WhitePoint"] = Dalronia.Pdf.PDF.FromValue(new double[] { 0.95045, 1.00000, 1.08905 });
 
 					dic["Gamma"] = Dalronia.Pdf.PDF.FromValue(new double[] { 2.2, 2.2, 2.2 });
-					double[] szArray1 = new double[9] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 };
-					dic["Matrix"] = Dalronia.Pdf.PDF.FromValue(szArray1);
+					double[] matrix = new double[9] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 };
+					dic["Matrix"] = Dalronia.Pdf.PDF.FromValue(matrix);
 
 					arr.Add(dic);
 
@@ -381,9 +381,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					// Font entries are filled in here, after all pages have been flushed, so every
 					// font the content referenced already has a placeholder indirect object whose
 					// value can now be set.
-					foreach (IFont obj2 in fTable.Keys)
+					foreach (IFont font in fTable.Keys)
 					{
-						ApplyFontResource(obj2, fTable);
+						ApplyFontResource(font, fTable);
 					}
 				}
 
@@ -451,12 +451,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						{
 							// Each anchor location becomes a named destination fitting the page
 							// width, scrolled to the anchor's top.
-							ExplicitDestination ad2 = ExplicitDestination.Create(document.Writer[destination.Page.PageNumber]);
-							if (ad2 != null)
+							ExplicitDestination anchorDestination = ExplicitDestination.Create(document.Writer[destination.Page.PageNumber]);
+							if (anchorDestination != null)
 							{
-								ad2.Mode = DestinationFit.Horizontal;
-								ad2.Top = destination.Position.Top;
-								this.document.Pages.NamedDestinations[destination.Name] = ad2;
+								anchorDestination.Mode = DestinationFit.Horizontal;
+								anchorDestination.Top = destination.Position.Top;
+								this.document.Pages.NamedDestinations[destination.Name] = anchorDestination;
 							}
 						}
 					}
@@ -493,22 +493,22 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				}
 				if (this.exporter.AllowsTransparency)
 				{
-					Hashtable hashtable5 = this.resourceTables["Properties"] as Hashtable;
-					if (hashtable5 != null)
+					Hashtable propertyTable = this.resourceTables["Properties"] as Hashtable;
+					if (propertyTable != null)
 					{
 						ArrayList hashtables = new ArrayList();
-						foreach (DictionaryEntry entry2 in hashtable5)
+						foreach (DictionaryEntry propertyEntry in propertyTable)
 						{
 							// Clip groups are collected first so the table is not changed while
 							// being iterated, since GetPropertyObject below may add entries to it.
-							if (entry2.Key is ClipGroup) hashtables.Add(entry2);
+							if (propertyEntry.Key is ClipGroup) hashtables.Add(propertyEntry);
 						}
-						foreach (DictionaryEntry entry3 in hashtables)
+						foreach (DictionaryEntry clipEntry in hashtables)
 						{
 							PdfDictionary ocmd = PdfFactory.CreateDictionary();
-							(entry3.Value as PdfIndirectObject).Direct = ocmd;
+							(clipEntry.Value as PdfIndirectObject).Direct = ocmd;
 							ocmd["Type"] = PdfFactory.CreateName("OCMD");
-							ClipGroup var = (ClipGroup)(entry3.Key);
+							ClipGroup var = (ClipGroup)(clipEntry.Key);
 							bool commit = true;
 							// Only a flat And, Or, NotAnd or NotOr group maps to the simple OCGs
 							// and P form; nested groups and any other kind fall back to a VE
@@ -519,9 +519,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 								case ClipGroup.ClipGroupKind.Or:
 								case ClipGroup.ClipGroupKind.NotAnd:
 								case ClipGroup.ClipGroupKind.NotOr:
-									foreach (IVisibilityRule i2 in var.Items)
+									foreach (IVisibilityRule rule in var.Items)
 									{
-										if (i2 is ClipGroup)
+										if (rule is ClipGroup)
 											commit = false;
 									}
 									break;
@@ -531,12 +531,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							}
 							if (commit)
 							{
-								PdfArray arr2 = PdfFactory.CreateArray();
+								PdfArray memberOcgs = PdfFactory.CreateArray();
 								foreach (IVisibilityRule mb in var.Items)
 								{
-									arr2.Add(GetPropertyObject("Properties", mb));
+									memberOcgs.Add(GetPropertyObject("Properties", mb));
 								}
-								ocmd["OCGs"] = arr2;
+								ocmd["OCGs"] = memberOcgs;
 								switch (var.Kind)
 								{
 									case ClipGroup.ClipGroupKind.And:
@@ -558,16 +558,16 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 								ocmd["VE"] = CreateVisibilityExpression(var);
 							}
 						}
-						Hashtable hashtables4 = new Hashtable();
+						Hashtable radioButtonGroups = new Hashtable();
 						ArrayList ocprops = new ArrayList();
 						ArrayList hides = new ArrayList();
-						foreach (DictionaryEntry entry4 in hashtable5)
+						foreach (DictionaryEntry propertyEntry in propertyTable)
 						{
-							if (entry4.Key is OptionalContentGroup)
+							if (propertyEntry.Key is OptionalContentGroup)
 							{
-								OptionalContentGroup im = entry4.Key as OptionalContentGroup;
+								OptionalContentGroup im = propertyEntry.Key as OptionalContentGroup;
 								PdfDictionary prop = PdfFactory.CreateDictionary();
-								(entry4.Value as PdfIndirectObject).Direct = prop;
+								(propertyEntry.Value as PdfIndirectObject).Direct = prop;
 								prop["Type"] = PdfFactory.CreateName("OCG");
 								prop["Name"] = PdfFactory.CreateTextString(im.Name);
 								PdfDictionary usage = PdfFactory.CreateDictionary();
@@ -580,15 +580,15 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 								{
 									foreach (OptionalContentGroupSet cur in im.Groups)
 									{
-										hashtables4[cur] = true;
+										radioButtonGroups[cur] = true;
 									}
 								}
 								// Every layer is listed in OCGs; locked ones are also gathered for
 								// the Locked array.
-								ocprops.Add(entry4.Value);
+								ocprops.Add(propertyEntry.Value);
 								if (im.Locked)
 								{
-									hides.Add(entry4.Value);
+									hides.Add(propertyEntry.Value);
 								}
 							}
 						}
@@ -617,17 +617,17 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							}
 							else
 							{
-								PdfArray order2 = PdfFactory.CreateArray();
+								PdfArray order = PdfFactory.CreateArray();
 								foreach (PdfIndirectObject ocg in ocprops)
 								{
-									order2.Add(ocg);
+									order.Add(ocg);
 								}
-								d["Order"] = order2;
+								d["Order"] = order;
 							}
-							if (hashtables4.Count > 0)
+							if (radioButtonGroups.Count > 0)
 							{
 								PdfArray rbgroups = PdfFactory.CreateArray();
-								foreach (OptionalContentGroupSet group in hashtables4.Keys)
+								foreach (OptionalContentGroupSet group in radioButtonGroups.Keys)
 								{
 									PdfArray item = PdfFactory.CreateArray();
 									foreach (OptionalContentGroup m in group)
@@ -635,8 +635,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 										// Radio-button groups take only members that already have
 										// an object; missing members are left out rather than
 										// created.
-										PdfIndirectObject o2 = GetPropertyObject("Properties", m, false);
-										if (o2 != null) item.Add(o2);
+										PdfIndirectObject memberObject = GetPropertyObject("Properties", m, false);
+										if (memberObject != null) item.Add(memberObject);
 									}
 									rbgroups.Add(item);
 								}
@@ -644,18 +644,18 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							}
 							PdfArray on = PdfFactory.CreateArray();
 							PdfArray off = PdfFactory.CreateArray();
-							foreach (DictionaryEntry entry5 in hashtable5)
+							foreach (DictionaryEntry propertyEntry in propertyTable)
 							{
-								if (entry5.Key is OptionalContentGroup)
+								if (propertyEntry.Key is OptionalContentGroup)
 								{
-									OptionalContentGroup im = entry5.Key as OptionalContentGroup;
+									OptionalContentGroup im = propertyEntry.Key as OptionalContentGroup;
 									if (im.Show)
 									{
-										on.Add(entry5.Value as PdfIndirectObject);
+										on.Add(propertyEntry.Value as PdfIndirectObject);
 									}
 									else
 									{
-										off.Add(entry5.Value as PdfIndirectObject);
+										off.Add(propertyEntry.Value as PdfIndirectObject);
 									}
 								}
 							}
