@@ -207,7 +207,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 
 		/// <summary>
-		/// Stores a single component in the shared range object under name.n2329 and returns null,
+		/// Stores a single component in the shared range object under name.Right and returns null,
 		/// because the value lives in the range object and not under this attribute name.
 		/// </summary>
 		public static IAttributeValue ParseIntoSlot(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
