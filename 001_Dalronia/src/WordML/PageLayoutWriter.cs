@@ -56,13 +56,13 @@ namespace Dalronia.WordML
 
             // Masters are collected here rather than on writer, because the page layout is only
             // known after the body has been read.
-            StringWriter stringWriter1 = new StringWriter();
-            FoWriter layoutWriter = new FoWriter(stringWriter1);
+            StringWriter mastersText = new StringWriter();
+            FoWriter layoutWriter = new FoWriter(mastersText);
 
             // Flow content is buffered as a string so that the post-processing below can cut, move
             // and merge page-sequence elements by text search.
-            StringWriter stringWriter2 = new StringWriter();
-            FoWriter flowWriter = new FoWriter(stringWriter2);
+            StringWriter flowText = new StringWriter();
+            FoWriter flowWriter = new FoWriter(flowText);
 
             // no-force keeps the renderer from adding blank pages to reach an odd or even page
             // count.
@@ -478,7 +478,7 @@ namespace Dalronia.WordML
 
             // Masters go out before the flow is finished, because fo:layout-master-set must come
             // before any page-sequence.
-            writer.WriteRaw(stringWriter1.ToString());
+            writer.WriteRaw(mastersText.ToString());
 
             // Document properties are written into fo:declarations inside the flow buffer. The
             // element names come from a fixed table, and some reader properties are written under
@@ -635,18 +635,18 @@ namespace Dalronia.WordML
             // when at least one value was stored.
             if (section != null && section.GetColumns() != null)
             {
-                bool flag1 = false;
+                bool columnValueStored = false;
                 if (section.GetColumns().GetCount() != null)
                 {
                     reader.fontIndex[(reader.imageTotal).ToString()] = section.GetColumns().GetCount();
-                    flag1 = true;
+                    columnValueStored = true;
                 }
                 if (section.GetColumns().GetSpace() != null)
                 {
                     reader.numberingIndex[(reader.imageTotal).ToString()] = section.GetColumns().GetSpace();
-                    flag1 = true;
+                    columnValueStored = true;
                 }
-                if (flag1)
+                if (columnValueStored)
                 {
                     reader.imageTotal = reader.imageTotal + 1;
                 }
@@ -701,7 +701,7 @@ namespace Dalronia.WordML
 
             // Postprocessing
 
-            string stHelper = stringWriter2.ToString();
+            string stHelper = flowText.ToString();
 
             // When numbering is suppressed, the section is forced to next-page and the flag is
             // cleared. This also keeps the continuous merge below from joining this sequence.
@@ -726,11 +726,11 @@ namespace Dalronia.WordML
 
                 bool flagTrue = true;
 
-                int secStart2 = stHelper.IndexOf(">", secStart);
+                int openTagEnd = stHelper.IndexOf(">", secStart);
 
-                string subStr1 = stHelper.Substring(secStart, secStart2 - secStart);
+                string openTag = stHelper.Substring(secStart, openTagEnd - secStart);
 
-                if (subStr1.IndexOf("master-reference=\"default\"") != -1)
+                if (openTag.IndexOf("master-reference=\"default\"") != -1)
                 {
                     flagTrue = false;
                 }
@@ -740,22 +740,22 @@ namespace Dalronia.WordML
                     // Each step moves secStart to the previous page-sequence. If a closing tag
                     // lies between it and the old start, the end moves to the first close after
                     // the new start; otherwise it moves to the next close.
-                    int temp1 = stHelper.LastIndexOf("<fo:page-sequence", secStart);
-                    string temp2 = stHelper.Substring(temp1, secStart - temp1);
+                    int previousStart = stHelper.LastIndexOf("<fo:page-sequence", secStart);
+                    string textBetween = stHelper.Substring(previousStart, secStart - previousStart);
 
-                    if (temp2.IndexOf("</fo:page-sequence>") != -1)
+                    if (textBetween.IndexOf("</fo:page-sequence>") != -1)
                     {
-                        secLast = stHelper.IndexOf("</fo:page-sequence>", temp1 + 1);
+                        secLast = stHelper.IndexOf("</fo:page-sequence>", previousStart + 1);
                     }
                     else
                     {
                         secLast = stHelper.IndexOf("</fo:page-sequence>", secLast + 1);
                     }
 
-                    secStart2 = stHelper.IndexOf(">", temp1);
-                    subStr1 = stHelper.Substring(temp1, secStart2 - temp1);
+                    openTagEnd = stHelper.IndexOf(">", previousStart);
+                    openTag = stHelper.Substring(previousStart, openTagEnd - previousStart);
 
-                    if (subStr1.IndexOf("master-reference=\"default\"") == -1)
+                    if (openTag.IndexOf("master-reference=\"default\"") == -1)
                     {
                         flagTrue = true;
                     }
@@ -764,7 +764,7 @@ namespace Dalronia.WordML
                         flagTrue = false;
                     }
 
-                    secStart = temp1;
+                    secStart = previousStart;
                 }
 
                 // Section for future insert
@@ -777,18 +777,18 @@ namespace Dalronia.WordML
 
                 // Analyzing of master reference
 
-                int loc1 = secPart.IndexOf(">");
+                int startTagEnd = secPart.IndexOf(">");
                 // The master name is the text between the first pair of quotes after
                 // master-reference.
-                int loc2 = secPart.IndexOf("master-reference");
-                int loc3 = secPart.IndexOf("\"", loc2);
-                int loc4 = secPart.IndexOf("\"", loc3 + 1);
+                int masterRefIndex = secPart.IndexOf("master-reference");
+                int nameOpenQuote = secPart.IndexOf("\"", masterRefIndex);
+                int nameCloseQuote = secPart.IndexOf("\"", nameOpenQuote + 1);
 
-                string layout_name = secPart.Substring(loc3 + 1, loc4 - loc3 - 1);
+                string layout_name = secPart.Substring(nameOpenQuote + 1, nameCloseQuote - nameOpenQuote - 1);
 
                 // Analyzing of starting <fo:page-sequence>
 
-                secPart = secPart.Remove(0, loc1);
+                secPart = secPart.Remove(0, startTagEnd);
                 // The old start tag up to its first ">" is dropped and rebuilt with the same fixed
                 // attributes. Letter formats get a language, and Latin letters also get a country.
                 // The target format comes from the numbering format string; an unknown format adds
@@ -863,28 +863,28 @@ namespace Dalronia.WordML
                 {
                     // The form followed by another page-sequence is tried first, then the marker
                     // on its own, for example at the end of the text.
-                    int temp6 = stHelper.IndexOf("</fo:page-sequence>" + i + " pageNum<fo:page-sequence");
+                    int sequenceEnd = stHelper.IndexOf("</fo:page-sequence>" + i + " pageNum<fo:page-sequence");
 
-                    if (temp6 == -1)
+                    if (sequenceEnd == -1)
                     {
-                        temp6 = stHelper.IndexOf("</fo:page-sequence>" + i + " pageNum");
+                        sequenceEnd = stHelper.IndexOf("</fo:page-sequence>" + i + " pageNum");
                     }
 
-                    int temp8 = stHelper.LastIndexOf("<fo:page-sequence", temp6);
-                    string sectionPart = stHelper.Substring(temp8, temp6 - temp8 + 19);
+                    int sequenceStart = stHelper.LastIndexOf("<fo:page-sequence", sequenceEnd);
+                    string sectionPart = stHelper.Substring(sequenceStart, sequenceEnd - sequenceStart + 19);
 
-                    stHelper = stHelper.Remove(temp8, temp6 - temp8 + 19 + (i.ToString()).Length + 8);
+                    stHelper = stHelper.Remove(sequenceStart, sequenceEnd - sequenceStart + 19 + (i.ToString()).Length + 8);
 
-                    int loc2 = sectionPart.IndexOf(">");
-                    string secStart = sectionPart.Substring(0, loc2 + 1) + " ";
-                    int loc3 = secStart.IndexOf("master-reference");
-                    int loc4 = secStart.IndexOf("\"", loc3);
-                    int loc5 = secStart.IndexOf("\"", loc4 + 1);
+                    int tagEnd = sectionPart.IndexOf(">");
+                    string secStart = sectionPart.Substring(0, tagEnd + 1) + " ";
+                    int masterRefIndex = secStart.IndexOf("master-reference");
+                    int nameOpenQuote = secStart.IndexOf("\"", masterRefIndex);
+                    int nameCloseQuote = secStart.IndexOf("\"", nameOpenQuote + 1);
 
-                    string loc6 = secStart.Substring(loc4 + 1, loc5 - loc4 - 1);
-                    sectionPart = sectionPart.Remove(0, loc2 + 1);
+                    string masterName = secStart.Substring(nameOpenQuote + 1, nameCloseQuote - nameOpenQuote - 1);
+                    sectionPart = sectionPart.Remove(0, tagEnd + 1);
 
-                    string additionalInfo = "<fo:page-sequence force-page-count=\"no-force\" master-reference=\"" + loc6 + "\" ";
+                    string additionalInfo = "<fo:page-sequence force-page-count=\"no-force\" master-reference=\"" + masterName + "\" ";
 
                     PageNumbering pageNumbering = reader.GetSection(i);
                     if (pageNumbering.GetStart() != null)
@@ -929,7 +929,7 @@ namespace Dalronia.WordML
                     additionalInfo += ">";
                     sectionPart = additionalInfo + sectionPart;
                     sectionPart = PageLayoutWriter2.ReplaceDashedPageNumbers(sectionPart, pageNumbering);
-                    stHelper = stHelper.Insert(temp8, sectionPart);
+                    stHelper = stHelper.Insert(sequenceStart, sectionPart);
                 }
             }
 
@@ -941,33 +941,33 @@ namespace Dalronia.WordML
                 // Add_Previous_With_PrePreviousSection way
                 for (int i = 0; i < reader.GetSectionCounter(); i++)
                 {
-                    int temp1 = stHelper.IndexOf(">add_previous_with_preprevious_section<fo:flow");
+                    int markerIndex = stHelper.IndexOf(">add_previous_with_preprevious_section<fo:flow");
 
-                    if (temp1 != -1)
+                    if (markerIndex != -1)
                     {
-                        stHelper = stHelper.Remove(temp1 + 1, 37);
-                        int temp3 = stHelper.LastIndexOf("<fo:page-sequence", temp1);
-                        int temp4 = stHelper.LastIndexOf("<fo:page-sequence", temp3);
-                        int temp5 = stHelper.IndexOf("</fo:page-sequence>", temp4);
-                        int temp7 = stHelper.LastIndexOf("<fo:page-sequence", temp4);
-                        int temp8 = stHelper.IndexOf("</fo:page-sequence>", temp7);
+                        stHelper = stHelper.Remove(markerIndex + 1, 37);
+                        int markerSequenceStart = stHelper.LastIndexOf("<fo:page-sequence", markerIndex);
+                        int previousStart = stHelper.LastIndexOf("<fo:page-sequence", markerSequenceStart);
+                        int previousEnd = stHelper.IndexOf("</fo:page-sequence>", previousStart);
+                        int prePreviousStart = stHelper.LastIndexOf("<fo:page-sequence", previousStart);
+                        int prePreviousEnd = stHelper.IndexOf("</fo:page-sequence>", prePreviousStart);
 
-                        string sectionPart = stHelper.Substring(temp4, temp5 - temp4 + 19);
-                        stHelper = stHelper.Remove(temp4, temp5 - temp4 + 19);
+                        string sectionPart = stHelper.Substring(previousStart, previousEnd - previousStart + 19);
+                        stHelper = stHelper.Remove(previousStart, previousEnd - previousStart + 19);
 
-                        int temp9 = sectionPart.IndexOf("<fo:flow");
-                        int temp10 = sectionPart.IndexOf("</fo:flow>");
+                        int cutStart = sectionPart.IndexOf("<fo:flow");
+                        int cutEnd = sectionPart.IndexOf("</fo:flow>");
                         // 10 and 11 are the lengths of "</fo:flow>" and "</fo:block>", so the cut
                         // keeps the closing tags.
-                        string sectionPart2 = sectionPart.Substring(temp9, temp10 - temp9 + 10);
+                        string flowPart = sectionPart.Substring(cutStart, cutEnd - cutStart + 10);
 
-                        temp9 = sectionPart2.IndexOf("<fo:block");
-                        temp10 = sectionPart2.LastIndexOf("</fo:block>");
-                        string xmlInfo = sectionPart2.Substring(temp9, temp10 - temp9 + 11);
+                        cutStart = flowPart.IndexOf("<fo:block");
+                        cutEnd = flowPart.LastIndexOf("</fo:block>");
+                        string xmlInfo = flowPart.Substring(cutStart, cutEnd - cutStart + 11);
 
-                        int temp11 = stHelper.LastIndexOf("</fo:flow", temp8);
+                        int flowCloseIndex = stHelper.LastIndexOf("</fo:flow", prePreviousEnd);
 
-                        stHelper = stHelper.Insert(temp11, xmlInfo);
+                        stHelper = stHelper.Insert(flowCloseIndex, xmlInfo);
 
                     }
                 }
@@ -979,7 +979,7 @@ namespace Dalronia.WordML
             // earlier flow, the text is restored from the copy taken before the cut.
             if (section.GetSectionType().GetValue() == "continuous" && reader.GetWidth() == section.GetPageSize().GetWidth() && reader.GetHeight() == section.GetPageSize().GetHeight() && !reader.GetSuppressNumbering())
             {
-                string stHelper2 = stHelper;
+                string unmergedText = stHelper;
                 int start = stHelper.LastIndexOf("<fo:page-sequence");
                 int last = stHelper.IndexOf("</fo:page-sequence>", start);
                 string thePart = stHelper.Substring(start, last - start + 19);
@@ -988,21 +988,21 @@ namespace Dalronia.WordML
 
                 int stPosition = thePart.IndexOf("<fo:flow");
                 int lastPosition = thePart.IndexOf("</fo:flow>");
-                string thePart2 = thePart.Substring(stPosition, lastPosition - stPosition + 10);
+                string flowPart = thePart.Substring(stPosition, lastPosition - stPosition + 10);
 
-                stPosition = thePart2.IndexOf("<fo:block");
-                lastPosition = thePart2.LastIndexOf("</fo:block>");
-                string xmlInfo = thePart2.Substring(stPosition, lastPosition - stPosition + 11);
+                stPosition = flowPart.IndexOf("<fo:block");
+                lastPosition = flowPart.LastIndexOf("</fo:block>");
+                string xmlInfo = flowPart.Substring(stPosition, lastPosition - stPosition + 11);
 
-                int temp1 = stHelper.LastIndexOf("</fo:flow");
+                int lastFlowClose = stHelper.LastIndexOf("</fo:flow");
 
-                if (temp1 != -1)
+                if (lastFlowClose != -1)
                 {
-                    stHelper = stHelper.Insert(temp1, xmlInfo);
+                    stHelper = stHelper.Insert(lastFlowClose, xmlInfo);
                 }
                 else
                 {
-                    stHelper = stHelper2;
+                    stHelper = unmergedText;
                 }
 
             }
@@ -1022,9 +1022,9 @@ namespace Dalronia.WordML
 
                     if (t != -1)
                     {
-                        int t1 = stHelper.LastIndexOf("<fo:block", t);
+                        int blockStart = stHelper.LastIndexOf("<fo:block", t);
 
-                        stHelper = stHelper.Remove(t1, t - t1 + 30);
+                        stHelper = stHelper.Remove(blockStart, t - blockStart + 30);
 
                         t = 0;
                     }
@@ -1045,14 +1045,14 @@ namespace Dalronia.WordML
 
                     if (t != -1)
                     {
-                        int t1 = stHelper.LastIndexOf("<fo:block", t);
-                        int t2 = stHelper.LastIndexOf("white-space=\"pre\"> </fo:block>", t1);
+                        int blockStart = stHelper.LastIndexOf("<fo:block", t);
+                        int spaceBlockIndex = stHelper.LastIndexOf("white-space=\"pre\"> </fo:block>", blockStart);
 
-                        if (t1 - t2 == 30)
+                        if (blockStart - spaceBlockIndex == 30)
                         {
-                            int t3 = stHelper.LastIndexOf("<fo:block", t2);
+                            int spaceBlockStart = stHelper.LastIndexOf("<fo:block", spaceBlockIndex);
 
-                            stHelper = stHelper.Remove(t3, t1 - t3);
+                            stHelper = stHelper.Remove(spaceBlockStart, blockStart - spaceBlockStart);
                             t = 0;
                         }
                     }
