@@ -752,8 +752,8 @@ namespace Dalronia.WordML
 			{
 				string innerxml = node.InnerXml;
 
-				XmlAttributeCollection attrList1 = node.Attributes;
-				XmlAttribute attribute = (XmlAttribute) attrList1.GetNamedItem( "w:abstractNumId" );
+				XmlAttributeCollection attributes = node.Attributes;
+				XmlAttribute attribute = (XmlAttribute) attributes.GetNamedItem( "w:abstractNumId" );
 
 				if ( attribute != null )
 				{
@@ -772,8 +772,8 @@ namespace Dalronia.WordML
 			{
 				string innerxml = node.InnerXml;
 
-				XmlAttributeCollection list2 = node.Attributes;
-				XmlAttribute attribute = (XmlAttribute) list2.GetNamedItem( "w:numId" );
+				XmlAttributeCollection attributes = node.Attributes;
+				XmlAttribute attribute = (XmlAttribute) attributes.GetNamedItem( "w:numId" );
 				
 				if ( attribute != null )
 				{
@@ -788,8 +788,8 @@ namespace Dalronia.WordML
 			}
 			if ( node.LocalName == "abstractNumId" )
 			{
-				XmlAttributeCollection list4 = node.Attributes;
-				XmlAttribute attribute = (XmlAttribute) list4.GetNamedItem( "w:val");
+				XmlAttributeCollection attributes = node.Attributes;
+				XmlAttribute attribute = (XmlAttribute) attributes.GetNamedItem( "w:val");
 
 				if ( attribute != null )
 				{
@@ -803,29 +803,29 @@ namespace Dalronia.WordML
 			}
 			if ( node.LocalName == "shape" )
 			{
-				foreach ( XmlNode list5item in node.ChildNodes )
+				foreach ( XmlNode shapeChild in node.ChildNodes )
 				{
-					if ( list5item.LocalName == "imagedata" )
+					if ( shapeChild.LocalName == "imagedata" )
 					{
-						XmlAttributeCollection list6 = list5item.Attributes;
-						XmlAttribute list7item = (XmlAttribute) list6.GetNamedItem( "o:title" );
+						XmlAttributeCollection imageDataAttributes = shapeChild.Attributes;
+						XmlAttribute titleAttribute = (XmlAttribute) imageDataAttributes.GetNamedItem( "o:title" );
 
-						if ( list7item != null )
+						if ( titleAttribute != null )
 						{
 							// An empty o:title is dropped, while a non-empty one is kept.
-							if ( list7item.Value == "" )
+							if ( titleAttribute.Value == "" )
 							{
-								list6.Remove( list7item );
+								imageDataAttributes.Remove( titleAttribute );
 							}
 						}
 
-						XmlAttribute attribute5 = (XmlAttribute) list6.GetNamedItem( "r:id" );
+						XmlAttribute idAttribute = (XmlAttribute) imageDataAttributes.GetNamedItem( "r:id" );
 
 						string id = null;
 
-						if ( attribute5 != null )
+						if ( idAttribute != null )
 						{
-							id = attribute5.Value;
+							id = idAttribute.Value;
 						}
 						
 						if ( id != null )
@@ -845,22 +845,22 @@ namespace Dalronia.WordML
 								id = id.Replace("rId", "");
 								id = "wordml://0300000" + id;
 
-								if ( attribute5 != null )
+								if ( idAttribute != null )
 								{
-									list6.Remove( attribute5 );
-									XmlNode attribute6 = document.CreateNode( XmlNodeType.Attribute, "src", "" );
-									attribute6.Value = id + extension;
-									list6.Append( (XmlAttribute) attribute6 );
+									imageDataAttributes.Remove( idAttribute );
+									XmlNode srcAttribute = document.CreateNode( XmlNodeType.Attribute, "src", "" );
+									srcAttribute.Value = id + extension;
+									imageDataAttributes.Append( (XmlAttribute) srcAttribute );
 								}
 
-								XmlElement element7 = document.CreateElement("w", "binData", "http://schemas.microsoft.com/office/word/2003/wordml");
-								XmlAttribute attribute7 = document.CreateAttribute("w", "name", "http://schemas.microsoft.com/office/word/2003/wordml");
-								attribute7.Value = id + extension;
-								element7.Attributes.Append( attribute7 );
-								element7.InnerText = base64Data;
+								XmlElement binData = document.CreateElement("w", "binData", "http://schemas.microsoft.com/office/word/2003/wordml");
+								XmlAttribute nameAttribute = document.CreateAttribute("w", "name", "http://schemas.microsoft.com/office/word/2003/wordml");
+								nameAttribute.Value = id + extension;
+								binData.Attributes.Append( nameAttribute );
+								binData.InnerText = base64Data;
 								// The binary data is placed as the first sibling of the shape, so
 								// it comes before the shape that refers to it.
-								node.ParentNode.PrependChild( element7 );
+								node.ParentNode.PrependChild( binData );
 							}
 						}
 					}
@@ -915,20 +915,20 @@ namespace Dalronia.WordML
 				{
 					if ( imageChild.LocalName == "imagedata" )
 					{
-						XmlAttributeCollection list2 = imageChild.Attributes;
-						XmlAttribute list3item = (XmlAttribute) list2.GetNamedItem( "o:title" );
+						XmlAttributeCollection imageDataAttributes = imageChild.Attributes;
+						XmlAttribute titleAttribute = (XmlAttribute) imageDataAttributes.GetNamedItem( "o:title" );
 						
-						if ( list3item != null && list3item.Value == "" )
+						if ( titleAttribute != null && titleAttribute.Value == "" )
 						{
-							list2.Remove( list3item );
+							imageDataAttributes.Remove( titleAttribute );
 						}
 
-						XmlAttribute attribute3 = (XmlAttribute) list2.GetNamedItem( "r:id" );
+						XmlAttribute idAttribute = (XmlAttribute) imageDataAttributes.GetNamedItem( "r:id" );
 
 						string changed = null;
-						if ( attribute3 != null )
+						if ( idAttribute != null )
 						{
-							changed = attribute3.Value;
+							changed = idAttribute.Value;
 						}
 						
 						if ( changed != null )
@@ -945,20 +945,20 @@ namespace Dalronia.WordML
 								changed = changed.Replace("rId", "");
 								changed = "wordml://0300000" + changed;
 
-								if ( attribute3 != null )
+								if ( idAttribute != null )
 								{								
-									list2.Remove( attribute3 );
-									XmlNode attr3 = document.CreateNode( XmlNodeType.Attribute, "src", "" );
-									attr3.Value = changed + extension;
-									list2.Append ((XmlAttribute) attr3 );
+									imageDataAttributes.Remove( idAttribute );
+									XmlNode srcAttribute = document.CreateNode( XmlNodeType.Attribute, "src", "" );
+									srcAttribute.Value = changed + extension;
+									imageDataAttributes.Append ((XmlAttribute) srcAttribute );
 								}
 
-								XmlElement element2 = document.CreateElement("w", "binData", "http://schemas.microsoft.com/office/word/2003/wordml");
-								XmlAttribute attribute2 = document.CreateAttribute("w", "name", "http://schemas.microsoft.com/office/word/2003/wordml");
-								attribute2.Value = changed + extension;
-								element2.Attributes.Append( attribute2 );
-								element2.InnerText = base64Data;
-								node.ParentNode.PrependChild ( element2 );
+								XmlElement binData = document.CreateElement("w", "binData", "http://schemas.microsoft.com/office/word/2003/wordml");
+								XmlAttribute nameAttribute = document.CreateAttribute("w", "name", "http://schemas.microsoft.com/office/word/2003/wordml");
+								nameAttribute.Value = changed + extension;
+								binData.Attributes.Append( nameAttribute );
+								binData.InnerText = base64Data;
+								node.ParentNode.PrependChild ( binData );
 							}
 						}
 					}
@@ -1354,26 +1354,26 @@ namespace Dalronia.WordML
 
 			if ( node.LocalName == "footnoteReference" )
 			{
-				XmlAttributeCollection list1 = node.Attributes;
-				XmlAttribute attribute1 = (XmlAttribute) list1.GetNamedItem( "w:id" );
+				XmlAttributeCollection attributes = node.Attributes;
+				XmlAttribute idAttribute = (XmlAttribute) attributes.GetNamedItem( "w:id" );
 
 				string footnoteId = null;
 
-				if ( attribute1 != null )
+				if ( idAttribute != null )
 				{
-					footnoteId = attribute1.Value;
+					footnoteId = idAttribute.Value;
 				}
 
 				// A reference whose id has no collected footnote is left unchanged.
 				if ( footnotes.Contains( footnoteId ) )
 				{
-					string value1 = (string) footnotes[ footnoteId ];
-					XmlElement element1 = document.CreateElement( "w", "footnote", "http://schemas.microsoft.com/office/word/2003/wordml" );
-					element1.InnerXml = value1;
-					node.ParentNode.ReplaceChild( element1, node );
+					string footnoteXml = (string) footnotes[ footnoteId ];
+					XmlElement footnote = document.CreateElement( "w", "footnote", "http://schemas.microsoft.com/office/word/2003/wordml" );
+					footnote.InnerXml = footnoteXml;
+					node.ParentNode.ReplaceChild( footnote, node );
 					// This continues from the parent, so the inlined footnote content is visited
 					// by the recursion.
-					node = element1.ParentNode;
+					node = footnote.ParentNode;
 				}
 			}
 			if ( node.LocalName == "shape" )
@@ -1382,13 +1382,13 @@ namespace Dalronia.WordML
 				{
 					if ( imageChild.LocalName == "imagedata" )
 					{
-						XmlAttributeCollection list2 = imageChild.Attributes;
-						XmlAttribute attribute2 = (XmlAttribute) list2.GetNamedItem( "r:id" );
+						XmlAttributeCollection imageDataAttributes = imageChild.Attributes;
+						XmlAttribute idAttribute = (XmlAttribute) imageDataAttributes.GetNamedItem( "r:id" );
 
 						string changed = null;
-						if ( attribute2 != null )
+						if ( idAttribute != null )
 						{
-							changed = attribute2.Value;
+							changed = idAttribute.Value;
 						}
 
 						if ( changed != null )
@@ -1398,25 +1398,25 @@ namespace Dalronia.WordML
 							if ( relationship != null )
 							{
 								string base64Data = relationship.GetBase64Content();
-								string changed2 = relationship.Target;
-								changed2 = changed2.Substring( changed2.Length - 5, 5 );
+								string extension = relationship.Target;
+								extension = extension.Substring( extension.Length - 5, 5 );
 								changed = changed.Replace( "rId", "" );
 								changed = "wordml://0300000" + changed;
 
-								if ( attribute2 != null )
+								if ( idAttribute != null )
 								{
-									list2.Remove( attribute2 );
+									imageDataAttributes.Remove( idAttribute );
 									XmlNode attributeNew = document.CreateNode( XmlNodeType.Attribute, "src", "" );
-									attributeNew.Value = changed + changed2;
-									list2.Append( (XmlAttribute) attributeNew );
+									attributeNew.Value = changed + extension;
+									imageDataAttributes.Append( (XmlAttribute) attributeNew );
 								}
 
-								XmlElement element1 = document.CreateElement( "w", "binData", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								XmlAttribute attribute3 = document.CreateAttribute( "w", "name", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								attribute3.Value = changed + changed2;
-								element1.Attributes.Append( attribute3 );
-								element1.InnerText = base64Data;
-								node.ParentNode.PrependChild ( element1 );
+								XmlElement binData = document.CreateElement( "w", "binData", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								XmlAttribute nameAttribute = document.CreateAttribute( "w", "name", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								nameAttribute.Value = changed + extension;
+								binData.Attributes.Append( nameAttribute );
+								binData.InnerText = base64Data;
+								node.ParentNode.PrependChild ( binData );
 							}
 						}
 					}
@@ -1427,14 +1427,14 @@ namespace Dalronia.WordML
 
 			if ( node.LocalName == "headerReference" )
 			{
-				XmlAttributeCollection list1 = node.Attributes;
-				XmlAttribute attribute1 = (XmlAttribute) list1.GetNamedItem( "r:id" );
+				XmlAttributeCollection attributes = node.Attributes;
+				XmlAttribute attribute = (XmlAttribute) attributes.GetNamedItem( "r:id" );
 
 				string id = null;
 
-				if ( attribute1 != null )
+				if ( attribute != null )
 				{
-					id = attribute1.Value;
+					id = attribute.Value;
 				}
 
 				// A headerReference is matched to a collected header part by comparing the
@@ -1448,16 +1448,16 @@ namespace Dalronia.WordML
 						PackagePart headerPart = (PackagePart) headerParts[i];
 						if ( relationship.Target == headerPart.Name )
 						{
-							attribute1 = (XmlAttribute) list1.GetNamedItem( "w:type" );
+							attribute = (XmlAttribute) attributes.GetNamedItem( "w:type" );
 							// The source "default" type maps to the older "odd" type; "even" and
 							// "first" keep their names. Any other w:type leaves the reference in
 							// place.
-							if ( attribute1.Value == "default" )
+							if ( attribute.Value == "default" )
 							{
-								XmlElement element1 = document.CreateElement( "w", "hdr", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								XmlAttribute attribute2 = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								attribute2.Value = "odd";
-								element1.Attributes.Append( attribute2 );
+								XmlElement header = document.CreateElement( "w", "hdr", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								XmlAttribute typeAttribute = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								typeAttribute.Value = "odd";
+								header.Attributes.Append( typeAttribute );
 								// This starts from the processed override. It is replaced only if
 								// the part stream read below contains an hdr element.
 								string ss = headerPart.InlineContent;
@@ -1465,60 +1465,60 @@ namespace Dalronia.WordML
 								#region Process header XML content
 								Stream stream = new MemoryStream();
 								stream = headerPart.GetStream();
-								XmlDocument doc2 = new XmlDocument();
-								doc2.XmlResolver = null;
-								doc2.Load( stream );
+								XmlDocument headerDoc = new XmlDocument();
+								headerDoc.XmlResolver = null;
+								headerDoc.Load( stream );
 
-								FindHeaderContent( doc2, ref ss );
+								FindHeaderContent( headerDoc, ref ss );
 	#endregion
  
-								element1.InnerXml = ss;
-								node.ParentNode.ReplaceChild( element1, node );
-								node = element1.ParentNode;
+								header.InnerXml = ss;
+								node.ParentNode.ReplaceChild( header, node );
+								node = header.ParentNode;
 							}
-							if ( attribute1.Value == "even" )
+							if ( attribute.Value == "even" )
 							{
-								XmlElement element2 = document.CreateElement( "w", "hdr", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								XmlAttribute attribute3 = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								attribute3.Value = "even";
-								element2.Attributes.Append( attribute3 );
+								XmlElement header = document.CreateElement( "w", "hdr", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								XmlAttribute typeAttribute = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								typeAttribute.Value = "even";
+								header.Attributes.Append( typeAttribute );
 								string iElement = null;
 
 								#region Process header XML content
 								Stream stream = new MemoryStream();
 								stream = headerPart.GetStream();
-								XmlDocument doc2 = new XmlDocument();
-								doc2.XmlResolver = null;
-								doc2.Load( stream );
+								XmlDocument headerDoc = new XmlDocument();
+								headerDoc.XmlResolver = null;
+								headerDoc.Load( stream );
 
-								FindHeaderContent( doc2, ref iElement );
+								FindHeaderContent( headerDoc, ref iElement );
 	#endregion
  
-								element2.InnerXml = iElement;
-								node.ParentNode.ReplaceChild( element2, node );
-								node = element2.ParentNode;
+								header.InnerXml = iElement;
+								node.ParentNode.ReplaceChild( header, node );
+								node = header.ParentNode;
 							}
-							if ( attribute1.Value == "first" )
+							if ( attribute.Value == "first" )
 							{
-								XmlElement element3 = document.CreateElement( "w", "hdr", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								XmlAttribute attribute3 = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								attribute3.Value = "first";
-								element3.Attributes.Append( attribute3 );
+								XmlElement header = document.CreateElement( "w", "hdr", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								XmlAttribute typeAttribute = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								typeAttribute.Value = "first";
+								header.Attributes.Append( typeAttribute );
 								string iElement = null;
 
 								#region Process header XML content
 								Stream stream = new MemoryStream();
 								stream = headerPart.GetStream();
-								XmlDocument doc2 = new XmlDocument();
-								doc2.XmlResolver = null;
-								doc2.Load( stream );
+								XmlDocument headerDoc = new XmlDocument();
+								headerDoc.XmlResolver = null;
+								headerDoc.Load( stream );
 
-								FindHeaderContent( doc2, ref iElement );
+								FindHeaderContent( headerDoc, ref iElement );
 	#endregion
  
-								element3.InnerXml = iElement;
-								node.ParentNode.ReplaceChild( element3, node );
-								node = element3.ParentNode;
+								header.InnerXml = iElement;
+								node.ParentNode.ReplaceChild( header, node );
+								node = header.ParentNode;
 							}
 						}
 					}
@@ -1529,16 +1529,16 @@ namespace Dalronia.WordML
 
 			if ( node.LocalName == "footerReference" )
 			{
-				XmlAttributeCollection list3 = node.Attributes;
-				XmlAttribute attribute4 = (XmlAttribute) list3.GetNamedItem( "r:id" );
+				XmlAttributeCollection attributes = node.Attributes;
+				XmlAttribute attribute = (XmlAttribute) attributes.GetNamedItem( "r:id" );
 
-				string list5item = null;
-				if ( attribute4 != null )
+				string id = null;
+				if ( attribute != null )
 				{
-					list5item = attribute4.Value;
+					id = attribute.Value;
 				}
 
-				PackageRelationship relationship = (PackageRelationship) part.Relationships[ list5item ];
+				PackageRelationship relationship = (PackageRelationship) part.Relationships[ id ];
 				if ( relationship != null )
 				{
 					for ( int i = 0; i < footerParts.Count; i++ )
@@ -1546,77 +1546,77 @@ namespace Dalronia.WordML
 						PackagePart footerPart = (PackagePart) footerParts[i];
 						if ( relationship.Target == footerPart.Name )
 						{
-							attribute4 = (XmlAttribute) list3.GetNamedItem( "w:type" );
+							attribute = (XmlAttribute) attributes.GetNamedItem( "w:type" );
 							// Footers follow the same type mapping as headers, but start from
 							// null. A footer part without an ftr element therefore gets empty
 							// content.
-							if ( attribute4.Value == "default" )
+							if ( attribute.Value == "default" )
 							{
-								XmlElement element4 = document.CreateElement( "w", "ftr", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								XmlAttribute attribute5 = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								attribute5.Value = "odd";
-								element4.Attributes.Append( attribute5 );
+								XmlElement footer = document.CreateElement( "w", "ftr", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								XmlAttribute typeAttribute = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								typeAttribute.Value = "odd";
+								footer.Attributes.Append( typeAttribute );
 								string footerContent = null;
 
 								#region Process footer XML content
 
 								Stream stream = new MemoryStream();
 								stream = footerPart.GetStream();
-								XmlDocument doc2 = new XmlDocument();
-								doc2.XmlResolver = null;
-								doc2.Load( stream );
+								XmlDocument footerDoc = new XmlDocument();
+								footerDoc.XmlResolver = null;
+								footerDoc.Load( stream );
 
-								FindFooterContent( doc2, ref footerContent );
+								FindFooterContent( footerDoc, ref footerContent );
 								
 	#endregion
  
-								element4.InnerXml = footerContent;
-								node.ParentNode.ReplaceChild( element4, node );
-								node = element4.ParentNode;
+								footer.InnerXml = footerContent;
+								node.ParentNode.ReplaceChild( footer, node );
+								node = footer.ParentNode;
 							}
-							if ( attribute4.Value == "even" )
+							if ( attribute.Value == "even" )
 							{
-								XmlElement element5 = document.CreateElement( "w", "ftr", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								XmlAttribute attribute6 = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								attribute6.Value = "even";
-								element5.Attributes.Append( attribute6 );
+								XmlElement footer = document.CreateElement( "w", "ftr", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								XmlAttribute typeAttribute = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								typeAttribute.Value = "even";
+								footer.Attributes.Append( typeAttribute );
 								string footerContent = null;
 				#region Process footer XML content
 								Stream stream = new MemoryStream();
 								stream = footerPart.GetStream();
-								XmlDocument doc2 = new XmlDocument();
-								doc2.XmlResolver = null;
-								doc2.Load( stream );
+								XmlDocument footerDoc = new XmlDocument();
+								footerDoc.XmlResolver = null;
+								footerDoc.Load( stream );
 
-								FindFooterContent( doc2, ref footerContent );
+								FindFooterContent( footerDoc, ref footerContent );
 								
 	#endregion
  
-								element5.InnerXml = footerContent;
-								node.ParentNode.ReplaceChild( element5, node );
-								node = element5.ParentNode;
+								footer.InnerXml = footerContent;
+								node.ParentNode.ReplaceChild( footer, node );
+								node = footer.ParentNode;
 							}
-							if ( attribute4.Value == "first" )
+							if ( attribute.Value == "first" )
 							{
-								XmlElement element6 = document.CreateElement( "w", "ftr", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								XmlAttribute attribute7 = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								attribute7.Value = "first";
-								element6.Attributes.Append( attribute7 );
+								XmlElement footer = document.CreateElement( "w", "ftr", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								XmlAttribute typeAttribute = document.CreateAttribute( "w", "type", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								typeAttribute.Value = "first";
+								footer.Attributes.Append( typeAttribute );
 								string footerContent = null;
 				#region Process footer XML content
 								Stream stream = new MemoryStream();
 								stream = footerPart.GetStream();
-								XmlDocument doc2 = new XmlDocument();
-								doc2.XmlResolver = null;
-								doc2.Load( stream );
+								XmlDocument footerDoc = new XmlDocument();
+								footerDoc.XmlResolver = null;
+								footerDoc.Load( stream );
 
-								FindFooterContent( doc2, ref footerContent );
+								FindFooterContent( footerDoc, ref footerContent );
 								
 	#endregion
  
-								element6.InnerXml = footerContent;
-								node.ParentNode.ReplaceChild( element6, node );
-								node = element6.ParentNode;
+								footer.InnerXml = footerContent;
+								node.ParentNode.ReplaceChild( footer, node );
+								node = footer.ParentNode;
 							}
 						}
 					}
@@ -1648,11 +1648,11 @@ namespace Dalronia.WordML
 							string dest = (string) hyperlinkTargets[i];
 							if ( relationship.Target == dest )
 							{
-								XmlElement element6 = document.CreateElement( "w", "hlink", "http://schemas.microsoft.com/office/word/2003/wordml" );
-								element6.SetAttribute( "dest", dest );
-								element6.InnerXml = innerXml;	
-								node.ParentNode.ReplaceChild( element6, node );
-								node = element6.ParentNode;
+								XmlElement hlink = document.CreateElement( "w", "hlink", "http://schemas.microsoft.com/office/word/2003/wordml" );
+								hlink.SetAttribute( "dest", dest );
+								hlink.InnerXml = innerXml;	
+								node.ParentNode.ReplaceChild( hlink, node );
+								node = hlink.ParentNode;
 								break;
 							}
 						}
@@ -1667,14 +1667,14 @@ namespace Dalronia.WordML
 					if ( attribute != null )
 						bookmark = attribute.Value;
 
-					XmlElement element6 = document.CreateElement( "w", "hlink", "http://schemas.microsoft.com/office/word/2003/wordml" );
-					element6.InnerXml = innerXml;
+					XmlElement hlink = document.CreateElement( "w", "hlink", "http://schemas.microsoft.com/office/word/2003/wordml" );
+					hlink.InnerXml = innerXml;
 					foreach( XmlAttribute attrib in attributes)
-						element6.SetAttribute( attrib.LocalName, "http://schemas.microsoft.com/office/word/2003/wordml", attrib.Value );
+						hlink.SetAttribute( attrib.LocalName, "http://schemas.microsoft.com/office/word/2003/wordml", attrib.Value );
 					if ( bookmark != null )
-						element6.SetAttribute( "bookmark", "http://schemas.microsoft.com/office/word/2003/wordml", bookmark );
-					node.ParentNode.ReplaceChild( element6, node );
-					node = element6.ParentNode;
+						hlink.SetAttribute( "bookmark", "http://schemas.microsoft.com/office/word/2003/wordml", bookmark );
+					node.ParentNode.ReplaceChild( hlink, node );
+					node = hlink.ParentNode;
 				}
 			}
 
@@ -2026,7 +2026,7 @@ namespace Dalronia.WordML
 				try
 				{
 					string mappings = prefixmappings.Value;
-					string prefix, value1;
+					string prefix, namespaceUri;
 					int position, equalSignPos;
 					position = mappings.IndexOf( "xmlns:" );
 
@@ -2035,7 +2035,7 @@ namespace Dalronia.WordML
 						equalSignPos = mappings.IndexOf( "=" );
 
 						prefix = "ns0";
-						value1 = "http://schemas.openxmlformats.org/officeDocument/2006/unknown";
+						namespaceUri = "http://schemas.openxmlformats.org/officeDocument/2006/unknown";
 
 						if ( position != -1 && equalSignPos != -1 )
 						{
@@ -2044,12 +2044,12 @@ namespace Dalronia.WordML
 
 						position = mappings.IndexOf( "='" );
 						mappings = mappings.Substring( position + 2 );
-						value1 = mappings.Substring( 0, mappings.IndexOf( "'" ) );
-						value1.Replace( "'", "" );
+						namespaceUri = mappings.Substring( 0, mappings.IndexOf( "'" ) );
+						namespaceUri.Replace( "'", "" );
 
 						if ( !Context.namespaceManager.HasNamespace( prefix ) )
 						{
-							Context.namespaceManager.AddNamespace( prefix, value1 );
+							Context.namespaceManager.AddNamespace( prefix, namespaceUri );
 						}
 
 						if ( mappings == "" )
@@ -2066,7 +2066,7 @@ namespace Dalronia.WordML
 			}
 	#endregion
 
-			string value2 = "";
+			string xpathText = "";
 
 			string storeItemId = "";
 
@@ -2082,8 +2082,8 @@ namespace Dalronia.WordML
 				// A picture control returns here, and its text is not replaced.
 				if ( node.SelectSingleNode( "w:sdtPr/w:picture", Context.namespaceManager ) is XmlElement )
 				{
-					value2 = xpath.Value;
-					AddBase64Attribute( document, node, part, value2, storeItemId );
+					xpathText = xpath.Value;
+					AddBase64Attribute( document, node, part, xpathText, storeItemId );
 					return;
 				}
 
@@ -2092,14 +2092,14 @@ namespace Dalronia.WordML
 				#region Произвольное содержимое
 
 				XmlNode content = node.SelectSingleNode( "w:sdtContent", Context.namespaceManager );
-				value2 = xpath.Value;
+				xpathText = xpath.Value;
 
-				string km2 = GetData( document, value2, storeItemId, xmlParts, Context.namespaceManager );
+				string boundValue = GetData( document, xpathText, storeItemId, xmlParts, Context.namespaceManager );
 
 				int first = 1;
-				if ( node.SelectSingleNode( "w:sdtPr/w:date", Context.namespaceManager ) is XmlElement && km2 != null )
+				if ( node.SelectSingleNode( "w:sdtPr/w:date", Context.namespaceManager ) is XmlElement && boundValue != null )
 				{
-					string dateText = km2;
+					string dateText = boundValue;
 					dateText.Replace( "T", " " );
 					dateText.Replace( "Z", " " );
 
@@ -2127,7 +2127,7 @@ namespace Dalronia.WordML
 
 					try
 					{
-						km2 = DateTime.Parse( dateText, culture ).ToString( format, culture );
+						boundValue = DateTime.Parse( dateText, culture ).ToString( format, culture );
 					}
 					catch ( System.FormatException )
 					{
@@ -2138,7 +2138,7 @@ namespace Dalronia.WordML
 					}
 				}
 
-				if ( km2 != null )
+				if ( boundValue != null )
 				{
 					// The whole bound value goes into the first w:t. Every later w:t loses its
 					// parent run, so earlier placeholder text does not remain next to the value.
@@ -2153,7 +2153,7 @@ namespace Dalronia.WordML
 						{
 							first = 0;
 							textElement.RemoveAll();
-							textElement.PrependChild( document.CreateTextNode( km2 ) );
+							textElement.PrependChild( document.CreateTextNode( boundValue ) );
 							if ( multiLine ) textElement.SetAttribute( "multiLine", Context.namespaceManager.LookupNamespace( "w" ), "1" );
 						}
 					}
@@ -2175,37 +2175,37 @@ namespace Dalronia.WordML
 		/// </summary>
 		public string GetData( XmlDocument document, string XPath, string storeItemId, ArrayList xmlParts, XmlNamespaceManager namespaceManager )
 		{
-			XmlNode node1;
+			XmlNode match;
 
 			for ( int i = 0; i < xmlParts.Count; i++ )
 			{
 				if ((!(xmlParts[i] is ItemIdLoader) || (xmlParts[i] as ItemIdLoader).ItemId.IndexOf(storeItemId) != -1))
 				{					
-					node1 = (xmlParts[i] as XmlDocument).SelectSingleNode( XPath.Substring(1), namespaceManager ) as XmlElement;
-					if ( node1 != null )
+					match = (xmlParts[i] as XmlDocument).SelectSingleNode( XPath.Substring(1), namespaceManager ) as XmlElement;
+					if ( match != null )
 					{
-						return ( node1 as XmlElement ).InnerText;
+						return ( match as XmlElement ).InnerText;
 					}
 						
-					node1 = (xmlParts[i] as XmlDocument).SelectSingleNode( XPath.Substring(1), namespaceManager ) as XmlAttribute;
-					if ( node1 != null )
+					match = (xmlParts[i] as XmlDocument).SelectSingleNode( XPath.Substring(1), namespaceManager ) as XmlAttribute;
+					if ( match != null )
 					{
-						return ( node1 as XmlAttribute ).Value;
+						return ( match as XmlAttribute ).Value;
 					}
 				}
 			}
 			for ( int i = 0; i < xmlParts.Count; i++ )
 			{
-				node1 = (xmlParts[i] as XmlDocument).SelectSingleNode( XPath.Substring(1), namespaceManager ) as XmlElement;
-				if (node1 != null)
+				match = (xmlParts[i] as XmlDocument).SelectSingleNode( XPath.Substring(1), namespaceManager ) as XmlElement;
+				if (match != null)
 				{
-					return (node1 as XmlElement).InnerText;
+					return (match as XmlElement).InnerText;
 				}
 
-				node1 = (xmlParts[i] as XmlDocument).SelectSingleNode( XPath.Substring(1), namespaceManager ) as XmlAttribute;
-				if (node1 != null)
+				match = (xmlParts[i] as XmlDocument).SelectSingleNode( XPath.Substring(1), namespaceManager ) as XmlAttribute;
+				if (match != null)
 				{
-					return (node1 as XmlAttribute).Value;
+					return (match as XmlAttribute).Value;
 				}
 			}
 
@@ -2368,9 +2368,9 @@ namespace Dalronia.WordML
 				{
 					XmlNodeList list = node.SelectNodes( "w:r/w:instrText", namespaceManager );
 					string tagValue;
-					foreach ( XmlElement element4 in list )
+					foreach ( XmlElement instrText in list )
 					{
-						tagValue = element4.InnerText;
+						tagValue = instrText.InnerText;
 						if ( tagValue.IndexOf( "\\* MERGEFORMAT" ) != -1 )
 						{
 							instruction += tagValue.Substring( 0, tagValue.IndexOf( "\\* MERGEFORMAT" ) );
@@ -2411,11 +2411,11 @@ namespace Dalronia.WordML
 							// Обработка результатов.
 							if ( data != "" && data != null )
 							{
-								XmlElement element5 = node.SelectSingleNode( "w:r/w:t", namespaceManager ) as XmlElement;
-								if ( element5 != null )
+								XmlElement textElement = node.SelectSingleNode( "w:r/w:t", namespaceManager ) as XmlElement;
+								if ( textElement != null )
 								{
-									element5.RemoveAll();
-									element5.PrependChild( document.CreateTextNode( data ) );
+									textElement.RemoveAll();
+									textElement.PrependChild( document.CreateTextNode( data ) );
 								}
 							}
 							break;
