@@ -40,36 +40,36 @@ namespace Dalronia.Cryptography
 				throw new ArgumentException("Invalid ASN1");
 			}
 			this.tag = encoded[0];
-			int num = 0;
-			int num2 = (int)encoded[1];
-			if (num2 > 128)
+			int lengthByteCount = 0;
+			int contentLength = encoded[1];
+			if (contentLength > 128)
 			{
-				num = num2 - 128;
+				lengthByteCount = contentLength - 128;
 				// At most four length bytes are read. Four bytes of 0x80000000 or more wrap
 				// negative, and the range check below rejects that.
-				if (num > 4 || encoded.Length < 2 + num)
+				if (lengthByteCount > 4 || encoded.Length < 2 + lengthByteCount)
 				{
 					throw new ArgumentException("Invalid ASN1");
 				}
-				num2 = 0;
-				for (int i = 0; i < num; i++)
+				contentLength = 0;
+				for (int i = 0; i < lengthByteCount; i++)
 				{
-					num2 *= 256;
-					num2 += (int)encoded[i + 2];
+					contentLength *= 256;
+					contentLength += encoded[i + 2];
 				}
 			}
 			// Bytes after the content are allowed and ignored.
-			if (num2 < 0 || num2 > encoded.Length - 2 - num)
+			if (contentLength < 0 || contentLength > encoded.Length - 2 - lengthByteCount)
 			{
 				throw new ArgumentException("Invalid ASN1");
 			}
-			this.contentBytes = new byte[num2];
-			Array.Copy(encoded, 2 + num, this.contentBytes, 0, num2);
+			this.contentBytes = new byte[contentLength];
+			Array.Copy(encoded, 2 + lengthByteCount, this.contentBytes, 0, contentLength);
 			// Bit 0x20 marks a constructed tag, whose content is also parsed into children.
 			if ((this.tag & 32) == 32)
 			{
-				int position = 2 + num;
-				this.ReadChildren(encoded, ref position, position + num2);
+				int position = 2 + lengthByteCount;
+				this.ReadChildren(encoded, ref position, position + contentLength);
 			}
 		}
 
@@ -182,76 +182,74 @@ namespace Dalronia.Cryptography
 		/// </summary>
 		public virtual byte[] GetBytes()
 		{
-			byte[] array = null;
-			byte[] result;
+			byte[] content = null;
 			if (this.contentBytes != null)
 			{
-				array = this.contentBytes;
+				content = this.contentBytes;
 			}
 			else if (this.Count > 0)
 			{
-				int num = 0;
-				ArrayList arrayList = new ArrayList();
+				int totalLength = 0;
+				ArrayList childEncodings = new ArrayList();
 				foreach (Asn1Element child in this.children)
 				{
 					byte[] bytes = child.GetBytes();
-					arrayList.Add(bytes);
-					num += bytes.Length;
+					childEncodings.Add(bytes);
+					totalLength += bytes.Length;
 				}
-				array = new byte[num];
-				int num2 = 0;
+				content = new byte[totalLength];
+				int offset = 0;
 				for (int i = 0; i < this.children.Count; i++)
 				{
-					byte[] array2 = (byte[])arrayList[i];
-					Array.Copy(array2, 0, array, num2, array2.Length);
-					num2 += array2.Length;
+					byte[] childBytes = (byte[])childEncodings[i];
+					Array.Copy(childBytes, 0, content, offset, childBytes.Length);
+					offset += childBytes.Length;
 				}
 			}
-			byte[] array3;
-			int num3 = 0;
-			int num4;
-			if (array != null)
+			byte[] encoded;
+			int lengthByte = 0;
+			int contentLength;
+			if (content != null)
 			{
-				num4 = array.Length;
-				if (num4 > 127)
+				contentLength = content.Length;
+				if (contentLength > 127)
 				{
-					if (num4 < 256)
+					if (contentLength < 256)
 					{
-						array3 = new byte[3 + num4];
-						Array.Copy(array, 0, array3, 3, num4);
-						num3 += 129;
-						array3[2] = (byte)num4;
+						encoded = new byte[3 + contentLength];
+						Array.Copy(content, 0, encoded, 3, contentLength);
+						lengthByte += 129;
+						encoded[2] = (byte)contentLength;
 					}
 					else
 					{
-						array3 = new byte[4 + num4];
-						Array.Copy(array, 0, array3, 4, num4);
-						num3 += 130;
-						array3[2] = (byte)(num4 / 256);
-						array3[3] = (byte)(num4 % 256);
+						encoded = new byte[4 + contentLength];
+						Array.Copy(content, 0, encoded, 4, contentLength);
+						lengthByte += 130;
+						encoded[2] = (byte)(contentLength / 256);
+						encoded[3] = (byte)(contentLength % 256);
 					}
 				}
 				else
 				{
-					array3 = new byte[2 + num4];
-					Array.Copy(array, 0, array3, 2, num4);
-					num3 = num4;
+					encoded = new byte[2 + contentLength];
+					Array.Copy(content, 0, encoded, 2, contentLength);
+					lengthByte = contentLength;
 				}
 				// Caches the joined child encodings as content, so children added later do not
 				// change later output.
 				if (this.contentBytes == null)
 				{
-					this.contentBytes = array;
+					this.contentBytes = content;
 				}
 			}
 			else
 			{
-				array3 = new byte[2];
+				encoded = new byte[2];
 			}
-			array3[0] = this.tag;
-			array3[1] = (byte)num3;
-			result = array3;
-			return result;
+			encoded[0] = this.tag;
+			encoded[1] = (byte)lengthByte;
+			return encoded;
 		}
 
 		/// <summary>
@@ -269,8 +267,8 @@ namespace Dalronia.Cryptography
 				Asn1Element child = this.Add(new Asn1Element(childTag, content));
 				if ((childTag & 32) == 32)
 				{
-					int num = pos;
-					child.ReadChildren(data, ref num, num + len);
+					int childPos = pos;
+					child.ReadChildren(data, ref childPos, childPos + len);
 				}
 				// ReadHeader leaves pos at the start of the content, so adding len moves to the
 				// next sibling.
@@ -283,19 +281,19 @@ namespace Dalronia.Cryptography
 		/// </summary>
 		protected void ReadHeader(byte[] data, ref int pos, out byte elementTag, out int len, out byte[] content)
 		{
-			int num = data[pos++];
-			elementTag = (byte)num;
-			int num2 = data[pos++];
-			len = num2;
+			int tagByte = data[pos++];
+			elementTag = (byte)tagByte;
+			int lengthByte = data[pos++];
+			len = lengthByte;
 			if ((len & 128) == 128)
 			{
-				byte b = (byte)(len & 127);
-				if (b > 4 || pos + (int)b > data.Length)
+				byte lengthByteCount = (byte)(len & 127);
+				if (lengthByteCount > 4 || pos + lengthByteCount > data.Length)
 				{
 					throw new ArgumentException("Invalid ASN1");
 				}
 				len = 0;
-				for (int i = 0; i < (int)b; i++)
+				for (int i = 0; i < lengthByteCount; i++)
 				{
 					len *= 256;
 					len += int.Parse(data[pos++].ToString());
