@@ -83,11 +83,11 @@ namespace Dalronia.WordML
 					{
 						string styleData=s.GetItem(i).Value;
 
-						int n1=styleData.IndexOf(":");
-						if (n1!=-1)
+						int colonIndex=styleData.IndexOf(":");
+						if (colonIndex!=-1)
 						{
-							string styleName =styleData.Substring(0,n1);
-							string styleValue=styleData.Substring(n1+1,styleData.Length-n1-1);
+							string styleName =styleData.Substring(0,colonIndex);
+							string styleValue=styleData.Substring(colonIndex+1,styleData.Length-colonIndex-1);
 							styleValue =styleValue.Trim();
 							styleName=styleName.Trim();
 							
@@ -318,20 +318,20 @@ namespace Dalronia.WordML
 						}
 					}
 
-					Indentation w1=paragraphProperties.GetIndentation();
+					Indentation indentation=paragraphProperties.GetIndentation();
 					
-					if (w1!=null && posVertRel!="page" && posVertRel!="margin" && posHorzRel!="page" && posHorzRel!="margin")
+					if (indentation!=null && posVertRel!="page" && posVertRel!="margin" && posHorzRel!="page" && posHorzRel!="margin")
 					{
-						if (w1.GetLeft()!=null)
+						if (indentation.GetLeft()!=null)
 						{
 							// The paragraph indent is scaled by 0.05 and negated; this value is
 							// cleared again before being written.
-							startIndent="-"+w1.GetLeft()+"pt*0.05";
+							startIndent="-"+indentation.GetLeft()+"pt*0.05";
 						}
 
-						if (w1.GetHanging()!=null)
+						if (indentation.GetHanging()!=null)
 						{
-							textIndent= w1.GetHanging()+"pt*0.05";
+							textIndent= indentation.GetHanging()+"pt*0.05";
 						}
 					}
 
@@ -682,35 +682,35 @@ namespace Dalronia.WordML
 					}
 				}
 			}
-			int o1=0;
-			while (o1!=-1 && outerXML.Length>1)
+			int srcIndex=0;
+			while (srcIndex!=-1 && outerXML.Length>1)
 			{
-				// The search starts at o1+1, so a "src=" at index 0 is never matched.
-				o1=outerXML.IndexOf("src=\"",o1+1);
-				if (o1!=-1)
+				// The search starts at srcIndex+1, so a "src=" at index 0 is never matched.
+				srcIndex=outerXML.IndexOf("src=\"",srcIndex+1);
+				if (srcIndex!=-1)
 				{
-					int k = outerXML.IndexOf("\"",o1+5);
-					string hashKey = outerXML.Substring(o1+5,k-o1-5);
+					int k = outerXML.IndexOf("\"",srcIndex+5);
+					string hashKey = outerXML.Substring(srcIndex+5,k-srcIndex-5);
 					if (reader.colorIndex.Contains(hashKey))
 					{
-						outerXML= outerXML.Remove(o1+5,k-o1-5);
+						outerXML= outerXML.Remove(srcIndex+5,k-srcIndex-5);
 						// Image sources found in colorIndex are replaced by "base64:" plus the
 						// stored value.
-						outerXML=outerXML.Insert(o1+5,"base64:"+(string)reader.colorIndex[hashKey]);
+						outerXML=outerXML.Insert(srcIndex+5,"base64:"+(string)reader.colorIndex[hashKey]);
 					}
 				}
 			}
 			//
 			// Replace v:textbox WordML content to appropriate FO subtree
 			//
-			int o2=0;
-			while (o2!=-1 && outerXML.Length>1)
+			int textboxStart=0;
+			while (textboxStart!=-1 && outerXML.Length>1)
 			{
-				o2=outerXML.IndexOf("<v:textbox",o2+1);
-				if (o2!=-1)
+				textboxStart=outerXML.IndexOf("<v:textbox",textboxStart+1);
+				if (textboxStart!=-1)
 				{
 					bool isChild = true;
-					int k = outerXML.IndexOf(">",o2+1);
+					int k = outerXML.IndexOf(">",textboxStart+1);
 					int j=-1;
 					// A self-closing textbox has no content and is left as it is.
 					if (outerXML[k-1] == '/')
@@ -726,12 +726,12 @@ namespace Dalronia.WordML
 					{
 						if (isChild)
 						{
-							string tmp=outerXML.Substring(o2,k-o2+1);
+							string tmp=outerXML.Substring(textboxStart,k-textboxStart+1);
 							string childNode =outerXML.Substring(k+1,j-k-1);
 
 							// Removes the whole textbox, 12 being the length of "</v:textbox>",
 							// before the converted version is inserted at the same index.
-							outerXML= outerXML.Remove(o2,j+12-o2);
+							outerXML= outerXML.Remove(textboxStart,j+12-textboxStart);
 
 							// Wraps the textbox content as a stand-alone WordML document declaring
 							// the namespaces it may use, so it can be converted recursively.
@@ -761,32 +761,32 @@ namespace Dalronia.WordML
 
 							k=v.IndexOf(">",n+1);
 							j=v.IndexOf("</fo:flow>",k+1);
-							string str1 = v.Substring(k+1,j-k-1);
+							string foTextbox = v.Substring(k+1,j-k-1);
 
 							// Rebuilt back to front: prepending in reverse order produces fo:root,
 							// layout-master-set, page-sequence, flow and then block-container.
-							str1="<fo:block-container height=\"2000pt\">"+str1;
-							str1="<fo:flow flow-name=\"xsl-region-body\" keep-together=\"always\">"+str1;
-							str1="<fo:page-sequence master-reference=\"default\">"+str1;
+							foTextbox="<fo:block-container height=\"2000pt\">"+foTextbox;
+							foTextbox="<fo:flow flow-name=\"xsl-region-body\" keep-together=\"always\">"+foTextbox;
+							foTextbox="<fo:page-sequence master-reference=\"default\">"+foTextbox;
 
-							str1="</fo:layout-master-set>"+str1;
-							str1="</fo:simple-page-master>"+str1;
-							str1="<fo:region-body/>"+str1;					
-							str1="<fo:simple-page-master master-name=\"default\" page-width=\"auto\" page-height=\"auto\">"+str1;
-							str1="<fo:layout-master-set>"+str1;
-							str1="<fo:root xmlns:fo=\"http://www.w3.org/1999/XSL/Format\">"+str1;
+							foTextbox="</fo:layout-master-set>"+foTextbox;
+							foTextbox="</fo:simple-page-master>"+foTextbox;
+							foTextbox="<fo:region-body/>"+foTextbox;					
+							foTextbox="<fo:simple-page-master master-name=\"default\" page-width=\"auto\" page-height=\"auto\">"+foTextbox;
+							foTextbox="<fo:layout-master-set>"+foTextbox;
+							foTextbox="<fo:root xmlns:fo=\"http://www.w3.org/1999/XSL/Format\">"+foTextbox;
 							
-							str1=tmp+str1;
-							str1+="</fo:block-container>";
-							str1+="</fo:flow>";
-							str1+="</fo:page-sequence>";
-							str1+="</fo:root>";
-							str1+="</v:textbox>";
+							foTextbox=tmp+foTextbox;
+							foTextbox+="</fo:block-container>";
+							foTextbox+="</fo:flow>";
+							foTextbox+="</fo:page-sequence>";
+							foTextbox+="</fo:root>";
+							foTextbox+="</v:textbox>";
 							// Page-sequence and flow are renamed so the nested document is not
 							// read as part of the outer one.
-							str1=str1.Replace("<fo:page-sequence","<fo:page1-sequence").Replace("</fo:page-sequence>","</fo:page1-sequence>");
-							str1=str1.Replace("<fo:flow","<fo:f_low").Replace("</fo:flow>","</fo:f_low>");
-							outerXML=outerXML.Insert(o2,str1);						
+							foTextbox=foTextbox.Replace("<fo:page-sequence","<fo:page1-sequence").Replace("</fo:page-sequence>","</fo:page1-sequence>");
+							foTextbox=foTextbox.Replace("<fo:flow","<fo:f_low").Replace("</fo:flow>","</fo:f_low>");
+							outerXML=outerXML.Insert(textboxStart,foTextbox);						
 						}
 					}
 				}
