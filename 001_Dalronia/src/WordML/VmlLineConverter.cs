@@ -46,13 +46,13 @@ namespace Dalronia.WordML
 					{
 						string styleData=styles.GetItem(i).Value;
 
-						int n1=styleData.IndexOf(":");
-						if (n1!=-1)
+						int colonIndex=styleData.IndexOf(":");
+						if (colonIndex!=-1)
 						{
-							string styleName =styleData.Substring(0,n1);
+							string styleName =styleData.Substring(0,colonIndex);
 							// Only the first colon splits name from value, so "a:b:c" yields name
 							// "a" and value "b:c".
-							string styleValue=styleData.Substring(n1+1,styleData.Length-n1-1);
+							string styleValue=styleData.Substring(colonIndex+1,styleData.Length-colonIndex-1);
 							styleValue =styleValue.Trim();
 							styleName=styleName.Trim();
 							// Style names pass through unchanged as FO attribute names on the
