@@ -449,12 +449,12 @@ namespace Dalronia.WordML
 							// by ToUpper keep full size; the others are uppercased at 0.7em. For
 							// "Ab": "A" is full size and "b" is an uppercase B at 0.7em.
 							string s = text;
-							string s1 = s.ToUpper();
+							string upper = s.ToUpper();
 							for(int i = 0; i< s.Length; i++)
 							{
 								char c = s[i];
 								string ss = c.ToString();
-								if (ss == s1[i].ToString())
+								if (ss == upper[i].ToString())
 								{									
 									textWriter.WriteStartElement("fo:inline");
 									// Letter spacing is left off the last character so no trailing
