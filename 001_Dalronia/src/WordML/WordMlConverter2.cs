@@ -483,23 +483,23 @@ namespace Dalronia.WordML
 						paraStyleParaProps = stylesDoc.DocumentElement.SelectNodes("//w:style[@w:type='paragraph' and @w:default='1']/w:pPr/*", Context.namespaceManager);
 						paraStyleParagraph = stylesDoc.DocumentElement.SelectSingleNode("//w:style[@w:type='paragraph' and @w:default='1']/w:pPr", Context.namespaceManager) as XmlElement;
 					}
-					foreach (XmlNode nlList1item in defaultParaProps)
+					foreach (XmlNode defaultProperty in defaultParaProps)
 					{
 						state = false;
-						foreach (XmlNode nlList2item in paraStyleParaProps)
+						foreach (XmlNode styleProperty in paraStyleParaProps)
 						{
-							if (nlList2item.LocalName == nlList1item.LocalName)
+							if (styleProperty.LocalName == defaultProperty.LocalName)
 							{
 								state = true;
-								foreach (XmlAttribute attributeList in nlList1item.Attributes)
+								foreach (XmlAttribute attributeList in defaultProperty.Attributes)
 								{
-									if ((nlList2item as XmlElement).Attributes[attributeList.Name] != null)
+									if ((styleProperty as XmlElement).Attributes[attributeList.Name] != null)
 									{						
-										if ( overwrite ) (nlList2item as XmlElement).SetAttribute(attributeList.LocalName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main", attributeList.Value);
+										if ( overwrite ) (styleProperty as XmlElement).SetAttribute(attributeList.LocalName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main", attributeList.Value);
 									}
 									else
 									{
-										(nlList2item as XmlElement).SetAttribute(attributeList.LocalName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main", attributeList.Value);
+										(styleProperty as XmlElement).SetAttribute(attributeList.LocalName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main", attributeList.Value);
 									}
 								}
 								break;
@@ -507,7 +507,7 @@ namespace Dalronia.WordML
 						}
 						if (!state)
 							if (paraStyleParagraph != null)
-								paraStyleParagraph.AppendChild(nlList1item.CloneNode(true));
+								paraStyleParagraph.AppendChild(defaultProperty.CloneNode(true));
 					}
 				}
 			}
