@@ -11,9 +11,9 @@ namespace Dalronia {
 			Value,
 			max;
 
-		// The names the cell layout (n1804/n1D19/n09DA) and the XSL-FO box (Minimum/Optimum/Maximum)
+		// The names the cell layout (Minimum/n1D19/n09DA) and the XSL-FO box (Minimum/Optimum/Maximum)
 		// read the three bounds by.
-		public double n1804 { get { return min; } set { min = value; } }
+		public double Minimum { get { return min; } set { min = value; } }
 		public double n1D19 { get { return Value; } set { Value = value; } }
 		public double n09DA { get { return max; } set { max = value; } }
 		public double Minimum { get { return min; } set { min = value; } }

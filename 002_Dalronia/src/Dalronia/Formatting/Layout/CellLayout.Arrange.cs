@@ -185,8 +185,8 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         protected virtual void ResolveAxes(AxisLayout layout, SideMap<Interval> values)
         {
-            layout.Extents[Span.Left].Limits.Combine(values[Span.Left].n1804 / layout.Extents[Span.Left].Minimum, values[Span.Left].n09DA / layout.Extents[Span.Left].Minimum);
-            layout.Extents[Span.Top].Limits.Combine(values[Span.Top].n1804 / layout.Extents[Span.Top].Minimum, values[Span.Top].n09DA / layout.Extents[Span.Top].Minimum);
+            layout.Extents[Span.Left].Limits.Combine(values[Span.Left].Minimum / layout.Extents[Span.Left].Minimum, values[Span.Left].n09DA / layout.Extents[Span.Left].Minimum);
+            layout.Extents[Span.Top].Limits.Combine(values[Span.Top].Minimum / layout.Extents[Span.Top].Minimum, values[Span.Top].n09DA / layout.Extents[Span.Top].Minimum);
             // A stretched layout shares one limit set across both axes and then uses the smaller
             // scale for both, so width and height scale together.
             if (layout.IsStretched)
@@ -439,9 +439,9 @@ namespace Dalronia.Formatting.Layout
                 // length 70, minimum 100 and maximum 80, the target ends at 80.
                 double length = state.Kind.TopStage.Content[false, false].GetLength();
                 double target = length;
-                if (target < values[side].n1804 - Offset2)
+                if (target < values[side].Minimum - Offset2)
                 {
-                    target = values[side].n1804 - Offset2;
+                    target = values[side].Minimum - Offset2;
                 }
                 if (target > values[side].n09DA - Offset2)
                 {
@@ -678,9 +678,9 @@ namespace Dalronia.Formatting.Layout
             {
                 extent = values[span.End].n1D19;
             }
-            if (extent < values[span.End].n1804)
+            if (extent < values[span.End].Minimum)
             {
-                extent = values[span.End].n1804;
+                extent = values[span.End].Minimum;
             }
             if (extent > values[span.End].n09DA)
             {
@@ -932,9 +932,9 @@ namespace Dalronia.Formatting.Layout
                 {
                     double length = state.Kind.TopStage.Content[false, false].GetLength();
                     double target = length;
-                    if (target < values[side].n1804 - Offset2)
+                    if (target < values[side].Minimum - Offset2)
                     {
-                        target = values[side].n1804 - Offset2;
+                        target = values[side].Minimum - Offset2;
                     }
                     if (target > values[side].n09DA - Offset2)
                     {

@@ -1094,7 +1094,7 @@ namespace Dalronia.Formatting.Layout
                 Behavior2 tabDesc = cur.Behavior;
                 if (tabDesc.Alignment == Alignment2.Fill)
                 {
-                    total.n1804 += tabDesc.Rect.n1804;
+                    total.Minimum += tabDesc.Rect.Minimum;
                     total.n1D19 += tabDesc.Rect.n1D19;
                     total.n09DA += tabDesc.Rect.n09DA;
                 }

@@ -50,14 +50,14 @@ namespace Dalronia.Formatting.Layout
                     double offset = step.Offsets.GetSize(Span.End);
                     Interval range = new Interval(0);
                     AccumulateTabOffset(step.Measure.RootStage, range);
-                    // These three lines rebase the range so n1804 becomes zero. Each other bound
-                    // is reduced by the old n1804 first, because n1804 has to be read before it is
+                    // These three lines rebase the range so Minimum becomes zero. Each other bound
+                    // is reduced by the old Minimum first, because Minimum has to be read before it is
                     // overwritten. For example, bounds 2, 5 and 9 become 0, 3 and 7.
-                    range.n09DA -= range.n1804;
-                    range.n1D19 -= range.n1804;
-                    range.n1804 = 0;
+                    range.n09DA -= range.Minimum;
+                    range.n1D19 -= range.Minimum;
+                    range.Minimum = 0;
                     double desiredLength = offset - step.Measure.RootStage.Extent[true, true].n1D19;
-                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, range.n1D19 - range.n1804, range.n09DA - range.n1804);
+                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, range.n1D19 - range.Minimum, range.n09DA - range.Minimum);
                     ShiftTabs(step.Measure.RootStage, actualLength);
                 }
 
@@ -153,7 +153,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     Range.Data rrr = row[true, true];
                     double desiredLength = len;
-                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, rrr.n1D19 - rrr.n1804, rrr.n09DA - rrr.n1804);
+                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, rrr.n1D19 - rrr.Minimum, rrr.n09DA - rrr.Minimum);
                     // The second walk retraces the same path as the first. It scales the same
                     // sibling sets by the clamped length, then recalculates each parent so the
                     // content size stays in step with the scaling.
@@ -727,7 +727,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 inner.Kind.End(this);
                 // The inner layout uses its own unbounded stack. Its measured span is then clamped
-                // into the n1804..n09DA range, with a set n1D19 taking priority.
+                // into the Minimum..n09DA range, with a set n1D19 taking priority.
                 inner.Kind.Trim(0);
 
                 double bufferLength = inner.Kind.MeasureSpan(0);
@@ -735,8 +735,8 @@ namespace Dalronia.Formatting.Layout
                 double length = desiredLength;
                 if (!Double.IsNaN(extents[Span.After].n1D19))
                     length = extents[Span.After].n1D19;
-                if (length < extents[Span.After].n1804)
-                    length = extents[Span.After].n1804;
+                if (length < extents[Span.After].Minimum)
+                    length = extents[Span.After].Minimum;
                 if (length > extents[Span.After].n09DA)
                     length = extents[Span.After].n09DA;
                 Span arangment = Parent.Span;
@@ -795,10 +795,10 @@ namespace Dalronia.Formatting.Layout
             {
                 double minus = MeasureExtent(LayoutAction.Measure, true, Double.PositiveInfinity);
                 double plus = MeasureExtent(LayoutAction.Arrange, true, Double.PositiveInfinity);
-                if (!Double.IsNaN(extents[Span.End].n1804))
-                    plus = Math.Max(extents[Span.End].n1804, plus);
-                if (Double.IsNaN(extents[Span.End].n1804) || extents[Span.End].n1804 < minus)
-                    extents[Span.End].n1804 = minus;
+                if (!Double.IsNaN(extents[Span.End].Minimum))
+                    plus = Math.Max(extents[Span.End].Minimum, plus);
+                if (Double.IsNaN(extents[Span.End].Minimum) || extents[Span.End].Minimum < minus)
+                    extents[Span.End].Minimum = minus;
                 if (Double.IsNaN(extents[Span.End].n09DA) || extents[Span.End].n09DA > plus)
                     extents[Span.End].n09DA = plus;
             }

@@ -201,7 +201,7 @@ namespace Dalronia.Formatting.Layout
 				get { return mid; }
 			}
 
-			public double n1804
+			public double Minimum
 			{
 				get { return low; }
 			}

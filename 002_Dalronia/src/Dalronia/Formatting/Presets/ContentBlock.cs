@@ -2754,7 +2754,7 @@ namespace Dalronia.Formatting.Presets
 
                             // Row height goes to one of two offset fields, depending on the unit.
                             // A missing size stays NaN.
-                            offsets[Parent.Span.Top].n1804 = height;
+                            offsets[Parent.Span.Top].Minimum = height;
 
                             break;
 
