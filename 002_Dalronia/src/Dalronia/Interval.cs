@@ -11,10 +11,10 @@ namespace Dalronia {
 			Value,
 			max;
 
-		// The names the cell layout (Minimum/n1D19/n09DA) and the XSL-FO box (Minimum/Optimum/Maximum)
+		// The names the cell layout (Minimum/Optimum/n09DA) and the XSL-FO box (Minimum/Optimum/Maximum)
 		// read the three bounds by.
 		public double Minimum { get { return min; } set { min = value; } }
-		public double n1D19 { get { return Value; } set { Value = value; } }
+		public double Optimum { get { return Value; } set { Value = value; } }
 		public double n09DA { get { return max; } set { max = value; } }
 		public double Minimum { get { return min; } set { min = value; } }
 		public double Optimum { get { return Value; } set { Value = value; } }

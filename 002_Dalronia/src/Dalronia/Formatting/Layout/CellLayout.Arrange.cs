@@ -107,9 +107,9 @@ namespace Dalronia.Formatting.Layout
 
                 // A NaN end value is filled once from the arranged width plus base extent minus
                 // computed margin. A value that is already set is left alone.
-                if (double.IsNaN(AxisValues[Span.End].n1D19))
+                if (double.IsNaN(AxisValues[Span.End].Optimum))
                 {
-                    AxisValues[Span.End].n1D19 = MeasureExtent(LayoutAction.Arrange, false, state.leftRun.GetSize(Span.End)) + Extents.baseValues.GetSize(Span.End) - Extents.ComputedMargins.GetSize(Span.End);
+                    AxisValues[Span.End].Optimum = MeasureExtent(LayoutAction.Arrange, false, state.leftRun.GetSize(Span.End)) + Extents.baseValues.GetSize(Span.End) - Extents.ComputedMargins.GetSize(Span.End);
                 }
 
                 // Works on a cloned state with a stack of unlimited length, so measuring this
@@ -293,13 +293,13 @@ namespace Dalronia.Formatting.Layout
                 SideMap<Interval> bounds = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
                 AxisLayout layout = CreateAxisLayout(bounds);
                 ResolveAxes(layout, bounds);
-                if (double.IsNaN(values[Span.Left].n1D19))
+                if (double.IsNaN(values[Span.Left].Optimum))
                 {
-                    values[Span.Left].n1D19 = layout.Offsets.GetSize(Span.Left);
+                    values[Span.Left].Optimum = layout.Offsets.GetSize(Span.Left);
                 }
-                if (double.IsNaN(values[Span.Top].n1D19))
+                if (double.IsNaN(values[Span.Top].Optimum))
                 {
-                    values[Span.Top].n1D19 = layout.Offsets.GetSize(Span.Top);
+                    values[Span.Top].Optimum = layout.Offsets.GetSize(Span.Top);
                 }
             }
         }
@@ -447,9 +447,9 @@ namespace Dalronia.Formatting.Layout
                 {
                     target = values[side].n09DA - Offset2;
                 }
-                if (!double.IsNaN(values[side].n1D19 - Offset2))
+                if (!double.IsNaN(values[side].Optimum - Offset2))
                 {
-                    target = values[side].n1D19 - Offset2;
+                    target = values[side].Optimum - Offset2;
                 }
 
                 // Content longer than the target leaves free space negative. Every point added
@@ -674,9 +674,9 @@ namespace Dalronia.Formatting.Layout
             Extents[span.Start] = state.currentRun[span.Start];
             Extents[span.End] = state.currentRun[span.End];
             double extent = Extents.baseValues.GetSize(span.Start);
-            if (!double.IsNaN(values[span.End].n1D19))
+            if (!double.IsNaN(values[span.End].Optimum))
             {
-                extent = values[span.End].n1D19;
+                extent = values[span.End].Optimum;
             }
             if (extent < values[span.End].Minimum)
             {
@@ -687,13 +687,13 @@ namespace Dalronia.Formatting.Layout
                 extent = values[span.End].n09DA;
             }
             // A NaN height is kept as NaN so it can be measured later in ArrangeInline.
-            if (double.IsNaN(values[span.After].n1D19))
+            if (double.IsNaN(values[span.After].Optimum))
             {
                 Extents[span.After] = double.NaN;
             }
             else
             {
-                Extents[span.After] = values[span.After].n1D19;
+                Extents[span.After] = values[span.After].Optimum;
             }
 
             ApplyExtent(state, extent);
@@ -813,8 +813,8 @@ namespace Dalronia.Formatting.Layout
 
             double width = Content2.Width;
 
-            if (!double.IsNaN(values[source.Kind.RootStage.OwnSide].n1D19)) {
-                width = values[source.Kind.RootStage.OwnSide].n1D19;
+            if (!double.IsNaN(values[source.Kind.RootStage.OwnSide].Optimum)) {
+                width = values[source.Kind.RootStage.OwnSide].Optimum;
             }
             bool resolved;
             List<LayoutContent> segments = ResolveBorderSegments(source, width, out resolved, state.leftRun);
@@ -940,9 +940,9 @@ namespace Dalronia.Formatting.Layout
                     {
                         target = values[side].n09DA - Offset2;
                     }
-                    if (!double.IsNaN(values[side].n1D19 - Offset2))
+                    if (!double.IsNaN(values[side].Optimum - Offset2))
                     {
-                        target = values[side].n1D19 - Offset2;
+                        target = values[side].Optimum - Offset2;
                     }
 
                     if (length > target)

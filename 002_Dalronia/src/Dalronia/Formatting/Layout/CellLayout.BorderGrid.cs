@@ -1095,7 +1095,7 @@ namespace Dalronia.Formatting.Layout
                 if (tabDesc.Alignment == Alignment2.Fill)
                 {
                     total.Minimum += tabDesc.Rect.Minimum;
-                    total.n1D19 += tabDesc.Rect.n1D19;
+                    total.Optimum += tabDesc.Rect.Optimum;
                     total.n09DA += tabDesc.Rect.n09DA;
                 }
             }

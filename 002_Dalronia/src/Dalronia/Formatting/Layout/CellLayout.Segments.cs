@@ -54,10 +54,10 @@ namespace Dalronia.Formatting.Layout
                     // is reduced by the old Minimum first, because Minimum has to be read before it is
                     // overwritten. For example, bounds 2, 5 and 9 become 0, 3 and 7.
                     range.n09DA -= range.Minimum;
-                    range.n1D19 -= range.Minimum;
+                    range.Optimum -= range.Minimum;
                     range.Minimum = 0;
-                    double desiredLength = offset - step.Measure.RootStage.Extent[true, true].n1D19;
-                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, range.n1D19 - range.Minimum, range.n09DA - range.Minimum);
+                    double desiredLength = offset - step.Measure.RootStage.Extent[true, true].Optimum;
+                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, range.Optimum - range.Minimum, range.n09DA - range.Minimum);
                     ShiftTabs(step.Measure.RootStage, actualLength);
                 }
 
@@ -153,7 +153,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     Range.Data rrr = row[true, true];
                     double desiredLength = len;
-                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, rrr.n1D19 - rrr.Minimum, rrr.n09DA - rrr.Minimum);
+                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, rrr.Optimum - rrr.Minimum, rrr.n09DA - rrr.Minimum);
                     // The second walk retraces the same path as the first. It scales the same
                     // sibling sets by the clamped length, then recalculates each parent so the
                     // content size stays in step with the scaling.
@@ -630,7 +630,7 @@ namespace Dalronia.Formatting.Layout
             // In Format mode, a Fixed parent's end axis value is pinned to the current run end.
             if (state.mode == LayoutAction.Format && Parent.Definition.Type == ElementKind.Fixed)
             {
-                AxisValues[Parent.Span.End].n1D19 = state.currentRun.GetSize(Parent.Span.End);
+                AxisValues[Parent.Span.End].Optimum = state.currentRun.GetSize(Parent.Span.End);
             }
 
             if (state.mode != LayoutAction.Format)
@@ -641,9 +641,9 @@ namespace Dalronia.Formatting.Layout
                     // its set axis length, then reports done without laying out its content.
                     if (state.Kind.RootStage != null && ((CellLayout)state.Kind.RootStage.Owner).Definition.Type == ElementKind.Page)
                     {
-                        if (!Double.IsNaN(AxisValues[state.Kind.RootStage.OwnSide].n1D19))
+                        if (!Double.IsNaN(AxisValues[state.Kind.RootStage.OwnSide].Optimum))
                         {
-                            state.Kind.TopStage.Content.Append(AxisValues[state.Kind.RootStage.OwnSide].n1D19, false);
+                            state.Kind.TopStage.Content.Append(AxisValues[state.Kind.RootStage.OwnSide].Optimum, false);
                         }
                         position.Apply(limit);
                         return LayoutResult.Done | LayoutResult.Handled;
@@ -658,20 +658,20 @@ namespace Dalronia.Formatting.Layout
                     }
 
                     SideMap<Interval> extents = AxisValues;
-                    if (!Double.IsNaN(extents[Parent.Span.End].n1D19))
+                    if (!Double.IsNaN(extents[Parent.Span.End].Optimum))
                     {
                         if (((ExpandableRange)state.currentRun).sides[Span.End] != null)
                         {
-                            if (extents[Span.End].n1D19 > state.currentRun.GetSize(Span.End))
+                            if (extents[Span.End].Optimum > state.currentRun.GetSize(Span.End))
                             {
-                                ((ExpandableRange)state.currentRun).Expand(extents[Span.End].n1D19 - state.currentRun.GetSize(Span.End), Span.End);
+                                ((ExpandableRange)state.currentRun).Expand(extents[Span.End].Optimum - state.currentRun.GetSize(Span.End), Span.End);
                             }
                         }
                         else
                         {
-                            if (extents[Span.Before].n1D19 > state.currentRun.GetSize(Span.Before))
+                            if (extents[Span.Before].Optimum > state.currentRun.GetSize(Span.Before))
                             {
-                                ((ExpandableRange)state.currentRun).Expand(extents[Span.Before].n1D19 - state.currentRun.GetSize(Span.Before), Span.Before);
+                                ((ExpandableRange)state.currentRun).Expand(extents[Span.Before].Optimum - state.currentRun.GetSize(Span.Before), Span.Before);
                             }
                         }
                     }
@@ -695,16 +695,16 @@ namespace Dalronia.Formatting.Layout
                     Extents[side] = state.currentRun[side];
                 }
                 Edge end = Span.End;
-                if (!Double.IsNaN(extents[end].n1D19))
+                if (!Double.IsNaN(extents[end].Optimum))
                 {
                     if (state.mode != LayoutAction.Format)
                     {
-                        ((ExpandableRange)state.currentRun).Expand(extents[end].n1D19 - Extents[Axes.Opposite(end)], Span.End);
+                        ((ExpandableRange)state.currentRun).Expand(extents[end].Optimum - Extents[Axes.Opposite(end)], Span.End);
                     }
                     // A set end value wins over the natural size, and otherwise the maximum caps
                     // it. Either way, the far edge is subtracted so that Extents hold lengths
                     // relative to that edge.
-                    Extents[end] = extents[end].n1D19 - Extents[Axes.Opposite(end)];
+                    Extents[end] = extents[end].Optimum - Extents[Axes.Opposite(end)];
                 }
                 else if (extents[end].n09DA < Extents.baseValues.GetSize(end))
                 {
@@ -727,14 +727,14 @@ namespace Dalronia.Formatting.Layout
                 }
                 inner.Kind.End(this);
                 // The inner layout uses its own unbounded stack. Its measured span is then clamped
-                // into the Minimum..n09DA range, with a set n1D19 taking priority.
+                // into the Minimum..n09DA range, with a set Optimum taking priority.
                 inner.Kind.Trim(0);
 
                 double bufferLength = inner.Kind.MeasureSpan(0);
                 double desiredLength = bufferLength;
                 double length = desiredLength;
-                if (!Double.IsNaN(extents[Span.After].n1D19))
-                    length = extents[Span.After].n1D19;
+                if (!Double.IsNaN(extents[Span.After].Optimum))
+                    length = extents[Span.After].Optimum;
                 if (length < extents[Span.After].Minimum)
                     length = extents[Span.After].Minimum;
                 if (length > extents[Span.After].n09DA)

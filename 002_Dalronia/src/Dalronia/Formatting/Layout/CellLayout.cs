@@ -206,9 +206,9 @@ namespace Dalronia.Formatting.Layout
                     SideMap<Interval> originalProcessContents = AxisValues;
                     // A NaN stored extent means nothing was recorded, so the run is left
                     // unchanged.
-                    if (!Double.IsNaN(originalProcessContents[Parent.Span.End].n1D19) && originalProcessContents[Parent.Span.End].n1D19 > processContext.currentRun.GetSize(Parent.Span.End))
+                    if (!Double.IsNaN(originalProcessContents[Parent.Span.End].Optimum) && originalProcessContents[Parent.Span.End].Optimum > processContext.currentRun.GetSize(Parent.Span.End))
                     {
-                        ((ExpandableRange) processContext.currentRun).Expand(originalProcessContents[Parent.Span.End].n1D19 - processContext.currentRun.GetSize(Parent.Span.End),
+                        ((ExpandableRange) processContext.currentRun).Expand(originalProcessContents[Parent.Span.End].Optimum - processContext.currentRun.GetSize(Parent.Span.End),
                             Parent.Span.End);
                     }
                 }

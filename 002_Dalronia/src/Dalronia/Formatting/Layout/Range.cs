@@ -206,7 +206,7 @@ namespace Dalronia.Formatting.Layout
 				get { return low; }
 			}
 
-			public double n1D19
+			public double Optimum
 			{
 				get { return mid; }
 			}

@@ -532,8 +532,8 @@ namespace Dalronia.Formatting.Presets
 
                     var child = position.Resolve(this, state);
 
-                    child.AxisValues[Span.End].n1D19 = bounds.GetValue(Span.End);
-                    child.AxisValues[Span.Before].n1D19 = bounds.GetValue(Span.Before);
+                    child.AxisValues[Span.End].Optimum = bounds.GetValue(Span.End);
+                    child.AxisValues[Span.Before].Optimum = bounds.GetValue(Span.Before);
 
                     // All three runs start from the same bounds, so the child arranges inside
                     // exactly that rectangle.
@@ -1743,7 +1743,7 @@ namespace Dalronia.Formatting.Presets
                                     // Right or far alignment puts the shape flush with the far
                                     // edge: the reference span minus the shape size. With a span
                                     // of 500 and a size of 120, the offset is 380.
-                                    offsets[Side.Left] = result.GetValue(Side.Left) - AxisValues[Span.Left].n1D19;
+                                    offsets[Side.Left] = result.GetValue(Side.Left) - AxisValues[Span.Left].Optimum;
 
                                     break;
 
@@ -1751,7 +1751,7 @@ namespace Dalronia.Formatting.Presets
 
                                     // Centring uses half the span minus half the size. With a span
                                     // of 500 and a size of 120, the offset is 190.
-                                    offsets[Side.Left] = result.GetValue(Side.Left) / 2 - AxisValues[Span.Left].n1D19 / 2;
+                                    offsets[Side.Left] = result.GetValue(Side.Left) / 2 - AxisValues[Span.Left].Optimum / 2;
 
                                     break;
                             }
@@ -1853,13 +1853,13 @@ namespace Dalronia.Formatting.Presets
 
                                 case 1:
 
-                                    offsets[Side.Top] = result.GetValue(Side.Top) - AxisValues[Span.Top].n1D19;
+                                    offsets[Side.Top] = result.GetValue(Side.Top) - AxisValues[Span.Top].Optimum;
 
                                     break;
 
                                 case 2:
 
-                                    offsets[Side.Top] = result.GetValue(Side.Top) / 2 - AxisValues[Span.Top].n1D19 / 2;
+                                    offsets[Side.Top] = result.GetValue(Side.Top) / 2 - AxisValues[Span.Top].Optimum / 2;
 
                                     break;
                             }
@@ -2048,13 +2048,13 @@ namespace Dalronia.Formatting.Presets
 
                                 case "right":
 
-                                    offsets[Side.Left] = result.GetValue(Side.Left) - AxisValues[Span.Left].n1D19;
+                                    offsets[Side.Left] = result.GetValue(Side.Left) - AxisValues[Span.Left].Optimum;
 
                                     break;
 
                                 case "center":
 
-                                    offsets[Side.Left] = result.GetValue(Side.Left) / 2 - AxisValues[Span.Left].n1D19 / 2;
+                                    offsets[Side.Left] = result.GetValue(Side.Left) / 2 - AxisValues[Span.Left].Optimum / 2;
 
                                     break;
                             }
@@ -2072,13 +2072,13 @@ namespace Dalronia.Formatting.Presets
 
                                 case "bottom":
 
-                                    offsets[Side.Top] = result.GetValue(Side.Top) - AxisValues[Span.Top].n1D19;
+                                    offsets[Side.Top] = result.GetValue(Side.Top) - AxisValues[Span.Top].Optimum;
 
                                     break;
 
                                 case "center":
 
-                                    offsets[Side.Top] = result.GetValue(Side.Top) / 2 - AxisValues[Span.Top].n1D19 / 2;
+                                    offsets[Side.Top] = result.GetValue(Side.Top) / 2 - AxisValues[Span.Top].Optimum / 2;
 
                                     break;
                             }
@@ -2760,7 +2760,7 @@ namespace Dalronia.Formatting.Presets
 
                         case Dalronia.Document.Styling.LineSpacingKind.AtLeast:
 
-                            offsets[Parent.Span.Top].n1D19 = height;
+                            offsets[Parent.Span.Top].Optimum = height;
 
                             break;
                     }
