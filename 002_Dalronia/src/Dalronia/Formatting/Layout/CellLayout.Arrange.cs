@@ -185,8 +185,8 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         protected virtual void ResolveAxes(AxisLayout layout, SideMap<Interval> values)
         {
-            layout.Extents[Span.Left].Limits.Combine(values[Span.Left].Minimum / layout.Extents[Span.Left].Minimum, values[Span.Left].n09DA / layout.Extents[Span.Left].Minimum);
-            layout.Extents[Span.Top].Limits.Combine(values[Span.Top].Minimum / layout.Extents[Span.Top].Minimum, values[Span.Top].n09DA / layout.Extents[Span.Top].Minimum);
+            layout.Extents[Span.Left].Limits.Combine(values[Span.Left].Minimum / layout.Extents[Span.Left].Minimum, values[Span.Left].Maximum / layout.Extents[Span.Left].Minimum);
+            layout.Extents[Span.Top].Limits.Combine(values[Span.Top].Minimum / layout.Extents[Span.Top].Minimum, values[Span.Top].Maximum / layout.Extents[Span.Top].Minimum);
             // A stretched layout shares one limit set across both axes and then uses the smaller
             // scale for both, so width and height scale together.
             if (layout.IsStretched)
@@ -443,9 +443,9 @@ namespace Dalronia.Formatting.Layout
                 {
                     target = values[side].Minimum - Offset2;
                 }
-                if (target > values[side].n09DA - Offset2)
+                if (target > values[side].Maximum - Offset2)
                 {
-                    target = values[side].n09DA - Offset2;
+                    target = values[side].Maximum - Offset2;
                 }
                 if (!double.IsNaN(values[side].Optimum - Offset2))
                 {
@@ -682,9 +682,9 @@ namespace Dalronia.Formatting.Layout
             {
                 extent = values[span.End].Minimum;
             }
-            if (extent > values[span.End].n09DA)
+            if (extent > values[span.End].Maximum)
             {
-                extent = values[span.End].n09DA;
+                extent = values[span.End].Maximum;
             }
             // A NaN height is kept as NaN so it can be measured later in ArrangeInline.
             if (double.IsNaN(values[span.After].Optimum))
@@ -936,9 +936,9 @@ namespace Dalronia.Formatting.Layout
                     {
                         target = values[side].Minimum - Offset2;
                     }
-                    if (target > values[side].n09DA - Offset2)
+                    if (target > values[side].Maximum - Offset2)
                     {
-                        target = values[side].n09DA - Offset2;
+                        target = values[side].Maximum - Offset2;
                     }
                     if (!double.IsNaN(values[side].Optimum - Offset2))
                     {

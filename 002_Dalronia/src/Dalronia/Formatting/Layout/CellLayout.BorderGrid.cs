@@ -1096,7 +1096,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     total.Minimum += tabDesc.Rect.Minimum;
                     total.Optimum += tabDesc.Rect.Optimum;
-                    total.n09DA += tabDesc.Rect.n09DA;
+                    total.Maximum += tabDesc.Rect.Maximum;
                 }
             }
             else

@@ -53,11 +53,11 @@ namespace Dalronia.Formatting.Layout
                     // These three lines rebase the range so Minimum becomes zero. Each other bound
                     // is reduced by the old Minimum first, because Minimum has to be read before it is
                     // overwritten. For example, bounds 2, 5 and 9 become 0, 3 and 7.
-                    range.n09DA -= range.Minimum;
+                    range.Maximum -= range.Minimum;
                     range.Optimum -= range.Minimum;
                     range.Minimum = 0;
                     double desiredLength = offset - step.Measure.RootStage.Extent[true, true].Optimum;
-                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, range.Optimum - range.Minimum, range.n09DA - range.Minimum);
+                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, range.Optimum - range.Minimum, range.Maximum - range.Minimum);
                     ShiftTabs(step.Measure.RootStage, actualLength);
                 }
 
@@ -153,7 +153,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     Range.Data rrr = row[true, true];
                     double desiredLength = len;
-                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, rrr.Optimum - rrr.Minimum, rrr.n09DA - rrr.Minimum);
+                    double actualLength = Interval.ToSignedRatio(desiredLength, 0, rrr.Optimum - rrr.Minimum, rrr.Maximum - rrr.Minimum);
                     // The second walk retraces the same path as the first. It scales the same
                     // sibling sets by the clamped length, then recalculates each parent so the
                     // content size stays in step with the scaling.
@@ -706,13 +706,13 @@ namespace Dalronia.Formatting.Layout
                     // relative to that edge.
                     Extents[end] = extents[end].Optimum - Extents[Axes.Opposite(end)];
                 }
-                else if (extents[end].n09DA < Extents.baseValues.GetSize(end))
+                else if (extents[end].Maximum < Extents.baseValues.GetSize(end))
                 {
                     if (state.mode != LayoutAction.Format)
                     {
-                        ((ExpandableRange)state.currentRun).Expand(extents[end].n09DA - Extents[Axes.Opposite(end)], Span.End);
+                        ((ExpandableRange)state.currentRun).Expand(extents[end].Maximum - Extents[Axes.Opposite(end)], Span.End);
                     }
-                    Extents[end] = extents[end].n09DA - Extents[Axes.Opposite(end)];
+                    Extents[end] = extents[end].Maximum - Extents[Axes.Opposite(end)];
                 }
 
                 LayoutState inner = new LayoutState();
@@ -727,7 +727,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 inner.Kind.End(this);
                 // The inner layout uses its own unbounded stack. Its measured span is then clamped
-                // into the Minimum..n09DA range, with a set Optimum taking priority.
+                // into the Minimum..Maximum range, with a set Optimum taking priority.
                 inner.Kind.Trim(0);
 
                 double bufferLength = inner.Kind.MeasureSpan(0);
@@ -737,8 +737,8 @@ namespace Dalronia.Formatting.Layout
                     length = extents[Span.After].Optimum;
                 if (length < extents[Span.After].Minimum)
                     length = extents[Span.After].Minimum;
-                if (length > extents[Span.After].n09DA)
-                    length = extents[Span.After].n09DA;
+                if (length > extents[Span.After].Maximum)
+                    length = extents[Span.After].Maximum;
                 Span arangment = Parent.Span;
                 // Which margin receives the remaining length depends on whether this cell's axis
                 // runs the same way as the parent's, or is inverted.
@@ -799,8 +799,8 @@ namespace Dalronia.Formatting.Layout
                     plus = Math.Max(extents[Span.End].Minimum, plus);
                 if (Double.IsNaN(extents[Span.End].Minimum) || extents[Span.End].Minimum < minus)
                     extents[Span.End].Minimum = minus;
-                if (Double.IsNaN(extents[Span.End].n09DA) || extents[Span.End].n09DA > plus)
-                    extents[Span.End].n09DA = plus;
+                if (Double.IsNaN(extents[Span.End].Maximum) || extents[Span.End].Maximum > plus)
+                    extents[Span.End].Maximum = plus;
             }
         }
 

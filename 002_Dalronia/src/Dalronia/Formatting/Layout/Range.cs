@@ -211,7 +211,7 @@ namespace Dalronia.Formatting.Layout
 				get { return mid; }
 			}
 
-			public double n09DA
+			public double Maximum
 			{
 				get { return high; }
 			}
