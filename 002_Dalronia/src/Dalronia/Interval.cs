@@ -11,11 +11,6 @@ namespace Dalronia {
 			Value,
 			max;
 
-		// The names the cell layout (Minimum/Optimum/Maximum) and the XSL-FO box (Minimum/Optimum/Maximum)
-		// read the three bounds by.
-		public double Minimum { get { return min; } set { min = value; } }
-		public double Optimum { get { return Value; } set { Value = value; } }
-		public double Maximum { get { return max; } set { max = value; } }
 		public double Minimum { get { return min; } set { min = value; } }
 		public double Optimum { get { return Value; } set { Value = value; } }
 		public double Maximum { get { return max; } set { max = value; } }
