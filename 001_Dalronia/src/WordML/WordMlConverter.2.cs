@@ -165,7 +165,13 @@ namespace Dalronia.WordML
 			try
 			{
 				XslTransform transform = new XslTransform();
-				XPathDocument source = new XPathDocument(input);
+				// No resolver, so reading the input never fetches external DTDs or entities.
+				XPathDocument source;
+				using (XmlTextReader inputReader = new XmlTextReader(input))
+				{
+					inputReader.XmlResolver = null;
+					source = new XPathDocument(inputReader);
+				}
 				XmlUrlResolver res = null;
 				transform.Load(stylesheet);
 				MemoryStream transformed = new MemoryStream();
@@ -202,7 +208,12 @@ namespace Dalronia.WordML
 			try
 			{
 				XslTransform transform = new XslTransform();
-				XPathDocument source = new XPathDocument(input);
+				XPathDocument source;
+				using (XmlTextReader inputReader = new XmlTextReader(input))
+				{
+					inputReader.XmlResolver = null;
+					source = new XPathDocument(inputReader);
+				}
 				XmlUrlResolver res = null;
 				transform.Load(stylesheet);
 				MemoryStream transformed = new MemoryStream();
@@ -231,7 +242,12 @@ namespace Dalronia.WordML
 			try
 			{
 				XslTransform transform = new XslTransform();
-				XPathDocument source = new XPathDocument(input);
+				XPathDocument source;
+				using (XmlTextReader inputReader = new XmlTextReader(input))
+				{
+					inputReader.XmlResolver = null;
+					source = new XPathDocument(inputReader);
+				}
 
 				XmlUrlResolver res = null;
 				transform.Load(new XmlTextReader(stylesheet),res, new System.Security.Policy.Evidence());
