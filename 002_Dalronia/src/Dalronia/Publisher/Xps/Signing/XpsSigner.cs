@@ -23,9 +23,11 @@ namespace Dalronia.Publisher.Xps.Signing
         private readonly string signatureId =  'f' + Guid.NewGuid().ToString().Substring(1);
         public const string RsaSha1Uri = "http://www.w3.org/2000/09/xmldsig#rsa-sha1";
         public const string DsaSha1Uri = "http://www.w3.org/2000/09/xmldsig#dsa-sha1";
+        public const string RsaSha256Uri = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
         public const string C14nUri = "http://www.w3.org/TR/2001/REC-xml-c14n-20010315";
         public const string C14nWithCommentsUri = "http://www.w3.org/TR/2001/REC-xml-c14n-20010315#WithComments";
         public const string Sha1Uri = "http://www.w3.org/2000/09/xmldsig#sha1";
+        public const string Sha256Uri = "http://www.w3.org/2001/04/xmlenc#sha256";
         public const string XmlDsigNamespace = "http://www.w3.org/2000/09/xmldsig#";
         public const string DigitalSignatureNamespace = "http://schemas.openxmlformats.org/package/2006/digital-signature";
         private const string CanonicalizationUri = "http://www.w3.org/TR/2001/REC-xml-c14n-20010315";
@@ -38,7 +40,7 @@ namespace Dalronia.Publisher.Xps.Signing
         /// WriteSignature has canonicalized the package Object.
         /// </summary>
         private readonly SignatureReference packageObjectReference = new SignatureReference("#idPackageObject", "http://www.w3.org/2000/09/xmldsig#Object",
-                                "http://www.w3.org/2000/09/xmldsig#sha1");
+                                Sha256Uri);
         /// <summary>
         /// Taken once at construction, so the signing time is the same in the digested Object and
         /// in the written Object.
@@ -99,7 +101,7 @@ namespace Dalronia.Publisher.Xps.Signing
         /// </summary>
         public void AddPart(Stream stream, string uri, string contentType)
         {
-            SignatureReference reference = new SignatureReference(string.Concat("/", uri, "?ContentType=", contentType), null,  Sha1Uri);
+            SignatureReference reference = new SignatureReference(string.Concat("/", uri, "?ContentType=", contentType), null,  Sha256Uri);
             switch (contentType)
             {
                 case "application/vnd.openxmlformats-package.digital-signature-origin":
@@ -224,20 +226,26 @@ namespace Dalronia.Publisher.Xps.Signing
             objectStream.Seek(0, SeekOrigin.Begin);
             Transform transform = CreateTransform(C14nUri);
             transform.LoadInput(objectStream);
-            packageObjectReference.DigestValue = transform.GetDigestedOutput(SHA1.Create());
+            packageObjectReference.DigestValue = transform.GetDigestedOutput(SHA256.Create());
             var key = credentials.Certificate.PrivateKey;
             AsymmetricSignatureFormatter formatter;
-            // The SignatureMethod URI has to agree with the formatter. Only DSA and RSA keys with
-            // SHA-1 are handled.
+            HashAlgorithm signedInfoHash;
+            // The SignatureMethod URI has to agree with the formatter and the SignedInfo hash. RSA
+            // keys sign with SHA-256; DSA keys with SHA-1, the only hash DSASignatureFormatter takes.
             if (key is DSA)
             {
                 signatureMethod = DsaSha1Uri;
                 formatter = new DSASignatureFormatter(key);
+                signedInfoHash = SHA1.Create();
             }
             else if (key is RSA)
             {
-                signatureMethod = RsaSha1Uri;
+                signatureMethod = RsaSha256Uri;
+                // The CNG form of the key, which can sign SHA-256 hashes where a CryptoAPI key's
+                // provider may not.
+                key = credentials.Certificate.GetRSAPrivateKey();
                 formatter = new RSAPKCS1SignatureFormatter(key);
+                signedInfoHash = SHA256.Create();
             }
             else
             {
@@ -253,7 +261,7 @@ namespace Dalronia.Publisher.Xps.Signing
             transform.LoadInput(signedInfoStream);
             // The hash of the canonicalized SignedInfo is what gets signed. The SignedInfo written
             // below must serialize to that same canonical form.
-            using (HashAlgorithm hash = SHA1.Create())
+            using (HashAlgorithm hash = signedInfoHash)
             {
                 hash.Initialize();
                 hash.ComputeHash((Stream)transform.GetOutput());
@@ -344,8 +352,8 @@ namespace Dalronia.Publisher.Xps.Signing
 
             /// <summary>
             /// With a canonicalization transform the stream is parsed as relationships XML,
-            /// filtered, and hashed in canonical form. Without one the raw stream is hashed with
-            /// SHA-1.
+            /// filtered, and hashed in canonical form. Without one the raw stream is hashed. Both use
+            /// the DigestMethod algorithm.
             /// </summary>
             public void ComputeDigest(Stream stream)
             {
@@ -414,7 +422,7 @@ namespace Dalronia.Publisher.Xps.Signing
                             Transform transform = CreateTransform(CanonicalizationTransform.Algorithm);
                             transform.LoadInput(document);
                             transform.Context = document.DocumentElement;
-                            DigestValue = transform.GetDigestedOutput(HashAlgorithm.Create(Sha1Uri));
+                            DigestValue = transform.GetDigestedOutput(HashAlgorithm.Create(DigestMethod));
                         }
                     }
                     catch (XmlException exception)
@@ -426,7 +434,7 @@ namespace Dalronia.Publisher.Xps.Signing
                 }
                 else
                 {
-                    HashAlgorithm hash = HashAlgorithm.Create(Sha1Uri);
+                    HashAlgorithm hash = HashAlgorithm.Create(DigestMethod);
                     hash.Initialize();
                     DigestValue = hash.ComputeHash(stream);
                 }
