@@ -241,7 +241,7 @@ internal class Orientation
 					} else if (angle == 90) {
 						return UpRight;
 					} else if (angle == 180) {
-						return RightUp;
+						return RightDown;
 					} else {
 						return DownLeft;
 					}
@@ -251,7 +251,7 @@ internal class Orientation
 					} else if (angle == 90) {
 						return DownLeft;
 					} else if (angle == 180) {
-						return LeftDown;
+						return LeftUp;
 					} else {
 						return UpRight;
 					}
@@ -261,7 +261,7 @@ internal class Orientation
 					} else if (angle == 90) {
 						return UpLeft;
 					} else if (angle == 180) {
-						return RightDown;
+						return RightUp;
 					} else {
 						return DownRight;
 					}
