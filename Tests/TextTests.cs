@@ -71,6 +71,16 @@ namespace Dalronia.Tests
             return pages;
         }
 
+        // A number with more fraction digits than an int power of ten holds is read in full.
+        [Fact]
+        public void NumberWithFortyFractionDigitsIsReadInFull()
+        {
+            int position = 0;
+            double value;
+            Assert.True(TextSlice.Create("0.1234567890123456789012345678901234567890").TryReadDouble(ref position, out value));
+            Assert.Equal(0.123456789012345678, value, 15);
+        }
+
         // A line of text in a standard font: its characters are shown on the page.
         [Fact]
         public void ALineOfTextIsShownOnThePage()

@@ -526,9 +526,7 @@ namespace Dalronia.Core {
 			byte state = 1;	// [+-]? (([0-9]+)("."[0-9]*)? | "."[0-9]+) ([eE][+-]? [0-9]+)? [fFdD]?
 			
 			double mantissa = 0;
-			// int divisor overflows past about nine fraction digits, so later digits lose
-			// precision.
-			int divisor = 10;
+			double divisor = 10;
 			int sign = 1;
 			int exponentSign = 1;
 
