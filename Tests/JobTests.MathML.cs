@@ -33,6 +33,13 @@ namespace Dalronia.Tests
             Assert.Matches(@" 10 Tf\n\(y\)Tj", formula);
         }
 
+        // A mathsize in percent is that share of the font size: 200% of 10pt is 20pt.
+        [Fact]
+        public void MathsizeInPercentIsAShareOfTheFontSize()
+        {
+            Assert.Matches(@" 20 Tf\n0 Tr\n\(x\)Tj", Formula("<mi mathsize='200%'>x</mi>"));
+        }
+
         // An mstyle's open fence applies to the fences inside it only.
         [Fact]
         public void MstyleOpenFenceEndsWithTheMstyle()

@@ -97,16 +97,16 @@ namespace Dalronia.MathML
 
 		public MathSizeAttribute(MathMlParser parser, string value, double fontSize) : base(parser, value)
 		{
-            // fontSize / 100 is passed as the percent base, so with fontSize 12 a value of 50
-            // percent resolves to 6.
-            NumericValue = ToDouble(fontSize, 0, fontSize / 100);
+            // fontSize is passed as the percent base, so with fontSize 12 a value of 50 percent
+            // resolves to 6.
+            NumericValue = ToDouble(fontSize, 0, fontSize);
 			Unit = 7;
 			isExplicit = false;
 		}
 
 		public MathSizeAttribute(MathMlParser parser, string value, double fontSize, bool explicitSize) : base(parser, value)
 		{
-            NumericValue = ToDouble(fontSize, 0, fontSize / 100);
+            NumericValue = ToDouble(fontSize, 0, fontSize);
 			Unit = 7;
 			isExplicit = explicitSize;
 		}
