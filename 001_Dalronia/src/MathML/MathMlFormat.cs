@@ -431,9 +431,9 @@ namespace Dalronia.MathML
 
 			if( owner != null)
 			{
-				// The owner's font size is taken from its own attributes without inheritance; a
-				// NaN point value leaves the MathAttributeSet default in place.
-				Dalronia.Xml.LengthValue fontSize = (Dalronia.Xml.LengthValue) owner.Attributes[ owner.Attributes.Owner[ "font-size"]];
+				// The owner's font size is inherited like its other font properties; when none is
+				// found, the NaN default leaves the MathAttributeSet default in place.
+				Dalronia.Xml.LengthValue fontSize = (Dalronia.Xml.LengthValue) Get( owner, owner.Attributes.Owner[ "font-size"], true, new Dalronia.Xml.LengthValue( System.Double.NaN, Dalronia.Xml.LengthValue.LengthUnit.Point));
 				double points = fontSize.GetPoints();
 				if( !System.Double.IsNaN( points))
 				{
