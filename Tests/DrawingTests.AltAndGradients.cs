@@ -89,5 +89,33 @@ namespace Dalronia.Tests
             Assert.Contains("5 5 m\n10 10 l\n20 5 l\n30 10 l\nS\n", pdf);
             Assert.Contains("40 50 6 7 re\nf\n", pdf);
         }
+    
+
+        // Two paths stroked, and two filled, with one repeating gradient get a shading each, fitted
+        // to their own bounds, in the PDF output of an ALT document.
+        [Fact]
+        public void AltPdfOutputFitsASharedGradientToEachPath()
+        {
+            Dalronia.Drawing.Colors.GradientFill gradient = new Dalronia.Drawing.Colors.GradientFill(new Dalronia.Drawing.Colors.GradientFill.GradientGeometry(
+                new Dalronia.Core.Point(0, 0), new Dalronia.Drawing.Colors.RgbColor(1, 0, 0), new Dalronia.Core.Point(10, 0), new Dalronia.Drawing.Colors.RgbColor(0, 0, 1),
+                Dalronia.Drawing.Colors.GradientFill.GradientKind.Repeat, null), 1);
+            string pdf = SaveAltPage("pdf", writer =>
+            {
+                writer.SetStrokeColor(gradient);
+                writer.AddRectangle(0, 0, 20, 10);
+                writer.PaintPath(PageFlags.Stroke);
+                writer.AddRectangle(0, 50, 90, 10);
+                writer.PaintPath(PageFlags.Stroke);
+                writer.SetFillColor(gradient);
+                writer.AddRectangle(0, 20, 30, 10);
+                writer.PaintPath(PageFlags.Fill);
+                writer.AddRectangle(0, 70, 60, 10);
+                writer.PaintPath(PageFlags.Fill);
+            });
+            Assert.Contains("/Coords [0 0 20 0 ]", pdf);
+            Assert.Contains("/Coords [0 0 90 0 ]", pdf);
+            Assert.Contains("/Coords [0 0 30 0 ]", pdf);
+            Assert.Contains("/Coords [0 0 60 0 ]", pdf);
+        }
     }
 }

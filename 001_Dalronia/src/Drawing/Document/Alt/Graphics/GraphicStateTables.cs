@@ -24,15 +24,15 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			ColorSpaceScope result = new ColorSpaceScope();
 			// The ALT recorder keeps ContentWriter's slots: SetFillColor fills State.Fill.
-			result.colorSpace = resources[style.Fill];
-
-			// The reference is taken before the resource is swapped for its clipped gradient, so
-			// the entry stays counted whichever resource it holds.
-			result.colorSpace.AddRef();
-			//A gradient fill is clipped to the given bounds
-			if ((result.colorSpace.Resource as IColor).ColorSpace.Name == "GradientCS")
-				result.colorSpace.Resource = (result.colorSpace.Resource as GradientFill).
+			IColor fill = style.Fill;
+			//A gradient fill is clipped to the given bounds; the clipped copy gets its own cache
+			//entry, so the shared entry of the gradient is left as it is
+			if (fill.ColorSpace.Name == "GradientCS")
+				fill = (fill as GradientFill).
 					ClipTo(bounds, GradientFill.Mapper);
+			result.colorSpace = resources[fill];
+
+			result.colorSpace.AddRef();
 			return result;
 		}
 

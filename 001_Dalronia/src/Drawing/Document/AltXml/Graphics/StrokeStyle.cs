@@ -16,11 +16,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public static StrokeStyle Create(PenStyle pen, ResourceCache cache, Rectangle2 bounds)
 		{
 			StrokeStyle @this = new StrokeStyle();
-			(@this.Paint = cache[pen.Stroke]).AddRef();
-			// Gradient paints are replaced by a copy fitted to the given bounds. Text passes null
+			IColor stroke = pen.Stroke;
+			// Gradient paints are replaced by a copy fitted to the given bounds, which gets its own
+			// cache entry, so the shared entry of the gradient is left as it is. Text passes null
 			// bounds here.
-			if ((@this.Paint.Resource as IColor).ColorSpace.Name == "GradientCS")
-				@this.Paint.Resource = (@this.Paint.Resource as GradientFill).ClipTo(bounds,  GradientFill.Mapper);
+			if (stroke.ColorSpace.Name == "GradientCS")
+				stroke = (stroke as GradientFill).ClipTo(bounds,  GradientFill.Mapper);
+			(@this.Paint = cache[stroke]).AddRef();
 			@this.Width       = pen.Width;
 			@this.DashPattern = pen.DashArray;
 			@this.CapStyle    = pen.LineCap;
