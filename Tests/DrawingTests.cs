@@ -230,5 +230,28 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(20, 85).ToArgb());
             }
         }
+
+        // End closes only the rules begun since Begin: a level that inherited its one rule from
+        // the current level ends with none left, and a rule begun again over the same rule leaves
+        // the earlier one open.
+        [Fact]
+        public void EndClosesOnlyTheRulesBegunSinceBegin()
+        {
+            Dalronia.Drawing.Document.Content.OptionalContentGroup layer = new Dalronia.Drawing.Document.Content.OptionalContentGroup("layer", true, true);
+            SaveAltPage("alt", writer =>
+            {
+                writer.BeginOptionalContent(layer);
+                ContentWriter inner = writer.Parent[new OutlineLevel(1)];
+                inner.Begin();
+                Assert.Same(layer, inner.Operations.Peek());
+                inner.End();
+                Assert.Empty(inner.Operations);
+                writer.Begin();
+                writer.BeginOptionalContent(layer);
+                writer.End();
+                Assert.Single(writer.Operations);
+                writer.EndOptionalContent(layer);
+            });
+        }
     }
 }

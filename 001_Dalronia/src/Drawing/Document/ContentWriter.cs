@@ -756,12 +756,12 @@ namespace Dalronia.Drawing.Document
         public virtual void End()
         {
             // Only counts are compared. Every rule pushed since Begin, inherited or added, is
-            // dropped from the top until the count matches the snapshot. End without a matching
-            // Begin throws InvalidOperationException from Pop.
+            // ended from the top, and EndOptionalContent pops it, until the count matches the
+            // snapshot. End without a matching Begin throws InvalidOperationException from Pop.
             Stack snapshot = OperationSnapshots.Pop() as Stack;
             while (snapshot.Count < PendingOperations.Count)
             {
-                EndOptionalContent(PendingOperations.Pop() as Content.IVisibilityRule);
+                EndOptionalContent(PendingOperations.Peek() as Content.IVisibilityRule);
             }
             // The previous level becomes current only after this level's rules are trimmed.
             ParentElement.SetCurrentLevel(ParentContexts.Pop() as ContentContext);
