@@ -253,5 +253,22 @@ namespace Dalronia.Tests
                 writer.EndOptionalContent(layer);
             });
         }
+        // A restore with no saved state records a warning and keeps the current state usable:
+        // the next path is drawn with it.
+        [Fact]
+        public void UnmatchedRestoreLeavesTheCurrentStateUsable()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            tracker.WarningThreshold = double.PositiveInfinity;
+            TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
+            PageBase page = document.AddPage(new Rectangle2(0, 0, 100, 100));
+            ContentRecorder writer = (ContentRecorder)page[new OutlineLevel()];
+            writer.Begin();
+            writer.AddRectangle(10, 10, 20, 20);
+            writer.RestoreState();
+            writer.AddRectangle(40, 40, 20, 20);
+            Assert.Equal(8, writer.State.Path.PointCount);
+            writer.End();
+        }
     }
 }

@@ -87,11 +87,10 @@ namespace Dalronia.Drawing.Document.Rendering {
 		}
 		//--------------------------------------------------------------------------
 		public override ContentWriter RestoreState() {
-			((PathStyle)CurrentState).Dispose();
-			
-			// When the stack is empty, restoring only adds a warning, and CurrentState keeps the
-			// state that was just disposed.
+			// When the stack is empty, restoring only adds a warning, and CurrentState is kept
+			// as it is, not disposed.
 			if (StateStack.Count > 0) {
+				((PathStyle)CurrentState).Dispose();
 				CurrentState = (PenStyle)StateStack.Pop();				
 			} else {
 				Parent.Document.Tracker.Warnings.Add(new Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
