@@ -117,5 +117,24 @@ namespace Dalronia.Tests
             Assert.Contains("/Coords [0 0 30 0 ]", pdf);
             Assert.Contains("/Coords [0 0 60 0 ]", pdf);
         }
+        // A layer placed on a page is referenced there through its recorder's cache entry. When
+        // the page lets go of it, the recorder's entry goes, and the layer keeps its own entry and
+        // its content.
+        [Fact]
+        public void ReleasingAPlacedLayerDropsOnlyItsRecordersEntry()
+        {
+            Dalronia.Drawing.Document.AltXml.AltDocument document = new Dalronia.Drawing.Document.AltXml.AltDocument(new FontProvider(null, new ProgressTracker(), new Settings()), new DocumentMerger());
+            Dalronia.Drawing.Document.AltXml.AltLayer layer = (Dalronia.Drawing.Document.AltXml.AltLayer)document.CreatePage(new Rectangle2(0, 0, 10, 10));
+            Dalronia.Drawing.Document.AltXml.AltGraphicsRecorder recorder = (Dalronia.Drawing.Document.AltXml.AltGraphicsRecorder)layer[new OutlineLevel()];
+            Dalronia.Drawing.Document.AltXml.Resources.ImageEntry layerEntry = document.resources[layer];
+            PageBase page = document.AddPage(new Rectangle2(0, 0, 100, 100));
+            Dalronia.Drawing.Document.AltXml.Resources.ImageEntry entry = document.resources[recorder];
+            page.AddPosition(layer, new Rectangle2(10, 10, 20, 20), null);
+            ((IDisposable)page).Dispose();
+
+            Assert.NotSame(entry, document.resources[recorder]);
+            Assert.Same(layerEntry, document.resources[layer]);
+            Assert.Single(layer.LevelValues);
+        }
     }
 }

@@ -115,6 +115,7 @@ namespace Dalronia.Drawing.Document.AltXml.Resources
     internal class ImageEntry : RefCountedEntry
     {
         internal OutlineLevel level;
+        internal AltGraphicsRecorder recorder;
 
         internal ImageEntry(ResourceCache cache, object resource, OutlineLevel level)
             : base(cache, resource)
@@ -125,10 +126,17 @@ namespace Dalronia.Drawing.Document.AltXml.Resources
         #region Overrides of RefCountedEntry
 
         /// <summary>
-        /// The resource may be keyed in either the image or level table, so both are cleared.
+        /// The resource may be keyed in either the image or level table, so both are cleared. A
+        /// recorder's entry is keyed by the recorder and only refers to its parent, so it clears
+        /// its own key and leaves the parent and the parent's entry alone.
         /// </summary>
         public override void OnRemove()
         {
+            if (recorder != null)
+            {
+                Cache.levelEntries.Remove(recorder);
+                return;
+            }
             Cache.imageEntries.Remove(Resource);
             Cache.levelEntries.Remove(Resource);
             if (Resource is IDisposable)
@@ -459,7 +467,7 @@ namespace Dalronia.Drawing.Document.AltXml.Resources
 
         /// <summary>
         /// The entry wraps the recorder's parent with its clip mask holder as level, but is keyed
-        /// by the recorder, so removing it deletes the parent key, not the recorder key.
+        /// by the recorder, which it keeps so that removing it deletes the recorder key.
         /// </summary>
         public ImageEntry this[AltGraphicsRecorder resource]
         {
@@ -467,7 +475,7 @@ namespace Dalronia.Drawing.Document.AltXml.Resources
             {
                 var result = levelEntries[resource] as ImageEntry;
                 if (result == null)
-                    levelEntries[resource] = result = new ImageEntry(this, resource.Parent, resource.Level);
+                    levelEntries[resource] = result = new ImageEntry(this, resource.Parent, resource.Level) { recorder = resource };
 
                 // Marks the parent as referenced even when the entry was already cached.
                 referenced[resource.Parent] = true;
