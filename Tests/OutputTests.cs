@@ -198,6 +198,24 @@ namespace Dalronia.Tests
             Assert.Contains("<0005> <2603>", unicode);
         }
 
+        // The image writer packs a 1-bit image's pixels high bit first and pads each row to a
+        // whole byte, whatever the stream's encoding.
+        [Fact]
+        public void ImageWriterPadsEachRowOfABitImageToAWholeByte()
+        {
+            using (Bitmap bitmap = new Bitmap(3, 2, System.Drawing.Imaging.PixelFormat.Format1bppIndexed))
+            {
+                ImageStreamWriter writer = new ImageStreamWriter(PdfLineCap.DeviceRgb, bitmap, 100);
+                foreach (int[] row in new[] { new[] { 1, 0, 1 }, new[] { 0, 1, 1 } })
+                {
+                    foreach (int pixel in row)
+                        writer.WritePixel(pixel, bitmap.PixelFormat);
+                    writer.FlushBits();
+                }
+                Assert.Equal(new byte[] { 0xA0, 0x60 }, writer.GetOutputStream().ToArray());
+            }
+        }
+
         // A placed PDF page is written as a form whose resources are copied with their data as
         // stored: a JPEG image keeps its DCTDecode bytes, which no filter here could encode again.
         [Fact]

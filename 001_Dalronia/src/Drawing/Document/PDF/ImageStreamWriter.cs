@@ -148,9 +148,9 @@ namespace Dalronia.Drawing.Document.PDF
         }
         public void FlushBits()
         {
-            // Padding of a partial byte happens only for the FlateDecode encoding; otherwise the pending
-            // bits are kept.
-            if ((int)this.bitMask == 128 || this.encoding != PdfLineCap.FlateDecode)
+            // A partial byte is padded with zero bits and stored, so each row starts on a byte
+            // boundary whatever the encoding.
+            if ((int)this.bitMask == 128)
                 return;
             this.bitMask = (byte)128;
             // This store skips the full-buffer check, relying on a flush having left room.
