@@ -216,6 +216,23 @@ namespace Dalronia.Tests
             }
         }
 
+        // A font slanted by DecoratedFont shows its text through a skewed matrix moved to the
+        // text's place, and takes that matrix off again: the transform after the text is the one
+        // before it.
+        [Fact]
+        public void SlantedTextLeavesTheTransformAsItFoundIt()
+        {
+            PdfDocumentWriter writer = new PdfDocumentWriter(new Dalronia.Core.ProgressTracker(), new WriterConfig(), new DocumentMerger());
+            ContentWriter content = writer.AddPage(new Rectangle2(0, 0, 200, 100))[new OutlineLevel()];
+            Dalronia.Drawing.Fonts.DecoratedFont font = new Dalronia.Drawing.Fonts.DecoratedFont(new Type1Font(PdfGlyphCode.Helvetica, false),
+                FontStyle.Italic, 1, 1, new Dalronia.Drawing.Fonts.DecorationSettings(0.02, 0.2, 0.3, false, false));
+            font.WriteText(20, 70, content, "Hi", 12);
+
+            AffineMatrix transform = content.State.Transform;
+            Assert.Equal(new double[] { 1, 0, 0, 1, 0, 0 }, new[] { transform.M11, transform.M12, transform.M21, transform.M22,
+                System.Math.Round(transform.OffsetX, 9), System.Math.Round(transform.OffsetY, 9) });
+        }
+
         // A placed PDF page is written as a form whose resources are copied with their data as
         // stored: a JPEG image keeps its DCTDecode bytes, which no filter here could encode again.
         [Fact]

@@ -285,7 +285,7 @@ namespace Dalronia.Drawing.Fonts
             // The skew and the offset are removed with one opposite matrix; the next call in the
             // stream sees the state from before this method.
             if (styleDelta != 0)
-                output.ConcatMatrix(new AffineMatrix(1, 0, -skew, 1, -x, -y));
+                output.ConcatMatrix(new AffineMatrix(1, 0, -skew, 1, -x + skew * y, -y));
         }  
         public void WriteGlyphs(double x, double y, Document.ContentWriter output, System.Collections.ArrayList glyphs, System.Collections.ArrayList positions, double fontSize)
         {
