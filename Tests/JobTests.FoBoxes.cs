@@ -22,6 +22,19 @@ namespace Dalronia.Tests
             Assert.Equal(FoPage(string.Format(block, "padding-bottom"), "bottom.fo"), FoPage(string.Format(block, "padding-after"), "after.fo"));
         }
 
+        // Letter spacing below the forced precedence is laid out by the spaced layouter; a word
+        // without a space, whose word spacing is never resolved, is drawn with the same character
+        // spacing as words with a space.
+        [Fact]
+        public void LetterSpacingWithAPrecedenceSpreadsAWordWithoutSpaces()
+        {
+            const string block = "<fo:block letter-spacing='2pt' letter-spacing.precedence='1'>{0}</fo:block>";
+            string word = FoPage(string.Format(block, "ABCD"), "word.fo"), words = FoPage(string.Format(block, "AB CD"), "words.fo");
+            Assert.Contains("(ABCD)Tj", word);
+            Assert.Matches(@"\n[1-9][\d.]* Tc\n", word);
+            Assert.Equal(System.Text.RegularExpressions.Regex.Match(words, @"\S+ Tc").Value, System.Text.RegularExpressions.Regex.Match(word, @"\S+ Tc").Value);
+        }
+
         // Underlined inlines that touch inside an underlined inline keep their own colours: the
         // outer inline's green line is not drawn again over them.
         [Fact]

@@ -728,7 +728,7 @@ namespace Dalronia.Drawing.Document
 					return new SimpleRowLayouter(output, extraWordSpace, extraLetterSpace * 2.0, extraWordSpace == 0.0);
 				}
 			}
-			return new SpacedRowLayouter(output, wordSpacing, letterSpacing, fontSize, spaceWidth);
+			return new SpacedRowLayouter(output, (wordSpacing == null) ? FuzzyNumber.None : wordSpacing, letterSpacing, fontSize, spaceWidth);
 		}
 
 		public RowLayouter(ContentWriter output)
