@@ -233,6 +233,21 @@ namespace Dalronia.Tests
                 System.Math.Round(transform.OffsetX, 9), System.Math.Round(transform.OffsetY, 9) });
         }
 
+        // A font made bolder by DecoratedFont strokes its text in render mode 2 and then puts back
+        // fill mode 0 in a form, whose render mode is not known, so later text is painted.
+        [Fact]
+        public void BoldenedTextInAFormPutsTheFillRenderModeBack()
+        {
+            PdfDocumentWriter writer = new PdfDocumentWriter(new Dalronia.Core.ProgressTracker(), new WriterConfig(), new DocumentMerger());
+            PdfFormBuilder form = (PdfFormBuilder)writer.CreatePage(new Rectangle2(0, 0, 200, 100));
+            Dalronia.Drawing.Fonts.DecoratedFont font = new Dalronia.Drawing.Fonts.DecoratedFont(new Type1Font(PdfGlyphCode.Helvetica, false),
+                FontStyle.Regular, 1.5f, 1, new Dalronia.Drawing.Fonts.DecorationSettings(0.02, 0.2, 0.3, false, false));
+            font.WriteText(20, 70, form.Writer, "Hi", 12);
+
+            string content = new StreamReader(form.CreateFormXObject().GetStream()).ReadToEnd();
+            Assert.Matches(@"2 Tr\n(.*\n)*\(Hi\)Tj\n(.*\n)*0 Tr\n", content);
+        }
+
         // A placed PDF page is written as a form whose resources are copied with their data as
         // stored: a JPEG image keeps its DCTDecode bytes, which no filter here could encode again.
         [Fact]

@@ -215,7 +215,7 @@ namespace Dalronia.Drawing.Fonts
                 fontSigma = 1;
             PageFlags fontRendering = output.State.Text.RenderMode;
             if (!output.State.Text.RenderModeSet)
-                fontRendering = PageFlags.Bordered;
+                fontRendering = PageFlags.Right;
 
             Colors.IColor fontStrokeColor = null;
 
