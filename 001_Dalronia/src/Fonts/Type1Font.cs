@@ -1199,7 +1199,7 @@ namespace Dalronia.Fonts.Programs
 
                 if (format != SaveFormat.PfbBinary)
                 {
-                    aob[2] = 1;
+                    aob[1] = 1;
                 }
 
                 output.Write(aob, 0, 2);
@@ -1221,7 +1221,7 @@ namespace Dalronia.Fonts.Programs
 
             if (format == SaveFormat.PfbBinary || format == SaveFormat.PfbAscii)
             {
-                output.Write(CodecUtils.ToBytes("\x0080\x0003"), 0, 6);
+                output.Write(CodecUtils.ToBytes("\x0080\x0001\x0014\x0002\x0000\x0000"), 0, 6);
             }
 
             for (var x = 0; x < 8; x++)
