@@ -717,6 +717,7 @@ namespace Dalronia.Fonts
 			{
 				DeviceRecord item;
 				item = new DeviceRecord();
+				item.Widths = new System.Collections.ArrayList();
 				stream.Read(data, 0, size);
 				item.PixelSize = data[0];
 				item.MaxWidth = data[1];
@@ -748,12 +749,8 @@ namespace Dalronia.Fonts
 			int i = 0;
 			for (i  =0; i < this.recordCount; ++i)
 			{
-				if (nval.PixelSize >= ((DeviceRecord)this.records[i]).PixelSize)
+				if (nval.PixelSize <= ((DeviceRecord)this.records[i]).PixelSize)
 					break;
-			}
-			if (! (i == this.recordCount && ((DeviceRecord)this.records[this.recordCount - 1]).PixelSize < nval.PixelSize))
-			{
-				--i;
 			}
 			this.records.Insert(i, nval);
 			++this.recordCount;
