@@ -63,6 +63,8 @@ namespace Dalronia.Fonts
 
         public void RunFontProgram()
         {
+            if (fontProgram == null)
+                return;
             InstructionSet set = new InstructionSet(0);
             int savedPointer = instructionPointer;
             byte[] buffer = instructions;
@@ -75,6 +77,8 @@ namespace Dalronia.Fonts
 
         public void RunPrepProgram()
         {
+            if (prepProgram == null)
+                return;
             InstructionSet set = new InstructionSet(0);
             int savedPointer = instructionPointer;
             byte[] buffer = instructions;
@@ -231,6 +235,15 @@ namespace Dalronia.Fonts
             handlers[0x70] = new OpcodeHandler(new InstructionSet(0).DoNothingP);
             handlers[0x44] = new OpcodeHandler(new InstructionSet(0).DoNothingQ);
             handlers[0x42] = new OpcodeHandler(new InstructionSet(0).DoNothingR);
+            handlers[0x2e] = new OpcodeHandler(new InstructionSet(0).DiscardTop);
+            handlers[0x2f] = new OpcodeHandler(new InstructionSet(0).DiscardTop);
+            for (int opcode = 0x68; opcode <= 0x6f; opcode++)
+                handlers[opcode] = new OpcodeHandler(new InstructionSet(0).NoOperation);
+            handlers[0x76] = new OpcodeHandler(new InstructionSet(0).DiscardTop);
+            handlers[0x77] = new OpcodeHandler(new InstructionSet(0).DiscardTop);
+            handlers[0x4b] = new OpcodeHandler(new InstructionSet(0).PushGlyphId);
+            for (int opcode = 0xc0; opcode <= 0xdf; opcode++)
+                handlers[opcode] = new OpcodeHandler(new InstructionSet(0).DiscardTop);
         }
 
         private class InstructionSet
