@@ -25,6 +25,21 @@ namespace Dalronia.Tests
             Assert.Equal(new[] { "400,100" }, outline.CurveEnds.ToArray());
         }
 
+        // A TrueType glyph (no font program) whose instructions move points directly (MDAP, MDRP),
+        // round (ROUND) and ask the size (MPPEM) is still run through and drawn.
+        [Fact]
+        public void TrueTypeGlyphWithMoveRoundAndSizeInstructionsIsDrawn()
+        {
+            byte[] glyf = { 0, 1, 0, 0, 0, 0, 0, 100, 0, 100, 0, 2,
+                0, 9, 0xB0, 0, 0x2E, 0x4B, 0x68, 0x21, 0xB0, 0, 0xC0,
+                1, 1, 1, 0, 0, 0, 100, 0xFF, 0x9C, 0, 0, 0, 0, 0, 100 };
+            Dalronia.Fonts.Programs.SimpleGlyph glyph = new Dalronia.Fonts.Programs.SimpleGlyph(new MemoryStream(glyf));
+            PathBoundsCalculator bounds = new PathBoundsCalculator();
+            glyph.DrawTransformed(bounds, null, 12, 12);
+
+            Assert.Equal(new[] { 0, 0, 100, 100 }, bounds.Bounds);
+        }
+
         private class Outline : Dalronia.Drawing.PathBuilder
         {
             public int Contours;

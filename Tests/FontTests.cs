@@ -1,6 +1,7 @@
 using System.IO;
 using Dalronia.Fonts;
 using Xunit;
+using Type1Program = Dalronia.Fonts.Programs.Type1Font;
 
 namespace Dalronia.Tests
 {
@@ -47,6 +48,51 @@ namespace Dalronia.Tests
             Assert.Equal(667, helvetica.Width(helvetica.Encoding.GetCodeByUnicode('A')));
             Assert.Equal(0, helvetica.Encoding.GetCodeByUnicode(0x0416));
             Assert.Equal(700, helvetica.CharMap.SubscriptXSize);
+        }
+
+        [Fact]
+        public void Type1FontSavedAsPfbIsCutIntoTypedSegmentsEndedByTheEndMarker()
+        {
+            const string path = "/usr/share/fonts/X11/Type1/NimbusSans-Regular.pfb";
+            foreach (Type1Program.SaveFormat format in new[] { Type1Program.SaveFormat.PfbBinary, Type1Program.SaveFormat.PfbAscii })
+            {
+                MemoryStream output = new MemoryStream();
+                new Type1Program(path).Save(output, format);
+
+                // Each segment is 0x80, its type and a little-endian length; type 3 ends the file.
+                byte[] pfb = output.ToArray();
+                System.Collections.Generic.List<int> types = new System.Collections.Generic.List<int>();
+                int at = 0;
+                while (at < pfb.Length && pfb[at] == 0x80 && pfb[at + 1] != 3)
+                {
+                    types.Add(pfb[at + 1]);
+                    at += 6 + System.BitConverter.ToInt32(pfb, at + 2);
+                }
+                Assert.Equal(format == Type1Program.SaveFormat.PfbBinary ? new[] { 1, 2, 1 } : new[] { 1, 1, 1 }, types.ToArray());
+                Assert.Equal(pfb.Length - 2, at);
+                Assert.Equal("cleartomark\r", System.Text.Encoding.ASCII.GetString(pfb, at - 12, 12));
+            }
+        }
+
+        [Fact]
+        public void DeviceMetricsRecordsAreKeptInPixelSizeOrder()
+        {
+            // An hdmx table for two glyphs with one record, 12 pixels per em.
+            byte[] hdmx = { 0, 0, 0, 1, 0, 0, 0, 4, 12, 7, 6, 7 };
+            Dalronia.Fonts.Programs.DeviceMetricsTable table = new Dalronia.Fonts.Programs.DeviceMetricsTable(new MemoryStream(hdmx), 2);
+            foreach (byte size in new byte[] { 16, 8, 10 })
+            {
+                DeviceRecord record = new DeviceRecord();
+                record.PixelSize = size;
+                record.Widths = new System.Collections.ArrayList { (byte)5, (byte)5 };
+                table.InsertRecord(record);
+            }
+
+            MemoryStream output = new MemoryStream();
+            table.Save(output, 2);
+            byte[] saved = output.ToArray();
+            Assert.Equal(new byte[] { 8, 10, 12, 16 }, new[] { saved[8], saved[12], saved[16], saved[20] });
+            Assert.Equal(new byte[] { 6, 7 }, new[] { saved[18], saved[19] });
         }
     }
 }
