@@ -1,6 +1,7 @@
 using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Xml;
 using Dalronia.Core;
@@ -44,13 +45,10 @@ namespace Dalronia.Tests
 
             XmlDocument signature = new XmlDocument { PreserveWhitespace = true };
             signature.Load(new MemoryStream(part.ToArray()));
-            // SignedXml (System.Security, which this project does not reference) checks the signature value over SignedInfo
-            // and the package object's digest.
-            System.Type type = System.Type.GetType("System.Security.Cryptography.Xml.SignedXml, System.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
-            object signed = System.Activator.CreateInstance(type, signature);
-            type.GetMethod("LoadXml").Invoke(signed, new object[] { signature.DocumentElement });
-            Assert.Equal("http://www.w3.org/2001/04/xmldsig-more#rsa-sha256", type.GetProperty("SignatureMethod").GetValue(signed));
-            Assert.True((bool)type.GetMethod("CheckSignature", new[] { typeof(X509Certificate2), typeof(bool) }).Invoke(signed, new object[] { new X509Certificate2(pfx, "test"), true }));
+            SignedXml signed = new SignedXml(signature);
+            signed.LoadXml(signature.DocumentElement);
+            Assert.Equal("http://www.w3.org/2001/04/xmldsig-more#rsa-sha256", signed.SignatureMethod);
+            Assert.True(signed.CheckSignature(new X509Certificate2(pfx, "test"), true));
             // Every reference, the package object's and the page's, has a SHA-256 digest; the page's is that of its bytes.
             XmlNamespaceManager names = new XmlNamespaceManager(signature.NameTable);
             names.AddNamespace("d", "http://www.w3.org/2000/09/xmldsig#");
@@ -58,6 +56,7 @@ namespace Dalronia.Tests
                 Assert.Equal("http://www.w3.org/2001/04/xmlenc#sha256", method.GetAttribute("Algorithm"));
             Assert.Equal(System.Convert.ToBase64String(SHA256.Create().ComputeHash(page)),
                 signature.SelectSingleNode("//d:Reference[starts-with(@URI, '/Documents')]/d:DigestValue", names).InnerText);
+            File.Delete(pfx);
         }
 
         private const string Certificate = "MIIFvQIBAzCCBYcGCSqGSIb3DQEHAaCCBXgEggV0MIIFcDCCAm8GCSqGSIb3DQEHAaCCAmAEggJcMIICWDCCAlQGCyqGSIb3DQEMCgEDoIICHDCCAhgGCiqG"
