@@ -2749,24 +2749,24 @@ namespace Dalronia.Text
 
 				stream.Close();
 
-				// After the data file is read, ASCII letters, digits and some punctuation are
-				// overwritten with fixed bidi classes, so for these characters the file's values
-				// are never used.
+				// After the data file is read, ASCII letters, digits and some punctuation are set
+				// to their Unicode bidi classes: letters L, digits EN, brackets, braces, caret and
+				// tilde ON.
 				for (int i = 'a'; i <= 'z'; ++i) {
 					Table[i].BidiClass = BidiL;
 				}
 				for (int i = 'A'; i <= 'Z'; ++i) {
-					Table[i].BidiClass = BidiAL;
+					Table[i].BidiClass = BidiL;
 				}
 				for (int i = '0'; i <= '9'; ++i) {
-					Table[i].BidiClass = BidiAN;
+					Table[i].BidiClass = BidiEN;
 				}
-				Table['['].BidiClass = BidiLRE;
-				Table['{'].BidiClass = BidiLRO;
-				Table[']'].BidiClass = BidiRLE;
-				Table['}'].BidiClass = BidiRLO;
-				Table['^'].BidiClass = PDF;
-				Table['~'].BidiClass = BidiNSM;
+				Table['['].BidiClass = BidiON;
+				Table['{'].BidiClass = BidiON;
+				Table[']'].BidiClass = BidiON;
+				Table['}'].BidiClass = BidiON;
+				Table['^'].BidiClass = BidiON;
+				Table['~'].BidiClass = BidiON;
 			}
 			static void LoadCategory(Stream stream)
 			{
