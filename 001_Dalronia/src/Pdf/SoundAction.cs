@@ -129,16 +129,16 @@ namespace Dalronia.Pdf
             get
             {
                 // A missing Volume reads as the default 1.0.
-                PdfInteger n = this.Entries["Volume"] as PdfInteger;
+                PdfNumber n = this.Entries["Volume"] as PdfNumber;
 
                 if (n == null)
                     return 1.0;
 
                 // A stored value outside -1.0 to 1.0 throws on read rather than being clamped.
-                if (n.Value < -1.0 || n.Value > 1.0)
+                if (n.AsDouble < -1.0 || n.AsDouble > 1.0)
                     throw new System.Exception("Illegal volume value");
 
-                return n.Value;
+                return n.AsDouble;
             }
             set
             {
