@@ -35,6 +35,26 @@ namespace Dalronia.Tests
             }
         }
 
+        // A radial gradient with no spreadMethod of its own takes the referenced gradient's
+        // repeat: 30 units from the centre of a 25 unit radius is back near the first stop.
+        [Fact]
+        public void SvgRadialGradientInheritsTheReferencedSpreadMethod()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='100' height='100'><defs>"
+                + "<radialGradient id='a' spreadMethod='repeat'/><radialGradient id='g' xlink:href='#a' r='0.25'>"
+                + "<stop offset='0' stop-color='#ff0000'/><stop offset='1' stop-color='#0000ff'/></radialGradient></defs>"
+                + "<rect x='0' y='0' width='100' height='100' fill='url(#g)'/></svg>";
+            Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(svg)), "file:///gradient.svg");
+
+            using (Bitmap bitmap = PaintOnTiffPage(document, new SvgFormat().CreateThumbnail(source, document), tracker))
+            {
+                Color repeated = bitmap.GetPixel(80, 50);
+                Assert.True(repeated.R > 150 && repeated.B < 100, repeated.ToString());
+            }
+        }
+
         // Draws on one page of an ALT document and saves it in the given output format.
         private static string SaveAltPage(string format, Action<ContentWriter> draw)
         {

@@ -469,6 +469,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						if (!referenced.SpreadMethodDefaulted && !specified.Contains("spread"))
 						{
 							spread = referenced.GetSpreadAttribute();
+							kind = (spread.Value == 0) ? GradientFill.GradientKind.Pad : (spread.Value == 1) ? GradientFill.GradientKind.Reflect : GradientFill.GradientKind.Repeat;
 							specified.Add("spread");
 						}
 						if (!referenced.TransformDefaulted && !specified.Contains("transform"))
