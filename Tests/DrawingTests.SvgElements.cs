@@ -60,5 +60,18 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(25, 25).ToArgb());
             }
         }
+
+        // A circle whose radius adds pixels to points, 10px+10pt, has a radius of 20.
+        [Fact]
+        public void SvgCircleRadiusAddingPixelsToPointsIsTheirSum()
+        {
+            using (Bitmap bitmap = PaintSvg("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
+                + "<circle cx='50' cy='50' r='10px+10pt' fill='#ff0000'/></svg>"))
+            {
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(50, 50).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(65, 50).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(75, 50).ToArgb());
+            }
+        }
     }
 }

@@ -225,11 +225,12 @@ namespace Dalronia.Xml
 			System.Globalization.NumberFormatInfo format=new System.Globalization.NumberFormatInfo();
 			format.NumberDecimalSeparator=".";
 			// Turns every relative unit into a multiplication in points, so "50%" with percents
-			// 200 becomes "50*200pt/100". It runs only on stored deferred text, once the font
-			// sizes and reference length are known.
+			// 200 becomes "50*200pt/100", and a pixel counts as one point. It runs only on stored
+			// deferred text, once the font sizes and reference length are known.
 			value = value.Replace("%","*" +percents.ToString()+"pt/100");
 			value = value.Replace("em","*"+emSize.ToString(format)+"pt");
 			value = value.Replace("ex","*"+exSize.ToString(format)+"pt");
+			value = value.Replace("px","pt");
 			return value;
 		}
 		/// <summary>
