@@ -73,5 +73,18 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(75, 50).ToArgb());
             }
         }
+
+        // A closepath returns to the start of its own subpath, the last moveto, so the relative
+        // moveto after it starts from there: the second square lies above the first.
+        [Fact]
+        public void SvgPathCloseReturnsToTheLastMoveTo()
+        {
+            using (Bitmap bitmap = PaintSvg("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
+                + "<path d='M 0 0 L 1 0 M 50 50 h 40 v 40 h -40 z m 0 -40 h 40 v 30 h -40 z' fill='#ff0000'/></svg>"))
+            {
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(70, 70).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(70, 25).ToArgb());
+            }
+        }
     }
 }

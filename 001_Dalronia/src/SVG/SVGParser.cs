@@ -208,6 +208,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				subpathStartY = currentY;
 			}
             lastCommand = 'm';
+			newSubpath = true;
 			StartSubpath();
 		}// /moveto: "m" coordinate_pair
 
@@ -223,6 +224,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			lastCommand = 'M';
 			IncludePoint(currentX, currentY, true);
+			newSubpath = true;
 			StartSubpath();
 			
 			
@@ -812,8 +814,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		///</summary>
 		private void StartSubpath()
 		{
-			// The start is recorded only once per subpath, by the first command after construction
-			// or after a close.
+			// The start is recorded only once per subpath, by a moveto or by the first command
+			// after construction or after a close.
 			if(!newSubpath)
 				return ;
 			newSubpath = false;
