@@ -208,11 +208,13 @@ namespace Dalronia.SVG
     }
 
     /// <summary>
-    /// This fails on an empty children list in the same way as SvgText.Text.
+    /// The text of the first child when it is a text run, as in TSpanElement.Text; otherwise
+    /// empty.
     /// </summary>
     public string Text {
       get {
-        return (children[0] as Dalronia.Xml.CDataContent).CDATA;
+        TextNode node = children.Count > 0 ? children[0] as TextNode : null;
+        return node != null ? node.CDATA : "";
       }
     }
 
