@@ -417,8 +417,8 @@ namespace Dalronia.WordML
 		
 		/// <summary>
 		/// Fills unset fields from paragraphProps, but for spacing and indentation the values in
-		/// paragraphProps win: it merges this paragraph's values into that object and adopts it,
-		/// which changes the object paragraphProps still holds.
+		/// paragraphProps win: it merges this paragraph's values into a copy of that object and
+		/// adopts the copy, so paragraphProps keeps its own values.
 		/// </summary>
 		public void Merge( ParagraphProperties paragraphProps,  bool listStyle )
 		{
@@ -501,6 +501,7 @@ namespace Dalronia.WordML
 				Spacing prSpacing = paragraphProps.GetSpacing();
 				if( prSpacing != null )
 				{
+					prSpacing = new Spacing( prSpacing );
 					prSpacing.Merge( spacing );
 					spacing = prSpacing;
 				}
@@ -520,6 +521,7 @@ namespace Dalronia.WordML
 				Indentation prInd = paragraphProps.GetIndentation();
 				if( prInd != null )
 				{
+					prInd = new Indentation( prInd );
 					prInd.MergeFrom( indentation );
 					indentation = prInd;
 				}
