@@ -450,9 +450,14 @@ namespace Dalronia.Xml
 		
 		LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName baseName)
 		{
-			// Unlike the parentValue overload, this one calls both operands directly, so it needs
-			// both left and right to be non-null.
-			LengthValue left = this.left.ToLength(context, baseName);
+			// As in the parentValue overload, a missing left operand is filled in as NaN in points
+			// so that Add and Subtract treat the expression as unary, and a missing right operand
+			// gives NaN.
+			LengthValue left = this.left == null ? new LengthValue(double.NaN, LengthValue.LengthUnit.Point) : this.left.ToLength(context, baseName);
+			if (this.right == null)
+			{
+				return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
+			}
 			LengthValue right = this.right.ToLength(context, baseName);
 
 			if (this.left != null && Double.IsNaN(left.Value) || 
@@ -551,7 +556,11 @@ namespace Dalronia.Xml
 		{
 			// Same rules as the two-argument overload, with the property name passed down to each
 			// operand.
-			LengthValue left = this.left.ToLength(context, baseName, name);
+			LengthValue left = this.left == null ? new LengthValue(double.NaN, LengthValue.LengthUnit.Point) : this.left.ToLength(context, baseName, name);
+			if (this.right == null)
+			{
+				return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
+			}
 			LengthValue right = this.right.ToLength(context, baseName, name);
 
 			if (this.left != null && Double.IsNaN(left.Value) || 
