@@ -185,7 +185,7 @@ namespace Dalronia.XML.Css {
             // The order of these checks decides how a shared keyword is read. Type is tried first,
             // so "none" in the shorthand is taken as list-style-type, not as the image. Each part
             // is taken once; a second match for a part that is already set falls through to the
-            // next check.
+            // next check, and a word that no part still open accepts ends the parse.
             while (value.SkipWhitespace(ref pos)) {
                 CssValueParser.MeasureToken(value, pos, ref tokenLength);
                 if (type == null
@@ -194,8 +194,10 @@ namespace Dalronia.XML.Css {
                 if (position == null
                     && (position = CssValueParser.TryLookupKeyword(Position.Values, value, ref pos, ref tokenLength)) != null)
                         continue;
-                if (image == null)
-                    image = ParseImageValue(value, ref pos, ref tokenLength, true);
+                if (image == null
+                    && (image = ParseImageValue(value, ref pos, ref tokenLength, true)) != null)
+                        continue;
+                break;
             }
 
             if (image == null) image = Image.Default;
