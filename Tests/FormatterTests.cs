@@ -111,5 +111,17 @@ namespace Dalronia.Tests
             Assert.Contains("0 0 1 rg\n20 -70 160 30 re\nf", pages[0]);
             Assert.Contains("1 1 0 rg\n20 -80 160 10 re\nf", pages[0]);
         }
+
+        // The line height after the slash of the font shorthand gives the line its height (40pt,
+        // not the 12pt of the normal line height), so the block under it starts 60pt down.
+        [Fact]
+        public void FontShorthandLineHeightSetsTheLineHeight()
+        {
+            string[] pages = FormatToPdfPages(
+                "<fo:block font='12pt/40pt serif'>Hello</fo:block>" +
+                "<fo:block-container background-color='#FF0000' height='10pt'><fo:block/></fo:block-container>");
+
+            Assert.Contains("20 -70 160 10 re", pages[0]);
+        }
     }
 }

@@ -487,7 +487,8 @@ namespace Dalronia.Xml.FO.Attributes
             LengthRangeAttribute2 normalRange;
 
             // Line height gets defaults first, so even a shorthand with no slash part leaves every
-            // line-height component filled; existing components are never overwritten.
+            // line-height component filled; the defaults never overwrite existing components, but
+            // a line height after the slash does.
             LengthRangeAttribute2 lineHeight = LengthRangeAttribute2.GetOrCreate( store, PropertyIds.LineHeightAttribute);
             if( lineHeight.Maximum == null)
                 lineHeight.Maximum = new XmlEnum( 1);
@@ -607,16 +608,13 @@ namespace Dalronia.Xml.FO.Attributes
                             {
                                 if( next is LengthValue || next is FunctionCall)
                                 {
-                                    // One line-height value fills maximum, optimum and minimum;
-                                    // only slots still null take it, so values set by the defaults
-                                    // above are kept.
+                                    // One line-height value fills maximum, optimum and minimum,
+                                    // replacing the defaults stored above, as the shorthand's
+                                    // other parts replace what was set before it.
                                     range = LengthRangeAttribute2.GetOrCreate( store, PropertyIds.LineHeightAttribute);
-                                    if( range.Maximum == null)
-                                        range.Maximum = next;
-                                    if( range.Optimum == null)
-                                        range.Optimum = next;
-                                    if( range.Minimum == null)
-                                        range.Minimum = next;
+                                    range.Maximum = next;
+                                    range.Optimum = next;
+                                    range.Minimum = next;
                                     if( range.Conditionality == null)
                                         range.Conditionality = new XmlEnum( 2);
                                     if( range.Precedence == null)
