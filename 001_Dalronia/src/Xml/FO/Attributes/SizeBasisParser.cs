@@ -9,12 +9,12 @@ namespace Dalronia.Xml.FO.Attributes
 {
 	class SizeBasisParser
 	{
-		public const byte Height = 1;
-		public const byte Width = 2;
+		public const byte Height = 2;
+		public const byte Width = 1;
 
 		/// <summary>
-		/// Maps the keyword to an XmlEnum code. The codes are swapped against the constants above:
-		/// "height" yields 2 (Width) and "width" yields 1 (Height).
+		/// Maps the keyword to an XmlEnum code: "height" yields 2 (Height) and "width" yields 1
+		/// (Width), the schema's default.
 		/// </summary>
 		public static IAttributeValue Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
 		{
