@@ -177,8 +177,8 @@ namespace Dalronia.Xml.FO.Borders {
 				// A null attribute means the space was built from a given FuzzyNumber; Init then
 				// keeps that value.
 				if(attribute!=null) {
-					// In this overload a missing min, opt or max becomes NaN, whereas the Area
-					// overload uses 0.0; callers may depend on the difference.
+					// A missing min, opt or max becomes NaN, so CreateFilled fills it from the
+					// others, as in the Area overload.
 					space=FuzzyNumber.CreateFilled(
 						attribute.Minimum!=null?attribute.Minimum.ToLength(context, parentSize).Value:double.NaN,
 						attribute.Optimum!=null?attribute.Optimum.ToLength(context, parentSize).Value:double.NaN,
@@ -199,9 +199,9 @@ namespace Dalronia.Xml.FO.Borders {
 			public override void Init(ResolveContext context, Area parent, Area name, double conditionalLength, ProgressTracker progress) {
 				if(attribute!=null) {
 					space=FuzzyNumber.CreateFilled(
-						attribute.Minimum!=null?attribute.Minimum.ToLength(context, parent, name).Value:0.0,
-						attribute.Optimum!=null?attribute.Optimum.ToLength(context, parent, name).Value:0.0,
-						attribute.Maximum!=null?attribute.Maximum.ToLength(context, parent, name).Value:0.0,
+						attribute.Minimum!=null?attribute.Minimum.ToLength(context, parent, name).Value:double.NaN,
+						attribute.Optimum!=null?attribute.Optimum.ToLength(context, parent, name).Value:double.NaN,
+						attribute.Maximum!=null?attribute.Maximum.ToLength(context, parent, name).Value:double.NaN,
 						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.ToLength(context, 0).Value:0,
 						attribute.Conditionality==null||attribute.Conditionality.Type==1
 						);
