@@ -38,7 +38,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 									// An element that is not an action is skipped whole so that
 									// its children are not read as actions.
 									if(!reader.IsEmptyElement) reader.Skip();
-									reader.Read();
+									else reader.Read();
 								} else {
 									debugInfo.actions.Add(action);
 								}
