@@ -114,7 +114,6 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							// An unknown element is skipped with its subtree so that its children
 							// are not taken as filters.
 							reader.Skip();
-							reader.Read();
 							return null;
 					}
 				default:
@@ -361,7 +360,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.MoveToElement();
 				// Content inside filter is skipped, so a plain filter cannot nest other filters.
 				if(!reader.IsEmptyElement) reader.Skip();
-				reader.Read();
+				else reader.Read();
 			}
 
 			public bool Matches(AlignmentContext context) {
