@@ -123,5 +123,16 @@ namespace Dalronia.Tests
 
             Assert.Contains("20 -70 160 10 re", pages[0]);
         }
+
+        // A stray comma in the font shorthand, after the weight or before the family, is stepped
+        // over, so the block is laid out instead of the parse looping on the comma.
+        [Fact]
+        public void FontShorthandWithStrayCommasIsLaidOut()
+        {
+            System.Threading.Tasks.Task<string[]> run = System.Threading.Tasks.Task.Run(() => FormatToPdfPages("<fo:block font='bold, 12pt , serif'>Hello</fo:block>"));
+
+            Assert.True(run.Wait(60000));
+            Assert.Contains("(Hello)Tj", run.Result[0]);
+        }
     }
 }

@@ -460,6 +460,8 @@ namespace Dalronia.Xml.FO.Attributes
                 string word = ValueResolver.ReadQuotedToken( ref value, ref index);
                 if( word != null)
                     names.Add( ParseFamilyName( ref word));
+                else
+                    index++;
             }
             if( names.Count > 0)
                 GetOrCreate( store, name, factory).Family = new CompositeExpression( names.ToArray( typeof( IAttributeValue)) as IAttributeValue[]);
@@ -646,6 +648,10 @@ namespace Dalronia.Xml.FO.Attributes
                             break;
                         }
                     }
+                    // A separator such as a comma yields no token and is not consumed, so the
+                    // family list is read from there.
+                    else if( position == start)
+                        break;
                 }
                 // The rest of the string is the family list, read as in ParseFamily; with none
                 // found the family slot stays null.
@@ -655,6 +661,8 @@ namespace Dalronia.Xml.FO.Attributes
                     word = ValueResolver.ReadQuotedToken( ref value, ref position);
                     if( word != null)
                         families.Add( ParseFamilyName( ref word));
+                    else
+                        position++;
                 }
                 if( families.Count > 0)
                     font.Family = new CompositeExpression( (IAttributeValue[]) families.ToArray( typeof( IAttributeValue)));
