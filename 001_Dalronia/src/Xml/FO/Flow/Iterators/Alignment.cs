@@ -360,8 +360,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     switch (centerSide)
                     {
                         case SideKind.Backward:
-                            result.dominantBaseline = MetricKey.StemH;
-                            result.shift = parent.baseline[MetricKey.StemH];
+                            result.dominantBaseline = MetricKey.StemV;
+                            result.shift = parent.baseline[MetricKey.StemV];
                             break;
                         case SideKind.AfterEdge:
                             result.dominantBaseline = MetricKey.StemH;
