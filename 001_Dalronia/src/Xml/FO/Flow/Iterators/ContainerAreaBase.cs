@@ -462,6 +462,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					if (child.IsDirty)
 					{
 						pending = FuzzyNumber.Combine(false, new FuzzyNumber[] {
+							pending,
 							child.Edges[startSide].Space,
 							child.Edges[endSide].Space });
 					}
