@@ -956,13 +956,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						columns[i] = (positions[i] as RelativePosition).Layout.ToArray();
 
 					// The opening item starts with ResolvedLength NaN and the smallest first-point
-					// MaximumLength across all columns. The bounds are all negative infinity so
-					// that later merges only tighten them.
+					// MaximumLength that is set across all columns, or NaN when none is set. The
+					// bounds are all negative infinity so that later merges only tighten them.
 					LayoutItem item = result.Add(new FloatBounds(Single.NegativeInfinity, Single.NegativeInfinity, Single.NegativeInfinity), null, area);
 					item.ResolvedLength = Double.NaN;
 					item.MaximumLength = Double.PositiveInfinity;
 					for (Int32 i = 0; i < columns.Length; i++)
-						item.MaximumLength = Math.Min(item.MaximumLength, columns[i][0].MaximumLength);
+						if (!Double.IsNaN(columns[i][0].MaximumLength))
+							item.MaximumLength = Math.Min(item.MaximumLength, columns[i][0].MaximumLength);
+					if (Double.IsPositiveInfinity(item.MaximumLength))
+						item.MaximumLength = Double.NaN;
 
 					while (true)
 					{
@@ -1020,7 +1023,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 										item.MaximumLength = Math.Min(item.MaximumLength, point.MaximumLength);
 								}
 								else
-									item.MaximumLength = Math.Min(item.MaximumLength, point.MaximumLength);
+									item.MaximumLength = Math.Min(item.MaximumLength, Double.PositiveInfinity);
 
 								item.Constraint.MergeWith(ref point.Constraint);
 							}
