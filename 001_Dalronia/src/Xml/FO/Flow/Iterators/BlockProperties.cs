@@ -770,11 +770,11 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		public double ResolveInlineProgressionDimension(ref bool isPercent)
 		{
 			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
-			IAttributeValue attr =
-				CurrentNode.BlockProgression.IsHorizontal ? CurrentNode.Element[XslFoSchema.Width] : CurrentNode.Element[XslFoSchema.Height];
+			IAttributeValue attr = (element == null) ? null :
+				CurrentNode.BlockProgression.IsHorizontal ? element[XslFoSchema.Width] : element[XslFoSchema.Height];
 			double optimum = Double.NaN;
 			bool isHeight = false;
-			if(attr.Type != 1 && attr is LengthValue)
+			if(attr != null && attr.Type != 1 && attr is LengthValue)
 			{
 				LengthValue height = (LengthValue)attr;
 				isHeight = (height.Unit == LengthValue.LengthUnit.Percent);
