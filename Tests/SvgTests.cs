@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Text;
 using Dalronia.Core;
@@ -82,6 +83,27 @@ namespace Dalronia.Tests
                 Assert.Contains("<text transform=\"1 0 0 1 7.5 37.5\" unicodes=\"Hello\" glyphs=\"43;72;79:2;82\"", page);
                 Assert.Contains("em=\"15\" fill=\"(0,0,0)\"", page);
                 Assert.Contains("<font id=\"Font1\">", page);
+            }
+        }
+    }
+
+    public partial class DrawingTests
+    {
+        // A pattern whose href names itself takes nothing from the link, and the shape filled
+        // with it is painted with its tile.
+        [Fact]
+        public void SvgPatternThatLinksToItselfIsPainted()
+        {
+            Bitmap bitmap = null;
+            System.Threading.Thread paint = new System.Threading.Thread(() => bitmap = PaintSvg("<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='100' height='100'><defs>"
+                + "<pattern id='p' xlink:href='#p' patternUnits='userSpaceOnUse' width='20' height='20'><rect width='10' height='10' fill='#ff0000'/></pattern></defs>"
+                + "<rect width='100' height='100' fill='url(#p)'/></svg>"));
+            paint.Start();
+            Assert.True(paint.Join(30000));
+            using (bitmap)
+            {
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(5, 5).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(15, 15).ToArgb());
             }
         }
     }

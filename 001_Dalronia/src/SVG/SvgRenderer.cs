@@ -109,6 +109,7 @@ namespace Dalronia.SVG {
             GradientTransform patternTransform = pattern.PatternTransform;
             if (pattern.XLinkAttributes.Href.Value.Length != 0) {
                 ArrayList parameters = new ArrayList(8);
+                ArrayList visited = new ArrayList();
                 if (!pattern.XIsDefault) parameters.Add("x");
                 if (!pattern.YIsDefault) parameters.Add("y");
                 if (!pattern.WidthIsDefault) parameters.Add("width");
@@ -129,6 +130,8 @@ namespace Dalronia.SVG {
                             }
                         }
                     }
+                    if (visited.Contains(basePattern)) break;
+                    visited.Add(basePattern);
                     href = basePattern == null ? null : basePattern.XLinkAttributes.Href.Value.Replace("#", "");
                     if (basePattern != null) {
                         if (!basePattern.XIsDefault && !parameters.Contains("x")) {
