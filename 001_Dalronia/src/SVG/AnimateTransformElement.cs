@@ -97,9 +97,8 @@ namespace Dalronia.SVG {
 				this.Document.renderer.ReadAnimationEvents(rectangleAttributes);
  
 				string qName = "";
-				// Only externalResourcesRequired, additive, accumulate and type are handled here.
-				// attributeName and attributeType are not in this switch, so they keep their
-				// Initialize defaults.
+				// Only externalResourcesRequired, additive, accumulate, attributeName, attributeType
+				// and type are handled here.
 				while (reader.MoveToNextAttribute()) {
 					String localName = reader.Name;
 					qName = reader.Value;
@@ -116,6 +115,12 @@ namespace Dalronia.SVG {
 						break;
 					case "type":
 						type = new TransformTypeAttribute(Document, qName);
+						break;
+					case "attributeName":
+						attributeName = new Dalronia.Xml.StringAttribute(Document, qName);
+						break;
+					case "attributeType":
+						attributeType = new AttributeTypeAttribute(Document, qName);
 						break;
 					}
 				}
