@@ -309,12 +309,12 @@ namespace Dalronia.SVG
 		public int AnimateCount() { return animates.Count; }
 
 		/// <summary>
-		/// Returns <see cref="SvgText"/> object by index.
+		/// Returns <see cref="SvgAnimateElement"/> object by index.
 		/// </summary>
-		/// <seealso cref="SvgText"/>
-		public SvgText GetAnimate(int position)
+		/// <seealso cref="SvgAnimateElement"/>
+		public SvgAnimateElement GetAnimate(int position)
 		{
-			return (SvgText) animates[position];
+			return (SvgAnimateElement) animates[position];
 		}
 
 		/// <summary>
@@ -331,12 +331,12 @@ namespace Dalronia.SVG
 		public int SetCount() { return sets.Count; }
 
 		/// <summary>
-		/// Returns <see cref="SvgText"/> object by index.
+		/// Returns <see cref="SetElement"/> object by index.
 		/// </summary>
-		/// <seealso cref="SvgText"/>
-		public SvgText GetSet(int position)
+		/// <seealso cref="SetElement"/>
+		public SetElement GetSet(int position)
 		{
-			return (SvgText) sets[position];
+			return (SetElement) sets[position];
 		}
 
 		/// <summary>
@@ -353,12 +353,12 @@ namespace Dalronia.SVG
 		public int AnimateTransformCount() { return animateTransforms.Count; }
 
 		/// <summary>
-		/// Returns <see cref="SvgText"/> object by index.
+		/// Returns <see cref="AnimateTransformElement"/> object by index.
 		/// </summary>
-		/// <seealso cref="SvgText"/>
-		public SvgText GetAnimateTransform(int position)
+		/// <seealso cref="AnimateTransformElement"/>
+		public AnimateTransformElement GetAnimateTransform(int position)
 		{
-			return (SvgText) animateTransforms[position];
+			return (AnimateTransformElement) animateTransforms[position];
 		}
 		#endregion
 
