@@ -438,7 +438,7 @@ namespace Dalronia.SVG
 			events.direction = new Dalronia.Xml.StringAttribute(xmlPDFBuilder,attributeValue,"onload");
 		}
 
-		internal void ReadExternalResourcesRequired(Dalronia.Xml.BooleanAttribute externalResources)
+		internal void ReadExternalResourcesRequired(ref Dalronia.Xml.BooleanAttribute externalResources)
 		{
 			if(styleOverrides != null && styleOverrides.ContainsKey("externalResourcesRequired"))
 				attributeValue = styleOverrides["externalResourcesRequired"];
