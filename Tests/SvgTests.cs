@@ -85,6 +85,32 @@ namespace Dalronia.Tests
                 Assert.Contains("<font id=\"Font1\">", page);
             }
         }
+
+        [Fact]
+        public void SvgPatternHrefLoopStopsAtAPatternAlreadyFollowed()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "svg-pattern-loop-test.svg");
+            File.WriteAllText(path, "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='100' height='100'><defs>"
+                + "<pattern id='p' xlink:href='#p' patternUnits='userSpaceOnUse' width='20' height='20'><rect width='10' height='10' fill='red'/></pattern>"
+                + "<pattern id='q' xlink:href='#r' patternUnits='userSpaceOnUse' width='20' height='20'><rect width='10' height='10' fill='lime'/></pattern>"
+                + "<pattern id='r' xlink:href='#q' patternUnits='userSpaceOnUse' width='20' height='20'><rect width='10' height='10' fill='blue'/></pattern></defs>"
+                + "<rect width='100' height='50' fill='url(#p)'/><rect y='50' width='100' height='50' fill='url(#q)'/></svg>");
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            PipelineConfigurator.Configure(engine, 0x0004);
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.Xml));
+                MemoryStream alt = new MemoryStream();
+                new AltWriter(document.Document).Save(alt, new Log(), 72);
+                string page = Encoding.UTF8.GetString(alt.ToArray());
+                // p's href names p itself, so p's own square is its tile. q's href leads to r, whose href
+                // leads back to q: it is not followed, so q is painted with r's square.
+                Assert.Contains("fill=\"sRGB(1,0,0)\"", page);
+                Assert.Contains("fill=\"sRGB(0,0,1)\"", page);
+                Assert.DoesNotContain("fill=\"sRGB(0,1,0)\"", page);
+            }
+        }
     }
 
     public partial class DrawingTests

@@ -717,13 +717,14 @@ namespace Dalronia.Xml.Svg
 
         /// <summary>
         /// Renders the pattern content into a new form that becomes the tile. If the pattern points
-        /// at another pattern through href, that one is used instead. target must be put back after
-        /// the tile is built, because BeginForm replaced it.
+        /// at another pattern through href, that one is used instead, unless it is already being
+        /// resolved: then the href is not followed and this pattern's own content is used. target
+        /// must be put back after the tile is built, because BeginForm replaced it.
         /// </summary>
         private ColorValue GetPatternPaint(XmlElementNode element, KeywordFactory opacityKey)
         {
             Begin(element);
-            if (this[names.Href].Type == -2 || this[names.Href].Type == -7)
+            if ((this[names.Href].Type == -2 || this[names.Href].Type == -7) && !IsOpen(FindReference(this[names.Href])))
             {
                 ColorValue referenced = GetPaint(names.Href, opacityKey);
                 End(element);
@@ -746,6 +747,26 @@ namespace Dalronia.Xml.Svg
             var result = new ColorValue(GetNumber(opacityKey, 1d), tile, null);
             target = savedTarget;
             return result;
+        }
+
+        /// <summary>
+        /// True when element is the current element or one whose Begin is not yet matched by an
+        /// End, as a paint server is while its href is followed.
+        /// </summary>
+        private bool IsOpen(XmlElementNode element)
+        {
+            if (element == null)
+            {
+                return false;
+            }
+            foreach (RenderState open in stateStack)
+            {
+                if (open.Element == element)
+                {
+                    return true;
+                }
+            }
+            return state.Element == element;
         }
 
         /// <summary>
