@@ -161,9 +161,8 @@ namespace Dalronia.SVG {
         /// <summary>
         /// exemplar of svg:Animate element
         /// </summary> 
-        public SvgText GetAnimate(int position) {
-            // The list holds SvgAnimateElement objects, while the return type is SvgText.
-            return (SvgText)(animates[position]);
+        public SvgAnimateElement GetAnimate(int position) {
+            return (SvgAnimateElement)(animates[position]);
         }
 
         /// <summary>
@@ -190,9 +189,8 @@ namespace Dalronia.SVG {
         /// <summary>
         /// exemplar of svg:Set element
         /// </summary> 
-        public SvgText GetSet(int position) {
-            // The list holds SetElement objects, while the return type is SvgText.
-            return (SvgText)(sets[position]);
+        public SetElement GetSet(int position) {
+            return (SetElement)(sets[position]);
         }
 
         /// <summary>
@@ -219,9 +217,8 @@ namespace Dalronia.SVG {
         /// <summary>
         /// exemplar of svg:AnimateColor element
         /// </summary> 
-        public SvgText GetAnimateColor(int position) {
-            // The list holds AnimateColorElement objects, while the return type is SvgText.
-            return (SvgText)(animateColors[position]);
+        public AnimateColorElement GetAnimateColor(int position) {
+            return (AnimateColorElement)(animateColors[position]);
         }
 
         /// <summary>
