@@ -132,5 +132,21 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(15, 15).ToArgb());
             }
         }
+
+        // A pattern that takes its square from the pattern its href names paints that square once
+        // on every shape filled with it: half opaque red stays half opaque on the second shape too.
+        [Fact]
+        public void SvgPatternTakingItsContentThroughHrefPaintsItOnceOnEveryShape()
+        {
+            using (Bitmap bitmap = PaintSvg("<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='100' height='100'><defs>"
+                + "<pattern id='p' patternUnits='userSpaceOnUse' width='20' height='20'><rect width='10' height='10' fill='#ff0000' fill-opacity='0.5'/></pattern>"
+                + "<pattern id='q' xlink:href='#p'/></defs>"
+                + "<rect width='100' height='40' fill='url(#q)'/><rect y='60' width='100' height='40' fill='url(#q)'/></svg>"))
+            {
+                Color first = bitmap.GetPixel(5, 5), second = bitmap.GetPixel(5, 65);
+                Assert.True(first.G > 100 && first.G < 155, first.ToString());
+                Assert.Equal(first.ToArgb(), second.ToArgb());
+            }
+        }
     }
 }

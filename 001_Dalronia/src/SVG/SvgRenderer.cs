@@ -163,7 +163,12 @@ namespace Dalronia.SVG {
                             parameters.Add("patTrm");
                         }
                         if (!basePattern.ChildrenIsDefault && !parameters.Contains("cont")) {
-                            pattern.AddItems(basePattern.Contents);
+                            // The contents taken stay in the pattern, so they are taken only if it
+                            // does not hold them yet from an earlier paint.
+                            IEnumerator own = pattern.Contents, linked = basePattern.Contents;
+                            bool taken = false;
+                            if (linked.MoveNext()) while (own.MoveNext()) taken = taken || own.Current == linked.Current;
+                            if (!taken) pattern.AddItems(basePattern.Contents);
                             parameters.Add("cont");
                         }
                     }
