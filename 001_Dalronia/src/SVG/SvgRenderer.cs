@@ -373,8 +373,8 @@ namespace Dalronia.SVG {
                 if (elements.Current is DefsElement) {
                     IEnumerator enumerator = (elements.Current as DefsElement).Contents;
                     while (enumerator.MoveNext()) {
-                        if (elements.Current is GroupElement) {
-                            str = this.FindColorProfile(id, (elements.Current as GroupElement).Contents);
+                        if (enumerator.Current is GroupElement) {
+                            str = this.FindColorProfile(id, (enumerator.Current as GroupElement).Contents);
                             if (str.Length != 0) {
                                 return str;
                             }
