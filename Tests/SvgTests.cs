@@ -111,6 +111,27 @@ namespace Dalronia.Tests
                 Assert.DoesNotContain("fill=\"sRGB(0,1,0)\"", page);
             }
         }
+
+        [Fact]
+        public void SvgGradientWithAnAnimateChildIsPaintedWithItsStops()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "svg-gradient-animate-test.svg");
+            File.WriteAllText(path, "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'><defs>"
+                + "<linearGradient id='g'><animate attributeName='x2' from='0' to='1' dur='1s'/><stop offset='0' stop-color='red'/><stop offset='1' stop-color='blue'/></linearGradient></defs>"
+                + "<rect width='100' height='100' fill='url(#g)'/></svg>");
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            PipelineConfigurator.Configure(engine, 0x0004);
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.Xml));
+                MemoryStream alt = new MemoryStream();
+                new AltWriter(document.Document).Save(alt, new Log(), 72);
+                string page = Encoding.UTF8.GetString(alt.ToArray());
+                // The animate child is not a stop: the gradient runs from the red stop to the blue one.
+                Assert.Contains("stops=\"0 sRGB(1,0,0) sRGB(1,0,0);1 sRGB(0,0,1) sRGB(0,0,1)\"", page);
+            }
+        }
     }
 
     public partial class DrawingTests

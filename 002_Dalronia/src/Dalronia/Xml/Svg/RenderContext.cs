@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Dalronia.Collections;
 using Dalronia.Configuration;
 using Dalronia.Drawing;
@@ -837,7 +838,7 @@ namespace Dalronia.Xml.Svg
             // Stops that share an offset are grouped. The first colour of a group is used on the
             // low side and the last on the high side, which gives a hard edge. If the first stop
             // is past 0, or the last is before 1, the end colour is padded out to that end.
-            foreach (StopContent stop in element.Children)
+            foreach (StopContent stop in element.Children.OfType<StopContent>())
             {
                 double offset = stop.GetOffset();
                 ColorValue color = stop.GetColor();
