@@ -132,6 +132,27 @@ namespace Dalronia.Tests
                 Assert.Contains("stops=\"0 sRGB(1,0,0) sRGB(1,0,0);1 sRGB(0,0,1) sRGB(0,0,1)\"", page);
             }
         }
+
+        [Fact]
+        public void SvgShapeFilledWithAGradientWithoutStopsIsNotFilled()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "svg-gradient-no-stops-test.svg");
+            File.WriteAllText(path, "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'><defs><linearGradient id='g'/></defs>"
+                + "<rect width='100' height='100' fill='url(#g)' stroke='red'/></svg>");
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            PipelineConfigurator.Configure(engine, 0x0004);
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.Xml));
+                MemoryStream alt = new MemoryStream();
+                new AltWriter(document.Document).Save(alt, new Log(), 72);
+                string page = Encoding.UTF8.GetString(alt.ToArray());
+                // A gradient without stops paints nothing: the square keeps its stroke and has no fill.
+                Assert.Contains("<path path-data=\"M 0,75 L 75,75 L 75,0 L 0,0 Z\" stroke=\"sRGB(1,0,0)\"", page);
+                Assert.DoesNotContain("fill=", page);
+            }
+        }
     }
 
     public partial class DrawingTests

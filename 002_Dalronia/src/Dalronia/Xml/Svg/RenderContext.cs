@@ -822,9 +822,9 @@ namespace Dalronia.Xml.Svg
             GradientPoint start, end;
             PageBounds box;
             Matrix2 transform = radial ? GetRadialGradientGeometry(out start, out end, out box) : GetLinearGradientGeometry(out start, out end, out box);
-            // A degenerate transform, such as a zero-size bounding box, draws nothing, so the
-            // paint becomes none.
-            if (transform.M11 == 0d || transform.M22 == 0d)
+            // A degenerate transform, such as a zero-size bounding box, draws nothing, and so does
+            // a gradient without stops, so the paint becomes none.
+            if (transform.M11 == 0d || transform.M22 == 0d || element.FindChild(names.StopElement) == null)
             {
                 End(element);
                 return null;
