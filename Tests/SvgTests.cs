@@ -153,6 +153,28 @@ namespace Dalronia.Tests
                 Assert.DoesNotContain("fill=", page);
             }
         }
+
+        [Fact]
+        public void SvgGradientThatLinksToItselfIsLoaded()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "svg-gradient-loop-test.svg");
+            File.WriteAllText(path, "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='100' height='100'><defs>"
+                + "<linearGradient id='g' xlink:href='#g'><animate attributeName='x2' from='0' to='1' dur='1s'/></linearGradient></defs>"
+                + "<rect width='100' height='100' fill='url(#g)' stroke='red'/></svg>");
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            PipelineConfigurator.Configure(engine, 0x0004);
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.Xml));
+                MemoryStream alt = new MemoryStream();
+                new AltWriter(document.Document).Save(alt, new Log(), 72);
+                string page = Encoding.UTF8.GetString(alt.ToArray());
+                // The href names g itself, so g takes nothing from it and, having no stops, paints nothing.
+                Assert.Contains("<path path-data=\"M 0,75 L 75,75 L 75,0 L 0,0 Z\" stroke=\"sRGB(1,0,0)\"", page);
+                Assert.DoesNotContain("fill=", page);
+            }
+        }
     }
 
     public partial class DrawingTests

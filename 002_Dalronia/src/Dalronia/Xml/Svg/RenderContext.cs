@@ -781,7 +781,7 @@ namespace Dalronia.Xml.Svg
             if (this[names.Href].Type == -2 || this[names.Href].Type == -7)
             {
                 XmlElementNode referenced = FindReference(this[names.Href]);
-                if (referenced != null)
+                if (referenced != null && referenced != element)
                 {
                     int kind = referenced.Name.LocalName.Code;
                     if (kind == 600)
