@@ -86,5 +86,17 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(70, 25).ToArgb());
             }
         }
+
+        // A smooth curve after a line takes the current point as its first control point, not a
+        // mirror of the earlier curve's: "S 90 10 90 10" after "L 50 10" runs straight along y=10.
+        [Fact]
+        public void SvgSmoothCurveAfterALineStartsAtTheCurrentPoint()
+        {
+            using (Bitmap bitmap = PaintSvg("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
+                + "<path d='M 10 10 C 10 90 20 90 20 10 L 50 10 S 90 10 90 10' fill='none' stroke='#ff0000' stroke-width='4'/></svg>"))
+            {
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(70, 10).ToArgb());
+            }
+        }
     }
 }

@@ -579,6 +579,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			Dalronia.Core.Point startPoint = new Dalronia.Core.Point(currentX, currentY);
 
 
+			// After a command other than C, c, S or s the first control point is the current point.
+			if ("CcSs".IndexOf(lastCommand) < 0) { cubicReflectX = 0; cubicReflectY = 0; }
 			double previousX = currentX;		// Access for P'0.x .
 			double previousY = currentY;		// Access for P'0.y .
 			double controlX = currentX + ReadNumber();	// Access for c.x .
@@ -621,6 +623,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			Dalronia.Core.Point startPoint = new Dalronia.Core.Point(currentX, currentY);
 
 
+			// After a command other than C, c, S or s the first control point is the current point.
+			if ("CcSs".IndexOf(lastCommand) < 0) { cubicReflectX = 0; cubicReflectY = 0; }
 			double previousX = currentX;		// Access for P'0.x .
 			double previousY = currentY;		// Access for P'0.y .
 			double controlX = ReadNumber();	// Access for c.x .
@@ -743,6 +747,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			Dalronia.Core.Point startPoint = new Dalronia.Core.Point(currentX, currentY);
 
 
+			// After a command other than Q, q, T or t the control point is the current point.
+			if ("QqTt".IndexOf(lastCommand) < 0) { quadReflectX = 0; quadReflectY = 0; }
 			double previousX = currentX;		// Access for P'0.x .
 			double previousY = currentY;		// Access for P'0.y .
 			currentX += ReadNumber();			// Access for P0.x .
@@ -780,6 +786,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		private void SmoothQuadraticCurveToAbsolute()
 		{
+			// After a command other than Q, q, T or t the control point is the current point.
+			if ("QqTt".IndexOf(lastCommand) < 0) { quadReflectX = 0; quadReflectY = 0; }
 			double previousX = currentX;		// Access for P'0.x .
 			double previousY = currentY;		// Access for P'0.y .
 			double controlX = previousX + quadReflectX;	// Access for c.x .
