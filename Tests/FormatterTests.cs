@@ -134,5 +134,17 @@ namespace Dalronia.Tests
             Assert.True(run.Wait(60000));
             Assert.Contains("(Hello)Tj", run.Result[0]);
         }
+
+        // Hebrew text around an inline-container in a vertical writing mode asks for a direction
+        // that cannot combine with the vertical block progression; the text, the inline around
+        // the container and the container keep the inherited writing mode and are laid out.
+        [Fact]
+        public void RightToLeftTextInVerticalWritingModeIsLaidOut()
+        {
+            string[] pages = FormatToPdfPages("<fo:block-container writing-mode='tb-rl' height='100pt'><fo:block>&#x5d0;" +
+                "<fo:inline-container><fo:block>Cd</fo:block></fo:inline-container>&#x5d1;</fo:block></fo:block-container>");
+
+            Assert.Contains("(C)Tj", pages[0]);
+        }
     }
 }

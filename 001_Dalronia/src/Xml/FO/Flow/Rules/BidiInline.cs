@@ -42,7 +42,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 if (direction != this.writingMode.StartDirection)
                     this.writingMode = Orientation.FromDirections(direction, this.writingMode.EndDirection);
                 if (this.writingMode == null)
+                {
                     renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(this.element)));
+                    this.writingMode = this.parent.BlockProgression;
+                }
             }
             borders = new BoxEdges(this, element);
             offsets = Placement.Create(this, element);

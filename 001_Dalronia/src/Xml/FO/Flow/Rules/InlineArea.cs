@@ -27,14 +27,17 @@ endSide = Dalronia.Core.SideKind.End;
 writingMode = parent.BlockProgression;
 // Only direction values below 0x05 are treated as explicit directions that may override the
 // inherited orientation. FromDirections returns null for a combination it cannot build, and in
-// that case a warning is recorded.
+// that case a warning is recorded and the inherited orientation is kept.
 if ((byte)element.Direction < 0x05)
 {
 Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Direction;
 if (direction != writingMode.StartDirection)
 writingMode = Dalronia.Core.Orientation.FromDirections(direction, writingMode.EndDirection);
 if (writingMode == null)
+{
 renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
+writingMode = parent.BlockProgression;
+}
 }
 Dalronia.Drawing.Fonts.IFont font = element.Font2;
 if (font == null)
@@ -57,7 +60,10 @@ Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Dir
 if (direction != writingMode.StartDirection)
 writingMode = Dalronia.Core.Orientation.FromDirections(direction, writingMode.EndDirection);
 if (writingMode == null)
+{
 renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
+writingMode = parent.BlockProgression;
+}
 }
 complete = false;
 borders = new Dalronia.Xml.FO.Borders.BoxEdges(this, element);

@@ -179,6 +179,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				if(this.direction == null)
 				{
 					context.Progress.Warnings.Add(new Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(this.element)));
+					this.direction = this.parent.BlockProgression;
 				}
 			}
 
