@@ -146,5 +146,15 @@ namespace Dalronia.Tests
 
             Assert.Contains("(C)Tj", pages[0]);
         }
+
+        // An empty fo:wrapper inside an fo:inline, followed by more text, stays in the line like
+        // one directly in the block, instead of splitting the inline into lines around it.
+        [Fact]
+        public void EmptyWrapperInsideAnInlineStaysInTheLine()
+        {
+            string[] pages = FormatToPdfPages("<fo:block>Ab<fo:inline>Cd<fo:wrapper/>Ef</fo:inline></fo:block>");
+
+            Assert.Contains("(Cd)Tj\n11.67 0 Td\n(Ef)Tj", pages[0]);
+        }
     }
 }

@@ -263,9 +263,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 						if (child.IsInlineLevel) {
 							isBlock = false;
 
-							// An inline-block counts as a block if it, or anything after it, is
+							// An inline-block counts as a block if anything after it is
 							// block-level or unflagged flagged text.
-							for (int m = k; m < contents.Count; m++) {
+							for (int m = k + 1; m < contents.Count; m++) {
 								FlaggedTextElement x;
 								if ((contents[m] as FoElement).IsBlockLevel || ((x = (contents[m] as FlaggedTextElement)) != null && !x.IsFlagged)) {
 									isBlock = true;
