@@ -242,7 +242,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					// A candidate break point needs a break opportunity at or below the current
 					// level, and it must lie past the starting index, so a line never breaks
 					// before its first glyph.
-					if(info.CanBreakAt(level, splitAtMarks) && i > position.Index)
+					if(info.CanBreakAt(level, splitByMark) && i > position.Index)
 					{
 						item = context.Floats.Add(info.Metrics, null, null);
 
