@@ -399,7 +399,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			public override void ArrangeReversed(FlowBox box, IArea area) {
 
 				if (outerTracker == null) {
-					outerTracker = new FlowBox.AreaTracker(area.Parent.BlockProgression, -area.ChildCount, box);
+					outerTracker = new FlowBox.AreaTracker(area.Parent.BlockProgression, area.ChildCount, box);
                 } else {
         		    outerTracker.SetInner(box);
                 }
