@@ -71,5 +71,22 @@ namespace Dalronia.Tests
             }
             Assert.InRange(y, -180, -170);
         }
+
+        // A change-bar-begin in a list-item-label is stepped over while the label is measured,
+        // and the list is laid out.
+        [Fact]
+        public void ListLabelWithAChangeBarIsLaidOut()
+        {
+            System.Threading.Tasks.Task<string> run = System.Threading.Tasks.Task.Run(() => SaveAsPdf(Place("b", "PDF",
+                "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format'><fo:layout-master-set>"
+                + "<fo:simple-page-master master-name='A' page-width='300pt' page-height='300pt'><fo:region-body/></fo:simple-page-master>"
+                + "</fo:layout-master-set><fo:page-sequence master-reference='A'><fo:flow flow-name='xsl-region-body'><fo:list-block><fo:list-item>"
+                + "<fo:list-item-label end-indent='label-end()'><fo:change-bar-begin change-bar-class='c' change-bar-style='solid'/><fo:block>1.</fo:block>"
+                + "</fo:list-item-label><fo:list-item-body start-indent='body-start()'><fo:block>Body</fo:block></fo:list-item-body>"
+                + "</fo:list-item></fo:list-block></fo:flow></fo:page-sequence></fo:root>", "list.fo")));
+            Assert.True(run.Wait(30000));
+            Assert.Contains("(1.)Tj", run.Result);
+            Assert.Contains("(Body)Tj", run.Result);
+        }
     }
 }

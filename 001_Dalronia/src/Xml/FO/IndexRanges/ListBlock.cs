@@ -850,7 +850,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                 }
                                 else
                                 {
-                                    iterator.Skip();
+                                    child.Skip();
                                 }
                             }
                         }
