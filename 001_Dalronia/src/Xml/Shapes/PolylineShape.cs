@@ -41,8 +41,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
             for (int i = 0; i < points.Items.Count; i++)
             {
-                X = ((UnitLength)((CoordinatePair)points.Items[i]).X).GetLength(LengthUnit.Pica, this);
-                Y = ((UnitLength)((CoordinatePair)points.Items[i]).Y).GetLength(LengthUnit.Pica, this);
+                X = ((CoordinatePair)points.Items[i]).X.GetLength(LengthUnit.Pica, this);
+                Y = ((CoordinatePair)points.Items[i]).Y.GetLength(LengthUnit.Pica, this);
 
                 matrix.Invert().Transform(ref X, ref Y);
 
@@ -81,8 +81,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
             for (int i = 0; i < points.Items.Count; i++)
             {
-                X = ((UnitLength)((CoordinatePair)points.Items[i]).X).GetLength(LengthUnit.Pica, this);
-                Y = ((UnitLength)((CoordinatePair)points.Items[i]).Y).GetLength(LengthUnit.Pica, this);
+                X = ((CoordinatePair)points.Items[i]).X.GetLength(LengthUnit.Pica, this);
+                Y = ((CoordinatePair)points.Items[i]).Y.GetLength(LengthUnit.Pica, this);
 
                 maxX = Math.Max(maxX, X);
                 minX = Math.Min(minX, X);
