@@ -324,9 +324,9 @@ namespace App.Docking
                         MaxButton.Show();
 
                     if (maximized)
-                        MaxButton.Image = Images.Images[(int)CaptionButton.Maximize];
-                    else
                         MaxButton.Image = Images.Images[(int)CaptionButton.Minimize];
+                    else
+                        MaxButton.Image = Images.Images[(int)CaptionButton.Maximize];
                 }
             }
         }
