@@ -196,9 +196,9 @@ namespace Dalronia.Charting.Radial {
                         }
                         break;
                 }
-            } else {
+            } else if (settings.Shading != DefaultMode.PercentArea) {
                 // The extremes of every series are merged in as well. For stacked kinds they widen
-                // the range found above, but never narrow it.
+                // the range found above, but never narrow it. Percent charts keep their percent range.
                 foreach (Series item in list) {
                     minValue = Math.Min(minValue, item.MinValue);
                     maxValue = Math.Max(maxValue, item.MaxValue);
