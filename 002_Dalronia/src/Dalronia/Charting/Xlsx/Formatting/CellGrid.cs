@@ -832,7 +832,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 							var shape = anchor.FindChild(637536574);
 
 							Xml.Attributes.NumberAttribute width = (Xml.Attributes.NumberAttribute)extent.Attributes[1278];
-							Xml.Attributes.NumberAttribute height = (Xml.Attributes.NumberAttribute)extent.Attributes[1278];
+							Xml.Attributes.NumberAttribute height = (Xml.Attributes.NumberAttribute)extent.Attributes[1284];
 
 							right = left + width.Number / 12700;
 							bottom = top + height.Number / 12700;
@@ -868,7 +868,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 							Xml.Attributes.NumberAttribute x = (Xml.Attributes.NumberAttribute)extent.Attributes[6057];
 							Xml.Attributes.NumberAttribute y = (Xml.Attributes.NumberAttribute)extent.Attributes[6091];
 							Xml.Attributes.NumberAttribute width = (Xml.Attributes.NumberAttribute)extent.Attributes[1278];
-							Xml.Attributes.NumberAttribute height = (Xml.Attributes.NumberAttribute)extent.Attributes[1278];
+							Xml.Attributes.NumberAttribute height = (Xml.Attributes.NumberAttribute)extent.Attributes[1284];
 
 							double left, top, right, bottom;
 
