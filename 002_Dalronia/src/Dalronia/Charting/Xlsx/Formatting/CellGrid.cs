@@ -865,8 +865,8 @@ namespace Dalronia.Charting.Xlsx.Formatting
 							var picture = anchor.FindChild(637538231);
 							var shape = anchor.FindChild(637536574);
 
-							Xml.Attributes.NumberAttribute x = (Xml.Attributes.NumberAttribute)extent.Attributes[6057];
-							Xml.Attributes.NumberAttribute y = (Xml.Attributes.NumberAttribute)extent.Attributes[6091];
+							Xml.Attributes.NumberAttribute x = (Xml.Attributes.NumberAttribute)position.Attributes[6057];
+							Xml.Attributes.NumberAttribute y = (Xml.Attributes.NumberAttribute)position.Attributes[6091];
 							Xml.Attributes.NumberAttribute width = (Xml.Attributes.NumberAttribute)extent.Attributes[1278];
 							Xml.Attributes.NumberAttribute height = (Xml.Attributes.NumberAttribute)extent.Attributes[1284];
 
