@@ -281,5 +281,17 @@ namespace Dalronia.Tests
             Assert.Contains("/DCTDecode", file);
             Assert.Contains(Encoding.GetEncoding("ISO-8859-1").GetString(jpeg), file);
         }
+
+        // A configuration, certificate, ICC profile or PDF dialog takes an existing local file
+        // as it takes a URI of the same kind.
+        [Fact]
+        public void FileDialogKindsTakeAnExistingLocalFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".conf");
+            File.WriteAllText(path, "<config/>");
+            bool taken = Dalronia.Dialogs.FileTypeHelper.IsFileOfType(path, Dalronia.Dialogs.FileTypeHelper.FileTypeKind.FormatConfig);
+            File.Delete(path);
+            Assert.True(taken);
+        }
     }
 }

@@ -272,8 +272,7 @@ namespace Dalronia.Dialogs
                 return false;
             }
             // Source and Transformable pass only detected formats, Transformable also rejecting
-            // DynamicXML. Output and Stylesheet take any existing file; every other kind rejects all
-            // local files.
+            // DynamicXML. Every other kind takes any existing file.
             switch (dialogOpenFileType)
             {
                 case FileTypeKind.Transformable:
@@ -298,7 +297,7 @@ namespace Dalronia.Dialogs
                     }
                 default:
                     {
-                        return false;
+                        return true;
                     }
             }
         }
