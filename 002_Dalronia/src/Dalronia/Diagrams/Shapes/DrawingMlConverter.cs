@@ -169,8 +169,6 @@ namespace Dalronia.Diagrams.Shapes {
 			}
 
 			renderContext.Close(id);
-			// The same page object is added a second time, so Pages holds it twice on return.
-			dest.Blocks.Add(page);
 			return dest;
 		}
 
