@@ -94,5 +94,16 @@ namespace Dalronia.Tests
             Assert.Equal(new byte[] { 8, 10, 12, 16 }, new[] { saved[8], saved[12], saved[16], saved[20] });
             Assert.Equal(new byte[] { 6, 7 }, new[] { saved[18], saved[19] });
         }
+
+        [Fact]
+        public void PostTableFieldsAreReadUnderTheirOwnNames()
+        {
+            // A version 3 post table: fixed pitch 1, then the four memory fields 2, 3, 4 and 5.
+            byte[] post = { 0, 3, 0, 0, 0, 0, 0, 0, 255, 156, 0, 50, 0, 0, 0, 1, 0, 0, 0, 2, 0, 0, 0, 3, 0, 0, 0, 4, 0, 0, 0, 5 };
+            PostTable table = new PostTable(new MemoryStream(post));
+
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 },
+                new[] { table.IsFixedPitch, table.MinMemType42, table.MaxMemType42, table.MinMemType1, table.MaxMemType1 });
+        }
     }
 }

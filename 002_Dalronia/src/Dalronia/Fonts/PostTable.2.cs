@@ -177,32 +177,32 @@ namespace Dalronia.Fonts
       [SinceVersion]
       public int MinMemType42
       {
-         get{return isFixedPitch;}
-         set{isFixedPitch=value;}
-      }
-      [SinceVersion]
-      public int MaxMemType42
-      {
          get{return minMemType42;}
          set{minMemType42=value;}
       }
       [SinceVersion]
-      public int MinMemType1
+      public int MaxMemType42
       {
          get{return maxMemType42;}
          set{maxMemType42=value;}
       }
       [SinceVersion]
-      public int MaxMemType1
+      public int MinMemType1
       {
          get{return minMemType1;}
          set{minMemType1=value;}
       }
       [SinceVersion]
-      public int IsFixedPitch
+      public int MaxMemType1
       {
          get{return maxMemType1;}
          set{maxMemType1=value;}
+      }
+      [SinceVersion]
+      public int IsFixedPitch
+      {
+         get{return isFixedPitch;}
+         set{isFixedPitch=value;}
       }
       [SinceVersion]
       public List<string> GlyphNames
