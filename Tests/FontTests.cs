@@ -105,5 +105,18 @@ namespace Dalronia.Tests
             Assert.Equal(new[] { 1, 2, 3, 4, 5 },
                 new[] { table.IsFixedPitch, table.MinMemType42, table.MaxMemType42, table.MinMemType1, table.MaxMemType1 });
         }
+
+        [Fact]
+        public void CompactFontIsACidFontOnlyWhenItsTopDictNamesRegistryAndOrdering()
+        {
+            // Header, a name INDEX holding "A", a top dict INDEX holding "1 isFixedPitch", and
+            // empty string and global subr INDEXes.
+            byte[] fixedPitch = { 1, 0, 4, 1, 0, 1, 1, 1, 2, 0x41, 0, 1, 1, 1, 4, 140, 12, 1, 0, 0, 0, 0 };
+            Assert.False(new CffFontReader(new MemoryStream(fixedPitch)).IsCidFont);
+
+            // The same font with "0 0 0 ROS" as its top dict.
+            byte[] cid = { 1, 0, 4, 1, 0, 1, 1, 1, 2, 0x41, 0, 1, 1, 1, 6, 139, 139, 139, 12, 30, 0, 0, 0, 0 };
+            Assert.True(new CffFontReader(new MemoryStream(cid)).IsCidFont);
+        }
     }
 }

@@ -458,7 +458,7 @@ namespace Dalronia.Fonts {
         [SinceVersion(FontEncodingTable.TopDict)]
         public bool IsCidFont {
             get {
-                return isFixedPitch;
+                return registrySid != -1;
             }
             }
 
