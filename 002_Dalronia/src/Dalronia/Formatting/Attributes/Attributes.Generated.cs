@@ -1027,8 +1027,7 @@ namespace Dalronia.Formatting.Attributes
     }
     
     /// <summary>
-    /// Diagram options keyed by short words. HierarchyBranch and AnimateOne both have code 6, so
-    /// once parsed the two cannot be told apart by their number.
+    /// Diagram options keyed by short words, each with its own code.
     /// </summary>
     public class DiagramOptionValue: EnumAttributeBase
     {
@@ -1076,27 +1075,22 @@ namespace Dalronia.Formatting.Attributes
         
         /// <summary>
         /// AnimOne<br/>
-        /// (Value = 6)
+        /// (Value = 7)
         /// </summary>
-        public const int AnimateOne = 6;
+        public const int AnimateOne = 7;
         
         /// <summary>
         /// AnimLvl<br/>
-        /// (Value = 7)
+        /// (Value = 8)
         /// </summary>
-        public const int AnimateLevel = 7;
+        public const int AnimateLevel = 8;
         
         /// <summary>
         /// ResizeHandles<br/>
-        /// (Value = 8)
+        /// (Value = 9)
         /// </summary>
-        public const int ResizeHandles = 8;
+        public const int ResizeHandles = 9;
         
-        /// <summary>
-        /// Both "hierBranch" and "animOne" are paired with 6. Two words sharing one code gives a
-        /// lookup that works in both directions only from word to code; turning code 6 back into a
-        /// word cannot pick between them.
-        /// </summary>
         private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "none", 
@@ -1112,11 +1106,11 @@ namespace Dalronia.Formatting.Attributes
                         "dir", 
                         6, 
                         "hierBranch", 
-                        6, 
-                        "animOne", 
                         7, 
-                        "animLvl", 
+                        "animOne", 
                         8, 
+                        "animLvl", 
+                        9, 
                         "resizeHandles"});
         
         internal DiagramOptionValue(
@@ -1127,8 +1121,7 @@ namespace Dalronia.Formatting.Attributes
         }
         
         /// <summary>
-        /// A word in valueMap yields its code, with "hierBranch" and "animOne" both yielding 6; any
-        /// other word goes to HandleUnknownValue.
+        /// A word in valueMap yields its code; any other word goes to HandleUnknownValue.
         /// </summary>
         public override void Parse(
                     ParseContext context, 
