@@ -116,9 +116,8 @@ namespace Dalronia.Formatting.Layout {
                     widthOpt = coef * bmpFormat.DefaultValue.Width;
                   }
                   // by height
-                  else {
-                    // Only the width is known (or both are), so the height follows the width's
-                    // ratio. An explicit height is overwritten here.
+                  else if (double.IsNaN(heightOpt)) {
+                    // Only the width is known, so the height follows the width's ratio.
                     var coef = widthOpt / bmpFormat.DefaultValue.Width;
                     heightOpt = coef * bmpFormat.DefaultValue.Height;
                   }
