@@ -1071,8 +1071,9 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            // Without any boxes to cut, one zero-length segment is returned between the margins.
-            borders.Add(EdgeValues.Create(owner.Span, 0, 0, margins[owner.Span.Start], margins[owner.Span.End]));
+            // Without any boxes to cut, one zero-length segment is returned between the margins,
+            // along this layout's own span when the root stage is not owned by a cell layout.
+            borders.Add(EdgeValues.Create((owner ?? this).Span, 0, 0, margins[(owner ?? this).Span.Start], margins[(owner ?? this).Span.End]));
             isDefault = true;
             return borders;
         }
