@@ -428,6 +428,7 @@ namespace Dalronia.Formatting.Layout
 						cursor.Buffer.Elements.Items[cursor.Index].Flags |= TextFlags.NoBreak | TextFlags.Replaced;
 					}
 					string text = this.style.GetNodeText(this.Content2);
+					int index = position.endPosition.Index;
 					foreach (char character in text)
 					{
 						TextBuffer.TextElement element = new TextBuffer.TextElement(character);
@@ -435,10 +436,10 @@ namespace Dalronia.Formatting.Layout
 						Font font = this.style.Host.Factory.Resources.Resolver.ChooseFont(this.Content2.Run.Font, character, out size);
 						element.Style = font.GetGlyphCell(font.Encoding.GetCodeByUnicode(character));
 						element.Flags |= TextFlags.NoBreak;
-						// Each character is inserted at the same index. For the text "ab", 'a'
-						// goes in first and 'b' is then placed in front of it, so the inserted run
-						// ends up reversed.
-						cursor.Buffer.Elements.Insert(position.endPosition.Index, element);
+						// Each character goes in after the one before it, so the inserted run keeps
+						// the text's order; an index of -1 (past the end) appends each one.
+						cursor.Buffer.Elements.Insert(index, element);
+						if (index != -1) index++;
 					}
 				}
 			}
