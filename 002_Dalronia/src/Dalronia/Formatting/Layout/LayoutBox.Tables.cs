@@ -19,24 +19,26 @@ namespace Dalronia.Formatting.Layout
 
         private double GetRelativeValue(int index, IList<double> sizes)
         {
+            // The sizes run from the table's start side in either direction, so a right-to-left
+            // table reads them as they stand.
             if (Edges.StartSide == Edges.Right)
-                return sizes[sizes.Count - 1] - sizes[index];
+                return sizes[index];
             return sizes[index];
         }
 
         /// <summary>
-        /// Checks whether a column lies on the table's starting side. In right-to-left tables the
-        /// last column counts as well.
+        /// Checks whether a column lies on the table's starting side. Columns count from the start
+        /// side, so in right-to-left tables too that is the first column.
         /// </summary>
         private bool IsLeadingEdge(int index, int count)
         {
-            if (Edges.StartSide == Edges.Right && index == count - 1) return true;
+            if (Edges.StartSide == Edges.Right && index == 0) return true;
             return index == 0;
         }
 
         private bool IsTrailingEdge(int index, int count)
         {
-            if (Edges.StartSide == Edges.Right && index == 0) return true;
+            if (Edges.StartSide == Edges.Right && index == count - 1) return true;
             return index == count - 1;
         }
 
@@ -335,8 +337,7 @@ namespace Dalronia.Formatting.Layout
 
                         // With separate borders each cell takes the full border spacing. The first
                         // and last columns also take half the spacing again and, in Separate mode,
-                        // half the table's outer border; IsLeadingEdge and IsTrailingEdge swap
-                        // these ends for right-to-left tables.
+                        // half the table's outer border.
                         if (table.Rows[i].SeparateBorders)
                         {
                             spacing = table.Rows[i].BorderSpacing;
