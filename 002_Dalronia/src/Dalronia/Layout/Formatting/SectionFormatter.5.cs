@@ -150,7 +150,7 @@ namespace Dalronia.Layout.Formatting
         {
             if (left.Type != right.Type)
             {
-                return false;
+                return true;
             }
 
             return !left.Equals(right);
