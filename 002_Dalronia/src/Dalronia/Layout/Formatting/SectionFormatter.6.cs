@@ -331,9 +331,8 @@ namespace Dalronia.Layout.Formatting
                         {
                             if ((cell.SourceNode != null) && (cell.SourceNode.Name.LocalNameId == 4254))
                             {
-                                // The recursion passes child, not cell, so the parent's children
-                                // are flattened again into cells.
-                                this.FlattenChildren(child, cells);
+                                // A nested 4254 cell is replaced by its own flattened children.
+                                this.FlattenChildren(cell, cells);
                             }
                             else
                             {
