@@ -64,8 +64,8 @@ namespace Dalronia.Layout
 
         public LayoutBox(Dalronia.Xml.QualifiedName name, Dalronia.Xml.IXmlNode parent, Dalronia.Xml.XmlTree content): base(name, parent, content)
         {
-            // Eight slots. A HeightRatios list with more than eight items would overrun this array
-            // in Load. Unset slots stay null and count as 0 in Evaluate.
+            // Eight slots. Load keeps the first eight items of a HeightRatios list and ignores the
+            // rest. Unset slots stay null and count as 0 in Evaluate.
             this.heightRatios = new System.Nullable<double>[] { null, null, null, null, null, null, null, null };
             this.aspectRatios = new Dalronia.Xml.Attributes.ListAttribute(); this.fillStyle = new FillStyle(); this.strokeStyle = new StrokeStyle(); this.viewBox = new ViewBoxStyle();
         }
@@ -167,7 +167,7 @@ namespace Dalronia.Layout
             var aspectRatio = this.Attributes.Get(context.AttributeNames.HeightRatios) as Dalronia.Xml.Attributes.ListAttribute;
             if (aspectRatio != null)
             {
-                for (int i = 0; i < aspectRatio.Items.Count; i++)
+                for (int i = 0; i < aspectRatio.Items.Count && i < this.heightRatios.Length; i++)
                 {
                     this.heightRatios[i] = aspectRatio[i].GetLength(Dalronia.Xml.Attributes.AttributeKind.None, context, UnitResolverBase.LengthProperty.Radius);
                 }
